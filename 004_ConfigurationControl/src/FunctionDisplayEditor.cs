@@ -1,0 +1,279 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing.Design;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using BraleNix.ConfigurationControl.Functions;
+using BraleNix.Utilities;
+using UdPluginApi.Utilities;
+using ZalvaRel.Configuration;
+using ZalvaRel.Extensions;
+
+internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
+{
+	private readonly IUdFailureLog failureLog;
+
+	protected int listIndex = 1;
+
+	internal FunctionDisplayEditor(IUdFailureLog failureLog)
+	{
+		this.failureLog = failureLog;
+	}
+
+	public override bool GetPaintValueSupported(ITypeDescriptorContext context)
+	{
+		return false;
+	}
+
+	public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+	{
+		// With no context the grid offers no editor button, so no dialog can open without a
+		// PropBag instance.
+		if (context == null)
+		{
+			return UITypeEditorEditStyle.None;
+		}
+		return UITypeEditorEditStyle.Modal;
+	}
+
+	[RefreshProperties(RefreshProperties.All)]
+	public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+	{
+		if (context == null || provider == null || context.Instance == null)
+		{
+			return base.EditValue(provider, value);
+		}
+		PropBag propBag = (PropBag)context.Instance;
+		Dictionary<string, List<ItemData>> dictionary = FunctionDataUtility.PrepareDeviceList(propBag.PanelID, propBag.DBCommand, propBag.TypeMaker);
+		PropertySpecDescriptor propertySpecDescriptor = (PropertySpecDescriptor)context.PropertyDescriptor;
+		int num = 0;
+		// Also fills num and listIndex, which the FAULT_EVT branch and the save after OK reuse.
+		FunctionData obj = ActionWriter.byd(failureLog, propertySpecDescriptor.pSpec.ReadSQL, propBag.PanelID, propBag.AdditionlData, propBag.DBCommand, out num, out listIndex);
+		EditState editState = new EditState();
+		editState.TableName = propBag.AdditionlData.tableName;
+		editState.AttributeLookup = propertySpecDescriptor.pSpec.GetAttribute;
+		Func<string, string> param = editState.tj;
+		// Values are added in a fixed order that the dialog reads by position, so this order and
+		// the extra items added for FAULT_EVT must not be reordered.
+		ParameterBag parameters = new ParameterBag();
+		parameters.bce(propBag);
+		parameters.bce(dictionary);
+		parameters.bce(obj);
+		parameters.bce(param);
+		parameters.bce(false);
+		if (editState.TableName == "FAULT_EVT")
+		{
+			// Assumes the first key of the edited row is an int record index.
+			int index = (int)propBag.AdditionlData.keyValuesList[0];
+			AdditionalRecord additionalRecord = AdditionalRecord.abe(failureLog, propBag.DBCommand, index);
+			List<FunctionData> obj2 = ActionWriter.byd(propBag.DBCommand, propBag.PanelID, num, listIndex);
+			List<ActionCodeMapper> obj3 = ActionWriter.byd(propBag.DBCommand, propBag.PanelID);
+			parameters.bce(true);
+			parameters.bce(additionalRecord);
+			parameters.bce(obj2);
+			parameters.bce(obj3);
+		}
+		ConfigEditorForm editorForm = new ConfigEditorForm(failureLog, parameters);
+		editorForm.StartPosition = FormStartPosition.CenterParent;
+		if (editorForm.ShowDialog() == DialogResult.OK)
+		{
+			ActionWriter.byd(editorForm.bqe(), propBag.PanelID, num, listIndex, propBag.DBCommand);
+			editorForm.bqf();
+			// Returning a new value after OK signals the grid to refresh. The function data itself
+			// was already written by the line above.
+			value = 5;
+		}
+		return value;
+	}
+
+	/// <summary>
+	/// Only the first sub-value row is shown. An empty list shows an empty string.
+	/// </summary>
+	public override object ToDisplayValue(List<object[]> subValueList, TypeMaker typeMaker)
+	{
+		if (subValueList.Count > 0)
+		{
+			return FormatSettingValue(subValueList[0], typeMaker);
+		}
+		return string.Empty;
+	}
+
+	/// <summary>
+	/// Columns: 0 is the event type, 1 the subtype code, 2 a number shown when above 0, 3 a channel
+	/// mask, 5 to 7 optional ints where DBNull counts as 0.
+	/// </summary>
+	private static string FormatSettingValue(object[] settingValue, TypeMaker typeMaker)
+	{
+		Type type = null;
+		System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(Enum.GetName(typeMaker.GetDefType("AbnormalEventType"), settingValue[0]));
+		int num = (int)settingValue[2];
+		int num2 = 0;
+		if (settingValue[5] != DBNull.Value)
+		{
+			num2 = (int)settingValue[5];
+		}
+		int num3 = 0;
+		if (settingValue[6] != DBNull.Value)
+		{
+			num3 = (int)settingValue[6];
+		}
+		int num4 = 0;
+		if (settingValue[7] != DBNull.Value)
+		{
+			num4 = (int)settingValue[7];
+		}
+		bool flag2 = false;
+		bool flag3 = false;
+		bool flag4 = false;
+		// flag2 lists channels from column 3 and num4, flag3 appends channels from num2 and num3,
+		// and flag4 appends channels from all three. Types in the first group print only the event
+		// name.
+		switch ((FunctionType)settingValue[0])
+		{
+		case FunctionType.AlmMask:
+		case FunctionType.CloseAlarmRecovery:
+		case FunctionType.SearchAlarm:
+		case FunctionType.SearchAlarmRestore:
+		case FunctionType.HighTempMaintenance:
+		case FunctionType.RecordMode:
+		case FunctionType.AlarmCheck:
+			return stringBuilder.ToString();
+		case FunctionType.LoopShort:
+		case FunctionType.LoopBreak:
+		case FunctionType.LoopTest:
+			type = typeMaker.GetDefType("AbnormalEventLoopTypeCode");
+			break;
+		case FunctionType.HostCPUError:
+		case FunctionType.HostInnerError:
+		case FunctionType.HostLinkCommError:
+		case FunctionType.HostNoResError:
+		case FunctionType.HostViewerCommError:
+		case FunctionType.CCDDeviceError:
+		case FunctionType.HardFault:
+			type = typeMaker.GetDefType("AbnormalEventHostTypeCode");
+			break;
+		case FunctionType.OrMask:
+		case FunctionType.ACPowerFailure:
+			flag3 = true;
+			flag2 = true;
+			break;
+		case FunctionType.EarthLeakage:
+			flag4 = true;
+			break;
+		case FunctionType.Drill:
+		case FunctionType.Bucket:
+		case FunctionType.FireFighting:
+		case FunctionType.InnerError2:
+		case FunctionType.MatingOrganization:
+		case FunctionType.FireFightingRecovery:
+			flag2 = true;
+			break;
+		case FunctionType.ViewerOnOffline:
+			type = typeMaker.GetDefType("AbnormalEventHostPowerTypeCode");
+			flag2 = true;
+			break;
+		case FunctionType.AndMask:
+		case FunctionType.LoopFaultRecovery:
+			flag3 = true;
+			type = typeMaker.GetDefType("AbnormalEventHostTypeCode");
+			flag2 = true;
+			break;
+		case FunctionType.AlmRestore:
+		case FunctionType.MskRestore:
+			type = typeMaker.GetDefType("AbnormalEventHostTypeCode");
+			flag2 = true;
+			break;
+		case FunctionType.CANStatus:
+		case FunctionType.PointFaultRecovery:
+			type = typeMaker.GetDefType("AbnormalEventDetectionTypeCode");
+			flag2 = true;
+			break;
+		case FunctionType.External:
+			type = typeMaker.GetDefType("AbnormalEventHostPowerTypeCode");
+			break;
+		case FunctionType.IPLinkStatus:
+			type = typeMaker.GetDefType("AbnormalEventPowerTypeCode");
+			flag2 = true;
+			break;
+		case FunctionType.InnerError:
+			type = typeMaker.GetDefType("AbnormalEventPowerTypeCode");
+			break;
+		}
+		if (type != null)
+		{
+			stringBuilder.AppendFormat("-{0}", Enum.GetName(type, settingValue[1]));
+		}
+		if (num > 0)
+		{
+			stringBuilder.AppendFormat("-{0}", num);
+		}
+		if (num2 > 0 && !flag3 && !flag4)
+		{
+			stringBuilder.AppendFormat("-{0}", num2);
+		}
+		if (num3 > 0 && !flag3 && !flag4)
+		{
+			stringBuilder.AppendFormat("-{0}", num3);
+		}
+		if (num4 > 0 && !flag2 && !flag4)
+		{
+			stringBuilder.AppendFormat("-{0}", num4);
+		}
+		if (flag2)
+		{
+			// Two 32-bit words give 64 channels numbered from 1, e.g. column 3 = 5 and num4 = 0
+			// shows "(1,3)".
+			BitArray bitArray = new BitArray(new int[2]
+			{
+				(int)settingValue[3],
+				num4
+			});
+			stringBuilder.AppendFormat("({0})", FormatChannels(bitArray, 1));
+		}
+		if (flag3)
+		{
+			if (num2 != 0 || num3 != 0)
+			{
+				BitArray bitArray2 = new BitArray(new int[2] { num2, num3 });
+				stringBuilder.AppendFormat(":{0}", FormatChannels(bitArray2, 1));
+			}
+		}
+		else if (flag4 && (num2 != 0 || num3 != 0 || num4 != 0))
+		{
+			BitArray bitArray3 = new BitArray(new int[3] { num2, num3, num4 });
+			stringBuilder.AppendFormat(":{0}", FormatChannels(bitArray3, 1));
+		}
+		return stringBuilder.ToString();
+	}
+
+	private static string FormatChannels(BitArray ba, int startChannelNum)
+	{
+		// Lists set bit positions plus startChannelNum, comma separated. An all-clear array gives
+		// an empty string.
+		StringBuilder stringBuilder = new StringBuilder();
+		bool flag = false;
+		for (int i = 0; i < ba.Count; i++)
+		{
+			if (ba[i])
+			{
+				if (flag)
+				{
+					stringBuilder.Append(",");
+				}
+				stringBuilder.Append((i + startChannelNum).ToString());
+				flag = true;
+			}
+		}
+		return stringBuilder.ToString();
+	}
+
+	private sealed partial class EditState
+	{
+		public Func<string, string> AttributeLookup;
+
+		public string TableName;
+	}
+}

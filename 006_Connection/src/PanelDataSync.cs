@@ -1,0 +1,378 @@
+using System;
+using System.Data;
+using Ace;
+using Ace.Ats;
+using BraleNix.Panel.Connection;
+
+internal sealed class PanelDataSync : DeviceSessionBase
+{
+	/// <summary>
+	/// Holds a single command text from the string table, exposed for callers that prepare it ahead
+	/// of use.
+	/// </summary>
+	internal static readonly string[] PreparedQueries = new string[] { StringTable.aeq(-305096297) };
+
+	internal PanelDataSync(Action<Exception> onError, IDbConnection connection, int panelId, PanelConnection panelConnection, AtsDgpDevice device, IMessage message)
+		: base(onError, connection, panelId, panelConnection, device, message)
+	{
+	}
+
+	internal override int __ncea24dcd0cbb6741fba52326()
+	{
+		return 4;
+	}
+
+	/// <summary>
+	/// Removes every stored row for this panel id. The shown code runs it only as the first step of
+	/// a save.
+	/// </summary>
+	private void DeleteExisting()
+	{
+		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		{
+			dbCommand.CommandText = StringTable.aeq(-305099626);
+			IDbDataParameter dbDataParameter = dbCommand.CreateParameter();
+			dbDataParameter.ParameterName = StringTable.aeq(-305082461);
+			dbDataParameter.DbType = DbType.Int32;
+			dbCommand.Parameters.Add(dbDataParameter);
+			dbDataParameter.Value = this.aiy();
+			dbCommand.ExecuteNonQuery();
+		}
+	}
+
+	/// <summary>
+	/// Deletes first so that the inserts that follow do not add to rows already stored for this
+	/// panel. The order settings, groups, entries sets the insert order.
+	/// </summary>
+	protected internal override void SaveAllRecords(IPanelCapabilities capabilities)
+	{
+		this.DeleteExisting();
+		this.SaveSettings();
+		this.SaveGroups();
+		this.SaveEntries();
+	}
+
+	private void SaveSettings()
+	{
+		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		{
+			dbCommand.CommandText = StringTable.aeq(-305099928);
+			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305101478));
+			IMessage message = base.aiw(imessage);
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305095700), (int)message.GetProperty(StringTable.aeq(-305101441), 0, typeof(int)));
+			// Passes false through an Int32 parameter. Its conversion to a number is left to the
+			// provider.
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305095712), false);
+			this.AddBoolParameter(dbCommand, StringTable.aeq(-305095694), (bool)message.GetProperty(StringTable.aeq(-305098615), 0, typeof(bool)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305097727), (int)message.GetProperty(StringTable.aeq(-305099306), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305097687), (int)message.GetProperty(StringTable.aeq(-305099295), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305097650), (int)message.GetProperty(StringTable.aeq(-305099255), 0, typeof(int)));
+			this.AddBoolParameter(dbCommand, StringTable.aeq(-305097641), (bool)message.GetProperty(StringTable.aeq(-305098268), 0, typeof(bool)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101426), (int)message.GetProperty(StringTable.aeq(-305101411), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101397), (int)message.GetProperty(StringTable.aeq(-305101388), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101376), (int)message.GetProperty(StringTable.aeq(-305101334), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101321), (int)message.GetProperty(StringTable.aeq(-305101310), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101296), (int)message.GetProperty(StringTable.aeq(-305101251), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101239), (int)message.GetProperty(StringTable.aeq(-305101229), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101188), (int)message.GetProperty(StringTable.aeq(-305101173), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101159), (int)message.GetProperty(StringTable.aeq(-305101150), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101106), (int)message.GetProperty(StringTable.aeq(-305101096), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101083), (int)message.GetProperty(StringTable.aeq(-305101072), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101026), (int)message.GetProperty(StringTable.aeq(-305101013), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305101001), (int)message.GetProperty(StringTable.aeq(-305100991), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305100950), (int)message.GetProperty(StringTable.aeq(-305100935), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305100921), (int)message.GetProperty(StringTable.aeq(-305100912), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305100868), (int)message.GetProperty(StringTable.aeq(-305100858), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305100845), (int)message.GetProperty(StringTable.aeq(-305100803), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305102842), (int)message.GetProperty(StringTable.aeq(-305102802), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305102791), (int)message.GetProperty(StringTable.aeq(-305102754), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305102746), (int)message.GetProperty(StringTable.aeq(-305102731), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305102717), (int)message.GetProperty(StringTable.aeq(-305102676), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305102664), (int)message.GetProperty(StringTable.aeq(-305102654), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305102609), (int)message.GetProperty(StringTable.aeq(-305102597), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305102586), (int)message.GetProperty(StringTable.aeq(-305102576), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305102531), (int)message.GetProperty(StringTable.aeq(-305102524), 0, typeof(int)));
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305102482), (int)message.GetProperty(StringTable.aeq(-305102471), 0, typeof(int)));
+			dbCommand.ExecuteNonQuery();
+		}
+	}
+
+	/// <summary>
+	/// Adds a parameter typed as Int32. The value is boxed as given, so a caller can pass a value
+	/// of another type and its conversion happens at execution.
+	/// </summary>
+	private void AddIntParameter(IDbCommand command, string name, object value)
+	{
+		IDbDataParameter dbDataParameter = command.CreateParameter();
+		dbDataParameter.DbType = DbType.Int32;
+		dbDataParameter.ParameterName = name;
+		dbDataParameter.Value = value;
+		command.Parameters.Add(dbDataParameter);
+	}
+
+	/// <summary>
+	/// Same as AddIntParameter, but typed as Boolean.
+	/// </summary>
+	private void AddBoolParameter(IDbCommand command, string name, object value)
+	{
+		IDbDataParameter dbDataParameter = command.CreateParameter();
+		dbDataParameter.DbType = DbType.Boolean;
+		dbDataParameter.ParameterName = name;
+		dbDataParameter.Value = value;
+		command.Parameters.Add(dbDataParameter);
+	}
+
+	private void SaveGroups()
+	{
+		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		{
+			dbCommand.CommandText = StringTable.aeq(-305102461);
+			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305102239));
+			IMessage message = base.aiw(imessage);
+			// Parameters are cleared on every pass, whether or not the group was present, so each
+			// insert binds exactly one set of parameters.
+			for (int num = 1; num <= 32; num++)
+			{
+				int? num2 = (int?)message.GetProperty(StringTable.aeq(-305071101), num, typeof(int));
+				// A group whose value is null is skipped and gets no row. Its range flags are then
+				// rebuilt as absent on load.
+				if (num2 != null)
+				{
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), num);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), num2.GetValueOrDefault());
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305070874), (int)message.GetProperty(StringTable.aeq(-305084685), num, typeof(int)));
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098952), (int)message.GetProperty(StringTable.aeq(-305098855), num, typeof(int)));
+					this.AddBoolParameter(dbCommand, StringTable.aeq(-305098937), (bool)message.GetProperty(StringTable.aeq(-305099653), num, typeof(bool)));
+					this.AddBoolParameter(dbCommand, StringTable.aeq(-305098920), (bool)message.GetProperty(StringTable.aeq(-305099639), num, typeof(bool)));
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098904), (int)message.GetProperty(StringTable.aeq(-305098841), num, typeof(int)));
+					dbCommand.ExecuteNonQuery();
+				}
+				dbCommand.Parameters.Clear();
+			}
+		}
+	}
+
+	private void SaveEntries()
+	{
+		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		{
+			dbCommand.CommandText = StringTable.aeq(-305102203);
+			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305101972));
+			IMessage message = base.aiw(imessage);
+			for (int num = 1; num <= 16; num++)
+			{
+				int? num2 = (int?)message.GetProperty(StringTable.aeq(-305071101), num, typeof(int));
+				// Only entries with a positive value are saved, so a value of zero or less is not
+				// stored and reads back as missing.
+				if (num2.GetValueOrDefault() > 0 & num2 != null)
+				{
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), num);
+					// Entry rows reuse the group insert columns. The fields entries do not carry
+					// are filled with the fixed values 1 and 0.
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305070874), 1);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), num2.Value);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305101965), 0);
+					// Passes the integer 0 through a Boolean parameter.
+					this.AddBoolParameter(dbCommand, StringTable.aeq(-305101948), 0);
+					this.AddBoolParameter(dbCommand, StringTable.aeq(-305101927), 0);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305101909), 0);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305101891), (int)message.GetProperty(StringTable.aeq(-305101877), num, typeof(int)));
+					dbCommand.ExecuteNonQuery();
+					dbCommand.Parameters.Clear();
+				}
+			}
+		}
+	}
+
+	protected internal override void LoadAll(IPanelCapabilities capabilities)
+	{
+		this.LoadSettings();
+		this.LoadGroups();
+		this.LoadEntries();
+	}
+
+	private void LoadSettings()
+	{
+		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		{
+			// The panel id is formatted into the SQL text rather than bound as a parameter. The
+			// same holds for the other load queries.
+			dbCommand.CommandText = string.Format(StringTable.aeq(-305101888), this.aiy());
+			dbCommand.Prepare();
+			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305087229));
+			using (IDataReader dataReader = dbCommand.ExecuteReader())
+			{
+				// The return value of Read is not checked, so if the panel has no settings row the
+				// GetInt32 calls below throw.
+				dataReader.Read();
+				imessage.SetProperty(StringTable.aeq(-305101441), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305096847))));
+				imessage.SetProperty(StringTable.aeq(-305099306), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305096832))));
+				imessage.SetProperty(StringTable.aeq(-305099295), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305096747))));
+				imessage.SetProperty(StringTable.aeq(-305099255), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305098689))));
+				imessage.SetProperty(StringTable.aeq(-305098615), 0, dataReader.GetBoolean(dataReader.GetOrdinal(StringTable.aeq(-305098601))));
+				// Stored as an integer column and turned back into a bool here, by treating any
+				// nonzero value as true.
+				imessage.SetProperty(StringTable.aeq(-305098268), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305098226))) != 0);
+				imessage.SetProperty(StringTable.aeq(-305102471), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305087193))));
+				imessage.SetProperty(StringTable.aeq(-305101411), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305087183))));
+				imessage.SetProperty(StringTable.aeq(-305101388), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305087137))));
+				imessage.SetProperty(StringTable.aeq(-305101334), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305087125))));
+				imessage.SetProperty(StringTable.aeq(-305101310), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305087116))));
+				imessage.SetProperty(StringTable.aeq(-305101251), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305087102))));
+				imessage.SetProperty(StringTable.aeq(-305101229), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305087058))));
+				imessage.SetProperty(StringTable.aeq(-305101173), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305087045))));
+				imessage.SetProperty(StringTable.aeq(-305101150), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305087031))));
+				imessage.SetProperty(StringTable.aeq(-305101096), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305087019))));
+				imessage.SetProperty(StringTable.aeq(-305101072), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086978))));
+				imessage.SetProperty(StringTable.aeq(-305101013), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086964))));
+				imessage.SetProperty(StringTable.aeq(-305100991), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086952))));
+				imessage.SetProperty(StringTable.aeq(-305100935), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086939))));
+				imessage.SetProperty(StringTable.aeq(-305100912), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086925))));
+				imessage.SetProperty(StringTable.aeq(-305100858), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086881))));
+				imessage.SetProperty(StringTable.aeq(-305100803), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086872))));
+				imessage.SetProperty(StringTable.aeq(-305102802), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086859))));
+				imessage.SetProperty(StringTable.aeq(-305102754), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086820))));
+				imessage.SetProperty(StringTable.aeq(-305102731), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086812))));
+				imessage.SetProperty(StringTable.aeq(-305102676), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086798))));
+				imessage.SetProperty(StringTable.aeq(-305102654), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086754))));
+				imessage.SetProperty(StringTable.aeq(-305102597), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086741))));
+				imessage.SetProperty(StringTable.aeq(-305102576), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086730))));
+				imessage.SetProperty(StringTable.aeq(-305102524), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086717))));
+			}
+			// The filled message is handed to aiw to be applied. Its return value is ignored here,
+			// unlike in the save methods.
+			base.aiw(imessage);
+		}
+	}
+
+	private void LoadGroups()
+	{
+		IMessage imessage;
+		int num;
+		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		{
+			dbCommand.CommandText = string.Format(StringTable.aeq(-305086675), this.aiy());
+			imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305086541));
+			// Sized to the 32 groups that SaveGroups and MarkRanges iterate. A row whose group
+			// number falls outside that count depends on how SetProperty treats the index.
+			imessage.Count = 32;
+			using (IDataReader dataReader = dbCommand.ExecuteReader())
+			{
+				int ordinal = dataReader.GetOrdinal(StringTable.aeq(-305082381));
+				int ordinal2 = dataReader.GetOrdinal(StringTable.aeq(-305100230));
+				int ordinal3 = dataReader.GetOrdinal(StringTable.aeq(-305100214));
+				int ordinal4 = dataReader.GetOrdinal(StringTable.aeq(-305100200));
+				// These ordinals are looked up but never kept, so the query still has to return
+				// these columns or GetOrdinal throws.
+				dataReader.GetOrdinal(StringTable.aeq(-305100189));
+				dataReader.GetOrdinal(StringTable.aeq(-305100173));
+				int ordinal5 = dataReader.GetOrdinal(StringTable.aeq(-305100129));
+				while (dataReader.Read())
+				{
+					num = dataReader.GetInt32(ordinal);
+					imessage.SetProperty(StringTable.aeq(-305071101), num, dataReader.GetInt32(ordinal2));
+					imessage.SetProperty(StringTable.aeq(-305084685), num, dataReader.GetInt32(ordinal3));
+					imessage.SetProperty(StringTable.aeq(-305098855), num, dataReader.GetInt32(ordinal4));
+					// Both range flags are cleared here and recomputed by MarkRanges, so whatever
+					// flags were stored in the database are never used on load.
+					imessage.SetProperty(StringTable.aeq(-305099653), num, false);
+					imessage.SetProperty(StringTable.aeq(-305099639), num, false);
+					imessage.SetProperty(StringTable.aeq(-305098841), num, dataReader.GetInt32(ordinal5));
+				}
+			}
+			// Must run after all rows are read, because a run can only be found once every group's
+			// values are present in the message.
+			this.MarkRanges(imessage);
+		}
+		base.aiw(imessage);
+	}
+
+	/// <summary>
+	/// Walks groups 1 to 32 and flags runs of consecutive groups that share both the value read
+	/// through -305071101 and the value read through -305084685. The first group of a run gets the
+	/// start flag and every later group in it gets the end flag, so a run of groups 3, 4 and 5
+	/// marks 3 as start and 4 and 5 as end.
+	/// </summary>
+	private void MarkRanges(IMessage message)
+	{
+		int num = -1;
+		int num2 = -1;
+		bool flag = false;
+		for (int num3 = 1; num3 <= 32; num3++)
+		{
+			int? num4 = (int?)message.GetProperty(StringTable.aeq(-305071101), num3, typeof(int));
+			// A group with no value breaks any run, so the next present group starts fresh even if
+			// it matches the one before the gap.
+			if (num4 == null)
+			{
+				num = -1;
+				num2 = -1;
+				flag = false;
+			}
+			else
+			{
+				int num5 = (int)message.GetProperty(StringTable.aeq(-305084685), num3, typeof(int));
+				int? num6 = num4;
+				// Either value differing from the previous present group starts a new candidate
+				// run. The nullable comparison is false when num4 is null, but that case is
+				// already handled above.
+				if (!(num2 == num6.GetValueOrDefault() & num6 != null) || num != num5)
+				{
+					num = num5;
+					num2 = num4.Value;
+					flag = false;
+				}
+				else
+				{
+					// The start flag is written only once per run, on the group before the first
+					// match, which is num3 - 1 and so never below 1.
+					if (!flag)
+					{
+						message.SetProperty(StringTable.aeq(-305099653), num3 - 1, true);
+						flag = true;
+					}
+					message.SetProperty(StringTable.aeq(-305099639), num3, true);
+				}
+			}
+		}
+	}
+
+	private void LoadEntries()
+	{
+		// The command is disposed in the finally block rather than a using block, and it is
+		// released the same way on an error.
+		IDbCommand dbCommand = base.aiz().CreateCommand();
+		try
+		{
+			dbCommand.CommandText = string.Format(StringTable.aeq(-305086506), this.aiy());
+			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305088443));
+			// Sized to the 16 entries that SaveEntries iterates.
+			imessage.Count = 16;
+			using (IDataReader dataReader = dbCommand.ExecuteReader())
+			{
+				int ordinal = dataReader.GetOrdinal(StringTable.aeq(-305082381));
+				int ordinal2 = dataReader.GetOrdinal(StringTable.aeq(-305100230));
+				int ordinal3 = dataReader.GetOrdinal(StringTable.aeq(-305097923));
+				while (dataReader.Read())
+				{
+					int num = dataReader.GetInt32(ordinal);
+					imessage.SetProperty(StringTable.aeq(-305071101), num, dataReader.GetInt32(ordinal2));
+					// Read as a 64-bit value, while SaveEntries writes the matching property
+					// through an Int32 parameter.
+					imessage.SetProperty(StringTable.aeq(-305101877), num, dataReader.GetInt64(ordinal3));
+				}
+			}
+			base.aiw(imessage);
+		}
+		finally
+		{
+			if (dbCommand != null)
+			{
+				dbCommand.Dispose();
+			}
+		}
+	}
+}

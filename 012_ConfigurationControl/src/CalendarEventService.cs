@@ -1,0 +1,215 @@
+using Components.Api.Infrastructure;
+using Components.Api.Models;
+
+using ZalvaRel.Configuration;
+using ZalvaRel.Extensions;
+using EvteTix.Utilities;
+
+using System.Collections.Generic;
+using System.Data;
+
+/// <summary>
+/// Wraps schedule and special-day access for a panel and records which indexes changed so
+/// CommitChanges can clear their device records.
+/// </summary>
+internal sealed class CalendarEventService : IMINETECCalendarEvent
+{
+    private readonly ScheduleBuilder2 _scheduleHandler;
+    private readonly SpecialDayCalendarRepository _specialDay;
+    private readonly ScheduleStore _specialHandler;
+    private int _panelID;
+    private TypeMaker _typeMaker;
+    private IDbConnection _dbConnection;
+    private List<int> _scheduleList;
+    private List<int> _specialList;
+    /// <summary>
+    /// When true, every change method returns false and CommitChanges does nothing, so the calendar
+    /// is read-only.
+    /// </summary>
+    private readonly bool _callingFromIO10;
+
+    public CalendarEventService(UdPluginApi.Utilities.IUdFailureLog log, int panelID, TypeMaker typeMaker
+        , IDbConnection dbConnection, bool callingFromIO10)
+    {
+        SetConnection(dbConnection);
+        SetTypeMaker(typeMaker);
+        SetCalendarId(panelID);
+        _scheduleHandler = new ScheduleBuilder2(log, panelID, typeMaker, dbConnection);
+        _specialDay = new SpecialDayCalendarRepository(log, panelID, dbConnection);
+        // Set up after the setters, because it reads the calendar id and connection through them.
+        _specialHandler = new ScheduleStore(log, GetCalendarId(), GetConnection(), _scheduleHandler);
+        SetScheduleChanges(new List<int>());
+        SetSpecialDayChanges(new List<int>());
+        _callingFromIO10 = callingFromIO10;
+    }
+
+    #region MINETECCalendar
+
+    public int GetCalendarId()
+    {
+        return _panelID;
+    }
+
+    private void SetCalendarId(int value)
+    {
+        _panelID = value;
+    }
+
+    public TypeMaker GetTypeMaker()
+    {
+        return _typeMaker;
+    }
+
+    private void SetTypeMaker(TypeMaker value)
+    {
+        _typeMaker = value;
+    }
+
+    public IDbConnection GetConnection()
+    {
+        return _dbConnection;
+    }
+
+    private void SetConnection(IDbConnection value)
+    {
+        _dbConnection = value;
+    }
+
+    public List<int> GetScheduleChanges()
+    {
+        return _scheduleList;
+    }
+
+    private void SetScheduleChanges(List<int> value)
+    {
+        _scheduleList = value;
+    }
+
+    public List<int> GetSpecialDayChanges()
+    {
+        return _specialList;
+    }
+
+    private void SetSpecialDayChanges(List<int> value)
+    {
+        _specialList = value;
+    }
+
+    public Dictionary<int, ActionInfo> GetActionInfo()
+    {
+        return _scheduleHandler.BuildActionInfos();
+    }
+
+    public ScheduleInfo GetScheduleInfo()
+    {
+        return _scheduleHandler.BuildScheduleInfo();
+    }
+
+    public Dictionary<int, Schedule> GetSchedules()
+    {
+        return _specialHandler.LoadSchedules();
+    }
+
+    public bool DeleteSchedule(int scheduleIndex)
+    {
+        if (_callingFromIO10)
+        {
+            return false;
+        }
+        // The index is recorded before the store call, so it stays in the list even if the delete
+        // fails.
+        GetScheduleChanges().Add(scheduleIndex);
+        return _specialHandler.DeleteSchedule(scheduleIndex);
+    }
+
+    public bool InsertSchedule(Schedule scheduleInfo)
+    {
+        if (_callingFromIO10)
+        {
+            return false;
+        }
+        GetScheduleChanges().Add(scheduleInfo.Index);
+        return _specialHandler.InsertSchedule(scheduleInfo);
+    }
+
+    public bool ModifySchedule(int originScheduleIdx, Schedule newSchedule)
+    {
+        if (_callingFromIO10)
+        {
+            return false;
+        }
+        // Both the old and the new index are recorded. The results of the delete and insert are
+        // ignored, so this always returns true.
+        DeleteSchedule(originScheduleIdx);
+        InsertSchedule(newSchedule);
+        return true;
+    }
+
+    public bool DeleteSpecialDay(int day)
+    {
+        if (_callingFromIO10)
+        {
+            return false;
+        }
+        GetSpecialDayChanges().Add(day);
+        return _scheduleHandler.DeleteSpecialDay(day);
+    }
+
+    public bool InsertSpecialDay(int day, string scheduleName)
+    {
+        if (_callingFromIO10)
+        {
+            return false;
+        }
+        GetSpecialDayChanges().Add(day);
+        return _scheduleHandler.SaveSpecialDay(scheduleName, day);
+    }
+
+    public List<SpecialDayCalendar> GetSpecialDayCalendar()
+    {
+        return _specialDay.LoadSpecialDays();
+    }
+
+    public bool ModifySpecialDayCalendar(SpecialDayCalendar calendarInfo)
+    {
+        if (_callingFromIO10)
+        {
+            return false;
+        }
+        GetSpecialDayChanges().Add(calendarInfo.Index);
+        return _specialDay.TrySave(calendarInfo);
+    }
+
+    public void CommitChanges()
+    {
+        if (_callingFromIO10)
+        {
+            return;
+        }
+        // A command is created from the connection and disposed after the commit.
+        using (IDbCommand dbCmd = GetConnection().CreateCommand())
+        {
+            if (!GetScheduleChanges().IsNullOrEmpty())
+            {
+                // If any schedule changed, the door group schedule cells are cleared for the whole
+                // panel before the device records are removed.
+                DoorGroupScheduleCells.DeleteSchedule(dbCmd, GetCalendarId());
+                // The lists are not cleared after a commit, so committing again repeats the same
+                // deletes.
+                foreach (int item in GetScheduleChanges())
+                {
+                    DeviceDataAccess.DeleteDevice(GetCalendarId(), ATSDevices.MINETECSchedule, item, dbCmd);
+                }
+            }
+            if (!GetSpecialDayChanges().IsNullOrEmpty())
+            {
+                foreach (int item in GetSpecialDayChanges())
+                {
+                    DeviceDataAccess.DeleteDevice(GetCalendarId(), ATSDevices.MINETECCalendar, item, dbCmd);
+                }
+            }
+        }
+    }
+
+    #endregion MINETECCalendar
+}

@@ -1,0 +1,7 @@
+internal sealed class DeviceTableDialog : DeviceListEditor
+{
+    protected override string GetDeviceQuery()
+    {
+        return "ButtonsEditor.Schedule";
+    }
+}

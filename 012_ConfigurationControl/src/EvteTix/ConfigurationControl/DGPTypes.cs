@@ -1,0 +1,12 @@
+namespace EvteTix.ConfigurationControl
+{
+    /// <summary>
+    /// Numbering here differs from DGPType, for example 1235 is 2 here but 3 there.
+    /// </summary>
+    internal enum DGPTypes
+    {
+        WirelessDGP = 0,
+        WirelessDGP_1230 = 1,
+        WirelessDGP_1235 = 2
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows.Forms;
+using UdPluginApi.GlobalProperties;
+using UdPluginApi.GlobalProperties.QualifiedProperties;
+
+namespace EvteTix.ConfigurationControl.ExternalCalendar
+{
+    public partial class ExternalCalendarForm : Form
+    {
+
+        /// <summary>
+        /// ExternalCalendarForm Constructor.
+        /// </summary>
+        public ExternalCalendarForm()
+        {
+            // Required so the designer-generated layout and resources are applied before the form
+            // is used.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Globalization;
+using ZalvaRel.Configuration;
+using System.Text.RegularExpressions;
+
+/// <summary>
+/// Used for converting Second Value to closing time format
+/// such as 00:00 (Minutes:Seconds). Use Propertygrid attribute
+/// with [TypeConverter(typeof(MinuteSecondsConverter))]
+/// </summary>
+internal class MinuteSecondsConverter : StringConverterValidate
+{
+    /// <summary>
+    /// Test the value is correct
+    /// </summary>
+    /// <returns></returns>
+    public override bool Validate(PropBag o, string v)
+        => Regex.IsMatch(v, @"^(|(\b[0-9]{1,3}:[0-5]\d\b))$");
+    /// <summary>
+    /// Convert input from database to Text
+    /// </summary>
+    /// <param name="context">Vector context info</param>
+    /// <param name="culture">Language culture information</param>
+    /// <param name="value">Current value</param>
+    /// <param name="destinationType">Target type</param>
+    /// <returns>string</returns>
+    public override object ConvertTo(System.ComponentModel.ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+    {
+        // DBNull, null and empty all show as a blank field.
+        if (value is DBNull || value == null)
+            return string.Empty;
+        else if (value.ToString() == string.Empty)
+            return string.Empty;
+
+        // Only Minutes and Seconds are shown, so values of an hour or more wrap. Example: 3725
+        // seconds shows 02:05, not 62:05, although Validate accepts up to 999 minutes.
+        var time = TimeSpan.FromSeconds(Convert.ToInt32(value));
+
+        return string.Format("{0:D2}:{1:D2}", time.Minutes, time.Seconds);
+    }
+    /// <summary>
+    /// Convert Text to database
+    /// </summary>
+    /// <param name="context">Vector context info</param>
+    /// <param name="culture">Language culture information</param>
+    /// <param name="value">Current value</param>
+    /// <returns>Integer</returns>
+    public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, CultureInfo culture, object value)
+    {
+        if (value is string)
+        {
+            // Text is prefixed as hours zero, so "1:30" parses as 00:1:30, which is 90 seconds.
+            // Text that does not parse returns -1. An empty string fails to parse and also gives
+            // -1.
+            if (TimeSpan.TryParse(string.Format("00:{0}", value), out TimeSpan time))
+                return (int)time.TotalSeconds;
+            else
+                return -1;
+
+        }
+        return base.ConvertFrom(context, culture, value);
+    }
+
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Data;
+using System.Net.NetworkInformation;
+using EvteTix.Config;
+using EvteTix.Panel.Connection;
+using ZalvaRel.Extensions;
+
+internal sealed class PanelInfoWriter : IJobStep
+{
+    private readonly IDbConnection connection;
+    private readonly PanelConnection panel;
+
+    internal PanelInfoWriter(IDbConnection connection, PanelConnection panel) : base(1, CultureResources.GetString("UpdateActiveDuplexConnectionDataText"))
+    {
+        this.connection = connection;
+        this.panel = panel;
+    }
+
+    internal override void __ncaf24b4299bbb3f0c2f97bc4()
+    {
+        PanelState dd = panel.GetPanelInfo(false);
+        using (IDbCommand c = connection.CreateCommand())
+        {
+            // Writes the panel details into the DuplexConnection row for this panel id; if no row
+            // matches, nothing is written.
+            c.CommandText = ""
+                + "update DuplexConnection "
+                + "set RemoteId = :Id"
+                + ", ProtocolVersion = :Dataset"
+                + ", RelVersion = :Packages"
+                + ", SoftVersion = :Features"
+                + ", Os = :Irregular"
+                + ", Version = :Version"
+                + ", SerialNo = :SerialNumber"
+                + ", Barcode = :Barcode"
+                + ", MAC = :Bytes"
+                + ", SetupAllowed = :TransmissionStallRecently"
+                + ", ReportRequestRecently = :RejectsParametersByte"
+                + ", SetupRequestRecently = :ExceedAllowedParametersByte"
+                + ", EventMonitorRecently = :Recently"
+                + ", PedningUpdateStatus = :LogStatus"
+                + " where PanelId = :PanelId "
+                + ";";
+            c.AddParameter("Id", DbType.Int32).Value = panel.GetPanelId();
+            c.AddParameter("Dataset", DbType.Int32).Value = dd.__n5e804517a91d1fefba0bee3d();
+            c.AddParameter("Packages", DbType.Int32).Value = dd.__n4fd8ed7813cc2a3c9b6f794a();
+            c.AddParameter("Features", DbType.Int32).Value = dd.__n02ae281f46bd4bc0c7da813a();
+            c.AddParameter("Irregular", DbType.Int32).Value = dd.__n0911bc7a5429e0951542975e();
+            c.AddParameter("Version", DbType.String, 16).Value = panel.Info.Version;
+            c.AddParameter("SerialNumber", DbType.String, 16).Value = panel.Info.SerialNumber;
+            // Barcode, MAC and pending status go in as DBNull when missing; the other values are
+            // written as they come.
+            c.AddParameter("Barcode", DbType.String, 20).Value = panel.Info.Barcode == null ? (object)DBNull.Value : panel.Info.Barcode;
+            PhysicalAddress dv = panel.Info.RawMacAddress;
+            // Six bytes, the size of a MAC address.
+            c.AddParameter("Bytes", DbType.Binary, 6).Value = dv == null ? (object)DBNull.Value : dv.GetAddressBytes();
+            c.AddParameter("TransmissionStallRecently", DbType.Boolean).Value = dd.__n2e8f654095d9ecde4ccfdde7();
+            c.AddParameter("RejectsParametersByte", DbType.Boolean).Value = dd.__n80ef9f03ba4e38a7d841bbe7();
+            c.AddParameter("ExceedAllowedParametersByte", DbType.Int32).Value = dd.__ndaf6ce69543a67f46843c197();
+            c.AddParameter("Recently", DbType.Boolean).Value = dd.__n744ed08d0548d0fe83f94197();
+            var status = c.AddParameter("LogStatus", DbType.String, 12);
+            object o = dd.__n5a4f59737bbc9656d7e1d082();
+            status.Value = o ?? DBNull.Value;
+            c.Prepare();
+            c.ExecuteNonQuery();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Implemented by views that can reload what they display.
+/// </summary>
+internal interface IRefreshable
+{
+    void Refresh();
+}

@@ -1,0 +1,15 @@
+internal sealed partial class CommandBuilder
+{
+    private sealed class DisplayCommand : ISessionFactory
+    {
+        IPanelSession ISessionFactory.CreateSession(RecordSequence request)
+        {
+            // Both messages are created but never sent, so this step reports nothing to the panel.
+            return new global::ActionStep(delegate
+            {
+                request.nt().CreateMessage("disable acceptSecurityChange:all");
+                request.nt().CreateMessage("setdiagnoseallowedforservice");
+            });
+        }
+    }
+}

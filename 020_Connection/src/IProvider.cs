@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Data;
+using ZalvaRel.Configuration;
+using SYTELOR.Utilities;
+using SYTELOR.Utilities.Exceptions;
+using SYTELOR.Utilities.Log;
+using ZalvaRel.Configuration;
+using ZalvaRel.Configuration.Exceptions;
+using ZalvaRel.Configuration.Objects;
+using PanelUtils = SYTELOR.Utilities.PanelDatabaseDataReader;
+using PanelSecondarySchedulerOptionMapping = SYTELOR.Utilities.Configuration.PanelSecondarySchedulerOptionMap;
+
+/// <summary>
+/// Descriptive, site and schema data for one panel, read as key pairs, fields and definitions.
+/// </summary>
+internal interface IPanelInfo
+{
+    string GetPanelName();
+    string GetPanelDescription();
+    IEnumerable<KeyValuePair<string, string>> GetLabelPairs();
+    /// <summary>
+    /// Pairs map one range value to another.
+    /// </summary>
+    IEnumerable<KeyValuePair<int, int>> GetRangeMap();
+    IEnumerable<KeyValuePair<int, int>> GetCodeMap();
+    string GetFirmwareVersion();
+    string GetHardwareRevision();
+    string GetModelCode();
+    string GetSerialPrefix();
+    IEnumerable<KeyValuePair<string, string>> GetOptionPairs();
+    string GetRegion();
+    string GetLocation();
+    string GetTimeZone();
+    string GetLanguage();
+    string GetCountryCode();
+    string GetContactName();
+    string GetContactPhone();
+    string GetInstallerId();
+    string GetSiteCode();
+    string GetAccessCode();
+    string GetLicenseKey();
+    bool IsEnabled();
+    /// <summary>
+    /// A panel may report several addresses.
+    /// </summary>
+    IEnumerable<int> GetAddresses();
+    string GetCategory();
+    /// <summary>
+    /// Field descriptors give name, database type, size, kind and default value.
+    /// </summary>
+    IEnumerable<IFieldDescriptor> GetFields();
+    IEnumerable<KeyValuePair<string, ColumnType>> GetColumns();
+    IEnumerable<IPanelDefinition> GetDefinitions();
+}
+/// <summary>
+/// Describes one stored field of a panel.
+/// </summary>
+internal interface IFieldDescriptor
+{
+    string GetFieldName();
+    DbType GetDbType();
+    int GetSize();
+    FieldKind GetFieldKind();
+    object GetDefaultValue();
+}
+/// <summary>
+/// A named panel definition with its value ranges and fields.
+/// </summary>
+internal interface IPanelDefinition
+{
+    string GetName();
+    string GetDescription();
+    IEnumerable<KeyValuePair<int, int>> GetValueRanges();
+    IEnumerable<IFieldDescriptor> GetFieldList();
+}

@@ -1,0 +1,7 @@
+namespace SYTELOR.Utilities.Api
+{
+    public interface IAscii2BytesEncoder
+    {
+        bool TryEncode(string value, byte[] buffer);
+    }
+}

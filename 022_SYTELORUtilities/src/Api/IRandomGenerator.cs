@@ -1,0 +1,7 @@
+namespace SYTELOR.Utilities.Api
+{
+    public interface IRandomGenerator
+    {
+        void GetBytes(byte[] data);
+    }
+}

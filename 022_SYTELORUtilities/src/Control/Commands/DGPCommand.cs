@@ -1,0 +1,10 @@
+namespace SYTELOR.Utilities.Control.Commands
+{
+    public enum DGPCommand
+    {
+        None = 0,
+        Isolate = 1,
+        Unisolate = 2,
+        ResetScKey = 3
+    }
+}

@@ -1,0 +1,7 @@
+namespace SYTELOR.Utilities
+{
+	public interface ILiveEventListener
+	{
+        void SetEventData(object[] data);            
+	}
+}

@@ -1,0 +1,19 @@
+namespace SYTELOR.Utilities
+{
+    using System;
+    using System.Diagnostics.CodeAnalysis;
+
+    [SuppressMessage("Microsoft.Design", "CA1011:ConsiderPassingBaseTypesAsParameters", Justification = "external usage")]
+    [SuppressMessage("Microsoft.Naming", "CA1030:UseEventsWhereAppropriate", Justification = "Nonsense suggestions")]    
+    public interface IPanelConnection
+    {        
+        IFlagsUpdater CreateFlagsUpdater();
+
+        void PerformOperation(CDC4Devices deviceType, int commandId, int[] deviceList, Action<int, string> info, Action<Exception> warn, object[] args);
+
+        object PerformGetOperation(GetOperation operation);
+
+        T BeginControl<T>(params int[] areas)
+            where T : IPanelControl;
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Data.Common;
+using System.Windows.Forms;
+using Classic.Config;
+using Classic.ConfigurationControl.ActionGroups;
+using Classic.ConfigurationControl.DGP;
+using Classic.ConfigurationControl.GUI;
+using Classic.ConfigurationControl.ZonesArea;
+using ZalvaRel.Configuration;
+using UdPluginApi.Utilities.TreeViewUtils;
+using UdPluginApi.TreeviewModel;
+
+namespace Classic.ConfigurationControl.GUI
+{
+    /// <summary>
+    /// Class to be used in the model viewpresenter pattern.
+    /// </summary>
+    public class ConfigPresenter : IDisposable
+    {
+        /// <summary>
+        /// Services supporting the View 
+        /// </summary>
+        private IConfigService mConfigService;
+
+        /// <summary>
+        /// View for managing the treeview using the MVP pattern
+        /// </summary>
+        private IConfigView mConfigView;
+
+        /// <summary>
+        /// Event business logic
+        /// </summary>
+        /// <param name="sender">Sender of the event</param>
+        /// <param name="e">Event details</param>
+        private void mDataGrid_PropertyValueChange(object sender, PropertyValueChangedEventArgs e)
+        {
+            // The grid event is passed on together with its sender, so the service can tell which
+            // extra grid changed.
+            mConfigService.ExtraDetailsDataGridValueChanged(sender, e);
+        }
+
+        /// <summary>
+        /// Based MVP Fomr Service
+        /// </summary>
+        public IConfigService ConfigService
+        {
+            get { return mConfigService; }
+        }
+
+        /// <summary>
+        /// Basic event business logic
+        /// </summary>
+        /// <param name="sender">Sender of the event</param>
+        /// <param name="e">Event details</param>
+        private void mPropertyGrid_PropertyValueChange(object sender, PropertyValueChangedEventArgs e)
+        {
+            mConfigService.DataGridValueChanged(e);
+        }
+
+        /// <summary> 
+        /// Event business logic
+        /// </summary>
+        /// <param name="sender">Sender of the event</param>
+        /// <param name="e">Event details</param>
+        private void mTreeView_AfterSelect(object sender, TreeViewEventArgs e)
+        {
+            // The view's delegates are copied to the service on each selection, before
+            // AfterEntitySelect uses them.
+            mConfigService.GetSelectedEntityData = mConfigView.SelectedEntityData;
+            mConfigService.GetAllEntityData = mConfigView.AllEntityData;
+            mConfigService.GetAllTreeNodeData = mConfigView.AllTreeNodeData;
+            mConfigService.SelectEntityData = mConfigView.SelectEntityData;
+            mConfigService.SelectSettingData = mConfigView.SelectSettingData;
+            mConfigService.AfterEntitySelect();
+        }
+
+        /// <summary>
+        /// Destroy class
+        /// </summary>
+        public void Dispose()
+        {
+            // Only the service is disposed; the view is not disposed here.
+            mConfigService.Dispose();
+        }
+    }
+}

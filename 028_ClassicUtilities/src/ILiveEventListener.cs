@@ -1,0 +1,7 @@
+namespace Classic.Utilities
+{
+    public interface ILiveEventListener
+    {
+        void SetEventData(object[] data);
+    }
+}

@@ -1,0 +1,14 @@
+using ZalvaRel.Configuration;
+using ZalvaRel.IoC;
+
+namespace Classic.Utilities
+{
+    public static class IocExtensions
+    {
+        public static IIocBuilder RegisterUtils(this IIocBuilder builder)
+        {
+            return builder.Register<IValueTranslator>(sp => new ValueTranslator())
+                .Register<TypeMaker>(sp => new TypeMaker());
+        }
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using RalroLin.Api;
+using UdPluginApi.Utilities;
+
+/// <summary>
+/// Shutdown job: cancels running device work, releases every client's devices and ends the
+/// application session.
+/// </summary>
+internal sealed class ClientShutdownJob : IJob {
+    private readonly IApplicationSession applicationSession;
+    private readonly IUdFailureLog failureLog;
+    private readonly ClientRegistry clientRegistry;
+    private readonly DeviceRegistry2 deviceRegistry;
+    private readonly ConnectionReleaser connectionReleaser;
+    private readonly ClientDeviceRemover deviceRemover;
+    private readonly DeviceCache deviceCache;
+    private readonly ActivityLog activityLog;
+
+    internal ClientShutdownJob (DeviceCache deviceCache, ActivityLog activityLog, IApplicationSession applicationSession, IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceRegistry2 deviceRegistry, ConnectionReleaser connectionReleaser, ClientDeviceRemover deviceRemover) {
+        this.deviceCache = deviceCache;
+        this.activityLog = activityLog;
+        this.applicationSession = applicationSession;
+        this.failureLog = failureLog;
+        this.clientRegistry = clientRegistry;
+        this.deviceRegistry = deviceRegistry;
+        this.connectionReleaser = connectionReleaser;
+        this.deviceRemover = deviceRemover;
+    }
+
+    void IJob.Refresh () {
+        // Any exception is logged rather than rethrown, so a failure part way leaves later clients
+        // unreleased and the session not ended.
+        try {
+            deviceCache.Start ();
+            activityLog.LogEvent (LogCategory.Request, StringLookup.GetString (282920760));
+            ReleaseAllClients ();
+            // Runs only after all clients are released; an exception before it skips ending the
+            // session.
+            applicationSession.End ();
+        } catch ( Exception e ) {
+            if ( failureLog.LogOn ) {
+                failureLog.Write (string.Format (StringLookup.GetString (282920797), e));
+            }
+            activityLog.LogException (e, StringLookup.GetString (282920814));
+        }
+    }
+
+    private void ReleaseAllClients () {
+        foreach ( ClientSession2 client in clientRegistry.GetClients () ) {
+            ReleaseClient (client.ClientId ());
+        }
+    }
+
+    private void ReleaseClient (int clientId) {
+        // A client already gone from the registry is skipped.
+        if ( clientRegistry.TryGetClient (clientId, out ClientSession2 session) ) {
+            foreach ( int deviceId in session.GetAccess ().GetDeviceIds () ) {
+                ReleaseDevice (deviceId);
+            }
+            // The access list is cleared only after every listed device has been released, then
+            // the emptied session is written back.
+            session.GetAccess ().Clear ();
+            clientRegistry.ReplaceClient (clientId, session);
+        }
+    }
+
+    private void ReleaseDevice (int deviceId) {
+        if ( deviceRegistry.TryGetDevice (deviceId, out ConnectionHandle device) ) {
+            // Work is cancelled before the device is reported and removed, so nothing keeps
+            // running on a released device.
+            if ( device.IsRunning () ) ((IUdProcess)device.GetProcess ()).Cancel ();
+            connectionReleaser.ReportProgress (deviceId);
+            // The device is looked up again because reporting progress may have replaced or
+            // removed it; the current handle is the one removed.
+            if ( deviceRegistry.TryGetDevice (deviceId, out ConnectionHandle current) ) {
+                deviceRegistry.RemoveDevice (deviceId, current);
+            }
+            deviceRemover.Stop (deviceId);
+        }
+    }
+}

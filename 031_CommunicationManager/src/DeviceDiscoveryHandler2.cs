@@ -1,0 +1,261 @@
+using System;
+using System.Data;
+using System.ServiceModel;
+using System.Windows.Forms;
+
+using CommunicationManager.Properties;
+using RalroLin.Api;
+using RalroLin.Connection.Data;
+using RalroLin.Contract.CommunicationManager;
+using UdPluginApi;
+using UdPluginApi.Data;
+using UdPluginApi.Framework;
+using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
+using ZalvaRel.IoC;
+
+/// <summary>
+/// Imports a discovered device, creating its record and rolling everything back unless the import
+/// completes.
+/// </summary>
+internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
+{
+    private readonly ActivityLog logger;
+    private readonly IUdFailureLog logFailure;
+    private readonly ILog log;
+    private readonly Func<IDbConnection> createConnection;
+    private readonly IUdAuthorizationParametersHelper parametersHelper;
+    private readonly IContextFactory contextFactory;
+    private readonly DeviceRegistry deviceRegistry;
+    private readonly DeviceActivationTracker activationTracker;
+    private readonly EventPublisher eventPublisher;
+    private readonly DeviceFactory deviceFactory;
+
+    internal DeviceDiscoveryHandler2(ActivityLog logger, IUdFailureLog logFailure, ILog log, IUdDbConnectionFactory createConnection, IUdAuthorizationParametersHelper parametersHelper, IContextFactory contextFactory, DeviceRegistry deviceRegistry, DeviceActivationTracker activationTracker, EventPublisher eventPublisher, DeviceFactory deviceFactory)
+    {
+        this.logger = logger;
+        this.logFailure = logFailure;
+        this.log = log;
+        this.createConnection = createConnection.CreateConnection;
+        this.parametersHelper = parametersHelper;
+        this.contextFactory = contextFactory;
+        this.deviceRegistry = deviceRegistry;
+        this.activationTracker = activationTracker;
+        this.eventPublisher = eventPublisher;
+        this.deviceFactory = deviceFactory;
+    }
+
+    /// <summary>
+    /// Never throws; failures are logged and returned as ImportFailure.
+    /// </summary>
+    ImportDeviceStatus IDeviceDiscovery.ImportWithParams(int tenantId, int deviceNetworkId, Guid unitId, string parameters, Uri remoteConnection)
+    {
+        try
+        {
+            logger.LogEvent(LogCategory.Request, StringLookup.GetString(282934206), new object[] { tenantId, deviceNetworkId, unitId, parameters, remoteConnection });
+
+            return ImportDiscoveredDevice(tenantId, unitId, parameters, remoteConnection);
+        }
+        catch (Exception ex)
+        {
+            if (logFailure.LogOn)
+            {
+                logFailure.Write(string.Format(StringLookup.GetString(282934076),
+                    new object[] { tenantId, deviceNetworkId, unitId, parameters, remoteConnection, ex }));
+            }
+
+            logger.LogException(ex, Resources.CommServiceReturnAddNewDeviceDiscovery + StringLookup.GetString(282950750) + ex.Message);
+
+            return ImportDeviceStatus.ImportFailure;
+        }
+    }
+
+    private ImportDeviceStatus ImportDiscoveredDevice(int tenantId, Guid unitId, string parameters, Uri remoteConnection)
+    {
+        new ZalvaRel.Dbg(string.Format(StringLookup.GetString(282934909), tenantId, unitId, remoteConnection),
+            StringLookup.GetString(282933397), StringLookup.GetString(282933387), 86);
+
+        int devNetId;
+        DeviceSession session = null;
+        PluginData pluginData = null;
+        UdAccVerificationStatus accVerificationStatus;
+        IUdContext ctx = null;
+        bool operationAllowed = false;
+        Guid uniqueId;
+        // Tracks whether the device index check passed, so availability is only reported then.
+        bool deviceIndexed = false;
+
+        accVerificationStatus = UdAccVerificationStatus.AcceptNew;
+        uniqueId = Guid.Empty;
+        devNetId = 0;
+        try
+        {
+            deviceIndexed = deviceRegistry.HasDeviceIndex(unitId, tenantId);
+            if (!deviceIndexed)
+            {
+                return ImportDeviceStatus.PluginTypeNotAllowed;
+            }
+
+            session = deviceRegistry.GetDeviceSink(unitId);
+            pluginData = session.GetPluginData();
+            // devNetId stays 0 when no device loads; later steps run with 0.
+            devNetId = deviceFactory.LoadDevice(session.GetPluginData().DisplayIdentifier, pluginData)?.DeviceId() ?? 0;
+
+            IUdConfigurationParameters configuration = pluginData.Resolve<IUdActivator>().Configure(parameters);
+
+            // Save configuration
+            parametersHelper.Write(configuration, devNetId);
+
+            IUdConnection remoteOperations = deviceRegistry.GetConnection(devNetId);
+            deviceRegistry.ContainsConnection(devNetId, unitId);
+            ctx = contextFactory.Communication(devNetId, remoteOperations);
+
+            // Create device instance
+            pluginData.Resolve<IUdManager>().CreateDevice(ctx);
+
+            // Save remote connection data
+            if ((remoteConnection != null) && (devNetId != 0))
+            {
+                ClientConnectionData connectionData = ClientConnectionData.ValueOf(remoteConnection);
+                PluginRepositoryExtensions.LogPluginEvent(createConnection, log, connectionData.Uri, connectionData.TypeDescription, devNetId);
+            }
+
+            // Test device connection
+            string verifyMessage;
+            accVerificationStatus = new AccountValidatorHelper(logFailure, log, pluginData)
+                .VerifyInPhysicalConnection2(unitId,
+                    session.GetDeviceInfo(), out verifyMessage);
+            if (accVerificationStatus == UdAccVerificationStatus.RejectConnect)
+            {
+                throw new Exception(string.Format(Resources.ErrorConnectedToIncompatibleDevice,
+                    string.IsNullOrEmpty(verifyMessage) ? string.Empty : string.Concat(StringLookup.GetString(282920680), verifyMessage, StringLookup.GetString(282920467))));
+            }
+
+            // Activation comes after verification, so a rejected device is never activated.
+            activationTracker.Activate(devNetId);
+
+            uniqueId = session.GetUniqueId();
+            if (accVerificationStatus == UdAccVerificationStatus.AcceptChange)
+            {
+                uniqueId = PluginRepositoryExtensions.GetPluginGuid(createConnection, devNetId);
+                accVerificationStatus = UdAccVerificationStatus.AcceptReplace;
+            }
+            else
+            {
+                accVerificationStatus = new AccountValidatorHelper(logFailure, log, pluginData)
+                    .VerifyInPhysicalConnection2(unitId,
+                        session.GetDeviceInfo(), out verifyMessage);
+            }
+
+            PluginRepositoryExtensions.UpdatePluginGuid(createConnection, devNetId, uniqueId);
+            // Set last: every earlier exception leaves it false and triggers rollback in finally.
+            operationAllowed = true;
+
+            return ImportDeviceStatus.ImportSuccessful;
+        }
+        catch (TimeoutException ex)
+        {
+            if (logFailure.LogOn)
+            {
+                logFailure.Write(string.Format(StringLookup.GetString(282933311),
+                    new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, ex }));
+            }
+
+            LogExtensions.LogErrorFormat(log, 12125972, Resources.ErrorEncryptionKey);
+
+            return ImportDeviceStatus.ImportFailure;
+        }
+        catch (NotSupportedException ex)
+        {
+            if (logFailure.LogOn)
+            {
+                logFailure.Write(string.Format(StringLookup.GetString(282933632),
+                    new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, ex }));
+            }
+
+            LogExtensions.LogErrorFormat(log, 12125972, ex.Message);
+
+            return ImportDeviceStatus.ImportFailure;
+        }
+        catch (Exception ex)
+        {
+            if (logFailure.LogOn)
+            {
+                logFailure.Write(string.Format(StringLookup.GetString(282933523),
+                    new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, ex }));
+            }
+
+            LogExtensions.LogErrorFormat(log, 15347712, ex.Message);
+
+            return ImportDeviceStatus.ImportFailure;
+        }
+        finally
+        {
+            // Undoes registration and deletes the plugin record; each step logs its own failure
+            // and continues.
+            if (operationAllowed == false)
+            {
+                // rollback the IUdConnection if service initialization fails
+                try
+                {
+                    deviceRegistry.IsDeviceRegistered(unitId, null);
+                }
+                catch (Exception rollbackEx)
+                {
+                    if (logFailure.LogOn)
+                    {
+                        logFailure.Write(string.Format(StringLookup.GetString(282933630),
+                            new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, rollbackEx }));
+                    }
+                }
+
+                try
+                {
+                    PluginRepositoryExtensions.DeletePluginRecord(createConnection, devNetId);
+                }
+                catch (Exception rollbackEx)
+                {
+                    if (logFailure.LogOn)
+                    {
+                        logFailure.Write(string.Format(StringLookup.GetString(282933523),
+                            new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, rollbackEx }));
+                    }
+                }
+            }
+
+            if (deviceIndexed)
+            {
+                deviceRegistry.IsDeviceAvailable(unitId);
+            }
+
+            // Device and context are removed only if both were created.
+            if (operationAllowed == false && pluginData != null && ctx != null)
+            {
+                // rollback the device and context if service initialization fails
+                try
+                {
+                    pluginData.Resolve<IUdManager>().RemoveDevice(ctx);
+                    contextFactory.Close(ctx);
+                }
+                catch (Exception rollbackEx)
+                {
+                    if (logFailure.LogOn)
+                    {
+                        logFailure.Write(string.Format(StringLookup.GetString(282933523),
+                            new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, rollbackEx }));
+                    }
+                }
+            }
+
+            // Raise the import event after establishing or rolling back connection data
+            if (session != null)
+            {
+                eventPublisher.Dispatch(null, new DeviceChangedEventArgs(
+                    session.GetUniqueId(),
+                    operationAllowed == true ? uniqueId : session.GetUniqueId(),
+                    session.GetPluginData().PluginType, remoteConnection, tenantId, DeviceEventKind.DeviceImported,
+                    (operationAllowed) ? accVerificationStatus : UdAccVerificationStatus.CheckFailed));
+            }
+        }
+    }
+}

@@ -1,0 +1,212 @@
+using System;
+using System.Data;
+using System.ServiceModel;
+using System.Windows.Forms;
+
+using CommunicationManager.Properties;
+using RalroLin.Api;
+using RalroLin.Connection.Data;
+using RalroLin.Contract.CommunicationManager;
+using UdPluginApi;
+using UdPluginApi.Data;
+using UdPluginApi.Framework;
+using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
+using ZalvaRel.IoC;
+
+/// <summary>
+/// Imports a device by plugin type, rolling back connection state and context on failure.
+/// </summary>
+internal sealed class DeviceImporter2 : IDeviceImporter
+{
+    private readonly ActivityLog logger;
+    private readonly IUdFailureLog logFailure;
+    private readonly ILog log;
+    private readonly Func<IDbConnection> createConnection;
+    private readonly IUdAuthorizationParametersHelper parametersHelper;
+    private readonly IContextFactory contextFactory;
+    private readonly DeviceRegistry deviceRegistry;
+    private readonly DeviceStateTracker deviceStateTracker;
+    private readonly DeviceActivationTracker activationTracker;
+    private readonly EventPublisher eventPublisher;
+
+    internal DeviceImporter2(ActivityLog logger, IUdFailureLog logFailure, ILog log, IUdDbConnectionFactory createConnection, IUdAuthorizationParametersHelper parametersHelper, IContextFactory contextFactory, DeviceRegistry deviceRegistry, DeviceStateTracker deviceStateTracker, DeviceActivationTracker activationTracker, EventPublisher eventPublisher)
+    {
+        this.logger = logger;
+        this.logFailure = logFailure;
+        this.log = log;
+        this.createConnection = createConnection.CreateConnection;
+        this.parametersHelper = parametersHelper;
+        this.contextFactory = contextFactory;
+        this.deviceRegistry = deviceRegistry;
+        this.deviceStateTracker = deviceStateTracker;
+        this.activationTracker = activationTracker;
+        this.eventPublisher = eventPublisher;
+    }
+    /// <summary>
+    /// Never throws; every failure is logged and returned as ImportFailure.
+    /// </summary>
+    ImportDeviceStatus IDeviceImporter.ImportFromUri(int tenantId, int deviceNetworkId, Guid pluginType, Guid unitId, string parameters, Uri remoteConnection)
+    {
+        try
+        {
+            logger.LogEvent(LogCategory.Request, StringLookup.GetString(282919948), new object[] { tenantId, deviceNetworkId, pluginType, unitId, remoteConnection });
+
+            return ImportDevice(tenantId, deviceNetworkId, pluginType, unitId, parameters, remoteConnection);
+        }
+        catch (Exception ex)
+        {
+            if (logFailure.LogOn)
+            {
+                logFailure.Write(string.Format(StringLookup.GetString(282920370),
+                    new object[] { tenantId, deviceNetworkId, pluginType, unitId, parameters, remoteConnection, ex }));
+            }
+
+            logger.LogException(ex, Resources.CommServiceReturnAssignDeviceFailed + StringLookup.GetString(282950750) + ex.Message);
+
+            return ImportDeviceStatus.ImportFailure;
+        }
+    }
+
+    private ImportDeviceStatus ImportDevice(int tenantId, int deviceNetworkId, Guid pluginType, Guid unitId, string parameters, Uri remoteConnection)
+    {
+        DeviceSession session;
+        UdAccVerificationStatus accVerificationStatus;
+        PluginData pluginData = null;
+        IUdContext ctx = null;
+        Guid uniqueId;
+        bool activationFailed = false;
+        bool configurationFailed = false;
+        try
+        {
+            // Plugin types not indexed for this tenant are refused before any state changes.
+            if (!deviceRegistry.HasDeviceIndex(pluginType, tenantId))
+            {
+                return ImportDeviceStatus.PluginTypeNotAllowed;
+            }
+
+            session = deviceRegistry.GetDeviceSink(pluginType);
+            if (session == null)
+                throw new ArgumentNullException(StringLookup.GetString(282920213));
+
+            pluginData = session.GetPluginData();
+
+            string customIdentifier = (session.GetDeviceInfo() as IUdCustomDeviceInfo).CustomIdentifier;
+            // An account code already present for this network blocks the import.
+            if (PluginRepositoryExtensions.MatchesPluginCode(createConnection, deviceNetworkId, customIdentifier))
+            {
+                throw new Exception(string.Format(Resources.AccountCodeExistError, customIdentifier));
+            }
+
+            // Save remote connection data
+            if ((remoteConnection != null) && (deviceNetworkId != 0))
+            {
+                ClientConnectionData connectionData = ClientConnectionData.ValueOf(remoteConnection);
+                PluginRepositoryExtensions.LogPluginEvent(createConnection, log, connectionData.Uri, connectionData.TypeDescription, deviceNetworkId);
+            }
+
+            // The connection state is set before activation; the catch block sets it back on
+            // failure.
+            deviceRegistry.UpdateConnectionState(deviceNetworkId, unitId, false);
+
+            IUdConnection remoteOperations = deviceRegistry.GetConnection(deviceNetworkId);
+            ctx = contextFactory.Communication(deviceNetworkId, remoteOperations);
+            deviceRegistry.ContainsConnection(deviceNetworkId, pluginType);
+
+            try
+            {
+                activationTracker.Activate(deviceNetworkId);
+            }
+            catch (Exception exception)
+            {
+                // Flag records that activation failed so the caller gets ActivationFailure rather
+                // than ImportFailure.
+                activationFailed = true;
+                throw exception;
+            }
+
+            deviceStateTracker.Retry(deviceNetworkId);
+
+            string verificationMessage = string.Empty;
+            // A RejectConnect result aborts the import before the configuration is written.
+            accVerificationStatus = new AccountValidatorHelper(logFailure, log, session.GetPluginData())
+                .VerifyInPhysicalConnection2(pluginType, session.GetDeviceInfo(), out verificationMessage);
+
+            if (accVerificationStatus == UdAccVerificationStatus.RejectConnect)
+            {
+                throw new Exception(string.Format(
+                    Resources.ErrorConnectedToIncompatibleDevice,
+                    string.IsNullOrEmpty(verificationMessage) ? string.Empty : string.Concat(StringLookup.GetString(282920680), verificationMessage, StringLookup.GetString(282920467))));
+            }
+
+            var configuration = pluginData.Resolve<IUdActivator>().Configure(parameters);
+
+            // Save configuration
+            try
+            {
+                parametersHelper.Write(configuration, deviceNetworkId);
+            }
+            catch (Exception ex)
+            {
+                // Configuration failures skip the exception log in the catch block below.
+                configurationFailed = true;
+                throw ex;
+            }
+
+            uniqueId = session.GetUniqueId();
+            // With AcceptChange the stored plugin GUID replaces the session's and the status
+            // becomes AcceptReplace; otherwise verification runs again.
+            if (accVerificationStatus == UdAccVerificationStatus.AcceptChange)
+            {
+                // Get default account code if original account code is changed
+                uniqueId = PluginRepositoryExtensions.GetPluginGuid(createConnection, deviceNetworkId);
+                accVerificationStatus = UdAccVerificationStatus.AcceptReplace;
+            }
+            else
+            {
+                accVerificationStatus = new AccountValidatorHelper(logFailure, log, session.GetPluginData())
+                    .VerifyInPhysicalConnection2(pluginType, session.GetDeviceInfo(), out verificationMessage);
+            }
+
+            PluginRepositoryExtensions.UpdatePluginGuid(createConnection, deviceNetworkId, uniqueId);
+
+            // Carries both the session's own id and the possibly replaced id.
+            eventPublisher.Dispatch(null, new DeviceChangedEventArgs(session.GetUniqueId(), uniqueId,
+                session.GetPluginData().PluginType, remoteConnection, tenantId, DeviceEventKind.DeviceImported, accVerificationStatus));
+            deviceRegistry.IsDeviceAvailable(pluginType);
+
+            return ImportDeviceStatus.ImportSuccessful;
+        }
+        catch (Exception ex)
+        {
+            // Runs on both the success and failure paths.
+            deviceRegistry.IsDeviceAvailable(pluginType);
+
+            // rollback the connection state and context if service initialization fails
+            try
+            {
+                deviceRegistry.UpdateConnectionState(deviceNetworkId, pluginType, true);
+                // The context is closed only when one was created.
+                if (pluginData != null && ctx != null)
+                {
+                    contextFactory.Close(ctx);
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            if (!configurationFailed)
+            {
+                LogExtensions.LogException(log, 12125972, ex);
+            }
+
+            if (activationFailed)
+            {
+                return ImportDeviceStatus.ActivationFailure;
+            }
+
+            return ImportDeviceStatus.ImportFailure;
+        }
+    }
+}

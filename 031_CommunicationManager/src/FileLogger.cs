@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.ServiceModel;
+using RalroLin.Contract.CommunicationManager;
+
+sealed class FileLogger : ActivityLog
+{
+	private readonly IDebugSettings settings;
+	private readonly string logFilePath;
+
+	internal FileLogger(IDebugSettings debugSettings)
+	{
+		string dataFolderPath = debugSettings.Label();
+		string dataSafeFolderPath = !String.IsNullOrWhiteSpace(dataFolderPath)
+			? dataFolderPath
+			: Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+		settings = debugSettings;
+		logFilePath = Path.Combine(dataSafeFolderPath, "CommunicationManager.slog");
+		// The log is deleted only when IsConnected is set, and made again at once when logging is
+		// on.
+		DeleteLogFile();
+		EnsureLogFile();
+	}
+
+	void ActivityLog.LogError(ErrorCode errorCode, string message)
+	{
+		ErrorHandling error = new ErrorHandling(new Exception(message), errorCode);
+		WriteFault(error, message);
+	}
+
+	void ActivityLog.LogException(Exception exception, string message)
+	{
+		ErrorHandling error = new ErrorHandling(exception, ErrorCode.Error);
+		WriteFault(error, message);
+	}
+
+	void ActivityLog.LogEvent(LogCategory category, string format, object[] args)
+	{
+		WriteEvent(category, format, args);
+	}
+
+	private void WriteFault(ErrorHandling fault, string customMessage)
+	{
+		string message = string.Concat(
+			Environment.NewLine,
+			Environment.NewLine,
+			DateTime.Now.ToString(),
+			" Custom info: ",
+			customMessage,
+			" Exception: ",
+			fault.Reason,
+			Environment.NewLine + fault.StackTrace);
+
+		AppendLine(LogCategory.Exception, message);
+		// Every logged error always ends in a FaultException after being written, so callers of
+		// LogError and LogException never return normally.
+		throw new FaultException<ErrorHandling>(
+			fault,
+			new FaultReason(customMessage));
+	}
+
+	private void WriteEvent(LogCategory category, string format, object[] args)
+	{
+		if (settings.__n48bade1a1f38a43a87dcb0ef())
+		{
+			// Each category has its own switch; other categories are always written.
+			switch (category)
+			{
+				case LogCategory.Callback:
+					if (!settings.IsLocked())
+					{
+						return;
+					}
+					break;
+				case LogCategory.Request:
+					if (!settings.IsReady())
+					{
+						return;
+					}
+					break;
+				case LogCategory.Exception:
+					if (!settings.IsVisible())
+					{
+						return;
+					}
+					break;
+			}
+			AppendLine(category, string.Format(format, args));
+		}
+	}
+
+	private void DeleteLogFile()
+	{
+		if (settings.IsConnected())
+		{
+			try
+			{
+				if (File.Exists(logFilePath))
+				{
+					File.Delete(logFilePath);
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+	}
+
+	private void AppendLine(LogCategory category, string text)
+	{
+		if (settings.__n48bade1a1f38a43a87dcb0ef())
+		{
+			EnsureLogFile();
+			try
+			{
+				// Write failures are ignored so logging never stops the caller.
+				File.AppendAllText(logFilePath, DateTime.Now.ToString() + " " + category.ToString().ToUpper() + " " + text + Environment.NewLine);
+			}
+			catch (Exception)
+			{
+			}
+		}
+	}
+
+	private void EnsureLogFile()
+	{
+		if (settings.__n48bade1a1f38a43a87dcb0ef())
+		{
+			try
+			{
+				if (!File.Exists(logFilePath))
+				{
+					File.Create(logFilePath).Dispose();
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+	}
+}

@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Sockets;
+
+using RalroLin.Api;
+using RalroLin.Server;
+using UdPluginApi.Utilities;
+using UdPluginApi.Plugin;
+using ZalvaRel;
+using ZalvaRel.IoC;
+using ZalvaRel.Settings;
+
+internal sealed class ModemServerEnumerable : IActionNotifier, IEnumerable<ModemInfo>
+{
+    private readonly ServiceSettings m_settings;
+    private readonly Action m_handler;
+
+    internal ModemServerEnumerable(ServiceSettings settings, Action handler)
+    {
+        m_settings = settings;
+        m_handler = handler;
+    }
+
+    /// <summary>
+    /// Each enumeration reads the settings again, so changes to the modem list show up on the next
+    /// pass.
+    /// </summary>
+    IEnumerator<ModemInfo> IEnumerable<ModemInfo>.GetEnumerator()
+    {
+        return EnumerateServers();
+    }
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+    {
+        return EnumerateServers();
+    }
+
+    /// <summary>
+    /// Notify only forwards to the handler given at construction; it does not re-read the settings.
+    /// </summary>
+    void IActionNotifier.Notify()
+    {
+        m_handler();
+    }
+
+    private IEnumerator<ModemInfo> EnumerateServers()
+    {
+        // A missing server list is treated as empty, and null entries are skipped, so enumeration
+        // never yields null.
+        foreach (var info in m_settings.ModemServers ?? Enumerable.Empty<ModemServerSettings>())
+        {
+            if (info != null)
+                yield return new ModemServerItem(info);
+        }
+    }
+
+    private sealed class ModemServerItem : ModemInfo
+    {
+        internal ModemServerItem(ModemServerSettings settings)
+        {
+            UdContext = settings;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Components.Framework.Mvvm
+{
+    /// <summary>
+    /// Closing comes before Closed.
+    /// </summary>
+    public enum ScreenState
+    {
+        New,
+        Activated,
+        Deactivated,
+        Closing,
+        Closed,
+    }
+}

@@ -1,0 +1,16 @@
+/// <summary>
+/// Supplies only the query format used by the base device selector.
+/// </summary>
+internal sealed class FunctionNameProvider : DeviceSelectorEditor2
+
+{
+
+    protected override string GetDeviceQueryFormat()
+
+    {
+
+        return StringTable.GetString2(908977269);
+
+    }
+
+}

@@ -1,0 +1,867 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using ZENBEZA.Config;
+using ZENBEZA.ConfigurationControl.Functions;
+using ZENBEZA.Utilities;
+using UdPluginApi.Utilities;
+using ZalvaRel.Configuration;
+using ZalvaRel.Extensions;
+
+internal sealed partial class FunctionValidator
+{
+    private readonly IUdFailureLog log;
+
+    private Dictionary<string, List<ItemData>> deviceLists;
+
+    private IDbCommand command;
+
+    private PropertySpecDescriptor descriptor;
+
+    private TypeMaker typeMaker;
+
+    private int ownerId;
+
+    private readonly Dictionary<FunctionType, bool> groupedFunctions = new Dictionary<FunctionType, bool>()
+    {
+        {
+            FunctionType.FT_SyncINSelect,
+            true
+        },
+        {
+            FunctionType.FT_SyncOUTSelect,
+            true
+        },
+        {
+            FunctionType.FT_SyncPAct,
+            true
+        },
+        {
+            FunctionType.FT_GateInSelect,
+            true
+        },
+        {
+            FunctionType.FT_GateOutSelect,
+            true
+        },
+        {
+            FunctionType.FT_SyncExp,
+            true
+        },
+        {
+            FunctionType.FT_VirtualExp,
+            true
+        },
+        {
+            FunctionType.FT_VideoLevelSelect,
+            true
+        },
+        {
+            FunctionType.FT_VideoRework,
+            true
+        },
+        {
+            FunctionType.FT_Genlock,
+            true
+        },
+        {
+            FunctionType.FT_FreezeOut,
+            true
+        },
+        {
+            FunctionType.FT_FreezeIn,
+            true
+        },
+        {
+            FunctionType.FT_MBGOutput,
+            true
+        },
+        {
+            FunctionType.FT_WBOutput,
+            true
+        },
+        {
+            FunctionType.FT_ECPOutput,
+            true
+        },
+        {
+            FunctionType.FT_ICPOutput,
+            true
+        }
+    };
+
+    public FunctionValidator(IUdFailureLog Log, IDbCommand Command, PropertySpecDescriptor desc, TypeMaker tm, int objId)
+    {
+        log = Log;
+        command = Command;
+        descriptor = desc;
+        typeMaker = tm;
+        ownerId = objId;
+    }
+
+    public FunctionValidator(IUdFailureLog Log, Dictionary<string, List<ItemData>> Data)
+    {
+        log = Log;
+        deviceLists = Data;
+    }
+
+    private Dictionary<string, List<ItemData>> GetDeviceLists()
+    {
+        if (deviceLists == null)
+        {
+            deviceLists = FunctionDataUtility.PrepareDeviceList(ownerId, command, typeMaker);
+        }
+
+        return deviceLists;
+    }
+
+    public bool ValidateDeviceChange(int objId, object value)
+    {
+        string text = descriptor.GetPropId;
+        Regex regex = new Regex(StringTable.GetString2(908972201), RegexOptions.IgnoreCase);
+        if (!regex.IsMatch(text))
+        {
+            return true;
+        }
+
+        if ((int)value == 0)
+        {
+            return true;
+        }
+
+        var variableEvent = AccessRecord.Load(log, command, objId);
+        List<FunctionData> list = FunctionDataQueries.LoadFunctionDataList(command, ownerId, variableEvent.GetId(), 0);
+        List<FunctionSlot> list2 = FunctionDataQueries.LoadFunctionEntries(command, ownerId);
+        if (list2.Count > 0 && list.Count > 0)
+        {
+            foreach (FunctionData item in list)
+            {
+                RecordOverride proceed = FindConflictingEntries(list2, variableEvent, item, (FunctionType)item.Function);
+                if (!proceed.CanProceed())
+                {
+                    string message = BuildConflictMessage(proceed, (FunctionType)item.Function);
+                    MessageBox.Show(null, message, CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, 0);
+                    return false;
+                }
+            }
+        }
+
+        DoorScheduleMatrix checker = new DoorScheduleMatrix(log, command, objId, ownerId);
+        checker.Initialize(null);
+        ValidationResult proceed2 = checker.ValidateCells();
+        if (!proceed2.CanProceed())
+        {
+            string message2 = BuildResultMessage(proceed2);
+            MessageBox.Show(null, message2, CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, 0);
+            return false;
+        }
+
+        return true;
+    }
+
+    public bool ValidateDateChange(int objId, object value)
+    {
+        string text = descriptor.GetPropId;
+        Regex regex = new Regex(StringTable.GetString2(908973714), RegexOptions.IgnoreCase);
+        Regex regex2 = new Regex(StringTable.GetString2(908973730), RegexOptions.IgnoreCase);
+        if (!regex.IsMatch(text) && !regex2.IsMatch(text))
+        {
+            return true;
+        }
+
+        var variableEvent = AccessRecord.Load(log, command, objId);
+        var startTime = variableEvent.GetStartTime();
+        var endTime = variableEvent.GetEndTime();
+        if (regex.IsMatch(text))
+        {
+            startTime = (DateTime)value;
+        }
+        else
+        {
+            endTime = (DateTime)value;
+        }
+        var newVariableEvent = new AccessRecord(variableEvent.GetId(), variableEvent.GetTypeId(), variableEvent.GetName(), startTime, endTime);
+
+        List<FunctionData> list = FunctionDataQueries.LoadFunctionDataList(command, ownerId, newVariableEvent.GetId(), 0);
+        List<FunctionSlot> list2 = FunctionDataQueries.LoadFunctionEntries(command, ownerId);
+        if (list2.Count > 0 && list.Count > 0)
+        {
+            foreach (FunctionData item in list)
+            {
+                RecordOverride proceed = FindConflictingEntries(list2, newVariableEvent, item, (FunctionType)item.Function);
+                if (!proceed.CanProceed())
+                {
+                    string message = BuildConflictMessage(proceed, (FunctionType)item.Function);
+                    MessageBox.Show(null, message, CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, 0);
+                    return false;
+                }
+            }
+        }
+
+        DoorScheduleMatrix checker = new DoorScheduleMatrix(log, command, objId, ownerId);
+        checker.Initialize(newVariableEvent);
+        ValidationResult proceed2 = checker.ValidateCells();
+        if (!proceed2.CanProceed())
+        {
+            string message2 = BuildResultMessage(proceed2);
+            MessageBox.Show(null, message2, CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, 0);
+            return false;
+        }
+
+        return true;
+    }
+
+    public bool ValidateIndexedChange(int objId, object value)
+    {
+        string text = descriptor.GetPropId;
+        Regex regex = new Regex(StringTable.GetString2(908972218), RegexOptions.IgnoreCase);
+        if (!regex.IsMatch(text))
+        {
+            return true;
+        }
+
+        if ((int)value == 0)
+        {
+            return true;
+        }
+
+        int.TryParse(text.Substring(12), out int num);
+        var variableEvent = AccessRecord.Load(log, command, objId);
+        FunctionData functionData = FunctionDataQueries.LoadSingleFunctionData(command, ownerId, variableEvent.GetId(), FunctionSlot.EncodeSlot(num));
+        if (functionData != null)
+        {
+            List<FunctionData> list = FunctionDataQueries.LoadFunctionDataList(command, ownerId, variableEvent.GetId(), 0);
+            List<FunctionSlot> list2 = FunctionDataQueries.LoadFunctionEntries(command, ownerId);
+            if (list != null && list.Count > 0)
+            {
+                var proceed = FindDuplicateFunction(list, functionData, (FunctionType)functionData.Function);
+                if (!proceed.CanProceed())
+                {
+                    var message = BuildFunctionMessage(proceed, (FunctionType)functionData.Function);
+                    MessageBox.Show(null, message, CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, 0);
+                    return false;
+                }
+            }
+
+            if (list2 != null && list2.Count > 0)
+            {
+                RecordOverride proceed2 = FindConflictingEntries(list2, variableEvent, functionData, (FunctionType)functionData.Function);
+                if (!proceed2.CanProceed())
+                {
+                    string message2 = BuildFunctionMessage(proceed2, (FunctionType)functionData.Function);
+                    MessageBox.Show(null, message2, CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, 0);
+                    return false;
+                }
+            }
+        }
+
+        return true;
+    }
+
+    public RecordOverride FindDuplicateFunction(List<FunctionData> list, FunctionData functionData, FunctionType action)
+    {
+        var context = new FunctionTypeContext();
+        context.FunctionKind = action;
+
+        RecordOverride cannotProceed = new RecordOverride();
+        cannotProceed.SetCanProceed(true);
+        IEnumerable<FunctionData> enumerable = list.Where(context.MatchesFunction);
+        if (enumerable.Any())
+        {
+            foreach (FunctionData item in enumerable)
+            {
+                if (functionData.IsContainsTheSameObject(item, out int? value, out BitArray array))
+                {
+                    cannotProceed.SetConflictKind(ConflictKind.DuplicateFunction);
+                    cannotProceed.SetCanProceed(false);
+                    cannotProceed.SetRecordId(value);
+                    cannotProceed.SetFlags(array);
+                    return cannotProceed;
+                }
+            }
+        }
+
+        return cannotProceed;
+    }
+
+    public RecordOverride FindConflictingEntries(List<FunctionSlot> list, AccessRecord variableEvent, FunctionData functionData, FunctionType action)
+    {
+        var context = new ItemCheckContext();
+        context.itemData = variableEvent;
+        context.functionKind = action;
+
+        RecordOverride cannotProceed = new RecordOverride();
+        cannotProceed.SetCanProceed(true);
+        IEnumerable<FunctionSlot> enumerable = list.Where(context.MatchesSlot);
+        if (enumerable.Any())
+        {
+            AddressContext addressContext = new AddressContext();
+            addressContext.addressKey = FunctionStates.FindState(context.functionKind).Value;
+            List<KeyValuePair<FunctionStates.State, int>> keyValuePairs = new List<KeyValuePair<FunctionStates.State, int>>();
+            Dictionary<FunctionStates.State, BitArray> dictionary = new Dictionary<FunctionStates.State, BitArray>();
+            foreach (FunctionSlot item in enumerable)
+            {
+                ConflictContext conflict = new ConflictContext();
+                conflict.address = addressContext;
+                if (functionData.IsContainsTheSameObject(item.GetFunction(), out conflict.conflictId, out BitArray array))
+                {
+                    if (item.GetPanel().Overlaps(context.itemData))
+                    {
+                        cannotProceed.SetConflictKind(ConflictKind.RecordConflict);
+                        cannotProceed.SetCanProceed(false);
+                        cannotProceed.SetRecordId(conflict.conflictId);
+                        cannotProceed.SetFlags(array);
+                        cannotProceed.SetConflictRecord(item.GetPanel());
+                        return cannotProceed;
+                    }
+
+                    if (conflict.conflictId.HasValue)
+                    {
+                        if (keyValuePairs.Where(conflict.MatchesAddress).Any())
+                        {
+                            cannotProceed.SetConflictKind(ConflictKind.AddressConflict);
+                            cannotProceed.SetCanProceed(false);
+                            cannotProceed.SetRecordId(conflict.conflictId);
+                            return cannotProceed;
+                        }
+
+                        keyValuePairs.Add(new KeyValuePair<FunctionStates.State, int>(addressContext.addressKey, conflict.conflictId.Value));
+                    }
+
+                    if (array != null)
+                    {
+                        if (dictionary.TryGetValue(conflict.address.addressKey, out BitArray bitArray))
+                        {
+                            BitArray bitArray2 = new BitArray(bitArray).And(array);
+                            for (int i = 0; i < bitArray2.Count; i++)
+                            {
+                                if (bitArray2[i])
+                                {
+                                    cannotProceed.SetConflictKind(ConflictKind.AddressConflict);
+                                    cannotProceed.SetCanProceed(false);
+                                    cannotProceed.SetFlags(bitArray2);
+                                    return cannotProceed;
+                                }
+                            }
+
+                            bitArray = bitArray.Or(array);
+                        }
+                        else
+                        {
+                            dictionary.Add(conflict.address.addressKey, array);
+                        }
+                    }
+                }
+            }
+        }
+
+        return cannotProceed;
+    }
+
+    public void SaveOrClearIndexedValue(int objId, object value)
+    {
+        string text = descriptor.GetPropId;
+        Regex regex = new Regex(StringTable.GetString2(908972218), RegexOptions.IgnoreCase);
+        if (!regex.IsMatch(text))
+        {
+            return;
+        }
+
+        int.TryParse(text.Substring(12), out int index);
+        if ((int)value == 1)
+        {
+            DBMgr.SetSingleValueInTable(command, StringTable.GetString2(908914851), StringTable.GetString2(908914867), objId, string.Format(StringTable.GetString2(908972114), index), CultureResources.GetString(string.Format(StringTable.GetString2(908858628), index)));
+        }
+        else if ((int)value == 0)
+        {
+            var variableEvent = AccessRecord.Load(log, command, objId);
+            FunctionDataQueries.SaveFunctionData(new FunctionData
+            {
+                Function = 0
+            }, ownerId, variableEvent.GetId(), FunctionSlot.EncodeSlot(index), command);
+            DBMgr.SetSingleValueInTable(command, StringTable.GetString2(908914851), StringTable.GetString2(908914867), objId, string.Format(StringTable.GetString2(908972114), index), string.Empty);
+        }
+    }
+
+    public string BuildConflictMessage(RecordOverride cannotProceed, FunctionType action)
+    {
+        string text = ResolveCaption(GetDeviceLists(), cannotProceed.GetRecordId(), cannotProceed.GetFlags(), action);
+
+        switch (cannotProceed.GetConflictKind())
+        {
+            case ConflictKind.RecordConflict:
+                return string.Format(CultureResources.GetString(StringTable.GetString2(908972142)), cannotProceed.GetConflictRecord().GetName(), action, text);
+            case ConflictKind.AddressConflict:
+                return string.Format(CultureResources.GetString(StringTable.GetString2(908972068)), action, text);
+            default:
+                return string.Empty;
+        }
+    }
+
+    public string BuildResultMessage(ValidationResult cannotProceed)
+    {
+        switch (cannotProceed.GetConflictKind())
+        {
+            case ConflictKind.RecordConflict:
+                return string.Format(CultureResources.GetString(StringTable.GetString2(908972511)), cannotProceed.GetConflictRecord().GetName(), cannotProceed.GetFirstValue(), cannotProceed.GetSecondValue());
+            case ConflictKind.AddressConflict:
+                return string.Format(CultureResources.GetString(StringTable.GetString2(908972427)), cannotProceed.GetFirstValue(), cannotProceed.GetSecondValue());
+            default:
+                return string.Empty;
+        }
+    }
+
+    public string BuildFunctionMessage(RecordOverride cannotProceed, FunctionType action)
+    {
+        string text = ResolveCaption(GetDeviceLists(), cannotProceed.GetRecordId(), cannotProceed.GetFlags(), action);
+        switch (cannotProceed.GetConflictKind())
+        {
+            case ConflictKind.UnsupportedFunction:
+                return string.Format(CultureResources.GetString(StringTable.GetString2(908972356)), action);
+            case ConflictKind.DuplicateFunction:
+                return string.Format(CultureResources.GetString(StringTable.GetString2(908972376)), text);
+            case ConflictKind.RecordConflict:
+                return string.Format(CultureResources.GetString(StringTable.GetString2(908972414)), cannotProceed.GetConflictRecord().GetName(), text);
+            case ConflictKind.AddressConflict:
+                return string.Format(CultureResources.GetString(StringTable.GetString2(908972326)), text);
+            default:
+                return string.Empty;
+        }
+    }
+
+    private string ResolveCaption(Dictionary<string, List<ItemData>> itemData, int? index, BitArray array, FunctionType action)
+    {
+        var context = new CaptionIdContext();
+        context.captionId = index;
+
+        string result = string.Empty;
+        if (context.captionId.HasValue)
+        {
+            switch (action)
+            {
+                case FunctionType.FT_ChannelSelect:
+                    result = itemData[StringTable.GetString2(908858510)].Find(context.MatchesInput).caption;
+                    break;
+                case FunctionType.FT_LevelSelect:
+                    result = itemData[StringTable.GetString2(908906466)].Find(context.MatchesLevel).caption;
+                    break;
+                case FunctionType.FT_ChangeToUEM:
+                case FunctionType.FT_ChangeToVirtualUEM:
+                    result = itemData[StringTable.GetString2(908858821)].Find(context.MatchesVirtual).caption;
+                    break;
+                default:
+                    result = context.captionId.Value.ToString();
+                    break;
+            }
+        }
+        else if (array != null)
+        {
+            IndexContext indexContext = new IndexContext();
+            while (indexContext.position < array.Count)
+            {
+                if (array[indexContext.position])
+                {
+                    switch (action)
+                    {
+                        case FunctionType.FT_SyncINSelect:
+                        case FunctionType.FT_SyncOUTSelect:
+                        case FunctionType.FT_SyncPAct:
+                        case FunctionType.FT_GateInSelect:
+                        case FunctionType.FT_GateOutSelect:
+                        case FunctionType.FT_Genlock:
+                        case FunctionType.FT_FreezeOut:
+                            result = itemData[StringTable.GetString2(908858620)].Find(indexContext.MatchesSync).caption;
+                            break;
+                        case FunctionType.FT_WBOutput:
+                        case FunctionType.FT_ECPOutput:
+                        case FunctionType.FT_ICPOutput:
+                            result = itemData[StringTable.GetString2(908902741)].Find(indexContext.MatchesOutput).caption;
+                            break;
+                    }
+                    break;
+                }
+
+                {
+                    int num = indexContext.position;
+                    indexContext.position = num + 1;
+                }
+            }
+        }
+
+        return result;
+    }
+
+    private sealed partial class FunctionTypeContext
+    {
+        public FunctionType FunctionKind;
+    }
+
+    private sealed partial class ItemCheckContext
+    {
+        public AccessRecord itemData;
+
+        public FunctionType functionKind;
+    }
+
+    private sealed class AddressContext
+    {
+        public FunctionStates.State addressKey;
+    }
+
+    private sealed partial class CaptionIdContext
+    {
+        public int? captionId;
+    }
+
+    private sealed partial class ConflictContext
+    {
+        public int? conflictId;
+
+        public AddressContext address;
+    }
+
+    private sealed partial class IndexContext
+    {
+        public int position;
+    }
+}
+
+internal sealed class ItemSelectionForm : DevicePropertyDialog
+{
+    private IContainer components;
+
+    internal ItemSelectionForm(IUdFailureLog Log, int idParent, int currentIDevice, int vtCurrentIDevice, IDbCommand Command, TypeEditorClass typeEditorClass)
+        : base(Log, idParent, currentIDevice, vtCurrentIDevice, Command, ZENBEZA.Utilities.common.CDC4Devices.iVarEvTable, typeEditorClass)
+    {
+        Text = CultureResources.GetString(StringTable.GetString2(908897331));
+    }
+
+    internal static string GetCachedCaption(IDbCommand Command, int prId, int id, TypeMaker tm, Dictionary<int, string> vtNames)
+    {
+        if (!vtNames.ContainsKey(-1))
+        {
+            string text = StringTable.GetString2(908897728);
+            Command.CommandText = text;
+            Command.Parameters.Clear();
+
+            IDbDataParameter dbDataParameter = Command.AddParameter(StringTable.GetString2(908915711), DbType.Int32);
+
+            dbDataParameter.Value = prId;
+
+            Type defType = tm.GetDefType(StringTable.GetString2(908897712));
+            try
+            {
+                foreach (object[] item in DBMgr.GetArray(Command, text))
+                {
+                    StringBuilder stringBuilder = new StringBuilder();
+                    stringBuilder.Append(item[0]);
+
+                    stringBuilder.Append(string.Format(StringTable.GetString2(908897615), CultureResources.GetString(StringTable.GetString2(908897630)), Enum.GetName(defType, item[1])));
+
+                    int key = (item[2] != null) ? int.Parse(item[2].ToString()) : 0;
+                    vtNames.Add(key, stringBuilder.ToString());
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            vtNames.Add(-1, string.Empty);
+        }
+
+        if (vtNames.ContainsKey(id))
+        {
+            return vtNames[id];
+        }
+
+        return string.Empty;
+    }
+
+    protected override void SaveChanges()
+    {
+        PersistSelection(SelectedValue);
+        DialogResult = System.Windows.Forms.DialogResult.OK;
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing && components != null)
+        {
+            components.Dispose();
+        }
+
+        base.Dispose(disposing);
+    }
+
+    private void InitializeComponent()
+    {
+        MainTabs.SuspendLayout();
+        PropertiesTab.SuspendLayout();
+        SuspendLayout();
+
+        OkButton.DialogResult = System.Windows.Forms.DialogResult.OK;
+
+        AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
+        AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+        ClientSize = new System.Drawing.Size(584, 461);
+        Name = StringTable.GetString2(908897634);
+        Text = StringTable.GetString2(908897634);
+
+        MainTabs.ResumeLayout(false);
+        PropertiesTab.ResumeLayout(false);
+        ResumeLayout(false);
+    }
+}
+
+internal sealed class LookupTables : IDeviceResolver
+{
+    private readonly IDictionary<ELocation, string> locationConfigNames = new Dictionary<ELocation, string>
+    {
+        {
+            ELocation.DIGITAL_IN_JUMPERS_1_8,
+            StringTable.GetString2(908974394)
+        },
+        {
+            ELocation.DIGITAL_IN_JUMPERS_1_4,
+            StringTable.GetString2(908974797)
+        },
+        {
+            ELocation.DIGITAL_OUT_JUMPERS_1_4,
+            StringTable.GetString2(908974800)
+        },
+        {
+            ELocation.DIGITAL_OUT_JUMPERS_5_8,
+            StringTable.GetString2(908974819)
+        },
+        {
+            ELocation.DIGITAL_OUT_JUMPERS_9_16,
+            StringTable.GetString2(908974836)
+        },
+        {
+            ELocation.BROADCAST_SWITCHES,
+            StringTable.GetString2(908974725)
+        }
+    };
+
+    private readonly IDictionary<ZENBEZADevices, string> deviceConfigNames = new Dictionary<ZENBEZADevices, string>
+    {
+        {
+            ZENBEZADevices.Spirix,
+            StringTable.GetString2(908904653)
+        },
+        {
+            ZENBEZADevices.SyncSwitcher,
+            StringTable.GetString2(908904701)
+        },
+        {
+            ZENBEZADevices.IEEE1394_AV,
+            StringTable.GetString2(908904540)
+        },
+        {
+            ZENBEZADevices.Virtual_HDCAM_SR,
+            StringTable.GetString2(908904619)
+        },
+        {
+            ZENBEZADevices.COM_221,
+            StringTable.GetString2(908904513)
+        },
+        {
+            ZENBEZADevices.ives_GPIInterface_1_,
+            StringTable.GetString2(908904534)
+        },
+        {
+            ZENBEZADevices.VLevel,
+            StringTable.GetString2(908904638)
+        }
+    };
+
+    private readonly IDictionary<ZENBEZADevices, Func<int, bool>> deviceIndexFilters = new Dictionary<ZENBEZADevices, Func<int, bool>>
+    {
+        {
+            ZENBEZADevices.IEEE1394_AV,
+            IsIeeeAvIndex
+        },
+        {
+            ZENBEZADevices.Virtual_HDCAM_SR,
+            IsHdcamIndex
+        },
+        {
+            ZENBEZADevices.COM_221,
+            IsComIndex
+        },
+        {
+            ZENBEZADevices.VLevel,
+            IsVideoLevelIndex
+        }
+    };
+
+    private readonly HashSet<string> jumperIds = new HashSet<string>
+    {
+        StringTable.GetString2(908974742),
+        StringTable.GetString2(908974744),
+        StringTable.GetString2(908974762),
+        StringTable.GetString2(908974780),
+        StringTable.GetString2(908974670),
+        StringTable.GetString2(908974672)
+    };
+
+    bool IDeviceResolver.TryResolve(ELocation location, out string configNameId)
+    {
+        return locationConfigNames.TryGetValue(location, out configNameId);
+    }
+
+    bool IDeviceResolver.TryResolve(ZENBEZADevices device, out string configNameId)
+    {
+        return deviceConfigNames.TryGetValue(device, out configNameId);
+    }
+
+    bool IDeviceResolver.TryResolve(ZENBEZADevices device, out Func<int, bool> func)
+    {
+        return deviceIndexFilters.TryGetValue(device, out func);
+    }
+
+    bool IDeviceResolver.TryResolve(string jumperId)
+    {
+        return jumperIds.Contains(jumperId);
+    }
+
+    private static bool IsIeeeAvIndex(int id)
+    {
+        return id == 3 || id == 7 || id == 4;
+    }
+
+    private static bool IsHdcamIndex(int id)
+    {
+        return id == 4;
+    }
+
+    private static bool IsComIndex(int id)
+    {
+        return id == 5 || id == 8 || id == 10;
+    }
+
+    private static bool IsVideoLevelIndex(int id)
+    {
+        return id == 5;
+    }
+}
+
+internal sealed class ExistenceCheckForm : DevicePropertyDialog
+{
+    private IContainer components;
+
+    internal ExistenceCheckForm(IUdFailureLog Log, int idParent, int currentIDevice, IDbCommand Command, TypeEditorClass typeEditorClass)
+        : base(Log, idParent, currentIDevice, 0, Command, ZENBEZA.Utilities.common.CDC4Devices.iVarRecTable, typeEditorClass)
+    {
+        SetIdColumn(StringTable.GetString2(908915972));
+        ApplyButton.Enabled = false;
+        Text = CultureResources.GetString(StringTable.GetString2(908876248));
+    }
+
+    internal static string QueryDeviceName(IDbCommand Command, int varEvId, TypeMaker tm)
+    {
+        Command.CommandText = StringTable.GetString2(908876284);
+        Command.Parameters.Clear();
+
+        IDbDataParameter dbDataParameter = Command.AddParameter(StringTable.GetString2(908915711), DbType.Int32);
+
+        dbDataParameter.Value = varEvId;
+        try
+        {
+            return Command.ExecuteScalar()?.ToString();
+        }
+        catch (Exception)
+        {
+            return string.Empty;
+        }
+    }
+
+    protected override bool TryGetRecordId(string txt, out int id)
+    {
+        id = -1;
+        string cmdText = string.Format(StringTable.GetString2(908876104), txt?.Replace("'", "''"), GetIdColumn());
+        Command.Parameters.Clear();
+        Command.CommandText = cmdText;
+
+        IDbDataParameter dbDataParameter = Command.AddParameter(StringTable.GetString2(908915826) + GetIdColumn(), DbType.Int32);
+
+        dbDataParameter.Value = PanelId;
+        object value = Command.ExecuteScalar();
+        Command.Parameters.Clear();
+        if (value == null)
+        {
+            return false;
+        }
+
+        id = (int)value;
+        return id != 0;
+    }
+
+    protected override void SaveChanges()
+    {
+    }
+
+    internal void ShowHint()
+    {
+        SelectProperty(StringTable.GetString2(908876158), StringTable.GetString2(908911060));
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing && components != null)
+        {
+            components.Dispose();
+        }
+
+        base.Dispose(disposing);
+    }
+
+    private void InitializeComponent()
+    {
+        components = new Container();
+        AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+        Text = StringTable.GetString2(908897304);
+    }
+}
+
+internal sealed class NamedValue
+{
+    private string text;
+
+    private int number;
+
+    public NamedValue()
+    {
+    }
+
+    public string GetText()
+    {
+        return text;
+    }
+
+    public void SetText(string Value)
+    {
+        text = Value;
+    }
+
+    public int GetNumber()
+    {
+        return number;
+    }
+
+    public void SetNumber(int Value)
+    {
+        number = Value;
+    }
+
+    public override string ToString()
+    {
+        return GetText();
+    }
+}

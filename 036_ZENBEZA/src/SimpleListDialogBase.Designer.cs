@@ -1,0 +1,46 @@
+using System.Windows.Forms;
+using System.ComponentModel;
+using System.Drawing;
+using ZalvaRel.Configuration;
+using ZalvaRel.Extensions;
+using ZENBEZA.Config;
+using ZENBEZA.Utilities.common;
+using UdPluginApi.Utilities;
+
+partial class SimpleListDialogBase
+{
+    /// <summary>
+    /// Required designer variable.
+    /// </summary>
+    private System.ComponentModel.IContainer components;
+
+    /// <summary>
+    /// Clean up any resources being used.
+    /// </summary>
+    /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+    protected override void Dispose(bool disposing)
+    {
+        if (disposing && (components != null))
+        {
+            components.Dispose();
+        }
+        base.Dispose(disposing);
+    }
+
+    #region Windows Form Designer generated code
+
+    /// <summary>
+    /// Required method for Designer support - do not modify
+    /// the contents of this method with the code editor.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        components = new System.ComponentModel.Container();
+
+        this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+        this.Text = StringTable.GetString2(908897304);
+    }
+    #endregion
+
+
+}//End SimpleListDialogBase

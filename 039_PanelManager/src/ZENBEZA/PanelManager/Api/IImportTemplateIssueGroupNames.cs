@@ -1,0 +1,13 @@
+using System;
+using ZENBEZA.Utilities.Data;
+
+namespace ZENBEZA.PanelManager.Api
+{
+  /// <summary>
+  /// Maps a group id to a name id and returns false when there is none.
+  /// </summary>
+  public interface IImportTemplateIssueGroupNames
+  {
+    Boolean TryGetValue(String groupId, out String nameId);
+  }
+}

@@ -1,0 +1,40 @@
+using UdPluginApi.Data;
+using UdPluginApi.Plugin;
+
+internal sealed class IconCommand2 : CommandBase, IUdCommandInfo
+{
+    public override int Identifier => 13;
+
+    bool IUdCommandInfo.IsSync { get; }
+
+    string IUdCommandInfo.Text => Resources.zg();
+
+    string IUdCommandInfo.Hint => Resources.zf();
+
+    bool IUdCommandInfo.Process => true;
+
+    bool IUdCommandInfo.IconEnabled => true;
+
+    bool IUdCommandInfo.SchedulerEnabled { get; }
+
+    UdPermissionType IUdCommandInfo.Permission => (UdPermissionType)1005u;
+
+    /// <summary>
+    /// Needs the tags permission at level 1005 and is shown with an icon.
+    /// </summary>
+    UdComplexPermission IUdCommandInfo.ComplexPermissions => UdComplexPermission.UcpTags;
+
+    internal override bool IsRetryable() => true;
+
+    internal override string GetArgumentHint() => null;
+
+    internal override void Execute(CommandContext context, params object[] external)
+    {
+        context.__n6d4cfab0e0eb17776866eec4();
+    }
+
+    protected override CommandCategory GetCategory()
+    {
+        return CommandCategory.Configuration;
+    }
+}

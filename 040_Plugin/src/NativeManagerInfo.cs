@@ -1,0 +1,13 @@
+using System;
+
+/// <summary>
+/// Registers the native manager's identifier and name with the host.
+/// </summary>
+internal sealed class NativeManagerInfo : UdPluginApi.Data.UdNativeManagerInfo
+{
+    internal NativeManagerInfo() : base(
+        new Guid(ResourceStringDecoder.GetString(-523756792)),
+        ResourceStringDecoder.GetString(-523732423))
+    {
+    }
+}

@@ -1,0 +1,40 @@
+using UdPluginApi.Data;
+using UdPluginApi.Plugin;
+
+internal sealed class ViewCommand : CommandBase, IUdCommandInfo
+{
+    public override int Identifier => 1;
+
+    bool IUdCommandInfo.IsSync { get; }
+
+    string IUdCommandInfo.Text => Resources.aad();
+
+    string IUdCommandInfo.Hint => Resources.aab();
+
+    bool IUdCommandInfo.Process { get; }
+
+    bool IUdCommandInfo.IconEnabled => true;
+
+    bool IUdCommandInfo.SchedulerEnabled { get; }
+
+    /// <summary>
+    /// This read-only command uses permission level 1003 rather than 1005, and readings rights.
+    /// </summary>
+    UdPermissionType IUdCommandInfo.Permission => (UdPermissionType)1003u;
+
+    UdComplexPermission IUdCommandInfo.ComplexPermissions => UdComplexPermission.UcpReadings;
+
+    internal override bool IsRetryable() => true;
+
+    internal override string GetArgumentHint() => null;
+
+    internal override void Execute(CommandContext context, params object[] external)
+    {
+        context.__n5ef121ab259d35be04124944();
+    }
+
+    protected override CommandCategory GetCategory()
+    {
+        return CommandCategory.Readings;
+    }
+}

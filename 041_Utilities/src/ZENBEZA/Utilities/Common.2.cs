@@ -1,0 +1,313 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Net.Sockets;
+using System.Net.NetworkInformation;
+using System.Xml;
+using Newtonsoft.Json;
+using System.Windows.Forms;
+using ZENBEZA.Utilities.common;
+using ZENBEZA.Config;
+using System.Resources;
+
+
+namespace ZENBEZA.Utilities
+{
+	public delegate void StartDelegate();
+
+	/// <summary>
+	/// area and details are nullable because not every event carries them.
+	/// </summary>
+	public delegate void LogEventDelegate(DateTime timeStamp, int uniqueId, int category, int eventId, int eventSource, int sourceId, string eventText, int? area, long? details);
+	
+	/// <summary>
+	/// Callbacks through which a command-and-control session pushes panel status to the UI.
+	/// </summary>
+	public interface IPanelStatusObserver
+	{
+		void UpdateDeviceFlags(int deviceType, int deviceIndex, IDictionary<string, bool> deviceFlags); //ZENBEZADevice,numer, lista na flagovi
+		void UpdateAlarms(PanelStatusEvent[] alarms);
+		void UpdateTime( TimeSpan timeSpan, int startMonth, int startWeek, int endMonth, int endWeek, int utc);
+		/// <summary>
+		/// Shares its parameter list with LogEventDelegate; keep the two in step.
+		/// </summary>
+		bool LogEvent(DateTime timeStamp, int uniqueId, int type, int eventId, int eventSource, int sourceId, string eventText, int? area, long? details);
+		/// <summary>
+		/// Receives the reason when the session is cancelled.
+		/// </summary>
+		void Cancelled(Exception reason);
+		void Warn( Exception warning);
+		void Restarted();
+	}
+
+	public interface IActiveSystemControl
+	{
+		bool IsActive { get; }
+
+		void StartCommandAndControl(IPanelStatusObserver observer);
+		void StopCommandAndControl();
+
+		/// <summary>
+		/// Opens a control session of type T scoped to the given areas.
+		/// </summary>
+		T BeginControl<T>(params int[] areas) where T : IPanelControl;
+		/// <summary>
+		/// Overload that scopes the session by privilege names instead of areas.
+		/// </summary>
+		T BeginControl<T>(params string[] privileges) where T : IPanelControl;
+		void RequestStatus(int deviceType, int[] indexes);
+		IDictionary<string, bool> UpdateDeviceStatus(int deviceType, int index);
+		/// <summary>
+		/// Each pair is a device type and index; results come back in the same order.
+		/// </summary>
+		IList<IDictionary<string, bool>> UpdateDeviceStatuses(KeyValuePair<int, int>[] devices);
+		DateTime GetPanelDateTime();
+	}
+
+	/// <summary>
+	/// Explicit values fix each function's numeric code; renumbering changes the meaning of
+	/// existing values.
+	/// </summary>
+	public enum FunctionType
+	{ 
+		None = 0,
+		Set = 1,
+		Unset = 2,
+		Trigger = 3,
+		DoorBell = 4,
+		UserGroupControl = 5,
+		RasControl = 6,
+		InhibitZone = 7,
+		PerformTestCall = 8,
+		PCConnection = 9,
+		EnableServiceIn = 10,
+		PanicAlarm = 11,
+		DoorBellRAS = 12,
+		Partset = 13,
+		SecondPartset = 14,
+		SetWithoutExitTimer = 15,
+		FireReset = 16,
+		OpenZones = 17,
+		ZonesInAlarm = 18,
+		Faults = 19,
+		AlarmMemory = 20,
+		ZonesToAck = 21,
+		WalkTest = 22,
+		OutputTest = 23,
+		TakePicture = 24,
+		FireAlarm = 25,
+		MedicalAlarm = 26,
+		ShowInhibited = 27,
+		GsmCredit = 28,
+		ProhibitUnset = 29,
+		Shunt = 30,
+		UGAreaAccess = 31,
+		SensorReset = 32,
+		DGAccess = 33,
+		DoorRTE = 34,
+		DoorLS = 35,
+		DoorUnlocked = 36		
+	}
+	
+	/// <summary>
+	/// Values are numeric codes, with no member at 37.
+	/// </summary>
+	public enum EventType
+	{
+		AlarmAction = 1,
+		TamperAlarmAction = 2,
+		FireAlarmAction = 3,
+		PanicAlarmAction = 4,
+		MedicalAlarmAction = 5,
+		FiredoorAlarmAction = 6,
+		AMAlarmAction = 7,
+		DeviceTamperAlarmAction = 8,
+		SirenTamperAlarmAction = 9,
+		DeviceOfflineAlarmAction = 10,
+		RMJammingAlarmAction = 11,
+		LongSupervisionAlarmAction = 12,
+		SoakTestAlarmAction = 13,
+		PendingAlarms = 14,
+		ExitFault = 15,
+		FaultGeneric = 16,
+		MainsFault = 17,
+		ZoneBatteryFault = 18,
+		DeviceBatteryFault = 19,
+		DeviceBatteryLow = 20,
+		TransmissionPathFault = 21,
+		EthernetTransmissionPathFault = 22,
+		IPTransmisionPathFault = 23,
+		TechnicalFault = 24,
+		FuseFault = 25,
+		SirenFault = 26,
+		ReceiverFault = 27,
+		MIDeviceFault = 28,
+		FTC = 29,
+		EngineerResetRequired = 30,
+		ZoneActive = 31,
+		ZoneFault = 32,
+		ZoneAM = 33,
+		ZoneTamper = 34,
+		ZoneInhibited = 35,
+		/// <summary>
+		/// Shares value 36 with ZoneInhibitedOnAB, so both names map to the same code and ToString
+		/// returns only one of them.
+		/// </summary>
+		ZoneInhibitedForced = 36, //ZoneInhibitedOnAB
+		ZoneInhibitedOnAB = 36,
+		ZoneShortSupervision = 38,
+		ZoneLongSupervision = 39,
+		Isolated = 40,
+		GprsLinkFault = 41,
+		IpGprsLinkFault = 42,
+		ZoneDirty = 43,
+		BatteryFailExt = 44,
+		PowerUnitFault = 45,
+		DetectorTestFail = 46,
+		ZoneShunt = 47,
+		StartupRepFail = 48,
+		IPConfigFault = 49, 
+		WANLinkFault = 50,
+		ZoneMainsFault = 51,
+		ZoneRFJamm = 52,
+		DoorOpenTooLong = 53,
+		ForcedDoor = 54,
+	}
+
+	public interface IUserInfo : IPanelControl, IDisposable
+	{
+		int? Index { get; }
+		string Name { get; }
+		int? Language { get; }
+	}	
+	
+	public interface IZenbezaSettings
+	{
+		int CardPresentationFormat { get; }
+		int GenerateCardMethod { get; }
+		int GenerateCardType { get; }
+		int MakeStandardDoors { get; }
+	}
+
+	public interface IZenbezaSettingsChanged
+	{
+		event EventHandler OnCardPresentationFormatChanged;
+	}
+
+	/// <summary>
+	/// Enum values are not contiguous, and Axon values fall between the ATS ones. Map by value, not
+	/// by order.
+	/// </summary>
+	public enum PanelModel
+	{
+		ATS0700 = 700,
+		ATS1700 = 710,
+		ATS3700 = 730,
+		ATS4700 = 750,
+		Axon2600 = 735,
+		Axon4800 = 745
+	};
+
+	/// <summary>
+	/// TheVeryFirstVersion equals V1_0. Minor versions add 1 to the major code, for example 3.2 is
+	/// 3002, so plain comparison of the values orders versions.
+	/// </summary>
+	public enum ProtocolVersion
+	{
+		None = 0,
+		TheVeryFirstVersion = 1000,
+		V1_0 = 1000,
+		V1_1 = 1001,
+		V2_0 = 2000,
+		V3_0 = 3000,
+		V3_1 = 3001,
+		V3_2 = 3002,
+		V3_3 = 3003,
+		V3_4 = 3004,
+		V4_0 = 4000,
+		V4_1 = 4001
+	};
+
+	/// <summary>
+	/// Classic1000 is 2, not next to Classic.
+	/// </summary>
+	public enum ZoneScheme
+	{
+		Classic = 0,
+		Flexible = 1,
+		Classic1000 = 2
+	};
+
+	public interface IDeviceDiscoveryData
+	{
+		string Model { get; }
+		string Version { get; }
+		string SerialNumber { get; }
+		int Language { get; }
+		string Name { get; }
+		EncryptionMode EncryptionMode { get; }
+		string MacAddress { get; }
+		string CustomIdentifier { get; }
+		string Barcode { get; }
+		bool Intrusion { get; }
+		ZoneScheme ZoneScheme { get; }
+		bool ExtendedMode { get; }
+		bool OsdpSupport { get; }
+		int HwVariant { get; }
+	}
+
+	public interface IValueTranslator
+	{
+		string FormatValue(string format, string value);
+	}
+
+	public interface IStatusControl
+	{
+		void InitControl(bool verticalNames);
+
+		void AddTextColumn(string header, string id);
+		void AddStatusColumn(string header, string id);
+
+		void UpdateStatuses(int rowIndex, IDictionary<string, bool> statuses);
+		void SetStatusImages(Image positive, Image negative, Image neutral);
+		void AddImageRow(string name, int id);
+
+		void SetRowsToDisable(int[] ids);
+		void SetContextMenu(ContextMenuStrip menu);
+		void AddTextRow(int rowId, object[] texts);
+		void AssignDataSource(IList dataSrc);
+		int[] GetSelectedRows();
+
+		void SetColumnsOrderList(List<ColumnOrder> order);
+		List<ColumnOrder> GetColumnsOrder();
+
+		void CleanUp();
+
+		void SetEnabled(bool enable);
+	}
+
+	public interface IDiagnostics : IPanelControl, IDisposable
+	{
+		/// <summary>
+		/// Disposing the returned handle ends the diagnostics run. progress and completed receive
+		/// ints during and at the end of the run.
+		/// </summary>
+		IDisposable StartDiagnostics(DiagnosticsReportType type, XmlWriter report, Action<int> progress, Action<int> completed);
+	}
+
+	public interface IRemoteCredentialsFactory
+	{
+		/// <summary>
+		/// Builds remote credentials from a login and password.
+		/// </summary>
+		RemoteCredentials Compute(string login, string password);
+	}
+
+	public interface IRemoteCredentialsForm : IDisposable
+	{
+		string Login { get; set; }
+		string Password { get; }
+		bool Edit();
+	}
+}

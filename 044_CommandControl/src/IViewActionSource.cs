@@ -1,0 +1,23 @@
+using System;
+
+/// <summary>
+/// Source of view actions.
+/// </summary>
+internal interface IViewActionSource
+{
+    /// <summary>
+    /// Handlers run when RaiseAction is called.
+    /// </summary>
+    void AddActionHandler(EventHandler handler);
+
+    void RemoveActionHandler(EventHandler handler);
+
+    void SetActionText(string text);
+
+    /// <summary>
+    /// Numeric value attached to the next raised action.
+    /// </summary>
+    void SetActionValue(int value);
+
+    void RaiseAction();
+}

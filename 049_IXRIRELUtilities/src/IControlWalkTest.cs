@@ -1,0 +1,27 @@
+namespace IXRIREL.Utilities
+{
+    public interface IControlWalkTest : IControlGeneric
+    {
+        /// <summary>
+        /// The walk list, events and results each take true for the first item and false for the
+        /// next.
+        /// </summary>
+        ControlAreaAlarm GetWalkList(bool getFirst);
+        ControlAreaAlarm GetWalkEvent(bool getFirst);
+        ControlAreaAlarm GetWalkResult(bool getFirst);
+        bool StartWalk(bool reporting);
+        int GetWalkWarnTime();
+        bool AddZone(int zoneIndex);
+    }
+
+
+    /// <summary>
+    /// Toggle flips the current walk test mode, where Clear and Set choose it outright.
+    /// </summary>
+    public enum WalkTestMode
+    {
+        Clear,
+        Set,
+        Toggle
+    }
+}

@@ -1,0 +1,10 @@
+namespace IXRIREL.Utilities
+{
+    public interface IValueTranslator
+    {
+        /// <summary>
+        /// Formats a raw value using the given format name.
+        /// </summary>
+        string FormatValue(string format, string value);
+    }
+}

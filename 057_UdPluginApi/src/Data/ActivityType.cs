@@ -1,0 +1,35 @@
+namespace UdPluginApi.Data
+{
+    /// <summary>
+    /// Values are grouped in hundreds: 1 for login, 101 for logout, 201 for configuration, 301 for
+    /// execute, 401 for operator and 501 for cleanup. The values are explicit, so they must stay
+    /// fixed.
+    /// </summary>
+    public enum ActivityType
+    {
+        loginToGUI = 1,
+        loginToTS = 2,
+        loginToMonitor = 3,
+        loginToOperator = 4,
+        
+        logOutGUI = 101,
+        logOutTS = 102,
+        logOutMonitor = 103,
+        logOutOperator = 104,
+
+        modifyConfig = 201,
+        createConfig = 202,
+        deleteConfig = 203,
+
+        executeCC = 301,
+        executeDiagnostic = 302,
+        executeConnection = 303,
+        executeSynch = 304,
+
+        modifyOperator = 401,
+        createOperator = 402,
+        deleteOperator = 403,
+
+        activityCleanup = 501
+    }
+}

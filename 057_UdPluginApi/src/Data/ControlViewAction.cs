@@ -1,0 +1,26 @@
+using UdPluginApi.Events;
+using System;
+
+namespace UdPluginApi.Data
+{
+    /// <summary>
+    /// Marked Flags, but the values run 0 to 11 and are not powers of two, so combining them gives
+    /// wrong results; use them as single values.
+    /// </summary>
+    [Flags]
+    public enum ControlViewAction
+    {
+        None,
+        Reset,
+        Show,
+        Close,
+        Clear,
+        Finished,
+        EnableActions,
+        AddObject,
+        PassVersion,
+        RemoveObject,
+        GetResult,
+        GetFile
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace UdPluginApi.Data
+{
+    /// <summary>
+    /// Powers of two, so the flags can be combined.
+    /// </summary>
+    [Flags]
+    public enum UdComparisonFlags
+    {
+        None = 0,
+        ShowAll = 1,
+        ShowNothing = 2
+    }
+}

@@ -1,0 +1,11 @@
+namespace UdPluginApi.Data
+{
+    /// <summary>
+    /// None is zero.
+    /// </summary>
+    public enum UdGuiType
+    {
+        None,
+        WinForms
+    }
+}

@@ -1,0 +1,13 @@
+namespace UdPluginApi.Data
+{
+    /// <summary>
+    /// Initial is zero and is therefore the default.
+    /// </summary>
+    public enum UdRestoreType
+    {
+        Initial,
+        Interim,
+        Final,
+        Standard
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+
+namespace UdPluginApi.Events
+{
+    /// <summary>
+    /// EntityIndex is kept by reference, not copied, so later changes to the list show through this
+    /// event.
+    /// </summary>
+    public class EventUdConfigurationChanged : EventArgs
+    {
+        public readonly string EntityType;
+        public readonly List<int> EntityIndex;
+        public readonly int ActionType;
+        public readonly int PanelId;
+        public EventUdConfigurationChanged(string entityType, List<int> entityIndex, int actionType, int panelId)
+        {
+            EntityType = entityType;
+            EntityIndex = entityIndex;
+            ActionType = actionType;
+            PanelId = panelId;
+        }
+    }
+}

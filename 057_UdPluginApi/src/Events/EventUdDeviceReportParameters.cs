@@ -1,0 +1,50 @@
+using System;
+
+namespace UdPluginApi.Events
+{
+    /// <summary>
+    /// Args uses params, so it is an empty array when no extra arguments are passed; ContentType
+    /// selects the output format.
+    /// </summary>
+    public class EventUdDeviceReportParameters : EventArgs
+    {
+        public readonly int DeviceIdentifier;
+        public readonly DocumentType ReportType;
+        public readonly object[] Args;
+        public readonly ContentType ContentType;
+
+        public EventUdDeviceReportParameters(int deviceIdentifier, DocumentType reportType, ContentType contentType, params object[] args)
+        {
+            DeviceIdentifier = deviceIdentifier;
+            ReportType = reportType;
+            ContentType = contentType;
+            Args = args;
+        }
+    }
+}
+
+namespace UdPluginApi
+{
+    /// <summary>
+    /// None is zero, the default when no content type is set.
+    /// </summary>
+    public enum ContentType
+    { None, HTML, XML };
+    /// <summary>
+    /// None is zero; new report kinds must be added after the existing members, because inserting
+    /// one would shift the implicit values of those that follow.
+    /// </summary>
+    public enum DocumentType
+    {
+        None,
+        SynchronizationReport,
+        DevicesReport,
+        DiagnosticReport,
+        ConnectionsTestReport,
+        IsolatedZonesReport,
+        DiagnosticsDataReport,
+        InvertedWalkTestReport,
+        ComparisonReport,
+        CompatibilityReport,
+    }
+}

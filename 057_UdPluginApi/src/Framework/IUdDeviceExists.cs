@@ -1,0 +1,10 @@
+namespace UdPluginApi.Framework
+{
+    /// <summary>
+    /// Returns whether the device exists.
+    /// </summary>
+    public interface IUdDeviceExists
+    {
+        bool Test(int deviceIdentifier);
+    }
+}

@@ -1,0 +1,72 @@
+using System;
+using UdPluginApi.Framework;
+using UdPluginApi.Plugin;
+
+namespace UdPluginApi
+{
+    /// <summary>
+    /// Host-side lookups and updates linking panel account codes to hardware IDs. The nullable
+    /// results are presumably null when no match is found.
+    /// </summary>
+    public interface IUdAccountValidatorHelper
+    {
+        bool IsGuidInDB(Guid uuid);
+        bool IsAccountCodeInDB(string panelCode);
+        /// <summary>
+        /// Follows the Try pattern, with the results returned through the out parameters.
+        /// </summary>
+        bool TryReadPanelCodeAndHardwareID(int deviceIdentifier,out string panelCode, out Guid uuid);
+        Guid? GetHardwareIDByPanelCode(string panelCode);
+        string GetPanelCodeByHardwareID(Guid uuid);
+        int? GetPanelId(Guid guid);
+        int? GetPanelId(string panelCode);
+        bool CheckPanelFirmware(int deviceIdentifier, IUdDeviceInfo info);
+        string GetPanelName(int deviceIdentifier);
+        void AdjustHwID(int deviceIdentifier, Guid uuid);
+        void AdjustAccountCode(int deviceIdentifier, string panelCode);
+        void HardwareIDToDatabase(Guid uuid, string panelCode);
+        /// <summary>
+        /// format and args suggest composite formatting, as with string.Format.
+        /// </summary>
+        void Error(int deviceId, int code, string format, params object[] args);
+    }
+    /// <summary>
+    /// None is zero; the statuses describe the outcome of checking an account code and hardware ID.
+    /// </summary>
+    public enum UdAccVerificationStatus
+    {
+        None,
+        AccountCodeDisabled,
+        OK,
+        Conflict,
+        ConflictHwId,
+        NewPanel,
+        Mismatch,
+        AccountCodeMismatch,
+        AccountCodeNeedSync,
+        HardwareIDMismatch,
+        Error,
+        AccountCodeToPanelSync,
+        IncompatibleDevice,
+        AssignAccountCode,
+        AssignAccountCodeSync,
+        DeviceNotFound,
+        Subsequent,
+        Invalid,
+        WrongPanel
+    }
+    /// <summary>
+    /// None is zero; these are the actions that can follow a verification status.
+    /// </summary>
+    public enum UdAccVerificationAction
+    {
+        None,
+        AccountCodeToDatabase,
+        AccountCodeToPanel,
+        AccountCodeToPanelSync,
+        AccountCodeToBoth,
+        HardwareIdToDatabase,
+        Cancel,
+        Break
+    }
+}

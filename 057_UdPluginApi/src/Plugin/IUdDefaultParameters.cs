@@ -1,0 +1,10 @@
+namespace UdPluginApi.Plugin
+{
+    /// <summary>
+    /// Looks up a default parameter by name.
+    /// </summary>
+    public interface IUdDefaultParameters
+    {
+        string this[string name] { get; }
+    }
+}

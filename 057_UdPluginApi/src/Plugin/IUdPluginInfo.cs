@@ -1,0 +1,10 @@
+namespace UdPluginApi.Plugin
+{
+    /// <summary>
+    /// Supplies the name shown for the plugin.
+    /// </summary>
+    public interface IUdPluginInfo
+    {
+        string GetDisplayName();
+    }
+}

@@ -1,0 +1,11 @@
+namespace UdPluginApi
+{
+    /// <summary>
+    /// None is zero and therefore the default when no communication type is set.
+    /// </summary>
+    public enum UdCommunicationType
+    {
+        None,
+        NAce
+    }
+}

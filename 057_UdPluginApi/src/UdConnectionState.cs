@@ -1,0 +1,32 @@
+using UdPluginApi.Data;
+
+namespace UdPluginApi
+{
+    /// <summary>
+    /// None is zero, so an unset modem state reads as None.
+    /// </summary>
+    public enum UdModemState
+    {
+        None,
+        Initializing,
+        Ready,
+        Dialing,
+        Connecting,
+        Connected,
+        Ring,
+        Answered
+    }
+    /// <summary>
+    /// None is zero and therefore the default of an unset device state.
+    /// </summary>
+    public enum UdDeviceState
+    {
+        None,
+        Offline,
+        Online,
+        Control,
+        ReadingLog,
+        Synchronizing,
+        Diagnosing
+    }
+}

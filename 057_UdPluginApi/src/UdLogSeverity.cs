@@ -1,0 +1,13 @@
+namespace UdPluginApi
+{
+    /// <summary>
+    /// None is zero, the default when no severity is given.
+    /// </summary>
+    public enum UdLogSeverity
+    {
+        None,
+        Info,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,12 @@
+namespace UdPluginApi
+{
+    /// <summary>
+    /// None is zero and means no error.
+    /// </summary>
+    public enum UdProgressError
+    {
+        None,
+        Warn,
+        Error
+    }
+}

@@ -1,0 +1,427 @@
+using System;
+using System.Data;
+using System.Text;
+using System.Xml.XPath;
+using GUIClient.Properties;
+using RalroLin.Api;
+using UdPluginApi;
+using UdPluginApi.Framework;
+using UdPluginApi.Utilities;
+using ZalvaRel;
+using ZalvaRel.Extensions;
+
+namespace GUIClient
+{
+  /// <summary>
+  /// Imports one device template, in format version 1.0, into the database rows of the device whose
+  /// id is passed in. Each step opens its own connection, so a failure part way leaves earlier
+  /// steps committed.
+  /// </summary>
+  internal sealed class DeviceAppTemplateImporter
+  {
+    private readonly IUdDbConnectionFactory appDbFactory;
+    private readonly IUdFailureLog failureLog;
+    private readonly ILog log;
+    private readonly XPathDocument document;
+    private readonly int deviceIdentifier;
+
+    /// <summary>
+    /// Throws NotSupportedException unless the root device element has a version attribute equal to
+    /// exactly "1.0" by ordinal comparison, so "1.00" or " 1.0" are rejected before any field is
+    /// set.
+    /// </summary>
+    internal DeviceAppTemplateImporter(IUdDbConnectionFactory appDbFactory, IUdFailureLog failureLog, ILog log, int deviceIdentifier, XPathDocument document)
+    {
+      this.appDbFactory = appDbFactory;
+      this.failureLog = failureLog;
+      this.log = log;
+      XPathNavigator navigator = document.CreateNavigator().SelectSingleNode("/device/@version");
+      if (navigator == null || !StringComparer.Ordinal.Equals(navigator.Value, "1.0"))
+        throw new NotSupportedException();
+      this.document = document;
+      this.deviceIdentifier = deviceIdentifier;
+    }
+
+    /// <summary>
+    /// Order matters: the site is linked to the customer, so a site is only imported when a
+    /// customer id comes back. A template with a site but no customer name imports no site.
+    /// </summary>
+    internal void Import()
+    {
+      this.ImportAccountCode();
+      this.ImportPanelDetails();
+      this.ImportConnections();
+      int? nullable = this.ImportCustomer();
+      if (!nullable.HasValue)
+        return;
+      this.ImportSite(nullable.Value);
+    }
+
+    /// <summary>
+    /// An absent or empty account-code element writes nothing.
+    /// </summary>
+    private void ImportAccountCode()
+    {
+      XPathNavigator navigator = this.document.CreateNavigator().SelectSingleNode("/device/account-code");
+      if (navigator == null || string.IsNullOrEmpty(navigator.Value))
+        return;
+      using (IDbConnection connection = this.appDbFactory.CreateConnection())
+      {
+        using (IDbCommand command = connection.CreateCommand())
+        {
+          command.CommandText = "INSERT INTO SYS_PANEL_CODE (PANEL_ID, PANEL_CODE) VALUES (@ID, @CODE)";
+          command.AddParameter("@ID", DbType.Int32).Value = (object) this.deviceIdentifier;
+          command.AddParameter("@CODE", DbType.String, 16).Value = (object) navigator.Value;
+          // Any database failure on this insert is reported as an existing account code, with the
+          // original error kept as the inner exception.
+          try
+          {
+            command.ExecuteNonQuery();
+          }
+          catch (Exception ex)
+          {
+            throw new InvalidOperationException(string.Format(Resources.AccountCodeExists, (object) navigator.Value), ex);
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Only the elements present are written; an element that is present but empty still overwrites
+    /// the column with an empty string.
+    /// </summary>
+    private void ImportPanelDetails()
+    {
+      XPathNavigator navigator1 = this.document.CreateNavigator().SelectSingleNode("/device/name");
+      XPathNavigator navigator2 = this.document.CreateNavigator().SelectSingleNode("/device/notes");
+      XPathNavigator navigator3 = this.document.CreateNavigator().SelectSingleNode("/device/location");
+      XPathNavigator navigator4 = this.document.CreateNavigator().SelectSingleNode("/device/connection-string");
+      if (navigator1 == null && navigator2 == null && navigator3 == null && navigator4 == null)
+        return;
+      using (IDbConnection connection = this.appDbFactory.CreateConnection())
+      {
+        using (IDbCommand command = connection.CreateCommand())
+        {
+          if (navigator1 != null)
+          {
+            // One command is reused for all four updates, so the parameters from the previous
+            // update are cleared first.
+            command.Parameters.Clear();
+            command.CommandText = "UPDATE $DEVICES$ SET [DISPLAYED_NAME] = @VALUE WHERE ID=@ID";
+            command.AddParameter("@ID", DbType.Int32).Value = (object) this.deviceIdentifier;
+            command.AddParameter("@VALUE", DbType.String, 50).Value = (object) navigator1.Value;
+            command.ExecuteNonQuery();
+          }
+          if (navigator2 != null)
+          {
+            command.Parameters.Clear();
+            command.CommandText = "UPDATE $DEVICES$ SET [NOTES] = @VALUE WHERE ID=@ID";
+            command.AddParameter("@ID", DbType.Int32).Value = (object) this.deviceIdentifier;
+            // The notes size follows the text length, so notes are not cut to a fixed width; an
+            // empty notes element gives size 0.
+            command.AddParameter("@VALUE", DbType.String, navigator2.Value.Length).Value = (object) navigator2.Value;
+            command.ExecuteNonQuery();
+          }
+          if (navigator3 != null)
+          {
+            command.Parameters.Clear();
+            command.CommandText = "UPDATE $DEVICES$ SET [LOCATION] = @VALUE WHERE ID=@ID";
+            command.AddParameter("@ID", DbType.Int32).Value = (object) this.deviceIdentifier;
+            command.AddParameter("@VALUE", DbType.String, 50).Value = (object) navigator3.Value;
+            command.ExecuteNonQuery();
+          }
+          // The connection string is Base64 of UTF-8 text; invalid Base64 throws FormatException
+          // after the earlier updates have run.
+          if (navigator4 != null)
+          {
+            byte[] bytes = Convert.FromBase64String(navigator4.Value);
+            byte[] parameters = Utilities.EncodeStringParameters(Encoding.UTF8.GetString(bytes));
+            command.Parameters.Clear();
+            command.CommandText = "UPDATE $DEVICES$ SET [CONNECT_PARAMETERS] = @VALUE WHERE ID=@ID";
+            command.AddParameter("@ID", DbType.Int32).Value = (object) this.deviceIdentifier;
+            command.AddParameter("@VALUE", DbType.Binary, 256).Value = (object) parameters;
+            command.ExecuteNonQuery();
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Inserts one row per connection element with a single prepared command, changing only the
+    /// parameter values between rows.
+    /// </summary>
+    private void ImportConnections()
+    {
+      XPathNodeIterator xpathNodeIterator = this.document.CreateNavigator().Select("/device/connection");
+      if (xpathNodeIterator.Count == 0)
+        return;
+      using (IDbConnection connection = this.appDbFactory.CreateConnection())
+      {
+        using (IDbCommand command = connection.CreateCommand())
+        {
+          command.CommandText = "INSERT INTO [CONNECTIONS] (DEVICE_ID, DESCRIPTION, URI, DEF, OH_CALLBACK) VALUES (@ID, @DESC, @URI, @DEF, @OH)";
+          command.AddParameter("@ID", DbType.Int32).Value = (object) this.deviceIdentifier;
+          IDbDataParameter parameter1 = command.AddParameter("@DESC", DbType.String, 50);
+          IDbDataParameter parameter2 = command.AddParameter("@URI", DbType.String, 300);
+          IDbDataParameter parameter3 = command.AddParameter("@DEF", DbType.Boolean);
+          IDbDataParameter parameter4 = command.AddParameter("@OH", DbType.Boolean);
+          command.Prepare();
+          foreach (XPathNavigator node in xpathNodeIterator)
+          {
+            XPathNavigator navigator = node.SelectSingleNode("description");
+            // A missing description is stored as NULL, but uri, def and oh must be present, or the
+            // access to Value throws NullReferenceException.
+            parameter1.Value = navigator != null ? (object) navigator.Value : (object) DBNull.Value;
+            parameter2.Value = (object) node.SelectSingleNode("uri").Value;
+            // ValueAsBoolean follows XML Schema boolean rules, so "true", "false", "1" and "0" are
+            // accepted and other text throws.
+            parameter3.Value = (object) node.SelectSingleNode("def").ValueAsBoolean;
+            parameter4.Value = (object) node.SelectSingleNode("oh").ValueAsBoolean;
+            command.ExecuteNonQuery();
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// Returns the id of the customer with the same trimmed name, or inserts a new one. Returns
+    /// null when there is no customer element or its name is missing or blank.
+    /// </summary>
+    private int? ImportCustomer()
+    {
+      XPathNavigator navigator1 = this.document.CreateNavigator().SelectSingleNode("/device/customer");
+      if (navigator1 == null)
+        return new int?();
+      XPathNavigator navigator2 = navigator1.SelectSingleNode("name");
+      string strB = navigator2 != null ? navigator2.Value.Trim() : (string) null;
+      if (string.IsNullOrEmpty(strB))
+        return new int?();
+      using (IDbConnection connection = this.appDbFactory.CreateConnection())
+      {
+        using (IDbCommand command = connection.CreateCommand())
+        {
+          command.CommandText = "SELECT TOP (1) ID FROM [SYS_CUSTOMER] WHERE FULL_NAME=@NAME";
+          command.AddParameter("@NAME", DbType.String, 50).Value = (object) strB;
+          object obj = command.ExecuteScalar();
+          if (obj != null && obj != DBNull.Value)
+          {
+            // An existing customer is reused as is: its other fields and contact persons from the
+            // template are not applied.
+            this.log.Add(new LogEvent(15271056, this.log.DefaultComponent, UdLogSeverity.Information, string.Format("Customer '{0}' exists as #{1}", (object) strB, obj)));
+            return new int?((int) obj);
+          }
+          command.Parameters.Clear();
+          command.CommandText = "INSERT INTO [SYS_CUSTOMER] (NUMBER, FULL_NAME, ADDRESS, ZIP_CODE, CITY, COUNTRY, PHONE, FAX, EMAIL, NOTES) VALUES (@NUMBER, @FULL_NAME, @ADDRESS, @ZIP_CODE, @CITY, @COUNTRY, @PHONE, @FAX, @EMAIL, @NOTES)";
+          command.AddParameter("@FULL_NAME", DbType.String, 50).Value = (object) strB;
+          XPathNavigator navigator3 = navigator1.SelectSingleNode("number");
+          // Optional fields keep an empty element as an empty string; only a missing element
+          // becomes NULL.
+          string strB1 = navigator3 != null ? navigator3.Value.Trim() : (string) null;
+          command.AddParameter("@NUMBER", DbType.String, 50).Value = strB1 == null ? (object) DBNull.Value : (object) strB1;
+          XPathNavigator navigator4 = navigator1.SelectSingleNode("address");
+          string strB2 = navigator4 != null ? navigator4.Value.Trim() : (string) null;
+          command.AddParameter("@ADDRESS", DbType.String, 50).Value = strB2 == null ? (object) DBNull.Value : (object) strB2;
+          XPathNavigator navigator5 = navigator1.SelectSingleNode("city");
+          string strB3 = navigator5 != null ? navigator5.Value.Trim() : (string) null;
+          command.AddParameter("@CITY", DbType.String, 50).Value = strB3 == null ? (object) DBNull.Value : (object) strB3;
+          XPathNavigator navigator6 = navigator1.SelectSingleNode("zipcode");
+          string strB4 = navigator6 != null ? navigator6.Value.Trim() : (string) null;
+          command.AddParameter("@ZIP_CODE", DbType.String, 10).Value = strB4 == null ? (object) DBNull.Value : (object) strB4;
+          XPathNavigator navigator7 = navigator1.SelectSingleNode("country");
+          string strB5 = navigator7 != null ? navigator7.Value.Trim() : (string) null;
+          command.AddParameter("@COUNTRY", DbType.String, 50).Value = strB5 == null ? (object) DBNull.Value : (object) strB5;
+          XPathNavigator navigator8 = navigator1.SelectSingleNode("phone");
+          string strB6 = navigator8 != null ? navigator8.Value.Trim() : (string) null;
+          command.AddParameter("@PHONE", DbType.String, 20).Value = strB6 == null ? (object) DBNull.Value : (object) strB6;
+          XPathNavigator navigator9 = navigator1.SelectSingleNode("fax");
+          string strB7 = navigator9 != null ? navigator9.Value.Trim() : (string) null;
+          command.AddParameter("@FAX", DbType.String, 20).Value = strB7 == null ? (object) DBNull.Value : (object) strB7;
+          XPathNavigator navigator10 = navigator1.SelectSingleNode("e-mail");
+          string strB8 = navigator10 != null ? navigator10.Value.Trim() : (string) null;
+          command.AddParameter("@EMAIL", DbType.String, 50).Value = strB8 == null ? (object) DBNull.Value : (object) strB8;
+          XPathNavigator navigator11 = navigator1.SelectSingleNode("notes");
+          string strB9 = navigator11 != null ? navigator11.Value.Trim() : (string) null;
+          // Size 1 is used for NULL notes; otherwise the size matches the trimmed length.
+          IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, strB9 != null ? strB9.Length : 1);
+          object obj1 = strB9 == null ? (object) DBNull.Value : (object) strB9;
+          dataParameter.Value = obj1;
+          command.ExecuteNonQuery();
+          command.Parameters.Clear();
+          // @@IDENTITY is read on the same command and connection right after the insert, so it
+          // returns the id just created.
+          command.CommandText = "SELECT @@IDENTITY";
+          obj = command.ExecuteScalar();
+          int int32 = Convert.ToInt32(obj);
+          // Each person element holds the id of a person element under the device; person ids that
+          // don't resolve or have no name are skipped.
+          foreach (XPathNavigator node in navigator1.Select("person"))
+          {
+            obj = this.ImportPerson(command, node.Value);
+            if (obj != null)
+            {
+              command.Parameters.Clear();
+              command.CommandText = "INSERT INTO [SYS_CUSTOMER_CONTACT_PERSON] (CUSTOMER_ID, CONTACT_PERSON_ID) VALUES (@CUSTOMER, @PERSON)";
+              command.AddParameter("@CUSTOMER", DbType.Int32).Value = (object) int32;
+              command.AddParameter("@PERSON", DbType.Int32).Value = obj;
+              command.ExecuteNonQuery();
+            }
+          }
+          return new int?(int32);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Finds a site with this name already linked to the given customer, or inserts a new one and
+    /// links it. In both cases the device is linked to the site.
+    /// </summary>
+    private void ImportSite(int customerId)
+    {
+      XPathNavigator navigator1 = this.document.CreateNavigator().SelectSingleNode("/device/site");
+      if (navigator1 == null)
+        return;
+      XPathNavigator navigator2 = navigator1.SelectSingleNode("name");
+      string strB = navigator2 != null ? navigator2.Value.Trim() : (string) null;
+      if (string.IsNullOrEmpty(strB))
+        return;
+      using (IDbConnection connection = this.appDbFactory.CreateConnection())
+      {
+        using (IDbCommand command = connection.CreateCommand())
+        {
+          // The WHERE on CS.CUSTOMER_ID drops unmatched rows, so only sites already linked to this
+          // customer count as matches. A site of the same name under another customer leads to a
+          // new site.
+          command.CommandText = "SELECT TOP (1) S.ID FROM [SYS_SITE] S LEFT JOIN [SYS_CUSTOMER_SITE] CS ON S.ID=CS.SITE_ID WHERE CS.CUSTOMER_ID=@CUSTOMER AND S.NAME=@NAME";
+          command.AddParameter("@CUSTOMER", DbType.Int32).Value = (object) customerId;
+          command.AddParameter("@NAME", DbType.String, 50).Value = (object) strB;
+          object anObject = command.ExecuteScalar();
+          // Only a new site gets the customer link and the contact persons; a reused site keeps
+          // its existing ones.
+          bool isNew = anObject == null || anObject == DBNull.Value;
+          if (isNew)
+          {
+            this.log.Add(new LogEvent(15270912, this.log.DefaultComponent, UdLogSeverity.Information, "Site '" + strB + "' does not exists - importing"));
+            command.Parameters.Clear();
+            command.CommandText = "INSERT INTO [SYS_SITE] (NAME, ADDRESS, ZIP_CODE, CITY, COUNTRY, PHONE, FAX, EMAIL, NOTES) VALUES (@NAME, @ADDRESS, @ZIP_CODE, @CITY, @COUNTRY, @PHONE, @FAX, @EMAIL, @NOTES)";
+            command.AddParameter("@NAME", DbType.String, 50).Value = (object) strB;
+            XPathNavigator navigator3 = navigator1.SelectSingleNode("address");
+            string strB1 = navigator3 != null ? navigator3.Value.Trim() : (string) null;
+            command.AddParameter("@ADDRESS", DbType.String, 50).Value = strB1 == null ? (object) DBNull.Value : (object) strB1;
+            XPathNavigator navigator4 = navigator1.SelectSingleNode("zipcode");
+            string strB2 = navigator4 != null ? navigator4.Value.Trim() : (string) null;
+            command.AddParameter("@ZIP_CODE", DbType.String, 10).Value = strB2 == null ? (object) DBNull.Value : (object) strB2;
+            XPathNavigator navigator5 = navigator1.SelectSingleNode("city");
+            string strB3 = navigator5 != null ? navigator5.Value.Trim() : (string) null;
+            command.AddParameter("@CITY", DbType.String, 50).Value = strB3 == null ? (object) DBNull.Value : (object) strB3;
+            XPathNavigator navigator6 = navigator1.SelectSingleNode("country");
+            string strB4 = navigator6 != null ? navigator6.Value.Trim() : (string) null;
+            command.AddParameter("@COUNTRY", DbType.String, 50).Value = strB4 == null ? (object) DBNull.Value : (object) strB4;
+            XPathNavigator navigator7 = navigator1.SelectSingleNode("phone");
+            string strB5 = navigator7 != null ? navigator7.Value.Trim() : (string) null;
+            command.AddParameter("@PHONE", DbType.String, 20).Value = strB5 == null ? (object) DBNull.Value : (object) strB5;
+            XPathNavigator navigator8 = navigator1.SelectSingleNode("fax");
+            string strB6 = navigator8 != null ? navigator8.Value.Trim() : (string) null;
+            command.AddParameter("@FAX", DbType.String, 20).Value = strB6 == null ? (object) DBNull.Value : (object) strB6;
+            XPathNavigator navigator9 = navigator1.SelectSingleNode("e-mail");
+            string strB7 = navigator9 != null ? navigator9.Value.Trim() : (string) null;
+            command.AddParameter("@EMAIL", DbType.String, 50).Value = strB7 == null ? (object) DBNull.Value : (object) strB7;
+            XPathNavigator navigator10 = navigator1.SelectSingleNode("notes");
+            string strB8 = navigator10 != null ? navigator10.Value.Trim() : (string) null;
+            IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, strB8 != null ? strB8.Length : 1);
+            object obj = strB8 == null ? (object) DBNull.Value : (object) strB8;
+            dataParameter.Value = obj;
+            command.ExecuteNonQuery();
+            command.Parameters.Clear();
+            command.CommandText = "SELECT @@IDENTITY";
+            anObject = command.ExecuteScalar();
+          }
+          // Holds either the found site id or the new identity.
+          int int32 = Convert.ToInt32(anObject);
+          if (isNew)
+          {
+            command.Parameters.Clear();
+            command.CommandText = "INSERT INTO [SYS_CUSTOMER_SITE] (CUSTOMER_ID, SITE_ID) VALUES (@CUSTOMER, @SITE)";
+            command.AddParameter("@CUSTOMER", DbType.Int32).Value = (object) customerId;
+            command.AddParameter("@SITE", DbType.Int32).Value = (object) int32;
+            command.ExecuteNonQuery();
+            XPathNodeIterator xpathNodeIterator = navigator1.Select("person");
+            while (xpathNodeIterator.MoveNext())
+            {
+              anObject = this.ImportPerson(command, xpathNodeIterator.Current.Value);
+              if (anObject != null)
+              {
+                command.Parameters.Clear();
+                command.CommandText = "INSERT INTO [SYS_SITE_CONTACT_PERSON] (SITE_ID, CONTACT_PERSON_ID) VALUES (@SITE, @PERSON)";
+                command.AddParameter("@SITE", DbType.Int32).Value = (object) int32;
+                command.AddParameter("@PERSON", DbType.Int32).Value = anObject;
+                command.ExecuteNonQuery();
+              }
+            }
+          }
+          // Runs for both new and reused sites; linking the same device twice depends on the
+          // table's own constraints.
+          command.Parameters.Clear();
+          command.CommandText = "INSERT INTO [SYS_SITE_PANEL] (SITE_ID, PANEL_ID) VALUES (@SITE, @DEVICE)";
+          command.AddParameter("@SITE", DbType.Int32).Value = (object) int32;
+          command.AddParameter("@DEVICE", DbType.Int32).Value = (object) this.deviceIdentifier;
+          command.ExecuteNonQuery();
+        }
+      }
+    }
+
+    /// <summary>
+    /// Runs on the caller's command and so clears its parameters. Returns the id of a contact
+    /// person with the same trimmed name, or inserts one. Returns null when no person element has
+    /// this id or its name is blank.
+    /// </summary>
+    private int? ImportPerson(IDbCommand command, string personId)
+    {
+      // The id is placed inside the XPath between single quotes, so an id that contains a quote
+      // makes an invalid expression and throws.
+      XPathNavigator navigator1 = this.document.CreateNavigator().SelectSingleNode(string.Format("/device/person[@id='{0}']", (object) personId));
+      if (navigator1 == null)
+        return new int?();
+      XPathNavigator navigator2 = navigator1.SelectSingleNode("name");
+      string strB = navigator2 != null ? navigator2.Value.Trim() : (string) null;
+      if (string.IsNullOrEmpty(strB))
+        return new int?();
+      command.Parameters.Clear();
+      command.CommandText = "SELECT TOP (1) ID FROM [SYS_CONTACT_PERSON] WHERE NAME=@NAME";
+      command.AddParameter("@NAME", DbType.String, 50).Value = (object) strB;
+      object obj = command.ExecuteScalar();
+      if (obj != null && obj != DBNull.Value)
+      {
+        this.log.Add(new LogEvent(15270912, this.log.DefaultComponent, UdLogSeverity.Information, string.Format("Person '{0}' exists as #{1}", (object) strB, obj)));
+        return new int?((int) obj);
+      }
+      command.Parameters.Clear();
+      command.CommandText = "INSERT INTO [SYS_CONTACT_PERSON] (NAME, PHONE, MOBILE, FAX, EMAIL, NOTES, CALLING_PRIORITY) VALUES (@NAME, @PHONE, @MOBILE, @FAX, @EMAIL, @NOTES, @CALLING_PRIORITY)";
+      command.AddParameter("@NAME", DbType.String, 50).Value = (object) strB;
+      XPathNavigator navigator3 = navigator1.SelectSingleNode("phone");
+      string strB1 = navigator3 != null ? navigator3.Value.Trim() : (string) null;
+      command.AddParameter("@PHONE", DbType.String, 50).Value = strB1 == null ? (object) DBNull.Value : (object) strB1;
+      XPathNavigator navigator4 = navigator1.SelectSingleNode("mobile");
+      string strB2 = navigator4 != null ? navigator4.Value.Trim() : (string) null;
+      command.AddParameter("@MOBILE", DbType.String, 50).Value = strB2 == null ? (object) DBNull.Value : (object) strB2;
+      XPathNavigator navigator5 = navigator1.SelectSingleNode("fax");
+      string strB3 = navigator5 != null ? navigator5.Value.Trim() : (string) null;
+      command.AddParameter("@FAX", DbType.String, 50).Value = strB3 == null ? (object) DBNull.Value : (object) strB3;
+      // Persons use an "email" element, while customers and sites use "e-mail".
+      XPathNavigator navigator6 = navigator1.SelectSingleNode("email");
+      string strB4 = navigator6 != null ? navigator6.Value.Trim() : (string) null;
+      command.AddParameter("@EMAIL", DbType.String, 50).Value = strB4 == null ? (object) DBNull.Value : (object) strB4;
+      XPathNavigator navigator7 = navigator1.SelectSingleNode("notes");
+      string strB5 = navigator7 != null ? navigator7.Value.Trim() : (string) null;
+      IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, strB5 != null ? strB5.Length : 1);
+      object obj1 = strB5 == null ? (object) DBNull.Value : (object) strB5;
+      dataParameter.Value = obj1;
+      // The calling priority of an imported person is always NULL.
+      command.AddParameter("@CALLING_PRIORITY", DbType.Int32).Value = (object) DBNull.Value;
+      command.ExecuteNonQuery();
+      command.Parameters.Clear();
+      command.CommandText = "SELECT @@IDENTITY";
+      obj = command.ExecuteScalar();
+      return new int?(Convert.ToInt32(obj));
+    }
+  }
+}

@@ -1,0 +1,7 @@
+internal interface IReleasable
+{
+    /// <summary>
+    /// Frees whatever the implementer holds once finished.
+    /// </summary>
+    void Dispose();
+}

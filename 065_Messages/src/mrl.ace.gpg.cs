@@ -1,0 +1,35 @@
+using System;
+
+using Ace;
+
+internal sealed class SectionHeader {
+	internal readonly int Format;
+	internal readonly FieldDescriptor Range;
+	internal readonly int Minimum;
+	internal readonly int Maximum;
+	internal readonly int Stride;
+	internal readonly int Padding;
+
+	private readonly int flags;
+
+	/// <summary>
+	/// The fields are read in a fixed order that must match the stored layout.
+	/// </summary>
+	internal SectionHeader(BufferReader library) {
+		Format = library.abt();
+
+		flags = library.abt();
+		Range = FieldDescriptor.uw(library.abt());
+		Minimum = library.abt();
+		Maximum = library.abt();
+		Stride = library.abt();
+		Padding = library.abt();
+	}
+
+	/// <summary>
+	/// Bit 0 of the flags marks the value as signed.
+	/// </summary>
+	internal bool IsSigned() {
+		return ((flags & 1) != 0);
+	}
+}

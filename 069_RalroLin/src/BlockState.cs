@@ -1,0 +1,10 @@
+internal sealed class BlockState
+{
+	private EndpointPair endpoints;
+
+	private int blockIndex;
+
+	private int blockOffset;
+
+	private int blockLength;
+}

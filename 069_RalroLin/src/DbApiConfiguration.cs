@@ -1,0 +1,11 @@
+using System.Configuration;
+using RalroLin.Api;
+
+internal sealed class DbApiConfiguration : IDbApiConfiguration
+{
+    /// <summary>
+    /// Yields null when the "AppSection" section is missing or is not a connection-strings section.
+    /// </summary>
+    ConnectionStringsSection IDbApiConfiguration.ConnectionStrings => 
+        (ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).GetSection("AppSection") as ConnectionStringsSection);
+}

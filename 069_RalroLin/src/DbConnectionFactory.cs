@@ -1,0 +1,29 @@
+using System.Data;
+using UdPluginApi.Framework;
+
+internal sealed class DbConnectionFactory : ConnectionFactory, IUdDbConnectionFactory
+{
+	private readonly IDatabaseProviderInitializer initializer;
+
+	private readonly string connectionString;
+
+	private DbConnectionFactory(IDatabaseProviderInitializer initializer, string connectionString)
+	{
+		this.initializer = initializer;
+		this.connectionString = connectionString;
+	}
+
+	private DbConnectionFactory(IDatabaseProviderInitializer initializer)
+	{
+		this.initializer = initializer;
+	}
+
+	/// <summary>
+	/// An explicitly supplied connection string wins; otherwise the initializer's string is read on
+	/// every call.
+	/// </summary>
+	IDbConnection IUdDbConnectionFactory.CreateConnection()
+	{
+		return initializer.__n8495c057e02610bcac509f74().GetDbConnection(connectionString ?? initializer.GetConnectionString());
+	}
+}

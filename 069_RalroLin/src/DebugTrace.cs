@@ -1,0 +1,12 @@
+using System.Diagnostics;
+
+internal sealed class DebugTrace {
+	public DebugTrace()
+	{
+	}
+
+	[Conditional("DEBUG")]
+	public static void Trace(string message)
+	{
+	}
+}

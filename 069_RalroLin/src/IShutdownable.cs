@@ -1,0 +1,7 @@
+internal interface IShutdownable
+{
+    /// <summary>
+    /// Stops the component.
+    /// </summary>
+    void Shutdown();
+}

@@ -1,0 +1,7 @@
+internal interface IStateProvider
+{
+    /// <summary>
+    /// Returns the current state.
+    /// </summary>
+    IStateMachine GetState();
+}

@@ -1,0 +1,10 @@
+namespace RalroLin.Api
+{
+    public interface IActivityLogger
+    {
+        /// <summary>
+        /// Records a single activity event.
+        /// </summary>
+        void StoreEvent(ActivityEvent @event);
+    }
+}

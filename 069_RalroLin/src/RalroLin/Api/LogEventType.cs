@@ -1,0 +1,23 @@
+namespace RalroLin.Api
+{
+    /// <summary>
+    /// This enumeration defines the application log events.
+    /// </summary>
+    public enum LogEventType
+    {
+        /// <summary>
+        /// Service event.
+        /// </summary>
+        Service,
+
+        /// <summary>
+        /// Client event.
+        /// </summary>
+        Client,
+
+        /// <summary>
+        /// Scheduler event.
+        /// </summary>
+        Scheduler
+    }
+}

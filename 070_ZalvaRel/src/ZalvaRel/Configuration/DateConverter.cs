@@ -1,0 +1,66 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+
+namespace ZalvaRel.Configuration
+{
+    /// <summary>
+    /// Accepts only date values whose time of day is exactly midnight.
+    /// </summary>
+    public class DateConverter : StringConverterValidate
+    {
+        public DateConverter()
+            : base(StringValueMode.TrimHtmlWhitespace, StringValueEmptiness.Both)
+        {
+        }
+
+        public override bool Validate(PropBag propertyBag, string value)
+        {
+            DateTime dt;
+
+            // AssumeUniversal treats input with no zone as UTC, and the result is converted to
+            // local time, so a midnight input can gain a time of day and be rejected.
+            if (false == DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces | DateTimeStyles.AssumeUniversal, out dt))
+                return false;
+
+            if (0 != dt.TimeOfDay.Ticks)
+                return false;
+
+            return true;
+        }
+
+        public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+        {
+            if (destinationType == typeof(string))
+            {
+                DateTime date;
+                // Anything that is not a DateTime, null included, is shown as an empty string.
+                if (value is DateTime)
+                    date = (DateTime)value;
+                else
+                    return string.Empty;
+
+                return date.ToShortDateString();
+            }
+            else
+            {
+                return base.ConvertTo(value, destinationType);
+            }
+        }
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            var str = value as string;
+            if (null != str)
+            {
+                // An empty string becomes the current date and time, not an error; other text that
+                // does not parse makes Parse throw.
+                return string.Empty != str ? DateTime.Parse(str) : DateTime.Now;
+            }
+            else
+            {
+                return base.ConvertFrom(context, culture, value);
+            }
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+
+namespace ZalvaRel.Configuration
+{
+	/// <summary>
+	/// Slider drop-down that shows the clear button.
+	/// </summary>
+	public class TrackBarEditorClear : TrackBarEditorBase
+	{
+		public TrackBarEditorClear(object value, object min, object max, object defaultValue, System.ComponentModel.StringConverter typeConverter, IWindowsFormsEditorService fes) : base(value, min, max, defaultValue, typeConverter, fes, true)
+		{
+		}
+	}
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
+using Too;
+using UdPluginApi.Utilities;
+
+namespace ZalvaRel.Configuration
+{
+	/// <summary>
+	/// Builds enum types from configuration streams into a dynamic assembly, shared by all
+	/// instances with the same inputs.
+	/// </summary>
+	public class TypeMaker
+	{
+		private static readonly IDictionary<Guid,Assembly> assemblyCache = new Dictionary<Guid,Assembly>();
+
+		private readonly Assembly assembly;
+
+		public TypeMaker
+		(
+			IUdFailureLog failureLog,
+			XmlLocationParser locationParser,
+			ILoaderContext loaderContext,
+			GetTextDelegate getTextFunParam,
+			string nameSpace,
+			params Stream[] dataStreams
+		)
+		{
+			var typeDeclarationList = new List<XmlConfigLoader>(dataStreams.Length);
+			// The parser guid and context hash come first, then one hash per stream, so stream
+			// order changes the key.
+			var hashes = new List<Guid>(dataStreams.Length + 1);
+			hashes.Add(locationParser.GetGuid());
+			hashes.Add(loaderContext.GetGuidHash());
+			foreach (var stream in dataStreams)
+			{
+				var configLoader = new XmlConfigLoader(failureLog, stream, loaderContext, locationParser, getTextFunParam, nameSpace);
+				typeDeclarationList.Add(configLoader);
+				hashes.Add(configLoader.Hash());
+			}
+			var aggregateHash = UdHash.CalculateAggregateHash(hashes.ToArray());
+			// The cache is static and shared by threads; lookup and build happen under one lock so
+			// the same inputs are never built twice.
+			lock(assemblyCache)
+			{
+				if (assemblyCache.TryGetValue(aggregateHash,out assembly)) return;
+
+				var pluginAssemblyName = new AssemblyName(StringTable.mp(-649234479));
+				var aggregateAssembly = AppDomain.CurrentDomain.DefineDynamicAssembly(pluginAssemblyName, AssemblyBuilderAccess.Run);
+				var udBuilderModule = aggregateAssembly.DefineDynamicModule(StringTable.mp(-649234458));
+				foreach (var parser in typeDeclarationList)
+				{
+					string typeName;
+					string[] values;
+					int[] codes;
+					while (parser.TryGetEntries(out typeName, out values, out codes))
+					{
+						// The first definition of a type name wins; later duplicates are skipped.
+						if (udBuilderModule.GetType(typeName) != null) continue;
+						if (values == null || codes == null) continue;
+						// Entries with more names than codes are skipped; extra codes are ignored.
+						if (values.Length > codes.Length) continue;
+						var enumBuilder = udBuilderModule.DefineEnum(typeName, TypeAttributes.Public, typeof (int));
+						for (int i = 0; i < values.Length; i++)
+						{
+							// A literal comma is swapped for a look-alike character so enum text
+							// with commas is not split as a flags list.
+							var propValueName = values[i].Replace(',', '‚');
+							enumBuilder.DefineLiteral(propValueName, codes[i]);
+						}
+						enumBuilder.CreateType();
+					}
+				}
+				assemblyCache.Add(aggregateHash,aggregateAssembly);
+				assembly = aggregateAssembly;
+			}
+		}
+
+
+		public Type GetDefType(string sTypeName)
+		{
+			// An empty name gives null; a null name throws.
+			return sTypeName.Length <= 0
+			       	? null
+			       	: assembly.GetType(sTypeName);
+		}
+	}
+}

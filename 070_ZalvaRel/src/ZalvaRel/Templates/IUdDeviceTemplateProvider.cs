@@ -1,0 +1,58 @@
+using System;
+using System.Data;
+using System.IO;
+
+namespace ZalvaRel.Templates
+{
+
+  /// <summary>
+  /// Applies special behavior to the device data template system.
+  /// </summary>
+  [Flags]
+  public enum UdDeviceTemplateOptions
+  {
+    /// <summary>
+    /// Specifies that no special device data template operations are requested.
+    /// </summary>
+    None = 0,
+    /// <summary>
+    /// Specifies that the device template system must not include any sesnsitive data when
+    /// exporting device data to distant template instances.
+    /// </summary>
+    DisableExportSensitiveData = 1
+  }
+
+  /// <summary>
+  /// Supplies the template version check, the transform streams and the resource text for device
+  /// data templates.
+  /// </summary>
+  public interface IUdDeviceTemplateProvider
+  {
+    /// <summary>
+    /// Checks that the stored template version fits the given family and version.
+    /// </summary>
+    void CheckTemplateVersion(IDbConnection databaseConnection, string family, string templateVersion);
+
+    /// <summary>
+    /// Each Load method returns a new stream, and the caller owns it and must dispose it.
+    /// </summary>
+    Stream LoadTemplateProgram();
+
+    Stream LoadTemplateToReportTranslator();
+
+    Stream LoadTemplateToDeltaReportTranslator();
+
+    Stream LoadHtmlTranslator();
+
+    /// <summary>
+    /// Replaces format markers in the format string by its desription based on the specified deviced description. 
+    /// </summary>
+    string TranslateValue(string format, string value);
+
+    /// <summary>
+    /// Looks up localized text by its identifier.
+    /// </summary>
+    string GetResourceString(string identifier);
+
+  }
+}
