@@ -6,6 +6,8 @@ namespace UdPluginApi
     public enum UdCommunicationType
     {
         None,
-        NAce
+        NAce,
+        Direct,
+        Probe
     }
 }

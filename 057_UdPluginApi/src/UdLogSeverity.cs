@@ -8,6 +8,7 @@ namespace UdPluginApi
         None,
         Info,
         Warning,
-        Error
+        Error,
+        Debug
     }
 }

@@ -30,6 +30,26 @@ namespace UdPluginApi.Data
         createOperator = 402,
         deleteOperator = 403,
 
-        activityCleanup = 501
+        activityCleanup = 501,
+
+        BreaksetCreate = 601,
+        BreaksetEdit,
+        BreaksetDelete,
+        BreaksetView,
+        TestsetCreate,
+        TestsetEdit,
+        TestsetDelete,
+        TestsetView,
+        ProbeEdit,
+        ProbeDelete,
+        ProbeView,
+        CustomerCreate,
+        CustomerEdit,
+        CustomerDelete,
+        CustomerView,
+        AimplanEdit,
+        AimplanDelete,
+        AimplanView,
+        ActivityView
     }
 }

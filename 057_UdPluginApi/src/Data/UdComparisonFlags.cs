@@ -10,6 +10,7 @@ namespace UdPluginApi.Data
     {
         None = 0,
         ShowAll = 1,
-        ShowNothing = 2
+        ShowNothing = 2,
+        AlterProcedureAsBlock = 4
     }
 }

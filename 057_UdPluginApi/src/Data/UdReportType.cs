@@ -7,6 +7,7 @@ namespace UdPluginApi.Data
     {
         None,
         XML,
-        HTML
+        HTML,
+        HtmlCompareReport
     }
 }

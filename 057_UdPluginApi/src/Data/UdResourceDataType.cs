@@ -6,6 +6,7 @@ namespace UdPluginApi.Data
     public enum UdResourceDataType
     {
         None,
-        CommandIcon
+        CommandIcon,
+        Image
     }
 }

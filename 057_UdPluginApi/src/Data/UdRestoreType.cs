@@ -8,6 +8,10 @@ namespace UdPluginApi.Data
         Initial,
         Interim,
         Final,
-        Standard
+        Standard,
+        ArchiveAndData,
+        Before,
+        Automatic,
+        Temporary
     }
 }
