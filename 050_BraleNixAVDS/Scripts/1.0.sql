@@ -1,0 +1,371 @@
+-- BraleNixAVDSSetup database, first version: the tables the BraleNixAVDS (010-016) plug-in SQL uses, with the columns it names.
+-- Every statement ends with a semicolon: the installer runs the script statement by statement.
+
+CREATE TABLE [BRALENIX_DEVICES] (
+    [DEVICE_IDENTIFIER] [nvarchar](255) NULL,
+    [CUSTOM_STRING] [nvarchar](255) NULL
+);
+
+CREATE TABLE [BRALENIX_PANELS] (
+    [MODEL] [nvarchar](255) NULL,
+    [NSERIE] [nvarchar](255) NULL,
+    [IDIOMA] [nvarchar](255) NULL,
+    [PANELVERSION] [nvarchar](255) NULL,
+    [DEVICE_IDENTIFIER] [nvarchar](255) NULL
+);
+
+CREATE TABLE [Device] (
+    [ParentId] [int] NULL,
+    [Id] [int] NULL,
+    [unit_firmware_version] [nvarchar](255) NULL,
+    [AttachedID] [int] NULL,
+    [USR_NO] [int] NULL,
+    [InUSR_NO] [int] NULL,
+    [PANEL_NO] [int] NULL,
+    [PRPH_No] [int] NULL,
+    [SER_No] [int] NULL
+);
+
+CREATE TABLE [Module] (
+    [Id] [int] NULL,
+    [Parent] [nvarchar](255) NULL
+);
+
+CREATE TABLE [CenturionBoard] (
+    [mac_address] [nvarchar](255) NULL,
+    [Id] [int] NULL
+);
+
+CREATE TABLE [och_ldap] (
+    [id] [int] NULL,
+    [subscriber_id] [int] NULL,
+    [obj_type_idx] [int] NULL
+);
+
+CREATE TABLE [TB_AlarmsPriority] (
+    [IdSpecialDay] [nvarchar](255) NULL,
+    [TotEvtPriority] [nvarchar](255) NULL,
+    [IdPriority] [nvarchar](255) NULL
+);
+
+CREATE TABLE [TB_CALENDAR] (
+    [DayMonth] [nvarchar](255) NULL,
+    [IsRecurring] [int] NULL,
+    [IdCalendar] [nvarchar](255) NULL,
+    [DayWeek] [nvarchar](255) NULL,
+    [IdSpecialDay] [nvarchar](255) NULL
+);
+
+CREATE TABLE [ChannelEventType] (
+    [DeviceId] [int] NULL
+);
+
+CREATE TABLE [LogKind] (
+    [Id] [int] NULL,
+    [EventType] [int] NULL,
+    [Range] [nvarchar](255) NULL
+);
+
+CREATE TABLE [PANEL_TYPE] (
+    [PANEL_TYPE_ID] [int] NULL
+);
+
+CREATE TABLE [PANEL] (
+    [PANEL_TYPE_ID] [int] NULL,
+    [PANEL_ID] [int] NULL
+);
+
+CREATE TABLE [MAX_ALARM_ZONE] (
+    [ALARM_ZONE_NUM] [int] NULL,
+    [PANEL_ID] [int] NULL
+);
+
+CREATE TABLE [MAX_I] (
+    [MAX_SIDE] [nvarchar](255) NULL
+);
+
+CREATE TABLE [active_days] (
+    [subscr_idx] [int] NULL,
+    [num] [int] NULL,
+    [obj_type_idx] [int] NULL
+);
+
+CREATE TABLE [day_spans] (
+    [id] [int] NULL,
+    [ordinal] [nvarchar](255) NULL,
+    [subscr_idx] [int] NULL
+);
+
+CREATE TABLE [subscribers] (
+    [first_name] [nvarchar](255) NULL,
+    [last_name] [nvarchar](255) NULL,
+    [subscriber_index] [int] NULL
+);
+
+CREATE TABLE [HDWR_UIDEVICE] (
+    [CODE] [nvarchar](255) NULL,
+    [PORT] [int] NULL,
+    [UNIT] [nvarchar](255) NULL,
+    [PANEL_ID] [int] NULL,
+    [ID] [int] NULL,
+    [TYPE] [int] NULL
+);
+
+CREATE TABLE [ElectricalEquipment] (
+    [AttachedID] [int] NULL
+);
+
+CREATE TABLE [LIFT_DECLARATION] (
+    [number_of_cars] [nvarchar](255) NULL,
+    [local] [nvarchar](255) NULL
+);
+
+CREATE TABLE [HW_LIFT_DECLARATION] (
+    [car_num] [int] NULL,
+    [door_num] [int] NULL,
+    [local] [nvarchar](255) NULL
+);
+
+CREATE TABLE [VDS_DEV_CONFIG] (
+    [Id] [int] NULL,
+    [Type] [int] NULL,
+    [llinked_board] [nvarchar](255) NULL,
+    [llinked_device] [nvarchar](255) NULL,
+    [logical_id] [int] NULL
+);
+
+CREATE TABLE [TB_FUNCTIONSCHEDULER] (
+    [RSchedulerColor] [nvarchar](255) NULL,
+    [FunctionDisplay] [nvarchar](255) NULL,
+    [RSchedulerStateId] [int] NULL
+);
+
+CREATE TABLE [OutputUser] (
+    [OutUSR_NO] [int] NULL,
+    [PANEL_NO] [int] NULL
+);
+
+CREATE TABLE [InputUser] (
+    [PD_NO] [int] NULL,
+    [InUSR_NO] [int] NULL,
+    [PANEL_NO] [int] NULL
+);
+
+CREATE TABLE [Person] (
+    [ID] [int] NULL,
+    [PD_Name] [nvarchar](255) NULL
+);
+
+CREATE TABLE [EVTETIX_CONFIGURATION] (
+    [PanelID] [int] NULL,
+    [ID_SchedUser] [int] NULL
+);
+
+CREATE TABLE [IOBSRVD_DEVICE] (
+    [IOB_DEVICEIndex] [int] NULL,
+    [IOB_BoardAddress] [nvarchar](255) NULL,
+    [IOB_Inputs] [nvarchar](255) NULL
+);
+
+CREATE TABLE [GDPREGUSR_LOCAL] (
+    [GDPNLCL_GDPNLocal] [nvarchar](255) NULL,
+    [GDPNLCL_PanelID] [int] NULL
+);
+
+CREATE TABLE [ALRMGRPCUSR_DEVICE] (
+    [ALGCUSR_ALGCIDIndex] [int] NULL,
+    [ALGCUSR_PanelID] [int] NULL,
+    [ALGCUSR_ALRMIndex] [int] NULL
+);
+
+CREATE TABLE [LCDACTDISALRMUSR_DEVICE] (
+    [LCDACTDISALUSR_PanelID] [int] NULL,
+    [LCDACTDISALUSR_ALRMIndex] [int] NULL
+);
+
+CREATE TABLE [ACCGRPSCH_DEVICE] (
+    [ACCGSC_PanelID] [int] NULL,
+    [ACCGSC_ACCGSCHIndex] [int] NULL
+);
+
+CREATE TABLE [COMUSER_USER_USERGROUP] (
+    [ID_USERGROUP] [int] NULL,
+    [ID_COMUSER_PRIVILEGE] [int] NULL
+);
+
+CREATE TABLE [COMUSER_PRIVILEGE] (
+    [ID_COMUSER_PRIVILEGE] [int] NULL,
+    [ID_DEVICE] [int] NULL,
+    [PRIVILEGEINDEX] [int] NULL
+);
+
+CREATE TABLE [COMUSER_PRIVILEGE_DOORGROUP] (
+    [ID_GROUP] [int] NULL,
+    [ID_COMUSER_PRIVILEGE] [int] NULL
+);
+
+CREATE TABLE [PRIV_PRIVILEGE] (
+    [ID_LEVEL] [int] NULL,
+    [DEVICE_DATABASE_ID] [int] NULL,
+    [ID_INDEX] [int] NULL
+);
+
+CREATE TABLE [USR_DOORGROUP] (
+    [DEVICE_DATABASE_ID] [int] NULL,
+    [USR_PIN] [nvarchar](255) NULL,
+    [GRUSR_DRS_ID] [int] NULL
+);
+
+CREATE TABLE [ALL_PRIVILEGES] (
+    [USERNAME] [nvarchar](255) NULL,
+    [USER_ID] [int] NULL,
+    [TABLE_ID] [int] NULL,
+    [CSE_USERNAME] [nvarchar](255) NULL
+);
+
+CREATE TABLE [COMUSER_USER] (
+    [ID_READER1] [int] NULL,
+    [ID_READER2] [int] NULL,
+    [PASSWORD] [nvarchar](255) NULL,
+    [IDENTIFICATION] [nvarchar](255) NULL,
+    [NAME] [nvarchar](255) NULL,
+    [SURNAME] [nvarchar](255) NULL,
+    [SURNAME2] [nvarchar](255) NULL,
+    [DOCUMENT] [nvarchar](255) NULL,
+    [NATIONI] [nvarchar](255) NULL,
+    [NATION] [nvarchar](255) NULL,
+    [BIRTHDAY] [datetime] NULL,
+    [BEGIN_DATE] [datetime] NULL,
+    [END_DATE] [datetime] NULL,
+    [RESTRIC_END_DATE] [datetime] NULL,
+    [BIRTHPLACE] [nvarchar](255) NULL,
+    [SEX] [nvarchar](255) NULL,
+    [ADDRESS] [nvarchar](255) NULL,
+    [NOTES] [nvarchar](255) NULL,
+    [PIN_CODE] [nvarchar](255) NULL,
+    [SECTORS] [nvarchar](255) NULL,
+    [ALLOW_THIRD_PARTY] [nvarchar](255) NULL,
+    [EXECUTE_ACTION_1] [nvarchar](255) NULL,
+    [EXECUTE_ACTION_2] [nvarchar](255) NULL,
+    [MAX_GRANTED_ACCESS] [nvarchar](255) NULL,
+    [USER_OPTIONS] [nvarchar](255) NULL,
+    [ID_DEVICE] [int] NULL,
+    [USERINDEX] [int] NULL
+);
+
+CREATE TABLE [USR_USERGROUP] (
+    [DEVICE_DATABASE_ID] [int] NULL,
+    [GRUSR_USR_ID] [int] NULL,
+    [USR_PIN] [nvarchar](255) NULL
+);
+
+CREATE TABLE [dbo].[tb_zone_list] (
+    [id_panel] [int] NULL,
+    [name] [nvarchar](255) NULL,
+    [src_detector_pnl_id] [int] NULL,
+    [type] [int] NULL
+);
+
+CREATE TABLE [dbo].[tb_cc_module] (
+    [id_panel] [int] NULL,
+    [name] [nvarchar](255) NULL,
+    [src_slot_panel_list] [nvarchar](255) NULL
+);
+
+CREATE TABLE [dbo].[tb_slot_panel_list] (
+    [id_panel] [int] NULL,
+    [name] [nvarchar](255) NULL,
+    [dst_panel_pnl_id] [int] NULL,
+    [type] [int] NULL
+);
+
+CREATE TABLE [gk_evts] (
+    [evt_id] [int] NULL,
+    [evt_date] [datetime] NULL,
+    [evt_rid] [int] NULL
+);
+
+CREATE TABLE [Spare] (
+    [aIsActive] [int] NULL,
+    [aIsActiveOut] [nvarchar](255) NULL,
+    [PanelId] [int] NULL,
+    [nId] [int] NULL,
+    [aDevice] [nvarchar](255) NULL,
+    [nDiscrete] [int] NULL,
+    [bActiveOut] [int] NULL,
+    [bActive] [int] NULL,
+    [nBkgKeyP] [int] NULL,
+    [nKeyPconfig] [int] NULL,
+    [nIndication] [int] NULL,
+    [nBlink] [int] NULL
+);
+
+CREATE TABLE [PanelData] (
+    [bIs8Devices] [int] NULL,
+    [aUnknownTrainLockDirections] [nvarchar](255) NULL,
+    [aUnknownTrackNumbers] [nvarchar](255) NULL,
+    [aUnknownTrainLocks] [nvarchar](255) NULL,
+    [bIsReverseUnknownTrainControl] [int] NULL,
+    [PanelId] [int] NULL
+);
+
+CREATE TABLE [TrackTrainIndicator] (
+    [PanelId] [int] NULL,
+    [nId] [int] NULL,
+    [aDevice] [nvarchar](255) NULL,
+    [nDiscrete] [int] NULL,
+    [nBlink] [int] NULL,
+    [nTrainIndication] [int] NULL
+);
+
+CREATE TABLE [DuplexConnection] (
+    [RemoteId] [int] NULL,
+    [ProtocolVersion] [nvarchar](255) NULL,
+    [RelVersion] [nvarchar](255) NULL,
+    [SoftVersion] [nvarchar](255) NULL,
+    [Os] [nvarchar](255) NULL,
+    [Version] [nvarchar](255) NULL,
+    [SerialNo] [nvarchar](255) NULL,
+    [Barcode] [nvarchar](255) NULL,
+    [MAC] [nvarchar](255) NULL,
+    [SetupAllowed] [nvarchar](255) NULL,
+    [ReportRequestRecently] [nvarchar](255) NULL,
+    [SetupRequestRecently] [nvarchar](255) NULL,
+    [EventMonitorRecently] [nvarchar](255) NULL,
+    [PedningUpdateStatus] [nvarchar](255) NULL,
+    [PanelId] [int] NULL
+);
+
+CREATE TABLE [EncryptionKey_VW] (
+    [Aes] [nvarchar](255) NULL,
+    [Prng] [nvarchar](255) NULL,
+    [Transport] [int] NULL,
+    [PanelId] [int] NULL
+);
+
+CREATE TABLE [app_data] (
+    [manageCode] [nvarchar](255) NULL,
+    [manager] [nvarchar](255) NULL,
+    [deviceID] [int] NULL,
+    [pinLength] [nvarchar](255) NULL,
+    [accessID] [int] NULL
+);
+
+CREATE TABLE [dbo].[Items] (
+    [Caption] [nvarchar](255) NULL,
+    [Model] [nvarchar](255) NULL,
+    [ItemID] [int] NULL
+);
+
+CREATE TABLE [dbo].[DeviceData] (
+    [SerialNbr] [nvarchar](255) NULL,
+    [LanguageMask] [nvarchar](255) NULL,
+    [ItemID] [int] NULL
+);
+
+CREATE TABLE [dbo].[VersionInfo] (
+    [Version] [nvarchar](255) NULL,
+    [FlexibleFlag] [int] NULL,
+    [ItemID] [int] NULL
+);
+

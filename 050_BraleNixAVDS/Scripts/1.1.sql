@@ -1,0 +1,1 @@
+-- BraleNixAVDSSetup database 1.1: no schema change of its own is known.

@@ -1,0 +1,1 @@
+-- BraleNixAVDSSetup database 3.0: no schema change of its own is known.

@@ -1,0 +1,1 @@
+-- BraleNixAVDSSetup database 4.21: no schema change of its own is known.

@@ -1,0 +1,1 @@
+-- BraleNixAVDSSetup database 4.21_2: no schema change of its own is known.

@@ -1,0 +1,1 @@
+-- BraleNixAVDSSetup database 4.24: no schema change of its own is known.

@@ -1,0 +1,153 @@
+-- BraleNixASetup database, first version: the tables the BraleNix (003-009) plug-in SQL uses, with the columns it names.
+-- Every statement ends with a semicolon: the installer runs the script statement by statement.
+
+CREATE TABLE [TC$ACCESS_CONTROLLERS_USERS] (
+    [ACCESS_CONTROLLER_ID] [int] NULL,
+    [CARD_DATA] [nvarchar](255) NULL,
+    [USER_ID] [int] NULL
+);
+
+CREATE TABLE [TC$USERS_INFORMATION] (
+    [ACCESS_CONTROLLER_ID] [int] NULL,
+    [USER_INFORMATION_TYPE] [int] NULL,
+    [USER_ID] [int] NULL
+);
+
+CREATE TABLE [RstDataCollector] (
+    [RdcId] [int] NULL,
+    [DgpOnPanelIndex] [int] NULL,
+    [RdcSpecialConfig] [nvarchar](255) NULL,
+    [DgpId] [int] NULL
+);
+
+CREATE TABLE [UoIdAccDevice] (
+    [OprAccIdx] [int] NULL,
+    [UDOId] [int] NULL,
+    [DGPOnPanelIndex] [int] NULL
+);
+
+CREATE TABLE [PROJECTS_DEVICES] (
+    [Address] [nvarchar](255) NULL,
+    [No] [int] NULL,
+    [AIRFlow] [nvarchar](255) NULL,
+    [ProjectId] [int] NULL,
+    [ProjectDeviceId] [int] NULL,
+    [DeviceIndex] [int] NULL,
+    [ObjectValue] [nvarchar](255) NULL,
+    [DeviceId] [int] NULL
+);
+
+CREATE TABLE [panel_types] (
+    [sensor_id_n] [nvarchar](255) NULL
+);
+
+CREATE TABLE [devices] (
+    [n] [nvarchar](255) NULL,
+    [panel_panel] [nvarchar](255) NULL
+);
+
+CREATE TABLE [atsobj] (
+    [Address] [nvarchar](255) NULL,
+    [Location] [nvarchar](255) NULL,
+    [ID] [int] NULL
+);
+
+CREATE TABLE [atsindividualtype] (
+    [SubId] [int] NULL,
+    [Name] [nvarchar](255) NULL,
+    [Type] [int] NULL
+);
+
+CREATE TABLE [atsconfig] (
+    [Name] [nvarchar](255) NULL,
+    [Pd1] [nvarchar](255) NULL,
+    [Pd2] [nvarchar](255) NULL,
+    [Pdt1] [nvarchar](255) NULL,
+    [Pdt2] [nvarchar](255) NULL,
+    [Pdt3] [nvarchar](255) NULL,
+    [Pdt4] [nvarchar](255) NULL,
+    [Tgt] [nvarchar](255) NULL,
+    [Tgt1] [nvarchar](255) NULL,
+    [Tgt2] [nvarchar](255) NULL,
+    [Tgt3] [nvarchar](255) NULL,
+    [Tgt4] [nvarchar](255) NULL,
+    [Tid] [int] NULL,
+    [Tid1] [nvarchar](255) NULL,
+    [Tlun] [nvarchar](255) NULL,
+    [Tlun1] [nvarchar](255) NULL,
+    [Tlun2] [nvarchar](255) NULL,
+    [trg] [nvarchar](255) NULL,
+    [Pti1] [nvarchar](255) NULL,
+    [Pti2] [nvarchar](255) NULL,
+    [Pti3] [nvarchar](255) NULL,
+    [Sid] [int] NULL,
+    [Letter] [nvarchar](255) NULL,
+    [Lun] [nvarchar](255) NULL,
+    [stid] [int] NULL,
+    [iuid] [int] NULL,
+    [iuid_lun] [nvarchar](255) NULL,
+    [enable_ins] [nvarchar](255) NULL,
+    [atsobj] [nvarchar](255) NULL
+);
+
+CREATE TABLE [DEF_CON] (
+    [ID] [int] NULL,
+    [PANEL_ID] [int] NULL,
+    [DEVICE_NO] [int] NULL,
+    [DEF_NAME] [nvarchar](255) NULL,
+    [REMARK] [nvarchar](255) NULL,
+    [LONGITUDE] [nvarchar](255) NULL,
+    [LATITUDE] [nvarchar](255) NULL,
+    [ALT] [nvarchar](255) NULL,
+    [SOURCE] [nvarchar](255) NULL,
+    [SOURCE_NO] [int] NULL,
+    [SOURCE1] [nvarchar](255) NULL,
+    [SOURCE2] [nvarchar](255) NULL,
+    [SOURCE3] [nvarchar](255) NULL,
+    [SOURCE4] [nvarchar](255) NULL,
+    [ROOM] [nvarchar](255) NULL,
+    [AREA] [nvarchar](255) NULL,
+    [ADDRESS] [nvarchar](255) NULL,
+    [RESIDENT] [nvarchar](255) NULL,
+    [AREA_NO] [int] NULL,
+    [TEL] [nvarchar](255) NULL,
+    [CERT_NO] [int] NULL,
+    [PROVIDER] [nvarchar](255) NULL,
+    [CERT] [varbinary](max) NULL,
+    [QT] [nvarchar](255) NULL,
+    [DT] [nvarchar](255) NULL,
+    [JG] [nvarchar](255) NULL,
+    [PIC] [varbinary](max) NULL,
+    [TEL_SWITCH] [nvarchar](255) NULL,
+    [SVR1] [nvarchar](255) NULL,
+    [SVR2] [nvarchar](255) NULL,
+    [SVR3] [nvarchar](255) NULL,
+    [PORT] [int] NULL,
+    [HRTINT] [nvarchar](255) NULL
+);
+
+CREATE TABLE [DevComPrivilegeGroup] (
+    [ID_DEVCOMPRIVILEGE] [int] NULL,
+    [ID_PRIV_USER] [int] NULL,
+    [ID_DEVICE_UD6] [int] NULL
+);
+
+CREATE TABLE [DevComPrivilegeReaderGroup] (
+    [ID_DEVCOMPRIVILEGE] [int] NULL,
+    [ID_DOORTIMEGROUP] [int] NULL,
+    [ID_DEVICE] [int] NULL
+);
+
+CREATE TABLE [USER_T] (
+    [USERRIF] [nvarchar](255) NULL,
+    [USRPIN] [nvarchar](255) NULL,
+    [DURESSPIN] [nvarchar](255) NULL,
+    [CFGRECID] [int] NULL
+);
+
+CREATE TABLE [SYSTEM_T] (
+    [PINLEN] [int] NULL,
+    [CFGRECID] [int] NULL,
+    [SITEFMW] [nvarchar](255) NULL
+);
+

@@ -1,0 +1,1 @@
+-- BraleNixASetup database 1.1: no schema change of its own is known.

@@ -1,0 +1,1 @@
+-- BraleNixASetup database 4.0_without_2.1: no schema change of its own is known.

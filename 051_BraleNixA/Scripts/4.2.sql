@@ -1,0 +1,1 @@
+-- BraleNixASetup database 4.2: no schema change of its own is known.

@@ -1,0 +1,1 @@
+-- BraleNixASetup database 4.5: no schema change of its own is known.

@@ -1,0 +1,1 @@
+-- CDC4Setup database 10.02: no schema change of its own is known.

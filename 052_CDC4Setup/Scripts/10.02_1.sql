@@ -1,0 +1,1 @@
+-- CDC4Setup database 10.02_1: no schema change of its own is known.

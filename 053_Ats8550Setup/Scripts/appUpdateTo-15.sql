@@ -1,0 +1,2 @@
+-- Application database update to schema 0.15.
+UPDATE [PluginVersions] SET [VERSION] = '0.15' WHERE [CLASS] = 'afff4abe-bc41-43f8-bd27-60bbd039f467';

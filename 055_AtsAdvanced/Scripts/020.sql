@@ -1,0 +1,1 @@
+-- AtsAdvancedSetup database 020: no schema change of its own is known.

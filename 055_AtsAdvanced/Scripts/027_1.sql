@@ -1,0 +1,1 @@
+-- AtsAdvancedSetup database 027_1: no schema change of its own is known.

@@ -1,0 +1,1 @@
+-- AtsClassicSetup database 04_11_01: no schema change of its own is known.

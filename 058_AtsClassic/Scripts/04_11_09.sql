@@ -1,0 +1,1 @@
+-- AtsClassicSetup database 04_11_09: no schema change of its own is known.

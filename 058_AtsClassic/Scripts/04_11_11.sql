@@ -1,0 +1,1 @@
+-- AtsClassicSetup database 04_11_11: no schema change of its own is known.

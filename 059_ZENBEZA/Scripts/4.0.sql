@@ -1,0 +1,1 @@
+-- ZENBEZA.Setup database 4.0: no schema change of its own is known.
