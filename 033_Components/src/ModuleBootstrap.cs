@@ -1,4 +1,5 @@
 using Components.Framework.Ioc;
+using Components.Calendar.Scheduler;
 using Components.Calendar.Scheduler.Services;
 using Components.Calendar.Scheduler.CalendarScheduler.Modes.Month.Data;
 using Components.Calendar.SystemData.Data;

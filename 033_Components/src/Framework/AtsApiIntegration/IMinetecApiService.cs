@@ -1,6 +1,5 @@
 using Components.Api;
 using Components.Api.Models;
-using Components.Api.Results;
 using Components.Framework.AtsApiIntegration.Models;
 using System.Collections.Generic;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Components.Framework.Validation;
-using CalendarRes = Components.Calendar.ModifySchedule.CalendarRes;
+using CalendarRes = Components.Calendar.CalendarRes;
 
 namespace Components.Calendar.ModifySchedule.TimeFrames
 {

@@ -9,7 +9,6 @@ using Components.Calendar.Scheduler.DetailPanels.Modes.SpecialDays;
 using Components.Calendar.Scheduler.DetailPanels.Modes.Timetable;
 using Components.Calendar.Scheduler.Services;
 using Components.Framework.AtsApiIntegration;
-using Components.Framework.AtsApiIntegration.ApiExceptions;
 using Components.Framework.AtsApiIntegration.Extensions;
 using Components.Framework.AtsApiIntegration.Notifications;
 using Components.Framework.Extensions;

@@ -25,7 +25,7 @@ namespace Components.Calendar.Scheduler.Actions.Objects.Generic
         /// </summary>
         public override bool CanHandleObject(ProcessedAction processedAction)
         {
-            if (processedAction.ActionType != ActionType.Unknown)
+            if (processedAction.ActionType != Api.KnownActionTypes.Unknown)
             {
                 return true;
             }

@@ -47,8 +47,8 @@ namespace Components.Calendar.Scheduler.DetailPanels.Modes.Actions
 
             // Subscriptions are taken here and released only in OnDisposeScreen, so the instance
             // stays reachable until it is disposed.
-            this.eventAggregator.Subscribe<ScheduleAddedOrModifiedEvent>(this);
-            this.regionService.SubscribeToRegion<ProcessedSchedule>(this);
+            this.eventAggregator.Subscribe(this);
+            this.regionService.SubscribeToRegion(this);
 
             IsAvailable = true;
             DisplayName = CalendarRes.Actions;

@@ -17,13 +17,13 @@ namespace Components.Calendar.Scheduler.DetailPanels.Modes.SpecialDays
     using Components.Framework.Mvvm.Commands;
     using Components.Framework.Mvvm.Interactions;
     using Components.Framework.Notifications;
-    using Components.Framework.Tasks;
 
     /// <summary>
     /// Shows the special days of one schedule and lets the user add, edit or remove them unless the
     /// panel was created read-only.
     /// </summary>
-    internal sealed class SpecialDaysViewModel : ScreenBase, ISpecialDaysViewModel
+    internal sealed class SpecialDaysViewModel : ScreenBase, ISpecialDaysViewModel, IRegionMessageHandler<ProcessedSchedule>,
+        IEventHandler<ScheduleAddedOrModifiedEvent>, IEventHandler<SpecialDayAddedOrModifiedEvent>
     {
         private readonly bool readOnly;
         private readonly IInteractionService interactionService;

@@ -1,0 +1,6 @@
+namespace Components.Calendar.Scheduler.Actions.Objects.Generic
+{
+    internal interface IGenericObjectScreenViewModel : IObjectScreenViewModel
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Components.Framework.Mvvm;
+
+namespace Components.Calendar.Scheduler.DetailPanels
+{
+    internal interface IDetailsPanelViewModel : IScreen
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Components.Framework.Mvvm;
+
+namespace Components.Calendar.Scheduler
+{
+    internal interface ICalendarSchedulerScreenViewModel : IScreen
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Components.Calendar.Scheduler.Messages
+{
+    internal sealed class RequestFiltersViewClearFilters
+    {
+    }
+}

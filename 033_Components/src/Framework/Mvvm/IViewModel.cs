@@ -1,0 +1,9 @@
+namespace Components.Framework.Mvvm
+{
+    /// <summary>
+    /// Marks a view model.
+    /// </summary>
+    public interface IViewModel
+    {
+    }
+}
