@@ -14,7 +14,8 @@ namespace DatabaseProvider
         readonly IProviderBackend m_provider;
 
         /// <summary>
-        /// None and any undefined value throw ArgumentException; a null connection throws
+        /// None, Multiuser (its backend is not in this build) and any undefined value throw
+        /// ArgumentException; a null connection throws
         /// ArgumentNullException before that.
         /// </summary>
         public DBProvider(ConnectionStringSettings connection, DownloaderTypeDB type, Guid applicationClass, out string applicationContext)
@@ -28,10 +29,6 @@ namespace DatabaseProvider
             {
                 case DownloaderTypeDB.ATSStandalone:
                     provider = new StandaloneDbProvider(connection);
-                    break;
-
-                case DownloaderTypeDB.ATSMultiuser:
-                    provider = new DatabaseProviderService(connection);
                     break;
 
                 default:

@@ -12,6 +12,10 @@ namespace DatabaseProvider
         None,
         ATSStandalone,
         ATSMultiuser,
+        Standalone = ATSStandalone,
+        Multiuser = ATSMultiuser,
+        Standard = ATSStandalone,
+        Extended = ATSMultiuser,
     }
 
     public enum SessionType

@@ -1,0 +1,115 @@
+using System.Data;
+using System.Data.Common;
+using Mono.Data.Sqlite;
+
+namespace SqlServerStub
+{
+	/// <summary>
+	/// Keeps the T-SQL text as given and hands the rewritten text on to a SQLite command at
+	/// execution. Parameters are SQLite's own; "@name" and "name" both bind to @name.
+	/// </summary>
+	public sealed class StubCommand : DbCommand
+	{
+		private readonly SqliteCommand m_Command = new SqliteCommand();
+		private StubConnection m_Connection;
+		private StubTransaction m_Transaction;
+
+		public override string CommandText { get; set; }
+
+		public override int CommandTimeout
+		{
+			get { return m_Command.CommandTimeout; }
+			set { m_Command.CommandTimeout = value; }
+		}
+
+		public override CommandType CommandType { get; set; } = CommandType.Text;
+
+		public override bool DesignTimeVisible { get; set; }
+
+		public override UpdateRowSource UpdatedRowSource { get; set; }
+
+		protected override DbConnection DbConnection
+		{
+			get { return m_Connection; }
+			set { m_Connection = (StubConnection) value; }
+		}
+
+		protected override DbParameterCollection DbParameterCollection
+		{
+			get { return m_Command.Parameters; }
+		}
+
+		protected override DbTransaction DbTransaction
+		{
+			get { return m_Transaction; }
+			set { m_Transaction = (StubTransaction) value; }
+		}
+
+		public override void Cancel()
+		{
+			m_Command.Cancel();
+		}
+
+		/// <summary>
+		/// SQLite prepares each statement when it runs.
+		/// </summary>
+		public override void Prepare()
+		{
+		}
+
+		protected override DbParameter CreateDbParameter()
+		{
+			return m_Command.CreateParameter();
+		}
+
+		/// <summary>
+		/// A script is run batch by batch (GO lines); the counts of the batches are added up, and
+		/// text left empty after rewriting (USE alone) gives -1 as SQL Server does.
+		/// </summary>
+		public override int ExecuteNonQuery()
+		{
+			int result = -1;
+			foreach (string batch in TSqlRewriter.SplitBatches(CommandText))
+			{
+				string sql = TSqlRewriter.Rewrite(batch);
+				if (string.IsNullOrWhiteSpace(sql))
+					continue;
+
+				int count = Bind(sql).ExecuteNonQuery();
+				if (count >= 0)
+					result = (result < 0 ? 0 : result) + count;
+			}
+			return result;
+		}
+
+		public override object ExecuteScalar()
+		{
+			string sql = TSqlRewriter.Rewrite(CommandText);
+			if (string.IsNullOrWhiteSpace(sql))
+				return null;
+
+			using (var reader = new StubDataReader(Bind(sql).ExecuteReader()))
+				return reader.Read() ? reader.GetValue(0) : null;
+		}
+
+		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+		{
+			return new StubDataReader(Bind(TSqlRewriter.Rewrite(CommandText)).ExecuteReader(behavior));
+		}
+
+		private SqliteCommand Bind(string sql)
+		{
+			m_Command.Connection = m_Connection.Inner;
+			m_Command.Transaction = m_Transaction?.Inner;
+			m_Command.CommandText = sql;
+			return m_Command;
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				m_Command.Dispose();
+			base.Dispose(disposing);
+		}
+	}
+}
