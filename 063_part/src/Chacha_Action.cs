@@ -4,7 +4,7 @@ internal sealed partial class ReceiveSink
     : SinkBase
     , IDisposable
 {
-    private readonly Connection m_connection;
+    private readonly CommunicationChannelBase m_connection;
     private readonly FrameCodec m_codec;
     private readonly int m_count;
     private System.IDisposable m_subscription;
@@ -13,7 +13,7 @@ internal sealed partial class ReceiveSink
     /// <summary>
     /// Constructor.
     /// </summary>
-    internal ReceiveSink(Connection connection, FrameCodec codec, int count)
+    internal ReceiveSink(CommunicationChannelBase connection, FrameCodec codec, int count)
     {
         this.m_connection = connection;
         this.m_codec = codec;
@@ -28,12 +28,12 @@ internal sealed partial class ReceiveSink
         Dispose(false);
     }
 
-    void SinkBase.__n1d04860211fbd55617f017a2(byte[] data, CompletionCallback wrapper)
+    void SinkBase.Subscribe(byte[] data, CompletionCallback wrapper)
     {
-        m_connection.fi(activeItem => wrapper(null));
+        m_connection.RegisterSubscriber(activeItem => wrapper(null));
     }
 
-    void SinkBase.__n1d04860211fbd55617f017a2(byte[] request, int offset, int count, ResultCallback<byte[]> output)
+    void SinkBase.Write(byte[] request, int offset, int count, ResultCallback<byte[]> output)
     {
         try
         {
@@ -61,11 +61,11 @@ internal sealed partial class ReceiveSink
         }
     }
 
-    void SinkBase.__n1d04860211fbd55617f017a2(byte[] request, byte[] response, CompletionCallback callback)
+    void SinkBase.Close(byte[] request, byte[] response, CompletionCallback callback)
     {
-        SecureUtil.qi<ReceiveOperation>(ref m_operation);
-        this.m_connection.fp();
-        SecureUtil.qi<IDisposable>(ref m_subscription);
+        SecureUtil.DisposeAndReset<ReceiveOperation>(ref m_operation);
+        this.m_connection.Initialize();
+        SecureUtil.DisposeAndReset<IDisposable>(ref m_subscription);
         callback(null);
     }
 
@@ -89,8 +89,8 @@ internal sealed partial class ReceiveSink
         // they refer to may already be finalized.
         if (disposing)
         {
-            SecureUtil.qi<ReceiveOperation>(ref m_operation);
-            SecureUtil.qi<IDisposable>(ref m_subscription);
+            SecureUtil.DisposeAndReset<ReceiveOperation>(ref m_operation);
+            SecureUtil.DisposeAndReset<IDisposable>(ref m_subscription);
         }
     }
 
@@ -98,7 +98,7 @@ internal sealed partial class ReceiveSink
     private sealed partial class ReceiveOperation
         : IDisposable
     {
-        private readonly Connection m_connection;
+        private readonly CommunicationChannelBase m_connection;
         private readonly byte[] m_request;
         private readonly int m_count;
         private readonly ResultCallback<byte[]> m_callback;
@@ -107,12 +107,12 @@ internal sealed partial class ReceiveSink
         /// <summary>
         /// Constructor.
         /// </summary>
-        internal ReceiveOperation(Connection connection, FrameCodec codec, int count, byte[] payload, ResultCallback<byte[]> callback)
+        internal ReceiveOperation(CommunicationChannelBase connection, FrameCodec codec, int count, byte[] payload, ResultCallback<byte[]> callback)
         {
             this.m_connection = connection;
             // The request frame is built once, at construction, from the connection, codec, count
             // and payload.
-            m_request = FrameFactory.un(connection.fg(), codec, count, payload);
+            m_request = FrameFactory.un(connection.Address, codec, count, payload);
             this.m_callback = callback;
 
             this.m_count = count;
@@ -398,9 +398,9 @@ internal abstract class AsyncResult<TResult>
     /// </summary>
     public void SetResult(TResult result)
     {
-        // The result is assigned before ov is called, so it is already in place for whatever that
+        // The result is assigned before Complete is called, so it is already in place for whatever that
         // call runs.
         m_result = result;
-        ov(null);
+        Complete(null);
     }
 }

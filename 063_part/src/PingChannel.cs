@@ -69,9 +69,9 @@ internal sealed class PingChannel
     /// <summary>
     /// Returns the device address.
     /// </summary>
-    internal override int Address()
+    internal override int Address
     {
-        return m_address;
+        get { return m_address; }
     }
 
     /// <summary>
@@ -94,7 +94,7 @@ internal sealed class PingChannel
         {
             case Ace.Ats.CipherType.TwoFish:
                 {
-                    m_cipher.gm(new TwoFishCipher(key));
+                    m_cipher.Set(new TwoFishCipher(key));
                     break;
                 }
             case Ace.Ats.CipherType.AES:
@@ -112,14 +112,14 @@ internal sealed class PingChannel
                                 throw new System.ArgumentException(ExceptionMessages.oc());
                             }
                     }
-                    m_cipher.gm(new AesCipher(key));
+                    m_cipher.Set(new AesCipher(key));
                     break;
                 }
             // None and any other type clear the cipher, so later data is sent and read
             // unencrypted.
             default:
                 {
-                    m_cipher.gm(null);
+                    m_cipher.Set(null);
                     break;
                 }
         }
@@ -131,7 +131,7 @@ internal sealed class PingChannel
     /// <returns>Null when no cipher is set, otherwise an empty token.</returns>
     internal override byte[] GetHandshakeToken()
     {
-        if (m_cipher.gl() == null)
+        if (m_cipher.Get() == null)
         {
             return null;
         }
@@ -150,7 +150,7 @@ internal sealed class PingChannel
                 callback(null);
             };
 
-        m_executor.jp(connectionAttacher);
+        m_executor.Enqueue(connectionAttacher);
     }
 
     /// <summary>
@@ -179,12 +179,12 @@ internal sealed class PingChannel
     /// </summary>
     internal override void RegisterSubscriber(System.Action<System.IDisposable> callback)
     {
-        m_executor.jp(callback);
+        m_executor.Enqueue(callback);
     }
 
     internal override void ReceiveData(byte[] response, int streamOffset, int streamSize)
     {
-        CipherContext material = m_cipher.gl();
+        CipherContext material = m_cipher.Get();
         if (material != null)
         {
             // An encrypted packet is a 16-byte prefix, a 2-byte big-endian plain length and at
@@ -203,7 +203,7 @@ internal sealed class PingChannel
             // prefix, goes to the cipher mode just as Encrypt passes its prefix.
             int synthSize = streamSize - 16 - 2;
             byte[] synthBuffer = new byte[synthSize];
-            ((IBlockCipher)new CipherModeAdapter(material, response)).__n58777de869e9a41c078923ba(synthSize, response, 18, synthBuffer, 0);
+            ((IBlockCipher)new CipherModeAdapter(material, response)).Decrypt(synthSize, response, 18, synthBuffer, 0);
             int plainSize = (response[16] * 256) + response[17];
             // The stated length may not exceed the decrypted size. Padding bytes after it are
             // never fed to the frame buffer.
@@ -217,7 +217,7 @@ internal sealed class PingChannel
         }
         for (int index = streamOffset; index < streamOffset + streamSize; ++index)
         {
-            m_frameBuffer.kd(response[index]);
+            m_frameBuffer.Stuff(response[index]);
 
             if (!m_frameBuffer.IsComplete())
             {
@@ -232,10 +232,10 @@ internal sealed class PingChannel
                 m_frameBuffer.Reset();
 
                 // The fixed two-byte reply is sent only when the sink accepts the quoted text.
-                if (ie().si(exceptionText))
+                if (GetDispatcher().DispatchText(exceptionText))
                 {
                     byte[] output = new byte[2] { 79, 75 };
-                    __n7789d929cf9792aa85046d18(output, 0, output.Length);
+                    Write(output, 0, output.Length);
                 }
             }
             else
@@ -252,7 +252,7 @@ internal sealed class PingChannel
     /// </summary>
     internal override byte[] BuildPollFrame()
     {
-        return FrameEncoder.hr(m_address, NextSequence());
+        return FrameEncoder.CreateMessageTagDataEOT(m_address, NextSequence());
     }
 
     /// <summary>
@@ -260,15 +260,15 @@ internal sealed class PingChannel
     /// </summary>
     internal override byte[] CreateResponse(byte[] clientEncryptionMaterial)
     {
-        if (ig() == 1096045367 &&
+        if (GetProtocolType() == 1096045367 &&
             IsKnownClientVersion(ref clientEncryptionMaterial))
         {
             // Setting the counter to -1 makes HandleFrame adopt whatever sequence number the next
             // frame carries. This response itself goes out with sequence 1.
-            m_counter.ut(-1L);
-            return FrameEncoder.hr(m_address, 1, clientEncryptionMaterial);
+            m_counter.Set(-1L);
+            return FrameEncoder.CreateReaderStateIndication(m_address, 1, clientEncryptionMaterial);
         }
-        return FrameEncoder.hr(m_address, NextSequence(), clientEncryptionMaterial);
+        return FrameEncoder.CreateReaderStateIndication(m_address, NextSequence(), clientEncryptionMaterial);
     }
 
     /// <summary>
@@ -277,7 +277,7 @@ internal sealed class PingChannel
     /// </summary>
     internal override byte[] Encrypt(byte[] metadata)
     {
-        CipherContext cipher = m_cipher.gl();
+        CipherContext cipher = m_cipher.Get();
         if (cipher == null)
         {
             return metadata;
@@ -304,12 +304,12 @@ internal sealed class PingChannel
         byte[] prefix = new byte[16];
         // Each call uses a fresh random prefix. The cipher mode gets the same prefix, and it is
         // sent in clear ahead of the length.
-        SecureUtil.qi(prefix);
+        SecureUtil.FillRandom(prefix);
         System.Buffer.BlockCopy(prefix, 0, encrypt, 0, prefix.Length);
         encrypt[prefix.Length + 0] = (byte)(sourceLength >> 8);
         encrypt[prefix.Length + 1] = (byte)sourceLength;
 
-        ((IBlockCipher)new CipherModeAdapter(cipher, prefix)).__n719e6b1c7926143cbc71fffe(sourceLength + suffixSize, metadata, 0, encrypt, headerSize);
+        ((IBlockCipher)new CipherModeAdapter(cipher, prefix)).Encrypt(sourceLength + suffixSize, metadata, 0, encrypt, headerSize);
 
         return encrypt;
     }
@@ -364,7 +364,7 @@ internal sealed class PingChannel
     /// </summary>
     private void ResetPollingTimer()
     {
-        m_pollTimer.gp(null);
+        m_pollTimer.Set(null);
     }
 
     /// <summary>
@@ -372,7 +372,7 @@ internal sealed class PingChannel
     /// </summary>
     private void StartPollTimer()
     {
-        Ace.PingSettings timerInfo = this.ib();
+        Ace.PingSettings timerInfo = GetPingSettings();
         if (timerInfo.IsDisabled)
         {
             return;
@@ -381,7 +381,7 @@ internal sealed class PingChannel
         int periodMilliseconds = timerInfo.PeriodMilliseconds;
 
         int period;
-        System.Nullable<int> lastSentTicks = ii();
+        System.Nullable<int> lastSentTicks = GetLastWriteTick();
         if (lastSentTicks == null)
         {
             // With nothing sent yet, the poll fires immediately.
@@ -401,7 +401,7 @@ internal sealed class PingChannel
         System.Threading.Timer timer = new System.Threading.Timer(OnPollTimer);
         // The timer is stored before Change arms it, so even a zero delay cannot fire before the
         // slot holds this timer.
-        m_pollTimer.gm(timer);
+        m_pollTimer.Set(timer);
         // A period of -1 makes the timer one-shot. Each poll is rescheduled through
         // StartPollTimer.
         timer.Change(period, -1);
@@ -412,12 +412,12 @@ internal sealed class PingChannel
     /// </summary>
     private void OnPollTimer(object state)
     {
-        if (!m_pollTimer.gn((System.Threading.Timer)state, null))
+        if (!m_pollTimer.CompareAndSet((System.Threading.Timer)state, null))
         {
             return;
         }
 
-        if (id() == null)
+        if (GetChannel() == null)
         {
             return;
         }
@@ -428,7 +428,7 @@ internal sealed class PingChannel
             m_pollLock = m_executor.Acquire();
             if (m_pollLock != null)
             {
-                ih();
+                StartPing();
             }
         }
         catch (System.Exception error)
@@ -442,7 +442,7 @@ internal sealed class PingChannel
             }
             StartPollTimer();
 
-            ie().si(error);
+            GetDispatcher().ReportError(error);
         }
     }
 
@@ -478,7 +478,7 @@ internal sealed class PingChannel
         // The address spans bits 6-7 of byte 0, bits 0-6 of byte 1 and all of byte 2. Address 5,
         // for example, needs 1 in the top bits of byte 0 and 1 in the low bits of byte 1 (1 + 1 *
         // 4).
-        if (((message[0] >> 6) + ((message[1] & 0x7F) << 2) + (message[2] << 10)) != m_address)
+        if (((message[0] >> 6) + ((message[1] & 0x7F) << 2) + (message[2] << 9)) != m_address)
         {
             return;
         }
@@ -499,29 +499,29 @@ internal sealed class PingChannel
             System.Buffer.BlockCopy(message, 4, body, 0, body.Length);
         }
 
-        if (CommunicationChannelBase.ic(body))
+        if (CommunicationChannelBase.IsControlFrame(body))
         {
-            if (ij(body))
+            if (DispatchMessage(body))
             {
                 byte[] request = FrameEncoder.EncodeSpecialHeader(m_address, length);
                 byte[] encrypt = Encrypt(request);
 
-                __n7789d929cf9792aa85046d18(encrypt, 0, encrypt.Length);
+                Write(encrypt, 0, encrypt.Length);
             }
         }
-        else if (length == (byte)m_counter.ut())
+        else if (length == (byte)m_counter.Get())
         {
             // Byte 3 must equal the current sequence number. Frames with any other number are
             // ignored unless the counter is -1.
-            ie(body);
+            HandleResponse(body);
         }
-        else if (m_counter.ut() == -1L)
+        else if (m_counter.Get() == -1L)
         {
             // After a -1 reset the first frame's sequence number is adopted, and later frames must
             // match it.
-            m_counter.ut((long)length);
+            m_counter.Set((long)length);
 
-            ie(body);
+            HandleResponse(body);
         }
     }
 
@@ -530,7 +530,7 @@ internal sealed class PingChannel
     /// </summary>
     private byte NextSequence()
     {
-        return (byte)m_counter.uw();
+        return (byte)m_counter.Next();
     }
 
     /// <summary>

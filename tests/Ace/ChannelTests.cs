@@ -1,0 +1,93 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Ace;
+using Ace.Communication;
+using Xunit;
+
+namespace Tests.Ace
+{
+    public class ChannelTests
+    {
+        private sealed class Collector : ICommunicationChannelListener
+        {
+            public readonly StringBuilder Text = new StringBuilder();
+            public readonly ManualResetEventSlim Received = new ManualResetEventSlim();
+
+            public void OnData(object sender, CommunicationChannelDataReceivedEventArgs eventArgs)
+            {
+                Text.Append(Encoding.ASCII.GetString(eventArgs.Buffer, eventArgs.Offset, eventArgs.Count));
+                Received.Set();
+            }
+
+            public void OnError(object sender, UnhandledExceptionEventArgs eventArgs)
+            {
+            }
+        }
+
+        [Fact]
+        public void TcpChannelConnectsWritesAndReceives()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            try
+            {
+                int port = ((IPEndPoint)server.LocalEndpoint).Port;
+                using (var channel = new TcpCommunicationChannel("127.0.0.1", port))
+                using (var peer = server.AcceptTcpClient())
+                {
+                    var collector = new Collector();
+                    Assert.True(channel.AddListener(collector));
+
+                    channel.Write(Encoding.ASCII.GetBytes("ping"), 0, 4);
+                    var buffer = new byte[4];
+                    peer.GetStream().ReadTimeout = 5000;
+                    int read = 0;
+                    while (read < 4) read += peer.GetStream().Read(buffer, read, 4 - read);
+                    Assert.Equal("ping", Encoding.ASCII.GetString(buffer));
+
+                    peer.GetStream().Write(Encoding.ASCII.GetBytes("pong"), 0, 4);
+                    Assert.True(collector.Received.Wait(5000));
+                    Assert.Equal("pong", collector.Text.ToString());
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void UdpChannelSendsAndReceivesDatagrams()
+        {
+            using (var peer = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                int peerPort = ((IPEndPoint)peer.Client.LocalEndPoint).Port;
+                int localPort;
+                using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                {
+                    localPort = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+                }
+
+                using (var channel = new UdpCommunicationChannel())
+                {
+                    var collector = new Collector();
+                    channel.AddListener(collector);
+                    channel.Open("127.0.0.1", peerPort, localPort);
+
+                    channel.Write(Encoding.ASCII.GetBytes("ping"), 0, 4);
+                    peer.Client.ReceiveTimeout = 5000;
+                    IPEndPoint from = null;
+                    Assert.Equal("ping", Encoding.ASCII.GetString(peer.Receive(ref from)));
+                    Assert.Equal(localPort, from.Port);
+
+                    peer.Send(Encoding.ASCII.GetBytes("pong"), 4, new IPEndPoint(IPAddress.Loopback, localPort));
+                    Assert.True(collector.Received.Wait(5000));
+                    Assert.Equal("pong", collector.Text.ToString());
+                }
+            }
+        }
+    }
+}
