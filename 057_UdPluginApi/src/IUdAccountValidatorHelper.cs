@@ -53,7 +53,18 @@ namespace UdPluginApi
         DeviceNotFound,
         Subsequent,
         Invalid,
-        WrongPanel
+        WrongPanel,
+        ValidPanelCode,
+        NoPanelCode,
+        ExistSameCode,
+        ExistDifferentCodes,
+        ExistDifferentCodesForFutureDevice,
+        ReceivedFromDiscoveredDevice,
+        ReceivedFromUnassignedDevice,
+        ResolveConflicts,
+        AccessPinCodeReverify,
+        DeviceTimeout,
+        Removed
     }
     /// <summary>
     /// None is zero; these are the actions that can follow a verification status.
@@ -67,6 +78,8 @@ namespace UdPluginApi
         AccountCodeToBoth,
         HardwareIdToDatabase,
         Cancel,
-        Break
+        Break,
+        ReidentifyDevice,
+        Update
     }
 }

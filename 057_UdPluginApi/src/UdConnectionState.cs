@@ -27,6 +27,14 @@ namespace UdPluginApi
         Control,
         ReadingLog,
         Synchronizing,
-        Diagnosing
+        Diagnosing,
+        Busy,
+        Idle,
+        Opening,
+        Closing,
+        SendingEvents,
+        Stopped,
+        Error,
+        Unknown = None
     }
 }

@@ -9,6 +9,10 @@ namespace UdPluginApi
         Info,
         Warning,
         Error,
-        Debug
+        Debug,
+        Information = Info,
+        Ok = Info,
+        Failure = Error,
+        Fatal = Error
     }
 }

@@ -7,6 +7,8 @@ namespace UdPluginApi
     {
         None,
         Warn,
-        Error
+        Error,
+        NoAck = Warn,
+        Hang = Error
     }
 }

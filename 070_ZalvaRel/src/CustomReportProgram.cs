@@ -95,13 +95,13 @@ sealed class CustomReportProgram : IUdCustomReportProgram {
 
 	void EditQueries() {
 		try {
-			using (var dialog = new UdCustomReportsEditDialog(provider, GetQueries())) {
+			using (var dialog = new ReportOptionsControl(provider, GetQueries())) {
 				var root = GetQueriesRoot();
 				// The dialog shows again after "No", so the user can pick another name instead of
 				// overwriting.
 				while (dialog.ShowDialog() == DialogResult.OK) {
-					var leafName = dialog.GetName();
-					var leafData = dialog.GetValues();
+					var leafName = dialog.DeviceTemplateName;
+					var leafData = dialog.DeviceNames;
 					// Values are joined with '|', so a value that holds '|' splits into extra
 					// sections on reading.
 					var text = string.Join("|", leafData);
@@ -167,15 +167,15 @@ sealed class CustomReportProgram : IUdCustomReportProgram {
 	}
 
 	void EditStoredQuery(string leafName) {
-		using (var dialog = new UdCustomReportsEditDialog(provider, GetQueries())) {
+		using (var dialog = new ReportOptionsControl(provider, GetQueries())) {
 			var root = GetQueriesRoot();
-			dialog.SetName(leafName);
-			dialog.SetValues(GetStoredQueryData(root, leafName));
+			dialog.DeviceTemplateName = leafName;
+			dialog.DeviceNames = GetStoredQueryData(root, leafName);
 			// Storing under a new name writes a new entry and keeps the old one.
 			if (dialog.ShowDialog() == DialogResult.OK) {
 				// Overwrite stored query.
-				var newLeafName = dialog.GetName();
-				var newLeafData = dialog.GetValues();
+				var newLeafName = dialog.DeviceTemplateName;
+				var newLeafData = dialog.DeviceNames;
 				var text = string.Join("|", newLeafData);
 				var bytes = System.Text.Encoding.UTF8.GetBytes(text);
 				using (var configuration = provider.GetConfiguration())

@@ -33,7 +33,7 @@ internal abstract class ColumnBase
         _sensitiveData = sensitiveData;
     }
 
-    internal string Description => _description;
+    internal string ColumnName() => _description;
 
     /// <summary>
     /// Returns true unless the template disables export of sensitive data and this column is marked

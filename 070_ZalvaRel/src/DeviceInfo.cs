@@ -56,6 +56,15 @@ internal sealed class DeviceInfo {
         this.displayModel = displayModel;
     }
 
+    /// <summary>
+    /// True when the locale name (for example "de" or "de-DE") is the user's interface language.
+    /// </summary>
+    internal bool Locale(string name) {
+        var culture = System.Globalization.CultureInfo.CurrentUICulture;
+        return string.Equals(name, culture.Name, StringComparison.OrdinalIgnoreCase)
+            || string.Equals(name, culture.TwoLetterISOLanguageName, StringComparison.OrdinalIgnoreCase);
+    }
+
     internal string GetDisplayVersion() {
         return this.displayVersion;
     }

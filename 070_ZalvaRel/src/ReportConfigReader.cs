@@ -56,7 +56,7 @@ internal sealed class ReportConfigReader
 	internal TableDefinition this[String name]
 	{
 		// Throws if no definition, or more than one, has the given name.
-		get { return System.Linq.Enumerable.Single(this.items, item => item.nv() == name); }
+		get { return System.Linq.Enumerable.Single(this.items, item => item.TableName() == name); }
 	}
 
 	/// <summary>

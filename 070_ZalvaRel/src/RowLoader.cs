@@ -98,7 +98,7 @@ internal sealed class RowLoader : Dictionary<ColumnBase, object>
                 foreach (ColumnBase column in Keys)
                 {
                     IDbDataParameter parameter = command.CreateParameter();
-                    parameter.ParameterName = string.Format(CultureInfo.InvariantCulture, StringTable.Get(-649240262), column.GetName());
+                    parameter.ParameterName = string.Format(CultureInfo.InvariantCulture, StringTable.Get(-649240262), column.ColumnName());
                     if (column is BinaryColumnDefinition)
                     {
                         if (this[column] is DBNull)
@@ -140,7 +140,7 @@ internal sealed class RowLoader : Dictionary<ColumnBase, object>
         StringBuilder parameterNames = new StringBuilder();
         foreach (ColumnBase column in Keys)
         {
-            AppendColumn(columnNames, parameterNames, column.GetName());
+            AppendColumn(columnNames, parameterNames, column.ColumnName());
         }
         return string.Format(CultureInfo.InvariantCulture, StringTable.Get(-649255009), table.TableName(), columnNames.ToString(), parameterNames.ToString());
     }

@@ -94,11 +94,11 @@ internal sealed class TableDefinition
     internal string FormatKey(int labelValue, int keyValue)
     {
         object[] args = new object[6];
-        args[0] = IdentityColumn().GetName();
+        args[0] = IdentityColumn().ColumnName();
         args[1] = TableName();
-        args[2] = LabelColumn().GetName();
+        args[2] = LabelColumn().ColumnName();
         args[3] = labelValue;
-        args[4] = KeyColumn().GetName();
+        args[4] = KeyColumn().ColumnName();
         args[5] = keyValue;
         return string.Format(CultureInfo.InvariantCulture, StringTable.Get(-649255171), args);
     }
@@ -150,7 +150,7 @@ internal sealed class TableDefinition
         {
             return false;
         }
-        return name.Equals(column.GetName(), StringComparison.OrdinalIgnoreCase);
+        return name.Equals(column.ColumnName(), StringComparison.OrdinalIgnoreCase);
     }
 
     private void ReadColumns(XmlReader reader, ReportConfigReader config)

@@ -368,4 +368,12 @@ internal sealed partial class XmlConfigLoader
     {
         return locations.Where(IsPlainLocation);
     }
+
+    /// <summary>
+    /// A location without devices (device number 0) numbers its items directly from its start.
+    /// </summary>
+    private static bool IsPlainLocation(DeviceLocation location)
+    {
+        return location.DeviceNo == 0;
+    }
 }

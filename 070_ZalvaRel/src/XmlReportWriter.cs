@@ -72,7 +72,7 @@ internal sealed class XmlReportWriter : IDisposable {
 					// its row.
 					if (column == table.KeyColumn())
 						keyIndex = index;
-					if (column.AcceptsOptions(options) && column.ContainsRow(id)) {
+					if (column.SensitiveData(options) && column.Contains(id)) {
 						writer.WriteStartElement("column");
 						writer.WriteStartAttribute("name");
 						writer.WriteValue(column.ColumnName());
@@ -88,7 +88,7 @@ internal sealed class XmlReportWriter : IDisposable {
 								e.Data.Add("table", table.TableName());
 								e.Data.Add("column", column.ColumnName());
 								if (keyIndex >= 0)
-									e.Data.Add("key", table.KeyColumn().FormatValue(reader, keyIndex));
+									e.Data.Add("key", table.KeyColumn().ReadInt(reader, keyIndex));
 								throw;
 							}
 						}

@@ -60,10 +60,10 @@ internal sealed class XmlReportWriter2 : IBulkWriter, IDisposable
 		this.XmlWriter.WriteAttributeString("Version", "1.00");
 		// The embedded stylesheet is written as escaped text inside TemplateDocument, not as
 		// markup.
-		using (al resource = new al("Gallery_lights.xsl"))
+		using (GZipReader resource = new GZipReader("Gallery_lights.xsl"))
 		using (StreamReader reader = new StreamReader(resource, Encoding.UTF8))
 		{
-			this.XmlWriter.WriteString(reader.ReadToEnd().aqh());
+			this.XmlWriter.WriteString(reader.ReadToEnd());
 		}
 		this.XmlWriter.WriteEndElement();
 		this.XmlWriter.WriteEndElement();

@@ -8,6 +8,7 @@ namespace UdPluginApi.Data
     public enum ConfigurationParameter
     {
         EncryptionKey = 0,
-        PIN = 1
+        PIN = 1,
+        AccountCode = 2
     }
 }

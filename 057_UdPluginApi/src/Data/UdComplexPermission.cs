@@ -9,6 +9,10 @@ namespace UdPluginApi.Data
         BrowsePanelDataAccess = 1,
         EditUsersInPanelAccess = 2,
         BrowsePanelDataAndEditUsersInPanelAccess = BrowsePanelDataAccess | EditUsersInPanelAccess,
-        CommandAndControlViewAccess = 4
+        CommandAndControlViewAccess = 4,
+        BrowseAccess = BrowsePanelDataAccess,
+        EditUsersAccess = EditUsersInPanelAccess,
+        BrowseOrEditUsersAccess = BrowsePanelDataAndEditUsersInPanelAccess,
+        ViewCCAccess = CommandAndControlViewAccess
     }
 }

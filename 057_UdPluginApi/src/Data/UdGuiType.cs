@@ -6,6 +6,7 @@ namespace UdPluginApi.Data
     public enum UdGuiType
     {
         None,
-        WinForms
+        WinForms,
+        Gui = WinForms
     }
 }

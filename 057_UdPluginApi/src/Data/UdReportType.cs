@@ -8,6 +8,11 @@ namespace UdPluginApi.Data
         None,
         XML,
         HTML,
-        HtmlCompareReport
+        HtmlCompareReport,
+        XmlCompareReport,
+        Xml = XML,
+        Html = HTML,
+        HtmlReport = HtmlCompareReport,
+        XmlReport = XmlCompareReport
     }
 }

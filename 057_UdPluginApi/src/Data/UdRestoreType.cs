@@ -12,6 +12,13 @@ namespace UdPluginApi.Data
         ArchiveAndData,
         Before,
         Automatic,
-        Temporary
+        Temporary,
+        None,
+        OpenClose,
+        Scheduled,
+        Open = Initial,
+        Close = Final,
+        Manual = Standard,
+        Auto = Automatic
     }
 }

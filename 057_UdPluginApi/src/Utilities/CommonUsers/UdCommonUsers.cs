@@ -11,7 +11,8 @@ namespace UdPluginApi.Utilities.CommonUsers
             Disabled,
             IncrementLastDigit,
             AddLastDigit,
-            AddFirstDigit
+            AddFirstDigit,
+            IncrementedLastDigit = IncrementLastDigit
         }
 
         public static class Property

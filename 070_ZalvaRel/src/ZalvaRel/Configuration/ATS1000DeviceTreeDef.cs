@@ -23,7 +23,7 @@ namespace ZalvaRel.Configuration
             // Null delegates fall back to the catalog lookup for captions and to allowing every
             // item, so both are optional.
             IEnumerable<TTreeDeviceData> list = new ConfigLoader(loaderContext, new XPathDocument(dataStream)).
-                LoadDevices(getTextFunParam ?? (r => Catalog.GetString(r)), isAuthorized ?? (r => true));
+                LoadDevices(getTextFunParam ?? (GetTextDelegate)(r => Catalog.GetString(r)), isAuthorized ?? (r => true));
 
             List<TreeNode> nodeList = new List<TreeNode>();
 

@@ -10,7 +10,6 @@ namespace ZalvaRel.Configuration
     public class DateConverter : StringConverterValidate
     {
         public DateConverter()
-            : base(StringValueMode.TrimHtmlWhitespace, StringValueEmptiness.Both)
         {
         }
 

@@ -14,7 +14,6 @@ namespace ZalvaRel.Configuration
         private readonly DateTimeEditor _editor;
 
         public DateEditor()
-            : base(UITypeEditorEditStyle.DropDown)
         {
             _editor = new DateTimeEditor();
         }

@@ -420,7 +420,7 @@ namespace ZalvaRel.Configuration
 					return 0;
 				}
 				string selectCommand = MakeSelectCommand(sortByName);
-				List<object[]> list = DbManager.GetArray(dbCommand, selectCommand);
+				List<object[]> list = DBMgr.GetArray(dbCommand, selectCommand);
 				Type type = null;
 				if (selectedDevType.EnumTypeName != null)
 				{

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
 using UdPluginApi.Utilities;
-using UdPluginApi.Targeting;
 using ZalvaRel.Configuration;
 
 namespace ZalvaRel.Configuration

@@ -433,7 +433,7 @@ namespace ZalvaRel.Configuration
 			        {
 			            if (rows == null)
 			            {
-			                spec.ahm(null);
+			                spec.ahm((List<object>)null);
 			            }
 			            else
 			            {

@@ -238,7 +238,7 @@ namespace ZalvaRel.Configuration
 
             // Строим запрос на все существующие индексы в таблице
             string cmdText = SqlCommandBuilder.BuildSelectSQLCommand(nodeData.TableName, nodeData.IndexField, string.Format(CultureInfo.InvariantCulture, SQLConsts.WherePanelIDInvariant, nodeData.PanelField, panelId), null); ;
-            List<object[]> busylocs = DbManager.GetArray(GetDbCommand(), cmdText);
+            List<object[]> busylocs = DBMgr.GetArray(GetDbCommand(), cmdText);
             // With no rows in the table, the lowest allowed index is free.
             if (busylocs.Count == 0)
             {
@@ -295,7 +295,7 @@ namespace ZalvaRel.Configuration
             string unformattedSQLCommand = SqlCommandBuilder.BuildSelectSQLCommand(nodeData.TableName, nodeData.IndexField,
                 string.Format(CultureInfo.InvariantCulture, SQLConsts.WherePanelIDAndIndex, nodeData.PanelField, panelId, nodeData.IndexField, firstIndex),
                 nodeData.IndexField);
-            List<object[]> busylocs = DbManager.GetArray(GetDbCommand(), unformattedSQLCommand);
+            List<object[]> busylocs = DBMgr.GetArray(GetDbCommand(), unformattedSQLCommand);
             // With nothing above firstIndex, the next index is taken directly, as long as it stays
             // within range.
             if (busylocs.Count == 0 && firstIndex + 1 <= range.second)
@@ -384,7 +384,7 @@ namespace ZalvaRel.Configuration
                 string sql = string.Format(CultureInfo.InvariantCulture, owner.Host, currentPanelId);
                 // The query must return at least one row whose first value is an int, or this line
                 // throws.
-                int res = (int)DbManager.GetSingleValuesArray(GetDbCommand(), sql)[0];
+                int res = (int)DBMgr.GetSingleValuesArray(GetDbCommand(), sql)[0];
                 if (owner.Port == res)
                 {
                     mProps.SetReadOnly(owner.UserName, true);
@@ -508,7 +508,7 @@ namespace ZalvaRel.Configuration
         private void GrayOutOwnerDependents(PropBag currentProps, PropertySpec ownerProp)
         {
             // Закрытие всех выбывших значений подсвойства
-            foreach (object oVal in ownerProp.GetAdditionalObject())
+            foreach (object oVal in (System.Collections.IEnumerable)ownerProp.GetAdditionalObject())
             {
                 PropertySpec subProp = ownerProp;
                 IEnumerable<NameDefValue> nameValue = subProp.GetGrayOutData(oVal is DBNull 
@@ -656,7 +656,7 @@ namespace ZalvaRel.Configuration
                 mDescrFieldName,
                 joinedPropNames,
                 SqlCommandBuilder.BuildINConditions(mDescrFieldName + "." + keyField, keyValues), null);
-            List<object[]> allPropModifArray = DbManager.GetArray(GetDbCommand(), cmdText);
+            List<object[]> allPropModifArray = DBMgr.GetArray(GetDbCommand(), cmdText);
             // No matching rows marks a new record, and GetPropertyBag then returns null.
             mNewRecord = allPropModifArray.Count == 0;
             // Идентификация свойств, имеющих одинаковые данные для списка KeyValues
@@ -810,12 +810,12 @@ namespace ZalvaRel.Configuration
                 IEnumerable<string> readSQLStrParams = SqlCommandBuilder.GetParamNames(cmdText);
                 // Only keyValues[0] is used, so the list must not be empty.
                 string queryForPrepareStrParams = SqlCommandBuilder.BuildSelectSQLCommand(tableName, string.Join(",", readSQLStrParams), string.Format(CultureInfo.InvariantCulture, SQLConsts.WherePanelIndex, keyField, keyValues[0]), string.Empty);
-                List<object[]> stringParams = DbManager.GetArray(comm, queryForPrepareStrParams);
+                List<object[]> stringParams = DBMgr.GetArray(comm, queryForPrepareStrParams);
                 if (stringParams.Count == 0)
                     return null;
                 SqlCommandBuilder.SetParams(ref cmdText, stringParams[0]);
             }
-            return DbManager.GetArray(comm, cmdText);
+            return DBMgr.GetArray(comm, cmdText);
         }
 
         public void WritePropertyDataToDB(PropertySpec changedPropSpec, string keyField, IList<long> keyValues)
@@ -869,7 +869,7 @@ namespace ZalvaRel.Configuration
                         }
                         string writeSQL = sqlProp.editWriteSQL;
                         SqlCommandBuilder.SetParams(ref writeSQL, param);
-                        DbManager.ModifyData(GetDbCommand(), writeSQL);
+                        DBMgr.ModifyData(GetDbCommand(), writeSQL);
 
                     }
                     else
@@ -900,7 +900,7 @@ namespace ZalvaRel.Configuration
                             string writeSQL = sqlProp.editWriteSQL;
                             SqlCommandBuilder.SetParams(ref writeSQL, param);
 
-                            DbManager.ModifyData(GetDbCommand(), writeSQL);
+                            DBMgr.ModifyData(GetDbCommand(), writeSQL);
                         }
                     }
                 }
@@ -979,7 +979,7 @@ namespace ZalvaRel.Configuration
                         if (param.Contains(SQLConsts.KeyParamStr))
                         {
                             // Метод только для случая, когда id нельзя вычислить до записи 
-                            sqlParameters[counter] = DbManager.GetSingleValuesArray(dbCommand, string.Format(CultureInfo.InvariantCulture, SQLConsts.TimAppIDAtPanel, param, recData.PanelField, recData.PanelId))[0];
+                            sqlParameters[counter] = DBMgr.GetSingleValuesArray(dbCommand, string.Format(CultureInfo.InvariantCulture, SQLConsts.TimAppIDAtPanel, param, recData.PanelField, recData.PanelId))[0];
                         }
                         else if (param.Equals(recData.KeyField, StringComparison.InvariantCultureIgnoreCase))
                         {
@@ -999,7 +999,7 @@ namespace ZalvaRel.Configuration
                     }
                     string preparedParamsCmd = prop;
                     SqlCommandBuilder.SetParams(ref preparedParamsCmd, sqlParameters);
-                    DbManager.ModifyData(dbCommand, preparedParamsCmd);
+                    DBMgr.ModifyData(dbCommand, preparedParamsCmd);
                 }
             }
         }
@@ -1105,7 +1105,7 @@ namespace ZalvaRel.Configuration
             {
                 // The key comes from a last-insert-id query on the same command. Nothing may run
                 // another insert between the insert above and this read.
-                keyValue = Convert.ToInt32(DbManager.GetSingleValuesArray(GetDbCommand(), SQLConsts.ConstLastInsertId)[0]);
+                keyValue = Convert.ToInt32(DBMgr.GetSingleValuesArray(GetDbCommand(), SQLConsts.ConstLastInsertId)[0]);
                 // Internal instrument class initialization by using of DB methods only
                 AddReletedRecDefaultValue(reqEditItems, GetDbCommand(), recData, keyValue, sortFieldValue);
 
@@ -1260,7 +1260,7 @@ namespace ZalvaRel.Configuration
         {
             string sql = SqlCommandBuilder.BuildSelectSQLCommand(data.TableName, data.IndexField, string.Format(CultureInfo.InvariantCulture, SQLConsts.WherePanelIDInvariant,
             data.PanelField, data.PanelId), data.IndexField);
-            List<object[]> PanelIndexes = DbManager.GetArray(comm, sql);
+            List<object[]> PanelIndexes = DBMgr.GetArray(comm, sql);
             HashSet<int> _PanelIndexes = new HashSet<int>();
             for (int i = 0; i < PanelIndexes.Count; ++i)
             {
@@ -1293,7 +1293,7 @@ namespace ZalvaRel.Configuration
                     : string.Format(CultureInfo.InvariantCulture, SQLConsts.WherekeyFieldEqualsIDO, deviceData.KeyField, itemIdVal.Id);
                 string sql = SqlCommandBuilder.BuildDeleteSQLCommand(tableName, fieldToDel);
 
-                DbManager.ModifyData(GetDbCommand(), sql);
+                DBMgr.ModifyData(GetDbCommand(), sql);
 
                 mAfterDataChangedFun?.Invoke(deviceData, itemIdVal.Index, GetDbCommand());
             }

@@ -269,7 +269,7 @@ namespace ZalvaRel.Configuration
                        m_panelId, dev.IndexField);
            }
 
-           foreach(  object[] row in DbManager.GetArray(m_dbComm, sql))
+           foreach(  object[] row in DBMgr.GetArray(m_dbComm, sql))
            {
                // Only the first column, the key, is kept, and the cast requires it to come back as
                // an int. The index and description columns serve only for ordering.
@@ -357,7 +357,7 @@ namespace ZalvaRel.Configuration
            // Writes one row as a RightDevice Caption: an optional header caption, the paired
            // property items, and then the items of any matching extra device type and of the extra
            // report delegates.
-           List<UdPluginApi.Utilities.ReportItem> reportItems = new List<UdPluginApi.Utilities.ReportItem>();
+           List<ReportItem> reportItems = new List<ReportItem>();
            ReportItemComparer cmpr = default(ReportItemComparer);
            string keyValue = string.Empty;
            keyValue = t.KeyField;
@@ -389,7 +389,7 @@ namespace ZalvaRel.Configuration
             xw.WriteAttributeString("SubPropPos", subPropPos.ToString());
 
            bool first = true;
-           foreach (UdPluginApi.Utilities.ReportItem pbi in reportItems)
+           foreach (ReportItem pbi in reportItems)
            {
                if (first)
                {
@@ -447,7 +447,7 @@ namespace ZalvaRel.Configuration
                        reportItems.Sort(cmpr);
 
                        first = true;
-                       foreach (UdPluginApi.Utilities.ReportItem pbi in reportItems)
+                       foreach (ReportItem pbi in reportItems)
                        {
                            if (first)
                            {
@@ -497,7 +497,7 @@ namespace ZalvaRel.Configuration
            
            xw.WriteEndElement();
        }
-       private void PrReport(XmlWriter xw, UdPluginApi.Utilities.ReportItem reportItem, int subPropRow)
+       private void PrReport(XmlWriter xw, ReportItem reportItem, int subPropRow)
        {
             // Writes a description Property. A Value Property follows only when the item has a
             // value, even an empty one.

@@ -15,6 +15,33 @@ namespace ZalvaRel.Configuration
 
 		internal IList<UIDeviceData> devices;
 
+		/// <summary>
+		/// The form the editor shows its data in.
+		/// </summary>
+		internal string showInForm;
+
+		private short treeLevel;
+
+		private string extEditWritePropId;
+
+		/// <summary>
+		/// The level of the device tree the editor picks its items from.
+		/// </summary>
+		public short TreeLevel
+		{
+			get { return this.treeLevel; }
+		}
+
+		internal void SetTreeLevel(short value) { this.treeLevel = value; }
+
+		/// <summary>
+		/// The query that reads the items of the editor's sub-table; null when there is none.
+		/// </summary>
+		public string ExtEditWritePropId
+		{
+			get { return this.extEditWritePropId; }
+		}
+
 		public IList<TWriteSQLData> EditWriteSQL
 		{
 			get { return this.editWriteSql; }
@@ -33,6 +60,20 @@ namespace ZalvaRel.Configuration
 		/// Copies the items into a new list and wraps it read-only, so later changes to the source
 		/// sequence are not seen.
 		/// </summary>
+		/// <summary>
+		/// Appends the statements to those already read.
+		/// </summary>
+		internal void AddWriteSqlCollection(IEnumerable<TWriteSQLData> items)
+		{
+			var all = new List<TWriteSQLData>();
+			if (this.editWriteSql != null)
+			{
+				all.AddRange(this.editWriteSql);
+			}
+			all.AddRange(items);
+			this.SetEditWriteSqlRange(all);
+		}
+
 		internal void SetEditWriteSqlRange(IEnumerable<TWriteSQLData> items)
 		{
 			this.SetEditWriteSql(new List<TWriteSQLData>(items).AsReadOnly());

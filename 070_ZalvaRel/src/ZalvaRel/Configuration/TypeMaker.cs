@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
-using Too;
 using UdPluginApi.Utilities;
 
 namespace ZalvaRel.Configuration

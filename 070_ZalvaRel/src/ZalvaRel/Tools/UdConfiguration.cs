@@ -98,7 +98,7 @@ namespace ZalvaRel.Tools
                     // Parse failures, including an empty file, land in the catch and give an empty
                     // array.
                     XPathDocument document = new XPathDocument(XmlReader.Create(configuration));
-                    XPathNavigator itemNode = select(document.CreateNavigator(), "./item", item);
+                    XPathNavigator itemNode = select(document.CreateNavigator(), "./*/item", item);
                     if (itemNode != null)
                     {
                         XPathNodeIterator optionNodes = itemNode.Select("option");
@@ -150,7 +150,7 @@ namespace ZalvaRel.Tools
                     }
                     // Item names are matched ordinally and are case-sensitive. The first match
                     // wins, so duplicate names shadow each other.
-                    XmlNode itemNode = select(document, "./item", item);
+                    XmlNode itemNode = select(document, "./*/item", item);
                     if (itemNode == null)
                     {
                         XmlAttribute itemName = document.CreateAttribute("name");
@@ -199,7 +199,7 @@ namespace ZalvaRel.Tools
                 {
                     configuration.Seek(0, SeekOrigin.Begin);
                     XPathDocument document = new XPathDocument(XmlReader.Create(configuration));
-                    XPathNavigator itemNode = select(document.CreateNavigator(), "./item", item);
+                    XPathNavigator itemNode = select(document.CreateNavigator(), "./*/item", item);
                     if (itemNode != null)
                     {
                         XPathNavigator optionNode = select(itemNode, "./option", option);
@@ -230,7 +230,7 @@ namespace ZalvaRel.Tools
                     configuration.Seek(0, SeekOrigin.Begin);
                     XmlDocument document = new XmlDocument();
                     document.Load(configuration);
-                    XPathNavigator itemNode = select(document.CreateNavigator(), "./item", item);
+                    XPathNavigator itemNode = select(document.CreateNavigator(), "./*/item", item);
                     if (itemNode != null)
                     {
                         XPathNavigator optionNode = select(itemNode, "./option", option);

@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZalvaRel;
+using ZalvaRel.IoC;
+using ZalvaRel.Settings;
+using ZalvaRel.Tools;
+using UserSettings = ZalvaRel.Settings.UserSettings;
+
+namespace ZalvaRelTests
+{
+    public class ZalvaRelTests
+    {
+        private sealed class ListLog : IUdFailureLog
+        {
+            public readonly List<string> Lines = new List<string>();
+            public bool LogOn => true;
+            public void Write(string message) { Lines.Add(message); }
+        }
+
+        public interface IAppLog { }
+        public sealed class AppLog : IAppLog { }
+        public interface IGuiClientApp { }
+        public interface IWorkingMainForm { }
+        public sealed class GuiClientApp : IGuiClientApp, IWorkingMainForm { }
+        public interface IApplicationIdleService { }
+        public interface IIdleDetector { }
+        public sealed class ApplicationIdleService : IApplicationIdleService, IIdleDetector { }
+        public interface IWaitMode { IAppLog Log { get; } }
+        public sealed class WaitMode : IWaitMode
+        {
+            public WaitMode(IAppLog log) { Log = log; }
+            public IAppLog Log { get; }
+        }
+        public interface IContextInfo { IAppLog Log { get; } int PluginType { get; } }
+        public sealed class ContextInfo : IContextInfo
+        {
+            internal ContextInfo(IAppLog log, int pluginType) { Log = log; PluginType = pluginType; }
+            public IAppLog Log { get; }
+            public int PluginType { get; }
+        }
+
+        /// <summary>
+        /// Registered the way GUIClient's Bootstrap does it, on top of a host container.
+        /// </summary>
+        [Fact]
+        public void Container_resolves_singles_casts_weak_and_parent_services_like_the_bootstrap()
+        {
+            IServiceProvider host = IocBuilder.Create().RegisterSingle<IAppLog>(sp => new AppLog()).ToServiceProvider();
+            IServiceProvider provider = IocBuilder.Create(host)
+                .RegisterSingle(sp => new GuiClientApp())
+                .RegisterCast<IGuiClientApp, GuiClientApp>()
+                .RegisterCast<IWorkingMainForm, GuiClientApp>()
+                .Register<IWaitMode>(sp => new WaitMode(sp.Resolve<IAppLog>()))
+                .RegisterWeak<IApplicationIdleService>(sp => new ApplicationIdleService())
+                .RegisterCast<IIdleDetector, IApplicationIdleService>()
+                .ToServiceProvider();
+
+            var app = provider.Resolve<GuiClientApp>();
+            Assert.Same(app, provider.Resolve<IGuiClientApp>());
+            Assert.Same(app, provider.Resolve<IWorkingMainForm>());
+
+            var wait = provider.Resolve<IWaitMode>();
+            Assert.NotSame(wait, provider.Resolve<IWaitMode>());
+            Assert.Same(host.Resolve<IAppLog>(), wait.Log);
+
+            var idle = provider.Resolve<IApplicationIdleService>();
+            Assert.Same(idle, provider.Resolve<IIdleDetector>());
+            GC.KeepAlive(idle);
+
+            Assert.False(provider.TryResolve(out IDisposable missing));
+            Assert.Null(missing);
+            Assert.Throws<NotSupportedException>(() => provider.Resolve<IDisposable>());
+        }
+
+        /// <summary>
+        /// The constructor-argument form RalroLin's PluginContext uses: a Type argument is a
+        /// service, anything else a value; a missing service fails when resolved.
+        /// </summary>
+        [Fact]
+        public void Container_builds_from_constructor_arguments_and_rejects_missing_services()
+        {
+            IServiceProvider provider = IocBuilder.Create(IocBuilder.Create().RegisterInstance<IAppLog>(new AppLog()).ToServiceProvider())
+                .RegisterSingle<IContextInfo>(typeof(ContextInfo), new object[] { typeof(IAppLog), 7 })
+                .ToServiceProvider();
+            var info = provider.Resolve<IContextInfo>();
+            Assert.Equal(7, info.PluginType);
+            Assert.Same(provider.Resolve<IAppLog>(), info.Log);
+            Assert.Same(info, provider.Resolve<IContextInfo>());
+
+            IServiceProvider without = IocBuilder.Create()
+                .RegisterWeak<IContextInfo>(typeof(ContextInfo), new object[] { typeof(IAppLog), 7 })
+                .ToServiceProvider();
+            Assert.Throws<NotSupportedException>(() => without.Resolve<IContextInfo>());
+        }
+
+        [Fact]
+        public void Settings_file_round_trips_and_a_missing_or_broken_file_gives_defaults()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "zalvarel-" + Guid.NewGuid());
+            string file = Path.Combine(folder, "sub", "user.xml");
+            try
+            {
+                var log = new ListLog();
+                var missing = BaseSettings<UserSettings>.LoadFromFile(log, file);
+                Assert.False(missing.Key);
+                Assert.NotNull(missing.Value);
+                Assert.Single(log.Lines);
+
+                var settings = missing.Value;
+                settings.UserCulture = "de-DE";
+                settings.DeviceIds = new[] { 3, 5 };
+                settings.DatabaseConnection = "Downloader";
+                settings.Modified = true;
+                settings.SaveToFile(file);
+
+                var loaded = UserSettings.LoadFromFile(log, file);
+                Assert.True(loaded.Key);
+                Assert.Equal("de-DE", loaded.Value.UserCulture);
+                Assert.Equal(new[] { 3, 5 }, loaded.Value.DeviceIds);
+                Assert.Equal("Downloader", loaded.Value.DatabaseConnection);
+                Assert.False(loaded.Value.Modified);
+
+                File.WriteAllText(file, "<UserSettings><UserCulture>");
+                Assert.False(BaseSettings<UserSettings>.LoadFromFile(log, file).Key);
+                Assert.Equal(2, log.Lines.Count);
+            }
+            finally
+            {
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// Without XzDecoder.exe beside the assembly both directions fall back to GZip.
+        /// </summary>
+        [Fact]
+        public void Files_zip_and_unzip_through_the_gzip_fallback()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "zalvarel-" + Guid.NewGuid() + ".bin");
+            try
+            {
+                var log = new ListLog();
+                byte[] content = Encoding.UTF8.GetBytes(new string('x', 5000) + "end");
+                byte[] zipped = ZalvaRel.UdFiles.ZipByteArray(log, content);
+                Assert.Equal(0x1f, zipped[0]);
+                Assert.Equal(0x8b, zipped[1]);
+                Assert.True(ZalvaRel.UdFiles.UnzipByteArrayToFile(log, zipped, file));
+                Assert.Equal(content, File.ReadAllBytes(file));
+                Assert.NotEmpty(log.Lines);
+            }
+            finally
+            {
+                if (File.Exists(file)) File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void Per_user_configuration_keeps_options_between_instances()
+        {
+            string family = "zalvarel-" + Guid.NewGuid();
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), family);
+            try
+            {
+                var log = new ListLog();
+                using (IUdConfiguration configuration = new UdConfiguration(log, Environment.SpecialFolder.LocalApplicationData, family, "reports"))
+                {
+                    Assert.Empty(configuration.List("queries"));
+                    Assert.True(configuration.Write("queries", "first", new byte[] { 1, 2 }, false));
+                    Assert.True(configuration.Write("queries", "second", new byte[] { 3 }, false));
+                    Assert.False(configuration.Write("queries", "first", new byte[] { 9 }, false));
+                    Assert.True(configuration.Write("queries", "second", new byte[] { 4 }, true));
+                }
+                using (IUdConfiguration configuration = new UdConfiguration(log, Environment.SpecialFolder.LocalApplicationData, family, "reports"))
+                {
+                    Assert.Equal(new[] { "first", "second" }, configuration.List("queries"));
+                    Assert.Equal(new byte[] { 1, 2 }, configuration.Read("queries", "first"));
+                    Assert.Equal(new byte[] { 4 }, configuration.Read("queries", "second"));
+                    Assert.True(configuration.Delete("queries", "first"));
+                    Assert.Equal(new[] { "second" }, configuration.List("queries"));
+                }
+            }
+            finally
+            {
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
+        }
+    }
+}
