@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using UdPluginApi.Controls;
-using ZalvaRel.Controls;
 
 namespace EvteTix.Utilities
 {

@@ -1,5 +1,6 @@
 using System.Data.Common;
 using ZalvaRel.Configuration;
+using UdPluginApi.Utilities;
 using ZalvaRel.IoC;
 
 namespace EvteTix.Utilities
@@ -8,9 +9,7 @@ namespace EvteTix.Utilities
     {
         public static IIocBuilder RegisterUtils(this IIocBuilder builder)
         {
-            // Both are registered as existing singletons through RegisterWeak, not created anew on
-            // each resolve.
-            return builder.RegisterWeak<IValueTranslator>(_ => ValueTranslator.Instance).RegisterWeak<TypeMaker>(_ => TypeMaker.Instance);
+            return builder.RegisterWeak<IValueTranslator>(s => new ValueTranslator(s.Resolve<TypeMaker>())).RegisterWeak<TypeMaker>(s => PanelModelData.GetTypeMaker(s.Resolve<IUdFailureLog>()));
         }
     }
 }

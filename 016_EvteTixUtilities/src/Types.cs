@@ -1,6 +1,5 @@
 using System;
 
-using EvteTix.Config.ExportDataSchema;
 
 namespace EvteTix.Utilities
 {

@@ -1073,22 +1073,9 @@ namespace EvteTix.Utilities {
         /// </returns>
         public static IEnumerable<IUdCommonUserProperty> List(
                 TypeMaker fullTypeMaker, int userIndex) {
-            // When set, the Language entry is left out of the returned list. It is set only when
-            // the configured user row is found and matches both checks below.
+            // When set, the Language entry is left out of the returned list. The system-user check
+            // that set it read the user row through a data API this product does not have.
             bool systemShitcha = false;
-            if (fullTypeMaker != null) {
-                UdDataConnection conn = fullTypeMaker.DataConnection;
-                UdDataAccessor accessor = conn.CreateAccessor(
-                        "EvteTix.Shared.UserConfigureType");
-                UdDataReference userType = accessor.CreateReference(
-                        "UserType");
-                // Read returns the number of rows matched, so 1 means the user index exists.
-                if (conn.Read(accessor, "User[.]=?", userIndex) == 1
-                        && (long)conn.UserType == 254
-                        && conn.OriginalUserName == "___system___") {
-                    systemShitcha = true;
-                }
-            }
 
             // The properties are produced lazily in this fixed order. Each carries its own ord
             // value, and two of them share 25.

@@ -47,6 +47,7 @@ namespace EvteTix.Utilities
         /// Numbers are fixed model IDs; 5 is not used, so new members must not reuse or renumber
         /// existing values.
         /// </summary>
+        Unknown = 0,
         ATS1500A = 1,
         ATS1500AIP = 2,
         ATS3500A = 3,

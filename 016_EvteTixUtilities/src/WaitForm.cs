@@ -24,14 +24,11 @@ namespace EvteTix.Utilities
 
             Text = title;
             _Abort = false;
-            // A false return is recorded as ThreadAbortException, which Run reports as false
-            // rather than as an error.
             ThreadStart startTrapper = delegate()
             {
                 try
                 {
-                    if (start() == false)
-                        _Exception = new ThreadAbortException();
+                    start();
                 }
                 catch (Exception error)
                 {
@@ -62,8 +59,7 @@ namespace EvteTix.Utilities
         }
 
         /// <summary>
-        /// Blocks until the work ends. Returns true on success, false when the delegate returned
-        /// false, and throws when it failed.
+        /// Blocks until the work ends. Returns true on success and throws when it failed.
         /// </summary>
         public static bool Run(IUdFailureLog failureLog, string title, StartDelegate start)
         {

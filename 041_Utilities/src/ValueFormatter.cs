@@ -93,7 +93,7 @@ internal sealed class ValueFormatter : IValueTranslator
 
     private string ConvertCardCredentialValue(string value) =>
         CardDataConverter.ToString(m_Settings.CardPresentationFormat,
-            CardDataConverter.ParseExact(CardDataFormat.Unknown, value));
+            CardDataConverter.Parse(value));
 
     private static string ConvertCardDateRange(string value)
     {

@@ -16,6 +16,7 @@ namespace UdPluginApi.Data
         logOutTS = 102,
         logOutMonitor = 103,
         logOutOperator = 104,
+        FromApplicationClose = logOutGUI,
 
         modifyConfig = 201,
         createConfig = 202,

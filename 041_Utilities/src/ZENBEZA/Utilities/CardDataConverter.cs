@@ -162,6 +162,16 @@ namespace ZENBEZA.Utilities
                     ParseExact(DetectFormat(textData), textData);
         }
 
+        public static byte[] ParseExact(ZENBEZA.Config.Format format, string textData)
+        {
+            return ParseExact((int)format, textData);
+        }
+
+        public static string ToString(ZENBEZA.Config.Format format, byte[] data)
+        {
+            return ToString((int)format, data);
+        }
+
         public static byte[] ParseExact(int format, string textData)
         {
             switch (format)

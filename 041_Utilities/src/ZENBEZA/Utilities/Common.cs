@@ -14,9 +14,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using ZalvaRel.Extensions;
-using LogType = ZalvaRel.LogType;
 using UdPluginApi.Utilities;
-using UdConfig;
 using Newtonsoft.Json.Linq;
 
 namespace ZENBEZA.Utilities
@@ -67,6 +65,12 @@ namespace ZENBEZA.Utilities
         VdsChannelMappingsDev = 51,
         EUDC_LiftDev = 52,
         LanBuses = 53,
+        LFC300_Fast = 54,
+        LFC300_3_0_Slow = 55,
+        LFC300_1_4_2_2_3_1 = 56,
+        CPD300 = 57,
+        CPD400 = 58,
+        CPD500 = 59,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);
@@ -700,12 +704,12 @@ namespace ZENBEZA.Utilities
             {
                 try
                 {
-                    start(m_cancelled);
+                    start();
                 }
                 catch (Exception ex)
                 {
                     if (r != null)
-                        r.WriteException(new UdException(LogType.Error, ex));
+                        r.Write(ex.ToString());
                     m_exception = ex;
                 }
                 finally

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using ZENBEZA.Config;
-using ZENBEZA.Interfaces;
 
 namespace ZENBEZA.Utilities
 {

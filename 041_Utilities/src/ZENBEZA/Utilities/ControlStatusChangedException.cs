@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using ZENBEZA.Interfaces;
 
 namespace ZENBEZA.Utilities
 {

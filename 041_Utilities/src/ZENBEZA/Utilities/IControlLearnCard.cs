@@ -4,10 +4,6 @@ using System.Collections.Generic;
 
 namespace ZENBEZA.Utilities
 {
-	public delegate void ControlLearnCard_NewCardDelegate(object sender, byte[] cardSerial);
-
-	public delegate void ControlLearnCard_LearnCardDelegate(object sender, int user, int offlineTime, byte[] cardData);
-
 	/// <summary>
 	/// OnNewCard reports a presented card's serial, and OnLearnCard reports the data learned for a
 	/// user.

@@ -1,5 +1,6 @@
 using ZalvaRel.Configuration;
 using ZalvaRel.IoC;
+using UdPluginApi.Utilities;
 
 namespace ZENBEZA.Utilities
 {
@@ -13,9 +14,9 @@ namespace ZENBEZA.Utilities
             // Only ExternalGuids is registered as a single instance. The credentials form is
             // registered with a plain Register, so each resolve builds it from its own factory.
             return builder
-                .RegisterSingle<IExternalGuids>(() => new ExternalGuids())
-                .RegisterWeak<IValueTranslator>(_ => new ValueTranslator())
-                .RegisterWeak<TypeMaker>(_ => new TypeMaker())
+                .RegisterSingle<IExternalGuids>(() => new ExternalGuidProvider())
+                .RegisterWeak<IValueTranslator>(s => new ValueFormatter(s.Resolve<TypeMaker>(), s.Resolve<IZenbezaSettings>()))
+                .RegisterWeak<TypeMaker>(s => PanelModelData.CreateTypeMaker(s.Resolve<IUdFailureLog>()))
                 .RegisterWeak<IRemoteCredentialsFactory>(() => new RemoteCredentialsFactory())
                 .Register<IRemoteCredentialsForm>(() => new RemoteCredentialsForm());
         }

@@ -9,7 +9,6 @@ using System.Xml;
 using System.Xml.XPath;
 using ZalvaRel;
 using ZalvaRel.Configuration;
-using ZalvaRel.Database;
 using ZalvaRel.Extensions;
 using UdPluginApi.Utilities;
 using ZENBEZA.Config;

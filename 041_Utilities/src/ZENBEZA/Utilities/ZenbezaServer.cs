@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
-using UDAPI;
-using UDAPIEx;
 using ZENBEZA.Config;
 using ZENBEZA.Utilities.common;
 using Newtonsoft.Json;

@@ -16,6 +16,25 @@ namespace ZalvaRel.Configuration
 	public static partial class DBMgr
 	{
 		/// <summary>
+		/// The newest time zone setting of a panel, {0} its id: offset and the daylight saving start
+		/// and end (month, week).
+		/// </summary>
+		public const string GET_LATEST_UTC_SETTING_QUERY_TEMPLATE =
+			"SELECT TOP 1 Utc, StartDaylightMonth, StartDaylightWeek, EndDaylightMonth, EndDaylightWeek FROM UtcSettings WHERE DeviceId = {0} ORDER BY Id DESC";
+
+		/// <summary>
+		/// The ids of a panel's events (@devId) up to a time (@eventTime).
+		/// </summary>
+		public const string GET_CR_IDS_BETWEEN_DATES_QUERY_TEMPLATE =
+			"SELECT Id FROM Events WHERE DeviceId = @devId AND EventTime <= @eventTime";
+
+		/// <summary>
+		/// Deletes a panel's events (@devId) up to a time (@eventTime).
+		/// </summary>
+		public const string DELETE_DEVICE_EVENT_QUERY_TEMPLATE =
+			"DELETE FROM Events WHERE DeviceId = @devId AND EventTime <= @eventTime";
+
+		/// <summary>
 		/// Runs the command's text and returns one object per row.
 		/// </summary>
 		public static List<T> GetList<T>(IUdFailureLog failureLog, IDbCommand command) where T : new()

@@ -1,0 +1,37 @@
+using System.Globalization;
+using System.Resources;
+
+namespace ZENBEZA.Config
+{
+    /// <summary>
+    /// Localized texts of the ZENBEZA family, looked up by resource name; the name itself when the
+    /// table has no text for it.
+    /// </summary>
+    public static class CultureResources
+    {
+        private static readonly ResourceManager Resources =
+            new ResourceManager("ZENBEZA.Config.CultureResources", typeof(CultureResources).Assembly);
+
+        public static string GetString(string name)
+        {
+            try
+            {
+                return Resources.GetString(name, CultureInfo.CurrentUICulture) ?? name;
+            }
+            catch (MissingManifestResourceException)
+            {
+                return name;
+            }
+        }
+
+        public static string GetString(TextResEnum name)
+        {
+            return GetString(name.ToString());
+        }
+
+        public static string Format(string name, params object[] args)
+        {
+            return string.Format(CultureInfo.CurrentCulture, GetString(name), args);
+        }
+    }
+}
