@@ -25,6 +25,7 @@ using ZalvaRel.CustomReports;
 using ZalvaRel.IoC;
 using ZalvaRel.Extensions;
 using DBMgr = ZalvaRel.Configuration.DBMgr;
+using SqlCommandBuilder = ZalvaRel.Configuration.SqlCommandBuilder;
 
 internal sealed partial class DeviceConfigService : IConfigService, IDisposable
 {

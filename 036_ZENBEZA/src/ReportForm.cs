@@ -13,7 +13,7 @@ using ZalvaRel.Extensions;
 /// <summary>
 /// Unit Schedule
 /// </summary>
-internal sealed class ReportForm : Form
+internal sealed partial class ReportForm : Form
 {
     /// <summary>
     /// Database command

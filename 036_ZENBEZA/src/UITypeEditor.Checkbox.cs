@@ -17,7 +17,7 @@ using ZalvaRel.Extensions;
 /// Represents the display of the editor for checkboxes.
 /// </summary>
 #pragma warning disable SA1649 // FileNameMustMatchTypeName
-internal sealed class DeviceSelectorEditor : UITypeEditorDisplay
+internal sealed partial class DeviceSelectorEditor : UITypeEditorDisplay
 #pragma warning restore SA1649 // FileNameMustMatchTypeName
 {
   /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml;
 
 namespace ZalvaRel.Export
@@ -51,9 +52,10 @@ namespace ZalvaRel.Export
     }
 
     /// <summary>
-    /// Opens a device element; null number or address leaves that attribute out.
+    /// Opens a device element; a null number leaves that attribute out. The areas a device
+    /// belongs to (null for none) are written as area elements.
     /// </summary>
-    public static void WriteStartDevice(XmlWriter writer, Guid id, Guid parentId, Guid deviceType, Guid kind, string number, string address, string name)
+    public static void WriteStartDevice(XmlWriter writer, Guid id, Guid parentId, Guid deviceType, Guid kind, string number, IList<Guid> areas, string name)
     {
       writer.WriteStartElement("device");
       writer.WriteAttributeString("id", id.ToString());
@@ -62,9 +64,16 @@ namespace ZalvaRel.Export
       writer.WriteAttributeString("kind", kind.ToString());
       if (number != null)
         writer.WriteAttributeString("number", number);
-      if (address != null)
-        writer.WriteAttributeString("address", address);
       writer.WriteAttributeString("name", name ?? string.Empty);
+      if (areas != null)
+      {
+        foreach (Guid area in areas)
+        {
+          writer.WriteStartElement("area");
+          writer.WriteAttributeString("id", area.ToString());
+          writer.WriteEndElement();
+        }
+      }
     }
 
     public static void WriteProperty(XmlWriter writer, string name, string value)

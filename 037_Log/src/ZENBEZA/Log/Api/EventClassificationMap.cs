@@ -10,6 +10,11 @@ namespace ZENBEZA.Log.Api
     public interface IEventClassificationMap
     {
         string GetEventCategoryKey(int eventId);
+        string[] GetCategories();
+        int[] GetEventsWithCategory(string category);
+        int[] GetAllEventsWithCategory();
+        System.Drawing.Image GetEventCategoryImage(string category);
+        string GetCssClass(string category);
         string GetCssImage(string category);
         string GetEventCategoryDescription(string category);
     }

@@ -1,5 +1,4 @@
 using System;
-using ZENBEZA.Utilities.Data;
 
 namespace ZENBEZA.PanelManager.Api
 {

@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using UdPluginApi.Framework;
+using Xunit;
+using ZalvaRel.IoC;
+using ZENBEZA.PanelManager;
+using ZENBEZA.Utilities;
+
+namespace Tests.Zenbeza
+{
+    /// <summary>
+    /// ZENBEZA family: card-number text (041), event-log entry text (041), the utilities'
+    /// registrations (041) and the plug-in settings file (039).
+    /// </summary>
+    public sealed class ZenbezaTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "zenbeza_" + Guid.NewGuid().ToString("N"));
+
+        public ZenbezaTests() => Directory.CreateDirectory(folder);
+
+        public void Dispose() => Directory.Delete(folder, true);
+
+        [Fact]
+        public void ExtendedCardTextRoundTripsAndShowsInBasicForm()
+        {
+            byte[] data = CardDataConverter.Parse("26.0.0.3.200.100.50");
+
+            Assert.Equal("26.0.0.3.200.100.50", CardDataConverter.ToString(1, data));
+            Assert.Equal("0.26.50.100.200.3.0.0.0.0.0.0.0.0.0", CardDataConverter.ToString(0, data));
+        }
+
+        [Fact]
+        public void ExtendedCardTextWithBitsAboveTheCountIsRefused()
+        {
+            Assert.Throws<ArgumentException>(() => CardDataConverter.Parse("26.0.0.4.0.0.0"));
+        }
+
+        [Fact]
+        public void EventTextComesFromTheDetailsUnlessGiven()
+        {
+            const string details = "{\"EvtTxtVal\":\"Door forced\",\"FuseType\":2}";
+
+            Assert.Equal("Door forced", new EventLogUtils(null, 0, details).EventText);
+            Assert.Equal("Mains fault", new EventLogUtils("Mains fault", 0, details).EventText);
+            Assert.Null(new EventLogUtils(null, 0, " ").EventText);
+        }
+
+        [Fact]
+        public void RegisterUtilsGivesTheCdc4PluginGuids()
+        {
+            IServiceProvider services = IocBuilder.Create().RegisterUtils().ToServiceProvider();
+
+            var guids = services.Resolve<IExternalGuids>();
+
+            Assert.Equal(new Guid("A9417605-C8FC-44BD-811F-D3EF4F78B02E"), guids.CDC4Plugin);
+            Assert.Same(guids, services.Resolve<IExternalGuids>());
+        }
+
+        [Fact]
+        public void PluginSettingsAreSavedToAndLoadedFromTheSettingsFolder()
+        {
+            var environment = new Environment(folder);
+            var settings = new PluginSettings
+            {
+                xmlReportsLocation = folder,
+                htmlReportsLocation = folder,
+                CardPresentationFormat = 0,
+                GenerateCardType = 2,
+            };
+
+            PluginSettings.Save(environment, settings);
+            PluginSettings loaded = PluginSettings.Load(environment);
+
+            Assert.Equal(0, loaded.CardPresentationFormat);
+            Assert.Equal(2, loaded.GenerateCardType);
+            Assert.Equal(folder, loaded.xmlReportsLocation);
+            Assert.Equal(1, PluginSettings.Load(new Environment(Path.Combine(folder, "none"))).CardPresentationFormat);
+        }
+
+        [Fact]
+        public void PluginSettingsWithAMissingReportFolderAreNotSaved()
+        {
+            var environment = new Environment(folder);
+            var settings = new PluginSettings { xmlReportsLocation = Path.Combine(folder, "missing") };
+
+            Assert.Throws<FormatException>(() => PluginSettings.Save(environment, settings));
+            Assert.Empty(Directory.GetFiles(folder));
+        }
+
+        private sealed class Environment : IUdEnvironmentInfo
+        {
+            public Environment(string settingsLocation) => SettingsLocation = settingsLocation;
+
+            public bool IsStandalone => true;
+            public bool IsMultiuser => false;
+            public string SettingsLocation { get; }
+            public DateTime GetCurrentTime() => DateTime.Now;
+            public bool IsClient => true;
+            public bool IsScheduler => false;
+            public bool IsService => false;
+        }
+    }
+}
