@@ -30,7 +30,7 @@ internal sealed class ApplicationStarter : IServiceStarter {
                 serviceProvider.Resolve<RalroLin.Api.IPluginLoader>().LoadPlugins(serviceProvider);
                 PhysicalDeviceEvents deviceEvents = serviceProvider.Resolve<PhysicalDeviceEvents>();
                 ((ConnectionService)registry).SubscribeDeviceChanged(new System.EventHandler<RalroLin.Api.PhysicalDeviceChangeEventArgs>(deviceEvents.OnPhysicalDeviceChanged));
-                serviceProvider.Resolve<DeviceCache>().Start();
+                serviceProvider.Resolve<DeviceCache>().StartPrimaryWatchers();
                 serviceProvider.Resolve<ServiceSession>().Complete();
                 ErrorLog.LogEvent(LogCategory.Request, StringLookup.GetString(282920072), System.Array.Empty<object>());
                 return true;

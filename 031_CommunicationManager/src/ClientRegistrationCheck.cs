@@ -18,7 +18,7 @@ internal sealed class ClientRegistrationCheck : IClientRegistry
 	/// Any exception from the registry is logged and turned into false, so callers never see a
 	/// throw here.
 	/// </summary>
-	bool IClientRegistry.VerifyClientType(int clientId, ClientType clientType)
+	bool IClientRegistry.ChangeClientType(int clientId, ClientType clientType)
 	{
 		bool result;
 		try

@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Ace;
-using Ace.Api;
 using Ace.Communication;
 
 using CommunicationManager.Properties;
@@ -137,7 +136,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		}.Uri;
 		var socket = await WebSocketClient.OpenAsync( uri, data.Secure, false );
 
-		var ci = new DeviceConnection2( socket, ( (RalroLin.Connection.Data.ClientConnectionData) data ).TypeDescription, UdConnectionMode.TcpIp, true, 10000000, 2000 );
+		var ci = new DeviceConnection2( socket, ( (RalroLin.Connection.Data.ClientConnectionData) data ).TypeDescription, UdConnectionMode.Stream, true, 10000000, 2000 );
 		socket.AddClosedHandler( new EventHandler( ci.OnDisconnected ) );
 		return ci;
 	}
@@ -160,7 +159,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		// in a long, so high baud rates cannot overflow before the division.
 		var speed = (int) ( Math.BigMul( data.BaudRate, data.DataBits ) / bits );
 
-		return new DeviceConnection2( cm, Resources.Serial, UdConnectionMode.TcpIp, false, speed, 0 );
+		return new DeviceConnection2( cm, Resources.Serial, UdConnectionMode.Stream, false, speed, 0 );
 	}
 
 	private static DeviceConnection Build( RalroLin.Connection.Data.TcpIpClientConnectionData data )
@@ -203,7 +202,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		s.Connect( ep );
 
 		var channel = new SocketChannel( s );
-		var ci = new DeviceConnection2( channel, Resources.Tcp, UdConnectionMode.TcpIp, true, 10000000, responseTimeValue );
+		var ci = new DeviceConnection2( channel, Resources.Tcp, UdConnectionMode.Stream, true, 10000000, responseTimeValue );
 
 		channel.AddClosed( new EventHandler( ci.OnDisconnected ) );
 		return ci;
@@ -230,7 +229,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 
 		var channel = new UdpChannel();
 		channel.Open( addr.ToString(), data.TransmitPort, data.ListenPort );
-		var ci = new DeviceConnection2( channel, Resources.Udp, UdConnectionMode.UdpIp, false, 10000000, responseTimeValue );
+		var ci = new DeviceConnection2( channel, Resources.Udp, UdConnectionMode.Datagrams, false, 10000000, responseTimeValue );
 
 		channel.AddClosed( new EventHandler( ci.OnDisconnected ) );
 		return ci;
@@ -242,13 +241,13 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		var deadtime = (byte) data.RingingTime;
 		switch ( data.Mode )
 		{
-			case ModemClientMode.Call:
+			case ModemClientMode.Dial:
 				{
 					var c = this.modem.CreateConnection( data.NetworkId, data.PhoneNumber, deadtime, data.NumberOfCalls, data.AnswerMachineDefeat );
 					return new DeviceConnection2( (ICommunicationChannel) c.Channel, null, c.Mode, c.IsReliable, c.Speed, c.Delay );
 				}
 
-			case ModemClientMode.Manual:
+			case ModemClientMode.Callback:
 				this.modem.OpenConnection( data.NetworkId, data.PhoneNumber, deadtime, data.NumberOfCalls, data.AnswerMachineDefeat );
 				// Manual mode only opens the modem link and hands back no connection, so callers
 				// of the returned task receive null.
@@ -262,9 +261,9 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 	private async Task<DeviceConnection> BuildAsync( RalroLin.Connection.Data.SafetelClientConnectionData data )
 	{
 		var rc = new SafetelDialer( this.log, this.dallatra );
-		await Task.Factory.FromAsync<string, string>( rc.BeginCall, rc.EndCall, data.PhoneNumber, data.RemoteEquipmentPresetType, null );
+		await Task.Factory.FromAsync<string, string>( rc.BeginConnect, rc.EndConnect, data.PhoneNumber, data.RemoteEquipmentPresetType, null );
 
-		var ci = new DeviceConnection2( rc, null, UdConnectionMode.TcpIp, true, 10000000, 2000 );
+		var ci = new DeviceConnection2( rc, null, UdConnectionMode.Stream, true, 10000000, 2000 );
 		rc.AddClosed( new EventHandler( ci.OnDisconnected ) );
 		return ci;
 	}
@@ -288,22 +287,22 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		var stage = 0;
 		try
 		{
-			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983258, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.PreparingForDallatraConnection ) );
+			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983258, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.PreparingForDallatraConnection ) );
 
 			cm = new DallatraRelayClient( this.log, interfaceData, CreateTcpClient() );
 
-			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983257, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.DallatraSearchingForRelayServer + interfaceData.AuthServer ) );
+			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983257, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.DallatraSearchingForRelayServer + interfaceData.AuthServer ) );
 			stage = 1;
 			relayData = cm.ResolveRelay( data.SerialNumber, data.PassCode );
 			// hasData marks that relayData came from a successful resolve. The fallback can then
 			// reuse it instead of resolving again.
 			hasData = true;
-			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983256, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.DallatraRelayFoundWithProductKey + relayData.Product + "]" ) );
+			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983256, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.DallatraRelayFoundWithProductKey + relayData.Product + "]" ) );
 
-			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983255, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.DallatraConnectingToRelayServer + relayData.RelayServer ) );
+			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983255, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.DallatraConnectingToRelayServer + relayData.RelayServer ) );
 			stage = 2;
 			cm.OpenRelay( data.SerialNumber, relayData, data.ResourcePort, true );
-			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983254, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.DallatraConnectedToRelay ) );
+			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983254, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.DallatraConnectedToRelay ) );
 			stage = 3;
 		}
 		catch ( Exception ex )
@@ -338,7 +337,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 			var dstage = 0;
 			try
 			{
-				if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983253, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.TrySemiLanNetwork ) );
+				if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983253, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.TrySemiLanNetwork ) );
 
 				cm = new DallatraRelayClient( this.log, defaultData, CreateTcpClient() );
 				// The relay lookup is repeated against the secondary server unless the server is
@@ -346,17 +345,17 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 				// step is retried, using the relayData that was kept.
 				if ( !isDefault || !hasData )
 				{
-					if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983252, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.DallatraSearchingForRelayServer + defaultData.AuthServer ) );
+					if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983252, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.DallatraSearchingForRelayServer + defaultData.AuthServer ) );
 					dstage = 1;
 					relayData = cm.ResolveRelay( data.SerialNumber, data.PassCode );
-					if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983251, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.DallatraRelayFoundWithProductKey + relayData.Product + "]" ) );
+					if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983251, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.DallatraRelayFoundWithProductKey + relayData.Product + "]" ) );
 				}
 
-				if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983250, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.DallatraConnectingToRelayServer + relayData.RelayServer ) );
+				if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983250, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.DallatraConnectingToRelayServer + relayData.RelayServer ) );
 				dstage = 2;
 				cm.OpenRelay( data.SerialNumber, relayData, data.ResourcePort, true );
 
-				if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983249, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.DallatraConnectedToRelay ) );
+				if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 983249, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.DallatraConnectedToRelay ) );
 				dstage = 3;
 			}
 			catch ( Exception ex2 )
@@ -396,7 +395,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 			#endregion
 		}
 
-		var ci2 = new DeviceConnection2( cm, Resources.Relay, UdConnectionMode.TcpIp, true, 10000000, 2000 );
+		var ci2 = new DeviceConnection2( cm, Resources.Relay, UdConnectionMode.Stream, true, 10000000, 2000 );
 		cm.AddClosed( new EventHandler( ci2.OnDisconnected ) );
 
 		return ci2;
@@ -418,10 +417,10 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 				addr = IPAddress.Parse( data.Address );
 				break;
 		}
-		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408448, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.UCSearchingForRelayServer + addr ) );
+		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408448, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCSearchingForRelayServer + addr ) );
 		var ep = new IPEndPoint( addr, data.Port );
 
-		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408449, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.UCConnectingToRelayServer ) );
+		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408449, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCConnectingToRelayServer ) );
 		var s = new System.Net.Sockets.Socket( AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp )
 		{
 			LingerState = new LingerOption( true, 5 ),
@@ -433,13 +432,13 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		};
 		s.Connect( ep );
 
-		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408451, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.UCBuildingStack ) );
+		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408451, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCBuildingStack ) );
 		var channel = new SocketChannel( s );
 		var cm = new ModemChannel2( 1000 );
 		cm.AddEchoHandler( new EventHandler<ModemEchoEventArgs>( this.OnModemEvent ) );
 		cm.AttachChannel( (ICommunicationChannel) channel );
 
-		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408454, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.UCInitialisingRelay ) );
+		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408454, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCInitialisingRelay ) );
 		bool ok = cm.SendCommand( data.InitString + "\r", 2000 );
 		bool connected = false;
 		bool carrier = false;
@@ -449,16 +448,16 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 			// attached before dialling so that a line event arriving during the ATDT command is
 			// not lost.
 			var tcs = new TaskCompletionSource<bool>( TaskCreationOptions.RunContinuationsAsynchronously );
-			EventHandler<ModemLineEventArgs> eh = ( sender, args ) => tcs.TrySetResult( args.Status == ModemLineStatus.Connect );
+			EventHandler<ModemLineEventArgs> eh = ( sender, args ) => tcs.TrySetResult( args.DataMode );
 			cm.AddEchoHandler( eh );
-			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408456, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.UCDialingHardwareSecurityModule ) );
+			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408456, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCDialingHardwareSecurityModule ) );
 
 			// The ring time is clamped to 1 to 100 seconds before it is turned into milliseconds,
 			// so a RingTime of 0 still waits 1000 ms and 500 waits 100000 ms.
 			var delay = 1000 * Math.Min( Math.Max( 1, data.RingTime ), 100 );
 			connected = cm.SendCommand( "ATDT" + data.SerialNumber + "\r", delay );
 
-			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408458, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.UCAwaitingUserMessage ) );
+			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408458, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCAwaitingUserMessage ) );
 			if ( connected )
 			{
 				// If no line event arrives within 150 ms of a successful dial, tcs is completed
@@ -480,24 +479,24 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		// the carrier error, and cm is disposed on either failure path.
 		if ( !connected )
 		{
-			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408461, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.UCFailedToConnect ) );
+			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408461, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCFailedToConnect ) );
 			cm.Dispose();
 
 			throw new Exception( Resources.UCEchoTestFailed );
 		}
 		if ( !carrier )
 		{
-			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408462, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.UCFailedHWSMCarrierCheck ) );
+			if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408462, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCFailedHWSMCarrierCheck ) );
 			cm.Dispose();
 
 			throw new Exception( Resources.UCFailedHWSMCarrierCheckError );
 		}
 
-		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408463, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.UCConnecting ) );
+		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408463, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCConnecting ) );
 		var nwc = new ModemConnection( cm );
 		IUdConnection connection = nwc;
 
-		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408463, this.logs.DefaultComponent, UdLogSeverity.Note, Resources.UCRegisteringSocketHandlers ) );
+		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408463, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCRegisteringSocketHandlers ) );
 		var ci = new DeviceConnection2( nwc, Resources.Stack, connection.Mode, connection.IsReliable, connection.Speed, connection.Delay );
 		channel.AddClosed( new EventHandler( ci.OnDisconnected ) );
 		cm.AddEchoHandler( new EventHandler<ModemLineEventArgs>( this.OnModemEvent ) );

@@ -304,6 +304,7 @@ internal sealed class Sha1Hasher
 /// Wraps an OS-provided keyed transform. The block and output sizes come from the primary key's bit
 /// size and are swapped between the two directions.
 /// </summary>
+#if OBFUSCATOR_RUNTIME // obfuscator runtime: its base types are not in the tree and nothing in the product uses it
 internal sealed class NativeKeyedHash : IBlockTransform, System.IDisposable
 {
     protected c.f algorithmHandle;
@@ -510,6 +511,7 @@ internal sealed class NativeKeyedHash : IBlockTransform, System.IDisposable
         }
     }
 }
+#endif
 internal sealed class DeviceInfoResolver : hj
 {
     private readonly ActivityLog activityLog;
@@ -534,7 +536,7 @@ internal sealed class DeviceInfoResolver : hj
                 clientIdentifier,
                 deviceIdentifier
             });
-            return deviceStore.__nedd1dbdcb9d916378576420e(deviceIdentifier);
+            return deviceStore.GetDeviceInfo(deviceIdentifier);
         }
         catch (System.Exception ex)
         {
@@ -549,6 +551,7 @@ internal sealed class DeviceInfoResolver : hj
         return null;
     }
 }
+#if OBFUSCATOR_RUNTIME // obfuscator runtime: its base types are not in the tree and nothing in the product uses it
 internal sealed class BooleanVariant : ValueBase
 {
     private bool value;
@@ -637,6 +640,7 @@ internal sealed class BooleanVariant : ValueBase
         return copy;
     }
 }
+#endif
 internal sealed class DeviceConnectionHandler : hm
 {
     private readonly UdPluginApi.Utilities.IUdFailureLog failureLog;
@@ -660,14 +664,13 @@ internal sealed class DeviceConnectionHandler : hm
         try
         {
             ClientSession2 session;
-            if (!clientRegistry.__n17a91b518a0ffad077812949(clientIdentifier, out session))
+            if (!clientRegistry.TryGetClient(clientIdentifier, out session))
             {
                 return;
             }
             // Only ThreeMultiple clients get the replay. Unknown clients and other client kinds
             // return quietly.
-            if (session.ClientKind() != RalroLin.Contract.CommunicationManager.ClientType
-                .ThreeMultiple)
+            if (session.ClientKind() != RalroLin.Contract.CommunicationManager.ClientType.Undefined)
             {
                 return;
             }
@@ -677,10 +680,10 @@ internal sealed class DeviceConnectionHandler : hm
             {
                 RalroLin.Contract.CommunicationManager.ServiceDeviceInfo serviceDeviceInfo;
                 serviceDeviceInfo = 
-                    deviceStore.__nedd1dbdcb9d916378576420e(handle.DeviceId());
+                    deviceStore.GetDeviceInfo(handle.DeviceId());
                 if (serviceDeviceInfo != null)
                 {
-                    session.GetCallbacks().__ncfb30cc8f30cd3a8bd39c72e(
+                    session.GetCallbacks().Notify(
                         serviceDeviceInfo);
                 }
             }
@@ -694,6 +697,7 @@ internal sealed class DeviceConnectionHandler : hm
         }
     }
 }
+#if CONNECTION_CACHE // nothing uses it; ConnectionCache.cs, which it needs, is left out
 internal sealed class InstanceCache
 {
     private System.Collections.Generic.Dictionary<AppDefaults, ConnectionCache> caches;
@@ -735,6 +739,7 @@ internal sealed class InstanceCache
         return result;
     }
 }
+#endif
 internal sealed class Base64LineDecoder
 {
     private int plusCount;
@@ -923,12 +928,12 @@ internal sealed partial class AccountCodeVerifier : fn
         DeviceConnection connection = null;
         try
         {
-            connection = await deviceFinder.__n0dec1c3a38bdcd2f38bc889a(connectionString);
+            connection = await deviceFinder.ConnectAsync(connectionString);
             if (connection == null)
             {
                 return null;
             }
-            ConnectionHandle device = deviceFactory.__nf40353dbeca3d5c226ec3f81(context.deviceIdentifier);
+            ConnectionHandle device = deviceFactory.CreateDevice(context.deviceIdentifier);
             if (device == null)
             {
                 return null;
@@ -941,7 +946,7 @@ internal sealed partial class AccountCodeVerifier : fn
             UdPluginApi.Data.IUdConfigurationParameters parameters = authorizationParametersHelper.Read(context.deviceIdentifier);
             string text = probe.ConvertActivatorConfiguration(parameters.ConnectionString);
             DeviceInfoSource source = new DeviceInfoSource(runningPlugins, device.Plugin(), connection, text);
-            UdPluginApi.Plugin.IUdDeviceInfo deviceInfo = await source.byu(false);
+            UdPluginApi.Plugin.IUdDeviceInfo deviceInfo = await source.DiscoverAsync(false);
             // The device info goes to the connection before the null check below, so a null value
             // is passed to it as well.
             connection.__ne8da0addf4ea9c6808d89c68(deviceInfo);
@@ -954,7 +959,7 @@ internal sealed partial class AccountCodeVerifier : fn
                 string deviceName = string.Empty;
                 try
                 {
-                    ConnectionHandle handle = deviceFactory.__nf40353dbeca3d5c226ec3f81(context.deviceIdentifier);
+                    ConnectionHandle handle = deviceFactory.CreateDevice(context.deviceIdentifier);
                     deviceName = string.Concat(new string[]
                     {
                         StringLookup.GetString(282920680),
@@ -1005,13 +1010,13 @@ internal sealed partial class AccountCodeVerifier : fn
             {
                 // result is still returned even when registration fails. This status marks it,
                 // because the outer catch swallows the rethrown exception.
-                result.PanelCodeStatus = UdPluginApi.UdAccVerificationStatus.ErroneousSerialNumber;
+                result.PanelCodeStatus = UdPluginApi.UdAccVerificationStatus.Error;
                 throw ex;
             }
             connection.__ne8da0addf4ea9c6808d89c68(new System.EventHandler(context.bod));
             // A NotAvailable status is raised only after the device has been registered. The catch
             // below disposes the connection, but result keeps its value and is returned.
-            if (status == UdPluginApi.UdAccVerificationStatus.NotAvailable)
+            if (status == UdPluginApi.UdAccVerificationStatus.DeviceNotFound)
             {
                 throw new System.Exception(CommunicationManager.Properties.Resources.ErrorDeviceException);
             }

@@ -11,13 +11,13 @@ using RalroLin.Contract.CommunicationManager;
 internal sealed class ClientSession : ClientSession2
 {
     private readonly int clientId;
-    private readonly SessionCallbacks callbacks;
-    private readonly AccessPolicy access;
+    private readonly IDeviceEventSink callbacks;
+    private readonly IDeviceAccessList access;
     private ClientType clientKind;
     private string clientName;
 
     internal ClientSession(int clientId,
-            SessionCallbacks callbacks,
+            IDeviceEventSink callbacks,
             ClientType clientKind)
     {
         this.clientId = clientId;
@@ -42,10 +42,10 @@ internal sealed class ClientSession : ClientSession2
     void ClientSession2.SetClientName(string value) =>
             clientName = value;
 
-    SessionCallbacks ClientSession2.GetCallbacks() =>
+    IDeviceEventSink ClientSession2.GetCallbacks() =>
             callbacks;
 
-    AccessPolicy ClientSession2.GetAccess() =>
+    IDeviceAccessList ClientSession2.GetAccess() =>
             access;
 
     void ClientSession2.SetClientKind(ClientType value) =>
@@ -55,6 +55,7 @@ internal sealed class ClientSession : ClientSession2
 /// <summary>
 /// Plugin value pointing at one slot of an array; 20 is its type id, which MergeFrom checks again.
 /// </summary>
+#if OBFUSCATOR_RUNTIME // obfuscator runtime: its base types are not in the tree and nothing in the product uses it
 internal sealed class ArrayElement : PluginDeviceBase
 {
     private Array elements;
@@ -129,3 +130,4 @@ internal sealed class ArrayElement : PluginDeviceBase
         return Index() == element.Index() && (object)Elements() == element.Elements();
     }
 }
+#endif

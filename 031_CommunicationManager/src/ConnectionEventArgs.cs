@@ -19,18 +19,18 @@ sealed class ConnectionEventArgs : EventArgs
 		this.deviceInfo = deviceInfo;
 	}
 
-	internal IUdConnection Connection()
+	internal IUdConnection Connection
 	{
-		return connection;
+		get { return connection; }
 	}
 
-	internal PluginData PluginData()
+	internal PluginData PluginData
 	{
-		return pluginData;
+		get { return pluginData; }
 	}
 
-	internal IUdDeviceInfo DeviceInfo()
+	internal IUdDeviceInfo DeviceInfo
 	{
-		return deviceInfo;
+		get { return deviceInfo; }
 	}
 }

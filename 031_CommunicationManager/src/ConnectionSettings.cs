@@ -37,7 +37,7 @@ internal sealed class ConnectionSettings
 		{
 			// The certificate path is resolved relative to the folder of the executing assembly,
 			// not the working directory.
-			_certificate = LoadCertificate(log, source.__ndec205fbc77a61012f59fbe6());
+			_certificate = LoadCertificate(log, source.Certificate());
 			_host = ValidateHost(source.Name());
 			// An invalid port becomes -1, which fails the _port > 0 check in IsValid.
 			_port = ValidatePort(source.Version());

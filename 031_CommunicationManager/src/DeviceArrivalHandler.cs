@@ -166,10 +166,10 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
         
         switch (context.DeviceInfo.PanelCodeStatus)
         {
-            case UdAccVerificationStatus.Vitu:
-            case UdAccVerificationStatus.Bkx:
-            case UdAccVerificationStatus.Ofy:
-            case UdAccVerificationStatus.Fcmb:
+            case UdAccVerificationStatus.Invalid:
+            case UdAccVerificationStatus.IncompatibleDevice:
+            case UdAccVerificationStatus.Error:
+            case UdAccVerificationStatus.WrongPanel:
                 // An unknown panel with no stored number cannot be released by id, so it is marked
                 // offline by its system identifier instead. Any other panel has its connection
                 // released.
@@ -180,14 +180,14 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                 }
                 connectionReleaser.ReportProgress(deviceId);
                 return;
-            case UdAccVerificationStatus.Awv:
-            case UdAccVerificationStatus.Bfj:
-            case UdAccVerificationStatus.Bgz:
-            case UdAccVerificationStatus.Bim:
-            case UdAccVerificationStatus.Jye:
-            case UdAccVerificationStatus.Mkp:
-            case UdAccVerificationStatus.Od:
-            case UdAccVerificationStatus.Vd:
+            case UdAccVerificationStatus.OK:
+            case UdAccVerificationStatus.NewPanel:
+            case UdAccVerificationStatus.AccountCodeDisabled:
+            case UdAccVerificationStatus.HardwareIDMismatch:
+            case UdAccVerificationStatus.Conflict:
+            case UdAccVerificationStatus.ConflictHwId:
+            case UdAccVerificationStatus.Mismatch:
+            case UdAccVerificationStatus.AccountCodeMismatch:
                 ConnectionHandle existingDevice = deviceFactory.FindDevice(deviceId);
                 // Recomputed from a fresh factory lookup; the value has the same meaning as the
                 // earlier one.
@@ -195,7 +195,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                 // For this status only, an unknown id falls back to a lookup by custom identifier.
                 // Only DeviceInfo.DeviceIdentifier changes, so the registry checks below still use
                 // the original deviceId.
-                if (context.DeviceInfo.PanelCodeStatus == UdAccVerificationStatus.Bim && existingDevice == null)
+                if (context.DeviceInfo.PanelCodeStatus == UdAccVerificationStatus.HardwareIDMismatch && existingDevice == null)
                 {
                     existingDevice = deviceFactory.FindDevice(context.DeviceInfo.CustomIdentifier);
                     if (existingDevice != null)
@@ -242,7 +242,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                     foreach (ClientSession2 client in clientRegistry.GetClients())
                     {
                         // Only the first client with Full access is notified.
-                        if (client.GetAccess().HasAccess(deviceId, AccessType.Full))
+                        if (client.GetAccess().HasAccess(deviceId, AccessType.FullAccess))
                         {
                             activityLog.LogEvent(LogCategory.Callback, StringLookup.GetString(282923274), new object[] {
                                         client.ClientId(),
@@ -275,7 +275,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                     }
                     foreach (ClientSession2 client in clientRegistry.GetClients())
                     {
-                        if (client.ClientKind() == ClientType.ForeignDevice)
+                        if (client.ClientKind() == ClientType.Scheduler)
                         {
                             client.GetCallbacks().OnDeviceArrived(context.DeviceInfo);
                             return;
@@ -292,7 +292,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                 }
                 notifyArrival.Invoke();
                 return;
-            case UdAccVerificationStatus.Abgo:
+            case UdAccVerificationStatus.AssignAccountCode:
                 // If reading the source number throws, the status is downgraded before notifying,
                 // and arrival is still sent.
                 try
@@ -301,11 +301,11 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                 }
                 catch
                 {
-                    context.DeviceInfo.PanelCodeStatus = UdAccVerificationStatus.Ofy;
+                    context.DeviceInfo.PanelCodeStatus = UdAccVerificationStatus.Error;
                 }
                 notifyArrival.Invoke();
                 return;
-            case UdAccVerificationStatus.Kdr:
+            case UdAccVerificationStatus.AccountCodeNeedSync:
                 // Discovery is sent even when the panel is not registered; the panel code is
                 // adjusted only for a registered panel.
                 notifyDiscovery.Invoke();
@@ -316,7 +316,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                 }
                 ((UdPluginApi.Plugin.IUdDevice)panel.GetDevice()).AdjustPanelCode();
                 return;
-            case UdAccVerificationStatus.Hzfb:
+            case UdAccVerificationStatus.Subsequent:
                 notifyArrival.Invoke();
                 return;
             // Any other status is ignored without a callback.
@@ -338,11 +338,11 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
         {
             foreach (ClientSession2 client in clientRegistry.GetClients())
             {
-                if (client.GetAccess().HasAccess(deviceId, AccessType.Full))
+                if (client.GetAccess().HasAccess(deviceId, AccessType.FullAccess))
                 {
                     return false;
                 }
-                if (client.GetAccess().HasAccess(deviceId, AccessType.Standalone))
+                if (client.GetAccess().HasAccess(deviceId, AccessType.None))
                 {
                     standalone = true;
                 }

@@ -114,13 +114,13 @@ internal sealed class DeviceArrivalHandler2 : DeviceCache
 			// Tracking happens before the incompatibility check, so incompatible devices are
 			// tracked too.
 			this.activationTracker.Track(deviceGuid);
-			if (udAccVerificationStatus == UdAccVerificationStatus.Incompatible)
+			if (udAccVerificationStatus == UdAccVerificationStatus.IncompatibleDevice)
 			{
 				throw new ArgumentException(string.Format(Resources.ErrorConnectedToIncompatibleDevice, string.IsNullOrEmpty(verificationMessage) ? string.Empty : (Resources.Colon + verificationMessage + Resources.Dot)));
 			}
 			try
 			{
-				((ConnectionService)this.deviceRegistry).RegisterDevice(deviceGuid, e.Connection, e.PluginData, e.DeviceInfo, udAccVerificationStatus == UdAccVerificationStatus.VersionAccepted || udAccVerificationStatus == UdAccVerificationStatus.Ok);
+				((ConnectionService)this.deviceRegistry).RegisterDevice(deviceGuid, e.Connection, e.PluginData, e.DeviceInfo, udAccVerificationStatus == UdAccVerificationStatus.OK || udAccVerificationStatus == UdAccVerificationStatus.OK);
 			}
 			catch (InvalidOperationException ex)
 			{

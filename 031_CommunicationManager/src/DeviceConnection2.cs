@@ -26,7 +26,7 @@ internal sealed class DeviceConnection2 : DeviceConnection, IUdConnection, IUdDe
 
 	IUdDeviceInfo IUdConnection.ProbeInfo => probeInfo;
 
-	UdConnectionType IUdConnection.Type => UdConnectionType.Network;
+	UdConnectionType IUdConnection.Type => UdConnectionType.Client;
 
 	string IUdConnection.Parameters => null;
 

@@ -834,6 +834,16 @@ WHERE UsbPartitions.IdUsbPartition = :deviceIndex";
 
                 conn.Write(buffer, offset, count);
             }
+
+            internal void Receive(Byte[] buffer, Int32 offset, Int32 count)
+            {
+                this.DataReceived(buffer, offset, count);
+            }
+
+            internal void Fail(Exception exception)
+            {
+                this.ForwardException(exception);
+            }
         }
     }
 

@@ -96,7 +96,7 @@ internal sealed partial class DeviceDiscoveryHandler : DiscoveryListenerBase
 
 		try
 		{
-			var connection = await _deviceFinder.EstablishConnection(connectionUri);
+			var connection = await _deviceFinder.ConnectAsync(connectionUri);
 			state.Connection = connection;
 			if (connection != null)
 			{
@@ -113,7 +113,7 @@ internal sealed partial class DeviceDiscoveryHandler : DiscoveryListenerBase
 						var deviceInfo = await deviceSource.DiscoverAsync(true);
 						// The backing file is set before the null check, so it may receive a null
 						// device info.
-						connection.SetBackingFile(deviceInfo);
+						connection.__ne8da0addf4ea9c6808d89c68(deviceInfo);
 						if (deviceInfo == null)
 						{
 							((IDisposable)connection).Dispose();
@@ -139,16 +139,16 @@ internal sealed partial class DeviceDiscoveryHandler : DiscoveryListenerBase
 						var verificationResult = new AccountValidatorHelper(_failureLog, _log, deviceSource.GetDiscovererPlugin()).VerifyInPhysicalConnection2(state.DeviceGuid, deviceInfo, out errorMessage);
 						// Only Incompatible aborts here; the throw lands in the general catch
 						// below, which disposes the connection and reports progress.
-						if (verificationResult == UdAccVerificationStatus.Incompatible)
+						if (verificationResult == UdAccVerificationStatus.IncompatibleDevice)
 						{
 							throw new ArgumentException(string.Format(Resources.ErrorConnectedToIncompatibleDevice, string.IsNullOrEmpty(errorMessage) ? string.Empty : StringLookup.GetString(282920680) + errorMessage + StringLookup.GetString(282920467)));
 						}
 
 						// The close handler is attached before registration so a close during
 						// registration still reaches the state object.
-						connection.AddConnectionClosed(state.OnConnectionClosed);
-						_activationTracker.TrackDevice(state.DeviceGuid);
-						((ConnectionService)_deviceRegistry).RegisterDevice(state.DeviceGuid, connection, deviceSource.GetDiscovererPlugin(), deviceInfo, verificationResult == UdAccVerificationStatus.ImpliedCompatibility || verificationResult == UdAccVerificationStatus.StandardCompatible);
+						connection.__ne8da0addf4ea9c6808d89c68(state.OnConnectionClosed);
+						_activationTracker.Track(state.DeviceGuid);
+						((ConnectionService)_deviceRegistry).RegisterDevice(state.DeviceGuid, connection, deviceSource.GetDiscovererPlugin(), deviceInfo, verificationResult == UdAccVerificationStatus.OK || verificationResult == UdAccVerificationStatus.OK);
 						_eventPublisher.Dispatch(null, new DeviceChangedEventArgs(deviceInfo, state.DeviceGuid, deviceSource.GetDiscovererPlugin().PluginType, connectionUri, discovererId, DeviceEventKind.DeviceDiscovered, verificationResult));
 					}
 					catch (InvalidOperationException exception)

@@ -66,7 +66,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
 
             logger.LogException(ex, Resources.CommServiceReturnAddNewDeviceDiscovery + StringLookup.GetString(282950750) + ex.Message);
 
-            return ImportDeviceStatus.ImportFailure;
+            return ImportDeviceStatus.Error;
         }
     }
 
@@ -85,7 +85,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
         // Tracks whether the device index check passed, so availability is only reported then.
         bool deviceIndexed = false;
 
-        accVerificationStatus = UdAccVerificationStatus.AcceptNew;
+        accVerificationStatus = UdAccVerificationStatus.NewPanel;
         uniqueId = Guid.Empty;
         devNetId = 0;
         try
@@ -93,13 +93,13 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             deviceIndexed = deviceRegistry.HasDeviceIndex(unitId, tenantId);
             if (!deviceIndexed)
             {
-                return ImportDeviceStatus.PluginTypeNotAllowed;
+                return ImportDeviceStatus.Error;
             }
 
             session = deviceRegistry.GetDeviceSink(unitId);
             pluginData = session.GetPluginData();
             // devNetId stays 0 when no device loads; later steps run with 0.
-            devNetId = deviceFactory.LoadDevice(session.GetPluginData().DisplayIdentifier, pluginData)?.DeviceId() ?? 0;
+            devNetId = deviceFactory.LoadDevice(session.GetDeviceInfo().DisplayIdentifier, pluginData)?.DeviceId() ?? 0;
 
             IUdConfigurationParameters configuration = pluginData.Resolve<IUdActivator>().Configure(parameters);
 
@@ -125,7 +125,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             accVerificationStatus = new AccountValidatorHelper(logFailure, log, pluginData)
                 .VerifyInPhysicalConnection2(unitId,
                     session.GetDeviceInfo(), out verifyMessage);
-            if (accVerificationStatus == UdAccVerificationStatus.RejectConnect)
+            if (accVerificationStatus == UdAccVerificationStatus.Invalid)
             {
                 throw new Exception(string.Format(Resources.ErrorConnectedToIncompatibleDevice,
                     string.IsNullOrEmpty(verifyMessage) ? string.Empty : string.Concat(StringLookup.GetString(282920680), verifyMessage, StringLookup.GetString(282920467))));
@@ -135,10 +135,10 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             activationTracker.Activate(devNetId);
 
             uniqueId = session.GetUniqueId();
-            if (accVerificationStatus == UdAccVerificationStatus.AcceptChange)
+            if (accVerificationStatus == UdAccVerificationStatus.AccountCodeMismatch)
             {
                 uniqueId = PluginRepositoryExtensions.GetPluginGuid(createConnection, devNetId);
-                accVerificationStatus = UdAccVerificationStatus.AcceptReplace;
+                accVerificationStatus = UdAccVerificationStatus.AccountCodeToPanelSync;
             }
             else
             {
@@ -151,7 +151,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             // Set last: every earlier exception leaves it false and triggers rollback in finally.
             operationAllowed = true;
 
-            return ImportDeviceStatus.ImportSuccessful;
+            return ImportDeviceStatus.Success;
         }
         catch (TimeoutException ex)
         {
@@ -163,7 +163,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
 
             LogExtensions.LogErrorFormat(log, 12125972, Resources.ErrorEncryptionKey);
 
-            return ImportDeviceStatus.ImportFailure;
+            return ImportDeviceStatus.Error;
         }
         catch (NotSupportedException ex)
         {
@@ -175,7 +175,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
 
             LogExtensions.LogErrorFormat(log, 12125972, ex.Message);
 
-            return ImportDeviceStatus.ImportFailure;
+            return ImportDeviceStatus.Error;
         }
         catch (Exception ex)
         {
@@ -187,7 +187,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
 
             LogExtensions.LogErrorFormat(log, 15347712, ex.Message);
 
-            return ImportDeviceStatus.ImportFailure;
+            return ImportDeviceStatus.Error;
         }
         finally
         {
@@ -251,10 +251,10 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             if (session != null)
             {
                 eventPublisher.Dispatch(null, new DeviceChangedEventArgs(
-                    session.GetUniqueId(),
+                    session.GetDeviceInfo(),
                     operationAllowed == true ? uniqueId : session.GetUniqueId(),
                     session.GetPluginData().PluginType, remoteConnection, tenantId, DeviceEventKind.DeviceImported,
-                    (operationAllowed) ? accVerificationStatus : UdAccVerificationStatus.CheckFailed));
+                    (operationAllowed) ? accVerificationStatus : UdAccVerificationStatus.Error));
             }
         }
     }

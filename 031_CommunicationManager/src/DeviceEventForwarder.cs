@@ -6,7 +6,7 @@ using UdPluginApi.Events;
 using UdPluginApi.Utilities;
 
 /// <summary>
-/// Adapts device events to a client callback; every handler except HandleFile catches callback
+/// Adapts device events to a client callback; every handler except the file one catches callback
 /// failures so a broken client never throws back into the event source.
 /// </summary>
 [SuppressMessage("StyleCopPlus.StyleCopPlusRules", "SP2100:RegionRules", Justification = "Legacy region structure")]
@@ -30,7 +30,7 @@ internal sealed class DeviceEventForwarder : IDeviceEventSink
 	/// Returns false when the callback throws, so the caller can tell a failed delivery from a
 	/// successful one.
 	/// </summary>
-	bool IDeviceEventSink.HandleProgress(EventUdProgressParameters e)
+	bool IDeviceEventSink.Notify(EventUdProgressParameters e)
 	{
 		try
 		{
@@ -72,7 +72,7 @@ internal sealed class DeviceEventForwarder : IDeviceEventSink
 		}
 	}
 
-    bool IDeviceEventSink.HandleDevice(ServiceDeviceInfo physicalDevice)
+    bool IDeviceEventSink.Notify(ServiceDeviceInfo physicalDevice)
     {
         try
         {
@@ -95,7 +95,7 @@ internal sealed class DeviceEventForwarder : IDeviceEventSink
     /// Unlike the other handlers this returns nothing, so a failed arrival notice is visible only
     /// in the log.
     /// </summary>
-    void IDeviceEventSink.NotifyDevice(ServiceDeviceInfo device)
+    void IDeviceEventSink.OnDeviceArrived(ServiceDeviceInfo device)
 	{
 		try
 		{
@@ -113,12 +113,12 @@ internal sealed class DeviceEventForwarder : IDeviceEventSink
 	/// <summary>
 	/// No try/catch here: an exception from the callback propagates to the caller.
 	/// </summary>
-	void IDeviceEventSink.HandleFile(EventUdFileParameters e)
+	void IDeviceEventSink.Notify(EventUdFileParameters e)
 	{
         callback.FileInfo(e.DeviceIdentifier, e.Content, e.Type, e.DocumentType);
 	}
 
-    bool IDeviceEventSink.HandleFlags(EventUdDeviceFlagsChangedParameters e)
+    bool IDeviceEventSink.Notify(EventUdDeviceFlagsChangedParameters e)
 	{
 		try
 		{
@@ -139,7 +139,7 @@ internal sealed class DeviceEventForwarder : IDeviceEventSink
     /// <summary>
     /// Shares its log message lookup with HandleFlags, so both failures read the same in the log.
     /// </summary>
-    bool IDeviceEventSink.HandleTime(EventUdDeviceTimeChangedParameters e)
+    bool IDeviceEventSink.Notify(EventUdDeviceTimeChangedParameters e)
 	{
 		try
 		{
@@ -157,7 +157,7 @@ internal sealed class DeviceEventForwarder : IDeviceEventSink
 		} 
 	}
 
-    bool IDeviceEventSink.HandleLiveLog(EventUdDeviceLiveLogChangedParameters e)
+    bool IDeviceEventSink.Notify(EventUdDeviceLiveLogChangedParameters e)
     {
         try
         {
@@ -176,7 +176,7 @@ internal sealed class DeviceEventForwarder : IDeviceEventSink
         }
     }
 
-    bool IDeviceEventSink.HandleControlProgress(EventUdDeviceControlProgressChangedParameters e)
+    bool IDeviceEventSink.Notify(EventUdDeviceControlProgressChangedParameters e)
     {
         try
         {
@@ -194,7 +194,7 @@ internal sealed class DeviceEventForwarder : IDeviceEventSink
         }
     }
 
-    bool IDeviceEventSink.HandleControlView(EventUdDeviceControlViewChangedParameters e)
+    bool IDeviceEventSink.Notify(EventUdDeviceControlViewChangedParameters e)
     {
         try
         {
@@ -215,7 +215,7 @@ internal sealed class DeviceEventForwarder : IDeviceEventSink
         }
     }
 
-    bool IDeviceEventSink.HandleConnectionState(EventUdConnectionStateChangedParameters e)
+    bool IDeviceEventSink.Notify(EventUdConnectionStateChangedParameters e)
     {
         try
         {

@@ -73,12 +73,12 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		context.Args = e;
 		bool handled = false;
 		foreach( ClientSession2 client in this.clients.GetClients() ) {
-			if( client.ClientKind() == ClientType.Modem ) {
+			if( client.ClientKind() == ClientType.Monitor ) {
 				this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0043\u006f\u006e\u006e\u0065\u0063\u0074\u0069\u006f\u006e\u0053\u0074\u0061\u0074\u0065\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u0043\u006c\u0069\u0065\u006e\u0074\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { client.ClientId( ) , context.Args } );
 				client.GetCallbacks().Notify( context.Args );
 				continue;
 			}
-			if( client.GetAccess().HasAccess( context.Args.DeviceIdentifier , AccessType.View ) ) {
+			if( client.GetAccess().HasAccess( context.Args.DeviceIdentifier , AccessType.ReadAccess ) ) {
 				this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0043\u006f\u006e\u006e\u0065\u0063\u0074\u0069\u006f\u006e\u0053\u0074\u0061\u0074\u0065\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u0043\u006c\u0069\u0065\u006e\u0074\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { client.ClientId( ) , context.Args } );
 				client.GetCallbacks().Notify( context.Args );
 				handled = true;
@@ -89,7 +89,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		if( handled )
 			return;
 		foreach( ClientSession2 other in this.clients.GetClients() )
-			if( other.ClientKind() == ClientType.CustomApplication ) {
+			if( other.ClientKind() == ClientType.Scheduler ) {
 				this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0043\u006f\u006e\u006e\u0065\u0063\u0074\u0069\u006f\u006e\u0053\u0074\u0061\u0074\u0065\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u0043\u006c\u0069\u0065\u006e\u0074\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , context.Args } );
 				// The forwarding delegate is built once on the first custom application and then
 				// reused for the rest.
@@ -124,7 +124,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 				// workers have finished.
 				int maxThreadedClientsToCompleteBeforeStarting = 0;
 				foreach( ClientSession2 item in list ) {
-					if( item.ClientKind() == ClientType.Modem ) {
+					if( item.ClientKind() == ClientType.Monitor ) {
 						if( work.Context.DeviceCallback == null ) {
 							work.Context.DeviceCallback = callback = new WaitCallback( work.Context.ForwardToDevice );
 						}
@@ -132,7 +132,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 						ThreadPool.QueueUserWorkItem( callback , item );
 						continue;
 					}
-					if( item.GetAccess().HasAccess( work.Context.Args.DeviceIdentifier , AccessType.View ) ){
+					if( item.GetAccess().HasAccess( work.Context.Args.DeviceIdentifier , AccessType.ReadAccess ) ){
 						Interlocked.Increment( ref maxThreadedClientsToCompleteBeforeStarting);
 						ThreadPool.QueueUserWorkItem( work.ProcessClient , item );
 					}
@@ -149,7 +149,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 			// This runs only when every viewing client finished and none accepted, for example 3
 			// queued, 3 completed, 0 accepted.
 			foreach( ClientSession2 item1 in list ) {
-				if (item1.ClientKind() == ClientType.CustomApplication) {
+				if (item1.ClientKind() == ClientType.Scheduler) {
 					if( work.Context.ClientCallback == null ) {
 						work.Context.ClientCallback = callback = new WaitCallback( work.Context.ForwardToClient );
 					}
@@ -172,7 +172,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 	private void OnFile( object sender , EventUdFileParameters e ) {
 		bool logged = false;
 		foreach( ClientSession2 client in this.clients.GetClients() ) {
-			if( client.GetAccess().HasAccess( e.DeviceIdentifier , AccessType.View ) ) {
+			if( client.GetAccess().HasAccess( e.DeviceIdentifier , AccessType.ReadAccess ) ) {
 				this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0046\u0069\u006c\u0065\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { client.ClientId( ) , e } );
 				try {
 					client.GetCallbacks().Notify( e );
@@ -194,7 +194,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 			}
 		}
 		foreach( ClientSession2 other in this.clients.GetClients() )
-			if( other.ClientKind() == ClientType.CustomApplication ) {
+			if( other.ClientKind() == ClientType.Scheduler ) {
 				this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0046\u0069\u006c\u0065\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , e } );
 				try {
 					other.GetCallbacks().Notify( e );
@@ -223,14 +223,14 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		context.Owner = this;
 		try {
 			foreach( ClientSession2 client in this.clients.GetClients() ) {
-				if( client.GetAccess().HasAccess( context.Args.DeviceIdentifier , AccessType.View ) ) {
+				if( client.GetAccess().HasAccess( context.Args.DeviceIdentifier , AccessType.ReadAccess ) ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0046\u006c\u0061\u0067\u0073\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { client.ClientId( ) , context.Args } );
 					if( client.GetCallbacks().Notify( context.Args ) )
 						return;
 				}
 			}
 			foreach( ClientSession2 other in this.clients.GetClients() )
-				if( other.ClientKind() == ClientType.CustomApplication ) {
+				if( other.ClientKind() == ClientType.Scheduler ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0046\u006c\u0061\u0067\u0073\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , context.Args } );
 					ThreadPool.QueueUserWorkItem( context.ForwardCallback ?? (
 					context.ForwardCallback = new WaitCallback( context.Forward ) ) , other );
@@ -259,7 +259,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 				}
 			}
 			foreach( ClientSession2 other in this.clients.GetClients() )
-				if( other.ClientKind() == ClientType.CustomApplication ) {
+				if( other.ClientKind() == ClientType.Scheduler ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0054\u0069\u006d\u0065\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , context.Args } );
 					ThreadPool.QueueUserWorkItem( context.ForwardCallback ?? (
 					context.ForwardCallback = new WaitCallback( context.Forward ) ) , other );
@@ -288,7 +288,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 				}
 			}
 			foreach( ClientSession2 other in this.clients.GetClients() )
-				if( other.ClientKind() == ClientType.CustomApplication ) {
+				if( other.ClientKind() == ClientType.Scheduler ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u004c\u0069\u0076\u0065\u004c\u006f\u0067\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , context.Args } );
 					ThreadPool.QueueUserWorkItem( context.ForwardCallback ?? (
 					context.ForwardCallback = new WaitCallback( context.Forward ) ) , other );
@@ -314,7 +314,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 					return;
 
 			foreach( ClientSession2 other in this.clients.GetClients() )
-				if( other.ClientKind() == ClientType.CustomApplication )
+				if( other.ClientKind() == ClientType.Scheduler )
 					ThreadPool.QueueUserWorkItem( context.ForwardCallback ?? (
 					context.ForwardCallback = new WaitCallback( context.Forward ) ) , other );
 		}
@@ -340,7 +340,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 				}
 			}
 			foreach( ClientSession2 other in this.clients.GetClients() )
-				if( other.ClientKind() == ClientType.CustomApplication ) {
+				if( other.ClientKind() == ClientType.Scheduler ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0043\u006f\u006e\u006e\u0065\u0063\u0074\u0069\u006f\u006e\u0053\u0074\u0061\u0074\u0065\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u0043\u006c\u0069\u0065\u006e\u0074\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , context.Args } );
 					ThreadPool.QueueUserWorkItem( context.ForwardCallback ?? (
 					context.ForwardCallback = new WaitCallback( context.Forward ) ) , other );

@@ -61,17 +61,17 @@ internal sealed class DeviceImporter : DeviceStateStore
 		{
 			// Every action except AssertPanelCode needs the device already mapped to this source
 			// number.
-			if (verificationAction != UdAccVerificationAction.AssertPanelCode && !((ConnectionService)deviceRegistry).HasDeviceIndex(deviceIdentifier, sourceNumber))
-				return ImportDeviceStatus.NoAccess;
+			if (verificationAction != UdAccVerificationAction.AccountCodeToPanelSync && !((ConnectionService)deviceRegistry).HasDeviceIndex(deviceIdentifier, sourceNumber))
+				return ImportDeviceStatus.AlreadyInUse;
 
 			var pluginData = plugins.GetPlugin(pluginIdentifier);
 			IUdConfigurationParameters configurationParams;
-			var status = UdAccVerificationStatus.Verified;
+			var status = UdAccVerificationStatus.OK;
 			// Status stays Verified unless a replacement is ordered; only DeviceAssigned events
 			// carry it.
 			switch (verificationAction)
 			{
-				case UdAccVerificationAction.Resolve:
+				case UdAccVerificationAction.AccountCodeToDatabase:
 					{
 						try
 						{
@@ -85,20 +85,20 @@ internal sealed class DeviceImporter : DeviceStateStore
 						catch (Exception)
 						{
 							LogExtensions.LogErrorFormat(failureLog, 0, CommunicationManager.Properties.Resources.ErrorResolveAcc);
-							return ImportDeviceStatus.ImportError;
+							return ImportDeviceStatus.Error;
 						}
 						break;
 					}
 
-				case UdAccVerificationAction.OrderReplacement:
+				case UdAccVerificationAction.AccountCodeToPanel:
 					{
-						status = UdAccVerificationStatus.ResolveIssue_RequestReplace;
+						status = UdAccVerificationStatus.Conflict;
 						break;
 					}
 
 				// With event handlers present this returns early and never reaches device
 				// creation.
-				case UdAccVerificationAction.AssertPanelCode:
+				case UdAccVerificationAction.AccountCodeToPanelSync:
 					{
 						// Without event handlers the action falls through to the normal import
 						// path.
@@ -112,14 +112,14 @@ internal sealed class DeviceImporter : DeviceStateStore
 							catch (Exception)
 							{
 								LogExtensions.LogErrorFormat(failureLog, 0, CommunicationManager.Properties.Resources.ErrorResolveAcc);
-								return ImportDeviceStatus.ImportError;
+								return ImportDeviceStatus.Error;
 							}
 						}
 
 						break;
 					}
 
-				case UdAccVerificationAction.ReplacePanel:
+				case UdAccVerificationAction.AccountCodeToBoth:
 					{
 						if (deviceEvents != null)
 						{
@@ -146,14 +146,14 @@ internal sealed class DeviceImporter : DeviceStateStore
 							catch (Exception)
 							{
 								LogExtensions.LogErrorFormat(failureLog, 0, CommunicationManager.Properties.Resources.ErrorResolveAcc);
-								return ImportDeviceStatus.ImportError;
+								return ImportDeviceStatus.Error;
 							}
 						}
 
 						break;
 					}
 
-				case UdAccVerificationAction.ResolveHardwareID:
+				case UdAccVerificationAction.HardwareIdToDatabase:
 					{
 						pluginData.Resolve<IUdAccountValidatorHelper>().HardwareIDToDatabase(deviceIdentifier, resolvedAccount);
 						break;
@@ -166,7 +166,7 @@ internal sealed class DeviceImporter : DeviceStateStore
 
 			var device = ((ConnectionService)deviceRegistry).GetDeviceSink(deviceIdentifier);
 			if (device == null)
-				return ImportDeviceStatus.DoesntExist;
+				return ImportDeviceStatus.NotConnected;
 
 			var pluginId = PluginRepositoryExtensions.FindPluginIdByGuid(connectionFactory, deviceIdentifier);
 			// The connection event is logged only when both a URI and a plugin id exist.
@@ -180,7 +180,7 @@ internal sealed class DeviceImporter : DeviceStateStore
 			deviceRegistry.ContainsConnection(pluginId.Value, deviceIdentifier);
 			activationTracker.Activate(deviceIdentifier);
 			// ResolveHardwareID retries state tracking instead of updating the index mapping.
-			if (verificationAction == UdAccVerificationAction.ResolveHardwareID)
+			if (verificationAction == UdAccVerificationAction.HardwareIdToDatabase)
 			{
 				stateTracker.Retry(pluginId.Value);
 			}

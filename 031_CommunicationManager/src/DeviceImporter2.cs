@@ -64,7 +64,7 @@ internal sealed class DeviceImporter2 : IDeviceImporter
 
             logger.LogException(ex, Resources.CommServiceReturnAssignDeviceFailed + StringLookup.GetString(282950750) + ex.Message);
 
-            return ImportDeviceStatus.ImportFailure;
+            return ImportDeviceStatus.Error;
         }
     }
 
@@ -82,7 +82,7 @@ internal sealed class DeviceImporter2 : IDeviceImporter
             // Plugin types not indexed for this tenant are refused before any state changes.
             if (!deviceRegistry.HasDeviceIndex(pluginType, tenantId))
             {
-                return ImportDeviceStatus.PluginTypeNotAllowed;
+                return ImportDeviceStatus.Error;
             }
 
             session = deviceRegistry.GetDeviceSink(pluginType);
@@ -132,7 +132,7 @@ internal sealed class DeviceImporter2 : IDeviceImporter
             accVerificationStatus = new AccountValidatorHelper(logFailure, log, session.GetPluginData())
                 .VerifyInPhysicalConnection2(pluginType, session.GetDeviceInfo(), out verificationMessage);
 
-            if (accVerificationStatus == UdAccVerificationStatus.RejectConnect)
+            if (accVerificationStatus == UdAccVerificationStatus.Invalid)
             {
                 throw new Exception(string.Format(
                     Resources.ErrorConnectedToIncompatibleDevice,
@@ -156,11 +156,11 @@ internal sealed class DeviceImporter2 : IDeviceImporter
             uniqueId = session.GetUniqueId();
             // With AcceptChange the stored plugin GUID replaces the session's and the status
             // becomes AcceptReplace; otherwise verification runs again.
-            if (accVerificationStatus == UdAccVerificationStatus.AcceptChange)
+            if (accVerificationStatus == UdAccVerificationStatus.AccountCodeMismatch)
             {
                 // Get default account code if original account code is changed
                 uniqueId = PluginRepositoryExtensions.GetPluginGuid(createConnection, deviceNetworkId);
-                accVerificationStatus = UdAccVerificationStatus.AcceptReplace;
+                accVerificationStatus = UdAccVerificationStatus.AccountCodeToPanelSync;
             }
             else
             {
@@ -171,11 +171,11 @@ internal sealed class DeviceImporter2 : IDeviceImporter
             PluginRepositoryExtensions.UpdatePluginGuid(createConnection, deviceNetworkId, uniqueId);
 
             // Carries both the session's own id and the possibly replaced id.
-            eventPublisher.Dispatch(null, new DeviceChangedEventArgs(session.GetUniqueId(), uniqueId,
+            eventPublisher.Dispatch(null, new DeviceChangedEventArgs(session.GetDeviceInfo(), uniqueId,
                 session.GetPluginData().PluginType, remoteConnection, tenantId, DeviceEventKind.DeviceImported, accVerificationStatus));
             deviceRegistry.IsDeviceAvailable(pluginType);
 
-            return ImportDeviceStatus.ImportSuccessful;
+            return ImportDeviceStatus.Success;
         }
         catch (Exception ex)
         {
@@ -203,10 +203,10 @@ internal sealed class DeviceImporter2 : IDeviceImporter
 
             if (activationFailed)
             {
-                return ImportDeviceStatus.ActivationFailure;
+                return ImportDeviceStatus.EncKeyMayBeWrong;
             }
 
-            return ImportDeviceStatus.ImportFailure;
+            return ImportDeviceStatus.Error;
         }
     }
 }

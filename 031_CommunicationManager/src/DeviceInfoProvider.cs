@@ -6,7 +6,7 @@ using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
 using RalroLin.Contract.CommunicationManager;
 
-internal sealed class DeviceInfoProvider : IDeviceInfoSource {
+internal sealed class DeviceInfoProvider : ck {
 
 	private readonly IApplicationSession session;
 	private readonly IRunningPlugins runningPlugins;
@@ -24,7 +24,7 @@ internal sealed class DeviceInfoProvider : IDeviceInfoSource {
 	/// <summary>
 	/// Returns null when the device is not registered or its handle holds no device.
 	/// </summary>
-	ServiceDeviceInfo IDeviceInfoSource.GetDeviceInfo( int deviceId ) {
+	ServiceDeviceInfo ck.GetDeviceInfo( int deviceId ) {
 		ConnectionHandle handle;
 		if( !this.devices.TryGetDevice( deviceId , out handle ) || ( handle !=
 		 null ? handle.Device() : null ) == null )

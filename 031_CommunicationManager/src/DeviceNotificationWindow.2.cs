@@ -82,22 +82,20 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
         Trace.Write(string.Format(StringLookup.GetString(282949181), deviceName, timeoutMs));
         try
         {
-            // Elapsed time since arrival is subtracted from the largest plugin key, so the probe
-            // waits only the rest. For example, with a key of 3000 and 1200 ms elapsed, it waits
-            // 1800 ms.
+            // No plug-in names a settle time, so the probe starts at once.
             int t = Environment.TickCount - timeoutMs;
-            long wait = runningPlugins.Max(p => p.Key) - t;
+            long wait = 0 - t;
             if (wait > 0)
                 await Task.Delay((int)wait);
-            // Single throws unless exactly one plugin matches the name; that exception is caught
+            // Single throws unless exactly one plugin recognizes the device; that exception is caught
             // and logged below.
-            var desc = runningPlugins.Single(p => p.Value.Name == deviceName);
+            var desc = runningPlugins.Single(p => RecognizeDevice(failureLog, log, p, deviceName));
             var connection = new DeviceEntry(this, deviceName, desc);
             // Notifications are registered before probing so a removal during the probe can be
             // matched to this entry.
             connection.RegisterNotifications();
             var infoSource = new DeviceInfoSource(runningPlugins, desc, connection, null);
-            var info = await infoSource.ArriveDeviceInfo(false);
+            var info = await infoSource.DiscoverAsync(false);
             // If the probe finds nothing, the registration and streams are released and the entry
             // is never added.
             if (info == null)

@@ -379,8 +379,8 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
         }
         object IUdConnection.Channel => this;
         string IUdConnection.Parameters => null;
-        UdConnectionType IUdConnection.Type => UdConnectionType.Usb;
-        UdConnectionMode IUdConnection.Mode => UdConnectionMode.Client;
+        UdConnectionType IUdConnection.Type => UdConnectionType.Client;
+        UdConnectionMode IUdConnection.Mode => UdConnectionMode.Stream;
         bool IUdConnection.IsReliable => false;
         int IUdConnection.Speed => 12000000;
         int IUdConnection.Delay => 0;

@@ -135,7 +135,7 @@ internal sealed partial class DeviceReportService : IReportSender
 		var data = new List<ConnectionEntry>();
 
 		// With no configured connections the wait is skipped and an empty list is returned.
-		if (CollectionHelpers.HasSome(connectionDataList))
+		if (ZalvaRel.Extensions.CollectionExtensions.HasAny(connectionDataList))
 		{
 			await System.Threading.Tasks.Task.WhenAll(connectionDataList);
 			foreach (var item in connectionDataList)
@@ -227,7 +227,7 @@ internal sealed partial class DeviceReportService : IReportSender
 		{
 			// A null connection means nothing answered at this address, so the check fails without
 			// touching the database.
-			connection = await deviceFinder.FindAsync(connectionUri).ConfigureAwait(false);
+			connection = await deviceFinder.ConnectAsync(connectionUri).ConfigureAwait(false);
 			if (connection == null)
 			{
 				return false;
@@ -247,7 +247,7 @@ internal sealed partial class DeviceReportService : IReportSender
 			var paramsData = authorizationParameters.Read(deviceId);
 			var plgConnString = probe.ConvertActivatorConfiguration(paramsData.ConnectionString);
 			var infoSource = new DeviceInfoSource(runningPlugins, device.Plugin(), connection, plgConnString);
-			var details = await infoSource.GetDeviceInfoAsync(false).ConfigureAwait(false);
+			var details = await infoSource.DiscoverAsync(false).ConfigureAwait(false);
 			// The identifier expected in the database is derived from the plugin type and the
 			// system identifier the device reports.
 			var expectedId = ZalvaRel.UdHash.CreateGuidFromName(device.Plugin().PluginType, details.SystemIdentifier);
@@ -334,7 +334,7 @@ internal sealed partial class DeviceReportService : IReportSender
 					arr = ms.ToArray();
 				}
 				// The XML is zipped before sending and sent as a file inside a zip archive.
-				client.GetCallbacks().Notify(new UdPluginApi.Events.EventUdFileParameters(client.ClientId(), deviceId, ZalvaRel.UdFiles.ZipByteArray(failureLog, arr), UdPluginApi.ContentType.FileInZip, UdPluginApi.DocumentType.ReportFile));
+				client.GetCallbacks().Notify(new UdPluginApi.Events.EventUdFileParameters(client.ClientId(), deviceId, ZalvaRel.UdFiles.ZipByteArray(failureLog, arr), UdPluginApi.ContentType.XML, UdPluginApi.DocumentType.ConnectionsTestReport));
 			}
 		}
 		catch (Exception ex)

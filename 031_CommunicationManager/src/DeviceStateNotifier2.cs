@@ -21,7 +21,7 @@ internal sealed class DeviceStateNotifier2 : DeviceStateTracker
         ConnectionHandle handle;
         if (deviceRegistry.TryGetDevice(deviceId, out handle))
         {
-            handle.GetDevice()?.NotifyDeviceState();
+            handle.GetDevice()?.ConnectionStateChanged();
         }
     }
 }

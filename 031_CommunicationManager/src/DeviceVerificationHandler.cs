@@ -38,8 +38,8 @@ sealed class DeviceVerificationHandler : IDeviceVerificationHandler
 		{
 			// Substitution actions only touch the registry and stop here; no identity checks or
 			// validation queueing happen for them.
-			if (verificationAction == UdAccVerificationAction.SubstituteDeviceById ||
-				verificationAction == UdAccVerificationAction.SubstituteDeviceBySystemId)
+			if (verificationAction == UdAccVerificationAction.AccountCodeToPanel ||
+				verificationAction == UdAccVerificationAction.AccountCodeToBoth)
 			{
 				_deviceManager.ContainsConnection(
 					deviceProperties.DeviceIdentifier,
@@ -52,7 +52,7 @@ sealed class DeviceVerificationHandler : IDeviceVerificationHandler
 
 			if ((verificationAction != UdAccVerificationAction.None &&
 				!string.IsNullOrEmpty(deviceProperties.CustomIdentifier)) ||
-				verificationAction == UdAccVerificationAction.RequestAccountValidationIfMissing)
+				verificationAction == UdAccVerificationAction.AccountCodeToDatabase)
 			{
 				_accountValidationQueue.ImportDevice(
 					communicationManagerInstanceId, events, deviceProperties.PluginType,
@@ -67,7 +67,7 @@ sealed class DeviceVerificationHandler : IDeviceVerificationHandler
 
 			Guid currentSystemId = PluginRepositoryExtensions.GetPluginGuid(_dataConnection, deviceProperties.DeviceIdentifier);
 
-			if (verificationAction == UdAccVerificationAction.RequestAccountValidationIfMissing)
+			if (verificationAction == UdAccVerificationAction.AccountCodeToDatabase)
 			{
 				((ConnectionService)_deviceManager).SetDeviceIndex(deviceProperties.DeviceSystemIdentifier, deviceProperties.DeviceIdentifier);
 				

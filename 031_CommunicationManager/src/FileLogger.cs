@@ -31,7 +31,7 @@ sealed class FileLogger : ActivityLog
 
 	void ActivityLog.LogException(Exception exception, string message)
 	{
-		ErrorHandling error = new ErrorHandling(exception, ErrorCode.Error);
+		ErrorHandling error = new ErrorHandling(exception, ErrorCode.Unspecified);
 		WriteFault(error, message);
 	}
 

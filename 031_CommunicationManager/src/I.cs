@@ -8,14 +8,19 @@ class
 IocConfiguration
 {
     /// <summary>
-    /// Parsed once when the type initializes, so an invalid or malformed string fails the first
-    /// touch of IocConfiguration with a type initialization error, not a later call.
+    /// Parsed once, at the first read, so an invalid or malformed string fails that read with a
+    /// type initialization error. Mono runs a type initializer when the type is first used, so
+    /// keeping the field in IocConfiguration itself would fail BuildServiceProvider instead.
     /// </summary>
     internal
     static
-    readonly
     Guid
-    ServiceGuid = new Guid(StringLookup.GetString(282946769));
+    ServiceGuid => ServiceGuidHolder.Value;
+
+    private static class ServiceGuidHolder
+    {
+        internal static readonly Guid Value = new Guid(StringLookup.GetString(282946769));
+    }
 
     /// <summary>
     /// Builds the container on top of the given provider. Registration runs as one fluent chain in

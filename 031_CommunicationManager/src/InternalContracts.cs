@@ -9,6 +9,7 @@ using UdPluginApi;
 using UdPluginApi.Events;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
 
 internal interface IBlockTransform
 {
@@ -33,7 +34,7 @@ internal interface IConnectionReadyHandler
     void MoveTo(int x, int y);
 }
 
-internal interface IDeviceLookup
+internal interface fn
 {
     ServiceDeviceInfo FindDevice(int clientIdentifier, int deviceIdentifier, Uri connectionString);
 }
@@ -44,7 +45,7 @@ internal interface IDebugSettings
 
     bool IsConnected();
 
-    bool IsActive();
+    bool __n48bade1a1f38a43a87dcb0ef();
 
     bool IsLocked();
 
@@ -97,7 +98,7 @@ internal interface ModemInfo
 /// </summary>
 internal interface IActionNotifier : IEnumerable<ModemInfo>
 {
-    void Refresh();
+    void Notify();
 }
 
 internal interface IAwaitableSource
@@ -136,7 +137,7 @@ internal interface ConfigSource
 
     int Version();
 
-    string Manufacturer();
+    string Certificate();
 
     string Model();
 
@@ -151,6 +152,21 @@ internal interface ConfigSource
     int Channels();
 
     int Capacity();
+}
+
+internal interface TcpServerCollectionBase : IEnumerable<TcpServerItemBase>
+{
+}
+
+internal interface OhServerCollectionBase : IEnumerable<OhServerItemBase>
+{
+}
+
+/// <summary>
+/// Marks a connection that runs over a local USB device.
+/// </summary>
+internal interface IIsUsb
+{
 }
 
 internal interface TcpServerItemBase
@@ -169,12 +185,13 @@ internal interface IUiLanguageSettings
 
 internal interface DeviceFinder
 {
-    bool IsSearching();
+    bool IsAvailable();
 
     /// <summary>
-    /// The lookup is asynchronous; IsSearching reports whether a lookup is still running.
+    /// The connection is built asynchronously; IsAvailable reports whether the relay (TDA75)
+    /// connection settings are valid.
     /// </summary>
-    Task<DeviceConnection> FindAsync(Uri connectionString);
+    Task<DeviceConnection> ConnectAsync(Uri connectionString);
 }
 
 /// <summary>
@@ -186,11 +203,11 @@ internal interface DeviceConnection : IUdConnection, IUdDefaultParameters, IDisp
     /// Every handler passed here should be passed back to UnsubscribeStateChanged, or the
     /// connection keeps a reference to its subscriber.
     /// </summary>
-    void SubscribeStateChanged(EventHandler handler);
+    void __ne8da0addf4ea9c6808d89c68(EventHandler handler);
 
     void UnsubscribeStateChanged(EventHandler handler);
 
-    void SetDeviceInfo(IUdDeviceInfo deviceInfo);
+    void __ne8da0addf4ea9c6808d89c68(IUdDeviceInfo deviceInfo);
 }
 
 internal interface IConnectionProvider
@@ -291,6 +308,14 @@ internal interface DeviceSession
     /// Nullable like ConnectionService.SetDeviceIndex; null clears the index.
     /// </summary>
     void SetIndex(int? deviceIdentifier);
+
+    int? GetIndex();
+
+    PluginData GetPluginData();
+
+    IUdDeviceInfo GetDeviceInfo();
+
+    Guid GetUniqueId();
 }
 
 internal interface ApplicationSettings
@@ -304,7 +329,7 @@ internal interface ActivityLog
 
     void LogException(Exception exception, string message);
 
-    void LogEvent(LogCategory category, string format, object[] args);
+    void LogEvent(LogCategory category, string format, params object[] args);
 }
 
 /// <summary>
@@ -336,7 +361,7 @@ internal interface ClientSession2
 
     void SetClientName(string name);
 
-    IClientCallbacks GetCallbacks();
+    IDeviceEventSink GetCallbacks();
 
     IDeviceAccessList GetAccess();
 
@@ -355,46 +380,46 @@ internal enum DeviceEventKind
     DeviceImported = 4,
 }
 
-internal interface IClientCallbacks
+internal interface IDeviceEventSink
 {
-    bool HandleProgress(EventUdProgressParameters parameters);
+    bool Notify(EventUdProgressParameters parameters);
 
     bool Poll();
 
-    bool HandleDevice(ServiceDeviceInfo deviceInfo);
+    bool Notify(ServiceDeviceInfo deviceInfo);
 
-    void NotifyDevice(ServiceDeviceInfo deviceInfo);
+    void OnDeviceArrived(ServiceDeviceInfo deviceInfo);
 
-    void HandleFile(EventUdFileParameters parameters);
+    void Notify(EventUdFileParameters parameters);
 
-    bool HandleFlags(EventUdDeviceFlagsChangedParameters parameters);
+    bool Notify(EventUdDeviceFlagsChangedParameters parameters);
 
-    bool HandleTime(EventUdDeviceTimeChangedParameters parameters);
+    bool Notify(EventUdDeviceTimeChangedParameters parameters);
 
-    bool HandleLiveLog(EventUdDeviceLiveLogChangedParameters parameters);
+    bool Notify(EventUdDeviceLiveLogChangedParameters parameters);
 
-    bool HandleControlProgress(EventUdDeviceControlProgressChangedParameters parameters);
+    bool Notify(EventUdDeviceControlProgressChangedParameters parameters);
 
-    bool HandleControlView(EventUdDeviceControlViewChangedParameters parameters);
+    bool Notify(EventUdDeviceControlViewChangedParameters parameters);
 
-    bool HandleConnectionState(EventUdConnectionStateChangedParameters parameters);
+    bool Notify(EventUdConnectionStateChangedParameters parameters);
 }
 
 /// <summary>
-/// GrantAccess and Revoke return bool, which tells the caller whether the access list actually
-/// changed.
+/// AddCurrentTenantAccess and Revoke return bool, which tells the caller whether the access list
+/// actually changed.
 /// </summary>
 internal interface IDeviceAccessList
 {
-    IEnumerable<int> GetAllowedIds();
+    IEnumerable<int> GetDeviceIds();
 
-    bool CheckAccess(int deviceIdentifier, AccessType accessType);
+    bool HasAccess(int deviceIdentifier, AccessType accessType);
 
-    bool IsAllowed(int deviceIdentifier);
+    bool HasDevice(int deviceIdentifier);
 
-    bool GrantAccess(int deviceIdentifier, AccessType accessType);
+    bool AddCurrentTenantAccess(int deviceIdentifier, AccessType accessType);
 
-    void ClearAccess();
+    void Clear();
 
     bool Revoke(int deviceIdentifier);
 }
@@ -409,13 +434,11 @@ internal interface IClientFactory
 
 internal interface ClientRegistry
 {
-    bool IsEmpty();
-
     IEnumerable<ClientSession2> GetClients();
 
     int Count();
 
-    bool Contains(int clientIdentifier);
+    bool ContainsClient(int clientIdentifier);
 
     bool TryGetClient(int clientIdentifier, out ClientSession2 client);
 
@@ -426,7 +449,21 @@ internal interface ClientRegistry
     /// </summary>
     void ReplaceClient(int clientIdentifier, ClientSession2 client);
 
-    bool IsClientOfType(int clientIdentifier, ClientType clientType);
+    bool RemoveClient(int clientIdentifier);
+
+    bool IsRegistered(int clientIdentifier);
+
+    /// <summary>
+    /// Gives a registered client the new kind; false when the client is not registered.
+    /// </summary>
+    bool IsRegistered(int clientIdentifier, ClientType clientType);
+
+    bool IsSchedulerAvailable();
+
+    /// <summary>
+    /// True while a client waits for a panel (it named one when it selected device 0).
+    /// </summary>
+    bool HasPendingClients();
 }
 
 internal interface ConnectionHandle
@@ -458,6 +495,16 @@ internal interface ConnectionHandle
     bool IsBusy();
 
     bool IsConnected();
+
+    IUdDeviceEvents GetDeviceEvents();
+
+    IUdProcess GetProcess();
+
+    IUdDevice GetDevice();
+
+    IUdDevice Device();
+
+    bool IsRunning();
 }
 
 internal interface DeviceRegistry2
@@ -474,17 +521,41 @@ internal interface DeviceRegistry2
     void SetDevice(int deviceIdentifier, ConnectionHandle device);
 
     void AddDevice(int deviceIdentifier, ConnectionHandle device);
+
+    /// <summary>
+    /// Removes the entry only while it is still the given handle.
+    /// </summary>
+    bool RemoveDevice(int deviceIdentifier, ConnectionHandle device);
 }
 
 internal interface DeviceFactory
 {
-    ConnectionHandle CreateDevice(string name, PluginData plugin);
-
+    /// <summary>
+    /// A new handle for a device of the database, not yet activated nor registered.
+    /// </summary>
     ConnectionHandle CreateDevice(int deviceIdentifier);
 
-    ConnectionHandle CreateDevice(string name);
+    /// <summary>
+    /// The registered handle of the device, or null.
+    /// </summary>
+    ConnectionHandle FindDevice(int deviceIdentifier);
 
-    void ReleaseDevice(ConnectionHandle device);
+    ConnectionHandle FindDevice(string customIdentifier);
+
+    ConnectionHandle GetIoDevice(int deviceIdentifier);
+
+    /// <summary>
+    /// A new handle whose device has been activated through its plug-in.
+    /// </summary>
+    ConnectionHandle LoadDevice(int deviceIdentifier);
+
+    ConnectionHandle LoadDevice(string displayIdentifier, PluginData plugin);
+
+    ConnectionHandle NewConnectedDevice(int deviceIdentifier);
+
+    void InitializeDevice(ConnectionHandle device);
+
+    void CloseTransferDataChannel(ConnectionHandle device);
 
     void AddDevice(ConnectionHandle device);
 }
@@ -503,6 +574,8 @@ internal interface IReportSender
 
 internal interface DeviceActivationTracker
 {
+    void Track(Guid physicalIdentifier);
+
     void Activate(Guid physicalIdentifier);
 
     void Activate(int deviceIdentifier);
@@ -589,11 +662,11 @@ internal interface IDeviceVerificationHandler
 
 internal interface DeviceCache
 {
-    void Stop();
+    void StartPrimaryWatchers();
 
     void Start();
 
-    void Clear();
+    void StartAdditionalWatcher();
 }
 
 internal interface IJob
@@ -601,9 +674,9 @@ internal interface IJob
     void Refresh();
 }
 
-internal interface IServiceDeviceProvider
+internal interface ck
 {
-    ServiceDeviceInfo GetServiceDevice(int deviceIdentifier);
+    ServiceDeviceInfo GetDeviceInfo(int deviceIdentifier);
 }
 
 internal interface IServiceStarter
@@ -645,7 +718,7 @@ internal interface IPanelService
     void RegisterClient(int clientIdentifier, ClientType clientType, string connectionString, string databaseUid);
 }
 
-internal interface IDeviceCloser
+internal interface fc
 {
     void CloseDevice(int deviceIdentifier);
 }
@@ -665,7 +738,7 @@ internal interface IPanelSelector
     void NotifyAccess(int clientIdentifier, int deviceIdentifier, AccessType accessType, object[] args);
 }
 
-internal interface IIdentifierSender
+internal interface ns
 {
     void SendId(int clientIdentifier, int deviceIdentifier);
 }
@@ -685,7 +758,7 @@ internal interface IFullUploadHandler
     bool IsPairValid(int clientIdentifier, int deviceIdentifier);
 }
 
-internal interface IServiceDeviceFetcher
+internal interface hj
 {
     ServiceDeviceInfo FetchServiceDevice(int clientIdentifier, int deviceIdentifier);
 }
@@ -699,12 +772,12 @@ internal interface IDeviceDiscovery
     ImportDeviceStatus ImportWithParams(int clientIdentifier, int deviceIdentifier, Guid pluginIdentifier, string authorizationParameters, Uri connectionString);
 }
 
-internal interface IServiceParamsProvider
+internal interface lu
 {
     ServiceParams GetServiceParams(int deviceIdentifier);
 }
 
-internal interface IOHRequestSender
+internal interface nx
 {
     OHRequestResult SendOHRequest(int clientIdentifier, int deviceIdentifier, string request);
 }
@@ -728,7 +801,7 @@ internal interface IStateChangeHandler
     void SendInts(int clientIdentifier, int deviceIdentifier, int value);
 }
 
-internal interface IResettable
+internal interface hm
 {
     void ResetTo(int value);
 }
@@ -745,7 +818,7 @@ internal interface IResetCodeProvider
 
 internal interface IDeviceImporter2
 {
-    ImportDeviceStatus Import(int clientIdentifier, ServiceDeviceInfo deviceInfo, UdAccVerificationAction verificationAction);
+    ImportDeviceStatus ImportDevice(int clientIdentifier, ServiceDeviceInfo deviceInfo, UdAccVerificationAction verificationAction);
 }
 
 internal interface IServiceControl

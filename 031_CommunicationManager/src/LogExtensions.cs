@@ -16,7 +16,7 @@ internal static class LogExtensions
     }
 
     [Conditional("DEBUG")]
-    internal static void LogDebugFormat(this ILog log, Int32 code, String format, Object[] args)
+    internal static void LogDebugFormat(this ILog log, Int32 code, String format, params Object[] args)
     {
         // CurrentCulture affects numbers and dates in the text. A format with unmatched braces
         // throws FormatException even when log is null.
@@ -34,7 +34,7 @@ internal static class LogExtensions
     }
 
     [Conditional("DEBUG")]
-    internal static void LogDebugObjectFormat(this ILog log, Int32 objectIndex, Int32 code, String format, Object[] args)
+    internal static void LogDebugObjectFormat(this ILog log, Int32 objectIndex, Int32 code, String format, params Object[] args)
     {
         // With no args the format is used verbatim, so braces in it are not parsed.
         // InvariantCulture gives the same text on every machine.
@@ -52,7 +52,7 @@ internal static class LogExtensions
         }
     }
 
-    internal static void LogInfoFormat(this ILog log, Int32 code, String format, Object[] args)
+    internal static void LogInfoFormat(this ILog log, Int32 code, String format, params Object[] args)
     {
         // The message is formatted before the null check, so a bad format throws even without a
         // log.
@@ -64,7 +64,7 @@ internal static class LogExtensions
         }
     }
 
-    internal static void LogInfoObjectFormat(this ILog log, Int32 code, Int32 objectIndex, String format, Object[] args)
+    internal static void LogInfoObjectFormat(this ILog log, Int32 code, Int32 objectIndex, String format, params Object[] args)
     {
         var message = String.Format(CultureInfo.CurrentCulture, format, args);
 
@@ -77,7 +77,7 @@ internal static class LogExtensions
         }
     }
 
-    internal static void LogWarningFormat(this ILog log, Int32 code, String format, Object[] args)
+    internal static void LogWarningFormat(this ILog log, Int32 code, String format, params Object[] args)
     {
         var message = String.Format(CultureInfo.CurrentCulture, format, args);
 
@@ -87,7 +87,7 @@ internal static class LogExtensions
         }
     }
 
-    internal static void LogErrorFormat(this ILog log, Int32 code, String format, Object[] args)
+    internal static void LogErrorFormat(this ILog log, Int32 code, String format, params Object[] args)
     {
         var message = String.Format(CultureInfo.CurrentCulture, format, args);
 
@@ -97,7 +97,7 @@ internal static class LogExtensions
         }
     }
 
-    internal static void LogErrorObjectFormat(this ILog log, Int32 objectIndex, Int32 code, String format, Object[] args)
+    internal static void LogErrorObjectFormat(this ILog log, Int32 objectIndex, Int32 code, String format, params Object[] args)
     {
         var message = String.Format(CultureInfo.CurrentCulture, format, args);
 

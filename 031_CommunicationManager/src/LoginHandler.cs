@@ -1,8 +1,6 @@
 using System;
 using UdPluginApi.Utilities;
-using garrilix.ixviro.common.srp;
 using garrilix.ixviro.messages.srp;
-using garrilix.ixviro.net.srp;
 
 internal sealed class LoginHandler : PollingOperation
 {
@@ -27,7 +25,7 @@ internal sealed class LoginHandler : PollingOperation
 	/// This must subscribe exactly the four handlers that OnComplete removes. Otherwise a handler
 	/// stays attached to the channel after completion.
 	/// </summary>
-	protected override void __n073652637e994b5fcfeed092(MessageChannel channel)
+	protected override void Start(MessageChannel channel)
 	{
 		channel.onApplicationData += HandleData;
 		channel.onPong += HandlePong;

@@ -41,10 +41,10 @@ internal sealed partial class DeviceAccessVerifier : IDeviceAccessVerifier {
         context.clientId = clientId;
         context.deviceInfo = requestInfo;
         context.action = finalAction;
-        if (!ConfigService.RegisterClient(clientId)) {
+        if (!ConfigService.IsRegistered(clientId)) {
             throw new System.Exception(CommunicationManager.Properties.Resources.ExceptionClientIsNotRegistered);
         }
-        if (finalAction == UdPluginApi.UdAccVerificationAction.AddCancelled) {
+        if (finalAction == UdPluginApi.UdAccVerificationAction.Cancel) {
             LogExtensions.LogInfoObjectFormat(ServiceLog, 393472, requestInfo.DeviceIdentifier, CommunicationManager.Properties.Resources.ConnectToPanelCancelled, System.Array.Empty<object>());
             DC.ReportProgress(requestInfo.DeviceIdentifier);
             return false;
@@ -80,12 +80,12 @@ internal sealed partial class DeviceAccessVerifier : IDeviceAccessVerifier {
         if (deviceEvents.DeviceState == UdPluginApi.UdDeviceState.None) {
             deviceEvents.ConnectionStateChanged();
         }
-        if ((deviceEvents.DeviceState == UdPluginApi.UdDeviceState.Error) && (finalAction == UdPluginApi.UdAccVerificationAction.DcpInShow)) {
+        if ((deviceEvents.DeviceState == UdPluginApi.UdDeviceState.Offline) && (finalAction == UdPluginApi.UdAccVerificationAction.Break)) {
             TransactionService.AddDevice(connectedDevice);
             connectedDevice.SetEnabled(false);
             return false;
         }
-        if ((deviceEvents.DeviceState == UdPluginApi.UdDeviceState.Error) && (finalAction == UdPluginApi.UdAccVerificationAction.ReconnectOnError)) {
+        if ((deviceEvents.DeviceState == UdPluginApi.UdDeviceState.Offline) && (finalAction == UdPluginApi.UdAccVerificationAction.AccountCodeToPanelSync)) {
             ConnectionHandle connectedDevice2;
             if (Channel.TryGetDevice(requestInfo.DeviceIdentifier, out connectedDevice2))
                 UtmProtocol.HandleDiscovery(clientId, requestInfo, connectedDevice2.GetDeviceEvents(), finalAction);
@@ -113,11 +113,11 @@ internal sealed partial class DeviceAccessVerifier : IDeviceAccessVerifier {
         }
         ConnectionHandle connectedDevice2;
         if (Channel.TryGetDevice(requestInfo.DeviceIdentifier, out connectedDevice2)) {
-            if (finalAction == UdPluginApi.UdAccVerificationAction.VerifyCode)
+            if (finalAction == UdPluginApi.UdAccVerificationAction.None)
                 connectedDevice2.GetDeviceEvents().AdjustPanelCode();
             if (connectedDevice2.GetDeviceEvents() != null) {
                 connectedDevice.SetEnabled(false);
-                return (connectedDevice2.GetDeviceEvents().DeviceState == UdPluginApi.UdDeviceState.Configuring);
+                return (connectedDevice2.GetDeviceEvents().DeviceState == UdPluginApi.UdDeviceState.Synchronizing);
             }
         }
         connectedDevice.SetEnabled(false);
@@ -133,6 +133,7 @@ internal sealed partial class DeviceAccessVerifier : IDeviceAccessVerifier {
         }
     }
 }
+#if OBFUSCATOR_RUNTIME // obfuscator runtime: its block function is not in the tree and nothing in the product uses it
 internal sealed partial class KeyStreamDeriveBytes : System.Security.Cryptography.DeriveBytes {
     byte[] password;
     byte[] salt;
@@ -177,3 +178,4 @@ internal sealed partial class KeyStreamDeriveBytes : System.Security.Cryptograph
         throw new System.NotSupportedException();
     }
 }
+#endif

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Sockets;
 
 using RalroLin.Api;
-using RalroLin.Server;
 using UdPluginApi.Utilities;
 using UdPluginApi.Plugin;
 using ZalvaRel;
@@ -57,9 +56,29 @@ internal sealed class ModemServerEnumerable : IActionNotifier, IEnumerable<Modem
 
     private sealed class ModemServerItem : ModemInfo
     {
+        private readonly ModemServerSettings UdContext;
+
         internal ModemServerItem(ModemServerSettings settings)
         {
             UdContext = settings;
         }
+
+        public string PortName() => UdContext.SerialPort;
+
+        public string Description() => UdContext.Description;
+
+        public Guid Identifier() => UdContext.PluginType;
+
+        public string Provider() => UdContext.PluginParameters;
+
+        public int Index() => UdContext.BaudRate;
+
+        public IEnumerable<string> Names() => UdContext.InitString;
+
+        public System.IO.Ports.Parity Parity() => UdContext.Parity;
+
+        public string Label() => UdContext.NetworkId;
+
+        public System.IO.Ports.StopBits StopBits() => UdContext.StopBits;
     }
 }

@@ -6,10 +6,8 @@ using UdPluginApi.Utilities;
 using UdPluginApi.Plugin;
 
 using RalroLin.Api;
-using RalroLin.Server;
 using ZalvaRel;
 using ZalvaRel.IoC;
-using ZalvaRel.Bus;
 using ZalvaRel.Settings;
 
 internal sealed class OhServerEnumerable : OhServerCollectionBase, IEnumerable<OhServerItemBase>
@@ -47,9 +45,15 @@ internal sealed class OhServerEnumerable : OhServerCollectionBase, IEnumerable<O
 
     private sealed class OhServerItem : OhServerItemBase
     {
+        private readonly OHServerSettings UdContext;
+
         internal OhServerItem(OHServerSettings settings)
         {
             UdContext = settings;
         }
+
+        public string Title() => UdContext.Description;
+
+        public string Summary() => UdContext.AppHost + ":" + UdContext.AppPort;
     }
 }

@@ -36,16 +36,16 @@ internal sealed class PanelConnectionService : IPanelService {
             activityLog.LogEvent (LogCategory.Request, StringLookup.GetString (282919844), clientId, clientType.ToString (), clientName, databaseUid);
             // A database mismatch is only logged; registration still goes ahead.
             if ( false == IsSameDatabase (databaseUid) ) {
-                activityLog.LogError (ErrorCode.ClientAndServiceDatabases, Resources.ErrorClientAndServiceDatabases);
+                activityLog.LogError (ErrorCode.InvalidClientAndServiceDatabaseError, Resources.ErrorClientAndServiceDatabases);
             }
             // Needs a WCF operation context; called outside one, Current is null and the exception
             // is caught and logged below.
             ErrorCode errorCode = AddClient (clientId, OperationContext.Current.GetCallbackChannel<IPanelConnectionCallback> (), clientType);
-            if ( errorCode != ErrorCode.Successful ) {
+            if ( errorCode != ErrorCode.None ) {
                 // Any non-success code is logged with the clients-limit message.
                 activityLog.LogError (errorCode, Resources.ClientsLimit);
             }
-            deviceCache.Update ();
+            deviceCache.StartAdditionalWatcher ();
         } catch ( Exception e ) {
             if ( failureLog.LogOn ) {
                 failureLog.Write (string.Format (StringLookup.GetString (282919692), clientId, clientType, clientName, databaseUid, e));
@@ -66,8 +66,8 @@ internal sealed class PanelConnectionService : IPanelService {
 
     public ErrorCode AddClient (int clientId, IPanelConnectionCallback callback, ClientType clientType) {
         // Only panels are limited, but all registered clients count towards the limit.
-        if ( clientType == ClientType.Panel && clientRegistry.Count () >= limits.Height () ) {
-            return ErrorCode.ExceedLimitOccurred;
+        if ( clientType == ClientType.ConfiguratorActive && clientRegistry.Count () >= limits.Height () ) {
+            return ErrorCode.ClientsLimit;
         }
         // A duplicate client id throws instead of returning an error code.
         if ( clientRegistry.ContainsClient (clientId) ) {
@@ -75,12 +75,12 @@ internal sealed class PanelConnectionService : IPanelService {
         }
         clientRegistry.AddClient (clientId, clientFactory.RegisterClient (clientId, callback, clientType));
         // A WinService client stops every registered device after it has been added.
-        if ( clientType == ClientType.WinService ) {
+        if ( clientType == ClientType.Scheduler ) {
             foreach ( ConnectionHandle device in deviceRegistry.GetDevices () ) {
                 deviceRemover.Stop (device.DeviceId ());
             }
         }
 
-        return ErrorCode.Successful;
+        return ErrorCode.None;
     }
 }

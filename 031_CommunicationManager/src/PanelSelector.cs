@@ -78,13 +78,13 @@ internal sealed class PanelSelector : IPanelSelector
         else
         {
             // check if connection already exists
-            if (client.GetAccess().ContainsTenantId(tenantId))
+            if (client.GetAccess().HasDevice(tenantId))
             {
                 throw new Exception(Resources.ExceptionPanelAlreadyExists);
             }
 
             // make sure no other live session holds the same access
-            if (accessType == AccessType.ReadOnly)
+            if (accessType == AccessType.ReadAccess)
             {
                 int? existingSessionId;
 
@@ -93,7 +93,7 @@ internal sealed class PanelSelector : IPanelSelector
                 // blocks the request.
                 foreach (ClientSession2 client2Enum in clientRegistry.GetClients())
                 {
-                    if (client2Enum.GetAccess().ContainsTenantId(tenantId, AccessType.ReadOnly))
+                    if (client2Enum.GetAccess().HasAccess(tenantId, AccessType.ReadAccess))
                     {
                         // check if session is alive
                         if (applicationSession.IsSessionAlive(client2Enum.ClientId()))

@@ -1,6 +1,5 @@
 using System;
 using UdPluginApi.Utilities;
-using UdPluginApi.Ipc;
 using garrilix.ixviro.messages.srp;
 
 /// <summary>
@@ -26,7 +25,7 @@ internal sealed class RemoteSessionHandler : PollingOperation
    /// These four subscriptions must match the removals in OnComplete. Otherwise the channel keeps
    /// calling into a finished operation.
    /// </summary>
-   protected override void OnConnect( MessageChannel stream )
+   protected override void Start( MessageChannel stream )
    {
       stream.onApplicationData += HandleData;
       stream.onPong += HandlePong;

@@ -37,13 +37,13 @@ internal sealed class RequestForwarder : IRequestHandler
 			activityLog.LogEvent(LogCategory.Request, StringLookup.GetString(282931790), new object[] { channelId, requestId, documentType.ToString(), contentType.ToString(), args.ToDelimitedString() });
 			switch (documentType)
 			{
-			case DocumentType.Report:
+			case DocumentType.ConnectionsTestReport:
 				getReportSender().SetMeterValue(channelId, requestId);
 				break;
-			case DocumentType.QuickResponseCode:
-			case DocumentType.QuickResponseCodeExt:
-			case DocumentType.QuickResponseCodeExtW:
-			case DocumentType.QuickResponseCodeExtX:
+			case DocumentType.DevicesReport:
+			case DocumentType.DiagnosticReport:
+			case DocumentType.DiagnosticsDataReport:
+			case DocumentType.SynchronizationReport:
 				getDeviceReporter().SendDocument(requestId, documentType, args);
 				break;
 			}

@@ -29,7 +29,7 @@ sealed class ResetCodeRequest : IResetCodeProvider
 			activityLog.LogEvent(LogCategory.Request, "Flags [0x{0:X8}]" + " " + "DeviceId [{1}]", new object[] { flagsLoUshort, deviceId });
 			ConnectionHandle connection;
 			return deviceRegistry.TryGetDevice(deviceId, out connection) ?
-				(connection.__ncd943df231ad0d8bbfee6c40() as UdPluginApi.Plugin.IUdCommandAndControl).RequestResetCode() : 0;
+				(connection.GetDeviceEvents() as UdPluginApi.Plugin.IUdCommandAndControl).RequestResetCode() : 0;
 		}
 		catch (Exception error)
 		{

@@ -25,19 +25,19 @@ internal sealed class ServiceControlReceiver : IServiceControl
 	{
 		switch (action)
 		{
-			case ServiceControlAction.ResetCounters:
+			case ServiceControlAction.RestartModems:
 				// The notifier is reset before the modem service; a throw from the first skips the
 				// second.
-				_actionNotifier.Reset();
+				_actionNotifier.Notify();
 				_modemService.Reset();
 				return;
 			case ServiceControlAction.RestartService:
 				RunControlProcess();
 				return;
-			case ServiceControlAction.UpdateCounters:
+			case ServiceControlAction.SuspendModem:
 				_modemService.Update(parameters);
 				return;
-			case ServiceControlAction.ApplyCounters:
+			case ServiceControlAction.ResumeModem:
 				_modemService.Apply(parameters);
 				return;
 			default:

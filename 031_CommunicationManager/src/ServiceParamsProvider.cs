@@ -4,7 +4,7 @@ using RalroLin.Api;
 using UdPluginApi.Utilities;
 using RalroLin.Contract.CommunicationManager;
 
-internal sealed class ServiceParamsProvider : IServiceParamsSource {
+internal sealed class ServiceParamsProvider : lu {
 	private readonly ActivityLog activityLog;
 	private readonly IUdFailureLog failureLog;
 	private readonly IModemService modems;
@@ -29,12 +29,12 @@ internal sealed class ServiceParamsProvider : IServiceParamsSource {
 	/// Builds a status snapshot of client, device, channel and modem counts. On any exception it
 	/// logs and returns null instead of throwing.
 	/// </summary>
-	ServiceParams IServiceParamsSource.GetServiceParams( int keyHandler ) {
+	ServiceParams lu.GetServiceParams( int keyHandler ) {
 		try {
 			this.activityLog.LogEvent( LogCategory.Request ,
 			 string.Format( "\u0067\u0065\u0074\u0037\u0032\u0030\u0053\u0065\u0072\u0076\u0069\u0063\u0065\u0050\u0061\u0072\u0061\u006d\u0073\u0028\u0029\u003a\u006b\u0065\u0079\u0048\u0061\u006e\u0064\u006c\u0065\u0072\u003d\u007b\u0030\u007d" , ( object )keyHandler ) , Array.Empty<object>() );
 			// Registered reflects whether the given keyHandler is known to the client registry.
-			return new ServiceParams() { ClientsNumber = this.clients.Count( ) , ConnectedPanels = this.devices.Count( ) , ServiceId = this.session.SessionIdentifier , Registered = this.clients.IsRegistered( keyHandler ) , OHChannelsDefined = Enumerable.Count<OhServerItemBase>((System.Collections.Generic.IEnumerable<OhServerItemBase>)this.ohServers) , PSTNChannelsDefined = this.modems.GetCounters( ) , PSTNModemsReady = this.modems.GetCounterPairs( ) , IsSchedulerAvailable = this.clients.IsSchedulerAvailable( ) , TDA75ChannelSupported =    this.deviceFinder.IsTda75Supported()} ;
+			return new ServiceParams() { ClientsNumber = this.clients.Count( ) , ConnectedPanels = this.devices.Count( ) , ServiceId = this.session.SessionIdentifier , Registered = this.clients.IsRegistered( keyHandler ) , OHChannelsDefined = Enumerable.Count<OhServerItemBase>((System.Collections.Generic.IEnumerable<OhServerItemBase>)this.ohServers) , PSTNChannelsDefined = this.modems.GetCounters( ) , PSTNModemsReady = this.modems.GetCounterPairs( ) , IsSchedulerAvailable = this.clients.IsSchedulerAvailable( ) , TDA75ChannelSupported =    this.deviceFinder.IsAvailable()} ;
 		}
 		catch( Exception exception ) {
 			if( this.failureLog.LogOn )

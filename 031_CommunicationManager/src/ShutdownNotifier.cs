@@ -21,7 +21,7 @@ internal sealed class ShutdownNotifier : PollingOperation
             HandlePoll(CreateQuitMessage(),
                     settings.SendTimeout());
 
-    protected override void OnStart(MessageChannel channel)
+    protected override void Start(MessageChannel channel)
     {
         channel.onApplicationData += HandleData;
         channel.onPong += HandlePong;

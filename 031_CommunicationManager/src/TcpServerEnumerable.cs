@@ -5,10 +5,8 @@ using System.Net.Sockets;
 using UdPluginApi.Utilities;
 
 using RalroLin.Api;
-using RalroLin.Server;
 using ZalvaRel;
 using ZalvaRel.IoC;
-using ZalvaRel.Bus;
 using ZalvaRel.Settings;
 
 internal sealed class TcpServerEnumerable : TcpServerCollectionBase, IEnumerable<TcpServerItemBase>
@@ -46,9 +44,17 @@ internal sealed class TcpServerEnumerable : TcpServerCollectionBase, IEnumerable
 
     private sealed class TcpServerItem : TcpServerItemBase
     {
+        private readonly TcpServerSettings UdContext;
+
         public TcpServerItem(TcpServerSettings settings)
         {
             UdContext = settings;
         }
+
+        public string Name() => UdContext.Description;
+
+        public System.Guid Identifier() => UdContext.PluginType;
+
+        public int Index() => UdContext.Port;
     }
 }

@@ -15,7 +15,7 @@ internal sealed partial class StateChangeHandler : IStateChangeHandler {
         context.owner = this;
         try {
             ErrorLog.LogEvent(LogCategory.Request, StringLookup.GetString(282932656), new object[] { clientId, deviceId, context.state });
-            if (Channel.TryGetDevice(deviceId, out context.device) && (context.device.GetDeviceEvents().DeviceState == UdPluginApi.UdDeviceState.Connected)) {
+            if (Channel.TryGetDevice(deviceId, out context.device) && (context.device.GetDeviceEvents().DeviceState == UdPluginApi.UdDeviceState.Online)) {
                 System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(context.Run));
             }
         } catch (System.Exception e) {
@@ -32,6 +32,7 @@ internal sealed partial class StateChangeHandler : IStateChangeHandler {
         }
     }
 }
+#if OBFUSCATOR_RUNTIME // obfuscator runtime: its base types are not in the tree and nothing in the product uses it
 internal sealed class DoubleValue : ValueBase {
     private double value;
     public DoubleValue() : base(17) {
@@ -98,6 +99,7 @@ internal sealed class DoubleValue : ValueBase {
         return this;
     }
 }
+#endif
 internal sealed class ChannelListenerAdapter : Ace.ICommunicationChannelListener {
     private readonly System.EventHandler<Ace.CommunicationChannelDataReceivedEventArgs> dataReceived;
     private readonly System.UnhandledExceptionEventHandler errorHandler;
@@ -144,6 +146,7 @@ internal sealed partial class ConnectionReadyHandler : IConnectionReadyHandler {
         }
     }
 }
+#if OBFUSCATOR_RUNTIME // obfuscator runtime: its reading and writing half is not in the tree and only the left-out BinaryDataReader uses it
 internal abstract partial class AbstractStream : System.IDisposable {
     public abstract bool IsOpen();
     public abstract void SetPosition(long position);
@@ -176,6 +179,7 @@ internal abstract partial class AbstractStream : System.IDisposable {
         Write(oneByteArray, 0, 1);
     }
 }
+#endif
 internal abstract class PollingOperation : CallbackAsyncResult {
     private readonly UdPluginApi.Utilities.IUdFailureLog ufLog;
     private readonly MessageChannel dmData;
@@ -265,6 +269,7 @@ internal sealed class ServiceComponentFactory {
         return ZalvaRel.Settings.BaseSettings<ZalvaRel.Settings.ServiceSettings>.LoadFromFile(UfLog, ApplicationSettingsLocations.Service).Value;
     }
 }
+#if OBFUSCATOR_RUNTIME // obfuscator runtime: its base types are not in the tree and nothing in the product uses it
 internal sealed class SByteValue : ValueBase {
     private sbyte value;
     public SByteValue() : base(1) {
@@ -376,3 +381,4 @@ internal sealed class SByteValue : ValueBase {
         return this;
     }
 }
+#endif

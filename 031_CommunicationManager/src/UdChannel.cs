@@ -38,7 +38,7 @@ internal sealed class UdChannel : AbstractCommunicationChannel, IUdConnection, I
 
 	bool IUdConnection.IsReliable => _isReliable;
 
-	UdConnectionMode IUdConnection.Mode => UdConnectionMode.Client;
+	UdConnectionMode IUdConnection.Mode => UdConnectionMode.Stream;
 
 	string IUdConnection.Parameters => null;
 

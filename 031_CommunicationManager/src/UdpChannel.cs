@@ -1,5 +1,4 @@
 using Ace.Communication;
-using NAce.Communication;
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;

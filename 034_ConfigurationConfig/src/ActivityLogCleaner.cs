@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Data;
 using RalroLin.Api;
+using IActivityLogger = RalroLin.IActivityLogger;
 using ZalvaRel.Extensions;
 
 /// <summary>

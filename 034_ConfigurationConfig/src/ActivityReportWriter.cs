@@ -4,6 +4,7 @@ using System.Xml;
 
 using UdPluginApi.Framework.UilsSupport;
 using RalroLin.Api;
+using IActivityLogger = RalroLin.IActivityLogger;
 using ConfigurationConfig;
 using ConfigurationConfig.Properties;
 
@@ -101,7 +102,7 @@ internal sealed class ActivityReportWriter : IActivityLogger, IDisposable
         WriteTaggedString(XmlTags.TagDeviceName, e.DeviceName);
         WriteTaggedString(XmlTags.TagEntityId, e.EntityId);
         WriteTaggedString(XmlTags.TagIndex, e.EntityIndex.ToString());
-        WriteTaggedString(XmlTags.TagActivityType, ActivityEvent.GetActivityText(e.ActionType));
+        WriteTaggedString(XmlTags.TagActivityType, ActivityEvent.GetActivityText((UdPluginApi.Data.ActivityType)e.ActionType));
         // The header row uses the same flag, so row columns always match the header columns.
         if (showSiteAndCustomer)
         {

@@ -129,7 +129,7 @@ sealed partial class AuthorizationManager : IAuthorizationManager
     /// <returns>True when the user changes the password, otherwise false.</returns>
     public bool ChangePassword(int? userIdentifier, bool requestPassword)
     {
-        return PasswordChangeDialog.ShowDialog(_environmentInfo, _failureLog, _userService, new LookupHandler(UpdateUser), userIdentifier, requestPassword)
+        return PasswordChangeDialog.ShowChangePasswordDialog(_environmentInfo, _failureLog, _userService, new LookupHandler(UpdateUser), userIdentifier, requestPassword)
             == DialogResult.OK;
     }
 
@@ -241,7 +241,7 @@ sealed partial class AuthorizationManager : IAuthorizationManager
         }
 
         var allowedSites = cachedState.GetAllowedSiteIdentifiers(true);
-        return sites.Where(x => allowedSites.Contains(x.SiteId)).ToList();
+        return sites.Where(x => allowedSites.Contains(x.Id)).ToList();
     }
 
     /// <summary>
@@ -372,10 +372,10 @@ sealed partial class AuthorizationManager : IAuthorizationManager
             }
 
             if (user.Customer == null || !user.Customer.AllSites || user.Customer.Details == null) {
-                return user.UserPermissions.Any(x => x.DevicePanelId == identifier);
+                return user.UserPermissions.Any(x => x.SiteIdentifier == identifier);
             }
 
-            return user.UserPermissions.Any(x => x.CustomerSiteId == user.Customer.Details.Id);
+            return user.UserPermissions.Any(x => x.CustomerIdentifier == user.Customer.Details.Id);
         }
 
         return false;

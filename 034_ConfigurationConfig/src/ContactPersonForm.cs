@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -153,7 +154,7 @@ internal sealed class ContactPersonForm : Form {
         // duplicate. Cancelling the selection changes nothing but still redraws.
         if (presenter.SelectTags(out var tags))
             foreach (TagData tag in tags)
-                if (!contactPerson.Tags.Exists(singleTag => singleTag.Id == tag.Id))
+                if (!contactPerson.Tags.Any(singleTag => singleTag.Id == tag.Id))
                     contactPerson.Tags.Add(tag);
 
         ShowContactPerson();

@@ -37,7 +37,7 @@ internal sealed class ContactPersonPickerDialog : SelectionDialogBase
     /// Edits the first selected contact. After OK, the list is reloaded from the database and the
     /// picker is marked modified. With no selection it does nothing.
     /// </summary>
-    protected override void OnOpenSelected()
+    protected override void CallBackDelegate()
     {
         // Null is checked first because Count would throw on a null sequence.
         if (GetSelectedItems() == null)
@@ -92,7 +92,7 @@ internal sealed class ContactPersonPickerDialog : SelectionDialogBase
 
     protected override void OnEdit()
     {
-        // Unlike OnOpenSelected, the form is opened without a contact person.
+        // Unlike CallBackDelegate, the form is opened without a contact person.
         var form = new ContactPersonForm(_view, _dbConnectionFactory)
         {
             StartPosition = System.Windows.Forms.FormStartPosition.CenterParent

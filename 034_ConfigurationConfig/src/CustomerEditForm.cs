@@ -166,9 +166,9 @@ internal sealed partial class CustomerEditForm : Form
     {
       // A null result from the picker clears every contact from the customer, not just the
       // unchecked ones.
-      if (listForm.GetCheckedContacts() != null)
+      if (listForm.GetSelectedItems() != null)
       {
-        foreach (ConfigurationConfig.Api.NameIdPair item in listForm.GetCheckedContacts())
+        foreach (ConfigurationConfig.Api.NameIdPair item in listForm.GetSelectedItems())
         {
           ContactPersonData cp = ContactPersonData.GetContactPerson(_dbConnectionFactory, item.Id);
           // only add contacts if they are not already existing.
@@ -203,7 +203,7 @@ internal sealed partial class CustomerEditForm : Form
       ContactPersonData.LoadAllContactDetails(_dbConnectionFactory, GetCustomer().ContactPersons);
       RefreshDisplay();
     }
-    else if (listForm.Deleted())
+    else if (listForm.GetModified())
     {
       ContactPersonData.LoadAllContactDetails(_dbConnectionFactory, GetCustomer().ContactPersons);
       RefreshDisplay();

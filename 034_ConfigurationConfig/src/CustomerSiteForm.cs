@@ -162,10 +162,10 @@ internal sealed class CustomerSiteForm : System.Windows.Forms.Form
 		dlg.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 		if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 		{
-			if (dlg.bat() != null)
+			if (dlg.GetSelectedItems() != null)
 			{
 				bool alreadyAdded = false;
-				foreach (ConfigurationConfig.Api.NameIdPair selectedContact in dlg.bat())
+				foreach (ConfigurationConfig.Api.NameIdPair selectedContact in dlg.GetSelectedItems())
 				{
 					// The contact is read from the database before the duplicate check, so a
 					// lookup runs even for contacts already on the site.
@@ -209,8 +209,8 @@ internal sealed class CustomerSiteForm : System.Windows.Forms.Form
 		else
 		{
 			// When the picker is not closed with OK, the site's contacts are reloaded only if
-			// dlg.wb() returns true. Otherwise the list is left untouched.
-			if (dlg.wb())
+			// dlg.GetModified() returns true. Otherwise the list is left untouched.
+			if (dlg.GetModified())
 			{
 				ConfigurationConfig.Customers.ContactPersonData.LoadAllContactDetails(m_connectionProvider, m_siteData.ContactPersons);
 				UpdateForm();

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using ConfigurationConfig.Properties;
 using ConfigurationConfig.Models;
+using Group = ConfigurationConfig.Models.Group;
 using ConfigurationConfig.Api;
 
 internal sealed class GroupEditForm : Form

@@ -7,7 +7,6 @@ using ConfigurationConfig.Api;
 using ConfigurationConfig.Models;
 using UdPluginApi.Framework;
 using UdPluginApi.Utilities;
-using ConfigurationConfig.Data;
 
 /// <summary>
 /// Stores permissions per group. Reads merge stored rows over a full default grid, and saves

@@ -20,7 +20,7 @@ internal sealed class LoginAttemptTracker
         _user = user;
     }
 
-    internal bool RecordAttempt()
+    internal bool AreAllFailuresAllowed()
     {
         bool operationSucces = false;
 
@@ -55,7 +55,7 @@ internal sealed class LoginAttemptTracker
         return operationSucces;
     }
 
-    internal bool TryClearLockout()
+    internal bool LoginSuccessful()
     {
         bool applicationExit = false;
 

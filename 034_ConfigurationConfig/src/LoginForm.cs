@@ -6,7 +6,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Windows.Forms;
 using UdPluginApi.Data;
-using UdPluginApi.Data.TypeInformation;
 using UdPluginApi.Framework;
 using UdPluginApi.Utilities;
 using ZalvaRel.Settings;

@@ -156,7 +156,7 @@ internal sealed class SiteAssignmentForm : Form, ICustomerSiteView
 			{
 				// Lost sites get customer id 0 to match the synthetic entry that
 				// FillInCustomerList adds.
-				_lostSitesList = new List<SiteParenCustomer>(value.Select(p => new SiteParenCustomer(p.Name, p.Id)));
+				_lostSitesList = new List<SiteParenCustomer>(value.Select(p => new SiteParenCustomer { Name = p.Name, Id = p.Id }));
 				OnCustomerSelectionChange(null, null);
 				FillInCustomerList();
 			}

@@ -86,7 +86,7 @@ using ZalvaRel.Extensions;
             // Without customer details no filter is applied, so every site of every customer is a
             // candidate.
             if (user.Customer.Details != null)
-                parenCustomerList = parenCustomerList.Where<SiteParenCustomer>((Func<SiteParenCustomer, bool>) (site => site.ParentCustomerId == user.Customer.Details.Id)).ToList<SiteParenCustomer>();
+                parenCustomerList = parenCustomerList.Where<SiteParenCustomer>((Func<SiteParenCustomer, bool>) (site => site.CustomerId == user.Customer.Details.Id)).ToList<SiteParenCustomer>();
             
             HashSet<int> siteIds = new HashSet<int>(parenCustomerList.Select<SiteParenCustomer, int>((Func<SiteParenCustomer, int>) (site => site.Id)));
             

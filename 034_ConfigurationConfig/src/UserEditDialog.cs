@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using UdPluginApi.Permissions;
 using ConfigurationConfig.Api;
 using UdPluginApi.Data;
 using ConfigurationConfig.Models;
+using Group = ConfigurationConfig.Models.Group;
 using System.Text.RegularExpressions;
 using ConfigurationConfig.Categories;
 using ConfigurationConfig.Customers;
@@ -19,7 +19,7 @@ using Properties = ConfigurationConfig.Properties;
 internal sealed class UserEditDialog : Form
 {
     /// <summary>
-    /// Group id that is treated like a group holding the CompanyProgram permission: selecting it
+    /// Group id that is treated like a group holding the all-panels permission: selecting it
     /// disables the customer box and clears the user's customer.
     /// </summary>
     private const int SuperUserGroupId = 1;
@@ -35,7 +35,7 @@ internal sealed class UserEditDialog : Form
     private readonly IEnumerable<GroupPermission> _currentOperatorGroupPermissions;
     /// <summary>
     /// Set from the isLoggedInOnWebClient argument; when true, the group list is limited to groups
-    /// with the CompanyProgram permission and an existing customer stays locked.
+    /// with the all-panels permission and an existing customer stays locked.
     /// </summary>
     private bool _addingDuringConfigInstallation;
 
@@ -343,7 +343,7 @@ internal sealed class UserEditDialog : Form
             //if a categorisation set is used then one category must be selected
             if (string.IsNullOrEmpty(textBoxCategory.Text))
             {
-                errorProviderUser.SetError(textBoxCategory, CategoryDictionary.CategorisationMandatoryError);
+                errorProviderUser.SetError(textBoxCategory, Properties.Resources.CategorisationMandatoryError);
                 return false;
             }
         }
@@ -423,8 +423,8 @@ internal sealed class UserEditDialog : Form
 
         if (_addingDuringConfigInstallation)
         {
-            // Only groups that hold the CompanyProgram permission are offered in this mode.
-            groups = _groupService.GetByPermission(OperatorPermission.CompanyProgram, 0);
+            // Only groups that hold the all-panels permission are offered in this mode.
+            groups = _groupService.GetByPermission(UdPermissionType.AdminAllPanels, 0);
         }
         else
         {
@@ -463,9 +463,9 @@ internal sealed class UserEditDialog : Form
     {
         if (comboBoxUserGroup.SelectedItem != null)
         {
-            // Groups that hold CompanyProgram, and the super user group, are not tied to a
+            // Groups that hold the all-panels permission, and the super user group, are not tied to a
             // customer, so the box is emptied, disabled and the user's customer cleared.
-            if (_currentOperatorGroupPermissions.Any(x => x.Permission == OperatorPermission.CompanyProgram && x.GroupId == SelectedUserGroup.GroupId) ||
+            if (_currentOperatorGroupPermissions.Any(x => x.PermissionType == UdPermissionType.AdminAllPanels && x.GroupId == SelectedUserGroup.GroupId) ||
                 SelectedUserGroup.GroupId == SuperUserGroupId)
             {
                 comboBoxCustomer.Enabled = false;

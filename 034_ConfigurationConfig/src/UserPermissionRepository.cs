@@ -5,6 +5,7 @@ using System.Linq;
 using ConfigurationConfig.Api;
 using ConfigurationConfig.Customers;
 using ConfigurationConfig.Models;
+using UdPluginApi.Data;
 using UdPluginApi.Framework;
 using ZalvaRel.Extensions;
 
@@ -178,7 +179,7 @@ using ZalvaRel.Extensions;
                             {
                                 // UNKNOWN types never get an entry, so stored rows for them have
                                 // no default to land on.
-                                if (permission.Type != PermissionType.UNKNOWN)
+                                if (permission.Type != UdPermissionType.None)
                                 {
                                     UserPermission userPermission = new UserPermission();
                                     userPermission.CustomerIdentifier = new int?();
@@ -196,7 +197,7 @@ using ZalvaRel.Extensions;
             {
                 foreach (Permission permission in PermissionManager.Items)
                 {
-                    if (permission.Type != PermissionType.UNKNOWN)
+                    if (permission.Type != UdPermissionType.None)
                     {
                         UserPermission userPermission = new UserPermission();
                         userPermission.CustomerIdentifier = new int?(nameIdPair.Id);
@@ -216,6 +217,16 @@ using ZalvaRel.Extensions;
 
             public PermissionRecord()
             {
+            }
+
+            /// <summary>
+            /// A default matches the stored row of the same customer, site and permission.
+            /// </summary>
+            public bool Matches(UserPermission permission)
+            {
+                return permission.CustomerIdentifier == Permission.CustomerIdentifier
+                    && permission.SiteIdentifier == Permission.SiteIdentifier
+                    && permission.PermissionIdentifier == Permission.PermissionIdentifier;
             }
         }
     }

@@ -114,7 +114,7 @@ internal sealed class UserRepository : IUserService
             if (!user.UserGroupPermissions.Contains(UdPermissionType.UcfgSiteManage))
             {
                 // hide those users that have no permission to the given site of the customer
-                if (filter.SiteId != null && !user.UserPermissions.Any(up => up.SiteId == filter.SiteId))
+                if (filter.SiteId != null && !user.UserPermissions.Any(up => up.SiteIdentifier == filter.SiteId))
                 {
                     // the user has no permission to the given site
                     return false;
@@ -138,15 +138,15 @@ internal sealed class UserRepository : IUserService
         if (filter.Rights.Count() > 0)
         {
             IEnumerable<UdPermissionType> globalRights = PermissionManager.ItemsByGroup(PermissionGroupType.Global)
-                .Where(p => filter.Rights.Contains(p.PermissionType))
-                .Select(p => p.PermissionType);
+                .Where(p => filter.Rights.Contains(p.Type))
+                .Select(p => p.Type);
             IEnumerable<UdPermissionType> adminRights = PermissionManager.ItemsByGroup(PermissionGroupType.Admin)
-                .Where(p => filter.Rights.Contains(p.PermissionType))
-                .Select(p => p.PermissionType);
+                .Where(p => filter.Rights.Contains(p.Type))
+                .Select(p => p.Type);
             IEnumerable<UdPermissionType> groupRights = globalRights.Concat(adminRights);
             IEnumerable<UdPermissionType> panelRights = PermissionManager.ItemsByGroup(PermissionGroupType.Panel)
-                .Where(p => filter.Rights.Contains(p.PermissionType))
-                .Select(p => p.PermissionType);
+                .Where(p => filter.Rights.Contains(p.Type))
+                .Select(p => p.Type);
 
             // Global and admin rights must all be present in the group permission set. A single
             // missing one rejects the user.
@@ -280,7 +280,7 @@ internal sealed class UserRepository : IUserService
             // for that case instead.
             if (user.Customer.Details != null)
             {
-                customerService.UpdateUserCustomer(user);
+                customerService.SaveUserCustomer(user);
             }
         }
         return true;
@@ -716,7 +716,7 @@ internal sealed class UserRepository : IUserService
 
         if (user.Customer.Details != null)
         {
-            customerService.UpdateUserCustomer(user);
+            customerService.SaveUserCustomer(user);
         }
         else
         {

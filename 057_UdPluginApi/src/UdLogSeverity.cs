@@ -10,6 +10,7 @@ namespace UdPluginApi
         Warning,
         Error,
         Debug,
+        Success,
         Information = Info,
         Ok = Info,
         Failure = Error,

@@ -158,5 +158,19 @@ internal static partial class ContractMappers {
 	private sealed partial class AsyncContinuationState {
 		public TaskCompletionSource<DBNull> CompletionSource;
 		public AsyncCallback Callback;
+
+		/// <summary>
+		/// Settles the returned result the way the task ended, then calls the caller's callback
+		/// with it.
+		/// </summary>
+		internal void OnTaskCompleted(Task task) {
+			if (task.IsFaulted)
+				CompletionSource.TrySetException(task.Exception.InnerExceptions);
+			else if (task.IsCanceled)
+				CompletionSource.TrySetCanceled();
+			else
+				CompletionSource.TrySetResult(DBNull.Value);
+			Callback?.Invoke(CompletionSource.Task);
+		}
 	}
 }

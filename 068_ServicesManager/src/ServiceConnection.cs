@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using ServicesManager;
 using ServicesManager.CommunicationService;
 using RalroLin.Contract.CommunicationManager;
-using RalroLin.Security;
 using UdPluginApi;
 using UdPluginApi.Utilities.Dbg;
 using Contract = RalroLin.Contract.CommunicationManager;
@@ -198,7 +197,7 @@ internal sealed class ServiceConnection : ServicesManager.ICommunicationServiceC
             if (endpointAddress.StartsWith(TimedStreamedSecurityNetTcpBinding.SchemaName))
                 netTcpBinding.ReliableSession.Ordered = true;
             var remoteAddress = new EndpointAddress(endpointAddress);
-            return new PanelConnectionClient(new InstanceContext(client), netTcpBinding, remoteAddress);
+            return new PanelConnectionClient(new InstanceContext(new PanelCallbackRelay(client)), netTcpBinding, remoteAddress);
         };
     }
 
@@ -209,7 +208,7 @@ internal sealed class ServiceConnection : ServicesManager.ICommunicationServiceC
     private static Func<ICommunicationClient, PanelConnectionClient> CreateFunc(
         System.ServiceModel.Channels.Binding binding, EndpointAddress remoteAddress)
     {
-        return client => new PanelConnectionClient(new InstanceContext(client), binding, remoteAddress);
+        return client => new PanelConnectionClient(new InstanceContext(new PanelCallbackRelay(client)), binding, remoteAddress);
     }
 
     /// <summary>

@@ -325,7 +325,21 @@ internal sealed partial class AccountValidatorHelper : IUdAccountValidatorHelper
         return false;
     }
 
+    /// <summary>
+    /// This helper holds no event log; the error goes to the trace output.
+    /// </summary>
+    void IUdAccountValidatorHelper.Error(int deviceId, int code, string format, params object[] args)
+    {
+        System.Diagnostics.Trace.TraceError(string.Format(format, args));
+    }
+
     private sealed partial class PanelFirmwareScope
     {
+        internal int PanelVersion;
+
+        internal bool Matches(int version)
+        {
+            return version == PanelVersion;
+        }
     }
 }

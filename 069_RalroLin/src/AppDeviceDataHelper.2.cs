@@ -6,17 +6,32 @@ internal sealed partial class AppDeviceDataHelper : IUdAppDeviceDataHelper
 {
     private sealed partial class AppDeviceDataReader : IUdAppDeviceDataReader
     {
+        public string ConnectionString => ReadValue("ConnectionString");
+
+        public string Account => ReadValue("Account");
+
+        public string Name => ReadValue("Name");
+
+        public string Location => ReadValue("Location");
+
+        public string DescriptiveLocation => ReadValue("DescriptiveLocation");
+
+        public IEnumerable<IUdAppDeviceConnectionInfo> EnumConnections() => ReadConnectionInfos();
+
+        // Reads a value stored under the document element; null when absent.
+        private string ReadValue(string name) => this.cReader.SelectSingleNode("/*/" + name)?.Value;
+
         /// <summary>
         /// Yields the nodes of two XPath selections in order: all first-query matches, then all
         /// second-query matches. Enumeration is lazy.
         /// </summary>
         private IEnumerable<IUdAppDeviceConnectionInfo> ReadConnectionInfos()
         {
-            foreach (XPathNavigator node in this.navigator.Select(StringLookup.yq(-1350911738)))
+            foreach (XPathNavigator node in this.cReader.Select(StringLookup.yq(-1350911738)))
             {
                 yield return new AppDeviceConnectionInfo(node);
             }
-            foreach (XPathNavigator node in this.navigator.CreateNavigator().Select(StringLookup.yq(-1350911709)))
+            foreach (XPathNavigator node in this.cReader.CreateNavigator().Select(StringLookup.yq(-1350911709)))
             {
                 yield return new AppDeviceConnectionInfo(node);
             }

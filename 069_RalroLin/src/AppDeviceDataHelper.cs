@@ -104,9 +104,21 @@ internal sealed partial class AppDeviceDataHelper : IUdAppDeviceDataHelper
         // the product name
         private readonly String cProductName;
 
+        // the connection entry
+        private readonly XPathNavigator cNode;
+
+        public Uri Uri => cUri;
+
+        public Boolean Default => cNode.SelectSingleNode("./Default")?.ValueAsBoolean ?? false;
+
+        public Boolean OHCallback => cNode.SelectSingleNode("./OHCallback")?.ValueAsBoolean ?? false;
+
+        public String Description => cNode.SelectSingleNode("./Description")?.Value;
+
         // Builds the object.
         internal AppDeviceConnectionInfo(XPathNavigator inReader)
         {
+            cNode = inReader;
             // fill in some basic device information
             XPathNavigator aUri = inReader.SelectSingleNode("./EthernetIp/DeviceAddress[@Scheme='cip-enet']/::node()");
             // A missing address node yields a null Uri; a present but malformed value throws

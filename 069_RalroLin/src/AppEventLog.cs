@@ -128,7 +128,7 @@ internal sealed partial class AppEventLog : IAppLog, ILog {
 	}
 	private string GetOperatorName(int objectIndex)
 	{
-		using IDbConnection dbConnection = databaseInitializer.GetDatabaseProvider().GetDbConnection(databaseInitializer.GetConnectionString());
+		using IDbConnection dbConnection = databaseInitializer.GetProvider().GetDbConnection(databaseInitializer.GetConnectionString());
 		using IDbCommand dbCommand = dbConnection.CreateCommand();
 		dbCommand.CommandText = StringLookup.Get(-1350911934);
 		dbCommand.AddParameter(StringLookup.Get(-1350925346), DbType.Int32).Value = objectIndex;
@@ -144,6 +144,12 @@ internal sealed partial class AppEventLog : IAppLog, ILog {
 	private sealed partial class LogInitContext {
 		public AppEventLog owner;
 		public IApplicationSession session;
+
+		// The session starts once the database can take its events.
+		internal void OnDatabaseInitialized()
+		{
+			owner.sessionTimeStamp = DateTime.Now;
+		}
 	}
 	private sealed class BoundedQueue<T> : IEnumerable<RalroLin.Api.LogEvent>, IEnumerable {
 		private readonly Queue<T> queue;

@@ -209,5 +209,19 @@ internal sealed partial class AuthorizationParametersHelper : IUdAuthorizationPa
                 this.deviceIdentifier = value;
             }
         }
+
+        // The parameters are only held in memory until Write stores them, so there is nothing to
+        // commit, undo or release here.
+        public void Commit()
+        {
+        }
+
+        public void Rollback()
+        {
+        }
+
+        public void Dispose()
+        {
+        }
     }
 }

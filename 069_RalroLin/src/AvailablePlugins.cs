@@ -17,6 +17,8 @@ using ZalvaRel.IoC;
 
 sealed partial class AssemblySource : IPluginComponents, IEnumerable<Assembly>
 {
+    private readonly IEnumerable<Assembly> assemblies;
+
     IEnumerator<Assembly> IEnumerable<Assembly>.GetEnumerator() => assemblies.GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => assemblies.GetEnumerator();
 
@@ -25,6 +27,9 @@ sealed partial class AssemblySource : IPluginComponents, IEnumerable<Assembly>
 
 sealed partial class ConfigStore : IUdSysConfig
 {
+    private readonly ConnectionFactory connectionFactory;
+    private readonly IUdFailureLog failureLog;
+
     /// <summary>
     /// Only a stored value equal to the looked-up text counts as true; for a missing or unreadable
     /// key, only a default of exactly 1 gives true.
@@ -120,6 +125,13 @@ sealed partial class ConfigStore : IUdSysConfig
 
 sealed partial class PluginLoader : IPluginLoader, IAvailablePlugins, IEnumerable<PluginDataLoader>
 {
+    private readonly IAppType appType;
+    private readonly IUdFailureLog logger;
+    private readonly IDatabaseProviderInitializer pluginHost;
+    private readonly AppDomainSetup domainSetup;
+    private readonly System.Security.Policy.Evidence evidence;
+    private readonly string[] pluginFiles;
+
     IEnumerator<PluginDataLoader> IEnumerable<PluginDataLoader>.GetEnumerator() => EnumeratePlugins().GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => EnumeratePlugins().GetEnumerator();
     void IPluginLoader.LoadPlugins(IServiceProvider serviceProvider)
@@ -156,7 +168,7 @@ sealed partial class PluginLoader : IPluginLoader, IAvailablePlugins, IEnumerabl
             {
                 foreach (var loader in loaders)
                 {
-                    var (assembly, plugin) = loader.Load(fileName);
+                    var (assembly, plugin) = loader.Load(fileName, serviceProvider);
                     if (assembly != null) lock (sync) assemblies.Add(assembly);
                     if (plugin != null) lock (sync) plugins.Add(plugin);
                 }
@@ -204,14 +216,7 @@ sealed partial class PluginLoader : IPluginLoader, IAvailablePlugins, IEnumerabl
                 var result = new List<PluginDataLoader>();
                 // Each call to LoadPluginFiles rescans every file; enumerating this class twice
                 // scans twice.
-                foreach (var candidate in owner.pluginHost.ScanPlugins(CreateScanContext(owner.appType, owner.domainSetup)))
-                {
-                    if (!candidate.IsPlugin) continue;
-                    // Candidates reporting an API version below 1 are logged and skipped rather
-                    // than loaded.
-                    if (candidate.ApiVersion < 1) owner.logger.Write(string.Format(Messages.ax(), candidate.Filename));
-                    else result.Add(candidate);
-                }
+                result.AddRange(PluginScanner.LoadPlugins(owner.appType, owner.logger, owner.pluginHost, file, owner.evidence, owner.domainSetup));
 
                 return result;
             });

@@ -30,7 +30,7 @@ internal sealed partial class DatabaseInitializer : MarshalByRefObject, IDatabas
         return new Guid(StringLookup.ResolveString(-1350910027));
     }
 
-    DBProvider IDatabaseProviderInitializer.GetDatabaseProvider()
+    DBProvider IDatabaseProviderInitializer.GetProvider()
     {
         return GetProvider(null);
     }
@@ -179,8 +179,21 @@ internal sealed partial class DatabaseInitializer : MarshalByRefObject, IDatabas
         return _provider;
     }
 
-    private sealed partial class PluginProvider : DBProvider
+    private sealed partial class PluginProvider : DBProvider, IBackupDbProvider
     {
         private readonly string _connectionString;
+
+        // The provider looks up this application's context in the database; that context is the
+        // connection string the application's connections are opened with.
+        internal PluginProvider(IConnectionStringsSettings settings, DownloaderTypeDB type)
+            : base(settings.Value, type, GetPluginId(), out string applicationContext)
+        {
+            _connectionString = applicationContext;
+        }
+
+        internal string GetConnectionString()
+        {
+            return _connectionString;
+        }
     }
 }

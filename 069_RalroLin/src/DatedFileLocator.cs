@@ -4,15 +4,6 @@ using System.IO;
 
 internal static partial class DatedFileLocator
 {
-	internal static IEnumerable<string> EnumerateTempFiles(string file)
-	{
-		DatedFileEnumerator enumerator = new DatedFileEnumerator(-2)
-		{
-			bcb = file
-		};
-		return enumerator;
-	}
-
 	internal static string CreateTempFilePath(string file)
 	{
 		string text = GetAppDataFolder();

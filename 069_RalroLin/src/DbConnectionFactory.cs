@@ -24,6 +24,6 @@ internal sealed class DbConnectionFactory : ConnectionFactory, IUdDbConnectionFa
 	/// </summary>
 	IDbConnection IUdDbConnectionFactory.CreateConnection()
 	{
-		return initializer.__n8495c057e02610bcac509f74().GetDbConnection(connectionString ?? initializer.GetConnectionString());
+		return initializer.GetProvider().GetDbConnection(connectionString ?? initializer.GetConnectionString());
 	}
 }

@@ -6,7 +6,7 @@ using UdPluginApi.Framework;
 using ZalvaRel.Extensions;
 
 // Provides a database storage for log events.
-internal sealed class DbLogEventStorage : ILogEventStorage
+internal sealed partial class DbLogEventStorage : ILogEventStorage
 {
     // Reference to the factory of database connections.
     private IUdDbConnectionFactory connectionFactory;

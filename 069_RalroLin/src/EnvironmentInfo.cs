@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using DatabaseProvider;
 using RalroLin.Api;
+using SessionType = RalroLin.Api.SessionType;
 using UdPluginApi.Framework;
 
 internal sealed class EnvironmentInfo : IUdEnvironmentInfo {
@@ -43,7 +44,7 @@ internal sealed class EnvironmentInfo : IUdEnvironmentInfo {
 
 	DateTime IUdEnvironmentInfo.GetCurrentTime()
 	{
-		return databaseInitializer.GetDatabaseProvider().GetDBCurrentDateTime();
+		return databaseInitializer.GetProvider().GetDBCurrentDateTime();
 	}
 
 	private string GetSettingsLocation()

@@ -3,7 +3,7 @@ using RalroLin.Api;
 
 internal interface IDatabaseProviderInitializer : IApplicationDatabaseInitializer
 {
-    DBProvider GetDatabaseProvider();
+    DBProvider GetProvider();
     string GetConnectionString();
     /// <summary>
     /// The Try form reports a missing provider through its return value instead of failing.

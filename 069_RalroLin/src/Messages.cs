@@ -185,4 +185,29 @@ internal sealed class Messages
     {
         return GetResourceManager().GetString(StringLookup.ResolveString(-1350923127), resourceCulture);
     }
+
+    internal static string MEPAccessUC40
+    {
+        get { return "UC x40"; }
+    }
+
+    internal static string MissingDbConnectionErrorMessage
+    {
+        get { return "No database connection string is configured."; }
+    }
+
+    internal static string NonePluginName()
+    {
+        return "None";
+    }
+
+    internal static string zw()
+    {
+        return "The plugin file {0} has no usable name.";
+    }
+
+    internal static string zr()
+    {
+        return "The plugins found do not match the plugins registered in the database.";
+    }
 }

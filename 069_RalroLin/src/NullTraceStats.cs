@@ -10,4 +10,15 @@ internal sealed partial class NullTraceStats : ITraceStats {
 	{
 		return default(NullCounter);
 	}
+
+	private struct NullCounter : ITraceStatCounter
+	{
+		public void Leave()
+		{
+		}
+
+		public void Dispose()
+		{
+		}
+	}
 }

@@ -35,7 +35,7 @@ internal sealed class PluginContext : IUdContext, IServiceProvider, IFlushable
 			.RegisterWeak<IUdContextLog>(typeof(ContextLogAdapter), new object[] { readOnly, typeof(RalroLin.Api.ILog), pluginData.PluginType, typeof(IUdContextInfo), applicationSource ?? string.Empty })
 			.RegisterWeak<IUdContextBackup>(typeof(ContextBackup), new object[] { typeof(IRestorePointHelper), this })
 			.RegisterWeak<IUdContextUpdate>(typeof(ContextUpdater), new object[] { typeof(IUdAuthorizationParametersHelper), typeof(IUdContextInfo), typeof(IUdConnection), pluginData })
-			.RegisterWeak<IUdContextAuthorization>(typeof(cs), new object[] { commandPermission })
+			.RegisterWeak<IUdContextAuthorization>(typeof(ContextAuthorization), new object[] { commandPermission })
 			.RegisterWeak<IUdContextActivity>(typeof(ActivityRecorder), new object[] { attachedToDatabase, typeof(IUdContextInfo), typeof(IActivityLogger), typeof(ConnectionFactory) })
 			.ToServiceProvider();
 		// Resolving the log here also checks that the registrations can be built during

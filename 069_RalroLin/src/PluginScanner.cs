@@ -135,7 +135,7 @@ internal sealed class PluginScanner : MarshalByRefObject
     private PluginDataLoader[] ScanAssembly(IDatabaseProviderInitializer databaseProvider, IAppType appType, string path)
     {
         Assembly assembly = Assembly.LoadFile(path);
-        using (IDbConnection connection = databaseProvider.__n8495c057e02610bcac509f74().GetDbConnection(databaseProvider.GetConnectionString()))
+        using (IDbConnection connection = databaseProvider.GetProvider().GetDbConnection(databaseProvider.GetConnectionString()))
         {
             using (IDbCommand command = connection.CreateCommand())
             {
@@ -169,7 +169,7 @@ internal sealed class PluginScanner : MarshalByRefObject
                         IocBuilder builder = IocBuilder.Create((IServiceProvider) null).RegisterInstance<IDatabaseProviderInitializer>(databaseProvider).RegisterInstance<IAppType>(appType);
                         // The add-in gets its own container holding the database provider and app
                         // type, plus the bridge script read from the database.
-                        PluginServiceProvider provider = new PluginServiceProvider(IocExtensions.bmx(builder).ToServiceProvider(), item);
+                        PluginServiceProvider provider = new PluginServiceProvider(IocExtensions.RegisterDatabaseTools(builder).ToServiceProvider(), item);
                         // A type that is not IDisposable yields null here, and IsValidPlugin would
                         // then fail on it.
                         using (IDisposable disposable = assembly.CreateInstance(type.FullName, false, BindingFlags.CreateInstance, null, new object[] { provider }, null, null) as IDisposable)

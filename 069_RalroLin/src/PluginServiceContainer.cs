@@ -42,6 +42,17 @@ internal sealed partial class PluginServiceContainer : IServiceProvider, IDispos
 		public static Func<IUdProbe> probeFactory;
 
 		public static readonly DelegateCache Instance = new DelegateCache();
+
+		// The none plugin has no manager.
+		internal IUdManager CreateManager()
+		{
+			return null;
+		}
+
+		internal IUdProbe CreateProbe()
+		{
+			return new UnsupportedProbe();
+		}
 	}
 
 	private sealed partial class ServiceInitState {
@@ -50,5 +61,30 @@ internal sealed partial class PluginServiceContainer : IServiceProvider, IDispos
 		public Guid pluginId;
 
 		public string pluginName;
+
+		internal RalroLin.Api.PluginData CreatePluginData()
+		{
+			return new RalroLin.Api.PluginData(owner, pluginId, UdPluginApi.UdCommunicationType.None, Guid.Empty, 0, null);
+		}
+
+		internal IUdPluginInfo CreatePluginInfo()
+		{
+			return new PluginInfo(pluginName);
+		}
+	}
+
+	private sealed class PluginInfo : IUdPluginInfo
+	{
+		private readonly string name;
+
+		internal PluginInfo(string name)
+		{
+			this.name = name;
+		}
+
+		string IUdPluginInfo.GetDisplayName()
+		{
+			return name;
+		}
 	}
 }

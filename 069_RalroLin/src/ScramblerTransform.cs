@@ -101,4 +101,9 @@ internal sealed partial class ScramblerTransform : IUdScrambler, ICryptoTransfor
     {
         return StringLookup.Get(-1350917120).Split(' ').Select<string, byte>(ParseTableEntry).ToArray();
     }
+
+    private static byte ParseTableEntry(string entry)
+    {
+        return byte.Parse(entry, System.Globalization.CultureInfo.InvariantCulture);
+    }
 }

@@ -19,6 +19,7 @@ using ZalvaRel;
 using ZalvaRel.Extensions;
 using ZalvaRel.IoC;
 
+#if OBFUSCATOR_RUNTIME // block cache of the obfuscator's resource decryption; its other half is not in the tree and nothing else uses it
 internal sealed partial class BlockCache
 {
 	public BlockCache(EncoderDefaults defaults)
@@ -360,7 +361,9 @@ internal sealed partial class BlockCache
 		public bool isComplete;
 	}
 }
+#endif
 
+#if OBFUSCATOR_RUNTIME // value cells of the obfuscator's IL interpreter; their base types are not in the tree and nothing else uses them
 internal sealed class Int16Value : StackValue
 {
 	private short value;
@@ -516,6 +519,7 @@ internal sealed class Int16Value : StackValue
 		return this;
 	}
 }
+#endif
 
 internal sealed class PanelAccountCodeHelper : IUdAccountCodeHelper
 {
@@ -783,6 +787,7 @@ internal sealed class ApplicationEnvironmentInfo : IApplicationEnvironmentInfo
 	}
 }
 
+#if OBFUSCATOR_RUNTIME // value cells of the obfuscator's IL interpreter; their base types are not in the tree and nothing else uses them
 internal sealed class UInt64Value : StackValue
 {
 	private ulong value;
@@ -923,6 +928,7 @@ internal sealed class UInt64Value : StackValue
 		return this;
 	}
 }
+#endif
 
 internal sealed class ComparisonReportHelper : IUdComparisonReportHelper
 {
@@ -1054,6 +1060,7 @@ internal sealed class ComparisonReportHelper : IUdComparisonReportHelper
 	private readonly IUdDbConnectionFactory connectionFactory;
 }
 
+#if OBFUSCATOR_RUNTIME // value cells of the obfuscator's IL interpreter; their base types are not in the tree and nothing else uses them
 internal sealed class UIntPtrValue : StackValue
 {
 	private UIntPtr value;
@@ -1137,6 +1144,7 @@ internal sealed class UIntPtrValue : StackValue
 		return this;
 	}
 }
+#endif
 
 /// <summary>
 /// Counters may start and stop on any thread, because they only enqueue events. The open list and
@@ -1323,6 +1331,11 @@ internal sealed class TraceStatsWriter
 			}
 		}
 
+		public void Leave()
+		{
+			this.Dispose();
+		}
+
 		private void Stop()
 		{
 			this.stopwatch.Stop();
@@ -1384,6 +1397,7 @@ internal sealed class TraceStatsWriter
 	}
 }
 
+#if OBFUSCATOR_RUNTIME // value cells of the obfuscator's IL interpreter; their base types are not in the tree and nothing else uses them
 internal abstract class UnsupportedValue : StackValue
 {
 	public UnsupportedValue(int kind) : base(kind)
@@ -1405,6 +1419,7 @@ internal abstract class UnsupportedValue : StackValue
 		}
 	}
 }
+#endif
 
 internal sealed partial class FailureLogReader : IFailureLogReader
 {
@@ -1420,15 +1435,6 @@ internal sealed partial class FailureLogReader : IFailureLogReader
 		return this.provider.GetLastLogID();
 	}
 
-	IEnumerable<Tuple<long, DateTime, SessionType, string>> IFailureLogReader.GetLastLogs(int count)
-	{
-		// Returns a lazy iterator, so the provider is only queried when enumeration starts.
-		return new FailureLogReader.LastLogsIterator(-2)
-		{
-			owner = this,
-			count = count
-		};
-	}
 }
 
 internal static class VolatileHelper
@@ -1475,6 +1481,7 @@ internal static class VolatileHelper
 	private static int sink;
 }
 
+#if OBFUSCATOR_RUNTIME // value cells of the obfuscator's IL interpreter; their base types are not in the tree and nothing else uses them
 internal sealed class StringValue : StackValue
 {
 	private string value;
@@ -1534,6 +1541,7 @@ internal sealed class StringValue : StackValue
 		return copy;
 	}
 }
+#endif
 
 internal sealed class ContextBackup : IUdContextBackup
 {

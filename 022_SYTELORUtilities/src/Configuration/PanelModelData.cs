@@ -3,6 +3,7 @@ using SYTELOR.Utilities.Cache;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -395,7 +396,7 @@ namespace SYTELOR.Utilities.Configuration
             return (
                 "SYTELOR.Utilities.Configuration." +
                 Model.ToString() +
-                pd.Version.Versions +
+                pd.Version.Variant +
                 ".xml");
         }
 
@@ -461,6 +462,29 @@ namespace SYTELOR.Utilities.Configuration
 
         private sealed partial class PanelModelCache : LazyWeakReference<IDictionary<PanelModel, PanelModelData>>
         {
+            /// <summary>
+            /// Reads the firmware entries of a PanelModel element: each Firmware element has the
+            /// version, unisource and control definition as attributes, and its History children
+            /// give the control versions by name.
+            /// </summary>
+            private static ICollection<FirmwareEntry> CreateFor(XPathNavigator model)
+            {
+                List<FirmwareEntry> entries = new List<FirmwareEntry>();
+                foreach (XPathNavigator firmware in model.Select(@"Firmware"))
+                {
+                    Dictionary<string, int> history = new Dictionary<string, int>(StringComparer.Ordinal);
+                    foreach (XPathNavigator control in firmware.Select(@"History"))
+                    {
+                        history.Add(control.GetAttribute("name", string.Empty), int.Parse(control.GetAttribute("version", string.Empty), CultureInfo.InvariantCulture));
+                    }
+                    entries.Add(new FirmwareEntry(new PanelVersion(firmware.GetAttribute("version", string.Empty)),
+                                                  firmware.GetAttribute("controlDefinition", string.Empty),
+                                                  firmware.GetAttribute("unisource", string.Empty),
+                                                  history));
+                }
+                return entries;
+            }
+
             #region Protected Methods
 
             protected override IDictionary<PanelModel, PanelModelData>
@@ -527,6 +551,25 @@ namespace SYTELOR.Utilities.Configuration
             }
 
             #endregion Internal Constructors
+
+            internal PanelVersion Version => _version;
+
+            internal string Unisource => _unisource;
+
+            internal string ControlDefinition
+            {
+                get => _controlDefinition;
+                private set => _controlDefinition = value;
+            }
+
+            /// <summary>
+            /// The loader context of this firmware: its control definition and variant, with the
+            /// control versions of its history.
+            /// </summary>
+            internal ILoaderContext DefaultContext(bool isExplicit)
+            {
+                return new DefaultLoaderContext(_controlDefinition, _version.Variant, isExplicit, _historyControlVersions);
+            }
         }
 
         #endregion Private Nested Types

@@ -14,6 +14,12 @@ namespace CommunicationManager
     /// IPanelConnection interface.
     /// </summary>
     [ServiceContract(CallbackContract = typeof(IPanelConnectionCallback), SessionMode = SessionMode.Required)]
+    [ServiceKnownType(typeof(object[]))]
+    [ServiceKnownType(typeof(int[]))]
+    [ServiceKnownType(typeof(KeyValuePair<string, int>))]
+    [ServiceKnownType(typeof(KeyValuePair<string, int>[]))]
+    [ServiceKnownType(typeof(Dictionary<string, bool>))]
+    [ServiceKnownType(typeof(ModemStatus[]))]
     public interface IPanelConnection
     {
         /// <summary>
@@ -217,5 +223,89 @@ namespace CommunicationManager
         [OperationContract]
         [FaultContract(typeof(ErrorHandling))]
         bool ChangeClientType(int clientIdentifier, ClientType clientType);
+
+        /// <summary>
+        /// The client has finished with the service for now.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        void Done();
+
+        /// <summary>
+        /// Uploads the whole configuration to the device.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        bool ExecuteFullUpload(int clientIdentifier, int deviceIdentifier);
+
+        /// <summary>
+        /// Starts command and control with the specified device.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        void StartCommandAndControl(int clientIdentifier, int deviceIdentifier);
+
+        /// <summary>
+        /// Reconnects command and control with the specified device under the given login.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        void ReconnectCommandAndControl(int clientIdentifier, int deviceIdentifier, string login);
+
+        /// <summary>
+        /// Connects to the device a verified account code found.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        bool ConnectToDevice(int clientIdentifier, ServiceDeviceInfo info, UdAccVerificationAction action);
+
+        /// <summary>
+        /// Information on the physical device connected as the given device.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        ServiceDeviceInfo GetPhysicalDeviceInfo(int clientIdentifier, int deviceIdentifier);
+
+        /// <summary>
+        /// Sends a request to the OH server for the given device.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        OHRequestResult OHRequest(int clientIdentifier, int deviceIdentifier, string OHRequest);
+
+        /// <summary>
+        /// Imports or assigns a device the service has found.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        ImportDeviceStatus ResolveDevice(int clientIdentifier, ServiceDeviceInfo deviceInfo, UdAccVerificationAction action);
+
+        /// <summary>
+        /// Asks the device for its engineer reset code.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        int RequestEngineerResetCode(int clientIdentifier, int deviceIdentifier);
+
+        /// <summary>
+        /// Status of the service's modems.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        ModemStatus[] GetModemStatus();
+
+        /// <summary>
+        /// The service's counts of clients, panels, channels and modems.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        ServiceParams GetServiceParams(int clientIdentifier);
+
+        /// <summary>
+        /// Sends the client the information of every device the service holds.
+        /// </summary>
+        [FaultContract(typeof(ErrorHandling))]
+        [OperationContract]
+        void RequestDeviceInfo(int clientIdentifier);
     }
 }

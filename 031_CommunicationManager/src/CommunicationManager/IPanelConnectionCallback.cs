@@ -4,7 +4,6 @@ using System.Linq;
 
 using System.ServiceModel;
 
-using ZalvaRel.Serialization.Data;
 
 namespace CommunicationManager
 {

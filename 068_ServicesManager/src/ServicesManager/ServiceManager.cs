@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using ServicesManager.Com.Ud.Contracts.CommunicationManager;
-using ServicesManager.Com.Ud.CommunicationManager.CommunicationServiceHost;
-using ServicesManager.Com.Ud.CommunicationManager.Extensions;
 using RalroLin.Api;
 using ServicesManager.CommunicationService;
 using UdPluginApi.Utilities.Dbg;
@@ -19,14 +16,14 @@ namespace ServicesManager
     /// in parallel; failures are logged and turned into a service status instead of being thrown to
     /// the caller.
     /// </summary>
-    public sealed class ServiceManager : IServiceManager, IEnumerable
+    public sealed partial class ServiceManager : IServiceManager, IEnumerable
     {
         /// <summary>
         /// Keyed by service address. A recreated connection replaces the entry under the same key,
         /// so any loop over Values may see either the old or the new instance.
         /// </summary>
         private readonly ConcurrentDictionary<Uri, ServiceConnection> services;
-        private readonly IDisposable traceStatistic;
+        private readonly ITraceStats traceStatistic;
         private readonly RalroLin.Contract.CommunicationManager.ClientType clientType;
         private readonly EventHandler<StatusEventArgs> statusChangedHandler;
         private readonly RalroLin.Contract.CommunicationManager.ICommunicationClient callback;
@@ -277,7 +274,7 @@ namespace ServicesManager
                     
                 // A client of unknown type also asks for device info, but only once the service is
                 // Working. That can be from the params reply or from a successful registration.
-                if(this.clientType == RalroLin.Contract.CommunicationManager.ClientType.Unknown)
+                if(this.clientType == RalroLin.Contract.CommunicationManager.ClientType.Undefined)
                 {
                     if(service.Status == ServiceStatus.Working)
                         await ((RalroLin.Contract.CommunicationManager.ICommunicationService)service).RequestDeviceInfoAsync(this.AppSession().SessionIdentifier);
@@ -384,8 +381,8 @@ namespace ServicesManager
         }
 
         /// <summary>
-        /// Queries every available service in parallel. It prefers one that reports
-        /// DownloadsAvailable and otherwise takes any service that answered. The result is null
+        /// Queries every available service in parallel. It prefers one where this session is
+        /// registered and otherwise takes any service that answered. The result is null
         /// when no service answered. The id in the tuple is the one stored when that service
         /// replied.
         /// </summary>
@@ -473,10 +470,10 @@ namespace ServicesManager
                 {
                     // A ConcurrentBag has no defined order, so among several equal candidates the
                     // chosen service is arbitrary, not the first configured one.
-                    var preferedService = availableServices.FirstOrDefault(s => s.ServiceParameters.DownloadsAvailable) ?? availableServices.FirstOrDefault();
+                    var preferedService = availableServices.FirstOrDefault(s => s.GetServiceParams().Registered) ?? availableServices.FirstOrDefault();
                     ServiceConnection service = null;
                     if(preferedService != null)
-                        this.services.TryGetValue(preferedService.Address, out service);
+                        this.services.TryGetValue(preferedService.GetEndpoint(), out service);
 
                     completionSource.TrySetResult(service != null
                         ? Tuple.Create<RalroLin.Contract.CommunicationManager.ICommunicationService, int>(service, service.ServiceId)

@@ -81,7 +81,7 @@ namespace ServicesManager
             {
                 tasks.Add(Task.Run(async () =>
                 {
-                    if (service.IsServiceAvailable() && await serviceManager.TestServiceParams(service.ServiceId, (p) => p.RedundantClientType == ClientType.Scheduler))
+                    if (service.IsServiceAvailable() && await serviceManager.TestServiceParams(service.ServiceId, (p) => p.IsSchedulerAvailable))
                     {
                         tcs.TrySetResult(false);
                     }
@@ -133,7 +133,7 @@ namespace ServicesManager
         }
 
         public static Task<bool> IsServiceOHReadyAsync(this IServiceManager serviceManager, int serviceId) =>
-            serviceManager.TestServiceParams(serviceId, (p) => p.ConnectionState == ConnectionState.UP);
+            serviceManager.TestServiceParams(serviceId, (p) => p.OHChannelsDefined > 0);
 
         /// <summary>
         /// The network key is matched case-insensitively, and a null key or id counts as empty.

@@ -7,6 +7,6 @@ namespace ServicesManager
     {
         OK,
         NoServicesDefined,
-        LicenseLimitReached
+        ServiceLimitReached
     }
 }

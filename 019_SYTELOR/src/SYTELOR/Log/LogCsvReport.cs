@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using ZalvaRel.Export;
 using UdPluginApi;
-using SYTELOR.Utils;
 using SYTELOR.Config;
 
 namespace SYTELOR.Log

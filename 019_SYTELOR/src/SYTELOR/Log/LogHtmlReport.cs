@@ -5,7 +5,6 @@ using System.Xml;
 using System.Data;
 using System.Text;
 using UdPluginApi;
-using SYTELOR.Utils;
 using SYTELOR.Config;
 
 namespace SYTELOR.Log

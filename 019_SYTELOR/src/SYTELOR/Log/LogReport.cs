@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using UdPluginApi;
-using SYTELOR.Utils;
 using SYTELOR.Config;
 
 namespace SYTELOR.Log

@@ -1,5 +1,6 @@
 using ConfigurationConfig.Models;
 using System.Collections.Generic;
+using UdPluginApi.Data;
 
 namespace ConfigurationConfig.Api
 {
@@ -8,29 +9,22 @@ namespace ConfigurationConfig.Api
     /// </summary>
     public interface IGroupService
     {
-        /// <summary>
-        /// Search for all <see cref="Group"/> instances.
-        /// </summary>
-        /// <param name="text">
-        /// Search criteria.
-        /// </param>
-        /// <returns>
-        /// List of <see cref="Group"/> instances.
-        /// </returns>
-        IEnumerable<Group> Search(string text);
+        bool Add(Group group);
 
-        /// <summary>
-        /// Search for <see cref="Group"/> subgroups.
-        /// </summary>
-        /// <param name="divisionOf">
-        /// Division that owns the subgroup.
-        /// </param>
-        /// <param name="groupId">
-        /// Group identifier passed to the query.
-        /// </param>
-        /// <returns>
-        /// A <see cref="IEnumerable{Group}"/> containing subgroups of the given group.
-        /// </returns>
-        IEnumerable<Group> GetDivisions(int divisionOf, int groupId);
+        bool Delete(int id);
+
+        IEnumerable<Group> Get(string name);
+
+        Group GetById(int? id);
+
+        IEnumerable<Group> GetByPermission(UdPermissionType permissionType, int permissionId);
+
+        Group GetByUserId(int userId);
+
+        bool IsAssigned(int id);
+
+        void StoreUserGroup(User user);
+
+        void Update(Group group);
     }
 }

@@ -59,6 +59,17 @@ namespace ConfigurationConfig.Categories
                 this.children = new List<ITreeNode<int, string>>();
                 this.value = value;
             }
+
+            public KeyValuePair<int, string> Item => value;
+
+            public ITreeNode<int, string> Parent => parent;
+
+            public IEnumerable<ITreeNode<int, string>> Nodes => children;
+
+            internal void AddChild(ITreeNode<int, string> child)
+            {
+                children.Add(child);
+            }
         }
 
         private sealed partial class DbSession : IDisposable
@@ -70,6 +81,21 @@ namespace ConfigurationConfig.Categories
             {
                 this.transaction = transaction;
                 this.ownsConnection = ownsConnection;
+            }
+
+            internal IDbCommand CreateCommand()
+            {
+                IDbCommand command = this.transaction.Connection.CreateCommand();
+                command.Transaction = this.transaction;
+                return command;
+            }
+
+            /// <summary>
+            /// Only an owned session commits; a borrowed transaction is committed by its owner.
+            /// </summary>
+            internal void Commit()
+            {
+                if(this.ownsConnection) this.transaction.Commit();
             }
 
             /// <summary>

@@ -966,5 +966,23 @@ namespace ConfigurationConfig.Properties {
                 return ResourceManager.GetString("WarningTitle", resourceCulture);
             }
         }
+
+        internal static string InvalidFilePath {
+            get {
+                return ResourceManager.GetString("InvalidFilePath", resourceCulture);
+            }
+        }
+
+        internal static string CategorisationMandatoryError {
+            get {
+                return ResourceManager.GetString("CategorisationMandatoryError", resourceCulture);
+            }
+        }
+
+        internal static string Error {
+            get {
+                return ResourceManager.GetString("Error", resourceCulture);
+            }
+        }
     }
 }

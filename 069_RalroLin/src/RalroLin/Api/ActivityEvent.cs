@@ -49,6 +49,16 @@ namespace RalroLin.Api
         {
         }
 
+        /// <summary>
+        /// Reads an event from an activity log row, in the form ActivityLog stores it.
+        /// </summary>
+        public ActivityEvent(System.Data.IDataRecord record)
+            : this(record["ORIGINATOR_USER_NAME"] as string, record["SOURCE_NAME"] as string, record["DATA_2"] as string, null,
+                   int.TryParse(record["DATA_1"] as string, out int actionType) ? actionType : 0, null, null)
+        {
+            timestamp = System.Convert.ToDateTime(record["EVENT_DATE"]);
+        }
+
         public System.DateTime Timestamp { get => timestamp; set => timestamp = value; }
         public string OperatorName => operatorName;
         public int ActionType => actionType;

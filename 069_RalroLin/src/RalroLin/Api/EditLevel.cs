@@ -7,6 +7,12 @@ namespace RalroLin.Api
     {
         None      = 0,
         Writer    = 1,
-        Exclusive = 2
+        Exclusive = 2,
+
+        // Lock levels by the purpose the client locks a device for.
+        BaseData   = 3,
+        Instance   = 4,
+        LockObject = 5,
+        SingleUser = 6
     }
 }

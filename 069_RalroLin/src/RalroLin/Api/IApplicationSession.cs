@@ -42,5 +42,21 @@ namespace RalroLin.Api
         /// <returns>A session object which represents a new
         /// application session.</returns>
         IApplicationSession StartNew(SessionType sessionType);
+
+        /// <summary>
+        /// Confirms that the session is still alive.
+        /// </summary>
+        /// <returns>False when the session has ended.</returns>
+        bool KeepAlive();
+
+        /// <summary>
+        /// Ends the session.
+        /// </summary>
+        void End();
+
+        /// <summary>
+        /// Gets the panels locked by other sessions, with their owners.
+        /// </summary>
+        System.Collections.Generic.IDictionary<int, IOwnerPanel> GetOccupiedPanelsList();
     }
 }

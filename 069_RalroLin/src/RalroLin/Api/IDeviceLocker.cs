@@ -47,5 +47,16 @@ namespace RalroLin.Api
         /// </param>
         /// <returns>A subset of the collection.</returns>
         IEnumerable<int> SelectDevicesToBeReleased(IEnumerable<int> deviceIdentifiers);
+
+        /// <summary>
+        /// Gets the name of the operator holding the lock of the device; empty when it is not
+        /// locked.
+        /// </summary>
+        string GetOperatorName(int deviceIdentifier);
+
+        /// <summary>
+        /// Checks whether the device is locked by any session.
+        /// </summary>
+        bool IsDeviceLocked(int deviceIdentifier);
     }
 }

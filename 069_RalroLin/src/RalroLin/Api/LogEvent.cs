@@ -45,6 +45,21 @@ namespace RalroLin.Api
             this.message = message;
         }
 
+        /// <summary>
+        /// Reads a stored event from a log_events row.
+        /// </summary>
+        internal LogEvent(System.Data.IDataRecord record)
+            : this(new DateTime(Convert.ToInt64(record["timestamp"]), DateTimeKind.Utc), Convert.ToInt32(record["code"]),
+                   record["component"] is Guid component ? component : Guid.Empty, (UdLogSeverity)Convert.ToInt32(record["severity"]),
+                   record["message"] as string, Convert.ToInt64(record["row_id"]), -1, LogEventType.Service)
+        {
+            this.objectIndex = record["object_index"] is DBNull ? 0 : Convert.ToInt32(record["object_index"]);
+            this.@operator = record["operator"] as string;
+            this.taskIdentifier = record["task_identifier"] is DBNull ? 0 : Convert.ToInt32(record["task_identifier"]);
+            this.taskName = record["task"] as string;
+            this.executionIdentifier = record["session_context"] is Guid context ? context : Guid.Empty;
+        }
+
         public DateTime Timestamp => timestamp;
         public int Code => code;
         public Guid Component => this.component;

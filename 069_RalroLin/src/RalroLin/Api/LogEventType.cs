@@ -18,6 +18,7 @@ namespace RalroLin.Api
         /// <summary>
         /// Scheduler event.
         /// </summary>
-        Scheduler
+        Scheduler,
+        Software
     }
 }

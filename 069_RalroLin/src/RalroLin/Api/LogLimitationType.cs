@@ -19,5 +19,9 @@ namespace RalroLin.Api
         /// Only one panel is visible.
         /// </summary>
         OnePanel,
+        Database,
+        HideAllEvents,
+        HideSoftwareEvents,
+        OnlyPrinting,
     }
 }

@@ -69,5 +69,19 @@ namespace RalroLin.Api
             get;
             set;
         }
+
+        /// <summary>
+        /// Loads the described plugin from its file into the application and creates it over the
+        /// application services, as the scanner created it for the check.
+        /// </summary>
+        internal (System.Reflection.Assembly, PluginData) Load(string fileName, IServiceProvider appServices)
+        {
+            var assembly = System.Reflection.Assembly.LoadFile(fileName);
+            var provider = new RalroLin.Tools.PluginServiceProvider(appServices, Context);
+            var instance = assembly.CreateInstance(FullTypeName, false, System.Reflection.BindingFlags.CreateInstance, null, new object[] { provider }, null, null);
+            var data = new PluginData(instance, Class, Type, ProbeFamilly, Identifier, Context);
+            provider.SetPluginData(data);
+            return (assembly, data);
+        }
     }
 }

@@ -28,6 +28,14 @@ namespace RalroLin.Api
         /// <summary>
         /// Master journal.
         /// </summary>
-        Loger
+        Loger,
+
+        // The programs' own names for their sessions.
+        Primary             = Service,
+        ServicesManager     = Service,
+        ClientApp           = Client,
+        NormalLogging       = Client,
+        Dedicated           = Client,
+        ManualCloseEveryUse = Client
     }
 }

@@ -29,6 +29,11 @@ namespace RalroLin.Connection
         Uri ConnectionString { get; set; }
 
         /// <summary>
+        /// Gets or sets whether the connection uses the O/H callback.
+        /// </summary>
+        bool OHCallback { get; set; }
+
+        /// <summary>
         /// Initializes the editor with the provided default connection values.
         /// </summary>
         /// <param name="defaultParameters">Default connection parameters.</param>

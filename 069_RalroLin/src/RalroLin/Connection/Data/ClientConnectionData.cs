@@ -45,7 +45,7 @@ namespace RalroLin.Connection.Data
             if (!_parsers.TryGetValue(connectionString.Scheme, out var parser))
                 throw new ArgumentException(Constants.UnknownProtocolMessage);
 
-            return parser.ParseUri(connectionString);
+            return parser.CreateConnectionData(connectionString);
         }
         public virtual string GetCustomizedTypeDescription(DefaultParameters defaultParameters)
         {
@@ -126,7 +126,7 @@ namespace RalroLin.Connection.Data
         /// Skips both steps when the scheme is already known to UriParser, so only the first
         /// registration of a scheme takes effect.
         /// </summary>
-        protected internal static void Register(ClientUriParser parser, string scheme, int defaultPort)
+        protected internal static void Register(ClientUriParser parser, string scheme, int defaultPort = -1)
         {
             if (!UriParser.IsKnownScheme(scheme))
             {

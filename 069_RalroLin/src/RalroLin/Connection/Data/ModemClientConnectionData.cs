@@ -2,7 +2,6 @@ namespace RalroLin.Connection.Data
 {
     using System;
     using System.Collections.Generic;
-    using UdApi;
     using RalroLin.Connection.Parser;
 
     /// <summary>
@@ -446,9 +445,9 @@ namespace RalroLin.Connection.Data
         /// <param name="mode">The mode.</param>
         private static void CheckMode(ModemClientMode mode)
         {
-            // Enum.IsDefined alone would let Unknown through, so Unknown is excluded explicitly.
+            // Enum.IsDefined alone would let None through, so None is excluded explicitly.
             // Integers cast to the enum that name no member fail IsDefined.
-            if (!Enum.IsDefined(typeof(ModemClientMode), mode) || mode == ModemClientMode.Unknown)
+            if (!Enum.IsDefined(typeof(ModemClientMode), mode) || mode == ModemClientMode.None)
             {
                 throw new ArgumentOutOfRangeException("mode", mode, RS.ModemModeInvalid);
             }

@@ -3,7 +3,6 @@ namespace RalroLin.Connection.Data
     using System;
     using System.Collections.Generic;
     using System.Text.RegularExpressions;
-    using UdApi;
     using RalroLin.Connection.Parser;
 
     /// <summary>

@@ -4,7 +4,6 @@ namespace RalroLin.Connection.Data
     using System.Collections.Generic;
     using System.IO.Ports;
     using System.Linq;
-    using UdApi;
     using RalroLin.Connection.Parser;
 
     /// <summary>

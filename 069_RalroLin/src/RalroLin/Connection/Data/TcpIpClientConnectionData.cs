@@ -1,7 +1,6 @@
 namespace RalroLin.Connection.Data
 {
     using System;
-    using UdApi;
     using RalroLin.Connection.Parser;
 
     /// <summary>

@@ -2,7 +2,6 @@ namespace RalroLin.Connection.Data
 {
     using System;
     using System.Collections.Generic;
-    using UdApi;
     using RalroLin.Connection.Parser;
 
     /// <summary>

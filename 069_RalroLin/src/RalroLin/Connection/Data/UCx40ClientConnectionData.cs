@@ -17,6 +17,19 @@ namespace RalroLin.Connection.Data
 		public const string DefaultAddress = "10.254.0.1";
 		public const int    DefaultPort    = 9004;
 
+		private const string AtCodeParameterName        = "atcode";
+		private const string RingTimeParameterName      = "ringtime";
+		private const string SerialNumberPrefix         = "/";
+		private const string DefaultInitAtString        = "AT";
+		private const string DefaultSafetelInitAtString = "AT&";
+
+		private const string NonNumericLocalPath              = "The path must be a numeric serial number.";
+		private const string InvalidInitString                = "The init string is not valid.";
+		private const string InvalidRingTime                  = "The ring time must be a number above zero.";
+		private const string SErrorMessageInvalidInitString2  = "The init string must start with an AT command and hold printable ASCII characters only.";
+		private const string SErrorMessageInvalidRingTime2    = "The ring time must be above zero.";
+		private const string SErrorMessageInvalidSerialNumber2 = "The serial number must consist of digits only.";
+
         #endregion
 
         #region Fields

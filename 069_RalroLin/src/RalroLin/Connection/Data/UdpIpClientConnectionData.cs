@@ -10,6 +10,8 @@ namespace RalroLin.Connection.Data
 {
 	public sealed class UdpIpClientConnectionData : IpClientConnectionData
 	{
+		private const string RX_PORT = "rxport";
+
 		private int mListenPort;
 
 		public UdpIpClientConnectionData(string address, int transmitPort, int listenPort)

@@ -9,6 +9,14 @@ namespace RalroLin.Connection.Parser
     /// </summary>
     public sealed class ModemUriParser : ClientUriParser
     {
+        internal const string DefaultPath = "/";
+        internal const string RingingTimeParameterName = "ringingtime";
+        internal const string NumberOfCallsParameterName = "numberofcalls";
+        internal const string AnswerMachineDefeatParameterName = "amd";
+        internal const string AnswerMachineDefeatEnabled = "1";
+        internal const string AnswerMachineDefeatDisabled = "0";
+        internal const string NetworkIdParameterName = "networkid";
+
         internal ModemUriParser()
             : base(GenericUriParserOptions.AllowEmptyAuthority |
                    GenericUriParserOptions.NoUserInfo          |

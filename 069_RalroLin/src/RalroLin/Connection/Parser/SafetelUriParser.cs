@@ -9,6 +9,10 @@ namespace RalroLin.Connection.Parser
     /// </summary>
     public sealed class SafetelUriParser : ClientUriParser
     {
+        internal const string Scheme = "safetel";
+        internal const string DefaultPath = "/";
+        internal const string RemoteEquipmentPresetTypeParameterName = "presettype";
+
         internal SafetelUriParser()
             : base(GenericUriParserOptions.AllowEmptyAuthority |
                    GenericUriParserOptions.NoUserInfo          |

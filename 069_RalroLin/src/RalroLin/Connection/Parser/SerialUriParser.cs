@@ -9,6 +9,13 @@ namespace RalroLin.Connection.Parser
     /// </summary>
     public sealed class SerialUriParser : ClientUriParser
     {
+        internal const string Scheme = "serial";
+        internal const string DefaultPath = "/";
+        internal const string BaudRateParameterName = "baudrate";
+        internal const string DataBitsParameterName = "databits";
+        internal const string ParityParameterName = "parity";
+        internal const string StopBitsParameterName = "stopbits";
+
         internal SerialUriParser()
             : base(GenericUriParserOptions.AllowEmptyAuthority |
                    GenericUriParserOptions.NoUserInfo          |

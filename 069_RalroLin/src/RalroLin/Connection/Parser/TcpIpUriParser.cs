@@ -9,6 +9,9 @@ namespace RalroLin.Connection.Parser
     /// </summary>
     public sealed class TcpIpUriParser : ClientUriParser
     {
+        internal const string Scheme = "tcpip";
+        internal const string DefaultPath = "/";
+
         internal TcpIpUriParser()
             : base(GenericUriParserOptions.NoUserInfo |
 			       GenericUriParserOptions.NoFragment) {}

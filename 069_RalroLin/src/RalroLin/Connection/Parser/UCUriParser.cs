@@ -9,6 +9,11 @@ namespace RalroLin.Connection.Parser
     /// </summary>
     public sealed class UCUriParser : ClientUriParser
     {
+        internal const string Scheme = "uc";
+        internal const string DefaultPath = "/";
+        internal const string PassCodeParameterName = "passcode";
+        internal const string ResourcePortParameterName = "resourceport";
+
         internal UCUriParser()
             : base(GenericUriParserOptions.AllowEmptyAuthority |
                    GenericUriParserOptions.NoUserInfo          |

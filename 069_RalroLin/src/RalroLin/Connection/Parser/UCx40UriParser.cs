@@ -9,6 +9,8 @@ namespace RalroLin.Connection.Parser
     /// </summary>
     public sealed class UCx40UriParser : ClientUriParser
     {
+        internal const string Scheme = "ucx40";
+
         internal UCx40UriParser()
             : base(GenericUriParserOptions.NoUserInfo |
 			       GenericUriParserOptions.NoFragment) {}

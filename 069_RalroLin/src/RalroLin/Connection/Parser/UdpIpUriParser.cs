@@ -9,6 +9,8 @@ namespace RalroLin.Connection.Parser
     /// </summary>
     public class UdpIpUriParser : ClientUriParser
     {
+        internal const string UdpIpScheme = "udpip";
+
         internal UdpIpUriParser()
             : base(GenericUriParserOptions.NoUserInfo |
 			       GenericUriParserOptions.NoFragment) {}

@@ -10,6 +10,9 @@ namespace RalroLin.Connection.Parser
 	public sealed class WebSocketUriParser
 		: ClientUriParser
 	{
+        internal const string WebSocketWithSecuritySchme = "wss";
+        internal const string WebSocketWithoutSecuritySchme = "ws";
+
 		/// <summary>
 		/// A query is also disallowed here, so a WebSocket address can carry host, port and path
 		/// only.

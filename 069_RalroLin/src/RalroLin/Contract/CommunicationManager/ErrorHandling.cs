@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using System.Text;
-using UdPluginApi.Utilities.CommunicationManager;
 
 namespace RalroLin.Contract.CommunicationManager
 {
@@ -16,18 +15,21 @@ namespace RalroLin.Contract.CommunicationManager
         public ErrorCode Code
         {
             get;
+            private set;
         }
 
         [DataMember]
         public string Reason
         {
             get;
+            private set;
         }
 
         [DataMember]
         public string StackTrace
         {
             get;
+            private set;
         }
 
         public ErrorHandling(ErrorCode errorCode, string reason, string stackTrace)

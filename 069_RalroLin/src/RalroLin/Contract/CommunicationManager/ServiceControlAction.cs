@@ -5,10 +5,15 @@ namespace RalroLin.Contract.CommunicationManager
     [DataContract(Namespace = "http://schemas.datacontract.org/2004/07/CommunicationManager")]
     public enum ServiceControlAction
     {
+        [EnumMember]
         None = 0,
+        [EnumMember]
         RestartService,
+        [EnumMember]
         RestartModems,
+        [EnumMember]
         SuspendModem,
+        [EnumMember]
         ResumeModem
     }
 }
