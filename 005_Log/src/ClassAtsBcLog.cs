@@ -38,7 +38,7 @@ internal static partial class EventTextCatalog
     }
 }
 
-internal sealed class EnumFilter
+internal sealed partial class EnumFilter
 {
     private static IEnumerable<int> ExactEnumValues(Type enumType, string name)
     {

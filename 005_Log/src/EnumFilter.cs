@@ -6,7 +6,7 @@ using System.Linq;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
 
-internal sealed class EnumFilter
+internal sealed partial class EnumFilter
 {
     readonly TypeMaker typeMaker;
     DateTime fromDate;

@@ -74,7 +74,7 @@ namespace BraleNix.Utilities
             deviceList.Add("RAS", dataList);
 
             // Compatible Devices
-            if (panelVersion.Protocol >= 3000)
+            if ((int)panelVersion.Protocol >= 3000)
             {
                 query = string.Format("B_GetCommandCompatibleDevices {0}", panelId);
             }

@@ -72,7 +72,7 @@ namespace BraleNix.Utilities
             /// </summary>
             internal ILoaderContext GetLoaderContext(bool @explicit, string extraClass)
             {
-                return new DefaultLoaderContext(extraClass, version.Protocol, @explicit, typeIndexes);
+                return new DefaultLoaderContext(extraClass, (int)version.Protocol, @explicit, typeIndexes);
             }
         }
     }

@@ -175,31 +175,75 @@ namespace BraleNix.Utilities
 
         //************************************************************************
         /// <summary>
+        /// The definition class of a DGP kind, or null when the kind has none.
+        /// </summary>
+        public static string GetExtraClassForDgp(int dgpType)
+        {
+            switch (dgpType)
+            {
+                case 8: return "FN1";
+                case 10: return "FN1_OPZoneFN1";
+                default: return null;
+            }
+        }
+
+        //************************************************************************
+        /// <summary>
         /// Returns the highest database version supported by the environment.
         /// </summary>
         /// <returns>The highest database version supported by the environment.</returns>
-        public static int GetHighestDatabaseVersion()
+        public static ProtocolVersion GetHighestDatabaseVersion()
         {
             // If no model has any version, the result stays int.MinValue.
             int highestVersion = int.MinValue;
             foreach (KeyValuePair<PanelModel, PanelModelData> i in ValueMap)
                 foreach (Record j in i.Value.versions)
-                    if (highestVersion < j.GetVersion().Protocol)
-                        highestVersion = j.GetVersion().Protocol;
-            return highestVersion;
+                    if (highestVersion < (int)j.GetVersion().Protocol)
+                        highestVersion = (int)j.GetVersion().Protocol;
+            return (ProtocolVersion)highestVersion;
         }
 
         //************************************************************************
         /// <summary>
         /// Verifies if specified database version is supported by drivers in the environment.
         /// </summary>
-        public static bool IsDatabaseSupported(int databaseVersion)
+        public static bool IsDatabaseSupported(ProtocolVersion databaseVersion)
         {
             foreach (KeyValuePair<PanelModel, PanelModelData> i in ValueMap)
                 foreach (Record j in i.Value.versions)
                     if (j.GetVersion().Protocol == databaseVersion)
                         return true;
             return false;
+        }
+
+        //************************************************************************
+        /// <summary>
+        /// Loads the panel-defaults names by panel type from Config.xml.
+        /// </summary>
+        public static IDictionary<int, string> LoadPanelDefaultsMapping()
+        {
+            Dictionary<int, string> result = new Dictionary<int, string>();
+
+            using (var xmlDataStream = new Config.LoaderStream(@"Config.xml"))
+            {
+                XPathDocument xmlData = new XPathDocument(xmlDataStream);
+                XPathNavigator xpn = xmlData.CreateNavigator();
+                XmlNamespaceManager ns = new XmlNamespaceManager(xpn.NameTable);
+                ns.AddNamespace("ns", @"BridaFen\ATS\config");
+
+                foreach (XPathNavigator node in xpn.Select("/ns:Config/ns:PanelDefaults", ns))
+                {
+                    XPathNavigator t = node.SelectSingleNode("ns:Type", ns);
+                    if (t != null)
+                    {
+                        // The whole inner text of the PanelDefaults element is stored, so it
+                        // includes the text of its Type child.
+                        result.Add(t.ValueAsInt, node.Value);
+                    }
+                }
+            }
+
+            return result;
         }
 
         //************************************************************************
@@ -382,6 +426,16 @@ namespace BraleNix.Utilities
         /// <summary>
         /// Configuration file name patterns.
         /// </summary>
+        public string GetCDCControlDefinition(string firmwareVersion)
+        {
+            Lookup(firmwareVersion);
+            return "ControlForEUDC.xml";
+        }
+
+        //************************************************************************
+        /// <summary>
+        /// Configuration file name patterns.
+        /// </summary>
         public string GetRpcCheckDefinition(string firmwareVersion)
         {
             Lookup(firmwareVersion);
@@ -422,7 +476,7 @@ namespace BraleNix.Utilities
 
             // Protocol 1000 means major 1, minor 0, and it can be upgraded to any newer protocol
             // with no migration check.
-            if (fromVersion.Protocol == 1000)
+            if ((int)fromVersion.Protocol == 1000)
                 return true;
 
             var record = Lookup(from);
@@ -433,7 +487,7 @@ namespace BraleNix.Utilities
             // The migration attribute is the lowest target protocol reachable from this firmware,
             // and it must parse as an integer. With "2005", a target of 2003 fails and a target of
             // 2006 passes.
-            if (Int32.Parse(record.MinProtocol) <= toVersion.Protocol)
+            if (Int32.Parse(record.MinProtocol) <= (int)toVersion.Protocol)
                 return true;
 
             if (wantException == null)
@@ -746,8 +800,8 @@ namespace BraleNix.Utilities
                         // Column 5 is read without a null check, so it assumes a version row
                         // always carries a flag.
                         panel.FwVersion = PanelModelData.MakeSubvariant(firmwareValue, reader.GetInt32(5) != 0);
-                        panel.DBVersion = version.Protocol;
-                        panel.Protocol = version.Protocol;
+                        panel.DBVersion = (int)version.Protocol;
+                        panel.Protocol = (int)version.Protocol;
                     }
                     if (!reader.IsDBNull(3))
                         panel.SerialNo = reader.GetString(3);

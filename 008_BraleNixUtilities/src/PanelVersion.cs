@@ -76,11 +76,11 @@ namespace BraleNix.Utilities
         /// <remarks>
         /// This value is the same as the database version stored in panel and the application is able to migrate.
         /// </remarks>
-        public int Protocol
+        public ProtocolVersion Protocol
         {
             // Major 2 with minor 5 gives 2005. This assumes minor stays below 1000, or two
             // versions could share one protocol.
-            get { return this.major * 1000 + this.minor; }
+            get { return (ProtocolVersion)(this.major * 1000 + this.minor); }
         }
 
         /// <summary>

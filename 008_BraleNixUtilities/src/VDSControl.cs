@@ -36,6 +36,7 @@ namespace BraleNix.Utilities
         string CustomIdentifier { get; }
         string Barcode { get; }
         bool FlexibleNumbering { get; }
+        bool ExtendedMode { get; }
     }
 
     /// <summary>

@@ -608,7 +608,7 @@ namespace BraleNix.Log {
                         return;
                     }
 
-                    dt = new DateTime(dateDlg.SelectedDate().Year, dateDlg.SelectedDate().Month, dateDlg.SelectedDate().Day, 23, 59, 59);
+                    dt = new DateTime(dateDlg.SelectedDate.Year, dateDlg.SelectedDate.Month, dateDlg.SelectedDate.Day, 23, 59, 59);
                 } finally {
                     // Disposed on every path, including Cancel.
                     dateDlg.Dispose();
@@ -1030,27 +1030,27 @@ namespace BraleNix.Log {
             DateTime dtTimeFrom = new DateTime(dateTimepickerFrom.Value.Year, dateTimepickerFrom.Value.Month,
                                                         dateTimepickerFrom.Value.Day, 0, 0, 0);
             reportParameters.RangeFrom = dtTimeFrom.ToShortDateString();
-            filter.FromDate(dtTimeFrom.ToUniversalTime());
+            filter.FromDate = dtTimeFrom.ToUniversalTime();
             DateTime dtTimeTo = new DateTime(dateTimepickerTo.Value.Year, dateTimepickerTo.Value.Month,
                                                         dateTimepickerTo.Value.Day, 23, 59, 59);
             reportParameters.RangeTo = dtTimeTo.ToShortDateString();
-            filter.ToDate(dtTimeTo.ToUniversalTime());
+            filter.ToDate = dtTimeTo.ToUniversalTime();
 
             reportParameters.EventName = filterNumberOfEventsTextBox.Text;
             // Empty or non-numeric text adds no priority condition. MaxLength 2 keeps any typed
             // value within int range.
             if (int.TryParse(filterNumberOfEventsTextBox.Text, out iValue)) {
-                filter.PriorityLevel(iValue);
+                filter.PriorityLevel = iValue;
             }
 
             // SelectedIndex >= 0 means a name was picked from the list, and it is matched as a
             // code. Typed text that selects no item is matched as a name. Blank text means all.
             if (filterConciergeComboBox.SelectedIndex >= 0) {
                 reportParameters.ConciergeName = filterConciergeComboBox.Text;
-                filter.CodeFilter(filterConciergeComboBox.Text);
+                filter.CodeFilter = filterConciergeComboBox.Text;
             } else if (!string.IsNullOrWhiteSpace(filterConciergeComboBox.Text)) {
                 reportParameters.ConciergeName = filterConciergeComboBox.Text;
-                filter.NameFilter(filterConciergeComboBox.Text);
+                filter.NameFilter = filterConciergeComboBox.Text;
             } else {
                 reportParameters.ConciergeName = CultureResources.GetString("all");
             }
@@ -1058,7 +1058,7 @@ namespace BraleNix.Log {
             // Index 0 counts as no card filter.
             if (filterCardComboBox.SelectedIndex > 0) {
                 reportParameters.CardNo = filterCardComboBox.Text;
-                filter.ScopeFilter(filterCardComboBox.Text);
+                filter.ScopeFilter = filterCardComboBox.Text;
             } else {
                 reportParameters.CardNo = CultureResources.GetString("all");
             }
@@ -1067,12 +1067,12 @@ namespace BraleNix.Log {
             // Category applies only when it parses as an integer. MaxLength 5 keeps it within int
             // range.
             if (int.TryParse(filterCategoryTextBox.Text, out iValue)) {
-                filter.OwnerId(iValue);
+                filter.OwnerId = iValue;
             }
 
             if (filterEvtTypeComboBox.SelectedIndex > 0) {
                 reportParameters.EventDetails = filterEvtTypeComboBox.Text;
-                filter.IdFilter((filterEvtTypeComboBox.SelectedItem as EventTypeItem).GetKey());
+                filter.IdFilter = (filterEvtTypeComboBox.SelectedItem as EventTypeItem).GetKey();
             } else {
                 reportParameters.EventDetails = CultureResources.GetString("all");
             }
@@ -1242,6 +1242,26 @@ namespace BraleNix.Log {
             this.Load += new EventHandler(this.OnLoad_helpProvider1);
             this.ResumeLayout(false);
             this.PerformLayout();
+        }
+
+        #endregion
+
+        #region IPanelLog Members
+
+        public Control Show(int panelId, string dbContext) {
+            // panelId and deviceNameResolver must be set before InitializeEventList, which reads
+            // the panel and lists rows that use the resolver.
+            this.panelId = panelId;
+            deviceNameResolver = new DeviceNameResolver(dbFactory.CreateConnection, panelId);
+            Dock = DockStyle.Fill;
+            InitializeEventList();
+            return this;
+        }
+
+        public void RefreshLog() {
+            // A fresh resolver picks up device names changed since the last load.
+            deviceNameResolver = new DeviceNameResolver(dbFactory.CreateConnection, panelId);
+            FilterEvents();
         }
 
         #endregion

@@ -1024,10 +1024,10 @@ namespace BraleNix.PanelManager
 				switch (variant)
 				{
 					case 2:
-						new C4bExporter(GetFailureLog(), context.Resolve<IUdAppDeviceDataHelper>(), appDeviceData, document, writer, C4bExporter.ExportMode.Standard).WriteDocument();
+						new C4bExporter(GetFailureLog(), context.Resolve<IUdAppDeviceDataHelper>(), appDeviceData, document, writer, C4bExporter.ExportMode.Basic).WriteDocument();
 						break;
 					case 3:
-						new C4bExporter(GetFailureLog(), context.Resolve<IUdAppDeviceDataHelper>(), appDeviceData, document, writer, C4bExporter.ExportMode.Extended).WriteDocument();
+						new C4bExporter(GetFailureLog(), context.Resolve<IUdAppDeviceDataHelper>(), appDeviceData, document, writer, C4bExporter.ExportMode.Full).WriteDocument();
 						break;
 					default:
 						throw new NotSupportedException();
