@@ -5,7 +5,7 @@ using System.Data;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
 
-internal sealed class DeviceListDisplay : UITypeEditorDisplay
+internal sealed partial class DeviceListDisplay : UITypeEditorDisplay
 {
     #region Protected implementation.
 

@@ -13,7 +13,7 @@ using ZalvaRel.Extensions;
 /// Base editor for one function slot. Each nested subclass fixes the function type that every query
 /// and update is filtered by.
 /// </summary>
-internal abstract class EntryListDisplay : ZalvaRel.Configuration.UITypeEditorDisplay
+internal abstract partial class EntryListDisplay : ZalvaRel.Configuration.UITypeEditorDisplay
 {
 	internal sealed class FirstFunctionEditor : EntryListDisplay
 	{

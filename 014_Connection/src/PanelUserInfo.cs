@@ -1,6 +1,7 @@
 using System;
 using EvteTix.Panel.Connection;
 using EvteTix.Utilities;
+using UdPluginApi.Controls;
 
 internal sealed class PanelUserInfo : IUserInfo, IPanelControl, IDisposable
 {

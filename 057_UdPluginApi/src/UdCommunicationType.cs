@@ -8,6 +8,7 @@ namespace UdPluginApi
         None,
         NAce,
         Direct,
-        Probe
+        Probe,
+        PullManual
     }
 }

@@ -35,6 +35,11 @@ namespace UdPluginApi
         SendingEvents,
         Stopped,
         Error,
+        Locked,
+        LockRequested,
+        ConnectFailed,
+        ConnectFailedRetry,
+        Disconnecting,
         Unknown = None
     }
 }

@@ -121,6 +121,10 @@ namespace UdPluginApi.Data
         ManagementAccess = CustomersAndSitesAccess,
         UD_DevAssignSite = CustomersAndSitesAccess,
 
+        // The same permissions by the names the operator manager uses.
+        SwitchListControl = EditOperatorsAccess,
+        UserCustomers = CustomersAndSitesAccess,
+
         // Permission types of other products that shared code still names; no group holds them.
         VotesOverride = 3001,
         Round = 3002

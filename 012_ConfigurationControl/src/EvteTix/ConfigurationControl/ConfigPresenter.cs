@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
+using UdPluginApi.Framework;
 using ZalvaRel.Configuration;
 
 namespace EvteTix.ConfigurationControl
@@ -11,6 +13,33 @@ namespace EvteTix.ConfigurationControl
     {
         private IConfigService _configService;
         private IConfigView _configView;
+
+        /// <summary>
+        /// Creates the config service of the device, joins it to the view and fills the view's tree.
+        /// </summary>
+        public ConfigPresenter(IUdContext context, IConfigView view, IConfigServiceExtra configServiceExtra, bool readOnly, Dictionary<string, List<int>> selectedDevicesIndexes)
+        {
+            _configView = view;
+            _configService = new ConfigService(context, configServiceExtra, readOnly, selectedDevicesIndexes);
+            _configService.PropertyDataSet = view.PropertyGridData;
+            _configService.RefreshPropertyEditor = view.RefreshPropertyEditor;
+            _configService.OnSelectedDeviceChangeCaption = view.SelectedDeviceCaptionChange;
+            _configService.OnExtraGridEditorNeed = view.AddPropertyGridEditor;
+            _configService.OnRefreshPropertyGridEditor = view.RefreshPropertyGridEditor;
+            _configService.OnRemoveExtraEditor = view.RemoveExtraPropertyGridEditors;
+            _configService.AddToolStripItems = view.AddToolStripItems;
+            _configService.AddToolbarToPropertyGrid = view.AddToolbarToPropertyGrid;
+            _configService.ConfigurationChanged = view.OnConfigurationChanged;
+            _configService.ShowApplicationMainScreen = view.ShowApplicationMainScreen;
+            _configService.DeviceListControl = view.DeviceListControl;
+            _configService.Initialize();
+
+            view.ImageList = _configService.ImageList;
+            view.EntityTree = _configService.TreeNodes;
+            view.AfterEntitySelect += TreeViewAfterSelect;
+            view.DataGridValueChanged += CellValueChanged;
+            view.ExtraDetailsDataGridValueChanged += CellSelectionChanged;
+        }
 
         private void CellSelectionChanged(object sender, PropertyValueChangedEventArgs e)
         {

@@ -21,6 +21,13 @@ namespace ZalvaRel.Configuration
         protected bool clearButton;
 
 
+        /// <summary>
+        /// For the property grid, which creates editors by type; failures go to the trace.
+        /// </summary>
+        public MinSecTypeEditor() : this(TraceFailureLog.Instance)
+        {
+        }
+
         public MinSecTypeEditor(IUdFailureLog failureLog)
         {
             this.failureLog = failureLog;

@@ -20,6 +20,13 @@ namespace ZalvaRel.Configuration
         protected bool clearButton;
 
 
+        /// <summary>
+        /// For the property grid, which creates editors by type; failures go to the trace.
+        /// </summary>
+        public MinSecTypeEditorTP() : this(TraceFailureLog.Instance)
+        {
+        }
+
         public MinSecTypeEditorTP(IUdFailureLog failureLog)
         {
             this.failureLog = failureLog;

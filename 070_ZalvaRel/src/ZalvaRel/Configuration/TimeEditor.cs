@@ -14,6 +14,13 @@ namespace ZalvaRel.Configuration
 	{
 		private readonly IUdFailureLog failureLog;
 
+		/// <summary>
+		/// For the property grid, which creates editors by type; failures go to the trace.
+		/// </summary>
+		public TimeEditor() : this(TraceFailureLog.Instance)
+		{
+		}
+
 		public TimeEditor(IUdFailureLog failureLog)
 		{
 			this.failureLog = failureLog;

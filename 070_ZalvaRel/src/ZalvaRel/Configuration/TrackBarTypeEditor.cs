@@ -12,6 +12,13 @@ namespace ZalvaRel.Configuration
 	/// </summary>
 	public class TrackBarTypeEditor : TrackBarTypeEditorBase
 	{
+		/// <summary>
+		/// For the property grid, which creates editors by type; failures go to the trace.
+		/// </summary>
+		public TrackBarTypeEditor() : this(TraceFailureLog.Instance)
+		{
+		}
+
 		public TrackBarTypeEditor(IUdFailureLog failureLog) : base(failureLog)
 		{
 			this.clearButton = false;

@@ -10,6 +10,13 @@ namespace ZalvaRel.Configuration
 	/// </summary>
 	public class TrackBarTypeEditorClear : TrackBarTypeEditorBase
 	{
+		/// <summary>
+		/// For the property grid, which creates editors by type; failures go to the trace.
+		/// </summary>
+		public TrackBarTypeEditorClear() : this(TraceFailureLog.Instance)
+		{
+		}
+
 		public TrackBarTypeEditorClear(IUdFailureLog failureLog) : base(failureLog)
 		{
 			this.clearButton = true;
