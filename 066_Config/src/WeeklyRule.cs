@@ -26,9 +26,8 @@ internal sealed class WeeklyRule : TriggerRuleBase
             // Offset from the local weekday of Now to the target weekday d, e.g. Monday(1) to
             // Friday(5) gives 4; it can be negative.
             Int32 ADays = d - (Int32)StartDate.DayOfWeek;
-            // The offset is applied to the trigger's start date, so the candidate keeps its time
-            // of day.
-            StartDate = Trigger.StartDate;
+            // The offset is applied to the date of Now at the trigger's time of day.
+            StartDate = Now.Date.Add(Trigger.StartDate.TimeOfDay);
             DateTime aTime = StartDate.AddDays(ADays);
             // A day already past moves one week on, so each candidate lands at or after Now.
             if(aTime < Now)

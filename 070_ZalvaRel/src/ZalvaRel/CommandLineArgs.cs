@@ -47,13 +47,18 @@ namespace ZalvaRel
         private void ParseArgs()
         {
             this.Args = new Dictionary<string,string>();
-            // Matches "/name=value"; a split of 3 parts means name and value came in one argument.
-            Regex regIdDeliminator = new Regex(@"[/](?<uklstring>[a-zA-Z_0-9]+)[=](?<uklvalue>.+)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+            // Matches "/name=value", and "/name" or "-name" whose value is the next argument; a
+            // split of 3 parts means name and value came in one argument, 2 parts a name alone.
+            Regex regIdDeliminator = new Regex(@"^[/-](?<uklstring>[a-zA-Z_0-9]+)(?:[=](?<uklvalue>.+))?$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
             Regex trimQutationMarkRgx = new Regex(("\"(.*)\""), RegexOptions.IgnoreCase | RegexOptions.Compiled);
             string lastId = null;
             foreach (string s in cmdArgs)
             {
                 string[] splitIdFromValue = regIdDeliminator.Split(s,3);
+                // Split also returns the empty text after the match; it is dropped so the parts
+                // are the text before, the name and the value.
+                if (splitIdFromValue.Length > 1 && splitIdFromValue[splitIdFromValue.Length - 1].Length == 0)
+                    Array.Resize(ref splitIdFromValue, splitIdFromValue.Length - 1);
                 // A single part is a plain argument, taken as the value of a pending "/name="
                 // switch that has none yet.
                 if (splitIdFromValue.Length == 1)

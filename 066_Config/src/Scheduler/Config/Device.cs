@@ -10,6 +10,12 @@ using ZalvaRel.IoC;
 
 namespace Scheduler.Config
 {
+    public enum TaskNodeStatus
+    {
+        Valid,
+        Invalid
+    }
+
     /// <summary>
     /// Panel connection for a scheduled task; only PanelId or the plugin's connection parameters
     /// are written, and reading back is done through the XmlNode constructor instead of ReadXml.
@@ -57,6 +63,12 @@ namespace Scheduler.Config
             get => _id;
             set => _id = value;
         }
+
+        /// <summary>
+        /// Invalid when no panel code was read (e.g. from a node the plugin could not take).
+        /// </summary>
+        [XmlIgnore]
+        public TaskNodeStatus Status => string.IsNullOrEmpty(PanelId) ? TaskNodeStatus.Invalid : TaskNodeStatus.Valid;
 
         [XmlElement(ElementName = "PanelId")]
         public string PanelId

@@ -26,7 +26,11 @@ namespace Scheduler.Config
         {
         }
 
-        public int Id => _id;
+        public int Id
+        {
+            get => _id;
+            set => _id = value;
+        }
 
         internal void SetId(int id)
         {

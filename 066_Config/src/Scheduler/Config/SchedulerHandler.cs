@@ -41,6 +41,7 @@ namespace Scheduler.Config
 		None,
 		Succeeded,
 		Pending,
-		Failed
+		Failed,
+		Scheduled
 	}
 }

@@ -9,6 +9,12 @@ using ZalvaRel.IoC;
 
 namespace Scheduler.Config
 {
+    public enum TaskActionType
+    {
+        Valid,
+        Invalid
+    }
+
     /// <summary>
     /// One scheduled command with its plugin parameters; written by WriteXml and read back through
     /// the XmlNode constructor.
@@ -116,6 +122,12 @@ namespace Scheduler.Config
             get => _parameters;
             set => _parameters = value;
         }
+
+        /// <summary>
+        /// Invalid when the identifier is not among the plugin's commands.
+        /// </summary>
+        [XmlIgnore]
+        public TaskActionType Type => Command == null ? TaskActionType.Invalid : TaskActionType.Valid;
 
         [XmlIgnore]
         public TaskCommand Command

@@ -11,6 +11,7 @@ namespace Scheduler.Config
     public class TaskCommand
     {
         private readonly IUdCommandConfiguration _commandConfig;
+        private ActionConfigurationDelegate _configure;
         private string _description;
         private Image _icon;
         private int _identifier;
@@ -27,6 +28,10 @@ namespace Scheduler.Config
             PluginType = pluginType;
             // Null when the command has no configuration, so GetParameters would then throw.
             _commandConfig = info as IUdCommandConfiguration;
+            if (_commandConfig != null)
+            {
+                Configure = _commandConfig.Configure;
+            }
         }
 
         public byte[] GetParameters(XmlNode node)
@@ -41,6 +46,15 @@ namespace Scheduler.Config
             {
                 _commandConfig.WriteParameters(writer, parameters);
             }
+        }
+
+        /// <summary>
+        /// The command's configuration dialog; null when the command has no configuration.
+        /// </summary>
+        public ActionConfigurationDelegate Configure
+        {
+            get => _configure;
+            set => _configure = value;
         }
 
         public string Description

@@ -377,7 +377,7 @@ namespace Scheduler.Config
 				}
 				// The labels are joined, lowercased, and then only the first character is
 				// capitalised, e.g. "Daily, Weekly" becomes "Daily, weekly".
-				return list.ToDelimitedString<string>().ToLower().FirstToUpper();
+				return list.ToDelimitedString().ToLower().FirstToUpper();
 			}
 		}
 

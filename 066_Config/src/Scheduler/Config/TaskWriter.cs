@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using RalroLin.Api;
+using Scheduler.Config.Properties;
 using UdPluginApi;
 using UdPluginApi.Framework;
 using UdPluginApi.Utilities;
@@ -634,7 +635,7 @@ namespace Scheduler.Config
 					panelIdParameter.Value = device.PanelId;
 					panelTypeParameter.Value = device.ConnectionParameters;
 
-					var panel = allPanelList.FirstOrDefault(p => p.PanelId == device.PanelId);
+					var panel = allPanelList.FirstOrDefault(p => p.PanelCode == device.PanelId);
 					panelDbIdParameter.Value = panel == null ? DBNull.Value : (object)panel.Id;
 
 					try

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using RalroLin.Api;
 using UdPluginApi.Plugin;
 using ZalvaRel.IoC;
-using UDPSchedulerPlugin;
 
 namespace Scheduler.Config
 {

@@ -5,7 +5,6 @@ using UdPluginApi.Framework;
 using ZalvaRel;
 using ZalvaRel.Settings;
 using RalroLin.Api;
-using RalroLin.System;
 
 namespace Scheduler.Control
 {

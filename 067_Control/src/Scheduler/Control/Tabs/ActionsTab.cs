@@ -116,7 +116,7 @@ namespace Scheduler.Control.Tabs
 		/// </returns>
 		internal TaskData GetTaskData()
 		{
-			return this.GetData() as TaskData;
+			return this.GetTag() as TaskData;
 		}
 
 		/// <summary>
@@ -235,7 +235,7 @@ namespace Scheduler.Control.Tabs
 		public override void OnShowPage()
 		{
 			// The copy-panel button is offered only for event-triggered tasks.
-			this.copyPanelButton.Visible = this.copyPanelButton.Enabled = this.GetTaskData().TaskType == TaskType.EventTriggered;
+			this.copyPanelButton.Visible = this.copyPanelButton.Enabled = this.GetTaskData().TaskType == TaskType.IncomingPanelConnection;
 			// Order matters. The combo must be loaded first because the action lists read
 			// selectedPluginType. Panels load last, and they use the plugin type stored in the
 			// task data.
@@ -415,7 +415,7 @@ namespace Scheduler.Control.Tabs
 			List<int> usedPanelIds = new List<int>();
 			// Only event-triggered tasks exclude panels used by other tasks. Ids of panels already
 			// in this task are removed from that list so they stay selectable.
-			if (this.GetTaskData().TaskType == TaskType.EventTriggered)
+			if (this.GetTaskData().TaskType == TaskType.IncomingPanelConnection)
 			{
 				usedPanelIds = PanelReader.GetUsedPanelIdList(this.GetFailureLog(), this.GetDbConnectionFactory());
 				foreach (PanelData panel in currentPanels)

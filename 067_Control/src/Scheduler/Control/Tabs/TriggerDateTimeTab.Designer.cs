@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Scheduler.Config;
-using UdPluginApi.Core.Utilities;
 using UdPluginApi.Framework;
 
 namespace Scheduler.Control.Tabs {
@@ -109,7 +108,7 @@ namespace Scheduler.Control.Tabs {
     }
 
     internal TaskData GetTaskData() {
-      return Data as TaskData;
+      return GetTag() as TaskData;
     }
 
     internal Trigger GetCurrentTrigger() {
@@ -201,7 +200,7 @@ namespace Scheduler.Control.Tabs {
 
       // Trigger Type
       switch (GetCurrentTrigger().Type) {
-        case TriggerType.Once:
+        case TriggerType.OneTime:
           rbTypeOnce.Checked = true;
           break;
         case TriggerType.Daily:
@@ -256,7 +255,7 @@ namespace Scheduler.Control.Tabs {
     }
 
     public override bool ShouldSkipPage() {
-      return GetTaskData().TaskType == TaskType.ExternalFile;
+      return GetTaskData().TaskType == TaskType.IncomingPanelConnection;
     }
 
     void OnCbDaysOfMonthAllSelectionCheckedChanged(object sender, EventArgs e) {
@@ -325,8 +324,8 @@ namespace Scheduler.Control.Tabs {
       }
 
       // Endzeit
-      cbEnableEndDate.Enabled = (GetCurrentTrigger().Type != TriggerType.Once);
-      if (GetCurrentTrigger().Type == TriggerType.Once) {
+      cbEnableEndDate.Enabled = (GetCurrentTrigger().Type != TriggerType.OneTime);
+      if (GetCurrentTrigger().Type == TriggerType.OneTime) {
         cbEnableEndDate.Checked = false;
       }
 
@@ -342,7 +341,7 @@ namespace Scheduler.Control.Tabs {
 
     void SaveState() {
       if (rbTypeOnce.Checked) {
-        GetCurrentTrigger().Type = TriggerType.Once;
+        GetCurrentTrigger().Type = TriggerType.OneTime;
         return;
       }
 

@@ -1,0 +1,312 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using System.Xml;
+using RalroLin.Api;
+using Scheduler.Config;
+using Scheduler.Control;
+using Scheduler.Control.Tabs;
+using UdPluginApi;
+using UdPluginApi.Data;
+using UdPluginApi.Events;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
+using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
+using Xunit;
+
+namespace Tests.TaskScheduler
+{
+    /// <summary>
+    /// An application database on the SQL Server stand-in: the application install script plus
+    /// the scheduler's task tables (SchedulerTables.sql), one AlarmPanel row of the test plugin,
+    /// and the services the scheduler code takes.
+    /// </summary>
+    public sealed class SchedulerDatabase : IDisposable, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdFailureLog, ILog
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "scheduler_" + Guid.NewGuid().ToString("N"));
+
+        public SchedulerDatabase()
+        {
+            Directory.CreateDirectory(folder);
+            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..");
+            string script = System.IO.File.ReadAllText(Path.Combine(root, "053_Ats8550Setup", "Scripts", "appCreateTables.sql")).Replace("{0}", "UD").Replace("DB_NAME()", "N'AlarmSuite'")
+                + "\n" + System.IO.File.ReadAllText(Path.Combine(root, "tests", "Scheduler", "SchedulerTables.sql"));
+            var statements = new List<string> { "CREATE TABLE [UD].[DEVICES] ([ID] [int] NOT NULL PRIMARY KEY)" };
+            statements.AddRange(Regex.Split(script, @";\s*\r?\n")
+                .Select(statement => string.Join("\n", statement.Split('\n').Where(line => !line.TrimStart().StartsWith("--"))).Trim())
+                .Where(statement => statement.Length > 0 && !statement.StartsWith("CREATE SCHEMA")));
+            statements.Add("INSERT INTO AlarmPanel (Id, PanelName, PanelCode, Type) VALUES (5, N'Front', N'1234', " + TestPlugin.Identifier + ")");
+            foreach (string statement in statements)
+            {
+                Execute(statement);
+            }
+        }
+
+        public DateTime Now { get; set; } = new DateTime(2026, 1, 5, 10, 0, 0, DateTimeKind.Utc);
+
+        public IDbConnection CreateConnection()
+        {
+            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            connection.ConnectionString = "Data Source=" + Path.Combine(folder, "AlarmSuite.db");
+            connection.Open();
+            return connection;
+        }
+
+        public void Execute(string sql)
+        {
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                command.ExecuteNonQuery();
+            }
+        }
+
+        public string File(string name) => Path.Combine(folder, name);
+
+        public void Dispose()
+        {
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        }
+
+        bool IUdEnvironmentInfo.IsStandalone => true;
+        bool IUdEnvironmentInfo.IsMultiuser => false;
+        string IUdEnvironmentInfo.SettingsLocation => folder;
+        DateTime IUdEnvironmentInfo.GetCurrentTime() => Now;
+        bool IUdEnvironmentInfo.IsClient => true;
+        bool IUdEnvironmentInfo.IsScheduler => true;
+        bool IUdEnvironmentInfo.IsService => false;
+
+        bool IUdFailureLog.LogOn => false;
+        void IUdFailureLog.Write(string message) { }
+
+        public List<LogEvent> Events { get; } = new List<LogEvent>();
+        Guid ILog.DefaultComponent => Guid.Empty;
+        void ILog.Add(LogEvent logEvent) => Events.Add(logEvent);
+    }
+
+    /// <summary>
+    /// A plugin with one scheduler command (7, "Upload") whose devices are given by account code.
+    /// </summary>
+    public sealed class TestPlugin : IServiceProvider, IUdActivator, IUdSchedulerInfo, IUdPluginInfo, IUdResourceDataProvider
+    {
+        public const int Identifier = 42;
+        public static readonly Guid Type = new Guid("0b7d3a53-95c6-4b55-a1d4-5e21a4d4c0aa");
+
+        public static PluginData Create() => new PluginData(new TestPlugin(), Type, UdCommunicationType.Direct, Guid.Empty, Identifier, "AlarmSuite");
+
+        object IServiceProvider.GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
+
+        string IUdPluginInfo.GetDisplayName() => "Test panels";
+
+        object IUdResourceDataProvider.Get(UdResourceDataType dataType, int resourceIdentifier) => new Bitmap(16, 16);
+
+        IUdCommandInfo[] IUdActivator.GetCommandsInfo() => new IUdCommandInfo[] { new UploadCommand() };
+        IUdConfigurationParameters IUdActivator.Configure(string description, IUdConfigurationParameters configuration, ValidateConfigurationParameters validator) => configuration;
+        IUdConfigurationParameters IUdActivator.Configure(string description, IUdConfigurationParameters configuration, ValidateConfigurationParameters validator, bool discovery, out bool canceled) { canceled = false; return configuration; }
+        IUdConfigurationParameters IUdActivator.Configure(IUdConfigurationParameters configuration) => configuration;
+        IUdConfigurationParameters IUdActivator.Configure(string configuration) => new Parameters(configuration);
+        bool IUdActivator.IsCommandEnabled(int commandId, UdDeviceState deviceState) => true;
+        IUdDeviceEvents IUdActivator.CreateInstance(IUdContext context) => null;
+
+        int IUdSchedulerInfo.GetCommandIdentifier(string name) => name == "Upload" ? 7 : 0;
+        string IUdSchedulerInfo.GetCommandName(int id) => id == 7 ? "Upload" : null;
+        IUdConfigurationParameters IUdSchedulerInfo.GetConnectionParameters(XmlNode node) => new Parameters(node["AccountCode"]?.InnerText);
+        Dictionary<string, string> IUdSchedulerInfo.GetConnectionParameters(string parameters) => new Dictionary<string, string> { { "AccountCode", parameters } };
+
+        private sealed class UploadCommand : IUdCommandInfo, IUdCommandConfiguration
+        {
+            public int Identifier => 7;
+            public bool IsSync => false;
+            public string Text => "Upload";
+            public string Hint => "Upload the configuration";
+            public bool Process => true;
+            public bool IconEnabled => true;
+            public bool SchedulerEnabled => true;
+            public bool DeactivationRequired => false;
+            public UdPermissionType Permission => UdPermissionType.None;
+            public UdComplexPermission ComplexPermissions => default(UdComplexPermission);
+            public byte[] Configure(byte[] input, params object[] args) => input;
+            public byte[] ReadParameters(XmlNode node) => null;
+            public void WriteParameters(XmlWriter writer, byte[] parameters) { }
+        }
+
+        private sealed class Parameters : IUdConfigurationParameters
+        {
+            public Parameters(string accountCode) { AccountCode = accountCode; }
+            public string ConnectionString => AccountCode;
+            public string AccountCode { get; set; }
+            public int DeviceIdentifier { get; set; }
+            public void Commit() { }
+            public void Rollback() { }
+            public void Dispose() { }
+        }
+    }
+
+    public sealed class Plugins : IRunningPlugins
+    {
+        private readonly List<PluginData> plugins = new List<PluginData> { TestPlugin.Create() };
+        public PluginData None => null;
+        public PluginData NotSupported(Guid pluginType) => null;
+        public IEnumerator<PluginData> GetEnumerator() => plugins.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => plugins.GetEnumerator();
+    }
+
+    public sealed class SchedulerTests : IDisposable
+    {
+        private readonly SchedulerDatabase database = new SchedulerDatabase();
+        private readonly Plugins plugins = new Plugins();
+
+        public void Dispose() => database.Dispose();
+
+        private SchedulerControl CreateControl(IUdSysConfig sysConfig = null)
+        {
+            return new SchedulerControl(plugins, database, database, database, sysConfig, null, database);
+        }
+
+        [Fact]
+        public void TaskAddedThroughTheWizardIsListed()
+        {
+            using (SchedulerControl control = CreateControl())
+            {
+                TaskData task = control.CreateTask();
+                task.DeviceList.Add(new Device(plugins.GetPlugin(TestPlugin.Type)) { Id = 5, PanelId = "1234" });
+                task.ActionList.Add(new TaskAction(7, plugins.GetPlugin(TestPlugin.Type), null));
+                task.PluginType = TestPlugin.Type;
+
+                using (var wizard = control.CreateTaskWizard(task))
+                {
+                    wizard.Show();
+                    Assert.IsType<TriggerDateTimeTab>(wizard.CurrentPage);
+                    wizard.MoveForward();
+                    Assert.IsType<ActionsTab>(wizard.CurrentPage);
+                    Assert.True(wizard.Finish());
+                }
+                control.AddTask(task);
+
+                ListViewItem item = Assert.Single(control.TaskListView.Items.Cast<ListViewItem>());
+                Assert.Equal("Task (1)", item.Text);
+                var listed = (TaskData)item.Tag;
+                Assert.Equal("1234", Assert.Single(listed.DeviceList).PanelId);
+                Assert.Equal(7, Assert.Single(listed.ActionList).Identifier);
+                Trigger trigger = Assert.Single(listed.TriggerList);
+                Assert.Equal(TriggerType.OneTime, trigger.Type);
+                Assert.Equal(database.Now, listed.ExecutionTime);
+            }
+        }
+
+        private sealed class RecordingSysConfig : IUdSysConfig
+        {
+            public readonly Dictionary<string, string> Values = new Dictionary<string, string>();
+            public string GetString(string key) => Values.TryGetValue(key, out var value) ? value : string.Empty;
+            public int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out var value) ? int.Parse(value) : defaultValue;
+            public bool GetBool(string key, int defaultValue) => Values.TryGetValue(key, out var value) ? value == "1" : defaultValue == 1;
+            public void SetString(string key, string value) => Values[key] = value;
+            public void SetBool(string key, bool value) => Values[key] = value ? "1" : "0";
+            public void SetInt(string key, int value) => Values[key] = value.ToString();
+        }
+
+        [Fact]
+        public void OptionsAreSavedToTheSystemConfiguration()
+        {
+            var sysConfig = new RecordingSysConfig();
+            SchedulerControl.EmbeddedControl = true;
+            using (var form = new SchedulerOptionsForm(sysConfig, null))
+            {
+                form.Show();
+                var retries = (NumericUpDown)form.Controls.Find("retriesNumericUpDown", true).Single();
+                Assert.Equal(Scheduler.Config.SysConfig.SCHEDULER_CONNECTION_RETRIES_DEFAULT, (int)retries.Value);
+                retries.Value = 4;
+                ((Button)form.Controls.Find("btnOk", true).Single()).PerformClick();
+            }
+            Assert.Equal("4", sysConfig.Values[Scheduler.Config.SysConfig.SCHEDULER_CONNECTION_RETRIES]);
+            Assert.Equal("0", sysConfig.Values[Scheduler.Config.SysConfig.SCHEDULER_LOG_ERRORS]);
+        }
+
+        [Fact]
+        public void TaskFileIsImportedAndExported()
+        {
+            string importFile = database.File("import.xml");
+            System.IO.File.WriteAllText(importFile,
+                "<Tasks><Task><PluginType>" + TestPlugin.Type + "</PluginType><Name>Nightly</Name><TaskType>1</TaskType>" +
+                "<TaskActions><Module><Name>Upload</Name></Module></TaskActions>" +
+                "<TaskDevices><Device><AccountCode>1234</AccountCode></Device></TaskDevices>" +
+                "<TaskTriggers><Trigger><TriggerType>2</TriggerType><StartDate>2026-01-06T08:00:00</StartDate><EndDate>2026-01-06T08:00:00</EndDate></Trigger></TaskTriggers>" +
+                "</Task></Tasks>");
+
+            // The import's closing message comes from the scheduler's hidden string table.
+            Assert.Throws<MissingManifestResourceException>(() =>
+                TaskWriter.Import(plugins, database, database, database, importFile, database, false));
+
+            var reader = new TaskReader(database, database, database);
+            Tasks tasks = reader.GetTasksList(plugins);
+            TaskData task = Assert.Single(tasks.TaskList);
+            Assert.Equal("Nightly", task.Name);
+            Assert.Equal("1234", Assert.Single(task.DeviceList).PanelId);
+            Assert.Equal(TriggerType.Daily, Assert.Single(task.TriggerList).Type);
+
+            string exportFile = database.File("export.xml");
+            Assert.Throws<MissingManifestResourceException>(() => TaskWriter.Export(database, tasks, exportFile, database));
+            var exported = new XmlDocument();
+            exported.Load(exportFile);
+            Assert.Equal("Nightly", exported.SelectSingleNode("/Tasks/Task/Name").InnerText);
+            Assert.Equal("1234", exported.SelectSingleNode("/Tasks/Task/TaskDevices/Device/AccountCode").InnerText);
+            Assert.Equal("Upload", exported.SelectSingleNode("/Tasks/Task/TaskActions/Action/Name").InnerText);
+        }
+
+        [Fact]
+        public void NextRunTimeFollowsTheTriggerRule()
+        {
+            var helper = new TaskExecutionHelper(database, database, database);
+            DateTime start = new DateTime(2026, 1, 1, 8, 0, 0, DateTimeKind.Utc); // a Thursday; now is Monday 5th, 10:00
+            DateTime? NextRun(TriggerType type, Action<Trigger> setup = null)
+            {
+                var task = new TaskData(database);
+                var trigger = new Trigger(start) { Type = type };
+                setup?.Invoke(trigger);
+                task.TriggerList.Add(trigger);
+                return helper.GetNextRunTime(task);
+            }
+
+            Assert.Equal(new DateTime(2026, 1, 6, 8, 0, 0, DateTimeKind.Utc), NextRun(TriggerType.Daily));
+            Assert.Equal(new DateTime(2026, 1, 9, 8, 0, 0, DateTimeKind.Utc), NextRun(TriggerType.Weekly, t => t.ScheduleByDaysOfWeek.Add((int)DayOfWeek.Friday)));
+            DateTime localStart = start.ToLocalTime();
+            Assert.Equal(new DateTime(2026, 2, 3, localStart.Hour, localStart.Minute, 0, DateTimeKind.Local).ToUniversalTime(),
+                NextRun(TriggerType.Monthly, t => { t.ScheduleByMonths.Add(1); t.ScheduleByMonths.Add(2); t.ScheduleByDaysOfMonth.Add(3); }));
+            Assert.Null(NextRun(TriggerType.OneTime));
+            Assert.Null(NextRun(TriggerType.Daily, t => { t.EnabledEndDate = true; t.EndDate = new DateTime(2026, 1, 3, 0, 0, 0, DateTimeKind.Utc); }));
+        }
+
+        [Fact]
+        public void TriggerEndingBeforeItsStartIsRefused()
+        {
+            var task = new TaskData(database);
+            task.TriggerList.Add(new Trigger(database.Now)
+            {
+                Type = TriggerType.Daily,
+                EnabledEndDate = true,
+                EndDate = database.Now.AddDays(-1),
+            });
+            using (var tab = new TriggerDateTimeTab())
+            {
+                tab.Init(database);
+                tab.SetTag(task);
+                tab.OnShowPage();
+                Assert.False(tab.CanMoveForward());
+
+                task.TriggerList[0].EndDate = database.Now.AddDays(1);
+                tab.OnShowPage();
+                Assert.True(tab.CanMoveForward());
+            }
+        }
+    }
+}
