@@ -59,7 +59,36 @@ namespace SYTELOR.Utilities
 		DevLift,
 		DevFloor,
 		RegionListDevice,
-		AreasDev
+		AreasDev,
+
+		// The device types the command control view, the connection and the plug-in name.
+		Panel = 2000,
+		EventLog,
+		EventLogData,
+		HardwareConfiguration,
+		CdcDeviceStatus,
+		CommandControl,
+		Cartridge,
+		Kdc,
+		OutputBoard,
+		Module,
+		ExternalResource,
+		Enclosure,
+		BIU,
+		CBBM,
+		DMC,
+		FBC,
+		FBC_ISIM,
+		FEC,
+		CDC11,
+		CDC12,
+		CDC14,
+		CDC16,
+		CDC18,
+		SYTELOR_df,
+		SYTELOR_Infrastructure,
+		SYTELOR_Scr_Module,
+		Unknown
         }
 
 	public interface IStatusControl

@@ -121,7 +121,7 @@ ifWriteConfirmation ?
 
             command.CommandText =
 @"INSERT INTO dbo.UserSessions (UserId, Session)
-     SELECT @userId, MIN(Session) + 1
+     SELECT @userId, COALESCE(MIN(Session), 0) + 1
        FROM dbo.UserSessions
       WHERE UserId = @userId";
 

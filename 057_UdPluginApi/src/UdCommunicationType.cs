@@ -9,6 +9,7 @@ namespace UdPluginApi
         NAce,
         Direct,
         Probe,
-        PullManual
+        PullManual,
+        Serial
     }
 }

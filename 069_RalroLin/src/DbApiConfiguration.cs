@@ -4,8 +4,8 @@ using RalroLin.Api;
 internal sealed class DbApiConfiguration : IDbApiConfiguration
 {
     /// <summary>
-    /// Yields null when the "AppSection" section is missing or is not a connection-strings section.
+    /// Yields null when the "connectionStrings" section is missing or is not a connection-strings section.
     /// </summary>
     ConnectionStringsSection IDbApiConfiguration.ConnectionStrings => 
-        (ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).GetSection("AppSection") as ConnectionStringsSection);
+        (ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).GetSection("connectionStrings") as ConnectionStringsSection);
 }

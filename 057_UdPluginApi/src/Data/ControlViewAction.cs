@@ -4,7 +4,7 @@ using System;
 namespace UdPluginApi.Data
 {
     /// <summary>
-    /// Marked Flags, but the values run 0 to 11 and are not powers of two, so combining them gives
+    /// Marked Flags, but the values run 0 to 12 and are not powers of two, so combining them gives
     /// wrong results; use them as single values.
     /// </summary>
     [Flags]
@@ -21,6 +21,7 @@ namespace UdPluginApi.Data
         PassVersion,
         RemoveObject,
         GetResult,
-        GetFile
+        GetFile,
+        ShowParameters
     }
 }

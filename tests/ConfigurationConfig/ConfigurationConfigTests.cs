@@ -1,0 +1,297 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using ConfigurationConfig;
+using ConfigurationConfig.Api;
+using ConfigurationConfig.Categories;
+using ConfigurationConfig.Customers;
+using ConfigurationConfig.Models;
+using RalroLin;
+using RalroLin.Api;
+using UdPluginApi.Framework;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZalvaRel.IoC;
+
+namespace Tests.ConfigurationConfig
+{
+    /// <summary>
+    /// An application database on the SQL Server stand-in, made by the application install script
+    /// plus the tables the customer and permission code names.
+    /// </summary>
+    public sealed class ApplicationDatabase : IDisposable, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdFailureLog, ISettingsLocations
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "cfgcfg_" + Guid.NewGuid().ToString("N"));
+
+        public ApplicationDatabase()
+        {
+            Directory.CreateDirectory(folder);
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "053_Ats8550Setup", "Scripts", "appCreateTables.sql"));
+            var statements = new List<string>
+            {
+                "CREATE TABLE [UD].[DEVICES] ([ID] [int] NOT NULL PRIMARY KEY)",
+            };
+            statements.AddRange(Regex.Split(script.Replace("{0}", "UD").Replace("DB_NAME()", "N'AlarmSuite'"), @";\s*\r?\n")
+                .Select(statement => string.Join("\n", statement.Split('\n').Where(line => !line.TrimStart().StartsWith("--"))).Trim())
+                .Where(statement => statement.Length > 0 && !statement.StartsWith("CREATE SCHEMA")));
+            statements.AddRange(new[]
+            {
+                "ALTER TABLE [dbo].[Customers] ADD [number] [nvarchar](50) NULL",
+                "ALTER TABLE [dbo].[Customers] ADD [address] [nvarchar](50) NULL",
+                "ALTER TABLE [dbo].[Customers] ADD [zipCode] [nvarchar](10) NULL",
+                "ALTER TABLE [dbo].[Customers] ADD [city] [nvarchar](50) NULL",
+                "ALTER TABLE [dbo].[Customers] ADD [country] [nvarchar](50) NULL",
+                "ALTER TABLE [dbo].[Customers] ADD [phone] [nvarchar](50) NULL",
+                "ALTER TABLE [dbo].[Customers] ADD [fax] [nvarchar](50) NULL",
+                "ALTER TABLE [dbo].[Customers] ADD [email] [nvarchar](50) NULL",
+                "ALTER TABLE [dbo].[Customers] ADD [notes] [nvarchar](4000) NULL",
+                "CREATE TABLE [CustomerCommonUsers] ([CustomerId] [int] NOT NULL PRIMARY KEY, [ExtraDuressCode] [int] NOT NULL, [PinLength] [int] NOT NULL, [MinimumUserNumber] [int] NOT NULL, [MaximumUserNumber] [int] NULL)",
+                "CREATE TABLE [dbo].[CrossTableCustomersTags] ([customerId] [int] NOT NULL, [tagId] [int] NOT NULL)",
+                "CREATE TABLE [dbo].[CrossTableCustomersContactPersons] ([customerId] [int] NOT NULL, [contactPersonId] [int] NOT NULL)",
+                "CREATE TABLE [GroupPermission] ([Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY, [GroupId] [int] NOT NULL, [PermissionType] [int] NOT NULL, [Value] [int] NOT NULL)",
+            });
+            using (IDbConnection connection = CreateConnection())
+            {
+                foreach (string statement in statements)
+                {
+                    using (IDbCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = statement;
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
+        public string Folder => folder;
+
+        public IDbConnection CreateConnection()
+        {
+            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            connection.ConnectionString = "Data Source=" + Path.Combine(folder, "AlarmSuite.db");
+            connection.Open();
+            return connection;
+        }
+
+        public object Scalar(string sql)
+        {
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                return command.ExecuteScalar();
+            }
+        }
+
+        public void Execute(string sql)
+        {
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// The services of the operator manager (app type "2") over this database.
+        /// </summary>
+        public IServiceProvider Services()
+        {
+            return IocBuilder.Create()
+                .RegisterAppTools(DefaultAppType.Dot4, SessionType.Dedicated, Guid.Empty)
+                .RegisterConfigurationConfig()
+                .RegisterInstance<IUdDbConnectionFactory>(this)
+                .RegisterInstance<IUdEnvironmentInfo>(this)
+                .RegisterInstance<IUdFailureLog>(this)
+                .RegisterInstance<ISettingsLocations>(this)
+                .ToServiceProvider();
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        }
+
+        bool IUdEnvironmentInfo.IsStandalone => false;
+        bool IUdEnvironmentInfo.IsMultiuser => true;
+        string IUdEnvironmentInfo.SettingsLocation => folder;
+        DateTime IUdEnvironmentInfo.GetCurrentTime() => DateTime.Now;
+        bool IUdEnvironmentInfo.IsClient => true;
+        bool IUdEnvironmentInfo.IsScheduler => false;
+        bool IUdEnvironmentInfo.IsService => false;
+        bool IUdFailureLog.LogOn => false;
+        void IUdFailureLog.Write(string message) { }
+        string ISettingsLocations.User => folder;
+        string ISettingsLocations.Service => folder;
+    }
+
+    public sealed class LoginTests : IDisposable
+    {
+        private readonly ApplicationDatabase database = new ApplicationDatabase();
+        private readonly IServiceProvider services;
+
+        public LoginTests()
+        {
+            services = database.Services();
+            database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
+            User user = new User { Name = "op", Hash = Hash("secret"), UserGroup = services.Resolve<IGroupService>().GetById(1), Customer = new UserCustomer() };
+            Assert.True(services.Resolve<IUserService>().Add(user));
+        }
+
+        public void Dispose() => database.Dispose();
+
+        private static string Hash(string password)
+        {
+            return (string)typeof(IAuthorizationManager).Assembly.GetType("PasswordHash")
+                .GetMethod("Hash", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { password });
+        }
+
+        /// <summary>
+        /// An operator logs in with the right password only, and after a password change only with
+        /// the new one.
+        /// </summary>
+        [Fact(Skip = "Needs SqlServerStub to read [int] IDENTITY columns as Int32 like SqlClient (034 casts them with (int)); see /tmp/coord/sqlstub-requests.md")]
+        public void LoginAndPasswordChange()
+        {
+            IAuthorizationManager manager = services.Resolve<IAuthorizationManager>();
+
+            Assert.Equal(LoginUserResult.InvalidPassword, manager.Login("op", "wrong"));
+            Assert.Equal(LoginUserResult.InvalidUsername, manager.Login("nobody", "secret"));
+            Assert.Equal(LoginUserResult.Success, manager.Login("op", "secret"));
+            Assert.Equal("op", manager.GetUserName());
+
+            MethodInfo updateUser = manager.GetType().GetMethod("UpdateUser", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.Equal(ActionOutcome.UnauthorizedOldPassword, updateUser.Invoke(manager, new object[] { manager.UserIdentifier, "wrong", "changed" }));
+            Assert.Equal(ActionOutcome.ChangeSuccessful, updateUser.Invoke(manager, new object[] { manager.UserIdentifier, "secret", "changed" }));
+
+            manager.Logout();
+            Assert.Equal(LoginUserResult.InvalidPassword, manager.Login("op", "secret"));
+            Assert.Equal(LoginUserResult.Success, manager.Login("op", "changed"));
+        }
+
+        /// <summary>
+        /// After twenty failed logins the account is locked, even for the right password.
+        /// </summary>
+        [Fact(Skip = "Needs SqlServerStub to read [int] IDENTITY columns as Int32 like SqlClient (034 casts them with (int)); see /tmp/coord/sqlstub-requests.md")]
+        public void RepeatedFailuresLockTheAccount()
+        {
+            IAuthorizationManager manager = services.Resolve<IAuthorizationManager>();
+
+            for (int attempt = 0; attempt < 20; attempt++)
+            {
+                Assert.Equal(LoginUserResult.InvalidPassword, manager.Login("op", "wrong"));
+            }
+            Assert.Equal(LoginUserResult.UserLocked, manager.Login("op", "wrong"));
+            Assert.Equal(LoginUserResult.UserLocked, manager.Login("op", "secret"));
+        }
+    }
+
+    public sealed class CustomerSiteCategoryTests : IDisposable
+    {
+        private readonly ApplicationDatabase database = new ApplicationDatabase();
+
+        public void Dispose() => database.Dispose();
+
+        /// <summary>
+        /// A customer with a site is stored and read back.
+        /// </summary>
+        [Fact]
+        public void CustomerAndSiteAreStoredAndReadBack()
+        {
+            CustomerData customer = new CustomerData { FullName = "ACME", City = "Springfield", Phone = "555" };
+            int customerId = CustomerData.StoreCustomerData(database, database, customer);
+            SiteData site = new SiteData { Name = "North gate" };
+            int siteId = site.Store(database, customerId);
+
+            CustomerData read = CustomerData.GetCustomerData(database, customerId, false, false);
+
+            Assert.Equal("ACME", read.FullName);
+            Assert.Equal("Springfield", read.City);
+            Assert.Equal(new[] { siteId }, read.Sites.Select(s => s.Id.Value));
+            Assert.Equal("North gate", read.Sites[0].Name);
+        }
+
+        /// <summary>
+        /// Categories form a nested-set tree: a child lies inside its parent, not the other way
+        /// round, and the tree loads back with its names.
+        /// </summary>
+        [Fact]
+        public void CategoriesAreStoredAsATree()
+        {
+            ITree<int, string> tree = new CategoryService(database, null);
+
+            int root = tree.AddRoot("Region");
+            int child = tree.AddChild(root, "City");
+
+            Assert.True(tree.Contains(root, child));
+            Assert.False(tree.Contains(child, root));
+            Assert.Equal("City", tree.LoadItem(child));
+            Assert.True(tree.Delete(root, true));
+            Assert.Null(tree.LoadItem(child));
+        }
+    }
+}
+
+namespace Tests.ConfigurationConfig
+{
+    public sealed class ActivityLogCleanupTests : IDisposable
+    {
+        private readonly ApplicationDatabase database = new ApplicationDatabase();
+
+        public void Dispose() => database.Dispose();
+
+        /// <summary>
+        /// As the export form starts it: the report writer gets the backup report header.
+        /// </summary>
+        public static object CreateReportWriter(string file, DateTime startDateUtc)
+        {
+            Type writerType = typeof(IAuthorizationManager).Assembly.GetType("ActivityReportWriter");
+            object writer = Activator.CreateInstance(writerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { file, true }, null);
+            writerType.GetMethod("WriteBackupReport", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(writer, new object[] { DateTime.UtcNow, startDateUtc, 30 });
+            return writer;
+        }
+
+        /// <summary>
+        /// Events older than the days to keep are written to the XML file and deleted; newer ones
+        /// stay.
+        /// </summary>
+        [Fact]
+        public void CleanupWritesOldEventsToXmlAndDeletesThem()
+        {
+            database.Execute("INSERT INTO actlog (EVENT_DATE, SOURCE_NAME, ORIGINATOR_USER_NAME, DATA_1, CUSTOMER_ID) VALUES ('2001-02-03 04:05:06', N'PC-OLD', N'op', N'old', 0)");
+            database.Execute("INSERT INTO actlog (EVENT_DATE, SOURCE_NAME, ORIGINATOR_USER_NAME, DATA_1, CUSTOMER_ID) VALUES (GETDATE(), N'PC-NEW', N'op', N'new', 0)");
+            string file = Path.Combine(database.Folder, "activity.xml");
+
+            Assembly assembly = typeof(IAuthorizationManager).Assembly;
+            Type cleanerType = assembly.GetType("ActivityLogCleaner");
+            Type loggerType = assembly.GetType("RalroLin.IActivityLogger");
+            var start = System.Linq.Expressions.Expression.Parameter(typeof(DateTime));
+            Delegate factory = System.Linq.Expressions.Expression.Lambda(
+                typeof(Func<,>).MakeGenericType(typeof(DateTime), loggerType),
+                System.Linq.Expressions.Expression.Convert(
+                    System.Linq.Expressions.Expression.Call(GetType().GetMethod(nameof(CreateReportWriter)), System.Linq.Expressions.Expression.Constant(file), start),
+                    loggerType),
+                start).Compile();
+            object cleaner = Activator.CreateInstance(cleanerType, BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { database.CreateConnection(), database, 30, factory }, null);
+            var errors = new List<Exception>();
+            cleanerType.GetMethod("AddErrorListener", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Action<Exception>) }, null)
+                .Invoke(cleaner, new object[] { new Action<Exception>(errors.Add) });
+
+            cleanerType.GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cleaner, null);
+            ((System.Threading.Thread)cleanerType.GetField("workerThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cleaner)).Join(30000);
+
+            Assert.Equal(new Exception[] { null }, errors);
+            Assert.Equal(1L, Convert.ToInt64(database.Scalar("SELECT COUNT(*) FROM actlog")));
+            string xml = File.ReadAllText(file);
+            Assert.Contains("PC-OLD", xml);
+            Assert.DoesNotContain("PC-NEW", xml);
+        }
+    }
+}
