@@ -4,6 +4,7 @@ using System.Xml.XPath;
 using IXRIREL.Config;
 using IXRIREL.Utilities;
 using UdPluginApi.Framework;
+using UdPluginApi.Utilities;
 using UdPluginApi.Framework.Context;
 using ZalvaRel;
 using ZalvaRel.CustomReports;

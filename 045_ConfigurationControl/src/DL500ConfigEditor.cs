@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Drawing.Design;
 using IXRIREL.Config;
 using IXRIREL.Utilities;
+using IXRIREL.ConfigurationControl;
 
 using ZalvaRel.Configuration;
 using UdPluginApi.Utilities;

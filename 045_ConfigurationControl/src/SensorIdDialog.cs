@@ -1,5 +1,5 @@
 using IXRIREL.Config;
-using IXRIREL.Utils;
+
 using System;
 using System.Collections.Generic;
 using System.Data;

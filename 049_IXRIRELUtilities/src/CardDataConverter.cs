@@ -47,6 +47,11 @@ namespace IXRIREL.Utilities
 			@")" +
 		@")$");
 
+		/// <summary>
+		/// The format card codes are stored in: the basic format.
+		/// </summary>
+		public const int DefaultFormat = 0;
+
 		private static EventHandler onChanged;
 		private static int format;
 

@@ -48,6 +48,27 @@ namespace IXRIREL.Utilities
         Isolated = 40,
         GprsLinkFault = 41,
         IpGprsLinkFault = 42,
-        ZoneDirty = 43
+        ZoneDirty = 43,
+        // Codes decoded by EventLogUtils.GetName; numbered after the known ones.
+        ArmMix = 44,
+        Fuse = 45,
+        SelfTest = 46,
+        Tamper = 47,
+        SelfTestTamper = 48,
+        Siren = 49,
+        SelfTestSiren = 50,
+        Shutter = 51,
+        Open = 52,
+        ShutterOutput = 53,
+        ActivateSelfTestOutput = 54,
+        IS1001 = 55,
+        Chart = 56,
+        Calendar = 57,
+        FuseLocation = 58,
+        OutputOnErr = 59,
+        RelayOff = 60,
+        VideoUploadOkBySvr = 61,
+        VideoUploadOkBySelf = 62,
+        CameraAccessSuccess = 63
     }
 }

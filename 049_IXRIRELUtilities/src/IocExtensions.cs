@@ -1,21 +1,22 @@
 using ZalvaRel.Configuration;
 using ZalvaRel.IoC;
+using UdPluginApi.Utilities;
 
 namespace IXRIREL.Utilities
 {
 	public static class IocExtensions
 	{
 		/// <summary>
-		/// Weak registrations; TypeMaker needs a KeylogicDevice, and the value translator needs a
+		/// Weak registrations; TypeMaker needs the failure log, and the value translator needs a
 		/// TypeMaker.
 		/// </summary>
 		public static IIocBuilder RegisterUtils(this IIocBuilder builder)
 		{
 			return builder
 				.RegisterWeak<IValueTranslator>(pro =>
-				                                new VValueTranslator(pro.GetRequiredService<TypeMaker>()))
+				                                new ValueTranslator(pro.GetRequiredService<TypeMaker>()))
 				.RegisterWeak<TypeMaker>(pro =>
-				              new TypeMaker(pro.GetRequiredService<KeylogicDevice.KeylogicDevice>()));
+				              PanelModelData.GetFullTypeMaker(pro.GetRequiredService<IUdFailureLog>()));
 		}
 	}
 }

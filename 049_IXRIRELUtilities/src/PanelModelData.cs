@@ -7,8 +7,8 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.XPath;
 
-using IXRIREL.Commands;
-using IXRIREL.SharedLibrary;
+
+
 using IXRIREL.Config;
 using UdPluginApi.Utilities;
 using ZalvaRel;

@@ -238,7 +238,7 @@ internal sealed class ConfigLoader
 						{
 							if (IsEnabled(grandchild))
 							{
-								additionalDeviceDataCollection.Add(new AdditionalDeviceData(GetTypedValue(grandchild.SelectSingleNode("@dbSessionKey")), GetString(grandchild, "@esmDeviceType"), GetString(grandchild, "@description")));
+								additionalDeviceDataCollection.Add(new AdditionalDeviceData(GetTypedValue(grandchild.SelectSingleNode("@dbSessionKey")), GetString(grandchild, "@esmDeviceType"), GetString(grandchild, "@description"), GetString(grandchild, "@visibility"), GetString(grandchild, "@defVisibility")));
 							}
 						}
 					}

@@ -13,6 +13,17 @@ namespace UdPluginApi.Events
         public readonly List<int> EntityIndex;
         public readonly int ActionType;
         public readonly int PanelId;
+
+        /// <summary>
+        /// The action types a configuration editor reports: records changed, added or deleted.
+        /// </summary>
+        public enum ReasonValue
+        {
+            Change = 201,
+            Insert = 202,
+            Delete = 203
+        }
+
         public EventUdConfigurationChanged(string entityType, List<int> entityIndex, int actionType, int panelId)
         {
             EntityType = entityType;

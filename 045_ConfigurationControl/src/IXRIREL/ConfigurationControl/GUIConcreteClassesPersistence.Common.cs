@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using IXRIREL.Utils;
+
 using UdPluginApi;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;

@@ -1,9 +1,10 @@
-using UdPluginApi.Core.Log;
+using UdPluginApi.Utilities;
 using ZalvaRel.IoC;
 using Ioc = ZalvaRel.IoC.IocBuilderExtensions;
 using Ioc2 = ZalvaRel.IoC;
 using ZalvaRel.Templates;
 using IXRIREL.PanelManager;
+using IXRIREL.Utilities;
 
 namespace IXRIREL.PanelManager
 {
@@ -18,9 +19,9 @@ namespace IXRIREL.PanelManager
             // The manager resolves the provider from the container, so a replacement provider
             // registered earlier is the one it receives.
             return builder
-                .RegisterWeak<IUdDeviceTemplateProvider>(x => new XmlTemplateProvider())
+                .RegisterWeak<IUdDeviceTemplateProvider>(x => new TemplateProvider(x.Resolve<IValueTranslator>()))
                 .RegisterWeak<UdDeviceTemplateManager>(x => new UdDeviceTemplateManager(
-                    x.ResolveService<IUdDeviceTemplateProvider>(),new T2000config()));
+                    x.Resolve<IUdFailureLog>(), x.Resolve<IUdDeviceTemplateProvider>()));
 
         }
     }

@@ -13,16 +13,44 @@ namespace ZalvaRel.Configuration
         private readonly object paramValue;
         private readonly string deviceType;
         private readonly string tableName;
+        private readonly string visibility;
+        private readonly string defVisibility;
 
         /// <summary>
         /// Only code in this assembly can create instances; default instances have every field
         /// null.
         /// </summary>
-        internal AdditionalDeviceData(object value, string devType, string table)
+        internal AdditionalDeviceData(object value, string devType, string table, string visibility, string defVisibility)
         {
             this.paramValue = value;
             this.deviceType = devType;
             this.tableName = table;
+            this.visibility = visibility;
+            this.defVisibility = defVisibility;
+        }
+
+        /// <summary>
+        /// The param. value as the index of the device it selects.
+        /// </summary>
+        public object IndexValue
+        {
+            get => paramValue;
+        }
+
+        /// <summary>
+        /// The property whose editor shows this device type; null when not given.
+        /// </summary>
+        public string Visibility
+        {
+            get => visibility;
+        }
+
+        /// <summary>
+        /// The default shown for the device type; null when not given.
+        /// </summary>
+        public string DefVisibility
+        {
+            get => defVisibility;
         }
 
         /// <summary>

@@ -66,11 +66,36 @@ namespace ZalvaRel.Configuration
   /// Chooses where a new record goes: first free slot, a given position, or a from/to range as held
   /// in TAddType.
   /// </summary>
-  public enum ENewRec { nrFirst, nrAtPos, nrRange };
+  public enum ENewRec
+  {
+    nrFirst,
+    nrAtPos,
+    nrRange,
+    // The names the families' editors use for the same three ways of adding.
+    AddNextRecord = nrFirst,
+    Auto = nrFirst,
+    Single = nrAtPos,
+    nrSingle = nrAtPos,
+    Range = nrRange,
+    nrEnumeration = nrRange
+  };
   /// <summary>
   /// Outcome of checking a requested range; rcOK is the only value that allows the add to go ahead.
   /// </summary>
-  public enum ERangeChecking { rcNotDef, rcOutOf, rcInUse, rcIsFull, rcOK };
+  public enum ERangeChecking
+  {
+    rcNotDef,
+    rcOutOf,
+    rcInUse,
+    rcIsFull,
+    rcOK,
+    // The names the families' editors use for the same results.
+    EndOfItems = rcIsFull,
+    Ok = rcOK,
+    NoError = rcOK,
+    Accepted = rcOK,
+    InIntervalRange = rcOK
+  };
 
   /// <summary>
   /// fromRange and toRange only carry meaning when addType is nrRange.
@@ -98,9 +123,41 @@ namespace ZalvaRel.Configuration
     public bool hide;
   }
 
-  public enum CompSign { smaller, equal, grater, compare, custom };
-  public enum PropertyType { propType, propMin, propMax };
-  public enum SpecType { value, hide };
+  public enum CompSign
+  {
+    smaller,
+    equal,
+    grater,
+    compare,
+    custom,
+    // The names the families' validators use for the same relations.
+    Less = smaller,
+    Equal = equal,
+    Greater = grater,
+    More = grater,
+    EqStr = compare,
+    Pred = custom
+  };
+  public enum PropertyType
+  {
+    propType,
+    propMin,
+    propMax,
+    // The families' names: the type, and the input mask the type modifiers set through propMin.
+    Type = propType,
+    Mask = propMin,
+    MASK = propMin
+  };
+  public enum SpecType
+  {
+    value,
+    hide,
+    // The families' names for the value.
+    Value = value,
+    Val = value,
+    rdSpecValue = value,
+    Property = value
+  };
 
   public delegate System.Collections.Specialized.BitVector32 OnAddNewLocationChanged(int iFrom, int iTo, int secondGroupStart);
 

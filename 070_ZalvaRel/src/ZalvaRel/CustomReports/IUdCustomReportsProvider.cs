@@ -13,7 +13,31 @@ namespace ZalvaRel.CustomReports
     Model,
     Version,
     DisplayModel,
-    DisplayVersion
+    DisplayVersion,
+    // Further details the families' providers can give.
+    Alias,
+    CustomKind,
+    CustomName,
+    Database,
+    DatabaseVersion,
+    DBcsNicServiceVersion,
+    DBcsRasVersion,
+    DeviceDesc,
+    Event,
+    FirmwareName,
+    FirmwareVersion,
+    MacAddress,
+    Manufacturer,
+    ModelName,
+    ModelNumber,
+    Name,
+    NumberOfDoors,
+    PanelVer,
+    PanelVersion,
+    Protocol,
+    ReaderInterface,
+    SerialNumber,
+    TblVer8
   }
 
   /// <summary>

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using IXRIREL.Log;
+using IXRIREL.Utilities;
+using Xunit;
+
+namespace IXRIREL.Tests
+{
+    /// <summary>
+    /// The IXRIREL event log filter (IXRIREL.Log.FilterEventParams) on the SQL Server stand-in:
+    /// the HourCounter ids of one panel's events, narrowed by date and card criteria.
+    /// </summary>
+    public class LogFilterTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "IxrirelLog" + Guid.NewGuid().ToString("N"));
+        private readonly DbConnection connection;
+
+        public LogFilterTests()
+        {
+            Directory.CreateDirectory(folder);
+            connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            connection.ConnectionString = "Data Source=" + Path.Combine(folder, "Ixrirel.db") + ";Initial Catalog=Ixrirel";
+            connection.Open();
+            Execute("CREATE TABLE [dbo].[LogsDesc1] ([HourCounter] [int] NULL, [panelId_FK] [int] NULL, [eventTime] [datetime] NULL, [CardCnt] [int] NULL, [eventId_FK] [int] NULL, [cardtype] [int] NULL, [cardNumber] [int] NULL)",
+                    "CREATE TABLE [dbo].[LogsDesc2] ([eventTime] [datetime] NULL, [panelId_FK] [int] NULL, [CardCnt] [int] NULL, [userId] [int] NULL)");
+            AddEvent(10, 1, new DateTime(2026, 1, 5, 8, 0, 0), 1234);
+            AddEvent(11, 1, new DateTime(2026, 1, 6, 8, 0, 0), 99);
+            AddEvent(12, 1, new DateTime(2026, 1, 7, 8, 0, 0), 1234);
+            AddEvent(13, 1, new DateTime(2026, 2, 1, 8, 0, 0), 1234);
+            AddEvent(14, 2, new DateTime(2026, 1, 6, 8, 0, 0), 1234);
+        }
+
+        public void Dispose()
+        {
+            connection.Dispose();
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void FindsThePanelsEventsInTheDateRangeNewestFirst()
+        {
+            var filter = new FilterEventParams(null);
+            filter.SetDate1(new DateTime(2026, 1, 1));
+            filter.SetDate2(new DateTime(2026, 1, 31, 23, 59, 59));
+
+            Assert.Equal(new[] { 12, 11, 10 }, filter.Build(connection, 1).ToArray());
+        }
+
+        [Fact]
+        public void CardNumberNarrowsTheRange()
+        {
+            var filter = new FilterEventParams(null);
+            filter.SetDate1(new DateTime(2026, 1, 1));
+            filter.SetDate2(new DateTime(2026, 12, 31));
+            filter.SetCardNumber(1234);
+
+            Assert.Equal(new[] { 13, 12, 10 }, filter.Build(connection, 1).ToArray());
+        }
+
+        private void AddEvent(int hourCounter, int panel, DateTime time, int card)
+        {
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO [LogsDesc1] VALUES (@h, @p, @t, 1, 5, 1, @c)";
+                Add(command, "h", hourCounter);
+                Add(command, "p", panel);
+                Add(command, "t", time);
+                Add(command, "c", card);
+                command.ExecuteNonQuery();
+                command.CommandText = "INSERT INTO [LogsDesc2] VALUES (@t, @p, 1, 7)";
+                command.ExecuteNonQuery();
+            }
+        }
+
+        private static void Add(IDbCommand command, string name, object value)
+        {
+            var parameter = command.CreateParameter();
+            parameter.ParameterName = name;
+            parameter.Value = value;
+            command.Parameters.Add(parameter);
+        }
+
+        private void Execute(params string[] statements)
+        {
+            foreach (var sql in statements)
+                using (IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = sql;
+                    command.ExecuteNonQuery();
+                }
+        }
+    }
+
+    /// <summary>
+    /// Values shown in IXRIREL reports and log views (IXRIREL.Utilities): card numbers and the
+    /// value translator's formats.
+    /// </summary>
+    public class ValueFormatTests
+    {
+        [Fact]
+        public void BasicCardNumberRoundTripsAndBadTextIsRefused()
+        {
+            Assert.Equal(0, CardDataConverter.DetectFormat("1.2.34.6"));
+            // One byte per field, 15 bytes in all: the text comes back with the zero fields.
+            byte[] data = CardDataConverter.ParseExact(CardDataConverter.DefaultFormat, "1.2.34.6");
+            Assert.Equal("1.2.34.6.0.0.0.0.0.0.0.0.0.0.0", CardDataConverter.ToString(0, data));
+            Assert.Throws<ArgumentException>(() => CardDataConverter.DetectFormat("2.2.34.6"));
+        }
+
+        [Fact]
+        public void TranslatorFormatsCodesAndKeepsUnreadableValues()
+        {
+            IValueTranslator translator = new ValueTranslator(null);
+
+            Assert.Equal("00156342", translator.FormatValue("Digits", (0x00123456).ToString()));
+            Assert.Equal("0000001E", translator.FormatValue("Duration", "30"));
+            Assert.Equal("04-03-02-01", translator.FormatValue("Bitmask", (0x01020304).ToString()));
+            Assert.Equal("abc", translator.FormatValue("Duration", "abc"));
+        }
+    }
+}
