@@ -78,7 +78,7 @@ sealed class TableSchemaInfo : ITableSchemaInfo
 
         switch (schemaType)
         {
-            case @"time":
+            case @"bit":
                 return DbType.Boolean;
 
             case @"tinyint":
@@ -103,9 +103,11 @@ sealed class TableSchemaInfo : ITableSchemaInfo
                 return DbType.String;
 
             case @"char":
+            case @"text":
                 return DbType.AnsiString;
 
             case @"image":
+            case @"varbinary":
                 return DbType.Binary;
 
             case @"real":
@@ -126,7 +128,7 @@ sealed class TableSchemaInfo : ITableSchemaInfo
 
         switch (schemaType)
         {
-            case @"time":
+            case @"bit":
             case @"tinyint":
             case @"int":
             case @"bigint":
@@ -138,7 +140,9 @@ sealed class TableSchemaInfo : ITableSchemaInfo
 
             case @"nvarchar":
             case @"char":
+            case @"text":
             case @"image":
+            case @"varbinary":
                 return Convert.ToInt32(schemaRow[m_columnDataTypeSize]);
 
             default:

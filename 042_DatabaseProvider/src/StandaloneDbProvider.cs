@@ -35,6 +35,8 @@ sealed class StandaloneDbProvider : MarshalByRefObject, IProviderBackend
     {
         yield return new KeyValuePair<string, string>(@"[]", m_parameterDBName);
         yield return new KeyValuePair<string, string>("utlAutoSrvRec", "dbo.utlAutoSrvRec");
+        yield return new KeyValuePair<string, string>("$DEVICES$", "[UD].[DEVICES]");
+        yield return new KeyValuePair<string, string>("$PLUGINS$", "[UD].[PLUGINS]");
     }
 
     DownloaderTypeDB IProviderBackend.GetDownloaderTypeDB() => DownloaderTypeDB.ATSStandalone;

@@ -279,12 +279,6 @@ CREATE TABLE [dbo].[tb_slot_panel_list] (
     [type] [int] NULL
 );
 
-CREATE TABLE [gk_evts] (
-    [evt_id] [int] NULL,
-    [evt_date] [datetime] NULL,
-    [evt_rid] [int] NULL
-);
-
 CREATE TABLE [Spare] (
     [aIsActive] [int] NULL,
     [aIsActiveOut] [nvarchar](255) NULL,
@@ -369,3 +363,43 @@ CREATE TABLE [dbo].[VersionInfo] (
     [ItemID] [int] NULL
 );
 
+
+-- Event log of the panels (013 LogControl, EventFilter, LogFinder, 010 HistoryPurger): events,
+-- their action names and the entities they name.
+CREATE TABLE [gk_evts] (
+    [evt_id]         [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [evt_rid]        [int]           NOT NULL,
+    [evt_no]         [int]           NOT NULL,
+    [evt_ptype]      [int]           NOT NULL,
+    [evt_date]       [datetime]      NOT NULL,
+    [evt_code]       [int]           NOT NULL,
+    [evt_d1]         [int]           NULL,
+    [evt_d2]         [int]           NULL,
+    [evt_d3]         [bigint]        NULL,
+    [evt_eid]        [int]           NULL,
+    [evt_card]       [nvarchar](50)  NULL,
+    [evt_push_descr] [nvarchar](255) NULL
+);
+
+CREATE TABLE [gk_acts] (
+    [act_ptype] [int]           NOT NULL,
+    [act_code]  [nvarchar](50)  NULL,
+    [act_name]  [nvarchar](255) NULL
+);
+
+CREATE TABLE [gk_ents] (
+    [ent_id]       [int]           NOT NULL,
+    [ent_def_type] [int]           NOT NULL,
+    [ent_name]     [nvarchar](255) NULL
+);
+
+-- Time zone settings of the panels, newest last (070 DBMgr.GET_LATEST_UTC_SETTING_QUERY_TEMPLATE).
+CREATE TABLE [UtcSettings] (
+    [Id]                 [int] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [DeviceId]           [int] NOT NULL,
+    [Utc]                [int] NOT NULL,
+    [StartDaylightMonth] [int] NOT NULL,
+    [StartDaylightWeek]  [int] NOT NULL,
+    [EndDaylightMonth]   [int] NOT NULL,
+    [EndDaylightWeek]    [int] NOT NULL
+);

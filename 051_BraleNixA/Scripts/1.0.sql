@@ -151,3 +151,20 @@ CREATE TABLE [SYSTEM_T] (
     [SITEFMW] [nvarchar](255) NULL
 );
 
+
+-- Event log of the panels and their time zone settings, newest last (005 LogControl through 070 DBMgr).
+CREATE TABLE [Events] (
+    [Id]        [bigint]   IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [DeviceId]  [int]      NOT NULL,
+    [EventTime] [datetime] NOT NULL
+);
+
+CREATE TABLE [UtcSettings] (
+    [Id]                 [int] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [DeviceId]           [int] NOT NULL,
+    [Utc]                [int] NOT NULL,
+    [StartDaylightMonth] [int] NOT NULL,
+    [StartDaylightWeek]  [int] NOT NULL,
+    [EndDaylightMonth]   [int] NOT NULL,
+    [EndDaylightWeek]    [int] NOT NULL
+);

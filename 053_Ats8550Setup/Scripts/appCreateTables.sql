@@ -36,6 +36,13 @@ CREATE TABLE [PluginVersions] (
 
 INSERT INTO [PluginVersions] ([CLASS], [VERSION], [CONTEXT]) VALUES ('afff4abe-bc41-43f8-bd27-60bbd039f467', '0.3', DB_NAME());
 
+-- The unique identifier the database is given when it is created (DBProvider.GetDatabaseUID).
+CREATE TABLE [DatabaseCatalog] (
+    [Uid] [uniqueidentifier] NOT NULL
+);
+
+INSERT INTO [DatabaseCatalog] ([Uid]) VALUES (NEWID());
+
 -- Sessions written and read by the database provider.
 CREATE TABLE [Sessions] (
     [session_id] [bigint]          IDENTITY(1,1) NOT NULL PRIMARY KEY,
@@ -255,6 +262,22 @@ CREATE TABLE [dbo].[UsersGroups] (
     [GroupId] [int] NOT NULL REFERENCES [dbo].[Groups] ([GroupId])
 );
 
+CREATE TABLE [GroupPermission] (
+    [Id]             [int] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [GroupId]        [int] NOT NULL,
+    [PermissionType] [int] NOT NULL,
+    [Value]          [int] NOT NULL
+);
+
+-- Operator groups backed up and restored with the database, row 1 is the group of the administrators.
+CREATE TABLE [SYS_GROUPS] (
+    [ID]    [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [NAME]  [nvarchar](30)  NOT NULL,
+    [NOTES] [nvarchar](max) NULL
+);
+
+INSERT INTO [SYS_GROUPS] ([NAME], [NOTES]) VALUES (N'Administrators', N'');
+
 CREATE TABLE [dbo].[UserSessions] (
     [UserId]     [int] NOT NULL,
     [Session]    [int] NOT NULL,
@@ -309,8 +332,35 @@ CREATE TABLE [actlog] (
 
 -- Customer sites with their panels, tags and contact persons (configuration customers view).
 CREATE TABLE [dbo].[Customers] (
-    [id]   [int]          IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [name] [nvarchar](50) NOT NULL
+    [id]      [int]            IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [name]    [nvarchar](50)   NOT NULL,
+    [number]  [nvarchar](50)   NULL,
+    [address] [nvarchar](50)   NULL,
+    [zipCode] [nvarchar](10)   NULL,
+    [city]    [nvarchar](50)   NULL,
+    [country] [nvarchar](50)   NULL,
+    [phone]   [nvarchar](50)   NULL,
+    [fax]     [nvarchar](50)   NULL,
+    [email]   [nvarchar](50)   NULL,
+    [notes]   [nvarchar](4000) NULL
+);
+
+CREATE TABLE [CustomerCommonUsers] (
+    [CustomerId]        [int] NOT NULL PRIMARY KEY,
+    [ExtraDuressCode]   [int] NOT NULL,
+    [PinLength]         [int] NOT NULL,
+    [MinimumUserNumber] [int] NOT NULL,
+    [MaximumUserNumber] [int] NULL
+);
+
+CREATE TABLE [dbo].[CrossTableCustomersTags] (
+    [customerId] [int] NOT NULL,
+    [tagId]      [int] NOT NULL
+);
+
+CREATE TABLE [dbo].[CrossTableCustomersContactPersons] (
+    [customerId]      [int] NOT NULL,
+    [contactPersonId] [int] NOT NULL
 );
 
 CREATE TABLE [dbo].[Sites] (
@@ -462,8 +512,64 @@ CREATE TABLE [SchedulerTask] (
 );
 
 CREATE TABLE [tasks] (
-    [tskNumber]  [bigint] NOT NULL PRIMARY KEY,
-    [autoDelete] [bit]    NOT NULL DEFAULT 0
+    [tskNumber]        [bigint]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [tskName]          [nvarchar](256)    NOT NULL,
+    [tskDescription]   [nvarchar](max)    NULL,
+    [dtterror]         [datetime]         NULL,
+    [tskEnabled]       [bit]              NOT NULL DEFAULT 1,
+    [tskSource]        [nvarchar](256)    NULL,
+    [tskAuthor]        [nvarchar](256)    NULL,
+    [tskVersion]       [nvarchar](50)     NULL,
+    [tskType]          [int]              NOT NULL,
+    [tskPluginType]    [uniqueidentifier] NOT NULL,
+    [tskDocumentation] [nvarchar](max)    NULL,
+    [autoDelete]       [bit]              NOT NULL DEFAULT 0
+);
+
+CREATE TABLE [taskTriggers] (
+    [trgNumber]         [bigint]   IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [tskNumber]         [bigint]   NOT NULL,
+    [trgStartDate]      [datetime] NOT NULL,
+    [trgEndDate]        [datetime] NOT NULL,
+    [trgEnabled]        [bit]      NOT NULL,
+    [trgType]           [int]      NOT NULL,
+    [trgEnabledEndDate] [bit]      NOT NULL
+);
+
+CREATE TABLE [taskTriggerMonths] (
+    [trgNumber] [bigint] NOT NULL,
+    [trgMonth]  [int]    NOT NULL
+);
+
+CREATE TABLE [taskTriggerWeekDays] (
+    [trgNumber]  [bigint] NOT NULL,
+    [trgWeekDay] [int]    NOT NULL
+);
+
+CREATE TABLE [taskTriggerMonthDays] (
+    [trgNumber] [bigint] NOT NULL,
+    [trgDay]    [int]    NOT NULL
+);
+
+CREATE TABLE [taskActions] (
+    [tskNumber]     [bigint]         NOT NULL,
+    [actNumber]     [int]            NOT NULL,
+    [actPosition]   [int]            NOT NULL,
+    [actParameters] [varbinary](max) NULL
+);
+
+CREATE TABLE [taskProcesses] (
+    [tskNumber]    [bigint]        NOT NULL,
+    [prcPanelId]   [nvarchar](16)  NULL,
+    [prcPanelType] [nvarchar](256) NULL,
+    [prcDbId]      [int]           NULL
+);
+
+CREATE TABLE [requiredActions] (
+    [ActionId]     [int]      NOT NULL,
+    [DeviceId]     [int]      NOT NULL,
+    [Status]       [int]      NOT NULL,
+    [LastExecTime] [datetime] NULL
 );
 
 CREATE TABLE [autoDelete] (

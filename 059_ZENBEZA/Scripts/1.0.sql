@@ -1,8 +1,6 @@
 -- ZENBEZA.Setup database, first version: the tables the ZENBEZA (035-041) plug-in SQL uses, with the columns it names.
 -- Every statement ends with a semicolon: the installer runs the script statement by statement.
 
-CREATE SCHEMA [Region];
-
 CREATE TABLE [DeviceFunction] (
     [IdFec] [nvarchar](255) NULL,
     [IdFefield] [nvarchar](255) NULL,
@@ -329,7 +327,7 @@ CREATE TABLE [Site] (
     [SiteId] [int] NULL
 );
 
-CREATE TABLE [Region].[Panel] (
+CREATE TABLE [Region.Panel] (
     [panelName] [nvarchar](255) NULL,
     [regionIndex] [int] NULL,
     [regionId] [int] NULL

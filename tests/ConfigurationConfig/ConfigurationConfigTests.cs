@@ -39,22 +39,6 @@ namespace Tests.ConfigurationConfig
             statements.AddRange(Regex.Split(script.Replace("{0}", "UD").Replace("DB_NAME()", "N'AlarmSuite'"), @";\s*\r?\n")
                 .Select(statement => string.Join("\n", statement.Split('\n').Where(line => !line.TrimStart().StartsWith("--"))).Trim())
                 .Where(statement => statement.Length > 0 && !statement.StartsWith("CREATE SCHEMA")));
-            statements.AddRange(new[]
-            {
-                "ALTER TABLE [dbo].[Customers] ADD [number] [nvarchar](50) NULL",
-                "ALTER TABLE [dbo].[Customers] ADD [address] [nvarchar](50) NULL",
-                "ALTER TABLE [dbo].[Customers] ADD [zipCode] [nvarchar](10) NULL",
-                "ALTER TABLE [dbo].[Customers] ADD [city] [nvarchar](50) NULL",
-                "ALTER TABLE [dbo].[Customers] ADD [country] [nvarchar](50) NULL",
-                "ALTER TABLE [dbo].[Customers] ADD [phone] [nvarchar](50) NULL",
-                "ALTER TABLE [dbo].[Customers] ADD [fax] [nvarchar](50) NULL",
-                "ALTER TABLE [dbo].[Customers] ADD [email] [nvarchar](50) NULL",
-                "ALTER TABLE [dbo].[Customers] ADD [notes] [nvarchar](4000) NULL",
-                "CREATE TABLE [CustomerCommonUsers] ([CustomerId] [int] NOT NULL PRIMARY KEY, [ExtraDuressCode] [int] NOT NULL, [PinLength] [int] NOT NULL, [MinimumUserNumber] [int] NOT NULL, [MaximumUserNumber] [int] NULL)",
-                "CREATE TABLE [dbo].[CrossTableCustomersTags] ([customerId] [int] NOT NULL, [tagId] [int] NOT NULL)",
-                "CREATE TABLE [dbo].[CrossTableCustomersContactPersons] ([customerId] [int] NOT NULL, [contactPersonId] [int] NOT NULL)",
-                "CREATE TABLE [GroupPermission] ([Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY, [GroupId] [int] NOT NULL, [PermissionType] [int] NOT NULL, [Value] [int] NOT NULL)",
-            });
             using (IDbConnection connection = CreateConnection())
             {
                 foreach (string statement in statements)
@@ -156,7 +140,7 @@ namespace Tests.ConfigurationConfig
         /// An operator logs in with the right password only, and after a password change only with
         /// the new one.
         /// </summary>
-        [Fact(Skip = "Needs SqlServerStub to read [int] IDENTITY columns as Int32 like SqlClient (034 casts them with (int)); see /tmp/coord/sqlstub-requests.md")]
+        [Fact]
         public void LoginAndPasswordChange()
         {
             IAuthorizationManager manager = services.Resolve<IAuthorizationManager>();
@@ -178,7 +162,7 @@ namespace Tests.ConfigurationConfig
         /// <summary>
         /// After twenty failed logins the account is locked, even for the right password.
         /// </summary>
-        [Fact(Skip = "Needs SqlServerStub to read [int] IDENTITY columns as Int32 like SqlClient (034 casts them with (int)); see /tmp/coord/sqlstub-requests.md")]
+        [Fact]
         public void RepeatedFailuresLockTheAccount()
         {
             IAuthorizationManager manager = services.Resolve<IAuthorizationManager>();

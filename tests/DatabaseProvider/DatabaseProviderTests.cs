@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.Data;
 using System.Data.Common;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -11,13 +12,14 @@ using Xunit;
 namespace DatabaseProviderTests
 {
     /// <summary>
-    /// 042's DBProvider on a database file made from its own T-SQL script, opened through the SQL
-    /// Server stand-in (provider "SqlServerStub", registered in the tests' App.config as in the
-    /// programs' App.configs).
+    /// 042's DBProvider on a database file made by the README's create command (the stand-in's
+    /// script runner with the installer's UD tables and the application setup's scripts), opened
+    /// through the SQL Server stand-in (provider "SqlServerStub", registered in the tests' App.config
+    /// as in the programs' App.configs).
     /// </summary>
     public sealed class DatabaseProviderTests : IDisposable
     {
-        private static readonly Guid ApplicationClass = new Guid("0f4c3a52-6c43-4d8a-9a51-2a0c4b7b9d11");
+        private static readonly Guid ApplicationClass = new Guid("afff4abe-bc41-43f8-bd27-60bbd039f467");
 
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "dbprovider-" + Guid.NewGuid().ToString("N"));
         private readonly ConnectionStringSettings _settings;
@@ -27,16 +29,20 @@ namespace DatabaseProviderTests
         public DatabaseProviderTests()
         {
             Directory.CreateDirectory(_folder);
-            _settings = new ConnectionStringSettings("Downloader",
-                "Data Source=" + Path.Combine(_folder, "AlarmSuite.db") + ";Initial Catalog=AlarmSuite;Integrated Security=True", "SqlServerStub");
+            string database = Path.Combine(_folder, "AlarmSuite.db");
+            _settings = new ConnectionStringSettings("Downloader", "Data Source=" + database + ";Initial Catalog=AlarmSuite;Integrated Security=True", "SqlServerStub");
 
-            // The script runs batch by batch (GO) through the stand-in, as the README's command does.
-            using (DbConnection connection = DbProviderFactories.GetFactory(_settings.ProviderName).CreateConnection())
+            // mono bin/SqlServerStub.exe bin/AlarmSuite.db --schema=UD stubs/SqlServerStub/sql/UdTables.sql 053_Ats8550Setup/Scripts/app*.sql
+            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..");
+            var scripts = new[] { Path.Combine(root, "stubs", "SqlServerStub", "sql", "UdTables.sql") }
+                .Concat(Directory.GetFiles(Path.Combine(root, "053_Ats8550Setup", "Scripts"), "app*.sql").OrderBy(x => x, StringComparer.Ordinal));
+            var start = new ProcessStartInfo("mono", string.Join(" ", new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe"), database, "--schema=UD" }
+                .Concat(scripts).Select(x => "\"" + x + "\""))) { UseShellExecute = false, RedirectStandardError = true };
+            using (Process process = Process.Start(start))
             {
-                connection.ConnectionString = _settings.ConnectionString;
-                connection.Open();
-                Execute(connection, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DatabaseProvider.sql")));
-                Execute(connection, "INSERT INTO [dbo].[PluginVersions] ([CLASS], [VERSION], [CONTEXT]) VALUES ('" + ApplicationClass + "', N'2.5.1.0', N'AlarmSuite')");
+                string errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, errors);
             }
 
             _provider = new DBProvider(_settings, DownloaderTypeDB.Standard, ApplicationClass, out _context);
@@ -52,7 +58,7 @@ namespace DatabaseProviderTests
         {
             Assert.Equal("AlarmSuite", _context);
             Assert.Equal(DownloaderTypeDB.Standalone, _provider.DownloaderTypeDB);
-            Assert.Equal(new Version(2, 5, 1, 0), _provider.GetPluginVersion(ApplicationClass));
+            Assert.Equal(new Version(0, 16), _provider.GetPluginVersion(ApplicationClass));
             Assert.Null(_provider.GetPluginVersion(Guid.NewGuid()));
             Assert.InRange(_provider.GetDBCurrentDateTime(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
             Assert.True(Guid.TryParse(_provider.GetDatabaseUID(_context), out _));
@@ -87,6 +93,14 @@ namespace DatabaseProviderTests
                 Assert.Equal(DbType.String, schema.GetDbType("work"));
                 Assert.Equal(4000, schema.GetDbTypeSize("work"));
 
+                // 043 DatabaseDevices backs up $DEVICES$ by its schema: text, varbinary and bit columns.
+                ITableSchemaInfo devices = _provider.GetSchemaForTable(connection, "$DEVICES$");
+                Assert.Equal("$DEVICES$", devices.GetTableName(true));
+                Assert.Equal(DbType.AnsiString, devices.GetDbType("NOTES"));
+                Assert.Equal(DbType.Binary, devices.GetDbType("CONNECT_PARAMETERS"));
+                Assert.Equal(256, devices.GetDbTypeSize("CONNECT_PARAMETERS"));
+                Assert.Equal(DbType.Boolean, _provider.GetSchemaForTable(connection, "CONNECTIONS").GetDbType("DEF"));
+
                 IDbTransaction transaction = connection.BeginTransaction();
                 Execute(connection, "INSERT Sessions (type, work) VALUES (1, 'pending')", transaction);
             }
@@ -103,21 +117,22 @@ namespace DatabaseProviderTests
         {
             using (IDbConnection connection = _provider.GetDbConnection(_context))
             {
-                Execute(connection, "CREATE TABLE [dbo].[SYS_CONFIG] ([ID] [nvarchar](50) NOT NULL PRIMARY KEY, [VALUE] [nvarchar](max) NULL)\r\nGO\r\n" +
-                                    "CREATE TABLE Core.UDManagedConfigurations ([BackupId] [int] IDENTITY(1,1) NOT NULL, [Identifier] nvarchar(50), CONSTRAINT [PK_X] PRIMARY KEY CLUSTERED ([BackupId]))\r\nGO\r\n" +
-                                    "CREATE TABLE [SYS_PANEL_TAGS] ([PANEL_ID] int NOT NULL, [TAGS_ID] int NOT NULL)");
+                // 061 device list ($DEVICES$, $PLUGINS$); an [int] IDENTITY reads back as int, as 034 casts it.
+                Execute(connection, "INSERT INTO $DEVICES$ (TYPE, DISPLAYED_NAME) VALUES (0, N'A'); INSERT INTO $PLUGINS$ VALUES (0, '" + ApplicationClass + "', N'0.16', N'AlarmSuite', DB_NAME())");
+                Assert.Equal(1, (int) Scalar(connection, "SELECT D.ID FROM $DEVICES$ D INNER JOIN $PLUGINS$ P ON D.TYPE=P.ID WHERE P.DBNAME = @name", "@name", "AlarmSuite"));
 
-                // 069 DeviceBackupTransaction, 034 SiteData, 061 SysPanelData
-                Assert.Equal(1, Convert.ToInt32(Scalar(connection, "INSERT INTO Core.UDManagedConfigurations(Identifier) OUTPUT INSERTED.BackupId VALUES(@Identifier)", "@Identifier", "a")));
-                Execute(connection, "INSERT INTO Core.UDManagedConfigurations(Identifier) VALUES(@Identifier)", "@Identifier", "b");
+                // 069 DeviceBackupTransaction
+                for (int i = 1; i <= 2; i++)
+                    Assert.Equal(i, Convert.ToInt32(Scalar(connection, "INSERT INTO Core.UDManagedConfigurations(LogicalDeviceId, TransactionDateTime, RestoreType) OUTPUT INSERTED.BackupId VALUES(@LogicalDeviceId, GETDATE(), 0)", "@LogicalDeviceId", 1)));
                 Assert.Equal(2, Convert.ToInt32(Scalar(connection, "SELECT SCOPE_IDENTITY()")));
                 Assert.Equal(2, Convert.ToInt32(Scalar(connection, "SELECT @@IDENTITY")));
 
                 // 061 SysPanelData (IF NOT EXISTS ... INSERT) and 018 PropertyPanelForm (... BEGIN INSERT ... END)
+                Execute(connection, "INSERT INTO SYS_TAGS (TAG) VALUES (N'a'); INSERT INTO SYS_TAGS (TAG) VALUES (N'b')");
                 for (int i = 0; i < 2; i++)
                 {
-                    Execute(connection, "IF NOT EXISTS (SELECT PANEL_ID FROM SYS_PANEL_TAGS WHERE PANEL_ID = @PANEL_ID AND TAGS_ID = 7)     INSERT INTO [SYS_PANEL_TAGS] ([PANEL_ID], [TAGS_ID]) VALUES (@PANEL_ID, 7); ", "@PANEL_ID", 5);
-                    Execute(connection, "IF NOT EXISTS(SELECT * FROM [SYS_PANEL_TAGS] WHERE [PANEL_ID]=@PANEL_ID AND [TAGS_ID]=8) BEGIN INSERT INTO [SYS_PANEL_TAGS] ([PANEL_ID], [TAGS_ID]) VALUES (@PANEL_ID, 8) END", "@PANEL_ID", 5);
+                    Execute(connection, "IF NOT EXISTS (SELECT PANEL_ID FROM SYS_PANEL_TAGS WHERE PANEL_ID = @PANEL_ID AND TAGS_ID = 1)     INSERT INTO [SYS_PANEL_TAGS] ([PANEL_ID], [TAGS_ID]) VALUES (@PANEL_ID, 1); ", "@PANEL_ID", 1);
+                    Execute(connection, "IF NOT EXISTS(SELECT * FROM [SYS_PANEL_TAGS] WHERE [PANEL_ID]=@PANEL_ID AND [TAGS_ID]=2) BEGIN INSERT INTO [SYS_PANEL_TAGS] ([PANEL_ID], [TAGS_ID]) VALUES (@PANEL_ID, 2) END", "@PANEL_ID", 1);
                 }
                 // COUNT is an int, as 069 and others cast it.
                 Assert.Equal(2, (int) Scalar(connection, "select count(*) from SYS_PANEL_TAGS"));
@@ -133,14 +148,14 @@ namespace DatabaseProviderTests
         {
             using (IDbConnection connection = _provider.GetDbConnection(_context))
             {
-                Execute(connection, "CREATE TABLE AlarmPanel (Id int NOT NULL, PanelCode nvarchar(20) NULL, Stamp datetime NULL)");
-                Execute(connection, "INSERT INTO AlarmPanel VALUES (1, NULL, GETDATE()); INSERT INTO AlarmPanel VALUES (2, N'B''2', GETDATE()); INSERT INTO AlarmPanel VALUES (3, 'C', GETDATE())");
+                Execute(connection, "INSERT INTO AlarmPanel (Id, PanelCode) VALUES (1, NULL); INSERT INTO AlarmPanel (Id, PanelCode) VALUES (2, N'B''2'); INSERT INTO AlarmPanel (Id, PanelCode) VALUES (3, 'C')");
+                Execute(connection, "INSERT INTO SYS_LOG ([Date], AppType, Text) VALUES (GETDATE(), 1, N'x')");
 
                 // 066 PanelReader (TOP 1, ISNULL), 066 TaskLog (TOP 1 in a subquery), 009 PanelFilesTask (three-part names)
                 Assert.Equal(2, Convert.ToInt32(Scalar(connection, "SELECT TOP 1 Id from AlarmPanel WHERE PanelCode = @PANELCODE", "@PANELCODE", "B'2")));
                 Assert.Equal(2, (int) Scalar(connection, "SELECT count(*) from AlarmPanel where upper(isnull(PanelCode,'')) <> ''"));
                 Assert.Equal(1, Convert.ToInt32(Scalar(connection, "SELECT Id FROM [AlarmSuite].[dbo].[AlarmPanel] WHERE Id = (SELECT TOP 1 S.Id FROM dbo.AlarmPanel S WHERE S.Id < 3 ORDER BY S.Id) ORDER BY Id DESC")));
-                Assert.IsType<DateTime>(Scalar(connection, "SELECT TOP (1) Stamp FROM AlarmPanel"));
+                Assert.IsType<DateTime>(Scalar(connection, "SELECT TOP (1) [Date] FROM SYS_LOG"));
             }
         }
 

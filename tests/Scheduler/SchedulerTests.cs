@@ -26,8 +26,8 @@ using Xunit;
 namespace Tests.TaskScheduler
 {
     /// <summary>
-    /// An application database on the SQL Server stand-in: the application install script plus
-    /// the scheduler's task tables (SchedulerTables.sql), one AlarmPanel row of the test plugin,
+    /// An application database on the SQL Server stand-in: the application install script (with
+    /// the scheduler's task tables), one AlarmPanel row of the test plugin,
     /// and the services the scheduler code takes.
     /// </summary>
     public sealed class SchedulerDatabase : IDisposable, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdFailureLog, ILog
@@ -38,8 +38,7 @@ namespace Tests.TaskScheduler
         {
             Directory.CreateDirectory(folder);
             string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..");
-            string script = System.IO.File.ReadAllText(Path.Combine(root, "053_Ats8550Setup", "Scripts", "appCreateTables.sql")).Replace("{0}", "UD").Replace("DB_NAME()", "N'AlarmSuite'")
-                + "\n" + System.IO.File.ReadAllText(Path.Combine(root, "tests", "Scheduler", "SchedulerTables.sql"));
+            string script = System.IO.File.ReadAllText(Path.Combine(root, "053_Ats8550Setup", "Scripts", "appCreateTables.sql")).Replace("{0}", "UD").Replace("DB_NAME()", "N'AlarmSuite'");
             var statements = new List<string> { "CREATE TABLE [UD].[DEVICES] ([ID] [int] NOT NULL PRIMARY KEY)" };
             statements.AddRange(Regex.Split(script, @";\s*\r?\n")
                 .Select(statement => string.Join("\n", statement.Split('\n').Where(line => !line.TrimStart().StartsWith("--"))).Trim())

@@ -102,6 +102,8 @@ namespace Tests.Setup
 
         public static IEnumerable<object[]> SetupNames => Setups.Keys.Select(name => new object[] { name });
 
+        internal static IUdDatabaseSetup Create(string setupName) => Setups[setupName]();
+
         private static string ReadScript(Assembly assembly, string resourceName)
         {
             using (Stream stream = assembly.GetManifestResourceStream(resourceName))
@@ -170,6 +172,67 @@ namespace Tests.Setup
 
             Assert.Equal(255, result.Item1);
             Assert.Null(result.Item2);
+        }
+    }
+}
+
+namespace Tests.Setup
+{
+    /// <summary>
+    /// The installer's own script runner (056 MsSqlUtilities: the UD tables, then each setup's chain split
+    /// on ';') on the SQL Server stand-in: every setup's scripts run through it, each into a database file
+    /// of its own (on SQL Server each plug-in has a schema of its own).
+    /// </summary>
+    public class StandInInstallTests
+    {
+        public static IEnumerable<object[]> FreshInstalls => new[]
+        {
+            new object[] { "Ats8550Setup", "" }, new object[] { "BraleNixAVDSSetup", "" }, new object[] { "BraleNixASetup", null },
+            new object[] { "CDC4Setup", "" }, new object[] { "AtsAdvancedSetup", "" }, new object[] { "AtsClassicSetup", "" },
+            new object[] { "ZENBEZA.Setup", "" },
+        };
+
+        [Theory]
+        [MemberData(nameof(FreshInstalls))]
+        public void InstallRunsOnTheStandIn(string setupName, string installed)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "standin-install-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                System.Data.Common.DbConnection connection = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+                connection.ConnectionString = "Data Source=" + Path.Combine(folder, "AlarmSuite.db") + ";Initial Catalog=AlarmSuite";
+                connection.Open();
+                Type utilitiesType = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InstallStandalone.exe")).GetType("InstallApi.MsSqlUtilities", true);
+                object utilities = Activator.CreateInstance(utilitiesType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { connection }, null);
+                using ((IDisposable)utilities)
+                {
+                    if (setupName == "Ats8550Setup")
+                    {
+                        utilitiesType.GetInterface("InstallApi.ISqlUtilities3").GetMethod("InstallUdPluginsTable").Invoke(utilities, new object[] { "UD" });
+                        utilitiesType.GetInterface("InstallApi.ISqlUtilities2").GetMethod("InstallUdDevicesTable").Invoke(utilities, new object[] { "UD" });
+                    }
+
+                    DatabaseSetupTests.Create(setupName).Install((ISqlUtilities)utilities, installed);
+
+                    if (setupName == "Ats8550Setup")
+                    {
+                        using (var command = connection.CreateCommand())
+                        {
+                            command.CommandText = "SELECT [VERSION], [CONTEXT] FROM [PluginVersions] WHERE [CLASS] = 'afff4abe-bc41-43f8-bd27-60bbd039f467'";
+                            using (var reader = command.ExecuteReader())
+                            {
+                                Assert.True(reader.Read());
+                                Assert.Equal(new object[] { "0.16", "AlarmSuite" }, new[] { reader[0], reader[1] });
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
     }
 }

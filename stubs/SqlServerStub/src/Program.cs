@@ -5,8 +5,10 @@ using System.IO;
 namespace SqlServerStub
 {
 	/// <summary>
-	/// mono SqlServerStub.exe &lt;database file&gt; [script.sql ...]: creates the database file if
-	/// missing and runs each T-SQL script on it, batch by batch.
+	/// mono SqlServerStub.exe &lt;database file&gt; [--schema=NAME] [script.sql ...]: creates the database
+	/// file if missing and runs each T-SQL script on it, batch by batch. The database's name
+	/// (DB_NAME()) is the file's name without extension; {0} in a script stands for the schema name,
+	/// as the setups fill it in (the application setup is given "UD").
 	/// </summary>
 	internal static class Program
 	{
@@ -14,23 +16,31 @@ namespace SqlServerStub
 		{
 			if (args.Length < 1)
 			{
-				Console.Error.WriteLine("usage: mono SqlServerStub.exe <database file> [script.sql ...]");
+				Console.Error.WriteLine("usage: mono SqlServerStub.exe <database file> [--schema=NAME] [script.sql ...]");
 				return 2;
 			}
 
 			var builder = new DbConnectionStringBuilder();
 			builder["Data Source"] = Path.GetFullPath(args[0]);
+			builder["Initial Catalog"] = Path.GetFileNameWithoutExtension(args[0]);
+			string schema = null;
 
 			using (var connection = new StubConnection { ConnectionString = builder.ConnectionString })
 			{
 				connection.Open();
 				for (int i = 1; i < args.Length; i++)
 				{
+					if (args[i].StartsWith("--schema=", StringComparison.Ordinal))
+					{
+						schema = args[i].Substring("--schema=".Length);
+						continue;
+					}
 					try
 					{
 						using (DbCommand command = connection.CreateCommand())
 						{
-							command.CommandText = File.ReadAllText(args[i]);
+							string script = File.ReadAllText(args[i]);
+							command.CommandText = schema == null ? script : script.Replace("{0}", schema);
 							command.ExecuteNonQuery();
 						}
 					}

@@ -71,7 +71,7 @@ namespace SqlServerStub
 			int result = -1;
 			foreach (string batch in TSqlRewriter.SplitBatches(CommandText))
 			{
-				string sql = TSqlRewriter.Rewrite(batch);
+				string sql = TSqlRewriter.Rewrite(batch, m_Connection.Database);
 				if (string.IsNullOrWhiteSpace(sql))
 					continue;
 
@@ -84,7 +84,7 @@ namespace SqlServerStub
 
 		public override object ExecuteScalar()
 		{
-			string sql = TSqlRewriter.Rewrite(CommandText);
+			string sql = TSqlRewriter.Rewrite(CommandText, m_Connection.Database);
 			if (string.IsNullOrWhiteSpace(sql))
 				return null;
 
@@ -94,7 +94,7 @@ namespace SqlServerStub
 
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
-			return new StubDataReader(Bind(TSqlRewriter.Rewrite(CommandText)).ExecuteReader(behavior));
+			return new StubDataReader(Bind(TSqlRewriter.Rewrite(CommandText, m_Connection.Database)).ExecuteReader(behavior));
 		}
 
 		private SqliteCommand Bind(string sql)

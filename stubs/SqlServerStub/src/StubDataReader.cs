@@ -7,8 +7,9 @@ using Mono.Data.Sqlite;
 namespace SqlServerStub
 {
 	/// <summary>
-	/// SQLite's reader with the two answers SQL Server gives differently: type names are SQL
-	/// Server's (lower case; SQLite's INTEGER key is bigint), and COUNT(...) is an int.
+	/// SQLite's reader with the answers SQL Server gives differently: type names are SQL Server's
+	/// (lower case; SQLite's INTEGER key is bigint), COUNT(...) is an int, and so is an identity
+	/// value within int's range (an [int] IDENTITY column is SQLite's INTEGER key).
 	/// </summary>
 	internal sealed class StubDataReader : DbDataReader
 	{
@@ -41,6 +42,8 @@ namespace SqlServerStub
 		public override object GetValue(int ordinal)
 		{
 			object value = m_Reader.GetValue(ordinal);
+			if (value is long l && l >= int.MinValue && l <= int.MaxValue && string.Equals(m_Reader.GetDataTypeName(ordinal), "INTEGER", StringComparison.OrdinalIgnoreCase))
+				return (int) l;
 			return value is long && IsCount(ordinal) ? (object) checked((int) (long) value) : value;
 		}
 

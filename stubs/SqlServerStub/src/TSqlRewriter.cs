@@ -23,7 +23,7 @@ namespace SqlServerStub
 		private static readonly Regex Use = new Regex(@"(^|;)\s*USE\s+(\[[^\]]*\]|\w+)\s*;?", Options | RegexOptions.Multiline);
 
 		// Schema prefixes, with an optional database before them: [db].[dbo].t, dbo.t, Core.t, Tasks.t...
-		private static readonly Regex Schema = new Regex(@"(?<![\w\].])(?:(?:\[[^\[\]]+\]|\w+)\.)?(?:\[(?:dbo|(?-i:Core|Tasks|Log|Panels|UD))\]|\b(?:dbo|(?-i:Core|Tasks|Log|Panels|UD)))\.(?=[\[\w])", Options);
+		private static readonly Regex Schema = new Regex(@"(?<![\w\].])(?:(?:\[[^\[\]]+\]|\w+)\.)?(?:\[(?:dbo|(?-i:Core|Tasks|Log|Panels|UD|pessoa))\]|\b(?:dbo|(?-i:Core|Tasks|Log|Panels|UD|pessoa)))\.(?=[\[\w])", Options);
 
 		// Script DDL: an identity column is declared INTEGER, which SQLite numbers by itself when the
 		// column is the primary key (inline or as the table's PRIMARY KEY constraint).
@@ -38,6 +38,10 @@ namespace SqlServerStub
 		private static readonly Regex LastIdentity = new Regex(@"\bSCOPE_IDENTITY\s*\(\s*\)|@@IDENTITY\b", Options);
 		// SQLite has no database-wide row version; the connection's change counter stands for it.
 		private static readonly Regex DatabaseTimestamp = new Regex(@"@@DBTS\b", Options);
+		// The database's name is the connection's Initial Catalog.
+		private static readonly Regex DatabaseName = new Regex(@"\bDB_NAME\s*\(\s*\)", Options);
+		// Schemas are dropped from names, so CREATE SCHEMA has nothing to do.
+		private static readonly Regex CreateSchema = new Regex(@"\bCREATE\s+SCHEMA\s+(?:\[[^\]]*\]|\w+)", Options);
 		private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", Options);
 		private static readonly Regex NewId = new Regex(@"\bNEWID\s*\(\s*\)", Options);
 		private static readonly Regex InsertWithoutInto = new Regex(@"\bINSERT\s+(?!INTO\b|ON\b|OR\b)(?=[\[\w])", Options);
@@ -57,7 +61,7 @@ namespace SqlServerStub
 			return BatchSeparator.Split(script ?? string.Empty).Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
 		}
 
-		public static string Rewrite(string sql)
+		public static string Rewrite(string sql, string database = "")
 		{
 			if (string.IsNullOrWhiteSpace(sql))
 				return sql;
@@ -67,6 +71,7 @@ namespace SqlServerStub
 
 			s = UnicodePrefix.Replace(s, string.Empty);
 			s = Use.Replace(s, "$1");
+			s = CreateSchema.Replace(s, string.Empty);
 			s = Schema.Replace(s, string.Empty);
 			s = Identity.Replace(s, "INTEGER");
 			s = BracketedSizedType.Replace(s, "$1");
@@ -76,6 +81,7 @@ namespace SqlServerStub
 			s = Now.Replace(s, "(strftime('%Y-%m-%d %H:%M:%f','now','localtime'))");
 			s = LastIdentity.Replace(s, "last_insert_rowid()");
 			s = DatabaseTimestamp.Replace(s, "total_changes()");
+			s = DatabaseName.Replace(s, "'" + (database ?? string.Empty).Replace("'", "''") + "'");
 			s = IsNull.Replace(s, "IFNULL(");
 			s = NewId.Replace(s, "lower(hex(randomblob(4))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(6)))");
 			s = InsertWithoutInto.Replace(s, "INSERT INTO ");
