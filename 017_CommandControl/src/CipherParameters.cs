@@ -39,6 +39,21 @@ sealed class CipherParameters : IExtendedPanelData, IPanelData
 		return true;
 	}
 
+	int IPanelData.GetKeyIndex()
+	{
+		return 0;
+	}
+
+	int IPanelData.GetChecksum()
+	{
+		return 0;
+	}
+
+	byte IExtendedPanelData.GetOptionByte()
+	{
+		return 0;
+	}
+
 	byte IExtendedPanelData.GetStatusByte()
 	{
 		return 0;

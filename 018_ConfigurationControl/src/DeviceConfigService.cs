@@ -332,7 +332,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 				return;
 			addRecordData = addNewRecord.GetAddRecData();
 		}
-		if (addRecordData.addType == ENewRec.Range)
+		if (addRecordData.addType == ENewRec.nrRange)
 		{
 			// For a range, only the two ends are checked against the window; how the count of
 			// records a range adds relates to the limit is left to AddNewRec.
@@ -345,7 +345,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 				return;
 			}
 		}
-		else if (addRecordData.addType == ENewRec.Single)
+		else if (addRecordData.addType == ENewRec.nrAtPos)
 		{
 			if ((addRecordData.fromRange < minMaxValue.first) || (addRecordData.fromRange > minMaxValue.second))
 			{
@@ -383,7 +383,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 			Cursor.Current = Cursors.Default;
 		}
 
-		if (errorCode != ERangeChecking.None)
+		if (errorCode != ERangeChecking.rcOK)
 		{
 			MessageBox.Show(CultureResources.GetString("ConfigService/Message/UnableToAddRecord"),
 				CultureResources.GetString("ConfigService/Message/Information"), MessageBoxButtons.OK,
@@ -538,7 +538,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 			return false;
 		return MessageBox.Show((IWin32Window)null, CultureResources.GetString("ConfigService/Message/RefreshTree"),
 			CultureResources.GetString("ConfigService/Message/Caption"),
-			MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, MessageBoxOptions.None) ==
+			MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0) ==
 			DialogResult.Cancel;
 	}
 
@@ -691,7 +691,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 		foreach (var nameType in enumerable)
 		{
 			if (nameType.TypeName.Length > 0)
-				mPropertyBuilder.SetProperty(PropertyType.Type, nameType.Name, nameType.TypeName);
+				mPropertyBuilder.SetProperty(PropertyType.propType, nameType.Name, nameType.TypeName);
 			if (!string.IsNullOrEmpty(nameType.Mask))
 				mPropertyBuilder.SetProperty(PropertyType.Mask, nameType.Name, nameType.Mask);
 			// A null default is written as DBNull so the column is cleared rather than left
@@ -738,13 +738,13 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 		if (enumerable == null)
 			return;
 
-		foreach (var nameDefValue in enumerable.Where(x => x != null))
+		foreach (var nameDefValue in enumerable)
 		{
 			// Only non-empty defaults are written; the read into isValue just overwrites a local
 			// and is not used afterwards.
 			if (nameDefValue.DefValue.ToString().Length > 0)
 				DbCommandExtensions.UpdateWithValue(mStempl4Connection.Value, mPropertyBuilder.GerPropertyMainTable(), mSelectedEntityData.KeyField, mSelectedDevices, nameDefValue.Name, nameDefValue.DefValue);
-			mPropertyBuilder.GetPropertyValue(nameDefValue.Name, SpecType.Value, out isValue);
+			mPropertyBuilder.GetPropertyValue(nameDefValue.Name, SpecType.value, out isValue);
 		}
 	}
 
@@ -755,7 +755,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 
 		// Finds the button by comparing image hash codes with those of the resource bitmap, so the
 		// match depends on both sides returning the same image instance or an equal hash.
-		return arrToolStripItems.FirstOrDefault(x => x.Image.GetHashCode() == ResourceStrings.GetCompilerDetailsButton().GetHashCode());
+		return arrToolStripItems.FirstOrDefault(x => x.Image.GetHashCode() == ResourceStrings.GetThirdBitmap().GetHashCode());
 	}
 
 	private string getConfigDevTypeInfo()
@@ -947,7 +947,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 			}
 		}
 
-		mPropertyBuilder.GetPropertyValue(queryExpr, SpecType.Value, out var v);
+		mPropertyBuilder.GetPropertyValue(queryExpr, SpecType.value, out var v);
 		return x => (int)v == Convert.ToInt32(x.IndexValue, CultureInfo.InvariantCulture);
 	}
 
@@ -998,7 +998,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 				if (readOnly)
 					makeReadOnly(propBuilder.GetPropertyBag());
 
-				((GUI.IConfigService)this).OnExtraGridEditorNeed((object)treeData.DeviceType, propBuilder, (object)newExtra.GetDisplayName());
+				((GUI.IConfigService)this).OnExtraGridEditorNeed(treeData.DeviceType, propBuilder, newExtra.GetDisplayName());
 
 				propBuilder.FillPropertiesWithData(newData.Key, newData.Value);
 				propBuilder.ApplyAccessLimits(newExtra.GetDeviceType(), mPanelId, false);
@@ -1203,14 +1203,14 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 				SqlCommandBuilder.SetParams(ref sql, valueStack);
 			}
 			var arrayList = execScalarQuery(sql);
-			if (validationRule.relation == CompSign.EQUAL && arrayList.Count == validationRule.result)
+			if (validationRule.relation == CompSign.equal && arrayList.Count == validationRule.result)
 				return CultureResources.GetString(validationRule.text);
-			if (validationRule.relation == CompSign.MORE && arrayList.Count > validationRule.result)
+			if (validationRule.relation == CompSign.grater && arrayList.Count > validationRule.result)
 				return CultureResources.GetString(validationRule.text);
-			if (validationRule.relation == CompSign.LESS && arrayList.Count < validationRule.result)
+			if (validationRule.relation == CompSign.smaller && arrayList.Count < validationRule.result)
 				return CultureResources.GetString(validationRule.text);
 			// arrayList[0] throws when the query returns no rows.
-			if (validationRule.relation == CompSign.UNEQUAL && arrayList[0].ToString().Equals(validationRule.result.ToString(), StringComparison.InvariantCultureIgnoreCase))
+			if (validationRule.relation == CompSign.compare && arrayList[0].ToString().Equals(validationRule.result.ToString(), StringComparison.InvariantCultureIgnoreCase))
 				return CultureResources.GetString(validationRule.text);
 		}
 		return null;

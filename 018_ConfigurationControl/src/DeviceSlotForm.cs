@@ -211,7 +211,7 @@ internal sealed partial class DeviceSlotForm : Form
             }
         }
 
-        return region.OrderBy(kv => kv.Key).Select(kv => new UIDeviceData() { Index = kv.Key - 1, Name = kv.Value });
+        return region.OrderBy(kv => kv.Key).Select(kv => new UIDeviceData(kv.Key - 1, kv.Key - 1, kv.Value));
     }
 
     private void btnSaveData_Click(object sender, EventArgs e)

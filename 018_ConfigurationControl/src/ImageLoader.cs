@@ -229,7 +229,7 @@ internal class ImageLoader
 		{
 			// This extra first entry has index -2, which sits outside the non-negative indices
 			// accepted below.
-			yield return new UIDeviceData(-2, CultureResources.GetString("lum_noswap"));
+			yield return new UIDeviceData(-2, -2, CultureResources.GetString("lum_noswap"));
 			using (var sqlComand = new SqlCommands(connection))
 			{
 				var result = sqlComand.PopulateResults($"SELECT {"PanelID".ConvertToSql(sqlComand)}, {"HMITimeSourceID".ConvertToSql(sqlComand)}, {"HMITimeZone".ConvertToSql(sqlComand)}, {"HMITimeOffset".ConvertToSql(sqlComand)} FROM {"System_Control".ConvertToSql(sqlComand)}");
@@ -244,7 +244,7 @@ internal class ImageLoader
 					int index = valueTranslator.TimeZoneIDtoIndex((int)item[1], item[2].ToString(), (int)item[3]);
 					if (index >= 0)
 					{
-						yield return new UIDeviceData(index, valueTranslator.FormatTimezoneName(index, controls: false));
+						yield return new UIDeviceData(index, index, valueTranslator.FormatTimezoneName(index, controls: false));
 					}
 				}
 			}

@@ -12,7 +12,7 @@ using ZalvaRel.Configuration;
 /// <summary>
 /// Device Selector editor
 /// </summary>
-internal sealed class RegionEditor : UITypeEditorDisplay
+internal sealed partial class RegionEditor : UITypeEditorDisplay
 {
     /// <summary>
     /// Converts between stored region values and display names, and supplies the unknown index and
@@ -159,7 +159,7 @@ internal sealed class RegionEditor : UITypeEditorDisplay
             }
         }
 
-        return region.OrderBy(kv => kv.Key).Select(kv => new UIDeviceData() { Index = kv.Key - 1, Name = kv.Value });
+        return region.OrderBy(kv => kv.Key).Select(kv => new UIDeviceData(kv.Key - 1, kv.Key - 1, kv.Value));
     }
 
     private static string EscapeSqlLiteral(object value)

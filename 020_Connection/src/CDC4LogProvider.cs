@@ -1,9 +1,5 @@
 using SYTELOR.Panel.Connection.Log;
-using SYTELOR.Panel.Connection.Log.Event;
-using SYTELOR.Panel.Connection.Log.Provider;
 using SYTELOR.Utilities.Configuration;
-using SYTELOR.Utilities.Firmware;
-using DatabaseConfigurationLoader = SYTELOR.Config.DatabaseConfigurationLoader;
 
 /// <summary>
 /// Builds a panel control for a session over a gateway for the given ids.

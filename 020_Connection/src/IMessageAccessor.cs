@@ -1,8 +1,6 @@
 using Ace;
-using Ace.Api;
 using Ace.Ats;
 using SYTELOR.Utilities;
-using SYTELOR.Utilities.Version;
 
 /// <summary>
 /// Reads and writes an indexed value in a message.

@@ -1,6 +1,4 @@
 using SYTELOR.Panel.Connection.Log.Message;
-using SYTELOR.Runtime.User;
-using SYTELOR.Utilities.Log;
 
 /// <summary>
 /// Start and stop controls for a panel, optionally with a message and command.

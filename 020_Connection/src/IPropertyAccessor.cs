@@ -1,5 +1,4 @@
 using Ace;
-using Ace.Api;
 
 /// <summary>
 /// Reads and writes one property of a message, including its presence and status.

@@ -2,13 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 using ZalvaRel.Configuration;
 using SYTELOR.Utilities;
-using SYTELOR.Utilities.Exceptions;
-using SYTELOR.Utilities.Log;
 using ZalvaRel.Configuration;
-using ZalvaRel.Configuration.Exceptions;
-using ZalvaRel.Configuration.Objects;
-using PanelUtils = SYTELOR.Utilities.PanelDatabaseDataReader;
-using PanelSecondarySchedulerOptionMapping = SYTELOR.Utilities.Configuration.PanelSecondarySchedulerOptionMap;
 
 /// <summary>
 /// Descriptive, site and schema data for one panel, read as key pairs, fields and definitions.

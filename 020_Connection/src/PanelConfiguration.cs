@@ -1,10 +1,8 @@
 using Ace;
 using SYTELOR.Config;
 using SYTELOR.Panel.Connection.Log.Message;
-using SYTELOR.Runtime;
 using SYTELOR.Utilities;
 using SYTELOR.Utilities.Configuration;
-using SYTELOR.Utilities.Defines;
 using ZalvaRel;
 
 /// <summary>

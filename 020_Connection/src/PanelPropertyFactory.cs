@@ -1,10 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Ace;
-using Ace.Api.Commands;
 using SYTELOR.Panel.Connection.Log.Message;
-using SYTELOR.Utilities.Exceptions;
-using SYTELOR.Utilities.Password;
 using ZalvaRel.Configuration;
 
 /// <summary>

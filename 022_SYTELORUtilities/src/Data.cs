@@ -9,10 +9,12 @@ namespace SYTELOR.Utilities
 		private readonly int firstValue;
 		private readonly int maxOffset;
 		private readonly int id;
+		private readonly System.Type type;
 
-		internal MacroItemData(int p_id, string p_name, int p_firstValue, int p_maxCount)
+		internal MacroItemData(int p_id, string p_name, int p_firstValue, int p_maxCount, System.Type p_type)
 		{
 			this.id = p_id;
+			this.type = p_type;
 			this.name = p_name;
 			this.firstValue = p_firstValue;
 			this.maxOffset = p_maxCount;
@@ -26,6 +28,14 @@ namespace SYTELOR.Utilities
 		public int Id
 		{
 			get { return this.id; }
+		}
+
+		/// <summary>
+		/// The enum type of the items: macro conditions and outputs are listed per type.
+		/// </summary>
+		public System.Type Type
+		{
+			get { return this.type; }
 		}
 
 		public int GetValue(int offset)

@@ -16,11 +16,19 @@ namespace SYTELOR.Utilities
 
         string EmptyTime { get; }        
 
+        int MaxDevicesPerU3v { get; }
+
+        IDictionary<int, string> CombinedRegionNames { get; }
+
+        int TimeZoneIDtoIndex(int timeSourceId, string timeZoneName, int timeOffset);
+
         string FormatValue(string format, string value);
 
         string FormatRegionName(int index);
 
         string FormatTimezoneName(int index);
+
+        string FormatTimezoneName(int index, bool controls);
 
         string FormatMacroCondition(IList<MacroItemData> info, int macroValue, bool inverted);
 

@@ -29,6 +29,23 @@ namespace SYTELOR.Utilities
 
         public string EmptyTime => "--:--";
 
+        public int MaxDevicesPerU3v => 99;
+
+        /// <summary>
+        /// The panels' region name definitions are not part of the sources: no names, so callers
+        /// generate them.
+        /// </summary>
+        public IDictionary<int, string> CombinedRegionNames => null;
+
+        /// <summary>
+        /// A time source names the timezone of its own number; one outside the configurable
+        /// timezones (Always..Disabled exclusive) gives -1.
+        /// </summary>
+        public int TimeZoneIDtoIndex(int timeSourceId, string timeZoneName, int timeOffset)
+        {
+            return timeSourceId > TimezoneIndexAlways && timeSourceId < TimezoneIndexDisabled ? timeSourceId : -1;
+        }
+
         /// <summary>
         /// Blank input gives an empty text; a value that does not convert is shown unchanged.
         /// </summary>
@@ -63,6 +80,15 @@ namespace SYTELOR.Utilities
                 return CultureResources.GetString("RegionOutside");
             }
             return index == RegionIndexUnknown ? CultureResources.GetString("RegionUnknown") : CultureResources.Format("RegionName", index);
+        }
+
+        /// <summary>
+        /// With controls the Always and Disabled entries get their own texts; without, every index
+        /// is named as a timezone.
+        /// </summary>
+        public string FormatTimezoneName(int index, bool controls)
+        {
+            return controls ? FormatTimezoneName(index) : CultureResources.Format("TimezoneName", index);
         }
 
         public string FormatTimezoneName(int index)

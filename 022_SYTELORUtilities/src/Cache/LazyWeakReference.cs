@@ -30,5 +30,18 @@ namespace SYTELOR.Utilities.Cache
         }
 
         protected abstract T CreateInstance();
+
+        /// <summary>
+        /// Disposes the value if it is still held and disposable, and forgets it, so the next use
+        /// creates it again.
+        /// </summary>
+        public void Release()
+        {
+            lock (syncRoot)
+            {
+                (reference.Target as IDisposable)?.Dispose();
+                reference.Target = null;
+            }
+        }
     }
 }

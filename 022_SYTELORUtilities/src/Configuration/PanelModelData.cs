@@ -61,6 +61,14 @@ namespace SYTELOR.Utilities.Configuration
 
         #region Public Properties
 
+        /// <summary>
+        /// The mounting-location columns of the CDC206 and CDC620 devices, by the property ids
+        /// that name them.
+        /// </summary>
+        public const string Column206 = nameof(Column206);
+
+        public const string Column620 = nameof(Column620);
+
         public PanelModel Model
         {
             get

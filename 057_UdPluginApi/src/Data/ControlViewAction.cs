@@ -22,6 +22,10 @@ namespace UdPluginApi.Data
         RemoveObject,
         GetResult,
         GetFile,
-        ShowParameters
+        ShowParameters,
+        // Classic command & control: an operation for a view, a status report, a log row.
+        Operation,
+        ReportStatus,
+        SetLogViewItem
     }
 }

@@ -44,6 +44,9 @@ namespace UdPluginApi.Data
         PanelSecureAccess = SecureAccess,
         PanelCAndCOverview = CommandAndControlViewAccess,
         PanelCAndCFlags = CommandAndControlFlagsSetupAccess,
+        // Classic command & control menus: the event-log device and the options.
+        DeviceManagement = UploadingEventLogAccess,
+        Options = CommandAndControlFlagsSetupAccess,
         // IXRIREL configuration editor: its advanced and ATS settings pages.
         PanelAdvancedSettingsModify = EditPanelConfigurationDataAccess,
         PanelAdvancedSettingsAdd = EditPanelConfigurationDataAccess,

@@ -10,6 +10,7 @@ namespace UdPluginApi.Data
         HTML,
         HtmlCompareReport,
         XmlCompareReport,
+        Edit,
         Xml = XML,
         Html = HTML,
         HtmlReport = HtmlCompareReport,

@@ -17,6 +17,7 @@ using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
+using ZalvaRel.Extensions;
 using ZalvaRel.IoC;
 
 namespace SYTELOR.CommandControl
@@ -439,7 +440,7 @@ namespace SYTELOR.CommandControl
             {
                 // The product menu is hidden and disabled together for users without
                 // Administration permission.
-                var isAuthorized = this._context.Resolve<IUdContextAuthorization>().IsAuthorized(UdPermissionType.Administration);
+                var isAuthorized = this._context.Resolve<IUdContextAuthorization>().IsAuthorized(UdPermissionType.CommandAndControlActionsAccess);
                 this.productMenu.Visible = isAuthorized;
                 this.productMenu.Enabled = isAuthorized;
 
@@ -850,8 +851,8 @@ namespace SYTELOR.CommandControl
             var userPrivilegeService = this._context.Resolve<IUdContextAuthorization>();
             // Commands need Administration permission and a non-empty command list. Clearing
             // status needs PartialRetrieval permission only.
-            var userMayPerformOperation = userPrivilegeService.IsAuthorized(UdPermissionType.Administration) && devices != null && devices.Count > 0;
-            var userMayClearData = userPrivilegeService.IsAuthorized(UdPermissionType.PartialRetrieval);
+            var userMayPerformOperation = userPrivilegeService.IsAuthorized(UdPermissionType.CommandAndControlActionsAccess) && devices != null && devices.Count > 0;
+            var userMayClearData = userPrivilegeService.IsAuthorized(UdPermissionType.CommandAndControlFlagsSetupAccess);
 
             // With neither permission, no menu is built and null is stored for this device.
             if (!userMayPerformOperation && !userMayClearData)
@@ -1551,7 +1552,7 @@ namespace SYTELOR.CommandControl
         {
             // The invoke body is empty, so this call only switches to the UI thread and shows
             // nothing.
-            ControlExtensions.InvokeSafely(this, () =>
+            ControlExtensions.InvokeIfRequired(this, () =>
             {
             });
         }

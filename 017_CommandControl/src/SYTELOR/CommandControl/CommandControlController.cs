@@ -112,7 +112,7 @@ namespace SYTELOR.CommandControl
             ILoaderContext xmlLoader = global::SYTELOR.Utilities.Configuration.PanelModelData.ValueOf((global::SYTELOR.Utilities.Configuration.PanelModel)data.Model).GetLoaderContext(data.FwVersion);
             this.controlLoader = new ControlLoader(xmlLoader, controlDefinition);
             DeviceInfo deviceInfo = new DeviceInfo(data);
-            this.LoadDeviceLists(this.controlLoader.ki(), deviceInfo);
+            this.LoadDeviceLists(this.controlLoader.SelectDeviceList(), deviceInfo);
         }
 
         public int StatusRefreshDueTime
@@ -200,7 +200,7 @@ namespace SYTELOR.CommandControl
             string name = Enum.GetName(typeof(CDC4Devices), statusDeviceDataItem.Id);
             int max = 0;
             string text;
-            deviceInfo.jf(name, out text, out max);
+            deviceInfo.GetDeviceRange(name, out text, out max);
             statusDeviceDataItem.Min = 1;
             statusDeviceDataItem.Max = max;
             string s;
@@ -315,7 +315,7 @@ namespace SYTELOR.CommandControl
             if (now - this.lastTimeCheck > timeCheckInterval)
             {
                 this.lastTimeCheck = now;
-                object obj = this.panelConnection.PerformGetOperation(GetOperation.ConnectionDeviceTime);
+                object obj = this.panelConnection.PerformGetOperation(GetOperation.DateTimeOperation);
                 if (obj is DateTime)
                 {
                     DateTime dt = (DateTime)obj;
@@ -469,7 +469,7 @@ namespace SYTELOR.CommandControl
                     return this.requestedDevices.ToArray();
                 }
             }
-            List<global::SYTELOR.Utilities.StatusDeviceData> statusDeviceData = this.controlLoader.ki();
+            List<global::SYTELOR.Utilities.StatusDeviceData> statusDeviceData = this.controlLoader.SelectDeviceList();
             global::SYTELOR.Utilities.StatusDeviceData statusDeviceData2 = null;
             foreach (global::SYTELOR.Utilities.StatusDeviceData statusDeviceData3 in statusDeviceData)
             {

@@ -1,5 +1,6 @@
 using SYTELOR.ConfigurationControl.UIEditors;
 using SYTELOR.Utilities;
+using UdPluginApi.Utilities;
 
 using ZalvaRel.Configuration;
 using ZalvaRel.IoC;
@@ -24,17 +25,17 @@ namespace SYTELOR.ConfigurationControl
             return builder
                 .Register<TimeEditor>(provider => new TimeEditor())
                 .Register<TrackBarTypeEditor>(provider => new TrackBarTypeEditor())
-                .Register<PanelPropertyEditor>((provider) => new PanelPropertyEditor())
-                .Register<RelatedTypeEditor>((provider) => new RelatedTypeEditor())
-                .Register<EmptyTimeConverter2>((provider) => new EmptyTimeConverter2())
-                .Register<EmptyTimeConverter>((provider) => new EmptyTimeConverter())
-                .Register<NumericTypeEditor>((provider) => new NumericTypeEditor())
+                .Register<PanelPropertyEditor>((provider) => new PanelPropertyEditor(provider.Resolve<IUdFailureLog>()))
+                .Register<RelatedTypeEditor>((provider) => new RelatedTypeEditor(provider.Resolve<IUdFailureLog>()))
+                .Register<EmptyTimeConverter2>((provider) => new EmptyTimeConverter2(provider.Resolve<IValueTranslator>()))
+                .Register<EmptyTimeConverter>((provider) => new EmptyTimeConverter(provider.Resolve<IValueTranslator>()))
+                .Register<NumericTypeEditor>((provider) => new NumericTypeEditor(provider.Resolve<IValueTranslator>()))
                 .Register<UIDCNacLocationEditorRas>((provider) => new UIDCNacLocationEditorRas(provider.Resolve<IValueTranslator>()))
                 .Register<RegionEditor>((provider) => new RegionEditor(provider.Resolve<IValueTranslator>()))
                 .Register<DeviceEditor>((provider) => new DeviceEditor(provider.Resolve<IValueTranslator>()))
                 .Register<TranslatedValueEditor.BusAddressEditor>((provider) => new TranslatedValueEditor.BusAddressEditor(provider.Resolve<IValueTranslator>()))
                 .Register<TranslatedValueEditor.DeviceAddressEditor>((provider) => new TranslatedValueEditor.DeviceAddressEditor(provider.Resolve<IValueTranslator>()))
-                .Register<PanelTypeEditor>((provider) => new PanelTypeEditor());
+                .Register<PanelTypeEditor>((provider) => new PanelTypeEditor(provider.Resolve<IValueTranslator>(), provider.Resolve<IMacroItemInfos>()));
 
         }
     }

@@ -1,5 +1,6 @@
 using SYTELOR.Config;
 using SYTELOR.Utilities;
+using UdPluginApi.Utilities;
 using ZalvaRel.IoC;
 using ZalvaRel.Templates;
 
@@ -17,7 +18,7 @@ namespace SYTELOR.PanelManager
          // Weak registrations; the value translator is resolved from the container each time the
          // provider is built and is passed on uncast-checked.
          return builder.RegisterWeak<IUdDeviceTemplateProvider>(p => new TemplateProvider((IValueTranslator)p.GetService(typeof(IValueTranslator))))
-                       .RegisterWeak(p => new UdDeviceTemplateManager());
+                       .RegisterWeak(p => new UdDeviceTemplateManager(p.Resolve<IUdFailureLog>(), p.Resolve<IUdDeviceTemplateProvider>()));
       }
       #endregion
    }

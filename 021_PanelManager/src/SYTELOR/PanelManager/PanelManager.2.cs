@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UdPluginApi.Data;
 
 namespace SYTELOR.PanelManager {
-    public class PanelManager {
+    public partial class PanelManager {
         /// <summary>
         /// Iterator method; each enumeration yields one fresh TemplateInfo.
         /// </summary>

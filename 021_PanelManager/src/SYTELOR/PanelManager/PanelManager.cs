@@ -32,7 +32,7 @@ namespace SYTELOR.PanelManager
         {
             this.context = context;
             deviceId = context.Resolve<IUdContextInfo>().DeviceIdentifier;
-            templateManager = new Lazy<UdDeviceTemplateManager>(() => new UdDeviceTemplateManager(context));
+            templateManager = new Lazy<UdDeviceTemplateManager>(() => context.Resolve<UdDeviceTemplateManager>());
         }
 
         #region Device Backup and Restore
@@ -154,7 +154,7 @@ namespace SYTELOR.PanelManager
 
         public static IEnumerable<IUdTemplateInfo> ListAvailableTemplates()
         {
-            yield return new TemplateInfo(UdPlugin.AnyTemplateVersion);
+            yield return new TemplateInfo();
         }
 
         public static Exception CheckSupportedTemplateVersion(string templateVersion)
@@ -393,7 +393,7 @@ namespace SYTELOR.PanelManager
             using (var reader = new StreamReader(stream))
             {
                 using (var connection = context.Resolve<IUdDbConnectionFactory>().CreateConnection())
-                    templateManager.Value.Load(connection, reader, deviceId, persistent: false);
+                    templateManager.Value.Load(connection, reader, deviceId, false);
             }
             using (var connection = context.Resolve<IUdDbConnectionFactory>().CreateConnection())
             using (var command = connection.CreateCommand())
@@ -434,13 +434,13 @@ namespace SYTELOR.PanelManager
                 using (var diffWriter = XmlWriter.Create(diff))
                 {
                     var identical = UdDeviceTemplateManager.CompareReports(leftReader, rightReader, diffWriter);
-                    if (identical && ((flags & UdComparisonFlags.BinaryHelpers) == UdComparisonFlags.BinaryHelpers))
+                    if (identical && ((flags & UdComparisonFlags.ShowNothing) == UdComparisonFlags.ShowNothing))
                         return; // No need to produce a comparison
                 }
                 diffData = diff.ToArray();
             }
 
-            bool asValidation = ((flags & UdComparisonFlags.AsValidation) == UdComparisonFlags.AsValidation);
+            bool asValidation = ((flags & UdComparisonFlags.ShowAll) == UdComparisonFlags.ShowAll);
             byte[] repData;
             using (var report = new MemoryStream())
             {
@@ -456,7 +456,7 @@ namespace SYTELOR.PanelManager
             using (var repStream = new MemoryStream(repData, false))
             using (var reportReader = XmlReader.Create(repStream))
             using (var prettyWriter = XmlWriter.Create(output, pretty))
-                templateManager.Value.TranslateHtml(reportReader, prettyWriter, includeMarkup: !asValidation);
+                templateManager.Value.TranslateHtml(reportReader, prettyWriter, !asValidation);
         }
 
         public void CompareXmlReport(string leftInfo, string rightInfo, Stream left, Stream right, Stream output)
