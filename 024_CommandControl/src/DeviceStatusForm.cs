@@ -448,4 +448,22 @@ internal sealed partial class DeviceStatusForm : Form
             return _name;
         }
     }
+
+    private sealed partial class StatusItem
+    {
+        private void SetId(string id)
+        {
+            _id = id;
+        }
+
+        private void SetDefault(bool isDefault)
+        {
+            _isDefault = isDefault;
+        }
+
+        public bool IsDefaultChecked()
+        {
+            return _isDefault;
+        }
+    }
 }

@@ -10,7 +10,7 @@ using Classic.Config;
 using Classic.Utilities;
 using UdPluginApi.Data;
 using UdPluginApi.Events;
-using Classic.Utils;
+
 using WalkTestAction = Classic.Utilities.Common.WalkTestAction;
 using ConfigResources = Classic.Config.Resources;
 

@@ -4,13 +4,13 @@
 internal sealed class AlarmDefinition : MessageDispatcherBase {
 	public AlarmDefinition() {
 	}
-	internal override MessageKind ChannelKind() {
+	internal override MessageKind GetMessageKind() {
 		return (MessageKind)5;
 	}
-	internal override string GetRequestId() {
+	internal override string GetMessageType() {
 		return StringResolver.ResolveString(-296943960);
 	}
-	internal override string GetResponseId() {
+	internal override string GetReplyId() {
 		return StringResolver.ResolveString(-296943986);
 	}
 	internal override string GetDisplayName() {

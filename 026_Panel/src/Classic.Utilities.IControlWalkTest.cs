@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Messaging;
+using Ace;
 
 internal abstract partial class MessageBuffer
 {

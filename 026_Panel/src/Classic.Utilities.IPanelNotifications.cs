@@ -2,7 +2,7 @@ using Classic.Panel;
 using Classic.Panel.Connection;
 using Classic.Panel.Connection.Commands;
 using Classic.Utilities;
-using Messaging;
+using Ace;
 
 /// <summary>
 /// Values start at 1, so a default of 0 matches no named result.

@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 
-using Messaging;
-using Messaging.Ats;
+using Ace;
+using Ace.Ats;
 using Classic.Utilities;
 using Classic.Panel.Connection;
 using Classic.Panel.Diagnostics;

@@ -7,7 +7,7 @@ using System.Xml;
 using Classic.Panel;
 using Classic.Panel.Connection;
 using Classic.Utilities;
-using Messaging;
+using Ace;
 using ZalvaRel;
 
 internal abstract partial class PanelRequestBase
@@ -316,7 +316,7 @@ internal sealed class StatusRequest : PanelRequestBase
 	}
 }
 
-internal abstract class MessageBuffer
+internal abstract partial class MessageBuffer
 {
 	private readonly ClassicConnection connection;
 

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
-using Messaging;
+using Ace;
 using Classic.Panel.Connection;
 using UdPluginApi.Utilities;
 

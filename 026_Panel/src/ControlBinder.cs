@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Messaging;
+using Ace;
 using Classic.Panel;
 using Classic.Panel.Connection;
 using Classic.Utilities;

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using Messaging;
+using Ace;
 using Classic.Panel.Connection;
 using Classic.Panel.Diagnostics;
 using Classic.Utilities;

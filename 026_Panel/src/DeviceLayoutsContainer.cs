@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 
-using Messaging;
+using Ace;
 using Classic.Panel;
 
 sealed partial class DeviceMessageCollector

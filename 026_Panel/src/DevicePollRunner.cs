@@ -5,7 +5,7 @@ using System.Linq;
 using System.Xml;
 
 using Classic.Panel;
-using Messaging;
+using Ace;
 
 /// <summary>
 /// Опрос устройств и запись результатов в базу

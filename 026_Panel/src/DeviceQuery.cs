@@ -6,7 +6,7 @@ using System.Xml;
 using Classic.Panel;
 using Classic.Panel.Connection;
 
-using Messaging;
+using Ace;
 
 using UdPluginApi.Utilities;
 

@@ -4,7 +4,7 @@ using Classic.Panel.Connection;
 using Classic.Panel.Diagnostics;
 using Classic.Utilities;
 
-using Messaging;
+using Ace;
 
 /// <summary>
 /// Diagnostic test that records per-device state through database commands.

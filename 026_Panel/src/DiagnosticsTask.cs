@@ -3,7 +3,7 @@ using System.Data;
 using Classic.Panel.Connection;
 using Classic.Panel.Diagnostics;
 using Classic.Utilities;
-using Messaging;
+using Ace;
 
 /// <summary>
 /// Задача диагностики разделов

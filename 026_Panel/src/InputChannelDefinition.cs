@@ -7,16 +7,16 @@ internal sealed class InputChannelDefinition : PanelRequestBase {
 	internal override string GetSequenceProperty() {
 		return StringResolver.ResolveString(-296950536);
 	}
-	internal override MessageKind ChannelKind() {
+	internal override MessageKind GetMessageKind() {
 		return (MessageKind)7;
 	}
-	internal override string GetRequestId() {
+	internal override string GetMessageType() {
 		return StringResolver.ResolveString(-296944472);
 	}
 	internal override string GetDisplayName() {
 		return ResourceStrings.GetLocalizedText18();
 	}
-	internal override string GetResponseId() {
+	internal override string GetReplyId() {
 		return StringResolver.ResolveString(-296944463);
 	}
 	/// <summary>

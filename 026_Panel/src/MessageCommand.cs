@@ -1,4 +1,4 @@
-using Messaging;
+using Ace;
 using System;
 using Classic.Panel.Connection;
 using Classic.Utilities;

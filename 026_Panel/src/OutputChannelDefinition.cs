@@ -5,11 +5,11 @@ internal sealed class OutputChannelDefinition : PanelRequestBase {
 	public OutputChannelDefinition() {
 	}
 
-	internal override MessageKind ChannelKind() {
+	internal override MessageKind GetMessageKind() {
 		return (MessageKind)3;
 	}
 
-	internal override string GetRequestId() {
+	internal override string GetMessageType() {
 		return StringResolver.ResolveString(-296944921);
 	}
 
@@ -17,7 +17,7 @@ internal sealed class OutputChannelDefinition : PanelRequestBase {
 		return ResourceStrings.GetLocalizedText36();
 	}
 
-	internal override string GetResponseId() {
+	internal override string GetReplyId() {
 		return StringResolver.ResolveString(-296944948);
 	}
 

@@ -1,6 +1,6 @@
 using System;
 
-using Messaging;
+using Ace;
 using UdPluginApi.Utilities;
 using Classic.Utilities;
 using Classic.Panel.Connection;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Messaging;
+using Ace;
 
 sealed class ParsedRecord
 {

@@ -1,5 +1,5 @@
 using System;
-using Messaging;
+using Ace;
 using Classic.Panel.Connection;
 using Classic.Utilities;
 using UdPluginApi.Utilities;

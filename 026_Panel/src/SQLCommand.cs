@@ -5,7 +5,7 @@ using System.Xml;
 using Classic.Panel;
 using Classic.Panel.Connection;
 using Classic.Utilities;
-using Messaging;
+using Ace;
 
 /// <summary>
 /// Запись в журнал
@@ -537,17 +537,17 @@ internal sealed class BooleanPropertyMap : MessageDispatcherBase
     /// </summary>
     public BooleanPropertyMap() { }
 
-    internal override MessageKind GetKind()
+    internal override MessageKind GetMessageKind()
     {
         return MessageKind.DeviceInfo;
     }
 
-    internal override string GetRequestMessageId()
+    internal override string GetMessageType()
     {
         return "msg_get_version";
     }
 
-    internal override string GetResponseMessageId()
+    internal override string GetReplyId()
     {
         return StringResolver.ResolveString(-296944660);
     }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Messaging;
+using Ace;
 
 sealed class StatusFlagsProvider : PanelRequestBase
 {
@@ -20,7 +20,7 @@ sealed class StatusFlagsProvider : PanelRequestBase
         return MessageKind.Status;
     }
 
-    internal override string GetDefaultValue()
+    internal override string GetMessageType()
     {
         return StringResolver.ResolveString(-296958625);
     }
@@ -30,7 +30,7 @@ sealed class StatusFlagsProvider : PanelRequestBase
         return ResourceStrings.GetLocalizedText45();
     }
 
-    internal override string GetResponseName()
+    internal override string GetReplyId()
     {
         return StringResolver.ResolveString(-296958811);
     }

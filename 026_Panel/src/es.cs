@@ -2,8 +2,8 @@ using Classic.Panel;
 using Classic.Panel.Connection;
 using Classic.Panel.Diagnostics;
 using Classic.Utilities;
-using Messaging;
-using Messaging.Ats;
+using Ace;
+using Ace.Ats;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
@@ -285,7 +285,7 @@ internal sealed class SettingsDescriptor2 : PanelRequestBase
         return MessageKind.Settings;
     }
 
-    internal override string GetRequestName()
+    internal override string GetMessageType()
     {
         return StringResolver.ResolveString(-296944472);
     }
@@ -295,7 +295,7 @@ internal sealed class SettingsDescriptor2 : PanelRequestBase
         return ResourceStrings.GetLocalizedText38();
     }
 
-    internal override string GetResponseName()
+    internal override string GetReplyId()
     {
         return StringResolver.ResolveString(-296944463);
     }

@@ -30,10 +30,7 @@ internal sealed partial class C4CardLoader
 	/// </summary>
 	internal IEnumerable<UdC4UserData> GetUserData()
 	{
-		return new C4UserDataEnumerator(-2)
-		{
-			loader = this
-		};
+		return GetExportedResults();
 	}
 
 	[Serializable]

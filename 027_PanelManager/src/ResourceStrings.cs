@@ -6,7 +6,7 @@ using System.Resources;
 
 [DebuggerNonUserCode()]
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
-internal sealed class ResourceStrings
+internal sealed partial class ResourceStrings
 {
   private static System.Resources.ResourceManager resourceManager;
   private static System.Globalization.CultureInfo culture;

@@ -60,6 +60,22 @@ internal sealed class TemplateInfo : IUdTemplateInfo
     }
   }
 
+  /// <summary>
+  /// The panel series the template is for: its catalogue name.
+  /// </summary>
+  public string Series
+  {
+    get { return name; }
+  }
+
+  /// <summary>
+  /// True when the template's series is part of the model name.
+  /// </summary>
+  public bool IsMatch(string modelName, string firmwareVersion)
+  {
+    return modelName != null && name != null && modelName.Contains(name);
+  }
+
   public override string ToString()
   {
     return description;

@@ -61,6 +61,14 @@ namespace Classic.Utilities
         CENTRALSTATIONREPORTING = 50,
         DIRMONITORING = 51,
         TELIMMAPPING = 52,
+        Log = 53,
+        LiveLog = 54,
+        IO = 55,
+        InputCollection = 56,
+        KeyCardReader2 = 57,
+        LogicBlock = 58,
+        Special = 59,
+        Transit = 60,
 
     }
 }

@@ -1,3 +1,4 @@
+using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 using ZalvaRel.IoC;
 
@@ -8,7 +9,7 @@ namespace Classic.Utilities
         public static IIocBuilder RegisterUtils(this IIocBuilder builder)
         {
             return builder.Register<IValueTranslator>(sp => new ValueTranslator())
-                .Register<TypeMaker>(sp => new TypeMaker());
+                .Register<TypeMaker>(sp => Configuration.PanelModelData.CreateTypeMaker(sp.Resolve<IUdFailureLog>()));
         }
     }
 }

@@ -16,6 +16,10 @@ namespace Classic.Utilities
         EnableLiveEventsLog,
         DisableLiveEventsLog,
         UserWalkTest,
-        EngineerWalkTest
+        EngineerWalkTest,
+        PreSetup,
+        Setup,
+        ReviewCurrent,
+        ReviewAll
     }
 }

@@ -48,6 +48,22 @@ namespace Classic.Utilities.Common
         /// <summary>
         /// Check if the live event log is on
         /// </summary>
-        CheckIfLiveLogIsOn = 10
+        CheckIfLiveLogIsOn = 10,
+
+        Retrieve = 11,
+
+        InitialTest = 12,
+
+        IniFinished = 13,
+
+        StartTest = 14,
+
+        SetFinished = 15,
+
+        StopTest = 16,
+
+        Stop = 17,
+
+        TestUid = 18
     }
 }

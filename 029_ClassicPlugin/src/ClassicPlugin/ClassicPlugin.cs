@@ -4,6 +4,8 @@ using Classic.Utilities;
 using Classic.ConfigurationControl;
 using Classic.PanelManager;
 using UdPluginApi;
+using UdPluginApi.Framework;
+using UdPluginApi.Utilities;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities.C4;
 using ZalvaRel.IoC;
@@ -19,16 +21,16 @@ namespace ClassicPlugin
 		/// </summary>
 		public ClassicPlugin(IServiceProvider serviceProvider) =>
 			services = IocBuilder.Create(serviceProvider)
-				.Register<IUdPluginInfo>(() => new PluginInfo())
-				.Register<IUdActivator>(provider => new PluginActivator(provider))
-				.Register<IUdManager>(provider => new Manager(provider))
-				.Register<IUdSchedulerInfo>(provider => new SchedulerInfo(provider))
+				.Register<IUdPluginInfo>(() => new PluginDisplayInfo())
+				.Register<IUdActivator>(provider => new PluginActivator(provider.Resolve<IUdEnvironmentInfo>(), provider.Resolve<IUdSysConfig>()))
+				.Register<IUdManager>(provider => new ClassicPluginManager(provider.Resolve<IUdEnvironmentInfo>(), provider.Resolve<IUdSysConfig>(), provider.Resolve<IUdDbConnectionFactory>(), provider.Resolve<IUdAccountValidatorHelper>()))
+				.Register<IUdSchedulerInfo>(provider => new CommandSchedulerInfo(provider.Resolve<IUdEnvironmentInfo>()))
 				.Register<IUdResourceDataProvider>(() => new ResourceDataProvider())
 				.Register<IUdGuiProvider>(() => new GuiProvider())
-				.Register<IUdDefaultParameters>(provider => new DefaultParameters(provider))
-				.Register<IUdExportManager>(provider => new ExportManager(provider))
-				.Register<IUdImportManager>(provider => new ImportManager(provider))
-				.Register<IUdProbe>(provider => new Probe(provider))
+				.Register<IUdDefaultParameters>(provider => new DefaultParameterProvider(provider.Resolve<IUdEnvironmentInfo>()))
+				.Register<IUdExportManager>(provider => new ExportManager(() => provider.Resolve<IUdScrambler>()))
+				.Register<IUdImportManager>(provider => new ImportManager(provider.Resolve<IUdFailureLog>(), () => provider.Resolve<IUdScrambler>()))
+				.Register<IUdProbe>(provider => new DeviceProbe(provider.Resolve<IUdDbConnectionFactory>(), provider.Resolve<IUdFailureLog>(), provider.Resolve<IUdEnvironmentInfo>(), provider.Resolve<IUdSysConfig>()))
 				.Register<IUdC4UsersProvider>(() => new C4UsersProvider())
 				.RegisterPanelManager()
 				.RegisterConfigurationControl()

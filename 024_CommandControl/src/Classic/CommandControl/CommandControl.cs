@@ -1311,7 +1311,7 @@ namespace Classic.CommandControl
 
 		private void CreateStatusControl(ContextMenuStrip menu)
 		{
-			this.statusControl = ContextMenuFactory.Create(this.FailureLog, menu);
+			this.statusControl = StatusGrid.Create(this.FailureLog, menu);
 			this.splitLogControl3.Panel1.Controls.Add(this.statusControl as Control);
 		}
 

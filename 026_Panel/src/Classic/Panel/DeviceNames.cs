@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
-using Messaging;
+using Ace;
 
 namespace Classic.Panel
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using Messaging;
+using Ace;
 using Classic.Panel.Connection.Connection;
 using UdPluginApi.Utilities;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
-using Messaging;
+using Ace;
 using UdPluginApi.Utilities;
 
 namespace Classic.Panel

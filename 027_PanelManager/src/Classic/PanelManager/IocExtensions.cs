@@ -7,9 +7,8 @@ namespace Classic.PanelManager
   {
     public static IIocBuilder RegisterPanelManager(this IIocBuilder builder)
     {
-      // The provider is resolved as IUdTemplateProvider and cast, so it must also implement
-      // IUdDeviceTemplateProvider or resolution throws.
-      return builder.RegisterWeak(p => (IUdDeviceTemplateProvider)p.GetRequiredService<IUdTemplateProvider>()).
+      // The family's template provider, formatting values with the registered translator.
+      return builder.RegisterWeak(p => (IUdDeviceTemplateProvider)new TemplateProvider(p.Resolve<Classic.Utilities.IValueTranslator>())).
         RegisterWeak<UdDeviceTemplateManager>();
     }
   }

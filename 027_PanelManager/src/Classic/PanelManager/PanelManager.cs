@@ -20,7 +20,7 @@ using UdPluginApi.Framework.Context;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
 using UdPluginApi.Utilities.C4;
-using UdPluginApi.Utilities.Import;
+
 using ZalvaRel.IoC;
 using ZalvaRel.Templates;
 using Extensions = Classic.Utilities.Extensions;
@@ -161,10 +161,10 @@ namespace Classic.PanelManager
             switch (variant)
             {
                 case 1:
-                    new UdDeviceExporter(helper, appDeviceData, source, writer, UdDeviceExporter.ExportLayout.Version5).ExportDocument();
+                    new UdDeviceExporter(helper, appDeviceData, source, writer, UdDeviceExporter.ExportLayout.Standard).ExportDocument();
                     break;
                 case 2:
-                    new UdDeviceExporter(helper, appDeviceData, source, writer, UdDeviceExporter.ExportLayout.Version6).ExportDocument();
+                    new UdDeviceExporter(helper, appDeviceData, source, writer, UdDeviceExporter.ExportLayout.Extended).ExportDocument();
                     break;
                 default:
                     throw new NotImplementedException();
@@ -211,7 +211,7 @@ namespace Classic.PanelManager
 
         public static IEnumerable<IUdTemplateInfo> ListAvailableTemplates()
         {
-            return new TemplateInfoEnumerator(-2);
+            return TemplateInfo;
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace Classic.PanelManager
             // version string throws here.
             string firmwareVersion = info.Version.Substring(0, 4);
 
-            var templateDef = TemplateInfo.LoadTemplates()
+            var templateDef = global::TemplateInfo.LoadTemplates()
                 .Where(m => m.IsMatch(modelName, firmwareVersion))
                 .FirstOrDefault();
             if (templateDef == null)
@@ -357,7 +357,7 @@ namespace Classic.PanelManager
 
         public bool CreatePanelInteractive()
         {
-            using (var dialog = new SelectionDialog(TemplateInfo.LoadTemplates()))
+            using (var dialog = new SelectionDialog(global::TemplateInfo.LoadTemplates()))
             {
                 dialog.StartPosition = FormStartPosition.CenterParent;
                 if (dialog.ShowDialog() != DialogResult.OK || dialog.GetSelectedPanelName() == null)
@@ -568,7 +568,7 @@ namespace Classic.PanelManager
                 {
                     // When the reports match and HideUnchanged is set, the method returns early
                     // and nothing is written to output.
-                    if (UdDeviceTemplateManager.CompareReports(readerLeft, readerRight, writer) && (flags & UdComparisonFlags.HideUnchanged) == UdComparisonFlags.HideUnchanged)
+                    if (UdDeviceTemplateManager.CompareReports(readerLeft, readerRight, writer) && (flags & UdComparisonFlags.ShowNothing) == UdComparisonFlags.ShowNothing)
                     {
                         return;
                     }
@@ -576,7 +576,7 @@ namespace Classic.PanelManager
                 htmlDiff = bufferStream.ToArray();
             }
 
-            bool keepUnchanged = (flags & UdComparisonFlags.KeepRedundantInfo) == UdComparisonFlags.KeepRedundantInfo;
+            bool keepUnchanged = (flags & UdComparisonFlags.ShowAll) == UdComparisonFlags.ShowAll;
 
             byte[] htmlTable;
             using (var bufferStream = new MemoryStream())

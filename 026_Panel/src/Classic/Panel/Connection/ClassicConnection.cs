@@ -1,8 +1,8 @@
 using Classic.Config;
 using Classic.Utilities;
 using Classic.Utilities.Configuration;
-using Messaging;
-using Messaging.Ats;
+using Ace;
+using Ace.Ats;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -21,16 +21,16 @@ using ZalvaRel.Configuration;
 
 namespace Classic.Panel.Connection
 {
-    public partial class ClassicConnection : Classic.Utilities.IPanelConnection, Messaging.IConnectionStateListener, Messaging.IListener, Classic.Utilities.IActiveSystemControl
+    public partial class ClassicConnection : Classic.Utilities.IPanelConnection, Ace.IConnectionStateListener, Ace.IListener, Classic.Utilities.IActiveSystemControl
     {
         private readonly UdPluginApi.IUdAccountValidatorHelper
                    accountValidatorHelper;
         private readonly UdPluginApi.Framework.IUdAuthorizationParametersHelper
                    authorizationHelper;
 
-        private readonly Messaging.IMessageFactory
+        private readonly Ace.IMessageFactory
             messageFactory;
-        private Messaging.Ats.AtsClassicPanel
+        private Ace.Ats.AtsClassicPanel
             panel;
         private ClassicConnection.UdProbeData
             probeData;
@@ -80,7 +80,7 @@ namespace Classic.Panel.Connection
         public ClassicConnection(
            UdPluginApi.Utilities.IUdFailureLog failureLog,
            UdPluginApi.Utilities.IUdPocketCipher pocketCipher,
-           Messaging.IMessageDriver
+           Ace.IMessageDriver
                    msgDriver,
            int
                    panelID,
@@ -344,7 +344,7 @@ namespace Classic.Panel.Connection
             }
         }
 
-        public Messaging.IMessage CreateMessage(string messageName)
+        public Ace.IMessage CreateMessage(string messageName)
         {
             if (messageFactory != null)
             {
@@ -354,28 +354,28 @@ namespace Classic.Panel.Connection
             return null;
         }
 
-        public Messaging.Ats.AtsDgpDevice CreateDGPDevice(int adr)
+        public Ace.Ats.AtsDgpDevice CreateDGPDevice(int adr)
         {
-            return new Messaging.Ats.AtsDgpDevice(panel, adr);
+            return new Ace.Ats.AtsDgpDevice(panel, adr);
         }
 
-        public Messaging.Ats.AtsRasDevice CreateRASDevice(int adr)
+        public Ace.Ats.AtsRasDevice CreateRASDevice(int adr)
         {
-            return new Messaging.Ats.AtsRasDevice(panel, adr);
+            return new Ace.Ats.AtsRasDevice(panel, adr);
         }
 
         /// <summary>
         /// Timeouts and IO errors also raise CommunicationTimeout, and faults are rethrown. Any
         /// other exception is logged and returns null, so callers must handle a null reply.
         /// </summary>
-        public Messaging.IMessage ExecuteMessage(Messaging.IMessage msg)
+        public Ace.IMessage ExecuteMessage(Ace.IMessage msg)
         {
             if (!msg.Valid)
             {
                 throw new ArgumentException();
             }
 
-            Messaging.IMessage response = null;
+            Ace.IMessage response = null;
             try
             {
                 response = panel.EndSend(panel.BeginSend(msg, probeData.Timeout, probeData.Retries, null, null));
@@ -389,7 +389,7 @@ namespace Classic.Panel.Connection
                 events.CommunicationTimeout(ResourceStrings.GetLocalizedText39());
                 throw new System.Exception(ResourceStrings.GetLocalizedText39());
             }
-            catch (Messaging.Ats.AtsFaultException faultException)
+            catch (Ace.Ats.AtsFaultException faultException)
             {
                 if (GetFailureLog().LogOn)
                 {
@@ -417,19 +417,19 @@ namespace Classic.Panel.Connection
             return response;
         }
 
-        internal Messaging.IMessage SendToDgpDevice(Messaging.Ats.AtsDgpDevice device, Messaging.IMessage message)
+        internal Ace.IMessage SendToDgpDevice(Ace.Ats.AtsDgpDevice device, Ace.IMessage message)
         {
             return SendToDevice(device, message, device.Address);
         }
 
-        internal Messaging.IMessage SendToRasDevice(Messaging.Ats.AtsRasDevice device, Messaging.IMessage message)
+        internal Ace.IMessage SendToRasDevice(Ace.Ats.AtsRasDevice device, Ace.IMessage message)
         {
             return SendToDevice(device, message, device.Address);
         }
 
-        private Messaging.IMessage SendToDevice(Messaging.ISender sender, Messaging.IMessage message, int address)
+        private Ace.IMessage SendToDevice(Ace.ISender sender, Ace.IMessage message, int address)
         {
-            Messaging.IMessage response = null;
+            Ace.IMessage response = null;
 
             try
             {
@@ -449,7 +449,7 @@ namespace Classic.Panel.Connection
                 events.CommunicationTimeout(ResourceStrings.GetLocalizedText39());
                 throw new System.Exception(ResourceStrings.GetLocalizedText39());
             }
-            catch (Messaging.Ats.AtsFaultException faultException)
+            catch (Ace.Ats.AtsFaultException faultException)
             {
                 if (GetFailureLog().LogOn)
                 {
@@ -469,17 +469,17 @@ namespace Classic.Panel.Connection
             return response;
         }
 
-        public Messaging.IMessage[] SplitMessage(Messaging.IMessage msg)
+        public Ace.IMessage[] SplitMessage(Ace.IMessage msg)
         {
-            return Messaging.Ats.ClassicControlPanel.Split(msg);
+            return Ace.Ats.ClassicControlPanel.Split(msg);
         }
 
-        public void RemoveListener(Messaging.IEventListener listener)
+        public void RemoveListener(Ace.IEventListener listener)
         {
             panel.RemoveListener(listener);
         }
 
-        public void AddListener(Messaging.IEventListener listener)
+        public void AddListener(Ace.IEventListener listener)
         {
             panel.AddListener(listener);
         }
@@ -542,7 +542,7 @@ namespace Classic.Panel.Connection
                 panel.AddListener(eventListener);
                 // The key is set after Open, and only for UD5 links with a key; Classic links
                 // never get one.
-                panel.Open(events.GetConnection().Channel as Messaging.ICommunicationChannel, false);
+                panel.Open(events.GetConnection().Channel as Ace.ICommunicationChannel, false);
                 if (probeData.IsEncrypted)
                 {
                     panel.SetEncryptionKey(probeData.EncryptionKey);
@@ -558,7 +558,7 @@ namespace Classic.Panel.Connection
             panel.PingSettings = walkTest ? probeData.CreateWalkTestPingSettings() : probeData.CreatePingSettings();
         }
 
-        private Messaging.IMessage EstablishConnection()
+        private Ace.IMessage EstablishConnection()
         {
             Trace.WriteLine(StringResolver.ResolveString(-296946416));
             // The event listener is detached while probing or opening and reattached afterwards,
@@ -570,7 +570,7 @@ namespace Classic.Panel.Connection
                 isListening = false;
             }
             Trace.WriteLine(StringResolver.ResolveString(-296946509));
-            Messaging.IMessage hostInfo;
+            Ace.IMessage hostInfo;
             int frameLength;
             if (probeData.ProbePanel(panel, messageFactory, out hostInfo) != ConnectionOpenResult.OK)
             {
@@ -639,11 +639,11 @@ namespace Classic.Panel.Connection
         /// All failures here, including rejection of the device type, are only logged, so the
         /// connection continues with the previous encoding and memory model.
         /// </summary>
-        private void ReadHostInterfaceInfo(Messaging.IMessage response)
+        private void ReadHostInterfaceInfo(Ace.IMessage response)
         {
             try
             {
-                Messaging.IMessage hostInfo = response;
+                Ace.IMessage hostInfo = response;
                 ConnectionOpenResult result = hostInfo != null ? probeData.ValidateAtsDevice(hostInfo) : probeData.CheckAtsDevice(panel, messageFactory, out hostInfo);
                 if (result != ConnectionOpenResult.OK)
                 {
@@ -768,7 +768,7 @@ namespace Classic.Panel.Connection
         /// Events are forwarded only when a listener is registered and a definition exists for the
         /// message Id. The source zone is set from the first value before notifying.
         /// </summary>
-        internal void DispatchLiveEvent(Messaging.IMessage message)
+        internal void DispatchLiveEvent(Ace.IMessage message)
         {
             if (liveEventListener == null)
             {
@@ -787,8 +787,8 @@ namespace Classic.Panel.Connection
             });
         }
 
-        void Messaging.IConnectionStateListener.ConnectionState(
-            Messaging.ISender sender,
+        void Ace.IConnectionStateListener.ConnectionState(
+            Ace.ISender sender,
             bool         connected)
         {
             OnConnectionStateChanged(connected);
@@ -1414,7 +1414,7 @@ namespace Classic.Panel.Connection
             {
                 IMessage
                     response, engResponse;
-                System.Collections.Generic.List<Messaging.IMessage>
+                System.Collections.Generic.List<Ace.IMessage>
                     accountMessages;
                 IMessage
                     request,
@@ -1424,9 +1424,9 @@ namespace Classic.Panel.Connection
                 string identifier = Classic.Utilities.AccCode.GetCustomIdentifier(panelId, conn.CreateCommand()), account = string.Empty, engineer = string.Empty;
 
                 SplitCustomIdentifier(identifier, out account, out engineer);
-                System.Action<Messaging.IMessage> traceMessage = delegate (Messaging.IMessage message)
+                System.Action<Ace.IMessage> traceMessage = delegate (Ace.IMessage message)
                 {
-                    char direction = message.Info.Direction == Messaging.MessageDirection.Incomming ? '<' : '>';
+                    char direction = message.Info.Direction == Ace.MessageDirection.Incomming ? '<' : '>';
                     DateTime dateTime = DateTime.Now;
                     System.Diagnostics.Trace.Write(
                         string.Format(
@@ -1448,7 +1448,7 @@ namespace Classic.Panel.Connection
                     throw new Exception(string.Format(ResourceStrings.GetLocalizedText30(), ResourceStrings.GetLocalizedText08()));
                 }
 
-                accountMessages = (from i in Messaging.Ats.ClassicControlPanel.Split(response)
+                accountMessages = (from i in Ace.Ats.ClassicControlPanel.Split(response)
                        where i.Info.Id == StringResolver.ResolveString(-296948164)
                        select i).ToList<IMessage>();
                 if (accountMessages.Count <= 0)
@@ -1523,7 +1523,7 @@ namespace Classic.Panel.Connection
             {
                 // Captures the panel before sending, because CloseConnection sets the field to
                 // null once the 2 s wait ends.
-                Messaging.Ats.AtsClassicPanel target = panel;
+                Ace.Ats.AtsClassicPanel target = panel;
                 System.IAsyncResult result = target.BeginSend(
                     messageFactory.CreateMessage(
                         StringResolver.ResolveString(
@@ -1565,7 +1565,7 @@ namespace Classic.Panel.Connection
         }
 
         private sealed partial class PanelEventListener :
-            Messaging.IEventListener, Messaging.IListener
+            Ace.IEventListener, Ace.IListener
         {
             private ClassicConnection owner;
 
@@ -1589,9 +1589,9 @@ namespace Classic.Panel.Connection
             private readonly UdPluginApi.Data.UdConnectionType connectionType;
             private readonly UdPluginApi.Utilities.IUdFailureLog failureLog;
 
-            private Messaging.Ats.ClassicAddressingMode addressingMode;
+            private Ace.Ats.ClassicAddressingMode addressingMode;
 
-            private Messaging.Ats.ClassicPollingMode pollingMode;
+            private Ace.Ats.ClassicPollingMode pollingMode;
 
             private int panelAddress;
 
@@ -1618,10 +1618,10 @@ namespace Classic.Panel.Connection
                 switch (connection.Mode)
                 {
                     case UdPluginApi.Data.UdConnectionMode.UD5Series:
-                        SetAddressingMode(Messaging.Ats.ClassicAddressingMode.Serial);
+                        SetAddressingMode(Ace.Ats.ClassicAddressingMode.Serial);
                         SetAddress(address(true));
                         SetEncryptionKey(encryptionKey);
-                        SetPollingMode(Messaging.Ats.ClassicPollingMode.Default);
+                        SetPollingMode(Ace.Ats.ClassicPollingMode.Default);
                         // UD5 serial links keep the encryption key and use the address from
                         // address(true). Classic links drop the key, use address 0 when
                         // stand-alone, or address(false) when multidrop.
@@ -1631,15 +1631,15 @@ namespace Classic.Panel.Connection
                         {
                             if (!isMultiDrop)
                             {
-                                SetAddressingMode(Messaging.Ats.ClassicAddressingMode.Stand_alone);
+                                SetAddressingMode(Ace.Ats.ClassicAddressingMode.Stand_alone);
                                 SetAddress(0);
                             }
                             else
                             {
-                                SetAddressingMode(Messaging.Ats.ClassicAddressingMode.Multidrop);
+                                SetAddressingMode(Ace.Ats.ClassicAddressingMode.Multidrop);
                                 SetAddress(address(false));
                             }
-                            SetPollingMode(Messaging.Ats.ClassicPollingMode.Default);
+                            SetPollingMode(Ace.Ats.ClassicPollingMode.Default);
                             SetEncryptionKey(null);
                             WalkTestTimeout = 1000;
                             break;
@@ -1681,7 +1681,7 @@ namespace Classic.Panel.Connection
                 }
             }
 
-            public Messaging.Ats.ClassicAddressingMode AddressingMode
+            public Ace.Ats.ClassicAddressingMode AddressingMode
             {
                 get
                 {
@@ -1689,12 +1689,12 @@ namespace Classic.Panel.Connection
                 }
             }
 
-            private void SetAddressingMode(Messaging.Ats.ClassicAddressingMode value)
+            private void SetAddressingMode(Ace.Ats.ClassicAddressingMode value)
             {
                 addressingMode = value;
             }
 
-            public Messaging.Ats.ClassicPollingMode PollingMode
+            public Ace.Ats.ClassicPollingMode PollingMode
             {
                 get
                 {
@@ -1702,7 +1702,7 @@ namespace Classic.Panel.Connection
                 }
             }
 
-            private void SetPollingMode(Messaging.Ats.ClassicPollingMode value)
+            private void SetPollingMode(Ace.Ats.ClassicPollingMode value)
             {
                 pollingMode = value;
             }
@@ -1878,25 +1878,25 @@ namespace Classic.Panel.Connection
                     null;
             }
 
-            public Messaging.Ats.AtsClassicPanel CreatePanel()
+            public Ace.Ats.AtsClassicPanel CreatePanel()
             {
                 return
                     new
-                    Messaging.Ats.AtsClassicPanel(AddressingMode, Address);
+                    Ace.Ats.AtsClassicPanel(AddressingMode, Address);
             }
 
-            public Messaging.PingSettings CreatePingSettings()
+            public Ace.PingSettings CreatePingSettings()
             {
                 return
                     new
-                    Messaging.PingSettings(Timeout, Timeout, Retries);
+                    Ace.PingSettings(Timeout, Timeout, Retries);
             }
 
-            public Messaging.PingSettings CreateWalkTestPingSettings()
+            public Ace.PingSettings CreateWalkTestPingSettings()
             {
                 return
                     new
-                    Messaging.PingSettings(WalkTestTimeout, WalkTestTimeout, Retries);
+                    Ace.PingSettings(WalkTestTimeout, WalkTestTimeout, Retries);
             }
 
             /// <summary>
@@ -1904,9 +1904,9 @@ namespace Classic.Panel.Connection
             /// trip in ms via Environment.TickCount; on any failure it returns Unknown with a null
             /// response.
             /// </summary>
-            internal ConnectionOpenResult ProbePanel(Messaging.Ats.AtsClassicPanel panel, Messaging.IMessageFactory factory, out Messaging.IMessage response)
+            internal ConnectionOpenResult ProbePanel(Ace.Ats.AtsClassicPanel panel, Ace.IMessageFactory factory, out Ace.IMessage response)
             {
-                Messaging.IMessage request = factory.CreateMessage(StringResolver.ResolveString(-296948704));
+                Ace.IMessage request = factory.CreateMessage(StringResolver.ResolveString(-296948704));
                 try
                 {
                     int start = Environment.TickCount;
@@ -1932,9 +1932,9 @@ namespace Classic.Panel.Connection
             /// falls through to the alternate. A non-timeout error (ConnectionOpenError) stops at
             /// once and clears the remembered password.
             /// </summary>
-            public ConnectionOpenResult OpenConnection(Messaging.Ats.AtsClassicPanel panel, Messaging.IMessageFactory factory)
+            public ConnectionOpenResult OpenConnection(Ace.Ats.AtsClassicPanel panel, Ace.IMessageFactory factory)
             {
-                Messaging.IMessage msg = factory.CreateMessage(StringResolver.ResolveString(-296947835));
+                Ace.IMessage msg = factory.CreateMessage(StringResolver.ResolveString(-296947835));
                 if (!string.IsNullOrEmpty(lastPassword))
                 {
                     if (TryOpen(panel, msg, lastPassword) == ConnectionOpenResult.OK)
@@ -1983,9 +1983,9 @@ namespace Classic.Panel.Connection
             }
 
             public ConnectionOpenResult CheckAtsDevice(
-                 Messaging.Ats.AtsClassicPanel  panel,
-                 Messaging.IMessageFactory      factory,
-                 out Messaging.IMessage         nodeType)
+                 Ace.Ats.AtsClassicPanel  panel,
+                 Ace.IMessageFactory      factory,
+                 out Ace.IMessage         nodeType)
             {
                 nodeType = Send(panel, factory.CreateMessage(StringResolver.ResolveString(-296948704)), Timeout, Retries);
 
@@ -1997,7 +1997,7 @@ namespace Classic.Panel.Connection
             /// A device counts as supported only when the node-type property equals 32; any other
             /// value yields ConnectionNonATSDevice.
             /// </summary>
-            internal ConnectionOpenResult ValidateAtsDevice(Messaging.IMessage response)
+            internal ConnectionOpenResult ValidateAtsDevice(Ace.IMessage response)
             {
                 if (CheckResponse(response, StringResolver.ResolveString(-296947718)) != ConnectionOpenResult.OK)
                 {
@@ -2015,13 +2015,13 @@ namespace Classic.Panel.Connection
 
             [Obsolete("Check if the function might be removed")]
             public ConnectionOpenResult GetComputerAddress(
-                  Messaging.Ats.AtsClassicPanel  panel,
-                  Messaging.IMessageFactory      factory,
+                  Ace.Ats.AtsClassicPanel  panel,
+                  Ace.IMessageFactory      factory,
                   out int                  address)
             {
                 address = 0;
-                Messaging.IMessage request = factory.CreateMessage(StringResolver.ResolveString(-296947754));
-                Messaging.IMessage response = Send(panel, request, Timeout, Retries);
+                Ace.IMessage request = factory.CreateMessage(StringResolver.ResolveString(-296947754));
+                Ace.IMessage response = Send(panel, request, Timeout, Retries);
                 ConnectionOpenResult result = CheckResponse(response, StringResolver.ResolveString(-296947916));
                 if (result != ConnectionOpenResult.OK)
                 {
@@ -2034,8 +2034,8 @@ namespace Classic.Panel.Connection
             }
 
             public ConnectionOpenResult GetPanelVersion(
-                  Messaging.Ats.AtsClassicPanel panel,
-                  Messaging.IMessageFactory factory,
+                  Ace.Ats.AtsClassicPanel panel,
+                  Ace.IMessageFactory factory,
                   out string version)
             {
                 version = string.Empty;
@@ -2064,14 +2064,14 @@ namespace Classic.Panel.Connection
             /// read more than one property from it.
             /// </summary>
             public ConnectionOpenResult GetPanelVersion(
-                  Messaging.Ats.AtsClassicPanel panel,
-                  Messaging.IMessageFactory factory,
-                  out Messaging.IMessage version)
+                  Ace.Ats.AtsClassicPanel panel,
+                  Ace.IMessageFactory factory,
+                  out Ace.IMessage version)
             {
-                Messaging.IMessage request = factory.CreateMessage(StringResolver.ResolveString(-296947865));
+                Ace.IMessage request = factory.CreateMessage(StringResolver.ResolveString(-296947865));
                 version = null;
                 request.SetProperty(StringResolver.ResolveString(-296947893), 0, (int)((byte)0x20));
-                Messaging.IMessage res = Send(panel, request, Timeout, Retries);
+                Ace.IMessage res = Send(panel, request, Timeout, Retries);
                 ConnectionOpenResult result = CheckResponse(res, StringResolver.ResolveString(-296947874));
                 if (result != ConnectionOpenResult.OK)
                 {
@@ -2085,8 +2085,8 @@ namespace Classic.Panel.Connection
 
             [Obsolete("Check if the function might be removed")]
             public ConnectionOpenResult GetPanelName(
-                 Messaging.Ats.AtsClassicPanel  panel,
-                 Messaging.IMessageFactory      factory,
+                 Ace.Ats.AtsClassicPanel  panel,
+                 Ace.IMessageFactory      factory,
                  out string               name)
             {
                 name = string.Empty;
@@ -2108,8 +2108,8 @@ namespace Classic.Panel.Connection
             /// record with the lowest sort key is taken; an empty split returns Unknown.
             /// </summary>
             public ConnectionOpenResult GetSystemAcc(
-                  Messaging.Ats.AtsClassicPanel    panel,
-                  Messaging.IMessageFactory        factory,
+                  Ace.Ats.AtsClassicPanel    panel,
+                  Ace.IMessageFactory        factory,
                   out string                 csAcc)
             {
                 csAcc = null;
@@ -2142,11 +2142,11 @@ namespace Classic.Panel.Connection
                 }
                 else
                 {
-                    System.Collections.Generic.List<Messaging.IMessage>
+                    System.Collections.Generic.List<Ace.IMessage>
                         accounts = (
-                            from i in Messaging.Ats.ClassicControlPanel.Split(res)
+                            from i in Ace.Ats.ClassicControlPanel.Split(res)
                             where i.Info.Id == StringResolver.ResolveString(-296948164)
-                            select i).ToList<Messaging.IMessage>();
+                            select i).ToList<Ace.IMessage>();
                     if (accounts.Count <= 0)
                     {
                         return
@@ -2154,7 +2154,7 @@ namespace Classic.Panel.Connection
                     }
                     accounts.Sort(
 
-                        delegate (Messaging.IMessage a, Messaging.IMessage z)
+                        delegate (Ace.IMessage a, Ace.IMessage z)
                         {
                             int first = (int)
 
@@ -2167,7 +2167,7 @@ namespace Classic.Panel.Connection
                                    CompareTo(second);
                         }
                    );
-                    foreach (Messaging.IMessage account in accounts)
+                    foreach (Ace.IMessage account in accounts)
                     {
                         csAcc =
                             (string)
@@ -2187,13 +2187,13 @@ namespace Classic.Panel.Connection
             /// when the request fails.
             /// </summary>
             public ConnectionOpenResult GetEngAcc(
-                Messaging.Ats.AtsClassicPanel panel,
-                Messaging.IMessageFactory factory,
+                Ace.Ats.AtsClassicPanel panel,
+                Ace.IMessageFactory factory,
                 out string eng)
             {
                 eng = StringResolver.ResolveString(-296948125);
-                Messaging.IMessage request = factory.CreateMessage(StringResolver.ResolveString(-296948101));
-                Messaging.IMessage res = Send(panel, request, Timeout, Retries);
+                Ace.IMessage request = factory.CreateMessage(StringResolver.ResolveString(-296948101));
+                Ace.IMessage res = Send(panel, request, Timeout, Retries);
                 ConnectionOpenResult result = CheckResponse(res, StringResolver.ResolveString(-296948132));
                 if (result != ConnectionOpenResult.OK)
                 {
@@ -2243,7 +2243,7 @@ namespace Classic.Panel.Connection
             /// password is masked as "****" in the failure log. ConnectionOpenTime is reset to 0
             /// first, so a failed attempt leaves no stale time for AdjustTimeout.
             /// </summary>
-            private ConnectionOpenResult TryOpen(Messaging.Ats.AtsClassicPanel panel, Messaging.IMessage request, string password)
+            private ConnectionOpenResult TryOpen(Ace.Ats.AtsClassicPanel panel, Ace.IMessage request, string password)
             {
                 int start = 0;
                 int end = 0;
@@ -2282,12 +2282,12 @@ namespace Classic.Panel.Connection
             /// ConnectionUnexpected. Timeouts are rethrown as a plain Exception with the localized
             /// text, so callers cannot catch TimeoutException from here.
             /// </summary>
-            private Messaging.IMessage Send(Messaging.Ats.AtsClassicPanel panel, Messaging.IMessage request, int timeout, int retries)
+            private Ace.IMessage Send(Ace.Ats.AtsClassicPanel panel, Ace.IMessage request, int timeout, int retries)
             {
                 SetLastRequest(request.Info.Id);
                 try
                 {
-                    Messaging.IMessage response = panel.EndSend(panel.BeginSend(request, timeout, retries, null, null));
+                    Ace.IMessage response = panel.EndSend(panel.BeginSend(request, timeout, retries, null, null));
                     SetLastResponse(response.Info.Id);
                     return
                         response;
@@ -2302,7 +2302,7 @@ namespace Classic.Panel.Connection
             /// The expected Id is checked before the fault Id, so a fault reply only reaches
             /// MapFaultCode when the fault Id itself is the one expected.
             /// </summary>
-            private ConnectionOpenResult CheckResponse(Messaging.IMessage response, string expectedId)
+            private ConnectionOpenResult CheckResponse(Ace.IMessage response, string expectedId)
             {
                 if (!response.Info.Id.Equals(expectedId))
                 {
@@ -2328,7 +2328,7 @@ namespace Classic.Panel.Connection
             /// Matches a reply against several accepted Ids; fault replies are mapped the same way
             /// as in the single-Id overload.
             /// </summary>
-            private ConnectionOpenResult CheckResponse(Messaging.IMessage response, string[] expectedIds)
+            private ConnectionOpenResult CheckResponse(Ace.IMessage response, string[] expectedIds)
             {
                 bool found = false;
                 foreach (string expectedId in expectedIds)

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Messaging;
+using Ace;
 
 namespace Classic.Panel.Connection
 {

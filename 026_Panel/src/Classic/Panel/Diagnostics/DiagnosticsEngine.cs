@@ -4,7 +4,7 @@ using System.Data;
 using System.IO;
 using System.Text;
 using System.Xml;
-using Messaging;
+using Ace;
 using Classic.Config;
 using Classic.Utilities;
 using UdPluginApi.Framework;

@@ -1,0 +1,21 @@
+/// <summary>
+/// The string table of this assembly; its decoder and data are not in the sources, so a string is
+/// given as its number.
+/// </summary>
+internal static class StringResources
+{
+    internal static string GetString(int id)
+    {
+        return "#" + id;
+    }
+
+    internal static string Get(int id)
+    {
+        return "#" + id;
+    }
+
+    internal static string fs(int id)
+    {
+        return "#" + id;
+    }
+}
