@@ -140,7 +140,7 @@ namespace GUIClient
 			// site value means the device has no site, and then no customer, site or persons are
 			// written.
 			KeyValuePair<int, SiteData> keyValuePair = SiteData.ReadPanelSiteList(appDbFactory, Enumerable.Repeat(panelData.Id.Value, 1)).Single();
-			SiteData siteData = ((keyValuePair.Value != null) ? SiteData.GetSite(appDbFactory, keyValuePair.Value.Id.Value, readDevices: true) : null);
+			SiteData siteData = ((keyValuePair.Value != null) ? SiteData.GetSite(appDbFactory, keyValuePair.Value.Id.Value, noTags: false) : null);
 			if (siteData != null)
 			{
 				// A site without an assigned customer also suppresses the site element, since both

@@ -140,6 +140,16 @@ namespace GUIClient
       return GetServiceWithTDA75DefinedAsync();
     }
 
+    Task<string[]> IGuiServiceManager.GetAvailableModemNetworkIdentifiersAsync()
+    {
+      return serviceManager.GetAvailableModemNetworkIdentifiersAsync();
+    }
+
+    Task<IEnumerable<ICommunicationServiceClientData>> IGuiServiceManager.GetServicesWithOHDefinedAsync()
+    {
+      return serviceManager.GetServicesWithOHDefinedAsync();
+    }
+
     int IGuiServiceManager.NumberOfDefinedServices
     {
       get { return serviceManager.NumberOfDefinedServices; }

@@ -1,11 +1,9 @@
-using Api;
 using System;
 using System.Configuration;
 using System.Threading;
 using RalroLin.Api;
 using ZalvaRel.Extensions;
 using ZalvaRel.IoC;
-using UDExplorerCommon.SystemControls;
 using UdPluginApi;
 using UdPluginApi.Plugin;
 using UdPluginApi.Framework;
@@ -17,8 +15,6 @@ using Crownwood.Magic.Common;
 using Crownwood.Magic.Docking;
 using System.ServiceModel;
 using System.Collections.Generic;
-using GUIClient.SystemControls;
-using GUIClient.JSApi;
 using System.Drawing;
 using System.Net.NetworkInformation;
 using GUIClient.CommonUsers;
@@ -34,7 +30,7 @@ using RalroLin;
 using ConfigurationConfig.Api;
 using ServicesManager;
 using GUIClient.Api;
-using GUIClient.Infrastructure;
+using GUIClient.Controls;
 using System.Threading.Tasks;
 
 namespace GUIClient
@@ -139,8 +135,8 @@ namespace GUIClient
 
                 // A missing type value falls to the default case, whose filter rejects every
                 // event.
-                string applicationTypeId = appType.Value ?? "";
-                switch (applicationTypeId)
+                string appTypeValue = appType.Value ?? "";
+                switch (appTypeValue)
                 {
                     case "1":
                         this.Text = Properties.Resources.MINETECStandaloneDownloader;
@@ -161,7 +157,7 @@ namespace GUIClient
 
                 logTimer.Enabled = true;
 
-                serviceManager = new GuiServiceManager(traceFactory, this.appEnvironment, this.appSession, this.appDbFactory, this.failureLog, log, RalroLin.Contract.CommunicationManager.ClientType.Multiuser, null, new ComunicationServiceCallback(log, this), ShowMsg);
+                serviceManager = new GuiServiceManager(traceFactory, this.appEnvironment, this.appSession, this.appDbFactory, this.failureLog, log, RalroLin.Contract.CommunicationManager.ClientType.ConfiguratorActive, null, new ComunicationServiceCallback(log, this), ShowMsg);
                 // A service limit is only logged; start up continues with the services that did
                 // connect.
                 ServicesManager.ServiceinitResult r = serviceManager.Init(appType, ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None), InnerChannel_Faulted);
@@ -485,7 +481,7 @@ namespace GUIClient
                                 // only on the service that reported it.
                                 foreach (ServicesManager.ICommunicationServiceClientData csService in serviceManager)
                                 {
-                                    await SelectDeviceOnServiceAsync(info.DeviceIdentifier, RalroLin.Contract.CommunicationManager.AccessType.ReadWrite, csService);
+                                    await SelectDeviceOnServiceAsync(info.DeviceIdentifier, RalroLin.Contract.CommunicationManager.AccessType.FullAccess, csService);
                                 }
                                 
                                 panelsControl.FillPanelListControl(panelList.CloneMap(), info.DeviceIdentifier);

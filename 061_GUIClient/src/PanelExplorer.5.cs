@@ -9,24 +9,18 @@ using System.ServiceModel;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Communication.Common.Exceptions;
 using GUIClient.Api;
-using GUIClient.Common.Api;
-using GUIClient.GuiLoader;
-using GUIClient.Service;
+using GUIClient.Forms;
 using GUIClient.Services;
 using LicensingModels;
 using RalroLin.Api;
 using RalroLin.Contract.CommunicationManager;
 using UdPluginApi;
 using UdPluginApi.Data;
-using UdPluginApi.Data.Exceptions;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
-using UdPluginApi.StartupChecker;
 using UdPluginApi.Utilities;
 using ZalvaRel;
-using ZalvaRel.Data;
 using ZalvaRel.Extensions;
 using ZalvaRel.IoC;
 using ILog = RalroLin.Api.ILog;
@@ -362,7 +356,7 @@ namespace GUIClient
 
         internal void DisplayConnectedDevices()
         {
-            this.ConnectedDevices.Display(this.panelList.CloneMap());
+            ConnectedDevices.Display(this.panelList.CloneMap());
         }
         internal void HideConnectedDevices()
         {
@@ -370,7 +364,7 @@ namespace GUIClient
             // background tasks.
             MethodInvoker hideMethod = delegate ()
             {
-                this.ConnectedDevices.Hide();
+                ConnectedDevices.Hide();
             };
 
             if (InvokeRequired)
@@ -385,7 +379,7 @@ namespace GUIClient
         {
             Action removeDevice = delegate ()
             {
-                this.ConnectedDevices.DeviceRemove(deviceIdentifier);
+                ConnectedDevices.DeviceRemove(deviceIdentifier);
             };
 
             this.InvokeIfRequired(removeDevice);
@@ -624,8 +618,8 @@ namespace GUIClient
         {
             get
             {
-                AccessType deviceAccessType = AccessType.Unknown;
-                if (this.commandLineArgs.ReadOnlyMode) deviceAccessType = AccessType.ReadOnly;
+                AccessType deviceAccessType = AccessType.FullAccess;
+                if (this.commandLineArgs.ReadOnlyMode) deviceAccessType = AccessType.ReadAccess;
                 return deviceAccessType;
             }
         }

@@ -3,8 +3,6 @@ using ConfigurationConfig.Customers;
 using GUIClient.Api;
 using GUIClient.CommonUsers;
 using GUIClient.Properties;
-using MagicLibrary;
-using MagicLibrary.Controls;
 using ServicesManager;
 using System;
 using System.Collections.Generic;
@@ -58,11 +56,10 @@ namespace GUIClient
                 tasks[i] = Task.Run(() =>
                 {
                     var panelData = SysPanelData.GetPanelData(appDbFactory, plugins, id);
-                    // This must be checked before the next line replaces DeviceBinData, because
-                    // the replacement means it is never null again. Panels that had no bin data
-                    // before are the only ones registered with the services in the last phase.
-                    var needInit = panelData.DeviceBinData == null;
-                    panelData.DeviceBinData = CreateDeviceBinData(panelData.PanelType, panelData.Id);
+                    // Panels not yet in the working set are the only ones registered with the
+                    // services in the last phase.
+                    var needInit = panelList[id] == null;
+                    panelData.DeviceBinData = CreateDeviceBinData(panelData.PanelType, id);
 
                     // newPanels and needInitPanels are plain collections that every task writes
                     // to, so the adds must go through this lock.
@@ -73,9 +70,13 @@ namespace GUIClient
                         if (needInit)
                             needInitPanels.Add(id);
                     }
-                    // Load runs outside the lock, so loading one panel never holds up the adds of
-                    // the others.
-                    panelData.Load();
+                    // A new panel joins the working set once this session has locked it; one
+                    // registration is expected from each defined service.
+                    if (needInit && deviceLocker.LockDevice(appSession, EditLevel.LockObject, id, authorizationManager.GetUserName(), Environment.MachineName))
+                    {
+                        panelData.RegistrationCounter = serviceManager.NumberOfDefinedServices;
+                        panelList.Add(id, panelData);
+                    }
                 });
             }
 
@@ -184,7 +185,7 @@ namespace GUIClient
 
                         // Touches the site mapping for this id so that an entry exists. The
                         // mapping was cleared when the method started.
-                        DeviceSiteMapping.Get(id);//init
+                        DeviceSiteMapping.GetSite(appDbFactory, id);//init
 
                         foreach (var s in serviceManager)
                         {
@@ -327,7 +328,7 @@ namespace GUIClient
             }
             else
             {
-                using (PanelForm dlg = new PanelForm(this.helpFile, this.applicationTypeId, this.customerSitePresenter, this.appDbFactory, this.contextFactory, this.plugins, this.appSession, this.failureLog, this.authorizationManager, this.environmentInfo, this.authorizationHelper, this.log, (ValidateConfigurationParameters)((obj, validate) => this.ValidateConfigurationParameters(obj, validate)), !this.commandLineArgs.Enabled, deviceIdentifier))
+                using (PanelForm dlg = new PanelForm(this.helpFile, this.applicationTypeId, this.customerSitePresenter, this.appDbFactory, this.contextFactory, this.plugins, this.appSession, this.failureLog, this.authorizationManager, this.environmentInfo, this.authorizationHelper, this.log, (ValidateConfigurationParameters)(obj => this.ValidateConfigurationParameters(obj)), !this.commandLineArgs.Enabled, deviceIdentifier))
                 {
                     dlg.CloseDeviceControl += new Action<int>(this.ClosePanelTab);
                     if (dlg.ShowDialog() != DialogResult.OK)
@@ -594,7 +595,7 @@ namespace GUIClient
             }
             else
             {
-                using (PanelForm addPanelDlg = new PanelForm(this.helpFile, this.applicationTypeId, this.customerSitePresenter, this.appDbFactory, this.contextFactory, this.plugins, this.appSession, this.failureLog, this.authorizationManager, this.environmentInfo, this.authorizationHelper, this.log, (ValidateConfigurationParameters)((obj, validate) => this.ValidateConfigurationParameters(obj, validate)), !this.commandLineArgs.Enabled, siteSelected))
+                using (PanelForm addPanelDlg = new PanelForm(this.helpFile, this.applicationTypeId, this.customerSitePresenter, this.appDbFactory, this.contextFactory, this.plugins, this.appSession, this.failureLog, this.authorizationManager, this.environmentInfo, this.authorizationHelper, this.log, (ValidateConfigurationParameters)(obj => this.ValidateConfigurationParameters(obj)), !this.commandLineArgs.Enabled, siteSelected))
                 {
                     addPanelDlg.CloseDeviceControl += new Action<int>(this.ClosePanelTab);
                     addPanelDlg.StartPosition = FormStartPosition.CenterParent;
@@ -754,7 +755,7 @@ namespace GUIClient
             }
             else
             {
-                using (PanelForm addPanelDlg = new PanelForm(this.helpFile, this.applicationTypeId, this.customerSitePresenter, this.appDbFactory, this.contextFactory, this.plugins, this.appSession, this.failureLog, this.authorizationManager, this.environmentInfo, this.authorizationHelper, this.log, (ValidateConfigurationParameters)((obj, validate) => this.ValidateConfigurationParameters(obj, validate)), !this.commandLineArgs.Enabled, (NameIdPair)null))
+                using (PanelForm addPanelDlg = new PanelForm(this.helpFile, this.applicationTypeId, this.customerSitePresenter, this.appDbFactory, this.contextFactory, this.plugins, this.appSession, this.failureLog, this.authorizationManager, this.environmentInfo, this.authorizationHelper, this.log, (ValidateConfigurationParameters)(obj => this.ValidateConfigurationParameters(obj)), !this.commandLineArgs.Enabled, (NameIdPair)null))
                 {
                     addPanelDlg.CloseDeviceControl += new Action<int>(this.ClosePanelTab);
                     addPanelDlg.StartPosition = FormStartPosition.CenterParent;

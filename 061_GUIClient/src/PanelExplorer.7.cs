@@ -1,6 +1,4 @@
 using GUIClient.Api;
-using GUIClient.Api.CommunicationManager;
-using GUIClient.Api.Properties;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -13,43 +11,24 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using ConfigurationConfig.Api;
 using GUIClient.Extensions;
-using static GUIClient.LicenseExtension;
 using RalroLin;
 using RalroLin.Api;
 using RalroLin.Contract;
 using RalroLin.Contract.CommunicationManager;
-using RalroLin.Data.CommunicationManager;
 using UdPluginApi;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
-using UdPluginApi.Framework.Context.DeviceList;
-using UdPluginApi.Framework.DeviceList;
-using UdPluginApi.Framework.Log;
-using UdPluginApi.Framework.PanelQuery;
-using UdPluginApi.Forms;
-using UdPluginApi.Managers;
 using UdPluginApi.Plugin;
-using UdPluginApi.Tags;
 using UdPluginApi.Utilities;
 using ZalvaRel;
 using ZalvaRel.Extensions;
 using ZalvaRel.IoC;
-using RalroLin.Data;
-using ComparisonReport;
 using LicensingModels;
-using RalroLin.Data.HelpDesk;
-using GUIClient.ListViewColumnSettings;
-using GUIClient.IoCSetup;
-using UdPluginApi.Utilities.Serialization;
 using System.Diagnostics;
 using Win = System.Windows.Forms;
 using System.Web.Script.Serialization;
 using Newtonsoft.Json.Converters;
-using RalroLin.Api.ActivityLog;
-using RalroLin.Api.Events;
-using RalroLin.Api.UpdateManager;
-using UdPluginApi.Tags.Pdmp;
 
 namespace GUIClient
 {
@@ -496,17 +475,17 @@ namespace GUIClient
     private ToolStripItem[] CreateContextMenu(IUdResourceDataProvider resourceDataProvider, int deviceIdentifier, IUdCommandInfo[] commands, EventHandler onClick)
     {
       List<ToolStripItem> toolStripItemList = new List<ToolStripItem>();
-      this.CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.ConnectionsImage, (Action) (() => this.DeviceConnectAsyncEvent(deviceIdentifier, false, false, null)), GUIClient.Properties.Resources.Connection, (string) null, DeviceCommandType.PanelConnectCommand);
-      this.CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.DisconnectImage, (Action) (() => this.DisconnectDeviceAsyncEvent(deviceIdentifier, true)), GUIClient.Properties.Resources.Disconnect, (string) null, DeviceCommandType.PanelDisconnectCommand);
-      this.CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.CredentialsImage, (Action) (() => this.EditDeviceCredentialsAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.PanelCredentialsMenuText, GUIClient.Properties.Resources.PanelCredentialsMenuHint, DeviceCommandType.PanelCredentialsCommand);
-      this.CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.EditTagsImage, (Action) (() => this.EditDeviceAssigments(deviceIdentifier)), GUIClient.Properties.Resources.PanelAssignments, (string) null, DeviceCommandType.PanelAssignmentsCommand);
-      this.CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.RemoveImage, (Action) (() => this.ConfirmAndDeleteDevice(deviceIdentifier)), GUIClient.Properties.Resources.Delete, (string) null, DeviceCommandType.PanelDeleteCommand);
-      this.CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.ExportImage, (Action) (() => this.ExportDevice(deviceIdentifier)), GUIClient.Properties.Resources.Export, (string) null, DeviceCommandType.PanelExportCommand);
-      this.CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.RestorePontsImage, (Action) (() => DeviceRestorePoints.Manage(this.helpFile, this.appDbFactory, this.plugins, this.failureLog, this.authorizationManager, this.log, deviceIdentifier, new Action<int, string, UdRestoreType>(this.BackupDevice), new Action<int, int>(this.RestoreDevice), new Action<int, int>(this.CompareRestorePoint), new Action<int, int>(this.ExportBackup))), GUIClient.Properties.Resources.RestorePoints, (string) null, DeviceCommandType.PanelRestorePointCommand);
-      this.CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.CompareImage, (Action) (() => this.CompareDevice(deviceIdentifier)), GUIClient.Properties.Resources.Compare, (string) null, DeviceCommandType.BrowsePanelDataAccess);
+      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.ConnectionsImage, (Action) (() => this.DeviceConnectAsyncEvent(deviceIdentifier, false, false, null)), GUIClient.Properties.Resources.Connection, (string) null, DeviceCommandType.PanelConnectCommand);
+      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.DisconnectImage, (Action) (() => this.DisconnectDeviceAsyncEvent(deviceIdentifier, true)), GUIClient.Properties.Resources.Disconnect, (string) null, DeviceCommandType.PanelDisconnectCommand);
+      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.CredentialsImage, (Action) (() => this.EditDeviceCredentialsAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.PanelCredentialsMenuText, GUIClient.Properties.Resources.PanelCredentialsMenuHint, DeviceCommandType.PanelCredentialsCommand);
+      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.EditTagsImage, (Action) (() => this.EditDeviceAssigments(deviceIdentifier)), GUIClient.Properties.Resources.PanelAssignments, (string) null, DeviceCommandType.PanelAssignmentsCommand);
+      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.RemoveImage, (Action) (() => this.ConfirmAndDeleteDevice(deviceIdentifier)), GUIClient.Properties.Resources.Delete, (string) null, DeviceCommandType.PanelDeleteCommand);
+      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.ExportImage, (Action) (() => this.ExportDevice(deviceIdentifier)), GUIClient.Properties.Resources.Export, (string) null, DeviceCommandType.PanelExportCommand);
+      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.RestorePontsImage, (Action) (() => DeviceRestorePoints.Manage(this.helpFile, this.appDbFactory, this.plugins, this.failureLog, this.authorizationManager, this.log, deviceIdentifier, new Action<int, string, UdRestoreType>(this.BackupDevice), new Action<int, int>(this.RestoreDevice), new Action<int, int>(this.CompareRestorePoint), new Action<int, int>(this.ExportBackup))), GUIClient.Properties.Resources.RestorePoints, (string) null, DeviceCommandType.PanelRestorePointCommand);
+      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.CompareImage, (Action) (() => this.CompareDevice(deviceIdentifier)), GUIClient.Properties.Resources.Compare, (string) null, DeviceCommandType.BrowsePanelDataAccess);
       // The connection test uses the connect command type, so it follows the same permission as
       // Connect.
-      this.CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.connectionsTestImage, (Action) (() => this.DeviceConnectionsReportAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.ConnectionTest, (string) null, DeviceCommandType.PanelConnectCommand);
+      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.connectionsTestImage, (Action) (() => this.DeviceConnectionsReportAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.ConnectionTest, (string) null, DeviceCommandType.PanelConnectCommand);
       toolStripItemList.Add((ToolStripItem) new ToolStripSeparator());
       for (int index = 0; index < commands.Length; ++index)
       {
@@ -530,7 +509,7 @@ namespace GUIClient
     {
       if (this.panelsControl.SelectedPanel == null)
         return;
-      await this.DeviceConnectAsync(this.panelsControl.SelectedPanel.Id.Value, false, false, (IBackup) null);
+      await this.DeviceConnectAsync(this.panelsControl.SelectedPanel.Id.Value, false, false, null);
     }
     private async void DisconnectSelectedDeviceAsyncEvent()
     {

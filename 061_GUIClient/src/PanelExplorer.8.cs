@@ -18,32 +18,20 @@ using Newtonsoft.Json.Linq;
 using UdPluginApi;
 using UdPluginApi.Data;
 using UdPluginApi.Events;
-using UdPluginApi.Exceptions;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
-using UdPluginApi.Schedule;
-using UdPluginApi.Security;
 using ZalvaRel;
 using ZalvaRel.Extensions;
 using RalroLin;
 using RalroLin.Api;
-using RalroLin.Api.Extensions;
-using RalroLin.Plugin;
-using RalroLin.Plugin.PluginStatus;
-using RalroLin.PluginStatus;
 using LicensingModels;
 using ConfigurationConfig;
 using ServicesManager;
-using GUIClient.Utilities;
-using GUIClient.Data.PanelExplorerData;
 using GUIClient.Api;
 using GUIClient.Controls;
 using GUIClient.Connections;
 using GUIClient.Connections.Client;
-using GUIClient.Connections.Server;
 using GUIClient.Extensions;
-using GUIClient.Smart;
-using GUIClient.ClusteringData;
 
 namespace GUIClient
 {
@@ -464,7 +452,7 @@ namespace GUIClient
             {
                 SysPanelData panel = panelPair.Value;
 
-                DeviceBinData binData = panel.DeviceBinData;
+                DeviceBin binData = panel.DeviceBinData;
                 Boolean isActive = panel.IsActive;
                 UdDeviceState state = panel.DeviceState;
 
@@ -646,7 +634,7 @@ namespace GUIClient
 
         public IPluginSettingsData GetPluginSettings(Int32 DeviceId)
         {
-            return GetPlugin(DeviceId).LoadPluginSettings();
+            return (IPluginSettingsData)GetPlugin(DeviceId).LoadPluginSettings();
         }
 
         #endregion

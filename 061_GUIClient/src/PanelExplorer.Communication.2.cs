@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using RalroLin.Api;
 using RalroLin.Contract.CommunicationManager;
+using UdPluginApi;
 using UdPluginApi.Data;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
@@ -123,11 +124,11 @@ namespace GUIClient {
             else {
                 service = this.serviceManager.GetCommunicationServiceById(data.CommServiceId);
             }
-            // The last fallback is the first entry the service manager enumerates, even if its
-            // Service is null. The result can therefore still be null.
+            // The last fallback is the first entry the service manager enumerates, which may be
+            // null. The result can therefore still be null.
             if (service == null) {
                 foreach (var item in this.serviceManager) {
-                    service = item?.Service;
+                    service = item;
                     break;
                 }
             }

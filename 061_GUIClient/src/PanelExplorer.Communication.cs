@@ -9,17 +9,11 @@ using System.Security;
 using System.Security.Principal;
 
 using RalroLin;
-using RalroLin.Impl;
 using RalroLin.Api;
-using RalroLin.Reader;
-using RalroLin.ConnectedDevices;
 
-using FacilitySvc = RalroLin.FacilityService;
 using ContractCM = RalroLin.Contract.CommunicationManager;
-using MagicLibrary;
 
 using ServicesManager;
-using ServicesManager.AppTools;
 
 using ZalvaRel;
 using ZalvaRel.Extensions;
@@ -30,7 +24,6 @@ using UdPluginApi.Events;
 using UdPluginApi.Utilities;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
-using LicensingServiceV2.Licensing;
 
 using GUIClient.Api;
 
@@ -229,14 +222,14 @@ namespace GUIClient
 
                 switch ( status )
                 {
-                    case ContractCM.ImportDeviceStatus.Assigned:
+                    case ContractCM.ImportDeviceStatus.Success:
                         // nothing to do
                         break;
                         
-                    case ContractCM.ImportDeviceStatus.AidPidNotFound:
+                    case ContractCM.ImportDeviceStatus.NotConnected:
                         break;
 
-                    case ContractCM.ImportDeviceStatus.AlreadyExist:
+                    case ContractCM.ImportDeviceStatus.AlreadyInUse:
                         log.Add( new LogEvent( (int)AppEvntIds.DeviceTaken,
                                                Program.ApplicationPlugin,
                                                UdLogSeverity.Error,
@@ -245,7 +238,7 @@ namespace GUIClient
 
                     // On an id mismatch, the connected entry with the device's system identifier
                     // is removed from the list.
-                    case ContractCM.ImportDeviceStatus.IdMismatch:
+                    case ContractCM.ImportDeviceStatus.Error:
 
                         // Remove disconnected device from list
                         RemoveConnectedDevice( deviceInfo.DeviceSystemIdentifier );
@@ -409,17 +402,17 @@ namespace GUIClient
 
                     switch ( status )
                     {
-                        case ContractCM.ImportDeviceStatus.AlreadyExist:
+                        case ContractCM.ImportDeviceStatus.AlreadyInUse:
                             log.Add( new LogEvent( (int)AppEvntIds.AssignDeviceTaken,
                                                    Program.ApplicationPlugin,
                                                    UdLogSeverity.Error,
                                                    Properties.Resources.DeviceAlreadyAssigned ) );
                             break;
 
-                        case ContractCM.ImportDeviceStatus.IdMismatch:
+                        case ContractCM.ImportDeviceStatus.Error:
                         // For both an id mismatch and an interfered conflict, the connected entry
                         // is removed by system identifier.
-                        case ContractCM.ImportDeviceStatus.InterferedConflict:
+                        case ContractCM.ImportDeviceStatus.EncKeyMayBeWrong:
                             RemoveConnectedDevice( deviceInfo.DeviceSystemIdentifier );      //ISSUE165
                             break;
 
@@ -577,14 +570,14 @@ namespace GUIClient
 
                     switch ( status )
                     {
-                        case ContractCM.ImportDeviceStatus.AlreadyExist:
+                        case ContractCM.ImportDeviceStatus.AlreadyInUse:
                             log.Add( new LogEvent( (int)AppEvntIds.ImportDeviceTaken,
                                                 Program.ApplicationPlugin,
                                                 UdLogSeverity.Error,
                                                 Properties.Resources.DeviceAlreadyAssigned ) );
                             break;
 
-                        case ContractCM.ImportDeviceStatus.Assigned:
+                        case ContractCM.ImportDeviceStatus.Success:
                             if ( removeOnSuccess )
                             {
                                 // Removes the entry under the identifier that was saved before the
@@ -593,10 +586,10 @@ namespace GUIClient
                             }
                             break;
 
-                        case ContractCM.ImportDeviceStatus.AidPidNotFound:
+                        case ContractCM.ImportDeviceStatus.NotConnected:
                             break;
 
-                        case ContractCM.ImportDeviceStatus.IdMismatch:
+                        case ContractCM.ImportDeviceStatus.Error:
                             RemoveConnectedDevice( deviceInfo.DeviceSystemIdentifier );           //ISSUE165
                             break;
                     }

@@ -7,13 +7,12 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using ConfigurationConfig.Api;
 using GUIClient.Api;
-using GUIClient.Com;
-using GUIClient.Event;
 using GUIClient.Extensions;
 using ServicesManager;
 using RalroLin.Api;
 using RalroLin.Contract.CommunicationManager;
 using UdPluginApi.Data;
+using UdPluginApi;
 using UdPluginApi.Framework;
 using UdPluginApi.Utilities;
 using ZalvaRel.Extensions;
@@ -44,7 +43,7 @@ namespace GUIClient
                     {
                         try
                         {
-                            _ = await cs.RequestReportAsync(appSession.SessionIdentifier, deviceIdentifier, DocumentType.DeviceConection, ContentType.PlainText).ConfigureAwait(false);
+                            await cs.RequestReportAsync(appSession.SessionIdentifier, deviceIdentifier, DocumentType.DeviceConection, ContentType.PlainText).ConfigureAwait(false);
                         }
                         catch (AggregateException ae)
                         {
@@ -98,7 +97,7 @@ namespace GUIClient
                         {
                             // The state is reset on every outcome, so the device never stays stuck
                             // in progress.
-                            _ = panelList.UpdateAsyncState(deviceIdentifier, UdAsyncState.None);
+                            panelList.UpdateAsyncState(deviceIdentifier, UdAsyncState.None);
                         }
                     });
                     // Set after the work is queued, so a very fast worker could reset the state to
@@ -180,7 +179,7 @@ namespace GUIClient
                         msgInfo = Properties.Resources.OHNotResponding;
                         logSeverity = UdPluginApi.UdLogSeverity.Warning;
                         break;
-                    case OHRequestStatus.NoDeviceHeartbeat:
+                    case OHRequestStatus.NoDeviceHeartBeat:
                         msgInfo = Properties.Resources.NoDeviceHeartBeat;
                         logSeverity = UdPluginApi.UdLogSeverity.Warning;
                         break;
@@ -188,10 +187,10 @@ namespace GUIClient
                         msgInfo = Properties.Resources.NoDeviceAvaialble;
                         logSeverity = UdPluginApi.UdLogSeverity.Warning;
                         break;
-                    case OHRequestStatus.RequestSucceed:
+                    case OHRequestStatus.RequestSucceeded:
                         msgInfo = Properties.Resources.RequestSucceeded;
                         break;
-                    case OHRequestStatus.OHCallbackNotSupported:
+                    case OHRequestStatus.OHCallbackNotsupported:
                         msgInfo = Properties.Resources.OHCallbackNotsupported;
                         logSeverity = UdPluginApi.UdLogSeverity.Error;
                         break;
@@ -205,7 +204,7 @@ namespace GUIClient
                         break;
                 }
 
-                if (ohRequestResult.OHRequestState != OHRequestStatus.RequestSucceed)
+                if (ohRequestResult.OHRequestState != OHRequestStatus.RequestSucceeded)
                 {
                     // Moves on to the next configured on-hold service and tries the connection
                     // again through it.
@@ -227,7 +226,7 @@ namespace GUIClient
 
                 // Logged for every outcome. An unlisted status leaves msgInfo null, logged at
                 // Info.
-                _ = log.Add(new LogEvent(983149, Program.ApplicationPlugin, logSeverity, msgInfo));
+                log.Add(new LogEvent(983149, Program.ApplicationPlugin, logSeverity, msgInfo));
             }
             catch (AggregateException ae)
             {
@@ -273,7 +272,7 @@ namespace GUIClient
             finally
             {
                 // The async state is cleared even when the request throws.
-                _ = panelList.UpdateAsyncState(deviceIdentifier, UdAsyncState.None);
+                panelList.UpdateAsyncState(deviceIdentifier, UdAsyncState.None);
             }
         }
 
@@ -321,7 +320,7 @@ namespace GUIClient
                                     try
                                     {
                                         _ = await SetCommunicationService(deviceIdentifier, 0).ConfigureAwait(false);
-                                        _ = ShowCommand(deviceIdentifier, 0);
+                                        ShowCommand(deviceIdentifier, 0);
                                     }
                                     catch (CommunicationException cex)
                                     {
@@ -346,7 +345,7 @@ namespace GUIClient
                                         if (panelData != null)
                                         {
                                             panelData.AsyncState = UdAsyncState.None;
-                                            _ = panelList.UpdateAsyncState(deviceIdentifier, UdAsyncState.None);
+                                            panelList.UpdateAsyncState(deviceIdentifier, UdAsyncState.None);
                                             // Uses the refreshed entry when it exists, and
                                             // otherwise falls back to the data loaded before the
                                             // disconnect.
@@ -367,7 +366,7 @@ namespace GUIClient
                     });
 
                     // Set after queuing, so the worker's reset can in theory run before this line.
-                    _ = panelList.UpdateAsyncState(deviceIdentifier, UdAsyncState.InProgress);
+                    panelList.UpdateAsyncState(deviceIdentifier, UdAsyncState.InProgress);
                 }
                 else
                 {
@@ -450,9 +449,9 @@ namespace GUIClient
         {
             try
             {
-                await service.ClientRegisterAsync(appSession.SessionIdentifier, ClientType.GUI, connectionString, appEnvironment.DatabaseUID);
+                await service.ClientRegisterAsync(appSession.SessionIdentifier, ClientType.ConfiguratorActive, connectionString, appEnvironment.DatabaseUID);
 
-                _ = log.Add(new LogEvent(983147, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Info, string.Format(Properties.Resources.ConnectedToServiceInfo, ServiceEndpointDisplayName(service.Address))));
+                log.Add(new LogEvent(983147, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Info, string.Format(Properties.Resources.ConnectedToServiceInfo, ServiceEndpointDisplayName(service.Address))));
             }
             catch (AggregateException ae)
             {
@@ -465,7 +464,7 @@ namespace GUIClient
                         failureLog.Write(string.Format("GUIClient.PanelExplorer.ClientRegister() FAILED. FaultException: {0}", faultError));
                     }
 
-                    _ = log.Add(new LogEvent(983146, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Error, ServiceEndpointDisplayName(service.Address) + ": " + faultError.Message));
+                    log.Add(new LogEvent(983146, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Error, ServiceEndpointDisplayName(service.Address) + ": " + faultError.Message));
 
                     // Only a FaultException produces a message, and that message makes
                     // CompleteAllClientRegister close the form.
@@ -486,7 +485,7 @@ namespace GUIClient
                     failureLog.Write(string.Format("GUIClient.PanelExplorer.ClientRegister( {0} ) FAILED. Exception: {1}", service, uex));
                 }
 
-                _ = log.Add(new LogEvent(983148, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Warning, string.Format(Properties.Resources.ServiceConnectionProblem, ServiceEndpointDisplayName(service.Address))));
+                log.Add(new LogEvent(983148, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Warning, string.Format(Properties.Resources.ServiceConnectionProblem, ServiceEndpointDisplayName(service.Address))));
             }
 
             return null;
@@ -520,7 +519,7 @@ namespace GUIClient
 
                             if (panelId.HasValue && commandLineArgs.AnyMode)
                             {
-                                _ = statusFileMaker.MakeStatusFile("OFC", errorMsg);
+                                statusFileMaker.MakeStatusFile("OFC", errorMsg);
                             }
                         }
 
@@ -557,15 +556,15 @@ namespace GUIClient
                                         // the one named on the command line.
                                         if (commandLineArgs.Enabled && commandLineArgs.AnyMode && panelData.Id.HasValue && panelData.Id == commandLineArgs.GetPanelId(appDbFactory))
                                         {
-                                            _ = statusFileMaker.MakeStatusFile("OFC", message);
+                                            statusFileMaker.MakeStatusFile("OFC", message);
                                         }
 
-                                        _ = log.Add(new LogEvent(983145, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Error, message));
+                                        log.Add(new LogEvent(983145, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Error, message));
                                         continue;
                                     }
                                 }
 
-                                _ = panelList.Add(panelId, panelData);
+                                panelList.Add(panelId, panelData);
 
                                 // Status files record the mode for the command-line device once it
                                 // has been added.
@@ -573,11 +572,11 @@ namespace GUIClient
                                 {
                                     if (commandLineArgs.OfflineMode)
                                     {
-                                        _ = statusFileMaker.MakeStatusFile("ONC", null);
+                                        statusFileMaker.MakeStatusFile("ONC", null);
                                     }
                                     else if (commandLineArgs.ReadOnlyMode)
                                     {
-                                        _ = statusFileMaker.MakeStatusFile("OCR", null);
+                                        statusFileMaker.MakeStatusFile("OCR", null);
                                     }
                                 }
                             }
@@ -687,7 +686,7 @@ namespace GUIClient
             try
             {
                 // Marked in progress before the call, so the UI shows selection is pending.
-                _ = panelList.UpdateAsyncState(deviceIdentifier, UdAsyncState.InProgress);
+                panelList.UpdateAsyncState(deviceIdentifier, UdAsyncState.InProgress);
                 await service
                     .DeviceSelectedAsync(
                         appSession.SessionIdentifier, deviceIdentifier, accessType, waitMode.Value ? new object[] { commandLineArgs.PanelCode } : null)
@@ -716,7 +715,7 @@ namespace GUIClient
                     failureLog.Write(string.Format("GUIClient.PanelExplorer.SelectDeviceOnServiceComplete() FAILED. Exception: {0}", exception));
                 }
 
-                _ = log.Add(new LogEvent(983144, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Info, exception));
+                log.Add(new LogEvent(983144, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Info, exception));
             }
             catch (Exception)
             {
@@ -760,7 +759,7 @@ namespace GUIClient
                     // Read-only mode skips the initial backup.
                     if (commandLineArgs.Enabled && !commandLineArgs.ReadOnlyMode)
                     {
-                        _ = log.Add(new LogEvent(983143, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Info, Properties.Resources.RPInitialCreate)
+                        log.Add(new LogEvent(983143, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Info, Properties.Resources.RPInitialCreate)
                         {
                             ObjectIndex = sysPanelData.Id.Value,
                             ObjectName = sysPanelData.Name

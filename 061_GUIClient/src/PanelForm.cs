@@ -120,7 +120,7 @@ namespace GUIClient
             var modifyPanelAuthorized = authorizationManager.IsAuthorized(UdPermissionType.ConfigConfigurationEdit);
             // Site permission is checked against the site stored for the device, not the one the
             // user may pick in this dialog.
-            var siteAuthorized = authorizationManager.IsAuthorized(UdPermissionType.ModifyDevice, siteId: DeviceSiteMapping.GetSite(appDbFactory, panelId));
+            var siteAuthorized = authorizationManager.IsAuthorized(UdPermissionType.ModifyDevice, identifier: DeviceSiteMapping.GetSite(appDbFactory, panelId));
 
             this.panelData = SysPanelData.GetPanelData(this.appDbFactory, this.plugins, panelId);
             this.initialSite = this.panelData.Site;
@@ -318,7 +318,7 @@ namespace GUIClient
             this.connectionParameters = this.GetPluginType.Resolve<IUdActivator>().Configure(null, null, null);
             this.buttonConnectionParameters.Enabled = this.connectionParameters != null;
 
-            ITree<int, string> treeItem = new CategoryService(this.appDbFactory);
+            ITree<int, string> treeItem = new CategoryService(this.appDbFactory, null);
             // A new device starts in the user's own category. For an existing device UpdateForm
             // replaces this with the stored category.
             this.textBoxCategory.Text = treeItem.LoadItem(this.authorizationManager.Category);
@@ -362,7 +362,7 @@ namespace GUIClient
                     siteCustomer);
             }
 
-            ITree<int, string> treeItem = new CategoryService(this.appDbFactory);
+            ITree<int, string> treeItem = new CategoryService(this.appDbFactory, null);
             this.textBoxCategory.Text = treeItem.LoadItem(this.panelData.Category);
             this.textBoxCategory.Tag = this.panelData.Category;
 
@@ -567,7 +567,7 @@ namespace GUIClient
             {
                 // With no old service to detach from, the stale site assignment of an existing
                 // device is cleared here. StorePanelData then writes the new one, since
-                // addAssigment is true.
+                // skipSite is false.
                 SiteData.ClearPanelSiteAssigment(this.appDbFactory, this.panelData.Id.Value);
             }
 
@@ -580,7 +580,7 @@ namespace GUIClient
                 this.panelData.Category = (int)this.textBoxCategory.Tag;
 
                 // A site assignment is added only when the new site has a shared-user service.
-                id = SysPanelData.StorePanelData(this.appDbFactory, this.panelData, addAssigment: actualService != null);
+                id = SysPanelData.StorePanelData(this.appDbFactory, this.panelData, skipSite: actualService == null);
             }
             catch (Exception ex)
             {
@@ -608,10 +608,10 @@ namespace GUIClient
                             mustClose = true;
                             // The new context checks permissions against the newly selected site,
                             // not the site the device had before.
-                            context = this.contextFactory.Standard(id, (x) => this.authorizationManager.IsAuthorized(x, siteId: this.selectedSite?.Id), this.authorizationManager.GetUserName());
+                            context = this.contextFactory.Standard(id, (x) => this.authorizationManager.IsAuthorized(x, identifier: this.selectedSite?.Id), this.authorizationManager.GetUserName());
                         }
 
-                        actualService.AssignInstance(context, additional: false, this.selectedSite.Id);
+                        actualService.AssignInstance(context, force: false, this.selectedSite.Id);
                     }
                     finally
                     {

@@ -41,11 +41,19 @@ namespace GUIClient
 
         static IServiceProvider Bootstrap()
         {
+            return Register(IocBuilder.Create()).ToServiceProvider();
+        }
+
+        /// <summary>
+        /// The application's services; later registrations on the same builder replace these.
+        /// </summary>
+        internal static IIocBuilder Register(IIocBuilder builder)
+        {
             // Registration order matters only for the casts: each RegisterCast exposes an already
             // registered implementation under another interface. This way GuiClientApp,
             // UserSettingsManager and PanelExplorer each stay one instance no matter which
             // interface they are resolved through.
-            return IocBuilder.Create()
+            return builder
                 .RegisterSingle(sp => new GuiClientApp())
                 .RegisterCast<IGuiClientApp, GuiClientApp>()
                 .RegisterCast<IWorkingMainForm, GuiClientApp>()
@@ -60,7 +68,7 @@ namespace GUIClient
                 .RegisterSingle<IServiceSettings>(sp => new ServiceSettingsManager(
                     failureLog: sp.Resolve<IUdFailureLog>(),
                     settingsLocations: sp.Resolve<ISettingsLocations>(),
-                    runningPlugins: sp.Resolve<IRunningPlugins>()))
+                    plugins: sp.Resolve<IRunningPlugins>()))
 
                 .Register<CommandLineArgsMultiuser>(sp => new CommandLineArgsMultiuser(sp.Resolve<IAppLog>(), Environment.GetCommandLineArgs()))
                 .Register<CommandLineArgsFake>(sp => new CommandLineArgsFake())
@@ -68,14 +76,14 @@ namespace GUIClient
 
                 .Register<IWaitMode>(sp=> new WaitMode(
                         log: sp.Resolve<IAppLog>(),
-                        dbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>(), 
-                        commandLineArgs: sp.Resolve<ICommandLineArgs>()))
+                        appDbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>(), 
+                        args: sp.Resolve<ICommandLineArgs>()))
                 .RegisterSingle<IStatusFileMaker>(sp => new StatusFileMaker(
-                                commandLineArgs: sp.Resolve<ICommandLineArgs>()))
+                                args: sp.Resolve<ICommandLineArgs>()))
                 .Register<IApplicationQuery>(sp => new ApplicationQuery(
                                 plugins: sp.Resolve<IRunningPlugins>(),
-                                dbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>(),
-                                appForm: sp.Resolve<IWorkingMainForm>()))
+                                appDbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>(),
+                                workingMainForm: sp.Resolve<IWorkingMainForm>()))
                 .Register<ICommonUserUpdate>(sp => new UpdateCommonUser(
                                 applicationTypeId: sp.Resolve<IApplicationTypeId>(),
                                 appDbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>(),
@@ -91,33 +99,33 @@ namespace GUIClient
 
                 .Register<ICommServiceFactory>(sp => new CommServiceFactory(
                     failureLog: sp.Resolve<IUdFailureLog>(),
-                    localSettings: sp.Resolve<IUserSettings>()))
+                    userSettings: sp.Resolve<IUserSettings>()))
 
                 .Register<ICultureInitializer>(sp => new CultureInitializer(
                     failureLog: sp.Resolve<IUdFailureLog>(),
                     supportedUILanguages: sp.Resolve<ISupportedUILanguages>(),
                     log: sp.Resolve<IAppLog>(),
-                    localSettings: sp.Resolve<IUserSettings>()))
+                    userSettings: sp.Resolve<IUserSettings>()))
 
                 .Register<ILoginOperator>(sp => new LoginOperator(
                     authorizationManager: sp.Resolve<IAuthorizationManager>(),
                     appType: sp.Resolve<IAppType>(),
                     appDbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>(),
-                    commandLine: sp.Resolve<ICommandLineArgs>()))
+                    cmdArgs: sp.Resolve<ICommandLineArgs>()))
 
                 .RegisterWeak<IModelLimits>(ResolveLicenseLimits)
 
                 .RegisterWeak<IApplicationSettings>(sp => new ApplicationSettings(
-                    dbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>()))
+                    appDbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>()))
 
                 .RegisterWeak<IApplicationIdleService>(sp => new ApplicationIdleService(
-                    settings: sp.Resolve<IApplicationSettings>()))
+                    applicationSettings: sp.Resolve<IApplicationSettings>()))
                 .RegisterCast<IIdleDetector, IApplicationIdleService>()
 
                 .Register<IAnonymizer>(sp => new Anonymizer(
                     plugins: sp.Resolve<IRunningPlugins>(),
-                    log: sp.Resolve<IUdFailureLog>(),
-                    settings: sp.Resolve<IApplicationSettings>()))
+                    failureLog: sp.Resolve<IUdFailureLog>(),
+                    applicationSettings: sp.Resolve<IApplicationSettings>()))
 
                 .Register<ISmartNotificationEngine>(sp => new SmartNotificationEngine(
                     settings: sp.Resolve<IUserSettings>(),
@@ -127,20 +135,20 @@ namespace GUIClient
                     env: sp.Resolve<UdPluginApi.Framework.IUdEnvironmentInfo>()))
 
                 .Register<IProgramBatch>(sp => new ProgramBatch(
-                    dbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>(),
+                    appDbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>(),
                     contextFactory: sp.Resolve<IContextFactory>(),
                     plugins: sp.Resolve<IRunningPlugins>(),
                     failureLog: sp.Resolve<IUdFailureLog>(),
                     authorizationManager: sp.Resolve<IAuthorizationManager>(),
-                    env: sp.Resolve<UdPluginApi.Framework.IUdEnvironmentInfo>(),
+                    enviromentInfo: sp.Resolve<UdPluginApi.Framework.IUdEnvironmentInfo>(),
                     log: sp.Resolve<ILog>(),
-                    commandArgs: sp.Resolve<ICommandLineArgs>(),
+                    args: sp.Resolve<ICommandLineArgs>(),
                     statusFileMaker: sp.Resolve<IStatusFileMaker>()))
 
                 .RegisterSingle<PanelExplorer>(sp=> new PanelExplorer(
-                            tracer: sp.Resolve<UdPluginApi.Utilities.Dbg.ITraceFactory>(),
-                            communicationService: sp.Resolve<ICommServiceFactory>(),
-                            localSettings: sp.Resolve<IUserSettings>(),
+                            traceFactory: sp.Resolve<UdPluginApi.Utilities.Dbg.ITraceFactory>(),
+                            commServiceFactory: sp.Resolve<ICommServiceFactory>(),
+                            userSettings: sp.Resolve<IUserSettings>(),
                             serviceSettings: sp.Resolve<IServiceSettings>(),
                             helpFile: sp.Resolve<IHelpFile>(),
                             customerSitePresenter: sp.Resolve<ICustomerSitePresenter>(),
@@ -149,30 +157,28 @@ namespace GUIClient
                             plugins: sp.Resolve<IRunningPlugins>(),
                             appSession: sp.Resolve<IApplicationSession>(),
                             deviceLocker: sp.Resolve<IDeviceLocker>(),
-                            dbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>(),
+                            appDbFactory: sp.Resolve<UdPluginApi.Framework.IUdDbConnectionFactory>(),
                             failureLog: sp.Resolve<IUdFailureLog>(),
                             authorizationManager: sp.Resolve<IAuthorizationManager>(),
                             environmentInfo: sp.Resolve<UdPluginApi.Framework.IUdEnvironmentInfo>(),
                             appType: sp.Resolve<IAppType>(),
                             settingsLocations:sp.Resolve<ISettingsLocations>(),
                             activityLogger: sp.Resolve<IActivityLogger>(),
-                            paramHelper: sp.Resolve<UdPluginApi.Framework.IUdAuthorizationParametersHelper>(),
+                            authorizationHelper: sp.Resolve<UdPluginApi.Framework.IUdAuthorizationParametersHelper>(),
                             commandLineArgs: sp.Resolve<ICommandLineArgs>(),
                             supportedUILanguages: sp.Resolve<ISupportedUILanguages>(),
-                            log: sp.Resolve<IAppLog>(),
-                            appComponents: sp.Resolve<IPluginComponents>(),
-                            query: sp.Resolve<IUdQuery>(),
+                            appLog: sp.Resolve<IAppLog>(),
+                            pluginComponents: sp.Resolve<IPluginComponents>(),
+                            udQuery: sp.Resolve<IUdQuery>(),
                             authorizationTimerFactory: sp.Resolve<IAuthorizationTimerFactory>(),
                             applicationTypeId: sp.Resolve<IApplicationTypeId>(),
-                            modelLimits: sp.Resolve<IModelLimits>(),
+                            licenseLimits: sp.Resolve<IModelLimits>(),
                             waitMode: sp.Resolve<IWaitMode>(),
                             statusFileMaker: sp.Resolve<IStatusFileMaker>(),
                             idleDetector: sp.Resolve<IIdleDetector>(),
                             applicationSettings: sp.Resolve<IApplicationSettings>()))
                 .RegisterCast<IPanelExplorer, PanelExplorer>()
-                .RegisterCast<ISmartMessageReader, PanelExplorer>()
-
-                .ToServiceProvider();
+                .RegisterCast<ISmartMessageReader, PanelExplorer>();
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace GUIClient {
     //============================================================================
 
     internal partial class ServerEditor : Form {
-        internal ServerEditor(Api.IRunningPlugins plugins, ServerType serverType) {
+        internal ServerEditor(RalroLin.Api.IRunningPlugins plugins, ServerType serverType) {
             this.plugins = plugins;
             InitializeComponent();
             
@@ -49,12 +49,12 @@ namespace GUIClient {
             }
         }
 
-        Api.PluginData SelectedPluginData {
+        RalroLin.Api.PluginData SelectedPluginData {
             get {
                 if (comboBoxPlugin.SelectedIndex < 0) {
                     return null;
                 }
-                return (Api.PluginData)comboBoxPlugin.Items[comboBoxPlugin.SelectedIndex];
+                return (RalroLin.Api.PluginData)comboBoxPlugin.Items[comboBoxPlugin.SelectedIndex];
             }            
         }
 
@@ -85,7 +85,7 @@ namespace GUIClient {
                 GetConfiguration = getConfiguration;
             }
         }
-        readonly Api.IRunningPlugins plugins;
+        readonly RalroLin.Api.IRunningPlugins plugins;
         readonly ServerType server;
         string pluginParameters;
 
@@ -245,7 +245,7 @@ namespace GUIClient {
         void GetCurrentPluginConfiguration(ServerSettings settings) {
             settings.Description = textBoxDescription.Text;
             // If no plugin is selected, Guid.Empty is stored.
-            settings.PluginType = comboBoxPlugin.SelectedIndex < 0 ? Guid.Empty : ((Api.PluginData)comboBoxPlugin.Items[comboBoxPlugin.SelectedIndex]).PluginType;
+            settings.PluginType = comboBoxPlugin.SelectedIndex < 0 ? Guid.Empty : ((RalroLin.Api.PluginData)comboBoxPlugin.Items[comboBoxPlugin.SelectedIndex]).PluginType;
             settings.PluginParameters = pluginParameters;
         }
 
@@ -292,7 +292,7 @@ namespace GUIClient {
             for (int i = 0; i < comboBoxPlugin.Items.Count; i++) {
                 // If no plugin matches, the index stays -1 and the selection is cleared, which
                 // makes the TCP and modem tabs invalid.
-                if (((Api.PluginData)comboBoxPlugin.Items[i]).PluginType == settings.PluginType) {
+                if (((RalroLin.Api.PluginData)comboBoxPlugin.Items[i]).PluginType == settings.PluginType) {
                     selectedPluginIndex = i;
                     break;
                 }

@@ -10,10 +10,12 @@ using System.Xml.Schema;
 using System.Xml.XPath;
 using RalroLin.Api;
 using UdPluginApi.Data;
+using UdPluginApi;
 using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
+using ZalvaRel;
 using ZalvaRel.IoC;
 using Timer = System.Windows.Forms.Timer;
 

@@ -8,13 +8,13 @@ using System.Windows.Forms;
 using System.Xml;
 using RalroLin.Api;
 using UdPluginApi.Data;
+using UdPluginApi;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
 using UdPluginApi.Utilities.C4;
 using ZalvaRel;
 using ZalvaRel.IoC;
-using static ZalvaRel.Exceptions.Ensure;
 using Timer = System.Windows.Forms.Timer;
 
 namespace GUIClient {
@@ -248,12 +248,12 @@ namespace GUIClient {
     private readonly PluginData plugin;
     private readonly IUdManagerFormatInfo parent;
 
-    internal UdManagerFormatInfo(String description, String filter, Guid identifier, PluginData plugin, IUdManagerFormatInfo parent) {
-      this.description = description;
+    internal UdManagerFormatInfo(String displayName, String filter, Guid formatIdentifier, PluginData plugin, IUdManagerFormatInfo rawInfo) {
+      this.description = displayName;
       this.filter = filter;
-      this.identifier = identifier;
+      this.identifier = formatIdentifier;
       this.plugin = plugin;
-      this.parent = parent;
+      this.parent = rawInfo;
     }
 
     internal String Description {

@@ -9,6 +9,16 @@ using Xunit;
 
 namespace Tests.Ace
 {
+    /// <summary>
+    /// The loopback channel tests run on their own: with the other test classes running beside them,
+    /// Mono's thread pool can hold a datagram's receive callback past the wait.
+    /// </summary>
+    [CollectionDefinition("Loopback", DisableParallelization = true)]
+    public class LoopbackCollection
+    {
+    }
+
+    [Collection("Loopback")]
     public class ChannelTests
     {
         private sealed class Collector : ICommunicationChannelListener

@@ -216,7 +216,7 @@ namespace GUIClient.CommonUsers
                         var action = plugin.Resolve<IUdSchedulerInfo>().GetCommandIdentifier("writeusers");
                         // Only the first plugin with devices is examined because the return leaves
                         // the loop.
-                        return TaskReader.ListRequiredAction(this.appDbFactory, action, ds.Select(d => d.Id)).Any(x => x.Value.Key != RequiredActionStatus.Ok);
+                        return TaskReader.ListRequiredAction(this.appDbFactory, action, ds.Select(d => d.Id)).Any(x => x.Value.Key != RequiredActionStatus.Succeeded);
                     }
                 }
             }
@@ -1091,7 +1091,7 @@ WHERE CS.CUSTOMER_ID=CU.ID_CUSTOMER AND CS.SITE_ID=@SITE
             trigger.EnabledEndDate = false;
             trigger.EndDate = triggerNoEarlier;
 
-            trigger.Type = TriggerType.Once;
+            trigger.Type = TriggerType.OneTime;
             trigger.ScheduleByMonths = new List<int>();
             trigger.ScheduleByDaysOfWeek = new List<int>();
             trigger.ScheduleByDaysOfMonth = new List<int>();

@@ -421,6 +421,10 @@ namespace GUIClient.CommonUsers
         private const int PinPrivileged = 2005;
         private const int PinExtendedAccess = 2006;
 
+        internal const int FullNameIdentifier = PimFullName;
+        internal const int PinIdentifier = PinPin;
+        internal const int CardIdentifier = PinCard;
+
         /// <summary>
         /// Built once on first use. Lazy's default mode is thread-safe, so concurrent first calls
         /// see one dictionary. ToDictionary throws if two entries share an identifier, so new

@@ -111,7 +111,7 @@ namespace GUIClient.Services
                 //    - ReplaceTask does not support imports from exported task FW 2.6;
                 //    - ReplaceTask does not support tasks with old plugin versions. 
                 //      It throws Exception("Unable to replace plugin instance configuration");
-                var importedTaskCount = TaskWriter.Import(plugins, failureLog, enviromentInfo, appDbFactory, args.TaskPath, log, throwExceptions: true);
+                var importedTaskCount = TaskWriter.Import(plugins, failureLog, enviromentInfo, appDbFactory, args.TaskPath, log, cmdLine: true);
 
                 if (importedTaskCount != 1)
                 {

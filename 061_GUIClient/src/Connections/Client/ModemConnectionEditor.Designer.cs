@@ -45,7 +45,7 @@ namespace GUIClient.Connections.Client
             {
                 var ringingTime = Convert.ToInt32(numericUpDownModemRingingTime.Value);
                 var numberOfCalls = Convert.ToInt32(numericUpDownModemNumberOfCalls.Value);
-                var mode = checkBoxModemCallback.Checked ? ModemClientMode.CallBack : ModemClientMode.Standard;
+                var mode = checkBoxModemCallback.Checked ? ModemClientMode.Callback : ModemClientMode.Dial;
                 var safetyCall = checkBoxAnswerMachineDefeat.Checked;
 
                 return new ModemClientConnectionData(
@@ -68,10 +68,10 @@ namespace GUIClient.Connections.Client
                 comboBoxNetworkId.Text = data.NetworkId;
                 switch (data.Mode)
                 {
-                    case ModemClientMode.Standard:
+                    case ModemClientMode.Dial:
                         checkBoxModemCallback.Checked = false;
                         break;
-                    case ModemClientMode.CallBack:
+                    case ModemClientMode.Callback:
                         checkBoxModemCallback.Checked = true;
                         break;
                 }
@@ -92,7 +92,7 @@ namespace GUIClient.Connections.Client
                 {
                     var ringingTime = Convert.ToInt32(numericUpDownModemRingingTime.Value);
                     var numberOfCalls = Convert.ToInt32(numericUpDownModemNumberOfCalls.Value);
-                    var mode = checkBoxModemCallback.Checked ? ModemClientMode.CallBack : ModemClientMode.Standard;
+                    var mode = checkBoxModemCallback.Checked ? ModemClientMode.Callback : ModemClientMode.Dial;
                     var safetyCall = checkBoxAnswerMachineDefeat.Checked;
 
                     new ModemClientConnectionData(

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
+using RalroLin.Connection;
 using RalroLin.Connection.Data;
 using UdPluginApi.Utilities;
 using RalroLin.Api;

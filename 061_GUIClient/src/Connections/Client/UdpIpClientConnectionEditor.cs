@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using RalroLin.Api;
+using RalroLin.Connection;
 using RalroLin.Connection.Data;
 using UdPluginApi.Utilities;
 

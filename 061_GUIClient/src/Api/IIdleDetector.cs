@@ -1,0 +1,10 @@
+namespace GUIClient.Api
+{
+    /// <summary>
+    /// Restarts the idle time count.
+    /// </summary>
+    internal interface IIdleDetector
+    {
+        void Reset();
+    }
+}

@@ -1,0 +1,10 @@
+namespace GUIClient.Api
+{
+    /// <summary>
+    /// The working panels list as seen by its filter handler.
+    /// </summary>
+    internal interface IWorkingPanelsView
+    {
+        string FilterText { get; }
+    }
+}

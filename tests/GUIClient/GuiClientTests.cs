@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ConfigurationConfig.Api;
+using ConfigurationConfig.Models;
+using GUIClient;
+using GUIClient.Api;
+using GUIClient.Services;
+using RalroLin.Api;
+using Tests.ConfigurationConfig;
+using UdPluginApi;
+using UdPluginApi.Data;
+using UdPluginApi.Framework;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZalvaRel.IoC;
+
+namespace Tests.GUIClient
+{
+    /// <summary>
+    /// The client as Program.Main builds it (Program.Register), over an application database on the SQL
+    /// Server stand-in. Replaced are only what 069 reaches through hidden strings (the database
+    /// provider's plug-in id and version, the plug-in file pattern and count) and its log table.
+    /// Modal dialogs are answered from a timer on the test thread, as a user would.
+    /// </summary>
+    public sealed class GuiClientTests : IDisposable
+    {
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        private readonly ApplicationDatabase database = new ApplicationDatabase();
+        private readonly IServiceProvider services;
+
+        public GuiClientTests()
+        {
+            services = Program.Register(IocBuilder.Create())
+                .RegisterInstance<IUdDbConnectionFactory>(database)
+                .RegisterInstance<IUdEnvironmentInfo>(database)
+                .RegisterInstance<IUdFailureLog>(database)
+                .RegisterInstance<ISettingsLocations>(database)
+                .RegisterInstance<IApplicationEnvironmentInfo>(new TestEnvironment())
+                .RegisterInstance<ILogEventStorage>(new MemoryLogStorage())
+                .RegisterInstance<IPluginLoader>(new NoPlugins())
+                .ToServiceProvider();
+
+            database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
+            string hash = (string)typeof(IAuthorizationManager).Assembly.GetType("PasswordHash")
+                .GetMethod("Hash", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { "secret1" });
+            var user = new User { Name = "op", Hash = hash, UserGroup = services.Resolve<IGroupService>().GetById(1), Customer = new UserCustomer() };
+            Assert.True(services.Resolve<IUserService>().Add(user));
+            database.Execute("INSERT INTO [dbo].[cog_user_category] ([userId], [categoryId]) VALUES (1, 0)");
+        }
+
+        public void Dispose() => database.Dispose();
+
+        /// <summary>
+        /// The start: the bootstrap resolves the app (one instance behind both of its interfaces) and
+        /// the main window with its panel list, application log and main toolstrip.
+        /// </summary>
+        [Fact]
+        public void BootstrapResolvesTheAppAndTheMainWindow()
+        {
+            IGuiClientApp app = services.Resolve<IGuiClientApp>();
+            Assert.IsType<GuiClientApp>(app);
+            Assert.Same(app, services.Resolve<IWorkingMainForm>());
+
+            PanelExplorer explorer = MainWindow();
+            Assert.Same(explorer, services.Resolve<IPanelExplorer>());
+            Assert.IsType<global::GUIClient.Controls.WorkingPanelsControl>(Field(explorer, "panelsControl"));
+            Assert.IsType<ApplicationLogCtrl>(Field(explorer, "appLogControl"));
+            Assert.NotEmpty(((ToolStrip)Field(explorer, "appMainToolStrip")).Items.Cast<ToolStripItem>());
+        }
+
+        /// <summary>
+        /// Login: a wrong password is refused and the dialog stays; the right one logs the operator in.
+        /// </summary>
+        [Fact]
+        public void LoginRefusesAWrongPassword()
+        {
+            var results = new List<DialogResult>();
+            OnDialog("LoginForm", form =>
+            {
+                foreach (string password in new[] { "wrong", "secret1" })
+                {
+                    ((Control)Field(form, "_userNameTextBox")).Text = "op";
+                    ((Control)Field(form, "_passwordTextBox")).Text = password;
+                    form.GetType().GetMethod("OnOkClick", Private).Invoke(form, new object[] { null, EventArgs.Empty });
+                    results.Add(form.DialogResult);
+                }
+            });
+
+            Assert.True(services.Resolve<ILoginOperator>().Login());
+            Assert.Equal(new List<DialogResult> { DialogResult.None, DialogResult.OK }, results);
+            Assert.Equal("op", services.Resolve<IAuthorizationManager>().GetUserName());
+        }
+
+        /// <summary>
+        /// Options: the idle timeout chosen in the options dialog is stored in the database (SYS_CONFIG),
+        /// and the operator is told to restart.
+        /// </summary>
+        [Fact]
+        public void OptionsAreSaved()
+        {
+            PanelExplorer explorer = MainWindow();
+            bool restartWarning = false;
+            OnDialog("ConfigOptionsForm", form =>
+            {
+                form.GetType().GetProperty("IdleTimeout", Private).SetValue(form, 5);
+                form.DialogResult = DialogResult.OK;
+                OnDialog("MessageBoxForm", box => { restartWarning = true; box.Close(); });
+            });
+
+            Invoke(explorer, "OptionsBtn_Click");
+
+            Assert.Equal(5, services.Resolve<IApplicationSettings>().GetIdleTimeoutHours());
+            Assert.True(restartWarning);
+        }
+
+        /// <summary>
+        /// Application log: an error the application logs is listed by the log view, newest error first.
+        /// </summary>
+        [Fact]
+        public void ApplicationLogShowsLoggedErrors()
+        {
+            PanelExplorer explorer = MainWindow();
+            IAppLog log = services.Resolve<IAppLog>();
+            log.Append(new LogEvent(983127, Program.ApplicationPlugin, UdLogSeverity.Error, "first failure"));
+            log.Append(new LogEvent(983127, Program.ApplicationPlugin, UdLogSeverity.Error, "second failure"));
+
+            var view = (ApplicationLogCtrl)Field(explorer, "appLogControl");
+            view.LogChanged();
+
+            Assert.Contains("second failure", view.GetLastErrorMessage());
+        }
+
+        /// <summary>
+        /// Change password from the main toolstrip: afterwards only the new password logs in.
+        /// </summary>
+        [Fact]
+        public void ChangePasswordFromTheMainWindow()
+        {
+            PanelExplorer explorer = MainWindow();
+            IAuthorizationManager authorization = services.Resolve<IAuthorizationManager>();
+            Assert.Equal(LoginUserResult.Success, authorization.Login("op", "secret1"));
+            OnDialog("PasswordChangeDialog", form =>
+            {
+                ((Control)Field(form, "oldPasswordTextBox")).Text = "secret1";
+                ((Control)Field(form, "newPasswordTextBox")).Text = "changed2";
+                ((Control)Field(form, "confirmPasswordTextBox")).Text = "changed2";
+                form.GetType().GetMethod("OkButton_Click", Private).Invoke(form, new object[] { null, EventArgs.Empty });
+                if (form.Visible) form.Close();
+            });
+
+            Invoke(explorer, "tsChangePas_Click");
+
+            authorization.Logout();
+            Assert.Equal(LoginUserResult.InvalidPassword, authorization.Login("op", "secret1"));
+            Assert.Equal(LoginUserResult.Success, authorization.Login("op", "changed2"));
+        }
+
+        /// <summary>
+        /// About shows the licence limits, which the refusing licence stand-in gives as none.
+        /// </summary>
+        [Fact]
+        public void AboutShowsTheLicenceLimits()
+        {
+            PanelExplorer explorer = MainWindow();
+            string text = null;
+            OnDialog("About", form =>
+            {
+                text = string.Join("\n", Descendants(form).Select(control => control.Text));
+                form.Close();
+            });
+
+            Invoke(explorer, "aboutBtn_Click");
+
+            Assert.Contains("panels: 0", text);
+        }
+
+        /// <summary>
+        /// The main window as GuiClientApp makes it: user settings loaded first.
+        /// </summary>
+        /// <summary>
+        /// Customers and sites: an operator whose group may edit them opens the customer/site view from
+        /// the main toolstrip, over the database's customers.
+        /// </summary>
+        [Fact(Skip = "034 SiteAssignmentForm.InitializeComponent names images of an ImageList whose ImageStream came from its missing .resx (IndexOutOfRangeException); see the 061 report")]
+        public void CustomersAndSitesOpenFromTheMainWindow()
+        {
+            database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (1, " + (int)UdPermissionType.UD_DevAssignSite + ", 1)");
+            PanelExplorer explorer = MainWindow();
+            Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
+            string opened = null;
+            OnDialog("CustomerSiteForm", form =>
+            {
+                opened = form.GetType().Name;
+                form.Close();
+            });
+
+            Invoke(explorer, "customerBtn_Click");
+
+            Assert.Equal("CustomerSiteForm", opened);
+        }
+
+        private PanelExplorer MainWindow()
+        {
+            services.Resolve<IUserSettingsManager>().Load();
+            return services.Resolve<PanelExplorer>();
+        }
+
+        private static object Field(object target, string name) => target.GetType().GetField(name, Private).GetValue(target);
+
+        private static void Invoke(PanelExplorer explorer, string handler) =>
+            typeof(PanelExplorer).GetMethod(handler, Private).Invoke(explorer, new object[] { null, EventArgs.Empty });
+
+        private static IEnumerable<Control> Descendants(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
+
+        /// <summary>
+        /// Runs the action on the first open form of the given type, from within its modal loop.
+        /// </summary>
+        private static void OnDialog(string typeName, Action<Form> action)
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, args) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.GetType().Name == typeName && open.Visible);
+                if (form == null) return;
+                timer.Stop();
+                timer.Dispose();
+                action(form);
+            };
+            timer.Start();
+        }
+
+        private sealed class TestEnvironment : IApplicationEnvironmentInfo
+        {
+            public string DatabaseUID => "5D1F3A0C-GUI";
+            public int DownloaderTypeDB => 0;
+            public int GetCommServicesNumber() => 1;
+            public int GetDevicesNumber() => 0;
+            public string GetInformativeConnectionString(string connectionString) => connectionString;
+        }
+
+        private sealed class NoPlugins : IPluginLoader
+        {
+            public void LoadPlugins(IServiceProvider appServices) { }
+        }
+
+        private sealed class MemoryLogStorage : ILogEventStorage
+        {
+            private readonly List<LogEvent> events = new List<LogEvent>();
+
+            public void StoreEvent(int sessionIdentifier, LogEvent logEvent) => events.Add(logEvent);
+
+            public IEnumerable<LogEvent> LoadNewEvents(long lastEventIdentifier, Predicate<LogEvent> accceptable) =>
+                events.Skip((int)lastEventIdentifier).Where(e => accceptable(e)).ToList();
+
+            public IEnumerable<LogEvent> LoadTaskEvents(DateTime fromDate, int taskIdentifier, int deviceIdentifier) => new LogEvent[0];
+        }
+    }
+}
