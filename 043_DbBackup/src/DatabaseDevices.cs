@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using DatabaseProvider;
-using UdPluginApi.Resources;
 
 namespace DbBackup
 {

@@ -28,13 +28,21 @@ namespace DbBackup
         }
 
         /// <summary>
-        /// Header tasks always come before transfer tasks; HeaderTasks currently yields nothing.
+        /// Header tasks always come before transfer tasks.
         /// </summary>
         internal IEnumerable<IBackupTask> BackupTasks() => HeaderTasks().Concat(TransferTasks());
 
+        /// <summary>
+        /// Model and licence first; then the plug-ins, groups and devices, whose key translations
+        /// the tables after them use.
+        /// </summary>
         internal IEnumerable<IBackupTask> HeaderTasks()
         {
-            yield break;
+            yield return new DatabaseModel(model);
+            yield return new DatabaseLicense(licenseLimits);
+            yield return new DatabasePlugins(appDbFactory.CreateConnection, backupProviders);
+            yield return new DatabaseGroups(appDbFactory.CreateConnection);
+            yield return new DatabaseDevices(schemaFactory, appDbFactory.CreateConnection);
         }
 
         /// <summary>
@@ -57,7 +65,7 @@ namespace DbBackup
         {
             foreach (IBackupProvider provider in backupProviders)
                 foreach (string table in provider.BackupTemplate.GetBackupTables())
-                    yield return new TransferTask<dynamic>(appDbFactory, provider, table);
+                    yield return new TransferTask<dynamic>(schemaFactory, provider, table);
         }
     }
 }

@@ -1,7 +1,11 @@
 using System;
+using System.Linq;
+using System.Windows.Forms;
 using ConfigurationConfig;
+using LicensingModels;
 using RalroLin;
 using RalroLin.Api;
+using UdPluginApi.Framework;
 using ZalvaRel.IoC;
 using Minetec;
 
@@ -14,6 +18,30 @@ namespace DbBackup
         /// initialisation.
         /// </summary>
         internal static readonly Guid ApplicationPlugin = new Guid(UdPlugin.Class);
+
+        /// <summary>
+        /// Backs up the application and the plug-ins that describe their tables; the model is the
+        /// application type when it is a number, otherwise the downloader type the database names.
+        /// </summary>
+        [STAThread]
+        private static void Main()
+        {
+            IServiceProvider sp = Bootstrap();
+            IUdDbConnectionFactory appDbFactory = sp.Resolve<IUdDbConnectionFactory>();
+            IBackupDbProvider dbProvider = sp.Resolve<IBackupDbProvider>();
+            if (!int.TryParse(sp.Resolve<IAppType>().Value, out int model))
+            {
+                model = sp.Resolve<IApplicationEnvironmentInfo>().DownloaderTypeDB;
+            }
+            IBackupProvider[] providers = sp.Resolve<IAvailablePlugins>()
+                .Select(plugin => (IBackupProvider)new PluginBackupProvider(dbProvider, plugin))
+                .Where(provider => provider.BackupTemplate != null)
+                .Prepend(new ApplicationBackupProvider(appDbFactory))
+                .ToArray();
+            Application.EnableVisualStyles();
+            Application.Run(new AppForm(new ProcessTasks(dbProvider.GetSchemaForTable, model,
+                Licensing.GetModelLimits(appDbFactory.CreateConnection, model), appDbFactory, providers)));
+        }
 
         /// <summary>
         /// Registers the application tools as a plugin with manual session close on every use.

@@ -1,0 +1,278 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DatabaseProvider;
+using DbBackup;
+using LicensingModels;
+using UdPluginApi.Framework;
+using UdSetupApi;
+using Xunit;
+
+namespace Tests.DbBackupJobs
+{
+    /// <summary>
+    /// DbBackup's backup and restore jobs over an application database made by 053's setup on the
+    /// SQL Server stand-in, joined as its Main joins them: 042's DBProvider gives the connections
+    /// and the table schemas, the application is the one backup provider.
+    /// </summary>
+    public sealed class DbBackupTests : IDisposable
+    {
+        private const string Password = "Backup2024";
+
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "dbbackup_" + Guid.NewGuid().ToString("N"));
+        private readonly string file;
+        private readonly DBProvider provider;
+        private readonly ConnectionFactory factory;
+        private readonly View view = new View();
+
+        public DbBackupTests()
+        {
+            Directory.CreateDirectory(folder);
+            file = Path.Combine(folder, "backup.udd");
+            var settings = new ConnectionStringSettings("Downloader", "Data Source=" + Path.Combine(folder, "AlarmSuite.db") + ";Initial Catalog=AlarmSuite", "SqlServerStub");
+            using (DbConnection connection = DbProviderFactories.GetFactory(settings.ProviderName).CreateConnection())
+            {
+                connection.ConnectionString = settings.ConnectionString;
+                connection.Open();
+                // The installer's own UD tables (056 MsSqlUtilities), then the application script.
+                Execute(connection,
+                    "CREATE TABLE [UD].[PLUGINS] ([ID] [tinyint] NOT NULL, [CLASS] [uniqueidentifier] NOT NULL, [VERSION] [nvarchar](50) NULL, [CONTEXT] [nvarchar](40) NOT NULL, [DBNAME] [nvarchar](40) NOT NULL, CONSTRAINT [PK_PLUGINS] PRIMARY KEY ([ID]))",
+                    "CREATE TABLE [UD].[DEVICES]([ID] [int] IDENTITY(1,1) NOT NULL, [TYPE] [tinyint] NOT NULL, [DISPLAYED_NAME] [nvarchar](50) NULL, [LOCATION] [nvarchar](50) NULL, [NOTES] [text] NULL, [CONNECT_PARAMETERS] [VARBINARY](256), CONSTRAINT [PK_DEVICES] PRIMARY KEY ([ID]))");
+                ((IUdDatabaseSetup)new Ats8550Setup.DatabaseSetup("UD")).Install(new ScriptRunner(connection), "");
+                Execute(connection,
+                    // Row 1 of SYS_GROUPS (application script) is the administrators.
+                    "UPDATE [SYS_GROUPS] SET [NOTES] = N'all rights' WHERE [ID] = 1",
+                    "INSERT INTO [UD].[PLUGINS] VALUES (0, 'afff4abe-bc41-43f8-bd27-60bbd039f467', N'0.16', N'AlarmSuite', N'AlarmSuite')",
+                    "INSERT INTO [SYS_GROUPS] ([NAME], [NOTES]) VALUES (N'Operators', N'day shift')",
+                    "INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (0, N'Panel A')",
+                    "INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (0, N'Panel B')",
+                    "INSERT INTO [SYS_PANEL_CODE] VALUES (2, N'1234')",
+                    "INSERT INTO [SYS_PANEL_UUID] VALUES (2, '5b0e3f4e-8d0a-4c36-9f57-2f6f1d3f0a11')",
+                    "INSERT INTO [CONNECTIONS] ([DEVICE_ID], [URI], [DEF]) VALUES (2, N'tcp://127.0.0.1:3001', 1)",
+                    "INSERT INTO [SYS_LOG] ([Date], [AppType], [Text]) VALUES ('2024-05-06 07:08:09', 1, N'started')",
+                    "INSERT INTO [SYS_CUSTOMER] ([FULL_NAME], [CITY]) VALUES (N'Customer', NULL)",
+                    "INSERT INTO [SYS_CONFIG] VALUES (N'monitor_refresh_delay', N'5')");
+            }
+            provider = new DBProvider(settings, DownloaderTypeDB.Standard, new Guid(Minetec.UdPlugin.Class), out string context);
+            factory = new ConnectionFactory(provider, context);
+        }
+
+        public void Dispose() => Directory.Delete(folder, true);
+
+        private sealed class ScriptRunner : ISqlUtilities
+        {
+            private readonly DbConnection connection;
+
+            internal ScriptRunner(DbConnection connection) => this.connection = connection;
+
+            /// <summary>Statement by statement, as 056's installer splits the scripts on ';'.</summary>
+            public void ExecuteScript(Stream scriptSource, bool gzipped)
+            {
+                string script = new StreamReader(scriptSource).ReadToEnd();
+                foreach (string statement in script.Split(';'))
+                {
+                    if (statement.Split('\n').Any(line => line.Trim().Length > 0 && !line.Trim().StartsWith("--")))
+                    {
+                        // The stand-in takes neither CREATE SCHEMA nor DB_NAME() yet (sqlstub-requests).
+                        if (!statement.Contains("CREATE SCHEMA"))
+                        {
+                            Execute(connection, statement.Replace("DB_NAME()", "N'AlarmSuite'"));
+                        }
+                    }
+                }
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        private sealed class ConnectionFactory : IUdDbConnectionFactory
+        {
+            private readonly DBProvider provider;
+            private readonly string context;
+
+            internal ConnectionFactory(DBProvider provider, string context)
+            {
+                this.provider = provider;
+                this.context = context;
+            }
+
+            public IDbConnection CreateConnection() => provider.GetDbConnection(context);
+        }
+
+        private sealed class View : IAppView
+        {
+            internal readonly List<string> Messages = new List<string>();
+
+            public DialogResult ShowMessageBox(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+            {
+                Messages.Add(text);
+                return DialogResult.Yes;
+            }
+
+            public void SetupProgress(int percent)
+            {
+            }
+
+            public void Enable()
+            {
+            }
+
+            public void Disable()
+            {
+            }
+
+            public void ReleaseJob()
+            {
+            }
+        }
+
+        /// <summary>A licence the restore accepts, for the jobs behind the licence check.</summary>
+        private sealed class SingleUserLicence : IModelLimits
+        {
+            public LicenseModel Model => LicenseModel.Sudl;
+            public int NumOfPanelsInDB => 10;
+            public int NumOfServices => 1;
+            public int NumOfGUIs => 1;
+            public string ProductID => "test";
+            public string CompanyName => "test";
+        }
+
+        private static void Execute(IDbConnection connection, params string[] statements)
+        {
+            foreach (string statement in statements)
+            {
+                using (IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = statement;
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
+        private ProcessTasks Tasks(IModelLimits licence) =>
+            new ProcessTasks(provider.GetSchemaForTable, 1, licence, factory, new IBackupProvider[] { new ApplicationBackupProvider(factory) });
+
+        private void Backup() => new BackupJob(view, Tasks(new SingleUserLicence()), file, Password).Run().Wait();
+
+        private void Restore(string password, bool dry, IModelLimits licence = null) =>
+            new RestoreJob(view, Tasks(licence ?? new SingleUserLicence()), file, password, dry).Run().Wait();
+
+        private string Query(string sql)
+        {
+            using (IDbConnection connection = factory.CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                using (IDataReader reader = command.ExecuteReader())
+                {
+                    var rows = new List<string>();
+                    while (reader.Read())
+                    {
+                        rows.Add(string.Join("|", Enumerable.Range(0, reader.FieldCount).Select(i => Convert.ToString(reader.GetValue(i)))));
+                    }
+                    return string.Join(";", rows);
+                }
+            }
+        }
+
+        private string Contents() => string.Join(" / ",
+            Query("SELECT [NAME], [NOTES] FROM [SYS_GROUPS] ORDER BY [NAME]"),
+            Query("SELECT D.[DISPLAYED_NAME], C.[PANEL_CODE], U.[UUID], N.[URI], N.[DEF] FROM $DEVICES$ D LEFT JOIN [SYS_PANEL_CODE] C ON C.[PANEL_ID] = D.[ID] LEFT JOIN [SYS_PANEL_UUID] U ON U.[PANEL_ID] = D.[ID] LEFT JOIN [CONNECTIONS] N ON N.[DEVICE_ID] = D.[ID] ORDER BY D.[DISPLAYED_NAME]"),
+            Query("SELECT [Date], [Text] FROM [SYS_LOG]"),
+            Query("SELECT [FULL_NAME], [CITY] FROM [SYS_CUSTOMER]"),
+            Query("SELECT [ID], [VALUE] FROM [SYS_CONFIG] ORDER BY [ID]"));
+
+        private void EmptyDatabase()
+        {
+            using (IDbConnection connection = factory.CreateConnection())
+            {
+                Execute(connection, "DELETE FROM [SYS_PANEL_CODE]", "DELETE FROM [SYS_CUSTOMER]", "DELETE FROM [SYS_CONFIG]", "DELETE FROM [SYS_PANEL_UUID]", "DELETE FROM [CONNECTIONS]", "DELETE FROM [SYS_LOG]",
+                    "DELETE FROM $DEVICES$", "DELETE FROM [SYS_GROUPS] WHERE [ID] <> 1");
+            }
+        }
+
+        [Fact]
+        public void BackupWritesEncryptedFileAndRestoreBringsRowsBackIntoEmptiedDatabase()
+        {
+            string before = Contents();
+
+            Backup();
+
+            Assert.Equal(new[] { "Process completed" }, view.Messages);
+            byte[] bytes = File.ReadAllBytes(file);
+            Assert.Equal(new byte[] { (byte)'U', (byte)'D', (byte)'D', 0 }, bytes.Take(4));
+            Assert.DoesNotContain("Panel A", System.Text.Encoding.UTF8.GetString(bytes));
+
+            EmptyDatabase();
+            Restore(Password, false);
+
+            Assert.Equal("Process completed.", view.Messages.Last());
+            Assert.Equal(before, Contents());
+            Assert.Contains("Panel B|1234|5b0e3f4e-8d0a-4c36-9f57-2f6f1d3f0a11|tcp://127.0.0.1:3001|True", before);
+        }
+
+        [Fact]
+        public void DryRunReadsWholeFileAndChangesNothing()
+        {
+            Backup();
+            EmptyDatabase();
+            string emptied = Contents();
+
+            Restore(Password, true);
+
+            Assert.Equal("Process completed.", view.Messages.Last());
+            Assert.Equal(emptied, Contents());
+        }
+
+        [Fact]
+        public void WrongPasswordAndRefusingLicenceStopRestoreAsCoded()
+        {
+            Backup();
+            string before = Contents();
+
+            Restore("Wrong-password1", false);
+            Assert.Equal("Incorrect password for database restore. Please check password and try again.", view.Messages.Last());
+
+            // The licensing stand-in grants no model, so DatabaseLicense accepts no backup.
+            Restore(Password, false, Licensing.GetModelLimits(factory.CreateConnection, 1));
+            Assert.Equal("Backup file version is different from the current database version. Could not restore from backup.", view.Messages.Last());
+
+            Assert.Equal(before, Contents());
+        }
+    }
+
+    /// <summary>
+    /// The backup button of DbBackup's window, which the password policy enables.
+    /// </summary>
+    public sealed class DbBackupPasswordTests
+    {
+        [Theory]
+        [InlineData("Abcdefg1", "Abcdefg1", true)]
+        [InlineData("abcdefg!", "abcdefg!", true)]
+        [InlineData("abcdefgh", "abcdefgh", false)]
+        [InlineData("Abcde1", "Abcde1", false)]
+        [InlineData(" Abcdefg1", " Abcdefg1", false)]
+        [InlineData("Abcdefg1", "Abcdefg2", false)]
+        public void BackupNeedsPasswordOfEightCharactersFromTwoClassesConfirmed(string password, string confirmation, bool enabled)
+        {
+            using (var form = new AppForm(new ProcessTasks(null, 1, null, null, new IBackupProvider[0])))
+            {
+                Control Field(string name) => (Control)typeof(AppForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+
+                Field("textBoxBackupFile").Text = "backup.udd";
+                Field("textBoxBackupPassword").Text = password;
+                Field("textBoxBackupConfirmPassword").Text = confirmation;
+
+                Assert.Equal(enabled, Field("buttonBackup").Enabled);
+            }
+        }
+    }
+}
