@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Xml;
+using System.Xml.Linq;
 using UdPluginApi.Utilities;
 using Xunit;
 using ZalvaRel;
 using ZalvaRel.IoC;
 using ZalvaRel.Settings;
+using ZalvaRel.Templates;
 using ZalvaRel.Tools;
 using UserSettings = ZalvaRel.Settings.UserSettings;
 
@@ -187,6 +191,31 @@ namespace ZalvaRelTests
             {
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }
+        }
+    
+        /// <summary>
+        /// Comparing two device reports lists what differs per device, and a device found on one
+        /// side only with that side's data.
+        /// </summary>
+        [Fact]
+        public void Report_comparer_lists_changed_and_one_sided_devices()
+        {
+            var left = new XmlDocument();
+            left.LoadXml("<Report><Device device='P'><Timeline name='a'><Value>1</Value></Timeline></Device><Device device='Z1'><Value>5</Value></Device><Device device='Z2'><Value>7</Value></Device></Report>");
+            var right = new XmlDocument();
+            right.LoadXml("<Report><Device device='P'></Device><Device device='Z2'><Value>7</Value></Device></Report>");
+            var output = new MemoryStream();
+
+            new XmlReportComparer(new ListLog(), "stored", "panel", left, right, output).Process(
+                new KeyValuePair<string, string>("Panel", "P"),
+                new[] { new KeyValuePair<string, string>("Zone 1", "Z1"), new KeyValuePair<string, string>("Zone 2", "Z2") });
+
+            XElement compare = XDocument.Parse(Encoding.UTF8.GetString(output.ToArray()).TrimStart('\uFEFF')).Root;
+            XElement panel = compare.Elements("Device").Single(d => (string)d.Attribute("name") == "Panel");
+            Assert.Equal(new[] { "1", "" }, panel.Element("Timeline").Elements("Panel").Select(p => p.Value));
+            XElement zone1 = compare.Elements("Device").Single(d => (string)d.Attribute("device") == "Z1");
+            Assert.Equal(new[] { "5", "" }, zone1.Elements("Panel").Select(p => p.Value));
+            Assert.DoesNotContain(compare.Elements("Device"), d => (string)d.Attribute("device") == "Z2" || (string)d.Attribute("name") == "Zone 2");
         }
     }
 }

@@ -40,6 +40,7 @@ namespace OperatorManager
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.miActivityReport = new System.Windows.Forms.ToolStripButton();
             this.toolStripButtonActivityCleanup = new System.Windows.Forms.ToolStripButton();
+            this.tsEnable = new System.Windows.Forms.ToolStripButton();
             this.tsSeparator1 = new System.Windows.Forms.ToolStripSeparator();
             this.miOptions = new System.Windows.Forms.ToolStripButton();
             this.miAbout = new System.Windows.Forms.ToolStripButton();
@@ -184,6 +185,7 @@ namespace OperatorManager
             this.toolStripSeparator1,
             this.miActivityReport,
             this.toolStripButtonActivityCleanup,
+            this.tsEnable,
             this.tsSeparator1,
             this.miOptions,
             this.miAbout,
@@ -231,6 +233,14 @@ namespace OperatorManager
             resources.ApplyResources(this.toolStripButtonActivityCleanup, "toolStripButtonActivityCleanup");
             this.toolStripButtonActivityCleanup.Name = "toolStripButtonActivityCleanup";
             this.toolStripButtonActivityCleanup.Click += new System.EventHandler(this.toolStripButtonActivityCleanup_Click);
+            // 
+            // tsEnable
+            // 
+            this.tsEnable.CheckOnClick = true;
+            this.tsEnable.Image = global::OperatorManager.Properties.Resources.EnableImage;
+            resources.ApplyResources(this.tsEnable, "tsEnable");
+            this.tsEnable.Name = "tsEnable";
+            this.tsEnable.Click += new System.EventHandler(this.tsEnable_Click);
             // 
             // tsSeparator1
             // 
@@ -444,5 +454,6 @@ namespace OperatorManager
         private System.Windows.Forms.ColumnHeader headerName;
         private System.Windows.Forms.ColumnHeader headerSurname;
         private System.Windows.Forms.ToolStripButton toolStripButtonCategories;
+        private System.Windows.Forms.ToolStripButton tsEnable;
     }
 }

@@ -67,6 +67,8 @@ namespace ConfigurationConfig.Api
 
         public int? SiteId { get; set; }
 
+        public NameIdPair Customer { get; set; }
+
         public bool Customers { get; set; }
 
         public IEnumerable<UdPermissionType> Rights { get; set; } = new UdPermissionType[0];
