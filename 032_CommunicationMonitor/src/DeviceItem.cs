@@ -65,7 +65,7 @@ using Resources = CommunicationMonitor.Properties.Resources;
                         return Resources.ReadingLogState;
                     case UdDeviceState.Synchronizing:
                         return Resources.SynchronizingState;
-                    case UdDeviceState.Diagnostics:
+                    case UdDeviceState.Diagnosing:
                         return Resources.DiagnosingState;
                 }
 
@@ -86,7 +86,7 @@ using Resources = CommunicationMonitor.Properties.Resources;
                 if (Progress > 0)
                 {
                     if (Info.DeviceState == UdDeviceState.ReadingLog || Info.DeviceState == UdDeviceState.Synchronizing ||
-                        Info.DeviceState == UdDeviceState.Diagnostics)
+                        Info.DeviceState == UdDeviceState.Diagnosing)
                         status += $" - {Progress} %";
                 }
 

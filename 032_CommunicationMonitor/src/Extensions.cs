@@ -5,17 +5,16 @@ namespace CommunicationMonitor
     internal static class Extensions
     {
         /// <summary>
-        /// Collapses the service status into three texts: all initialization and device-check
+        /// Collapses the service status into three texts: the checking and registering
         /// phases read as checking, Working as working, every other status as not working.
         /// </summary>
         internal static string StatusString(this ICommunicationServiceClientData service)
         {
             switch (service.Status)
             {
-                case ServiceStatus.CheckingDeviceState:
-                case ServiceStatus.InitializingCommunicationManager:
-                case ServiceStatus.InitializingDataProcessor:
-                case ServiceStatus.InitializingDeviceManager:
+                case ServiceStatus.Checking:
+                case ServiceStatus.CheckingWorking:
+                case ServiceStatus.Registering:
                     return Properties.Resources.CheckingStatus;
                 case ServiceStatus.Working:
                     return Properties.Resources.WorkingStatus;

@@ -52,7 +52,7 @@ namespace CommunicationMonitor
         }
 
         /// <summary>
-        /// Rows belonging to a service that failed to register, is unreachable or timed out are
+        /// Rows belonging to a service that faulted, is not found or is invalid are
         /// removed. Any other status leaves them in place.
         /// </summary>
         private void UpdateServiceDevices(ICommunicationServiceClientData instance)
@@ -63,9 +63,9 @@ namespace CommunicationMonitor
                 {
                     switch (instance.Status)
                     {
-                        case ServiceStatus.RegisterFailed:
-                        case ServiceStatus.Unreachable:
-                        case ServiceStatus.Timeout:
+                        case ServiceStatus.Faulted:
+                        case ServiceStatus.NotFound:
+                        case ServiceStatus.Invalid:
                             lvPanels.Items.Remove(panel);
                             break;
                     }
@@ -254,7 +254,7 @@ namespace CommunicationMonitor
                             if (item != null)
                             {
                                 // refusing info from a service that is not working on device when device has been disconnected and reconnected with another service
-                                if (item.Info.DeviceState != UdDeviceState.Disconnected 
+                                if (item.Info.DeviceState != UdDeviceState.Offline 
                                     && item.Info.ServiceIdentifier != 0
                                     && item.Info.ServiceIdentifier != info.ServiceIdentifier)
                                 {
@@ -351,8 +351,8 @@ namespace CommunicationMonitor
                 case UdDeviceState.Disconnecting:
                     index = 1;
                     break;
-                case UdDeviceState.Disconnected:
-                case UdDeviceState.Connected:
+                case UdDeviceState.Offline:
+                case UdDeviceState.Online:
                     index = 2;
                     break;
             }
@@ -469,7 +469,7 @@ namespace CommunicationMonitor
             {
                 listViewItem.SubItems.Clear();
                 listViewItem.StateImageIndex = GetDeviceImageIndex(item);
-                if (item.Info.DeviceState == UdDeviceState.Disconnected)
+                if (item.Info.DeviceState == UdDeviceState.Offline)
                 {
                     listViewItem.SubItems.Add(item.Info.CustomIdentifier);
                     listViewItem.SubItems.Add("");
@@ -546,7 +546,7 @@ namespace CommunicationMonitor
                 {
                     // The placeholder carries only the identifier and the Disconnected state; a
                     // later PhysicalDeviceInfo replaces its info.
-                    var di = new DeviceItem(new ServiceDeviceInfo { DeviceIdentifier = keyPair.Key, DeviceState = UdDeviceState.Disconnected });
+                    var di = new DeviceItem(new ServiceDeviceInfo { DeviceIdentifier = keyPair.Key, DeviceState = UdDeviceState.Offline });
                     item = new ListViewItem(string.Empty);
                     item.SubItems.Add(string.Empty);
                     item.SubItems.Add("");

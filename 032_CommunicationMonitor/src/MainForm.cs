@@ -326,9 +326,9 @@ namespace CommunicationMonitor
             {
                 var question = string.Format(Properties.Resources.RestartServiceQuestion,
                     service.ServiceName);
-                // The status is tested first, so the question is asked only for a Connected
+                // The status is tested first, so the question is asked only for a Working
                 // service.
-                if (service.Status == ServiceStatus.Connected && MessageBox.Show(question, Properties.Resources.QuestionTitle,
+                if (service.Status == ServiceStatus.Working && MessageBox.Show(question, Properties.Resources.QuestionTitle,
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
                     await serviceManager.RestartServiceAsync(service);
@@ -453,7 +453,7 @@ namespace CommunicationMonitor
 
             var sDevice = GetSelectedDevices();
             bool showLocked = true;
-            if (sDevice[0].Info.DeviceState != UdPluginApi.UdDeviceState.Disconnected) //means locked if not disconnected
+            if (sDevice[0].Info.DeviceState != UdPluginApi.UdDeviceState.Offline) //means locked if not disconnected
                 showLocked = false;
 
             foreach (var item in contextMenuStrip.Items)
@@ -576,9 +576,9 @@ namespace CommunicationMonitor
             {
                 var question = string.Format(Properties.Resources.RestartServiceModemsQuestion,
                     service.ServiceName);
-                // Same rule as the service restart: only a Connected service, and only after the
+                // Same rule as the service restart: only a Working service, and only after the
                 // user confirms.
-                if (service.Status == ServiceStatus.Connected && MessageBox.Show(question, Properties.Resources.QuestionTitle,
+                if (service.Status == ServiceStatus.Working && MessageBox.Show(question, Properties.Resources.QuestionTitle,
                     MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
                     await serviceManager.RestartModemsAsync(service);

@@ -258,7 +258,7 @@ namespace CommunicationMonitor
         {
             Status m = GetSelectedStatus();
             if(m != null)
-                StartModemControl(ServiceControlAction.Sleep, m.Modem.Identifier);
+                StartModemControl(ServiceControlAction.SuspendModem, m.Modem.Identifier);
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace CommunicationMonitor
         {
             Status m = GetSelectedStatus();
             if (m != null)
-                StartModemControl(ServiceControlAction.WakeUp, m.Modem.Identifier);
+                StartModemControl(ServiceControlAction.ResumeModem, m.Modem.Identifier);
         }
 
         private void listViewModems_SelectedIndexChanged(object sender, EventArgs e)

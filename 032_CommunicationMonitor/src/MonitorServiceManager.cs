@@ -67,7 +67,7 @@ namespace CommunicationMonitor
                 appDatabase,
                 failureLog,
                 log,
-                ClientType.CommunicationMonitor,
+                ClientType.Monitor,
                 statusHandler,
                 callback,
                 null);
@@ -241,7 +241,7 @@ namespace CommunicationMonitor
             {
                 Log.Add(new LogEvent(987160, Log.DefaultComponent, UdLogSeverity.Info, string.Format(Resources.RestartOperation, service.ServiceName)));
 
-                await service.ServiceControlAsync(ServiceControlAction.Restart, null);
+                await service.ServiceControlAsync(ServiceControlAction.RestartService, null);
             }
             catch(Exception ex)
             {

@@ -123,7 +123,7 @@ namespace CommunicationMonitor
                     return;
                 }
 
-                if (commonACL.IsAuthorized(UdPermissionType.Monitor, true, null) == false)
+                if (commonACL.IsAuthorized(UdPermissionType.RunMonitorAccess, true, null) == false)
                 {
                     /// User has no access
                     return;
@@ -292,7 +292,7 @@ namespace CommunicationMonitor
         {
             return IocBuilder.Create()
                 .RegisterAppTools(DefaultAppType.CommMonitor, SessionType.ClientApp, MonitorPlugin)
-                .RegisterConfigurationConfig(MonitorPlugin)
+                .RegisterConfigurationConfig()
                 .ToServiceProvider();
         }
 

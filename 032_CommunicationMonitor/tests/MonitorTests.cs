@@ -1,0 +1,445 @@
+extern alias Monitor;
+
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.ServiceModel;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using CommunicationManager;
+using ConfigurationConfig;
+using ConfigurationConfig.Api;
+using Monitor::CommunicationMonitor;
+using RalroLin;
+using RalroLin.Api;
+using RalroLin.Contract.CommunicationManager;
+using ServicesManager;
+using UdPluginApi;
+using UdPluginApi.Events;
+using UdPluginApi.Framework;
+using UdPluginApi.Utilities;
+using UdPluginApi.Utilities.Dbg;
+using Xunit;
+using ZalvaRel.IoC;
+using ZalvaRel.Settings;
+
+namespace Monitor.Tests
+{
+    /// <summary>
+    /// The communication service as CommServiceApplication hosts it (WCFCommService in a ServiceHost)
+    /// on the endpoint of the monitor's configuration (CommunicationMonitor.exe.config,
+    /// net.tcp://127.0.0.1:8550); its modem list comes from a service settings file with one modem.
+    /// The service's start (database and licence) is not run.
+    /// </summary>
+    public sealed class CommServiceFixture : IDisposable, ISettingsLocations
+    {
+        private readonly string settingsFile = Path.Combine(Path.GetTempPath(), "monitor_service_" + Guid.NewGuid().ToString("N") + ".xml");
+        private readonly ServiceHost host;
+
+        public CommServiceFixture()
+        {
+            var settings = new ServiceSettings();
+            settings.ModemServers.Add(new ModemServerSettings { Description = "Modem 1", NetworkId = "PSTN", SerialPort = "COM1" });
+            settings.SaveToFile(settingsFile);
+
+            IServiceProvider appTools = RalroLin.IocExtensions.RegisterAppTools(IocBuilder.Create(null), DefaultAppType.MINETEC, SessionType.Primary, Guid.Empty)
+                .Register<IApplicationEnvironmentInfo>(sp => new TestEnvironment())
+                .RegisterInstance<ISettingsLocations>(this)
+                .ToServiceProvider();
+            Service = new WCFCommService(appTools);
+            host = new ServiceHost(Service);
+            host.AddServiceEndpoint(typeof(IPanelConnection), new NetTcpBinding(), "net.tcp://127.0.0.1:8550/ATS8550/CommunicationService/");
+            host.Open();
+        }
+
+        internal WCFCommService Service { get; }
+
+        string ISettingsLocations.User => settingsFile;
+
+        string ISettingsLocations.Service => settingsFile;
+
+        /// <summary>
+        /// Reports a device state change inside the service, as a plug-in's connection does.
+        /// </summary>
+        internal void NotifyDeviceState(int deviceIdentifier, UdDeviceState state)
+        {
+            var services = (IServiceProvider)typeof(WCFCommService).GetField("services", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Service);
+            services.Resolve<DeviceEventDispatcher>().NotifyConnectionState(new EventUdConnectionStateChangedParameters(deviceIdentifier, state));
+        }
+
+        public void Dispose()
+        {
+            host.Abort();
+            File.Delete(settingsFile);
+        }
+
+        internal sealed class TestEnvironment : IApplicationEnvironmentInfo
+        {
+            public string DatabaseUID => "032-MONITOR-TEST";
+
+            public int DownloaderTypeDB => 0;
+
+            public int GetCommServicesNumber() => 1;
+
+            public int GetDevicesNumber() => 0;
+
+            public string GetInformativeConnectionString(string connectionString) => connectionString;
+        }
+    }
+
+    /// <summary>
+    /// The monitor's main window built as Program builds it (services from RegisterAppTools and
+    /// RegisterConfigurationConfig), watching the service of <see cref="CommServiceFixture"/>. The
+    /// application log keeps its events in memory instead of the database table.
+    /// </summary>
+    public sealed class MonitorTests : IClassFixture<CommServiceFixture>, IDisposable
+    {
+        private readonly CommServiceFixture fixture;
+        private readonly RecordingFailureLog failureLog = new RecordingFailureLog();
+        private readonly MemoryLogStorage logStorage = new MemoryLogStorage();
+        private readonly MemorySysConfig sysConfig = new MemorySysConfig();
+        private readonly IServiceProvider services;
+        private readonly MainForm form;
+
+        public MonitorTests(CommServiceFixture fixture)
+        {
+            this.fixture = fixture;
+            services = IocBuilder.Create()
+                .RegisterAppTools(DefaultAppType.CommMonitor, SessionType.ClientApp, Program.MonitorPlugin)
+                .RegisterConfigurationConfig()
+                .RegisterInstance<IUdFailureLog>(failureLog)
+                .RegisterInstance<ILogEventStorage>(logStorage)
+                .Register<IApplicationEnvironmentInfo>(sp => new CommServiceFixture.TestEnvironment())
+                .ToServiceProvider();
+            Program.UserSettings = new UserSettings();
+            // The service endpoints are read from the program's configuration while the window is made.
+            object testConfig = AppDomain.CurrentDomain.GetData("APP_CONFIG_FILE");
+            AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CommunicationMonitor.exe.config"));
+            try
+            {
+                form = new MainForm(
+                services.Resolve<ITraceFactory>(),
+                services.Resolve<IApplicationEnvironmentInfo>(),
+                services.Resolve<IApplicationSession>(),
+                services.Resolve<IUdDbConnectionFactory>(),
+                services.Resolve<IDeviceLocker>(),
+                new FakeFailureLogReader(),
+                failureLog,
+                sysConfig,
+                services.Resolve<IAppType>(),
+                services.Resolve<IActivityLogger>(),
+                services.Resolve<ISupportedUILanguages>(),
+                true,
+                services.Resolve<IAppLog>(),
+                services.Resolve<IUserService>(),
+                services.Resolve<IAuthorizationTimerFactory>(),
+                (IAuthorizationManager)services.GetService(typeof(IAuthorizationManager).Assembly.GetType("AllowAllAuthorizationManager")));
+            }
+            finally
+            {
+                AppDomain.CurrentDomain.SetData("APP_CONFIG_FILE", testConfig);
+            }
+            form.Show();
+        }
+
+        public void Dispose()
+        {
+            Manager().UnregisterAsync().Wait(TimeSpan.FromSeconds(10));
+            form.Dispose();
+        }
+
+        /// <summary>
+        /// The monitor registers with the service, lists it as working, and a device state the
+        /// service reports reaches the device's row.
+        /// </summary>
+        [Fact]
+        public void LiveViewShowsTheServiceAndTheStatesItReports()
+        {
+            int serviceId = WaitForWorkingService();
+            ShowDevice(7, serviceId);
+
+            fixture.NotifyDeviceState(7, UdDeviceState.Synchronizing);
+
+            WaitFor(() => Row(7).SubItems[6].Text == "Synchronizing");
+        }
+
+        /// <summary>
+        /// Cancel and Disconnect on a selected panel are sent to the service that works on it.
+        /// </summary>
+        [Fact]
+        public void CancelAndDisconnectGoToThePanelsService()
+        {
+            int serviceId = WaitForWorkingService();
+            ShowDevice(7, serviceId);
+            Row(7).Selected = true;
+
+            Invoke(form, "tsCancel_Click");
+            Invoke(form, "tsDisconnect_Click");
+
+            WaitFor(() => logStorage.Codes.Contains(987158) && logStorage.Codes.Contains(987159));
+            Thread.Sleep(1000);
+            Assert.DoesNotContain(failureLog.Lines, line => line.Contains("FAILED"));
+        }
+
+        /// <summary>
+        /// Without a Windows service to restart, the restart goes to the service itself.
+        /// </summary>
+        [Fact]
+        public void RestartFallsBackToTheServicesOwnRestart()
+        {
+            WaitForWorkingService();
+            ICommunicationServiceClientData service = Manager().Single();
+
+            Assert.True(Manager().RestartServiceAsync(service).Wait(TimeSpan.FromSeconds(30)));
+
+            Assert.Contains(failureLog.Lines, line => line.Contains("RestartService ( net.tcp://127.0.0.1:8550/ATS8550/CommunicationService/ ) FAILED"));
+            Assert.DoesNotContain(failureLog.Lines, line => line.Contains("RestartService ITSELF"));
+            Assert.Contains(987160, logStorage.Codes);
+        }
+
+        /// <summary>
+        /// The modem form lists the service's modem and takes it out of use.
+        /// </summary>
+        [Fact]
+        public void ModemControlTakesAModemOutOfUse()
+        {
+            int serviceId = WaitForWorkingService();
+            using (var modems = new ModemControlForm(failureLog, "service", () => Manager().GetCommunicationServiceById(serviceId)))
+            {
+                modems.Show();
+                var list = (ListView)modems.Controls.Find("listViewModems", true).Single();
+                WaitFor(() => list.Items.Count == 1 && list.Items[0].SubItems[1].Text == "In use");
+                Assert.Equal("Modem 1", list.Items[0].Text);
+
+                list.Items[0].Selected = true;
+                Invoke(modems, "buttonSuspend_Click");
+
+                WaitFor(() => list.Items[0].SubItems[1].Text == "Not in use");
+                Invoke(modems, "buttonResume_Click");
+                WaitFor(() => list.Items[0].SubItems[1].Text == "In use");
+            }
+        }
+
+        /// <summary>
+        /// Release marks a panel whose lock is held elsewhere, so the holder releases it.
+        /// </summary>
+        [Fact]
+        public void ReleaseMarksAStuckLock()
+        {
+            var locker = services.Resolve<IDeviceLocker>();
+            var holder = services.Resolve<IApplicationSession>().StartNew(SessionType.Client);
+            Assert.True(locker.LockDevice(holder, EditLevel.SingleUser, 5, "other", "PC2"));
+            typeof(MainForm).GetField("panelList", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(form, new Dictionary<int, IOwnerPanel> { { 5, new OwnerPanel() } });
+            Invoke(form, "RefreshPanels");
+            Assert.Empty(locker.SelectDevicesToBeReleased(new[] { 5 }));
+
+            Row(5).Selected = true;
+            Invoke(form, "cmiRelease_Click");
+
+            Assert.Equal(new[] { 5 }, locker.SelectDevicesToBeReleased(new[] { 5 }));
+        }
+
+        /// <summary>
+        /// The event log shows the log's events, newest first, and the panel filter keeps one
+        /// panel's events (any letter case) until it is cleared.
+        /// </summary>
+        [Fact]
+        public void EventLogFiltersByPanel()
+        {
+            logStorage.Add("P1", "first");
+            logStorage.Add("P2", "other");
+            logStorage.Add("P1", "second");
+            var log = (ListView)form.Controls.Find("lvLog", true).Single();
+            services.Resolve<IAppLog>().UpdateEventList();
+            WaitFor(() => log.VirtualListSize == 3);
+
+            var filterText = (ToolStripTextBox)((ToolStrip)form.Controls.Find("toolStripLogFilter", true).Single()).Items["tbPanelId"];
+            filterText.Text = "p1";
+            Invoke(form, "tsFilter_Click");
+
+            Assert.Equal(2, log.VirtualListSize);
+            Assert.Equal("second", log.Items[0].SubItems[3].Text);
+
+            Invoke(form, "tsFilterClear_Click");
+            Assert.Equal(3, log.VirtualListSize);
+        }
+
+        /// <summary>
+        /// The debug log shows new entries newest first and each entry once.
+        /// </summary>
+        [Fact]
+        public void DebugLogAddsOnlyNewEntries()
+        {
+            var reader = new FakeFailureLogReader();
+            var list = (ListView)form.Controls.Find("lvDebugLog", true).Single();
+            var debugLog = new LogReader(reader, list);
+
+            reader.Entries.Add(Tuple.Create(1L, DateTime.Now, SessionType.Service, "one"));
+            reader.Entries.Add(Tuple.Create(2L, DateTime.Now, SessionType.Client, "two"));
+            debugLog.Update();
+            reader.Entries.Add(Tuple.Create(3L, DateTime.Now, SessionType.Client, "three"));
+            debugLog.Update();
+
+            Assert.Equal(new[] { "three", "two", "one" }, list.Items.Cast<ListViewItem>().Select(item => item.SubItems[3].Text));
+        }
+
+        /// <summary>
+        /// Options: a new refresh interval is taken at once by the refresh timer.
+        /// </summary>
+        [Fact]
+        public void OptionsSetTheRefreshInterval()
+        {
+            using (var options = new OptionsForm(failureLog, sysConfig, services.Resolve<ISupportedUILanguages>()))
+            {
+                ((NumericUpDown)options.Controls.Find("nUpdateInterval", true).Single()).Value = 45;
+                Invoke(options, "btnOK_Click");
+            }
+
+            Assert.Equal(45, Program.Settings.UpdateInterval);
+            Assert.Equal(45, sysConfig.GetInt("monitor_refresh_delay", 0));
+            Assert.False(Program.UserSettings.Modified);
+        }
+
+        private IMonitorServiceManager Manager()
+        {
+            return (IMonitorServiceManager)typeof(MainForm).GetField("serviceManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        private int WaitForWorkingService()
+        {
+            var list = (ListView)form.Controls.Find("lvServices", true).Single();
+            WaitFor(() =>
+            {
+                Invoke(form, "UpdateServices");
+                Thread.Sleep(200);
+                return list.Items.Count == 1 && list.Items[0].SubItems[1].Text == "Working";
+            });
+            return ((ICommunicationServiceClientData)list.Items[0].Tag).ServiceId;
+        }
+
+        private void ShowDevice(int deviceIdentifier, int serviceId)
+        {
+            form.PhysicalDeviceInfo(new ServiceDeviceInfo { DeviceIdentifier = deviceIdentifier, CustomIdentifier = "P" + deviceIdentifier, DeviceState = UdDeviceState.Online, ServiceIdentifier = serviceId }).Wait();
+            WaitFor(() => Row(deviceIdentifier) != null);
+        }
+
+        private ListViewItem Row(int deviceIdentifier)
+        {
+            var panels = (ListView)form.Controls.Find("lvPanels", true).Single();
+            return panels.Items.Cast<ListViewItem>().FirstOrDefault(item => ((DeviceItem)item.Tag).Info.DeviceIdentifier == deviceIdentifier);
+        }
+
+        private static void Invoke(object target, string method)
+        {
+            MethodInfo info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic);
+            info.Invoke(target, info.GetParameters().Length == 0 ? new object[0] : new object[] { target, EventArgs.Empty });
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(30);
+            while (!condition())
+            {
+                Assert.True(DateTime.UtcNow < end, "timed out");
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        private sealed class RecordingFailureLog : IUdFailureLog
+        {
+            private readonly List<string> lines = new List<string>();
+
+            internal string[] Lines
+            {
+                get { lock (lines) return lines.ToArray(); }
+            }
+
+            public bool LogOn => true;
+
+            public void Write(string message)
+            {
+                lock (lines) lines.Add(message);
+            }
+        }
+
+        private sealed class MemoryLogStorage : ILogEventStorage
+        {
+            private readonly List<LogEvent> stored = new List<LogEvent>();
+            private readonly Queue<LogEvent> pending = new Queue<LogEvent>();
+
+            internal int[] Codes
+            {
+                get { lock (stored) return stored.Select(e => e.Code).ToArray(); }
+            }
+
+            internal void Add(string objectIdentifier, string message)
+            {
+                var logEvent = new LogEvent(1, Guid.Empty, UdLogSeverity.Information, message) { ObjectIdentifier = objectIdentifier };
+                lock (stored) pending.Enqueue(logEvent);
+                Thread.Sleep(2);
+            }
+
+            public void StoreEvent(int sessionIdentifier, LogEvent logEvent)
+            {
+                lock (stored) stored.Add(logEvent);
+            }
+
+            public IEnumerable<LogEvent> LoadNewEvents(long lastEventIdentifier, Predicate<LogEvent> accceptable)
+            {
+                lock (stored)
+                {
+                    var events = pending.Where(e => accceptable == null || accceptable(e)).ToList();
+                    pending.Clear();
+                    return events;
+                }
+            }
+
+            public IEnumerable<LogEvent> LoadTaskEvents(DateTime fromDate, int taskIdentifier, int deviceIdentifier) => new LogEvent[0];
+        }
+
+        /// <summary>
+        /// The application database's sysconfig table (its SQL is a hidden string in 069).
+        /// </summary>
+        private sealed class MemorySysConfig : IUdSysConfig
+        {
+            private readonly Dictionary<string, string> values = new Dictionary<string, string>();
+
+            public string GetString(string key) => values.TryGetValue(key, out string value) ? value : string.Empty;
+
+            public int GetInt(string key, int defaultValue) => values.TryGetValue(key, out string value) ? int.Parse(value) : defaultValue;
+
+            public bool GetBool(string key, int defaultValue) => values.TryGetValue(key, out string value) ? value == "1" : defaultValue == 1;
+
+            public void SetString(string key, string value) => values[key] = value;
+
+            public void SetBool(string key, bool value) => values[key] = value ? "1" : "0";
+
+            public void SetInt(string key, int value) => values[key] = value.ToString();
+        }
+
+        private sealed class FakeFailureLogReader : IFailureLogReader
+        {
+            internal readonly List<Tuple<long, DateTime, SessionType, string>> Entries = new List<Tuple<long, DateTime, SessionType, string>>();
+
+            public int GetLastLogID() => Entries.Count == 0 ? 0 : (int)Entries.Max(entry => entry.Item1);
+
+            public IEnumerable<Tuple<long, DateTime, SessionType, string>> GetLastLogs(int maxCount)
+            {
+                return Entries.OrderByDescending(entry => entry.Item1).Take(maxCount).ToList();
+            }
+        }
+
+        private sealed class OwnerPanel : IOwnerPanel
+        {
+            public string Owner => "other";
+
+            public string PanelName => "Panel 5";
+        }
+    }
+}
