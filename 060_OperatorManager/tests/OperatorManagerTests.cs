@@ -1,0 +1,244 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ConfigurationConfig.Api;
+using ConfigurationConfig.Models;
+using OperatorManager;
+using RalroLin.Api;
+using Tests.ConfigurationConfig;
+using UdPluginApi.Data;
+using UdPluginApi.Framework;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZalvaRel.IoC;
+using ZalvaRel.Settings;
+
+namespace Tests.OperatorManager
+{
+    /// <summary>
+    /// The operator manager's main window as Program.Main builds it, over an application database on
+    /// the SQL Server stand-in, with the administrator "admin" logged in. Its dialogs are answered
+    /// by a timer while they are open.
+    /// </summary>
+    public sealed class OperatorManagerTests : IDisposable
+    {
+        private readonly ApplicationDatabase database = new ApplicationDatabase();
+        private readonly IServiceProvider services;
+        private readonly IAuthorizationManager authorization;
+        private readonly OperatorForm form;
+        private readonly Queue<Action<Form>> answers = new Queue<Action<Form>>();
+        private readonly Timer dialogTimer = new Timer { Interval = 50 };
+        private Form answeredDialog;
+
+        public OperatorManagerTests()
+        {
+            services = database.Services();
+            database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Administrators')");
+            database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
+            AddOperator("admin", 1);
+            AddOperator("op", 2);
+            authorization = services.Resolve<IAuthorizationManager>();
+            Assert.Equal(LoginUserResult.Success, authorization.Login("admin", "secret"));
+            typeof(OperatorForm).Assembly.GetType("OperatorManager.Program")
+                .GetProperty("UserSettings", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new UserSettings());
+
+            form = new OperatorForm(
+                services.Resolve<IUdDbConnectionFactory>(),
+                services.Resolve<IUdEnvironmentInfo>(),
+                services.Resolve<IUdFailureLog>(),
+                services.Resolve<IUdSysConfig>(),
+                services.Resolve<IAppType>(),
+                services.Resolve<ISettingsLocations>(),
+                services.Resolve<IActivityLogger>(),
+                services.Resolve<ISupportedUILanguages>(),
+                services.Resolve<IPresenterService>(),
+                services.Resolve<IUserService>(),
+                services.Resolve<IAuthorizationTimerFactory>(),
+                services.Resolve<IUserPresentationService>(),
+                services.Resolve<IGroupService>(),
+                authorization);
+            form.Show();
+            dialogTimer.Tick += AnswerOpenDialog;
+            dialogTimer.Start();
+        }
+
+        public void Dispose()
+        {
+            dialogTimer.Dispose();
+            form.Dispose();
+            database.Dispose();
+        }
+
+        private void AddOperator(string name, int groupId)
+        {
+            User user = new User { Name = name, Hash = Hash("secret"), UserGroup = services.Resolve<IGroupService>().GetById(groupId), Customer = new UserCustomer() };
+            Assert.True(services.Resolve<IUserService>().Add(user));
+            // UserService.GetUserList lists only operators with a category row equal to the viewer's
+            // category; Add stores category 0 as no row, so the row is written here.
+            database.Execute("INSERT INTO [dbo].[cog_user_category] ([userId], [categoryId]) VALUES (" + user.Id + ", 0)");
+        }
+
+        private static string Hash(string password)
+        {
+            return (string)typeof(IAuthorizationManager).Assembly.GetType("PasswordHash")
+                .GetMethod("Hash", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { password });
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Runs one of the main window's event handlers, as a click does.
+        /// </summary>
+        private void Click(string handler)
+        {
+            typeof(OperatorForm).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// Answers the modal dialogs in the order they open; one that has no answer left (a message
+        /// box) is closed.
+        /// </summary>
+        private void OnDialogs(params Action<Form>[] answers)
+        {
+            foreach (Action<Form> answer in answers)
+            {
+                this.answers.Enqueue(answer);
+            }
+        }
+
+        private void AnswerOpenDialog(object sender, EventArgs e)
+        {
+            Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+            if (dialog == null || dialog == answeredDialog)
+            {
+                return;
+            }
+            answeredDialog = dialog;
+            if (answers.Count > 0)
+            {
+                answers.Dequeue()(dialog);
+            }
+            else
+            {
+                dialog.Close();
+            }
+        }
+
+        private ListView Operators => Field<ListView>(form, "lvOperators");
+
+        private string[] ListedLogins => Operators.Items.Cast<ListViewItem>().Select(item => item.Text).OrderBy(login => login).ToArray();
+
+        private void Select(string login)
+        {
+            Operators.Items.Cast<ListViewItem>().Single(item => item.Text == login).Selected = true;
+        }
+
+        private string[] ActivityCodes => ((string)database.Scalar("SELECT GROUP_CONCAT(DATA_1) FROM actlog") ?? string.Empty).Split(',');
+
+        /// <summary>
+        /// The list shows every operator; filtering by a right keeps those whose group holds it.
+        /// </summary>
+        [Fact]
+        public void ListsAndFiltersOperators()
+        {
+            Assert.Equal(new[] { "admin", "op" }, ListedLogins);
+
+            ToolStripCheckedComboBox rights = Field<ToolStripCheckedComboBox>(form, "cRights");
+            rights.SetItemChecked(rights.Items.Cast<Permission>().ToList().FindIndex(p => p.Type == UdPermissionType.AdminOperators), true);
+            Click("btnFilter_Click");
+            Assert.Equal(new[] { "admin" }, ListedLogins);
+
+            Click("btnClear_Click");
+            Assert.Equal(new[] { "admin", "op" }, ListedLogins);
+        }
+
+        /// <summary>
+        /// An empty login is refused and the dialog stays open; with a login and a password the new
+        /// operator is stored, listed and logged.
+        /// </summary>
+        [Fact]
+        public void AddsAnOperatorButNotWithAnEmptyLogin()
+        {
+            string emptyLoginError = null;
+            OnDialogs(dialog =>
+            {
+                Field<Button>(dialog, "buttonOK").PerformClick();
+                emptyLoginError = Field<ErrorProvider>(dialog, "errorProviderUser").GetError(Field<TextBox>(dialog, "textBoxUserName"));
+                Field<TextBox>(dialog, "textBoxUserName").Text = "newop";
+                Field<MaskedTextBox>(dialog, "maskedTextBoxPassword").Text = "pw";
+                Field<MaskedTextBox>(dialog, "maskedTextBoxPassword2").Text = "pw";
+                Field<Button>(dialog, "buttonOK").PerformClick();
+            });
+            Click("btnAdd_Click");
+
+            Assert.False(string.IsNullOrEmpty(emptyLoginError));
+            Assert.Equal(1, Convert.ToInt32(database.Scalar("SELECT COUNT(*) FROM cog_user WHERE name = 'newop'")));
+            Assert.Contains(((int)ActivityType.createOperator).ToString(), ActivityCodes);
+        }
+
+        /// <summary>
+        /// Editing the selected operator stores the changed fields and logs the change.
+        /// </summary>
+        [Fact]
+        public void EditsAnOperator()
+        {
+            Select("op");
+            OnDialogs(dialog =>
+            {
+                Field<TextBox>(dialog, "textBoxFirstName").Text = "Olle";
+                Field<Button>(dialog, "buttonOK").PerformClick();
+            });
+            Click("btnEdit_Click");
+
+            Assert.Equal("Olle", database.Scalar("SELECT firstname FROM cog_user WHERE name = 'op'"));
+            Assert.Contains(((int)ActivityType.modifyOperator).ToString(), ActivityCodes);
+        }
+
+        /// <summary>
+        /// The password of the selected operator is changed through the password dialog.
+        /// </summary>
+        [Fact]
+        public void ChangesAnOperatorsPassword()
+        {
+            Select("op");
+            OnDialogs(dialog =>
+            {
+                Field<MaskedTextBox>(dialog, "oldPasswordTextBox").Text = "secret";
+                Field<MaskedTextBox>(dialog, "newPasswordTextBox").Text = "changed";
+                Field<MaskedTextBox>(dialog, "confirmPasswordTextBox").Text = "changed";
+                Field<Button>(dialog, "okButton").PerformClick();
+            });
+            Click("btnChangePassword_Click");
+
+            authorization.Logout();
+            Assert.Equal(LoginUserResult.Success, authorization.Login("op", "changed"));
+        }
+
+        /// <summary>
+        /// The options dialog sets the shown last login in the user settings, which then asks for a
+        /// restart.
+        /// </summary>
+        [Fact]
+        public void SetsOptions()
+        {
+            UserSettings settings = (UserSettings)typeof(OperatorForm).Assembly.GetType("OperatorManager.Program")
+                .GetProperty("UserSettings", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            bool showLastLogin = settings.ShowLastLogin;
+            OnDialogs(dialog =>
+            {
+                CheckBox checkBox = dialog.Controls.OfType<CheckBox>().Single();
+                checkBox.Checked = !checkBox.Checked;
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            Click("miOptions_Click");
+
+            Assert.Equal(!showLastLogin, settings.ShowLastLogin);
+            Assert.True(settings.Modified);
+        }
+    }
+}
