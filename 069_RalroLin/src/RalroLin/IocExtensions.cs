@@ -30,6 +30,7 @@ namespace RalroLin
 			              .RegisterCast<IDbApiConnectionString, DatabaseInitializer>()
 			              .Register<IBackupDbProvider>(c => (IBackupDbProvider)c.Resolve<IDatabaseProviderInitializer>().GetProvider())
 			              .RegisterDatabaseTools()
+			              .RegisterSingle<IUdSysConfig>(typeof(ConfigStore), typeof(ConnectionFactory), typeof(IUdFailureLog))
 			              .RegisterSingle<IApplicationSession>(typeof(ApplicationSession), typeof(IAppType))
 			              .RegisterSingle<ILogEventStorage>(typeof(DbLogEventStorage), typeof(IUdDbConnectionFactory))
 			              .RegisterSingle<AppEventLog>(typeof(AppEventLog), typeof(ILogEventStorage), typeof(IDatabaseProviderInitializer), typeof(IAppType), typeof(IApplicationSession))
