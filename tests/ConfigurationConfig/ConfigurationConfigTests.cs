@@ -36,9 +36,9 @@ namespace Tests.ConfigurationConfig
             {
                 "CREATE TABLE [UD].[DEVICES] ([ID] [int] NOT NULL PRIMARY KEY)",
             };
-            statements.AddRange(Regex.Split(script.Replace("{0}", "UD").Replace("DB_NAME()", "N'AlarmSuite'"), @";\s*\r?\n")
+            statements.AddRange(Regex.Split(script.Replace("{0}", "UD"), @";\s*\r?\n")
                 .Select(statement => string.Join("\n", statement.Split('\n').Where(line => !line.TrimStart().StartsWith("--"))).Trim())
-                .Where(statement => statement.Length > 0 && !statement.StartsWith("CREATE SCHEMA")));
+                .Where(statement => statement.Length > 0));
             using (IDbConnection connection = CreateConnection())
             {
                 foreach (string statement in statements)

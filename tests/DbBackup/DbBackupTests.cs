@@ -79,11 +79,7 @@ namespace Tests.DbBackupJobs
                 {
                     if (statement.Split('\n').Any(line => line.Trim().Length > 0 && !line.Trim().StartsWith("--")))
                     {
-                        // The stand-in takes neither CREATE SCHEMA nor DB_NAME() yet (sqlstub-requests).
-                        if (!statement.Contains("CREATE SCHEMA"))
-                        {
-                            Execute(connection, statement.Replace("DB_NAME()", "N'AlarmSuite'"));
-                        }
+                        Execute(connection, statement);
                     }
                 }
             }

@@ -38,11 +38,11 @@ namespace Tests.TaskScheduler
         {
             Directory.CreateDirectory(folder);
             string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..");
-            string script = System.IO.File.ReadAllText(Path.Combine(root, "053_Ats8550Setup", "Scripts", "appCreateTables.sql")).Replace("{0}", "UD").Replace("DB_NAME()", "N'AlarmSuite'");
+            string script = System.IO.File.ReadAllText(Path.Combine(root, "053_Ats8550Setup", "Scripts", "appCreateTables.sql")).Replace("{0}", "UD");
             var statements = new List<string> { "CREATE TABLE [UD].[DEVICES] ([ID] [int] NOT NULL PRIMARY KEY)" };
             statements.AddRange(Regex.Split(script, @";\s*\r?\n")
                 .Select(statement => string.Join("\n", statement.Split('\n').Where(line => !line.TrimStart().StartsWith("--"))).Trim())
-                .Where(statement => statement.Length > 0 && !statement.StartsWith("CREATE SCHEMA")));
+                .Where(statement => statement.Length > 0));
             statements.Add("INSERT INTO AlarmPanel (Id, PanelName, PanelCode, Type) VALUES (5, N'Front', N'1234', " + TestPlugin.Identifier + ")");
             foreach (string statement in statements)
             {
