@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Components;
 using Components.Api.Infrastructure;
+using Components.Api;
 using Components.Api.Models;
 using Components.Calendar.Scheduler.Actions;
 using Components.Calendar.Scheduler.Actions.Objects;
@@ -12,6 +13,9 @@ using Components.Calendar.Scheduler.DetailPanels.Modes.SpecialDays;
 using Components.Calendar.Scheduler.DetailPanels.Modes.SystemObjects;
 using Components.Calendar.Scheduler.Filters;
 using Components.Calendar.Scheduler.Messages;
+using Components.Calendar.ModifySchedule;
+using Components.Calendar.ModifySchedule.Actions;
+using Components.Calendar.ModifySchedule.Services;
 using Components.Calendar.ModifySchedule.SpecialDays.ModifySpecialDay;
 using Components.Calendar.SystemSpecialDays;
 using Components.Calendar.SystemSpecialDays.AddEditSpecialDay;
@@ -20,18 +24,20 @@ using Components.Framework.Ioc;
 using Components.Framework.Mvvm;
 using Components.Framework.Mvvm.Implementations;
 using Components.Framework.Mvvm.Interactions;
+using Components.Framework.Validation;
 using Xunit;
 using ApiAction = Components.Api.Models.Action;
 using CalendarRes = Components.Calendar.CalendarRes;
 
-namespace ComponentsTests
+namespace Tests.Components
 {
     /// <summary>
     /// The calendar editor's jobs through its view models and services, as ModuleBootstrap joins
     /// them, ending in the host's IMINETECCalendarEvent calls. WPF does not run under Mono, so
     /// windows are replaced by headless screen controllers and message boxes are answered here;
-    /// screens holding WPF brushes (month and week views, the schedule editor's general info and
-    /// time frames) cannot load under Mono and are not reached.
+    /// screens holding WPF brushes (month and week views, schedule list, daily plan, schedule
+    /// details, the schedule editor's general info, time frames and timetable) cannot load under
+    /// Mono and are not reached.
     /// </summary>
     [Collection("Components calendar")]
     public sealed class CalendarComponentTests
@@ -67,7 +73,7 @@ namespace ComponentsTests
             {
                 // The details panel hands its schedule over before it shows the actions.
                 var actions = (ActionsViewModel)harness.Open<IActionsViewModel>(
-                    () => harness.Region.NotifyRegion(new ProcessedSchedule(harness.Api.GetSchedule(1))));
+                    _ => harness.Region.NotifyRegion(new ProcessedSchedule(harness.Api.GetSchedule(1))));
                 actions.AddNewActionCommand.Execute(null);
                 var editor = harness.Opened.OfType<AddEditActionScreenViewModel>().Single();
 
@@ -76,7 +82,7 @@ namespace ComponentsTests
                 Assert.Empty(host.Modified);
 
                 editor.Name = "Night set";
-                editor.SelectedObjectType = editor.ObjectTypes.Single(t => t.Type == Components.Api.KnownActionTypes.Area);
+                editor.SelectedObjectType = editor.ObjectTypes.Single(t => t.Type == KnownActionTypes.Area);
                 var objectScreen = (ObjectScreenViewModelBase)editor.ObjectScreenViewModel;
                 objectScreen.SelectedFunction = objectScreen.Functions.Single(f => f.Id == 1);
                 objectScreen.Parameters.Single(p => p.Index == 2).IsSelected = true;
@@ -98,7 +104,7 @@ namespace ComponentsTests
             using (var harness = new Harness(host))
             {
                 var specialDays = (SpecialDaysViewModel)harness.Open<ISpecialDaysViewModel>(
-                    () => harness.Region.NotifyRegion(new ProcessedSchedule(harness.Api.GetSchedule(1))));
+                    _ => harness.Region.NotifyRegion(new ProcessedSchedule(harness.Api.GetSchedule(1))));
                 specialDays.AddNewSpecialDayCommand.Execute(null);
                 var editor = harness.Opened.OfType<ModifySpecialDayViewModel>().Single();
 
@@ -112,6 +118,37 @@ namespace ComponentsTests
                 editor.SaveCommand.Execute(null);
                 var specialDay = host.Modified.Single(m => m.Key == 1).Value.SpecialDays.Single();
                 Assert.Equal(new[] { 1, 600, 720 }, new[] { specialDay.Index, specialDay.StartTime, specialDay.EndTime });
+            }
+        }
+
+        [Fact]
+        public void ANewScheduleFromASelectedWeekIsRefusedWhileTwoActionsSetOneAreaThenInsertedOnTheHost()
+        {
+            var host = new FakeHost();
+            using (var harness = new Harness(host))
+            {
+                // The schedule editor as the week view opens it; ModifyScheduleViewModel itself can't
+                // be built under Mono (its general info, time frames and timetable hold WPF brushes),
+                // so its action list gets the package and Save's last step is taken here.
+                var package = harness.Resolve<ISchedulePackageService>()
+                    .FromInteraction(new ModifyScheduleInteraction(new DateTime(2026, 3, 2), new DateTime(2026, 3, 8)));
+                Assert.Equal(3, package.Schedule.Index);
+                Assert.Equal(new DateTime(2026, 3, 8), package.Schedule.End);
+                Assert.False(package.IsNonRecurrent);
+                package.Schedule.Actions.Add(new ApiAction { Index = 1, Name = "Day set", FunctionId = 1, SelectedParam1 = new List<int> { 2 } });
+                package.Schedule.Actions.Add(new ApiAction { Index = 2, Name = "Late set", FunctionId = 1, SelectedParam1 = new List<int> { 2 } });
+                var actions = (ActionListViewModel)harness.Open<IActionListViewModel>(a => a.LoadFrom(package));
+
+                Assert.False(actions.Validate(ValidationMode.Detailed).IsValid);
+                Assert.All(actions.Actions, a => Assert.Equal(CalendarRes.ValidationMessege_DuplicatedParameters, a.Error));
+
+                actions.DeleteActionCommand.Execute(actions.Actions[0]);
+                Assert.True(actions.Validate(ValidationMode.Detailed).IsValid);
+                actions.SaveTo(package);
+                Assert.True(harness.Api.AddSchedule(package.Schedule));
+                var inserted = host.Inserted.Single();
+                Assert.Equal(3, inserted.Index);
+                Assert.Equal("Late set", inserted.Actions.Single().Name);
             }
         }
 
@@ -189,11 +226,13 @@ namespace ComponentsTests
             public List<string> Messages { get; } = new List<string>();
             public ConfirmationInteraction.ConfirmationType Answer { get; set; } = ConfirmationInteraction.ConfirmationType.Ok;
 
-            public TScreen Open<TScreen>(System.Action beforeActivation = null) where TScreen : IScreen
+            public T Resolve<T>() => container.Resolve<T>();
+
+            public TScreen Open<TScreen>(Action<TScreen> beforeActivation = null) where TScreen : IScreen
             {
                 var controller = new ScreenController(container.Resolve<TScreen>(), this);
                 controllers.Add(controller);
-                beforeActivation?.Invoke();
+                beforeActivation?.Invoke((TScreen)controller.Screen);
                 controller.Activate();
                 return (TScreen)controller.Screen;
             }
@@ -236,6 +275,7 @@ namespace ComponentsTests
                 [2] = NewSchedule(2, "Doors", new ApiAction { Index = 1, Name = "Open", FunctionId = 2, SelectedParam1 = new List<int> { 1 } }, new List<int> { 0, 1, 2, 3, 4, 5, 6 }, new SpecialDay { Index = 1, StartTime = 1440, EndTime = 0 }),
             };
 
+            public List<Schedule> Inserted { get; } = new List<Schedule>();
             public List<KeyValuePair<int, Schedule>> Modified { get; } = new List<KeyValuePair<int, Schedule>>();
             public List<string> InsertedSpecialDays { get; } = new List<string>();
             public List<int> DeletedSpecialDays { get; } = new List<int>();
@@ -254,12 +294,14 @@ namespace ComponentsTests
                 SpecialDays = new Dictionary<int, string> { [1] = "Christmas" },
             };
 
-            public Dictionary<int, Schedule> GetSchedules() => schedules;
+            // The hosts load a fresh dictionary from their database on each call.
+            public Dictionary<int, Schedule> GetSchedules() => new Dictionary<int, Schedule>(schedules);
 
             public bool DeleteSchedule(int key) => schedules.Remove(key);
 
             public bool InsertSchedule(Schedule schedule)
             {
+                Inserted.Add(schedule);
                 schedules[schedule.Index] = schedule;
                 return true;
             }
