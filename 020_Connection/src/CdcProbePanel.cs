@@ -23,7 +23,7 @@ internal sealed class CdcProbePanel : ProbePanel
    /// <summary>
    /// The reconnect flag is not used; every call creates a new session.
    /// </summary>
-   internal override ChannelForwarder CreateSession ( ICommunicationChannel channel, bool reconnect )
+   internal ChannelForwarder CreateSession ( ICommunicationChannel channel, bool reconnect )
    {
       return new ProbeReconnectSession ( channel, GetSettings () );
    }

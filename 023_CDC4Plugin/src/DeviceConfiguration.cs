@@ -63,7 +63,7 @@ internal sealed class DeviceConfiguration
 	/// </summary>
 	private static string[] CreateDefaults(IUdEnvironmentInfo environmentInfo, IUdSysConfig sysConfig)
 	{
-		PluginSettings settings = PluginSettings.Load(environmentInfo, sysConfig);
+		PluginSettings settings = (PluginSettings)PluginSettings.Load(environmentInfo, sysConfig);
 
 		return new string[]
 				{

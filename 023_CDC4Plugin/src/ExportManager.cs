@@ -32,7 +32,7 @@ internal sealed class ExportManager : IUdExportManager
     IEnumerable<IUdManagerFormatInfo> IUdExportManager.GetExportFileFilters()
     {
         // The order here is the order of the filters the host shows.
-        yield return new DeviceConfigFormatInfo();
+        yield return new CdcDeviceConfigFormatInfo();
         yield return new EmptyFormatInfo();
         yield return new C4BFileFormat();
     }

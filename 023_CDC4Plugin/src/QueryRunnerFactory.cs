@@ -17,7 +17,7 @@ internal sealed class QueryRunnerFactory
         {
             { new Guid(ResourceStrings.GetString(-549369728)), (factory, jsonValue) => new BatchQuery(factory, jsonValue) },
             { new Guid(ResourceStrings.GetString(-549369001)), (factory, jsonValue) => new ConnectionIdQuery(factory, jsonValue) },
-            { new Guid(ResourceStrings.GetString(-549368966)), (factory, jsonValue) => new ScalarQuery(factory, jsonValue) },
+            { new Guid(ResourceStrings.GetString(-549368966)), (factory, jsonValue) => new CDC4Plugin.DeviceConfigCommand(factory, jsonValue) },
         };
 
     internal QueryRunnerFactory(IUdDbConnectionFactory dbFactory)

@@ -64,7 +64,17 @@ namespace UdPluginApi
         ResolveConflicts,
         AccessPinCodeReverify,
         DeviceTimeout,
-        Removed
+        Removed,
+        // The account-code check CDC4 (023) shares with BraleNix (009).
+        Verified = OK,
+        PanelNotFound = Removed + 1,
+        PanelNotFoundByHwid,
+        BadHardwareID,
+        AccountCodeMatchPanelAccountCodeNotMatch,
+        HardwareIDMatchButAccountCodeMismatch,
+        OtherErrors,
+        PanelCodeDisabled,
+        BadFirmwareVersion
     }
     /// <summary>
     /// None is zero; these are the actions that can follow a verification status.

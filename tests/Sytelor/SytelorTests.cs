@@ -13,7 +13,7 @@ namespace Tests.Sytelor
     /// </summary>
     public sealed class SytelorTests
     {
-        private sealed class AesScrambler : IUdScrambler, IDisposable
+        internal sealed class AesScrambler : IUdScrambler, IDisposable
         {
             private readonly Aes aes = Aes.Create();
 
@@ -24,7 +24,7 @@ namespace Tests.Sytelor
             public void Dispose() => aes.Dispose();
         }
 
-        private sealed class NoLog : IUdFailureLog
+        internal sealed class NoLog : IUdFailureLog
         {
             public bool LogOn => false;
 
@@ -34,7 +34,7 @@ namespace Tests.Sytelor
         }
 
         // The family name backups carry is a hidden string, shown by its number.
-        private static byte[] Backup(string format) => Encoding.UTF8.GetBytes(
+        internal static byte[] Backup(string format) => Encoding.UTF8.GetBytes(
             "<panels><session><info><format>" + format + "</format></info>" +
             "<auxsrc><protodeviceadd><dvctype>CDC4EN</dvctype><dvcversion>10.4.75296</dvcversion></protodeviceadd></auxsrc></session></panels>");
 

@@ -34,10 +34,10 @@ internal sealed class DeviceConfigCommand : DatabaseCommandBase
 		deviceType = (CDC4Devices)keyValuePair.Value;
 	}
 
-	internal override string __ncac61296de2464a1f387868c()
+	internal override string Run()
 	{
 		int returnValue;
-		using (IDbCommand dbCommand = rk().CreateCommand())
+		using (IDbCommand dbCommand = GetDbConnection().CreateCommand())
 		{
 			dbCommand.CommandText = "[af].[usp_IPCPConfigTargetCPELookup]";
 			dbCommand.AddParameter("@REMOTEIPADDR", DbType.String, 30).Value = remoteAddress;
@@ -57,8 +57,8 @@ internal sealed class DeviceConfigCommand : DatabaseCommandBase
 		// carries the device type, and they are queued in this order.
 		string firstCommand = JsonConvert.SerializeObject(new Tuple<Guid, int, int, object[]>(new Guid("AF3E2443-7EE7-4C50-A363-1E581D07A12E"), returnValue, 3141, null));
 		string secondCommand = JsonConvert.SerializeObject(new Tuple<Guid, int, int, object[]>(new Guid("AF3E2443-7EE7-4C50-A363-1E581D07A12E"), returnValue, 3142, inputParameters));
-		rk(Guid.Empty, new Guid("68538359-DBE1-4AEF-92AC-7D9F6AAF21C3"), firstCommand);
-		rk(Guid.Empty, new Guid("68538359-DBE1-4AEF-92AC-7D9F6AAF21C3"), secondCommand);
+		RunQuery(Guid.Empty, new Guid("68538359-DBE1-4AEF-92AC-7D9F6AAF21C3"), firstCommand);
+		RunQuery(Guid.Empty, new Guid("68538359-DBE1-4AEF-92AC-7D9F6AAF21C3"), secondCommand);
 		return null;
 	}
 }

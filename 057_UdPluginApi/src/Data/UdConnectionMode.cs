@@ -7,6 +7,10 @@ namespace UdPluginApi.Data
     {
         None,
         Stream,
-        Datagrams
+        Datagrams,
+        // CDC4 (023): no usable connection, a serial neighbour link, a direct link-up.
+        Invalid = None,
+        Neighbor = Datagrams + 1,
+        DirectLinkup
     }
 }

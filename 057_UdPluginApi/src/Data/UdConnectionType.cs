@@ -7,6 +7,8 @@ namespace UdPluginApi.Data
     {
         None,
         Server,
-        Client
+        Client,
+        // CDC4 (023): a telephone line.
+        Telco
     }
 }

@@ -7,6 +7,8 @@ namespace UdPluginApi.Data
     {
         None,
         CommandIcon,
-        Image
+        Image,
+        // CDC4 (023) asks for its command icons by this name.
+        Icon = CommandIcon
     }
 }

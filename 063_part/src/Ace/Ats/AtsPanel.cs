@@ -118,6 +118,14 @@ namespace Ace.Ats
         }
 
         /// <summary>
+        /// BeginSend/EndSend as a task.
+        /// </summary>
+        public System.Threading.Tasks.Task<IMessage> SendAsync(IMessage message, int timeout, int retries)
+        {
+            return System.Threading.Tasks.Task<IMessage>.Factory.FromAsync(BeginSend(message, timeout, retries, null, null), EndSend);
+        }
+
+        /// <summary>
         /// Sends tag data already encoded (for a device behind the panel); the reply is read with
         /// the factory.
         /// </summary>

@@ -19,7 +19,15 @@ namespace ZalvaRel.Templates
     /// Specifies that the device template system must not include any sesnsitive data when
     /// exporting device data to distant template instances.
     /// </summary>
-    DisableExportSensitiveData = 1
+    DisableExportSensitiveData = 1,
+    /// <summary>
+    /// Export of a device with its data (CDC4's device file).
+    /// </summary>
+    Device = 2,
+    /// <summary>
+    /// Export of a device as an empty template (CDC4's template file).
+    /// </summary>
+    Template = 4
   }
 
   /// <summary>

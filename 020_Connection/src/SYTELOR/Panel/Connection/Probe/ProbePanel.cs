@@ -154,7 +154,7 @@ namespace SYTELOR.Panel.Connection.Probe
             // Mode is sent back as a digit char by adding 48, so value 2 becomes '2'; a bad status
             // gives zero, and a missing or wrong reply gives '\0'.
             return response?.Info?.Id == PropertyId.FACTORY_CONTROLLER_MODE
-                ? (char)(response.GetPropertyStatus(PropertyId.FACTORY_CONTROLLER_MODE, 0) == PropertyStatus.OK ? 48 + (int)response.GetProperty(PropertyId.FACTORY_CONTROLLER_MODE, 0, typeof(int)) : 0)
+                ? (char)(response.GetPropertyStatus(PropertyId.FACTORY_CONTROLLER_MODE, 0) == PropertyStatus.Ok ? 48 + (int)response.GetProperty(PropertyId.FACTORY_CONTROLLER_MODE, 0, typeof(int)) : 0)
                 : '\0';
         }
 
@@ -163,7 +163,7 @@ namespace SYTELOR.Panel.Connection.Probe
             IMessage response = await channel.SendAsync(probeSettings.Factory.CreateMessage(PropertyId.FACTORY_CONTROLLER_PASSWORD), probeSettings.Timeout, probeSettings.Retries);
             // Null when the reply is missing, answers another property, or has a non-OK status.
             return response?.Info?.Id == PropertyId.FACTORY_CONTROLLER_PASSWORD 
-                && response.GetPropertyStatus(PropertyId.FACTORY_CONTROLLER_PASSWORD, 0) == PropertyStatus.OK 
+                && response.GetPropertyStatus(PropertyId.FACTORY_CONTROLLER_PASSWORD, 0) == PropertyStatus.Ok 
                 ? (string)response.GetProperty(PropertyId.FACTORY_CONTROLLER_PASSWORD, 0, typeof(string)) 
                 : null;
         }
