@@ -12,7 +12,7 @@ using System.Resources;
 // with the /str option, or rebuild your VS project.
 [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
 [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-internal sealed class ErrorMessages2 {
+internal sealed partial class ErrorMessages2 {
       
   /// <summary>
   /// Created lazily without a lock, so concurrent first calls may each build one; the last

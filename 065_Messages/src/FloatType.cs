@@ -7,7 +7,7 @@ internal sealed class FloatType : ValueCodec
 	{
 	}
 
-	internal override void GenerateValue(AttributeMap session, BufferReader piece)
+	internal override void Describe(AttributeMap session, BufferReader piece)
 	{
 		session.WithLabel(StringTable.GetString(126760980));
 		session.WithNote(StringTable.GetString(126760991));
@@ -19,7 +19,7 @@ internal sealed class FloatType : ValueCodec
 	/// Status-only check, mirroring the range rules that the decoding overload below enforces with
 	/// exceptions.
 	/// </summary>
-	internal override Ace.PropertyStatus DecodeValue(BufferReader actual, int charLength)
+	internal override Ace.PropertyStatus GetStatus(BufferReader actual, int charLength)
 	{
 		var bitLength = GetBitLength(actual.GetValueBits());
 		if (bitLength == -1) return Ace.PropertyStatus.Missing;
@@ -40,7 +40,7 @@ internal sealed class FloatType : ValueCodec
 		return Ace.PropertyStatus.Okay;
 	}
 
-	internal override object DecodeValue(BufferReader actual, int charLength, object destinationType)
+	internal override object GetValue(BufferReader actual, int charLength, object destinationType)
 	{
 		if (GetBitLength(actual.GetValueBits()) == -1) throw new Ace.InternalErrorException(13042176);
 

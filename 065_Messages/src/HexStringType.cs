@@ -31,12 +31,12 @@ internal sealed class HexStringType : CodecBase {
     private bool IsPadded() {
         return lengthMode == 2;
     }
-    internal override int __n0d5c3d95ffb8bebb117a5149(byte[] buffer, int offset, int length) {
+    internal override int GetEncodedLength(byte[] buffer, int offset, int length) {
         // Size from the leading digit-count byte: 5 digits take (5 + 1) / 2 = 3 bytes plus the
         // count byte, 4 in all.
         return ((buffer[offset] & 255) + 1) / 2 + 1;
     }
-    internal override Ace.PropertyStatus __n0d5c3d95ffb8bebb117a5149(BufferReader reader, int index) {
+    internal override Ace.PropertyStatus GetStatus(BufferReader reader, int index) {
         if (pn(reader.abs()) == -1) return PropertyStatus.Undefined;
         byte[] bytes = po(reader, index);
         int position, charIndex, digitIndex;
@@ -62,7 +62,7 @@ internal sealed class HexStringType : CodecBase {
         for (digitIndex = 0; digitIndex < digitCount; ++digitIndex) if (chars[digitIndex] == 0) return PropertyStatus.Invalid;
         return PropertyStatus.No_error;
     }
-    internal override void __n0d5c3d95ffb8bebb117a5149(AttributeMap attributes, BufferReader reader) {
+    internal override void Describe(AttributeMap attributes, BufferReader reader) {
         attributes.WithLabel(StringTable.we(126760980));
         attributes.WithTitle(digits.oo());
         attributes.WithFlag(StringTable.we(126761023));
@@ -75,7 +75,7 @@ internal sealed class HexStringType : CodecBase {
             attributes.WithNote(StringTable.we(126761155) + maxDigits.ToString());
         } else attributes.WithNote(System.Convert.ToString(size * 2, System.Globalization.CultureInfo.InvariantCulture));
     }
-    internal override object __n0d5c3d95ffb8bebb117a5149(BufferReader reader, int index, object type) {
+    internal override object GetValue(BufferReader reader, int index, object type) {
         byte[] bytes = po(reader, index);
         int digitCount = bytes.Length * 2;
         int position = 0;
@@ -102,7 +102,7 @@ internal sealed class HexStringType : CodecBase {
         if (type == null || type == typeof(string)) return new System.Text.StringBuilder().Append(chars, 0, digitCount).ToString();
         throw new System.ArgumentException(ErrorMessages2.xr(), StringTable.we(126761172));
     }
-    internal override void SetValue(BufferReader reader, int index, object value) {
+    internal override void SetPropertyValue(BufferReader reader, int index, object value) {
         char[] chars = value as char[];
         if (chars != null) {
             WriteHexChars(reader, index, chars);

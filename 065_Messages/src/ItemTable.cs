@@ -31,7 +31,7 @@ internal struct ItemTable : IRecordWriter {
     public System.String ReadText(TableProtocolDriver driver) {
         return StringTable.we(126759036);
     }
-    public int __n703a5276eacfa2017c4d51f2(TableProtocolDriver driver) {
+    public int Measure(TableProtocolDriver driver) {
         return 0;
     }
     /// <summary>

@@ -8,7 +8,7 @@ using  System.Text.RegularExpressions;
 /// Reads the schema image; fixed big-endian fields in the file header give the offsets of the name,
 /// key, header and version tables.
 /// </summary>
-internal sealed class MetadataReader : MessageDriverBase {
+internal sealed partial class MetadataReader : MessageDriverBase {
     private readonly byte[] data;
     private readonly int formatFlag;
     /// <summary>

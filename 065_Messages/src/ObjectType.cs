@@ -7,7 +7,7 @@ internal sealed class ObjectType : ValueCodec
 	{
 	}
 
-	internal override void GenerateValue(AttributeMap session, BufferReader piece)
+	internal override void Describe(AttributeMap session, BufferReader piece)
 	{
 		session.WithNote(GetDigitCount(piece).ToString(StringTable.GetString(126761914), CultureInfo.InvariantCulture));
 		session.WithLabel(StringTable.GetString(126760980));
@@ -15,7 +15,7 @@ internal sealed class ObjectType : ValueCodec
 		WriteDescription(session);
 	}
 
-	internal override Ace.PropertyStatus DecodeValue(BufferReader actual, int charLength)
+	internal override Ace.PropertyStatus GetStatus(BufferReader actual, int charLength)
 	{
 		var bitLength = GetDigitCount(actual.GetValueBits());
 		if (bitLength == -1) return Ace.PropertyStatus.Missing;
@@ -30,7 +30,7 @@ internal sealed class ObjectType : ValueCodec
 		return Ace.PropertyStatus.Okay;
 	}
 
-	internal override object DecodeValue(BufferReader actual, int charLength, object destinationType)
+	internal override object GetValue(BufferReader actual, int charLength, object destinationType)
 	{
 		var bitLength = GetDigitCount(actual.GetValueBits());
 		if (bitLength == -1) throw new Ace.InternalErrorException(13042258);

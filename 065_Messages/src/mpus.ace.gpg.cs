@@ -64,7 +64,7 @@ internal sealed class PropertyInfoCollection: IPropertyInfoCollection, IEnumerab
 		FixupRecord type = new FixupRecord(protocol.GetRecordView(entry.acj).abt());
 
 		AttributeMap result = attributes.WithCount(type.oz() ? StringTable.we(126761461) : StringTable.we(126761440));
-		protocol.CreateValueType(entry.aci, null).__n0d5c3d95ffb8bebb117a5149(result, protocol.GetRecordView(entry.acj));
+		protocol.CreateValueType(entry.aci, null).Describe(result, protocol.GetRecordView(entry.acj));
 
 		return new NamedPropertyInfo(id, result);
 	}

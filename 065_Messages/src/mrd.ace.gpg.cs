@@ -3,10 +3,10 @@ using Ace;
 internal abstract partial class IntegerEncoding {
 	private int kind;
 
-	internal abstract long __n7f0f4ba10dffe39ad622b2c4(int len);
+	internal abstract long GetMinimum(int len);
 	internal abstract long GetMask(int len);
 	internal abstract long WithBits(int len, long max);
-	internal abstract long __n7f0f4ba10dffe39ad622b2c4(int len, long max);
+	internal abstract long Encode(int len, long max);
 
 	private IntegerEncoding(int index) {
 		kind = index;

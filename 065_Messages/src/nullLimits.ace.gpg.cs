@@ -23,18 +23,18 @@ internal sealed class FramedMessageCodec : CodecBase {
 		crcDataValid = isCrcDataValid;
 	}
 
-	internal override void __n0d5c3d95ffb8bebb117a5149(AttributeMap attributes, BufferReader property) {
+	internal override void Describe(AttributeMap attributes, BufferReader property) {
 		attributes.WithLabel(StringTable.we(126761219));
 		attributes.WithFlag(StringTable.we(126761023));
 	}
 
-	internal override Ace.PropertyStatus __n0d5c3d95ffb8bebb117a5149(BufferReader item, int property) {
+	internal override Ace.PropertyStatus GetStatus(BufferReader item, int property) {
 		// A result of -1 from the lookup means the property is unavailable; any other value means
 		// it is available.
 		return (crcDataValid ? po(item) : pn(item)) != -1 ? Ace.PropertyStatus.Available : Ace.PropertyStatus.Unavailable;
 	}
 
-	internal override Object __n0d5c3d95ffb8bebb117a5149(BufferReader item, int property, Object params_) {
+	internal override Object GetValue(BufferReader item, int property, Object params_) {
 		// Only a null type or typeof(IMessage) is accepted as the requested type.
 		if (params_ != null && params_ != (object)typeof(IMessage)) throw new ArgumentException(ErrorMessages2.xr(), StringTable.we(126762700));
 		var content = crcDataValid ? pp(item) : po(item, property);
@@ -48,7 +48,7 @@ internal sealed class FramedMessageCodec : CodecBase {
 		return new EncodedPacket(instance, dp.un(instance.GetDriver(), buffer), buffer);
 	}
 
-	internal override void RejectWrite(BufferReader item, int property, Object value) {
+	internal override void SetPropertyValue(BufferReader item, int property, Object value) {
 		throw new InvalidOperationException(ErrorMessages2.xn());
 	}
 }

@@ -23,7 +23,7 @@ internal struct MessageInfoStub : IRecordWriter {
 		return StringTable.we(126761186);
 	}
 
-	public int __n703a5276eacfa2017c4d51f2(TableProtocolDriver metadata) {
+	public int Measure(TableProtocolDriver metadata) {
 		return 0;
 	}
 }

@@ -140,7 +140,35 @@ namespace Ace
 		/// <summary>
 		/// IMessage.Valid is documented as true only when every property value is valid.
 		/// </summary>
-		Invalid
+		Invalid,
+
+		// Names the message driver (065) and the families use for the same three states.
+		Available = Ok,
+		Set = Ok,
+		Okay = Ok,
+		No_error = Ok,
+		OK = Ok,
+		Valid = Ok,
+		Good = Ok,
+		Present = Ok,
+		Assigned = Ok,
+		Modified = Ok,
+		Loaded = Ok,
+		Unavailable = Disabled,
+		Undefined = Disabled,
+		NotSet = Disabled,
+		Missing = Disabled,
+		Blocked = Disabled,
+		Empty = Disabled,
+		NotAvail = Disabled,
+		NonExisting = Disabled,
+		Null = Disabled,
+		Unset = Disabled,
+		DeviceAnswerMissing = Disabled,
+		Loading = Disabled,
+		OutOfRange = Invalid,
+		InValid = Invalid,
+		Faulted = Invalid
 	}
 
 	/// <summary>
