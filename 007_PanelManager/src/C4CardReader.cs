@@ -68,3 +68,17 @@ internal sealed partial class C4CardReader
 		}
 	}
 }
+
+internal sealed partial class C4CardReader
+{
+	private readonly XPathDocument dataSource;
+
+	/// <summary> backup: the device's backup XML (BackupDevice). </summary>
+	internal C4CardReader( byte[] backup )
+	{
+		using ( var stream = new System.IO.MemoryStream( backup, false ) )
+		{
+			dataSource = new XPathDocument( stream );
+		}
+	}
+}

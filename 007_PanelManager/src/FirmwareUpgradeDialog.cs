@@ -396,7 +396,7 @@ internal sealed partial class FirmwareUpgradeDialog : Form
 				// or the XPathDocument would read nothing.
 				stream.Seek(0, SeekOrigin.Begin);
 				doc = new XPathDocument(stream);
-				context.Panel = BraleNix.PanelManager.PanelManager.tc(this.Provider, doc.CreateNavigator(), null, false);
+				context.Panel = BraleNix.PanelManager.PanelManager.ExportToLatestDatabase(this.Provider, doc.CreateNavigator(), null, false);
 			}
 		}
 		catch (Exception ex)

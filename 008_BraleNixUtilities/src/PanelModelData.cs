@@ -173,6 +173,16 @@ namespace BraleNix.Utilities
             return new StringBuilder().Append(firmwareVersion).Append('|').Append(flexibleNumbering ? 'F' : 'C').ToString();
         }
 
+        /// <summary>
+        /// The combined value with the extended interpretation mode appended ("X|F|E"); Lookup reads
+        /// only the first two parts.
+        /// </summary>
+        public static string MakeSubvariant(string firmwareVersion, bool flexibleNumbering, bool extendedMode)
+        {
+            string subvariant = MakeSubvariant(firmwareVersion, flexibleNumbering);
+            return extendedMode ? subvariant + "|E" : subvariant;
+        }
+
         //************************************************************************
         /// <summary>
         /// The definition class of a DGP kind, or null when the kind has none.

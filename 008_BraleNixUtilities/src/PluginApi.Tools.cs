@@ -10,5 +10,12 @@ namespace BraleNix.Utilities
         Unknown = -1,
         None = 0,
         Aes128,
+        /// <summary>
+        /// The modes BraleNix panels report in their discovery data, and the classic 128-bit mode the
+        /// plug-in sets.
+        /// </summary>
+        Normal,
+        Architect,
+        Classic128,
     }
 }

@@ -35,7 +35,7 @@ namespace BraleNix.Utilities
                 }
                 catch (Exception error)
                 {
-                    if (failureLog.LogOn)
+                    if (failureLog != null && failureLog.LogOn)
                     {
                         failureLog.Write(string.Format("failed to translate {0} because of exception:\r\n{1}",
                             title, error));
@@ -84,6 +84,14 @@ namespace BraleNix.Utilities
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// Runs work that returns nothing, without a failure log (the PanelManager's import steps).
+        /// </summary>
+        public static bool Run(string title, ThreadStart work)
+        {
+            return Run(null, title, delegate { work(); return true; });
         }
 
         /// <summary>

@@ -139,9 +139,9 @@ CREATE TABLE [DevComPrivilegeReaderGroup] (
 );
 
 CREATE TABLE [USER_T] (
-    [USERRIF] [nvarchar](255) NULL,
-    [USRPIN] [nvarchar](255) NULL,
-    [DURESSPIN] [nvarchar](255) NULL,
+    [USERRIF] [int] NULL,
+    [USRPIN] [varbinary](16) NULL,
+    [DURESSPIN] [varbinary](16) NULL,
     [CFGRECID] [int] NULL
 );
 

@@ -1046,7 +1046,7 @@ namespace BraleNix.PanelManager
 				BackupDevice(buffer, default(UdDeviceTemplateOptions));
 				backup = buffer.ToArray();
 			}
-			return new C4CardReader(backup).ReadUsers();
+			return new C4CardReader(backup).ParsePanelToCards();
 		}
 
 		public void RestoreDevice(Stream source)

@@ -1,4 +1,5 @@
 using BraleNix.Utilities;
+using UdPluginApi.Controls;
 
 namespace BraleNix.Panel.Connection.Control
 {
