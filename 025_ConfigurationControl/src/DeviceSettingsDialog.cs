@@ -7,7 +7,7 @@ using System.Globalization;
 using System.Windows.Forms;
 using Classic.Config;
 using ZalvaRel.Configuration;
-using Ud.Plugin;
+using Classic.ConfigurationControl.DGP;
 using System.Drawing.Design;
 
 

@@ -1,3 +1,4 @@
+using Classic.ConfigurationControl.DGP;
 using System;
 using System.Data;
 using System.Windows.Forms;

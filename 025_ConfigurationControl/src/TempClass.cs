@@ -52,7 +52,7 @@ internal sealed class ZoneWordEditor : Common.UITypeEditorDisplay
 
         if (mEditorSvc != null)
         {
-            List<string> list = new Classic.Utilities.Common.BaseWordSelector().GetBaseWords(objectPropertyBag.DBCommand, objectPropertyBag.PanelID);
+            var list = new Classic.Utilities.Common.BaseWordSelector().GetBaseWords(objectPropertyBag.DBCommand, objectPropertyBag.PanelID);
             Classic.ConfigurationControl.Classic.Editor.BaseWordZoneEditor editor = new Classic.ConfigurationControl.Classic.Editor.BaseWordZoneEditor(list, extraData.keyValuesList, objectPropertyBag.PanelID, objectPropertyBag.DBCommand, mEditorSvc);
 
             // A cancelled dialog leaves the value unchanged.

@@ -1,3 +1,4 @@
+using Classic.ConfigurationControl.DGP;
 using ZalvaRel.Configuration;
 
 internal sealed class ThreeFieldLayoutBuilder: FieldPanelBuilder, ITypeEditorBuilder

@@ -9,7 +9,6 @@ using System.Data;
 using System.Xml;
 using udutil = ZalvaRel.Configuration;
 using ZalvaRel.Configuration;
-using ZalvaRel.Extensions;
 using UdPluginApi.Utilities;
 using Classic;
 using Classic.Utilities;
@@ -117,8 +116,7 @@ sealed partial class ZoneNameStore
 
 	internal bool TryUpdateItem(object additionalData, int nonLocText, udutil.DeviceItemData mDeviceInfo)
 	{
-		var tdata = additionalData as udutil.TTableData;
-		if (tdata == null)
+		if (!(additionalData is udutil.TTableData tdata))
 			return false;
 
 		// Only the first key value is used as the zone id; the cast assumes it is boxed as an int.
@@ -282,7 +280,7 @@ sealed partial class ZoneNameEditor : UITypeEditorDisplay
 		// text back.
 		if (result == DialogResult.OK || result == DialogResult.No)
 		{
-			value = dropDownDlg.BuildFilterText();
+			value = dropDownDlg.BuildFilterText;
 		}
 		return value;
 	}

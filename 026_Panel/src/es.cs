@@ -219,6 +219,17 @@ internal abstract class ConnectionWorker : ConnectionJob
         {
             this.inner = inner;
         }
+
+        // The wrapped observer gets every warning and event.
+        public void Warn(Exception warning)
+        {
+            inner.Warn(warning);
+        }
+
+        public bool LogEvent(DateTime timeStamp, int uniqueId, int type, int eventId, int eventSource, int sourceId, string eventText, int? area, long? details)
+        {
+            return inner.LogEvent(timeStamp, uniqueId, type, eventId, eventSource, sourceId, eventText, area, details);
+        }
     }
 
     #endregion

@@ -70,5 +70,22 @@ namespace Classic.Utilities
         Special = 59,
         Transit = 60,
 
+        // Device types of other products that the shared editor code still names; no Classic tree holds them.
+        DEVICE = 100,
+        Default,
+        Room,
+        DIM,
+        VESDA,
+        VC_RNC,
+        VC_SEQ,
+        VC_ROOMS,
+        VC_SEQZONE,
+        VC_SEQDEL,
+        VC_SEQZONE_GROUP,
+        ST1640E,
+        ST2902,
+        ST4120,
+        ST4240,
+        ST4560CP,
     }
 }

@@ -9,7 +9,7 @@ using UdPluginApi.Data;
 /// Class that give access to device export management.
 /// This class will be used by UdApp.
 /// </summary>
-internal sealed class ExportManager : IUdExportManager
+internal sealed partial class ExportManager : IUdExportManager
 {
     #region IUdExportManager Members
     /// <summary>

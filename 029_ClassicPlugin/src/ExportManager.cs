@@ -9,12 +9,12 @@ internal sealed partial class ExportManager : UdPluginApi.Plugin.IUdExportManage
 
     System.Collections.Generic.IEnumerable<UdPluginApi.Data.IUdManagerFormatInfo> UdPluginApi.Plugin.IUdExportManager.GetExportFileFilters()
     {
-        return new ExportFileFilterList(-2);
+        return FormatInfo;
     }
 
     System.Collections.Generic.IEnumerable<UdPluginApi.Data.IUdManagerFormatInfo> UdPluginApi.Plugin.IUdExportManager.GetExportBackupFileFilters()
     {
-        return new DefaultExportFormatEnumerator(-2);
+        return DefaultFormatInfo;
     }
 
     void UdPluginApi.Plugin.IUdExportManager.Export(UdPluginApi.Framework.IUdContext context, System.IO.Stream input, System.IO.Stream output, System.Guid formatId)
@@ -40,9 +40,9 @@ internal sealed partial class ExportManager : UdPluginApi.Plugin.IUdExportManage
         }
         if (((UdPluginApi.Data.IUdManagerFormatInfo)new ManagerFormatInfo()).FormatIdentifier == formatId)
         {
-            // Same device export as the native format, but with BitFlags template options instead
+            // Same device export as the native format, but with the DisableExportSensitiveData template option instead
             // of None.
-            new Classic.PanelManager.PanelManager(context).ExportDevice(output, ZalvaRel.Templates.UdDeviceTemplateOptions.BitFlags);
+            new Classic.PanelManager.PanelManager(context).ExportDevice(output, ZalvaRel.Templates.UdDeviceTemplateOptions.DisableExportSensitiveData);
             return;
         }
         // Any format Guid not matched above is rejected, and output is left untouched.

@@ -64,7 +64,14 @@ namespace UdPluginApi
         ResolveConflicts,
         AccessPinCodeReverify,
         DeviceTimeout,
-        Removed
+        Removed,
+        QuestionAccountCodeEmpty,
+        OkHwIdsentNowAndVerified,
+        OkAccountCodeUpdated,
+        ExceptionInvalidName,
+        ExceptionAccountCodeNotFound,
+        ExceptionAccountCodeClashDetected,
+        ExceptionDeviceAccountCodeMismatched
     }
     /// <summary>
     /// None is zero; these are the actions that can follow a verification status.

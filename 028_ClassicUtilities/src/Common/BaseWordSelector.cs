@@ -36,9 +36,17 @@ namespace Classic.Utilities.Common
     {
         private readonly Dictionary<int, BaseWord> words = new Dictionary<int, BaseWord>();
 
-        public IEnumerable<BaseWord> GetAll()
+        public BaseWord[] GetAll()
         {
             return words.Values.ToArray();
+        }
+
+        /// <summary>
+        /// The text of a word, or an empty text for an unknown id.
+        /// </summary>
+        public string GetWord(int id)
+        {
+            return GetBaseWord(id)?.Word ?? string.Empty;
         }
 
         public BaseWord GetBaseWord(int id)

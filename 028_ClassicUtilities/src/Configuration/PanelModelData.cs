@@ -29,6 +29,7 @@ public partial class PanelModelData
     public static readonly string xmlNameSpacePrefix = "qt";
     public static readonly string xmlTypesNameSpace = @"urn:schemas-zenbebexindustries-com:SfLogic-Types-Qt0_1";
     public static readonly string menuFileName = "Classic.Utils.Device.Menu.xml";
+    public static readonly string descriptionFileName = "Classic.Utils.Report.css";
     public static readonly string xmlLocationNameSpace = @"urn:schemas-zenbebexindustries-com:SfLogic-Location-Qt0_1";
     public static readonly string xmlEntityNameSpace = @"urn:schemas-zenbebexindustries-com:SfLogic-Entity-Qt0_1";
     public static readonly string deviceLocationFileDGP16 = "Classic.Utils.DeviceLocationDGP16.xml";

@@ -138,6 +138,12 @@ namespace UdPluginApi.Data
 
         // Permission types of other products that shared code still names; no group holds them.
         VotesOverride = 3001,
-        Round = 3002
+        Round = 3002,
+        VC_SEQZONE_PERMITION = 3003,
+
+        // The Classic configuration editor's grid permissions: browsing the device tree and editing its grid.
+        UD_UZ_VIRTUAL_GRID_READ_ACCESS = BrowsePanelDataAccess,
+        UD_UZ_BASIC_GRID_READ_ACCESS = BrowsePanelDataAccess,
+        ED_UZ_GRID_READ_ACCESS = EditPanelConfigurationDataAccess
     }
 }

@@ -4,7 +4,6 @@ using System.Data;
 using System.Windows.Forms;
 using ZalvaRel.Configuration;
 using System;
-using Classic.Config.UdpConfig.Timezone;
 using UdPluginApi.Utilities;
 
 namespace Classic.ConfigurationControl
@@ -108,7 +107,7 @@ namespace Classic.ConfigurationControl
             mTableInstructions.selectedFieldName = "Ord";
             TPropertyData pData;
             string type; //the type used by UD to create a widget control.
-            if (mType == DGPDeviceType.DoorGroup)
+            if (mType == DGPDeviceType.DGPDoor)
             {//Fix all table names                
                 type = typeof(WirelessSettingsEditor).AssemblyQualifiedName;
                 mTableInstructions.tableName = "DHW_ACC_DOOR_GROUPS";    //used in database accesses queries.
@@ -182,7 +181,7 @@ namespace Classic.ConfigurationControl
             string dgpType;
             string zoneTypeAction;
             string zoneTypeActionDescription;
-            if (mType == DGPDeviceType.DoorGroup)
+            if (mType == DGPDeviceType.DGPDoor)
             {
                 readString = string.Format("select Timezone,TimezoneType,Ord from {0} where {1} = {2} and {3} = {4}",
                         mTableInstructions.tableName, mTableInstructions.keyFieldName,
@@ -203,7 +202,7 @@ namespace Classic.ConfigurationControl
             {
                 dgpType = string.Empty;
                 
-                if (mType == DGPDeviceType.DoorGroup)
+                if (mType == DGPDeviceType.DGPDoor)
                 {
                     // Enum.GetName returns null for an unknown value, and the formatted text then
                     // shows nothing there.

@@ -1,11 +1,9 @@
-using UdPluginApi.Configuration;
 using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
-using UdPluginApi.Gui;
 using Classic.ConfigurationControl.GUI;
+using Classic.ConfigurationControl.DGP;
 using ZalvaRel.Configuration;
 using ZalvaRel.IoC;
-using ZalvaRel.VersionAdapter;
 
 namespace Classic.ConfigurationControl
 {
@@ -18,10 +16,10 @@ namespace Classic.ConfigurationControl
         public static IIocBuilder RegisterConfigurationControl(this IIocBuilder builder)
         {
             // Each registration returns the builder, so the chain adds all three in one call; the
-            // slider editor takes only the context info.
-            return  builder.Register<AccountCodeConverter2>(c => new AccountCodeConverter2(c))
-                           .Register<AccountCodeConverter>(c => new AccountCodeConverter(c))
-                           .Register<TrackBarTypeEditor>(c => new TrackBarTypeEditor(c.Resolve<IUdContextInfo>()));
+            // slider editor takes only the failure log.
+            return  builder.Register<AccountCodeConverter2>(c => new AccountCodeConverter2(c.Resolve<UdPluginApi.IUdAccountValidatorHelper>(), c.Resolve<IUdAuthorizationParametersHelper>()))
+                           .Register<AccountCodeConverter>(c => new AccountCodeConverter(c.Resolve<IUdAuthorizationParametersHelper>()))
+                           .Register<TrackBarTypeEditor>(c => new TrackBarTypeEditor(c.Resolve<UdPluginApi.Utilities.IUdFailureLog>()));
 
         }
     }

@@ -77,7 +77,10 @@ namespace ZalvaRel.Configuration
     Single = nrAtPos,
     nrSingle = nrAtPos,
     Range = nrRange,
-    nrEnumeration = nrRange
+    nrEnumeration = nrRange,
+    None = nrFirst,
+    SINGLE = nrAtPos,
+    FROMRANGE = nrRange
   };
   /// <summary>
   /// Outcome of checking a requested range; rcOK is the only value that allows the add to go ahead.
@@ -94,7 +97,8 @@ namespace ZalvaRel.Configuration
     Ok = rcOK,
     NoError = rcOK,
     Accepted = rcOK,
-    InIntervalRange = rcOK
+    InIntervalRange = rcOK,
+    Undefined = rcNotDef
   };
 
   /// <summary>
@@ -136,7 +140,8 @@ namespace ZalvaRel.Configuration
     Greater = grater,
     More = grater,
     EqStr = compare,
-    Pred = custom
+    Pred = custom,
+    EqualValue = compare
   };
   public enum PropertyType
   {

@@ -15,6 +15,16 @@ namespace ZalvaRel.Configuration
 	{
 		private static readonly IDictionary<Guid,Assembly> assemblyCache = new Dictionary<Guid,Assembly>();
 
+		// The type names of the Classic DGP sensor editor (025 DGPSensor_PID): its sensor type and the sub-types of each.
+		public const string CN_TYPE_DGP_Panel_Type1 = "DGP_Panel_Type1";
+		public const string CN_TYPE_DGP_Panel_Type2 = "DGP_Panel_Type2";
+		public const string CN_TYPE_DGP_Panel_Type3 = "DGP_Panel_Type3";
+		public const string CN_TYPE_DGP_Panel_Type4 = "DGP_Panel_Type4";
+		public const string CN_TYPE_DGP_Panel_Type5 = "DGP_Panel_Type5";
+		public const string CN_TYPE_DGP_Panel_Type6 = "DGP_Panel_Type6";
+		public const string CN_TYPE_DGP_Panel_Type7 = "DGP_Panel_Type7";
+		public const string CN_TYPE_DGP_SENSORTYPE = "DGP_SensorType";
+
 		private readonly Assembly assembly;
 
 		public TypeMaker

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
-using Classic.Config.UdpConfig.Timezone;
 using System.Data.Common;
 
 namespace Classic.ConfigurationControl.DGP

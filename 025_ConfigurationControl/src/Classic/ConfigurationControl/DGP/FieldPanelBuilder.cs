@@ -10,6 +10,12 @@ namespace Classic.ConfigurationControl.DGP;
 /// </summary>
 internal partial class FieldPanelBuilder
 {
+    internal enum ComboSourceKind
+    {
+        Device,
+        Sensors,
+    }
+
     /// <summary>
     /// Panel that holds the editors.
     /// </summary>

@@ -2,13 +2,9 @@ using System;
 using System.Data.Common;
 using System.Windows.Forms;
 using Classic.Config;
-using Classic.ConfigurationControl.ActionGroups;
 using Classic.ConfigurationControl.DGP;
 using Classic.ConfigurationControl.GUI;
-using Classic.ConfigurationControl.ZonesArea;
 using ZalvaRel.Configuration;
-using UdPluginApi.Utilities.TreeViewUtils;
-using UdPluginApi.TreeviewModel;
 
 namespace Classic.ConfigurationControl.GUI
 {

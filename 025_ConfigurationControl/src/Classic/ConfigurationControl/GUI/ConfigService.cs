@@ -1,6 +1,4 @@
 using Classic.Config;
-using Classic.ConfigurationControl.Config;
-using Classic.ConfigurationControl.Utilities;
 using Classic.Utilities;
 using Classic.Utilities.Configuration;
 using System;
@@ -64,7 +62,7 @@ namespace Classic.ConfigurationControl.GUI
 		private IUdContext context;
 		private bool readOnlyAccess;
 		private EntryCatalog firmwareCatalog;
-		private ConfigLoader firmwareLoader;
+		private DGP.ConfigLoader firmwareLoader;
 		private readonly IUdFailureLog failureLog;
 
 		public ConfigService(IUdContext udContext, IConfigServiceExtra configServiceExtra, bool readonlyAcces)
@@ -126,7 +124,7 @@ namespace Classic.ConfigurationControl.GUI
 			this.firmwareCatalog = new EntryCatalog(new LoaderStream(ResStrings.AtsFwHelperXml));
 
 			// Initialize the helper object for checking compatibility between firmware and HW versions. 
-			this.firmwareLoader = new ConfigLoader(new LoaderStream(ResStrings.FwVersionsToHwVersionsFile));
+			this.firmwareLoader = new DGP.ConfigLoader(new LoaderStream(ResStrings.FwVersionsToHwVersionsFile));
 
 			this.imageList = ImageResources.CreateImageList();
             using (LoaderStream menuFileLoader = new LoaderStream(PanelModelData.menuFileName))
@@ -887,8 +885,8 @@ namespace Classic.ConfigurationControl.GUI
 				if (program != null)
 				{
 
-					ToolStripDropDownButton button = new ToolStripDropDownButton(null, ResourceAccessor.GetTertiaryBitmap());
-					button.ToolTipText = ResourceAccessor.GetQuaternaryString();
+					ToolStripDropDownButton button = new ToolStripDropDownButton(null, DGP.ResourceAccessor.GetTertiaryBitmap());
+					button.ToolTipText = DGP.ResourceAccessor.GetQuaternaryString();
 					program.SetupMenu(this.panelId, this.GetCommand(), button);
 					return button;
 				}
@@ -919,7 +917,7 @@ namespace Classic.ConfigurationControl.GUI
 			if (this.serviceExtra.BeforeItemDelete(itemsToProcess, this.selectedEntity, this.deviceTreeDef) == RelatedItemService.canceled)
 				return;
 
-			this.propertyBuilder.DeleteRecord(this.devicesList.GetSelectedItemsFullData(), this.selectedEntity);
+			this.propertyBuilder.DeleteRecord(this.devicesList.GetSelectedItemsFullData(), this.selectedEntity, null);
 
 			ToolStripItem[] items = null;
 			if (this.devicesList.Init(this.selectedEntity, this.GetCommand(), this.panelId, this.propertyBuilder, this.reportsManager, out items, false) > 0)
@@ -948,6 +946,15 @@ namespace Classic.ConfigurationControl.GUI
 		{
 			// The descriptor is captured so each menu item runs with its own entry.
 			return new Action(() => this.RunMenuAction(descriptor));
+		}
+
+		/// <summary>
+		/// The restore entry of a device's menu: the selected entity is read again from the database, so the values
+		/// shown are the stored ones.
+		/// </summary>
+		private void RunMenuAction(ContextMenuDescriptor descriptor)
+		{
+			this.SelectEntity();
 		}
 		/// <summary>
 		/// check that the data enter in fields having this property are used only once.
@@ -1065,7 +1072,7 @@ namespace Classic.ConfigurationControl.GUI
 				Lazy<short> oldIndex = new Lazy<short>(() => Convert.ToInt16(oldValue, CultureInfo.InvariantCulture));
 				Lazy<short> newIndex = new Lazy<short>(() => Convert.ToInt16(newValue, CultureInfo.InvariantCulture));
 
-				foreach (var item in this.selectedEntity.ExtraGridData.Where(WhereItIsNotDefaultAndItIsEqualToTheFieldName))
+				foreach (var item in this.selectedEntity.ExtraGridData.Where(gridData => gridData != null && gridData.FieldName.Equals(descriptor.GetPropId, StringComparison.InvariantCultureIgnoreCase)))
 				{
 					if (oldIndex.Value != newIndex.Value)
 					{
@@ -1091,7 +1098,7 @@ namespace Classic.ConfigurationControl.GUI
 							}
 
 							PropertyBuilder builder = new PropertyBuilder(this.failureLog, this.propertyParser, this.typeMaker, this.GetCommand(), this.panelId,
-								new GetTextDelegate(CultureResources.GetString), this.typeEditor);
+								new GetTextDelegate(CultureResources.GetString), this.typeEditor, null);
 
 							builder.PropertyCreator(data.DeviceType);
 
@@ -1322,7 +1329,7 @@ namespace Classic.ConfigurationControl.GUI
 		{
 			// create instance of the class
 			this.propertyBuilder = new PropertyBuilder(this.failureLog, this.propertyParser, this.typeMaker, this.GetCommand(), this.panelId,
-				new GetTextDelegate(CultureResources.GetString), this.typeEditor);
+				new GetTextDelegate(CultureResources.GetString), this.typeEditor, null);
 
 			// A fresh PropertyBuilder is created on every entity selection, so state from the
 			// previous entity is not carried over.
@@ -1611,7 +1618,7 @@ namespace Classic.ConfigurationControl.GUI
 						if (this.OnExtraGridEditorNeed != null)
 						{
 							builder = new PropertyBuilder(this.failureLog, this.propertyParser, this.typeMaker, this.GetCommand(), this.panelId,
-								new GetTextDelegate(CultureResources.GetString), this.typeEditor);
+								new GetTextDelegate(CultureResources.GetString), this.typeEditor, null);
 							builder.PropertyCreator(data.DeviceType);
 							this.OnExtraGridEditorNeed(CultureResources.Classic_MELLENIA_ATS_DESCRIPTION, builder,
 								CultureResources.GetString(ResStrings.DeviceName));
@@ -1723,7 +1730,7 @@ namespace Classic.ConfigurationControl.GUI
 
 		private void ApplyFirmwareReadOnly(PropertyBuilder builder)
 		{
-			ATSDevices type = ATSDevices.Undefined;
+			ATSDevices type = ATSDevices.NoneDevice;
 
 			try
 			{
@@ -1737,7 +1744,7 @@ namespace Classic.ConfigurationControl.GUI
 
 			// Read-only rules are chosen by the panel firmware version. A version without rules
 			// leaves every property editable.
-			ReadOnlyRuleSet rules = this.firmwareLoader.GetZoneGroup(this.panelData.FwVersion);
+			DGP.ReadOnlyRuleSet rules = this.firmwareLoader.GetZoneGroup(this.panelData.FwVersion);
 
 
 			if (rules == null)

@@ -134,13 +134,13 @@ namespace Classic.ConfigurationControl.GUI
 			}
 			switch (device)
 			{
-			case ATSDevices.Panel:
+			case ATSDevices.PanelDev:
 				return CheckPanelProperty(propertyDescryptor, ref newValue, selectedCount);
-			case ATSDevices.Area:
+			case ATSDevices.AreasDev:
 				return CheckAreaProperty(propertyDescryptor, ref newValue);
-			case ATSDevices.User:
+			case ATSDevices.UserDev:
 				return CheckUserProperty(propertyDescryptor, ref newValue, selectedCount);
-			case ATSDevices.Zone:
+			case ATSDevices.ZonesDev:
 				return CheckZoneProperty(propertyDescryptor, ref newValue);
 			default:
 				return true;
@@ -236,7 +236,7 @@ namespace Classic.ConfigurationControl.GUI
 				{
 					_zoneNameStore = new ZoneNameStore(_dbCommand, _panelId);
 				}
-				DeviceItemData panelData = Classic.Utilities.Configuration.PanelModelData.GetPanelData(_dbCommand, _panelId);
+				DeviceItemData panelData = global::Classic.Utilities.Configuration.PanelModelData.GetPanelData(_dbCommand, _panelId);
 				// The edit is accepted only when the store accepts the new number, which must be
 				// an int.
 				return _zoneNameStore.TryUpdateItem(propertyDescryptor.pBag.AdditionlData, (int)newValue, panelData);
@@ -273,7 +273,7 @@ namespace Classic.ConfigurationControl.GUI
 					continue;
 				}
 				List<object[]> list2 = new List<object[]>();
-				if (text.Equals(ATSDevices.Panel.ToString(), StringComparison.InvariantCultureIgnoreCase))
+				if (text.Equals(ATSDevices.PanelDev.ToString(), StringComparison.InvariantCultureIgnoreCase))
 				{
 					// The panel is checked against its own id, without a query.
 					list2.Add(new object[1] { _panelId });
@@ -292,7 +292,7 @@ namespace Classic.ConfigurationControl.GUI
 					{
 						continue;
 					}
-					if (text.Equals(ATSDevices.Panel.ToString(), StringComparison.InvariantCultureIgnoreCase))
+					if (text.Equals(ATSDevices.PanelDev.ToString(), StringComparison.InvariantCultureIgnoreCase))
 					{
 						// A panel failure is returned without an item number, because the panel
 						// has no second column.
@@ -425,7 +425,7 @@ namespace Classic.ConfigurationControl.GUI
 		/// </summary>
 		public bool DeleteForbiden(string deviceType, IEnumerable<DeviceItemData> selectedDevicesData)
 		{
-			if (deviceType.Equals(ATSDevices.User.ToString()))
+			if (deviceType.Equals(ATSDevices.UserDev.ToString()))
 			{
 				foreach (DeviceItemData selectedDevicesDatum in selectedDevicesData)
 				{
@@ -436,7 +436,7 @@ namespace Classic.ConfigurationControl.GUI
 					}
 				}
 			}
-			if (deviceType.Equals(ATSDevices.AlarmGroup.ToString()))
+			if (deviceType.Equals(ATSDevices.AlarmGroups.ToString()))
 			{
 				foreach (DeviceItemData selectedDevicesDatum2 in selectedDevicesData)
 				{
@@ -447,7 +447,7 @@ namespace Classic.ConfigurationControl.GUI
 					}
 				}
 			}
-			if (deviceType.Equals(ATSDevices.TimeZone.ToString()))
+			if (deviceType.Equals(ATSDevices.TimeZonesDev.ToString()))
 			{
 				foreach (DeviceItemData selectedDevicesDatum3 in selectedDevicesData)
 				{
@@ -458,7 +458,7 @@ namespace Classic.ConfigurationControl.GUI
 					}
 				}
 			}
-			if (deviceType.Equals(ATSDevices.Output.ToString()))
+			if (deviceType.Equals(ATSDevices.OutputDev.ToString()))
 			{
 				foreach (DeviceItemData selectedDevicesDatum4 in selectedDevicesData)
 				{
@@ -505,8 +505,8 @@ namespace Classic.ConfigurationControl.GUI
 			string result = null;
 			// The offset is 240 only for zones whose item number is above 16; every other case
 			// uses 16. The comparison here ignores case, but the zone check below does not.
-			int num = ((ddevType.Equals(ATSDevices.Zone.ToString(), StringComparison.CurrentCultureIgnoreCase) && devType > 16) ? 240 : 16);
-			if (ddevType.Equals(ATSDevices.Zone.ToString()))
+			int num = ((ddevType.Equals(ATSDevices.ZonesDev.ToString(), StringComparison.CurrentCultureIgnoreCase) && devType > 16) ? 240 : 16);
+			if (ddevType.Equals(ATSDevices.ZonesDev.ToString()))
 			{
 				if (devLocation.Location == ELocation.OnBoard)
 				{

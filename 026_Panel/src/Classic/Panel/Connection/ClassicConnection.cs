@@ -1574,6 +1574,13 @@ namespace Classic.Panel.Connection
             {
                 owner = connection;
             }
+
+            // A live event from the panel is handed to the connection, which passes on the ones it has definitions for.
+            bool Ace.IEventListener.Received(Ace.ISender device, Ace.IMessage message)
+            {
+                owner.DispatchLiveEvent(message);
+                return true;
+            }
         }
 
         public class UdProbeData

@@ -29,7 +29,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
             this.rx = command;
             this.ry = panelID;
 
-            rz = new ConfigLoader(new LoaderStream(StringTable.ni(-593035072)))
+            rz = new DGP.ConfigLoader(new LoaderStream(StringTable.ni(-593035072)))
                 .GetRange(GetPanelFromZone(command, panelID));
 
             // Controls must exist before the masks are bound. Words are loaded and the lists bound
@@ -139,6 +139,14 @@ namespace Classic.ConfigurationControl.Classic.Editor
             InitializeCommboBock(this.cmbMaskFour, this.btnAddToFavorite1);
             this.txtMaskFour.Tag = 7;
         }
+        /// <summary>
+        /// The words offered for the zones: the panel model's words and the ones added in the panel's own range.
+        /// </summary>
+        bool IsInWordScope(BaseWord word)
+        {
+            return word.IsModel || (rz != null && word.ID >= rz.GetFirst() && word.ID <= rz.GetSecond());
+        }
+
         DataView BuildWordScope()
         {
             DataTable table = new DataTable();

@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
+using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
+using Xunit;
+
+namespace Classic.Tests
+{
+    /// <summary>
+    /// The Classic plug-in's import of native panel files (029 ImportManager over 027 PanelManager), as the host
+    /// calls it through IUdImportManager.
+    /// </summary>
+    public class ClassicPluginTests
+    {
+        private const string PanelXml = "<Panel><Version><FileVersion>1111</FileVersion><EnvRevision>1</EnvRevision>" +
+            "<UIVersion>4.21</UIVersion><ViewInterface>VI07</ViewInterface></Version><System><DeviceName>ATS4000</DeviceName></System></Panel>";
+
+        private sealed class AesScrambler : IUdScrambler
+        {
+            private readonly Aes aes = Aes.Create();
+
+            public ICryptoTransform CreateDecryptor() => aes.CreateDecryptor();
+
+            public ICryptoTransform CreateEncryptor() => aes.CreateEncryptor();
+        }
+
+        private sealed class NoLog : IUdFailureLog
+        {
+            public bool LogOn => false;
+
+            public void Write(string message)
+            {
+            }
+        }
+
+        private sealed class Context : IUdContext, IUdContextInfo
+        {
+            private readonly IUdScrambler scrambler;
+
+            public Context(IUdScrambler scrambler) => this.scrambler = scrambler;
+
+            public int DeviceIdentifier => 1;
+
+            public string GetDeviceDescription(bool full) => "panel 1";
+
+            public object GetService(Type serviceType) =>
+                serviceType == typeof(IUdScrambler) ? scrambler :
+                serviceType == typeof(IUdFailureLog) ? new NoLog() :
+                serviceType == typeof(IUdContextInfo) ? this : (object)null;
+        }
+
+        private static byte[] NativeFile(IUdScrambler scrambler, string xml)
+        {
+            using (var output = new MemoryStream())
+            {
+                Classic.PanelManager.PanelManager.ExportBackup(scrambler, new MemoryStream(Encoding.UTF8.GetBytes(xml)), output);
+                return output.ToArray();
+            }
+        }
+
+        [Fact]
+        public void NativeFileLoadsAsPanelXml()
+        {
+            var scrambler = new AesScrambler();
+            IUdImportManager manager = new ImportManager(new NoLog(), () => scrambler);
+            var output = new MemoryStream();
+
+            Assert.True(manager.Load(new Context(scrambler), new MemoryStream(NativeFile(scrambler, PanelXml)), output));
+            Assert.Equal(PanelXml, Encoding.UTF8.GetString(output.ToArray()));
+        }
+
+        [Fact]
+        public void PlainFilesAndFilesOfAnotherWriterAreRefused()
+        {
+            var scrambler = new AesScrambler();
+            IUdImportManager manager = new ImportManager(new NoLog(), () => scrambler);
+
+            Assert.Null(manager.Probe(new MemoryStream(Encoding.UTF8.GetBytes(PanelXml))));
+            Assert.Null(manager.Probe(new MemoryStream(NativeFile(scrambler, PanelXml.Replace("1111", "2222")))));
+            Assert.ThrowsAny<Exception>(() => manager.Load(new Context(scrambler), new MemoryStream(NativeFile(scrambler, PanelXml.Replace("1111", "2222"))), new MemoryStream()));
+        }
+    }
+}
