@@ -74,7 +74,14 @@ namespace UdPluginApi
         HardwareIDMatchButAccountCodeMismatch,
         OtherErrors,
         PanelCodeDisabled,
-        BadFirmwareVersion
+        BadFirmwareVersion,
+        QuestionAccountCodeEmpty,
+        OkHwIdsentNowAndVerified,
+        OkAccountCodeUpdated,
+        ExceptionInvalidName,
+        ExceptionAccountCodeNotFound,
+        ExceptionAccountCodeClashDetected,
+        ExceptionDeviceAccountCodeMismatched
     }
     /// <summary>
     /// None is zero; these are the actions that can follow a verification status.
