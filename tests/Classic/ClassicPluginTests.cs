@@ -1,3 +1,4 @@
+extern alias Classic;
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -66,7 +67,7 @@ namespace Classic.Tests
         public void NativeFileLoadsAsPanelXml()
         {
             var scrambler = new AesScrambler();
-            IUdImportManager manager = new ImportManager(new NoLog(), () => scrambler);
+            IUdImportManager manager = new Classic::ImportManager(new NoLog(), () => scrambler);
             var output = new MemoryStream();
 
             Assert.True(manager.Load(new Context(scrambler), new MemoryStream(NativeFile(scrambler, PanelXml)), output));
@@ -77,7 +78,7 @@ namespace Classic.Tests
         public void PlainFilesAndFilesOfAnotherWriterAreRefused()
         {
             var scrambler = new AesScrambler();
-            IUdImportManager manager = new ImportManager(new NoLog(), () => scrambler);
+            IUdImportManager manager = new Classic::ImportManager(new NoLog(), () => scrambler);
 
             Assert.Null(manager.Probe(new MemoryStream(Encoding.UTF8.GetBytes(PanelXml))));
             Assert.Null(manager.Probe(new MemoryStream(NativeFile(scrambler, PanelXml.Replace("1111", "2222")))));
