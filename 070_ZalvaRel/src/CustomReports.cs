@@ -599,7 +599,8 @@ internal sealed class ReportComparer
         if (!StringComparer.InvariantCulture.Equals(tableName1, tableName2))
             throw new ArithmeticException(Resources.TablesFromXmlNotEqual);
         _xmlWriter.WriteStartDocument(true);
-        _xmlWriter.WriteStartElement(@"diffgr:diffgram");
+        // The diffgram element in its own namespace: an XmlWriter takes no prefix inside a local name.
+        _xmlWriter.WriteStartElement(@"diffgr", @"diffgram", @"urn:schemas-microsoft-com:xml-diffgram-v1");
         _xmlWriter.WriteAttributeString(@"msdata", tableName1);
         // After GetSynchronizeTableName, Read() moves each reader off the msdata attribute onto
         // the root's first child. When only one file has content, that file is written as a whole.

@@ -31,6 +31,8 @@ namespace Tests.GUIClient
 
         private readonly ApplicationDatabase database = new ApplicationDatabase();
         private readonly IServiceProvider services;
+        private readonly MemoryLogStorage logStorage = new MemoryLogStorage();
+        private PanelExplorer loaded;
 
         public GuiClientTests()
         {
@@ -38,9 +40,9 @@ namespace Tests.GUIClient
                 .RegisterInstance<IUdDbConnectionFactory>(database)
                 .RegisterInstance<IUdEnvironmentInfo>(database)
                 .RegisterInstance<IUdFailureLog>(database)
-                .RegisterInstance<ISettingsLocations>(database)
+                .RegisterInstance<ISettingsLocations>(new SettingsFiles(database.Folder))
                 .RegisterInstance<IApplicationEnvironmentInfo>(new TestEnvironment())
-                .RegisterInstance<ILogEventStorage>(new MemoryLogStorage())
+                .RegisterInstance<ILogEventStorage>(logStorage)
                 .RegisterInstance<IPluginLoader>(new NoPlugins())
                 .ToServiceProvider();
 
@@ -52,7 +54,18 @@ namespace Tests.GUIClient
             database.Execute("INSERT INTO [dbo].[cog_user_category] ([userId], [categoryId]) VALUES (1, 0)");
         }
 
-        public void Dispose() => database.Dispose();
+        /// <summary>
+        /// A loaded main window's keep-alive and authorization timers stop before the database goes.
+        /// </summary>
+        public void Dispose()
+        {
+            if (loaded != null)
+            {
+                ((IDisposable)Field(loaded, "keepAliveTimer"))?.Dispose();
+                ((IDisposable)Field(loaded, "authorizationTimer"))?.Dispose();
+            }
+            database.Dispose();
+        }
 
         /// <summary>
         /// The start: the bootstrap resolves the app (one instance behind both of its interfaces) and
@@ -179,8 +192,23 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
-        /// The main window as GuiClientApp makes it: user settings loaded first.
+        /// Without a communication service the main window loads on, as Form.Load runs it: the
+        /// operator is told, the service is marked faulted, the panel list and the application log
+        /// are docked and the window is back at normal size in the taskbar. (Shown for real, Mono's
+        /// X11 driver hangs when the window leaves the taskbar while it is being shown.)
         /// </summary>
+        [Fact]
+        public void MainWindowLoadsWithoutAService()
+        {
+            PanelExplorer explorer = LoadedMainWindow();
+
+            Assert.True((bool)Field(explorer, "commServiceInFault"));
+            Assert.Equal(FormWindowState.Normal, explorer.WindowState);
+            Assert.True(explorer.ShowInTaskbar);
+            Assert.Contains(Descendants(explorer), control => control is global::GUIClient.Controls.WorkingPanelsControl);
+            Assert.Contains(Descendants(explorer), control => control is ApplicationLogCtrl);
+        }
+
         /// <summary>
         /// Customers and sites: an operator whose group may edit them opens the customer/site view from
         /// the main toolstrip, over the database's customers.
@@ -203,10 +231,47 @@ namespace Tests.GUIClient
             Assert.Equal("CustomerSiteForm", opened);
         }
 
+        /// <summary>
+        /// Help opens the help file through the shell; the file isn't here, and the error is logged.
+        /// </summary>
+        [Fact]
+        public void HelpWithoutItsFileLogsTheError()
+        {
+            PanelExplorer explorer = LoadedMainWindow();
+            Predicate<LogEvent> helpError = logEvent => logEvent.Code == 983127 && logEvent.Severity == UdLogSeverity.Error;
+            Assert.DoesNotContain(logStorage.LoadNewEvents(0, logEvent => true), helpError);
+
+            Invoke(explorer, "helpBtn_Click");
+
+            Assert.Contains(logStorage.LoadNewEvents(0, logEvent => true), helpError);
+        }
+
+        /// <summary>
+        /// The main window as GuiClientApp makes it: user settings loaded first.
+        /// </summary>
         private PanelExplorer MainWindow()
         {
             services.Resolve<IUserSettingsManager>().Load();
             return services.Resolve<PanelExplorer>();
+        }
+
+        /// <summary>
+        /// The main window after its load, with the operator logged in as GuiClientApp does first;
+        /// the message that no service was found is answered.
+        /// </summary>
+        private PanelExplorer LoadedMainWindow()
+        {
+            PanelExplorer explorer = loaded = MainWindow();
+            Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
+            bool told = false;
+            OnDialog("MessageBoxForm", box => { told = true; box.Close(); });
+
+            Invoke(explorer, "PanelExplorer_Load");
+
+            DateTime until = DateTime.Now.AddSeconds(20);
+            while (Field(explorer, "keepAliveTimer") == null && DateTime.Now < until) Application.DoEvents();
+            Assert.True(told);
+            return explorer;
         }
 
         private static object Field(object target, string name) => target.GetType().GetField(name, Private).GetValue(target);
@@ -241,6 +306,14 @@ namespace Tests.GUIClient
             public int GetCommServicesNumber() => 1;
             public int GetDevicesNumber() => 0;
             public string GetInformativeConnectionString(string connectionString) => connectionString;
+        }
+
+        private sealed class SettingsFiles : ISettingsLocations
+        {
+            private readonly string folder;
+            public SettingsFiles(string folder) { this.folder = folder; }
+            public string User => System.IO.Path.Combine(folder, "user.xml");
+            public string Service => System.IO.Path.Combine(folder, "service.xml");
         }
 
         private sealed class NoPlugins : IPluginLoader

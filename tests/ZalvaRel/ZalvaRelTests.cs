@@ -217,5 +217,67 @@ namespace ZalvaRelTests
             Assert.Equal(new[] { "5", "" }, zone1.Elements("Panel").Select(p => p.Value));
             Assert.DoesNotContain(compare.Elements("Device"), d => (string)d.Attribute("device") == "Z2" || (string)d.Attribute("name") == "Zone 2");
         }
+            /// <summary>
+        /// Template compare as 015's PanelManager runs it, with the manager registered in 015's form
+        /// (RegisterWeak&lt;UdDeviceTemplateManager&gt;() after the provider): both templates become
+        /// delta reports through the plug-in's translator (a small one made for the test) and the
+        /// comparison keeps the equal value and shows the changed one from both sides.
+        /// </summary>
+        [Fact]
+        public void Template_manager_registered_by_type_compares_two_templates()
+        {
+            IServiceProvider services = IocBuilder.Create()
+                .RegisterInstance<IUdFailureLog>(new ListLog())
+                .RegisterWeak<IUdDeviceTemplateProvider>(p => new TemplateProvider())
+                .RegisterWeak<UdDeviceTemplateManager>()
+                .ToServiceProvider();
+            var manager = services.Resolve<UdDeviceTemplateManager>();
+            var output = new MemoryStream();
+
+            bool equal;
+            using (XmlReader left = XmlReader.Create(Delta(manager, "<export vartype='3'><table name='Zones'><column name='Name'>Hall</column><column name='Delay'>10</column></table></export>")))
+            using (XmlReader right = XmlReader.Create(Delta(manager, "<export vartype='3'><table name='Zones'><column name='Name'>Hall</column><column name='Delay'>20</column></table></export>")))
+            using (XmlWriter writer = XmlWriter.Create(output))
+            {
+                equal = UdDeviceTemplateManager.CompareReports(left, right, writer);
+            }
+
+            Assert.False(equal);
+            XElement diff = XDocument.Parse(Encoding.UTF8.GetString(output.ToArray()).TrimStart('\uFEFF')).Root;
+            Assert.Equal("Zones", (string)diff.Attribute("msdata"));
+            Assert.Equal(new[] { "<regular>Hall</regular>", "<future>10</future><current>20</current>" },
+                diff.Elements("current").Select(row => string.Concat(row.Elements())));
+        }
+
+        private static Stream Delta(UdDeviceTemplateManager manager, string template)
+        {
+            var buffer = new MemoryStream();
+            using (XmlReader reader = XmlReader.Create(new StringReader(template)))
+            using (XmlWriter writer = XmlWriter.Create(buffer))
+            {
+                manager.ConvertToDeltaReport(reader, writer);
+            }
+            return new MemoryStream(buffer.ToArray());
+        }
+
+        /// <summary>
+        /// The plug-in's side of templates, made for the test: its delta-report translator lists each
+        /// column of each table in order.
+        /// </summary>
+        private sealed class TemplateProvider : IUdDeviceTemplateProvider
+        {
+            public void CheckTemplateVersion(System.Data.IDbConnection databaseConnection, string family, string templateVersion) { }
+            public Stream LoadTemplateProgram() => throw new NotSupportedException();
+            public Stream LoadTemplateToReportTranslator() => throw new NotSupportedException();
+            public Stream LoadHtmlTranslator() => throw new NotSupportedException();
+            public string TranslateValue(string format, string value) => value;
+            public string GetResourceString(string identifier) => identifier;
+
+            public Stream LoadTemplateToDeltaReportTranslator() => new MemoryStream(Encoding.UTF8.GetBytes(
+                "<xsl:stylesheet version='1.0' xmlns:xsl='http://www.w3.org/1999/XSL/Transform'>" +
+                "<xsl:template match='/export'><root msdata='{table/@name}'>" +
+                "<xsl:for-each select='table/column'><current rowOrder='{position()}' id='{position()}'><xsl:value-of select='.'/></current></xsl:for-each>" +
+                "</root></xsl:template></xsl:stylesheet>"));
+        }
     }
 }

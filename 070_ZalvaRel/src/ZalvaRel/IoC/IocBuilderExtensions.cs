@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace ZalvaRel.IoC
 {
@@ -25,11 +26,12 @@ namespace ZalvaRel.IoC
     }
 
     /// <summary>
-    /// Builds T through its constructor taking the given arguments (see ServiceFactory).
+    /// Builds T through its public constructor, each of whose parameters is a service (as
+    /// 015's RegisterWeak&lt;UdDeviceTemplateManager&gt;() after its IUdDeviceTemplateProvider).
     /// </summary>
     public static IIocBuilder Register<T>(this IIocBuilder builder)
     {
-      return builder.Add<T>(new ServiceFactory<T>(typeof(T)));
+      return builder.Add<T>(new ServiceFactory<T>(typeof(T), ConstructorServices(typeof(T))));
     }
 
     public static IIocBuilder RegisterSingle<T>(this IIocBuilder builder, Func<IServiceProvider, T> factory)
@@ -44,7 +46,7 @@ namespace ZalvaRel.IoC
 
     public static IIocBuilder RegisterSingle<T>(this IIocBuilder builder)
     {
-      return builder.Add<T>(new LazyValue(new ServiceFactory<T>(typeof(T))));
+      return builder.Add<T>(new LazyValue(new ServiceFactory<T>(typeof(T), ConstructorServices(typeof(T)))));
     }
 
     public static IIocBuilder RegisterSingle<T>(this IIocBuilder builder, Type type, params object[] arguments)
@@ -64,7 +66,7 @@ namespace ZalvaRel.IoC
 
     public static IIocBuilder RegisterWeak<T>(this IIocBuilder builder)
     {
-      return builder.Add<T>(new CachedServiceSource(new ServiceFactory<T>(typeof(T))));
+      return builder.Add<T>(new CachedServiceSource(new ServiceFactory<T>(typeof(T), ConstructorServices(typeof(T)))));
     }
 
     public static IIocBuilder RegisterWeak<T>(this IIocBuilder builder, Type type, params object[] arguments)
@@ -95,6 +97,17 @@ namespace ZalvaRel.IoC
     {
       builder.RegisterBuilder(typeof(TService), provider => (TService)(object)provider.Resolve<TImplementation>());
       return builder;
+    }
+
+    /// <summary>
+    /// The parameter types of the type's public constructor with the most parameters; none for a
+    /// type without one.
+    /// </summary>
+    private static object[] ConstructorServices(Type type)
+    {
+      return type.GetConstructors().OrderByDescending(constructor => constructor.GetParameters().Length)
+        .Select(constructor => constructor.GetParameters().Select(parameter => (object)parameter.ParameterType).ToArray())
+        .FirstOrDefault() ?? new object[0];
     }
 
     private static IIocBuilder Add<T>(this IIocBuilder builder, IServiceFactory factory)
