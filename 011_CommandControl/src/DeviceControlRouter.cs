@@ -138,7 +138,7 @@ internal sealed class DeviceControlRouter
 			lock (syncRoot)
 			{
 				Log("Control view action is: ApplyViewLimitations", new object[0]);
-				control.ApplyViewLimitations();
+				control.PrepareQuery();
 				break;
 			}
 		// Runs without syncRoot, so Stop can overlap a locked action on another thread.
@@ -176,7 +176,7 @@ internal sealed class DeviceControlRouter
 		case ControlViewAction.Enable:
 			UiThreadHelper.RunOnUiThread(view, delegate
 			{
-				control.InvalidateLayout();
+				control.Execute((object)null);
 			});
 			break;
 		case ControlViewAction.TwoStepOperation:

@@ -61,7 +61,7 @@ internal sealed partial class DeviceListForm : Form, ICommandExecutor
         UiThreadHelper.Invoke(this, new Action(args.Run));
     }
 
-    void ICommandExecutor.Reset()
+    void ICommandExecutor.PrepareQuery()
     {
         UiThreadHelper.Invoke(this, new Action(ResetItems));
     }
@@ -81,7 +81,7 @@ internal sealed partial class DeviceListForm : Form, ICommandExecutor
     {
     }
 
-    void ICommandExecutor.SetState(Int32 a_State)
+    void ICommandExecutor.PrepareQuery(Int32 a_State)
     {
         OperationState state = new OperationState();
         state.Owner = this;
@@ -245,7 +245,7 @@ internal sealed partial class DeviceListForm : Form, ICommandExecutor
         m_listViewSensor.Items.Clear();
         m_listViewSensor.Groups.Clear();
         m_dicSensorGroup.Clear();
-        ((ICommandExecutor)this).SetState(0);
+        ((ICommandExecutor)this).PrepareQuery(0);
     }
 
     #endregion

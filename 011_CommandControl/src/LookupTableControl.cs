@@ -99,7 +99,7 @@ internal sealed partial class LookupTableControl : Form, ICommandExecutor
 	{
 	}
 
-	void ICommandExecutor.Reload()
+	void ICommandExecutor.PrepareQuery()
 	{
 		Action action = new Action(PopulateItems);
 		UiThreadHelper.Invoke(this, action);
@@ -126,7 +126,7 @@ internal sealed partial class LookupTableControl : Form, ICommandExecutor
 
 	void ICommandExecutor.Resume()
 	{
-		((ICommandExecutor)this).Reload();
+		((ICommandExecutor)this).PrepareQuery();
 		// The list is refilled first. Refilling clears the selection, so the key reads -1 until
 		// the user picks again.
 		SelectDefault(true);
@@ -163,7 +163,7 @@ internal sealed partial class LookupTableControl : Form, ICommandExecutor
 		}
 	}
 
-	void ICommandExecutor.Reload(int code)
+	void ICommandExecutor.PrepareQuery(int code)
 	{
 	}
 

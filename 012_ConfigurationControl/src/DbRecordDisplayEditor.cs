@@ -6,7 +6,6 @@ using System.Data;
 using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
-using Components.Api.ResTables;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
 

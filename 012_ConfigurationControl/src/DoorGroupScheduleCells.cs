@@ -9,7 +9,6 @@ using ZalvaRel.Extensions;
 
 using EvteTix.ConfigurationControl.DoorGroupsSchedules;
 using EvteTix.ConfigurationControl.DoorGroupsSchedules.Entities;
-using EvteTix.Utils;
 
 using Door = EvteTix.ConfigurationControl.DoorGroupsSchedules.Entities.Door;
 using UdPluginApi.Utilities;

@@ -1,4 +1,3 @@
-using EvteTix.Utils;
 
 /// <summary>
 /// Supplies the device query used to list doors for this editor.

@@ -8,7 +8,6 @@ using System.Text;
 using System.Windows.Forms;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
-using ZalvaRel.ConfigHelper;
 using ZalvaRel.Configuration;
 
 internal sealed class FunctionDataTypeEditor : UITypeEditorDisplay

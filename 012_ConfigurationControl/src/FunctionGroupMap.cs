@@ -21,7 +21,20 @@ internal static class FunctionGroupMap
         gft_RuleCondition,
         gft_PathToLogRec,
         gft_ReversedCharging,
-        gft_Headerless
+        gft_Headerless,
+
+        // The function groups the function list (FunctionData) sorts the functions into.
+        Other,
+        SimplePanelFunctions,
+        Enroll,
+        Fingerprint,
+        Alarms,
+        PanelFunctions,
+        GroupFunctions,
+        FloorFunctions,
+        MultipleIntrusion,
+        MultipleEmergencyCall,
+        Privilege
     }
 
     /// <summary>

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using EvteTix.Config;
-using UdPluginApi.Configuration;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 

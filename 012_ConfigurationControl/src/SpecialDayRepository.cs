@@ -1,8 +1,6 @@
 using EvteTix.Config;
-using EvteTix.ConfigurationControl.EventsManagement;
 using EvteTix.ConfigurationControl.ExternalCalendar;
 using EvteTix.ConfigurationControl.Helpers;
-using EvteTix.ConfigurationControl.Helpers.DbMgr;
 using EvteTix.ConfigurationControl.Helpers.Schedule;
 using EvteTix.Utilities;
 using System;

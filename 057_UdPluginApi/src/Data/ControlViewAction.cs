@@ -26,6 +26,22 @@ namespace UdPluginApi.Data
         // Classic command & control: an operation for a view, a status report, a log row.
         Operation,
         ReportStatus,
-        SetLogViewItem
+        SetLogViewItem,
+        // EvteTix command & control (011): the actions its device control router and view handle.
+        InitialValues,
+        SetFactoryLimitations,
+        ApplyViewLimitations,
+        PrintViewToBitmap,
+        SetCommandIdentifier,
+        SetControlValues,
+        SetControlValue,
+        Enable,
+        TwoStepOperation,
+        EmbeddedViewClosed,
+        Create,
+        ControlFactory,
+        DataAddition,
+        OperationStart,
+        Visibility
     }
 }

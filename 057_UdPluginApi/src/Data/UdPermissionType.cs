@@ -102,6 +102,12 @@ namespace UdPluginApi.Data
         DeviceReconfigureAllow = ExportPanelAccess,
         DevicesBackupExport = ExportPanelAccess,
         UD_DevImportExport = ExportPanelAccess,
+        ExportSuppression = ExportPanelAccess,
+        // The EvteTix configuration editor's (012) names for editing panel configuration data.
+        SaveTableData = EditPanelConfigurationDataAccess,
+        ChangeConfiguration = EditPanelConfigurationDataAccess,
+        DeviceConfiguration = EditPanelConfigurationDataAccess,
+        ChangeConfigurationForUncountableRecord = EditPanelConfigurationDataAccess,
         BrowseData = BrowsePanelDataAccess,
         BasicAccess = BrowsePanelDataAccess,
         DeviceAccessBrowse = BrowsePanelDataAccess,

@@ -29,7 +29,7 @@ namespace UdPluginApi
     /// None is zero, the default when no content type is set.
     /// </summary>
     public enum ContentType
-    { None, HTML, XML, PlainText, ZippedMimeType, Html = HTML, Xml = XML };
+    { None, HTML, XML, PlainText, ZippedMimeType, Html = HTML, Xml = XML, Parent };
     /// <summary>
     /// None is zero; new report kinds must be added after the existing members, because inserting
     /// one would shift the implicit values of those that follow.
@@ -48,5 +48,11 @@ namespace UdPluginApi
         CompatibilityReport,
         PanelInfo,
         DeviceConection = ConnectionsTestReport,
+        // EvteTix command & control (011) reports.
+        CommandControl = PanelInfo + 1,
+        CommandControlZones,
+        Configuration,
+        Diagnostics,
+        Global,
     }
 }

@@ -148,7 +148,7 @@ namespace EvteTix.CommandControl
       // Duplicate report ids from the loader make Add throw, so each device must map to a distinct
       // report element.
       StatusDeviceLoader view = new StatusDeviceLoader(new DefaultLoaderContext(null, int.MaxValue, false, null), "SchedulerView");
-      foreach (StatusDeviceData reportDevice in view.Devices())
+      foreach (StatusDeviceData reportDevice in view.GetStatusDevices())
       {
         reportDevicesDict.Add( (DiagnosticReportElement)reportDevice.ReportId, reportDevice.Name );
       }

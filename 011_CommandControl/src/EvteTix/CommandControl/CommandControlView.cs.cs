@@ -44,8 +44,8 @@ namespace EvteTix.CommandControl
         /// Each code source takes a title and a numeric range. The primary range is 2..254 and the
         /// secondary range is 1..255.
         /// </summary>
-        private readonly CodeSource primaryCodeSource = new CodeSource(LocalizedResources.GetText007(), 2, 254);
-        private readonly CodeSource secondaryCodeSource = new CodeSource(LocalizedResources.GetText053(), 1, 255);
+        private readonly SliderMenuItem primaryCodeSource = new SliderMenuItem(LocalizedResources.GetText007(), 2, 254);
+        private readonly SliderMenuItem secondaryCodeSource = new SliderMenuItem(LocalizedResources.GetText053(), 1, 255);
         #endregion  [private readonly CodeSource primaryCodeSource, secondaryCodeSource]
 
         #region     [private readonly Predicate<UdPermissionType> isAuthorized]
@@ -259,7 +259,7 @@ namespace EvteTix.CommandControl
             this.generalPasswordTextBoxStrip.TextBox.PasswordChar = '*';
             // The primary code item starts under the commands menu. ReaderConfig context menus
             // take it over later.
-            this.commandsStrip.DropDownItems.Add(this.primaryCodeSource.GetMenuItem());
+            this.commandsStrip.DropDownItems.Add(this.primaryCodeSource.BuildMenuItem());
             columnsOrderDic = new Dictionary<string, List<ColumnOrder>>();
             liveLogItems = new BindingList<LiveEventLogItem>();
             panelLogDgv = CreateEventGrid(logTableMenuStrip, liveLogItems);
@@ -286,7 +286,7 @@ namespace EvteTix.CommandControl
             // Only WithCode commands carry an argument: the primary code, narrowed to short.
             if (code == OperationCode.WithCode)
             {
-                commands.Add((short)this.primaryCodeSource.GetCode());
+                commands.Add((short)this.primaryCodeSource.GetValue());
             }
         }
         #endregion	-- private void CreateCommands(IList<object> commands, OperationCode code) --
@@ -529,7 +529,7 @@ namespace EvteTix.CommandControl
             // only one owner, each add moves it away from its previous menu.
             if (dev == ATSDevices.ReaderConfig)
             {
-                menuStrip.Items.Add(primaryCodeSource.GetMenuItem());
+                menuStrip.Items.Add(primaryCodeSource.BuildMenuItem());
             }
 
             menuStrip.Items.Add(CultureResources.GetString(StringResolver.GetString(1527005617)), null, new EventHandler(this.EditDevices_MenuClick));
@@ -777,7 +777,7 @@ namespace EvteTix.CommandControl
         #region	    -- private void CreateStatusControl(ContextMenuStrip contextMenu) --
         private void CreateStatusControl(ContextMenuStrip contextMenu)
         {
-            currentDataGrid = StatusControlFactory.Create(this.GetFailureLog(), contextMenu);
+            currentDataGrid = StatusGrid.Create(this.GetFailureLog(), contextMenu);
             splitContainerTop.Panel1.Controls.Add(currentDataGrid as Control);
         }
         #endregion	-- private void CreateStatusControl(ContextMenuStrip contextMenu) --
@@ -1891,7 +1891,7 @@ namespace EvteTix.CommandControl
         private void PowerDownAndWait_MenuStripItemClick(object sender, EventArgs e)
         {
             // Command 3 carries the primary code as a short. Command 4 carries no arguments.
-            this.PerformOperation(ATSDevices.General, 3, new object[] { (short)this.primaryCodeSource.GetCode() });
+            this.PerformOperation(ATSDevices.General, 3, new object[] { (short)this.primaryCodeSource.GetValue() });
         }
         #endregion  -- private void PowerDownAndWait_MenuStripItemClick(object sender, EventArgs e) --
 

@@ -19,11 +19,9 @@ using ZalvaRel.IoC;
 using UdPluginApi.Framework;
 using UdPluginApi.Utilities;
 using UdPluginApi.Data;
-using UdPluginApi.Data.Workers;
 using UdPluginApi.Events;
 using System.Globalization;
 using EvteTix.ConfigurationControl.Blocklock;
-using EvteTix.Utilities.CustomReportExtra;
 using UdPluginApi.Utilities.CommonUsers;
 
 namespace EvteTix.ConfigurationControl

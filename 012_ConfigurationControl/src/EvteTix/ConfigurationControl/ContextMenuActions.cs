@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Components.Api.Infrastructure;
 using Components.Calendar.Scheduler;
 using EvteTix.ConfigurationControl.ExternalCalendar;
-using EvteTix.Utils;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 

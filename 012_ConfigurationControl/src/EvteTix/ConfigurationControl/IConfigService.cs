@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using UdPluginApi.Events;
 using ZalvaRel.Configuration;
 using ZalvaRel.CustomReports;
-using ZalvaRel.Framework;
 using UdPluginApi.Framework;
 using EvteTix.Utilities;
 

@@ -1,5 +1,6 @@
 using ZalvaRel.Configuration;
 using ZalvaRel.IoC;
+using UdPluginApi.Utilities;
 
 namespace EvteTix.ConfigurationControl
 {
@@ -17,18 +18,18 @@ namespace EvteTix.ConfigurationControl
         {
             // Each editor is registered with a factory lambda, so an instance is built only when
             // the container calls that factory.
-            return builder.Register(sp => new DialogValueEditor2())
-                .Register(sp => new KeyedDialogEditor())
-                .Register(sp => new ConnectionPickerEditor())
-                .Register(sp => new SensorTableEditor())
-                .Register(sp => new PropBagValueEditor())
-                .Register(sp => new FunctionDataTypeEditor())
-                .Register(sp => new ConfigTableEditor())
+            return builder.Register(sp => new DialogValueEditor2(sp.Resolve<IUdFailureLog>()))
+                .Register(sp => new KeyedDialogEditor(sp.Resolve<IUdFailureLog>()))
+                .Register(sp => new ConnectionPickerEditor(sp.Resolve<IUdFailureLog>()))
+                .Register(sp => new SensorTableEditor(sp.Resolve<IUdFailureLog>()))
+                .Register(sp => new PropBagValueEditor(sp.Resolve<IUdFailureLog>()))
+                .Register(sp => new FunctionDataTypeEditor(sp.Resolve<IUdFailureLog>()))
+                .Register(sp => new ConfigTableEditor(sp.Resolve<IUdFailureLog>()))
                 .Register(sp => new HourMinSecTypeEditor())
                 .Register(sp => new MinSecTypeEditor())
                 .Register(sp => new TrackBarTypeEditor())
                 .Register(sp => new TrackBarTypeEditorClear())
-                .Register(sp => new FlagsEditor())
+                .Register(sp => new FlagsEditor(sp.Resolve<TypeMaker>()))
                 .Register(sp => new HourMinTypeEditorTP())
                 .Register(sp => new HourMinTypeEditor());
         }

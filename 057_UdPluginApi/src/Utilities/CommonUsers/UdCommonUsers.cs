@@ -12,7 +12,10 @@ namespace UdPluginApi.Utilities.CommonUsers
             IncrementLastDigit,
             AddLastDigit,
             AddFirstDigit,
-            IncrementedLastDigit = IncrementLastDigit
+            IncrementedLastDigit = IncrementLastDigit,
+            // The names the EvteTix configuration editor (012) uses.
+            Disable = Disabled,
+            IncLastDigit = IncrementLastDigit
         }
 
         public static class Property

@@ -102,4 +102,22 @@ namespace ZalvaRel.Configuration
 
         public int? NewSelectedItem { get => _newSelectedItem; set => _newSelectedItem = value; }
     }
+
+    public partial class ContextMenuDescriptor
+    {
+        // Action names of the definitions' context menu entries (EvteTix configuration editor, 012).
+        public const string SHOW_EXTERNAL_EDITOR = "SHOW_EXTERNAL_EDITOR";
+        public const string ADD_NEW_USER = "ADD_NEW_USER";
+        public const string SELECT_ALL_DEVICE = "SELECT_ALL_DEVICE";
+        public const string DELETE_SELECTED_ITEMS = "DELETE_SELECTED_ITEMS";
+        public const string ADD_ITEM_ON_LOCATION = "ADD_ITEM_ON_LOCATION";
+        public const string ADD_ITEM = "ADD_ITEM";
+        public const string CREATE_CUSTOM_REPORT = "CREATE_CUSTOM_REPORT";
+        public const string PRINT_REPORT = "PRINT_REPORT";
+        public const string ORDER_BY_ACTION = "ORDER_BY_ACTION";
+        public const string FIND_ENTITY = "FIND_ENTITY";
+        public const string SINGLE_LP_SEARCH = "SINGLE_LP_SEARCH";
+        public const string BATCH_LP_SEARCH = "BATCH_LP_SEARCH";
+        public const string BATCH_EDIT = "BATCH_EDIT";
+    }
 }

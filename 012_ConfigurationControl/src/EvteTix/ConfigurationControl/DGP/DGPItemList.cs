@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 using EvteTix.Config;
-using EvteTix.Utils;
 
 namespace EvteTix.ConfigurationControl.DGP
 {

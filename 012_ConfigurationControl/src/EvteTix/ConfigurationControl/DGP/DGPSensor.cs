@@ -11,7 +11,6 @@ using UdPluginApi.Utilities;
 
 using EvteTix.Config;
 using EvteTix.Utilities;
-using EvteTix.Utils;
 
 namespace EvteTix.ConfigurationControl.DGP
 {

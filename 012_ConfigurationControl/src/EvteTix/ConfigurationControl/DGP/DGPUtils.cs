@@ -3,7 +3,6 @@ using System.Data;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 
-using EvteTix.ConfigurationControl.Utils;
 
 namespace EvteTix.ConfigurationControl.DGP
 {

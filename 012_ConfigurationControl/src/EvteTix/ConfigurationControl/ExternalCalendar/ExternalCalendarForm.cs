@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using UdPluginApi.GlobalProperties;
-using UdPluginApi.GlobalProperties.QualifiedProperties;
 
 namespace EvteTix.ConfigurationControl.ExternalCalendar
 {

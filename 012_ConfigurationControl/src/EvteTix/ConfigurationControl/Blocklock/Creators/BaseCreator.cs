@@ -1,4 +1,3 @@
-using EvteTix.ConfigurationControl.Extensions;
 using EvteTix.Config;
 using EvteTix.Utilities;
 using System;

@@ -6,7 +6,6 @@ using EvteTix.Utilities;
 using UdPluginApi.Framework;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
-using ZalvaRel.Helpers;
 using System.Windows.Forms;
 
 

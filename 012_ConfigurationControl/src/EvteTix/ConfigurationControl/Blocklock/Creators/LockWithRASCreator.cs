@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
-using EvteTix.Utils;
 using UdPluginApi.Framework;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using EvteTix.Config;
-using EvteTix.ConfigurationControl.Model;
 using UdPluginApi.Framework;
 using ZalvaRel.IoC;
 using ZalvaRel.Extensions;
-using ZalvaRel.Support;
 using UdPluginApi.Utilities.CommonUsers;
-using EvteTix.Utils;
 
 namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
 {

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using EvteTix.CommandControl;
+using EvteTix.Utilities;
+using UdPluginApi.Data;
+using UdPluginApi.Events;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
+using UdPluginApi.Utilities;
+using Xunit;
+
+namespace Tests.EvteTix
+{
+    /// <summary>
+    /// EvteTix command and control (011): the per-device control windows the view's router opens.
+    /// The view itself can't be built here: its layout resources (hidden names) are missing.
+    /// </summary>
+    public sealed class CommandControlTests
+    {
+        private sealed class NoLog : IUdFailureLog
+        {
+            public bool LogOn => false;
+
+            public void Write(string message)
+            {
+            }
+        }
+
+        private sealed class Context : IUdContext, IUdContextInfo
+        {
+            public int DeviceIdentifier => 7;
+
+            public string GetDeviceDescription(bool full) => "panel 7";
+
+            public object GetService(Type serviceType) => serviceType == typeof(IUdContextInfo) ? this : null;
+        }
+
+        private static EventUdDeviceControlViewChangedParameters Action(ATSDevices device, int command, ControlViewAction action)
+        {
+            return new EventUdDeviceControlViewChangedParameters(7, (int)device, command, action);
+        }
+
+        [Fact]
+        public void SensorListWindowActivatedSendsTheHostAnActivateOperation()
+        {
+            EventUdDevicePerformOperationParameters sent = null;
+            var done = new ManualResetEventSlim();
+            using (var form = new DeviceListForm())
+            {
+                ICommandExecutor window = form;
+                // What the router does on InitialValues and Enable for PIR camera command 2.
+                window.Execute(new Context(), (int)ATSDevices.PIRCam, 2, (s, e) => { sent = e; done.Set(); });
+                window.Execute((object)null);
+
+                Assert.True(done.Wait(5000));
+            }
+
+            Assert.Equal(7, sent.DeviceIdentifier);
+            Assert.Equal((int)ATSDevices.PIRCam, sent.DeviceType);
+            Assert.Equal(2, sent.CommandId);
+            Assert.Equal((int)ServiceActions.Activate, sent.ActionType);
+        }
+
+        [Fact]
+        public void ActionForADeviceWithoutWindowIsLoggedAndSendsNothing()
+        {
+            var router = new DeviceControlRouter(new NoLog());
+            var logged = new List<string>();
+            bool sent = false;
+            router.Initialize((s, e) => logged.Add(e.Message), (s, e) => sent = true, new List<KeyValuePair<short, string>>());
+
+            router.HandleViewChanged(null, Action(ATSDevices.ZonesDev, 1, ControlViewAction.Enable));
+
+            Assert.False(sent);
+            Assert.Contains(logged, m => m.StartsWith("Missing factory entry", StringComparison.Ordinal));
+        }
+    }
+}
