@@ -212,7 +212,7 @@ internal sealed class PropertyMap : IDictionary<string, bool>
             {
                 return false;
             }
-            if (this.msg.GetPropertyStatus(key, 0) != Ace.PropertyStatus.OK)
+            if (this.msg.GetPropertyStatus(key, 0) != Ace.PropertyStatus.Ok)
             {
                 return false;
             }

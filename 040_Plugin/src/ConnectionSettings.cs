@@ -2,8 +2,6 @@ using System;
 using System.Text.RegularExpressions;
 
 using UdPluginApi.Data;
-using UdPluginApi.Channel;
-using UdPluginApi.IoC;
 using ZalvaRel.IoC;
 using ZENBEZA.Panel.Connection;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Runtime.CompilerServices;
 
-using UdPluginApi.Channel;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
-using UdPluginApi.IoC;
 using UdPluginApi.Plugin;
 using ZalvaRel.IoC;
 using ZENBEZA.Panel.Connection;

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 
-using UdPluginApi.IoC;
-using UdPluginApi.Channel;
 using UdPluginApi.Framework;
 using UdPluginApi.Data;
 using UdPluginApi.Plugin;

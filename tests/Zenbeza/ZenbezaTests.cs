@@ -3,6 +3,7 @@ using System.IO;
 using UdPluginApi.Framework;
 using Xunit;
 using ZalvaRel.IoC;
+using ZENBEZA.Panel.Connection;
 using ZENBEZA.PanelManager;
 using ZENBEZA.Utilities;
 
@@ -10,7 +11,7 @@ namespace Tests.Zenbeza
 {
     /// <summary>
     /// ZENBEZA family: card-number text (041), event-log entry text (041), the utilities'
-    /// registrations (041) and the plug-in settings file (039).
+    /// registrations (041), the plug-in settings file (039) and the probed panel data (038).
     /// </summary>
     public sealed class ZenbezaTests : IDisposable
     {
@@ -85,6 +86,18 @@ namespace Tests.Zenbeza
 
             Assert.Throws<FormatException>(() => PluginSettings.Save(environment, settings));
             Assert.Empty(Directory.GetFiles(folder));
+        }
+
+        [Fact]
+        public void ProbedEncryptionModeIsReadByItsNumberAndUnknownNumbersAreUnknown()
+        {
+            DeviceDiscoveryData Probed(int mode) =>
+                new DeviceDiscoveryData("ZB", null, "123", 0, "Panel", null, mode, null, 0);
+
+            Assert.Equal(EncryptionMode.None, Probed(0).EncryptionMode);
+            Assert.Equal(EncryptionMode.Aes128, Probed(1).EncryptionMode);
+            Assert.Equal(EncryptionMode.Aes256, Probed(5).EncryptionMode);
+            Assert.Equal(EncryptionMode.Unknown, Probed(3).EncryptionMode);
         }
 
         private sealed class Environment : IUdEnvironmentInfo

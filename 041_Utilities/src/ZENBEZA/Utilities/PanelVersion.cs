@@ -18,7 +18,7 @@ namespace ZENBEZA.Utilities
         /// Accepts a lowercase purpose with a hexadecimal build, or "&lt;H&gt;"/"&lt;R&gt;" as a
         /// placeholder. Group 3 holds H or R without the brackets.
         /// </summary>
-        private static readonly Regex postParse = new Regex(@"^([a-z]+)\_(\d\.\d\.[0-9a-fA-F]{1,3}|<(H|R|don't care)>|don't care)(_DBG){0,1}$", RegexOptions.Singleline | RegexOptions.CultureInvariant);
+        private static readonly Regex postParse = new Regex(@"^([a-z]+)_(\d\.\d\.[0-9a-fA-F]{1,3}|<(H|R|don't care)>|don't care)(_DBG){0,1}$", RegexOptions.Singleline | RegexOptions.CultureInvariant);
 
         public PanelVersion(String version)
         {

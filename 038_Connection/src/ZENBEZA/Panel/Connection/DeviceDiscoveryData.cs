@@ -137,9 +137,9 @@ public class DeviceDiscoveryData : IDeviceDiscoveryData
 			// cast through, so callers never see an undefined enum value.
 			switch ((EncryptionMode)_encryptionMode)
 			{
-				case EncryptionMode.NoEncryption: // 0
-				case EncryptionMode.Xtea: // 1
-				case EncryptionMode.Aes128: // 5
+				case EncryptionMode.None: // 0
+				case EncryptionMode.Aes128: // 1
+				case EncryptionMode.Aes256: // 5
 					return (EncryptionMode)_encryptionMode;
 				default:
 					return EncryptionMode.Unknown;
