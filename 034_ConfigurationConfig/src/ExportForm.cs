@@ -133,7 +133,13 @@ internal sealed class ExportForm : Form {
     /// <param name="ex">Die auszugebende Fehlermeldung.</param>
     private void ShowError(Exception ex) {
         this.InvokeIfRequired(delegate {
-            statusLabel.Text = Resources.Error + ex.Message;
+            // A null exception is the end of a successful export (ActivityLogCleaner); either end
+            // frees the form, which closes after a written export or a close asked for meanwhile.
+            if (ex != null)
+                statusLabel.Text = Resources.Error + ex.Message;
+            ResetGui();
+            if ((ex == null && autoClose) || closeButtonPressed)
+                Close();
         });
     }
 

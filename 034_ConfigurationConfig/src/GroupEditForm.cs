@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using ConfigurationConfig.Properties;
@@ -78,7 +79,7 @@ internal sealed class GroupEditForm : Form
                 AuthorizationParameters.GroupMaxLength));
         // Any error on a control directly in the form fails the check; later SetError calls
         // replace earlier ones, so only the last failing rule is shown.
-        foreach (Control c in errorProvider.ContainerControl.Controls)
+        foreach (Control c in errorProvider.ContainerControl.Controls.OfType<Control>().ToArray())
             if (errorProvider.GetError(c) != string.Empty)
                 return false;
 

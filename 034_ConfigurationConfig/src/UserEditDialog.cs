@@ -350,7 +350,7 @@ internal sealed class UserEditDialog : Form
 
         // Any error still shown on a direct child control makes validation fail, even if no check
         // above set one during this run.
-        foreach (Control control in errorProviderUser.ContainerControl.Controls)
+        foreach (Control control in errorProviderUser.ContainerControl.Controls.OfType<Control>().ToArray())
         {
             if (errorProviderUser.GetError(control) != string.Empty)
                 return false;

@@ -308,6 +308,7 @@ internal sealed class UserRepository : IUserService
         using (IDbCommand command = conn.CreateCommand())
         {
             command.CommandText = "cog_user_del";
+            command.CommandType = CommandType.StoredProcedure;
             // A null id is passed as a null parameter value. Any SQL error from the stored
             // procedure is swallowed, so a failed delete is not reported.
             command.AddParameter("@userId", DbType.Int32).Value = userId;

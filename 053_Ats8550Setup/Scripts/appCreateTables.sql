@@ -236,6 +236,9 @@ CREATE TABLE [dbo].[cog_user] (
     [phone]      [nvarchar](50)   NULL
 );
 
+-- Deleting an operator (034 UserRepository): the category and group rows go with the operator.
+CREATE PROCEDURE [dbo].[cog_user_del] @userId [int] AS DELETE FROM [dbo].[cog_user] WHERE [id] = @userId;
+
 CREATE TABLE [dbo].[cog_user_category] (
     [userId]     [int] NOT NULL PRIMARY KEY REFERENCES [dbo].[cog_user] ([id]) ON DELETE CASCADE,
     [categoryId] [int] NOT NULL
@@ -325,9 +328,24 @@ CREATE TABLE [actlog] (
     [ORIGINATOR_USER_NAME] [nvarchar](50)   NULL,
     [DATA_1]               [nvarchar](4000) NULL,
     [GROUP_ID]             [int]            NULL,
-    [CUSTOMER_ID]          [int]            NULL,
+    [CUSTOMER_ID]          [int]            NOT NULL DEFAULT 0,
     [SITE_ID]              [int]            NULL,
     [DATA_2]               [nvarchar](4000) NULL
+);
+
+-- Application event log (069 DbLogEventStorage): rowid numbers the events in the order they are stored.
+CREATE TABLE [log_events] (
+    [rowid]           [bigint]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [timestamp]       [bigint]           NOT NULL,
+    [code]            [int]              NOT NULL,
+    [severity]        [tinyint]          NOT NULL,
+    [component]       [uniqueidentifier] NOT NULL,
+    [object_index]    [int]              NOT NULL,
+    [message]         [nvarchar](max)    NULL,
+    [operator]        [nvarchar](50)     NULL,
+    [task_identifier] [int]              NULL,
+    [task]            [nvarchar](100)    NULL,
+    [session_context] [uniqueidentifier] NULL
 );
 
 -- Customer sites with their panels, tags and contact persons (configuration customers view).

@@ -27,31 +27,31 @@ internal sealed partial class DbLogEventStorage : ILogEventStorage
             // create a standard command
             using (var aCommand = aConnection.CreateCommand())
             {
-                // Column and placeholder lists must stay in step; the ?index placeholder feeds
-                // object_index and ?context feeds session_context, so renaming one side alone
+                // Column and placeholder lists must stay in step; the @index placeholder feeds
+                // object_index and @context feeds session_context, so renaming one side alone
                 // breaks the insert.
-                aCommand.CommandText = "INSERT INTO log_events (timestamp,code,severity,component,object_index,message,operator,task_identifier,task,session_context) VALUES(?timestamp,?code,?severity,?component,?index,?message,?operator,?task_identifier,?task,?context)";
+                aCommand.CommandText = "INSERT INTO log_events (timestamp,code,severity,component,object_index,message,operator,task_identifier,task,session_context) VALUES(@timestamp,@code,@severity,@component,@index,@message,@operator,@task_identifier,@task,@context)";
 
                 // add command parameters (provide them all at once - prepared statements require this)
-                aCommand.AddParameter("?timestamp", DbType.Int64, 8).Value = inTimeStamp;
+                aCommand.AddParameter("@timestamp", DbType.Int64, 8).Value = inTimeStamp;
                 // The int timestamp is widened to a 64-bit column; values keep their magnitude, so
                 // a reader comparing against Ticks sees small numbers.
-                aCommand.AddParameter("?code", DbType.Int32).Value = inEvent.Code;
-                aCommand.AddParameter("?severity", DbType.Byte).Value = inEvent.Severity;
-                aCommand.AddParameter("?component", DbType.Guid).Value = inEvent.Component;
-                aCommand.AddParameter("?index", DbType.Int32).Value = inEvent.ObjectIndex;
-                aCommand.AddParameter("?message", DbType.String).Value = inEvent.Message;
+                aCommand.AddParameter("@code", DbType.Int32).Value = inEvent.Code;
+                aCommand.AddParameter("@severity", DbType.Byte).Value = inEvent.Severity;
+                aCommand.AddParameter("@component", DbType.Guid).Value = inEvent.Component;
+                aCommand.AddParameter("@index", DbType.Int32).Value = inEvent.ObjectIndex;
+                aCommand.AddParameter("@message", DbType.String).Value = inEvent.Message;
                 // A null operator must become DBNull, because ADO.NET rejects a plain null
                 // parameter value.
-                aCommand.AddParameter("?operator", DbType.String, 50).Value = (object)inEvent.Operator ?? DBNull.Value;
+                aCommand.AddParameter("@operator", DbType.String, 50).Value = (object)inEvent.Operator ?? DBNull.Value;
                 // Task identifier zero means no task and is stored as NULL, so a query filtering
                 // on task_identifier=0 never finds these rows.
-                aCommand.AddParameter("?task_identifier", DbType.Int32).Value = inEvent.TaskIdentifier != 0 ? (object)inEvent.TaskIdentifier : DBNull.Value;
+                aCommand.AddParameter("@task_identifier", DbType.Int32).Value = inEvent.TaskIdentifier != 0 ? (object)inEvent.TaskIdentifier : DBNull.Value;
                 // The task name is kept only when a task identifier exists; with identifier zero
                 // any name is dropped.
-                aCommand.AddParameter("?task", DbType.String, 100).Value = inEvent.TaskIdentifier == 0 ? (object)DBNull.Value : inEvent.TaskName;
+                aCommand.AddParameter("@task", DbType.String, 100).Value = inEvent.TaskIdentifier == 0 ? (object)DBNull.Value : inEvent.TaskName;
                 // An empty execution identifier is stored as NULL rather than the all-zero Guid.
-                aCommand.AddParameter("?context", DbType.Guid).Value = inEvent.ExecutionIdentifier != Guid.Empty ? (object)inEvent.ExecutionIdentifier : DBNull.Value;
+                aCommand.AddParameter("@context", DbType.Guid).Value = inEvent.ExecutionIdentifier != Guid.Empty ? (object)inEvent.ExecutionIdentifier : DBNull.Value;
 
                 // execute
                 aCommand.ExecuteNonQuery();
@@ -70,10 +70,10 @@ internal sealed partial class DbLogEventStorage : ILogEventStorage
             {
                 // Despite its name, inStartTime is compared with rowid, not with timestamp;
                 // callers pass the last row id seen, and rows come back in insertion order.
-                aCommand.CommandText = "SELECT rowid AS row_id,timestamp,code,severity,component,object_index,message,operator,task_identifier,task,session_context FROM log_events WHERE rowid>?max_row_index ORDER BY rowid";
+                aCommand.CommandText = "SELECT rowid AS row_id,timestamp,code,severity,component,object_index,message,operator,task_identifier,task,session_context FROM log_events WHERE rowid>@max_row_index ORDER BY rowid";
 
                 // add command parameters, prepared statements need all of these
-                aCommand.AddParameter("?max_row_index", DbType.Int64, 8).Value = inStartTime;
+                aCommand.AddParameter("@max_row_index", DbType.Int64, 8).Value = inStartTime;
 
                 // execute
                 using (var aReader = aCommand.ExecuteReader())
@@ -107,15 +107,15 @@ internal sealed partial class DbLogEventStorage : ILogEventStorage
             {
                 // BETWEEN includes both ends, so an event exactly at start plus interval is
                 // returned.
-                aCommand.CommandText = "SELECT rowid AS row_id,timestamp,code,severity,component,object_index,message,operator,task_identifier,task,session_context FROM log_events WHERE timestamp BETWEEN ?start_time AND ?end_time AND task_identifier=?task_identifier ORDER BY rowid";
+                aCommand.CommandText = "SELECT rowid AS row_id,timestamp,code,severity,component,object_index,message,operator,task_identifier,task,session_context FROM log_events WHERE timestamp BETWEEN @start_time AND @end_time AND task_identifier=@task_identifier ORDER BY rowid";
 
                 // add command parameters (provide them all at once - prepared statement require this)
-                aCommand.AddParameter("?start_time", DbType.Int64, 8).Value = inStartTime.ToUniversalTime().Ticks;
+                aCommand.AddParameter("@start_time", DbType.Int64, 8).Value = inStartTime.ToUniversalTime().Ticks;
                 // The interval is added in ticks, so 10,000,000 covers one second; a start of 1000
                 // ticks and interval 50 selects 1000 through 1050.
-                aCommand.AddParameter("?end_time", DbType.Int64, 8).Value = inStartTime.ToUniversalTime().Ticks + inInterval;
+                aCommand.AddParameter("@end_time", DbType.Int64, 8).Value = inStartTime.ToUniversalTime().Ticks + inInterval;
                 // Rows stored with no task hold NULL here and never match any identifier.
-                aCommand.AddParameter("?task_identifier", DbType.Int32).Value = inTaskIdentifier;
+                aCommand.AddParameter("@task_identifier", DbType.Int32).Value = inTaskIdentifier;
 
                 // execute
                 using (var aReader = aCommand.ExecuteReader())

@@ -111,7 +111,7 @@ namespace Tests.ConfigurationConfig
         bool IUdEnvironmentInfo.IsService => false;
         bool IUdFailureLog.LogOn => false;
         void IUdFailureLog.Write(string message) { }
-        string ISettingsLocations.User => folder;
+        string ISettingsLocations.User => Path.Combine(folder, "UserSettings.xml");
         string ISettingsLocations.Service => folder;
     }
 

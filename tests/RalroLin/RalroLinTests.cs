@@ -204,3 +204,31 @@ namespace Tests.RalroLin
         }
     }
 }
+
+namespace Tests.RalroLin
+{
+    public sealed class EventLogTests : IDisposable
+    {
+        private readonly Tests.ConfigurationConfig.ApplicationDatabase database = new Tests.ConfigurationConfig.ApplicationDatabase();
+
+        public void Dispose() => database.Dispose();
+
+        /// <summary>
+        /// An event added to the application's log is stored in the database and read back into the
+        /// log's list.
+        /// </summary>
+        [Fact]
+        public void LogEventIsStoredAndReadBack()
+        {
+            IServiceProvider services = database.Services();
+            Guid component = Guid.NewGuid();
+            services.Resolve<ILog>().Add(new LogEvent(7, component, UdPluginApi.UdLogSeverity.Warning, "door open") { Operator = "op" });
+            IAppLog log = services.Resolve<IAppLog>();
+            log.UpdateEventList();
+
+            LogEvent read = Assert.Single(log.LogList);
+            Assert.Equal(new object[] { 7, component, UdPluginApi.UdLogSeverity.Warning, "door open", "op" },
+                new object[] { read.Code, read.Component, read.Severity, read.Message, read.Operator });
+        }
+    }
+}

@@ -6,7 +6,8 @@ namespace SqlServerStub
 {
 	/// <summary>
 	/// Keeps the T-SQL text as given and hands the rewritten text on to a SQLite command at
-	/// execution. Parameters are SQLite's own; "@name" and "name" both bind to @name.
+	/// execution. Parameters are SQLite's own; "@name" and "name" both bind to @name. A
+	/// StoredProcedure command runs the body its CREATE PROCEDURE kept (TSqlRewriter).
 	/// </summary>
 	public sealed class StubCommand : DbCommand
 	{
@@ -69,7 +70,7 @@ namespace SqlServerStub
 		public override int ExecuteNonQuery()
 		{
 			int result = -1;
-			foreach (string batch in TSqlRewriter.SplitBatches(CommandText))
+			foreach (string batch in TSqlRewriter.SplitBatches(Text))
 			{
 				string sql = TSqlRewriter.Rewrite(batch, m_Connection.Database);
 				if (string.IsNullOrWhiteSpace(sql))
@@ -84,7 +85,7 @@ namespace SqlServerStub
 
 		public override object ExecuteScalar()
 		{
-			string sql = TSqlRewriter.Rewrite(CommandText, m_Connection.Database);
+			string sql = TSqlRewriter.Rewrite(Text, m_Connection.Database);
 			if (string.IsNullOrWhiteSpace(sql))
 				return null;
 
@@ -94,7 +95,23 @@ namespace SqlServerStub
 
 		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
 		{
-			return new StubDataReader(Bind(TSqlRewriter.Rewrite(CommandText, m_Connection.Database)).ExecuteReader(behavior));
+			return new StubDataReader(Bind(TSqlRewriter.Rewrite(Text, m_Connection.Database)).ExecuteReader(behavior));
+		}
+
+		private string Text
+		{
+			get
+			{
+				if (CommandType != CommandType.StoredProcedure)
+					return CommandText;
+				using (SqliteCommand command = m_Connection.Inner.CreateCommand())
+				{
+					command.Transaction = m_Transaction?.Inner;
+					command.CommandText = "SELECT [body] FROM [" + TSqlRewriter.Procedures + "] WHERE [name] = @name";
+					command.Parameters.AddWithValue("@name", TSqlRewriter.ProcedureName(CommandText));
+					return command.ExecuteScalar() as string ?? throw new SqliteException("Could not find stored procedure '" + CommandText + "'.");
+				}
+			}
 		}
 
 		private SqliteCommand Bind(string sql)

@@ -53,6 +53,11 @@ namespace SqlServerStub
 		private static readonly Regex Output = new Regex(@"\s+OUTPUT\s+(INSERTED\.\[?\w+\]?(?:\s*,\s*INSERTED\.\[?\w+\]?)*)", Options);
 		private static readonly Regex Top = new Regex(@"\bSELECT(\s+DISTINCT)?\s+TOP\s*(?:\(\s*([^()]+?)\s*\)|(\d+))\s+", Options);
 
+		// SQLite has no stored procedures: CREATE PROCEDURE name [parameters] AS body keeps the body in
+		// this table, and a StoredProcedure command (StubCommand) runs it with the command's parameters.
+		public const string Procedures = "sqlserverstub_procedures";
+		private static readonly Regex CreateProcedure = new Regex(@"\bCREATE\s+PROC(?:EDURE)?\s+(?:(?:\[[^\]]*\]|\w+)\.)?\[?(\w+)\]?[^;]*?\bAS\b\s*([^;]*)", Options);
+
 		/// <summary>
 		/// Splits a script on lines holding only GO; empty batches are dropped.
 		/// </summary>
@@ -68,6 +73,12 @@ namespace SqlServerStub
 
 			var literals = new List<string>();
 			string s = Mask(sql, literals);
+			s = CreateProcedure.Replace(s, m =>
+			{
+				literals.Add("'" + Unmask(m.Groups[2].Value.Trim(), literals).Replace("'", "''") + "'");
+				return "CREATE TABLE IF NOT EXISTS [" + Procedures + "] ([name] TEXT PRIMARY KEY, [body] TEXT); INSERT OR REPLACE INTO [" +
+					Procedures + "] VALUES ('" + ProcedureName(m.Groups[1].Value) + "', \u0001" + (literals.Count - 1) + "\u0002)";
+			});
 
 			s = UnicodePrefix.Replace(s, string.Empty);
 			s = Use.Replace(s, "$1");
@@ -90,6 +101,19 @@ namespace SqlServerStub
 			s = RewriteOutput(s);
 			s = RewriteTop(s);
 
+			return Unmask(s, literals);
+		}
+
+		/// <summary>
+		/// A procedure's name without schema and brackets: [dbo].[cog_user_del] is cog_user_del.
+		/// </summary>
+		public static string ProcedureName(string name)
+		{
+			return name.Substring(name.LastIndexOf('.') + 1).Trim('[', ']');
+		}
+
+		private static string Unmask(string s, List<string> literals)
+		{
 			return Regex.Replace(s, @"\u0001(\d+)\u0002", m => literals[int.Parse(m.Groups[1].Value)]);
 		}
 

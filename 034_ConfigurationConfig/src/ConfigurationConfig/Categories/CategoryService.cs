@@ -304,7 +304,8 @@ namespace ConfigurationConfig.Categories
             using(DbSession context = this.CreateDbContext())
             using(IDbCommand command = context.CreateCommand())
             {
-                command.CommandText = @"SELECT CATEGORYID, NAMN, LFT, RGT FROM CATEGORIES ORDER BY LFT ASC";
+                // RGT here is the category's depth: the count of the categories around it.
+                command.CommandText = @"SELECT NODE.CATEGORYID, NODE.NAMN, NODE.LFT, COUNT(PARENT.CATEGORYID) - 1 AS RGT FROM CATEGORIES AS NODE, CATEGORIES AS PARENT WHERE NODE.LFT BETWEEN PARENT.LFT AND PARENT.RGT GROUP BY NODE.CATEGORYID, NODE.NAMN, NODE.LFT ORDER BY NODE.LFT ASC";
 
                 using(IDataReader reader = command.ExecuteReader())
                 {
@@ -321,9 +322,8 @@ namespace ConfigurationConfig.Categories
                     {
                         KeyValuePair<int, string> category = new KeyValuePair<int, string>(reader.GetInt32(indexOfCategoryID), reader.GetString(indexOfName));
 
-                        // RGT is compared here with the stack depth: a value of 0 starts a new
-                        // root, and any other value pops the stack until at most that many nodes
-                        // remain.
+                        // The depth is compared here with the stack depth: 0 starts a new root,
+                        // and any other value pops the stack until at most that many nodes remain.
                         int rgt = reader.GetInt32(indexOfRGT);
 
                         // When rgt is zero we have a root

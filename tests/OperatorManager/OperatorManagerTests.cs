@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using ConfigurationConfig.Api;
+using ConfigurationConfig.Customers;
 using ConfigurationConfig.Models;
 using OperatorManager;
 using RalroLin.Api;
@@ -96,8 +98,37 @@ namespace Tests.OperatorManager
         /// </summary>
         private void Click(string handler)
         {
-            typeof(OperatorForm).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+            Click(form, handler);
         }
+
+        private static void Click(object owner, string handler)
+        {
+            owner.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(owner, new object[] { null, EventArgs.Empty });
+        }
+
+        private static Button ButtonOf(Control owner, string text)
+        {
+            foreach (Control control in owner.Controls)
+            {
+                Button found = control is Button button && button.Text == text ? button : ButtonOf(control, text);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Runs a step that opens a further dialog once the timer's tick is over (the timer doesn't
+        /// tick inside its own handler), then closes the dialog.
+        /// </summary>
+        private static void ThenClose(Form dialog, Action step)
+        {
+            dialog.BeginInvoke(new Action(() => { step(); dialog.Close(); }));
+        }
+
+        private long Count(string sql) => Convert.ToInt64(database.Scalar(sql));
 
         /// <summary>
         /// Answers the modal dialogs in the order they open; one that has no answer left (a message
@@ -239,6 +270,132 @@ namespace Tests.OperatorManager
 
             Assert.Equal(!showLastLogin, settings.ShowLastLogin);
             Assert.True(settings.Modified);
+        }
+
+        /// <summary>
+        /// Deleting the selected operator, once confirmed, removes it and logs it.
+        /// </summary>
+        [Fact]
+        public void DeletesAnOperator()
+        {
+            Select("op");
+            OnDialogs(dialog => dialog.DialogResult = DialogResult.OK);
+            Click("btnDelete_Click");
+
+            Assert.Equal(new[] { "admin" }, ListedLogins);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM cog_user WHERE name = 'op'"));
+            Assert.Contains(((int)ActivityType.deleteOperator).ToString(), ActivityCodes);
+        }
+
+        /// <summary>
+        /// The permissions dialog lists the sites; a panel right checked for a site is stored.
+        /// </summary>
+        [Fact]
+        public void SetsAnOperatorsPermissions()
+        {
+            int siteId = new SiteData { Name = "North gate" }.Store(database, CustomerData.StoreCustomerData(database, database, new CustomerData { FullName = "ACME" }));
+            Select("op");
+            OnDialogs(dialog =>
+            {
+                dialog.Controls.OfType<DataGridView>().Single().Rows[0].Cells[0].Value = true;
+                ((Button)dialog.AcceptButton).PerformClick();
+            });
+            Click("btnPermissions_Click");
+
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM UserPermission WHERE SiteIdentifier = " + siteId + " AND Value = 1"));
+        }
+
+        /// <summary>
+        /// A group added in the operator groups dialog is stored.
+        /// </summary>
+        [Fact]
+        public void AddsAnOperatorGroup()
+        {
+            OnDialogs(
+                groups => ThenClose(groups, () => ButtonOf(groups, "+").PerformClick()),
+                group =>
+                {
+                    Field<TextBox>(group, "name").Text = "Night shift";
+                    ((Button)group.AcceptButton).PerformClick();
+                });
+            Click("miOperatorGroups_Click");
+
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Groups WHERE Name = 'Night shift'"));
+        }
+
+        /// <summary>
+        /// A customer made in the customers and sites dialog is stored once.
+        /// </summary>
+        [Fact]
+        public void AddsACustomer()
+        {
+            OnDialogs(
+                view => ThenClose(view, () => Click(view, "OnNewButtonClick")),
+                customer =>
+                {
+                    Field<TextBox>(customer, "_txtName").Text = "ACME";
+                    Field<Button>(customer, "_btnOk").PerformClick();
+                });
+            Click("miCustomerAndSites_Click");
+
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Customers WHERE name = 'ACME'"));
+        }
+
+        /// <summary>
+        /// A category added in the category editor is stored when the editor is confirmed.
+        /// </summary>
+        [Fact]
+        public void AddsACategory()
+        {
+            OnDialogs(editor =>
+            {
+                ButtonOf(editor, "+").PerformClick();
+                ButtonOf(editor, "OK").PerformClick();
+            });
+            Click("toolStripButtonCategories_Click");
+
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM CATEGORIES"));
+        }
+
+        /// <summary>
+        /// The activity report lists the activity log.
+        /// </summary>
+        [Fact]
+        public void ShowsTheActivityReport()
+        {
+            database.Execute("INSERT INTO actlog (SOURCE_NAME, ORIGINATOR_USER_NAME, DATA_1) VALUES (N'PC', N'op', N'1')");
+            int rows = -1;
+            OnDialogs(report =>
+            {
+                rows = report.Controls.OfType<DataGridView>().Single().Rows.Count;
+                report.Close();
+            });
+            Click("miActivityReport_Click");
+
+            Assert.Equal(1, rows);
+        }
+
+        /// <summary>
+        /// The cleanup writes the events older than the days kept to the chosen file and deletes
+        /// them; the cleanup is logged and the days kept go into the user settings.
+        /// </summary>
+        [Fact]
+        public void CleansUpTheActivityLog()
+        {
+            database.Execute("INSERT INTO actlog (EVENT_DATE, SOURCE_NAME, ORIGINATOR_USER_NAME, DATA_1) VALUES ('2001-02-03 04:05:06', N'PC-OLD', N'op', N'old')");
+            string file = Path.Combine(database.Folder, "activity.xml");
+            OnDialogs(export =>
+            {
+                Field<TextBox>(export, "fileNameTextBox").Text = file;
+                Field<NumericUpDown>(export, "timeSpanPicker").Value = 100;
+                Field<Button>(export, "startButton").PerformClick();
+            });
+            Click("toolStripButtonActivityCleanup_Click");
+
+            Assert.Contains("PC-OLD", File.ReadAllText(file));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM actlog WHERE DATA_1 = 'old'"));
+            Assert.Contains(((int)ActivityType.activityCleanup).ToString(), ActivityCodes);
+            Assert.Equal(100, UserSettings.LoadFromFile(services.Resolve<IUdFailureLog>(), services.Resolve<ISettingsLocations>().User).Value.ActivityLogCleanupLevel);
         }
     }
 }
