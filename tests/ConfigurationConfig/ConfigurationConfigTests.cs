@@ -203,7 +203,7 @@ namespace Tests.ConfigurationConfig
 
         /// <summary>
         /// Categories form a nested-set tree: a child lies inside its parent, not the other way
-        /// round, and the tree loads back with its names.
+        /// round, and the tree loads back with its names and shape.
         /// </summary>
         [Fact]
         public void CategoriesAreStoredAsATree()
@@ -216,6 +216,10 @@ namespace Tests.ConfigurationConfig
             Assert.True(tree.Contains(root, child));
             Assert.False(tree.Contains(child, root));
             Assert.Equal("City", tree.LoadItem(child));
+            tree.AddRoot("Coast");
+            ITreeNode<int, string>[] roots = tree.LoadTree();
+            Assert.Equal(new[] { "Region", "Coast" }, roots.Select(r => r.Item.Value));
+            Assert.Equal("City", roots[0].Nodes.Single().Item.Value);
             Assert.True(tree.Delete(root, true));
             Assert.Null(tree.LoadItem(child));
         }

@@ -194,7 +194,7 @@ namespace ConfigurationConfig.Categories
         }
 
         /// <summary>
-        /// Appends a new top-level row after the largest LFT. On an empty table max is 0, so the
+        /// Appends a new top-level row after the largest RGT. On an empty table max is 0, so the
         /// row gets 1..2.
         /// </summary>
         int ITree<int, string>.AddRoot(string value)
@@ -202,7 +202,7 @@ namespace ConfigurationConfig.Categories
             using(DbSession context = this.CreateDbContext())
             using(IDbCommand command = context.CreateCommand())
             {
-                command.CommandText = @"SELECT MAX(LFT) FROM CATEGORIES";
+                command.CommandText = @"SELECT MAX(RGT) FROM CATEGORIES";
 
                 object maxResult = command.ExecuteScalar();
                 int max = maxResult == null || maxResult == DBNull.Value ? 0 : Convert.ToInt32(maxResult);
@@ -304,14 +304,16 @@ namespace ConfigurationConfig.Categories
             using(DbSession context = this.CreateDbContext())
             using(IDbCommand command = context.CreateCommand())
             {
-                // RGT here is the category's depth: the count of the categories around it.
-                command.CommandText = @"SELECT NODE.CATEGORYID, NODE.NAMN, NODE.LFT, COUNT(PARENT.CATEGORYID) - 1 AS RGT FROM CATEGORIES AS NODE, CATEGORIES AS PARENT WHERE NODE.LFT BETWEEN PARENT.LFT AND PARENT.RGT GROUP BY NODE.CATEGORYID, NODE.NAMN, NODE.LFT ORDER BY NODE.LFT ASC";
+                command.CommandText = @"SELECT CATEGORYID, NAMN, LFT, RGT FROM CATEGORIES ORDER BY LFT ASC";
 
                 using(IDataReader reader = command.ExecuteReader())
                 {
                     int indexOfCategoryID = reader.GetOrdinal(@"CATEGORYID");
                     int indexOfName = reader.GetOrdinal(@"NAMN");
                     int indexOfRGT = reader.GetOrdinal(@"RGT");
+                    int indexOfLFT = reader.GetOrdinal(@"LFT");
+                    // The RGT of each open ancestor: their count is the row's depth.
+                    Stack<int> ancestorRights = new Stack<int>();
 
                     // Returned list that is populated with root
                     List<ITreeNode<int, string>> roots = new List<ITreeNode<int, string>>();
@@ -324,7 +326,10 @@ namespace ConfigurationConfig.Categories
 
                         // The depth is compared here with the stack depth: 0 starts a new root,
                         // and any other value pops the stack until at most that many nodes remain.
-                        int rgt = reader.GetInt32(indexOfRGT);
+                        int lft = reader.GetInt32(indexOfLFT);
+                        while(ancestorRights.Count > 0 && ancestorRights.Peek() < lft) ancestorRights.Pop();
+                        int rgt = ancestorRights.Count;
+                        ancestorRights.Push(reader.GetInt32(indexOfRGT));
 
                         // When rgt is zero we have a root
                         if(rgt == 0)
