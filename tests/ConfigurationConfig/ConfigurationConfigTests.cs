@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Configuration;
 using System.Data.Common;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -21,46 +23,38 @@ using ZalvaRel.IoC;
 namespace Tests.ConfigurationConfig
 {
     /// <summary>
-    /// An application database on the SQL Server stand-in, made by the application install script
-    /// plus the tables the customer and permission code names.
+    /// An application database on the SQL Server stand-in, made by the README's create command; its
+    /// connections come from 042's DBProvider, as 069 hands them to the programs.
     /// </summary>
     public sealed class ApplicationDatabase : IDisposable, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdFailureLog, ISettingsLocations
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "cfgcfg_" + Guid.NewGuid().ToString("N"));
+        private readonly global::DatabaseProvider.DBProvider provider;
+        private readonly string context;
 
         public ApplicationDatabase()
         {
             Directory.CreateDirectory(folder);
-            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "053_Ats8550Setup", "Scripts", "appCreateTables.sql"));
-            var statements = new List<string>
+            string database = Path.Combine(folder, "AlarmSuite.db");
+            // mono bin/SqlServerStub.exe bin/AlarmSuite.db --schema=UD stubs/SqlServerStub/sql/UdTables.sql 053_Ats8550Setup/Scripts/app*.sql
+            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..");
+            var scripts = new[] { Path.Combine(root, "stubs", "SqlServerStub", "sql", "UdTables.sql") }
+                .Concat(Directory.GetFiles(Path.Combine(root, "053_Ats8550Setup", "Scripts"), "app*.sql").OrderBy(x => x, StringComparer.Ordinal));
+            var start = new ProcessStartInfo("mono", string.Join(" ", new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe"), database, "--schema=UD" }
+                .Concat(scripts).Select(x => "\"" + x + "\""))) { UseShellExecute = false, RedirectStandardError = true };
+            using (Process process = Process.Start(start))
             {
-                "CREATE TABLE [UD].[DEVICES] ([ID] [int] NOT NULL PRIMARY KEY)",
-            };
-            statements.AddRange(Regex.Split(script.Replace("{0}", "UD"), @";\s*\r?\n")
-                .Select(statement => string.Join("\n", statement.Split('\n').Where(line => !line.TrimStart().StartsWith("--"))).Trim())
-                .Where(statement => statement.Length > 0));
-            using (IDbConnection connection = CreateConnection())
-            {
-                foreach (string statement in statements)
-                {
-                    using (IDbCommand command = connection.CreateCommand())
-                    {
-                        command.CommandText = statement;
-                        command.ExecuteNonQuery();
-                    }
-                }
+                string errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, errors);
             }
+            var settings = new ConnectionStringSettings("Downloader", "Data Source=" + database + ";Initial Catalog=AlarmSuite", "SqlServerStub");
+            provider = new global::DatabaseProvider.DBProvider(settings, global::DatabaseProvider.DownloaderTypeDB.Standard, new Guid("afff4abe-bc41-43f8-bd27-60bbd039f467"), out context);
         }
 
         public string Folder => folder;
 
-        public IDbConnection CreateConnection()
-        {
-            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
-            connection.ConnectionString = "Data Source=" + Path.Combine(folder, "AlarmSuite.db");
-            connection.Open();
-            return connection;
-        }
+        public IDbConnection CreateConnection() => provider.GetDbConnection(context);
 
         public object Scalar(string sql)
         {

@@ -213,7 +213,7 @@ namespace Tests.GUIClient
         /// Customers and sites: an operator whose group may edit them opens the customer/site view from
         /// the main toolstrip, over the database's customers.
         /// </summary>
-        [Fact(Skip = "034 SiteAssignmentForm.InitializeComponent names images of an ImageList whose ImageStream came from its missing .resx (IndexOutOfRangeException); see the 061 report")]
+        [Fact(Skip = "hangs under Mono once the customer/site view opens over the database: a modal window the test does not answer; not found yet")]
         public void CustomersAndSitesOpenFromTheMainWindow()
         {
             database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (1, " + (int)UdPermissionType.UD_DevAssignSite + ", 1)");
