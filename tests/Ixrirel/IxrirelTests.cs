@@ -4,8 +4,14 @@ using System.Data;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using IXRIREL.Log;
 using IXRIREL.Utilities;
+using IXRIREL.PanelManager;
+using UdPluginApi.Utilities;
+using ZalvaRel.Templates;
+using ZalvaRel.IoC;
 using Xunit;
 
 namespace IXRIREL.Tests
@@ -120,6 +126,58 @@ namespace IXRIREL.Tests
             Assert.Equal("0000001E", translator.FormatValue("Duration", "30"));
             Assert.Equal("04-03-02-01", translator.FormatValue("Bitmask", (0x01020304).ToString()));
             Assert.Equal("abc", translator.FormatValue("Duration", "abc"));
+        }
+    }
+
+    /// <summary>
+    /// The ATS1000A plug-in's native files and templates (IXRIREL.PanelManager, as 001's import
+    /// manager and its container call them): a plain XML file is no native file, and templates of
+    /// another plug-in or of an unreadable version are refused.
+    /// </summary>
+    public class NativeFileTests
+    {
+        private sealed class AesScrambler : IUdScrambler, IDisposable
+        {
+            private readonly Aes aes = Aes.Create();
+
+            public ICryptoTransform CreateDecryptor() => aes.CreateDecryptor();
+
+            public ICryptoTransform CreateEncryptor() => aes.CreateEncryptor();
+
+            public void Dispose() => aes.Dispose();
+        }
+
+        private sealed class NoLog : IUdFailureLog
+        {
+            public bool LogOn => false;
+
+            public void Write(string message)
+            {
+            }
+        }
+
+        [Fact]
+        public void PlainXmlIsNoNativeFile()
+        {
+            using (var scrambler = new AesScrambler())
+            {
+                var plain = new MemoryStream(Encoding.UTF8.GetBytes("<PanelManager><firmware>PanelManager</firmware></PanelManager>"));
+                Assert.False(IXRIREL.PanelManager.PanelManager.ProbeNativeFile(new NoLog(), scrambler, null, plain));
+            }
+        }
+
+        [Fact]
+        public void TemplatesOfAnotherPluginOrUnreadableVersionAreRefused()
+        {
+            IServiceProvider services = IocBuilder.Create()
+                .RegisterSingle<IValueTranslator>(sp => new ValueTranslator(null))
+                .RegisterPanelManager()
+                .ToServiceProvider();
+            var templates = (IUdDeviceTemplateProvider)services.GetService(typeof(IUdDeviceTemplateProvider));
+
+            Assert.Throws<FileLoadException>(() => templates.CheckTemplateVersion(null, "OtherPlugin", "5"));
+            Assert.Throws<FileLoadException>(() => templates.CheckTemplateVersion(null, "PanelManager", null));
+            Assert.Throws<FileLoadException>(() => templates.CheckTemplateVersion(null, "PanelManager", "v5"));
         }
     }
 }

@@ -24,6 +24,7 @@ using UdPluginApi.Utilities;
 using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
 using System.Collections.Specialized;
+using SqlCommandBuilder = ZalvaRel.Configuration.SqlCommandBuilder;
 
 namespace IXRIREL.ConfigurationControl {
     public class ConfigService : IConfigService, IDisposable {
@@ -140,7 +141,7 @@ namespace IXRIREL.ConfigurationControl {
 
             // Every menu node with custom context items gets its actions bound below.
             allMenus = new List<TTreeDeviceData>(menuLoader.SelectCustomNodes(null));
-            deviceList = new DevicesList(failureLog, lbDevices, OnDevicesSelected, typeMaker, imgList, CultureResources.GetString, PanelDeviceSql.DeleteDeviceEntries, readOnlyAccess);
+            deviceList = new DevicesList(failureLog, lbDevices, OnDevicesSelected, typeMaker, imgList, CultureResources.GetString, PanelDeviceSql.DeviceEntryExists, readOnlyAccess);
             editors = communicationService.Initialize(dbCommand2(), typeMaker, currentPanelId, propParser, propLocationDevice);
             Event_ManipulateTreeNodeData(allMenus);
         }
@@ -801,7 +802,7 @@ namespace IXRIREL.ConfigurationControl {
 
                         nodeData.FindDeviceDataByParam(currentValue.Value, out AdditionalDeviceData newDeviceData);
                         if (newDeviceData.DeviceType != null && (OnExtraGridEditorNeed != null)) {
-                            PropertyBuilder extraProperties = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeviceEntryExists);
+                            PropertyBuilder extraProperties = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
                             extraProperties.PropertyCreator(newDeviceData.DeviceType);
 
                             try {
@@ -952,7 +953,7 @@ namespace IXRIREL.ConfigurationControl {
         /// created each time, so nothing from the previous entity carries over.
         /// </summary>
         private void DataEntityElementSelected() {
-            currentProperties = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeviceEntryExists);
+            currentProperties = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
             currentNodeData = GetSelectedEntityData;
 
             ToolStripItem[] allToolStripitems = null;
@@ -1214,7 +1215,7 @@ namespace IXRIREL.ConfigurationControl {
                 if (gridData.FindDeviceDataByParam(Convert.ToInt16(value, CultureInfo.InvariantCulture), out deviceData)) {
                     extraProperties = null;
                     if (OnExtraGridEditorNeed != null) {
-                        extraProperties = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeviceEntryExists);
+                        extraProperties = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
                         extraProperties.PropertyCreator(deviceData.DeviceType);
                         if (!auxEdit) {
                             SetReadOnly(extraProperties.GetPropertyBag());
@@ -1328,7 +1329,7 @@ namespace IXRIREL.ConfigurationControl {
                             break;
                         }
 
-                        propertyBuilder = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeviceEntryExists);
+                        propertyBuilder = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
                         propertyBuilder.PropertyCreator(deviceData.DeviceType);
                         propertyBuilder.FillPropertiesWithData(currentNodeData.KeyField, selectedKeys);
                         propertyBuilder.ApplyAccessLimits(deviceData.DeviceType, currentPanelId, false);

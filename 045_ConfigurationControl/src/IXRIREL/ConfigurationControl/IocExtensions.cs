@@ -1,5 +1,6 @@
 using ZalvaRel.Configuration;
 using ZalvaRel.IoC;
+using UdPluginApi.Utilities;
 
 namespace IXRIREL.ConfigurationControl
 {
@@ -13,14 +14,14 @@ namespace IXRIREL.ConfigurationControl
         {
             return builder
                 .Register(x => new TrackBarTypeEditor())
-                .Register(x => new FieldValueEditor())
-                .Register(x => new RecordPickerEditor())
-                .Register(x => new PropertyValueEditor())
-                .Register(x => new SensorValueEditor())
-                .Register(x => new SensorFieldEditor())
-                .Register(x => new EventValueEditor())
-                .Register(x => new KeyValueTypeEditor())
-                .Register(x => new ScheduleEditor());
+                .Register(x => new FieldValueEditor(x.Resolve<IUdFailureLog>()))
+                .Register(x => new RecordPickerEditor(x.Resolve<IUdFailureLog>()))
+                .Register(x => new PropertyValueEditor(x.Resolve<IUdFailureLog>()))
+                .Register(x => new SensorValueEditor(x.Resolve<IUdFailureLog>()))
+                .Register(x => new SensorFieldEditor(x.Resolve<IUdFailureLog>()))
+                .Register(x => new EventValueEditor(x.Resolve<IUdFailureLog>()))
+                .Register(x => new KeyValueTypeEditor(x.Resolve<IUdFailureLog>()))
+                .Register(x => new ScheduleEditor(x.Resolve<IUdFailureLog>()));
         }
     }
 }

@@ -53,6 +53,15 @@ namespace ZalvaRel.Configuration
             mAfterDataChangedFun = afterDataChangedFun;
         }
 
+        /// <summary>
+        /// A builder whose record changes call nothing back (IXRIREL's DGPItemList).
+        /// </summary>
+        public PropertyBuilder(IUdFailureLog failureLog, XmlPropertyParser propParser, TypeMaker typeMaker,
+            IDbCommand dbComm, int panelId, GetTextDelegate getTextFunParam, TypeEditorClass typeEditorParam)
+            : this(failureLog, propParser, typeMaker, dbComm, panelId, getTextFunParam, typeEditorParam, null)
+        {
+        }
+
         public object Tag { get => mProps.Tag; set => mProps.Tag = value; }
 
         public string DevType => mDevType;
