@@ -9,6 +9,8 @@ using Classic.Utilities;
 /// </summary>
 internal sealed class PanelControl : PanelMessenger, IControlWalkTest, IPanelControl, IDisposable
 {
+	private readonly ClassicConnection m_clcc;
+
 	public PanelControl(ControlBinder binder, ClassicConnection connection, int[] commands) : base(binder, connection, commands)
 	{
 		this.m_clcc = connection;

@@ -104,20 +104,20 @@ class ConfigEntry2
     /// </summary>
     public ConfigEntry2(XmlNode node)
     {
-        Name = node.Attributes[StringResolver.ResolveString(-296959442)].Value;
+        myName = node.Attributes[StringResolver.ResolveString(-296959442)].Value;
 
-        Index = int.Parse(node.Attributes[StringResolver.ResolveString(-296956970)].Value);
-        Start = int.Parse(node.Attributes[StringResolver.ResolveString(-296957140)].Value);
+        myIndex = int.Parse(node.Attributes[StringResolver.ResolveString(-296956970)].Value);
+        myStart = int.Parse(node.Attributes[StringResolver.ResolveString(-296957140)].Value);
 
         // HasAttribute is checked first because indexing Attributes with a missing name gives
         // null, and reading Value from it would throw.
         if (((XmlElement)node).HasAttribute(StringResolver.ResolveString(-296956942)))
         {
-            Span = int.Parse(node.Attributes[StringResolver.ResolveString(-296956942)].Value);
+            mySpan = int.Parse(node.Attributes[StringResolver.ResolveString(-296956942)].Value);
         }
         else
         {
-            Span = 0;
+            mySpan = 0;
         }
     }
 
@@ -132,51 +132,23 @@ class ConfigEntry2
         {StringResolver.ResolveString(-296948055), typeof(Char[])}
     };
 
-    public string Name
+    public string Name()
     {
-        get
-        {
-            return myName;
-        }
-        private set
-        {
-            myName = value;
-        }
+        return myName;
     }
 
-    public int Index
+    public int Index()
     {
-        get
-        {
-            return myIndex;
-        }
-        private set
-        {
-            myIndex = value;
-        }
+        return myIndex;
     }
 
-    public int Start
+    public int Start()
     {
-        get
-        {
-            return myStart;
-        }
-        private set
-        {
-            myStart = value;
-        }
+        return myStart;
     }
 
-    public int Span
+    public int Span()
     {
-        get
-        {
-            return mySpan;
-        }
-        private set
-        {
-            mySpan = value;
-        }
+        return mySpan;
     }
 } // ConfigEntry2

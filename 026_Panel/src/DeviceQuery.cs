@@ -173,7 +173,7 @@ internal sealed partial class DeviceQuery
         var dictionary = new Dictionary<int, IMessage>();
 
         var sender = kind == DeviceKind.Default
-            ? connection.CreateDGPDevice(aceClassType)    // send generic message to device by device id
+            ? (ISender)connection.CreateDGPDevice(aceClassType)    // send generic message to device by device id
             : connection.CreateRASDevice(aceClassType);   // send generic message to device's individual RAS channel
 
         // create a request from the connection

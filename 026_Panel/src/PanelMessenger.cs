@@ -61,10 +61,10 @@ internal class PanelMessenger : IPanelControl, IDisposable {
 		switch (operation) {
 			// Not keeps only messages whose flag is set; Or drops those whose flag is set; other
 			// operations keep all.
-			case SetOperation.Not:
+			case SetOperation.PreSetup:
 				skip = !(bool)message.GetProperty(StringResolver.ResolveString(-296946729), 0, typeof(bool));
 				break;
-			case SetOperation.Or:
+			case SetOperation.Setup:
 				skip = (bool)message.GetProperty(StringResolver.ResolveString(-296946912), 0, typeof(bool));
 				break;
 			default:

@@ -10,6 +10,8 @@ namespace UdPluginApi
         Direct,
         Probe,
         PullManual,
-        Serial
+        Serial,
+        // Classic's [UdPlugin] name for a probe plug-in (it serves IUdProbe)
+        Test = Probe
     }
 }

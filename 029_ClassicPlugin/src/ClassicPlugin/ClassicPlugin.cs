@@ -1,5 +1,4 @@
 using System;
-using ClassicPlugin.DbBackup;
 using Classic.Utilities;
 using Classic.ConfigurationControl;
 using Classic.PanelManager;

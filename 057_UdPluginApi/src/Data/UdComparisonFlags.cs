@@ -11,6 +11,8 @@ namespace UdPluginApi.Data
         None = 0,
         ShowAll = 1,
         ShowNothing = 2,
-        AlterProcedureAsBlock = 4
+        AlterProcedureAsBlock = 4,
+        // Classic (029)
+        NONE = None
     }
 }

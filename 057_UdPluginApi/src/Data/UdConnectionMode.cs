@@ -11,6 +11,10 @@ namespace UdPluginApi.Data
         // CDC4 (023): no usable connection, a serial neighbour link, a direct link-up.
         Invalid = None,
         Neighbor = Datagrams + 1,
-        DirectLinkup
+        DirectLinkup,
+        // Classic (026/029): a link through a UD5 receiver, a direct Classic link, and no link (interactive creation).
+        UD5Series = Datagrams,
+        ClassicSeries = Stream,
+        Interactive = None
     }
 }

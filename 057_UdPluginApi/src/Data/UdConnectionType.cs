@@ -9,6 +9,9 @@ namespace UdPluginApi.Data
         Server,
         Client,
         // CDC4 (023): a telephone line.
-        Telco
+        Telco,
+        // Classic (026): the panel called in, the host called out.
+        Incoming = Server,
+        Outgoing = Client
     }
 }

@@ -7,6 +7,9 @@ namespace UdPluginApi.Data
     {
         None,
         WinForms,
-        Gui = WinForms
+        Gui = WinForms,
+        // Classic (029): the WinForms host control, and a managed (WPF) view it refuses.
+        Console = WinForms,
+        Managed
     }
 }

@@ -64,6 +64,29 @@ namespace ZalvaRel
       return false;
     }
 
+    /// <summary>
+    /// How many numbers the set enumerates.
+    /// </summary>
+    public int TotalCount
+    {
+      get
+      {
+        int count = 0;
+        foreach (KeyValuePair<int, int> range in ranges)
+          count += range.Value - range.Key + 1;
+        return count;
+      }
+    }
+
+    /// <summary>
+    /// Each range of the set as a set of its own, in the order given.
+    /// </summary>
+    public IEnumerable<IntegerIterator> SplitByRange()
+    {
+      foreach (KeyValuePair<int, int> range in ranges)
+        yield return new IntegerIterator(range.Key, range.Value);
+    }
+
     public IEnumerator<int> GetEnumerator()
     {
       foreach (KeyValuePair<int, int> range in ranges)

@@ -5,7 +5,6 @@ using System.Xml;
 using Classic.Config;
 using Classic.Panel.Connection;
 using Classic.Utilities;
-using NAce.Api;
 using UdPluginApi;
 using UdPluginApi.Framework;
 using UdPluginApi.Utilities;

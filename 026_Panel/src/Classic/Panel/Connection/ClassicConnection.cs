@@ -471,7 +471,7 @@ namespace Classic.Panel.Connection
 
         public Ace.IMessage[] SplitMessage(Ace.IMessage msg)
         {
-            return Ace.Ats.ClassicControlPanel.Split(msg);
+            return System.Linq.Enumerable.ToArray(Ace.Ats.ClassicControlPanel.Split(msg));
         }
 
         public void RemoveListener(Ace.IEventListener listener)
@@ -828,33 +828,33 @@ namespace Classic.Panel.Connection
         {
             switch (operation)
             {
-                case SetOperation.SetDateTime:
+                case SetOperation.DateTimeOperation:
                     return PanelClock.WriteTime(GetFailureLog(), this, (System.DateTime)value);
 
-                case SetOperation.SetAcProtocol:
+                case SetOperation.DevicesIndex:
                     return PingProbe.TryPing(GetFailureLog(), this, (int)value);
 
-                case SetOperation.AcknowledgeAll:
+                case SetOperation.PanelBatteryTestStart:
                     return PanelCommandSender.TrySendStatus(GetFailureLog(), this, (int)value);
 
-                case SetOperation.SilenceAll:
+                case SetOperation.PanelBatteryTestCancel:
                     return PanelCommandSender.TrySendReset(GetFailureLog(), this);
 
-                case SetOperation.ResetAll:
+                case SetOperation.SetIUMSoftware:
                     return ConnectionHeartbeat.Probe(GetFailureLog(), this);
 
-                case SetOperation.AturReset:
+                case SetOperation.PanelInhibited:
                     return ConnectionProbe.TestConnection(GetFailureLog(), this);
 
-                case SetOperation.SetWalkTestMode:
+                case SetOperation.PanelUninhibited:
                     return ConnectionProbe2.TryPing(GetFailureLog(), this);
 
-                case SetOperation.EnableLiveLog:
+                case SetOperation.EnableLiveEventsLog:
                     ((IPanelConnection)this).SetLiveEventLog(true);
                     return
                         true;
 
-                case SetOperation.DisableLiveLog:
+                case SetOperation.DisableLiveEventsLog:
                     ((IPanelConnection)this).SetLiveEventLog(false);
                     return true;
             }
@@ -864,7 +864,7 @@ namespace Classic.Panel.Connection
 
         object IPanelConnection.PerformGetOperation(GetOperation operation)
         {
-            if (operation == GetOperation.GetDateTime)
+            if (operation == GetOperation.DateTimeOperation)
             {
                 return PanelClock.ReadTime(GetFailureLog(), this);
             }
@@ -1304,7 +1304,7 @@ namespace Classic.Panel.Connection
             context.SetClassicConnection(this);
             context.SetPollInterval(panelId);
             context.SetNameResolver(ResolveName);
-            context.SetDevices(devices);
+            context.SetParameterValues(devices);
             Program program = new Program();
             program.UpdateAllDevices(context);
         }
@@ -1320,7 +1320,7 @@ namespace Classic.Panel.Connection
             context.SetPollInterval(panelId);
             context.SetNameResolver(ResolveName);
             context.SetPendingIterators(SelectedNode);
-            context.SetDevices(devices);
+            context.SetParameterValues(devices);
             Program program = new Program();
             program.UpdateSelectedDevices(context);
         }
@@ -1335,7 +1335,7 @@ namespace Classic.Panel.Connection
             context.SetClassicConnection(this);
             context.SetPollInterval(panelId);
             context.SetNameResolver(ResolveName);
-            context.SetDevices(devices);
+            context.SetParameterValues(devices);
             Program program = new Program();
             program.RunMaintenance(context);
         }
@@ -1350,7 +1350,7 @@ namespace Classic.Panel.Connection
             context.SetClassicConnection(this);
             context.SetPollInterval(panelId);
             context.SetNameResolver(ResolveName);
-            context.SetDevices(devices);
+            context.SetParameterValues(devices);
             Program program = new Program();
             program.DownloadAllDevices(context);
         }
@@ -1365,7 +1365,7 @@ namespace Classic.Panel.Connection
             context.SetClassicConnection(this);
             context.SetPollInterval(panelId);
             context.SetNameResolver(ResolveName);
-            context.SetDevices(devices);
+            context.SetParameterValues(devices);
             Program program = new Program();
             program.DownloadAllDevicesSafely(context);
         }
@@ -1381,7 +1381,7 @@ namespace Classic.Panel.Connection
             context.SetPollInterval(panelId);
             context.SetNameResolver(ResolveName);
             context.SetPendingIterators(SelectedNode);
-            context.SetDevices(devices);
+            context.SetParameterValues(devices);
             Program program = new Program();
             program.UpdateSelectedDevicesChecked(context, false);
         }
@@ -1397,7 +1397,7 @@ namespace Classic.Panel.Connection
             context.SetPollInterval(panelId);
             context.SetNameResolver(ResolveName);
             context.SetPendingIterators(SelectedNode);
-            context.SetDevices(devices);
+            context.SetParameterValues(devices);
             Program program = new Program();
             program.UpdateSelectedDevicesChecked(context, true);
         }
