@@ -248,9 +248,9 @@ CREATE TABLE [panel] (
     [panelModel] [nvarchar](255) NULL,
     [panelFwVersion] [nvarchar](255) NULL,
     [panelSerialNumber] [nvarchar](255) NULL,
-    [panelLanguage] [nvarchar](255) NULL,
-    [panelZoneScheme] [nvarchar](255) NULL,
-    [panelWithXtdMode] [nvarchar](255) NULL,
+    [panelLanguage] [int] NULL,
+    [panelZoneScheme] [int] NULL,
+    [panelWithXtdMode] [int] NULL,
     [panelWithOsdpSupport] [int] NULL
 );
 

@@ -15,7 +15,7 @@ using ZalvaRel.IoC;
 
 namespace ZENBEZA.Plugin
 {
-    [UdPlugin("1739A7BD-4A8E-4D51-9202-818E54696662", "4.0.9990", "ZENBEZA.Plugin.DbBackupManifest", CommunicationType = UdCommunicationType.Ethernet)]
+    [UdPlugin("1739A7BD-4A8E-4D51-9202-818E54696662", "4.0.9990", "ZENBEZA.Plugin.DbBackupManifest", CommunicationType = UdCommunicationType.Probe)]
     [UdProbe("00BA7A7E-8E20-4bba-BD3F-2A54CEFCB958")]
     public sealed partial class ZENBEZAPanelPlugin : IServiceProvider, IDisposable
     {

@@ -49,9 +49,8 @@ namespace ZENBEZA.Utilities
                 throw new ArgumentOutOfRangeException(@"version", version, @"Incorrect version string format.");
             }
 
-            // For plain versions group 3 is normally empty, and TryParse of an empty string fails,
-            // so the constructor throws.
-            String build = match.Groups[3].Value;
+            // The build is the last part of the version group, read in hex as ToString writes it.
+            String build = match.Groups[2].Value.Substring(match.Groups[2].Value.LastIndexOf('.') + 1);
             if (StringComparer.Ordinal.Equals(build, @"<H>"))
             {
                 this.buildNo = -1;
