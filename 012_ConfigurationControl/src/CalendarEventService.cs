@@ -129,7 +129,7 @@ internal sealed class CalendarEventService : IMINETECCalendarEvent
             return false;
         }
         GetScheduleChanges().Add(scheduleInfo.Index);
-        return _specialHandler.InsertSchedule(scheduleInfo);
+        return _specialHandler.WriteData(scheduleInfo);
     }
 
     public bool ModifySchedule(int originScheduleIdx, Schedule newSchedule)

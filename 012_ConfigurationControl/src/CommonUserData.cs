@@ -85,7 +85,7 @@ internal sealed class CommonUserData : Dictionary<KeyValuePair<bool, int>, objec
 
             // The property list is built once and indexed by Id. The enum lookups for 1001 and
             // 1003 throw KeyNotFoundException if either id is missing.
-            var propsMap = CommonUserProperty.List(typeMaker, 0).ToDictionary(p => p.Id);
+            var propsMap = CommonUserProperty.List(typeMaker, 0).ToDictionary(p => p.Identifier);
 
             while (reader.Read())
             {

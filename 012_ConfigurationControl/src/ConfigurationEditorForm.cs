@@ -167,7 +167,7 @@ internal sealed partial class ConfigurationEditorForm : Form
         // Caps the form width at the narrowest screen, but never below the MaximumSize set by the
         // designer. With no screens the Min call is skipped and 0 is used, so the designer width
         // stays.
-        MaximumSize = new Size(Math.Max(MaximumSize.Width, CollectionExtensions.HasItems(Screen.AllScreens) ? Screen.AllScreens.Min(SelectorCache.WidthSelector ?? (SelectorCache.WidthSelector = SelectorCache.Instance.SelectWidth)) : 0), MaximumSize.Height);
+        MaximumSize = new Size(Math.Max(MaximumSize.Width, CollectionExtensions.HasAny(Screen.AllScreens) ? Screen.AllScreens.Min(SelectorCache.WidthSelector ?? (SelectorCache.WidthSelector = SelectorCache.Instance.SelectWidth)) : 0), MaximumSize.Height);
         this.sensorId = sensorId;
         this.hardwareId = hardwareId;
         this.connection = connection;
@@ -885,5 +885,10 @@ internal sealed partial class ConfigurationEditorForm : Form
     {
         public static Func<Screen, int> WidthSelector;
         public static readonly SelectorCache Instance = new SelectorCache();
+
+        internal int SelectWidth(Screen screen)
+        {
+            return screen.WorkingArea.Width;
+        }
     }
 }

@@ -75,7 +75,7 @@ internal sealed class DbRecordDisplayEditor : UITypeEditorDisplay {
         return value;
     }
     private IEnumerable<ValidityPeriod> GetDeviceEntries(IDbCommand command, int panelId) {
-        return EvteTix.ConfigurationControl.Functions.Functions.ReadFromDb(command, panelId).ToList();
+        return FunctionRepository.LoadFunctionEntries(command, panelId).Select(f => f.GetBinding()).ToList();
     }
     public override object ToDisplayValue(List<object[]> value, TypeMaker displayValueShowType) {
 

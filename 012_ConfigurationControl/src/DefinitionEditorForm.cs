@@ -758,6 +758,38 @@ internal sealed partial class DefinitionEditorForm : Form
         private readonly Type optionType;
         private readonly int[] values;
 
+        /// <summary>
+        /// The definitions keyed by kind and code. The form's table of definitions is missing, so every
+        /// kind and code reads as the empty definition.
+        /// </summary>
+        internal static System.Collections.Generic.IDictionary<int, EntryDefinition> CreateAll(DefinitionEditorForm form)
+        {
+            return new System.Collections.Generic.Dictionary<int, EntryDefinition>();
+        }
+
+        internal static int GetKey(int kind, int code)
+        {
+            return (kind << 16) | (code & 0xFFFF);
+        }
+
+        internal int GetLevelCount()
+        {
+            return values == null ? 0 : values.Length;
+        }
+
+        internal Type GetOptionType()
+        {
+            return optionType;
+        }
+
+        /// <summary>
+        /// The value of a level, counted from 1; 0 past the last level.
+        /// </summary>
+        internal int GetValue(int level)
+        {
+            return values != null && level >= 1 && level <= values.Length ? values[level - 1] : 0;
+        }
+
         internal EntryDefinition(int kind, int code, Type optionType, params int[] values)
         {
             this.kind = kind;

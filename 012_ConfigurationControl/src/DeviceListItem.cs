@@ -27,6 +27,12 @@ internal sealed class DeviceListItem
     /// </summary>
     public int DeviceIndex { get { return mDeviceIndex; } }
 
+    /// <summary>Sensor group type; the field layouts hide types 4 and 5 by mode.</summary>
+    public int mCurGroupType { get; set; }
+    /// <summary>The group id and text the field layouts bind to: this item's index and caption.</summary>
+    public int mCurSensorGroupID { get { return mDeviceIndex; } }
+    public string mCurGroupDescr { get { return mCaption; } }
+
     /// <summary>
     /// Overriden to represnt caption in the ComboBox
     /// </summary>

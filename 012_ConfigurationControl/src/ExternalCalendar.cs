@@ -30,6 +30,14 @@ internal sealed class ValidityPeriod
     }
 
     /// <summary>
+    /// A row of the entry lists (EntryListDisplay): id, ordinal, three reference numbers the period
+    /// does not keep, and the span.
+    /// </summary>
+    internal ValidityPeriod(long id, int ord, long owner, long ref1, long ref2, long ref3, DateTime fdb, DateTime ldd)
+        : this((int)id, ord, null, fdb, ldd) {
+    }
+
+    /// <summary>
     /// Defaults to the widest possible span, so a period with no stored dates covers every date.
     /// </summary>
     public ValidityPeriod() {
@@ -248,11 +256,11 @@ SELECT
 FROM (active_days ad)
 WHERE ad.obj_type_idx=:object_type_index";
             cmdFind.AddParameter(@"object_type_index", System.Data.DbType.Int32).Value = objTypeIdx;
-            // Grouping by row number collects the (day_of_year, is_work) pairs that share one row
-            // number into one calendar.
+            // Grouping by the row's index collects the (active day, recurring) pairs that share one
+            // index into one calendar.
             lstCalendarItems = DBMgr
                 .GetList<EvteTix.ConfigurationControl.ExternalCalendar.ActiveDaysWithIndex>(oFailureLog, cmdFind)
-                .GroupBy(d => d.ad_row_num, d => new KeyValuePair<int, bool>(d.day_of_year, d.is_work))
+                .GroupBy(d => d.IdIndex, d => new KeyValuePair<int, bool>(d.ActiveDay, d.Recurring))
                 .Select(d => new SpecialDayCalendar(d.Key, d))
                 .ToList();
         }

@@ -12,6 +12,8 @@ internal partial class FieldLayoutBase
     internal int PanelId;
     internal int Bank;
     internal int Mode;
+    /// <summary>Controller mode of the DGP (ATSDevices.DgpDev).</summary>
+    private const int mconDgp = (int)EvteTix.Utilities.ATSDevices.DgpDev;
 
     public FieldLayoutBase()
     {

@@ -82,6 +82,9 @@ internal sealed class FunctionAssignment
         _colorId = colorId_;
     }
 
+    /// <summary>Index of the function entry, which schedule actions store as their function id.</summary>
+    public int IdIndex { get { return GetBinding().GetId(); } }
+
     public int GetBindingPriority()
     {
         // The period's id also serves as its priority.

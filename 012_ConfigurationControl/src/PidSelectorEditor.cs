@@ -40,18 +40,18 @@ internal sealed class PidSelectorEditor : UITypeEditor
 			pIDData = currentObject.AdditionlData;
 			PropertySpecDescriptor propertySpecDescriptor = (PropertySpecDescriptor)context.PropertyDescriptor;
 			DGPSensor_PID dgpsensor_PID = new DGPSensor_PID(
-				iniData: new Dictionary<string, int> { 
+				fields: new Dictionary<string, int> { 
 					{ pIDData.keyFieldName, (int)pIDData.keyValuesList[0] },
 					{
 						pIDData.selectedFieldName,
 						Convert.ToInt32(propertySpecDescriptor.GetPropId)
 					}
 				},
-				defVal: StringLookup.Lookup(653590070),
-				dbCmd: currentObject.DBCommand,
+				tableName: StringLookup.Lookup(653590070),
+				dbComm: currentObject.DBCommand,
 				typeMaker: currentObject.TypeMaker,
-				cnfId: (int)pIDData.keyValuesList[0],
-				currentPanel: currentObject.PanelID
+				dgpId: (int)pIDData.keyValuesList[0],
+				panelId: currentObject.PanelID
 				);
 			// Cancelling the dialog returns the incoming value unchanged.
 			if (dgpsensor_PID.ShowDialog() == DialogResult.OK)

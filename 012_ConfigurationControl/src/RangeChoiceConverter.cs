@@ -469,6 +469,52 @@ internal abstract partial class RangeChoiceConverter : StringConverterValidate
         private int groupId;
         private bool isLocked;
 
+        /// <summary>
+        /// The slot (car) the group stands for.
+        /// </summary>
+        public int Slot
+        {
+            get { return groupId; }
+        }
+
+        /// <summary>
+        /// Zero-based channel of the group in its slot.
+        /// </summary>
+        public int GetIndex()
+        {
+            return depth;
+        }
+
+        /// <summary>
+        /// The groups of a local, one per row of HW_LIFT_GROUP (the statement is missing with the rest of
+        /// the lift tables; CreateEntryQuery reaches it only after LIFT_DECLARATION answered).
+        /// </summary>
+        internal static IList<RangeChoiceGroup> Load(IDbCommand command, int local)
+        {
+            var groups = new List<RangeChoiceGroup>();
+            command.Parameters.Clear();
+            command.CommandText = "SELECT owner_id, parent_id, child_id, left_id, right_id, depth, group_id, locked FROM HW_LIFT_GROUP WHERE local = @local";
+            command.AddParameter("@local", DbType.Int32).Value = local;
+            using (IDataReader reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    groups.Add(new RangeChoiceGroup
+                    {
+                        ownerId = reader.GetInt32(0),
+                        parentId = reader.GetInt32(1),
+                        childId = reader.GetInt32(2),
+                        leftId = reader.GetInt32(3),
+                        rightId = reader.GetInt32(4),
+                        depth = reader.GetInt32(5),
+                        groupId = reader.GetInt32(6),
+                        isLocked = Convert.ToBoolean(reader.GetValue(7))
+                    });
+                }
+            }
+            return groups;
+        }
+
         public bool HasParent(int value)
         {
             return parentId == value;

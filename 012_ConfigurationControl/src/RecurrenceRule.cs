@@ -25,6 +25,20 @@ internal sealed class RecurrenceRule
         IsRecurring = d;
     }
 
+    public RecurrenceRule(System.Collections.Generic.KeyValuePair<int, bool> d)
+        : this(new YearDate(d.Key), d.Value)
+    {
+    }
+
+    /// <summary>Month (0-11) and day (0-30) of the date, as the editor's combo indexes.</summary>
+    public int IO { get { return DayMonth.IO; } }
+    public int CH { get { return DayMonth.CH; } }
+
+    public int GetDayValue()
+    {
+        return DayMonth.DayOfYear();
+    }
+
     public YearDate DayMonth
     {
         get { return _dayMonth; }

@@ -39,5 +39,12 @@ internal sealed partial class SlotDeviceDisplay : UITypeEditorDisplay
             }
         }
     }
+    /// <summary>
+    /// Name shown for a unit that has none stored: its number.
+    /// </summary>
+    private static string GetDefaultName(int unit)
+    {
+        return unit.ToString(System.Globalization.CultureInfo.CurrentCulture);
+    }
     #endregion
 }

@@ -100,7 +100,7 @@ internal static class SpecialDayRepository
         Command.AddParameter("@IdCalendar", System.Data.DbType.Int32).Value = idCalendar;
         Command.ExecuteNonQuery();
 
-        List<ScheCalendar> newData = devData.Select(s => new ScheCalendar { IdCalendar = idCalendar, DayWeek = s.DayWeek, DayMonth = s.DayMonth.DayOfYear(), IsRecurring = s.IsRecurring }).ToList();
+        List<ScheCalendar> newData = devData.Select(s => new ScheCalendar { IdSpecialDay = idCalendar, ActiveDay = s.DayMonth.DayOfYear(), Recurring = s.IsRecurring }).ToList();
 
         DBMgr.InsertList<ScheCalendar>(Command, newData);
 

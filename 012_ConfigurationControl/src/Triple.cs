@@ -14,6 +14,10 @@ internal sealed class Triple<T0>
         this.SetThird(c);
     }
 
+    /// <summary>The first value is the range's start, the second its end.</summary>
+    public T0 Start { get { return GetFirst(); } }
+    public T0 End { get { return GetSecond(); } }
+
     public T0 GetFirst()
     {
         return this.first;

@@ -44,6 +44,10 @@ internal sealed class YearDate : IComparable
 
     }
 
+    /// <summary>Month (0-11) and day (0-30), as the schedule editor's combo indexes.</summary>
+    public int IO { get { return _currentDate.Month - 1; } }
+    public int CH { get { return _currentDate.Day - 1; } }
+
     public override string ToString()
     {
         return _currentDate.ToString("dd.MM");

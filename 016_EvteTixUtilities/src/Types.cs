@@ -92,3 +92,15 @@ namespace EvteTix.Utilities
         }  
     }
 }
+
+namespace EvteTix.Utilities
+{
+    /// <summary>
+    /// Tables the configuration editor (012) names by TypeMaker.GetName.
+    /// </summary>
+    public enum TableType
+    {
+        TABLE_RELAY_MAP,
+        TABLE_FUNCTION
+    }
+}

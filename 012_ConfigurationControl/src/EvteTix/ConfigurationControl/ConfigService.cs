@@ -411,7 +411,7 @@ namespace EvteTix.ConfigurationControl
                 addNewForm.Text = string.Format("{0} - {1}", addNewForm.Text, selectedEntityData.Caption);
                 addNewForm.NameFunction = nameFunction;
                 addNewForm.AddNewRecordsAction = AddItemToPanel;
-                addNewForm.LocationChangedAction = ObtainPopupData;
+                addNewForm.LocationChangedAction = CheckRecordsIndexes;
                 addNewForm.StartPosition = FormStartPosition.CenterParent;
                 addNewForm.ShowDialog();
             }
@@ -493,6 +493,46 @@ namespace EvteTix.ConfigurationControl
                 MessageBox.Show(null, ex.Message, CultureResources.GetString("SystemErrors"),
                     MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, 0);
             }
+        }
+
+        /// <summary>
+        /// Marks, bit by bit from bit 0, the slots from startIndex to lastIndex (and the 17 from
+        /// advancedIndex when it is set) that already hold a record of the selected entity.
+        /// </summary>
+        private System.Collections.Specialized.BitVector32 CheckRecordsIndexes(int startIndex, int lastIndex, int advancedIndex)
+        {
+            var mask = new System.Collections.Specialized.BitVector32(0);
+            // Ranges wider than 32 slots return an all-clear mask without touching the database.
+            if ((lastIndex - startIndex) > 32)
+                return mask;
+            try
+            {
+                var range = SqlCommandBuilder.BuildINConditions(selectedEntityData.IndexField, startIndex, lastIndex, advancedIndex);
+                var indexQuery = SqlCommandBuilder.BuildSelectSQLCommand(selectedEntityData.TableName, selectedEntityData.IndexField,
+                    selectedEntityData.PanelField + "=" + actualPanelID.ToString(CultureInfo.InvariantCulture) + " AND " + range, selectedEntityData.IndexField);
+                var used = new HashSet<int>(DBMgr.GetArray(GetCommand(), indexQuery).Select(r => Convert.ToInt32(r[0], CultureInfo.InvariantCulture)));
+                int counter = 0;
+                for (int i = startIndex; i <= lastIndex; i++, counter++)
+                {
+                    if (used.Contains(i)) mask[1 << counter] = true;
+                }
+                if (advancedIndex > 0)
+                {
+                    for (int i = advancedIndex; i <= advancedIndex + 16 && counter < 32; i++, counter++)
+                    {
+                        if (used.Contains(i)) mask[1 << counter] = true;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                if (failureLog.LogOn)
+                {
+                    failureLog.Write(string.Format("ConfigService.CheckRecordsIndexes. StartingIndex: {0}, LastIndex: {1}, AdvancedIndex: {2} Exception: {3}", startIndex, lastIndex, advancedIndex, ex));
+                }
+                MessageBox.Show(ex.Message, CultureResources.GetString("error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            return mask;
         }
 
         private Dictionary<int, string> GetUsedOutDeviceIndexes()
@@ -1249,7 +1289,7 @@ ORDER BY InUSR_NO";
                         if (deviceData.DeviceType != null && OnExtraGridEditorNeed != null)
                         {
                             var builder = new PropertyBuilder(failureLog, mXmlParser, mTypeMaker, GetCommand(), actualPanelID,
-                                CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteDevice);
+                                CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteTreeDevice);
                             builder.PropertyCreator(deviceData.DeviceType);
                             try
                             {
@@ -1388,7 +1428,7 @@ ORDER BY InUSR_NO";
         private void ApplyTypesModifierValues()
         {
             udProperty = new PropertyBuilder(failureLog, mXmlParser, mTypeMaker, GetCommand(), actualPanelID,
-                CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteDevice);
+                CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteTreeDevice);
             selectedEntityData = this.getSelectedEntityData;
             ToolStripItem[] toolStripItems;
             var firstItem = itemList.Init(selectedEntityData, GetCommand(), actualPanelID, udProperty, customReportsManager, out toolStripItems, false);
@@ -1657,7 +1697,7 @@ ORDER BY InUSR_NO";
                             var data = DBMgr.GetArray(this.GetCommand(), sql);
                             if (data.Count == 0) return;
                         }
-                        var sqlAdditional = new PropertyBuilder(failureLog, mXmlParser, mTypeMaker, GetCommand(), actualPanelID, CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteDevice);
+                        var sqlAdditional = new PropertyBuilder(failureLog, mXmlParser, mTypeMaker, GetCommand(), actualPanelID, CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteTreeDevice);
                         sqlAdditional.PropertyCreator(deviceData.DeviceType);
                         // The extra editor follows SaveTableData only, independent of
                         // WriteAccessCheck.
@@ -1792,7 +1832,7 @@ ORDER BY InUSR_NO";
                             propParentRecIDList, propDescriptor.pSpec.Id, currentValue);
                         if (OnExtraGridEditorNeed == null) break;
                         var extraGrigProps = new PropertyBuilder(failureLog, mXmlParser, mTypeMaker, GetCommand(), actualPanelID,
-                          CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteDevice);
+                          CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteTreeDevice);
                         extraGrigProps.PropertyCreator(deviceData.DeviceType);
                         extraGrigProps.FillPropertiesWithData(selectedEntityData.KeyField, propParentRecIDList);
                         extraGrigProps.ApplyAccessLimits(deviceData.DeviceType, actualPanelID, false);

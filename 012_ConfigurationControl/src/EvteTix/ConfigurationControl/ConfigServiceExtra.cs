@@ -1617,10 +1617,7 @@ namespace EvteTix.ConfigurationControl
 				StringLookup.Lookup(653565338),
 				typeof(DbRecordDisplayEditor)
 			},
-			{
-				StringLookup.Lookup(653565439),
-				typeof(DeviceListDisplay)
-			},
+			// DeviceListDisplay (the gate-mapping editor) stays out of the build: its MappingDialog is missing.
 			{
 				StringLookup.Lookup(653565381),
 				typeof(EntryListDisplay.ThirdFunctionEditor)

@@ -141,7 +141,9 @@ namespace ZalvaRel.Configuration
     More = grater,
     EqStr = compare,
     Pred = custom,
-    EqualValue = compare
+    EqualValue = compare,
+    EqualText = compare,
+    AllMatch = custom
   };
   public enum PropertyType
   {
@@ -151,7 +153,9 @@ namespace ZalvaRel.Configuration
     // The families' names: the type, and the input mask the type modifiers set through propMin.
     Type = propType,
     Mask = propMin,
-    MASK = propMin
+    MASK = propMin,
+    // The type name of 32-bit flag properties (EvteTix ConfigService).
+    BIT_VECTOR_32 = 3
   };
   public enum SpecType
   {

@@ -88,6 +88,14 @@ namespace ZalvaRel.Configuration
 		}
 
 
+		/// <summary>
+		/// The name a table or type is known by in the definitions: the enum member's name.
+		/// </summary>
+		public static string GetName(Enum table)
+		{
+			return table.ToString();
+		}
+
 		public Type GetDefType(string sTypeName)
 		{
 			// An empty name gives null; a null name throws.

@@ -110,7 +110,7 @@ namespace EvteTix.ConfigurationControl.DGP
       Dictionary<String, int> keyValuePairs = new Dictionary<String, int>();
       keyValuePairs.Add("DGP_id", DGP_id);
       keyValuePairs.Add("DGP_ZoneOrdinal", gridItemKeyIdx);
-      s_clipboard = new FobSensor(_failureLog, keyValuePairs, "DGP_Fob", _dbCommand, _typeBuilder, RefreshValues);
+      s_clipboard = new DgpSensorControl(_failureLog, keyValuePairs, "DGP_Fob", _dbCommand, _typeBuilder, RefreshValues);
     }
 
     private void ContextMenu_Paste(object sender, EventArgs e)
@@ -339,7 +339,7 @@ namespace EvteTix.ConfigurationControl.DGP
           if (_dgpDeviceType != DGPDeviceType.DGPFob)
               dgp = new SensorSubtypeControl(_failureLog, keyValuePairs, "DGP_Zone", _dbCommand, _typeBuilder, RefreshValues);
           else
-              dgp = new FobSensor(_failureLog, keyValuePairs, "DGP_Fob", _dbCommand, _typeBuilder, RefreshValues);
+              dgp = new DgpSensorControl(_failureLog, keyValuePairs, "DGP_Fob", _dbCommand, _typeBuilder, RefreshValues);
           return dgp.GetName();
         case DGPType.DGP1236:
           if (_dgpDeviceType != DGPDeviceType.DGPFob)

@@ -60,6 +60,8 @@ namespace EvteTix.ConfigurationControl.Blocklock.Creators
     /// </summary>
     internal static class Constants
     {
+        /// <summary>Device type of the output users, whose used and free numbers the add dialog lists.</summary>
+        internal const string OUTPUT_USER_TABLE_NAME = nameof(EvteTix.Utilities.ATSDevices.OUTPUT_USR);
         internal static string STR_ADM_NUMBER => Resources.ResourceManager.GetString("STR_ADM_NUMBER", Resources.Culture);
         internal static string STR_CREATE_ERROR => Resources.ResourceManager.GetString("STR_CREATE_ERROR", Resources.Culture);
         internal static string STR_CREATE_PREFIX => Resources.ResourceManager.GetString("STR_CREATE_PREFIX", Resources.Culture);

@@ -152,6 +152,50 @@ namespace EvteTix.ConfigurationControl.Schedules.Entities
             return false;
         }
 
+        /// <summary>
+        /// The schedule's default span: the single day it starts on.
+        /// </summary>
+        public void ResetToDefault()
+        {
+            EndDate = StartDate;
+        }
+
+        /// <summary>
+        /// Enables frame <paramref name="id"/> on every day with the hours of the first active frame.
+        /// </summary>
+        public void AddFirstTimeFrameHoursAllDaysToStartAt(int id)
+        {
+            TimeFrame frame = GetTimeFrameById(id);
+            if (frame == null) return;
+            TimeFrame first = TimeFrames.Where(tf => tf.Active).OrderBy(tf => tf.TimeFrameId).FirstOrDefault();
+            if (first != null && first != frame)
+            {
+                frame.StartTime = first.StartTime;
+                frame.EndTime = first.EndTime;
+            }
+            frame.Active = true;
+            foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+                frame.SetDay(day, true);
+        }
+
+        /// <summary>
+        /// Enables <paramref name="day"/> in frame <paramref name="id"/>.
+        /// </summary>
+        public void AddTimeFrameFromStartTime(int id, DayOfWeek day)
+        {
+            TimeFrame frame = GetTimeFrameById(id);
+            if (frame != null) frame.SetDay(day, true);
+        }
+
+        /// <summary>
+        /// Takes frame <paramref name="id"/> into the active frames, with the hours it holds.
+        /// </summary>
+        public void AddTimeFrameToStopAt(int id)
+        {
+            TimeFrame frame = GetTimeFrameById(id);
+            if (frame != null) frame.Active = true;
+        }
+
         public TimeFrame GetTimeFrameById(int id)
         {
             // SingleOrDefault returns null when nothing matches and throws if two frames share the
