@@ -213,14 +213,14 @@ namespace Tests.GUIClient
         /// Customers and sites: an operator whose group may edit them opens the customer/site view from
         /// the main toolstrip, over the database's customers.
         /// </summary>
-        [Fact(Skip = "hangs under Mono once the customer/site view opens over the database: a modal window the test does not answer; not found yet")]
+        [Fact]
         public void CustomersAndSitesOpenFromTheMainWindow()
         {
             database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (1, " + (int)UdPermissionType.UD_DevAssignSite + ", 1)");
             PanelExplorer explorer = MainWindow();
             Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
             string opened = null;
-            OnDialog("CustomerSiteForm", form =>
+            OnDialog("SiteAssignmentForm", form =>
             {
                 opened = form.GetType().Name;
                 form.Close();
@@ -228,7 +228,7 @@ namespace Tests.GUIClient
 
             Invoke(explorer, "customerBtn_Click");
 
-            Assert.Equal("CustomerSiteForm", opened);
+            Assert.Equal("SiteAssignmentForm", opened);
         }
 
         /// <summary>
