@@ -54,6 +54,10 @@ namespace Tests.ConfigurationConfig
 
         public string Folder => folder;
 
+        public global::DatabaseProvider.DBProvider Provider => provider;
+
+        public string Context => context;
+
         public IDbConnection CreateConnection() => provider.GetDbConnection(context);
 
         public object Scalar(string sql)
@@ -66,13 +70,18 @@ namespace Tests.ConfigurationConfig
             }
         }
 
-        public void Execute(string sql)
+        public void Execute(params string[] statements)
         {
             using (IDbConnection connection = CreateConnection())
-            using (IDbCommand command = connection.CreateCommand())
             {
-                command.CommandText = sql;
-                command.ExecuteNonQuery();
+                foreach (string sql in statements)
+                {
+                    using (IDbCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+                }
             }
         }
 

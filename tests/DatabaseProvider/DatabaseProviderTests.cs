@@ -1,9 +1,5 @@
 using System;
-using System.Configuration;
 using System.Data;
-using System.Data.Common;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using DatabaseProvider;
@@ -12,8 +8,7 @@ using Xunit;
 namespace DatabaseProviderTests
 {
     /// <summary>
-    /// 042's DBProvider on a database file made by the README's create command (the stand-in's
-    /// script runner with the installer's UD tables and the application setup's scripts), opened
+    /// 042's DBProvider on the application database made by the README's create command, opened
     /// through the SQL Server stand-in (provider "SqlServerStub", registered in the tests' App.config
     /// as in the programs' App.configs).
     /// </summary>
@@ -21,37 +16,11 @@ namespace DatabaseProviderTests
     {
         private static readonly Guid ApplicationClass = new Guid("afff4abe-bc41-43f8-bd27-60bbd039f467");
 
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "dbprovider-" + Guid.NewGuid().ToString("N"));
-        private readonly ConnectionStringSettings _settings;
-        private readonly DBProvider _provider;
-        private readonly string _context;
+        private readonly Tests.ConfigurationConfig.ApplicationDatabase _database = new Tests.ConfigurationConfig.ApplicationDatabase();
+        private DBProvider _provider => _database.Provider;
+        private string _context => _database.Context;
 
-        public DatabaseProviderTests()
-        {
-            Directory.CreateDirectory(_folder);
-            string database = Path.Combine(_folder, "AlarmSuite.db");
-            _settings = new ConnectionStringSettings("Downloader", "Data Source=" + database + ";Initial Catalog=AlarmSuite;Integrated Security=True", "SqlServerStub");
-
-            // mono bin/SqlServerStub.exe bin/AlarmSuite.db --schema=UD stubs/SqlServerStub/sql/UdTables.sql 053_Ats8550Setup/Scripts/app*.sql
-            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..");
-            var scripts = new[] { Path.Combine(root, "stubs", "SqlServerStub", "sql", "UdTables.sql") }
-                .Concat(Directory.GetFiles(Path.Combine(root, "053_Ats8550Setup", "Scripts"), "app*.sql").OrderBy(x => x, StringComparer.Ordinal));
-            var start = new ProcessStartInfo("mono", string.Join(" ", new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe"), database, "--schema=UD" }
-                .Concat(scripts).Select(x => "\"" + x + "\""))) { UseShellExecute = false, RedirectStandardError = true };
-            using (Process process = Process.Start(start))
-            {
-                string errors = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, errors);
-            }
-
-            _provider = new DBProvider(_settings, DownloaderTypeDB.Standard, ApplicationClass, out _context);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(_folder, true);
-        }
+        public void Dispose() => _database.Dispose();
 
         [Fact]
         public void OpenGivesContextVersionClockAndUid()

@@ -1,107 +1,49 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
 using System.Data;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using DatabaseProvider;
 using DbBackup;
 using LicensingModels;
 using UdPluginApi.Framework;
-using UdSetupApi;
 using Xunit;
 
 namespace Tests.DbBackupJobs
 {
     /// <summary>
-    /// DbBackup's backup and restore jobs over an application database made by 053's setup on the
-    /// SQL Server stand-in, joined as its Main joins them: 042's DBProvider gives the connections
-    /// and the table schemas, the application is the one backup provider.
+    /// DbBackup's backup and restore jobs over the application database, joined as its Main joins
+    /// them: 042's DBProvider gives the connections and the table schemas, the application is the
+    /// one backup provider.
     /// </summary>
     public sealed class DbBackupTests : IDisposable
     {
         private const string Password = "Backup2024";
 
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "dbbackup_" + Guid.NewGuid().ToString("N"));
+        private readonly Tests.ConfigurationConfig.ApplicationDatabase factory = new Tests.ConfigurationConfig.ApplicationDatabase();
         private readonly string file;
-        private readonly DBProvider provider;
-        private readonly ConnectionFactory factory;
         private readonly View view = new View();
 
         public DbBackupTests()
         {
-            Directory.CreateDirectory(folder);
-            file = Path.Combine(folder, "backup.udd");
-            var settings = new ConnectionStringSettings("Downloader", "Data Source=" + Path.Combine(folder, "AlarmSuite.db") + ";Initial Catalog=AlarmSuite", "SqlServerStub");
-            using (DbConnection connection = DbProviderFactories.GetFactory(settings.ProviderName).CreateConnection())
-            {
-                connection.ConnectionString = settings.ConnectionString;
-                connection.Open();
-                // The installer's own UD tables (056 MsSqlUtilities), then the application script.
-                Execute(connection,
-                    "CREATE TABLE [UD].[PLUGINS] ([ID] [tinyint] NOT NULL, [CLASS] [uniqueidentifier] NOT NULL, [VERSION] [nvarchar](50) NULL, [CONTEXT] [nvarchar](40) NOT NULL, [DBNAME] [nvarchar](40) NOT NULL, CONSTRAINT [PK_PLUGINS] PRIMARY KEY ([ID]))",
-                    "CREATE TABLE [UD].[DEVICES]([ID] [int] IDENTITY(1,1) NOT NULL, [TYPE] [tinyint] NOT NULL, [DISPLAYED_NAME] [nvarchar](50) NULL, [LOCATION] [nvarchar](50) NULL, [NOTES] [text] NULL, [CONNECT_PARAMETERS] [VARBINARY](256), CONSTRAINT [PK_DEVICES] PRIMARY KEY ([ID]))");
-                ((IUdDatabaseSetup)new Ats8550Setup.DatabaseSetup("UD")).Install(new ScriptRunner(connection), "");
-                Execute(connection,
-                    // Row 1 of SYS_GROUPS (application script) is the administrators.
-                    "UPDATE [SYS_GROUPS] SET [NOTES] = N'all rights' WHERE [ID] = 1",
-                    "INSERT INTO [UD].[PLUGINS] VALUES (0, 'afff4abe-bc41-43f8-bd27-60bbd039f467', N'0.16', N'AlarmSuite', N'AlarmSuite')",
-                    "INSERT INTO [SYS_GROUPS] ([NAME], [NOTES]) VALUES (N'Operators', N'day shift')",
-                    "INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (0, N'Panel A')",
-                    "INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (0, N'Panel B')",
-                    "INSERT INTO [SYS_PANEL_CODE] VALUES (2, N'1234')",
-                    "INSERT INTO [SYS_PANEL_UUID] VALUES (2, '5b0e3f4e-8d0a-4c36-9f57-2f6f1d3f0a11')",
-                    "INSERT INTO [CONNECTIONS] ([DEVICE_ID], [URI], [DEF]) VALUES (2, N'tcp://127.0.0.1:3001', 1)",
-                    "INSERT INTO [SYS_LOG] ([Date], [AppType], [Text]) VALUES ('2024-05-06 07:08:09', 1, N'started')",
-                    "INSERT INTO [SYS_CUSTOMER] ([FULL_NAME], [CITY]) VALUES (N'Customer', NULL)",
-                    "INSERT INTO [SYS_CONFIG] VALUES (N'monitor_refresh_delay', N'5')");
-            }
-            provider = new DBProvider(settings, DownloaderTypeDB.Standard, new Guid(Minetec.UdPlugin.Class), out string context);
-            factory = new ConnectionFactory(provider, context);
+            file = Path.Combine(factory.Folder, "backup.udd");
+            factory.Execute(
+                // Row 1 of SYS_GROUPS (application script) is the administrators.
+                "UPDATE [SYS_GROUPS] SET [NOTES] = N'all rights' WHERE [ID] = 1",
+                "INSERT INTO [UD].[PLUGINS] VALUES (0, 'afff4abe-bc41-43f8-bd27-60bbd039f467', N'0.16', N'AlarmSuite', N'AlarmSuite')",
+                "INSERT INTO [SYS_GROUPS] ([NAME], [NOTES]) VALUES (N'Operators', N'day shift')",
+                "INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (0, N'Panel A')",
+                "INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (0, N'Panel B')",
+                "INSERT INTO [SYS_PANEL_CODE] VALUES (2, N'1234')",
+                "INSERT INTO [SYS_PANEL_UUID] VALUES (2, '5b0e3f4e-8d0a-4c36-9f57-2f6f1d3f0a11')",
+                "INSERT INTO [CONNECTIONS] ([DEVICE_ID], [URI], [DEF]) VALUES (2, N'tcp://127.0.0.1:3001', 1)",
+                "INSERT INTO [SYS_LOG] ([Date], [AppType], [Text]) VALUES ('2024-05-06 07:08:09', 1, N'started')",
+                "INSERT INTO [SYS_CUSTOMER] ([FULL_NAME], [CITY]) VALUES (N'Customer', NULL)",
+                "INSERT INTO [SYS_CONFIG] VALUES (N'monitor_refresh_delay', N'5')");
         }
 
-        public void Dispose() => Directory.Delete(folder, true);
-
-        private sealed class ScriptRunner : ISqlUtilities
-        {
-            private readonly DbConnection connection;
-
-            internal ScriptRunner(DbConnection connection) => this.connection = connection;
-
-            /// <summary>Statement by statement, as 056's installer splits the scripts on ';'.</summary>
-            public void ExecuteScript(Stream scriptSource, bool gzipped)
-            {
-                string script = new StreamReader(scriptSource).ReadToEnd();
-                foreach (string statement in script.Split(';'))
-                {
-                    if (statement.Split('\n').Any(line => line.Trim().Length > 0 && !line.Trim().StartsWith("--")))
-                    {
-                        Execute(connection, statement);
-                    }
-                }
-            }
-
-            public void Dispose()
-            {
-            }
-        }
-
-        private sealed class ConnectionFactory : IUdDbConnectionFactory
-        {
-            private readonly DBProvider provider;
-            private readonly string context;
-
-            internal ConnectionFactory(DBProvider provider, string context)
-            {
-                this.provider = provider;
-                this.context = context;
-            }
-
-            public IDbConnection CreateConnection() => provider.GetDbConnection(context);
-        }
+        public void Dispose() => factory.Dispose();
 
         private sealed class View : IAppView
         {
@@ -141,20 +83,8 @@ namespace Tests.DbBackupJobs
             public string CompanyName => "test";
         }
 
-        private static void Execute(IDbConnection connection, params string[] statements)
-        {
-            foreach (string statement in statements)
-            {
-                using (IDbCommand command = connection.CreateCommand())
-                {
-                    command.CommandText = statement;
-                    command.ExecuteNonQuery();
-                }
-            }
-        }
-
         private ProcessTasks Tasks(IModelLimits licence) =>
-            new ProcessTasks(provider.GetSchemaForTable, 1, licence, factory, new IBackupProvider[] { new ApplicationBackupProvider(factory) });
+            new ProcessTasks(factory.Provider.GetSchemaForTable, 1, licence, factory, new IBackupProvider[] { new ApplicationBackupProvider(factory) });
 
         private void Backup() => new BackupJob(view, Tasks(new SingleUserLicence()), file, Password).Run().Wait();
 
@@ -188,11 +118,8 @@ namespace Tests.DbBackupJobs
 
         private void EmptyDatabase()
         {
-            using (IDbConnection connection = factory.CreateConnection())
-            {
-                Execute(connection, "DELETE FROM [SYS_PANEL_CODE]", "DELETE FROM [SYS_CUSTOMER]", "DELETE FROM [SYS_CONFIG]", "DELETE FROM [SYS_PANEL_UUID]", "DELETE FROM [CONNECTIONS]", "DELETE FROM [SYS_LOG]",
-                    "DELETE FROM $DEVICES$", "DELETE FROM [SYS_GROUPS] WHERE [ID] <> 1");
-            }
+            factory.Execute("DELETE FROM [SYS_PANEL_CODE]", "DELETE FROM [SYS_CUSTOMER]", "DELETE FROM [SYS_CONFIG]", "DELETE FROM [SYS_PANEL_UUID]", "DELETE FROM [CONNECTIONS]", "DELETE FROM [SYS_LOG]",
+                "DELETE FROM $DEVICES$", "DELETE FROM [SYS_GROUPS] WHERE [ID] <> 1");
         }
 
         [Fact]

@@ -2,12 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.Common;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Resources;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 using RalroLin.Api;
@@ -26,60 +24,29 @@ using Xunit;
 namespace Tests.TaskScheduler
 {
     /// <summary>
-    /// An application database on the SQL Server stand-in: the application install script (with
-    /// the scheduler's task tables), one AlarmPanel row of the test plugin,
-    /// and the services the scheduler code takes.
+    /// The application database (with the scheduler's task tables), one AlarmPanel row of the test
+    /// plugin, and the services the scheduler code takes.
     /// </summary>
     public sealed class SchedulerDatabase : IDisposable, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdFailureLog, ILog
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "scheduler_" + Guid.NewGuid().ToString("N"));
+        private readonly Tests.ConfigurationConfig.ApplicationDatabase database = new Tests.ConfigurationConfig.ApplicationDatabase();
 
         public SchedulerDatabase()
         {
-            Directory.CreateDirectory(folder);
-            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..");
-            string script = System.IO.File.ReadAllText(Path.Combine(root, "053_Ats8550Setup", "Scripts", "appCreateTables.sql")).Replace("{0}", "UD");
-            var statements = new List<string> { "CREATE TABLE [UD].[DEVICES] ([ID] [int] NOT NULL PRIMARY KEY)" };
-            statements.AddRange(Regex.Split(script, @";\s*\r?\n")
-                .Select(statement => string.Join("\n", statement.Split('\n').Where(line => !line.TrimStart().StartsWith("--"))).Trim())
-                .Where(statement => statement.Length > 0));
-            statements.Add("INSERT INTO AlarmPanel (Id, PanelName, PanelCode, Type) VALUES (5, N'Front', N'1234', " + TestPlugin.Identifier + ")");
-            foreach (string statement in statements)
-            {
-                Execute(statement);
-            }
+            database.Execute("INSERT INTO AlarmPanel (Id, PanelName, PanelCode, Type) VALUES (5, N'Front', N'1234', " + TestPlugin.Identifier + ")");
         }
 
         public DateTime Now { get; set; } = new DateTime(2026, 1, 5, 10, 0, 0, DateTimeKind.Utc);
 
-        public IDbConnection CreateConnection()
-        {
-            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
-            connection.ConnectionString = "Data Source=" + Path.Combine(folder, "AlarmSuite.db");
-            connection.Open();
-            return connection;
-        }
+        public IDbConnection CreateConnection() => database.CreateConnection();
 
-        public void Execute(string sql)
-        {
-            using (IDbConnection connection = CreateConnection())
-            using (IDbCommand command = connection.CreateCommand())
-            {
-                command.CommandText = sql;
-                command.ExecuteNonQuery();
-            }
-        }
+        public string File(string name) => Path.Combine(database.Folder, name);
 
-        public string File(string name) => Path.Combine(folder, name);
-
-        public void Dispose()
-        {
-            try { Directory.Delete(folder, true); } catch (IOException) { }
-        }
+        public void Dispose() => database.Dispose();
 
         bool IUdEnvironmentInfo.IsStandalone => true;
         bool IUdEnvironmentInfo.IsMultiuser => false;
-        string IUdEnvironmentInfo.SettingsLocation => folder;
+        string IUdEnvironmentInfo.SettingsLocation => database.Folder;
         DateTime IUdEnvironmentInfo.GetCurrentTime() => Now;
         bool IUdEnvironmentInfo.IsClient => true;
         bool IUdEnvironmentInfo.IsScheduler => true;
