@@ -28,9 +28,12 @@ internal sealed class ApplicationSession : IApplicationSession
 
 	int IApplicationSession.SessionIdentifier => sessionIdentifier;
 
+	/// <summary>
+	/// Device locks are kept by this process only, so the lock table of the database never changes.
+	/// </summary>
 	int IApplicationSession.GetTableChecksum(string tableName)
 	{
-		throw new NotSupportedException();
+		return 0;
 	}
 
 	IApplicationSession IApplicationSession.StartNew(SessionType type)

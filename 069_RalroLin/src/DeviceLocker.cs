@@ -11,6 +11,8 @@ internal sealed class DeviceLocker : IDeviceLocker
 
 	private readonly Dictionary<int, string> operators = new Dictionary<int, string>();
 
+	private readonly HashSet<int> toBeReleased = new HashSet<int>();
+
 	private DeviceLocker()
 	{
 	}
@@ -39,16 +41,23 @@ internal sealed class DeviceLocker : IDeviceLocker
 		lock (locks)
 		{
 			operators.Remove(deviceId);
+			toBeReleased.Remove(deviceId);
 			return locks.Remove(deviceId);
 		}
 	}
 
 	/// <summary>
-	/// Devices are released by the service when they are locked by no session.
+	/// Devices are released by the service when they are locked by no session, or when they
+	/// were marked to be released (the monitor's Release).
 	/// </summary>
 	IEnumerable<int> IDeviceLocker.SelectDevicesToBeReleased(IEnumerable<int> deviceIdentifiers)
 	{
-		lock (locks) return deviceIdentifiers.Where(deviceIdentifier => !locks.ContainsKey(deviceIdentifier)).ToList();
+		lock (locks) return deviceIdentifiers.Where(deviceIdentifier => !locks.ContainsKey(deviceIdentifier) || toBeReleased.Contains(deviceIdentifier)).ToList();
+	}
+
+	void IDeviceLocker.MarkDeviceToBeReleased(int deviceIdentifier)
+	{
+		lock (locks) toBeReleased.Add(deviceIdentifier);
 	}
 
 	string IDeviceLocker.GetOperatorName(int deviceIdentifier)

@@ -124,6 +124,7 @@ namespace ServicesManager
                 // service.
                 switch (service.Status)
                 {
+                    case ServiceStatus.None:
                     case ServiceStatus.Ready:
                     case ServiceStatus.NotFound:
                     case ServiceStatus.Invalid:

@@ -58,5 +58,11 @@ namespace RalroLin.Api
         /// Checks whether the device is locked by any session.
         /// </summary>
         bool IsDeviceLocked(int deviceIdentifier);
+
+        /// <summary>
+        /// Marks a device whose lock is held by another session, so that the holder releases it
+        /// (its <see cref="SelectDevicesToBeReleased"/> then selects the device).
+        /// </summary>
+        void MarkDeviceToBeReleased(int deviceIdentifier);
     }
 }

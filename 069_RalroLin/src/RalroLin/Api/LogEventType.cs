@@ -19,6 +19,10 @@ namespace RalroLin.Api
         /// Scheduler event.
         /// </summary>
         Scheduler,
-        Software
+        Software,
+
+        // The monitor's names: an event of the services, and the work of a scheduled task.
+        Event = Service,
+        Work = Scheduler
     }
 }
