@@ -668,9 +668,9 @@ internal sealed class DeviceConnectionHandler : hm
             {
                 return;
             }
-            // Only ThreeMultiple clients get the replay. Unknown clients and other client kinds
+            // Only Monitor clients get the replay. Unknown clients and other client kinds
             // return quietly.
-            if (session.ClientKind() != RalroLin.Contract.CommunicationManager.ClientType.Undefined)
+            if (session.ClientKind() != RalroLin.Contract.CommunicationManager.ClientType.Monitor)
             {
                 return;
             }

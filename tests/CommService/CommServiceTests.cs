@@ -83,6 +83,18 @@ namespace CommService.Tests
         }
 
         [Fact]
+        public void MonitorsDeviceListCallAnswers()
+        {
+            // The service holds no device here: a held device's info is read with hidden SQL
+            // (the plug-in GUID), so the list the call replays stays empty.
+            client.ClientRegister(13, ClientType.Monitor, null, DatabaseUid);
+
+            client.RequestDeviceInfo(13);
+
+            Assert.True(client.GetServiceParams(13).Registered);
+        }
+
+        [Fact]
         public void ServiceControlAnswersAndABadCallFaultsWithItsCode()
         {
             client.ServiceControl(ServiceControlAction.RestartModems);

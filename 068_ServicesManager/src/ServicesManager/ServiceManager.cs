@@ -273,9 +273,9 @@ namespace ServicesManager
                     await this.Service_ClientRegisterAsync(service);
                 }
                     
-                // A client of unknown type also asks for device info, but only once the service is
+                // The Monitor also asks for device info, but only once the service is
                 // Working. That can be from the params reply or from a successful registration.
-                if(this.clientType == RalroLin.Contract.CommunicationManager.ClientType.Undefined)
+                if(this.clientType == RalroLin.Contract.CommunicationManager.ClientType.Monitor)
                 {
                     if(service.Status == ServiceStatus.Working)
                         await ((RalroLin.Contract.CommunicationManager.ICommunicationService)service).RequestDeviceInfoAsync(this.AppSession().SessionIdentifier);
