@@ -205,7 +205,7 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         // so the host gets a complete initial set.
         foreach (MenuCommand command in MenuCommand.GetAllCommands())
         {
-            bool flag = command.__nded037724a4f6a5c01d9918a(deviceState);
+            bool flag = command.IsAvailable(deviceState);
             int num = command.Identifier;
             commandStates[num] = flag;
             this.RaiseCommandStateChanged(num, flag);
@@ -457,7 +457,7 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         }
         foreach (MenuCommand command in MenuCommand.GetAllCommands())
         {
-            bool flag = command.__nded037724a4f6a5c01d9918a(deviceState);
+            bool flag = command.IsAvailable(deviceState);
             int identifier = command.Identifier;
             if (commandStates[identifier] != flag)
             {
@@ -472,15 +472,15 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
 
     public bool RunCommand(MenuCommand command, object[] parameters)
     {
-        string text = command.__nded037724a4f6a5c01d9918a();
+        string text = command.GetCaption();
         if (text != null)
         {
             GetLog().Log(SeverityInfo, 11797760, text);
         }
         try
         {
-            command.__nded037724a4f6a5c01d9918a((CommandContext)this, parameters);
-            return command.__n026f825b3f72cc1207fceca6();
+            command.Execute((CommandContext)this, parameters);
+            return command.IsExecutable();
         }
         catch (Exception ex)
         {
@@ -586,7 +586,7 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         this.RaiseConnectionStateChanged(GetDeviceIdentifier(), state);
         foreach (MenuCommand command in MenuCommand.GetAllCommands())
         {
-            bool flag = command.__nded037724a4f6a5c01d9918a(state);
+            bool flag = command.IsAvailable(state);
             int identifier = command.Identifier;
             // Only commands whose enabled flag actually flips are reported. The stored dictionary
             // is updated first so that a later call compares against the new value.
@@ -1881,7 +1881,7 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         {
             configPresenter.Dispose();
         }
-        configurationControl = new ConfigurationControl(ServiceProviderExtensions.Resolve<IUdDeviceExists>((IServiceProvider)this.GetContext()), ServiceProviderExtensions.Resolve<IUdEnvironmentInfo>((IServiceProvider)this.GetContext()).IsMultiuser, readOnly, Classic.Utilities.Extensions.HelpFilePath, id, configurationTabs, configurationTabHelp);
+        configurationControl = new ConfigurationControl(ServiceProviderExtensions.Resolve<IUdDeviceExists>((IServiceProvider)this.GetContext()), ServiceProviderExtensions.Resolve<IUdEnvironmentInfo>((IServiceProvider)this.GetContext()).IsMultiuser, readOnly, Classic.Utilities.Extensions.HelpFilePath, selectedTreeNode, configurationTabs, configurationTabHelp);
         // Configuration changes are forwarded directly to the host's subscribers.
         configurationControl.OnConfigChanged = configurationChanged;
         configPresenter = new ConfigPresenter(this.GetContext(), configurationControl, new ConfigServiceExtra((IServiceProvider)this.GetContext()), readOnly);
@@ -1897,9 +1897,9 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
 
     public void ShowPluginControl()
     {
-        io();
-        IPluginControl pluginControl = gq;
-        ((Control)gq).Dock = DockStyle.Fill;
+        CreateCommandControl();
+        IPluginControl pluginControl = commandControl;
+        ((Control)commandControl).Dock = DockStyle.Fill;
         this.ShowControl(pluginControl.Show(GetDeviceIdentifier(), null));
     }
 

@@ -11,7 +11,7 @@ using UdPluginApi.Plugin;
 /// per-instance fields such as suppressed hold whatever was last written. Every subclass implements
 /// IUdCommandInfo, and DeactivationRequired relies on that cast.
 /// </summary>
-internal abstract class MenuCommand
+internal abstract partial class MenuCommand
 {
     /// <summary>
     /// Stays null until the first GetAllCommands call, then always refers to the one published
@@ -106,7 +106,7 @@ internal abstract class MenuCommand
     {
         get
         {
-            return UdComplexPermission.@default;
+            return UdComplexPermission.Default;
         }
     }
 
@@ -454,7 +454,7 @@ internal abstract class MenuCommand
         }
     }
 
-    private sealed class ProtectedCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class ProtectedCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -581,7 +581,7 @@ internal abstract class MenuCommand
         }
     }
 
-    private sealed class CloseCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class CloseCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -696,7 +696,7 @@ internal abstract class MenuCommand
     /// Its id comes from SetIdentifier in CreateCommands and GetCommand. Two instances of this
     /// class exist, with different ids.
     /// </summary>
-    private sealed class ConnectCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class ConnectCommand : MenuCommand, IUdCommandInfo
     {
         public string Text
         {
@@ -792,7 +792,7 @@ internal abstract class MenuCommand
         }
     }
 
-    private sealed class RefreshCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class RefreshCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -918,7 +918,7 @@ internal abstract class MenuCommand
     /// <summary>
     /// Like ConnectCommand, its id is set from outside and two instances with different ids exist.
     /// </summary>
-    private sealed class ViewCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class ViewCommand : MenuCommand, IUdCommandInfo
     {
         public string Text
         {
@@ -1017,7 +1017,7 @@ internal abstract class MenuCommand
     /// <summary>
     /// Id 0 makes DeactivationRequired true for this command whatever its Process returns.
     /// </summary>
-    private sealed class DefaultCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class DefaultCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {

@@ -30,7 +30,7 @@ internal sealed class PluginActivator : UdPluginApi.Plugin.IUdActivator
     bool UdPluginApi.Plugin.IUdActivator.IsCommandEnabled(int commandId, UdPluginApi.UdDeviceState state)
     {
         // An unknown command id, or a null result from the command, counts as disabled.
-        return MenuCommand.GetCommand(commandId)?.__nded037724a4f6a5c01d9918a(state) ?? false;
+        return MenuCommand.GetCommand(commandId)?.IsAvailable(state) ?? false;
     }
 
     UdPluginApi.Data.IUdConfigurationParameters UdPluginApi.Plugin.IUdActivator.Configure(string name, UdPluginApi.Data.IUdConfigurationParameters parameters, UdPluginApi.Framework.ValidateConfigurationParameters validate)

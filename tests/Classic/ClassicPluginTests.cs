@@ -84,5 +84,25 @@ namespace Classic.Tests
             Assert.Null(manager.Probe(new MemoryStream(NativeFile(scrambler, PanelXml.Replace("1111", "2222")))));
             Assert.ThrowsAny<Exception>(() => manager.Load(new Context(scrambler), new MemoryStream(NativeFile(scrambler, PanelXml.Replace("1111", "2222"))), new MemoryStream()));
         }
+
+        /// <summary>
+        /// The commands the activator hands the host: every one is an IUdCommandInfo with its own id, and the ids
+        /// AdjustCommandIdentifier gives connect and view without edit permission (65543, 65545) find their own
+        /// synchronous instances.
+        /// </summary>
+        [Fact]
+        public void CommandsHaveUniqueIdsAndAdjustedIdsResolve()
+        {
+            Classic::MenuCommand[] commands = Classic::MenuCommand.GetAllCommands();
+
+            Assert.All(commands, command => Assert.IsAssignableFrom<IUdCommandInfo>(command));
+            Assert.Equal(commands.Length, new System.Collections.Generic.HashSet<int>(Array.ConvertAll(commands, c => c.Identifier)).Count);
+            foreach (int id in new[] { 7, 9 })
+            {
+                Classic::MenuCommand adjusted = Classic::MenuCommand.GetCommand(id | 0x10000);
+                Assert.Equal(Classic::MenuCommand.GetCommand(id).GetType(), adjusted.GetType());
+                Assert.True(adjusted.IsSync);
+            }
+        }
     }
 }

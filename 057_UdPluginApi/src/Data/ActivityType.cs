@@ -26,6 +26,11 @@ namespace UdPluginApi.Data
         executeDiagnostic = 302,
         executeConnection = 303,
         executeSynch = 304,
+        // The panel transfers the Classic device session records (downloads, event-log upload) are
+        // synchronisations, as its uploads (304) are.
+        DownloadFull = executeSynch,
+        DownloadPartial = executeSynch,
+        DeviceLog = executeSynch,
 
         modifyOperator = 401,
         createOperator = 402,

@@ -24,6 +24,33 @@ namespace Classic.ConfigurationControl.GUI
         private IConfigView mConfigView;
 
         /// <summary>
+        /// Builds the service on the device context and joins it to the view: the service fills the
+        /// view through the view's callbacks, the view's events reach the service.
+        /// </summary>
+        public ConfigPresenter(UdPluginApi.Framework.IUdContext context, IConfigView view, IConfigServiceExtra configServiceExtra, bool readOnly)
+        {
+            mConfigView = view;
+            mConfigService = new ConfigService(context, configServiceExtra, readOnly);
+            mConfigService.PropertyDataSet = view.PropertyGridData;
+            mConfigService.RefreshPropertyEditor = view.RefreshPropertyEditor;
+            mConfigService.OnSelectedDeviceChangeCaption = view.SelectedDeviceCaptionChange;
+            mConfigService.OnExtraGridEditorNeed = view.AddPropertyGridEditor;
+            mConfigService.OnRefreshPropertyGridEditor = view.RefreshPropertyGridEditor;
+            mConfigService.OnRemoveExtraEditor = view.RemoveExtraPropertyGridEditors;
+            mConfigService.AddToolStripItems = view.AddToolStripItems;
+            mConfigService.AddToolbarToPropertyGrid = view.AddToolbarToPropertyGrid;
+            mConfigService.ConfigurationChanged = view.OnConfigurationChanged;
+            mConfigService.DeviceListControl = view.DeviceListControl;
+            mConfigService.Initialize();
+
+            view.ImageList = mConfigService.ImageList;
+            view.EntityTree = mConfigService.TreeNodes;
+            view.AfterEntitySelect += mTreeView_AfterSelect;
+            view.DataGridValueChanged += mPropertyGrid_PropertyValueChange;
+            view.ExtraDetailsDataGridValueChanged += mDataGrid_PropertyValueChange;
+        }
+
+        /// <summary>
         /// Event business logic
         /// </summary>
         /// <param name="sender">Sender of the event</param>
