@@ -13,11 +13,13 @@ using System.Windows.Forms;
 using CommunicationManager;
 using ConfigurationConfig;
 using ConfigurationConfig.Api;
+using ConfigurationConfig.Models;
 using Monitor::CommunicationMonitor;
 using RalroLin;
 using RalroLin.Api;
 using RalroLin.Contract.CommunicationManager;
 using ServicesManager;
+using Tests.ConfigurationConfig;
 using UdPluginApi;
 using UdPluginApi.Events;
 using UdPluginApi.Framework;
@@ -54,6 +56,9 @@ namespace Tests.Monitor
             host = new ServiceHost(Service);
             host.AddServiceEndpoint(typeof(IPanelConnection), new NetTcpBinding(), "net.tcp://127.0.0.1:8550/ATS8550/CommunicationService/");
             host.Open();
+            // Mono's ServiceHost.Open leaves an ambient transaction on the opening thread; a
+            // database connection opened on it later would enlist and never commit.
+            System.Transactions.Transaction.Current = null;
         }
 
         internal WCFCommService Service { get; }
@@ -99,12 +104,14 @@ namespace Tests.Monitor
     public sealed class MonitorTests : IClassFixture<CommServiceFixture>, IDisposable
     {
         /// <summary>
-        /// The monitor registers with the service, but 068 then marks the connection Faulted: the
-        /// resource name of its log texts is a hidden string (LocalizedStrings), so the text after
-        /// a successful registration throws. The window then shows the service as not working
-        /// and drops its panels.
+        /// The window finds its services in the client endpoints of the test host's configuration
+        /// (068 ServiceManager.Init over OpenExeConfiguration); tests/App.config names none, so the
+        /// window has no service and WaitForRegistration's Single() throws. With
+        /// CommunicationMonitor.exe.config's endpoint put into the built Tests.dll.config these
+        /// tests ran but not reliably (one run passed the live view, others timed out in WaitFor or
+        /// hung), and the client's channel left an ambient transaction that broke the database test.
         /// </summary>
-        private const string ServiceStop = "068 marks the registration Faulted at a hidden string (LocalizedStrings' resource name)";
+        private const string ServiceStop = "tests/App.config names no client endpoint for the window (068 ServiceManager.Init finds no service)";
 
         private readonly CommServiceFixture fixture;
         private readonly RecordingFailureLog failureLog = new RecordingFailureLog();
@@ -127,7 +134,16 @@ namespace Tests.Monitor
             // The window reads the service endpoints from the configuration; tests/App.config names
             // none (GUIClient's tests need none), so the tests that watch the service (skipped, see
             // ServiceStop) need CommunicationMonitor.exe.config's client endpoint there.
-            form = new MainForm(
+            form = Window(services, (IAuthorizationManager)services.GetService(typeof(IAuthorizationManager).Assembly.GetType("AllowAllAuthorizationManager")));
+            form.Show();
+        }
+
+        /// <summary>
+        /// The main window as Program builds it, over the given services and authorization manager.
+        /// </summary>
+        private MainForm Window(IServiceProvider services, IAuthorizationManager authorizationManager)
+        {
+            return new MainForm(
                 services.Resolve<ITraceFactory>(),
                 services.Resolve<IApplicationEnvironmentInfo>(),
                 services.Resolve<IApplicationSession>(),
@@ -143,8 +159,7 @@ namespace Tests.Monitor
                 services.Resolve<IAppLog>(),
                 services.Resolve<IUserService>(),
                 services.Resolve<IAuthorizationTimerFactory>(),
-                (IAuthorizationManager)services.GetService(typeof(IAuthorizationManager).Assembly.GetType("AllowAllAuthorizationManager")));
-            form.Show();
+                authorizationManager);
         }
 
         public void Dispose()
@@ -306,6 +321,55 @@ namespace Tests.Monitor
             Assert.False(Program.UserSettings.Modified);
         }
 
+        /// <summary>
+        /// Change password from the window's toolstrip, for the operator logged in over the
+        /// application database: afterwards only the new password logs in.
+        /// </summary>
+        [Fact]
+        public void ChangePasswordFromTheWindow()
+        {
+            using (var database = new ApplicationDatabase())
+            {
+                IServiceProvider withDatabase = IocBuilder.Create()
+                    .RegisterAppTools(DefaultAppType.CommMonitor, SessionType.ClientApp, Program.MonitorPlugin)
+                    .RegisterConfigurationConfig()
+                    .RegisterInstance<IUdDbConnectionFactory>(database)
+                    .RegisterInstance<IUdEnvironmentInfo>(database)
+                    .RegisterInstance<IUdFailureLog>(failureLog)
+                    .RegisterInstance<ISettingsLocations>(database)
+                    .RegisterInstance<ILogEventStorage>(logStorage)
+                    .Register<IApplicationEnvironmentInfo>(sp => new CommServiceFixture.TestEnvironment())
+                    .ToServiceProvider();
+                database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
+                string hash = (string)typeof(IAuthorizationManager).Assembly.GetType("PasswordHash")
+                    .GetMethod("Hash", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { "secret1" });
+                Assert.True(withDatabase.Resolve<IUserService>().Add(new User { Name = "op", Hash = hash, UserGroup = withDatabase.Resolve<IGroupService>().GetById(1), Customer = new UserCustomer() }));
+                database.Execute("INSERT INTO [dbo].[cog_user_category] ([userId], [categoryId]) VALUES (1, 0)");
+                IAuthorizationManager authorization = withDatabase.Resolve<IAuthorizationManager>();
+                Assert.Equal(LoginUserResult.Success, authorization.Login("op", "secret1"));
+
+                using (MainForm window = Window(withDatabase, authorization))
+                {
+                    OnDialog("PasswordChangeDialog", dialog =>
+                    {
+                        foreach (var box in new[] { "oldPasswordTextBox:secret1", "newPasswordTextBox:changed2", "confirmPasswordTextBox:changed2" })
+                        {
+                            ((Control)dialog.GetType().GetField(box.Split(':')[0], BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = box.Split(':')[1];
+                        }
+                        Invoke(dialog, "OkButton_Click");
+                        if (dialog.Visible) dialog.Close();
+                    });
+
+                    Invoke(window, "tsChangePass_Click");
+                    ((IDisposable)typeof(MainForm).GetField("authorizationTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).Dispose();
+                }
+
+                authorization.Logout();
+                Assert.Equal(LoginUserResult.InvalidPassword, authorization.Login("op", "secret1"));
+                Assert.Equal(LoginUserResult.Success, authorization.Login("op", "changed2"));
+            }
+        }
+
         private IMonitorServiceManager Manager()
         {
             return (IMonitorServiceManager)typeof(MainForm).GetField("serviceManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
@@ -341,6 +405,23 @@ namespace Tests.Monitor
         {
             MethodInfo info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic);
             info.Invoke(target, info.GetParameters().Length == 0 ? new object[0] : new object[] { target, EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// Answers the next shown dialog of the given type from a timer on the test thread, as a user would.
+        /// </summary>
+        private static void OnDialog(string typeName, Action<Form> action)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, args) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.GetType().Name == typeName && open.Visible);
+                if (dialog == null) return;
+                timer.Stop();
+                timer.Dispose();
+                action(dialog);
+            };
+            timer.Start();
         }
 
         private static void WaitFor(Func<bool> condition)
