@@ -54,6 +54,45 @@ namespace Tests.ConfigurationConfig
 
         public string Folder => folder;
 
+        /// <summary>
+        /// The password hash 034 stores (its PasswordHash is internal).
+        /// </summary>
+        public static string Hash(string password)
+        {
+            return (string)typeof(IAuthorizationManager).Assembly.GetType("PasswordHash")
+                .GetMethod("Hash", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { password });
+        }
+
+        /// <summary>
+        /// Operator "op" of group 1 ("Operators") in category 0, as the programs' tests log in.
+        /// </summary>
+        public void AddOperator(IServiceProvider services, string password)
+        {
+            Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
+            var user = new User { Name = "op", Hash = Hash(password), UserGroup = services.Resolve<IGroupService>().GetById(1), Customer = new UserCustomer() };
+            Assert.True(services.Resolve<IUserService>().Add(user));
+            Execute("INSERT INTO [dbo].[cog_user_category] ([userId], [categoryId]) VALUES (1, 0)");
+        }
+
+        /// <summary>
+        /// Runs the action on the first visible open form of the given type, from a timer on the test
+        /// thread (within the form's modal loop), as a user would.
+        /// </summary>
+        public static void OnDialog(string typeName, Action<System.Windows.Forms.Form> action)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, args) =>
+            {
+                System.Windows.Forms.Form form = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>()
+                    .FirstOrDefault(open => open.GetType().Name == typeName && open.Visible);
+                if (form == null) return;
+                timer.Stop();
+                timer.Dispose();
+                action(form);
+            };
+            timer.Start();
+        }
+
         public global::DatabaseProvider.DBProvider Provider => provider;
 
         public string Context => context;
@@ -127,17 +166,11 @@ namespace Tests.ConfigurationConfig
         {
             services = database.Services();
             database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
-            User user = new User { Name = "op", Hash = Hash("secret"), UserGroup = services.Resolve<IGroupService>().GetById(1), Customer = new UserCustomer() };
+            User user = new User { Name = "op", Hash = ApplicationDatabase.Hash("secret"), UserGroup = services.Resolve<IGroupService>().GetById(1), Customer = new UserCustomer() };
             Assert.True(services.Resolve<IUserService>().Add(user));
         }
 
         public void Dispose() => database.Dispose();
-
-        private static string Hash(string password)
-        {
-            return (string)typeof(IAuthorizationManager).Assembly.GetType("PasswordHash")
-                .GetMethod("Hash", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { password });
-        }
 
         /// <summary>
         /// An operator logs in with the right password only, and after a password change only with

@@ -46,12 +46,7 @@ namespace Tests.GUIClient
                 .RegisterInstance<IPluginLoader>(new NoPlugins())
                 .ToServiceProvider();
 
-            database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
-            string hash = (string)typeof(IAuthorizationManager).Assembly.GetType("PasswordHash")
-                .GetMethod("Hash", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { "secret1" });
-            var user = new User { Name = "op", Hash = hash, UserGroup = services.Resolve<IGroupService>().GetById(1), Customer = new UserCustomer() };
-            Assert.True(services.Resolve<IUserService>().Add(user));
-            database.Execute("INSERT INTO [dbo].[cog_user_category] ([userId], [categoryId]) VALUES (1, 0)");
+            database.AddOperator(services, "secret1");
         }
 
         /// <summary>
@@ -92,7 +87,7 @@ namespace Tests.GUIClient
         public void LoginRefusesAWrongPassword()
         {
             var results = new List<DialogResult>();
-            OnDialog("LoginForm", form =>
+            ApplicationDatabase.OnDialog("LoginForm", form =>
             {
                 foreach (string password in new[] { "wrong", "secret1" })
                 {
@@ -117,11 +112,11 @@ namespace Tests.GUIClient
         {
             PanelExplorer explorer = MainWindow();
             bool restartWarning = false;
-            OnDialog("ConfigOptionsForm", form =>
+            ApplicationDatabase.OnDialog("ConfigOptionsForm", form =>
             {
                 form.GetType().GetProperty("IdleTimeout", Private).SetValue(form, 5);
                 form.DialogResult = DialogResult.OK;
-                OnDialog("MessageBoxForm", box => { restartWarning = true; box.Close(); });
+                ApplicationDatabase.OnDialog("MessageBoxForm", box => { restartWarning = true; box.Close(); });
             });
 
             Invoke(explorer, "OptionsBtn_Click");
@@ -156,7 +151,7 @@ namespace Tests.GUIClient
             PanelExplorer explorer = MainWindow();
             IAuthorizationManager authorization = services.Resolve<IAuthorizationManager>();
             Assert.Equal(LoginUserResult.Success, authorization.Login("op", "secret1"));
-            OnDialog("PasswordChangeDialog", form =>
+            ApplicationDatabase.OnDialog("PasswordChangeDialog", form =>
             {
                 ((Control)Field(form, "oldPasswordTextBox")).Text = "secret1";
                 ((Control)Field(form, "newPasswordTextBox")).Text = "changed2";
@@ -180,7 +175,7 @@ namespace Tests.GUIClient
         {
             PanelExplorer explorer = MainWindow();
             string text = null;
-            OnDialog("About", form =>
+            ApplicationDatabase.OnDialog("About", form =>
             {
                 text = string.Join("\n", Descendants(form).Select(control => control.Text));
                 form.Close();
@@ -220,7 +215,7 @@ namespace Tests.GUIClient
             PanelExplorer explorer = MainWindow();
             Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
             string opened = null;
-            OnDialog("SiteAssignmentForm", form =>
+            ApplicationDatabase.OnDialog("SiteAssignmentForm", form =>
             {
                 opened = form.GetType().Name;
                 form.Close();
@@ -264,7 +259,7 @@ namespace Tests.GUIClient
             PanelExplorer explorer = loaded = MainWindow();
             Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
             bool told = false;
-            OnDialog("MessageBoxForm", box => { told = true; box.Close(); });
+            ApplicationDatabase.OnDialog("MessageBoxForm", box => { told = true; box.Close(); });
 
             Invoke(explorer, "PanelExplorer_Load");
 
@@ -281,23 +276,6 @@ namespace Tests.GUIClient
 
         private static IEnumerable<Control> Descendants(Control parent) =>
             parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
-
-        /// <summary>
-        /// Runs the action on the first open form of the given type, from within its modal loop.
-        /// </summary>
-        private static void OnDialog(string typeName, Action<Form> action)
-        {
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (sender, args) =>
-            {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.GetType().Name == typeName && open.Visible);
-                if (form == null) return;
-                timer.Stop();
-                timer.Dispose();
-                action(form);
-            };
-            timer.Start();
-        }
 
         private sealed class TestEnvironment : IApplicationEnvironmentInfo
         {

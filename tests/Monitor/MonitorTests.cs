@@ -340,17 +340,13 @@ namespace Tests.Monitor
                     .RegisterInstance<ILogEventStorage>(logStorage)
                     .Register<IApplicationEnvironmentInfo>(sp => new CommServiceFixture.TestEnvironment())
                     .ToServiceProvider();
-                database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
-                string hash = (string)typeof(IAuthorizationManager).Assembly.GetType("PasswordHash")
-                    .GetMethod("Hash", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { "secret1" });
-                Assert.True(withDatabase.Resolve<IUserService>().Add(new User { Name = "op", Hash = hash, UserGroup = withDatabase.Resolve<IGroupService>().GetById(1), Customer = new UserCustomer() }));
-                database.Execute("INSERT INTO [dbo].[cog_user_category] ([userId], [categoryId]) VALUES (1, 0)");
+                database.AddOperator(withDatabase, "secret1");
                 IAuthorizationManager authorization = withDatabase.Resolve<IAuthorizationManager>();
                 Assert.Equal(LoginUserResult.Success, authorization.Login("op", "secret1"));
 
                 using (MainForm window = Window(withDatabase, authorization))
                 {
-                    OnDialog("PasswordChangeDialog", dialog =>
+                    ApplicationDatabase.OnDialog("PasswordChangeDialog", dialog =>
                     {
                         foreach (var box in new[] { "oldPasswordTextBox:secret1", "newPasswordTextBox:changed2", "confirmPasswordTextBox:changed2" })
                         {
@@ -405,23 +401,6 @@ namespace Tests.Monitor
         {
             MethodInfo info = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic);
             info.Invoke(target, info.GetParameters().Length == 0 ? new object[0] : new object[] { target, EventArgs.Empty });
-        }
-
-        /// <summary>
-        /// Answers the next shown dialog of the given type from a timer on the test thread, as a user would.
-        /// </summary>
-        private static void OnDialog(string typeName, Action<Form> action)
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (sender, args) =>
-            {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.GetType().Name == typeName && open.Visible);
-                if (dialog == null) return;
-                timer.Stop();
-                timer.Dispose();
-                action(dialog);
-            };
-            timer.Start();
         }
 
         private static void WaitFor(Func<bool> condition)

@@ -75,17 +75,11 @@ namespace Tests.OperatorManager
 
         private void AddOperator(string name, int groupId)
         {
-            User user = new User { Name = name, Hash = Hash("secret"), UserGroup = services.Resolve<IGroupService>().GetById(groupId), Customer = new UserCustomer() };
+            User user = new User { Name = name, Hash = ApplicationDatabase.Hash("secret"), UserGroup = services.Resolve<IGroupService>().GetById(groupId), Customer = new UserCustomer() };
             Assert.True(services.Resolve<IUserService>().Add(user));
             // UserService.GetUserList lists only operators with a category row equal to the viewer's
             // category; Add stores category 0 as no row, so the row is written here.
             database.Execute("INSERT INTO [dbo].[cog_user_category] ([userId], [categoryId]) VALUES (" + user.Id + ", 0)");
-        }
-
-        private static string Hash(string password)
-        {
-            return (string)typeof(IAuthorizationManager).Assembly.GetType("PasswordHash")
-                .GetMethod("Hash", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { password });
         }
 
         private static T Field<T>(object owner, string name)
