@@ -84,10 +84,15 @@ CREATE TABLE [MAX_I] (
     [MAX_SIDE] [nvarchar](255) NULL
 );
 
+-- Also the special-day calendars of the calendar editor (012 SpecialDayCalendarRepository): the
+-- calendar index, the day of the year and whether it recurs every year.
 CREATE TABLE [active_days] (
     [subscr_idx] [int] NULL,
     [num] [int] NULL,
-    [obj_type_idx] [int] NULL
+    [obj_type_idx] [int] NULL,
+    [ID_INDEX] [int] NULL,
+    [ACTIVEDAY] [int] NULL,
+    [RECURRING] [bit] NULL
 );
 
 CREATE TABLE [day_spans] (
@@ -402,4 +407,49 @@ CREATE TABLE [UtcSettings] (
     [StartDaylightWeek]  [int] NOT NULL,
     [EndDaylightMonth]   [int] NOT NULL,
     [EndDaylightWeek]    [int] NOT NULL
+);
+
+-- Schedules of the calendar editor (012 ScheduleStore and ScheduleRepository, through the 033 calendar):
+-- the schedule of a panel and its numbered time frame, action and special day slots, which go with it
+-- when it is deleted (ScheduleDbMgr.cs.sql in 012 holds the queries).
+CREATE TABLE [SCHEDULES] (
+    [ID_SCHEDULE]   [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ID_PANEL]      [int]           NOT NULL,
+    [ID_INDEX]      [int]           NOT NULL,
+    [SCHEDULE_NAME] [nvarchar](255) NULL,
+    [EXTRA_INFO]    [nvarchar](255) NULL,
+    [FILTER]        [int]           NULL,
+    [STARTDT]       [datetime]      NULL,
+    [ENDDT]         [datetime]      NULL,
+    [ACTIVE]        [bit]           NOT NULL
+);
+
+CREATE TABLE [SCHEDULE_TIMEFRAMES] (
+    [ID_SCHEDULE] [int] NOT NULL REFERENCES [SCHEDULES] ([ID_SCHEDULE]) ON DELETE CASCADE,
+    [TIMEFRAMEID] [int] NOT NULL,
+    [ACTIVE]      [bit] NOT NULL,
+    [STARTTIME]   [int] NOT NULL,
+    [ENDTIME]     [int] NOT NULL,
+    [MONDAY]      [bit] NOT NULL,
+    [TUESDAY]     [bit] NOT NULL,
+    [WEDNESDAY]   [bit] NOT NULL,
+    [THURSDAY]    [bit] NOT NULL,
+    [FRIDAY]      [bit] NOT NULL,
+    [SATURDAY]    [bit] NOT NULL,
+    [SUNDAY]      [bit] NOT NULL
+);
+
+CREATE TABLE [SCHEDULE_ACTIONS] (
+    [ID_SCHEDULE] [int]           NOT NULL REFERENCES [SCHEDULES] ([ID_SCHEDULE]) ON DELETE CASCADE,
+    [ACTIONID]    [int]           NOT NULL,
+    [ACTIVE]      [bit]           NOT NULL,
+    [NAME]        [nvarchar](255) NULL
+);
+
+CREATE TABLE [SCHEDULE_SPECIALDAYS] (
+    [ID_SCHEDULE]  [int] NOT NULL REFERENCES [SCHEDULES] ([ID_SCHEDULE]) ON DELETE CASCADE,
+    [SPECIALDAYID] [int] NOT NULL,
+    [ACTIVE]       [bit] NOT NULL,
+    [STARTTIME]    [int] NOT NULL,
+    [ENDTIME]      [int] NOT NULL
 );
