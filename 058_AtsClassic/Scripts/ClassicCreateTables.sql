@@ -73,7 +73,7 @@ CREATE TABLE [PANEL] (
 );
 
 CREATE TABLE [CSM_BELL_MODELS] (
-    [MODEL] [nvarchar](255) NULL,
+    [MODEL] [int] NULL,
     [ACC_CD] [nvarchar](255) NULL
 );
 

@@ -22,7 +22,7 @@ namespace ClassicPlugin
 			services = IocBuilder.Create(serviceProvider)
 				.Register<IUdPluginInfo>(() => new PluginDisplayInfo())
 				.Register<IUdActivator>(provider => new PluginActivator(provider.Resolve<IUdEnvironmentInfo>(), provider.Resolve<IUdSysConfig>()))
-				.Register<IUdManager>(provider => new ClassicPluginManager(provider.Resolve<IUdEnvironmentInfo>(), provider.Resolve<IUdSysConfig>(), provider.Resolve<IUdDbConnectionFactory>(), provider.Resolve<IUdAccountValidatorHelper>()))
+				.Register<IUdManager>(provider => new ClassicPluginManager(provider.Resolve<IUdEnvironmentInfo>(), provider.Resolve<IUdSysConfig>(), provider.Resolve<IUdDbConnectionFactory>(), provider.GetService(typeof(IUdAccountValidatorHelper)) as IUdAccountValidatorHelper))
 				.Register<IUdSchedulerInfo>(provider => new CommandSchedulerInfo(provider.Resolve<IUdEnvironmentInfo>()))
 				.Register<IUdResourceDataProvider>(() => new ResourceDataProvider())
 				.Register<IUdGuiProvider>(() => new GuiProvider())
