@@ -1,9 +1,7 @@
 using System;
 using System.Threading.Tasks;
-using BraleNix.ConfigurationControl;
 using BraleNix.PanelManager;
 using BraleNix.Panel.Connection;
-using UdPluginApi.Exceptions;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;

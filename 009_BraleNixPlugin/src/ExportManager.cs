@@ -32,7 +32,7 @@ internal sealed partial class ExportManager : IUdExportManager
         yield return new NativeManagerInfo();
         yield return new C4BFileFormat();
         yield return new C4BFileFormatObsolete2();
-        yield return new DeviceFormatInfo();
+        yield return new ManagerFormatInfo();
     }
 
     IEnumerable<IUdManagerFormatInfo> IUdExportManager.GetExportBackupFileFilters()
@@ -61,7 +61,7 @@ internal sealed partial class ExportManager : IUdExportManager
             new PanelManager(_context).ExportC4B(_data, _target, 2);
             return;
         }
-        if (((IUdManagerFormatInfo)new DeviceFormatInfo()).FormatIdentifier == _format)
+        if (((IUdManagerFormatInfo)new ManagerFormatInfo()).FormatIdentifier == _format)
         {
             new PanelManager(_context).ExportDevice(_target, UdDeviceTemplateOptions.PlugInVars);
             return;

@@ -5,7 +5,6 @@ using BraleNix.PanelManager;
 using BraleNix.Utilities;
 using UdPluginApi;
 using UdPluginApi.Data;
-using UdPluginApi.Exceptions;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
@@ -228,10 +227,10 @@ internal sealed class PanelPluginManager : IUdManager
         switch (reportType)
         {
             case UdReportType.Xml:
-                processedReportType = ProcessedReportType.Xml;
+                processedReportType = ProcessedReportType.xml;
                 break;
             case UdReportType.Html:
-                processedReportType = ProcessedReportType.Html;
+                processedReportType = ProcessedReportType.html;
                 break;
             // Only XML and HTML reports can be post-processed; None and every other type throw.
             default:

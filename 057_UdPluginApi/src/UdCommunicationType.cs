@@ -12,6 +12,8 @@ namespace UdPluginApi
         PullManual,
         Serial,
         // Classic's [UdPlugin] name for a probe plug-in (it serves IUdProbe)
-        Test = Probe
+        Test = Probe,
+        // BraleNix's [UdPlugin] name for a probe plug-in (009 serves IUdProbe)
+        ActiveUd2 = Probe
     }
 }

@@ -13,7 +13,7 @@ namespace BraleNix.Tests
     /// </summary>
     public class NativeFileTests
     {
-        private sealed class AesScrambler : IUdScrambler, IDisposable
+        internal sealed class AesScrambler : IUdScrambler, IDisposable
         {
             private readonly Aes aes = Aes.Create();
 

@@ -22,7 +22,7 @@ namespace BraleNix.Tests
         private readonly string folder = Path.Combine(Path.GetTempPath(), "BraleNixDevice" + Guid.NewGuid().ToString("N"));
         private readonly string database;
 
-        private sealed class Context : IUdContext, IUdContextInfo, IUdFailureLog, IUdPocketCipher, IUdDbConnectionFactory
+        internal sealed class Context : IUdContext, IUdContextInfo, IUdFailureLog, IUdPocketCipher, IUdDbConnectionFactory
         {
             private readonly string database;
 

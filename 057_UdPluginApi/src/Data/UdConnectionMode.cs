@@ -15,6 +15,8 @@ namespace UdPluginApi.Data
         // Classic (026/029): a link through a UD5 receiver, a direct Classic link, and no link (interactive creation).
         UD5Series = Datagrams,
         ClassicSeries = Stream,
-        Interactive = None
+        Interactive = None,
+        // BraleNix (009): a link of the service's online session, which device creation doesn't probe.
+        Online = DirectLinkup + 1
     }
 }

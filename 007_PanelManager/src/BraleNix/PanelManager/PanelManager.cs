@@ -67,6 +67,14 @@ namespace BraleNix.PanelManager
 		/// Checks if the given templateVersion is a supported database version.
 		/// </summary>
 		/// <returns>An Exception or null.</returns>
+		/// <summary>
+		/// The family's device templates (joined from EvteTix's PanelManager): every language.
+		/// </summary>
+		public static IEnumerable<IUdTemplateInfo> ListAvailableTemplates()
+		{
+			return new TemplateEnumerator(-2);
+		}
+
 		public static Exception CheckSupportedTemplateVersion(string templateVersion)
 		{
 			int protocolVersion;

@@ -27,7 +27,15 @@ namespace ZalvaRel.Templates
     /// <summary>
     /// Export of a device as an empty template (CDC4's template file).
     /// </summary>
-    Template = 4
+    Template = 4,
+    /// <summary>
+    /// BraleNix (009): a device exported in the native file with the utility's variables.
+    /// </summary>
+    UdVars = 8,
+    /// <summary>
+    /// BraleNix (009): a device exported to its device file with the plug-in's variables.
+    /// </summary>
+    PlugInVars = 16
   }
 
   /// <summary>

@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UdPluginApi.Data;
+using UdPluginApi.Framework;
+using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZalvaRel.IoC;
+using ApplicationDatabase = Tests.ConfigurationConfig.ApplicationDatabase;
+
+namespace BraleNix.Tests
+{
+    /// <summary>
+    /// The BraleNix plug-in class (009 BraleNixAPanelPlugin) as the host meets it: through 069's
+    /// PluginScanner from the assembly in bin/, and its services resolved from it.
+    /// </summary>
+    public sealed class PluginTests : IDisposable
+    {
+        private readonly ApplicationDatabase database = new ApplicationDatabase();
+        private readonly NativeFileTests.AesScrambler scrambler = new NativeFileTests.AesScrambler();
+
+        public void Dispose()
+        {
+            scrambler.Dispose();
+            database.Dispose();
+        }
+
+        private IServiceProvider CreatePlugin()
+        {
+            IServiceProvider host = IocBuilder.Create()
+                .RegisterInstance<IUdEnvironmentInfo>(database)
+                .RegisterInstance<IUdDbConnectionFactory>(database)
+                .RegisterInstance<IUdFailureLog>(database)
+                .RegisterInstance<IUdScrambler>(scrambler)
+                .ToServiceProvider();
+            return new BraleNixAPlugin.BraleNixAPanelPlugin(host);
+        }
+
+        /// <summary>
+        /// The scanner takes the class as a plug-in type and builds it, then refuses it: a probe
+        /// plug-in must serve IUdProbe, and that, its activator and its views are built on its device
+        /// class, which is not in the build. Its PLUGIN_SCRIPTS row comes from the setup script.
+        /// </summary>
+        [Fact]
+        public void ScannerTakesThePluginTypeAndRefusesItWithoutItsProbe()
+        {
+            Type scanner = typeof(global::RalroLin.IocExtensions).Assembly.GetType("PluginScanner");
+            Func<string, object, bool> check = (method, argument) =>
+                (bool)scanner.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new[] { argument });
+
+            Assert.True(check("IsPluginType", typeof(BraleNixAPlugin.BraleNixAPanelPlugin)));
+            IServiceProvider plugin = CreatePlugin();
+            Assert.False(check("IsValidPlugin", plugin));
+            Assert.Null(plugin.GetService(typeof(IUdProbe)));
+            Assert.Equal(2L, Convert.ToInt64(database.Scalar("SELECT PLUS_BRIDGE_TYPE FROM PLUGIN_SCRIPTS WHERE PLUS_VERSION = '4.12.1'")));
+        }
+
+        /// <summary>
+        /// The device jobs' manager is built with the family's full TypeMaker, which reads the
+        /// panel models from the definition file Versions.xml; the tree has none, so the manager
+        /// can't be had from the plug-in.
+        /// </summary>
+        [Fact]
+        public void ManagerNeedsTheMissingVersionsDefinitionFile()
+        {
+            var error = Assert.Throws<FileNotFoundException>(() => CreatePlugin().GetService(typeof(IUdManager)));
+            Assert.Equal("Versions.xml", error.FileName);
+        }
+
+        /// <summary>
+        /// The import manager offers no format for a file that isn't a native one; a native file is
+        /// recognised, and then its format stops at the native format's GUID, a hidden string.
+        /// </summary>
+        [Fact]
+        public void ImportRecognisesNativeFilesOnly()
+        {
+            IServiceProvider plugin = CreatePlugin();
+            var import = (IUdImportManager)plugin.GetService(typeof(IUdImportManager));
+            Assert.NotNull(import);
+            byte[] backup = Encoding.UTF8.GetBytes("<panel><Metadata><Model>ATS4500</Model><BaseVersion>MR_4.1</BaseVersion><Language>1</Language></Metadata></panel>");
+
+            Assert.Null(import.Probe(new MemoryStream(backup)));
+            var native = new MemoryStream();
+            global::BraleNix.PanelManager.PanelManager.ExportBackup(scrambler, new MemoryStream(backup), native);
+            Assert.Throws<FormatException>(() => import.Probe(new MemoryStream(native.ToArray())));
+        }
+    }
+}
