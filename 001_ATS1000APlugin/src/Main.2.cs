@@ -14,6 +14,12 @@ internal sealed class NotificationChannels : IUdSmartNotyficationChannels
     /// The whole format step is handed to PanelUrlResolver; _connectionFactory is not used here.
     /// </summary>
     string IUdSmartNotyficationChannels.FormatMessage(Uri url, string message) => PanelUrlResolver.GetVersionIfMatchingUrl(url, message);
+
+    /// <summary>
+    /// The channels are the firmware-update addresses PanelUrlResolver reads over the plug-in's own
+    /// connection; the host's connection context is not used.
+    /// </summary>
+    System.Collections.Generic.IEnumerable<Uri> IUdSmartNotyficationChannels.GetChannels(string databaseConnectionContext) => new PanelUrlResolver(() => this._connectionFactory.CreateConnection()).EnumerateUrls();
 }
 
 internal sealed class CleanupJob

@@ -1,4 +1,5 @@
 using System;
+using UdPluginApi;
 using System.Data;
 using System.Xml.XPath;
 using IXRIREL.Config;

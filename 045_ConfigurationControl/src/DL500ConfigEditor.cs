@@ -147,10 +147,10 @@ internal sealed partial class DeviceScheduleBuilder
         modesBuilder.FillPropertiesWithData(GlobalData.HolydayConfigName, (int)rowData[0][0]);
 
         seasonalWindow = default(SeasonalWindow);
-        seasonalWindow.StartDay = (int)rowData[0][1];
-        seasonalWindow.EndDay = (int)rowData[0][2];
-        seasonalWindow.StartMonth = (int)rowData[0][3];
-        seasonalWindow.EndMonth = (int)rowData[0][4];
+        seasonalWindow.StartDay((int)rowData[0][1]);
+        seasonalWindow.EndDay((int)rowData[0][2]);
+        seasonalWindow.StartMonth((int)rowData[0][3]);
+        seasonalWindow.EndMonth((int)rowData[0][4]);
         seasonalWindow.SetEnabled((int)rowData[0][5] > 0);
 
         res = new Dictionary<int, List<ScheduleEntry>>();

@@ -74,10 +74,6 @@ sealed class DgpSensorForm : SensorIdDialog
     this.Name = "DL500OutputContactForm";
     this.Controls.SetChildIndex(this.IdTextBox, 0);
     this.Controls.SetChildIndex(this.IdLabel, 0);
-    this.Controls.SetChildIndex(this.upButton, 0);
-    this.Controls.SetChildIndex(this.downButton, 0);
-    this.Controls.SetChildIndex(this.saveButton, 0);
-    this.Controls.SetChildIndex(this.OKButton, 0);
     this.Controls.SetChildIndex(this.Clear, 0);
     this.Controls.SetChildIndex(this.OKBtn, 0);
     this.Controls.SetChildIndex(this.sensorLabel, 0);

@@ -15,7 +15,7 @@ using System.Collections;
 /// Plain holder of seven integer settings. Only Stride and Offset take part in the bit conversion
 /// below.
 /// </summary>
-sealed class FunctionSettings
+sealed partial class FunctionSettings
 {
     int width;
     int height;

@@ -566,8 +566,8 @@ internal sealed partial class ScheduleGridControl : UserControl
         {
             return;
         }
-        // Sorts the cell's stored list in place by mProcessingTime before listing the details.
-        items.Sort((p1, p2) => p1.mProcessingTime.CompareTo(p2.mProcessingTime));
+        // Sorts the cell's stored list in place by start time before listing the details.
+        items.Sort((p1, p2) => p1.GetStartMinutes().CompareTo(p2.GetStartMinutes()));
         foreach (ScheduleEntry item in items)
         {
             if (richTextBox1.Text != String.Empty)

@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using IXRIREL.ConfigurationControl;
 
 internal sealed class IpAddressConverter2 : ZalvaRel.Configuration.StringConverterValidate
 {

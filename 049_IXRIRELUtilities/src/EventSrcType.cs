@@ -20,6 +20,19 @@ namespace IXRIREL.Utilities
         ExceptionEventType = 25,
         CalendarEventType = 27,
         FobEventType = 28,
-        CameraEventType = 29
+        CameraEventType = 29,
+        // The event sources 045's event value editor names; declared nowhere in the tree, numbered here in name order; GpsAcc apart, as the editor also reads GpsAcc + 5, + 10, + 13 and + 14.
+        DateTimeChanged = 30,
+        EdsFrameRate = 31,
+        EdsHeight = 32,
+        EdsTime = 33,
+        ExternalProcess = 34,
+        FileOp = 35,
+        GpsAcc = 50,
+        GpsLat = 37,
+        GpsLong = 38,
+        VUBrightness = 39,
+        VUContrast = 40,
+        VURGBStrength = 41
     }
 }

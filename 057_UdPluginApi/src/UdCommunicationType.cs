@@ -11,6 +11,8 @@ namespace UdPluginApi
         Probe,
         PullManual,
         Serial,
+        // 001's [UdPlugin]: a panel on USB
+        Usb,
         // Classic's [UdPlugin] name for a probe plug-in (it serves IUdProbe)
         Test = Probe
     }

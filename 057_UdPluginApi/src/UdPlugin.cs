@@ -22,6 +22,14 @@ namespace UdPluginApi
         public UdPluginAttribute(string classIdentifier, string version, string dbBackupManifest) : this(new Guid(classIdentifier), version, dbBackupManifest)
         {
         }
+        /// <summary>
+        /// The backup manifest named by a type: its full name is the manifest's resource name
+        /// (001's [UdPlugin] passes typeof(DbBackupManifest)). Typed object, so a null argument
+        /// still picks the string form.
+        /// </summary>
+        public UdPluginAttribute(string classIdentifier, string version, object dbBackupManifest) : this(classIdentifier, version, (dbBackupManifest as Type)?.FullName ?? dbBackupManifest as string)
+        {
+        }
         public Guid ClassIdentifier { get; }
         public string Version { get; }
         public string DbBackupManifest { get; }

@@ -2,7 +2,6 @@ using System;
 using IXRIREL.ConfigurationControl;
 using IXRIREL.PanelManager;
 using IXRIREL.Utilities;
-using NAce.Ats.P;
 using UdPluginApi;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;

@@ -1,5 +1,4 @@
 using System;
-using NAce.Ats.P;
 using UdPluginApi.Data;
 using ZalvaRel;
 

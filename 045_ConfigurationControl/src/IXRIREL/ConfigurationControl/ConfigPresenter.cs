@@ -8,7 +8,7 @@ namespace IXRIREL.ConfigurationControl
     /// <summary>
     /// Connects view events to the config service and disposes the service it holds.
     /// </summary>
-    public class ConfigPresenter : IDisposable
+    public partial class ConfigPresenter : IDisposable
     {
         private IConfigService elem;
         private IConfigView view;

@@ -282,7 +282,7 @@ namespace IXRIREL.ConfigurationControl {
             xmlDoc.PreserveWhitespace = false;
             xmlDoc.Load(data);
 
-            IXRIREL.PanelManager.PanelManager.PostprocessXmlReport(failureLog, xmlDoc, fwVersion, this.udContext.Resolve<IUdDbConnectionFactory>(), currentPanelId);
+            IXRIREL.PanelManager.PanelManager.PostprocessXmlReport(typeMaker, this.udContext.Resolve<IValueTranslator>(), xmlDoc, fwVersion, this.udContext.Resolve<IUdDbConnectionFactory>(), currentPanelId);
 
             using (var writer = new XmlTextWriter(path, System.Text.Encoding.Default)) {
                 writer.Formatting = Formatting.Indented;

@@ -386,7 +386,7 @@ namespace IXRIREL.ConfigurationControl
             // sees both and can cancel. OK keeps the converted value.
             if (data!=presentationCardData)
             {
-                string formatName = Enum.GetName(PanelModelData.GetFullTypeMaker(failureLog).GetDefType(IXRIREL.Utilities.Type.CardCodeFormat), CardDataConverter.PresentationFormat);
+                string formatName = Enum.GetName(PanelModelData.GetFullTypeMaker(failureLog).GetDefType(DumpStrings.CardCodeFormat), CardDataConverter.PresentationFormat);
                 DialogResult result = MessageBox.Show(string.Format(LocalizedStrings.GetStringResource26(), data, presentationCardData, formatName), LocalizedStrings.GetStringResource12(), MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk);
                 if (result==System.Windows.Forms.DialogResult.Cancel)
                 {
@@ -405,6 +405,14 @@ namespace IXRIREL.ConfigurationControl
     /// <summary>
     /// does last check before saving data 
     /// </summary>
+    /// <summary>
+    /// The advanced mode of a tree node: what it switches is not in the tree (no part holds it),
+    /// so the action changes nothing here.
+    /// </summary>
+    public void AdvancedModeSetter(IDbCommand dbCommand, TTreeDeviceData nodeData, int panelId)
+    {
+    }
+
     public string VerifyConfiguration()
     {
       string keyName;

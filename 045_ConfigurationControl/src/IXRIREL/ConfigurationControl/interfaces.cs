@@ -70,6 +70,11 @@ namespace IXRIREL.ConfigurationControl
         ZalvaRel.CustomReports.IUdCustomReportsProvider GetUserReportProvider(UdPluginApi.Framework.IUdContext context);
         string VerifyConfiguration();
         void AfterDeviceAdded(TTreeDeviceData deviceData, List<int> itemAddedIds, int extraData);
+        /// <summary>
+        /// The tree's "advancedMode" menu action (ConfigService calls it; declared nowhere in the
+        /// tree).
+        /// </summary>
+        void AdvancedModeSetter(IDbCommand dbCommand, TTreeDeviceData nodeData, int panelId);
 
     }
 

@@ -539,7 +539,7 @@ public bool SensorAlreadyExists(int sensorId, int sensorType, int dgpId)
     string query = string.Format("SELECT SENSOR_ID FROM {0} WHERE SENSOR_ID = {1} AND DGP_ID <> {2} AND SENSOR_TYPE_ID = {3}", this.mTableName, sensorId, dgpId, sensorType);
     try
         {
-        List<int> duplicationCheck = DBMgr.GetSingleValuesArray(mDbCommand, query);
+        var duplicationCheck = DBMgr.GetSingleValuesArray(mDbCommand, query);
         if (duplicationCheck.Count > 0)
             {
             return true;

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using IXRIREL.ConfigurationControl;
+using IXRIREL.Utilities;
+using UdPluginApi.Data;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
+using UdPluginApi.Utilities;
+using Xunit;
+
+namespace IXRIREL.Tests
+{
+    /// <summary>
+    /// The ATS1000A configuration editor (045's ConfigPresenter over ZalvaRel's ConfigurationControl,
+    /// as 001's device opens it) on the SQL Server stand-in with the tables of 055's setup script.
+    /// </summary>
+    public sealed class ConfigurationEditorTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "IxrirelConfig" + Guid.NewGuid().ToString("N"));
+        private readonly string database;
+
+        private sealed class Context : IUdContext, IUdContextInfo, IUdContextAuthorization, IUdFailureLog, IUdPocketCipher, IUdDbConnectionFactory, IUdDeviceExists
+        {
+            private readonly string database;
+            private readonly IServiceProvider plugin;
+
+            /// <summary>
+            /// The device's services are the host's, then those the plug-in registers (as 001's
+            /// container does: the configuration editors, panel manager and utilities).
+            /// </summary>
+            internal Context(string database, int deviceId)
+            {
+                this.database = database;
+                DeviceIdentifier = deviceId;
+                plugin = ZalvaRel.IoC.IocBuilder.Create(new HostServices(this)).RegisterConfigurationControl().RegisterUtils().ToServiceProvider();
+            }
+
+            public int DeviceIdentifier { get; }
+            public string GetDeviceDescription(bool full) => "device";
+            public bool IsAuthorized(UdPermissionType permissionType) => true;
+            public bool LogOn => false;
+            public void Write(string message) { }
+            public byte[] EncryptData(string plaintext) => Encoding.ASCII.GetBytes(plaintext);
+            public string DecryptData(byte[] encryptedData) => Encoding.ASCII.GetString(encryptedData);
+            public bool Test(int deviceIdentifier) => true;
+
+            public IDbConnection CreateConnection()
+            {
+                DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+                connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ATS1000A";
+                connection.Open();
+                return connection;
+            }
+
+            public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : plugin.GetService(serviceType);
+        }
+
+        private sealed class HostServices : IServiceProvider
+        {
+            private readonly Context host;
+
+            internal HostServices(Context host) => this.host = host;
+
+            public object GetService(Type serviceType) => serviceType.IsInstanceOfType(host) ? host : null;
+        }
+
+        public ConfigurationEditorTests()
+        {
+            Directory.CreateDirectory(folder);
+            database = Path.Combine(folder, "Ats1000a.db");
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "055_AtsAdvanced", "Scripts", "019.019.0082.sql");
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
+                { UseShellExecute = false, RedirectStandardError = true };
+            using (Process process = Process.Start(start))
+            {
+                string errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, errors);
+            }
+        }
+
+        public void Dispose() => Directory.Delete(folder, true);
+
+        private ConfigPresenter Open(Context device, ZalvaRel.Configuration.ConfigurationControl view)
+        {
+            return new ConfigPresenter(device, view, new ConfigServiceExtra(device), false, new Dictionary<string, List<int>>());
+        }
+
+        /// <summary>
+        /// The editor's service is built through the plug-in's registrations up to the panel model
+        /// definitions, which are not in the tree: it stops there, at PanelModel.xml.
+        /// </summary>
+        [Fact]
+        public void EditorStopsAtTheMissingPanelModelDefinitions()
+        {
+            var device = new Context(database, 5);
+            using (var view = new ZalvaRel.Configuration.ConfigurationControl(device, false, false, string.Empty, 0, new Dictionary<ZalvaRel.Configuration.TabDeviceIdentifier, string>(), new Dictionary<ZalvaRel.Configuration.TabDeviceIdentifier, string>()))
+            {
+                var stop = Assert.Throws<FileNotFoundException>(() => Open(device, view));
+                Assert.Contains("PanelModel.xml", stop.Message);
+            }
+        }
+    }
+}
