@@ -7,12 +7,14 @@ namespace SYTELOR.Utilities
 
 	public enum GetOperation     
 	{
-		DateTimeOperation = 0
+		DateTimeOperation = 0,
+		PanelStatus = 1
 	}
 
 	public enum SetOperation
 	{
 		DateTimeOperation = 0,
+		PanelStatus = 1,
 		EngineerReset,
 		DevicesIndex,
 		PanelBatteryTestStart,

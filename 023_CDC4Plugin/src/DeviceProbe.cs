@@ -52,7 +52,7 @@ internal sealed class DeviceProbe : IUdProbe
         bool cancelled = false;
         var parameters = new DeviceConfiguration(environmentInfo, sysConfig, configuration);
 
-        IUdConfigurationParameters result = ConfigurationForm.ShowConfigurationDialog(
+        IUdConfigurationParameters result = global::CDC4Plugin.ConfigurationForm.ShowConfigurationDialog(
             environmentInfo,
             sysConfig,
             name,

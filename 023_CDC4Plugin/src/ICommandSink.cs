@@ -15,28 +15,28 @@ internal interface ICommandSink
     void StartWith(
         object[] arguments);
 
-    void Pause2();
+    void Run();
 
-    void Resume2();
+    void Apply();
 
     void Cancel2();
 
     void Flush();
 
-    void Reset2();
+    void Maintain();
 
     void Close();
 
     void StopWith(
         object[] arguments);
 
-    void PauseWith(
+    void RunWith(
         object[] arguments);
 
     void ResumeWith(
         object[] arguments);
 
-    void Refresh2();
+    void AddDevice();
 
     void CancelWith(
         object[] arguments);

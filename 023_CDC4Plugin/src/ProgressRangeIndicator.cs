@@ -28,7 +28,7 @@ internal sealed class ProgressRangeIndicator
 		inner.Progress(maximum, null);
 	}
 
-	void IUdProgressIndicator.Progress(int percent, string text)
+	public void Progress(int percent, string text)
 	{
 		// For example, a range of 20 to 60 at 50 percent gives 20 + 50*40/100 = 40. The result is
 		// capped at maximum.

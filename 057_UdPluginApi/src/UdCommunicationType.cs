@@ -10,7 +10,8 @@ namespace UdPluginApi
         Direct,
         Probe,
         PullManual,
-        Serial,
+        // CDC4's [UdPlugin] name for its probe plug-in (it serves IUdProbe, reaching the panel over a serial or network link)
+        Serial = Probe,
         // Classic's [UdPlugin] name for a probe plug-in (it serves IUdProbe)
         Test = Probe
     }

@@ -40,6 +40,11 @@ namespace UdPluginApi
         ConnectFailed,
         ConnectFailedRetry,
         Disconnecting,
-        Unknown = None
+        Unknown = None,
+        // CDC4 (023): its device's link states (Disconnected, Connected, Control) and the states its commands check.
+        Disconnected = Offline,
+        Connected = Online,
+        Active = Online,
+        Operating = Control
     }
 }

@@ -9,6 +9,8 @@ namespace UdPluginApi
         Warn,
         Error,
         NoAck = Warn,
-        Hang = Error
+        Hang = Error,
+        // CDC4 (023)
+        Warning = Warn
     }
 }

@@ -15,7 +15,7 @@ using Xunit;
 namespace Tests.Sytelor
 {
     /// <summary>
-    /// The CDC4 plug-in (023) as its plug-in class registers it: the device manager (IUdManager) on
+    /// The CDC4 plug-in (023) as its plug-in class registers it: the device manager (IUdManager, from the plug-in class) on
     /// the SQL Server stand-in with the tables of its setup script (052), and the export and import
     /// of its files.
     /// </summary>
@@ -37,7 +37,7 @@ namespace Tests.Sytelor
                     Execute(statement);
                 }
             }
-            manager = new PluginManager(null, null, this, null);
+            manager = ((IServiceProvider)new global::CDC4Plugin.CDC4Plugin(new Cdc4Host(this, folder))).GetService(typeof(IUdManager)) as IUdManager;
         }
 
         public void Dispose()

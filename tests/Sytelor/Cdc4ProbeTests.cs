@@ -36,7 +36,7 @@ namespace Tests.Sytelor
             try { Directory.Delete(folder, true); } catch (IOException) { }
         }
 
-        private static IMessageFactory CreateFactory()
+        internal static IMessageFactory CreateFactory()
         {
             byte[] driver = new DriverImage(1096045367)
                 .Add("UNIT_SERIAL_NUMBER", 0x31, 6).With("UNIT_SERIAL_NUMBER", DriverValue.Digits, 2, 4)
@@ -68,6 +68,23 @@ namespace Tests.Sytelor
         [Fact]
         public async Task ProbeReadsThePanelsIdentity()
         {
+            AnswerProbe(panel);
+            channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
+
+            IUdAsyncProbe probe = new AsyncDeviceProbe(this, this, CreateFactory);
+            object keys = await probe.InitializeDetection(this, "1234\n0\n\n");
+            IUdDeviceInfo device = await probe.FinalizeDetection(this, "1234\n0\n\n", keys);
+
+            Assert.NotNull(device);
+            Assert.Equal("ProNic7 SN: 12345678", device.SystemIdentifier);
+            Assert.Equal(new byte[] { 0x31, 0x32, 0x31, 0x33, 0x34, 0x35 }, panel.Requests.Select(request => request[0]));
+        }
+
+        /// <summary>
+        /// The stand-in's answers to the probe's messages: serial number, node type, mode, password and version.
+        /// </summary>
+        internal static void AnswerProbe(PanelStandIn panel)
+        {
             panel.Answer(0x31, new byte[] { 0x31, 4, 0x21, 0x43, 0x65, 0x87 });
             panel.Answer(0x32, new byte[] { 0x32, 1, 4 });
             panel.Answer(0x33, new byte[] { 0x33, 1, 2 });
@@ -79,15 +96,6 @@ namespace Tests.Sytelor
             System.Text.Encoding.ASCII.GetBytes("10.4.75296").CopyTo(version, 3);
             new byte[] { 0x21, 0x43, 0x65, 0x87, 4 }.CopyTo(version, 17);
             panel.Answer(0x35, version);
-            channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
-
-            IUdAsyncProbe probe = new AsyncDeviceProbe(this, this, CreateFactory);
-            object keys = await probe.InitializeDetection(this, "1234\n0\n\n");
-            IUdDeviceInfo device = await probe.FinalizeDetection(this, "1234\n0\n\n", keys);
-
-            Assert.NotNull(device);
-            Assert.Equal("ProNic7 SN: 12345678", device.SystemIdentifier);
-            Assert.Equal(new byte[] { 0x31, 0x32, 0x31, 0x33, 0x34, 0x35 }, panel.Requests.Select(request => request[0]));
         }
 
         bool IUdEnvironmentInfo.IsStandalone => true;

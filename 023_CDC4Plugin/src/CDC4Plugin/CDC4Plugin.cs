@@ -104,7 +104,7 @@ namespace CDC4Plugin
                 .Register<IUdPluginInfo>(() => new PluginInfo())
                 .Register<IUdActivator>(CreateUdActivator)
                 .Register<IUdManager>(CreateUdManager)
-                .Register<IUdSchedulerInfo>(_ => new SchedulerInfo())
+                .Register<IUdSchedulerInfo>(p => new SchedulerInfo(p.Resolve<IUdEnvironmentInfo>(), p.Resolve<IUdSysConfig>()))
                 .Register<IUdResourceDataProvider>(() => new ResourceDataProvider())
                 .Register<IUdGuiProvider>(() => new GuiProvider())
                 .Register<IUdDefaultParameters>(p => new DefaultParameters(p.Resolve<IUdEnvironmentInfo>()))

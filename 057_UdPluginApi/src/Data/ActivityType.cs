@@ -31,6 +31,9 @@ namespace UdPluginApi.Data
         DownloadFull = executeSynch,
         DownloadPartial = executeSynch,
         DeviceLog = executeSynch,
+        // CDC4 (023): opening the panel link, and its transfers.
+        NetworkConnection = executeConnection,
+        NetworkActivity = executeSynch,
 
         modifyOperator = 401,
         createOperator = 402,

@@ -6,6 +6,8 @@ namespace UdPluginApi.Data
     public enum UdComplexPermission
     {
         Default = 0,
+        // CDC4 (023)
+        None = Default,
         BrowsePanelDataAccess = 1,
         EditUsersInPanelAccess = 2,
         BrowsePanelDataAndEditUsersInPanelAccess = BrowsePanelDataAccess | EditUsersInPanelAccess,

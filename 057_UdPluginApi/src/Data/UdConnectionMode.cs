@@ -12,6 +12,10 @@ namespace UdPluginApi.Data
         Invalid = None,
         Neighbor = Datagrams + 1,
         DirectLinkup,
+        // CDC4 (020, 023): CDC4Connection's and PanelDevice's names for the neighbour link, the direct link-up and no link.
+        Network = Neighbor,
+        Direct = DirectLinkup,
+        Disconnected = None,
         // Classic (026/029): a link through a UD5 receiver, a direct Classic link, and no link (interactive creation).
         UD5Series = Datagrams,
         ClassicSeries = Stream,

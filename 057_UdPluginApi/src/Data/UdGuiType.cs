@@ -10,6 +10,9 @@ namespace UdPluginApi.Data
         Gui = WinForms,
         // Classic (029): the WinForms host control, and a managed (WPF) view it refuses.
         Console = WinForms,
-        Managed
+        Managed,
+        // CDC4 (023): its configuration view is the WinForms control; the main (managed) view it refuses.
+        Configuration = WinForms,
+        Main = Managed
     }
 }

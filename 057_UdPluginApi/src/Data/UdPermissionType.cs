@@ -32,6 +32,10 @@ namespace UdPluginApi.Data
         CustomersAndSitesAccess = 2014,
         TakingPictureAccess =2015,
         EditUserGroupsInPanelAccess = 2016,
+        // CDC4 (023): its commands' permissions by number (upload log, read from panel, read and write to panel).
+        PluginPermission3 = UploadingEventLogAccess,
+        PluginPermission4 = ReadFromPanelAccess,
+        PluginPermission5 = ReadAndWriteToPanelAccess,
 
         // The same permissions by the names the configuration and client code use.
         PanelCAndCActions = CommandAndControlActionsAccess,

@@ -29,7 +29,9 @@ namespace UdPluginApi
     /// None is zero, the default when no content type is set.
     /// </summary>
     public enum ContentType
-    { None, HTML, XML, PlainText, ZippedMimeType, Html = HTML, Xml = XML, Parent };
+    { None, HTML, XML, PlainText, ZippedMimeType, Html = HTML, Xml = XML, Parent,
+        // CDC4 (023): a report kept as the panel's record.
+        PanelRecord = ZippedMimeType + 1 };
     /// <summary>
     /// None is zero; new report kinds must be added after the existing members, because inserting
     /// one would shift the implicit values of those that follow.
@@ -54,5 +56,7 @@ namespace UdPluginApi
         Configuration,
         Diagnostics,
         Global,
+        // CDC4 (023)
+        DeviceComparisonReport = ComparisonReport,
     }
 }

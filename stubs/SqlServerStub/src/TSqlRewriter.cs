@@ -43,6 +43,10 @@ namespace SqlServerStub
 		// Schemas are dropped from names, so CREATE SCHEMA has nothing to do.
 		private static readonly Regex CreateSchema = new Regex(@"\bCREATE\s+SCHEMA\s+(?:\[[^\]]*\]|\w+)", Options);
 		private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", Options);
+		// SQL Server compares uniqueidentifier values whatever the case of their text; here they are text
+		// (scripts write them in upper case, Guid parameters bind in lower case), so such columns compare
+		// without case.
+		private static readonly Regex GuidColumn = new Regex(@"(?<!\bAS\s+)\[?\buniqueidentifier\b\]?", Options);
 		private static readonly Regex NewId = new Regex(@"\bNEWID\s*\(\s*\)", Options);
 		private static readonly Regex InsertWithoutInto = new Regex(@"\bINSERT\s+(?!INTO\b|ON\b|OR\b)(?=[\[\w])", Options);
 		private static readonly Regex DeleteWithoutFrom = new Regex(@"(?<!\bON\s+)\bDELETE\s+(?!FROM\b|ON\b|CASCADE\b|NO\b|SET\b|RESTRICT\b)(?=[\[\w])", Options);
@@ -94,6 +98,7 @@ namespace SqlServerStub
 			s = DatabaseTimestamp.Replace(s, "total_changes()");
 			s = DatabaseName.Replace(s, "'" + (database ?? string.Empty).Replace("'", "''") + "'");
 			s = IsNull.Replace(s, "IFNULL(");
+			s = GuidColumn.Replace(s, "uniqueidentifier COLLATE NOCASE");
 			s = NewId.Replace(s, "lower(hex(randomblob(4))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(6)))");
 			s = InsertWithoutInto.Replace(s, "INSERT INTO ");
 			s = DeleteWithoutFrom.Replace(s, "DELETE FROM ");

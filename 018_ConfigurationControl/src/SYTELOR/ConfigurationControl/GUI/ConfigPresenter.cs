@@ -4,7 +4,7 @@ namespace SYTELOR.ConfigurationControl.GUI
     using System.Windows.Forms;
     using ZalvaRel.Configuration;
 
-    public class ConfigPresenter : IDisposable
+    public partial class ConfigPresenter : IDisposable
     {
         private readonly IConfigView configView;
         private readonly IConfigService configService;

@@ -1,0 +1,193 @@
+using System;
+using System.IO;
+using System.Linq;
+using Ace;
+using AcePanel;
+using UdPluginApi;
+using UdPluginApi.Data;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
+using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZalvaRel.IoC;
+
+namespace Tests.Sytelor
+{
+    /// <summary>
+    /// The host's services as the CDC4 plug-in class asks them of the program (environment, system
+    /// configuration, database connections).
+    /// </summary>
+    internal sealed class Cdc4Host : IServiceProvider, IUdEnvironmentInfo, IUdSysConfig
+    {
+        private readonly IUdDbConnectionFactory connections;
+        private readonly string folder;
+
+        internal Cdc4Host(IUdDbConnectionFactory connections, string folder)
+        {
+            this.connections = connections;
+            this.folder = folder;
+        }
+
+        public object GetService(Type serviceType)
+        {
+            if (serviceType == typeof(IUdEnvironmentInfo) || serviceType == typeof(IUdSysConfig)) return this;
+            if (serviceType == typeof(IUdDbConnectionFactory)) return connections;
+            if (serviceType == typeof(IUdFailureLog)) return new SytelorTests.NoLog();
+            return null;
+        }
+
+        bool IUdEnvironmentInfo.IsStandalone => true;
+        bool IUdEnvironmentInfo.IsMultiuser => false;
+        string IUdEnvironmentInfo.SettingsLocation => folder;
+        DateTime IUdEnvironmentInfo.GetCurrentTime() => DateTime.Now;
+        bool IUdEnvironmentInfo.IsClient => true;
+        bool IUdEnvironmentInfo.IsScheduler => false;
+        bool IUdEnvironmentInfo.IsService => false;
+
+        string IUdSysConfig.GetString(string key) => null;
+        int IUdSysConfig.GetInt(string key, int defaultValue) => defaultValue;
+        bool IUdSysConfig.GetBool(string key, int defaultValue) => defaultValue != 0;
+        void IUdSysConfig.SetString(string key, string value) { }
+        void IUdSysConfig.SetBool(string key, bool value) { }
+        void IUdSysConfig.SetInt(string key, int value) { }
+    }
+
+    /// <summary>
+    /// The device instance the plug-in's activator creates (PanelDevice), in the context the host gives one
+    /// device, linked to the panel stand-in on 127.0.0.1, and the manager's create on that link. Activator and
+    /// manager are made as the plug-in class makes them, with a message factory from a written driver, since the
+    /// plug-in's own driver file name is hidden.
+    /// </summary>
+    public sealed class Cdc4DeviceTests : IUdContext, IUdContextInfo, IUdContextLog, IUdConnection, IUdDeviceExists, IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "cdc4dev_" + Guid.NewGuid().ToString("N"));
+        private readonly PanelStandIn panel = new PanelStandIn(0);
+        private readonly Cdc4PluginTests database = new Cdc4PluginTests();
+        private readonly IServiceProvider plugin;
+        private readonly IUdActivator activator;
+        private readonly IUdManager manager;
+        private ICommunicationChannel channel;
+
+        public Cdc4DeviceTests()
+        {
+            Directory.CreateDirectory(folder);
+            var host = new Cdc4Host(database, folder);
+            plugin = new global::CDC4Plugin.CDC4Plugin(host);
+            activator = new global::CDC4Plugin.PluginActivator(host, host, Cdc4ProbeTests.CreateFactory);
+            manager = new PluginManager(host, host, null, Cdc4ProbeTests.CreateFactory);
+        }
+
+        public void Dispose()
+        {
+            (channel as IDisposable)?.Dispose();
+            panel.Dispose();
+            ((IDisposable)plugin).Dispose();
+            database.Dispose();
+            try { Directory.Delete(folder, true); } catch (IOException) { }
+        }
+
+        /// <summary>
+        /// The commands the host lists and enables per device state: each command has its own
+        /// identifier, upload log (3) runs on an active device only, and a code no command has is
+        /// simply disabled.
+        /// </summary>
+        [Fact]
+        public void CommandsAreListedAndEnabledByDeviceState()
+        {
+            IUdCommandInfo[] commands = activator.GetCommandsInfo();
+
+            Assert.Equal(12, commands.Select(command => command.Identifier).Distinct().Count());
+            Assert.True(activator.IsCommandEnabled(3, UdDeviceState.Active));
+            Assert.False(activator.IsCommandEnabled(3, UdDeviceState.Disconnected));
+            Assert.False(activator.IsCommandEnabled(99, UdDeviceState.Active));
+        }
+
+        /// <summary>
+        /// Connecting the device opens its panel connection, whose live-event index loads its definition
+        /// file by a hidden name: the connect stops there, before any message goes to the panel.
+        /// </summary>
+        [Fact]
+        public void ConnectStopsAtTheHiddenEventDefinitionName()
+        {
+            channel = new global::Ace.Communication.TcpCommunicationChannel("127.0.0.1", panel.Port);
+            var device = (IUdDevice)activator.CreateInstance(this);
+
+            FileNotFoundException error = Assert.Throws<FileNotFoundException>(() => device.ConnectionStateChanged());
+
+            Assert.Equal("#-1149629777", error.FileName);
+            Assert.Empty(panel.Requests);
+        }
+
+        /// <summary>
+        /// Creating a device on a live link probes the panel, then looks its model and firmware up in the
+        /// family's version definitions, which are empty here (Versions.xml is hidden): the create is refused.
+        /// </summary>
+        [Fact]
+        public void CreateDeviceProbesThePanelThenRefusesTheUnlistedFirmware()
+        {
+            Cdc4ProbeTests.AnswerProbe(panel);
+            channel = new global::Ace.Communication.TcpCommunicationChannel("127.0.0.1", panel.Port);
+
+            NotSupportedException error = Assert.Throws<NotSupportedException>(() => manager.CreateDevice(this));
+
+            Assert.Equal("Panel model ProNic7 with firmware 10.4.75296 is not supported.", error.Message);
+
+            Assert.Equal(new byte[] { 0x31, 0x32, 0x31, 0x33, 0x34, 0x35 }, panel.Requests.Select(request => request[0]));
+        }
+
+        /// <summary>
+        /// The host runs a device's command and shows the view the plug-in's GUI provider gives for it: the event
+        /// log (command 1) opens as the device's content.
+        /// </summary>
+        [Fact]
+        public void EventLogViewOpensFromItsCommand()
+        {
+            var device = (IUdDevice)activator.CreateInstance(this);
+
+            Assert.True(device.ExecuteCommand(1, new object[0]));
+
+            var view = (System.Windows.Forms.Control)plugin.Resolve<IUdGuiProvider>().GetView(device, UdGuiType.Gui);
+            Assert.IsType<global::SYTELOR.Log.LogControl>(Assert.Single(view.Controls.Cast<System.Windows.Forms.Control>()));
+        }
+
+        /// <summary>
+        /// The configuration editor (command 0) builds the family's type maker, whose loader (070's XmlConfigLoader)
+        /// selects its nodes by a hidden XPath (StringTable -649232767): the command reports failure, and the view
+        /// stops there.
+        /// </summary>
+        [Fact]
+        public void ConfigurationViewStopsAtTheTypeMakersHiddenXPath()
+        {
+            var device = (IUdDevice)activator.CreateInstance(this);
+
+            Assert.False(device.ExecuteCommand(0, new object[0]));
+            Assert.Throws<System.Xml.XPath.XPathException>(() => ((ICommandSink)device).Start2());
+        }
+
+        public object GetService(Type serviceType)
+        {
+            if (serviceType == typeof(IUdContextInfo) || serviceType == typeof(IUdContextLog) || serviceType == typeof(IUdConnection) || serviceType == typeof(IUdDeviceExists)) return this;
+            if (serviceType == typeof(IUdFailureLog)) return new SytelorTests.NoLog();
+            return plugin.GetService(serviceType);
+        }
+
+        public int DeviceIdentifier => 7;
+
+        public string GetDeviceDescription(bool full) => "panel 7";
+
+        public void Log(UdLogSeverity severity, int code, string message) { }
+
+        public bool Test(int deviceIdentifier) => deviceIdentifier == DeviceIdentifier;
+
+        object IUdConnection.Channel => channel;
+        IUdDeviceInfo IUdConnection.ProbeInfo => null;
+        string IUdConnection.Parameters => "1234\n0\n\n";
+        UdConnectionType IUdConnection.Type => UdConnectionType.Client;
+        UdConnectionMode IUdConnection.Mode => UdConnectionMode.Stream;
+        bool IUdConnection.IsReliable => true;
+        int IUdConnection.Speed => 0;
+        int IUdConnection.Delay => 0;
+        void IUdConnection.Disconnect() { }
+    }
+}
