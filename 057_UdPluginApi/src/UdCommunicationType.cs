@@ -10,9 +10,10 @@ namespace UdPluginApi
         Direct,
         Probe,
         PullManual,
-        Serial,
         // 001's [UdPlugin]: a panel on USB
         Usb,
+        // CDC4's [UdPlugin] name for its probe plug-in (it serves IUdProbe, reaching the panel over a serial or network link)
+        Serial = Probe,
         // Classic's [UdPlugin] name for a probe plug-in (it serves IUdProbe)
         Test = Probe,
         // BraleNix's [UdPlugin] name for a probe plug-in (009 serves IUdProbe)
