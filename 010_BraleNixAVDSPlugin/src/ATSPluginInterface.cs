@@ -10,16 +10,12 @@ using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
 using ZalvaRel.Export;
-using ZalvaRel.Logging;
 using UdPluginApi;
 using System.Runtime.InteropServices;
 using EvteTix.Panel.Connection;
-using EvteTix.Utils;
-using EvteTix.Panel.Connection.Threading;
 using EvteTix.Panel.Connection.Probe;
 using EvteTix.Config;
 using ZalvaRel.Templates;
-using EvteTix.Panel.Connection.PanelProtocol;
 using BraleNixAVDSPlugin;
 
 /// <summary>
@@ -204,7 +200,7 @@ sealed internal class PanelImportManager: IUdImportManager
 
     IEnumerable<IUdManagerFormatInfo> IUdImportManager.GetImportFileFilters() {
         yield return new ATSFileFormat();
-        yield return new DeviceFileFormat();
+        yield return new DeviceTemplateFormatInfo();
     }
 
     IUdManagerFormatInfo IUdImportManager.Probe(Stream stream) {
@@ -217,7 +213,7 @@ sealed internal class PanelImportManager: IUdImportManager
                 return new ATSFileFormat();
 
             case EvteTix.PanelManager.PanelManager.deviceTypeTemplate:
-                return new DeviceFileFormat();
+                return new DeviceTemplateFormatInfo();
 
             default:
                 // A null result means the file is in neither supported format.

@@ -1,4 +1,5 @@
 using System;
+using UdPluginApi.Framework.Context;
 using System.Collections.Generic;
 using EvteTix.ConfigurationControl.Helpers.CommonUsers;
 using EvteTix.Utilities;

@@ -1,5 +1,4 @@
 using EvteTix.Panel.Connection;
-using EvteTix.Utils;
 using System;
 using UdPluginApi.Framework;
 using UdPluginApi.Utilities;

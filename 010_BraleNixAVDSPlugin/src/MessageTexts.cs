@@ -4,7 +4,7 @@
 /// </summary>
 [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
 [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
-internal sealed class MessageTexts {
+internal sealed partial class MessageTexts {
     /// <summary>
     /// Created lazily on the first lookup and kept for the life of the process; the unsynchronised
     /// check may build more than one manager under a race, and the last one assigned wins.

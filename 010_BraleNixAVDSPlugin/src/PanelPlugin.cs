@@ -1669,6 +1669,7 @@ sealed partial class PanelPlugin : IUdCommandAndControl, IStatusSink, IUdDeviceE
 
     void IStatusSink.Refresh()
     {
+#if VDS_COMPATIBILITY_REPORT
         using (CompatibilityReportView view = new CompatibilityReportView())
         {
             if (view.ShowDialog() == DialogResult.OK)
@@ -1695,6 +1696,11 @@ sealed partial class PanelPlugin : IUdCommandAndControl, IStatusSink, IUdDeviceE
                 }
             }
         }
+#else
+        // VdsCompatibilityReport is out of the build: the configuration tables, columns, SQL and
+        // texts its checks read are in no part of the tree.
+        throw new NotSupportedException("VdsCompatibilityReport");
+#endif
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 #region Using directives
 
 using System.Collections.Generic;
+using EvteTix.Panel.Connection;
 using EvteTix.Utilities;
 
 #endregion

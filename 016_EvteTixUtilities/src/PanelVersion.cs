@@ -11,9 +11,9 @@ namespace EvteTix.Utilities
     /// </summary>
     public class PanelVersion
     {
-        private static Regex releaseVersionMatcher = new Regex(@"^([A-Z]+[0-9]*)_([0-9]+)(?:[.]([0-9]+|[*]))(?:[-]([0-9]+))?$", RegexOptions.Singleline | RegexOptions.CultureInvariant);
+        private static Regex releaseVersionMatcher = new Regex(@"^([A-Z]+[0-9]*)_([0-9]+[.][0-9]+)(?:[.]([0-9]+|[*]))?(?:[-]([0-9]+))?$", RegexOptions.Singleline | RegexOptions.CultureInvariant);
 
-        private static Regex developmentVersionMatcher = new Regex(@"^([A-Z]+[0-9]*)_([0-9]+)(?:[.]([0-9]+|[*]))[.]([0-9]+|[*])[/]DBG$", RegexOptions.Singleline | RegexOptions.CultureInvariant);
+        private static Regex developmentVersionMatcher = new Regex(@"^([A-Z]+[0-9]*)_([0-9]+[.][0-9]+)[.]([0-9]+|[*])[/]DBG$", RegexOptions.Singleline | RegexOptions.CultureInvariant);
 
         private readonly string purpose;
 

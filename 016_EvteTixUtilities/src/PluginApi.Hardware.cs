@@ -131,6 +131,31 @@ namespace EvteTix.Utilities
         filters,
         outputs,
         zones
+        ,
+        // Device types the connection's command and control table (014 ControlRegistry) names:
+        // the panel's own numbers where one stands already, the others numbered here.
+        Panel = PanelDev,
+        Area = AreasDev,
+        Dgp = DgpDev,
+        Filter = FilterDev,
+        Output = OutputDev,
+        Door = DoorDev,
+        DoorGroup = DoorGroupDev,
+        AreaGroup = AreaGroupsDev,
+        Calendar = CalendarDev,
+        Camera = CameraDev,
+        Event = LogDev,
+        Printer = 1000,
+        Modem,
+        In,
+        NumberSpace,
+        TimeZone,
+        Holiday,
+        MixedAccess,
+        MenuGroup,
+        FloorGroup,
+        Lift,
+        MacroLogic
     }
 
     /// <summary>

@@ -10,5 +10,9 @@ namespace EvteTix.Utilities
         Unknown = -1,
         None = 0,
         Aes128,
+        // The discovery data's names (014 DeviceDiscoveryData): normal is the AES mode.
+        Normal = Aes128,
+        Aes = Aes128,
+        Architect,
     }
 }

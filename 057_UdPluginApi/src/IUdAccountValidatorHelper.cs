@@ -81,7 +81,19 @@ namespace UdPluginApi
         ExceptionInvalidName,
         ExceptionAccountCodeNotFound,
         ExceptionAccountCodeClashDetected,
-        ExceptionDeviceAccountCodeMismatched
+        ExceptionDeviceAccountCodeMismatched,
+        // EvteTix (010 PanelImportManager).
+        VerificationSuccessful,
+        VerificationBypassedOldDevice,
+        FirmwareVersionCollision,
+        ReplacedExistingAccCode,
+        SwappedHwIds,
+        AccountCodeChanged,
+        AccCodeAlreadyInUse,
+        ReadFromDatabaseError,
+        PanelExists,
+        PanelDoesntExist,
+        AccountCodeChangedWithoutHandshakeID
     }
     /// <summary>
     /// None is zero; these are the actions that can follow a verification status.

@@ -9,8 +9,10 @@ namespace UdPluginApi
         NAce,
         Direct,
         Probe,
-        PullManual,
-        Serial,
+        // EvteTix's [UdPlugin] name for a probe plug-in (010 serves IUdProbe and carries
+        // [UdProbe]); Serial keeps its number.
+        PullManual = Probe,
+        Serial = Probe + 2,
         // Classic's [UdPlugin] name for a probe plug-in (it serves IUdProbe)
         Test = Probe
     }

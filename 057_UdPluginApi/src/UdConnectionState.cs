@@ -40,6 +40,11 @@ namespace UdPluginApi
         ConnectFailed,
         ConnectFailedRetry,
         Disconnecting,
-        Unknown = None
+        Unknown = None,
+        // EvteTix (010): its names for the control, closed and log states, and a report in progress.
+        CommandAndControl = Control,
+        Closed = Offline,
+        LogUpload = ReadingLog,
+        Reporting = Disconnecting + 1
     }
 }

@@ -9,6 +9,9 @@ namespace UdPluginApi
         Warn,
         Error,
         NoAck = Warn,
-        Hang = Error
+        Hang = Error,
+        // EvteTix (010).
+        Fatal = Error + 1,
+        Critical = Fatal
     }
 }

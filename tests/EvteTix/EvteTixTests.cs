@@ -14,7 +14,7 @@ namespace Tests.EvteTix
     /// </summary>
     public sealed class EvteTixTests
     {
-        private sealed class AesScrambler : IUdScrambler, IDisposable
+        internal sealed class AesScrambler : IUdScrambler, IDisposable
         {
             private readonly Aes aes = Aes.Create();
 

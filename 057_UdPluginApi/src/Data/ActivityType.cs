@@ -23,6 +23,8 @@ namespace UdPluginApi.Data
         deleteConfig = 203,
 
         executeCC = 301,
+        // EvteTix (010).
+        DeviceCommandAndControl = executeCC,
         executeDiagnostic = 302,
         executeConnection = 303,
         executeSynch = 304,
@@ -31,6 +33,7 @@ namespace UdPluginApi.Data
         DownloadFull = executeSynch,
         DownloadPartial = executeSynch,
         DeviceLog = executeSynch,
+        DeviceFull = executeSynch,
 
         modifyOperator = 401,
         createOperator = 402,

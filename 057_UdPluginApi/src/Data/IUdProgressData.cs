@@ -27,6 +27,9 @@ namespace UdPluginApi.Data
         None,
         Active,
         Canceled,
-        Finished
+        Finished,
+        // EvteTix (010).
+        Started = Active,
+        Inactive = None
     }
 }

@@ -15,6 +15,10 @@ namespace UdPluginApi.Data
         // Classic (026/029): a link through a UD5 receiver, a direct Classic link, and no link (interactive creation).
         UD5Series = Datagrams,
         ClassicSeries = Stream,
-        Interactive = None
+        Interactive = None,
+        // EvteTix (010): no link, a client-mode stream link, and an online (not probed) link.
+        Disconnected = None,
+        ClientMode = Stream,
+        Online = DirectLinkup + 1
     }
 }

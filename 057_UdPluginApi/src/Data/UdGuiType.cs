@@ -10,6 +10,9 @@ namespace UdPluginApi.Data
         Gui = WinForms,
         // Classic (029): the WinForms host control, and a managed (WPF) view it refuses.
         Console = WinForms,
-        Managed
+        Managed,
+        // EvteTix (010 GuiProvider).
+        View,
+        Edit
     }
 }

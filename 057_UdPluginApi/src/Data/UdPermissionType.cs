@@ -20,6 +20,8 @@ namespace UdPluginApi.Data
         ExportPanelAccess = 2002,
         AllPanelsAccess = 2003,
         EditUsersInPanelAccess = 2004,
+        // EvteTix (010 AdjustCommandIdentifier).
+        ManageUsers = EditUsersInPanelAccess,
         RestorePointRemoveAccess = 2005,
         PanelCreateAccess = 2006,
         PanelRemoveAccess = 2007,

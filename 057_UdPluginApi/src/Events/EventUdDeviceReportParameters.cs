@@ -29,7 +29,7 @@ namespace UdPluginApi
     /// None is zero, the default when no content type is set.
     /// </summary>
     public enum ContentType
-    { None, HTML, XML, PlainText, ZippedMimeType, Html = HTML, Xml = XML, Parent };
+    { None, HTML, XML, PlainText, ZippedMimeType, Html = HTML, Xml = XML, Parent, Text = PlainText };
     /// <summary>
     /// None is zero; new report kinds must be added after the existing members, because inserting
     /// one would shift the implicit values of those that follow.
@@ -54,5 +54,10 @@ namespace UdPluginApi
         Configuration,
         Diagnostics,
         Global,
+        // EvteTix (010).
+        LocalReport,
+        RestorePointComparison = ComparisonReport,
+        DiagnosticsData = DiagnosticsDataReport,
+        DeviceReport = DevicesReport,
     }
 }

@@ -43,6 +43,10 @@ namespace SqlServerStub
 		// Schemas are dropped from names, so CREATE SCHEMA has nothing to do.
 		private static readonly Regex CreateSchema = new Regex(@"\bCREATE\s+SCHEMA\s+(?:\[[^\]]*\]|\w+)", Options);
 		private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", Options);
+		// SQL Server compares uniqueidentifier values whatever the case of their text; SQLite keeps
+		// them as text (the scripts write upper case, parameters and NEWID lower case), so a column
+		// of that type compares without case.
+		private static readonly Regex GuidColumn = new Regex(@"(?<!\bAS|@\w+)(\s+)(\[?uniqueidentifier\]?)(?=\s*(?:NOT\b|NULL\b|,|\)|PRIMARY\b|DEFAULT\b|CONSTRAINT\b|UNIQUE\b))", Options);
 		private static readonly Regex NewId = new Regex(@"\bNEWID\s*\(\s*\)", Options);
 		private static readonly Regex InsertWithoutInto = new Regex(@"\bINSERT\s+(?!INTO\b|ON\b|OR\b)(?=[\[\w])", Options);
 		private static readonly Regex DeleteWithoutFrom = new Regex(@"(?<!\bON\s+)\bDELETE\s+(?!FROM\b|ON\b|CASCADE\b|NO\b|SET\b|RESTRICT\b)(?=[\[\w])", Options);
@@ -94,6 +98,7 @@ namespace SqlServerStub
 			s = DatabaseTimestamp.Replace(s, "total_changes()");
 			s = DatabaseName.Replace(s, "'" + (database ?? string.Empty).Replace("'", "''") + "'");
 			s = IsNull.Replace(s, "IFNULL(");
+			s = GuidColumn.Replace(s, "$1$2 COLLATE NOCASE");
 			s = NewId.Replace(s, "lower(hex(randomblob(4))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(6)))");
 			s = InsertWithoutInto.Replace(s, "INSERT INTO ");
 			s = DeleteWithoutFrom.Replace(s, "DELETE FROM ");

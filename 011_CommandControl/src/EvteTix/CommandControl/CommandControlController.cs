@@ -250,5 +250,52 @@ namespace EvteTix.CommandControl
         public void Restarted()
         {
         }
+
+        /// <summary>
+        /// Runs a device operation from the view (PanelPlugin.PerformOperation): the action is
+        /// logged and the devices' flags are read again from the panel.
+        /// </summary>
+        public void PerformOperation(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
+        {
+            DeviceLogCallback?.Invoke(this, new EventUdDeviceLog(deviceIdentifier, UdLogSeverity.Info, LogCategoryId, string.Format("{0} {1} {2}", device, operation, action)));
+
+            control.RequestStatus((int)device, indexes ?? new int[0]);
+        }
+
+        /// <summary>
+        /// The panel's reset code: the link has no request for it, so there is none (0).
+        /// </summary>
+        public int GetResetCode()
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// The status devices and their records, as an XML file (DocumentType.DeviceReport).
+        /// </summary>
+        public void RequestDeviceReport()
+        {
+            SendReport(DocumentType.DeviceReport);
+        }
+
+        public void RequestDiagnosticsDataReport()
+        {
+            SendReport(DocumentType.DiagnosticsData);
+        }
+
+        private void SendReport(DocumentType documentType)
+        {
+            var document = new System.Xml.Linq.XElement("devices",
+                statusDevices.Select(d => new System.Xml.Linq.XElement("device",
+                    new System.Xml.Linq.XAttribute("id", d.Id),
+                    new System.Xml.Linq.XAttribute("name", d.Name ?? string.Empty),
+                    (d.DeviceList ?? new List<RecordData>()).Where(r => r.Enable).Select(r => new System.Xml.Linq.XElement("record",
+                        new System.Xml.Linq.XAttribute("index", r.Index),
+                        new System.Xml.Linq.XAttribute("name", r.Name ?? string.Empty))))));
+
+            byte[] content = System.Text.Encoding.UTF8.GetBytes(document.ToString());
+
+            DeviceReportCallback?.Invoke(this, new EventUdFileParameters(0, deviceIdentifier, content, ContentType.Xml, documentType));
+        }
     }
 }

@@ -77,6 +77,13 @@ namespace EvteTix.CommandControl
         /// the int base type and make the value negative.
         /// </summary>
         VocDev = 1 << 30,
+        /// <summary>
+        /// The diagnostics view's (010) I/O boards and maintenance contact take the free bits 5
+        /// to 7; All selects every report, flag and one of these.
+        /// </summary>
+        IoBoardA = 1 << 5,
+        IoBoardB = 1 << 6,
+        MaintenanceContact = 1 << 7,
         
         /// <summary>
         /// AllFlags holds every device bit from 8 to 30 and no report bits; a new device flag has
@@ -85,6 +92,7 @@ namespace EvteTix.CommandControl
         AllFlags = SystemDev | PanelDev | CalendarDev | AreasDev | ZonesDev | RasDev | OutputDev | TriggerDev |
                    FilterDev | PCConnDev | CSDev | DgpDev | UserDev | UserGrpDev | ExceptionDev | FobDev |
                    AreaGroupsDev | CameraDev | ReaderDev | DoorDev | ScheduleDev3 | SpecialDayDev | VocDev,
+        All = FlagsReport | AllReports | AllFlags | IoBoardA | IoBoardB | MaintenanceContact,
     }
 }
 

@@ -27,7 +27,11 @@ namespace ZalvaRel.Templates
     /// <summary>
     /// Export of a device as an empty template (CDC4's template file).
     /// </summary>
-    Template = 4
+    Template = 4,
+    /// <summary>
+    /// EvteTix's name for the template export (010).
+    /// </summary>
+    TemplateOnly = Template
   }
 
   /// <summary>

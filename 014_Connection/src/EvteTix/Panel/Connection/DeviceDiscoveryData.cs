@@ -148,6 +148,14 @@ namespace EvteTix.Panel.Connection
         /// Internal, so only this assembly can set the identifier after discovery. It is null until
         /// set.
         /// </summary>
+        /// <summary>
+        /// Protocol number the panel reports (ProtocolRequest); 0 until read.
+        /// </summary>
+        public int Protocol { get; private set; }
+        internal void SetProtocol(int protocol)
+        {
+            Protocol = protocol;
+        }
         internal void SetCustomIdentifier(string id)
         {
             this.customIdentifier = id;

@@ -108,7 +108,12 @@ namespace EvteTix.Panel.Connection
             None = 0x00,
 
             RealModem = 0x0001,
-            VirtualModem = 0x0002
+            VirtualModem = 0x0002,
+
+            // The plug-in's (010) flags for the link: none by default, and the low-speed links.
+            Default = None,
+            ReliableLowSpeed = 0x0004,
+            UnreliableLowSpeed = 0x0008
         }
 
         /// <summary>
@@ -712,10 +717,14 @@ namespace EvteTix.Panel.Connection
         /// </summary>
         /// <param name="id">Protocol message identification.</param>
         /// <returns>Protocol message builder.</returns>
+#if MESSAGE_BUILDER
+        // Its only caller is LogUploadOperation (out of the build); IMessageBuilder and
+        // AdvancedControlPanel.CreateMessageBuilder are not in Ace.Ats.
         internal IMessageBuilder CreateMessageBuilder(string id)
         {
             return AdvancedControlPanel.CreateMessageBuilder(messageFactory, id);
         }
+#endif
 
         /// <summary>
         /// The active operation's value is preferred; the factory default is used when there is no
@@ -993,18 +1002,18 @@ namespace EvteTix.Panel.Connection
                 }
             }
 
-            IMessage deviceInfoMessage = ProbePanel.CreateDeviceDiscovery();
+            IMessage deviceInfoMessage = ProbePanel.CreateProbeRequest();
             IMessage discoveryMessage = EndSendRequest(BeginSendRequest(deviceInfoMessage, null));
 
             // Store device information.
 
-            deviceDiscoveryData = ProbePanel.Acquire(discoveryMessage);
-            deviceDiscoveryData.SetCustomIdentifier(ProbePanel.ReadCustomIdentifier(EndSendRequest(BeginSendRequest(ProbePanel.CreateQueryCustomIdentifier(), null))));
+            deviceDiscoveryData = ProbePanel.ReadDeviceDiscoveryData(discoveryMessage);
+            deviceDiscoveryData.SetCustomIdentifier(ProbePanel.ReadOptionalText(EndSendRequest(BeginSendRequest(ProbePanel.CreateStatusRequest(), null))));
             deviceDiscoveryData.SetProtocol(ProbePanel.ReadProtocol(EndSendRequest(BeginSendRequest(ProbePanel.CreateQueryProtocol(), null))));
 
             // Store timezone information.
 
-            panelTimeZoneInfo = ProbePanel.AcquireTimeZoneInfo(discoveryMessage);
+            panelTimeZoneInfo = ProbePanel.ReadTimeZoneInfo(discoveryMessage);
 
             // Store connection information.
 
@@ -1786,11 +1795,15 @@ namespace EvteTix.Panel.Connection
         /// <param name="progressIndicator">User interface to display upload progress.</param>
         public void Upload(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
+#if PANEL_JOB_FRAMEWORK
             DiagnosticPanelJob task = new DiagnosticPanelJob(databaseConnection, this, progressIndicator, true, connectionEvents.CommonUsers());
 
             task.Start(null);
 
             GC.KeepAlive(task);
+        #else
+            throw new NotSupportedException("Upload");
+#endif
         }
 
         /// <summary>
@@ -1800,11 +1813,15 @@ namespace EvteTix.Panel.Connection
         /// <param name="progressIndicator">User interface to display synchronization progress.</param>
         public void SynchronizationPanelMaster(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
+#if PANEL_JOB_FRAMEWORK
             DiagnosticPanelJob task = new DiagnosticPanelJob(databaseConnection, this, progressIndicator, false, connectionEvents.CommonUsers());
 
             task.Start(null);
 
             GC.KeepAlive(task);
+        #else
+            throw new NotSupportedException("SynchronizationPanelMaster");
+#endif
         }
 
         /// <summary>
@@ -1846,11 +1863,15 @@ namespace EvteTix.Panel.Connection
         /// <param name="progressIndicator">User interface to display upload progress.</param>
         public void UploadLog(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
+#if PANEL_JOB_FRAMEWORK
             LogUploadOperation task = new LogUploadOperation(databaseConnection, this, progressIndicator);
 
             task.Start(null);
 
             GC.KeepAlive(task);
+        #else
+            throw new NotSupportedException("UploadLog");
+#endif
         }
 
         #endregion
@@ -1919,6 +1940,7 @@ namespace EvteTix.Panel.Connection
         /// <returns>Block identification bit array</returns>
         public BitArray SelectAvailableBlocks(IDbConnection databaseConnection)
         {
+#if PANEL_JOB_FRAMEWORK
             // Returns null until discovery data exists, that is before a successful connect or
             // after a disconnect.
             if (deviceDiscoveryData == null)
@@ -1927,6 +1949,9 @@ namespace EvteTix.Panel.Connection
             }
 
             return BlockSelector.Select(databaseConnection, this);
+        #else
+            throw new NotSupportedException("SelectAvailableBlocks");
+#endif
         }
 
         /// <summary>
@@ -1937,11 +1962,15 @@ namespace EvteTix.Panel.Connection
         /// <param name="filter">Block identification bit array</param>
         public void PartialDownload(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator, BitArray filter)
         {
+#if PANEL_JOB_FRAMEWORK
             PanelSetupSequence task = new PanelSetupSequence(databaseConnection, this, progressIndicator, filter);
 
             task.Start(null);
 
             GC.KeepAlive(task);
+        #else
+            throw new NotSupportedException("PartialDownload");
+#endif
         }
         
         #endregion

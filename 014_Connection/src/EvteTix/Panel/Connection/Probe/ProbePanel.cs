@@ -64,6 +64,92 @@ namespace EvteTix.Panel.Connection.Probe
             return new InitializeAsyncResult(channel, timeout, retries, callback, state);
         }
 
+        /// <summary>
+        /// The first step of a probe on a channel the panel called in on: nothing is read ahead
+        /// here, so the data handed to the second step is empty.
+        /// </summary>
+        private sealed class InitializeAsyncResult : IAsyncResult
+        {
+            private readonly object asyncState;
+
+            internal InitializeAsyncResult(ICommunicationChannel channel, int timeout, int retries, AsyncCallback callback, object state)
+            {
+                asyncState = state;
+                callback?.Invoke(this);
+            }
+
+            internal byte[] End()
+            {
+                return new byte[0];
+            }
+
+            object IAsyncResult.AsyncState => asyncState;
+            System.Threading.WaitHandle IAsyncResult.AsyncWaitHandle => new System.Threading.ManualResetEvent(true);
+            bool IAsyncResult.CompletedSynchronously => true;
+            bool IAsyncResult.IsCompleted => true;
+        }
+
+        /// <summary>
+        /// The probe: the panel's identification (ProbeRequest) and its status text
+        /// (StatusRequest) over the channel.
+        /// </summary>
+        private sealed class FinalizeAsyncResult : IAsyncResult
+        {
+            private readonly object asyncState;
+            private readonly System.Threading.ManualResetEvent done = new System.Threading.ManualResetEvent(false);
+            private DeviceDiscoveryData data;
+            private Exception failure;
+
+            internal FinalizeAsyncResult(IUdFailureLog failureLog, byte[] probeData, ICommunicationChannel channel, int timeout, int retries, AsyncCallback callback, object state)
+            {
+                asyncState = state;
+
+                System.Threading.ThreadPool.QueueUserWorkItem(delegate
+                {
+                    Ace.Ats.BraleNixPanel panel = new Ace.Ats.BraleNixPanel();
+
+                    try
+                    {
+                        panel.Open(channel, false);
+
+                        IMessage response = panel.EndSend(panel.BeginSend(CreateProbeRequest(), timeout, retries, null, null));
+
+                        data = ReadDeviceDiscoveryData(response);
+                        data.SetCustomIdentifier(ReadOptionalText(panel.EndSend(panel.BeginSend(CreateStatusRequest(), timeout, retries, null, null))));
+                    }
+                    catch (Exception exception)
+                    {
+                        if (failureLog != null && failureLog.LogOn)
+                        {
+                            failureLog.Write(exception.ToString());
+                        }
+
+                        failure = exception;
+                    }
+
+                    done.Set();
+                    callback?.Invoke(this);
+                });
+            }
+
+            internal DeviceDiscoveryData End()
+            {
+                done.WaitOne();
+
+                if (failure != null)
+                {
+                    throw failure;
+                }
+
+                return data;
+            }
+
+            object IAsyncResult.AsyncState => asyncState;
+            System.Threading.WaitHandle IAsyncResult.AsyncWaitHandle => done;
+            bool IAsyncResult.CompletedSynchronously => false;
+            bool IAsyncResult.IsCompleted => done.WaitOne(0);
+        }
+
         public static byte[] InitializeEnd(IAsyncResult ar)
         {
             // A result from any other Begin method makes the cast yield null, so End throws a
@@ -198,6 +284,19 @@ namespace EvteTix.Panel.Connection.Probe
         internal static IMessage CreateStatusRequest()
         {
             return MessageFactories.GetDefault().CreateMessage(ProbeMessageId.StatusRequest);
+        }
+
+        /// <summary>
+        /// Query of the panel's protocol number (written from PanelConnection's call).
+        /// </summary>
+        internal static IMessage CreateQueryProtocol()
+        {
+            return MessageFactories.GetDefault().CreateMessage("ProtocolRequest");
+        }
+
+        internal static int ReadProtocol(IMessage response)
+        {
+            return (int)response.GetProperty("Protocol", 0, typeof(int));
         }
 
         internal static IMessage CreateAckRequest()

@@ -23,7 +23,13 @@ namespace EvteTix.Panel.Connection.Synchronization
         /// <summary>
         /// Record must be deleted first then added at the appropriate index.
         /// </summary>
-        Both = 3
+        Both = 3,
+
+        // The plug-in's (010) names in its XML report: a record to add to the panel, to delete
+        // from it, and to replace.
+        Addition = Database,
+        Deletion = Panel,
+        Update = Both
     }
 
     /// <summary>
