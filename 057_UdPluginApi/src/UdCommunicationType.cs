@@ -9,9 +9,10 @@ namespace UdPluginApi
         NAce,
         Direct,
         Probe,
-        PullManual,
+        // EvteTix's [UdPlugin] name for a probe plug-in (010 serves IUdProbe and carries [UdProbe])
+        PullManual = Probe,
         // 001's [UdPlugin]: a panel on USB
-        Usb,
+        Usb = Probe + 1,
         // CDC4's [UdPlugin] name for its probe plug-in (it serves IUdProbe, reaching the panel over a serial or network link)
         Serial = Probe,
         // Classic's [UdPlugin] name for a probe plug-in (it serves IUdProbe)

@@ -45,6 +45,11 @@ namespace UdPluginApi
         Disconnected = Offline,
         Connected = Online,
         Active = Online,
-        Operating = Control
+        Operating = Control,
+        // EvteTix (010): its names for the control, closed and log states, and a report in progress.
+        CommandAndControl = Control,
+        Closed = Offline,
+        LogUpload = ReadingLog,
+        Reporting = Disconnecting + 1
     }
 }

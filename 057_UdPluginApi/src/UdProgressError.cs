@@ -11,6 +11,9 @@ namespace UdPluginApi
         NoAck = Warn,
         Hang = Error,
         // CDC4 (023)
-        Warning = Warn
+        Warning = Warn,
+        // EvteTix (010).
+        Fatal = Error + 1,
+        Critical = Fatal
     }
 }

@@ -23,6 +23,8 @@ namespace UdPluginApi.Data
         deleteConfig = 203,
 
         executeCC = 301,
+        // EvteTix (010).
+        DeviceCommandAndControl = executeCC,
         executeDiagnostic = 302,
         executeConnection = 303,
         executeSynch = 304,
@@ -34,6 +36,7 @@ namespace UdPluginApi.Data
         // CDC4 (023): opening the panel link, and its transfers.
         NetworkConnection = executeConnection,
         NetworkActivity = executeSynch,
+        DeviceFull = executeSynch,
 
         modifyOperator = 401,
         createOperator = 402,

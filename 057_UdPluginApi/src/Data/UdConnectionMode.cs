@@ -21,6 +21,8 @@ namespace UdPluginApi.Data
         ClassicSeries = Stream,
         Interactive = None,
         // BraleNix (009): a link of the service's online session, which device creation doesn't probe.
+        // EvteTix (010): a client-mode stream link, and an online (not probed) link.
+        ClientMode = Stream,
         Online = DirectLinkup + 1
     }
 }

@@ -13,6 +13,9 @@ namespace UdPluginApi.Data
         Managed,
         // CDC4 (023): its configuration view is the WinForms control; the main (managed) view it refuses.
         Configuration = WinForms,
-        Main = Managed
+        Main = Managed,
+        // EvteTix (010 GuiProvider).
+        View,
+        Edit
     }
 }

@@ -31,7 +31,9 @@ namespace UdPluginApi
     public enum ContentType
     { None, HTML, XML, PlainText, ZippedMimeType, Html = HTML, Xml = XML, Parent,
         // CDC4 (023): a report kept as the panel's record.
-        PanelRecord = ZippedMimeType + 1 };
+        PanelRecord = ZippedMimeType + 1,
+        // EvteTix (010)
+        Text = PlainText };
     /// <summary>
     /// None is zero; new report kinds must be added after the existing members, because inserting
     /// one would shift the implicit values of those that follow.
@@ -56,7 +58,12 @@ namespace UdPluginApi
         Configuration,
         Diagnostics,
         Global,
+        // EvteTix (010).
+        LocalReport,
         // CDC4 (023)
         DeviceComparisonReport = ComparisonReport,
+        RestorePointComparison = ComparisonReport,
+        DiagnosticsData = DiagnosticsDataReport,
+        DeviceReport = DevicesReport,
     }
 }

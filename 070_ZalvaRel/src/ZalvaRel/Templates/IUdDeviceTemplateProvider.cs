@@ -35,7 +35,10 @@ namespace ZalvaRel.Templates
     /// <summary>
     /// BraleNix (009): a device exported to its device file with the plug-in's variables.
     /// </summary>
-    PlugInVars = 16
+    PlugInVars = 16,
+    /// EvteTix's name for the template export (010).
+    /// </summary>
+    TemplateOnly = Template
   }
 
   /// <summary>
