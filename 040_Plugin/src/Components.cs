@@ -263,6 +263,9 @@ internal sealed class DeviceInfoAdapter : IUdDeviceInfo, IDisposable, IUdCustomD
         m_data = data;
     }
 
+    // The discovery data the probe found (DeviceDiscovery.RestoreDeviceDiscoveryData)
+    internal DeviceDiscoveryData Data => m_data;
+
     string IUdDeviceInfo.SystemIdentifier
     {
         get

@@ -2,10 +2,8 @@ using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 
-using UdPluginApi.Channel;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
-using UdPluginApi.IoC;
 using UdPluginApi.Plugin;
 
 using ZalvaRel.IoC;

@@ -81,7 +81,17 @@ namespace UdPluginApi
         ExceptionInvalidName,
         ExceptionAccountCodeNotFound,
         ExceptionAccountCodeClashDetected,
-        ExceptionDeviceAccountCodeMismatched
+        ExceptionDeviceAccountCodeMismatched,
+        // The ZENBEZA plug-in's (040) names for the same results.
+        Confirmed = OK,
+        NotAvailable = AccountCodeDisabled,
+        Duplicate = Conflict,
+        DuplicateHardwareId = ConflictHwId,
+        ChangeAccountCode = AccountCodeMismatch,
+        ChangePhysicalDevice = HardwareIDMismatch,
+        OldAndNewDifferentFromEachOthrer = Mismatch,
+        Outdated = AccountCodeNeedSync,
+        UnassociatedAccountCode = NewPanel
     }
     /// <summary>
     /// None is zero; these are the actions that can follow a verification status.

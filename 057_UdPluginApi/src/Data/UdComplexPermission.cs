@@ -13,6 +13,14 @@ namespace UdPluginApi.Data
         BrowseAccess = BrowsePanelDataAccess,
         EditUsersAccess = EditUsersInPanelAccess,
         BrowseOrEditUsersAccess = BrowsePanelDataAndEditUsersInPanelAccess,
-        ViewCCAccess = CommandAndControlViewAccess
+        ViewCCAccess = CommandAndControlViewAccess,
+        // The ZENBEZA plug-in's (040) names: readings browse the panel's data, acknowledgment is a
+        // command & control view job, the others need no complex permission.
+        None = Default,
+        UcpReadings = BrowsePanelDataAccess,
+        Acknowledgment = CommandAndControlViewAccess,
+        UcpSettings = Default,
+        UcpTags = Default,
+        Slave = Default
     }
 }

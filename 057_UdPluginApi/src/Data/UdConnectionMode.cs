@@ -15,6 +15,8 @@ namespace UdPluginApi.Data
         // Classic (026/029): a link through a UD5 receiver, a direct Classic link, and no link (interactive creation).
         UD5Series = Datagrams,
         ClassicSeries = Stream,
-        Interactive = None
+        Interactive = None,
+        // ZENBEZA (040): a device without a usable connection.
+        Offline = None
     }
 }

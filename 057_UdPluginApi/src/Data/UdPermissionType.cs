@@ -150,6 +150,15 @@ namespace UdPluginApi.Data
         // The Classic configuration editor's grid permissions: browsing the device tree and editing its grid.
         UD_UZ_VIRTUAL_GRID_READ_ACCESS = BrowsePanelDataAccess,
         UD_UZ_BASIC_GRID_READ_ACCESS = BrowsePanelDataAccess,
-        ED_UZ_GRID_READ_ACCESS = EditPanelConfigurationDataAccess
+        ED_UZ_GRID_READ_ACCESS = EditPanelConfigurationDataAccess,
+
+        // The ZENBEZA plug-in's (040) command permissions, by the access each command's job needs.
+        MonitorCommand = CommandAndControlActionsAccess,
+        MonitorAcknowledgment = CommandAndControlActionsAccess,
+        ExecuteCommands = ReadAndWriteToPanelAccess,
+        DownloadTemplates = ReadFromPanelAccess,
+        Associate = EditPanelConfigurationDataAccess,
+        Panel_ServerSettings_UploadConditions = EditPanelConfigurationDataAccess,
+        GenerateC4Users = EditUsersInPanelAccess
     }
 }

@@ -12,7 +12,7 @@ namespace ZENBEZA.PanelManager
     /// Selects which report builder Process creates; any other value makes Process throw
     /// ArgumentException.
     /// </summary>
-    public enum ProcessedReportType { xml, html }
+    public enum ProcessedReportType { Xml, Html }
 
     public partial class PluginReportsPostprocessor
     {
@@ -42,12 +42,12 @@ namespace ZENBEZA.PanelManager
 
             switch (type)
             {
-                case ProcessedReportType.xml: 
+                case ProcessedReportType.Xml: 
                     // Constructing a builder loads the whole file as XML, so an HTML report must
                     // be well-formed XML or loading throws.
                     this.reportBuilder = new XmlReportBuilder(this.databaseCommand, this.panelId, this.reportFileName);
                     break;
-                case ProcessedReportType.html:
+                case ProcessedReportType.Html:
                     this.reportBuilder = new HtmlReportBuilder(this.databaseCommand, this.panelId, this.reportFileName);
                     break;
                 default:

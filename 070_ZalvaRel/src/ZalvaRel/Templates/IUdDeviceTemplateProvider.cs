@@ -27,7 +27,12 @@ namespace ZalvaRel.Templates
     /// <summary>
     /// Export of a device as an empty template (CDC4's template file).
     /// </summary>
-    Template = 4
+    Template = 4,
+    /// <summary>
+    /// ZENBEZA's (040) export of a panel with its RF items, without or with its configuration.
+    /// </summary>
+    ExportPanelWithRfiWithoutConfig = Template,
+    ExportPanelWithRfiWithConfig = Device
   }
 
   /// <summary>

@@ -1,0 +1,197 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Security.Cryptography;
+using UdPluginApi.Data;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
+using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZalvaRel.IoC;
+using ZENBEZA.PanelManager;
+using ZENBEZA.Panel.Connection;
+using ZENBEZA.Utilities;
+
+namespace Tests.Zenbeza
+{
+    /// <summary>
+    /// The ZENBEZA plug-in's (040) manager, import manager and probe over one device, with the
+    /// panel manager's and utilities' registrations the plug-in's container makes, on the SQL
+    /// Server stand-in with the family's setup script (059 Scripts/1.0.sql). The plug-in class
+    /// itself is not built (036's and 038's registrations), so its parts are made directly.
+    /// </summary>
+    public sealed class PluginTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ZenbezaPlugin" + Guid.NewGuid().ToString("N"));
+        private readonly Device device;
+
+        private sealed class Device : IUdContext, IUdContextInfo, IUdFailureLog, IUdDbConnectionFactory, IUdScrambler, IUdConnection
+        {
+            private readonly string database;
+            private readonly Aes aes = Aes.Create();
+            private readonly IServiceProvider plugin;
+
+            internal Device(string database)
+            {
+                this.database = database;
+                plugin = IocBuilder.Create(new Host(this)).RegisterUtils().RegisterPanelManager().ToServiceProvider();
+            }
+
+            private sealed class Host : IServiceProvider
+            {
+                private readonly Device device;
+                internal Host(Device device) => this.device = device;
+                public object GetService(Type serviceType) => serviceType.IsInstanceOfType(device) ? device : null;
+            }
+
+            public int DeviceIdentifier => 7;
+            public string GetDeviceDescription(bool full) => "device";
+            public bool LogOn => false;
+            public void Write(string message) { }
+            public ICryptoTransform CreateEncryptor() => aes.CreateEncryptor();
+            public ICryptoTransform CreateDecryptor() => aes.CreateDecryptor();
+
+            public IUdDeviceInfo ProbeInfo { get; set; }
+            public UdConnectionMode Mode { get; set; }
+            public object Channel => null;
+            public string Parameters => string.Empty;
+            public UdConnectionType Type => UdConnectionType.None;
+            public bool IsReliable => true;
+            public int Speed => 0;
+            public int Delay => 0;
+            public void Disconnect() { }
+
+            public IDbConnection CreateConnection()
+            {
+                DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+                connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
+                connection.Open();
+                return connection;
+            }
+
+            // The plug-in's command registry, as its container gives it.
+            internal object Registry { get; set; }
+
+            public object GetService(Type serviceType) =>
+                serviceType.IsInstanceOfType(this) ? this : Registry != null && serviceType == Registry.GetType() ? Registry : plugin.GetService(serviceType);
+
+            internal object Scalar(string sql)
+            {
+                using (IDbConnection connection = CreateConnection())
+                using (IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = sql;
+                    return command.ExecuteScalar();
+                }
+            }
+        }
+
+        public PluginTests()
+        {
+            Directory.CreateDirectory(folder);
+            string database = Path.Combine(folder, "Zenbeza.db");
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
+                { UseShellExecute = false, RedirectStandardError = true };
+            using (Process process = Process.Start(start))
+            {
+                string errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, errors);
+            }
+            device = new Device(database);
+        }
+
+        public void Dispose() => Directory.Delete(folder, true);
+
+        private static T Create<T>(string typeName, params object[] arguments) =>
+            (T)Activator.CreateInstance(Assembly.Load("ZENBEZA.Plugin").GetType(typeName, true),
+                BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, arguments, null);
+
+        private static DeviceDiscoveryData Panel() =>
+            new DeviceDiscoveryData("ZB", new PanelVersion("RTM_4.1.10"), "123", 0, "Panel", null, 0, null, 0);
+
+        /// <summary>
+        /// The manager's device creation stops at the family's missing definition file (Config.xml,
+        /// which the template provider's translator reads); behind it the panel manager creates the
+        /// device from the panel its connection was probed for, and the manager reads its backup
+        /// version and removes it. An offline device has no panel to create from.
+        /// </summary>
+        [Fact]
+        public void DeviceLifecycleThroughTheManager()
+        {
+            var manager = Create<IUdManager>("ZENBEZA.Plugin.UdManagerAdapter", (IServiceProvider)device);
+            device.Scalar("INSERT INTO [Region.Panel] (panelName, regionIndex, regionId) VALUES ('Panel', 1, 7)");
+            Assert.Throws<FileNotFoundException>(() => manager.CreateDevice(device));
+
+            var panelManager = new PanelManager(device);
+            Assert.False(panelManager.CreateDevice(null, null, null));
+            Assert.True(panelManager.CreateDevice(null, null, Panel()));
+            Assert.Equal("123", device.Scalar("SELECT panelSerialNumber FROM [panel] WHERE panelid = 7"));
+            Assert.Equal("V4_1", manager.GetBackupVersion(device));
+            Assert.Throws<ArgumentException>(() => manager.GenerateCompareReport(device, UdReportType.Xml, "a", new MemoryStream(), "b", new MemoryStream(), new MemoryStream(), (UdComparisonFlags)1));
+
+            manager.RemoveDevice(device);
+            Assert.Equal(0L, Convert.ToInt64(device.Scalar("SELECT COUNT(*) FROM [panel] WHERE panelid = 7")));
+        }
+
+        /// <summary>
+        /// The export manager's native export stops at the format's hidden GUID; behind it an
+        /// exported native file loads back through the import manager, whose probe stops at the
+        /// missing definition file (Config.xml).
+        /// </summary>
+        [Fact]
+        public void NativeFileExportedLoadsBackThroughTheImportManager()
+        {
+            var import = Create<IUdImportManager>("ImportManager", (IServiceProvider)device);
+            var export = Create<IUdExportManager>("ExportManager", new Func<IUdScrambler>(() => device));
+            byte[] backup = System.Text.Encoding.UTF8.GetBytes("<panel/>");
+            Assert.Throws<FormatException>(() => export.ExportBackup(new MemoryStream(backup), new MemoryStream(), Guid.Empty));
+
+            var exported = new MemoryStream();
+            PanelManager.ExportBackup(device, new MemoryStream(backup), exported);
+
+            var loaded = new MemoryStream();
+            Assert.True(import.Load(device, new MemoryStream(exported.ToArray()), loaded));
+            Assert.Equal(backup, loaded.ToArray());
+            Assert.Throws<FileNotFoundException>(() => import.Probe(new MemoryStream(exported.ToArray())));
+        }
+
+        /// <summary>
+        /// The activator lists the registry's configurable commands and makes the device, which
+        /// runs a command by its identifier: an unknown one is refused, a known one stops at 038's
+        /// panel session, which is not built.
+        /// </summary>
+        [Fact]
+        public void ActivatorMakesTheDeviceThatRunsTheRegistrysCommands()
+        {
+            device.Registry = Create<object>("CommandRegistry", device, device);
+            var activator = Create<IUdActivator>("PluginActivator", (IServiceProvider)device);
+
+            Assert.Equal(14, activator.GetCommandsInfo().Length);
+            IUdDeviceEvents instance = activator.CreateInstance(device);
+            Assert.Equal(7, instance.DeviceIdentifier);
+            Assert.False(instance.ExecuteCommand(4242));
+            Assert.Throws<NotSupportedException>(() => instance.ExecuteCommand(3140));
+        }
+
+        /// <summary>
+        /// The probe finds the stored device by the panel's system identifier (model#serial@mac);
+        /// detecting a panel stops at 038's probe, which is not built.
+        /// </summary>
+        [Fact]
+        public void ProbeFindsTheDeviceByItsSerialAndStopsAtDetection()
+        {
+            var probe = Create<IUdProbe>("DeviceProbe", (IServiceProvider)device);
+            device.Scalar("INSERT INTO [panel] (panelid, panelModel, panelSerialNumber) VALUES (7, 'ZB', '123')");
+
+            Assert.Equal(new[] { 7 }, probe.Find("ZB#123@001122334455"));
+            Assert.Empty(probe.Find("ZB#999"));
+            Assert.Throws<NotSupportedException>(() => probe.Detect(device, null));
+        }
+    }
+}
