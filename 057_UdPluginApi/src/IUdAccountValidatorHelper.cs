@@ -93,7 +93,17 @@ namespace UdPluginApi
         ReadFromDatabaseError,
         PanelExists,
         PanelDoesntExist,
-        AccountCodeChangedWithoutHandshakeID
+        AccountCodeChangedWithoutHandshakeID,
+        // The ZENBEZA plug-in's (040) names for the same results.
+        Confirmed = OK,
+        NotAvailable = AccountCodeDisabled,
+        Duplicate = Conflict,
+        DuplicateHardwareId = ConflictHwId,
+        ChangeAccountCode = AccountCodeMismatch,
+        ChangePhysicalDevice = HardwareIDMismatch,
+        OldAndNewDifferentFromEachOthrer = Mismatch,
+        Outdated = AccountCodeNeedSync,
+        UnassociatedAccountCode = NewPanel
     }
     /// <summary>
     /// None is zero; these are the actions that can follow a verification status.

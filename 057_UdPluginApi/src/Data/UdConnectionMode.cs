@@ -23,6 +23,8 @@ namespace UdPluginApi.Data
         // BraleNix (009): a link of the service's online session, which device creation doesn't probe.
         // EvteTix (010): a client-mode stream link, and an online (not probed) link.
         ClientMode = Stream,
-        Online = DirectLinkup + 1
+        Online = DirectLinkup + 1,
+        // ZENBEZA (040): a device without a usable connection.
+        Offline = None
     }
 }

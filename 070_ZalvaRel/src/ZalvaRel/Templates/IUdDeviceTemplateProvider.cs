@@ -36,9 +36,15 @@ namespace ZalvaRel.Templates
     /// BraleNix (009): a device exported to its device file with the plug-in's variables.
     /// </summary>
     PlugInVars = 16,
+    /// <summary>
     /// EvteTix's name for the template export (010).
     /// </summary>
-    TemplateOnly = Template
+    TemplateOnly = Template,
+    /// <summary>
+    /// ZENBEZA's (040) export of a panel with its RF items, without or with its configuration.
+    /// </summary>
+    ExportPanelWithRfiWithoutConfig = Template,
+    ExportPanelWithRfiWithConfig = Device
   }
 
   /// <summary>
