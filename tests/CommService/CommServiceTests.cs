@@ -9,8 +9,12 @@ using CommunicationManager;
 using RalroLin;
 using RalroLin.Api;
 using RalroLin.Contract.CommunicationManager;
+using Tests.ConfigurationConfig;
 using UdPluginApi;
+using UdPluginApi.Data;
 using UdPluginApi.Events;
+using UdPluginApi.Framework;
+using UdPluginApi.Utilities;
 using Xunit;
 using ZalvaRel.IoC;
 
@@ -106,6 +110,37 @@ namespace CommService.Tests
             Assert.Equal(ErrorCode.Unspecified, fault.Detail.Code);
         }
 
+        /// <summary>
+        /// The service's start (ServiceInitialize, as CommServiceApplication's OnStart calls it) on a
+        /// multi-user application database with one communication service: the licence refuses it
+        /// (the licensing stand-in allows no service), without an error. Replaced are only what the
+        /// start reaches through hidden strings before the check: 069's database start (plug-in id)
+        /// and the location of the service's settings.
+        /// </summary>
+        [Fact]
+        public void StartIsRefusedByTheLicence()
+        {
+            using (var database = new ApplicationDatabase())
+            {
+                var failures = new List<string>();
+                var environment = new TestEnvironment();
+                var settings = new SettingsFile(System.IO.Path.Combine(database.Folder, "ServiceSettings.xml"));
+                new ZalvaRel.Settings.ServiceSettings().SaveToFile(settings.Service);
+                IServiceProvider appTools = IocExtensions.RegisterAppTools(IocBuilder.Create(null), DefaultAppType.MINETEC, SessionType.Primary, Guid.Empty)
+                    .RegisterInstance<IUdDbConnectionFactory>(database)
+                    .RegisterInstance<IUdEnvironmentInfo>(database)
+                    .RegisterInstance<ISettingsLocations>(settings)
+                    .RegisterInstance<IUdFailureLog>(new FailureLines(failures))
+                    .RegisterInstance<IApplicationDatabaseInitializer>(new InitializedDatabase())
+                    .RegisterInstance<IApplicationEnvironmentInfo>(environment)
+                    .ToServiceProvider();
+
+                Assert.False(new WCFCommService(appTools).ServiceInitialize(null, null));
+                Assert.True(environment.ServicesCounted);
+                Assert.Empty(failures);
+            }
+        }
+
         private IServiceProvider Services()
         {
             return (IServiceProvider)typeof(WCFCommService).GetField("services", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
@@ -126,11 +161,50 @@ namespace CommService.Tests
 
             public int DownloaderTypeDB => 0;
 
-            public int GetCommServicesNumber() => 1;
+            internal bool ServicesCounted { get; private set; }
+
+            public int GetCommServicesNumber()
+            {
+                ServicesCounted = true;
+                return 1;
+            }
 
             public int GetDevicesNumber() => 0;
 
             public string GetInformativeConnectionString(string connectionString) => connectionString;
+        }
+
+        /// <summary>
+        /// The application database, set up by the test (069's start reads its plug-in id from a
+        /// hidden string).
+        /// </summary>
+        private sealed class InitializedDatabase : IApplicationDatabaseInitializer
+        {
+            public void EnsureInitialized(Action<Exception> waitProgress)
+            {
+            }
+
+            public void WhenDbInitialized(Action action) => action();
+        }
+
+        private sealed class SettingsFile : ISettingsLocations
+        {
+            internal SettingsFile(string path) => Service = path;
+
+            public string User => Service;
+
+            public string Service { get; }
+        }
+
+        private sealed class FailureLines : IUdFailureLog
+        {
+            private readonly List<string> lines;
+
+            internal FailureLines(List<string> lines) => this.lines = lines;
+
+            public bool LogOn => true;
+
+            public void Write(string message) => lines.Add(message);
         }
 
         [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]

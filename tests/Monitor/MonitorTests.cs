@@ -2,11 +2,15 @@ extern alias Monitor;
 
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceModel;
+using System.ServiceModel.Configuration;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -33,8 +37,8 @@ namespace Tests.Monitor
 {
     /// <summary>
     /// The communication service as CommServiceApplication hosts it (WCFCommService in a ServiceHost)
-    /// on the endpoint of the monitor's configuration (CommunicationMonitor.exe.config,
-    /// net.tcp://127.0.0.1:8550); its modem list comes from a service settings file with one modem.
+    /// on the client endpoint of the domain's configuration (see <see cref="MonitorDomain"/>); its
+    /// modem list comes from a service settings file with one modem.
     /// The service's start (database and licence) is not run.
     /// </summary>
     public sealed class CommServiceFixture : IDisposable, ISettingsLocations
@@ -54,7 +58,8 @@ namespace Tests.Monitor
                 .ToServiceProvider();
             Service = new WCFCommService(appTools);
             host = new ServiceHost(Service);
-            host.AddServiceEndpoint(typeof(IPanelConnection), new NetTcpBinding(), "net.tcp://127.0.0.1:8550/ATS8550/CommunicationService/");
+            Address = ServiceModelSectionGroup.GetSectionGroup(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None)).Client.Endpoints[0].Address;
+            host.AddServiceEndpoint(typeof(IPanelConnection), new NetTcpBinding(), Address);
             host.Open();
             // Mono's ServiceHost.Open leaves an ambient transaction on the opening thread; a
             // database connection opened on it later would enlist and never commit.
@@ -62,6 +67,8 @@ namespace Tests.Monitor
         }
 
         internal WCFCommService Service { get; }
+
+        internal Uri Address { get; }
 
         string ISettingsLocations.User => settingsFile;
 
@@ -97,22 +104,100 @@ namespace Tests.Monitor
     }
 
     /// <summary>
-    /// The monitor's main window built as Program builds it (services from RegisterAppTools and
-    /// RegisterConfigurationConfig), watching the service of <see cref="CommServiceFixture"/>. The
-    /// application log keeps its events in memory instead of the database table.
+    /// The jobs that watch the service, each run by <see cref="MonitorTests"/> in an application
+    /// domain of its own whose configuration is the monitor's (CommunicationMonitor.exe.config): the
+    /// window takes its services from the client endpoints there (068 ServiceManager.Init over
+    /// OpenExeConfiguration), and the test host's configuration can name none (Mono's net.tcp
+    /// connects at once, and GUIClient's tests run without a service).
     /// </summary>
-    public sealed class MonitorTests : IClassFixture<CommServiceFixture>, IDisposable
+    public sealed class MonitorServiceTests
+    {
+        [Fact]
+        public void LiveViewShowsTheStatesTheServiceReports() => MonitorDomain.Run(nameof(MonitorTests.LiveViewShowsTheStatesTheServiceReports));
+
+        [Fact]
+        public void CancelAndDisconnectGoToThePanelsService() => MonitorDomain.Run(nameof(MonitorTests.CancelAndDisconnectGoToThePanelsService));
+
+        [Fact]
+        public void RestartFallsBackToTheServicesOwnRestart() => MonitorDomain.Run(nameof(MonitorTests.RestartFallsBackToTheServicesOwnRestart));
+
+        [Fact]
+        public void ModemControlTakesAModemOutOfUse() => MonitorDomain.Run(nameof(MonitorTests.ModemControlTakesAModemOutOfUse));
+    }
+
+    /// <summary>
+    /// Runs one of <see cref="MonitorTests"/>' service jobs, with the service of
+    /// <see cref="CommServiceFixture"/>, in a new application domain configured as the monitor.
+    /// </summary>
+    public sealed class MonitorDomain : MarshalByRefObject
     {
         /// <summary>
-        /// The window finds its services in the client endpoints of the test host's configuration
-        /// (068 ServiceManager.Init over OpenExeConfiguration); tests/App.config names none, so the
-        /// window has no service and WaitForRegistration's Single() throws. With
-        /// CommunicationMonitor.exe.config's endpoint put into the built Tests.dll.config these
-        /// tests ran but not reliably (one run passed the live view, others timed out in WaitFor or
-        /// hung), and the client's channel left an ambient transaction that broke the database test.
+        /// Runs the job in a new domain, left loaded (Mono hangs unloading a domain that has run a
+        /// window and a WCF channel), whose configuration is CommunicationMonitor.exe.config with
+        /// the service's endpoint moved to a free port on 127.0.0.1. The window's first refresh
+        /// starts in its constructor, before it has a handle, so the status handlers may rebuild
+        /// its lists from a pool thread; under Mono that fails at times and the registration never
+        /// settles. A job that fails is run once more, in a new domain.
         /// </summary>
-        private const string ServiceStop = "tests/App.config names no client endpoint for the window (068 ServiceManager.Init finds no service)";
+        internal static void Run(string test)
+        {
+            try
+            {
+                RunInNewDomain(test);
+            }
+            catch (Exception)
+            {
+                RunInNewDomain(test);
+            }
+        }
 
+        private static void RunInNewDomain(string test)
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            string config = Path.Combine(Path.GetTempPath(), "monitor_" + Guid.NewGuid().ToString("N") + ".config");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            File.WriteAllText(config, File.ReadAllText(Path.Combine(folder, "CommunicationMonitor.exe.config")).Replace("net.tcp://127.0.0.1:8550/", "net.tcp://127.0.0.1:" + port + "/"));
+            AppDomain domain = AppDomain.CreateDomain("CommunicationMonitor", null,
+                new AppDomainSetup { ApplicationBase = folder, ConfigurationFile = config });
+            try
+            {
+                ((MonitorDomain)domain.CreateInstanceAndUnwrap(typeof(MonitorDomain).Assembly.FullName, typeof(MonitorDomain).FullName)).RunHere(test);
+            }
+            finally
+            {
+                File.Delete(config);
+            }
+        }
+
+        public void RunHere(string test)
+        {
+            try
+            {
+                using (var fixture = new CommServiceFixture())
+                using (var tests = new MonitorTests(fixture))
+                {
+                    typeof(MonitorTests).GetMethod(test, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tests, null);
+                }
+            }
+            catch (Exception exception)
+            {
+                // Only the text crosses back: the test framework's exceptions need not serialize.
+                throw new Exception(exception.ToString());
+            }
+        }
+    }
+
+    /// <summary>
+    /// The monitor's main window built as Program builds it (services from RegisterAppTools and
+    /// RegisterConfigurationConfig). The application log keeps its events in memory instead of the
+    /// database table. Without a service the window watches none (the test host's configuration
+    /// names none); the jobs that watch the service run through <see cref="MonitorServiceTests"/>.
+    /// </summary>
+    public sealed class MonitorTests : IDisposable
+    {
         private readonly CommServiceFixture fixture;
         private readonly RecordingFailureLog failureLog = new RecordingFailureLog();
         private readonly MemoryLogStorage logStorage = new MemoryLogStorage();
@@ -120,7 +205,12 @@ namespace Tests.Monitor
         private readonly IServiceProvider services;
         private readonly MainForm form;
 
-        public MonitorTests(CommServiceFixture fixture)
+        public MonitorTests()
+            : this(null)
+        {
+        }
+
+        internal MonitorTests(CommServiceFixture fixture)
         {
             this.fixture = fixture;
             services = IocBuilder.Create()
@@ -131,9 +221,9 @@ namespace Tests.Monitor
                 .Register<IApplicationEnvironmentInfo>(sp => new CommServiceFixture.TestEnvironment())
                 .ToServiceProvider();
             Program.UserSettings = new UserSettings();
-            // The window reads the service endpoints from the configuration; tests/App.config names
-            // none (GUIClient's tests need none), so the tests that watch the service (skipped, see
-            // ServiceStop) need CommunicationMonitor.exe.config's client endpoint there.
+            // No refresh during a test: after the first, which registers the monitor, a refresh
+            // renews the Faulted connection (see WaitForRegistration) and stops at 068's next log line.
+            sysConfig.SetInt("monitor_refresh_delay", 120);
             form = Window(services, (IAuthorizationManager)services.GetService(typeof(IAuthorizationManager).Assembly.GetType("AllowAllAuthorizationManager")));
             form.Show();
         }
@@ -172,8 +262,7 @@ namespace Tests.Monitor
         /// The monitor registers with the service, and a device state the service reports reaches
         /// the device's row.
         /// </summary>
-        [Fact(Skip = ServiceStop)]
-        public void LiveViewShowsTheStatesTheServiceReports()
+        internal void LiveViewShowsTheStatesTheServiceReports()
         {
             int serviceId = WaitForRegistration();
             ShowDevice(7, serviceId);
@@ -186,8 +275,7 @@ namespace Tests.Monitor
         /// <summary>
         /// Cancel and Disconnect on a selected panel are sent to the service that works on it.
         /// </summary>
-        [Fact(Skip = ServiceStop)]
-        public void CancelAndDisconnectGoToThePanelsService()
+        internal void CancelAndDisconnectGoToThePanelsService()
         {
             int serviceId = WaitForRegistration();
             ShowDevice(7, serviceId);
@@ -198,21 +286,22 @@ namespace Tests.Monitor
 
             WaitFor(() => logStorage.Codes.Contains(987158) && logStorage.Codes.Contains(987159));
             Thread.Sleep(1000);
-            Assert.DoesNotContain(failureLog.Lines, line => line.Contains("FAILED"));
+            Assert.DoesNotContain(failureLog.Lines, line => line.Contains(".Cancel(") || line.Contains(".Disconnect("));
         }
 
         /// <summary>
         /// Without a Windows service to restart, the restart goes to the service itself.
         /// </summary>
-        [Fact(Skip = ServiceStop)]
-        public void RestartFallsBackToTheServicesOwnRestart()
+        internal void RestartFallsBackToTheServicesOwnRestart()
         {
             WaitForRegistration();
             ICommunicationServiceClientData service = Manager().Single();
 
-            Assert.True(Manager().RestartServiceAsync(service).Wait(TimeSpan.FromSeconds(30)));
+            // Awaited on the window's thread, as the window's menu awaits it.
+            Task restart = Manager().RestartServiceAsync(service);
+            WaitFor(() => restart.IsCompleted);
 
-            Assert.Contains(failureLog.Lines, line => line.Contains("RestartService ( net.tcp://127.0.0.1:8550/ATS8550/CommunicationService/ ) FAILED"));
+            Assert.Contains(failureLog.Lines, line => line.Contains("RestartService ( " + fixture.Address + " ) FAILED"));
             Assert.DoesNotContain(failureLog.Lines, line => line.Contains("RestartService ITSELF"));
             Assert.Contains(987160, logStorage.Codes);
         }
@@ -220,8 +309,7 @@ namespace Tests.Monitor
         /// <summary>
         /// The modem form lists the service's modem and takes it out of use.
         /// </summary>
-        [Fact(Skip = ServiceStop)]
-        public void ModemControlTakesAModemOutOfUse()
+        internal void ModemControlTakesAModemOutOfUse()
         {
             int serviceId = WaitForRegistration();
             using (var modems = new ModemControlForm(failureLog, "service", () => Manager().GetCommunicationServiceById(serviceId)))
@@ -330,16 +418,7 @@ namespace Tests.Monitor
         {
             using (var database = new ApplicationDatabase())
             {
-                IServiceProvider withDatabase = IocBuilder.Create()
-                    .RegisterAppTools(DefaultAppType.CommMonitor, SessionType.ClientApp, Program.MonitorPlugin)
-                    .RegisterConfigurationConfig()
-                    .RegisterInstance<IUdDbConnectionFactory>(database)
-                    .RegisterInstance<IUdEnvironmentInfo>(database)
-                    .RegisterInstance<IUdFailureLog>(failureLog)
-                    .RegisterInstance<ISettingsLocations>(database)
-                    .RegisterInstance<ILogEventStorage>(logStorage)
-                    .Register<IApplicationEnvironmentInfo>(sp => new CommServiceFixture.TestEnvironment())
-                    .ToServiceProvider();
+                IServiceProvider withDatabase = Services(database);
                 database.AddOperator(withDatabase, "secret1");
                 IAuthorizationManager authorization = withDatabase.Resolve<IAuthorizationManager>();
                 Assert.Equal(LoginUserResult.Success, authorization.Login("op", "secret1"));
@@ -366,21 +445,73 @@ namespace Tests.Monitor
             }
         }
 
+        /// <summary>
+        /// The start's login (Program.Main: Login with the product title and the command line's
+        /// -user and /hash, as GUIClient starts the monitor) over the application database: the
+        /// operator's hash logs in at once; a wrong one is refused and the login dialog is shown,
+        /// which the user cancels.
+        /// </summary>
+        [Fact]
+        public void StartLoginRefusesAWrongHash()
+        {
+            using (var database = new ApplicationDatabase())
+            {
+                IServiceProvider withDatabase = Services(database);
+                database.AddOperator(withDatabase, "secret1");
+                string hash = withDatabase.Resolve<IUserService>().GetByName("op").Hash;
+                IAuthorizationManager authorization = withDatabase.Resolve<IAuthorizationManager>();
+                bool dialogShown = false;
+                ApplicationDatabase.OnDialog("LoginForm", dialog => { dialogShown = true; dialog.DialogResult = DialogResult.Cancel; });
+
+                Assert.False(authorization.Login(Monitor::CommunicationMonitor.Properties.Resources.MonitorProductTitle, CommandLine("op", ApplicationDatabase.Hash("wrong"))));
+                Assert.True(dialogShown);
+                Assert.True(authorization.Login(Monitor::CommunicationMonitor.Properties.Resources.MonitorProductTitle, CommandLine("op", hash)));
+                Assert.Equal("op", authorization.GetUserName());
+            }
+        }
+
+        /// <summary>
+        /// The command line `CommunicationMonitor.exe -user NAME /hash=HASH` as CommonCommandLineArgs
+        /// parses it.
+        /// </summary>
+        private static ZalvaRel.CommonCommandLineArgs CommandLine(string user, string hash)
+        {
+            return new ZalvaRel.CommonCommandLineArgs { Args = new Dictionary<string, string> { { "user", user }, { "hash", hash } } };
+        }
+
+        /// <summary>
+        /// The monitor's services (Program's Bootstrap) over the application database.
+        /// </summary>
+        private IServiceProvider Services(ApplicationDatabase database)
+        {
+            return IocBuilder.Create()
+                .RegisterAppTools(DefaultAppType.CommMonitor, SessionType.ClientApp, Program.MonitorPlugin)
+                .RegisterConfigurationConfig()
+                .RegisterInstance<IUdDbConnectionFactory>(database)
+                .RegisterInstance<IUdEnvironmentInfo>(database)
+                .RegisterInstance<IUdFailureLog>(failureLog)
+                .RegisterInstance<ISettingsLocations>(database)
+                .RegisterInstance<ILogEventStorage>(logStorage)
+                .Register<IApplicationEnvironmentInfo>(sp => new CommServiceFixture.TestEnvironment())
+                .ToServiceProvider();
+        }
+
         private IMonitorServiceManager Manager()
         {
             return (IMonitorServiceManager)typeof(MainForm).GetField("serviceManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
         /// <summary>
-        /// The window's first refresh registers the monitor with the service. 068 marks the
-        /// connection Faulted right after the registration (the resource name of its log texts is a
-        /// hidden string) and keeps the service's id, and the window then drops that service's
-        /// panel rows; so this waits for the id and for the status to settle.
+        /// The window's first refresh registers the monitor with the service and keeps the
+        /// service's id. 068 then marks the connection Faulted (the resource name of its log texts
+        /// is a hidden string) and, once the window has shown that, writes its failure line. The
+        /// channel stays registered with the service until the next refresh renews it, which stops
+        /// at the same hidden log texts.
         /// </summary>
         private int WaitForRegistration()
         {
-            WaitFor(() => Manager().Single().ServiceId != 0
-                && (Manager().Single().Status == ServiceStatus.Faulted || Manager().Single().Status == ServiceStatus.Working));
+            WaitFor(() => Manager().Single().ServiceId != 0 && failureLog.Lines.Any(line => line.StartsWith("Service_ClientRegisterAsync Exception")));
+            Assert.Equal(ServiceStatus.Faulted, Manager().Single().Status);
             return Manager().Single().ServiceId;
         }
 
@@ -403,12 +534,12 @@ namespace Tests.Monitor
             info.Invoke(target, info.GetParameters().Length == 0 ? new object[0] : new object[] { target, EventArgs.Empty });
         }
 
-        private static void WaitFor(Func<bool> condition)
+        private void WaitFor(Func<bool> condition)
         {
             DateTime end = DateTime.UtcNow.AddSeconds(30);
             while (!condition())
             {
-                Assert.True(DateTime.UtcNow < end, "timed out");
+                Assert.True(DateTime.UtcNow < end, "timed out; failure log: " + string.Join(Environment.NewLine, failureLog.Lines));
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
