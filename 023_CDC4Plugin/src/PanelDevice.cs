@@ -849,7 +849,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 			Start2();
 			return;
 		}
-		DeviceDiscoveryData info = m_panelConnection.Info;
+		DeviceDiscoveryData info = m_panelConnection?.Info;
 		ConnectionTarget currentTarget = ConnectionTarget.None;
 		if (info != null)
 		{

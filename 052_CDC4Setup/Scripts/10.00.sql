@@ -101,10 +101,10 @@ CREATE TABLE [target] (
 
 CREATE TABLE [Panel] (
     [Caption] [nvarchar](255) NULL,
-    [HWId] [int] NULL,
+    [HWId] [nvarchar](16) NULL,
     [FwVersion] [nvarchar](255) NULL,
     [SerialNumber] [nvarchar](255) NULL,
-    [PortBaudRate] [nvarchar](255) NULL,
+    [PortBaudRate] [int] NULL,
     [Id] [int] NULL
 );
 
@@ -126,14 +126,16 @@ CREATE TABLE [DeviceEvent] (
 );
 
 CREATE TABLE [Revision] (
-    [Modified] [nvarchar](255) NULL,
+    [Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Modified] [datetime] NULL,
     [Comment] [nvarchar](255) NULL,
-    [Id] [int] NULL,
+    [Data] [varbinary](max) NULL,
     [TotalSize] [int] NULL
 );
 
 CREATE TABLE [RevisionData] (
     [RevisionId] [int] NULL,
-    [Offset] [int] NULL
+    [Offset] [int] NULL,
+    [Data] [varbinary](max) NULL
 );
 

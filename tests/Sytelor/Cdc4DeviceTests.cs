@@ -121,7 +121,8 @@ namespace Tests.Sytelor
 
         /// <summary>
         /// Creating a device on a live link probes the panel, then looks its model and firmware up in the
-        /// family's version definitions, which are empty here (Versions.xml is hidden): the create is refused.
+        /// family's firmware list, which is empty here (PanelModelData.xml: the lists are not in the sources): the create
+        /// is refused.
         /// </summary>
         [Fact]
         public void CreateDeviceProbesThePanelThenRefusesTheUnlistedFirmware()
@@ -163,6 +164,71 @@ namespace Tests.Sytelor
 
             Assert.False(device.ExecuteCommand(0, new object[0]));
             Assert.Throws<System.Xml.XPath.XPathException>(() => ((ICommandSink)device).Start2());
+        }
+
+        /// <summary>
+        /// Backup, its C4B export and restore (which first removes the device's rows) go through 070's template manager,
+        /// whose template provider takes the family's value translator, built on a type maker whose loader (070's
+        /// XmlConfigLoader) selects its nodes by a hidden XPath (StringTable -649232767): all stop there.
+        /// </summary>
+        [Fact]
+        public void BackupExportAndRestoreStopAtTheTypeMakersHiddenXPath()
+        {
+            database.Execute("INSERT INTO [fragments] ([device_id]) VALUES (@p0)", DeviceIdentifier);
+            var export = plugin.Resolve<IUdExportManager>();
+
+            Assert.Throws<System.Xml.XPath.XPathException>(() => manager.BackupDevice(this, new MemoryStream()));
+            Assert.Throws<System.Xml.XPath.XPathException>(() => export.Export(this, new MemoryStream(), new MemoryStream(), export.GetExportFileFilters().Last().FormatIdentifier));
+            Assert.Throws<System.Xml.XPath.XPathException>(() => manager.RestoreDevice(this, new MemoryStream()));
+            Assert.Equal(0, database.Count("fragments"));
+        }
+
+        /// <summary>
+        /// The XML report writes nothing (its body is empty); the HTML comparison converts each side through the same
+        /// template manager and stops at the same hidden XPath.
+        /// </summary>
+        [Fact]
+        public void XmlReportWritesNothingAndHtmlCompareStopsAtTheHiddenXPath()
+        {
+            var output = new MemoryStream();
+            manager.GenerateXmlReport(this, new MemoryStream(), output);
+            Assert.Equal(0, output.Length);
+
+            Assert.Throws<System.Xml.XPath.XPathException>(() => manager.GenerateCompareReport(this, UdReportType.Html, "a",
+                new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<r/>")), "b", new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<r/>")), output, UdComparisonFlags.None));
+        }
+
+        /// <summary>
+        /// With the device's panel row stored, the event log (command 1) and command &amp; control (command 2) views look
+        /// the panel's model up in the family's firmware list, which is empty here (PanelModelData.xml: the firmware
+        /// lists are not in the sources): both commands report failure.
+        /// </summary>
+        [Fact]
+        public void ViewsOfAStoredPanelStopAtTheEmptyFirmwareList()
+        {
+            database.Execute("INSERT INTO [Panel] ([Id], [Caption], [HWId], [FwVersion]) VALUES (@p0, 'panel 7', 'ProNic7', '10.4.75296')", DeviceIdentifier);
+            database.Execute("INSERT INTO [PANELEVENTS] ([PANID], [EVT_TIME], [ID], [EVT_TYPE_ID], [EVB_TYPE_ID]) VALUES (@p0, @p1, 1, 1, 1)", DeviceIdentifier, DateTime.Now);
+            var device = (IUdDevice)activator.CreateInstance(this);
+
+            Assert.False(device.ExecuteCommand(1, new object[0]));
+            Assert.False(device.ExecuteCommand(2, new object[0]));
+            Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => global::SYTELOR.Utilities.Configuration.PanelModelData.ValueOf(global::SYTELOR.Utilities.Configuration.PanelModel.ProNic7));
+        }
+
+        /// <summary>
+        /// The firmware upgrade (command 9, which command 7 requests with the staged image's blob id) on a device with no
+        /// panel link has no firmware target: the staged image is deleted and the configuration view shown instead.
+        /// </summary>
+        [Fact]
+        public void FirmwareUpgradeWithoutAPanelLinkDeletesTheStagedImage()
+        {
+            database.Execute("INSERT INTO [Revision] ([Comment], [Data]) VALUES ('fw', @p0)", new byte[] { 1, 2, 3 });
+            int blob = Convert.ToInt32(database.Execute("SELECT MAX([Id]) FROM [Revision]"));
+            var device = (IUdDevice)activator.CreateInstance(this);
+
+            device.ExecuteCommand(9, new object[] { new object[] { blob, 1, null } });
+
+            Assert.Equal(0, database.Count("Revision"));
         }
 
         public object GetService(Type serviceType)

@@ -53,7 +53,7 @@ namespace Tests.Sytelor
             return connection;
         }
 
-        private object Execute(string sql, params object[] values)
+        internal object Execute(string sql, params object[] values)
         {
             using (IDbConnection connection = CreateConnection())
             using (IDbCommand command = connection.CreateCommand())
@@ -70,7 +70,7 @@ namespace Tests.Sytelor
             }
         }
 
-        private int Count(string table) => Convert.ToInt32(Execute("SELECT COUNT(*) FROM [" + table + "]"));
+        internal int Count(string table) => Convert.ToInt32(Execute("SELECT COUNT(*) FROM [" + table + "]"));
 
         /// <summary>
         /// The host's context of one device.
