@@ -77,3 +77,24 @@ CREATE TABLE [CSM_BELL_MODELS] (
     [ACC_CD] [nvarchar](255) NULL
 );
 
+-- The panel event log that 029's log view (Classic.Log.LogControl) lists, filters, reports and purges.
+CREATE TABLE [PANELEVENTS] (
+    [ID] [int] NULL,
+    [PANID] [int] NULL,
+    [EVT_TIME] [datetime] NULL,
+    [EVT_TYPE_ID] [int] NULL,
+    [EVB_TYPE_ID] [int] NULL,
+    [EVT_ID1] [int] NULL,
+    [EVT_DATA1] [nvarchar](255) NULL,
+    [EVT_ID2] [int] NULL,
+    [EVT_DATA2] [nvarchar](255) NULL,
+    [EVT_ID3] [int] NULL,
+    [EVT_DATA3] [nvarchar](255) NULL,
+    [EVT_ID4] [int] NULL,
+    [EVT_DATA4] [nvarchar](255) NULL,
+    [EVT_ID5] [int] NULL,
+    [EVT_DATA5] [nvarchar](255) NULL,
+    [SERVER_TIME] [datetime] NULL,
+    [MISC_DATA] [nvarchar](255) NULL
+);
+

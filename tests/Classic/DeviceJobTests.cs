@@ -6,6 +6,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml.XPath;
 using Ace.Communication;
 using AcePanel;
 using UdPluginApi;
@@ -31,7 +35,8 @@ namespace Classic.Tests
         private sealed class Services : IServiceProvider, IUdContext, IUdContextInfo, IUdFailureLog, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdScrambler, IUdConnection, IUdSysConfig, IUdContextLog, IUdPocketCipher
         {
             private readonly string database;
-            private readonly Aes aes = Aes.Create();
+            // One key for the plug-in's and the devices' contexts, as the host's one scrambler.
+            private static readonly Aes aes = Aes.Create();
 
             internal Services(string database, int deviceId)
             {
@@ -189,19 +194,155 @@ namespace Classic.Tests
         }
 
         /// <summary>
-        /// Only XML and HTML comparisons are made; another report type is refused before any file is read.
+        /// The XML report and the XML comparison are written as no-ops (the host's output stays empty); an XML
+        /// comparison with flags and a report type other than XML and HTML are refused; the HTML comparison stops at
+        /// the report translator ConfigTranslation.xslt, which is not in the tree.
         /// </summary>
         [Fact]
-        public void CompareReportOfAnotherTypeIsRefused()
+        public void ReportsThroughTheManager()
         {
-            Assert.Throws<ArgumentException>(() => Service<IUdManager>().GenerateCompareReport(Device(7), UdReportType.Edit,
-                null, new MemoryStream(), null, new MemoryStream(), new MemoryStream(), default(UdComparisonFlags)));
+            IUdManager manager = Service<IUdManager>();
+            var output = new MemoryStream();
+
+            manager.GenerateXmlReport(Device(7), new MemoryStream(), output);
+            manager.GenerateCompareReport(Device(7), UdReportType.Xml, null, new MemoryStream(), null, new MemoryStream(), output, UdComparisonFlags.NONE);
+
+            Assert.Equal(0, output.Length);
+            Assert.Throws<ArgumentException>(() => manager.GenerateCompareReport(Device(7), UdReportType.Xml, null, new MemoryStream(), null, new MemoryStream(), output, UdComparisonFlags.ShowAll));
+            Assert.Throws<ArgumentException>(() => manager.GenerateCompareReport(Device(7), UdReportType.Edit, null, new MemoryStream(), null, new MemoryStream(), output, UdComparisonFlags.NONE));
+            FileNotFoundException error = Assert.Throws<FileNotFoundException>(() => manager.GenerateCompareReport(Device(7), UdReportType.Html, null,
+                new MemoryStream(Encoding.UTF8.GetBytes("<Panel/>")), null, new MemoryStream(Encoding.UTF8.GetBytes("<Panel/>")), output, UdComparisonFlags.NONE));
+            Assert.Equal("ConfigTranslation.xslt", error.FileName);
+        }
+
+        /// <summary>
+        /// Importing through the plug-in: its probe refuses a file that is not native (a C4B file: C4B is an export
+        /// format here) and, for a native file, stops at the native format's GUID, which is hidden (NativeManagerInfo,
+        /// StringLookup 2076192041); the import asks for the panel the file names and, answered, stops at the template
+        /// program TemplateProgram.xslt, which is not in the tree.
+        /// </summary>
+        [Fact]
+        public void ImportAsksForThePanelThenStopsAtTheTemplateProgram()
+        {
+            var native = new MemoryStream();
+            Classic.PanelManager.PanelManager.ExportBackup(Device(7), new MemoryStream(Encoding.UTF8.GetBytes(
+                "<Panel><Version><FileVersion>1111</FileVersion><UIVersion>4.21</UIVersion></Version><System><DeviceName>ATS4000</DeviceName></System></Panel>")), native);
+            IUdImportManager import = Service<IUdImportManager>();
+
+            Assert.Null(import.Probe(new MemoryStream(Encoding.UTF8.GetBytes("C4B"))));
+            Assert.Throws<FormatException>(() => import.Probe(new MemoryStream(native.ToArray())));
+            string asked = null;
+            FileNotFoundException error = Assert.Throws<FileNotFoundException>(() => Answering(dialog => asked = ((Label)dialog.GetType().GetField("ignoreLabelName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text,
+                () => import.Import(Device(7), new MemoryStream(native.ToArray()))));
+            Assert.Equal("ATS4000", asked);
+            Assert.Equal("TemplateProgram.xslt", error.FileName);
+        }
+
+        /// <summary>
+        /// The configuration editor and the event log view as the device opens them (ClassicDevice.ShowConfigurationView,
+        /// ShowLogView: LogControl.Show with the device's id), for a panel with its PANEL row: both build the family's
+        /// type maker, whose loader selects its nodes by a hidden XPath (070 XmlConfigLoader, StringTable -649232767);
+        /// the editor, and the log's list, filters and reports, stop there.
+        /// </summary>
+        [Fact]
+        public void ConfigurationEditorAndEventLogStopAtTheTypeMakersHiddenXPath()
+        {
+            Execute("INSERT INTO PANEL (PANEL_ID, PANEL_NAME, PANEL_MODEL, FIRMWARE_VERSION) VALUES (7, 'panel', 'ATS4000', '4.21')");
+            var tabs = new System.Collections.Generic.Dictionary<ZalvaRel.Configuration.TabDeviceIdentifier, string>();
+
+            using (var editor = new ZalvaRel.Configuration.ConfigurationControl(null, false, false, Classic.Utilities.Extensions.HelpFilePath, 0, tabs, tabs))
+            using (var view = new Classic::Classic.Log.LogControl(Device(7), Device(7)))
+            {
+                Assert.Throws<XPathException>(() => new Classic.ConfigurationControl.GUI.ConfigPresenter(Device(7), editor, new Classic.ConfigurationControl.GUI.ConfigServiceExtra(Device(7)), false));
+                Assert.Throws<XPathException>(() => view.Show(7, null));
+            }
+        }
+
+        /// <summary>
+        /// Command and control as the device starts it (its controller on the panel link and a database connection)
+        /// stops at the device list of the panel's control definition, which is selected by a hidden XPath
+        /// (024 DeviceConfigReader, StringResources 492847481).
+        /// </summary>
+        [Fact]
+        public void CommandAndControlStopsAtTheDeviceListsHiddenXPath()
+        {
+            Execute("INSERT INTO PANEL (PANEL_ID, PANEL_NAME, PANEL_MODEL, FIRMWARE_VERSION) VALUES (7, 'panel', 'ATS4000', '4.21')");
+            byte[] driver = new DriverImage(0x41545334).Add("Ats:Test", 0x21, 7).ToArray();
+            var link = new Classic.Panel.Connection.ClassicConnection(Device(7), null, Ace.Messages.MessageDriverLoader.LoadDriver(new MemoryStream(driver)), 7, new PanelTests.Events());
+
+            using (IDbConnection connection = Device(7).CreateConnection())
+            {
+                Assert.Throws<XPathException>(() => new Classic.CommandControl.CommandControlController(Device(7), link, 7, connection));
+            }
+        }
+
+        /// <summary>
+        /// Removing log entries in the event log view (open, for a panel without its PANEL row, with no type maker):
+        /// the entries of the panel up to the chosen day (today, answered) go, no other panel's.
+        /// </summary>
+        [Fact]
+        public void EventLogPurgeRemovesOnlyThisPanelsEntries()
+        {
+            Execute("INSERT INTO PANELEVENTS (ID, PANID, EVT_TIME) VALUES (1, 7, '2020-01-01 10:00:00'); INSERT INTO PANELEVENTS (ID, PANID, EVT_TIME) VALUES (2, 7, '2021-05-01 10:00:00');" +
+                " INSERT INTO PANELEVENTS (ID, PANID, EVT_TIME) VALUES (3, 8, '2020-01-01 10:00:00')");
+
+            using (var view = new Classic::Classic.Log.LogControl(Device(7), Device(7)))
+            {
+                view.Show(7, null);
+                Answering(dialog => { }, () =>
+                    typeof(Classic::Classic.Log.LogControl).GetMethod("OnRemoveEntriesClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, new object[] { null, EventArgs.Empty }));
+            }
+
+            using (IDbConnection connection = new Services(database, 0).CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT ID FROM PANELEVENTS";
+                Assert.Equal(3, Convert.ToInt32(command.ExecuteScalar()));
+            }
+        }
+
+        /// <summary>
+        /// The diagnostics view, as the device creates it, stops at its caption resource: the plug-in's string
+        /// resources are named by a hidden string (LocalizedStrings, StringLookup 2076193546).
+        /// </summary>
+        [Fact]
+        public void DiagnosticsViewStopsAtTheHiddenResourceName()
+        {
+            Assert.Throws<System.Resources.MissingManifestResourceException>(() => new Classic::ClassicPlugin.GUI.Diagnostics());
+        }
+
+        /// <summary>
+        /// Runs an action while a timer answers each modal dialog it opens with OK, after looking at it.
+        /// </summary>
+        private static void Answering(Action<Form> answer, Action action)
+        {
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(form => form.Modal);
+                    if (dialog != null)
+                    {
+                        answer(dialog);
+                        dialog.DialogResult = DialogResult.OK;
+                    }
+                };
+                timer.Start();
+                try
+                {
+                    action();
+                }
+                catch (TargetInvocationException error)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error.InnerException).Throw();
+                }
+            }
         }
 
         /// <summary>
         /// Where the jobs stop here: the template catalogue's resource name (create) is hidden, the template program
-        /// TemplateProgram.xslt (backup) is not in the tree, and the native format's GUID (export) and the message
-        /// driver's file name (device) are hidden.
+        /// TemplateProgram.xslt (backup, restore) is not in the tree, and the native format's GUID (export, which tests
+        /// it before the C4B formats) and the message driver's file name (device) are hidden.
         /// </summary>
         [Fact]
         public void JobsStopAtTheirHiddenNames()
@@ -210,7 +351,8 @@ namespace Classic.Tests
             var device = Device(7);
 
             Assert.Throws<FileNotFoundException>(() => Service<IUdManager>().CreateDevice(device));
-            Assert.Throws<FileNotFoundException>(() => Service<IUdManager>().BackupDevice(device, new MemoryStream()));
+            Assert.Equal("TemplateProgram.xslt", Assert.Throws<FileNotFoundException>(() => Service<IUdManager>().BackupDevice(device, new MemoryStream())).FileName);
+            Assert.Equal("TemplateProgram.xslt", Assert.Throws<FileNotFoundException>(() => Service<IUdManager>().RestoreDevice(device, new MemoryStream(Encoding.UTF8.GetBytes("<Panel/>")))).FileName);
             Assert.Throws<FormatException>(() => Service<IUdExportManager>().Export(device, new MemoryStream(), new MemoryStream(), Guid.Empty));
             FileLoadException error = Assert.Throws<FileLoadException>(() => Service<IUdActivator>().CreateInstance(device));
             Assert.Equal("Error loading message driver", error.Message);

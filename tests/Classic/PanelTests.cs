@@ -30,7 +30,7 @@ namespace Classic.Tests
             }
         }
 
-        private sealed class Events : IPanelConnectionEvents
+        internal sealed class Events : IPanelConnectionEvents
         {
             public IUdConnection GetConnection() => null;
             public byte[] GetMasterEncryptionKey() => new byte[16];
