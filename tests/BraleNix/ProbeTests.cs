@@ -18,8 +18,10 @@ namespace BraleNix.Tests
     /// <summary>
     /// The plug-in's probe (IUdAsyncProbe, as its plug-in class registers it) against the panel
     /// stand-in on 127.0.0.1, with the link's driver file (Ace.Ats.drv beside the assemblies, of
-    /// BraleNix's protocol) holding the probe's messages and properties by the names 006 uses.
+    /// BraleNix's protocol) holding the probe's messages and properties by the names 006 uses
+    /// (ConnectionTests.WriteLinkDriver).
     /// </summary>
+    [Collection("BraleNix panel link")]
     public sealed class ProbeTests : IUdConnection, IUdFailureLog, IUdEnvironmentInfo, IDisposable
     {
         private readonly string driver = Path.Combine(Path.GetDirectoryName(typeof(Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
@@ -28,16 +30,7 @@ namespace BraleNix.Tests
 
         public ProbeTests()
         {
-            new DriverImage(Ace.Ats.BraleNixPanel.ProtocolType)
-                .Add("ProbeRequest", 0x50, 2)
-                .Add("ProbeResponse", 0x51, 45)
-                    .With("EncodingCode", DriverValue.Unsigned, 2, 1).With("PanelId", DriverValue.Bytes, 3, 9)
-                    .With("PanelVersion", DriverValue.Bytes, 12, 9).With("DisplayName", DriverValue.Bytes, 21, 9)
-                    .With("LocationCode", DriverValue.Bytes, 30, 5).With("LocationId", DriverValue.Unsigned, 35, 2)
-                    .With("OemCode", DriverValue.Unsigned, 37, 1).With("MacAddress", DriverValue.Bytes, 38, 7)
-                .Add("StatusRequest", 0x52, 2)
-                .Add("PanelVersionResponse", 0x53, 8).With("IsPanelInstalled", DriverValue.Bytes, 2, 6)
-                .Save(driver);
+            ConnectionTests.WriteLinkDriver(driver);
         }
 
         public void Dispose()
@@ -68,9 +61,9 @@ namespace BraleNix.Tests
         [Fact]
         public async Task ProbeReadsThePanelsIdentity()
         {
-            byte[] response = new byte[] { 0x51, 43, 1 }
+            byte[] response = new byte[] { 0x51, 50, 1 }
                 .Concat(Text("ATS4500", 9)).Concat(Text("MR_1.5", 9)).Concat(Text("12345678", 9)).Concat(Text("Hall", 5))
-                .Concat(new byte[] { 0, 7, 2 }).Concat(new byte[] { 6, 0, 1, 2, 0xA1, 0xA2, 0xA3 }).ToArray();
+                .Concat(new byte[] { 0, 7, 2 }).Concat(new byte[] { 6, 0, 1, 2, 0xA1, 0xA2, 0xA3 }).Concat(new byte[7]).ToArray();
             panel.Answer(0x50, response);
             panel.Answer(0x52, new byte[] { 0x53, 6 }.Concat(Text("yes", 6)).ToArray());
             channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);

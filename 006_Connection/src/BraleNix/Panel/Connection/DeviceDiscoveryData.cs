@@ -144,6 +144,15 @@ namespace BraleNix.Panel.Connection
         /// </summary>
         public string CustomIdentifier { get { return this.customIdentifier; } }
         /// <summary>
+        /// Protocol number the panel reports (ProtocolRequest); 0 until read.
+        /// </summary>
+        public int Protocol { get; private set; }
+        internal void SetProtocol(int protocol)
+        {
+            Protocol = protocol;
+        }
+
+        /// <summary>
         /// Internal, so only this assembly can set the identifier after discovery. It is null until
         /// set.
         /// </summary>

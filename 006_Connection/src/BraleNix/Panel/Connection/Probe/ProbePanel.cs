@@ -307,5 +307,18 @@ namespace BraleNix.Panel.Connection.Probe
         {
             return 500 + 14 * (panelId - nonce) + nonce;
         }
+
+        /// <summary>
+        /// Query of the panel's protocol number (joined from EvteTix 014's ProbePanel, for PanelConnection's call).
+        /// </summary>
+        internal static IMessage CreateQueryProtocol()
+        {
+            return MessageFactories.GetDefault().CreateMessage("ProtocolRequest");
+        }
+
+        internal static int ReadProtocol(IMessage response)
+        {
+            return (int)response.GetProperty("Protocol", 0, typeof(int));
+        }
     }
 }
