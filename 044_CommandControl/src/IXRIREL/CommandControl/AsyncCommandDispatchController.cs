@@ -4,7 +4,6 @@ namespace IXRIREL.CommandControl
 
     using IXRIREL.Utilities;
 
-    using UdPluginApi.Devices;
     using UdPluginApi.Events;
     using UdPluginApi.Utilities;
 

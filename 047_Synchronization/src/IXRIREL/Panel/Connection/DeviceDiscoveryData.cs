@@ -147,6 +147,14 @@ namespace IXRIREL.Panel.Connection
         /// </summary>
         public string CustomIdentifier { get { return this.customIdentifier; } }
         /// <summary>
+        /// Protocol number the panel reports (ProtocolRequest); 0 until read (joined from EvteTix 014).
+        /// </summary>
+        public int Protocol { get; private set; }
+        internal void SetProtocol(int protocol)
+        {
+            Protocol = protocol;
+        }
+        /// <summary>
         /// Internal, so only this assembly can set the identifier after discovery. It is null until
         /// set.
         /// </summary>

@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Ace;
+using Ace.Communication;
+using AcePanel;
+using IXRIREL.Panel.Connection;
+using IXRIREL.Panel.Connection.Probe;
+using IXRIREL.Utilities;
+using UdPluginApi.Utilities;
+using Xunit;
+
+namespace IXRIREL.Tests
+{
+    /// <summary>
+    /// The IXRIREL panel link (047's ProbePanel and PanelConnection, joined from EvteTix 014) against the
+    /// panel stand-in on 127.0.0.1. The probe's messages come from the link's driver file (Ace.Ats.drv
+    /// next to Ace.Messages), the connection's from the family's (IXRIREL\IXRIREL.Panel.Connection.dll
+    /// beside the assembly), both written here in 065's format with the messages and properties the code names.
+    /// </summary>
+    public sealed class ConnectionTests : IPanelConnectionEvents, IUdFailureLog, IDisposable
+    {
+        private readonly PanelStandIn panel = new PanelStandIn(0);
+        private readonly string linkDriver = Path.Combine(Path.GetDirectoryName(typeof(global::Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
+        private readonly string familyDriver = Path.Combine(Path.GetDirectoryName(new Uri(typeof(PanelConnection).Assembly.EscapedCodeBase).LocalPath), "IXRIREL", "IXRIREL.Panel.Connection.dll");
+        private ICommunicationChannel channel;
+
+        public ConnectionTests()
+        {
+            new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType)
+                .Add("ProbeRequest", 0x40, 2)
+                .Add("ProbeResponse", 0x41, 54)
+                    .With("EncodingCode", DriverValue.Unsigned, 2, 1).With("PanelId", DriverValue.Bytes, 3, 8)
+                    .With("PanelVersion", DriverValue.Bytes, 11, 12).With("DisplayName", DriverValue.Bytes, 23, 9)
+                    .With("LocationCode", DriverValue.Bytes, 32, 5).With("LocationId", DriverValue.Unsigned, 37, 2)
+                    .With("OemCode", DriverValue.Unsigned, 39, 1).With("MacAddress", DriverValue.Bytes, 40, 7)
+                    .With("IsConfigured", DriverValue.Unsigned, 47, 1).With("Bias", DriverValue.Unsigned, 48, 1)
+                    .With("DaylightBias", DriverValue.Unsigned, 49, 1).With("StandardDate", DriverValue.Unsigned, 50, 1)
+                    .With("DaylightDate", DriverValue.Unsigned, 51, 1).With("TimeZone", DriverValue.Unsigned, 52, 1)
+                    .With("IsExpander", DriverValue.Unsigned, 53, 1)
+                .Add("StatusRequest", 0x42, 2)
+                .Add("PanelVersionResponse", 0x43, 11).With("IsPanelInstalled", DriverValue.Bytes, 2, 9)
+                .Save(linkDriver);
+            Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
+            new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType)
+                .Add("Ats:Disconnect", 0x50, 2)
+                .Factory(15).With("RequestPanelId", DriverValue.Bytes, 0, 8).With("SoftwareVersion", DriverValue.Unsigned, 8, 4)
+                    .With("LocationId", DriverValue.Unsigned, 12, 1).With("Configured", DriverValue.Unsigned, 13, 1).With("Expander", DriverValue.Unsigned, 14, 1)
+                .Save(familyDriver);
+
+            // The panel's answers: model ATS1000, version A_1.4, MAC 00:0A:0B:0C:0D:0E, status text SITE-3.
+            byte[] identity = new byte[54];
+            identity[0] = 0x41;
+            identity[1] = 52;
+            Text(identity, 3, "ATS1000");
+            Text(identity, 11, "A_1.4");
+            Text(identity, 23, "Hall");
+            Text(identity, 32, "L1");
+            new byte[] { 0, 0x0A, 0x0B, 0x0C, 0x0D, 0x0E, 0, 0, 2, 5, 9, 5 }.CopyTo(identity, 41);
+            identity[40] = 6;
+            panel.Answer(0x40, identity);
+            byte[] status = new byte[11];
+            status[0] = 0x43;
+            status[1] = 9;
+            Text(status, 2, "SITE-3");
+            panel.Answer(0x42, status);
+            panel.Answer(0x50, new byte[] { 0x50, 0 });
+            channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
+        }
+
+        public void Dispose()
+        {
+            (channel as IDisposable)?.Dispose();
+            panel.Dispose();
+            File.Delete(linkDriver);
+            Directory.Delete(Path.GetDirectoryName(familyDriver), true);
+        }
+
+        private static void Text(byte[] message, int offset, string text)
+        {
+            message[offset] = (byte)text.Length;
+            Encoding.ASCII.GetBytes(text).CopyTo(message, offset + 1);
+        }
+
+        /// <summary>
+        /// The probe in the two steps 001's ProbeHelper runs reaches the panel and reads its identity,
+        /// then stops where IXRIREL's PanelVersion checks the firmware text against its pattern: the pattern
+        /// is a hidden string (ResourceStrings.LookupString(1723671106), 049 SerializableInformation.cs:23).
+        /// </summary>
+        [Fact]
+        public void ProbeStopsAtTheHiddenFirmwarePattern()
+        {
+            byte[] packet = ProbePanel.InitializeEnd(ProbePanel.InitializeBegin(this, channel, 5000, 0, null, null));
+            IAsyncResult probe = ProbePanel.FinalizeBegin(this, packet, channel, 5000, 0, null, null);
+
+            Assert.Equal("A_1.4", Assert.Throws<ArgumentOutOfRangeException>(() => ProbePanel.FinalizeEnd(probe)).ActualValue);
+            Assert.Equal(new byte[] { 0x40 }, panel.Requests.Select(request => request[0]));
+        }
+
+        /// <summary>
+        /// Accepting the panel sends the probe over the bound channel and stops at the same check,
+        /// leaving the connection without information.
+        /// </summary>
+        [Fact]
+        public void AcceptStopsAtTheHiddenFirmwarePattern()
+        {
+            using (var connection = new PanelConnection(1, this))
+            {
+                DeviceDiscoveryData accepted = null;
+                connection.BindConnection(channel);
+                IAsyncResult accept = connection.BeginAcceptConnection(5000, 0, true, data => accepted = data, null, null);
+
+                Assert.Throws<ArgumentOutOfRangeException>(() => connection.EndAcceptConnection(accept));
+                Assert.Null(accepted);
+                Assert.Null(connection.Info);
+                Assert.Equal(new byte[] { 0x40 }, panel.Requests.Select(request => request[0]).Where(code => code >= 0x40));
+            }
+        }
+
+        IUdFailureLog IPanelConnectionEvents.FailureLog => this;
+        IValueTranslator IPanelConnectionEvents.ValueTranslator => null;
+        IUdPocketCipher IPanelConnectionEvents.PocketCipher => null;
+        void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download) { }
+        void IPanelConnectionEvents.CommunicationTimeout(string message) { }
+        int IPanelConnectionEvents.ReadConfigurationSetting(string name, int defaultValue) => defaultValue;
+        byte[] IPanelConnectionEvents.GetMasterEncryptionKey(EncryptionMode mode) => null;
+        string IPanelConnectionEvents.GetPin(Action<Exception> warn) => "1234";
+        void IPanelConnectionEvents.ChangeSystemIdentifier(DeviceDiscoveryData deviceInfo) { }
+        bool IUdFailureLog.LogOn => false;
+        void IUdFailureLog.Write(string message) { }
+    }
+}
