@@ -32,6 +32,14 @@ namespace Tests.EvteTix
             Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
             new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType)
                 .Add("Ats:Disconnect", 0x50, 2)
+                .Add("Ats:ChangeAccess", 0x51, 17).With("PinCode", DriverValue.Bytes, 2, 6).With("Download", DriverValue.Unsigned, 8, 1)
+                    .With("Upload", DriverValue.Unsigned, 9, 1).With("LogRead", DriverValue.Unsigned, 10, 1).With("Control", DriverValue.Unsigned, 11, 1)
+                    .With("Diagnostics", DriverValue.Unsigned, 12, 1).With("Monitor", DriverValue.Unsigned, 13, 1).With("Set_UserMode", DriverValue.Unsigned, 14, 1)
+                    .With("AccessCode", DriverValue.Unsigned, 15, 1).With("Command", DriverValue.Unsigned, 16, 1)
+                .Add("Ats:QueryNetworkInfo", 0x52, 2)
+                .Add("Ats:NetworkInfo", 0x53, 8).With("GrantedUpload", DriverValue.Unsigned, 2, 1).With("GrantedDownload", DriverValue.Unsigned, 3, 1)
+                    .With("GrantedLogRead", DriverValue.Unsigned, 4, 1).With("GrantedControl", DriverValue.Unsigned, 5, 1)
+                    .With("GrantedDiagnostics", DriverValue.Unsigned, 6, 1).With("GrantedMonitor", DriverValue.Unsigned, 7, 1)
                 .Factory(15).With("RequestPanelId", DriverValue.Bytes, 0, 8).With("SoftwareVersion", DriverValue.Unsigned, 8, 4)
                     .With("LocationId", DriverValue.Unsigned, 12, 1).With("Configured", DriverValue.Unsigned, 13, 1).With("Expander", DriverValue.Unsigned, 14, 1)
                 .Save(familyDriver);
@@ -63,6 +71,8 @@ namespace Tests.EvteTix
                     .With("IsExpander", DriverValue.Unsigned, 53, 1)
                 .Add("StatusRequest", 0x42, 2)
                 .Add("PanelVersionResponse", 0x43, 11).With("IsPanelInstalled", DriverValue.Bytes, 2, 9)
+                .Add("ProtocolRequest", 0x44, 2)
+                .Add("ProtocolResponse", 0x45, 4).With("Protocol", DriverValue.Unsigned, 2, 2)
                 .Save(path);
         }
 
@@ -121,6 +131,32 @@ namespace Tests.EvteTix
 
                 Assert.Null(connection.Info);
                 Assert.Equal(new byte[] { 0x40, 0x42, 0x50 }, panel.Requests.Select(request => request[0]).Where(code => code >= 0x40));
+            }
+        }
+
+        /// <summary>
+        /// A download asks the panel for download access (Ats:ChangeAccess), reads its identity,
+        /// protocol and granted rights again, then needs the model's synchronization definition
+        /// from the family's definition file (Versions.xml), which is not in the tree.
+        /// </summary>
+        [Fact]
+        public void DownloadGetsAccessFromThePanelThenStopsAtTheDefinitionFile()
+        {
+            AnswerProbe(panel);
+            panel.Answer(0x51, new byte[] { 0x51, 0 });
+            panel.Answer(0x44, new byte[] { 0x45, 2, 3, 0xF1 });
+            panel.Answer(0x52, new byte[] { 0x53, 6, 1, 1, 1, 1, 1, 1 });
+            channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
+
+            using (var connection = new PanelConnection(this, null, null, 1, this))
+            {
+                connection.BindConnection(channel);
+                connection.EndAcceptConnection(connection.BeginAcceptConnection(5000, 0, PanelConnection.ConnectionFlags.Default, data => { }, null, null));
+
+                Exception stop = Record.Exception(() => connection.Download(null, null));
+
+                Assert.Contains("Versions.xml", stop?.ToString());
+                Assert.Equal(new byte[] { 0x40, 0x42, 0x51, 0x40, 0x42, 0x44, 0x52 }, panel.Requests.Select(request => request[0]).Where(code => code >= 0x40));
             }
         }
 

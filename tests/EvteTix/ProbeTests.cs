@@ -8,6 +8,7 @@ using Ace.Communication;
 using AcePanel;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
 using Xunit;
@@ -21,7 +22,7 @@ namespace Tests.EvteTix
     /// with the messages and properties the probe names (ConnectionTests.WriteLinkDriver).
     /// </summary>
     [Collection("EvteTix panel link")]
-    public sealed class ProbeTests : IUdConnection, IUdFailureLog, IDisposable
+    public sealed class ProbeTests : IUdConnection, IUdFailureLog, IUdContext, IUdContextInfo, IDisposable
     {
         private readonly PanelStandIn panel = new PanelStandIn(0);
         private readonly string driverFile = Path.Combine(Path.GetDirectoryName(typeof(global::Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
@@ -61,6 +62,30 @@ namespace Tests.EvteTix
             Assert.EndsWith("@00:0A:0B:0C:0D:0E", device.SystemIdentifier);
             Assert.Equal(new byte[] { 0x40, 0x42 }, panel.Requests.Select(request => request[0]));
         }
+
+        /// <summary>
+        /// Creating a device on a connected panel (IUdManager.CreateDevice) probes it, then looks
+        /// for the device template of its model and firmware in the family's definition file
+        /// (Versions.xml), which is not in the tree.
+        /// </summary>
+        [Fact]
+        public void CreateDeviceProbesThePanelThenStopsAtTheDefinitionFile()
+        {
+            ConnectionTests.AnswerProbe(panel);
+            channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
+            var manager = (IUdManager)Activator.CreateInstance(typeof(global::BraleNixAVDSPlugin.BraleNixAVDSPanelPlugin).Assembly.GetType("PanelPluginManager"),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { null, null, null }, null);
+
+            Exception stop = Record.Exception(() => manager.CreateDevice(this));
+
+            Assert.IsType<NotSupportedException>(stop);
+            Assert.Contains("Versions.xml", stop.InnerException.ToString());
+            Assert.Equal(new byte[] { 0x40, 0x42 }, panel.Requests.Select(request => request[0]));
+        }
+
+        int IUdContextInfo.DeviceIdentifier => 7;
+        string IUdContextInfo.GetDeviceDescription(bool full) => "panel 7";
+        object IServiceProvider.GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
 
         bool IUdFailureLog.LogOn => false;
         void IUdFailureLog.Write(string message) { }

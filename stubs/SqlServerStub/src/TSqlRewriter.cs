@@ -43,6 +43,9 @@ namespace SqlServerStub
 		// Schemas are dropped from names, so CREATE SCHEMA has nothing to do.
 		private static readonly Regex CreateSchema = new Regex(@"\bCREATE\s+SCHEMA\s+(?:\[[^\]]*\]|\w+)", Options);
 		private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", Options);
+		// Table hints (FROM dbo.Items AS i WITH (SNAPSHOT)) mean nothing to SQLite; CONVERT(type, x) of a plain operand is CAST(x AS type).
+		private static readonly Regex TableHint = new Regex(@"\s+WITH\s*\(\s*(?:NOLOCK|SNAPSHOT|READUNCOMMITTED|ROWLOCK|UPDLOCK|HOLDLOCK)\s*\)", Options);
+		private static readonly Regex ConvertCall = new Regex(@"\bCONVERT\s*\(\s*(\w+)(?:\s*\(\s*\d+\s*\))?\s*,\s*([^(),]+?)\s*\)", Options);
 		// SQL Server compares uniqueidentifier values whatever the case of their text; SQLite keeps
 		// them as text (the scripts write upper case, parameters and NEWID lower case), so a column
 		// of that type compares without case.
@@ -98,6 +101,8 @@ namespace SqlServerStub
 			s = DatabaseTimestamp.Replace(s, "total_changes()");
 			s = DatabaseName.Replace(s, "'" + (database ?? string.Empty).Replace("'", "''") + "'");
 			s = IsNull.Replace(s, "IFNULL(");
+			s = TableHint.Replace(s, string.Empty);
+			s = ConvertCall.Replace(s, "CAST($2 AS $1)");
 			s = GuidColumn.Replace(s, "$1$2 COLLATE NOCASE");
 			s = NewId.Replace(s, "lower(hex(randomblob(4))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(2))||'-'||hex(randomblob(6)))");
 			s = InsertWithoutInto.Replace(s, "INSERT INTO ");

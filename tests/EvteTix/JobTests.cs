@@ -1,0 +1,178 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using global::EvteTix.Log;
+using UdPluginApi;
+using UdPluginApi.Data;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
+using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZalvaRel.IoC;
+
+namespace Tests.EvteTix
+{
+    /// <summary>
+    /// The plug-in's jobs as the host runs them on a device of the plug-in's database (050
+    /// Scripts/1.0.sql): the device context answers with its own services and hands the rest to
+    /// the plug-in's container, as the host's context does. Each job runs to the point the tree
+    /// stops it: the family's definition files (Versions.xml) or a hidden name.
+    /// </summary>
+    [Collection("EvteTix panel link")]
+    public sealed class JobTests : IUdContext, IUdContextInfo, IUdContextLog, IUdDbConnectionFactory, IUdFailureLog, IUdEnvironmentInfo, IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "EvteTixJobs" + Guid.NewGuid().ToString("N"));
+        private readonly string database;
+        private readonly global::BraleNixAVDSPlugin.BraleNixAVDSPanelPlugin plugin;
+        private readonly EvteTixTests.AesScrambler scrambler = new EvteTixTests.AesScrambler();
+
+        public JobTests()
+        {
+            Directory.CreateDirectory(folder);
+            database = Path.Combine(folder, "EvteTix.db");
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "050_BraleNixAVDS", "Scripts", "1.0.sql");
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
+                { UseShellExecute = false, RedirectStandardError = true };
+            using (Process process = Process.Start(start))
+            {
+                string errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, errors);
+            }
+            plugin = new global::BraleNixAVDSPlugin.BraleNixAVDSPanelPlugin(IocBuilder.Create()
+                .RegisterInstance<IUdEnvironmentInfo>(this).RegisterInstance<IUdFailureLog>(this).RegisterInstance<IUdDbConnectionFactory>(this).ToServiceProvider());
+        }
+
+        public void Dispose()
+        {
+            ((IDisposable)plugin).Dispose();
+            scrambler.Dispose();
+            Directory.Delete(folder, true);
+        }
+
+        private T Service<T>() => (T)((IServiceProvider)plugin).GetService(typeof(T));
+
+        /// <summary>
+        /// The device's row in the plug-in's Items table, as creating the panel writes it.
+        /// </summary>
+        private void AddPanel()
+        {
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO Items (Caption, Model, ItemID) VALUES ('Lobby', 'ATS1500A', 7)";
+                command.ExecuteNonQuery();
+            }
+        }
+
+        private static string Stop(Action job)
+        {
+            Exception stop = Record.Exception(job);
+            Assert.NotNull(stop);
+            return stop.ToString();
+        }
+
+        /// <summary>
+        /// Removing (and restoring, which clears first) deletes from the device's tables, whose
+        /// names and DELETE statement are hidden; backup, its XML report and compare need the
+        /// template manager, built on the family's type maker (Versions.xml). An XML compare given
+        /// comparison flags is refused before anything is read.
+        /// </summary>
+        [Fact]
+        public void DeviceLifecycleStopsAtTheHiddenRemovalSqlAndTheDefinitionFile()
+        {
+            var manager = (IUdManager)Activator.CreateInstance(typeof(global::BraleNixAVDSPlugin.BraleNixAVDSPanelPlugin).Assembly.GetType("PanelPluginManager"),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { this, this, null }, null);
+
+            Assert.Contains("#1068085071", Stop(() => manager.RemoveDevice(this)));
+            Assert.Contains("#1068085071", Stop(() => manager.RestoreDevice(this, new MemoryStream(Encoding.UTF8.GetBytes("<PanelEntities />")))));
+            Assert.Contains("Versions.xml", Stop(() => manager.BackupDevice(this, new MemoryStream())));
+            Assert.Contains("#1068084375", Stop(() => manager.GenerateXmlReport(this, new MemoryStream(Encoding.UTF8.GetBytes("<PanelEntities />")), new MemoryStream())));
+            Assert.IsType<NotSupportedException>(Record.Exception(() => manager.GenerateCompareReport(this, UdReportType.Xml, "a", new MemoryStream(Encoding.UTF8.GetBytes("<a />")), "b",
+                new MemoryStream(Encoding.UTF8.GetBytes("<b />")), new MemoryStream(), UdComparisonFlags.None)));
+            Assert.IsType<ArgumentException>(Record.Exception(() => manager.GenerateCompareReport(this, UdReportType.Xml, "a", new MemoryStream(), "b", new MemoryStream(), new MemoryStream(), (UdComparisonFlags)1)));
+        }
+
+        /// <summary>
+        /// GUIClient's panel commands open the views on the device instance the activator makes:
+        /// the instance's panel connection takes the family's value translator (Versions.xml).
+        /// </summary>
+        [Fact]
+        public void DeviceInstanceForTheViewsStopsAtTheDefinitionFile()
+        {
+            Assert.Contains("Versions.xml", Stop(() => Service<IUdActivator>().CreateInstance(this)));
+        }
+
+        /// <summary>
+        /// The event log view loads the panel's row (Items), then its model's type maker from the
+        /// family's definition file (Versions.xml).
+        /// </summary>
+        [Fact]
+        public void EventLogViewLoadsThePanelThenStopsAtTheDefinitionFile()
+        {
+            AddPanel();
+            using (var log = new LogControl(this, this))
+            {
+                string stop = Stop(() => log.Show(7, null));
+                Assert.Contains("Versions.xml", stop);
+                Assert.Contains("PanelModelData.ValueOf", stop);
+            }
+        }
+
+        /// <summary>
+        /// The diagnostics dialog (the panel's Diagnostics command) lists the panel's status
+        /// devices from its model's control definition (Versions.xml).
+        /// </summary>
+        [Fact]
+        public void DiagnosticsDialogStopsAtTheDefinitionFile()
+        {
+            AddPanel();
+            string stop = Stop(() => new global::BraleNixAVDSPlugin.DiagnosticsView(this, 7, this, global::EvteTix.CommandControl.DiagnosticReportElement.All).Dispose());
+
+            Assert.Contains("Versions.xml", stop);
+            Assert.Contains("LoadStatusDevices", stop);
+        }
+
+        /// <summary>
+        /// Every export format (native, both C4B variants, device template) first backs the device
+        /// up, through the template manager on the family's type maker (Versions.xml).
+        /// </summary>
+        [Fact]
+        public void ExportInEveryFormatStopsAtTheDefinitionFile()
+        {
+            var export = Service<IUdExportManager>();
+
+            foreach (IUdManagerFormatInfo format in export.GetExportFileFilters())
+                Assert.Contains("Versions.xml", Stop(() => export.Export(this, new MemoryStream(), new MemoryStream(), format.FormatIdentifier)));
+        }
+
+        int IUdContextInfo.DeviceIdentifier => 7;
+        string IUdContextInfo.GetDeviceDescription(bool full) => "panel 7";
+
+        object IServiceProvider.GetService(Type serviceType) =>
+            serviceType.IsInstanceOfType(this) ? this : serviceType == typeof(IUdScrambler) ? scrambler : ((IServiceProvider)plugin).GetService(serviceType);
+
+        public IDbConnection CreateConnection()
+        {
+            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=EvteTix";
+            connection.Open();
+            return connection;
+        }
+
+        bool IUdEnvironmentInfo.IsStandalone => true;
+        bool IUdEnvironmentInfo.IsMultiuser => false;
+        string IUdEnvironmentInfo.SettingsLocation => folder;
+        DateTime IUdEnvironmentInfo.GetCurrentTime() => DateTime.Now;
+        bool IUdEnvironmentInfo.IsClient => true;
+        bool IUdEnvironmentInfo.IsScheduler => false;
+        bool IUdEnvironmentInfo.IsService => false;
+        bool IUdFailureLog.LogOn => false;
+        void IUdFailureLog.Write(string message) { }
+        void IUdContextLog.Log(UdLogSeverity severity, int code, string message) { }
+    }
+}
