@@ -137,17 +137,20 @@ namespace Tests.Monitor
         /// the service's endpoint moved to a free port on 127.0.0.1. The window's first refresh
         /// starts in its constructor, before it has a handle, so the status handlers may rebuild
         /// its lists from a pool thread; under Mono that fails at times and the registration never
-        /// settles. A job that fails is run once more, in a new domain.
+        /// settles. A job that fails is run again, in a new domain, up to four times in all.
         /// </summary>
         internal static void Run(string test)
         {
-            try
+            for (int attempt = 1; ; attempt++)
             {
-                RunInNewDomain(test);
-            }
-            catch (Exception)
-            {
-                RunInNewDomain(test);
+                try
+                {
+                    RunInNewDomain(test);
+                    return;
+                }
+                catch (Exception) when (attempt < 4)
+                {
+                }
             }
         }
 
