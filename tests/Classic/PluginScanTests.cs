@@ -1,15 +1,9 @@
 extern alias Classic;
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Serialization;
-using RalroLin;
 using RalroLin.Api;
 using UdPluginApi.Utilities;
 using Xunit;
-using ZalvaRel.IoC;
 
 namespace Classic.Tests
 {
@@ -23,36 +17,11 @@ namespace Classic.Tests
 
         public void Dispose() => database.Dispose();
 
-        /// <summary>
-        /// The program's DatabaseInitializer with the provider it builds behind the hidden application
-        /// plug-in id (StringLookup -1350910027) set from the test's database.
-        /// </summary>
-        private object Initializer(IServiceProvider services)
-        {
-            Assembly ralroLin = typeof(IocExtensions).Assembly;
-            Type initializerType = ralroLin.GetType("DatabaseInitializer");
-            object initializer = services.GetService(initializerType);
-            Type providerType = initializerType.GetNestedType("PluginProvider", BindingFlags.NonPublic);
-            object provider = FormatterServices.GetUninitializedObject(providerType);
-            foreach (FieldInfo field in typeof(global::DatabaseProvider.DBProvider).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
-            {
-                field.SetValue(provider, field.GetValue(database.Provider));
-            }
-            providerType.GetField("_connectionString", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(provider, database.Context);
-            initializerType.GetField("_provider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(initializer, provider);
-            return initializer;
-        }
-
         [Fact]
         public void ScannerAcceptsTheClassicPluginFromItsAssembly()
         {
-            IServiceProvider services = IocBuilder.Create().RegisterAppTools(DefaultAppType.GuiClient, SessionType.NormalLogging, Guid.Empty).ToServiceProvider();
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            MethodInfo load = typeof(IocExtensions).Assembly.GetType("PluginScanner").GetMethod("LoadPlugins", BindingFlags.Static | BindingFlags.NonPublic);
-
             var log = new NoLog();
-            var loaders = (IEnumerable<PluginDataLoader>)load.Invoke(null, new[] { services.Resolve<IAppType>(), log, Initializer(services),
-                Path.Combine(folder, "ClassicPlugin.dll"), AppDomain.CurrentDomain.Evidence, new AppDomainSetup { ApplicationBase = folder } });
+            PluginDataLoader[] loaders = database.ScanPlugin("ClassicPlugin.dll", log);
 
             Assert.True(loaders.Count() == 1, log.Text);
             PluginDataLoader loader = loaders.Single();

@@ -97,6 +97,32 @@ namespace Tests.ConfigurationConfig
 
         public string Context => context;
 
+        /// <summary>
+        /// 069's PluginScanner on one plug-in assembly in bin/, as a GUIClient scans its folder (a domain of its own),
+        /// against this database's PLUGIN_SCRIPTS: its DatabaseInitializer is set past the hidden application plug-in
+        /// id (which stops PluginProvider's constructor) with this database's own DBProvider.
+        /// </summary>
+        public global::RalroLin.Api.PluginDataLoader[] ScanPlugin(string assemblyFile, IUdFailureLog log)
+        {
+            Assembly ralroLin = typeof(IAppType).Assembly;
+            object appType = Activator.CreateInstance(ralroLin.GetType("AppType"), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { DefaultAppType.GuiClient, SessionType.NormalLogging, Guid.Empty }, null);
+            Type initializerType = ralroLin.GetType("DatabaseInitializer");
+            object initializer = Activator.CreateInstance(initializerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { appType, null }, null);
+            Type providerType = initializerType.GetNestedType("PluginProvider", BindingFlags.NonPublic);
+            object pluginProvider = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(providerType);
+            for (Type type = typeof(global::DatabaseProvider.DBProvider); type != typeof(object); type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    field.SetValue(pluginProvider, field.GetValue(provider));
+            providerType.GetField("_connectionString", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pluginProvider, context);
+            initializerType.GetField("_provider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(initializer, pluginProvider);
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            var setup = new AppDomainSetup { ApplicationBase = bin, ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
+            var loaders = (IEnumerable<global::RalroLin.Api.PluginDataLoader>)ralroLin.GetType("PluginScanner").GetMethod("LoadPlugins", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { appType, log, initializer, Path.Combine(bin, assemblyFile), null, setup });
+            return loaders.ToArray();
+        }
+
         public IDbConnection CreateConnection() => provider.GetDbConnection(context);
 
         public object Scalar(string sql)

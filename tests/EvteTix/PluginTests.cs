@@ -26,25 +26,6 @@ namespace Tests.EvteTix
 
         public void Dispose() => database.Dispose();
 
-        /// <summary>
-        /// 069's DatabaseInitializer on the application database, past its hidden plug-in id (which
-        /// stops PluginProvider's constructor): the provider is the test database's own DBProvider.
-        /// </summary>
-        internal static object Initializer(ApplicationDatabase database, object appType)
-        {
-            Assembly ralroLin = typeof(IAppType).Assembly;
-            Type initializerType = ralroLin.GetType("DatabaseInitializer");
-            object initializer = Activator.CreateInstance(initializerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { appType, null }, null);
-            Type providerType = initializerType.GetNestedType("PluginProvider", BindingFlags.NonPublic);
-            object provider = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(providerType);
-            for (Type type = typeof(DBProvider); type != typeof(object); type = type.BaseType)
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    field.SetValue(provider, field.GetValue(database.Provider));
-            providerType.GetField("_connectionString", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(provider, database.Context);
-            initializerType.GetField("_provider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(initializer, provider);
-            return initializer;
-        }
-
         internal sealed class Log : MarshalByRefObject, IUdFailureLog
         {
             internal readonly List<string> Lines = new List<string>();
@@ -52,18 +33,6 @@ namespace Tests.EvteTix
             public bool LogOn => true;
 
             public void Write(string message) => Lines.Add(message);
-        }
-
-        internal static PluginDataLoader[] Scan(ApplicationDatabase database, Log log)
-        {
-            Assembly ralroLin = typeof(IAppType).Assembly;
-            object appType = Activator.CreateInstance(ralroLin.GetType("AppType"), BindingFlags.Instance | BindingFlags.NonPublic, null,
-                new object[] { DefaultAppType.GuiClient, global::RalroLin.Api.SessionType.NormalLogging, Guid.Empty }, null);
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
-            var setup = new AppDomainSetup { ApplicationBase = bin, ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
-            var loaders = (IEnumerable<PluginDataLoader>)ralroLin.GetType("PluginScanner").GetMethod("LoadPlugins", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { appType, log, Initializer(database, appType), Path.Combine(bin, "BraleNixAVDSPlugin.dll"), null, setup });
-            return loaders.ToArray();
         }
 
         /// <summary>
@@ -77,7 +46,7 @@ namespace Tests.EvteTix
         {
             var log = new Log();
 
-            PluginDataLoader[] loaders = Scan(database, log);
+            PluginDataLoader[] loaders = database.ScanPlugin("BraleNixAVDSPlugin.dll", log);
 
             Assert.Empty(loaders);
             string written = string.Join(Environment.NewLine, log.Lines);
