@@ -309,23 +309,23 @@ sealed class LogUploadOperation : ConnectionOperation
 		return _command;
 	}
 
-	internal override bool IsFiltered(IMessage _message)
+	internal override bool IsRelevant(IMessage _message)
 	{
 		// ログ転送継続
 		return false;
 	}
 
-	protected override void OnInitialize()
+	protected override void OnStarted()
 	{
 
 	}
 
-	protected override void OnStop()
+	protected override void OnFinished()
 	{
 
 	}
 
-	protected override void RunSync()
+	protected override void Execute()
 	{
 		// The start notice and the fetch info reset both happen before any log is read.
 		GetParent().EndSendRequest(GetParent().BeginSendRequest(GetParent().CreateMessage(Messages.LogUploadStartNotice), null));
@@ -374,7 +374,7 @@ sealed class LogUploadOperation : ConnectionOperation
 		GetParent().EndSendRequest(GetParent().BeginSendRequest(GetParent().CreateMessage(Messages.LogUploadEndNotice), null));
 	}
 
-	protected override void Subscribe()
+	protected override void Prepare()
 	{
 		GetParent().ConnectWithOptions(ConnectOptions.LogRead, ConnectOptions.Diagnostics, "LogUpload");
 		// This must be set before any entry is appended, because invoking a null delegate throws.

@@ -120,7 +120,7 @@ internal sealed class MessageCache
             return null;
         }
 
-        foreach (string m in keys.bez(message))
+        foreach (string m in keys.GetKeys(message))
         {
             IDictionary<string, IMessage> dict;
             IMessage s;

@@ -50,7 +50,7 @@ internal sealed class PanelConnectionStep : IJobStep {
     /// Reads panel info first, then checks stored configuration against it in a way that depends on
     /// the mode; the completed handlers fire only if no check throws.
     /// </summary>
-    internal override void __ncaf24b4299bbb3f0c2f97bc4() {
+    internal override void Execute() {
         PanelState state = this.panel.GetPanelInfo(true);
         switch (this.mode) {
             case PanelMode.Offline:
@@ -101,7 +101,7 @@ internal sealed class PanelConnectionStep : IJobStep {
                 if (!reader.IsDBNull(firstOrdinal)) {
                     firstMismatch = reader.GetInt32(firstOrdinal);
                     stored = firstMismatch;
-                    int actual = state.__n02ae281f46bd4bc0c7da813a();
+                    int actual = state.GetKeyCount();
                     // A matching value clears the mismatch; a value that differs stays set and is
                     // reported with the stored number.
                     if (stored.GetValueOrDefault() == actual && stored.HasValue) firstMismatch = null;
@@ -111,7 +111,7 @@ internal sealed class PanelConnectionStep : IJobStep {
                 if (!reader.IsDBNull(secondOrdinal)) {
                     secondMismatch = reader.GetInt32(secondOrdinal);
                     stored = secondMismatch;
-                    int actual = state.__n0911bc7a5429e0951542975e();
+                    int actual = state.GetStatus();
                     if (stored.GetValueOrDefault() == actual && stored.HasValue) secondMismatch = null;
                 }
 
@@ -119,7 +119,7 @@ internal sealed class PanelConnectionStep : IJobStep {
                 if (checkThird && !reader.IsDBNull(thirdOrdinal)) {
                     thirdMismatch = reader.GetInt32(thirdOrdinal);
                     stored = thirdMismatch;
-                    int actual = state.__ndaf6ce69543a67f46843c197();
+                    int actual = state.GetKeyLength();
                     if (stored.GetValueOrDefault() == actual && stored.HasValue) thirdMismatch = null;
                 }
 

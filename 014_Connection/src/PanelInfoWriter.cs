@@ -16,7 +16,7 @@ internal sealed class PanelInfoWriter : IJobStep
         this.panel = panel;
     }
 
-    internal override void __ncaf24b4299bbb3f0c2f97bc4()
+    internal override void Execute()
     {
         PanelState dd = panel.GetPanelInfo(false);
         using (IDbCommand c = connection.CreateCommand())
@@ -42,10 +42,10 @@ internal sealed class PanelInfoWriter : IJobStep
                 + " where PanelId = :PanelId "
                 + ";";
             c.AddParameter("Id", DbType.Int32).Value = panel.GetPanelId();
-            c.AddParameter("Dataset", DbType.Int32).Value = dd.__n5e804517a91d1fefba0bee3d();
-            c.AddParameter("Packages", DbType.Int32).Value = dd.__n4fd8ed7813cc2a3c9b6f794a();
-            c.AddParameter("Features", DbType.Int32).Value = dd.__n02ae281f46bd4bc0c7da813a();
-            c.AddParameter("Irregular", DbType.Int32).Value = dd.__n0911bc7a5429e0951542975e();
+            c.AddParameter("Dataset", DbType.Int32).Value = dd.GetEncryptionLevel();
+            c.AddParameter("Packages", DbType.Int32).Value = dd.GetKeyIndex();
+            c.AddParameter("Features", DbType.Int32).Value = dd.GetKeyCount();
+            c.AddParameter("Irregular", DbType.Int32).Value = dd.GetStatus();
             c.AddParameter("Version", DbType.String, 16).Value = panel.Info.Version;
             c.AddParameter("SerialNumber", DbType.String, 16).Value = panel.Info.SerialNumber;
             // Barcode, MAC and pending status go in as DBNull when missing; the other values are
@@ -54,12 +54,12 @@ internal sealed class PanelInfoWriter : IJobStep
             PhysicalAddress dv = panel.Info.RawMacAddress;
             // Six bytes, the size of a MAC address.
             c.AddParameter("Bytes", DbType.Binary, 6).Value = dv == null ? (object)DBNull.Value : dv.GetAddressBytes();
-            c.AddParameter("TransmissionStallRecently", DbType.Boolean).Value = dd.__n2e8f654095d9ecde4ccfdde7();
-            c.AddParameter("RejectsParametersByte", DbType.Boolean).Value = dd.__n80ef9f03ba4e38a7d841bbe7();
-            c.AddParameter("ExceedAllowedParametersByte", DbType.Int32).Value = dd.__ndaf6ce69543a67f46843c197();
-            c.AddParameter("Recently", DbType.Boolean).Value = dd.__n744ed08d0548d0fe83f94197();
+            c.AddParameter("TransmissionStallRecently", DbType.Boolean).Value = dd.IsAesEnabled();
+            c.AddParameter("RejectsParametersByte", DbType.Boolean).Value = dd.IsPrngEnabled();
+            c.AddParameter("ExceedAllowedParametersByte", DbType.Int32).Value = dd.GetKeyLength();
+            c.AddParameter("Recently", DbType.Boolean).Value = dd.IsTransportEnabled();
             var status = c.AddParameter("LogStatus", DbType.String, 12);
-            object o = dd.__n5a4f59737bbc9656d7e1d082();
+            object o = dd.GetCustomText();
             status.Value = o ?? DBNull.Value;
             c.Prepare();
             c.ExecuteNonQuery();

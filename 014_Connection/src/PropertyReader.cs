@@ -15,7 +15,7 @@ internal sealed class PropertyReader : IJobStep
         this.fields = fields;
     }
 
-    internal override void __ncaf24b4299bbb3f0c2f97bc4()
+    internal override void Execute()
     {
         IMessage request = panel.CreateMessage(messageName);
         IMessage response = panel.EndSendRequest(panel.BeginSendRequest(request, null));

@@ -160,6 +160,77 @@ namespace Tests.EvteTix
             }
         }
 
+        /// <summary>
+        /// Upload (the plug-in's "download to panel" command) asks for upload and diagnostics
+        /// access, reads the panel again, then builds its steps from the model's definitions
+        /// (Versions.xml, not in the tree).
+        /// </summary>
+        [Fact]
+        public void UploadGetsUploadAccessThenStopsAtTheDefinitionFile()
+        {
+            byte[] access = RunJob(connection => connection.Upload(null, null));
+
+            Assert.Equal(new byte[] { 0, 1, 1 }, new[] { access[8], access[9], access[12] });
+        }
+
+        /// <summary>
+        /// Refreshing the configuration (panel-master synchronization) asks for download, upload
+        /// and diagnostics access, then stops where the upload does.
+        /// </summary>
+        [Fact]
+        public void PanelMasterSynchronizationGetsFullAccessThenStopsAtTheDefinitionFile()
+        {
+            byte[] access = RunJob(connection => connection.SynchronizationPanelMaster(null, null));
+
+            Assert.Equal(new byte[] { 1, 1, 1 }, new[] { access[8], access[9], access[12] });
+        }
+
+        /// <summary>
+        /// The log upload first asks the database whether the panel's events go in bulk: its SQL
+        /// is read by name ("fetcher_ac2500bse") and is in no part, so nothing is sent.
+        /// </summary>
+        [Fact]
+        public void LogUploadStopsAtItsMissingSqlBeforeSending()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "EvteTixLog" + Guid.NewGuid().ToString("N") + ".db");
+            System.Data.Common.DbConnection database = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            database.ConnectionString = "Data Source=" + file + ";Initial Catalog=EvteTix";
+            database.Open();
+            try
+            {
+                Assert.Empty(RunJob(connection => connection.UploadLog(database, null), "fetcher_ac2500bse"));
+            }
+            finally
+            {
+                database.Dispose();
+                File.Delete(file);
+            }
+        }
+
+        /// <summary>
+        /// Accepts the panel, runs the job to its stop and returns the Ats:ChangeAccess request it
+        /// sent (empty when it sent none).
+        /// </summary>
+        private byte[] RunJob(Action<PanelConnection> job, string stopsAt = "Versions.xml")
+        {
+            AnswerProbe(panel);
+            panel.Answer(0x51, new byte[] { 0x51, 0 });
+            panel.Answer(0x44, new byte[] { 0x45, 2, 3, 0xF1 });
+            panel.Answer(0x52, new byte[] { 0x53, 6, 1, 1, 1, 1, 1, 1 });
+            channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
+
+            using (var connection = new PanelConnection(this, null, null, 1, this))
+            {
+                connection.BindConnection(channel);
+                connection.EndAcceptConnection(connection.BeginAcceptConnection(5000, 0, PanelConnection.ConnectionFlags.Default, data => { }, null, null));
+
+                Exception stop = Record.Exception(() => job(connection));
+
+                Assert.Contains(stopsAt, stop?.ToString());
+                return panel.Requests.FirstOrDefault(request => request[0] == 0x51) ?? new byte[0];
+            }
+        }
+
         void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download) { }
         void IPanelConnectionEvents.CommunicationTimeout(string message) { }
         string IPanelConnectionEvents.ReadConfigurationSetting(string name) => null;

@@ -15,5 +15,14 @@ namespace EvteTix.Config
         public static string Id2023 { get { return CultureResources.GetString("Id2023"); } }
         public static string Id2024 { get { return CultureResources.GetString("Id2024"); } }
         public static string Ufe001 { get { return CultureResources.GetString("Ufe001"); } }
+
+        // The log upload's (014 LogUploadOperation) message ids and its progress text's resource name,
+        // which no part declares: each its own name.
+        public const string RetrieveLogsRequest = "RetrieveLogsRequest";
+        public const string LogUploadStartNotice = "LogUploadStartNotice";
+        public const string LogUploadEndNotice = "LogUploadEndNotice";
+        public const string RetrieveMultipleCommand = "RetrieveMultipleCommand";
+        public const string ErrorAccomplished = "ErrorAccomplished";
+        public const string ProgressMessageFetchLogCount = "ProgressMessageFetchLogCount";
     }
 }

@@ -61,6 +61,15 @@ namespace Ace.Ats
         }
 
         /// <summary>
+        /// A builder packing messages of the factory into one message (see IMessageBuilder.cs). id
+        /// names the packed message; the plain builder always packs into the compound tag 0x7F.
+        /// </summary>
+        public static IMessageBuilder CreateMessageBuilder(IMessageFactory factory, string id)
+        {
+            return new CompoundMessageBuilder(factory);
+        }
+
+        /// <summary>
         /// Derives the 16-byte master key of the link from the mode and the credentials (SHA-256
         /// of the mode and the UTF-8 texts, each ended by a zero byte, first 16 bytes).
         /// </summary>

@@ -373,6 +373,17 @@ namespace EvteTix.Panel.Connection
             return panelId;
         }
 
+        // The log upload's SQL and parameter names (LogUploadOperation), which no part declares: its
+        // statements are read by name from an embedded "<name>.sql"; none is in the tree.
+        internal const string PanelIdName = "@panelId";
+
+        internal const string CountLimit = "@countLimit";
+
+        internal static string GetSql(string name)
+        {
+            return CultureResources.GetFormatedSql(name + ".sql", 0);
+        }
+
         /// <summary>
         /// These three are null until the network-info query succeeds, and again after a disconnect
         /// or an encryption reset.
@@ -717,14 +728,10 @@ namespace EvteTix.Panel.Connection
         /// </summary>
         /// <param name="id">Protocol message identification.</param>
         /// <returns>Protocol message builder.</returns>
-#if MESSAGE_BUILDER
-        // Its only caller is LogUploadOperation (out of the build); IMessageBuilder and
-        // AdvancedControlPanel.CreateMessageBuilder are not in Ace.Ats.
         internal IMessageBuilder CreateMessageBuilder(string id)
         {
             return AdvancedControlPanel.CreateMessageBuilder(messageFactory, id);
         }
-#endif
 
         /// <summary>
         /// The active operation's value is preferred; the factory default is used when there is no
@@ -1795,15 +1802,11 @@ namespace EvteTix.Panel.Connection
         /// <param name="progressIndicator">User interface to display upload progress.</param>
         public void Upload(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
-#if PANEL_JOB_FRAMEWORK
             DiagnosticPanelJob task = new DiagnosticPanelJob(databaseConnection, this, progressIndicator, true, connectionEvents.CommonUsers());
 
             task.Start(null);
 
             GC.KeepAlive(task);
-        #else
-            throw new NotSupportedException("Upload");
-#endif
         }
 
         /// <summary>
@@ -1813,15 +1816,11 @@ namespace EvteTix.Panel.Connection
         /// <param name="progressIndicator">User interface to display synchronization progress.</param>
         public void SynchronizationPanelMaster(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
-#if PANEL_JOB_FRAMEWORK
             DiagnosticPanelJob task = new DiagnosticPanelJob(databaseConnection, this, progressIndicator, false, connectionEvents.CommonUsers());
 
             task.Start(null);
 
             GC.KeepAlive(task);
-        #else
-            throw new NotSupportedException("SynchronizationPanelMaster");
-#endif
         }
 
         /// <summary>
@@ -1863,15 +1862,11 @@ namespace EvteTix.Panel.Connection
         /// <param name="progressIndicator">User interface to display upload progress.</param>
         public void UploadLog(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
-#if PANEL_JOB_FRAMEWORK
             LogUploadOperation task = new LogUploadOperation(databaseConnection, this, progressIndicator);
 
             task.Start(null);
 
             GC.KeepAlive(task);
-        #else
-            throw new NotSupportedException("UploadLog");
-#endif
         }
 
         #endregion
@@ -1940,7 +1935,6 @@ namespace EvteTix.Panel.Connection
         /// <returns>Block identification bit array</returns>
         public BitArray SelectAvailableBlocks(IDbConnection databaseConnection)
         {
-#if PANEL_JOB_FRAMEWORK
             // Returns null until discovery data exists, that is before a successful connect or
             // after a disconnect.
             if (deviceDiscoveryData == null)
@@ -1949,9 +1943,6 @@ namespace EvteTix.Panel.Connection
             }
 
             return BlockSelector.Select(databaseConnection, this);
-        #else
-            throw new NotSupportedException("SelectAvailableBlocks");
-#endif
         }
 
         /// <summary>
@@ -1962,15 +1953,11 @@ namespace EvteTix.Panel.Connection
         /// <param name="filter">Block identification bit array</param>
         public void PartialDownload(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator, BitArray filter)
         {
-#if PANEL_JOB_FRAMEWORK
             PanelSetupSequence task = new PanelSetupSequence(databaseConnection, this, progressIndicator, filter);
 
             task.Start(null);
 
             GC.KeepAlive(task);
-        #else
-            throw new NotSupportedException("PartialDownload");
-#endif
         }
         
         #endregion
