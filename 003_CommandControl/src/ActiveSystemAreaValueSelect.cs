@@ -40,10 +40,10 @@ internal sealed partial class CommandListView : Form, ColumnSettings
 
         ownerDisposer = new ActionDispatcher(this);
 
-        btnOk.Click += ((ColumnSettings)this).handle;
+        btnOk.Click += ((ColumnSettings)this).RunAction;
         // All three buttons share handle, which maps the sender to an operation code.
-        btnClearAll.Click += ((ColumnSettings)this).handle;
-        btnCancel.Click += ((ColumnSettings)this).handle;
+        btnClearAll.Click += ((ColumnSettings)this).RunAction;
+        btnCancel.Click += ((ColumnSettings)this).RunAction;
     }
 
     private static string FormatItem(KeyValuePair<short, string> item)
@@ -84,36 +84,39 @@ internal sealed partial class CommandListView : Form, ColumnSettings
 
     #region -- MMI handling --
 
-    DeviceOperation ColumnSettings.GetMMI()
+    // The view interface's Data (ColumnSettings), over the two methods below.
+    DeviceOperation ColumnSettings.Data { get { return GetMMI(); } set { SetMMI(value); } }
+
+    private DeviceOperation GetMMI()
     {
         return LmmiOwner;
     }
 
-    void ColumnSettings.SetMMI(DeviceOperation val)
+    private void SetMMI(DeviceOperation val)
     {
         LmmiOwner = val;
     }
 
-    void ColumnSettings.Commit(int hwnd, object thisPointer)
+    void ColumnSettings.UpdateFailureData(int hwnd, object thisPointer)
     {
         // nothing to do.
     }
 
-    void ColumnSettings.Commit(int hwnd, object[] dataToTransfer, byte[] binaryData)
+    void ColumnSettings.UpdateCmdResult(int hwnd, object[] dataToTransfer, byte[] binaryData)
     {
     }
 
-    void ColumnSettings.Update(object dataToUpdate)
-    {
-        // nothing to do.
-    }
-
-    void ColumnSettings.UpdateControls(object[] tuple)
+    void ColumnSettings.SetControlValue(object dataToUpdate)
     {
         // nothing to do.
     }
 
-    void ColumnSettings.UpdateView()
+    void ColumnSettings.UpdateDeviceFlags(object[] tuple)
+    {
+        // nothing to do.
+    }
+
+    void ColumnSettings.UpdatePermissionAccess()
     {
         // Rebuilds the combo from areaValues.
         Action doit = LoadItems;
@@ -121,12 +124,12 @@ internal sealed partial class CommandListView : Form, ColumnSettings
         ControlExtensions2.InvokeSafely(this, doit);
     }
 
-    void ColumnSettings.Close()
+    void ColumnSettings.CloseView()
     {
         ControlExtensions2.InvokeSafely(this, Close);
     }
 
-    void ColumnSettings.LoadDataCommit(int state)
+    void ColumnSettings.UpdateObjectIdentifier(int state)
     {
         CodeUpdate update = new CodeUpdate();
         update.form = this;
@@ -136,23 +139,23 @@ internal sealed partial class CommandListView : Form, ColumnSettings
         ControlExtensions2.InvokeSafely(this, doit);
     }
 
-    void ColumnSettings.UpdateSoftkey()
+    void ColumnSettings.RefreshView()
     {
         // nothing to do.
     }
 
-    void ColumnSettings.SetRange(short key)
+    void ColumnSettings.UpdateLanguageIdentifier(short key)
     {
         // Nothing needed
     }
 
-    void ColumnSettings.ResetMMI()
+    void ColumnSettings.ResetView()
     {
-        ((ColumnSettings)this).UpdateView();
+        ((ColumnSettings)this).UpdatePermissionAccess();
         UpdateVisibility(true);
     }
 
-    void ColumnSettings.handle(object sender, System.EventArgs e)
+    void ColumnSettings.RunAction(object sender, System.EventArgs e)
     {
         if (LmmiOwner.Action == null) return;
 
@@ -178,16 +181,16 @@ internal sealed partial class CommandListView : Form, ColumnSettings
         }
     }
 
-    void ColumnSettings.SetOnlyButton(int isButton) 
+    void ColumnSettings.UpdateStationIdentifier(int isButton) 
     {}
     #endregion
 
-    void ColumnSettings.Init(IUdContext context, int deviceIdentifier, int deviceType, EventHandler<EventUdDevicePerformOperationParameters> handle)
+    void ColumnSettings.UpdateViewSetting(IUdContext context, int deviceIdentifier, int deviceType, EventHandler<EventUdDevicePerformOperationParameters> handle)
     {
-        ((ColumnSettings)this).SetMMI(new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceIdentifier, deviceType, handle));
+        SetMMI(new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceIdentifier, deviceType, handle));
     }
 
-    bool ColumnSettings.GetUserInput(IWin32Window parent)
+    bool ColumnSettings.CanRemove(IWin32Window parent)
     {
         bool result = false;
         Action doit = delegate()
@@ -289,7 +292,7 @@ internal sealed partial class CommandListView : Form, ColumnSettings
     }
 }
 
-internal sealed class DeviceMenuItem
+internal sealed partial class DeviceMenuItem
 {
     private readonly int id;
 

@@ -36,20 +36,23 @@ sealed internal partial class CardUserForm : Form, ColumnSettings
 
         // OK clicks and committed reader selections both go to the same handler, which tells them
         // apart by sender. Any other sender makes it throw.
-        OkButton.Click += ((ColumnSettings)this).OkButton_Click;
-        AccessControllerComboBox.SelectionChangeCommitted += ((ColumnSettings)this).OkButton_Click;
+        OkButton.Click += ((ColumnSettings)this).RunAction;
+        AccessControllerComboBox.SelectionChangeCommitted += ((ColumnSettings)this).RunAction;
     }
     #endregion        
     #region Display        
-    DeviceOperation ColumnSettings.GetParameters()
+    // The view interface's Data (ColumnSettings), over the two methods below.
+    DeviceOperation ColumnSettings.Data { get { return GetParameters(); } set { SetParameters(value); } }
+
+    private DeviceOperation GetParameters()
     {
         return _parameters;
     }
-    void ColumnSettings.SetParameters(DeviceOperation parameters)
+    private void SetParameters(DeviceOperation parameters)
     {
         _parameters = parameters;
     }
-    void ColumnSettings.SetData(object[] data)
+    void ColumnSettings.UpdateDeviceFlags(object[] data)
     {
         // The first element selects the message kind and the rest are its arguments. The casts
         // assume each kind arrives with exactly this layout, so a wrong type or a short array
@@ -81,7 +84,7 @@ sealed internal partial class CardUserForm : Form, ColumnSettings
                 throw new System.NotImplementedException();
         }
     }
-    void ColumnSettings.ClearData()
+    void ColumnSettings.ResetView()
     {
         // Clearing also resets the reader list, so the reader must be chosen again before the card
         // can be read. OK stays disabled until SetState enables it.
@@ -94,12 +97,12 @@ sealed internal partial class CardUserForm : Form, ColumnSettings
 
         WaitingPictureBox.Visible = true;
     }
-    void ColumnSettings.SetSender()
+    void ColumnSettings.CloseView()
     {
         // Close must run on the UI thread, and this call may come from a background thread.
         this.InvokeIfRequired(() => Close());
     }
-    void ColumnSettings.SetState(int state)
+    void ColumnSettings.UpdateObjectIdentifier(int state)
     {
         switch ((ViewMode)state)
         {
@@ -115,27 +118,27 @@ sealed internal partial class CardUserForm : Form, ColumnSettings
             default: throw new System.NotImplementedException();
         }
     }
-    void ColumnSettings.UpdateSlotsState()
+    void ColumnSettings.UpdatePermissionAccess()
     {
         // Do nothing
     }
-    void ColumnSettings.SetData(int address, object[] users, byte[] flags)
+    void ColumnSettings.UpdateCmdResult(int address, object[] users, byte[] flags)
     {
         // Do nothing
     }
-    void ColumnSettings.SetData(int userNumber, object cardData)
+    void ColumnSettings.UpdateFailureData(int userNumber, object cardData)
     {
         // Do nothing
     }
-    void ColumnSettings.SetData(short accessControllerAddress)
+    void ColumnSettings.UpdateLanguageIdentifier(short accessControllerAddress)
     {
         // Do nothing
     }
-    void ColumnSettings.SetUserData()
+    void ColumnSettings.RefreshView()
     {
-        ((ColumnSettings)this).ClearData();
+        ((ColumnSettings)this).ResetView();
     }
-    void ColumnSettings.OkButton_Click(object sender, System.EventArgs e)
+    void ColumnSettings.RunAction(object sender, System.EventArgs e)
     {
         // With no action handler attached, neither button press nor reader change has any effect.
         EventHandler<EventUdDevicePerformOperationParameters> eventu = _parameters.Action;
@@ -182,11 +185,11 @@ sealed internal partial class CardUserForm : Form, ColumnSettings
             action(this, new EventUdDevicePerformOperationParameters(_parameters.DeviceIdentifier, _parameters.DeviceType, _parameters.CommandIdentifier, null, 6, (int)item.Address, item.Port));
         }
     }
-    void ColumnSettings.SetOperationComplete(object data)
+    void ColumnSettings.SetControlValue(object data)
     {
         // Do nothing
     }
-    void ColumnSettings.SetViewAction(int action)
+    void ColumnSettings.UpdateStationIdentifier(int action)
     {
         switch ((ViewVisibility)action)
         {
@@ -202,12 +205,12 @@ sealed internal partial class CardUserForm : Form, ColumnSettings
                 throw new System.NotImplementedException();
         }
     }
-    void ColumnSettings.Initialize(UdPluginApi.Framework.IUdContext udContext, int deviceId, int commandId, EventHandler<EventUdDevicePerformOperationParameters> action)
+    void ColumnSettings.UpdateViewSetting(UdPluginApi.Framework.IUdContext udContext, int deviceId, int commandId, EventHandler<EventUdDevicePerformOperationParameters> action)
     {
         _udContext = udContext;
-        ((ColumnSettings)this).SetParameters(new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(udContext), deviceId, commandId, action));
+        SetParameters(new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(udContext), deviceId, commandId, action));
     }
-    bool ColumnSettings.ConfirmUserDeleting(IWin32Window owner)
+    bool ColumnSettings.CanRemove(IWin32Window owner)
     {
         bool isDeleteConfirmed = false;
         // Runs on the UI thread and blocks the caller until the box is answered. The result counts

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using BraleNix.Config;
 using BraleNix.Utilities;
 using ZalvaRel;
 using ZalvaRel.IoC;

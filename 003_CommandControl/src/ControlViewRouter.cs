@@ -1,6 +1,8 @@
 using BraleNix.CommandControl;
+#if CONTROL_VIEWS
 using BraleNix.CommandControl.PirCam;
 using BraleNix.CommandControl.Views;
+#endif
 using BraleNix.Config;
 using BraleNix.Utilities;
 using System;
@@ -135,16 +137,10 @@ internal sealed class ControlViewRouter
     /// </summary>
     private void CreateViews()
     {
-        // Commands 1, 2 and 3 each get their own SelectionView holder, so they keep separate
-        // instances.
-        CreateView<SelectionView>(ATSDevices.Panel, 1,
-            () => new SelectionView());
-        CreateView<DeviceDetailView>(ATSDevices.Panel, 4,
-            () => new DeviceDetailView());
-        CreateView<SelectionView>(ATSDevices.Panel, 2,
-            () => new SelectionView());
-        CreateView<SelectionView>(ATSDevices.Panel, 3,
-            () => new SelectionView());
+        // CONTROL_VIEWS: the other views BraleNix registers (the Views and PirCam namespaces,
+        // SelectionView, DeviceDetailView, the AsyncControl, Type* and Alert views) exist in no
+        // part, and CardUserForm and ServiceStatusForm lack their method halves (README "Files left
+        // out"); a change for one of them is logged as one with no view.
         CreateView<EventLogView>(ATSDevices.Panel, 6,
             () => new EventLogView());
         CreateView<SensorTestForm>(ATSDevices.Panel, 5,
@@ -157,14 +153,25 @@ internal sealed class ControlViewRouter
             () => new CommandListView(m_Devices));
         CreateView<FailureLogForm>(ATSDevices.FailureLog, 1,
             () => new FailureLogForm(FailureLog()));
+        CreateView<CDCDiagnosticsForm>(ATSDevices.CardDataCrossCheck, 1,
+            () => new CDCDiagnosticsForm(FailureLog()));
+#if CONTROL_VIEWS
+        // Commands 1, 2 and 3 each get their own SelectionView holder, so they keep separate
+        // instances.
+        CreateView<SelectionView>(ATSDevices.Panel, 1,
+            () => new SelectionView());
+        CreateView<DeviceDetailView>(ATSDevices.Panel, 4,
+            () => new DeviceDetailView());
+        CreateView<SelectionView>(ATSDevices.Panel, 2,
+            () => new SelectionView());
+        CreateView<SelectionView>(ATSDevices.Panel, 3,
+            () => new SelectionView());
         CreateView<AsyncControlUserEditView>(ATSDevices.AsyncControl, 6,
             () => new AsyncControlUserEditView());
         CreateView<AsyncControlUserMoveRegionView>(ATSDevices.AsyncControl, 7,
             () => new AsyncControlUserMoveRegionView());
         CreateView<CardUserForm>(ATSDevices.AsyncControl, 8,
             () => new CardUserForm());
-        CreateView<CDCDiagnosticsForm>(ATSDevices.CardDataCrossCheck, 1,
-            () => new CDCDiagnosticsForm(FailureLog()));
         // The second constructor argument is passed as null.
         CreateView<PirCamDlg>(ATSDevices.CameraControl, 1,
             () => new PirCamDlg(FailureLog(), null));
@@ -178,6 +185,7 @@ internal sealed class ControlViewRouter
             () => new TypeListView(GetTypeMaker()));
         CreateView<AlertView>(ATSDevices.Panel, 11,
             () => new AlertView());
+#endif
     }
 
     /// <summary>
@@ -254,12 +262,12 @@ internal sealed class ControlViewRouter
                         Log(CultureResources.GetString("DebugMessageViewChangedDisplayedView"));
                         // The context, device, command and perform-operation handler are passed to
                         // the view before it is asked to display.
-                        view.__nc9e52ebd903e0406b1adf25e(
+                        view.UpdateViewSetting(
                         ctl.GetContext(),
                         e.DeviceType,
                         e.CommandIdentifier,
                         m_OnOverrides);
-                        view.__n9097a8977a09c0b5a119eb65();
+                        view.ResetView();
                     }
                     break;
                 }
@@ -268,7 +276,7 @@ internal sealed class ControlViewRouter
                     lock (m_InitializationLock)
                     {
                         Log(CultureResources.GetString("DebugMessageViewChangedDisplayedViewOnNewThread"));
-                        view.__n04a19bc2a0168c18d0fa7d0a();
+                        view.RefreshView();
                     }
                     break;
                 }
@@ -277,7 +285,7 @@ internal sealed class ControlViewRouter
                     lock (m_InitializationLock)
                     {
                         Log(CultureResources.GetString("DebugMessageViewChangedHiddenViewOnOldThread"));
-                        view.__nb78724cbe680307f6cb2609a();
+                        view.UpdatePermissionAccess();
                     }
                     break;
                 }
@@ -285,7 +293,7 @@ internal sealed class ControlViewRouter
             // InvokeSafely.
             case ControlViewAction.HiddenView:
                 Log(CultureResources.GetString("MessageViewChangedHiddenView"));
-                view.__n5c72432b5d6fce3576209094();
+                view.CloseView();
                  break;
             case ControlViewAction.DeviceBits:
                 lock (m_InitializationLock)
@@ -293,7 +301,7 @@ internal sealed class ControlViewRouter
                     Log(ResourceStrings.aze(366784214));
                     // ObjectValue must be an object array whose first item is a boxed short, or
                     // the unboxing cast throws InvalidCastException.
-                    view.__nc9e52ebd903e0406b1adf25e((short)((object[])e.ObjectValue)[0]);
+                    view.UpdateLanguageIdentifier((short)((object[])e.ObjectValue)[0]);
                 }
                 break;
 
@@ -303,7 +311,7 @@ internal sealed class ControlViewRouter
                     Log( CultureResources.GetString("DebugMessageViewChangedRefresh"),
                         ((object[])e.ObjectValue)[0]);
                     // Here the first item must be a boxed int; a boxed short or long would throw.
-                    view.__nc9e52ebd903e0406b1adf25e((int)((object[])e.ObjectValue)[0]);
+                    view.UpdateObjectIdentifier((int)((object[])e.ObjectValue)[0]);
                 }
                 break;
 
@@ -311,7 +319,7 @@ internal sealed class ControlViewRouter
                 lock (m_InitializationLock)
                 {
                     Log(CultureResources.GetString("MessageViewChangedForwardedObjectValue"));
-                    view.__nc9e52ebd903e0406b1adf25e((object[])e.ObjectValue);
+                    view.UpdateDeviceFlags((object[])e.ObjectValue);
                 }
                 break;
 
@@ -320,7 +328,7 @@ internal sealed class ControlViewRouter
                 {
                     Log(CultureResources.GetString("MessageViewChangedByteStream"));
                     // The whole event parameters object is passed, not just its value.
-                    view.__nc9e52ebd903e0406b1adf25e((object)e);
+                    view.SetControlValue((object)e);
                 }
                 break;
 
@@ -328,7 +336,7 @@ internal sealed class ControlViewRouter
                 lock (m_InitializationLock)
                 {
                     Log(CultureResources.GetString("MessageViewChangedContextMenuItemSelected"));
-                    view.__nc9e52ebd903e0406b1adf25e(e.OperationStep, (object)(object[])e.ObjectValue);
+                    view.UpdateFailureData(e.OperationStep, (object)(object[])e.ObjectValue);
                 }
                 break;
 
@@ -336,7 +344,7 @@ internal sealed class ControlViewRouter
                 lock (m_InitializationLock)
                 {
                     Log(CultureResources.GetString("MessageViewChangedContextMenuItemSelectedWithFolder"));
-                    view.__nc9e52ebd903e0406b1adf25e(e.ResultType, (object[])e.ObjectValue, e.File);
+                    view.UpdateCmdResult(e.ResultType, (object[])e.ObjectValue, e.File);
                 }
                 break;
 
@@ -352,7 +360,7 @@ internal sealed class ControlViewRouter
             {
                 Log(CultureResources.GetString("MessageViewChangedUnknownViewActionFormat"),
                     e.OperationStep);
-                view.__nb78724cbe680307f6cb2609a(e.OperationStep);
+                view.UpdateStationIdentifier(e.OperationStep);
             }
         }
     }

@@ -8,7 +8,7 @@ using UdPluginApi.Framework;
 /// <summary>
 /// Popup for initialize test calls control
 /// </summary>
-internal sealed class DeviceOperationDialog : Form, ColumnSettings
+internal sealed partial class DeviceOperationDialog : Form, ColumnSettings
 {
     /// <summary>
     /// Operation control data
@@ -54,33 +54,36 @@ internal sealed class DeviceOperationDialog : Form, ColumnSettings
         Text = string.Empty;
         // Click goes through the explicit interface method; the button's DialogResult of Cancel
         // still closes the dialog after the handler runs.
-        _BtnOk.Click += ((ColumnSettings)this).OnButtonClick;
+        _BtnOk.Click += ((ColumnSettings)this).RunAction;
     }
 
     /// <summary>
     /// Getter of <see cref="DeviceOperation"/>
     /// </summary>
     /// <returns></returns>
-    DeviceOperation ColumnSettings.GetOperation() => _operation;
+    // The view interface's Data (ColumnSettings), over the two methods below.
+    DeviceOperation ColumnSettings.Data { get { return GetOperation(); } set { SetOperation(value); } }
+
+    private DeviceOperation GetOperation() => _operation;
 
     /// <summary>
     /// Setter of <see cref="DeviceOperation"/>
     /// </summary>
     /// <param name="operation"><see cref="DeviceOperation"/></param>
-    void ColumnSettings.SetOperation(DeviceOperation operation)
+    private void SetOperation(DeviceOperation operation)
     {
         _operation = operation;
     }
 
-    void ColumnSettings.OnResult(int transactionId, object status)
+    void ColumnSettings.UpdateFailureData(int transactionId, object status)
     {
     }
 
-    void ColumnSettings.OnData(int transactionId, object[] status, byte[] data)
+    void ColumnSettings.UpdateCmdResult(int transactionId, object[] status, byte[] data)
     {
     }
 
-    void ColumnSettings.OnStateChanged(object state)
+    void ColumnSettings.SetControlValue(object state)
     {
     }
 
@@ -88,7 +91,7 @@ internal sealed class DeviceOperationDialog : Form, ColumnSettings
     /// Initialization status changed
     /// </summary>
     /// <param name="values">Initialization status</param>
-    void ColumnSettings.OnStatusChanged(object[] values)
+    void ColumnSettings.UpdateDeviceFlags(object[] values)
     {
         _ = values[0];
         // The status array holds ok at index 2 and state at index 1; indexes 3 to 6 are title,
@@ -101,21 +104,21 @@ internal sealed class DeviceOperationDialog : Form, ColumnSettings
         ControlExtensions2.InvokeSafely(this, () => UpdateView(ok, state, title, body, footer, code));
     }
 
-    void ColumnSettings.OnStarted()
+    void ColumnSettings.UpdatePermissionAccess()
     {
     }
 
     void ColumnSettings.CloseView() => ControlExtensions2.InvokeSafely(this, Close);
 
-    void ColumnSettings.OnStarted(int testId)
+    void ColumnSettings.UpdateObjectIdentifier(int testId)
     {
     }
 
-    void ColumnSettings.OnStopped()
+    void ColumnSettings.RefreshView()
     {
     }
 
-    void ColumnSettings.OnLineChanged(short line)
+    void ColumnSettings.UpdateLanguageIdentifier(short line)
     {
     }
 
@@ -130,7 +133,7 @@ internal sealed class DeviceOperationDialog : Form, ColumnSettings
     /// </summary>
     /// <param name="sender">Event source</param>
     /// <param name="e">Event context</param>
-    void ColumnSettings.OnButtonClick(object sender, EventArgs e)
+    void ColumnSettings.RunAction(object sender, EventArgs e)
     {
         // An operation whose Action is null sends nothing; _operation must have been set through
         // SetOperation or Initialize before any click, or this line throws.
@@ -150,7 +153,7 @@ internal sealed class DeviceOperationDialog : Form, ColumnSettings
         }
     }
 
-    void ColumnSettings.OnCompleted(int testId)
+    void ColumnSettings.UpdateStationIdentifier(int testId)
     {
     }
 
@@ -161,13 +164,13 @@ internal sealed class DeviceOperationDialog : Form, ColumnSettings
     /// <param name="deviceType">Device type</param>
     /// <param name="commandIdentifier">Command identifier</param>
     /// <param name="handler">Close test call handler</param>
-    void ColumnSettings.Initialize(IUdContext context, int deviceType, int commandIdentifier, EventHandler<EventUdDevicePerformOperationParameters> handler) => ((ColumnSettings)this).SetOperation(new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceType, commandIdentifier, handler));
+    void ColumnSettings.UpdateViewSetting(IUdContext context, int deviceType, int commandIdentifier, EventHandler<EventUdDevicePerformOperationParameters> handler) => SetOperation(new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceType, commandIdentifier, handler));
 
     /// <summary>
     /// Shows the form as a dialog
     /// </summary>
     /// <param name="owner">Owner window</param>
-    bool ColumnSettings.ShowView(IWin32Window owner)
+    bool ColumnSettings.CanRemove(IWin32Window owner)
     {
         var result = false;
 

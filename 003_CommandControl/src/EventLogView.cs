@@ -26,33 +26,36 @@ internal sealed partial class EventLogView : Form, ColumnSettings
         InitializeComponent();
         ownerDisposer = new ActionDispatcher(this);
         // Both buttons share handle, which tells them apart by sender.
-        cancelButton.Click += ((ColumnSettings)this).handle;
-        okButton.Click += ((ColumnSettings)this).handle;
+        cancelButton.Click += ((ColumnSettings)this).RunAction;
+        okButton.Click += ((ColumnSettings)this).RunAction;
     }
 
-    DeviceOperation ColumnSettings.GetMMI()
+    // The view interface's Data (ColumnSettings), over the two methods below.
+    DeviceOperation ColumnSettings.Data { get { return GetMMI(); } set { SetMMI(value); } }
+
+    private DeviceOperation GetMMI()
     {
         return LmmiOwner;
     }
 
-    void ColumnSettings.SetMMI(DeviceOperation val)
+    private void SetMMI(DeviceOperation val)
     {
         LmmiOwner = val;
     }
 
-    void ColumnSettings.Commit(int hwnd, object thisPointer)
+    void ColumnSettings.UpdateFailureData(int hwnd, object thisPointer)
     {
     }
 
-    void ColumnSettings.Commit(int hwnd, object[] dataToTransfer, byte[] binaryData)
+    void ColumnSettings.UpdateCmdResult(int hwnd, object[] dataToTransfer, byte[] binaryData)
     {
     }
 
-    void ColumnSettings.Update(object dataToUpdate)
+    void ColumnSettings.SetControlValue(object dataToUpdate)
     {
     }
 
-    void ColumnSettings.UpdateControls(object[] tuple)
+    void ColumnSettings.UpdateDeviceFlags(object[] tuple)
     {
         ItemsUpdate update = new ItemsUpdate();
         update.items = tuple;
@@ -61,16 +64,16 @@ internal sealed partial class EventLogView : Form, ColumnSettings
         ControlExtensions2.InvokeSafely(this, action);
     }
 
-    void ColumnSettings.UpdateView()
+    void ColumnSettings.UpdatePermissionAccess()
     {
     }
 
-    void ColumnSettings.Close()
+    void ColumnSettings.CloseView()
     {
         ControlExtensions2.InvokeSafely(this, new System.Action(Close));
     }
 
-    void ColumnSettings.LoadDataCommit(int state)
+    void ColumnSettings.UpdateObjectIdentifier(int state)
     {
         IndexUpdate update = new IndexUpdate();
         update.form = this;
@@ -79,7 +82,7 @@ internal sealed partial class EventLogView : Form, ColumnSettings
         ControlExtensions2.InvokeSafely(this, action);
     }
 
-    void ColumnSettings.UpdateSoftkey()
+    void ColumnSettings.RefreshView()
     {
         System.Action action = delegate
         {
@@ -90,7 +93,7 @@ internal sealed partial class EventLogView : Form, ColumnSettings
         ControlExtensions2.InvokeSafely(this, action);
     }
 
-    void ColumnSettings.SetRange(short key)
+    void ColumnSettings.UpdateLanguageIdentifier(short key)
     {
         KeyUpdate update = new KeyUpdate();
         update.form = this;
@@ -99,7 +102,7 @@ internal sealed partial class EventLogView : Form, ColumnSettings
         ControlExtensions2.InvokeSafely(this, action);
     }
 
-    void ColumnSettings.ResetMMI()
+    void ColumnSettings.ResetView()
     {
         System.Action action = delegate
         {
@@ -112,7 +115,7 @@ internal sealed partial class EventLogView : Form, ColumnSettings
         ControlExtensions2.InvokeSafely(this, action);
     }
 
-    void ColumnSettings.handle(object sender, EventArgs e)
+    void ColumnSettings.RunAction(object sender, EventArgs e)
     {
         if (LmmiOwner.Action == null)
         {
@@ -142,16 +145,16 @@ internal sealed partial class EventLogView : Form, ColumnSettings
         }
     }
 
-    void ColumnSettings.SetOnlyButton(int isButton)
+    void ColumnSettings.UpdateStationIdentifier(int isButton)
     {
     }
 
-    void ColumnSettings.Init(IUdContext context, int deviceIdentifier, int deviceType, EventHandler<EventUdDevicePerformOperationParameters> handle)
+    void ColumnSettings.UpdateViewSetting(IUdContext context, int deviceIdentifier, int deviceType, EventHandler<EventUdDevicePerformOperationParameters> handle)
     {
-        ((ColumnSettings)this).SetMMI(new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceIdentifier, deviceType, handle));
+        SetMMI(new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceIdentifier, deviceType, handle));
     }
 
-    bool ColumnSettings.GetUserInput(IWin32Window parent)
+    bool ColumnSettings.CanRemove(IWin32Window parent)
     {
         bool result = false;
         System.Action function = () =>

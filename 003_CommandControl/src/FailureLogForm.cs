@@ -46,7 +46,7 @@ internal sealed class FailureLogForm : Form, ColumnSettings
 			resultImage = Image.FromStream(stream);
 		}
 
-		actionButton.Click += ((ColumnSettings)this).__nc9e52ebd903e0406b1adf25e;
+		actionButton.Click += ((ColumnSettings)this).RunAction;
 	}
 
 	private IUdFailureLog GetFailureLog()
@@ -198,29 +198,32 @@ internal sealed class FailureLogForm : Form, ColumnSettings
 		ControlExtensions2.InvokeSafely(this, retrieve);
 	}
 
-	DeviceOperation ColumnSettings.__nc9e52ebd903e0406b1adf25e()
+	// The view interface's Data (ColumnSettings), over the two methods below.
+	DeviceOperation ColumnSettings.Data { get { return __nc9e52ebd903e0406b1adf25e(); } set { __nc9e52ebd903e0406b1adf25e(value); } }
+
+	private DeviceOperation __nc9e52ebd903e0406b1adf25e()
 	{
 		return operation;
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(DeviceOperation value)
+	private void __nc9e52ebd903e0406b1adf25e(DeviceOperation value)
 	{
 		operation = value;
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(int index, object value)
+	void ColumnSettings.UpdateFailureData(int index, object value)
 	{
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(int index, object[] values, byte[] data)
+	void ColumnSettings.UpdateCmdResult(int index, object[] values, byte[] data)
 	{
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(object value)
+	void ColumnSettings.SetControlValue(object value)
 	{
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(object[] values)
+	void ColumnSettings.UpdateDeviceFlags(object[] values)
 	{
 		void addRecord()
 		{
@@ -255,16 +258,16 @@ internal sealed class FailureLogForm : Form, ColumnSettings
 		ControlExtensions2.InvokeSafely(this, addRecord);
 	}
 
-	void ColumnSettings.__nb78724cbe680307f6cb2609a()
+	void ColumnSettings.UpdatePermissionAccess()
 	{
 	}
 
-	void ColumnSettings.__n5c72432b5d6fce3576209094()
+	void ColumnSettings.CloseView()
 	{
 		ControlExtensions2.InvokeSafely(this, Close);
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(int rowIndex)
+	void ColumnSettings.UpdateObjectIdentifier(int rowIndex)
 	{
 		void updateOk()
 		{
@@ -275,20 +278,20 @@ internal sealed class FailureLogForm : Form, ColumnSettings
 		ControlExtensions2.InvokeSafely(this, updateOk);
 	}
 
-	void ColumnSettings.__n04a19bc2a0168c18d0fa7d0a()
+	void ColumnSettings.RefreshView()
 	{
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(short value)
+	void ColumnSettings.UpdateLanguageIdentifier(short value)
 	{
 	}
 
-	void ColumnSettings.__n9097a8977a09c0b5a119eb65()
+	void ColumnSettings.ResetView()
 	{
 		ControlExtensions2.InvokeSafely(this, ClearRecords);
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(object sender, EventArgs args)
+	void ColumnSettings.RunAction(object sender, EventArgs args)
 	{
 		if (operation.Action == null)
 		{
@@ -308,21 +311,21 @@ internal sealed class FailureLogForm : Form, ColumnSettings
 				new object[] { }));
 	}
 
-	void ColumnSettings.__nb78724cbe680307f6cb2609a(int value)
+	void ColumnSettings.UpdateStationIdentifier(int value)
 	{
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(
+	void ColumnSettings.UpdateViewSetting(
 		IUdContext context,
 		int deviceType,
 		int commandIdentifier,
 		EventHandler<EventUdDevicePerformOperationParameters> action)
 	{
-		((ColumnSettings)this).__nc9e52ebd903e0406b1adf25e(
+		__nc9e52ebd903e0406b1adf25e(
 			new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceType, commandIdentifier, action));
 	}
 
-	bool ColumnSettings.__nc9e52ebd903e0406b1adf25e(IWin32Window owner)
+	bool ColumnSettings.CanRemove(IWin32Window owner)
 	{
 		void showModal()
 		{

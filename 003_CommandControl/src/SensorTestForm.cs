@@ -16,7 +16,7 @@ using EventType = BraleNix.Utilities.EventType;
 /// Dialog that lists sensor events and shows progress. Its ColumnSettings members are called by the
 /// host and marshal to the UI thread through InvokeSafely.
 /// </summary>
-internal sealed class SensorTestForm : Form, ColumnSettings
+internal sealed partial class SensorTestForm : Form, ColumnSettings
 {
 	private DeviceOperation operation;
 	private IContainer components;
@@ -34,8 +34,8 @@ internal sealed class SensorTestForm : Form, ColumnSettings
 		// buttons share a single Click handler, which tells them apart by sender.
 		sensorList.ListViewItemSorter = new ItemComparer();
 
-		startButton.Click += ((ColumnSettings)this).__nc9e52ebd903e0406b1adf25e;
-		closeButton.Click += ((ColumnSettings)this).__nc9e52ebd903e0406b1adf25e;
+		startButton.Click += ((ColumnSettings)this).RunAction;
+		closeButton.Click += ((ColumnSettings)this).RunAction;
 	}
 
 	/// <summary>
@@ -62,29 +62,32 @@ internal sealed class SensorTestForm : Form, ColumnSettings
 		args.Item.Selected = false;
 	}
 
-	DeviceOperation ColumnSettings.__nc9e52ebd903e0406b1adf25e()
+	// The view interface's Data (ColumnSettings), over the two methods below.
+	DeviceOperation ColumnSettings.Data { get { return __nc9e52ebd903e0406b1adf25e(); } set { __nc9e52ebd903e0406b1adf25e(value); } }
+
+	private DeviceOperation __nc9e52ebd903e0406b1adf25e()
 	{
 		return operation;
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(DeviceOperation value)
+	private void __nc9e52ebd903e0406b1adf25e(DeviceOperation value)
 	{
 		operation = value;
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(int index, object value)
+	void ColumnSettings.UpdateFailureData(int index, object value)
 	{
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(int index, object[] values, byte[] data)
+	void ColumnSettings.UpdateCmdResult(int index, object[] values, byte[] data)
 	{
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(object value)
+	void ColumnSettings.SetControlValue(object value)
 	{
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(object[] arguments)
+	void ColumnSettings.UpdateDeviceFlags(object[] arguments)
 	{
 		ControlExtensions2.InvokeSafely(
 		this,
@@ -97,7 +100,7 @@ internal sealed class SensorTestForm : Form, ColumnSettings
 			});
 	}
 
-	void ColumnSettings.__nb78724cbe680307f6cb2609a()
+	void ColumnSettings.UpdatePermissionAccess()
 	{
 		ControlExtensions2.InvokeSafely(
 			this,
@@ -107,7 +110,7 @@ internal sealed class SensorTestForm : Form, ColumnSettings
 			});
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(int value)
+	void ColumnSettings.UpdateObjectIdentifier(int value)
 	{
 		ControlExtensions2.InvokeSafely(
 			this,
@@ -119,7 +122,7 @@ internal sealed class SensorTestForm : Form, ColumnSettings
 			});
 	}
 
-	void ColumnSettings.__n04a19bc2a0168c18d0fa7d0a()
+	void ColumnSettings.RefreshView()
 	{
 		ControlExtensions2.InvokeSafely(
 			this,
@@ -136,11 +139,11 @@ internal sealed class SensorTestForm : Form, ColumnSettings
 			});
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(short value)
+	void ColumnSettings.UpdateLanguageIdentifier(short value)
 	{
 	}
 
-	void ColumnSettings.__n9097a8977a09c0b5a119eb65()
+	void ColumnSettings.ResetView()
 	{
 		ControlExtensions2.InvokeSafely(
 			this,
@@ -152,12 +155,12 @@ internal sealed class SensorTestForm : Form, ColumnSettings
 
 				startButton.Enabled = false;
 
-				((ColumnSettings)this).__nb78724cbe680307f6cb2609a();
-				((ColumnSettings)this).__nb78724cbe680307f6cb2609a(0);
+				((ColumnSettings)this).UpdatePermissionAccess();
+				((ColumnSettings)this).UpdateStationIdentifier(0);
 			});
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(object sender, EventArgs args)
+	void ColumnSettings.RunAction(object sender, EventArgs args)
 	{
 		// Without a bound operation, a button click sends nothing.
 		if (operation.Action == null)
@@ -175,13 +178,13 @@ internal sealed class SensorTestForm : Form, ColumnSettings
 		}
 	}
 
-	void ColumnSettings.__nb78724cbe680307f6cb2609a(int value)
+	void ColumnSettings.UpdateStationIdentifier(int value)
 	{
 	}
 
-	void ColumnSettings.__nc9e52ebd903e0406b1adf25e(IUdContext context, int deviceType, int commandIdentifier, System.EventHandler<EventUdDevicePerformOperationParameters> action)
+	void ColumnSettings.UpdateViewSetting(IUdContext context, int deviceType, int commandIdentifier, System.EventHandler<EventUdDevicePerformOperationParameters> action)
 	{
-		((ColumnSettings)this).__nc9e52ebd903e0406b1adf25e(
+		__nc9e52ebd903e0406b1adf25e(
 			new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceType, commandIdentifier, action));
 	}
 
@@ -189,7 +192,7 @@ internal sealed class SensorTestForm : Form, ColumnSettings
 	/// Shows the form modally on the UI thread and returns true only when it closed with OK. If the
 	/// form was hidden beforehand, it is hidden again afterwards.
 	/// </summary>
-	bool ColumnSettings.__nc9e52ebd903e0406b1adf25e(IWin32Window owner)
+	bool ColumnSettings.CanRemove(IWin32Window owner)
 	{
 		var result = false;
 

@@ -43,7 +43,7 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
         m_Dispatcher = new ActionDispatcher(this);
         m_ListViewHelper = new ListViewHelper(m_DiagnosticsList);
         // The Start button shares the click handler that maps the sender to a service action.
-        m_StartButton.Click += ((ColumnSettings)this).__nc9e52ebd903e0406b1adf25e;
+        m_StartButton.Click += ((ColumnSettings)this).RunAction;
     }
 
     /// <summary>
@@ -51,7 +51,10 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
     /// </summary>
     private static object m_LockObject = new object();
 
-    DeviceOperation ColumnSettings.__nc9e52ebd903e0406b1adf25e()
+    // The view interface's Data (ColumnSettings), over the two methods below.
+    DeviceOperation ColumnSettings.Data { get { return __nc9e52ebd903e0406b1adf25e(); } set { __nc9e52ebd903e0406b1adf25e(value); } }
+
+    private DeviceOperation __nc9e52ebd903e0406b1adf25e()
     {
         return m_Parameters;
     }
@@ -60,13 +63,13 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
     /// Capture a copy of the host's parameters for the operation shown by this dialog.
     /// </summary>
     /// <param name="parameters">The device and command identifiers, and the handler that performs operations.</param>
-    void ColumnSettings.__nc9e52ebd903e0406b1adf25e(
+    private void __nc9e52ebd903e0406b1adf25e(
         DeviceOperation parameters)
     {
         m_Parameters = parameters;
     }
 
-    void ColumnSettings.__nc9e52ebd903e0406b1adf25e(object[] values)
+    void ColumnSettings.UpdateDeviceFlags(object[] values)
     {
         // Expects five items in order: short id, bool enabled, then three strings; a shorter array
         // throws IndexOutOfRangeException.
@@ -79,17 +82,17 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
             () => UpdateDeviceInfo(deviceId, isEnabled, deviceName, deviceType, deviceCommand));
     }
 
-    void ColumnSettings.__nb78724cbe680307f6cb2609a()
+    void ColumnSettings.UpdatePermissionAccess()
     {
         ControlExtensions2.InvokeSafely(this, ClearItemValues);
     }
 
-    void ColumnSettings.__nc9e52ebd903e0406b1adf25e(int index)
+    void ColumnSettings.UpdateObjectIdentifier(int index)
     {
         ControlExtensions2.InvokeSafely(this, () => ShowItemStatus(index));
     }
 
-    void ColumnSettings.__n04a19bc2a0168c18d0fa7d0a()
+    void ColumnSettings.RefreshView()
     {
         ControlExtensions2.InvokeSafely(this, ShowServiceUnavailable);
     }
@@ -97,11 +100,11 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
     /// <summary>
     /// Device bits are ignored by this dialog.
     /// </summary>
-    void ColumnSettings.__nc9e52ebd903e0406b1adf25e(short deviceBits)
+    void ColumnSettings.UpdateLanguageIdentifier(short deviceBits)
     {
     }
 
-    void ColumnSettings.__nb78724cbe680307f6cb2609a(int operationStep)
+    void ColumnSettings.UpdateStationIdentifier(int operationStep)
     {
         // The host's step number is cast directly, so values outside ControlView still pass
         // through.
@@ -109,17 +112,17 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
         ControlExtensions2.InvokeSafely(this, () => ApplyStep(step));
     }
 
-    void ColumnSettings.__nc9e52ebd903e0406b1adf25e(
+    void ColumnSettings.UpdateViewSetting(
         IUdContext context,
         int deviceType,
         int commandIdentifier,
         EventHandler<EventUdDevicePerformOperationParameters> action)
     {
-        ((ColumnSettings)this).__nc9e52ebd903e0406b1adf25e(
+        __nc9e52ebd903e0406b1adf25e(
             new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceType, commandIdentifier, action));
     }
 
-    bool ColumnSettings.__nc9e52ebd903e0406b1adf25e(IWin32Window ownerWindow)
+    bool ColumnSettings.CanRemove(IWin32Window ownerWindow)
     {
         // Stays false if InvokeSafely does not run the delegate.
         bool result = false;
@@ -130,7 +133,7 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
     /// <summary>
     /// Any sender other than the two buttons sends ServiceActions.None.
     /// </summary>
-    void ColumnSettings.__nc9e52ebd903e0406b1adf25e(object sender, EventArgs e)
+    void ColumnSettings.RunAction(object sender, EventArgs e)
     {
         if (sender == m_StartButton) {
             SendAction(ServiceActions.Start);
@@ -145,7 +148,7 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
         SendAction(ServiceActions.None);
     }
 
-    void ColumnSettings.__nc9e52ebd903e0406b1adf25e(int resultType, object arguments)
+    void ColumnSettings.UpdateFailureData(int resultType, object arguments)
     {
         var values = arguments as object[];
         // Only result type 2 adds rows; values is null when the argument is not an object array.
@@ -157,23 +160,23 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
     /// <summary>
     /// Requests that carry a file are ignored by this dialog.
     /// </summary>
-    void ColumnSettings.__nc9e52ebd903e0406b1adf25e(int resultType, object[] arguments, byte[] file)
+    void ColumnSettings.UpdateCmdResult(int resultType, object[] arguments, byte[] file)
     {
     }
 
-    void ColumnSettings.__nc9e52ebd903e0406b1adf25e(object state)
+    void ColumnSettings.SetControlValue(object state)
     {
         // The service is started on a thread-pool thread so the caller does not wait on the host
         // handler.
         ThreadPool.QueueUserWorkItem(ActivateService);
     }
 
-    void ColumnSettings.__n9097a8977a09c0b5a119eb65()
+    void ColumnSettings.ResetView()
     {
         ControlExtensions2.InvokeSafely(this, ResetItems);
     }
 
-    void ColumnSettings.__n5c72432b5d6fce3576209094()
+    void ColumnSettings.CloseView()
     {
         ControlExtensions2.InvokeSafely(this, Close);
     }
@@ -465,7 +468,7 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
         // the list.
         m_DiagnosticsList.Groups.Clear();
         m_Groups.Clear();
-        ((ColumnSettings)this).__nb78724cbe680307f6cb2609a(0);
+        ((ColumnSettings)this).UpdateStationIdentifier(0);
     }
 
     /// <summary>

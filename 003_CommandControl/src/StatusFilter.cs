@@ -8,7 +8,7 @@ using BraleNix.Utilities;
 /// Items are looked up by name and cast with as. A missing item, or one of another type, throws
 /// NullReferenceException wherever there is no null check.
 /// </summary>
-internal sealed class StatusFilter
+internal sealed partial class StatusFilter
 {
     private readonly ToolStrip _toolStrip;
     private readonly ToolStripCheckList _generic = new ToolStripCheckList();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using BraleNix.Config;
 using BraleNix.Utilities;
 using UdPluginApi.Utilities;
 using System.Linq;

@@ -175,7 +175,11 @@ namespace BraleNix.Utilities
         Ack,
         Handshake,
         Dialing,
-        Error
+        Error,
+        // The names 003's test call dialog (DeviceOperationDialog) uses: waiting for the call,
+        // and a call that failed.
+        StandBy = Ready,
+        Malfunction = Error
     }
 
     public interface IControlZone : IControlGeneric, IPanelControl, IDisposable

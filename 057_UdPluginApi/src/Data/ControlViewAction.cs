@@ -42,6 +42,22 @@ namespace UdPluginApi.Data
         ControlFactory,
         DataAddition,
         OperationStart,
-        Visibility
+        Visibility,
+        // BraleNix command & control (003): the actions its ControlViewRouter and view handle.
+        DisplayingView = Visibility + 1,
+        DisplayingViewOnNewThread = Visibility + 2,
+        HidingViewOnOldThread = Visibility + 3,
+        HiddenView = Visibility + 4,
+        DeviceBits = Visibility + 5,
+        Refresh = Visibility + 6,
+        ForwardedObjectValue = Visibility + 7,
+        ByteStream = Visibility + 8,
+        ContextMenuItemSelected = Visibility + 9,
+        ContextMenuItemSelectedWithFolder = Visibility + 10,
+        Method = Visibility + 11,
+        Data = Visibility + 12,
+        ChangeOption = Visibility + 13,
+        AddListItem = Visibility + 14,
+        AddCaption = Visibility + 15
     }
 }

@@ -165,6 +165,10 @@ namespace UdPluginApi.Data
         DownloadTemplates = ReadFromPanelAccess,
         Associate = EditPanelConfigurationDataAccess,
         Panel_ServerSettings_UploadConditions = EditPanelConfigurationDataAccess,
-        GenerateC4Users = EditUsersInPanelAccess
+        GenerateC4Users = EditUsersInPanelAccess,
+
+        // BraleNix's CDC view (003): the write commands of the display device need the command
+        // and control actions access.
+        CutoutDetWriteMode = CommandAndControlActionsAccess
     }
 }

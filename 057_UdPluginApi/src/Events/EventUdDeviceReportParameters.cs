@@ -65,5 +65,8 @@ namespace UdPluginApi
         RestorePointComparison = ComparisonReport,
         DiagnosticsData = DiagnosticsDataReport,
         DeviceReport = DevicesReport,
+        // BraleNix (003, 009)
+        Diagnostic = DiagnosticReport,
+        ZonesIsolation = IsolatedZonesReport,
     }
 }

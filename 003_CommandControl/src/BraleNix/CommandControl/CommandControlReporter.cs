@@ -94,7 +94,7 @@ namespace BraleNix.CommandControl
         public static Dictionary<DiagnosticReportElement, string> GetSchedulerReportDevices()
         {
             Dictionary<DiagnosticReportElement, string> list = new Dictionary<DiagnosticReportElement, string>();
-            DefaultLoaderContext context = new DefaultLoaderContext(null, Int32.MaxValue);
+            DefaultLoaderContext context = new DefaultLoaderContext(null, Int32.MaxValue, false, null);
             ControlDefinition deviceList = new ControlDefinition(context, Resources.XmlStaticStructure);
             foreach (StatusDeviceData item in deviceList.GetDeviceReportTypes())
             {
@@ -109,7 +109,7 @@ namespace BraleNix.CommandControl
         public static Dictionary<DiagnosticReportElement, string> GetCDCSchedulerReportDevices()
         {
             Dictionary<DiagnosticReportElement, string> list = new Dictionary<DiagnosticReportElement, string>();
-            DefaultLoaderContext context = new DefaultLoaderContext(null, Int32.MaxValue);
+            DefaultLoaderContext context = new DefaultLoaderContext(null, Int32.MaxValue, false, null);
             ControlDefinition deviceList = new ControlDefinition(context, Resources.CDCXmlStaticStructure);
             foreach (StatusDeviceData item in deviceList.GetDeviceReportTypes())
             {
@@ -551,6 +551,10 @@ namespace BraleNix.CommandControl
         {
             // The inverted walk test runs live against the panel at report time. It is not taken
             // from CollectData.
+            // CONTROL_FRAMEWORK: the inverted walk test runs on the part's control framework
+            // (ReportSource on ControlOperationBase/DeviceControlBase<,>), which exists in no part;
+            // ReportSource and ReportExporter are left out of the build, so the section stays empty.
+#if CONTROL_FRAMEWORK
             ReportSource a7 = new ReportSource(this.GetLog(), m_panelConnection, m_deviceId, TestMode.InvertedWalkTest, null, null, null);
 
             Exception startError = a7.Start();
@@ -573,6 +577,7 @@ namespace BraleNix.CommandControl
             while (!a7.IsFinished());
 
             ReportExporter.MergeIntoHtml(a7, html);
+#endif
         }
 
         #endregion
