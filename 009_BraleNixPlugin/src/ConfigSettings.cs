@@ -11,4 +11,15 @@ internal static class ConfigSettings
     {
         return int.TryParse(ConfigurationManager.AppSettings[name], out int value) ? value : defaultValue;
     }
+
+    // The device class's names for the same reads (DevicePlugin's link timeouts and its connection's settings).
+    internal static int Read(string name, int defaultValue)
+    {
+        return aff(name, defaultValue);
+    }
+
+    internal static string Read(string name)
+    {
+        return ConfigurationManager.AppSettings[name];
+    }
 }

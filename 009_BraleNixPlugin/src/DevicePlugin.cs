@@ -15,6 +15,7 @@ using BraleNix.Config;
 using BraleNix.Panel.Connection;
 using BraleNix.Panel.Connection.Synchronization;
 using BraleNix.Utilities;
+using BraleNixPlugin;
 using Newtonsoft.Json;
 using UdPluginApi;
 using UdPluginApi.Data;

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using ZalvaRel;
+using BraleNixPlugin;
 
 internal sealed partial class ExportOptionsDialog : Form
 {

@@ -50,6 +50,12 @@ namespace UdPluginApi
         CommandAndControl = Control,
         Closed = Offline,
         LogUpload = ReadingLog,
-        Reporting = Disconnecting + 1
+        Reporting = Disconnecting + 1,
+
+        // BraleNix (009 DevicePlugin): a long transfer queued, a report or diagnostics operation
+        // running, and a log upload from the panel.
+        ProcessingLargeData = Reporting + 1,
+        ExecutingOperation = Reporting + 2,
+        Uploading = Reporting + 3
     }
 }

@@ -14,6 +14,9 @@ namespace UdPluginApi
         Information = Info,
         Ok = Info,
         Failure = Error,
-        Fatal = Error
+        Fatal = Error,
+
+        // BraleNix (009): progress lines.
+        Verbose = Debug
     }
 }

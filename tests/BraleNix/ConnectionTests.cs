@@ -149,6 +149,28 @@ namespace BraleNix.Tests
             }
         }
 
+        /// <summary>
+        /// Writing the configuration (the device class's write and the transfer dialog's) asks the
+        /// panel for upload access only, then stops at the model's synchronisation definition: the
+        /// family's definition files are not in the tree.
+        /// </summary>
+        [Fact]
+        public void WriteAsksForUploadAccessAndStopsAtTheDefinition()
+        {
+            using (var connection = Accept(out _))
+            {
+                panel.Answer(0x61, new byte[] { 0x62, 0 });
+                panel.Answer(0x63, new byte[] { 0x64, 2, 0x0F, 0xA4 });
+                panel.Answer(0x65, new byte[] { 0x66, 6, 1, 0, 0, 0, 0, 0 });
+
+                Exception stop = Record.Exception(() => connection.SelectedWrite(null, null, false, true, false, false));
+
+                Assert.IsType<FileNotFoundException>(stop);
+                byte[] access = panel.Requests.Single(request => request[0] == 0x61);
+                Assert.Equal(new byte[] { 0, 1, 0, 0, 0, 0 }, access.Skip(9).Take(6).ToArray());
+            }
+        }
+
         void IPanelStatusObserver.UpdateDeviceFlags(int deviceType, int deviceIndex, IDictionary<string, bool> deviceFlags) { }
         void IPanelStatusObserver.UpdateAlarms(PanelStatusEvent[] alarms) { }
         void IPanelStatusObserver.UpdateTime(TimeSpan timeSpan, int startMonth, int startWeek, int endMonth, int endWeek, int utc) { }

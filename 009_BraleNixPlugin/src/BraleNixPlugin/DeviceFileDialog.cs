@@ -16,7 +16,11 @@ namespace BraleNixPlugin
 		{
 			Unknown,
 			Sensor,
-			Panel
+			Panel,
+			// The device class's names: the panel dialog (with the sensor sync) stand-alone or with the
+			// CDC data permission, else the sensor one.
+			Full = Panel,
+			Limited = Sensor
 		}
 
 		private readonly DeviceModel model;

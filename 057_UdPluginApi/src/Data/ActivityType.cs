@@ -62,6 +62,11 @@ namespace UdPluginApi.Data
         AimplanEdit,
         AimplanDelete,
         AimplanView,
-        ActivityView
+        ActivityView,
+
+        // BraleNix (009): a transfer that changed the panel or its record (a synchronisation, as
+        // above), and the panel link opened.
+        PanelModified = executeSynch,
+        PanelConnected = executeConnection
     }
 }

@@ -9,6 +9,9 @@ namespace UdPluginApi.Data
     {
         EncryptionKey = 0,
         PIN = 1,
-        AccountCode = 2
+        AccountCode = 2,
+
+        // BraleNix (009): the stored parameters changed as a whole, none of them in particular.
+        None = -1
     }
 }

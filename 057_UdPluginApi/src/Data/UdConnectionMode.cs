@@ -25,6 +25,9 @@ namespace UdPluginApi.Data
         ClientMode = Stream,
         Online = DirectLinkup + 1,
         // ZENBEZA (040): a device without a usable connection.
-        Offline = None
+        Offline = None,
+
+        // BraleNix (009): a client-mode link, as EvteTix's ClientMode.
+        Client = ClientMode
     }
 }

@@ -16,6 +16,10 @@ namespace UdPluginApi.Data
         Main = Managed,
         // EvteTix (010 GuiProvider).
         View,
-        Edit
+        Edit,
+
+        // BraleNix (009 GuiProvider): the WinForms host control, and the managed view it refuses.
+        DeviceManager = WinForms,
+        Control = Managed
     }
 }

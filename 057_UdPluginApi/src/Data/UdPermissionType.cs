@@ -165,6 +165,10 @@ namespace UdPluginApi.Data
         DownloadTemplates = ReadFromPanelAccess,
         Associate = EditPanelConfigurationDataAccess,
         Panel_ServerSettings_UploadConditions = EditPanelConfigurationDataAccess,
-        GenerateC4Users = EditUsersInPanelAccess
+        GenerateC4Users = EditUsersInPanelAccess,
+
+        // BraleNix (009 AdjustCommandIdentifier): without it commands 4 and 6 run their forms
+        // without users, as EvteTix's ManageUsers.
+        CDCData = EditUsersInPanelAccess
     }
 }

@@ -33,7 +33,11 @@ namespace UdPluginApi
         // CDC4 (023): a report kept as the panel's record.
         PanelRecord = ZippedMimeType + 1,
         // EvteTix (010)
-        Text = PlainText };
+        Text = PlainText,
+
+        // BraleNix (009): a report file stored as it is.
+        DataStorageObject = PanelRecord + 1
+    };
     /// <summary>
     /// None is zero; new report kinds must be added after the existing members, because inserting
     /// one would shift the implicit values of those that follow.
@@ -65,5 +69,13 @@ namespace UdPluginApi
         RestorePointComparison = ComparisonReport,
         DiagnosticsData = DiagnosticsDataReport,
         DeviceReport = DevicesReport,
+
+        // BraleNix (009 DevicePlugin): the panel information and diagnostics reports, the changed
+        // records of a synchronisation, and the two command-and-control status reports.
+        PanelInfoXml = PanelInfo,
+        DiagnosticsReport = DiagnosticReport,
+        PanelSyncXmlChanged = SynchronizationReport,
+        PanelCCStatus = LocalReport + 1,
+        CCStatusDiagnostics = LocalReport + 2
     }
 }

@@ -22,7 +22,13 @@ namespace BraleNix.Panel.Connection.Synchronization
         /// <summary>
         /// Record must be deleted first then added at the appropriate index.
         /// </summary>
-        Both = 3
+        Both = 3,
+
+        // The plug-in's (009) names in its XML report: a record to add to the panel, to delete
+        // from it, and to replace.
+        Added = Database,
+        Removed = Panel,
+        Modified = Both
     }
 
     /// <summary>

@@ -1,0 +1,20 @@
+// The accessor halves of DiagnosticsView.ReportItem that no file of the tree holds (its fields and
+// callers are in DiagnosticsView.cs): the report element and the label it is built with.
+using BraleNix.CommandControl;
+
+namespace BraleNixAPlugin
+{
+    public partial class DiagnosticsView
+    {
+        internal sealed partial class ReportItem
+        {
+            private void apj(DiagnosticReportElement element) => this.reportElement = element;
+
+            private void apj(string text) => this.displayText = text;
+
+            internal DiagnosticReportElement apj() => this.reportElement;
+
+            private string apk() => this.displayText;
+        }
+    }
+}
