@@ -169,6 +169,9 @@ namespace UdPluginApi.Data
 
         // BraleNix's CDC view (003): the write commands of the display device need the command
         // and control actions access.
-        CutoutDetWriteMode = CommandAndControlActionsAccess
+        CutoutDetWriteMode = CommandAndControlActionsAccess,
+        // BraleNix (009 AdjustCommandIdentifier): without it commands 4 and 6 run their forms
+        // without users, as EvteTix's ManageUsers.
+        CDCData = EditUsersInPanelAccess
     }
 }
