@@ -151,7 +151,7 @@ internal sealed class CalendarEventGateway : IMINETECCalendarEvent
          return false;
 
       ChangedScheduleIds().Add(item.Index);
-      return sdSchedule.InsertSchedule(item);
+      return sdSchedule.Save(item);
    }
 
    /// <inheritdoc/>

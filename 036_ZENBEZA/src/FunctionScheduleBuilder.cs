@@ -439,9 +439,9 @@ internal sealed class FunctionScheduleBuilder
     {
         var action = BuildActionInfo(FunctionType.DoorGroup);
         action.ActionViewType = 2;
-        action.Param1 = this.GetDoorProvider().GetDoorGroups().ToDictionary(dg => dg.IdDevice, dg => dg.Name);
+        action.Param1 = this.GetDoorProvider().GetDoorGroups().ToDictionary(dg => dg.IdIndex, dg => dg.Name);
         action.SelectedParam1Max = action.Param1.Count;
-        action.Param2 = this.GetDoorProvider().GetDoors().ToDictionary(t => t.IdNumber, t => t.Name);
+        action.Param2 = this.GetDoorProvider().GetDoors().ToDictionary(t => t.IdIndex, t => t.Name);
         action.SelectedParam2Max = action.Param2.Count;
         return action;
     }

@@ -138,9 +138,9 @@ internal sealed class ScheduleService
     {
         var returnList = new List<int>();
         // A function with no modes gives an empty list rather than a mode index.
-        if (!_sdmT.GetFunctionModes2().GetFunctionModes(functionData.Function).IsNullOrEmpty())
+        if (!_sdmT.GetFunctionModes2().GetFunctionModes((FunctionType)functionData.Function).IsNullOrEmpty())
         {
-            var p2 = _sdmT.GetFunctionModes2().GetModeIndex(functionData.Function, functionData.Mode, functionData.DeviceIndex);
+            var p2 = _sdmT.GetFunctionModes2().GetModeIndex((FunctionType)functionData.Function, functionData.Mode, functionData.DeviceIndex);
             if (p2 != null)
             {
                 returnList.Add(p2.Value);

@@ -16,6 +16,7 @@ using Components.Calendar.Scheduler.Messages;
 using Components.Calendar.ModifySchedule;
 using Components.Calendar.ModifySchedule.Actions;
 using Components.Calendar.ModifySchedule.Services;
+using Components.Calendar.ModifySchedule.SpecialDays;
 using Components.Calendar.ModifySchedule.SpecialDays.ModifySpecialDay;
 using Components.Calendar.SystemSpecialDays;
 using Components.Calendar.SystemSpecialDays.AddEditSpecialDay;
@@ -98,6 +99,70 @@ namespace Tests.Components
         }
 
         [Fact]
+        public void ADoorGroupActionTakesAtMostItsDoorsPerGroupThenSendsItsMatrixToTheHost()
+        {
+            var host = new FakeHost();
+            using (var harness = new Harness(host))
+            {
+                var actions = (ActionsViewModel)harness.Open<IActionsViewModel>(
+                    _ => harness.Region.NotifyRegion(new ProcessedSchedule(harness.Api.GetSchedule(2))));
+                actions.AddNewActionCommand.Execute(null);
+                var editor = harness.Opened.OfType<AddEditActionScreenViewModel>().Single();
+                editor.Name = "Lobby";
+                editor.SelectedObjectType = editor.ObjectTypes.Single(t => t.Type == KnownActionTypes.DoorGroup);
+                var matrix = (ObjectScreenViewModelBase)editor.ObjectScreenViewModel;
+                matrix.SelectedFunction = matrix.Functions.Single(f => f.Id == 3);
+
+                // A door group picked shows its doors; the function allows one door per group.
+                matrix.Parameters.Single(p => p.Index == 1).IsSelected = true;
+                matrix.ParameterGroups.Single().Parameters.ToList().ForEach(door => door.IsSelected = true);
+                editor.SaveCommand.Execute(null);
+                Assert.Contains(string.Format(CalendarRes.ValidationMessage_SubParametersCountExceeded, 1), harness.Messages.Last());
+                Assert.Empty(host.Modified);
+
+                matrix.ParameterGroups.Single().Parameters.Single(door => door.Index == 1).IsSelected = false;
+                editor.SaveCommand.Execute(null);
+                var sent = host.Modified.Single().Value.Actions.Single(a => a.Name == "Lobby");
+                Assert.Equal("1:2", string.Join(",", sent.Matrix.Select(m => m.SelectedParam1 + ":" + m.SelectedParam2)));
+            }
+        }
+
+        [Fact]
+        public void RemovingAnActionFromTheDetailsPanelAsksFirstThenEditsTheScheduleOnTheHost()
+        {
+            var host = new FakeHost();
+            using (var harness = new Harness(host))
+            {
+                var actions = (ActionsViewModel)harness.Open<IActionsViewModel>(
+                    _ => harness.Region.NotifyRegion(new ProcessedSchedule(harness.Api.GetSchedule(1))));
+
+                harness.Answer = ConfirmationInteraction.ConfirmationType.No;
+                actions.RemoveActionCommand.Execute(actions.Actions.Single());
+                Assert.Empty(host.Modified);
+
+                harness.Answer = ConfirmationInteraction.ConfirmationType.Yes;
+                actions.RemoveActionCommand.Execute(actions.Actions.Single());
+                Assert.Empty(host.Modified.Single(m => m.Key == 1).Value.Actions);
+            }
+        }
+
+        [Fact]
+        public void InReadOnlyModeTheDetailsPanelOffersNoChange()
+        {
+            using (var harness = new Harness(new FakeHost(), readOnly: true))
+            {
+                var actions = (ActionsViewModel)harness.Open<IActionsViewModel>(
+                    _ => harness.Region.NotifyRegion(new ProcessedSchedule(harness.Api.GetSchedule(1))));
+                var specialDays = (SpecialDaysViewModel)harness.Open<ISpecialDaysViewModel>(
+                    _ => harness.Region.NotifyRegion(new ProcessedSchedule(harness.Api.GetSchedule(2))));
+
+                Assert.False(actions.AddNewActionCommand.CanExecute(null));
+                Assert.False(actions.RemoveActionCommand.CanExecute(actions.Actions.Single()));
+                Assert.False(specialDays.AddNewSpecialDayCommand.CanExecute(null));
+            }
+        }
+
+        [Fact]
         public void AddingASpecialDayToAScheduleNeedsBothTimesThenEditsTheScheduleOnTheHost()
         {
             var host = new FakeHost();
@@ -149,6 +214,37 @@ namespace Tests.Components
                 var inserted = host.Inserted.Single();
                 Assert.Equal(3, inserted.Index);
                 Assert.Equal("Late set", inserted.Actions.Single().Name);
+            }
+        }
+
+        [Fact]
+        public void TheScheduleEditorsSpecialDaysRefuseOneTheScheduleHasThenTakeANewOneToTheHost()
+        {
+            var host = new FakeHost();
+            using (var harness = new Harness(host))
+            {
+                // The schedule editor's special-day page for schedule 2 (which has Christmas), as
+                // the details panel opens it; ModifyScheduleViewModel can't load under Mono, so
+                // Save's last step is taken here (as in the new-schedule test).
+                var package = harness.Resolve<ISchedulePackageService>().FromInteraction(new ModifyScheduleInteraction(harness.Api.GetSchedule(2)));
+                var list = (SpecialDayListViewModel)harness.Open<ISpecialDayListViewModel>(l => l.LoadFrom(package));
+                list.AddSpecialDayCommand.Execute(null);
+                var editor = harness.Opened.OfType<ModifySpecialDayViewModel>().Single();
+
+                editor.SelectedSpecialDay = editor.SpecialDays.Single(s => s.Id == 1);
+                editor.SaveCommand.Execute(null);
+                Assert.Contains(CalendarRes.Information_SpecialDayAlreadyInSchedule, harness.Messages.Last());
+
+                editor.AddNewSpecialDayCommand.Execute(null);
+                editor.SpecialDayName = "Easter";
+                editor.SaveCommand.Execute(null);
+                Assert.Equal("2:Easter", host.InsertedSpecialDays.Single());
+                Assert.Equal(new[] { "Christmas", "Easter" }, list.SpecialDays.Select(s => s.Name));
+
+                Assert.True(list.Validate(ValidationMode.Detailed).IsValid);
+                list.SaveTo(package);
+                Assert.True(harness.Api.EditSchedule(package.Schedule));
+                Assert.Equal(new[] { 1, 2 }, host.Modified.Single(m => m.Key == 2).Value.SpecialDays.Select(d => d.Index));
             }
         }
 
@@ -209,9 +305,9 @@ namespace Tests.Components
             private readonly IntegrationShell shell;
             private readonly List<ScreenController> controllers = new List<ScreenController>();
 
-            public Harness(IMINETECCalendarEvent host)
+            public Harness(IMINETECCalendarEvent host, bool readOnly = false)
             {
-                container = ModuleBootstrap.BuildShellContainer(false);
+                container = ModuleBootstrap.BuildShellContainer(readOnly);
                 container.RegisterInstance(host);
                 container.RegisterSingleInstance<IWindowService>(c => this);
                 container.RegisterSingleInstance<IShell>(c => new IntegrationShell(c, c.Resolve<IWindowService>()));
@@ -264,7 +360,7 @@ namespace Tests.Components
         }
 
         /// <summary>
-        /// The host side (012's and 036's adapters): two schedules, an area and a door function,
+        /// The host side (012's and 036's adapters): two schedules, an area, a door and a door-group function,
         /// one special day set on 25 December; it records the changes it is sent.
         /// </summary>
         private sealed class FakeHost : IMINETECCalendarEvent
@@ -285,6 +381,7 @@ namespace Tests.Components
             {
                 [1] = new ActionInfo { Id = 1, Description = "Set", ActionTypeId = 1, ActionTypeDescription = "Area", IsDefault = true, FunctionGroupId = 1, SelectedParam1Max = 2, Param1 = new Dictionary<int, string> { [1] = "Area 1", [2] = "Area 2" }, Param2 = new Dictionary<int, string>() },
                 [2] = new ActionInfo { Id = 2, Description = "Unlock", ActionTypeId = 6, ActionTypeDescription = "Door", IsDefault = true, FunctionGroupId = 12, SelectedParam1Max = 1, Param1 = new Dictionary<int, string> { [1] = "Front door" }, Param2 = new Dictionary<int, string>() },
+                [3] = new ActionInfo { Id = 3, Description = "Open", ActionTypeId = 5, ActionTypeDescription = "Door group", IsDefault = true, FunctionGroupId = 13, ActionViewType = 2, SelectedParam1Max = 1, Param1 = new Dictionary<int, string> { [1] = "Lobby" }, SelectedParam2Max = 1, Param2 = new Dictionary<int, string> { [1] = "Front door", [2] = "Back door" } },
             };
 
             public ScheduleInfo GetScheduleInfo() => new ScheduleInfo
