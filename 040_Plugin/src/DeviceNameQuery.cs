@@ -26,9 +26,9 @@ internal sealed class DeviceNameQuery : DbCommandBase
         }
     }
 
-    internal override string QueryDeviceName()
+    internal override string QueryJson()
     {
-        using (IDbCommand dbCommand = aev().CreateCommand())
+        using (IDbCommand dbCommand = GetConnection().CreateCommand())
         {
             dbCommand.CommandText = ResourceStringDecoder.GetString(-523756549);
             dbCommand.AddParameter(ResourceStringDecoder.GetString(-523756817), DbType.String, 30).Value = deviceName;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UdPluginApi.Framework;
 using UdPluginApi.Utilities;
 
@@ -12,10 +13,18 @@ internal sealed class NotificationChannels : IUdSmartNotyficationChannels
 	}
 
 	/// <summary>
-	/// Only the URL is resolved here; the database factory is held but not used by this member.
+	/// Only the URL is resolved here; the database factory is used by GetChannels.
 	/// </summary>
 	string IUdSmartNotyficationChannels.FormatMessage(Uri connectorAddress, string message)
 	{
 		return PanelUrlResolver.ResolveUrl(connectorAddress, message);
+	}
+
+	/// <summary>
+	/// The firmware update address, read over the plug-in's own database factory (as IXRIREL's).
+	/// </summary>
+	IEnumerable<Uri> IUdSmartNotyficationChannels.GetChannels(string databaseConnectionContext)
+	{
+		return new PanelUrlResolver(() => dbFactory.CreateConnection()).EnumerateUrls();
 	}
 }

@@ -181,17 +181,67 @@ namespace Tests.Zenbeza
 
         /// <summary>
         /// The probe finds the stored device by the panel's system identifier (model#serial@mac);
-        /// detecting a panel stops at 038's probe, which is not built.
+        /// a connection without a panel channel detects nothing (the probe against the panel
+        /// stand-in: ConnectionTests).
         /// </summary>
         [Fact]
-        public void ProbeFindsTheDeviceByItsSerialAndStopsAtDetection()
+        public void ProbeFindsTheDeviceByItsSerial()
         {
             var probe = Create<IUdProbe>("DeviceProbe", (IServiceProvider)device);
             device.Scalar("INSERT INTO [panel] (panelid, panelModel, panelSerialNumber) VALUES (7, 'ZB', '123')");
 
             Assert.Equal(new[] { 7 }, probe.Find("ZB#123@001122334455"));
             Assert.Empty(probe.Find("ZB#999"));
-            Assert.Throws<NotSupportedException>(() => probe.Detect(device, null));
+            Assert.Null(probe.Detect(device, null));
+        }
+
+        /// <summary>
+        /// The C4 users of a device are read from its backup, so they stop where the manager's
+        /// backup stops (the family's definition file).
+        /// </summary>
+        [Fact]
+        public void C4UsersStopWhereTheBackupStops()
+        {
+            var users = Create<UdPluginApi.Utilities.C4.IUdC4UsersProvider>("C4UserSource");
+            var manager = Create<IUdManager>("ZENBEZA.Plugin.UdManagerAdapter", (IServiceProvider)device);
+            device.Scalar("INSERT INTO [panel] (panelid, panelModel, panelSerialNumber) VALUES (7, 'ZB', '123')");
+
+            Exception backup = Record.Exception(() => manager.BackupDevice(device, new MemoryStream()));
+            Exception c4 = Record.Exception(() => users.GetC4Users(device));
+            Assert.NotNull(backup);
+            Assert.IsType(backup.GetType(), c4);
+            Assert.Equal(backup.Message, c4.Message);
+        }
+
+        /// <summary>
+        /// The query activator runs the device-name query by its id, which stops at the query's
+        /// hidden SQL (ResourceStringDecoder -523756549); an unknown id gives no runner, and a key
+        /// longer than the query's 30-character parameter is refused before any SQL.
+        /// </summary>
+        [Fact]
+        public void QueryActivatorRunsTheDeviceNameQueryToItsHiddenSql()
+        {
+            var activator = Create<IUdQueryActivator>("QueryActivator", Create<object>("QueryFactory", (IUdDbConnectionFactory)device));
+            var deviceName = (Guid)Assembly.Load("ZENBEZA.Plugin").GetType("QueryFactory", true).GetField("DeviceNameQueryId", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+
+            Assert.Null(activator.Activate(Guid.NewGuid(), "\"Panel\""));
+            Exception error = Record.Exception(() => activator.Activate(deviceName, "\"Panel\"").Execute(null, null));
+            Assert.Contains("unrecognized token: \"#\"", error.Message);
+            var lookup = (Guid)Assembly.Load("ZENBEZA.Plugin").GetType("QueryFactory", true).GetField("LookupQueryId", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.Throws<ArgumentException>(() => activator.Activate(lookup, "\"" + new string('x', 31) + "\""));
+        }
+
+        /// <summary>
+        /// Without the firmware update address in the settings, the smart notifications list no
+        /// channel and format no message.
+        /// </summary>
+        [Fact]
+        public void NotificationChannelsNeedTheUpdateAddressSetting()
+        {
+            var channels = Create<IUdSmartNotyficationChannels>("NotificationChannels", (IUdDbConnectionFactory)device);
+
+            Assert.Empty(channels.GetChannels(null));
+            Assert.Null(channels.FormatMessage(new Uri("http://127.0.0.1/"), "RTM_4.1.10"));
         }
     }
 }

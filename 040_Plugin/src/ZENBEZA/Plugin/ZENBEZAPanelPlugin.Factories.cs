@@ -2,6 +2,9 @@ using System;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
+using UdPluginApi.Utilities.C4;
+using UdPluginApi.Utilities.CommonUsers;
+using ZalvaRel.Configuration;
 using ZENBEZA.Utilities;
 using ZalvaRel.IoC;
 
@@ -38,6 +41,17 @@ namespace ZENBEZA.Plugin
         private static IZenbezaSettings CreateSettings(IServiceProvider s) => s.Resolve<SettingsAdapter>();
 
         private static IZenbezaSettingsChanged CreateSettingsChanged(IServiceProvider s) => s.Resolve<SettingsAdapter>();
+
+        private static IUdCommonUsers CreateCommonUsers(IServiceProvider s) => new CommonUsers(s.Resolve<TypeMaker>());
+
+        private static IUdSmartNotyficationChannels CreateSmartNotificationChannels(IServiceProvider s) =>
+            new NotificationChannels(s.Resolve<IUdDbConnectionFactory>());
+
+        private static IUdQueryActivator CreateQueryActivator(IServiceProvider s) => new QueryActivator(s.Resolve<QueryFactory>());
+
+        private static IUdC4UsersProvider CreateC4UsersProvider() => new C4UserSource();
+
+        private static QueryFactory CreateQueryFactory(IServiceProvider s) => new QueryFactory(s.Resolve<IUdDbConnectionFactory>());
 
         private static CommandRegistry CreateCommandRegistry(IServiceProvider s) =>
             new CommandRegistry(s.Resolve<IUdFailureLog>(), s.Resolve<IUdDbConnectionFactory>());

@@ -236,7 +236,11 @@ namespace ZENBEZA.Utilities
 	{
 		Classic = 0,
 		Flexible = 1,
-		Classic1000 = 2
+		Classic1000 = 2,
+		// The names 038's probe sets the scheme by (its daily and holiday scheduling flags).
+		None = Classic,
+		Daily = Flexible,
+		Holiday = Classic1000
 	};
 
 	public interface IDeviceDiscoveryData

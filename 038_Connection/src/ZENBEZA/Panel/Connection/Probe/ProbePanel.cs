@@ -131,7 +131,7 @@ namespace ZENBEZA.Panel.Connection.Probe
         {
             if (timeZoneMessageIn == null || timeZoneMessageIn.Info == null || !MessageIdList.TimeZoneReplyMessage.Equals(timeZoneMessageIn.Info.Id))
                 return null;
-            return (string)timeZoneMessageIn.GetProperty(ProbePropertyNames.UserName) ?? String.Empty;
+            return (string)timeZoneMessageIn.GetProperty(ProbePropertyNames.UserName, 0, typeof(string)) ?? String.Empty;
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace ZENBEZA.Panel.Connection.Probe
             if (!MessageIdList.VersionReplyMessage.Equals(versionMessageIn.Info.Id))
                 throw new ArgumentException(CultureResources.GetString("ArgumentException_WrongMessageType"));
 
-            return (string)versionMessageIn.GetProperty(ProbePropertyNames.FirmwareVersion) ?? String.Empty;
+            return (string)versionMessageIn.GetProperty(ProbePropertyNames.FirmwareVersion, 0, typeof(string)) ?? String.Empty;
         }
 
         // for low level network probe
