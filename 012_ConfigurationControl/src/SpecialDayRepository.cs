@@ -95,9 +95,8 @@ internal static class SpecialDayRepository
         }
       
         Command.Parameters.Clear();
-        // The statement uses @IdSpecialDay but the bound parameter is @IdCalendar.
         Command.CommandText = @"DELETE FROM TB_CALENDAR WHERE IdSpecialDay = @IdSpecialDay";
-        Command.AddParameter("@IdCalendar", System.Data.DbType.Int32).Value = idCalendar;
+        Command.AddParameter("@IdSpecialDay", System.Data.DbType.Int32).Value = idCalendar;
         Command.ExecuteNonQuery();
 
         List<ScheCalendar> newData = devData.Select(s => new ScheCalendar { IdSpecialDay = idCalendar, ActiveDay = s.DayMonth.DayOfYear(), Recurring = s.IsRecurring }).ToList();
