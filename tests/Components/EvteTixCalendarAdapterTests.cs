@@ -112,5 +112,25 @@ namespace Tests.Components
             Assert.Equal(new Dictionary<int, bool> { [359] = true, [1] = false }, calendars[0].DaysRecurrent);
             Assert.Equal(new Dictionary<int, bool> { [100] = true }, calendars[1].DaysRecurrent);
         }
+            [Fact]
+        public void SavingASpecialDayCalendarDeletesItsOldDaysBeforeWritingTheNewOnes()
+        {
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO TB_CALENDAR (DayMonth, IsRecurring, IdCalendar, IdSpecialDay) VALUES ('10', 1, '7', '7')";
+                command.ExecuteNonQuery();
+
+                // SyncSpecialDays: the DELETE binds the parameter it names, then the new days go to
+                // SCHE_CALENDAR, which 050's script doesn't create.
+                var stored = new List<RecurrenceRule> { new RecurrenceRule(new KeyValuePair<int, bool>(10, true)) };
+                var device = new List<RecurrenceRule> { new RecurrenceRule(new KeyValuePair<int, bool>(20, false)) };
+                Exception stop = Record.Exception(() => SpecialDayRepository.SyncSpecialDays(command, 1, 7, stored, device));
+                Assert.Contains("SCHE_CALENDAR", stop.Message);
+
+                command.Parameters.Clear();
+                command.CommandText = "SELECT COUNT(*) FROM TB_CALENDAR";
+                Assert.Equal(0, Convert.ToInt32(command.ExecuteScalar()));
+            }
+        }
     }
 }
