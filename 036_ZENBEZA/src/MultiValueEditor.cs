@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using UdPluginApi;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
-using ZalvaRel.DataEngine;
 
 /// <summary>
 /// Grid editor that picks related records for a row and hands the dialog a database update to run

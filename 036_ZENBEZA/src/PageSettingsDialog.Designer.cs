@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using ZalvaRel.Controls;
 
 internal sealed partial class PageSettingsDialog
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using UdPluginApi;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
-using ZalvaRel.DataEngine;
 
 /// <summary>
 /// Grid editor that opens the page-settings dialog for a row and returns its description as the

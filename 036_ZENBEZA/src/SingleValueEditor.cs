@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using UdPluginApi;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
-using ZalvaRel.DataEngine;
 
 /// <summary>
 /// Grid editor that picks one value for a record row in a modal dialog and returns the related text
@@ -53,7 +52,7 @@ internal sealed class SingleValueEditor : UITypeEditorDisplay {
             dialog.ShowDialog();
             // The display text is read back from the database after the dialog closes, so it shows
             // what was stored whether or not the user changed anything.
-            var values = SingleSelectDialog.FetchRelatedString(bag.DBCommand, rowID, propID, new Dictionary<int, string>());
+            var values = SingleSelectDialog.LookupEnumName(bag.DBCommand, rowID, propID, new Dictionary<int, string>());
             value = values;
         }
         //dynamically update the display value

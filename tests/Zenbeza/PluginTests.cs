@@ -116,8 +116,8 @@ namespace Tests.Zenbeza
             new DeviceDiscoveryData("ZB", new PanelVersion("RTM_4.1.10"), "123", 0, "Panel", null, 0, null, 0);
 
         /// <summary>
-        /// The manager's device creation stops at the family's missing definition file (Config.xml,
-        /// which the template provider's translator reads); behind it the panel manager creates the
+        /// The manager's device creation stops at the type maker's hidden XPath (070 XmlConfigLoader,
+        /// StringTable -649232767), behind the family's definition file; behind it the panel manager creates the
         /// device from the panel its connection was probed for, and the manager reads its backup
         /// version and removes it. An offline device has no panel to create from.
         /// </summary>
@@ -126,7 +126,7 @@ namespace Tests.Zenbeza
         {
             var manager = Create<IUdManager>("ZENBEZA.Plugin.UdManagerAdapter", (IServiceProvider)device);
             device.Scalar("INSERT INTO [Region.Panel] (panelName, regionIndex, regionId) VALUES ('Panel', 1, 7)");
-            Assert.Throws<FileNotFoundException>(() => manager.CreateDevice(device));
+            Assert.Throws<System.Xml.XPath.XPathException>(() => manager.CreateDevice(device));
 
             var panelManager = new PanelManager(device);
             Assert.False(panelManager.CreateDevice(null, null, null));
@@ -142,7 +142,7 @@ namespace Tests.Zenbeza
         /// <summary>
         /// The export manager's native export stops at the format's hidden GUID; behind it an
         /// exported native file loads back through the import manager, whose probe stops at the
-        /// missing definition file (Config.xml).
+        /// type maker's hidden XPath (070 XmlConfigLoader).
         /// </summary>
         [Fact]
         public void NativeFileExportedLoadsBackThroughTheImportManager()
@@ -158,7 +158,7 @@ namespace Tests.Zenbeza
             var loaded = new MemoryStream();
             Assert.True(import.Load(device, new MemoryStream(exported.ToArray()), loaded));
             Assert.Equal(backup, loaded.ToArray());
-            Assert.Throws<FileNotFoundException>(() => import.Probe(new MemoryStream(exported.ToArray())));
+            Assert.Throws<System.Xml.XPath.XPathException>(() => import.Probe(new MemoryStream(exported.ToArray())));
         }
 
         /// <summary>

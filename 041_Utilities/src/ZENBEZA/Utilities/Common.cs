@@ -71,6 +71,12 @@ namespace ZENBEZA.Utilities
         CPD300 = 57,
         CPD400 = 58,
         CPD500 = 59,
+        // Named by 036's dialogs; their numbers are not in the tree (written here, after the others).
+        Relay = 60,
+        // The DGP kinds DeviceSqlHelper keys together (036); DGP is the DGP device above.
+        DGP = DgpDev,
+        DGP2 = 61,
+        DGP3 = 62,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);

@@ -4,7 +4,6 @@ using ZalvaRel.Configuration;
 using System.Drawing.Design;
 using System.Collections.Generic;
 using System.Linq;
-using UdPluginApi.StaffApplicationPanels;
 using UdPluginApi.Utilities;
 
 namespace ZENBEZA.ConfigurationControl.UIEditors

@@ -29,6 +29,19 @@ namespace ZENBEZA.Utilities.common
 		ScheduledAction = 20,
 		FloorInputMapping = 21,
 		FloorOutputMapping = 22,
-		FullUploadPerformed = 1000
+		FullUploadPerformed = 1000,
+		// Named by 036's dialogs and editors; their numbers are not in the tree (written here,
+		// after the existing ones).
+		PLUGIN_ID_CONFIGURATIONCONTROL_ACCOUNT = 1001,
+		Operations = 1002,
+		XTemperature = 1003,
+		PassFlow = 1004,
+		TACTIC_TAB = 1005,
+		Program = 1006,
+		RelayCls = 1007,
+		SletMini = 1008,
+		iVarRecTable = 1009,
+		iVarEvTable = 1010,
+		CP = 1011
 	};
 }

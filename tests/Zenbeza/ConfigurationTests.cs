@@ -1,0 +1,97 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZENBEZA.PanelManager;
+
+namespace Tests.Zenbeza
+{
+    /// <summary>
+    /// 036's configuration editors (ZENBEZA.ConfigurationControl) on the SQL Server stand-in with
+    /// the family's setup script (059 Scripts/1.0.sql). The plug-in's container can't register
+    /// them yet (RegisterConfigurationControl is not built), so the dialogs are made as their
+    /// editors make them.
+    /// </summary>
+    public sealed class ConfigurationTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ZenbezaConfiguration" + Guid.NewGuid().ToString("N"));
+        private readonly IDbConnection connection;
+
+        private sealed class FailureLog : IUdFailureLog
+        {
+            public bool LogOn => false;
+            public void Write(string message) { }
+        }
+
+        public ConfigurationTests()
+        {
+            Directory.CreateDirectory(folder);
+            string database = Path.Combine(folder, "Zenbeza.db");
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
+                { UseShellExecute = false, RedirectStandardError = true };
+            using (Process process = Process.Start(start))
+            {
+                string errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, errors);
+            }
+            DbConnection opened = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            opened.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
+            opened.Open();
+            connection = opened;
+        }
+
+        public void Dispose()
+        {
+            connection.Dispose();
+            Directory.Delete(folder, true);
+        }
+
+        private void Execute(string sql)
+        {
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// The single-value editor's dialog (SingleSelectDialog, a DevicePropertyDialog) opens on a
+        /// stored panel: it reads the panel and its model's variant from the definition file, then
+        /// stops at the type maker's hidden XPath (070 XmlConfigLoader, StringTable -649232767).
+        /// </summary>
+        [Fact]
+        public void EditorDialogOpensOnTheStoredPanelToTheTypeMakersHiddenXPath()
+        {
+            Execute("INSERT INTO [Region.Panel] (panelName, regionIndex, regionId) VALUES ('Panel', 1, 7)");
+            Execute("INSERT INTO [panel] (panelid, panelModel, panelFwVersion, panelSerialNumber, panelLanguage, panelZoneScheme, panelWithXtdMode, panelWithOsdpSupport) VALUES (7, 'ATS1700', 'RTM_4.1.0', '123', 0, 0, 0, 0)");
+            Type dialog = Assembly.Load("ZENBEZA.ConfigurationControl").GetType("SingleSelectDialog", true);
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                var error = Assert.Throws<TargetInvocationException>(() => Activator.CreateInstance(dialog,
+                    BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { new FailureLog(), 7, 7, 0, command, null }, null));
+                Assert.IsType<System.Xml.XPath.XPathException>(error.InnerException);
+                Assert.Contains("XmlConfigLoader", error.InnerException.StackTrace);
+            }
+        }
+
+        /// <summary>
+        /// A restore's template version is checked against the definition file's variants: the
+        /// family's database version is supported, an older defined one is not, and a number that
+        /// is no protocol version is refused as unknown.
+        /// </summary>
+        [Fact]
+        public void TemplateVersionIsCheckedAgainstTheDefinitionFile()
+        {
+            Assert.Null(PanelManager.CheckSupportedTemplateVersion("4001"));
+            Assert.IsType<FileLoadException>(PanelManager.CheckSupportedTemplateVersion("3002"));
+            Assert.IsType<FileLoadException>(PanelManager.CheckSupportedTemplateVersion("17"));
+        }
+    }
+}
