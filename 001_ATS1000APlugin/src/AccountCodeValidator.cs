@@ -59,7 +59,7 @@ internal sealed class AccountCodeValidator : IUdAccountCodeValidation
             // Setup was downloaded from another database
             if (_accountValidatorHelper.IsGuidInDB(patchedDev.Item2))
             {
-                _accountValidatorHelper.Error(0, 0, ResourceStrings.GetResourceText1(), new object[] { dev.DisplayIdentifier });
+                _accountValidatorHelper.Error(0, 0, ResourceStrings.GetResourceText1(), new object[] { deviceInfo.DisplayIdentifier });
                 return UdAccVerificationStatus.HardwareIDFoundInDB;
             }
 
@@ -113,7 +113,7 @@ internal sealed class AccountCodeValidator : IUdAccountCodeValidation
             _accountValidatorHelper.Error(deviceMgrId, 0, ResourceStrings.GetResourceText41(), new object[] { patchedDev.Item1, physDev.Item1 });
             return UdAccVerificationStatus.PatchFailure;
         }
-        _accountValidatorHelper.Error(deviceMgrId, 0, ResourceStrings.GetResourceText42(), new object[] { dev.DisplayIdentifier });
+        _accountValidatorHelper.Error(deviceMgrId, 0, ResourceStrings.GetResourceText42(), new object[] { deviceInfo.DisplayIdentifier });
 
         return UdAccVerificationStatus.PatchFailure;
     }
@@ -201,7 +201,7 @@ internal sealed class AccountCodeValidator : IUdAccountCodeValidation
 
         if (_accountValidatorHelper.IsGuidInDB(patchedDev.Item1))
         {
-            _accountValidatorHelper.Error(0, 0, ResourceStrings.GetResourceText42(), new object[] { device.DisplayIdentifier });
+            _accountValidatorHelper.Error(0, 0, ResourceStrings.GetResourceText42(), new object[] { deviceInfo.DisplayIdentifier });
             return UdAccVerificationStatus.PatchFailure;
         }
 

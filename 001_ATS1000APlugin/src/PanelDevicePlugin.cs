@@ -1124,7 +1124,7 @@ internal sealed partial class PanelDevicePlugin : IUdCommandAndControl, ILogSink
 	{
 		try
 		{
-			AsyncSynchronizeReport();
+			AsyncSynchronizeReport(null);
 		}
 		catch (Exception exception)
 		{

@@ -6,16 +6,16 @@ using System;
 internal interface IProgressSource
 {
     /// <summary>
-    /// Handlers are called when progress is reported or reset.
+    /// Handlers are called when the dialog closes.
     /// </summary>
     void AddProgressChangedHandler(EventHandler handler);
 
     void RemoveProgressChangedHandler(EventHandler handler);
 
     /// <summary>
-    /// Current and total give the fraction done; step names the phase.
+    /// The three values the dialog shows (InfoDialog: offset, unique and parent id).
     /// </summary>
-    void ReportProgress(int current, int total, int step);
+    void SetDialogParameters(int offsetUniqueId, int uniqueId, int parentUniqueId);
 
-    void ResetProgress();
+    void CloseDialog();
 }

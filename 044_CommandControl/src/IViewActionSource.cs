@@ -20,4 +20,11 @@ internal interface IViewActionSource
     void SetActionValue(int value);
 
     void RaiseAction();
+
+    // PirCamDlg's progress dialog (ProgressDialog): its cancel button, closing and progress.
+    void AddOnCancelSelected(EventHandler handler);
+
+    void CloseDialog();
+
+    void SetProgress(int percent);
 }

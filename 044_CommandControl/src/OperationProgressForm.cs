@@ -17,7 +17,7 @@ using UdPluginApi.Utilities;
 /// and the Restart and Cancel buttons go back to the device as service actions through the
 /// configured request.
 /// </summary>
-internal sealed class OperationProgressForm : Form, IAsyncControlView
+internal sealed partial class OperationProgressForm : Form, IAsyncControlView
 {
     private readonly IUdFailureLog failureLog;
     private OperationRequest request;

@@ -7,6 +7,8 @@ namespace IXRIREL.Utilities
     {
         Unknown = -1,
         None,
-        Aes128
+        Aes128,
+        // 001 (GetMasterEncryptionKey): the encrypted link, by its level name.
+        L2 = Aes128
     }
 }

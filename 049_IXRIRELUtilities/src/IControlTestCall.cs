@@ -25,6 +25,8 @@ namespace IXRIREL.Utilities
         Ack = 7,
         Handshake = 8,
         Dialing = 9,
-        Error = 10
+        Error = 10,
+        // 044 CallResultDialog: the cleared state, by its upper-case name.
+        NONE = None
     }
 }

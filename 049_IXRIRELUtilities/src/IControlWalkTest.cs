@@ -22,6 +22,11 @@ namespace IXRIREL.Utilities
     {
         Clear,
         Set,
-        Toggle
+        Toggle,
+        // 044 CommandControlView: the walk-test menu's normal, pretest and reset runs (their numbers
+        // follow on, as no file gives them).
+        Normal,
+        Pretest,
+        Reset
     }
 }

@@ -93,6 +93,18 @@ namespace UdPluginApi
         ReadFromDatabaseError,
         PanelExists,
         PanelDoesntExist,
+        // IXRIREL (001 AccountCodeValidator): its names for the same outcomes.
+        NoVerification = None,
+        DriverIDDiffers = HardwareIDMismatch,
+        DataNotPresentOnDevice = DeviceNotFound,
+        DriverInformationAccepted = OK,
+        HardwareIDFoundInDB = ConflictHwId,
+        PanelEnrolledTwice = Conflict,
+        DuplicateSetupAccountNumber = ExistSameCode,
+        DriverAccountsDiffers = AccountCodeMismatch,
+        PatchFailure = Error,
+        DeviceWrongPanelType = WrongPanel,
+        DeviceNotInDB = PanelNotFoundByHwid,
         AccountCodeChangedWithoutHandshakeID,
         // The ZENBEZA plug-in's (040) names for the same results.
         Confirmed = OK,

@@ -11,8 +11,9 @@ namespace UdPluginApi
         Probe,
         // EvteTix's [UdPlugin] name for a probe plug-in (010 serves IUdProbe and carries [UdProbe])
         PullManual = Probe,
-        // 001's [UdPlugin]: a panel on USB
-        Usb = Probe + 1,
+        // 001's [UdPlugin] name for its probe plug-in (it serves IUdProbe and carries [UdProbe],
+        // reaching the panel over USB); no other member follows from it
+        Usb = Probe,
         // CDC4's [UdPlugin] name for its probe plug-in (it serves IUdProbe, reaching the panel over a serial or network link)
         Serial = Probe,
         // Classic's [UdPlugin] name for a probe plug-in (it serves IUdProbe)

@@ -50,6 +50,12 @@ namespace UdPluginApi
         CommandAndControl = Control,
         Closed = Offline,
         LogUpload = ReadingLog,
-        Reporting = Disconnecting + 1
+        Reporting = Disconnecting + 1,
+        // IXRIREL (001): command & control running, a configuration transfer, a panel download,
+        // and a report session.
+        Ready = Control,
+        ConfigurationActivity = Synchronizing,
+        Communication = Busy,
+        Maintenance = Diagnosing
     }
 }

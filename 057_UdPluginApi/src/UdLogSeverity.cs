@@ -14,6 +14,9 @@ namespace UdPluginApi
         Information = Info,
         Ok = Info,
         Failure = Error,
-        Fatal = Error
+        Fatal = Error,
+        // IXRIREL (001, 044).
+        Unknown = None,
+        Warn = Warning
     }
 }

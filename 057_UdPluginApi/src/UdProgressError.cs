@@ -14,6 +14,9 @@ namespace UdPluginApi
         Warning = Warn,
         // EvteTix (010).
         Fatal = Error + 1,
-        Critical = Fatal
+        Critical = Fatal,
+        // IXRIREL (001).
+        Warnings = Warn,
+        Exceptions = Error
     }
 }

@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using IXRIREL.ConfigurationControl;
 using IXRIREL.Utilities;
@@ -19,12 +20,14 @@ namespace IXRIREL.Tests
     /// The ATS1000A configuration editor (045's ConfigPresenter over ZalvaRel's ConfigurationControl,
     /// as 001's device opens it) on the SQL Server stand-in with the tables of 055's setup script.
     /// </summary>
+    // Both write the family driver file beside the assemblies: not in parallel.
+    [Collection("IXRIREL driver file")]
     public sealed class ConfigurationEditorTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "IxrirelConfig" + Guid.NewGuid().ToString("N"));
         private readonly string database;
 
-        private sealed class Context : IUdContext, IUdContextInfo, IUdContextAuthorization, IUdFailureLog, IUdPocketCipher, IUdDbConnectionFactory, IUdDeviceExists
+        private sealed class Context : IUdContext, IUdContextInfo, IUdContextAuthorization, IUdFailureLog, IUdPocketCipher, IUdDbConnectionFactory, IUdDeviceExists, IUdEnvironmentInfo
         {
             private readonly string database;
             private readonly IServiceProvider plugin;
@@ -48,6 +51,13 @@ namespace IXRIREL.Tests
             public byte[] EncryptData(string plaintext) => Encoding.ASCII.GetBytes(plaintext);
             public string DecryptData(byte[] encryptedData) => Encoding.ASCII.GetString(encryptedData);
             public bool Test(int deviceIdentifier) => true;
+            public bool IsStandalone => true;
+            public bool IsMultiuser => false;
+            public string SettingsLocation => Path.GetDirectoryName(database);
+            public DateTime GetCurrentTime() => DateTime.Now;
+            public bool IsClient => true;
+            public bool IsScheduler => false;
+            public bool IsService => false;
 
             public IDbConnection CreateConnection()
             {
@@ -103,6 +113,59 @@ namespace IXRIREL.Tests
             {
                 var stop = Assert.Throws<FileNotFoundException>(() => Open(device, view));
                 Assert.Contains("PanelModel.xml", stop.Message);
+            }
+        }
+
+        /// <summary>
+        /// Command &amp; control (IUdCommandAndControl.StartCommandAndControl creates the controller):
+        /// the controller reads the panel's model and firmware from ud_panel, then looks up the
+        /// firmware's control definition: it stops where PanelVersion checks the firmware text
+        /// against its hidden pattern (ResourceStrings.LookupString(1723671106)).
+        /// </summary>
+        [Fact]
+        public void CommandControlStopsAtTheHiddenFirmwarePattern()
+        {
+            var device = new Context(database, 5);
+            using (IDbConnection connection = device.CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO ud_panel (caption, model, fw_version, panel_id) VALUES ('Hall', 'ATS1000A', '1.4', 5)";
+                command.ExecuteNonQuery();
+            }
+
+            var stop = Assert.Throws<ArgumentOutOfRangeException>(() => new IXRIREL.CommandControl.CommandControlController(device, null, 5, device));
+            Assert.Equal("1.4", stop.ActualValue);
+        }
+
+        /// <summary>
+        /// The device, as GUIClient creates it through the plug-in's activator before any of its
+        /// commands or views (event log, editor, command &amp; control, downloads): its panel
+        /// connection loads the family's message driver, then asks the device for its value
+        /// translator, which needs the family's full TypeMaker and stops at the missing definition
+        /// file PanelModel.xml.
+        /// </summary>
+        [Fact]
+        public void DeviceStopsAtTheMissingPanelModelDefinitions()
+        {
+            // The device's panel connection loads the family's message driver file, which is not in
+            // the tree: one is written in 065's format (as ConnectionTests does).
+            string driver = Path.Combine(Path.GetDirectoryName(new Uri(typeof(IXRIREL.Panel.Connection.PanelConnection).Assembly.EscapedCodeBase).LocalPath), "IXRIREL", "IXRIREL.Panel.Connection.dll");
+            Directory.CreateDirectory(Path.GetDirectoryName(driver));
+            new global::AcePanel.DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType).Add("Ats:Disconnect", 0x50, 2).Save(driver);
+            var device = new Context(database, 5);
+            try
+            {
+            using (var plugin = new global::ATS1000APlugin.ATS1000APanelPlugin(device))
+            {
+                var activator = (UdPluginApi.Plugin.IUdActivator)((IServiceProvider)plugin).GetService(typeof(UdPluginApi.Plugin.IUdActivator));
+
+                var stop = Assert.Throws<FileNotFoundException>(() => activator.CreateInstance(device));
+                Assert.Contains("PanelModel.xml", stop.Message);
+            }
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(driver), true);
             }
         }
     }

@@ -19,6 +19,8 @@ namespace IXRIREL.Tests
     /// next to Ace.Messages), the connection's from the family's (IXRIREL\IXRIREL.Panel.Connection.dll
     /// beside the assembly), both written here in 065's format with the messages and properties the code names.
     /// </summary>
+    // Both write the family driver file beside the assemblies: not in parallel.
+    [Collection("IXRIREL driver file")]
     public sealed class ConnectionTests : IPanelConnectionEvents, IUdFailureLog, IDisposable
     {
         private readonly PanelStandIn panel = new PanelStandIn(0);
@@ -115,6 +117,37 @@ namespace IXRIREL.Tests
                 Assert.Null(accepted);
                 Assert.Null(connection.Info);
                 Assert.Equal(new byte[] { 0x40 }, panel.Requests.Select(request => request[0]).Where(code => code >= 0x40));
+            }
+        }
+
+        private sealed class Connection : UdPluginApi.Framework.IUdConnection
+        {
+            internal Connection(ICommunicationChannel channel) => Channel = channel;
+            public object Channel { get; }
+            public UdPluginApi.Plugin.IUdDeviceInfo ProbeInfo => null;
+            public string Parameters => string.Empty;
+            public UdPluginApi.Data.UdConnectionType Type => default(UdPluginApi.Data.UdConnectionType);
+            public UdPluginApi.Data.UdConnectionMode Mode => UdPluginApi.Data.UdConnectionMode.RS232;
+            public bool IsReliable => true;
+            public int Speed => 0;
+            public int Delay => 0;
+            public void Disconnect() { }
+        }
+
+        /// <summary>
+        /// The plug-in's own probe (IUdProbe.Detect, as the host probes a new panel) runs the same
+        /// two steps over the host's channel and stops at the same hidden pattern.
+        /// </summary>
+        [Fact]
+        public void PluginProbeStopsAtTheHiddenFirmwarePattern()
+        {
+            using (var database = new global::Tests.ConfigurationConfig.ApplicationDatabase())
+            using (var plugin = PluginTests.Create(database))
+            {
+                var probe = (UdPluginApi.Plugin.IUdProbe)((IServiceProvider)plugin).GetService(typeof(UdPluginApi.Plugin.IUdProbe));
+
+                Assert.Throws<ArgumentOutOfRangeException>(() => probe.Detect(new Connection(channel), null));
+                Assert.Equal(new byte[] { 0x40 }, panel.Requests.Select(request => request[0]));
             }
         }
 

@@ -52,9 +52,9 @@ namespace ATS1000APlugin
         private void Initialize(string deviceId, ConfigurationParameters model)
         {
             labeDeviceIdValue.Text = deviceId;
-            newDevineMek.Text = model.ConnectionLine2;
-            newLocalizedMek.Text = model.ConnectionLine3;
-            newSerial.Text = model.ConnectionLine4;
+            newDevineMek.Text = model.ConnectionLine2();
+            newLocalizedMek.Text = model.ConnectionLine3();
+            newSerial.Text = model.ConnectionLine4();
         }
 
         /// <summary>

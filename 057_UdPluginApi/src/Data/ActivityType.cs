@@ -62,6 +62,9 @@ namespace UdPluginApi.Data
         AimplanEdit,
         AimplanDelete,
         AimplanView,
-        ActivityView
+        ActivityView,
+        // IXRIREL (001): a panel's accepted connection, and a panel created from a probe.
+        DevicePermit = executeConnection,
+        DeviceAdded = createConfig
     }
 }

@@ -9,6 +9,8 @@ namespace UdPluginApi.Data
     {
         EncryptionKey = 0,
         PIN = 1,
-        AccountCode = 2
+        AccountCode = 2,
+        // IXRIREL (001): the connection lines holding the master encryption keys.
+        Connection = EncryptionKey
     }
 }

@@ -42,6 +42,20 @@ namespace UdPluginApi.Data
         ControlFactory,
         DataAddition,
         OperationStart,
-        Visibility
+        Visibility,
+        // IXRIREL command & control (044): the actions its dialog router and RSSI updater use.
+        AddingControl = Create,
+        UserFinished = Finished,
+        ClearArea = Clear,
+        SetEnabledState = Enable,
+        MakeVisibleToLaunchContext = Show,
+        ListViewSelectionChanged = Visibility + 1,
+        AddingFilenames,
+        DelayValue,
+        SecondsValueArray,
+        EditedClass1PriValue,
+        OperationComplete,
+        TestComplete,
+        SetRssi
     }
 }

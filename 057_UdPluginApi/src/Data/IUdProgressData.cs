@@ -30,6 +30,9 @@ namespace UdPluginApi.Data
         Finished,
         // EvteTix (010).
         Started = Active,
-        Inactive = None
+        Inactive = None,
+        // IXRIREL (001).
+        Unknown = None,
+        Completed = Finished
     }
 }

@@ -25,6 +25,9 @@ namespace UdPluginApi.Data
         ClientMode = Stream,
         Online = DirectLinkup + 1,
         // ZENBEZA (040): a device without a usable connection.
-        Offline = None
+        Offline = None,
+        // IXRIREL (001): a connection with no panel behind it, and the panel's serial (USB CDC) stream.
+        Virtual = None,
+        RS232 = Stream
     }
 }

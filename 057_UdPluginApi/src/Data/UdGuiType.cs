@@ -16,6 +16,9 @@ namespace UdPluginApi.Data
         Main = Managed,
         // EvteTix (010 GuiProvider).
         View,
-        Edit
+        Edit,
+        // IXRIREL (001 GuiProvider): the WinForms host control, and a managed view it refuses.
+        Features = WinForms,
+        UserInterface = Managed
     }
 }

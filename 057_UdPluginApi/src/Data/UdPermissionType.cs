@@ -165,6 +165,13 @@ namespace UdPluginApi.Data
         DownloadTemplates = ReadFromPanelAccess,
         Associate = EditPanelConfigurationDataAccess,
         Panel_ServerSettings_UploadConditions = EditPanelConfigurationDataAccess,
-        GenerateC4Users = EditUsersInPanelAccess
+        GenerateC4Users = EditUsersInPanelAccess,
+        // IXRIREL (001, 044): the service-level commands, and the command & control menus.
+        ServiceLevelB1 = SecureAccess,
+        CCUserCommandControl = CommandAndControlActionsAccess,
+        CCUserMenuControl = CommandAndControlViewAccess,
+        CCUserPcuiCommands = CommandAndControlActionsAccess,
+        CCCreateDigitalSignMsg = CommandAndControlActionsAccess,
+        CCEditAliases = CommandAndControlFlagsSetupAccess
     }
 }

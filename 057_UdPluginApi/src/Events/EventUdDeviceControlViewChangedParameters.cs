@@ -38,6 +38,21 @@ namespace UdPluginApi.Events
         /// Full constructor; every other overload ends up here, so any new field must be assigned
         /// in this body.
         /// </summary>
+        /// <summary>
+        /// IXRIREL (044 DeviceControlViewUpdater): one value for the view (as ObjectValue's only item).
+        /// </summary>
+        public EventUdDeviceControlViewChangedParameters(int deviceIdentifier, int deviceType, int commandId, ControlViewAction action, int step, int value) : this(deviceIdentifier, deviceType, commandId, action, step, new object[] { value }, 0, null)
+        {
+        }
+
+        /// <summary>
+        /// IXRIREL (044 DeviceControlViewUpdater): a sensor's reading for the view (ObjectValue holds
+        /// its key, caption and RSSI).
+        /// </summary>
+        public EventUdDeviceControlViewChangedParameters(int deviceIdentifier, int deviceType, int commandId, ControlViewAction action, int step, short key, string caption, int? rssi) : this(deviceIdentifier, deviceType, commandId, action, step, new object[] { key, caption, rssi }, 0, null)
+        {
+        }
+
         public EventUdDeviceControlViewChangedParameters(int deviceIdentifier, int deviceType, int commandId, ControlViewAction action, int step, object[] objectValue, int resultType, byte[] file)
         {
             DeviceIdentifier = deviceIdentifier;

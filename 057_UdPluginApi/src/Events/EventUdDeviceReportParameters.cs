@@ -33,7 +33,9 @@ namespace UdPluginApi
         // CDC4 (023): a report kept as the panel's record.
         PanelRecord = ZippedMimeType + 1,
         // EvteTix (010)
-        Text = PlainText };
+        Text = PlainText,
+        // IXRIREL (001): a report whose content is the plug-in's own (HTML report, status data).
+        MiscellaneousData = PanelRecord + 1 };
     /// <summary>
     /// None is zero; new report kinds must be added after the existing members, because inserting
     /// one would shift the implicit values of those that follow.
@@ -65,5 +67,14 @@ namespace UdPluginApi
         RestorePointComparison = ComparisonReport,
         DiagnosticsData = DiagnosticsDataReport,
         DeviceReport = DevicesReport,
+        // IXRIREL (001, 044): the status report, the synchronisation report, the diagnostic report
+        // (generate) and the isolated-zones report (stamp); the panel's user-info template and its
+        // history report.
+        Status = DevicesReport,
+        SynchronizeReports = SynchronizationReport,
+        Generate = DiagnosticReport,
+        Stamp = IsolatedZonesReport,
+        TemplateUserInfo = LocalReport + 1,
+        History,
     }
 }

@@ -248,7 +248,16 @@ namespace IXRIREL.CommandControl
 
 
         // Predefined combinations of flags.
-        AllFlags = (1 << 24) - 1 - ((1 << 8) - 1)
+        AllFlags = (1 << 24) - 1 - ((1 << 8) - 1),
+
+        // 001's DiagnosticsView: no selection, everything, and its four data reports (their own
+        // bits after the device flags).
+        Undefined = None,
+        AllParameter = 1 << 24,
+        PerformanceData = 1 << 25,
+        Calibration = 1 << 26,
+        DiarrheaPackets = 1 << 27,
+        All = AllReports | AllFlags | AllParameter | PerformanceData | Calibration | DiarrheaPackets
     }
 
     /// <summary>

@@ -569,6 +569,10 @@ namespace IXRIREL.CommandControl
 
         private void GenerateInvertedWalkTestReport(Html strHtml)
         {
+            // WALK_TEST_CONTROL: the inverted walk test is a control of the control framework
+            // (ControlBase<,>, IteratedControl, InvertedWalkTest and its report builder), which is
+            // in no part of the tree; without it the section is left out of the report.
+#if WALK_TEST_CONTROL
             try
             {
                 var radioCommunication = new InvertedWalkTest(failureLog, activeSysConn, deviceIdentifier, InvertedWalkTestArgs.GetInvertedWalkTestReport, null,
@@ -599,6 +603,7 @@ namespace IXRIREL.CommandControl
             {
                 throw ex;
             }
+#endif
         }
 
         private void GenerateRssiReport(Html strHtml)

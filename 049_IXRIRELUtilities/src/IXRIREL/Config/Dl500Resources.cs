@@ -26,3 +26,18 @@ namespace IXRIREL.Config
         }
     }
 }
+
+namespace IXRIREL.Config
+{
+    /// <summary>
+    /// The panel's data-report commands, whose names are the texts' names 001's DiagnosticsView looks
+    /// up (each value its own name; the class was not in the tree).
+    /// </summary>
+    public static class Dl500Commands
+    {
+        public const string CmdReadAllData = "CmdReadAllData";
+        public const string CmdReadInhalationFlowData = "CmdReadInhalationFlowData";
+        public const string CmdReadCalibration = "CmdReadCalibration";
+        public const string CmdDiarrheas = "CmdDiarrheas";
+    }
+}

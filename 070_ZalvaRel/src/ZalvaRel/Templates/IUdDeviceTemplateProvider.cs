@@ -44,7 +44,10 @@ namespace ZalvaRel.Templates
     /// ZENBEZA's (040) export of a panel with its RF items, without or with its configuration.
     /// </summary>
     ExportPanelWithRfiWithoutConfig = Template,
-    ExportPanelWithRfiWithConfig = Device
+    ExportPanelWithRfiWithConfig = Device,
+    // IXRIREL (001): export from the device's data, or from the model (template).
+    InfoFromDevice = Device,
+    FromModel = Template
   }
 
   /// <summary>

@@ -1,5 +1,6 @@
 using IXRIREL.Config;
 using IXRIREL.Utilities.common;
+using IXRIREL.Utilities;
 using System;
 using System.Drawing;
 using System.ComponentModel;
@@ -445,7 +446,7 @@ namespace IXRIREL.CommandControl.PirCam
                     break;
                 case HangoverAction:
                     if (this.pantiltDlg != null)
-                        this.pantiltDlg.SetValues((int)args[0], (int)args[1], (int)args[2]);
+                        this.pantiltDlg.SetDialogParameters((int)args[0], (int)args[1], (int)args[2]);
                     break;
                 case MessageAction:
                     if (this.activeDownloadProgressDlg != null)

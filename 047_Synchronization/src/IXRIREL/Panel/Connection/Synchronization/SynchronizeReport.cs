@@ -24,7 +24,12 @@ namespace IXRIREL.Panel.Connection.Synchronization
         /// <summary>
         /// Record must be deleted first then added at the appropriate index.
         /// </summary>
-        Both = 3
+        Both = 3,
+        // 001's synchronisation report: a record only the panel has (added), one only the
+        // database has (deleted) and one both changed (modified).
+        A = Panel,
+        D = Database,
+        M = Both
     }
 
     /// <summary>
