@@ -56,6 +56,12 @@ namespace UdPluginApi
         // running, and a log upload from the panel.
         ProcessingLargeData = Reporting + 1,
         ExecutingOperation = Reporting + 2,
-        Uploading = Reporting + 3
+        Uploading = Reporting + 3,
+        // IXRIREL (001): command & control running, a configuration transfer, a panel download,
+        // and a report session.
+        Ready = Control,
+        ConfigurationActivity = Synchronizing,
+        Communication = Busy,
+        Maintenance = Diagnosing
     }
 }

@@ -17,6 +17,9 @@ namespace UdPluginApi
         Fatal = Error,
 
         // BraleNix (009): progress lines.
-        Verbose = Debug
+        Verbose = Debug,
+        // IXRIREL (001, 044).
+        Unknown = None,
+        Warn = Warning
     }
 }

@@ -17,6 +17,9 @@ namespace UdPluginApi
         Critical = Fatal,
 
         // BraleNix (009): an operation ended by an exception.
-        Exception = Error
+        Exception = Error,
+        // IXRIREL (001).
+        Warnings = Warn,
+        Exceptions = Error
     }
 }

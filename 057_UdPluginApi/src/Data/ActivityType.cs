@@ -67,6 +67,9 @@ namespace UdPluginApi.Data
         // BraleNix (009): a transfer that changed the panel or its record (a synchronisation, as
         // above), and the panel link opened.
         PanelModified = executeSynch,
-        PanelConnected = executeConnection
+        PanelConnected = executeConnection,
+        // IXRIREL (001): a panel's accepted connection, and a panel created from a probe.
+        DevicePermit = executeConnection,
+        DeviceAdded = createConfig
     }
 }

@@ -12,6 +12,8 @@ namespace UdPluginApi.Data
         AccountCode = 2,
 
         // BraleNix (009): the stored parameters changed as a whole, none of them in particular.
-        None = -1
+        None = -1,
+        // IXRIREL (001): the connection lines holding the master encryption keys.
+        Connection = EncryptionKey
     }
 }

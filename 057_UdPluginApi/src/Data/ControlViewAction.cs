@@ -58,6 +58,20 @@ namespace UdPluginApi.Data
         Data = Visibility + 12,
         ChangeOption = Visibility + 13,
         AddListItem = Visibility + 14,
-        AddCaption = Visibility + 15
+        AddCaption = Visibility + 15,
+        // IXRIREL command & control (044): the actions its dialog router and RSSI updater use.
+        AddingControl = Create,
+        UserFinished = Finished,
+        ClearArea = Clear,
+        SetEnabledState = Enable,
+        MakeVisibleToLaunchContext = Show,
+        ListViewSelectionChanged = Visibility + 16,
+        AddingFilenames,
+        DelayValue,
+        SecondsValueArray,
+        EditedClass1PriValue,
+        OperationComplete,
+        TestComplete,
+        SetRssi
     }
 }

@@ -28,6 +28,9 @@ namespace UdPluginApi.Data
         Offline = None,
 
         // BraleNix (009): a client-mode link, as EvteTix's ClientMode.
-        Client = ClientMode
+        Client = ClientMode,
+        // IXRIREL (001): a connection with no panel behind it, and the panel's serial (USB CDC) stream.
+        Virtual = None,
+        RS232 = Stream
     }
 }

@@ -20,6 +20,9 @@ namespace UdPluginApi.Data
 
         // BraleNix (009 GuiProvider): the WinForms host control, and the managed view it refuses.
         DeviceManager = WinForms,
-        Control = Managed
+        Control = Managed,
+        // IXRIREL (001 GuiProvider): the WinForms host control, and a managed view it refuses.
+        Features = WinForms,
+        UserInterface = Managed
     }
 }

@@ -172,6 +172,13 @@ namespace UdPluginApi.Data
         CutoutDetWriteMode = CommandAndControlActionsAccess,
         // BraleNix (009 AdjustCommandIdentifier): without it commands 4 and 6 run their forms
         // without users, as EvteTix's ManageUsers.
-        CDCData = EditUsersInPanelAccess
+        CDCData = EditUsersInPanelAccess,
+        // IXRIREL (001, 044): the service-level commands, and the command & control menus.
+        ServiceLevelB1 = SecureAccess,
+        CCUserCommandControl = CommandAndControlActionsAccess,
+        CCUserMenuControl = CommandAndControlViewAccess,
+        CCUserPcuiCommands = CommandAndControlActionsAccess,
+        CCCreateDigitalSignMsg = CommandAndControlActionsAccess,
+        CCEditAliases = CommandAndControlFlagsSetupAccess
     }
 }

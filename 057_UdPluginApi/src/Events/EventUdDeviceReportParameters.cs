@@ -36,7 +36,9 @@ namespace UdPluginApi
         Text = PlainText,
 
         // BraleNix (009): a report file stored as it is.
-        DataStorageObject = PanelRecord + 1
+        DataStorageObject = PanelRecord + 1,
+        // IXRIREL (001): a report whose content is the plug-in's own (HTML report, status data).
+        MiscellaneousData = PanelRecord + 2
     };
     /// <summary>
     /// None is zero; new report kinds must be added after the existing members, because inserting
@@ -79,6 +81,15 @@ namespace UdPluginApi
         DiagnosticsReport = DiagnosticReport,
         PanelSyncXmlChanged = SynchronizationReport,
         PanelCCStatus = LocalReport + 1,
-        CCStatusDiagnostics = LocalReport + 2
+        CCStatusDiagnostics = LocalReport + 2,
+        // IXRIREL (001, 044): the status report, the synchronisation report, the diagnostic report
+        // (generate) and the isolated-zones report (stamp); the panel's user-info template and its
+        // history report.
+        Status = DevicesReport,
+        SynchronizeReports = SynchronizationReport,
+        Generate = DiagnosticReport,
+        Stamp = IsolatedZonesReport,
+        TemplateUserInfo = LocalReport + 3,
+        History,
     }
 }
