@@ -125,6 +125,7 @@ internal static partial class FunctionKindMap
         IPLinkAlarm,
         ViewerAlarm,
         InnerError,
+        InnerError2,
         Door,
         SoftwareDevice,
         Callpoint,

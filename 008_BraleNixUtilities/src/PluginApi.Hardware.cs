@@ -126,7 +126,20 @@ namespace BraleNix.Utilities
         System = 176,
         TwoTextAnnunciator = 177,
         TypeConfiguration = 178,
-        x02_Ext2VC_1000W = 179
+        x02_Ext2VC_1000W = 179,
+        // EvteTix device names that the configuration service joined from EvteTix 012 (004 ConfigService) names;
+        // BraleNix has no device of its own under them (its users and zones are UserDev and ZonesDev).
+        DEVICE = 180,
+        INPUT_USR = 181,
+        OUTPUT_USR = 182,
+        FIRE = 183,
+        SECURITY = 184,
+        SECURITY_GROUP = 185,
+        FIRE_GROUP = 186,
+        TIME_ZONE = 187,
+        PERSON_PROPERTIES = 188,
+        PERSON_DATA = 189,
+        AUTOFIRE_GROUP = 190
     }
 
     /// <summary>

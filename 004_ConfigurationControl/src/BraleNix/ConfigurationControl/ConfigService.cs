@@ -27,7 +27,7 @@ using UdPluginApi.Utilities.CommonUsers;
 
 namespace BraleNix.ConfigurationControl
 {
-    public class ConfigService : IConfigService, IDisposable
+    public partial class ConfigService : IConfigService, IDisposable
     {        
         /// <summary>
         /// This is the most user records edited at once in the property grid. Larger selections
@@ -149,17 +149,17 @@ namespace BraleNix.ConfigurationControl
 
             var model = PanelModelData.ValueOf((PanelModel)panelData.Model);
             mLocationXmlParser = model.GetLocationDevice(panelData.FwVersion);
-            mTypeMaker = model.GetTypeMaker(failureLog, panelData.FwVersion);
-            mXmlParser = model.GetPropertyParser(failureLog, panelData.FwVersion);
+            mTypeMaker = model.GetTypeMaker(failureLog, panelData.FwVersion, null);
+            mXmlParser = model.GetPropertyParser(failureLog, panelData.FwVersion, null);
             imageList = ImageResources.BuildImageList();
 
             using (var stream = new LoaderStream(model.GetMenuTreeDefinition(panelData.FwVersion)))
             {
-                nodeData = new ATS1000DeviceTreeDef(model.GetLoaderContext(panelData.FwVersion), stream, imageList, CultureResources.GetString, CanUserAccessDeviceType);
+                nodeData = new ATS1000DeviceTreeDef(model.GetLoaderContext(panelData.FwVersion, null), stream, imageList, CultureResources.GetString, CanUserAccessDeviceType);
             }
 
             allEntityData = new List<TTreeDeviceData>(nodeData.SelectCustomNodes(null));
-            itemList = new DevicesList(failureLog, deviceItems, SelectItemData, mTypeMaker, imageList, CultureResources.GetString, DeviceDataAccess.HasSingleRecord, readOnlyAccess);
+            itemList = new DevicesList(failureLog, deviceItems, SelectItemData, mTypeMaker, imageList, CultureResources.GetString, DeviceDataCleaner.HasSingleRecord, readOnlyAccess);
             itemList.OnUpperIndexLimit += GetUpperIndexLimit;
             typeEditorPropertyData = configServiceExtra.Initialize(GetCommand(), mTypeMaker, actualPanelID, mXmlParser, mLocationXmlParser);
 
@@ -179,7 +179,7 @@ namespace BraleNix.ConfigurationControl
         private int? GetUpperIndexLimit(TTreeDeviceData selectedEntityData)
         {
             if (!Enum.TryParse(selectedEntityData.DevType, out ATSDevices atsDev)) return null;
-            if (atsDev != ATSDevices.USER) return null;      // The limit is needed only for users
+            if (atsDev != ATSDevices.UserDev) return null;      // The limit is needed only for users
             if (!this.udContext.TryResolve<IUdCommonUsersSettings>(out var umSettings)) return null;
             return umSettings.MinimumUserNumber;    
         }
@@ -204,9 +204,13 @@ namespace BraleNix.ConfigurationControl
                     var actionName = item.ActionName;
                     switch (actionName)
                     {
+#if EXTERNAL_CALENDAR
+                        // EvteTix 012's calendar editor action: BraleNix's calendar service (IMINETECCalendarEvent over
+                        // its ExternalCalendar tables) is in no part, and EvteTix's needs its whole schedule stack.
                         case ContextMenuDescriptor.SHOW_EXTERNAL_EDITOR:
                             item.SetAction(new ContextMenuActions(failureLog, GetCommand(), mTypeMaker, actualPanelID, isReadOnly).ShowExternalCalendarEditor);
                             break;
+#endif
                         case ContextMenuDescriptor.ADD_NEW_USER:
                             item.SetAction(AddUserRecord);
                             break;
@@ -1124,7 +1128,7 @@ ORDER BY InUSR_NO";
             // property changed.
             if (this.selectedEntityData.DevType == ATSDevices.AUTOFIRE_GROUP.ToString())
             {
-                DeviceDataAccess.DeleteDevice(this.actualPanelID, ATSDevices.ZONE, 1, GetCommand());
+                DeviceDataCleaner.DeleteDeviceRecords(this.actualPanelID, ATSDevices.ZonesDev, 1, GetCommand());
             }
             var propertyDescriptor = e.ChangedItem.PropertyDescriptor as PropertySpecDescriptor;
 
@@ -1241,7 +1245,7 @@ ORDER BY InUSR_NO";
                         if (deviceData.DeviceType != null && OnExtraGridEditorNeed != null)
                         {
                             var builder = new PropertyBuilder(failureLog, mXmlParser, mTypeMaker, GetCommand(), actualPanelID,
-                                CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteTreeDevice);
+                                CultureResources.GetString, typeEditorPropertyData, DeviceDataCleaner.DeleteDeviceSchedule);
                             builder.PropertyCreator(deviceData.DeviceType);
                             try
                             {
@@ -1380,7 +1384,7 @@ ORDER BY InUSR_NO";
         private void ApplyTypesModifierValues()
         {
             udProperty = new PropertyBuilder(failureLog, mXmlParser, mTypeMaker, GetCommand(), actualPanelID,
-                CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteTreeDevice);
+                CultureResources.GetString, typeEditorPropertyData, DeviceDataCleaner.DeleteDeviceSchedule);
             selectedEntityData = this.getSelectedEntityData;
             ToolStripItem[] toolStripItems;
             var firstItem = itemList.Init(selectedEntityData, GetCommand(), actualPanelID, udProperty, customReportsManager, out toolStripItems, false);
@@ -1495,7 +1499,7 @@ ORDER BY InUSR_NO";
 
                 switch (deviceType)
                 {
-                    case ATSDevices.USER:
+                    case ATSDevices.UserDev:
                     case ATSDevices.OUTPUT_USR:
                     case ATSDevices.FIRE:
                     case ATSDevices.SECURITY:
@@ -1528,7 +1532,7 @@ ORDER BY InUSR_NO";
         /// </summary>
         bool DoPanelDataLogged()
         {            
-            if (string.Equals(ATSDevices.USER.ToString(), selectedEntityData?.DevType, StringComparison.OrdinalIgnoreCase)
+            if (string.Equals(ATSDevices.UserDev.ToString(), selectedEntityData?.DevType, StringComparison.OrdinalIgnoreCase)
                 && propParentRecIDList!=null)
             {
                 foreach (var currId in propParentRecIDList)
@@ -1572,7 +1576,7 @@ ORDER BY InUSR_NO";
 
             switch (selectedEntityType)
             {
-                case ATSDevices.USER:
+                case ATSDevices.UserDev:
                 {
                     return canModifySystemData2;
                 }
@@ -1649,7 +1653,7 @@ ORDER BY InUSR_NO";
                             var data = DBMgr.GetArray(this.GetCommand(), sql);
                             if (data.Count == 0) return;
                         }
-                        var sqlAdditional = new PropertyBuilder(failureLog, mXmlParser, mTypeMaker, GetCommand(), actualPanelID, CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteTreeDevice);
+                        var sqlAdditional = new PropertyBuilder(failureLog, mXmlParser, mTypeMaker, GetCommand(), actualPanelID, CultureResources.GetString, typeEditorPropertyData, DeviceDataCleaner.DeleteDeviceSchedule);
                         sqlAdditional.PropertyCreator(deviceData.DeviceType);
                         // The extra editor follows SaveTableData only, independent of
                         // WriteAccessCheck.
@@ -1709,7 +1713,7 @@ ORDER BY InUSR_NO";
             }
             else
             {
-                if (selectedEntityData.DevType == ATSDevices.USER.ToString() && selectedIds.Count > MaxDevicesForBulkEdit)
+                if (selectedEntityData.DevType == ATSDevices.UserDev.ToString() && selectedIds.Count > MaxDevicesForBulkEdit)
                 {
                     this.OnPropertyDataSet();
                     return;
@@ -1784,7 +1788,7 @@ ORDER BY InUSR_NO";
                             propParentRecIDList, propDescriptor.pSpec.Id, currentValue);
                         if (OnExtraGridEditorNeed == null) break;
                         var extraGrigProps = new PropertyBuilder(failureLog, mXmlParser, mTypeMaker, GetCommand(), actualPanelID,
-                          CultureResources.GetString, typeEditorPropertyData, DeviceDataAccess.DeleteTreeDevice);
+                          CultureResources.GetString, typeEditorPropertyData, DeviceDataCleaner.DeleteDeviceSchedule);
                         extraGrigProps.PropertyCreator(deviceData.DeviceType);
                         extraGrigProps.FillPropertiesWithData(selectedEntityData.KeyField, propParentRecIDList);
                         extraGrigProps.ApplyAccessLimits(deviceData.DeviceType, actualPanelID, false);
@@ -1831,7 +1835,7 @@ ORDER BY InUSR_NO";
             }
 
             if (Enum.IsDefined(typeof(ATSDevices), currentDevice))
-                DeviceDataAccess.DeleteDevice(actualPanelID, (ATSDevices)Enum.Parse(typeof(ATSDevices), currentDevice), lIndex, GetCommand());
+                DeviceDataCleaner.DeleteDeviceRecords(actualPanelID, (ATSDevices)Enum.Parse(typeof(ATSDevices), currentDevice), lIndex, GetCommand());
         }
         #region Properties
 

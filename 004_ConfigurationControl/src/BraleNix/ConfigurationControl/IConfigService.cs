@@ -14,7 +14,7 @@ namespace BraleNix.ConfigurationControl
     /// Host-facing contract. Most members are delegates that the host assigns, and calling one
     /// before assignment throws NullReferenceException.
     /// </summary>
-    public interface IConfigService : IDisposable
+    public partial interface IConfigService : IDisposable
     {
         ImageList ImageList { get; }
         TreeNode[] TreeNodes { get; }
