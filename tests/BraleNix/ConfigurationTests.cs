@@ -1,3 +1,4 @@
+extern alias BraleNixConfiguration;
 using System;
 using System.Data;
 using System.Data.Common;
@@ -5,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using global::BraleNix.Utilities;
 using Xunit;
+using DeviceDataCleaner = BraleNixConfiguration::DeviceDataCleaner;
 
 namespace BraleNix.Tests
 {
