@@ -451,8 +451,8 @@ internal sealed class MessageBatchResult : IAsyncResult
 
 		try
 		{
-			replies = AdvancedControlPanel.Split(
-				_connection.EndReceiveMessage(result));
+			replies = System.Linq.Enumerable.ToArray(AdvancedControlPanel.Split(
+				_connection.EndReceiveMessage(result)));
 
 			lock (_replies)
 			{
@@ -513,8 +513,8 @@ internal sealed class MessageBatchResult : IAsyncResult
 			{
 				try
 				{
-					replies = ClassicControlPanel.Split(
-						_connection.EndReceiveMessage(result));
+					replies = System.Linq.Enumerable.ToArray(ClassicControlPanel.Split(
+						_connection.EndReceiveMessage(result)));
 
 					lock (_replies)
 					{

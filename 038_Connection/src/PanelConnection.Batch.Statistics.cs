@@ -116,8 +116,8 @@ internal sealed class PendingMessageQueue
 			IAsyncResult result = connection.BeginSendMessage(request,
 				(AsyncCallback)null);
 
-			IMessage[] replies = AdvancedControlPanel.Split(
-				connection.EndReceiveMessage(result));
+			IMessage[] replies = System.Linq.Enumerable.ToArray(AdvancedControlPanel.Split(
+				connection.EndReceiveMessage(result)));
 
 			// Replies are matched to queued messages by position in the batch. Any fault reply
 			// aborts the whole call, even if other replies succeeded.

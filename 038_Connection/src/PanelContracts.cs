@@ -47,12 +47,18 @@ internal enum PanelPermissions
     /// Unlike the other values, this flag names a step to skip rather than an allowed action.
     /// </summary>
     SkipChangeEncryption = 128,
+    /// <summary>
+    /// Asked with Control when command and control logs in again after a reset (PanelDeviceCache).
+    /// </summary>
+    Reconnect = 256,
 }
 
+#if CONFIG_DOCUMENT // ConfigDocument's reader (its Parser, ChannelRecord, ConfigGroup, XmlAttributeDef, BatchItem...) exists nowhere
 internal interface IEntryLookup
 {
     ConfigDocument FindEntry(string name);
 }
+#endif
 
 internal delegate void PanelAction();
 

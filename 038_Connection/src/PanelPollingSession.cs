@@ -32,29 +32,6 @@ internal sealed partial class PanelPollingSession : DatabaseOperation
         _licenseTier = new LicenseReader(devicePassword).ReadTier();
     }
 
-    internal static IEnumerable<string> AllModelNames()
-    {
-        yield return StringResolver.Lookup(1061039137);
-        yield return StringResolver.Lookup(1061039123);
-        yield return StringResolver.Lookup(1061039109);
-        yield return StringResolver.Lookup(1061039223);
-        yield return StringResolver.Lookup(1061039081);
-        yield return StringResolver.Lookup(1061039067);
-        yield return StringResolver.Lookup(1061039053);
-        yield return StringResolver.Lookup(1061039167);
-    }
-
-    /// <summary>
-    /// Получить список поддерживаемых на данный момент версией плагина ПО ЦП.
-    /// </summary>
-    internal static IEnumerable<string> SupportedModelNames()
-    {
-        yield return StringResolver.Lookup(1061039081);
-        yield return StringResolver.Lookup(1061039067);
-        yield return StringResolver.Lookup(1061039053);
-        yield return StringResolver.Lookup(1061039167);
-    }
-
     internal LicenseTier GetTier()
     {
         return _licenseTier;

@@ -15,11 +15,11 @@ using ZalvaRel.IoC;
 /// The plug-in's device (PluginActivator.CreateInstance), written from its callers: the host's
 /// device over one context, running the registry's commands (CommandBase.Execute) on itself, and
 /// the probe's lookup of the devices a panel is stored under (FindPIDs). The commands' jobs talk
-/// to the panel through 038's panel session, which is not built: they stop there.
+/// to the panel through 038's panel session, whose host half (IPanelConnectionEvents) is in no part: they stop there.
 /// </summary>
 internal sealed class DatabaseQueries : CommandContext, IUdDeviceEvents
 {
-    private const string NoPanelSession = "The ZENBEZA panel session (038 PanelConnection) is not built.";
+    private const string NoPanelSession = "The ZENBEZA panel session (038 PanelConnection) has no host half here: its IPanelConnectionEvents and the plug-in class's container are not built.";
 
     private readonly IUdContext context;
     private readonly IUdConnection connection;

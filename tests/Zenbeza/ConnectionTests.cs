@@ -1,14 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Resources;
 using Ace;
 using Ace.Communication;
 using AcePanel;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
+using UdPluginApi.Framework.Context;
 using UdPluginApi.Utilities;
 using Xunit;
+using ZENBEZA.Panel.Connection;
+using ZENBEZA.Utilities;
 
 namespace Tests.Zenbeza
 {
@@ -16,9 +21,10 @@ namespace Tests.Zenbeza
     /// The ZENBEZA panel link (038's ProbePanel, through 040's DeviceProbe) against the panel stand-in on
     /// 127.0.0.1. Its messages come from the family's driver file (ZENBEZA\ZENBEZA.Panel.Connection.dll beside
     /// the assembly, a name patterned on EvteTix's), written here in 065's format. The plug-in's container
-    /// (RegisterPanelConnection) is not built, so the provider gives the probe 038's message factories itself.
+    /// is not built (036's registration), so the provider gives the probe and the connection (038's PanelConnection, as the device's
+    /// context) 038's message factories itself.
     /// </summary>
-    public sealed class ConnectionTests : IServiceProvider, IUdConnection, IUdFailureLog, IDisposable
+    public sealed class ConnectionTests : IUdContext, IUdContextInfo, IPanelConnectionEvents, IUdConnection, IUdFailureLog, IDisposable
     {
         private static readonly Assembly Connection = Assembly.Load("ZENBEZA.Panel.Connection");
         private readonly PanelStandIn panel = new PanelStandIn(0);
@@ -46,8 +52,7 @@ namespace Tests.Zenbeza
         /// <summary>
         /// Detecting the panel runs the probe's first stage on the connection's channel and stops
         /// where it makes the probe request: its message name is a hidden string
-        /// (StringResolver 1061048638), which the driver has no message for, so nothing is sent. The
-        /// connection (038's PanelConnection) is not built: its session framework exists nowhere.
+        /// (StringResolver 1061048638), which the driver has no message for, so nothing is sent.
         /// </summary>
         [Fact]
         public void ProbeStopsAtTheHiddenProbeMessageName()
@@ -59,6 +64,56 @@ namespace Tests.Zenbeza
 
             // 065's factory refuses the unknown name with its own error text, a resource that is hidden too.
             Assert.IsType<System.Resources.MissingManifestResourceException>(error);
+            Assert.Empty(panel.Requests);
+        }
+
+        /// <summary>
+        /// Accepting the panel on the bound channel takes the connection's gate and stops where it
+        /// makes the probe request, at the same hidden message name: nothing is sent, nothing accepted.
+        /// </summary>
+        [Fact]
+        public void AcceptStopsAtTheHiddenProbeMessageName()
+        {
+            var connection = new PanelConnection(this, this);
+            connection.BindConnection(channel);
+            DeviceDiscoveryData accepted = null;
+
+            Exception error = Record.Exception(() => connection.EndAcceptConnection(
+                connection.BeginAcceptConnection(5000, 0, PanelConnection.ConnectionFlags.None, data => accepted = data, null, null)));
+
+            Assert.IsType<MissingManifestResourceException>(error);
+            Assert.Null(accepted);
+            Assert.Empty(panel.Requests);
+        }
+
+        /// <summary>
+        /// A job connects first (here the account-code change): the login request's message name is
+        /// hidden (StringResolver 1061125428), so it stops there, and the job is detached again, so a
+        /// second job gets as far.
+        /// </summary>
+        [Fact]
+        public void ConnectingForAJobStopsAtTheHiddenLoginMessageName()
+        {
+            var connection = new PanelConnection(this, this);
+            connection.BindConnection(channel);
+
+            Assert.Throws<MissingManifestResourceException>(() => connection.ChangeAccountCode(null, null, "1234"));
+            Assert.Throws<MissingManifestResourceException>(() => connection.ChangeAccountCode(null, null, "1234"));
+            Assert.Empty(panel.Requests);
+        }
+
+        /// <summary>
+        /// Disconnecting takes the gate and stops at the logoff's hidden message name
+        /// (StringResolver 1061124969), closing the link on the way out; a forced drop sends nothing.
+        /// </summary>
+        [Fact]
+        public void DisconnectStopsAtTheHiddenLogoffMessageName()
+        {
+            var connection = new PanelConnection(this, this);
+            connection.BindConnection(channel);
+
+            Assert.Throws<MissingManifestResourceException>(() => connection.Disconnect());
+            connection.DropConnection();
             Assert.Empty(panel.Requests);
         }
 
@@ -74,6 +129,17 @@ namespace Tests.Zenbeza
         int IUdConnection.Speed => 0;
         int IUdConnection.Delay => 0;
         void IUdConnection.Disconnect() { }
+        int IUdContextInfo.DeviceIdentifier => 1;
+        string IUdContextInfo.GetDeviceDescription(bool full) => "ZENBEZA";
+        void IPanelConnectionEvents.CommunicationTimeout(string message) { }
+        byte[] IPanelConnectionEvents.GetMasterEncryptionKey(EncryptionMode mode) => null;
+        KeyValuePair<string, string> IPanelConnectionEvents.GetLoginCredentials(Action<Exception> warn) => new KeyValuePair<string, string>("installer", "1234");
+        void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download) { }
+        int IPanelConnectionEvents.ReadConfigurationSetting(string name, int defaultValue) => defaultValue;
+        void IPanelConnectionEvents.ChangeSystemIdentifier(DeviceDiscoveryData deviceInfo) { }
+        bool IPanelConnectionEvents.CommonUsers() => false;
+        string IPanelConnectionEvents.ReadConfigurationSetting(string name) => null;
+        void IPanelConnectionEvents.AppLogInfo(string message) { }
         bool IUdFailureLog.LogOn => false;
         void IUdFailureLog.Write(string message) { }
     }

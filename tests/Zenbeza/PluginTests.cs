@@ -22,7 +22,7 @@ namespace Tests.Zenbeza
     /// The ZENBEZA plug-in's (040) manager, import manager and probe over one device, with the
     /// panel manager's and utilities' registrations the plug-in's container makes, on the SQL
     /// Server stand-in with the family's setup script (059 Scripts/1.0.sql). The plug-in class
-    /// itself is not built (036's and 038's registrations), so its parts are made directly.
+    /// itself is not built (036's registration), so its parts are made directly.
     /// </summary>
     public sealed class PluginTests : IDisposable
     {
@@ -164,7 +164,7 @@ namespace Tests.Zenbeza
         /// <summary>
         /// The activator lists the registry's configurable commands and makes the device, which
         /// runs a command by its identifier: an unknown one is refused, a known one stops at 038's
-        /// panel session, which is not built.
+        /// panel session's host half (IPanelConnectionEvents), which is in no part.
         /// </summary>
         [Fact]
         public void ActivatorMakesTheDeviceThatRunsTheRegistrysCommands()

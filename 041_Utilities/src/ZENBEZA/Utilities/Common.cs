@@ -71,6 +71,31 @@ namespace ZENBEZA.Utilities
         CPD300 = 57,
         CPD400 = 58,
         CPD500 = 59,
+        // The panel's own devices and modules 038's PanelDeviceCache (command and control) keys its status by; their
+        // numbers are not in the tree (written here, after the others, clear of the numbers above).
+        Panel = 100,
+        PanelCpu = 101,
+        PanelAm20 = 102,
+        PanelSdiOption = 103,
+        PanelRearInputsOutputOption = 104,
+        PanelHistory = 105,
+        AfdaModule = 106,
+        NfpaInterfaceModule = 107,
+        ExternalMapModuleP1 = 108,
+        ExternalMapModuleP3 = 109,
+        ExternalMapModuleP5 = 110,
+        ExternalMapModuleP7 = 111,
+        ExternalMapModuleP9 = 112,
+        ExternalMapModuleP11 = 113,
+        ExternalMapModuleP13 = 114,
+        ExternalMapModuleP15 = 115,
+        ExternalMapModuleP17 = 116,
+        ExternalMapModuleP19 = 117,
+        ExternalMapModuleP21 = 118,
+        ExternalMapModuleP23 = 119,
+        ExternalMapModuleP25 = 120,
+        ExternalMapModuleP27 = 121,
+        ExternalMapModuleP29 = 122,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);

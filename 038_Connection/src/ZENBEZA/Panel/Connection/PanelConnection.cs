@@ -1637,9 +1637,9 @@ namespace ZENBEZA.Panel.Connection
                                 Data =
                                 {
                                     { StringResolver.Lookup(1061038379), message.Info.Id },
-                                    { StringResolver.Lookup(1061038352), AddressConverter.GetHash(message) },
+                                    { StringResolver.Lookup(1061038352), MessageSerializer.ToHexString(message) },
                                     { StringResolver.Lookup(1061049429), mId },
-                                    { StringResolver.Lookup(1061094091), AddressConverter.GetHash(response) },
+                                    { StringResolver.Lookup(1061094091), MessageSerializer.ToHexString(response) },
                                     { StringResolver.Lookup(1061049434), string.Join(StringResolver.Lookup(1061038793), currentValidator.GetExpectedValues(message).ToArray()) }
                                 }
                             };
@@ -1667,7 +1667,7 @@ namespace ZENBEZA.Panel.Connection
 
                 // Request id and hash are added to the fault's Data before it is translated.
                 ex.Data.Add(StringResolver.Lookup(1061038379), message.Info.Id);
-                ex.Data.Add(StringResolver.Lookup(1061038352), AddressConverter.GetHash(message));
+                ex.Data.Add(StringResolver.Lookup(1061038352), MessageSerializer.ToHexString(message));
                 throw HandleVerificationExceptions(ex);
             }
         }
