@@ -8,7 +8,7 @@ namespace IXRIREL.Utilities
 	/// <summary>
 	/// Utility of <see cref="EventLog">EventLog</see>.
 	/// </summary>
-	public static class EventLogUtils
+	public static partial class EventLogUtils
 	{
 		/// <summary>
 		/// Converts <see cref="ClassID"/> to <see cref="ATSDevices"/> value.

@@ -47,6 +47,10 @@ namespace IXRIREL.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
             new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType)
                 .Add("Ats:Disconnect", 0x50, 2)
+                .Add("Ats:ChangeAccess", 0x51, 17).With("PinCode", DriverValue.Bytes, 2, 6).With("Download", DriverValue.Unsigned, 8, 1)
+                    .With("Upload", DriverValue.Unsigned, 9, 1).With("LogRead", DriverValue.Unsigned, 10, 1).With("Control", DriverValue.Unsigned, 11, 1)
+                    .With("Diagnostics", DriverValue.Unsigned, 12, 1).With("Monitor", DriverValue.Unsigned, 13, 1).With("Set_UserMode", DriverValue.Unsigned, 14, 1)
+                    .With("AccessCode", DriverValue.Unsigned, 15, 1).With("Command", DriverValue.Unsigned, 16, 1)
                 .Factory(15).With("RequestPanelId", DriverValue.Bytes, 0, 8).With("SoftwareVersion", DriverValue.Unsigned, 8, 4)
                     .With("LocationId", DriverValue.Unsigned, 12, 1).With("Configured", DriverValue.Unsigned, 13, 1).With("Expander", DriverValue.Unsigned, 14, 1)
                 .Save(familyDriver);
@@ -151,6 +155,44 @@ namespace IXRIREL.Tests
             }
         }
 
+        /// <summary>
+        /// Upload and panel-master synchronization (001's "download to panel" and "refresh" commands) run
+        /// DiagnosticPanelJob, which first asks the panel for access: the request needs the master key of the
+        /// panel's encryption mode, read from the accepted panel's information. The accept stops at the hidden
+        /// firmware pattern, so there is none: both jobs end there (NullReferenceException) before anything is sent.
+        /// </summary>
+        [Fact]
+        public void UploadAndSynchronizationStopBeforeAskingAccessOfAnUnacceptedPanel()
+        {
+            using (var connection = new PanelConnection(1, this))
+            {
+                connection.BindConnection(channel);
+
+                Assert.Contains("ConnectWithOptions", Assert.Throws<NullReferenceException>(() => connection.Upload(null, null)).StackTrace);
+                Assert.Contains("ConnectWithOptions", Assert.Throws<NullReferenceException>(() => connection.SynchronizationPanelMaster(null, null)).StackTrace);
+                Assert.Empty(panel.Requests);
+            }
+        }
+
+        /// <summary>
+        /// The log upload first asks the database whether the panel's events go in bulk: its SQL is read by
+        /// name ("fetcher_ac2500bse.sql", embedded) and is in no part, so it stops there before anything is sent.
+        /// </summary>
+        [Fact]
+        public void LogUploadStopsAtItsMissingSqlBeforeSending()
+        {
+            using (var database = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStub").CreateConnection())
+            using (var connection = new PanelConnection(1, this))
+            {
+                connection.BindConnection(channel);
+
+                var stop = Assert.Throws<System.Resources.MissingManifestResourceException>(() => connection.UploadLog(database, null));
+                Assert.Contains("fetcher_ac2500bse", stop.Message);
+                Assert.Empty(panel.Requests);
+            }
+        }
+
+        bool IPanelConnectionEvents.CommonUsers() => false;
         IUdFailureLog IPanelConnectionEvents.FailureLog => this;
         IValueTranslator IPanelConnectionEvents.ValueTranslator => null;
         IUdPocketCipher IPanelConnectionEvents.PocketCipher => null;

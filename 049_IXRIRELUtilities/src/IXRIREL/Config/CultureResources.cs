@@ -24,6 +24,26 @@ namespace IXRIREL.Config
             }
         }
 
+        /// <summary>
+        /// The index-th batch (split at GO lines) of an embedded SQL file, found by the end of its resource name in the
+        /// loaded assemblies (joined from EvteTix 016's CultureResources, for the log upload).
+        /// </summary>
+        public static string GetFormatedSql(string file, int index)
+        {
+            foreach (var assembly in System.AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly.IsDynamic) continue;
+                var name = System.Array.Find(assembly.GetManifestResourceNames(), n => n.EndsWith(file, System.StringComparison.OrdinalIgnoreCase));
+                if (name == null) continue;
+                using (var reader = new System.IO.StreamReader(assembly.GetManifestResourceStream(name)))
+                {
+                    var parts = System.Text.RegularExpressions.Regex.Split(reader.ReadToEnd(), @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    return parts[index].Trim();
+                }
+            }
+            throw new MissingManifestResourceException(file);
+        }
+
         public static string Format(string name, params object[] args)
         {
             return string.Format(CultureInfo.CurrentCulture, GetString(name), args);

@@ -1,6 +1,7 @@
 // Joined from the EvteTix connection (014 IPanelConnectionEvents.cs, itself from BraleNix 006) into the IXRIREL family,
 // with the members the IXRIREL plug-in implements (001 PanelDevicePlugin): the failure log, value translator and
-// pocket cipher are read through the interface, and settings only in their int form.
+// pocket cipher are read through the interface, and settings only in their int form; CommonUsers (014's) for the
+// upload and panel-master synchronization.
 using System;
 using IXRIREL.Utilities;
 using UdPluginApi.Utilities;
@@ -26,5 +27,11 @@ namespace IXRIREL.Panel.Connection
         string GetPin(Action<Exception> warn);
 
         void ChangeSystemIdentifier(DeviceDiscoveryData deviceInfo);
+
+        /// <summary>
+        /// Permission to use the common user database and interaction with the system.
+        /// </summary>
+        /// <returns><c>true</c> if the server has access</returns>
+        bool CommonUsers();
     }
 }

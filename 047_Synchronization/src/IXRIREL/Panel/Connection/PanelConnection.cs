@@ -1,6 +1,7 @@
 // Joined from EvteTix 014 (PanelConnection.cs) into the IXRIREL family, with the members IXRIREL's plug-in (001) calls: the
 // constructor takes the panel id and the events (which give the failure log, translator and cipher), BeginAcceptConnection a
-// fast flag; the jobs that wait under PANEL_JOB_FRAMEWORK / MESSAGE_BUILDER in 014 wait there here too.
+// fast flag; the upload, panel-master synchronization and log upload run on the job-step framework joined from 014
+// (Joined/PanelJob.Framework.cs and its steps).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -310,6 +311,17 @@ namespace IXRIREL.Panel.Connection
             return panelId;
         }
 
+        // The log upload's SQL and parameter names (LogUploadOperation, joined from EvteTix 014), which no part
+        // declares: its statements are read by name from an embedded "<name>.sql"; none is in the tree.
+        internal const string PanelIdName = "@panelId";
+
+        internal const string CountLimit = "@countLimit";
+
+        internal static string GetSql(string name)
+        {
+            return CultureResources.GetFormatedSql(name + ".sql", 0);
+        }
+
         /// <summary>
         /// These three are null until the network-info query succeeds, and again after a disconnect
         /// or an encryption reset.
@@ -614,14 +626,10 @@ namespace IXRIREL.Panel.Connection
         /// </summary>
         /// <param name="id">Protocol message identification.</param>
         /// <returns>Protocol message builder.</returns>
-#if MESSAGE_BUILDER
-        // Its only caller is LogUploadOperation (out of the build); IMessageBuilder and
-        // AdvancedControlPanel.CreateMessageBuilder are not in Ace.Ats.
         internal IMessageBuilder CreateMessageBuilder(string id)
         {
             return AdvancedControlPanel.CreateMessageBuilder(messageFactory, id);
         }
-#endif
 
         /// <summary>
         /// The active operation's value is preferred; the factory default is used when there is no
@@ -1678,15 +1686,11 @@ namespace IXRIREL.Panel.Connection
         /// <param name="progressIndicator">User interface to display upload progress.</param>
         public void Upload(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
-#if PANEL_JOB_FRAMEWORK
             DiagnosticPanelJob task = new DiagnosticPanelJob(databaseConnection, this, progressIndicator, true, connectionEvents.CommonUsers());
 
             task.Start(null);
 
             GC.KeepAlive(task);
-        #else
-            throw new NotSupportedException("Upload");
-#endif
         }
 
         /// <summary>
@@ -1696,15 +1700,11 @@ namespace IXRIREL.Panel.Connection
         /// <param name="progressIndicator">User interface to display synchronization progress.</param>
         public void SynchronizationPanelMaster(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
-#if PANEL_JOB_FRAMEWORK
             DiagnosticPanelJob task = new DiagnosticPanelJob(databaseConnection, this, progressIndicator, false, connectionEvents.CommonUsers());
 
             task.Start(null);
 
             GC.KeepAlive(task);
-        #else
-            throw new NotSupportedException("SynchronizationPanelMaster");
-#endif
         }
 
         /// <summary>
@@ -1746,15 +1746,11 @@ namespace IXRIREL.Panel.Connection
         /// <param name="progressIndicator">User interface to display upload progress.</param>
         public void UploadLog(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
-#if PANEL_JOB_FRAMEWORK
             LogUploadOperation task = new LogUploadOperation(databaseConnection, this, progressIndicator);
 
             task.Start(null);
 
             GC.KeepAlive(task);
-        #else
-            throw new NotSupportedException("UploadLog");
-#endif
         }
 
         #endregion
