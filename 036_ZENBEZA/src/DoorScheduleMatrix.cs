@@ -41,7 +41,7 @@ internal sealed class DoorScheduleMatrix
 	/// <returns>Sve nazive vrata sortirane po poziciji.</returns>
 	public string[] GetDoorNames()
 	{
-		var orderedDoors = mDoors.OrderBy(x => x.Position);
+		var orderedDoors = mDoors.OrderBy(x => x.IdIndex);
 		var doors = orderedDoors.Select(x => x.Name).ToArray();
 		return doors;
 	}
@@ -52,7 +52,7 @@ internal sealed class DoorScheduleMatrix
 	/// <returns>Sva imena grupa vrata sortirana po poziciji.</returns>
 	public string[] GetDoorGroupNames()
 	{
-		var orderedDoorGroups = mDoorgroups.OrderBy(x => x.Position);
+		var orderedDoorGroups = mDoorgroups.OrderBy(x => x.IdIndex);
 		var doorgroups = orderedDoorGroups.Select(x => x.Name).ToArray();
 		return doorgroups;
 	}
@@ -299,16 +299,15 @@ internal sealed class DoorScheduleMatrix
 	private void ManageDoorGroupsScheduleUserConfigurationDataDeleteChanges(int doorId, int deviceId,
 		List<CellKey> deletedValues)
 	{
-		// Writes one record per cleared cell with timestamp 0. After that, each affected door
-		// group id gets exactly one timestamp update.
+		// Writes one record per cleared cell. After that, each affected door group id gets exactly
+		// one timestamp update.
 		if (deletedValues.IsNullOrEmpty())
 			return;
 		var schedulesForCheck = deletedValues.Select(value => new DoorGroupsData
 		{
-			ItemID = value.IdDoorGroup,
-			ItemType = deviceId,
-			DoorId = value.IdDoor,
-			Timestamp = 0
+			IdDoorGroup = value.IdDoorGroup,
+			ScheduleId = deviceId,
+			IdDoor = value.IdDoor
 		}).ToList();
 		ZalvaRel.Configuration.DBMgr.InsertList(mDbCommand, schedulesForCheck);
 		ManageDoorgroupsScheduleUserConfigurationDataUpdateTimestamp(doorId,

@@ -2,7 +2,6 @@ using System.Data;
 using System.Linq;
 using ZalvaRel.Extensions;
 using System;
-using ZenbezaCommon;
 using ZENBEZA.ConfigurationControl;
 using ZENBEZA.ConfigurationControl.Helpers;
 using ZENBEZA.Utilities;
@@ -11,7 +10,6 @@ using UdPluginApi.Utilities;
 using System.Collections;
 using System.Collections.Generic;
 using ZENBEZA.ConfigurationControl.Functions;
-using ZENBEZA.Utils;
 using System.Windows.Forms;
 
 internal static class FunctionDataQueries

@@ -13,7 +13,6 @@ using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
 using Components.Api.Models;
-using ZENBEZA.Utils;
 
 internal sealed class FunctionScheduleBuilder
 {
@@ -403,7 +402,7 @@ internal sealed class FunctionScheduleBuilder
         action.ActionViewType = 0;
         var zenbezaDevice = FunctionDeviceMap.GetDevice(ft);
         action.ActionTypeId = (int)CalendarEnumMapper.ToCalendarFunctionObject(zenbezaDevice);
-        action.ActionTypeDescription = ZenbezaDeviceNames.GetDescription(zenbezaDevice);
+        action.ActionTypeDescription = ZenbezaDeviceNames.GetDeviceName(zenbezaDevice);
         action.IsDefault = FunctionDeviceMap.GetFunction(zenbezaDevice) == ft;
         var list = FunctionMapping.SelectItemList(this.mDict, ft, true);
         if (list != null)

@@ -41,6 +41,16 @@ internal sealed class FunctionSlot
     }
 
     /// <summary>
+    /// The index of the schedule the function belongs to (its record's index).
+    /// </summary>
+    internal int ScheduleId => this.GetPanelValue();
+
+    /// <summary>
+    /// The action slot of the function: its window decoded (ScheduleRepository2 saves it encoded).
+    /// </summary>
+    internal int ActionId => DecodeSlot(this.GetIndex());
+
+    /// <summary>
     /// Slot values are stored offset by 19; EncodeSlot(1) is 20 and DecodeSlot(20) is 1, so the two
     /// must stay inverse.
     /// </summary>

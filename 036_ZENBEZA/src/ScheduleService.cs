@@ -107,10 +107,10 @@ internal sealed class ScheduleService
                 var dds = functionSlots.Where(x => x.ScheduleId == schedule.Index && x.ActionId == action.Index).SingleOrDefault();
                 if (dds != null)
                 {
-                    action.FunctionId = (int)CalendarEnumMapper.ToCalendarFunctionType(dds.GetFunction().Function);
+                    action.FunctionId = (int)CalendarEnumMapper.ToCalendarFunctionType((FunctionType)dds.GetFunction().Function);
                     // For functions that use a secondary device the two parameter lists swap
                     // roles: modes go in SelectedParam1 and area indexes in SelectedParam2.
-                    if (FunctionDeviceMap.UsesSecondaryDevice(dds.GetFunction().Function))
+                    if (FunctionDeviceMap.UsesSecondaryDevice((FunctionType)dds.GetFunction().Function))
                     {
                         action.SelectedParam1 = MapFunctionModes(dds.GetFunction());
                         action.SelectedParam2 = FunctionMapping.GetAreaIndexes(dds.GetFunction());

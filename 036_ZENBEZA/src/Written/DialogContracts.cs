@@ -70,4 +70,16 @@ internal static class Resources
 internal static class Constants
 {
     internal const string ResultSetNull = "NULL";
+
+    /// <summary>
+    /// Parameter names of the function and special-day queries (FunctionDataQueries,
+    /// FunctionScheduleBuilder), after the columns the entities name (ID_PANEL, ID_INDEX) and the
+    /// function window.
+    /// </summary>
+    internal static class Fields
+    {
+        internal const string ID_PANEL = "@ID_PANEL";
+        internal const string ID_INDEX = "@ID_INDEX";
+        internal const string WINDOW = "@WINDOW";
+    }
 }

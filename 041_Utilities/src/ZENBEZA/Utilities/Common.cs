@@ -77,6 +77,29 @@ namespace ZENBEZA.Utilities
         DGP = DgpDev,
         DGP2 = 61,
         DGP3 = 62,
+        // Named by 036's calendar code (CalendarEnumMapper, FunctionDeviceMap, FunctionScheduleBuilder,
+        // CalendarEventGateway) and ZenbezaDeviceNames: the kinds above under the calendar's names
+        // (FunctionDeviceMap pairs area 1, keypad 9, user group 2, output 19, door 36, door group 37),
+        // then the ones the tree gives no number (written here, after the others).
+        Area = AreasDev,
+        Keypad = RasDev,
+        Usergroup = UserGrpDev,
+        Output = TriggerDev,
+        Door = DoorDev,
+        DoorGroup = DoorGroupDev,
+        System = SystemDev,
+        Panel = PanelDev,
+        Schedule = ScheduleDev,
+        FunctionDefinitionScheduling = ScheduleDev3,
+        FunctionDefinitionSpecialDayCalendar = SpecialDayCalendarDev,
+        Timer = 63,
+        Counter = 64,
+        TENANT = 65,
+        COMMON = 66,
+        VEHICLE = 67,
+        ELEVATOR = 68,
+        SCANNER = 69,
+        BOX = 70,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);
