@@ -75,6 +75,54 @@ namespace BraleNix.Utilities
       long num3 = (long) srcId;
       return ((num1 << 48) | (num2 << 40) | (num3 << 24));
     }
+    // Joined from EvteTix 016 (the log upload joined into 006 calls them).
+        /// <summary>
+        /// Combines the type and id of the reason why a set failed as well as the class of
+        /// the object that caused the set failure -- this is the form used when the set failure
+        /// is for a set area or impending set area -- 
+        /// also serves for the area not ready and system set failed reasons
+        /// </summary>
+        /// <param name="setFailType">Type of the set fail.</param>
+        /// <param name="setFailClass">The set fail class.</param>
+        /// <param name="setFailId">The set fail id.</param>
+        public static long MakeSetFailDetails(int setFailType, int setFailClass, int setFailId)
+        {
+            // Layout is type in bits 48 and up, class in bits 40-47 and id in bits 24-39. Type 1,
+            // class 2, id 3 gives 0x0001020003000000.
+            long setFailType64 = setFailType;
+            long setFailClass64 = setFailClass;
+            long setFailId64 = setFailId;
+            // Nothing is masked, so a class above 0xFF or an id above 0xFFFF overlaps the field
+            // above it.
+            return (setFailType64 << 48) | (setFailClass64 << 40) | (setFailId64 << 24);
+        }
+        /// <summary>
+        /// Combines the type of reason why a set failed -- this is the form used when the set failure
+        /// reason contains just a type -- examples include Pressed exit and Exit open too long
+        /// </summary>
+        /// <param name="setFailType">Type of the set fail.</param>
+        /// <returns></returns>
+        public static long MakeSetFailDetailsTypeOnly(int setFailType)
+        {           
+            // Type-only set failures keep the type in the low bits, not at bit 48 as in the other
+            // set fail forms.
+            return setFailType;
+        }
+        /// <summary>
+        /// Combines the type and other information for a set fail in which the device is not ready
+        /// This is specialized for the zones not ready and system not ready reasons
+        /// </summary>
+        /// <param name="setFailType">Type of the set fail.</param>
+        /// <param name="setFailAreaState">State of the set fail area.</param>
+        public static long MakeSetFailAreaNotReadyDetails(int setFailType, long setFailAreaState)
+        {
+            long setFailType64 = setFailType;
+            long setFailAreaState64 = setFailAreaState;
+            // The area state goes in unshifted and unmasked, so any of its bits at 48 or above
+            // merge with the type.
+            return (setFailType64 << 48) | (setFailAreaState64);
+        }
+
     /// <summary>
     /// Each field is cut to 16 bits so that no field spills into its neighbour. For example, reader
     /// 3, user 5, region 0 and lift 2 give 0x0003_0005_0000_0002.

@@ -1,11 +1,12 @@
 using System;
 using System.Data;
 using System.IO;
+using BraleNixPlugin;
 using System.IO.Compression;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
 
-using NAce.Ats;
+using Ace.Ats;
 
 using UdPluginApi.Data;
 using UdPluginApi.Plugin;

@@ -18,6 +18,12 @@ internal static class ConfigSettings
         return aff(name, defaultValue);
     }
 
+    // The firmware upgrader's name for the same read (its link timeouts).
+    internal static int GetInt32(string name, int defaultValue)
+    {
+        return aff(name, defaultValue);
+    }
+
     internal static string Read(string name)
     {
         return ConfigurationManager.AppSettings[name];

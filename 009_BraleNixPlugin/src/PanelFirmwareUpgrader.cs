@@ -5,6 +5,7 @@ using System.Threading;
 using BraleNix.Panel.Connection;
 using BraleNix.Utilities;
 using BraleNixAPlugin.Rfu;
+using BraleNixPlugin;
 using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
 using UdPluginApi.Utilities;
@@ -88,7 +89,7 @@ internal sealed class PanelFirmwareUpgrader
                 context.Resolve<IUdContextInfo>().DeviceIdentifier,
                 new PanelEventHandler(context)))
             {
-                var channel = new RfuCommunicationChannel();
+                var channel = new NamedPipeChannel();
                 try
                 {
                     channel.Connect(channelName);
@@ -113,7 +114,7 @@ internal sealed class PanelFirmwareUpgrader
 
                     // Reading Info is done for its side effect only; the value is discarded.
                     _ = connection.Info;
-                    connection.UpdateDeviceSimulator(dbConnection);
+                    connection.UpdateDeviceSimulator((System.Data.Common.DbConnection)dbConnection);
                     // The simulator is refreshed from the database before the selected write, so
                     // the values written reflect the stored configuration.
                     connection.SelectedWrite(dbConnection,

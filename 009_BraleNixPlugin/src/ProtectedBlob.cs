@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BraleNixPlugin;
 
 /// <summary>
 /// Data block preceded by a header that carries its length and checksum.

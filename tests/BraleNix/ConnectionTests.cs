@@ -70,6 +70,12 @@ namespace BraleNix.Tests
                 .Add("Ats:NetworkInfo", 0x66, 8)
                     .With("GrantedUpload", DriverValue.Unsigned, 2, 1).With("GrantedDownload", DriverValue.Unsigned, 3, 1).With("GrantedLogRead", DriverValue.Unsigned, 4, 1)
                     .With("GrantedControl", DriverValue.Unsigned, 5, 1).With("GrantedDiagnostics", DriverValue.Unsigned, 6, 1).With("GrantedMonitor", DriverValue.Unsigned, 7, 1)
+                .Add("FirmwareUpgradeStart", 0x70, 31).With("Target", DriverValue.Unsigned, 2, 2)
+                    .With("Pcb", DriverValue.Bytes, 4, 9).With("UserName", DriverValue.Bytes, 13, 9).With("UserCode", DriverValue.Bytes, 22, 9)
+                .Add("FirmwareUpgradeAck", 0x71, 2)
+                .Add("FirmwareUpgradeBlock", 0x72, 137).With("Target", DriverValue.Unsigned, 2, 2)
+                    .With("Offset", DriverValue.Unsigned, 4, 4).With("Data", DriverValue.Bytes, 8, 129)
+                .Add("FirmwareUpgradeEnd", 0x74, 4).With("Target", DriverValue.Unsigned, 2, 2)
                 .Factory(15).With("RequestPanelId", DriverValue.Bytes, 0, 8).With("SoftwareVersion", DriverValue.Unsigned, 8, 4)
                     .With("LocationId", DriverValue.Unsigned, 12, 1).With("Configured", DriverValue.Unsigned, 13, 1).With("Expander", DriverValue.Unsigned, 14, 1)
                 .Save(path);
@@ -168,6 +174,58 @@ namespace BraleNix.Tests
                 Assert.IsType<FileNotFoundException>(stop);
                 byte[] access = panel.Requests.Single(request => request[0] == 0x61);
                 Assert.Equal(new byte[] { 0, 1, 0, 0, 0, 0 }, access.Skip(9).Take(6).ToArray());
+            }
+        }
+
+        /// <summary>
+        /// A firmware upgrade (a protocol package, or a door controller's file with its CDC number)
+        /// asks the panel for upload access, then sends the image in blocks of 128 bytes between a
+        /// start and an end, each answered before the next.
+        /// </summary>
+        [Fact]
+        public void UpgradeSendsTheImageInBlocksAfterUploadAccess()
+        {
+            using (var connection = Accept(out _))
+            {
+                panel.Answer(0x61, new byte[] { 0x62, 0 });
+                panel.Answer(0x63, new byte[] { 0x64, 2, 0x0F, 0xA4 });
+                panel.Answer(0x65, new byte[] { 0x66, 6, 1, 0, 0, 0, 0, 0 });
+                foreach (byte code in new byte[] { 0x70, 0x72, 0x74 }) panel.Answer(code, new byte[] { 0x71, 0 });
+                byte[] image = Enumerable.Range(0, 300).Select(value => (byte)value).ToArray();
+
+                connection.CDCUpgrade(null, image, 3, "PCB-2", string.Empty, string.Empty);
+
+                byte[][] sent = panel.Requests.Where(request => request[0] >= 0x61 && request[0] != 0x63 && request[0] != 0x65).ToArray();
+                Assert.Equal(new byte[] { 0x61, 0x70, 0x72, 0x72, 0x72, 0x74 }, sent.Select(request => request[0]));
+                Assert.Equal(new byte[] { 0, 3 }, sent[1].Skip(2).Take(2));
+                Assert.Equal(Text("PCB-2", 9), sent[1].Skip(4).Take(9));
+                Assert.Equal(new byte[] { 0, 0, 1, 0, 44 }, sent[4].Skip(4).Take(5));
+                Assert.Equal(image.Skip(256), sent[4].Skip(9).Take(44));
+            }
+        }
+
+        /// <summary>
+        /// The panel-master synchronisation (EvteTix's job framework, joined) asks for download and
+        /// upload access, then stops at the model's definition; the log upload stops at its SQL,
+        /// read by name from an embedded file that is in no part, before anything is sent.
+        /// </summary>
+        [Fact]
+        public void SynchronisationAndLogUploadStopWhereTheirDataIsMissing()
+        {
+            using (var connection = Accept(out _))
+            {
+                panel.Answer(0x61, new byte[] { 0x62, 0 });
+                panel.Answer(0x63, new byte[] { 0x64, 2, 0x0F, 0xA4 });
+                panel.Answer(0x65, new byte[] { 0x66, 6, 1, 1, 0, 0, 1, 0 });
+                int before = panel.Requests.Count();
+
+                Assert.ThrowsAny<Exception>(() => connection.UploadLog(null, null));
+                Assert.Equal(before, panel.Requests.Count());
+                Exception stop = Record.Exception(() => connection.SynchronizationPanelMaster(null, null));
+
+                Assert.IsType<FileNotFoundException>(stop);
+                byte[] access = panel.Requests.Single(request => request[0] == 0x61);
+                Assert.Equal(new byte[] { 1, 1 }, access.Skip(9).Take(2).ToArray());
             }
         }
 

@@ -40,5 +40,26 @@ namespace BraleNix.Config
         {
             return string.Format(CultureInfo.CurrentCulture, GetString(name), args);
         }
+    
+        // Joined from EvteTix 016 (read by the log upload joined into 006).
+        /// <summary>
+        /// Returns statement <paramref name="index"/> of the SQL file embedded under <paramref name="file"/>
+        /// (statements separated by lines holding only GO). Throws when no assembly carries the file.
+        /// </summary>
+        public static string GetFormatedSql(string file, int index)
+        {
+            foreach (var assembly in System.AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly.IsDynamic) continue;
+                var name = System.Array.Find(assembly.GetManifestResourceNames(), n => n.EndsWith(file, System.StringComparison.OrdinalIgnoreCase));
+                if (name == null) continue;
+                using (var reader = new System.IO.StreamReader(assembly.GetManifestResourceStream(name)))
+                {
+                    var parts = System.Text.RegularExpressions.Regex.Split(reader.ReadToEnd(), @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    return parts[index].Trim();
+                }
+            }
+            throw new MissingManifestResourceException(file);
+        }
     }
 }

@@ -18,7 +18,11 @@ namespace BraleNixPlugin
 		{
 			Unknown,
 			Sensor,
-			Panel
+			Panel,
+			// The names the device class reads them by: a firmware image (the sensor header) and a
+			// package (the panel envelope).
+			Firmware = Sensor,
+			Package = Panel
 		}
 
 		/// <summary>
@@ -257,8 +261,9 @@ namespace BraleNixPlugin
 			}
 
 			// The match is the part after a capital-letter prefix and hyphen, before a
-			// "-digits.digits" version, whitespace and a date-like group.
-			Match match = Regex.Match(text, "(?<=\\p{Lu}+-)" + "[^-]++(?=([-]\\d++\\.\\d++)\\p{Z}++(?=\\d{1,4}\\D{1,2}\\d{1,2}\\D{1,2}\\d{1,4}))", RegexOptions.Singleline | RegexOptions.CultureInvariant);
+			// "-digits.digits" version, whitespace and a date-like group. The possessive
+			// quantifiers (x++) are atomic groups in .NET's syntax, where "++" throws.
+			Match match = Regex.Match(text, "(?<=\\p{Lu}+-)" + "(?>[^-]+)(?=([-](?>\\d+)\\.(?>\\d+))(?>\\p{Z}+)(?=\\d{1,4}\\D{1,2}\\d{1,2}\\D{1,2}\\d{1,4}))", RegexOptions.Singleline | RegexOptions.CultureInvariant);
 			if (!match.Success)
 			{
 				return new HardwareVariantOfFirmware(key: null, HardwareVariant.Unknown);

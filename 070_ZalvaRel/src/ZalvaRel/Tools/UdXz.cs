@@ -34,6 +34,13 @@ namespace ZalvaRel.Tools
         /// <param name="failureLog">The failure log to be used for logging failures. <b>Must not</b> be
         /// <see langword="null"/>.</param>
         /// <param name="arguments">Arguments to be passed to the underlying program or <see langword="null"/> for none.</param>
+        /// <summary>
+        /// Initializes the <see cref="UdXz"/> class with no arguments (the program's default, compressing).
+        /// </summary>
+        public UdXz(IUdFailureLog failureLog) : this(failureLog, null)
+        {
+        }
+
         public UdXz(IUdFailureLog failureLog, string arguments)
         {
             this.failureLog = failureLog;

@@ -47,7 +47,12 @@ namespace BraleNix.Panel.Connection
         Diagnostics = 0x10,
         Monitor = 0x20,
         FirmwareUpgrade = 0x40,
-        SkipChangeEncryption = 0x80
+        SkipChangeEncryption = 0x80,
+
+        // The access of the job framework's two diagnostic jobs (PanelJob.Framework.cs): the upload
+        // (light) writes the panel, the panel-master synchronization (full) reads and writes it.
+        Light = Upload,
+        Full = Download | Upload
     }
 
     /// <summary>
@@ -105,6 +110,31 @@ namespace BraleNix.Panel.Connection
             }
 
             return Array.IndexOf(keys, response.Info.Id) >= 0 ? ValidationResult.AcceptableResponse : ValidationResult.Fault;
+        }
+
+        // The keys MessageCache (014) files replies under, written from its calls: a message is kept
+        // under its function number ("FunctionQ"), one without it under the empty key; a request with
+        // registered replies is followed by them.
+        internal static string aec(int functionQ)
+        {
+            return functionQ.ToString(CultureInfo.InvariantCulture);
+        }
+
+        internal string aed(IMessage message)
+        {
+            return message.GetPropertyStatus("FunctionQ", 0) == PropertyStatus.Ok ? aec((int)message.GetProperty("FunctionQ", 0, typeof(int))) : string.Empty;
+        }
+
+        internal string aec(IMessage message)
+        {
+            return replies.ContainsKey(message.Info.Id) ? message.Info.Id : null;
+        }
+
+        internal bool aec(string requestId, IMessage message)
+        {
+            string[] keys;
+
+            return replies.TryGetValue(requestId, out keys) && Array.IndexOf(keys, message.Info.Id) >= 0;
         }
     }
 
@@ -222,6 +252,14 @@ namespace BraleNix.Panel.Connection
         /// The connection the operation runs on.
         /// </summary>
         protected PanelConnection bdj()
+        {
+            return connection;
+        }
+
+        /// <summary>
+        /// The same, under the name LogUploadOperation calls.
+        /// </summary>
+        protected PanelConnection GetParent()
         {
             return connection;
         }

@@ -265,6 +265,58 @@ namespace BraleNix.Panel.Connection
             return definition;
         }
 
+        internal string GetUsersDefinition2()
+        {
+            // Define synchronization definition.
+            string model = deviceDiscoveryData.Model;
+            string variant = PanelModelData.MakeSubvariant(deviceDiscoveryData.Version, deviceDiscoveryData.FlexibleNumbering);
+            string definition = PanelModelData.ValueOf(model).GetUsersDefinition(variant);
+
+            if (definition == null) throw new NotImplementedException();
+
+            return definition;
+        }
+
+        internal string GetAccessDefinition2()
+        {
+            // Define synchronization definition.
+            string model = deviceDiscoveryData.Model;
+            string variant = PanelModelData.MakeSubvariant(deviceDiscoveryData.Version, deviceDiscoveryData.FlexibleNumbering);
+            string definition = PanelModelData.ValueOf(model).GetAccessDefinition(variant);
+
+            if (definition == null) throw new NotImplementedException();
+
+            return definition;
+        }
+
+        internal string GetNotificationsDefinition2()
+        {
+            // Define synchronization definition.
+            string model = deviceDiscoveryData.Model;
+            string variant = PanelModelData.MakeSubvariant(deviceDiscoveryData.Version, deviceDiscoveryData.FlexibleNumbering);
+            string definition = PanelModelData.ValueOf(model).GetNotificationsDefinition(variant);
+
+            if (definition == null) throw new NotImplementedException();
+
+            return definition;
+        }
+
+        // The log upload's SQL and parameter names (LogUploadOperation), which no part declares: its
+        // statements are read by name from an embedded "<name>.sql"; none is in the tree.
+        internal const string PanelIdName = "@panelId";
+
+        internal const string CountLimit = "@countLimit";
+
+        internal static string GetSql(string name)
+        {
+            return CultureResources.GetFormatedSql(name + ".sql", 0);
+        }
+
+        internal MessageKeyCache GetResponseHandler()
+        {
+            return responseHandler;
+        }
+
         internal ConnectionOperation GetActiveOperation()
         {
             return activeOperation;
@@ -549,6 +601,16 @@ namespace BraleNix.Panel.Connection
                     GetFailureLog().Write(string.Format(CultureInfo.InvariantCulture, Resources.Log_DropConnection_CaughtExceptionFormat, exception));
                 }
             }
+        }
+
+        /// <summary>
+        /// Create protocol message builder.
+        /// </summary>
+        /// <param name="id">Protocol message identification.</param>
+        /// <returns>Protocol message builder.</returns>
+        internal IMessageBuilder CreateMessageBuilder(string id)
+        {
+            return AdvancedControlPanel.CreateMessageBuilder(messageFactory, id);
         }
 
         /// <summary>
@@ -1555,15 +1617,11 @@ namespace BraleNix.Panel.Connection
         /// <param name="progressIndicator">User interface to display synchronization progress.</param>
         public void SynchronizationPanelMaster(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
-#if PANEL_JOB_FRAMEWORK
             DiagnosticPanelJob task = new DiagnosticPanelJob(databaseConnection, this, progressIndicator, false, connectionEvents.CommonUsers());
 
             task.Start(null);
 
             GC.KeepAlive(task);
-        #else
-            throw new NotSupportedException("SynchronizationPanelMaster");
-#endif
         }
 
         /// <summary>
@@ -1591,15 +1649,11 @@ namespace BraleNix.Panel.Connection
         /// <param name="progressIndicator">User interface to display upload progress.</param>
         public void UploadLog(IDbConnection databaseConnection, IUdProgressIndicator progressIndicator)
         {
-#if PANEL_JOB_FRAMEWORK
             LogUploadOperation task = new LogUploadOperation(databaseConnection, this, progressIndicator);
 
             task.Start(null);
 
             GC.KeepAlive(task);
-        #else
-            throw new NotSupportedException("UploadLog");
-#endif
         }
 
         #endregion
