@@ -43,7 +43,7 @@ internal sealed class MappedValueEditor : UITypeEditorDisplay
         // Only the first key is used, narrowed from long to int.
         int recordId = (int)additionlData.keyValuesList[0];
         int propertyId = Convert.ToInt32(propertySpecDescriptor.GetPropId);
-        AccessModeDialog recipeEditor = new AccessModeDialog(this.failureLog, propBag.PanelID, recordId, propertyId, propBag.DBCommand, propBag.TypeEditor);
+        ItemSelectionForm recipeEditor = new ItemSelectionForm(this.failureLog, propBag.PanelID, recordId, propertyId, propBag.DBCommand, propBag.TypeEditor);
         object result;
         try
         {
@@ -52,7 +52,7 @@ internal sealed class MappedValueEditor : UITypeEditorDisplay
             // Cancel shows the stored value.
             recipeEditor.ShowDialog();
             Dictionary<int, string> dictionary = new Dictionary<int, string>();
-            value = AccessModeDialog.BuildModeText(propBag.DBCommand, recordId, propertyId, recipeEditor.GetTypeMaker(), dictionary);
+            value = ItemSelectionForm.GetCachedCaption(propBag.DBCommand, recordId, propertyId, recipeEditor.GetTypeMaker(), dictionary);
             result = value;
         }
         finally

@@ -7,6 +7,13 @@ namespace ZalvaRel.Configuration
 	/// </summary>
 	public class UIDeviceData
 	{
+		/// <summary>
+		/// An entry filled through its properties (036's ReportForm).
+		/// </summary>
+		public UIDeviceData()
+		{
+		}
+
 		public UIDeviceData(int id, int index, string name)
 		{
 			Id = id;

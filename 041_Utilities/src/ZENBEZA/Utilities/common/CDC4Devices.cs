@@ -42,6 +42,7 @@ namespace ZENBEZA.Utilities.common
 		SletMini = 1008,
 		iVarRecTable = 1009,
 		iVarEvTable = 1010,
-		CP = 1011
+		CP = 1011,
+		System = 1012
 	};
 }
