@@ -77,7 +77,7 @@ internal abstract class CommandBase
 
 /// <summary>
 /// The device's side of a command: the jobs the commands start (CommandBase.Execute). The device
-/// class that carries them out (DatabaseQueries) is not in the tree; three of the jobs are named
+/// class that carries them out is DatabaseQueries, on 038's panel session; four of the jobs are named
 /// only by their hidden names.
 /// </summary>
 internal abstract class CommandContext

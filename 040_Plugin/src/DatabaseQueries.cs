@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Ace;
 using UdPluginApi;
 using UdPluginApi.Data;
 using UdPluginApi.Events;
@@ -8,18 +9,24 @@ using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
+using UdPluginApi.Utilities.CommonUsers;
 using ZalvaRel.Extensions;
 using ZalvaRel.IoC;
+using ZENBEZA.Panel.Connection;
+using ZENBEZA.Utilities;
 
 /// <summary>
 /// The plug-in's device (PluginActivator.CreateInstance), written from its callers: the host's
 /// device over one context, running the registry's commands (CommandBase.Execute) on itself, and
 /// the probe's lookup of the devices a panel is stored under (FindPIDs). The commands' jobs talk
-/// to the panel through 038's panel session, whose host half (IPanelConnectionEvents) is in no part: they stop there.
+/// to the panel through 038's panel session (PanelConnection), whose host half (IPanelConnectionEvents)
+/// is joined from EvteTix 010's PanelPlugin and IXRIREL 001's PanelDevicePlugin.
 /// </summary>
-internal sealed class DatabaseQueries : CommandContext, IUdDeviceEvents
+internal sealed class DatabaseQueries : CommandContext, IUdDeviceEvents, IPanelConnectionEvents
 {
-    private const string NoPanelSession = "The ZENBEZA panel session (038 PanelConnection) has no host half here: its IPanelConnectionEvents and the plug-in class's container are not built.";
+    private const string NoPanelSession = "The ZENBEZA panel session (038 PanelConnection) names this job only by a hidden name.";
+
+    private PanelConnection panel;
 
     private readonly IUdContext context;
     private readonly IUdConnection connection;
@@ -184,29 +191,119 @@ internal sealed class DatabaseQueries : CommandContext, IUdDeviceEvents
 
     #endregion
 
+    #region IPanelConnectionEvents (joined from EvteTix 010's PanelPlugin)
+
+    void IPanelConnectionEvents.CommunicationTimeout(string message)
+    {
+        // The connection is always dropped.
+        if (!string.IsNullOrEmpty(message))
+            ((IPanelConnectionEvents)this).AppLogInfo(message);
+        context.Resolve<IUdConnection>().Disconnect();
+    }
+
+    // ZENBEZA's connection settings hold no encryption key.
+    byte[] IPanelConnectionEvents.GetMasterEncryptionKey(EncryptionMode mode) => null;
+
+    KeyValuePair<string, string> IPanelConnectionEvents.GetLoginCredentials(Action<Exception> warn)
+    {
+        var settings = new ConnectionSettings(context.Resolve<IUdConnection>().Parameters);
+        return new KeyValuePair<string, string>(settings.GetUsername(), settings.GetPassword());
+    }
+
+    void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download)
+    {
+    }
+
+    int IPanelConnectionEvents.ReadConfigurationSetting(string name, int defaultValue) => AppSettingReader.GetSettingOrDefault(name, defaultValue);
+
+    void IPanelConnectionEvents.ChangeSystemIdentifier(DeviceDiscoveryData deviceInfo) =>
+        context.Resolve<IUdContextUpdate>().ChangeSystemIdentifier(new DeviceInfoAdapter(deviceInfo));
+
+    bool IPanelConnectionEvents.CommonUsers()
+    {
+        IUdCommonUsersSettings settings;
+        return context.TryResolve(out settings);
+    }
+
+    string IPanelConnectionEvents.ReadConfigurationSetting(string name) => AppSettingReader.GetSetting(name);
+
+    void IPanelConnectionEvents.AppLogInfo(string message)
+    {
+        IUdFailureLog log;
+        if (context.TryResolve(out log) && log.LogOn)
+            log.Write(message);
+    }
+
+    #endregion
+
     #region CommandContext (the commands' jobs, over the panel session)
 
-    internal override void ProcessEvaluation(params object[] args) => throw new NotSupportedException(NoPanelSession);
+    /// <summary>
+    /// The device's panel session, made on first use over the connection's channel (as 010 binds its panel).
+    /// </summary>
+    private PanelConnection Panel
+    {
+        get
+        {
+            if (panel == null)
+            {
+                panel = new PanelConnection(context, this);
+                panel.BindConnection((ICommunicationChannel)context.Resolve<IUdConnection>().Channel);
+            }
+            return panel;
+        }
+    }
 
-    internal override void ProcessStandardEvaluation() => throw new NotSupportedException(NoPanelSession);
+    /// <summary>
+    /// Runs a panel job that reads or writes the device's tables, on one database connection.
+    /// </summary>
+    private void ExecuteDbCommand(Action<IDbConnection> job)
+    {
+        using (IDbConnection databaseConnection = context.Resolve<IUdDbConnectionFactory>().CreateConnection())
+            job(databaseConnection);
+    }
 
-    internal override void ProcessScheduledEvaluation(params object[] args) => throw new NotSupportedException(NoPanelSession);
+    // Evaluations refresh the device from the panel (010's RefreshConfiguration: the panel is master).
+    internal override void ProcessEvaluation(params object[] args) =>
+        ExecuteDbCommand(db => Panel.SynchronizationPanelMaster(db, null, true, true, false, false));
 
-    internal override void GetInfo() => throw new NotSupportedException(NoPanelSession);
+    internal override void ProcessStandardEvaluation() => ProcessEvaluation();
 
-    internal override void Download() => throw new NotSupportedException(NoPanelSession);
+    internal override void ProcessScheduledEvaluation(params object[] args) => ProcessEvaluation(args);
 
-    internal override void Write(params object[] args) => throw new NotSupportedException(NoPanelSession);
+    /// <summary>
+    /// Connects to the panel (010's command-and-control connection): 20000 ms and no resend on a
+    /// reliable link, 3000 ms and 3 resends otherwise.
+    /// </summary>
+    internal override void GetInfo()
+    {
+        bool reliable = context.Resolve<IUdConnection>().IsReliable;
+        Panel.EndAcceptConnection(Panel.BeginAcceptConnection(reliable ? 20000 : 3000, reliable ? 0 : 3, PanelConnection.ConnectionFlags.None, data => { }, null, null));
+    }
 
-    internal override void ReadAndVerify(params object[] args) => throw new NotSupportedException(NoPanelSession);
+    internal override void Download() =>
+        ExecuteDbCommand(db => Panel.SelectedRead(db, null, true, true, false, false));
 
-    internal override void GenerateC4Users(params object[] args) => throw new NotSupportedException(NoPanelSession);
+    internal override void Write(params object[] args) =>
+        ExecuteDbCommand(db => Panel.SelectedWrite(db, null, true, true, false, false));
 
-    internal override void ExecuteCommand(params object[] args) => throw new NotSupportedException(NoPanelSession);
+    // Reads the panel and compares it with the device (the synchronisation report).
+    internal override void ReadAndVerify(params object[] args) =>
+        ExecuteDbCommand(db => Panel.SynchronizeReport(db, null));
 
-    internal override void Associate(params object[] args) => throw new NotSupportedException(NoPanelSession);
+    // The panel's users (a users-only read).
+    internal override void GenerateC4Users(params object[] args) =>
+        ExecuteDbCommand(db => Panel.SelectedRead(db, null, false, true, false, false));
 
-    internal override void ReceiveEventData() => throw new NotSupportedException(NoPanelSession);
+    // Command and control: the command's panel message.
+    internal override void ExecuteCommand(params object[] args) => Panel.ExecuteMessage((IMessage)args[0]);
+
+    // The device's account code, from its connection settings.
+    internal override void Associate(params object[] args) =>
+        Panel.ChangeAccountCode(null, null, new ConnectionSettings(context.Resolve<IUdConnection>().Parameters).GetAccountCode());
+
+    internal override void ReceiveEventData() =>
+        ExecuteDbCommand(db => Panel.UploadLog(db, null));
 
     internal override void __n6d4cfab0e0eb17776866eec4() => throw new NotSupportedException(NoPanelSession);
 

@@ -117,8 +117,28 @@ namespace Tests.Zenbeza
             Assert.Empty(panel.Requests);
         }
 
+        /// <summary>
+        /// The plug-in's device runs its commands on 038's session over the connection's channel: reading the
+        /// panel's information accepts the panel and stops at the hidden probe message name, associating
+        /// (the account-code change) connects and stops at the hidden login message name; nothing is sent.
+        /// </summary>
+        [Fact]
+        public void DeviceCommandsReachThePanelSessionAndStopAtItsHiddenNames()
+        {
+            Assembly plugin = Assembly.Load("ZENBEZA.Plugin");
+            registry = Activator.CreateInstance(plugin.GetType("CommandRegistry", true), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { this, null }, null);
+            var activator = (IUdActivator)Activator.CreateInstance(plugin.GetType("PluginActivator", true), BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new object[] { this }, null);
+            IUdDeviceEvents device = activator.CreateInstance(this);
+
+            Assert.Throws<MissingManifestResourceException>(() => device.ExecuteCommand(8));
+            Assert.Throws<MissingManifestResourceException>(() => device.ExecuteCommand(5009));
+            Assert.Empty(panel.Requests);
+        }
+
+        private object registry;
+
         object IServiceProvider.GetService(Type serviceType) =>
-            serviceType.IsInstanceOfType(factories) ? factories : serviceType.IsInstanceOfType(this) ? this : null;
+            serviceType.IsInstanceOfType(factories) ? factories : serviceType.IsInstanceOfType(this) ? this : registry != null && serviceType == registry.GetType() ? registry : null;
 
         object IUdConnection.Channel => channel;
         IUdDeviceInfo IUdConnection.ProbeInfo => null;

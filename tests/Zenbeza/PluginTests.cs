@@ -163,8 +163,8 @@ namespace Tests.Zenbeza
 
         /// <summary>
         /// The activator lists the registry's configurable commands and makes the device, which
-        /// runs a command by its identifier: an unknown one is refused, a known one stops at 038's
-        /// panel session's host half (IPanelConnectionEvents), which is in no part.
+        /// runs a command by its identifier: an unknown one is refused (the known ones on 038's panel
+        /// session: ConnectionTests).
         /// </summary>
         [Fact]
         public void ActivatorMakesTheDeviceThatRunsTheRegistrysCommands()
@@ -176,7 +176,6 @@ namespace Tests.Zenbeza
             IUdDeviceEvents instance = activator.CreateInstance(device);
             Assert.Equal(7, instance.DeviceIdentifier);
             Assert.False(instance.ExecuteCommand(4242));
-            Assert.Throws<NotSupportedException>(() => instance.ExecuteCommand(3140));
         }
 
         /// <summary>
