@@ -30,6 +30,22 @@ namespace Tests.EvteTix
         {
             WriteLinkDriver(linkDriver);
             Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
+            WriteFamilyDriver(familyDriver);
+        }
+
+        public void Dispose()
+        {
+            (channel as IDisposable)?.Dispose();
+            panel.Dispose();
+            File.Delete(linkDriver);
+            Directory.Delete(Path.GetDirectoryName(familyDriver), true);
+        }
+
+        /// <summary>
+        /// The family's driver file with the connection's messages (also IXRIREL's, joined from 014).
+        /// </summary>
+        internal static void WriteFamilyDriver(string path)
+        {
             new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType)
                 .Add("Ats:Disconnect", 0x50, 2)
                 .Add("Ats:ChangeAccess", 0x51, 17).With("PinCode", DriverValue.Bytes, 2, 6).With("Download", DriverValue.Unsigned, 8, 1)
@@ -42,15 +58,7 @@ namespace Tests.EvteTix
                     .With("GrantedDiagnostics", DriverValue.Unsigned, 6, 1).With("GrantedMonitor", DriverValue.Unsigned, 7, 1)
                 .Factory(15).With("RequestPanelId", DriverValue.Bytes, 0, 8).With("SoftwareVersion", DriverValue.Unsigned, 8, 4)
                     .With("LocationId", DriverValue.Unsigned, 12, 1).With("Configured", DriverValue.Unsigned, 13, 1).With("Expander", DriverValue.Unsigned, 14, 1)
-                .Save(familyDriver);
-        }
-
-        public void Dispose()
-        {
-            (channel as IDisposable)?.Dispose();
-            panel.Dispose();
-            File.Delete(linkDriver);
-            Directory.Delete(Path.GetDirectoryName(familyDriver), true);
+                .Save(path);
         }
 
         /// <summary>

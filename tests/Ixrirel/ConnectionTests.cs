@@ -17,7 +17,7 @@ namespace IXRIREL.Tests
     /// The IXRIREL panel link (047's ProbePanel and PanelConnection, joined from EvteTix 014) against the
     /// panel stand-in on 127.0.0.1. The probe's messages come from the link's driver file (Ace.Ats.drv
     /// next to Ace.Messages), the connection's from the family's (IXRIREL\IXRIREL.Panel.Connection.dll
-    /// beside the assembly), both written here in 065's format with the messages and properties the code names.
+    /// beside the assembly), both written in 065's format with the messages and properties the code names (EvteTix's files: the link is joined from 014).
     /// </summary>
     // Both write the family driver file beside the assemblies: not in parallel.
     [Collection("IXRIREL driver file")]
@@ -30,30 +30,9 @@ namespace IXRIREL.Tests
 
         public ConnectionTests()
         {
-            new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType)
-                .Add("ProbeRequest", 0x40, 2)
-                .Add("ProbeResponse", 0x41, 54)
-                    .With("EncodingCode", DriverValue.Unsigned, 2, 1).With("PanelId", DriverValue.Bytes, 3, 8)
-                    .With("PanelVersion", DriverValue.Bytes, 11, 12).With("DisplayName", DriverValue.Bytes, 23, 9)
-                    .With("LocationCode", DriverValue.Bytes, 32, 5).With("LocationId", DriverValue.Unsigned, 37, 2)
-                    .With("OemCode", DriverValue.Unsigned, 39, 1).With("MacAddress", DriverValue.Bytes, 40, 7)
-                    .With("IsConfigured", DriverValue.Unsigned, 47, 1).With("Bias", DriverValue.Unsigned, 48, 1)
-                    .With("DaylightBias", DriverValue.Unsigned, 49, 1).With("StandardDate", DriverValue.Unsigned, 50, 1)
-                    .With("DaylightDate", DriverValue.Unsigned, 51, 1).With("TimeZone", DriverValue.Unsigned, 52, 1)
-                    .With("IsExpander", DriverValue.Unsigned, 53, 1)
-                .Add("StatusRequest", 0x42, 2)
-                .Add("PanelVersionResponse", 0x43, 11).With("IsPanelInstalled", DriverValue.Bytes, 2, 9)
-                .Save(linkDriver);
+            global::Tests.EvteTix.ConnectionTests.WriteLinkDriver(linkDriver);
             Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
-            new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType)
-                .Add("Ats:Disconnect", 0x50, 2)
-                .Add("Ats:ChangeAccess", 0x51, 17).With("PinCode", DriverValue.Bytes, 2, 6).With("Download", DriverValue.Unsigned, 8, 1)
-                    .With("Upload", DriverValue.Unsigned, 9, 1).With("LogRead", DriverValue.Unsigned, 10, 1).With("Control", DriverValue.Unsigned, 11, 1)
-                    .With("Diagnostics", DriverValue.Unsigned, 12, 1).With("Monitor", DriverValue.Unsigned, 13, 1).With("Set_UserMode", DriverValue.Unsigned, 14, 1)
-                    .With("AccessCode", DriverValue.Unsigned, 15, 1).With("Command", DriverValue.Unsigned, 16, 1)
-                .Factory(15).With("RequestPanelId", DriverValue.Bytes, 0, 8).With("SoftwareVersion", DriverValue.Unsigned, 8, 4)
-                    .With("LocationId", DriverValue.Unsigned, 12, 1).With("Configured", DriverValue.Unsigned, 13, 1).With("Expander", DriverValue.Unsigned, 14, 1)
-                .Save(familyDriver);
+            global::Tests.EvteTix.ConnectionTests.WriteFamilyDriver(familyDriver);
 
             // The panel's answers: model ATS1000, version A_1.4, MAC 00:0A:0B:0C:0D:0E, status text SITE-3.
             byte[] identity = new byte[54];
