@@ -134,11 +134,11 @@ internal sealed class ScheduleBuilder
         SeasonalDateRange dateRange = new SeasonalDateRange();
         // Columns are copied in this order: start_Date to StartDay, end_Date to EndDay, start_time
         // to StartMonth, end_time to EndMonth.
-        dateRange.StartDay = (int)res[0][1];
-        dateRange.EndDay = (int)res[0][2];
-        dateRange.StartMonth = (int)res[0][3];
-        dateRange.EndMonth = (int)res[0][4];
-        dateRange.IsEnabled = (int)res[0][5] > 0;
+        dateRange.StartDay((int)res[0][1]);
+        dateRange.EndDay((int)res[0][2]);
+        dateRange.StartMonth((int)res[0][3]);
+        dateRange.EndMonth((int)res[0][4]);
+        dateRange.IsEnabled((int)res[0][5] > 0);
 
         Dictionary<int, List<ScheduleItem>> lResult = new Dictionary<int, List<ScheduleItem>>();
         int i, iMaxCounter;

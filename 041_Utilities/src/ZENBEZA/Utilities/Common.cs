@@ -124,6 +124,15 @@ namespace ZENBEZA.Utilities
         ELEVATOR = 68,
         SCANNER = 69,
         BOX = 70,
+        // Named by 036's ContextMenuActions (a zone's device row) and DeviceConfigurator: the zone
+        // device above, as EventLogUtils maps the zone class.
+        Zone = ZonesDev,
+        // The definition types 036's ScheduleBuilder reads a schedule's days, exact time intervals,
+        // groups and output groups by (by name; numbers not in the tree, written here after the others).
+        ZENBEZASchedule = 71,
+        ZENBEZAExactTimeinterval = 72,
+        ZENBEZAGroups = 73,
+        ZENBEZAGroupsOut = 74,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);
