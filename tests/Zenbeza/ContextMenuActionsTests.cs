@@ -13,13 +13,14 @@ using ZENBEZA.ConfigurationControl;
 namespace Tests.Zenbeza
 {
     /// <summary>
-    /// 036's schedule form as its context menu opens it (ContextMenuActions.ShowCalendar: ScheduleBuilder,
-    /// ScheduleForm and the grid joined from 045) on the SQL Server stand-in with the family's setup script
-    /// (059 Scripts/1.0.sql) and the schedule table the builder reads (SCHEDULE, which no script creates).
+    /// 036's context-menu jobs (ContextMenuActions) on the SQL Server stand-in with the family's setup
+    /// script (059 Scripts/1.0.sql): the schedule form (ScheduleBuilder, ScheduleForm and the grid joined
+    /// from 045) with the schedule tables the builder reads (SCHEDULE, sched_period, which no script
+    /// creates), and removing the zones' filters.
     /// </summary>
-    public sealed class ScheduleFormTests : IDisposable
+    public sealed class ContextMenuActionsTests : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "ZenbezaScheduleForm" + Guid.NewGuid().ToString("N"));
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ZenbezaContextMenu" + Guid.NewGuid().ToString("N"));
         private readonly DbConnection connection;
 
         private sealed class FailureLog : IUdFailureLog
@@ -28,7 +29,7 @@ namespace Tests.Zenbeza
             public void Write(string message) { }
         }
 
-        public ScheduleFormTests()
+        public ContextMenuActionsTests()
         {
             Directory.CreateDirectory(folder);
             string database = Path.Combine(folder, "Zenbeza.db");
@@ -115,6 +116,47 @@ namespace Tests.Zenbeza
                 Assert.IsType<NullReferenceException>(stop);
                 Assert.Contains("PropertyCreator", stop.StackTrace);
                 Assert.Empty(Application.OpenForms.Cast<Form>().Where(f => f.Modal));
+            }
+        }
+
+        /// <summary>
+        /// Removing the zones' filters asks first: Cancel changes nothing and raises no event; OK stops at
+        /// the zone table, named by a culture resource (SQL_FireTable) that is in no part.
+        /// </summary>
+        [Fact]
+        public void CleaningFiltersAsksFirstThenStopsAtTheZoneTablesResourceName()
+        {
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                int raised = 0;
+                var actions = new ContextMenuActions(new FailureLog(), command, null, 1, null, null, changed => raised++, false);
+
+                Answering(DialogResult.Cancel, () => actions.CleanFilters(new[] { 2, 5 }));
+                Assert.Equal(0, raised);
+
+                Exception stop = Record.Exception(() => Answering(DialogResult.OK, () => actions.CleanFilters(new[] { 2, 5 })));
+                Assert.Contains("SQL_FireTable", stop.Message);
+                Assert.Equal(0, raised);
+            }
+        }
+
+        /// <summary>
+        /// Runs an action while a timer answers the message box it opens.
+        /// </summary>
+        private static void Answering(DialogResult answer, Action action)
+        {
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal);
+                    if (dialog != null)
+                    {
+                        dialog.DialogResult = answer;
+                    }
+                };
+                timer.Start();
+                action();
             }
         }
     }
