@@ -12,8 +12,11 @@ namespace Tests.Components
 {
     /// <summary>
     /// 036's opener of 033's calendar editor (ContextMenuActions.ShowExternalCalendarEditor) on the SQL
-    /// Server stand-in with ZENBEZA's setup script (059 Scripts/1.0.sql).
+    /// Server stand-in with ZENBEZA's setup script (059 Scripts/1.0.sql). Run alone: Mono's runtime has
+    /// crashed here failing to load the opener (WindowsFormsIntegration) while other tests load theirs.
     /// </summary>
+    [CollectionDefinition("ZENBEZA calendar opener", DisableParallelization = true)]
+    [Collection("ZENBEZA calendar opener")]
     public sealed class ZenbezaCalendarEditorOpenerTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "ZenbezaCalendarOpener" + Guid.NewGuid().ToString("N"));
