@@ -12,8 +12,8 @@ namespace Tests.Components
 {
     /// <summary>
     /// 036's opener of 033's calendar editor (ContextMenuActions.ShowExternalCalendarEditor) on the SQL
-    /// Server stand-in with ZENBEZA's setup script (059 Scripts/1.0.sql). Run alone: Mono's runtime has
-    /// crashed here failing to load the opener (WindowsFormsIntegration) while other tests load theirs.
+    /// Server stand-in with ZENBEZA's setup script (059 Scripts/1.0.sql). Run alone: Mono's test host has
+    /// crashed here running it beside the folder's other tests.
     /// </summary>
     [CollectionDefinition("ZENBEZA calendar opener", DisableParallelization = true)]
     [Collection("ZENBEZA calendar opener")]
