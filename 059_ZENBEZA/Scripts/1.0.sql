@@ -112,7 +112,8 @@ CREATE TABLE [DEVICE] (
     [MAIN_CAM_ID] [int] NULL,
     [TACCESSLEVEL] [int] NULL,
     [ID_DEVICE] [int] NULL,
-    [ID_CARDIDENTIFICATIONFORMAT] [int] NULL
+    [ID_CARDIDENTIFICATIONFORMAT] [int] NULL,
+    [panelID] [int] NULL
 );
 
 CREATE TABLE [DRAGDEVICE] (
@@ -331,6 +332,32 @@ CREATE TABLE [Region.Panel] (
     [panelName] [nvarchar](255) NULL,
     [regionIndex] [int] NULL,
     [regionId] [int] NULL
+);
+
+CREATE TABLE [radio_controler] (
+    [id] [int] NULL,
+    [name] [nvarchar](255) NULL,
+    [panelID] [int] NULL
+);
+
+CREATE TABLE [radio_repeater] (
+    [id] [int] NULL,
+    [name] [nvarchar](255) NULL,
+    [panelID] [int] NULL
+);
+
+CREATE TABLE [radio_point] (
+    [id] [int] NULL,
+    [name] [nvarchar](255) NULL,
+    [panelID] [int] NULL,
+    [itemAddress] [int] NULL
+);
+
+CREATE TABLE [radio_point_siren] (
+    [id] [int] NULL,
+    [name] [nvarchar](255) NULL,
+    [panelID] [int] NULL,
+    [itemAddress] [int] NULL
 );
 
 CREATE TABLE [relay_control] (

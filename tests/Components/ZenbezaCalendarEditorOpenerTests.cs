@@ -57,13 +57,12 @@ namespace Tests.Components
 
         /// <summary>
         /// The opener can't load under Mono: it holds 033's calendar, whose ElementHost Mono lacks. The
-        /// gateway it builds first, built as it builds it, stops at the panel's device lists: the setup
-        /// script's DEVICE table has no panelID and no script creates the radio tables it reads next
-        /// (before the panel's type definitions; null stands for the TypeMaker, whose constructor stops
-        /// at the hidden XPath: 070 XmlConfigLoader, StringTable -649232767).
+        /// gateway it builds first, built as it builds it, reads the panel's devices and radio devices
+        /// (059's tables), then stops at the panel's type definitions (null stands for the TypeMaker, whose
+        /// constructor stops at the hidden XPath: 070 XmlConfigLoader, StringTable -649232767).
         /// </summary>
         [Fact]
-        public void TheOpenerStopsAtTheCalendarsElementHostAndItsGatewayAtThePanelsDeviceLists()
+        public void TheOpenerStopsAtTheCalendarsElementHostAndItsGatewayAtThePanelsTypeDefinitions()
         {
             using (IDbCommand command = connection.CreateCommand())
             {
@@ -74,7 +73,7 @@ namespace Tests.Components
                 Type gateway = Assembly.Load("ZENBEZA.ConfigurationControl").GetType("CalendarEventGateway", true);
                 var stop = Assert.Throws<TargetInvocationException>(() => Activator.CreateInstance(gateway, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
                     null, new object[] { new NoLog(), 1, null, command.Connection, false }, null));
-                Assert.Contains("panelID", stop.InnerException.Message);
+                Assert.IsType<NullReferenceException>(stop.InnerException);
                 Assert.Contains("PrepareDeviceList", stop.InnerException.StackTrace);
             }
         }
