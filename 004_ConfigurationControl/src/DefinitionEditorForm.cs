@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Data;
 using ZalvaRel.Configuration;
-using BraleNix.Utils;
 using BraleNix.Utilities;
 using ZalvaRel.Extensions;
 
