@@ -21,6 +21,7 @@ using ZalvaRel.Configuration;
 using ZalvaRel.CustomReports;
 using ZalvaRel.Extensions;
 using ZalvaRel.IoC;
+using Action = System.Action;
 
 internal sealed partial class AtsDeviceConfigurator : IDeviceConfigurator
 {
