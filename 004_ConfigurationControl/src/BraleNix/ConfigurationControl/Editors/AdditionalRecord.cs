@@ -1,0 +1,99 @@
+// Joined from EvteTix 012_ConfigurationControl/src/ExternalCalendar.cs (ValidityPeriod) under BraleNix's member names: the
+// records PeriodSelectDialog offers and DevicePairEditor/DeviceDataEditor store (id, ordinal, name, first and last day).
+using System;
+
+internal sealed class AdditionalRecord
+{
+    private int id;
+    private int ordinal;
+    private string subscriberDescription;
+    private DateTime firstDayBegin;
+    private DateTime lastDayEnd;
+
+    internal AdditionalRecord(int id, int ord, string sd, DateTime fdb, DateTime ldd) {
+        this.id = id;
+        this.ordinal = ord;
+        this.subscriberDescription = sd;
+        this.firstDayBegin = fdb;
+        this.lastDayEnd = ldd;
+    }
+
+    /// <summary>
+    /// Defaults to the widest possible span, so a period with no stored dates covers every date.
+    /// </summary>
+    public AdditionalRecord() {
+        this.firstDayBegin = DateTime.MinValue;
+        this.lastDayEnd = DateTime.MaxValue;
+    }
+
+    /// <summary>
+    /// Shared instance with id 0 and null name (the dialogs' "none" entry); ToString renders it as
+    /// an empty string.
+    /// </summary>
+    internal static readonly AdditionalRecord aay = new AdditionalRecord();
+
+    /// <summary>
+    /// The record's id.
+    /// </summary>
+    public int abe()
+    {
+        return this.id;
+    }
+
+    /// <summary>
+    /// The card number the record is keyed by: its id.
+    /// </summary>
+    public int GetStdCardNumber()
+    {
+        return this.id;
+    }
+
+    /// <summary>
+    /// The device index of the record: its id.
+    /// </summary>
+    public int GetStdCardLine()
+    {
+        return this.id;
+    }
+
+    /// <summary>
+    /// The device id of the record: its ordinal.
+    /// </summary>
+    public int GetStdPointPropLine()
+    {
+        return this.ordinal;
+    }
+
+    public string GetStdCardName()
+    {
+        return this.subscriberDescription;
+    }
+
+    /// <summary>
+    /// First day of the period.
+    /// </summary>
+    public DateTime dhc()
+    {
+        return this.firstDayBegin;
+    }
+
+    /// <summary>
+    /// Last day of the period.
+    /// </summary>
+    public DateTime dhd()
+    {
+        return this.lastDayEnd;
+    }
+
+    /// <summary>
+    /// Returns an empty string only when both the id is 0 and the name is null; an id of 0 with a
+    /// name still prints "№0, name".
+    /// </summary>
+    public override string ToString()
+    {
+        if (this.abe() == 0 && this.GetStdCardName() == null) {
+            return string.Empty;
+        }
+        return string.Format(@"№{0}, {1}", this.abe(), this.GetStdCardName());
+    }
+}
