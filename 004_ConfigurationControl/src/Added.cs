@@ -18,6 +18,15 @@ internal static class StringTable
         return "#" + key;
     }
 
+    // Named entries (ZoneSelectorEditor's SQL and name format): their text is not in the tree either,
+    // so each gives its name.
+    internal static string MaskListSql => "#MaskListSql";
+    internal static string MaskInsUpdSql => "#MaskInsUpdSql";
+    internal static string SelectedPanelIDSqlFormat => "#SelectedPanelIDSqlFormat";
+    internal static string SelectedPanelIDsEndSql => "#SelectedPanelIDsEndSql";
+    internal static string ZoneSqlFormat => "#ZoneSqlFormat";
+    internal static string XDefaultDeviceNameFormat => "#XDefaultDeviceNameFormat";
+
     internal static string bdb(int key)
     {
         return "#" + key;
