@@ -18,7 +18,7 @@ internal static class StringTable
         return "#" + key;
     }
 
-    // Named entries (ZoneSelectorEditor's SQL and name format): their text is not in the tree either,
+    // Named entries (ZoneSelectorEditor's and EventRecordEditor's SQL, the name format): their text is not in the tree either,
     // so each gives its name.
     internal static string MaskListSql => "#MaskListSql";
     internal static string MaskInsUpdSql => "#MaskInsUpdSql";
@@ -26,6 +26,7 @@ internal static class StringTable
     internal static string SelectedPanelIDsEndSql => "#SelectedPanelIDsEndSql";
     internal static string ZoneSqlFormat => "#ZoneSqlFormat";
     internal static string XDefaultDeviceNameFormat => "#XDefaultDeviceNameFormat";
+    internal static string DuressPanelTypeDBCommandText => "#DuressPanelTypeDBCommandText";
 
     internal static string bdb(int key)
     {
