@@ -28,6 +28,7 @@ namespace BraleNix.ConfigurationControl
 
         internal static string SQLExportRegions => GetText("SQLExportRegions");
         internal static string SQLExportRegionByEntity => GetText("SQLExportRegionByEntity");
+        internal static string SQLExportTimeZones => GetText("SQLExportTimeZones");
         internal static string SQLParamIdEntity => GetText("SQLParamIdEntity");
         internal static string SQLParamId => GetText("SQLParamId");
         internal static string RegionNAC_None => GetText("RegionNAC_None");
