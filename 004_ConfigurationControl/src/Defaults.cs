@@ -1,5 +1,6 @@
 // The configurator's plain-named messages, captions and page titles (no part has them); called by AtsDeviceConfigurator
-// (edit checks, DGP sub-device pages) and SensorPropertyEditor (item captions). Written as plain text from their names.
+// (edit checks, DGP sub-device pages), SensorPropertyEditor (item captions), UIDCTimeZone and TimeZoneNAC (the time zone of
+// offset 0, the "none" entry). Written as plain text from their names and uses.
 
 /// <summary>
 /// Plain texts of the device configurator: message-box texts and captions, the titles of a DGP's sub-device pages
@@ -206,5 +207,21 @@ internal static class Defaults
     public static string FloorCaptionFormat()
     {
         return "Floor {0}";
+    }
+
+    /// <summary>
+    /// UIDCTimeZone's text for time-zone offset 0: the panel's default time zone.
+    /// </summary>
+    public static string adt()
+    {
+        return "Default";
+    }
+
+    /// <summary>
+    /// TimeZoneNAC's entry for no time zone (key 0).
+    /// </summary>
+    public static string TimeZoneNAC_None
+    {
+        get { return "None"; }
     }
 }
