@@ -9,7 +9,7 @@ using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
 
-internal static class DeviceDataAccess
+internal static partial class DeviceDataAccess
 {
     /// <summary>
     /// A missing or NULL dgptype yields class code 0.

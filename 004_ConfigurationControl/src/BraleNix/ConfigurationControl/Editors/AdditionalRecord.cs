@@ -1,6 +1,10 @@
 // Joined from EvteTix 012_ConfigurationControl/src/ExternalCalendar.cs (ValidityPeriod) under BraleNix's member names: the
-// records PeriodSelectDialog offers and DevicePairEditor/DeviceDataEditor store (id, ordinal, name, first and last day).
+// records PeriodSelectDialog offers and DevicePairEditor/DeviceDataEditor store (id, ordinal, name, first and last day);
+// abe(log, command, id) after its LoadById, for FunctionDisplayEditor, on the PERIODS table DeviceQueryIterator reads.
 using System;
+using System.Data;
+using UdPluginApi.Utilities;
+using ZalvaRel.Extensions;
 
 internal sealed class AdditionalRecord
 {
@@ -38,6 +42,32 @@ internal sealed class AdditionalRecord
     public int abe()
     {
         return this.id;
+    }
+
+    /// <summary>
+    /// The period record of an id, or null when there is none.
+    /// </summary>
+    internal static AdditionalRecord abe(IUdFailureLog failureLog, IDbCommand command, int id)
+    {
+        // The command may be reused by the caller, so parameters from an earlier query are dropped first.
+        command.Parameters.Clear();
+        command.CommandText = "SELECT ID, ORDINAL, NAME, FIRST_DAY, LAST_DAY FROM PERIODS WHERE ID = @id";
+        command.AddParameter("@id", DbType.Int32).Value = id;
+        try
+        {
+            using (IDataReader reader = command.ExecuteReader())
+            {
+                if (!reader.Read())
+                    return null;
+                return new AdditionalRecord(reader.GetInt32(0), reader.GetInt32(1), reader.IsDBNull(2) ? null : reader.GetString(2), reader.GetDateTime(3), reader.GetDateTime(4));
+            }
+        }
+        catch (Exception ex)
+        {
+            if (failureLog.LogOn)
+                failureLog.Write(string.Format("AdditionalRecord: reading period {0} failed: {1}", id, ex));
+            throw;
+        }
     }
 
     /// <summary>
