@@ -168,3 +168,39 @@ CREATE TABLE [UtcSettings] (
     [EndDaylightMonth]   [int] NOT NULL,
     [EndDaylightWeek]    [int] NOT NULL
 );
+
+-- Zones, outputs, reader slots and periods of a panel as 004's configuration editors read them: a zone is an input
+-- user (InUSR_NO) of the panel named by its device (Person, through PD_NO), as 004's ConfigService reads them; an output
+-- is an output user (OutUSR_NO), PD_NO being the device that holds it, as for inputs; a reader slot assignment belongs
+-- to a record (ID); a period is numbered (ORDINAL) and runs from its first to its last day.
+CREATE TABLE [InputUser] (
+    [PD_NO] [int] NULL,
+    [InUSR_NO] [int] NULL,
+    [PANEL_NO] [int] NULL
+);
+
+CREATE TABLE [Person] (
+    [ID] [int] NULL,
+    [PD_Name] [nvarchar](255) NULL
+);
+
+CREATE TABLE [OutputUser] (
+    [PD_NO] [int] NULL,
+    [OutUSR_NO] [int] NULL,
+    [PANEL_NO] [int] NULL
+);
+
+CREATE TABLE [READER_SLOTS] (
+    [PANEL_ID] [int] NULL,
+    [ID] [int] NULL,
+    [SLOT] [int] NULL
+);
+
+CREATE TABLE [PERIODS] (
+    [ID] [int] NULL,
+    [PANEL_ID] [int] NULL,
+    [ORDINAL] [int] NULL,
+    [NAME] [nvarchar](255) NULL,
+    [FIRST_DAY] [datetime] NULL,
+    [LAST_DAY] [datetime] NULL
+);

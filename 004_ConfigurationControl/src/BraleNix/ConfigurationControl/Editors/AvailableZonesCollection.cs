@@ -7,12 +7,12 @@ using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
 
 /// <summary>
-/// Reads the zones of a panel when enumerated: zone number and name, in zone order.
+/// Reads the zones of a panel when enumerated: the input users' numbers and their devices' names, in zone order.
 /// </summary>
 internal sealed class AvailableZonesCollection : IEnumerable<UIDeviceData>
 {
     private const string ZonesQuery =
-        "SELECT ZONE_NUMBER, NAME FROM ZONE_NUMBERS WHERE PANEL_ID = @panelId ORDER BY ZONE_NUMBER";
+        "SELECT InputUser.InUSR_NO, Person.PD_Name FROM InputUser LEFT JOIN Person ON InputUser.PD_NO = Person.ID WHERE InputUser.PANEL_NO = @panelId ORDER BY InputUser.InUSR_NO";
 
     private readonly IDbConnection connection;
     private readonly int panelId;

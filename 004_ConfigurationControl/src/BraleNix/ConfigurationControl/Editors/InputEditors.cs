@@ -5,11 +5,11 @@
 /// </summary>
 internal static class InputEditors
 {
-	/// <summary>Picks the zone number of a record; a number another record of the panel holds is taken.</summary>
+	/// <summary>Picks the zone number of a record; a number another device of the panel holds as input user is taken.</summary>
 	internal sealed class ZoneNumberEditor : NumberSelectorEditorBase
 	{
 		protected override string TakenCountQuery =>
-			"SELECT COUNT(*) FROM ZONE_NUMBERS WHERE PANEL_ID = @panelId AND ZONE_NUMBER = @number AND ID <> @id";
+			"SELECT COUNT(*) FROM InputUser WHERE PANEL_NO = @panelId AND InUSR_NO = @number AND PD_NO <> @id";
 	}
 
 	/// <summary>Checks zones.</summary>

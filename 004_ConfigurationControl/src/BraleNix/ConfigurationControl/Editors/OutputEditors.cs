@@ -5,18 +5,18 @@
 /// </summary>
 internal static class OutputEditors
 {
-	/// <summary>Picks the first output of a record; a number another record of the panel holds is taken.</summary>
+	/// <summary>Picks the first output of a record; a number another device of the panel holds as output user is taken.</summary>
 	internal sealed class PrimaryOutputEditor : NumberSelectorEditorBase
 	{
 		protected override string TakenCountQuery =>
-			"SELECT COUNT(*) FROM OUTPUT_NUMBERS WHERE PANEL_ID = @panelId AND OUTPUT_NUMBER = @number AND ID <> @id";
+			"SELECT COUNT(*) FROM OutputUser WHERE PANEL_NO = @panelId AND OutUSR_NO = @number AND PD_NO <> @id";
 	}
 
-	/// <summary>Picks the second output of a record; a number another record of the panel holds is taken.</summary>
+	/// <summary>Picks the second output of a record; a number another device of the panel holds as output user is taken.</summary>
 	internal sealed class SecondaryOutputEditor : NumberSelectorEditorBase
 	{
 		protected override string TakenCountQuery =>
-			"SELECT COUNT(*) FROM OUTPUT_NUMBERS WHERE PANEL_ID = @panelId AND OUTPUT_NUMBER = @number AND ID <> @id";
+			"SELECT COUNT(*) FROM OutputUser WHERE PANEL_NO = @panelId AND OutUSR_NO = @number AND PD_NO <> @id";
 	}
 
 	/// <summary>Checks outputs.</summary>
