@@ -400,7 +400,7 @@ internal abstract class BasePropertyForm : Form
 
                     if (kvp.DefValue.ToString().Length > 0)
                     {
-                        PropertyWriter.ccp(DbCommand, pb.GerPropertyMainTable(), grayeOutMaker,
+                        PropertyWriter.WriteValue(DbCommand, pb.GerPropertyMainTable(), grayeOutMaker,
                             devNode, kvp.Name, kvp.DefValue);
                     }
 
@@ -465,7 +465,7 @@ internal abstract class BasePropertyForm : Form
         // written below only when they provide write SQL, and otherwise are just reloaded.
         if (string.IsNullOrEmpty(propertySpecDescriptor.pSpec.EditorTypeName))
         {
-            PropertyWriter.ccp(
+            PropertyWriter.WriteValue(
                 DbCommand, tag.Kind, tag.ValueKey,
                 hardwareSpecCentersToUpdate, propertySpecDescriptor.pSpec.Id,
                 otherValue

@@ -9,7 +9,6 @@ using UdPluginApi.Utilities;
 using BraleNix.Utilities;
 using BraleNix.Utilities.common;
 using ZalvaRel.Configuration;
-using ZalvaRel.DBManager;
 
 /// <summary>Logic reaction selection dialog and its label builder</summary>
 internal sealed class ScheduleDialog : BasePropertyForm

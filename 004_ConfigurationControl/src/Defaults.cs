@@ -224,4 +224,12 @@ internal static class Defaults
     {
         get { return "None"; }
     }
+
+    /// <summary>
+    /// SelectionDialog's text of a schedule entry ({0} is its number).
+    /// </summary>
+    public static string GetItemFormat()
+    {
+        return "Schedule {0}";
+    }
 }
