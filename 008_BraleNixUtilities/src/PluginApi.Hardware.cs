@@ -139,7 +139,10 @@ namespace BraleNix.Utilities
         TIME_ZONE = 187,
         PERSON_PROPERTIES = 188,
         PERSON_DATA = 189,
-        AUTOFIRE_GROUP = 190
+        AUTOFIRE_GROUP = 190,
+        // EvteTix device names the DGP forms joined from EvteTix 012 (004's DGPSensor_PID, ZoneSensorValue) clean up under.
+        CONFIGURATION = 191,
+        PowerPoint = 192
     }
 
     /// <summary>
