@@ -204,3 +204,63 @@ CREATE TABLE [PERIODS] (
     [FIRST_DAY] [datetime] NULL,
     [LAST_DAY] [datetime] NULL
 );
+
+-- Schedules of a panel (004 ScheduleRepository, after EvteTix's in 050 Scripts/1.0.sql): the schedule and its numbered
+-- time frame, action and special day slots, which go with it when it is deleted; seq is the schedule's number as 004's
+-- SelectionDialog and ScheduleEditor list it. The panel's named special days and condition filters are what
+-- 004's ScheduleInfoBuilder offers a schedule.
+CREATE TABLE [SCHEDULES] (
+    [ID_SCHEDULE]   [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ID_PANEL]      [int]           NOT NULL,
+    [ID_INDEX]      [int]           NOT NULL,
+    [SEQ]           [int]           NULL,
+    [SCHEDULE_NAME] [nvarchar](255) NULL,
+    [EXTRA_INFO]    [nvarchar](255) NULL,
+    [FILTER]        [int]           NULL,
+    [STARTDT]       [datetime]      NULL,
+    [ENDDT]         [datetime]      NULL,
+    [ACTIVE]        [bit]           NOT NULL
+);
+
+CREATE TABLE [SCHEDULE_TIMEFRAMES] (
+    [ID_SCHEDULE] [int] NOT NULL REFERENCES [SCHEDULES] ([ID_SCHEDULE]) ON DELETE CASCADE,
+    [TIMEFRAMEID] [int] NOT NULL,
+    [ACTIVE]      [bit] NOT NULL,
+    [STARTTIME]   [int] NOT NULL,
+    [ENDTIME]     [int] NOT NULL,
+    [MONDAY]      [bit] NOT NULL,
+    [TUESDAY]     [bit] NOT NULL,
+    [WEDNESDAY]   [bit] NOT NULL,
+    [THURSDAY]    [bit] NOT NULL,
+    [FRIDAY]      [bit] NOT NULL,
+    [SATURDAY]    [bit] NOT NULL,
+    [SUNDAY]      [bit] NOT NULL
+);
+
+CREATE TABLE [SCHEDULE_ACTIONS] (
+    [ID_SCHEDULE] [int]           NOT NULL REFERENCES [SCHEDULES] ([ID_SCHEDULE]) ON DELETE CASCADE,
+    [ACTIONID]    [int]           NOT NULL,
+    [ACTIVE]      [bit]           NOT NULL,
+    [NAME]        [nvarchar](255) NULL
+);
+
+CREATE TABLE [SCHEDULE_SPECIALDAYS] (
+    [ID_SCHEDULE]  [int] NOT NULL REFERENCES [SCHEDULES] ([ID_SCHEDULE]) ON DELETE CASCADE,
+    [SPECIALDAYID] [int] NOT NULL,
+    [ACTIVE]       [bit] NOT NULL,
+    [STARTTIME]    [int] NOT NULL,
+    [ENDTIME]      [int] NOT NULL
+);
+
+CREATE TABLE [SCHE_SPECIALDAYS] (
+    [ID_SPECIALDAY]   [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ID_PANEL]        [int]           NOT NULL,
+    [ID_INDEX]        [int]           NOT NULL,
+    [SPECIALDAY_NAME] [nvarchar](255) NULL
+);
+
+CREATE TABLE [CONDITION_FILTERS] (
+    [ID_PANEL]  [int]           NOT NULL,
+    [ID_INDEX]  [int]           NOT NULL,
+    [FLTA_NAME] [nvarchar](255) NULL
+);

@@ -46,6 +46,8 @@ namespace ZalvaRel.Configuration
 
 		public string ItemName => caption;
 
+		public string DisplayText => caption;
+
 		/// <summary>The description: the enum name when there is one, else the caption.</summary>
 		public string TDes => defName ?? caption;
 

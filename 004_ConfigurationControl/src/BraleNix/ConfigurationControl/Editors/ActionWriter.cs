@@ -117,6 +117,15 @@ internal static class ActionWriter
 	}
 
 	/// <summary>
+	/// A schedule action's function (ScheduleRepository): stored as a row's function is, under the schedule's index and
+	/// the action's code (012's FunctionRepository.SaveFunction).
+	/// </summary>
+	public static void InsertFunctionData(FunctionData fd, int panelId, int idIndex, int actionCode, IDbCommand dbCmd)
+	{
+		byd(fd, panelId, idIndex, actionCode, dbCmd);
+	}
+
+	/// <summary>
 	/// Columns 0 to 3 are non-null integers; columns 5 to 7 may be DBNull and then count as 0.
 	/// </summary>
 	private static FunctionData CreateFunctionData(object[] row)
@@ -157,5 +166,16 @@ internal sealed class ActionCodeMapper
 	internal int GetSlot()
 	{
 		return slot;
+	}
+
+	// Schedule action slots follow the row functions' list indexes (012's FunctionAssignment.Offset).
+	private static readonly int Offset = 19;
+
+	/// <summary>
+	/// The function list index of a schedule's action slot (ScheduleRepository; 012's FunctionAssignment.OffsetIndex).
+	/// </summary>
+	internal static int GetActionCode(int actionId)
+	{
+		return Offset + actionId;
 	}
 }
