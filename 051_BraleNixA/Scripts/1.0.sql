@@ -169,10 +169,10 @@ CREATE TABLE [UtcSettings] (
     [EndDaylightWeek]    [int] NOT NULL
 );
 
--- Zones, outputs, reader slots and periods of a panel as 004's configuration editors read them: a zone is an input
--- user (InUSR_NO) of the panel named by its device (Person, through PD_NO), as 004's ConfigService reads them; an output
--- is an output user (OutUSR_NO), PD_NO being the device that holds it, as for inputs; a reader slot assignment belongs
--- to a record (ID); a period is numbered (ORDINAL) and runs from its first to its last day.
+-- Zones, outputs, reader slots and periods of a panel as 004's configuration editors read them. A zone is an input
+-- user (InUSR_NO) of the panel named by its device (Person, through PD_NO), as 004's ConfigService reads them. An output
+-- is an output user (OutUSR_NO), PD_NO being the device that holds it, as for inputs. A reader slot assignment belongs
+-- to a record (ID). A period is numbered (ORDINAL) and runs from its first to its last day.
 CREATE TABLE [InputUser] (
     [PD_NO] [int] NULL,
     [InUSR_NO] [int] NULL,
