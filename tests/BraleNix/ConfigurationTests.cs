@@ -1,12 +1,17 @@
 extern alias BraleNixConfiguration;
 using System;
 using System.Data;
+using System.Collections.Generic;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
 using global::BraleNix.Utilities;
+using UdPluginApi.Utilities;
 using Xunit;
 using DeviceDataCleaner = BraleNixConfiguration::DeviceDataCleaner;
+using Schedule = BraleNixConfiguration::BraleNix.ConfigurationControl.Schedules.Entities.Schedule;
+using BraleNixScheduleRepository = BraleNixConfiguration::ScheduleRepository;
+using TimeFrame = BraleNixConfiguration::BraleNix.ConfigurationControl.Schedules.Entities.TimeFrame;
 
 namespace BraleNix.Tests
 {
@@ -39,6 +44,15 @@ namespace BraleNix.Tests
             Directory.Delete(folder, true);
         }
 
+        private sealed class NoLog : IUdFailureLog
+        {
+            public bool LogOn => false;
+
+            public void Write(string message)
+            {
+            }
+        }
+
         /// <summary>
         /// Deleting a device in the configuration tree (ConfigService) first clears its schedule assignments
         /// (DeviceDataCleaner): the DELETE is built by 070's SqlCommandBuilder, whose keywords are hidden
@@ -62,6 +76,33 @@ namespace BraleNix.Tests
                 Assert.Contains("#", error.Message);
                 Assert.Contains("schedules_assignations", count.Message);
                 Assert.True(DeviceDataCleaner.HasSingleRecord(7, "NoDevice", 3, command));
+            }
+        }
+
+        /// <summary>
+        /// A schedule the configurator's schedule checks load (ScheduleRepository) is written with its time frame slots
+        /// to the family's schedule tables and read back by its id, each missing slot empty; a schedule with actions
+        /// would stop at the actions' function SQL (004's named string-table entries).
+        /// </summary>
+        [Fact]
+        public void ScheduleIsSavedAndLoadedWithItsTimeFrames()
+        {
+            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=BraleNix";
+            connection.Open();
+            using (connection)
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                var schedule = new Schedule { IdPanel = 7, IdIndex = 2, Name = "Night", Active = true, StartDate = new DateTime(2026, 1, 1), EndDate = new DateTime(2026, 12, 31) };
+                schedule.SetTimeFrames(new List<TimeFrame> { new TimeFrame { TimeFrameId = 1, Active = true, StartTime = 1320, EndTime = 360, Monday = true, Sunday = true } }, false);
+
+                BraleNixScheduleRepository.SaveSchedule(command, schedule);
+                Schedule loaded = BraleNixScheduleRepository.LoadSchedule(new NoLog(), command, schedule.IdSchedule);
+
+                Assert.Equal(new object[] { 7, 2, "Night", true }, new object[] { loaded.IdPanel, loaded.IdIndex, loaded.Name, loaded.Active });
+                TimeFrame frame = loaded.TimeFrames[0];
+                Assert.Equal(new object[] { true, 1320, 360, true, false, true }, new object[] { frame.Active, frame.StartTime, frame.EndTime, frame.Monday, frame.Tuesday, frame.Sunday });
+                Assert.Null(loaded.TimeFrames[1]);
             }
         }
     }
