@@ -123,7 +123,7 @@ internal static class ItemDataLookup
 /// <summary>
 /// ScheduleInfoBuilder's queries on the panel's condition filters and named special days (051 Scripts/1.0.sql).
 /// </summary>
-internal static class Strings
+internal static partial class Strings
 {
     public const string GetFilters = "SELECT ID_INDEX, FLTA_NAME FROM CONDITION_FILTERS WHERE ID_PANEL = @IdPanel ORDER BY ID_INDEX";
     public const string GetSpecialDays = "SELECT ID_SPECIALDAY, ID_PANEL, ID_INDEX, SPECIALDAY_NAME FROM SCHE_SPECIALDAYS WHERE ID_PANEL = @IdPanel ORDER BY ID_INDEX";

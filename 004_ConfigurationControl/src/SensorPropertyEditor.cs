@@ -462,7 +462,7 @@ internal sealed class SensorPropertyEditor
         // The cache is cleared so lookups made during this pass cannot return text from before the
         // last database change.
         textCache.Clear();
-        var list = propertyBag.PropertySpecList;
+        var list = System.Linq.Enumerable.ToArray(propertyBag.PropertySpecList);
         for (var i = 0; i < list.Length; i++)
         {
             var propertySpec = list[i];

@@ -19,13 +19,13 @@ internal sealed class DoorReaderValueReader : BasePropertyForm
     }
 
     /// <summary>
-    /// The name of reader <paramref name="key"/> of the controller; the cache is filled once (key -1 marks it loaded).
+    /// The slot of reader <paramref name="key"/> of the controller (051's READER_SLOTS); the cache is filled once (key -1 marks it loaded).
     /// </summary>
     internal static string GetValueText(IDbCommand command, int panelId, int key, TypeMaker typeMaker, Dictionary<int, string> cache)
     {
         if (!cache.ContainsKey(-1))
         {
-            string cmdText = "SELECT ID, NAME FROM READER_SLOTS WHERE PANEL_ID = @panelId";
+            string cmdText = "SELECT ID, SLOT FROM READER_SLOTS WHERE PANEL_ID = @panelId";
             command.CommandText = cmdText;
             command.Parameters.Clear();
             command.Parameters.Add(CreateParameter(command, "@panelId", DbType.Int32, panelId));
