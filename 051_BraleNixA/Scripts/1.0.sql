@@ -168,3 +168,99 @@ CREATE TABLE [UtcSettings] (
     [EndDaylightMonth]   [int] NOT NULL,
     [EndDaylightWeek]    [int] NOT NULL
 );
+
+-- Zones, outputs, reader slots and periods of a panel as 004's configuration editors read them. A zone is an input
+-- user (InUSR_NO) of the panel named by its device (Person, through PD_NO), as 004's ConfigService reads them. An output
+-- is an output user (OutUSR_NO), PD_NO being the device that holds it, as for inputs. A reader slot assignment belongs
+-- to a record (ID). A period is numbered (ORDINAL) and runs from its first to its last day.
+CREATE TABLE [InputUser] (
+    [PD_NO] [int] NULL,
+    [InUSR_NO] [int] NULL,
+    [PANEL_NO] [int] NULL
+);
+
+CREATE TABLE [Person] (
+    [ID] [int] NULL,
+    [PD_Name] [nvarchar](255) NULL
+);
+
+CREATE TABLE [OutputUser] (
+    [PD_NO] [int] NULL,
+    [OutUSR_NO] [int] NULL,
+    [PANEL_NO] [int] NULL
+);
+
+CREATE TABLE [READER_SLOTS] (
+    [PANEL_ID] [int] NULL,
+    [ID] [int] NULL,
+    [SLOT] [int] NULL
+);
+
+CREATE TABLE [PERIODS] (
+    [ID] [int] NULL,
+    [PANEL_ID] [int] NULL,
+    [ORDINAL] [int] NULL,
+    [NAME] [nvarchar](255) NULL,
+    [FIRST_DAY] [datetime] NULL,
+    [LAST_DAY] [datetime] NULL
+);
+
+-- Schedules of a panel (004 ScheduleRepository, after EvteTix's in 050 Scripts/1.0.sql): the schedule and its numbered
+-- time frame, action and special day slots, which go with it when it is deleted; seq is the schedule's number as 004's
+-- SelectionDialog and ScheduleEditor list it. The panel's named special days and condition filters are what
+-- 004's ScheduleInfoBuilder offers a schedule.
+CREATE TABLE [SCHEDULES] (
+    [ID_SCHEDULE]   [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ID_PANEL]      [int]           NOT NULL,
+    [ID_INDEX]      [int]           NOT NULL,
+    [SEQ]           [int]           NULL,
+    [SCHEDULE_NAME] [nvarchar](255) NULL,
+    [EXTRA_INFO]    [nvarchar](255) NULL,
+    [FILTER]        [int]           NULL,
+    [STARTDT]       [datetime]      NULL,
+    [ENDDT]         [datetime]      NULL,
+    [ACTIVE]        [bit]           NOT NULL
+);
+
+CREATE TABLE [SCHEDULE_TIMEFRAMES] (
+    [ID_SCHEDULE] [int] NOT NULL REFERENCES [SCHEDULES] ([ID_SCHEDULE]) ON DELETE CASCADE,
+    [TIMEFRAMEID] [int] NOT NULL,
+    [ACTIVE]      [bit] NOT NULL,
+    [STARTTIME]   [int] NOT NULL,
+    [ENDTIME]     [int] NOT NULL,
+    [MONDAY]      [bit] NOT NULL,
+    [TUESDAY]     [bit] NOT NULL,
+    [WEDNESDAY]   [bit] NOT NULL,
+    [THURSDAY]    [bit] NOT NULL,
+    [FRIDAY]      [bit] NOT NULL,
+    [SATURDAY]    [bit] NOT NULL,
+    [SUNDAY]      [bit] NOT NULL
+);
+
+CREATE TABLE [SCHEDULE_ACTIONS] (
+    [ID_SCHEDULE] [int]           NOT NULL REFERENCES [SCHEDULES] ([ID_SCHEDULE]) ON DELETE CASCADE,
+    [ACTIONID]    [int]           NOT NULL,
+    [ACTIVE]      [bit]           NOT NULL,
+    [NAME]        [nvarchar](255) NULL
+);
+
+CREATE TABLE [SCHEDULE_SPECIALDAYS] (
+    [ID_SCHEDULE]  [int] NOT NULL REFERENCES [SCHEDULES] ([ID_SCHEDULE]) ON DELETE CASCADE,
+    [SPECIALDAYID] [int] NOT NULL,
+    [ACTIVE]       [bit] NOT NULL,
+    [STARTTIME]    [int] NOT NULL,
+    [ENDTIME]      [int] NOT NULL
+);
+
+CREATE TABLE [SCHE_SPECIALDAYS] (
+    [ID_SPECIALDAY]   [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ID_PANEL]        [int]           NOT NULL,
+    [ID_INDEX]        [int]           NOT NULL,
+    [SPECIALDAY_NAME] [nvarchar](255) NULL
+);
+
+CREATE TABLE [CONDITION_FILTERS] (
+    [ID_PANEL]  [int]           NOT NULL,
+    [ID_INDEX]  [int]           NOT NULL,
+    [FLTA_NAME] [nvarchar](255) NULL
+);
