@@ -124,6 +124,15 @@ namespace ZENBEZA.Utilities
         ELEVATOR = 68,
         SCANNER = 69,
         BOX = 70,
+        // Named by 036's LookupTables (GK.LookupTables.cs), the kinds with their own config names;
+        // no tree gives them a number, so they are written after the others.
+        Spirix = 123,
+        SyncSwitcher = 124,
+        IEEE1394_AV = 125,
+        Virtual_HDCAM_SR = 126,
+        COM_221 = 127,
+        ives_GPIInterface_1_ = 128,
+        VLevel = 129,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 
 namespace ZalvaRel.IoC
 {
@@ -26,7 +27,7 @@ namespace ZalvaRel.IoC
     }
 
     /// <summary>
-    /// Builds T through its public constructor, each of whose parameters is a service (as
+    /// Builds T through its constructor, each of whose parameters is a service (as
     /// 015's RegisterWeak&lt;UdDeviceTemplateManager&gt;() after its IUdDeviceTemplateProvider).
     /// </summary>
     public static IIocBuilder Register<T>(this IIocBuilder builder)
@@ -100,12 +101,12 @@ namespace ZalvaRel.IoC
     }
 
     /// <summary>
-    /// The parameter types of the type's public constructor with the most parameters; none for a
-    /// type without one.
+    /// The parameter types of the type's constructor with the most parameters, public or internal
+    /// as ServiceFactory binds them; none for a type without one.
     /// </summary>
     private static object[] ConstructorServices(Type type)
     {
-      return type.GetConstructors().OrderByDescending(constructor => constructor.GetParameters().Length)
+      return type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).OrderByDescending(constructor => constructor.GetParameters().Length)
         .Select(constructor => constructor.GetParameters().Select(parameter => (object)parameter.ParameterType).ToArray())
         .FirstOrDefault() ?? new object[0];
     }
