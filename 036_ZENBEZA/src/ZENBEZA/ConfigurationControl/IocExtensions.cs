@@ -18,13 +18,13 @@ namespace ZENBEZA.ConfigurationControl
         /// <returns>The current builder.</returns>
         public static IIocBuilder RegisterConfigurationControl(this IIocBuilder builder)
         {
-            // TypeEditorClass is registered as a single instance and IDeviceResolver with weak
-            // registration; every other editor uses the plain Register call. The whole chain
-            // returns the same builder, so further calls can follow.
+            // TypeEditorClass is registered as a single instance made by the editor factory and
+            // IDeviceResolver (LookupTables) with weak registration; every other editor uses the
+            // plain Register call. The whole chain returns the same builder, so further calls can follow.
             return builder
-                .RegisterSingle<TypeEditorClass>()
-                .RegisterWeak<IDeviceResolver>()
-                .Register<IEditorFactory>()
+                .RegisterSingle<TypeEditorClass>(s => s.Resolve<IEditorFactory>().CreateEditor(s))
+                .RegisterWeak<IDeviceResolver>(typeof(LookupTables))
+                .Register<IEditorFactory>(() => new EditorTypeProvider())
                 .Register<CardDataTypeConverter>()
                 .Register<FunctionTypeEditor>()
                 .Register<ListValueEditor>()

@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZalvaRel.Configuration;
+using ZalvaRel.IoC;
+
+namespace Tests.Zenbeza
+{
+    /// <summary>
+    /// 036's container registrations (RegisterConfigurationControl in IocExtensions.cs). The method
+    /// itself is not built yet (FunctionTypeEditor, EditorTypeProvider and the DGP sensor dialogs
+    /// are out), so its lines are made here as it makes them, on 070's IocBuilder over a host
+    /// provider as 040's ZENBEZAPanelPlugin builds its container.
+    /// </summary>
+    public sealed class ConfigurationControlTests
+    {
+        private static readonly Assembly Control = Assembly.Load("ZENBEZA.ConfigurationControl");
+
+        private sealed class Host : IServiceProvider, IUdFailureLog
+        {
+            public bool LogOn => false;
+            public void Write(string message) { }
+            public object GetService(Type serviceType) => serviceType == typeof(IUdFailureLog) ? this : null;
+        }
+
+        private static IIocBuilder Call(string name, Type service, IIocBuilder builder, params object[] arguments)
+        {
+            MethodInfo method = typeof(IocBuilderExtensions).GetMethods()
+                .Single(m => m.Name == name && m.GetParameters().Length == arguments.Length + 1
+                    && (arguments.Length == 0 || m.GetParameters()[1].ParameterType == typeof(Type)));
+            return (IIocBuilder)method.MakeGenericMethod(service).Invoke(null, new object[] { builder }.Concat(arguments).ToArray());
+        }
+
+        /// <summary>
+        /// 036's editors have internal constructors taking the failure log; Register&lt;T&gt;() used
+        /// to look at public constructors only and threw at registration.
+        /// </summary>
+        [Fact]
+        public void EditorWithInternalConstructorResolvesWithHostFailureLog()
+        {
+            Type editor = Control.GetType("ResetValueEditor", true);
+            IServiceProvider provider = Call("Register", editor, IocBuilder.Create(new Host())).ToServiceProvider();
+            Assert.IsType(editor, provider.GetService(editor));
+        }
+
+        /// <summary>
+        /// IocExtensions' second line: IDeviceResolver is LookupTables, whose config names are
+        /// hidden strings, so a resolved name is the string table's number.
+        /// </summary>
+        [Fact]
+        public void DeviceResolverIsLookupTablesAndStopsAtHiddenConfigName()
+        {
+            Type resolver = Control.GetType("IDeviceResolver", true);
+            IServiceProvider provider = Call("RegisterWeak", resolver, IocBuilder.Create(new Host()), Control.GetType("LookupTables", true), new object[0]).ToServiceProvider();
+            object service = provider.GetService(resolver);
+            Assert.Same(service, provider.GetService(resolver));
+            object[] arguments = { ELocation.BROADCAST_SWITCHES, null };
+            Assert.True((bool)resolver.GetMethod("TryResolve", new[] { typeof(ELocation), typeof(string).MakeByRefType() }).Invoke(service, arguments));
+            Assert.Equal("#908974725", arguments[1]);
+        }
+    }
+}
