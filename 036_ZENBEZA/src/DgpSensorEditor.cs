@@ -10,7 +10,6 @@ using UdPluginApi.Utilities;
 using ZalvaRel;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
-using ZENBEZA.Utils;
 using ZENBEZA.Config;
 using ZENBEZA.Utilities.common;
 using ZENBEZA.ConfigurationControl.DGP;
