@@ -59,6 +59,16 @@ namespace ZENBEZA.ConfigurationControl.DGP
         SetSensorTypes();
         mSensorType = Convert.ToInt32(mFieldsData["SensorType"]);
     }
+
+    /// <summary>
+    /// The form without a record, for the designer-style constructors of 036's DgpSensorFobPicker chain.
+    /// </summary>
+    public DGPSensor(IUdFailureLog failureLog)
+    {
+        mFailureLog = failureLog;
+        InitializeComponent();
+        mFieldsData = new Dictionary<string, object>();
+    }
     #endregion Constructors
     #region Properties
 
