@@ -63,10 +63,10 @@ internal sealed class SensorIdDialog : HexValueForm
         this.Name = StringTable.GetString2(908888417);
         this.Controls.SetChildIndex(this.hexTextBox, 0);
         this.Controls.SetChildIndex(this.hexLabel, 0);
-        this.Controls.SetChildIndex(this.valueTextBox, 0);
-        this.Controls.SetChildIndex(this.valueLabel, 0);
-        this.Controls.SetChildIndex(this.cancelButton, 0);
-        this.Controls.SetChildIndex(this.descriptionLabel, 0);
+        this.Controls.SetChildIndex(this.hfLocationlbl, 0);
+        this.Controls.SetChildIndex(this.hfLocationtxt, 0);
+        this.Controls.SetChildIndex(this.hfDeviceTypelbl, 0);
+        this.Controls.SetChildIndex(this.hfDeviceTypetxt, 0);
         this.Controls.SetChildIndex(this.Clear, 0);
         this.Controls.SetChildIndex(this.OKBtn, 0);
         this.Controls.SetChildIndex(this.sensorLabel, 0);
