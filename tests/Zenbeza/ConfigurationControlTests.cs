@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using UdPluginApi.Utilities;
 using Xunit;
 using ZalvaRel.Configuration;
 using ZalvaRel.IoC;
+using Tests.ConfigurationConfig;
 
 namespace Tests.Zenbeza
 {
@@ -59,6 +62,26 @@ namespace Tests.Zenbeza
             object[] arguments = { ELocation.BROADCAST_SWITCHES, null };
             Assert.True((bool)resolver.GetMethod("TryResolve", new[] { typeof(ELocation), typeof(string).MakeByRefType() }).Invoke(service, arguments));
             Assert.Equal("#908974725", arguments[1]);
+        }
+
+        /// <summary>
+        /// CenteredDialogTypeEditor's sensor-id dialog, made as the editor makes it, reads its record
+        /// from the table the editor names by a hidden string (StringTable 908889113), in a select
+        /// whose keywords are 070 SqlCommandBuilder's hidden strings: the database refuses it.
+        /// </summary>
+        [Fact]
+        public void SensorIdDialogReadsItsRecordFromTheHiddenTableName()
+        {
+            using (var database = new ApplicationDatabase())
+            using (IDbConnection connection = database.CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                var keys = new Dictionary<string, int> { { "DGP_ID", 3 }, { "SensZone", 2 } };
+                var error = Assert.Throws<TargetInvocationException>(() => Activator.CreateInstance(Control.GetType("SensorIdDialog", true),
+                    new object[] { new Host(), keys, "#908889113", command, null, null }));
+                Assert.IsAssignableFrom<System.Data.Common.DbException>(error.InnerException);
+                Assert.Contains(" #908889113 ", command.CommandText);
+            }
         }
     }
 }
