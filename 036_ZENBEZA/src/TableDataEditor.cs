@@ -54,7 +54,7 @@ internal sealed class TableDataEditor : UITypeEditorDisplay
         typeEditor.StartPosition = FormStartPosition.CenterParent;
         if (typeEditor.ShowDialog() == DialogResult.OK)
         {
-            SetWeekNDays(propbag.DBCommand, data.tableName, data.keyFieldName, (int)data.keyValuesList[0], typeEditor.StartType, typeEditor.StartDay, typeEditor.EndType, typeEditor.EndDay);
+            SetWeekNDays(propbag.DBCommand, data.tableName, data.keyFieldName, (int)data.keyValuesList[0], typeEditor.StartType(), typeEditor.StartDay(), typeEditor.EndType(), typeEditor.EndDay());
             // The returned value itself is not what gets stored; the database was updated above,
             // and a changed value makes the grid refresh.
             value = 5;
