@@ -21,6 +21,10 @@ internal enum Query
     DeleteFunctionTableByPanelIdfNumberFWindow,
     InsertToDBFunctionHistoryByIdPanelIdFunWinModFndev,
     Selectfunction,
+    // TimeSpanConverter3's minute:second formats (to text for a negative and a positive span, and back).
+    ConvertToWhenINeg,
+    ConvertToWhenIPos,
+    ConvertFromTrySet,
 }
 
 namespace Cpt
