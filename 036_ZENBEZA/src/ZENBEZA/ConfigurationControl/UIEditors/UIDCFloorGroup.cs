@@ -7,7 +7,6 @@ using System.Windows.Forms.Design;
 using System.Drawing.Design;
 using System.Collections.Generic;
 using ZENBEZA.ConfigurationControl.DGP.EUDC;
-using UdPluginApi.Panels;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 

@@ -8,7 +8,6 @@ using System.Drawing.Design;
 using System.Collections.Generic;
 using ZENBEZA.Config;
 using ZENBEZA.ConfigurationControl.DGP.EUDC;
-using UdPluginApi.Panels;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 
