@@ -82,7 +82,7 @@ internal sealed class FunctionTypeEditor : UITypeEditorDisplay
             fvs.SetEnabled(true);
             fvs.SetConfigContext(sfData);
             fvs.SetFunctionList(functionDataList);
-            fvs.SetFunctionList(securityUserIdAndSecurityLevelGroupList);
+            fvs.SetItemList(securityUserIdAndSecurityLevelGroupList);
         }
 
         FunctionSettingsForm fvseDialog = new FunctionSettingsForm(this.log, fvs);

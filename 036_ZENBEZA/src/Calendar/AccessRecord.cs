@@ -88,6 +88,61 @@ internal sealed class AccessRecord
     }
 
     /// <summary>
+    /// The schedule with the given id, or null (FunctionTypeEditor's name for GetMatrix).
+    /// </summary>
+    public static AccessRecord GetInstance(IUdFailureLog log, IDbCommand cmd, int scheduleId)
+    {
+        return GetMatrix(log, cmd, scheduleId);
+    }
+
+    /// <summary>
+    /// The schedule with the given id, or null (FunctionValidator's name for GetMatrix, GK.cs).
+    /// </summary>
+    public static AccessRecord Load(IUdFailureLog log, IDbCommand cmd, int scheduleId)
+    {
+        return GetMatrix(log, cmd, scheduleId);
+    }
+
+    // FunctionValidator's (GK.cs) names for the id, the index and the span.
+    public int GetId()
+    {
+        return Id;
+    }
+
+    public int GetTypeId()
+    {
+        return Index;
+    }
+
+    public DateTime GetStartTime()
+    {
+        return StartDate;
+    }
+
+    public DateTime GetEndTime()
+    {
+        return EndDate;
+    }
+
+    /// <summary>
+    /// Whether the two stored schedules share a day, ends included; an unsaved one (id 0 or below) or none never
+    /// overlaps. Joined from EvteTix's ValidityPeriod.Overlaps (012 ExternalCalendar.cs).
+    /// </summary>
+    internal bool Overlaps(AccessRecord dst)
+    {
+        if (dst != null &&
+                this.GetId() > 0 &&
+                dst.GetId() > 0)
+        {
+            DateTime d1 = this.GetStartTime() > dst.GetStartTime() ? this.GetStartTime() : dst.GetStartTime();
+            DateTime d2 = this.GetEndTime() < dst.GetEndTime() ? this.GetEndTime() : dst.GetEndTime();
+            return d1 <= d2;
+        } else {
+            return false;
+        }
+    }
+
+    /// <summary>
     /// The panel's schedule with the given index, or null.
     /// </summary>
     public static AccessRecord GetDoorGroupId(IUdFailureLog log, IDbCommand cmd, int panelId, int scheduleIndex)

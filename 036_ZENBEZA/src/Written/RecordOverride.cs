@@ -25,6 +25,14 @@ internal sealed class RecordOverride
         return canProceed;
     }
 
+    /// <summary>
+    /// FunctionSettingsForm's check before it saves: the function may be saved (no duplicate or conflict found).
+    /// </summary>
+    public bool IsValid()
+    {
+        return canProceed;
+    }
+
     public void SetConflictKind(ConflictKind value)
     {
         conflictKind = value;

@@ -103,5 +103,14 @@ namespace ZalvaRel.Configuration
 			       	? null
 			       	: assembly.GetType(sTypeName);
 		}
+
+		/// <summary>
+		/// The given name when the definitions define a type by it, else null (036's FunctionTypeEditor hands
+		/// it to its dialog, which looks up its enum types only by the names it returns).
+		/// </summary>
+		public string GetMethod(string sTypeName)
+		{
+			return assembly.GetType(sTypeName) != null ? sTypeName : null;
+		}
 	}
 }
