@@ -74,7 +74,7 @@ internal sealed partial class DeviceDataEditor : UITypeEditorDisplay
                         // entries are ignored.
                         if (formData.Count >= 1)
                         {
-                            form.PassIndex0(formData[0].Index);
+                            form.SetFirstValue(formData[0].Index);
                         }
                         if (formData.Count >= 2)
                         {
@@ -95,13 +95,13 @@ internal sealed partial class DeviceDataEditor : UITypeEditorDisplay
                         {
                             // A chosen index must be a key in the map, or the lookup throws.
                             AccessRecord compMgr = commUserMap[evtComUserFirstIndex.Value];
-                            deviceDataCollection.Add(new UIDeviceData(compMgr.panel_id,compMgr.Index,compMgr.Name));
+                            deviceDataCollection.Add(new UIDeviceData(propBag.PanelID,compMgr.Index,compMgr.Name));
                         }
                         int? evtComUserSecondIndex = form.GetSecondValue();
                         if (evtComUserSecondIndex.HasValue)
                         {
                             AccessRecord compMgr = commUserMap[evtComUserSecondIndex.Value];
-                            deviceDataCollection.Add(new UIDeviceData(compMgr.panel_id, compMgr.Index, compMgr.Name));
+                            deviceDataCollection.Add(new UIDeviceData(propBag.PanelID, compMgr.Index, compMgr.Name));
                         }                            
                         value = deviceDataCollection;
                     }

@@ -78,7 +78,7 @@ internal sealed class PeriodPickerForm : Form
             return null;
         }
 
-        return new int?(selected.agi());
+        return new int?(selected.Index);
     }
 
     private void SelectValue(ComboBox comboBox, int? value, ComboBox otherComboBox)
@@ -136,7 +136,7 @@ internal sealed class PeriodPickerForm : Form
         AccessRecord record = firstComboBox.SelectedItem as AccessRecord;
 
         // Records with a non-positive agi(), as well as an empty selection, show no dates.
-        if (record == null || record.agi() <= 0)
+        if (record == null || record.Index <= 0)
         {
             firstFromTextBox.Text = null;
             firstToTextBox.Text = null;
@@ -145,8 +145,8 @@ internal sealed class PeriodPickerForm : Form
         {
             // The dates are shown in local time as long date strings, so the text follows the
             // user's culture.
-            firstFromTextBox.Text = record.dif().ToLocalTime().ToLongDateString();
-            firstToTextBox.Text = record.dig().ToLocalTime().ToLongDateString();
+            firstFromTextBox.Text = record.GetStartTime().ToLocalTime().ToLongDateString();
+            firstToTextBox.Text = record.GetEndTime().ToLocalTime().ToLongDateString();
         }
     }
 
@@ -154,15 +154,15 @@ internal sealed class PeriodPickerForm : Form
     {
         AccessRecord record = secondComboBox.SelectedItem as AccessRecord;
 
-        if (record == null || record.agi() <= 0)
+        if (record == null || record.Index <= 0)
         {
             secondFromTextBox.Text = null;
             secondToTextBox.Text = null;
         }
         else
         {
-            secondFromTextBox.Text = record.dif().ToLocalTime().ToLongDateString();
-            secondToTextBox.Text = record.dig().ToLocalTime().ToLongDateString();
+            secondFromTextBox.Text = record.GetStartTime().ToLocalTime().ToLongDateString();
+            secondToTextBox.Text = record.GetEndTime().ToLocalTime().ToLongDateString();
         }
     }
 
