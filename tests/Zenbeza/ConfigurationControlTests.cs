@@ -13,8 +13,8 @@ namespace Tests.Zenbeza
 {
     /// <summary>
     /// 036's container registrations (RegisterConfigurationControl in IocExtensions.cs). The method
-    /// itself is not built yet (FunctionTypeEditor, EditorTypeProvider and the DGP sensor dialogs
-    /// are out), so its lines are made here as it makes them, on 070's IocBuilder over a host
+    /// itself is not built yet (EditorTypeProvider, which it names, lacks five of its editor types
+    /// and stays out), so its lines are made here as it makes them, on 070's IocBuilder over a host
     /// provider as 040's ZENBEZAPanelPlugin builds its container.
     /// </summary>
     public sealed class ConfigurationControlTests
@@ -81,6 +81,38 @@ namespace Tests.Zenbeza
                     new object[] { new Host(), keys, "#908889113", command, null, null }));
                 Assert.IsAssignableFrom<System.Data.Common.DbException>(error.InnerException);
                 Assert.Contains(" #908889113 ", command.CommandText);
+            }
+        }
+
+        private sealed class EditContext : System.ComponentModel.ITypeDescriptorContext, System.Windows.Forms.Design.IWindowsFormsEditorService
+        {
+            public object Instance { get; set; }
+            public System.ComponentModel.IContainer Container => null;
+            public System.ComponentModel.PropertyDescriptor PropertyDescriptor => null;
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() => true;
+            public object GetService(Type serviceType) => serviceType == typeof(System.Windows.Forms.Design.IWindowsFormsEditorService) ? this : null;
+            public void CloseDropDown() { }
+            public void DropDownControl(System.Windows.Forms.Control control) { }
+            public System.Windows.Forms.DialogResult ShowDialog(System.Windows.Forms.Form dialog) => System.Windows.Forms.DialogResult.Cancel;
+        }
+
+        /// <summary>
+        /// DeviceSelectorEditor (EditorTypeProvider's device check list) reads its sixteen devices
+        /// through PossibleDevices with the query StringTable 908979887 names: it stops there.
+        /// </summary>
+        [Fact]
+        public void DeviceSelectorEditorListsItsDevicesThroughTheHiddenQuery()
+        {
+            using (var database = new ApplicationDatabase())
+            using (IDbConnection connection = database.CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                var bag = new PropBag(null, 7, null, null) { DBCommand = command, AdditionlData = new TTableData { keyValuesList = new List<long> { 1 } } };
+                var context = new EditContext { Instance = bag };
+                var editor = (System.Drawing.Design.UITypeEditor)Activator.CreateInstance(Control.GetType("DeviceSelectorEditor", true), true);
+                var error = Assert.ThrowsAny<System.Data.Common.DbException>(() => editor.EditValue(context, context, null));
+                Assert.Contains("#908979887", error.Message);
             }
         }
     }
