@@ -22,7 +22,7 @@ internal sealed partial class DeviceDataLoader : DeviceMappingEditor {
     }
   }
 
-  protected override IEnumerable<UIDeviceData> LoadDevices(IDbCommand command, int controllerId, int deviceId) {
+  protected override IEnumerable<UIDeviceData> GetDevices(IDbCommand command, int controllerId, int deviceId) {
     return new DeviceDataEnumerator(-2) {
       Command = command, 
       ControllerId = controllerId, 
@@ -31,7 +31,7 @@ internal sealed partial class DeviceDataLoader : DeviceMappingEditor {
     ;
   }
 
-  protected override System.Collections.Generic.IEnumerable<AccessRecord> LoadAccessRecords(System.Data.IDbCommand command, int deviceId) {
+  protected override System.Collections.Generic.IEnumerable<AccessRecord> GetAccessRecords(System.Data.IDbCommand command, int deviceId) {
     return new AccessRecordEnumerator(-2) {
       Command = command, 
       DeviceId = deviceId
@@ -43,7 +43,7 @@ internal sealed partial class DeviceDataLoader : DeviceMappingEditor {
   /// Reads the assignments of one device, keyed by function id. Only the first row of each function
   /// is kept, and the second slot value stays null.
   /// </summary>
-  protected override System.Collections.Generic.IDictionary<int, SlotValues> LoadSlotValues(System.Data.IDbCommand command, int deviceId) {
+  protected override System.Collections.Generic.IDictionary<int, SlotValues> GetSlotValues(System.Data.IDbCommand command, int deviceId) {
     var slotValues = new System.Collections.Generic.Dictionary<int, SlotValues>();
     using (var query = command.Connection.CreateCommand()) {
       query.CommandText = "SELECT IdFec, IdFefield FROM DeviceFunction WHERE IdDev = @idDev";

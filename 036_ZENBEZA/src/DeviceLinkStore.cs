@@ -8,13 +8,13 @@ using ZalvaRel.Extensions;
 /// Read-only editor that stores each device's slot values and links them to access records per
 /// configuration.
 /// </summary>
-internal sealed class DeviceLinkStore : DeviceMappingEditor
+internal sealed partial class DeviceLinkStore : DeviceMappingEditor
 {
     protected override string Title => Resources2.GetLocalizedText65();
 
     protected override bool IsEditable => false;
 
-    protected override IDictionary<int, SlotValues> LoadSlotValues(IDbCommand command, int deviceId)
+    protected override IDictionary<int, SlotValues> GetSlotValues(IDbCommand command, int deviceId)
     {
         var result = new Dictionary<int, SlotValues>();
         using (var cmd = command.Connection.CreateCommand())
@@ -45,7 +45,7 @@ internal sealed class DeviceLinkStore : DeviceMappingEditor
         return result;
     }
 
-    protected override void SaveLinks(IDbCommand command, int configurationId, int deviceId, IDictionary<int, SlotValues> slotValues, IDictionary<int, AccessRecord> records)
+    protected override void SaveSlotValues(IDbCommand command, int configurationId, int deviceId, IDictionary<int, SlotValues> slotValues, IDictionary<int, AccessRecord> records)
     {
         // A null map leaves the stored values and links as they are.
         if (slotValues == null)

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Linq;
 using System.Text;
 using ZENBEZA.Config;
+using ZalvaRel;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
 

@@ -345,3 +345,28 @@ CREATE TABLE [relay_point] (
     [panelID] [int] NULL
 );
 
+
+CREATE TABLE [TBL_LPDC_LP_LINK] (
+    [LPDC_LP_ID] [int] NULL,
+    [LPDC_DPE_ID] [int] NULL,
+    [PANEL_ID] [int] NULL,
+    [PARENT_ID] [int] NULL,
+    [CHILD_ID] [int] NULL,
+    [NEXT_SLOT] [int] NULL,
+    [PREVIOUS_SLOT] [int] NULL,
+    [WEIGHT] [int] NULL,
+    [LOCKED] [bit] NULL
+);
+
+CREATE TABLE [SCHE_SPECIALDAYS] (
+    [ID_SPECIALDAY] [int] NULL,
+    [ID_PANEL] [int] NULL,
+    [ID_INDEX] [int] NULL,
+    [NAME] [nvarchar](255) NULL
+);
+
+CREATE TABLE [SCHE_CALENDAR] (
+    [ID_SPECIALDAY] [int] NULL,
+    [ACTIVEDAY] [int] NULL,
+    [RECURRING] [bit] NULL
+);

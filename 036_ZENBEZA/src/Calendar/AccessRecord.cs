@@ -27,6 +27,11 @@ internal sealed class AccessRecord
     [DbColumn("EndDate")]
     public DateTime EndDate { get; set; }
 
+    /// <summary>
+    /// The name DeviceSelectionForm2 shows for the record in a device's slot.
+    /// </summary>
+    public string DCType => Name;
+
     internal AccessRecord(int id, int index, string name, DateTime start, DateTime end)
     {
         Id = id;

@@ -400,7 +400,12 @@ namespace ZENBEZA.Utilities
 		// The names 038's probe sets the scheme by (its daily and holiday scheduling flags).
 		None = Classic,
 		Daily = Flexible,
-		Holiday = Classic1000
+		Holiday = Classic1000,
+		// The schemes 036's OptionListConverter numbers its gate zones by; no tree numbers them (written here,
+		// after the others).
+		ELECTRICAL = 3,
+		VIRTUAL = 4,
+		AREA = 5
 	};
 
 	public interface IDeviceDiscoveryData

@@ -133,6 +133,9 @@ namespace ZENBEZA.Utilities
         COM_221 = 127,
         ives_GPIInterface_1_ = 128,
         VLevel = 129,
+        // Named by 036's EventDisplayEditor, the event mapping whose row it deletes after an edit; no tree gives it
+        // a number, so it is written after the others.
+        CDC8 = 130,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);
@@ -653,7 +656,45 @@ namespace ZENBEZA.Utilities
         ScheduleEventType = 33,
         SpecialDayEventType = 36,
         ReaderEventType = 39,
-        WPirCamEventType = 48
+        WPirCamEventType = 48,
+        // Named by 036's EventDisplayEditor: each source type by its number (CDDn is the type numbered n above),
+        // then the base of the exception codes, which no tree numbers (written here, after the others).
+        CDD1 = ZoneEventType,
+        CDD2 = AreaEventType,
+        CDD3 = RASEventType,
+        CDD4 = DGPEventType,
+        CDD5 = PanelEventType,
+        CDD6 = UserEventType,
+        CDD7 = OutputEventType,
+        CDD8 = FilterEventType,
+        CDD9 = UGEventType,
+        CDD10 = SystemEventType,
+        CDD11 = DoorEventType,
+        CDD15 = CSEventType,
+        CDD19 = MiscEventType,
+        CDD20 = ExternalTriggerType,
+        CDD25 = ExceptionEventType,
+        CDD27 = CalendarEventType,
+        CDD28 = FobEventType,
+        CDD29 = CameraEventType,
+        CDD32 = AreaGroupEventType,
+        CDD33 = ScheduleEventType,
+        CDD36 = SpecialDayEventType,
+        CDD39 = ReaderEventType,
+        CDU_EX_BASE = 49,
+        // The sources 036's EventMappingForm (DevPanelEditorForm.Generated.cs) keys its item queries by; no tree
+        // numbers them (written here, after the others).
+        BCS = 50,
+        BIS = 51,
+        BOB = 52,
+        R2R = 53,
+        BTS = 54,
+        EQUIPMENT = 55,
+        MFC = 56,
+        REPORT = 57,
+        SUBEQUIPMENT = 58,
+        SYSTEM = 59,
+        TOTALGLOBAL = 60
     }
 
     public class Types
