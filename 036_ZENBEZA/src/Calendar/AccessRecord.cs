@@ -27,6 +27,11 @@ internal sealed class AccessRecord
     [DbColumn("EndDate")]
     public DateTime EndDate { get; set; }
 
+    /// <summary>
+    /// The name DeviceSelectionForm2 shows for the record in a device's slot.
+    /// </summary>
+    public string DCType => Name;
+
     internal AccessRecord(int id, int index, string name, DateTime start, DateTime end)
     {
         Id = id;
@@ -85,6 +90,61 @@ internal sealed class AccessRecord
         cmd.CommandText = $"SELECT IdSchedule, IdIndex, Name, StartDate, EndDate FROM {DBBConstants.ModelName}_Schedules WHERE IdSchedule = @IdSchedule";
         cmd.AddParameter("@IdSchedule", DbType.Int32).Value = scheduleId;
         return DBMgr.GetSingle<AccessRecord>(log, cmd);
+    }
+
+    /// <summary>
+    /// The schedule with the given id, or null (FunctionTypeEditor's name for GetMatrix).
+    /// </summary>
+    public static AccessRecord GetInstance(IUdFailureLog log, IDbCommand cmd, int scheduleId)
+    {
+        return GetMatrix(log, cmd, scheduleId);
+    }
+
+    /// <summary>
+    /// The schedule with the given id, or null (FunctionValidator's name for GetMatrix, GK.cs).
+    /// </summary>
+    public static AccessRecord Load(IUdFailureLog log, IDbCommand cmd, int scheduleId)
+    {
+        return GetMatrix(log, cmd, scheduleId);
+    }
+
+    // FunctionValidator's (GK.cs) names for the id, the index and the span.
+    public int GetId()
+    {
+        return Id;
+    }
+
+    public int GetTypeId()
+    {
+        return Index;
+    }
+
+    public DateTime GetStartTime()
+    {
+        return StartDate;
+    }
+
+    public DateTime GetEndTime()
+    {
+        return EndDate;
+    }
+
+    /// <summary>
+    /// Whether the two stored schedules share a day, ends included; an unsaved one (id 0 or below) or none never
+    /// overlaps. Joined from EvteTix's ValidityPeriod.Overlaps (012 ExternalCalendar.cs).
+    /// </summary>
+    internal bool Overlaps(AccessRecord dst)
+    {
+        if (dst != null &&
+                this.GetId() > 0 &&
+                dst.GetId() > 0)
+        {
+            DateTime d1 = this.GetStartTime() > dst.GetStartTime() ? this.GetStartTime() : dst.GetStartTime();
+            DateTime d2 = this.GetEndTime() < dst.GetEndTime() ? this.GetEndTime() : dst.GetEndTime();
+            return d1 <= d2;
+        } else {
+            return false;
+        }
     }
 
     /// <summary>
