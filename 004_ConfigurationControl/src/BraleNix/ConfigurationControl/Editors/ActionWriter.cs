@@ -26,6 +26,7 @@ internal static class ActionWriter
 	private const string FunctionEntriesSql = "#FunctionEntriesSql";
 	private const string FunctionDeleteSql = "#FunctionDeleteSql";
 	private const string FunctionInsertSql = "#FunctionInsertSql";
+	private const string FunctionFindSql = "#FunctionFindSql";
 
 	/// <summary>
 	/// Loads the function of the edited row through the property's ReadSQL. Gives null, with listIndex -1, on any
@@ -114,6 +115,24 @@ internal static class ActionWriter
 		dbCmd.AddParameter("@deviceIndex3", DbType.Int32).Value = fd.DeviceIndex3;
 		dbCmd.AddParameter("@deviceIndex4", DbType.Int32).Value = fd.DeviceIndex4;
 		DBMgr.ModifyData(dbCmd, FunctionInsertSql);
+	}
+
+	/// <summary>
+	/// The function stored at a slot of the panel's period (012's FunctionRepository.FindFunction, for
+	/// ScheduleSlotUpdater); none or several give null.
+	/// </summary>
+	public static FunctionData FindFunction(IDbCommand dbCmd, int panelId, int num, int listIndex)
+	{
+		dbCmd.Parameters.Clear();
+		dbCmd.AddParameter("@panelId", DbType.Int32).Value = panelId;
+		dbCmd.AddParameter("@num", DbType.Int32).Value = num;
+		dbCmd.AddParameter("@listIndex", DbType.Int32).Value = listIndex;
+		List<object[]> rows = DBMgr.GetArray(dbCmd, FunctionFindSql);
+		if (rows.Count == 1)
+		{
+			return CreateFunctionData(rows[0]);
+		}
+		return null;
 	}
 
 	/// <summary>

@@ -116,6 +116,24 @@ internal sealed class AdditionalRecord
     }
 
     /// <summary>
+    /// Closed-interval test (joined from 012's ValidityPeriod.Overlaps, for ScheduleSlotUpdater): periods sharing even
+    /// one boundary instant overlap; a null period or an id of zero or below never overlaps.
+    /// </summary>
+    internal bool Overlaps(AdditionalRecord dst)
+    {
+        if (dst != null &&
+                this.abe() > 0 &&
+                dst.abe() > 0)
+        {
+            DateTime d1 = this.dhc() > dst.dhc() ? this.dhc() : dst.dhc();
+            DateTime d2 = this.dhd() < dst.dhd() ? this.dhd() : dst.dhd();
+            return d1 <= d2;
+        } else {
+            return false;
+        }
+    }
+
+    /// <summary>
     /// Returns an empty string only when both the id is 0 and the name is null; an id of 0 with a
     /// name still prints "№0, name".
     /// </summary>
