@@ -1,6 +1,8 @@
 // Joined from EvteTix 012 (DataEditDialog.cs, TimeFrameValidator) into the BraleNix family as ScheduleConsistencyValidator,
-// the name AtsDeviceConfigurator's schedule checks give it: CheckStart, CheckEnd, CheckDays, CheckHolidays and CheckExceptions
-// are 012's ValidateTimeFrameChange, ValidateDayChange, ValidateOverlapChange, ValidateEmptyTimeFrame and ValidateDayDisable.
+// the name AtsDeviceConfigurator's schedule checks give it: CheckStart (a time frame enabled), CheckDays (a day enabled)
+// and CheckEnd (a frame's start or stop time) are 012's ValidateTimeFrameChange, ValidateDayChange and
+// ValidateOverlapChange; CheckHolidays and CheckExceptions, the two that may ask and write, are 012's
+// ValidateEmptyTimeFrame and ValidateDayDisable.
 using System;
 using System.Data;
 using System.Windows.Forms;
@@ -78,7 +80,7 @@ internal sealed class ScheduleConsistencyValidator : IDisposable
         return true;
     }
 
-    public bool CheckEnd(object proposedValue)
+    public bool CheckDays(object proposedValue)
     {
         var propId = _prop.GetPropId;
         var upDay = BraleNix.ConfigurationControl.Schedules.Entities.TimeFrame.FindMatchingDay(propId);
@@ -115,7 +117,7 @@ internal sealed class ScheduleConsistencyValidator : IDisposable
         return true;
     }
 
-    public bool CheckDays(object proposedValue)
+    public bool CheckEnd(object proposedValue)
     {
         var propId = _prop.GetPropId;
 

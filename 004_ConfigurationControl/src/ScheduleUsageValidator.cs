@@ -1,12 +1,14 @@
 // Joined from EvteTix 012 (DataEditDialog.cs, ScheduleValidator) into the BraleNix family as ScheduleUsageValidator, the
 // name AtsDeviceConfigurator's schedule checks give it (Validate is 012's ValidateChange); its slot count is BraleNix's
-// ScheduleInfoBuilder.MaxTimeFrames; the property names and SQL are 012's.
+// ScheduleInfoBuilder.MaxTimeFrames; the property names are 012's; its three writes go to BraleNix's schedule tables
+// (SCHEDULE_TIMEFRAMES, SCHEDULES of 051 Scripts/1.0.sql), where 012's name tables of its own.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using BraleNix.Config;
 using ZalvaRel.Configuration;
+using ZalvaRel.Extensions;
 
 internal sealed class ScheduleUsageValidator : IDisposable
 {
@@ -84,33 +86,38 @@ internal sealed class ScheduleUsageValidator : IDisposable
     /// </summary>
     public static void ClearOtherTimeFrames(IDbCommand activeDbCommand, int idSchedule, int skipTimeFrame)
     {
-        const string sqlTemplate =
-            "update core.tTimeFrameDays set enabled = 0 where idSchedule ={0} and idTimeFrame = {1}";
+        const string sql =
+            "UPDATE SCHEDULE_TIMEFRAMES SET ACTIVE = 0 WHERE ID_SCHEDULE = @idschedule AND TIMEFRAMEID = @idtimeframe";
 
         for (int i = 1; i <= ScheduleInfoBuilder.MaxTimeFrames; i++)
         {
             if (i == skipTimeFrame)
                 continue;
-            var sql = string.Format(sqlTemplate, idSchedule, i);
+            activeDbCommand.Parameters.Clear();
+            activeDbCommand.AddParameter("@idschedule", DbType.Int32).Value = idSchedule;
+            activeDbCommand.AddParameter("@idtimeframe", DbType.Int32).Value = i;
             DBMgr.ModifyData(activeDbCommand, sql);
         }
     }
 
     public static void UpdateTimeFrame(IDbCommand activeDbCmd, int idSchedule, int timeFrameId)
     {
-        const string sqlTemplate =
-            "update core.tTimeFrameDays set enabled = 1 where idSchedule ={0} and idTimeFrame = {1}";
-        var sql = string.Format(sqlTemplate, idSchedule, timeFrameId);
+        const string sql =
+            "UPDATE SCHEDULE_TIMEFRAMES SET ACTIVE = 1 WHERE ID_SCHEDULE = @idschedule AND TIMEFRAMEID = @idtimeframe";
+        activeDbCmd.Parameters.Clear();
+        activeDbCmd.AddParameter("@idschedule", DbType.Int32).Value = idSchedule;
+        activeDbCmd.AddParameter("@idtimeframe", DbType.Int32).Value = timeFrameId;
         DBMgr.ModifyData(activeDbCmd, sql);
       }
     /// <summary>
-    /// Despite the name, this sets default_ = 1 on the schedule row and deletes no rows.
+    /// Despite the name, this marks the schedule row as reset to its default (DEFAULT_ = 1) and deletes no rows.
     /// </summary>
     public static void DeleteTimeFrame(IDbCommand activeDbCommand, int idSchedule)
     {
-        const string sqlTemplate =
-            " update core.tSchedules set default_ = 1 where idSchedule = {0}";
-        var sql = string.Format(sqlTemplate, idSchedule);
+        const string sql =
+            "UPDATE SCHEDULES SET DEFAULT_ = 1 WHERE ID_SCHEDULE = @idschedule";
+        activeDbCommand.Parameters.Clear();
+        activeDbCommand.AddParameter("@idschedule", DbType.Int32).Value = idSchedule;
         DBMgr.ModifyData(activeDbCommand, sql);
 
     }

@@ -11,6 +11,7 @@ using Xunit;
 using DeviceDataCleaner = BraleNixConfiguration::DeviceDataCleaner;
 using Schedule = BraleNixConfiguration::BraleNix.ConfigurationControl.Schedules.Entities.Schedule;
 using BraleNixScheduleRepository = BraleNixConfiguration::ScheduleRepository;
+using ScheduleUsageValidator = BraleNixConfiguration::ScheduleUsageValidator;
 using TimeFrame = BraleNixConfiguration::BraleNix.ConfigurationControl.Schedules.Entities.TimeFrame;
 
 namespace BraleNix.Tests
@@ -103,6 +104,33 @@ namespace BraleNix.Tests
                 TimeFrame frame = loaded.TimeFrames[0];
                 Assert.Equal(new object[] { true, 1320, 360, true, false, true }, new object[] { frame.Active, frame.StartTime, frame.EndTime, frame.Monday, frame.Tuesday, frame.Sunday });
                 Assert.Null(loaded.TimeFrames[1]);
+            }
+        }
+
+        /// <summary>
+        /// When the user confirms that a schedule keeps one time frame (the configurator's schedule checks), the other
+        /// frames of that schedule are switched off in the family's time frame table.
+        /// </summary>
+        [Fact]
+        public void ConfirmedSingleTimeFrameSwitchesTheOthersOff()
+        {
+            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=BraleNix";
+            connection.Open();
+            using (connection)
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                var schedule = new Schedule { IdPanel = 7, IdIndex = 1, Active = true, StartDate = new DateTime(2026, 1, 1), EndDate = new DateTime(2026, 12, 31) };
+                var frames = new List<TimeFrame>();
+                for (int i = 1; i <= 4; i++)
+                    frames.Add(new TimeFrame { TimeFrameId = i, Active = true, StartTime = 60 * i, EndTime = 60 * i + 30, Monday = true });
+                schedule.SetTimeFrames(frames, false);
+                BraleNixScheduleRepository.SaveSchedule(command, schedule);
+
+                ScheduleUsageValidator.ClearOtherTimeFrames(command, schedule.IdSchedule, 2);
+
+                Schedule loaded = BraleNixScheduleRepository.LoadSchedule(new NoLog(), command, schedule.IdSchedule);
+                Assert.Equal(new[] { false, true, false, false }, loaded.TimeFrames.ConvertAll(frame => frame.Active).ToArray());
             }
         }
     }
