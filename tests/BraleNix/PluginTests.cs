@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using RalroLin.Api;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
@@ -39,21 +40,22 @@ namespace BraleNix.Tests
         }
 
         /// <summary>
-        /// The scanner takes the class as a plug-in type and builds it, then refuses it: a probe
-        /// plug-in must serve IUdProbe, and that, its activator and its views are built on its device
-        /// class, which is not in the build. Its PLUGIN_SCRIPTS row comes from the setup script.
+        /// The scanner builds the plug-in from bin/ and gets past its probe, activator and views (the device class is
+        /// built), then asks for its display name, whose resource file name is hidden (#-721622105): the class is
+        /// refused there. Its PLUGIN_SCRIPTS row comes from the setup script.
         /// </summary>
         [Fact]
-        public void ScannerTakesThePluginTypeAndRefusesItWithoutItsProbe()
+        public void ScannerStopsAtTheHiddenDisplayNameResource()
         {
-            Type scanner = typeof(global::RalroLin.IocExtensions).Assembly.GetType("PluginScanner");
-            Func<string, object, bool> check = (method, argument) =>
-                (bool)scanner.GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new[] { argument });
+            var log = new global::IXRIREL.Tests.PluginTests.Log();
 
-            Assert.True(check("IsPluginType", typeof(BraleNixAPlugin.BraleNixAPanelPlugin)));
-            IServiceProvider plugin = CreatePlugin();
-            Assert.False(check("IsValidPlugin", plugin));
-            Assert.Null(plugin.GetService(typeof(IUdProbe)));
+            PluginDataLoader[] loaders = database.ScanPlugin("BraleNixAPlugin.dll", log);
+
+            Assert.Empty(loaders);
+            string written = string.Join(Environment.NewLine, log.Lines);
+            Assert.Contains("PluginScanner.IsValidPlugin", written);
+            Assert.Contains("#-721622105.resources", written);
+            Assert.NotNull(CreatePlugin().GetService(typeof(IUdProbe)));
             Assert.Equal(2L, Convert.ToInt64(database.Scalar("SELECT PLUS_BRIDGE_TYPE FROM PLUGIN_SCRIPTS WHERE PLUS_VERSION = '4.12.1'")));
         }
 

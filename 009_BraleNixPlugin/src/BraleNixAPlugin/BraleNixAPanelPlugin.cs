@@ -1,7 +1,5 @@
 using System;
-#if CONFIGURATION_CONTROL
 using BraleNix.ConfigurationControl;
-#endif
 using BraleNix.PanelManager;
 using BraleNix.Utilities;
 using UdPluginApi;
@@ -30,21 +28,17 @@ namespace BraleNixAPlugin
             // provider resolve their dependencies such as IUdEnvironmentInfo at creation time.
             this._provider = IocBuilder.Create(serviceProvider)
                 .Register<IUdPluginInfo>(() => new PluginInfo())
-#if DEVICE_PLUGIN
                 .Register<IUdActivator>(provider => new Activator())
-#endif
                 .Register<IUdManager>(provider => new PanelPluginManager(provider.Resolve<IUdEnvironmentInfo>(), provider.Resolve<IUdDbConnectionFactory>(), provider.Resolve<ZalvaRel.Configuration.TypeMaker>()))
                 .Register<IUdSchedulerInfo>(() => new SchedulerInfo())
                 .Register<IUdResourceDataProvider>(() => new ResourceDataProvider())
-#if DEVICE_PLUGIN
                 .Register<IUdGuiProvider>(() => new BraleNixPlugin.GuiProvider())
+#if DEVICE_PLUGIN
                 .Register<IUdDefaultParameters>(provider => new DefaultParameterProvider(provider.Resolve<IUdEnvironmentInfo>()))
 #endif
                 .Register<IUdExportManager>(provider => new ExportManager(() => provider.Resolve<IUdScrambler>()))
                 .Register<IUdImportManager>(provider => new ImportManager(provider.Resolve<IUdFailureLog>(), () => provider.Resolve<IUdScrambler>(), provider.Resolve<ZalvaRel.Templates.IUdDeviceTemplateProvider>()))
-#if DEVICE_PLUGIN
                 .Register<IUdProbe>(provider => new Probe(provider))
-#endif
                 .Register<IUdAsyncProbe>(provider => new DeviceProbe(provider.Resolve<IUdFailureLog>()))
                 .Register<IUdUsb>(() => new UsbDeviceRecognizer())
 #if DEVICE_PLUGIN
