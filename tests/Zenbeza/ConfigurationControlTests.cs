@@ -7,15 +7,14 @@ using UdPluginApi.Utilities;
 using Xunit;
 using ZalvaRel.Configuration;
 using ZalvaRel.IoC;
+using ZENBEZA.ConfigurationControl;
 using Tests.ConfigurationConfig;
 
 namespace Tests.Zenbeza
 {
     /// <summary>
-    /// 036's container registrations (RegisterConfigurationControl in IocExtensions.cs). The method
-    /// itself is not built yet (EditorTypeProvider, which it names, lacks five of its editor types
-    /// and stays out), so its lines are made here as it makes them, on 070's IocBuilder over a host
-    /// provider as 040's ZENBEZAPanelPlugin builds its container.
+    /// 036's container registrations (RegisterConfigurationControl in IocExtensions.cs), made on
+    /// 070's IocBuilder over a host provider as 040's ZENBEZAPanelPlugin builds its container.
     /// </summary>
     public sealed class ConfigurationControlTests
     {
@@ -28,23 +27,23 @@ namespace Tests.Zenbeza
             public object GetService(Type serviceType) => serviceType == typeof(IUdFailureLog) ? this : null;
         }
 
-        private static IIocBuilder Call(string name, Type service, IIocBuilder builder, params object[] arguments)
-        {
-            MethodInfo method = typeof(IocBuilderExtensions).GetMethods()
-                .Single(m => m.Name == name && m.GetParameters().Length == arguments.Length + 1
-                    && (arguments.Length == 0 || m.GetParameters()[1].ParameterType == typeof(Type)));
-            return (IIocBuilder)method.MakeGenericMethod(service).Invoke(null, new object[] { builder }.Concat(arguments).ToArray());
-        }
+        private static IServiceProvider Container() => IocBuilder.Create(new Host()).RegisterConfigurationControl().ToServiceProvider();
 
         /// <summary>
-        /// 036's editors have internal constructors taking the failure log; Register&lt;T&gt;() used
-        /// to look at public constructors only and threw at registration.
+        /// The container's TypeEditorClass is the one EditorTypeProvider makes: its editors are keyed
+        /// by hidden strings (ListValueEditor2 by StringTable 908969602), so a key is the string
+        /// table's number. The registered editors have internal constructors taking the failure log;
+        /// Register&lt;T&gt;() used to look at public constructors only and threw at registration.
         /// </summary>
         [Fact]
-        public void EditorWithInternalConstructorResolvesWithHostFailureLog()
+        public void EditorMapFromTheFactoryIsKeyedByHiddenNames()
         {
+            IServiceProvider provider = Container();
+            var editors = (TypeEditorClass)provider.GetService(typeof(TypeEditorClass));
+            Assert.Same(editors, provider.GetService(typeof(TypeEditorClass)));
+            MethodInfo getEditor = typeof(TypeEditorClass).GetMethod("GetEditor", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.IsType(Control.GetType("ListValueEditor2", true), getEditor.Invoke(editors, new object[] { "#908969602" }));
             Type editor = Control.GetType("ResetValueEditor", true);
-            IServiceProvider provider = Call("Register", editor, IocBuilder.Create(new Host())).ToServiceProvider();
             Assert.IsType(editor, provider.GetService(editor));
         }
 
@@ -56,7 +55,7 @@ namespace Tests.Zenbeza
         public void DeviceResolverIsLookupTablesAndStopsAtHiddenConfigName()
         {
             Type resolver = Control.GetType("IDeviceResolver", true);
-            IServiceProvider provider = Call("RegisterWeak", resolver, IocBuilder.Create(new Host()), Control.GetType("LookupTables", true), new object[0]).ToServiceProvider();
+            IServiceProvider provider = Container();
             object service = provider.GetService(resolver);
             Assert.Same(service, provider.GetService(resolver));
             object[] arguments = { ELocation.BROADCAST_SWITCHES, null };
