@@ -18,13 +18,12 @@ internal sealed class EventRowGrid : DataGridView
 
     private readonly TypeSignature signature;
 
-    private readonly IDbCommand command;
+    private int currentRow = -1;
 
     public RowSourceCallback RowStateCallback;
 
     public EventRowGrid(IDbCommand command, TypeSignature signature, List<EventRow> rows)
     {
-        this.command = command;
         this.signature = signature;
         AllowUserToAddRows = true;
         AllowUserToDeleteRows = true;
@@ -51,7 +50,7 @@ internal sealed class EventRowGrid : DataGridView
 
     /// <summary>
     /// The rows as entered; an empty id cell is -1. A cell that isn't a number, or an item that isn't in its
-    /// source's group, throws, and the current row is the one at fault.
+    /// source's group, throws, and GetCurrentRowIndex gives the row at fault.
     /// </summary>
     public List<EventRow> GetRows()
     {
@@ -63,7 +62,7 @@ internal sealed class EventRowGrid : DataGridView
                 continue;
             }
 
-            CurrentCell = gridRow.Cells[0];
+            currentRow = gridRow.Index;
             var row = new EventRow
             {
                 PrimaryId = gridRow.Cells[0].Value == null ? -1 : Convert.ToInt32(gridRow.Cells[0].Value),
@@ -86,7 +85,7 @@ internal sealed class EventRowGrid : DataGridView
 
     public int GetCurrentRowIndex()
     {
-        return CurrentCell == null ? -1 : CurrentCell.RowIndex;
+        return currentRow;
     }
 
     private IList<ItemData> GroupOf(int sourceType)

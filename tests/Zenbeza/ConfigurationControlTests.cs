@@ -114,5 +114,48 @@ namespace Tests.Zenbeza
                 Assert.Contains("#908979887", error.Message);
             }
         }
+
+        /// <summary>
+        /// A door's option list (OptionListConverter.DoorOptionConverter, EditorTypeProvider's
+        /// 908969638) on the family's database: the loop point's sixteen intervals on its zone, but
+        /// not the slot its link holds as the previous one (only Rte may reuse it); a slot with a
+        /// gate shows the gate.
+        /// </summary>
+        [Fact]
+        public void DoorOptionsListTheLoopPointsFreeIntervals()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ZenbezaOptions" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                string database = System.IO.Path.Combine(folder, "Zenbeza.db");
+                string script = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
+                using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"") { UseShellExecute = false }))
+                    process.WaitForExit();
+                using (var connection = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStub").CreateConnection())
+                {
+                    connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
+                    connection.Open();
+                    IDbCommand command = connection.CreateCommand();
+                    foreach (string sql in new[] {
+                        "INSERT INTO TBL_PANEL (ZONE_SCHEME, PANEL_ID) VALUES ('3', 7)",
+                        "INSERT INTO TBL_LPDC_LP (LPDC_LP_ID, LPDC_DPE_ID) VALUES (1, 2)",
+                        "INSERT INTO TBL_LPDC_LP_LINK (LPDC_LP_ID, LPDC_DPE_ID, PANEL_ID, CHILD_ID, NEXT_SLOT, PREVIOUS_SLOT, LOCKED) VALUES (1, 2, 7, 0, 3, 5, 0)",
+                        "INSERT INTO TBL_GATE_TYPE (GT_ID, GT_DESC_STRING, GT_AREA, GT_INNER_AREA, GT_PANEL_ID, GT_DELETED) VALUES (50, 'Gate', 1, 0, 7, 0)" })
+                    {
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+                    var bag = new PropBag(null, 7, null, null) { DBCommand = command, AdditionlData = new TTableData { keyValuesList = new List<long> { 1 } } };
+                    var converter = (System.ComponentModel.TypeConverter)Activator.CreateInstance(Control.GetType("OptionListConverter+DoorOptionConverter", true));
+                    var expected = new[] { "" }.Concat(Enumerable.Range(1, 16).Where(slot => slot != 5).Select(slot => slot == 2 ? "#2/2 - #50 Gate" : "#" + slot + "/2"));
+                    Assert.Equal(expected, converter.GetStandardValues(new EditContext { Instance = bag }).Cast<string>());
+                }
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
     }
 }
