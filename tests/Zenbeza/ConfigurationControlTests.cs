@@ -7,15 +7,14 @@ using UdPluginApi.Utilities;
 using Xunit;
 using ZalvaRel.Configuration;
 using ZalvaRel.IoC;
+using ZENBEZA.ConfigurationControl;
 using Tests.ConfigurationConfig;
 
 namespace Tests.Zenbeza
 {
     /// <summary>
-    /// 036's container registrations (RegisterConfigurationControl in IocExtensions.cs). The method
-    /// itself is not built yet (EditorTypeProvider, which it names, lacks five of its editor types
-    /// and stays out), so its lines are made here as it makes them, on 070's IocBuilder over a host
-    /// provider as 040's ZENBEZAPanelPlugin builds its container.
+    /// 036's container registrations (RegisterConfigurationControl in IocExtensions.cs), made on
+    /// 070's IocBuilder over a host provider as 040's ZENBEZAPanelPlugin builds its container.
     /// </summary>
     public sealed class ConfigurationControlTests
     {
@@ -28,23 +27,23 @@ namespace Tests.Zenbeza
             public object GetService(Type serviceType) => serviceType == typeof(IUdFailureLog) ? this : null;
         }
 
-        private static IIocBuilder Call(string name, Type service, IIocBuilder builder, params object[] arguments)
-        {
-            MethodInfo method = typeof(IocBuilderExtensions).GetMethods()
-                .Single(m => m.Name == name && m.GetParameters().Length == arguments.Length + 1
-                    && (arguments.Length == 0 || m.GetParameters()[1].ParameterType == typeof(Type)));
-            return (IIocBuilder)method.MakeGenericMethod(service).Invoke(null, new object[] { builder }.Concat(arguments).ToArray());
-        }
+        private static IServiceProvider Container() => IocBuilder.Create(new Host()).RegisterConfigurationControl().ToServiceProvider();
 
         /// <summary>
-        /// 036's editors have internal constructors taking the failure log; Register&lt;T&gt;() used
-        /// to look at public constructors only and threw at registration.
+        /// The container's TypeEditorClass is the one EditorTypeProvider makes: its editors are keyed
+        /// by hidden strings (ListValueEditor2 by StringTable 908969602), so a key is the string
+        /// table's number. The registered editors have internal constructors taking the failure log;
+        /// Register&lt;T&gt;() used to look at public constructors only and threw at registration.
         /// </summary>
         [Fact]
-        public void EditorWithInternalConstructorResolvesWithHostFailureLog()
+        public void EditorMapFromTheFactoryIsKeyedByHiddenNames()
         {
+            IServiceProvider provider = Container();
+            var editors = (TypeEditorClass)provider.GetService(typeof(TypeEditorClass));
+            Assert.Same(editors, provider.GetService(typeof(TypeEditorClass)));
+            MethodInfo getEditor = typeof(TypeEditorClass).GetMethod("GetEditor", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.IsType(Control.GetType("ListValueEditor2", true), getEditor.Invoke(editors, new object[] { "#908969602" }));
             Type editor = Control.GetType("ResetValueEditor", true);
-            IServiceProvider provider = Call("Register", editor, IocBuilder.Create(new Host())).ToServiceProvider();
             Assert.IsType(editor, provider.GetService(editor));
         }
 
@@ -56,7 +55,7 @@ namespace Tests.Zenbeza
         public void DeviceResolverIsLookupTablesAndStopsAtHiddenConfigName()
         {
             Type resolver = Control.GetType("IDeviceResolver", true);
-            IServiceProvider provider = Call("RegisterWeak", resolver, IocBuilder.Create(new Host()), Control.GetType("LookupTables", true), new object[0]).ToServiceProvider();
+            IServiceProvider provider = Container();
             object service = provider.GetService(resolver);
             Assert.Same(service, provider.GetService(resolver));
             object[] arguments = { ELocation.BROADCAST_SWITCHES, null };
@@ -113,6 +112,49 @@ namespace Tests.Zenbeza
                 var editor = (System.Drawing.Design.UITypeEditor)Activator.CreateInstance(Control.GetType("DeviceSelectorEditor", true), true);
                 var error = Assert.ThrowsAny<System.Data.Common.DbException>(() => editor.EditValue(context, context, null));
                 Assert.Contains("#908979887", error.Message);
+            }
+        }
+
+        /// <summary>
+        /// A door's option list (OptionListConverter.DoorOptionConverter, EditorTypeProvider's
+        /// 908969638) on the family's database: the loop point's sixteen intervals on its zone, but
+        /// not the slot its link holds as the previous one (only Rte may reuse it); a slot with a
+        /// gate shows the gate.
+        /// </summary>
+        [Fact]
+        public void DoorOptionsListTheLoopPointsFreeIntervals()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ZenbezaOptions" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                string database = System.IO.Path.Combine(folder, "Zenbeza.db");
+                string script = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
+                using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"") { UseShellExecute = false }))
+                    process.WaitForExit();
+                using (var connection = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStub").CreateConnection())
+                {
+                    connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
+                    connection.Open();
+                    IDbCommand command = connection.CreateCommand();
+                    foreach (string sql in new[] {
+                        "INSERT INTO TBL_PANEL (ZONE_SCHEME, PANEL_ID) VALUES ('3', 7)",
+                        "INSERT INTO TBL_LPDC_LP (LPDC_LP_ID, LPDC_DPE_ID) VALUES (1, 2)",
+                        "INSERT INTO TBL_LPDC_LP_LINK (LPDC_LP_ID, LPDC_DPE_ID, PANEL_ID, CHILD_ID, NEXT_SLOT, PREVIOUS_SLOT, LOCKED) VALUES (1, 2, 7, 0, 3, 5, 0)",
+                        "INSERT INTO TBL_GATE_TYPE (GT_ID, GT_DESC_STRING, GT_AREA, GT_INNER_AREA, GT_PANEL_ID, GT_DELETED) VALUES (50, 'Gate', 1, 0, 7, 0)" })
+                    {
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+                    var bag = new PropBag(null, 7, null, null) { DBCommand = command, AdditionlData = new TTableData { keyValuesList = new List<long> { 1 } } };
+                    var converter = (System.ComponentModel.TypeConverter)Activator.CreateInstance(Control.GetType("OptionListConverter+DoorOptionConverter", true));
+                    var expected = new[] { "" }.Concat(Enumerable.Range(1, 16).Where(slot => slot != 5).Select(slot => slot == 2 ? "#2/2 - #50 Gate" : "#" + slot + "/2"));
+                    Assert.Equal(expected, converter.GetStandardValues(new EditContext { Instance = bag }).Cast<string>());
+                }
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
             }
         }
     }
