@@ -50,7 +50,7 @@ internal sealed class CommonUserRecord : Dictionary<KeyValuePair<bool, int>, obj
             byte[] bRandom = new byte[16];
             // Property metadata by id, used to find the enum types for ids 1001 and 1003;
             // ToDictionary throws on duplicate ids.
-            var dicId = CommonUserProperty.List(0, typeMaker).ToDictionary(key => (int)key.Id);
+            var dicId = CommonUserProperty.List(0, typeMaker).ToDictionary(key => (int)key.Identifier);
 
             while (r.Read())
             {

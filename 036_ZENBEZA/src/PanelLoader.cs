@@ -3,7 +3,6 @@ using System.Data;
 using ZENBEZA.ConfigurationControl;
 using ZENBEZA.ConfigurationControl.Helpers;
 using ZENBEZA.Utilities;
-using ZENBEZA.Utils;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
 

@@ -345,3 +345,34 @@ CREATE TABLE [relay_point] (
     [panelID] [int] NULL
 );
 
+
+-- Users shared between panels (036's ChgSQLDBQuery): each panel's users (ResID the user number, CAppID the shared
+-- user it is, the C* columns the user data CommonUserRecord reads) and each panel's shared range.
+CREATE TABLE [tZENBEZA_USER] (
+    [ID_DEVICE] [int] NOT NULL,
+    [ResID] [int] NOT NULL,
+    [CAppID] [int] NULL,
+    [CLogin] [nvarchar](32) NULL,
+    [CFirstName] [nvarchar](32) NULL,
+    [CLanguage] [nvarchar](32) NULL,
+    [CMidName] [nvarchar](32) NULL,
+    [CLastName] [nvarchar](32) NULL,
+    [CAddr1] [nvarchar](32) NULL,
+    [CAddr2] [nvarchar](32) NULL,
+    [CTitle] [nvarchar](32) NULL,
+    [CIssueCode] [nvarchar](16) NULL,
+    [UDField] [nvarchar](20) NULL,
+    [IDName] [nvarchar](16) NULL,
+    [CGender] [nvarchar](16) NULL,
+    [CDuress] [varbinary](16) NULL,
+    [CWinAcct] [nvarchar](59) NULL,
+    [CSerialDataOutput] [int] NULL,
+    [IDSerOutputSettings] [int] NULL
+);
+
+CREATE TABLE [tZENBEZA_COMMONUSERS] (
+    [ID_DEVICE] [int] NOT NULL,
+    [MinUserNo] [int] NULL,
+    [PinLength] [int] NULL,
+    [DuressLevel] [int] NULL
+);

@@ -15,7 +15,9 @@ namespace UdPluginApi.Utilities.CommonUsers
             IncrementedLastDigit = IncrementLastDigit,
             // The names the EvteTix configuration editor (012) uses.
             Disable = Disabled,
-            IncLastDigit = IncrementLastDigit
+            IncLastDigit = IncrementLastDigit,
+            // The name the ZENBEZA configuration editor (036) gives the unset value.
+            Undefined = None
         }
 
         public static class Property

@@ -285,7 +285,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                     // Every index is checked before it is bound, so an invalid one throws before
                     // its batch runs.
                     PanelLoader.ThrowIfInvalid(userIndex);
-                    var parameterName = $"userIndex{parameterNames.Count}";
+                    var parameterName = $"@userIndex{parameterNames.Count}";
                     parameterNames.Add(parameterName);
                     command.AddParameter(parameterName, DbType.Int32).Value = userIndex;
                     if (parameterNames.Count >= 1000)
@@ -319,7 +319,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                 var updateableUserIndexes = new List<string>();
                 foreach (var userIndex in userIndexes)
                 {
-                    var parameterName = $"userIndex{updateableUserIndexes.Count}";
+                    var parameterName = $"@userIndex{updateableUserIndexes.Count}";
                     updateableUserIndexes.Add(parameterName);
                     command.AddParameter(parameterName, DbType.Int32).Value = userIndex;
                     if (updateableUserIndexes.Count >= 1000)
@@ -409,7 +409,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                 var parameterNames = new List<string>();
                 foreach (var userWithPin in usersWithPins)
                 {
-                    var parameterName = $"userIndex{parameterNames.Count}";
+                    var parameterName = $"@userIndex{parameterNames.Count}";
                     parameterNames.Add(parameterName);
                     command.AddParameter(parameterName, DbType.Int32).Value = userWithPin.Value;
                     if (parameterNames.Count >= 1000)

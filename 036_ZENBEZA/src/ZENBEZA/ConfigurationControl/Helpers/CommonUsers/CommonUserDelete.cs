@@ -72,7 +72,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                 var parameterNames = new List<string>();
                 foreach (var device in m_CommonUserDevices)
                 {
-                    var parameterName = $"deviceIdentifier{deviceID++}";
+                    var parameterName = $"@deviceIdentifier{deviceID++}";
                     parameterNames.Add(parameterName);
                     command.AddParameter(parameterName, DbType.Int32).Value = device.Key;
                     if (deviceID >= 1000)

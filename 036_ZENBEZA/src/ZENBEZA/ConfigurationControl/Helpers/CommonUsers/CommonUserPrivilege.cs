@@ -25,6 +25,16 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
 
         private int m_PrivilegeType;
 
+        /// <summary>
+        /// An access level (user group) described by the loaders, on the first of the devices that have it.
+        /// </summary>
+        internal CommonUserPrivilege(string privilegeIndexDescription, int[] deviceIdentifiers)
+        {
+            m_PrivilegeIndexDescription = privilegeIndexDescription;
+            m_DeviceIdentifier = deviceIdentifiers[0];
+            m_PrivilegeType = UserGroup;
+        }
+
         public int DeviceIdentifier => m_DeviceIdentifier;
 
         internal void SetDeviceIdentifier(int value)

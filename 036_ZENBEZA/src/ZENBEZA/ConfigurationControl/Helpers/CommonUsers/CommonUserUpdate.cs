@@ -250,7 +250,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
             }
             finally
             {
-                validator.Dispose();
+                ((System.IDisposable)validator).Dispose();
             }
         }
 
@@ -279,7 +279,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
             }
             finally
             {
-                validator.Dispose();
+                ((System.IDisposable)validator).Dispose();
             }
         }
     }

@@ -9,6 +9,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
     using UdPluginApi.Utilities.CommonUsers;
 
     using ZalvaRel.Extensions;
+    using ZalvaRel.IoC;
 
     /// <summary>Load all common user privileges.</summary>
     public class CommonUsersLoadAllPrivileges
@@ -62,7 +63,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
             // devices sharing a database are read once.
             foreach (var connectionFactory in this.commonUserDevices.Values.Select(_ => _.Resolve<IUdDbConnectionFactory>()).Distinct())
             {
-                using (IUdDbConnection connection = connectionFactory.Create())
+                using (IDbConnection connection = connectionFactory.CreateConnection())
                 using (IDbCommand command = connection.CreateCommand())
                 {
                     var deviceParameters = new List<string>();

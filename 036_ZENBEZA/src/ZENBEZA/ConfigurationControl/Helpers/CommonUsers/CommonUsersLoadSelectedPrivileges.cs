@@ -10,6 +10,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
     using UdPluginApi.Utilities.CommonUsers;
 
     using ZalvaRel.Extensions;
+    using ZalvaRel.IoC;
 
     /// <summary>Load selected common user privileges.</summary>
     public class CommonUsersLoadSelectedPrivileges
@@ -66,7 +67,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
             // queried together.
             foreach (var connectionFactory in this.commonUserDevices.Values.Select(_ => _.Resolve<IUdDbConnectionFactory>()).Distinct())
             {
-                using (IUdDbConnection connection = connectionFactory.Create())
+                using (IDbConnection connection = connectionFactory.CreateConnection())
                 using (IDbCommand command = connection.CreateCommand())
                 {
                     var deviceParameters = new List<string>();
