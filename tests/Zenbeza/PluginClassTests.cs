@@ -1,0 +1,176 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UdPluginApi.Data;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
+using UdPluginApi.Utilities;
+using UdPluginApi.Utilities.CommonUsers;
+using Xunit;
+
+namespace Tests.Zenbeza
+{
+    /// <summary>
+    /// Users shared between panels through the ZENBEZA plug-in's IUdCommonUsers (040 CommonUsers), which runs 036's
+    /// common-user helpers and their SQL (ChgSQLDBQuery) on the SQL Server stand-in with the family's setup script
+    /// (059 Scripts/1.0.sql). Shared user record 100 is user 12 of panel 5.
+    /// </summary>
+    public sealed class CommonUserTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ZenbezaCommonUsers" + Guid.NewGuid().ToString("N"));
+        private readonly string database;
+        private readonly IUdCommonUsers commonUsers;
+
+        private sealed class Panel : IUdContext, IUdContextInfo, IUdDbConnectionFactory, IUdPocketCipher
+        {
+            private readonly string database;
+
+            internal Panel(string database, int deviceIdentifier)
+            {
+                this.database = database;
+                DeviceIdentifier = deviceIdentifier;
+            }
+
+            public int DeviceIdentifier { get; }
+            public string GetDeviceDescription(bool full) => "panel";
+            public byte[] EncryptData(string plaintext) => Encoding.UTF8.GetBytes(plaintext);
+            public string DecryptData(byte[] encryptedData) => Encoding.UTF8.GetString(encryptedData);
+            public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
+
+            public IDbConnection CreateConnection()
+            {
+                DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+                connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
+                connection.Open();
+                return connection;
+            }
+        }
+
+        private sealed class NoData : IUdCommonUserData
+        {
+            public object GetProperty(bool custom, int id) => null;
+        }
+
+        public CommonUserTests()
+        {
+            Directory.CreateDirectory(folder);
+            database = Path.Combine(folder, "Zenbeza.db");
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
+                { UseShellExecute = false, RedirectStandardError = true };
+            using (Process process = Process.Start(start))
+            {
+                string errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, errors);
+            }
+            commonUsers = (IUdCommonUsers)Activator.CreateInstance(Assembly.Load("ZENBEZA.Plugin").GetType("CommonUsers", true),
+                BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { null }, null);
+            Execute("INSERT INTO [t_property] ([x_id], [c_object_id], [c_property_id]) VALUES (100, 5, 12), (101, 6, 12), (102, 8, 12), (103, 5, 3)",
+                "INSERT INTO [securitymodule_commonuserdoorgroup_port] ([id], [port_index], [config_index]) VALUES (40, 5, 2)",
+                "INSERT INTO [securitymodule_commonuserdoorgroup_user] ([privilege_id], [user_id]) VALUES (40, 100), (41, 101), (42, 102), (40, 103)");
+        }
+
+        public void Dispose() => Directory.Delete(folder, true);
+
+        private Panel Device(int deviceIdentifier) => new Panel(database, deviceIdentifier);
+
+        private void Execute(params string[] statements)
+        {
+            using (IDbConnection connection = Device(0).CreateConnection())
+                foreach (string sql in statements)
+                    using (IDbCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+        }
+
+        private string Rows(string sql)
+        {
+            var rows = new List<string>();
+            using (IDbConnection connection = Device(0).CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                using (IDataReader reader = command.ExecuteReader())
+                    while (reader.Read())
+                    {
+                        var values = new object[reader.FieldCount];
+                        reader.GetValues(values);
+                        rows.Add(string.Join(":", values));
+                    }
+            }
+            return string.Join(" ", rows);
+        }
+
+        /// <summary>
+        /// Detaching panel 5 clears its shared range (from user 10) and takes the shared users in it off the panel:
+        /// their door groups and records go and its user 10 is no longer shared; user 3 below the range and panel 6
+        /// stay.
+        /// </summary>
+        [Fact]
+        public void DetachTakesThePanelsSharedRangeOff()
+        {
+            Execute("INSERT INTO [tZENBEZA_COMMONUSERS] ([ID_DEVICE], [MinUserNo]) VALUES (5, 10)",
+                "INSERT INTO [tZENBEZA_USER] ([ID_DEVICE], [ResID], [CAppID]) VALUES (5, 3, 3), (5, 12, 12)");
+
+            commonUsers.DetachInstance(Device(5));
+
+            Assert.Equal("", Rows("SELECT [MinUserNo] FROM [tZENBEZA_COMMONUSERS]"));
+            Assert.Equal("101 102 103", Rows("SELECT [x_id] FROM [t_property] ORDER BY [x_id]"));
+            Assert.Equal("101 102 103", Rows("SELECT [user_id] FROM [securitymodule_commonuserdoorgroup_user] ORDER BY [user_id]"));
+            Assert.Equal("3:3 12:", Rows("SELECT [ResID], [CAppID] FROM [tZENBEZA_USER] ORDER BY [ResID]"));
+        }
+
+        /// <summary>
+        /// Deleting shared user 12 from panels 5 and 6 (Edit without user data) removes its access levels and door
+        /// groups there once the caller commits; panel 8's stay, as do user 13's.
+        /// </summary>
+        [Fact]
+        public void DeleteRemovesTheUsersPrivilegesOnItsPanels()
+        {
+            Execute("INSERT INTO [DEVICE] ([ID_DEVICE], [TACCESSLEVEL]) VALUES (5, 3), (8, 9)",
+                "INSERT INTO [CDH_UCOM_PRIVILEGE] ([ID_USER_COMMON], [TACCESSLEVEL]) VALUES (12, 3), (12, 9), (13, 3)");
+
+            using (IUdTransaction transaction = commonUsers.Edit(new Dictionary<int, IUdContext> { { 5, Device(5) }, { 6, Device(6) } }, 12, null))
+                transaction.Commit();
+
+            Assert.Equal("12:9 13:3", Rows("SELECT [ID_USER_COMMON], [TACCESSLEVEL] FROM [CDH_UCOM_PRIVILEGE] ORDER BY [ID_USER_COMMON]"));
+            Assert.Equal("102 103", Rows("SELECT [user_id] FROM [securitymodule_commonuserdoorgroup_user] ORDER BY [user_id]"));
+        }
+
+        /// <summary>
+        /// Taking door group 2 from user 12 of panel 5 removes the membership and, with nothing left, the shared user
+        /// record; the group's other member stays.
+        /// </summary>
+        [Fact]
+        public void RemovingTheLastDoorGroupRemovesTheRecord()
+        {
+            commonUsers.UpdatePrivilege(Device(5), 12, 2, 2, null);
+
+            Assert.Equal("101 102 103", Rows("SELECT [x_id] FROM [t_property] ORDER BY [x_id]"));
+            Assert.Equal("41:101 42:102 40:103", Rows("SELECT [privilege_id], [user_id] FROM [securitymodule_commonuserdoorgroup_user] ORDER BY [user_id]"));
+        }
+
+        /// <summary>
+        /// User 1 (the master user) may only join user group 1: joining group 2 is refused and nothing is written.
+        /// </summary>
+        [Fact]
+        public void MasterUserJoinsOnlyTheMasterGroup()
+        {
+            Execute("INSERT INTO [t_property] ([x_id], [c_object_id], [c_property_id]) VALUES (104, 5, 1)",
+                "INSERT INTO [securitymodule_commonusergroup_port] ([id], [port_index], [config_index]) VALUES (50, 5, 2)");
+
+            var error = Assert.Throws<NotSupportedException>(() => commonUsers.UpdatePrivilege(Device(5), 1, 1, 2, new NoData()));
+
+            Assert.Equal("Master user only can be assigned to master level.", error.Message);
+            Assert.Equal("", Rows("SELECT [user_id] FROM [securitymodule_commonusergroup_user]"));
+        }
+    }
+}
