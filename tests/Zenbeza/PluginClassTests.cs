@@ -172,5 +172,19 @@ namespace Tests.Zenbeza
             Assert.Equal("Master user only can be assigned to master level.", error.Message);
             Assert.Equal("", Rows("SELECT [user_id] FROM [securitymodule_commonusergroup_user]"));
         }
+
+        /// <summary>
+        /// User 20 of panel 5 (record 105) joins door group 2 (group 40): the record is the member, the group its
+        /// privilege (the positional insert took them the other way round).
+        /// </summary>
+        [Fact]
+        public void AddingADoorGroupMakesTheRecordItsMember()
+        {
+            Execute("INSERT INTO [t_property] ([x_id], [c_object_id], [c_property_id]) VALUES (105, 5, 20)");
+
+            commonUsers.UpdatePrivilege(Device(5), 20, 2, 2, new NoData());
+
+            Assert.Equal("40:105", Rows("SELECT [privilege_id], [user_id] FROM [securitymodule_commonuserdoorgroup_user] WHERE [user_id] = 105 OR [privilege_id] = 105"));
+        }
     }
 }

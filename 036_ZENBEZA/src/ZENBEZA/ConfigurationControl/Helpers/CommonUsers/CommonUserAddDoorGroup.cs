@@ -121,10 +121,9 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
 );";
 
                 // With positional placeholders, the order in which parameters are added decides
-                // which value fills each column. Here privilegeId is added first, for the first
-                // placeholder.
-                command.AddParameter("privilege_id", DbType.Int32).Value = privilegeId;
+                // which value fills each column: userId first, for the first column.
                 command.AddParameter("user_id", DbType.Int32).Value = userId;
+                command.AddParameter("privilege_id", DbType.Int32).Value = privilegeId;
 
                 command.ExecuteNonQuery();
             }
