@@ -26,7 +26,7 @@ namespace Tests.Zenbeza
         private readonly string database;
         private readonly IUdCommonUsers commonUsers;
 
-        private sealed class Panel : IUdContext, IUdContextInfo, IUdDbConnectionFactory, IUdPocketCipher
+        private sealed class Panel : IUdContext, IUdContextInfo, IUdDbConnectionFactory, IUdPocketCipher, IUdCommonUsersSettings
         {
             private readonly string database;
 
@@ -41,6 +41,9 @@ namespace Tests.Zenbeza
             public byte[] EncryptData(string plaintext) => Encoding.UTF8.GetBytes(plaintext);
             public string DecryptData(byte[] encryptedData) => Encoding.UTF8.GetString(encryptedData);
             public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
+            public UdCommonUsers.Duress Duress => UdCommonUsers.Duress.Disable;
+            public int PinLength => 4;
+            public int MinimumUserNumber => 10;
 
             public IDbConnection CreateConnection()
             {
@@ -185,6 +188,18 @@ namespace Tests.Zenbeza
             commonUsers.UpdatePrivilege(Device(5), 20, 2, 2, new NoData());
 
             Assert.Equal("40:105", Rows("SELECT [privilege_id], [user_id] FROM [securitymodule_commonuserdoorgroup_user] WHERE [user_id] = 105 OR [privilege_id] = 105"));
+        }
+
+        /// <summary>
+        /// Assigning the shared users to panel 5 first reads the panel's duress mode, code length and model by its
+        /// hidden query (036 PanelLoader, StringTable 908861342), and stops there.
+        /// </summary>
+        [Fact]
+        public void AssignStopsAtThePanelLoadersHiddenQuery()
+        {
+            var error = Assert.ThrowsAny<DbException>(() => commonUsers.AssignInstance(Device(5), false, new Dictionary<int, IUdCommonUserData>(), null));
+
+            Assert.Contains("#908861342", error.Message);
         }
     }
 }
