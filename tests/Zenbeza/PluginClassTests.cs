@@ -6,6 +6,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using RalroLin.Api;
+using Tests.ConfigurationConfig;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
@@ -200,6 +202,42 @@ namespace Tests.Zenbeza
             var error = Assert.ThrowsAny<DbException>(() => commonUsers.AssignInstance(Device(5), false, new Dictionary<int, IUdCommonUserData>(), null));
 
             Assert.Contains("#908861342", error.Message);
+        }
+    }
+
+    /// <summary>
+    /// The ZENBEZA plug-in (040) as the programs load it: 069's PluginScanner scans bin/ZENBEZA.Plugin.dll in a domain
+    /// of its own against the application database's PLUGIN_SCRIPTS row and builds the plug-in class, whose services
+    /// pass its checks (a probe plug-in; its display name is the resource key, the family's text table not being in
+    /// the tree): the scanner returns its loader. Behind it the manager's device creation stops at the type maker's
+    /// hidden XPath (PluginTests).
+    /// </summary>
+    public sealed class PluginClassTests : IDisposable
+    {
+        private readonly ApplicationDatabase database = new ApplicationDatabase();
+
+        public void Dispose() => database.Dispose();
+
+        private sealed class Log : MarshalByRefObject, IUdFailureLog
+        {
+            internal readonly List<string> Lines = new List<string>();
+
+            public bool LogOn => true;
+
+            public void Write(string message) => Lines.Add(message);
+        }
+
+        [Fact]
+        public void ScannerBuildsThePluginClass()
+        {
+            var log = new Log();
+
+            PluginDataLoader loader = Assert.Single(database.ScanPlugin("ZENBEZA.Plugin.dll", log));
+
+            Assert.Empty(log.Lines);
+            Assert.Equal("ZENBEZA.Plugin.ZENBEZAPanelPlugin", loader.FullTypeName);
+            Assert.Equal(new Guid("1739A7BD-4A8E-4D51-9202-818E54696662"), loader.Class);
+            Assert.Equal(new Guid("00BA7A7E-8E20-4bba-BD3F-2A54CEFCB958"), loader.ProbeFamilly);
         }
     }
 }
