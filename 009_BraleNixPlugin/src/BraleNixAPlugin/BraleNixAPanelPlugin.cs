@@ -47,9 +47,7 @@ namespace BraleNixAPlugin
                 .Register<IUdQueryActivator>(provider => new QueryActivator(provider.Resolve<IUdDbConnectionFactory>()))
 #endif
             .Register<IUdC4UsersProvider>(() => new C4UsersProvider())
-#if CONFIGURATION_CONTROL
             .RegisterConfigurationControl()
-#endif
             .RegisterPanelManager()
             .RegisterUtils()
             .ToServiceProvider();

@@ -1,5 +1,6 @@
 using BraleNix.ConfigurationControl.UIEditors;
 using ZalvaRel.Configuration;
+using UdPluginApi.Utilities;
 using ZalvaRel.IoC;
 
 namespace BraleNix.ConfigurationControl
@@ -11,22 +12,22 @@ namespace BraleNix.ConfigurationControl
 	public static class IocExtensions
     {
         /// <summary>
-        /// Each entry is a factory that ignores the service provider and builds the type with its
-        /// parameterless constructor. Every call returns the builder, so the list chains and the
+        /// Each entry is a factory that builds the type with its constructor, giving the editors that
+        /// log failures the container's IUdFailureLog. Every call returns the builder, so the list chains and the
         /// caller can keep chaining after it. Adding an editor or data type means adding one line
         /// here; a type left out cannot be obtained through this builder.
         /// </summary>
         public static IIocBuilder RegisterConfigurationControl (this IIocBuilder builder)
         {
-            return builder.Register (sp => new DeviceAddressEditor ())
-                .Register (sp => new FobReaderData ())
-                .Register (sp => new FobLevelData ())
-                .Register (sp => new DialogEditor ())
-                .Register (sp => new ChannelEditor ())
-                .Register (sp => new FunctionDisplayEditor ())
+            return builder.Register (sp => new DeviceAddressEditor (sp.Resolve<IUdFailureLog> ()))
+                .Register (sp => new FobReaderData (sp.Resolve<IUdFailureLog> ()))
+                .Register (sp => new FobLevelData (sp.Resolve<IUdFailureLog> ()))
+                .Register (sp => new DialogEditor (sp.Resolve<IUdFailureLog> ()))
+                .Register (sp => new ChannelEditor (sp.Resolve<IUdFailureLog> ()))
+                .Register (sp => new FunctionDisplayEditor (sp.Resolve<IUdFailureLog> ()))
                 .Register (sp => new ScheduleEditor ())
-                .Register (sp => new UITrackBarPercentEditor ())
-                .Register (sp => new UITrackBarTimeEditor ())
+                .Register (sp => new UITrackBarPercentEditor (sp.Resolve<IUdFailureLog> ()))
+                .Register (sp => new UITrackBarTimeEditor (sp.Resolve<IUdFailureLog> ()))
                 .Register (sp => new HourMinSecTypeEditor ())
                 .Register (sp => new HourMinSecTypeEditorTP ())
                 .Register (sp => new HourMinTypeEditor ())
@@ -37,20 +38,20 @@ namespace BraleNix.ConfigurationControl
                 .Register (sp => new TrackBarTypeEditor ())
                 .Register (sp => new TrackBarTypeEditorClear ())
                 .Register (sp => new AlarmControlData ())
-                .Register (sp => new DialogValueEditor ())
+                .Register (sp => new DialogValueEditor (sp.Resolve<IUdFailureLog> ()))
                 .Register (sp => new AssignedRasData ())
                 .Register (sp => new PanelSetupEditor ())
                 .Register (sp => new FloorInputData ())
                 .Register (sp => new LiftControlData ())
                 .Register (sp => new AlarmEditor ())
                 .Register (sp => new AssignedInputData ())
-                .Register (sp => new NotifyingValueEditor ())
+                .Register (sp => new NotifyingValueEditor (sp.Resolve<IUdFailureLog> ()))
                 .Register (sp => new CommPathData ())
-                .Register (sp => new UIDCOnboardEthernet ())
+                .Register (sp => new UIDCOnboardEthernet (sp.Resolve<IUdFailureLog> ()))
                 .Register (sp => new NotifyingEditor ())
                 .Register (sp => new DisplayEditor ())
                 .Register (sp => new LocationEditor ())
-                .Register (sp => new UIDCNACLocationEditorWithOnboard ());
+                .Register (sp => new UIDCNACLocationEditorWithOnboard (sp.Resolve<IUdFailureLog> ()));
         }
     }
 }
