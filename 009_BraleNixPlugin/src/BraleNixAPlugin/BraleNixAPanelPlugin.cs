@@ -33,9 +33,7 @@ namespace BraleNixAPlugin
                 .Register<IUdSchedulerInfo>(() => new SchedulerInfo())
                 .Register<IUdResourceDataProvider>(() => new ResourceDataProvider())
                 .Register<IUdGuiProvider>(() => new BraleNixPlugin.GuiProvider())
-#if DEVICE_PLUGIN
                 .Register<IUdDefaultParameters>(provider => new DefaultParameterProvider(provider.Resolve<IUdEnvironmentInfo>()))
-#endif
                 .Register<IUdExportManager>(provider => new ExportManager(() => provider.Resolve<IUdScrambler>()))
                 .Register<IUdImportManager>(provider => new ImportManager(provider.Resolve<IUdFailureLog>(), () => provider.Resolve<IUdScrambler>(), provider.Resolve<ZalvaRel.Templates.IUdDeviceTemplateProvider>()))
                 .Register<IUdProbe>(provider => new Probe(provider))
