@@ -41,7 +41,9 @@ namespace BraleNixAPlugin
                 .Register<IUdUsb>(() => new UsbDeviceRecognizer())
 #if DEVICE_PLUGIN
                 .Register<IUdCommonUsers>(provider => new CommonUsers(provider))
+#endif
                 .Register<IUdSmartNotyficationChannels>(provider => new SmartNotificationChannels(provider))
+#if DEVICE_PLUGIN
                 .Register<IUdQueryActivator>(provider => new QueryActivator(provider.Resolve<IUdDbConnectionFactory>()))
 #endif
             .Register<IUdC4UsersProvider>(() => new C4UsersProvider())
