@@ -88,5 +88,31 @@ namespace BraleNix.Tests
             global::BraleNix.PanelManager.PanelManager.ExportBackup(scrambler, new MemoryStream(backup), native);
             Assert.Throws<FormatException>(() => import.Probe(new MemoryStream(native.ToArray())));
         }
+        /// <summary>
+        /// The plug-in answers the host's setting defaults it names in plain text; a name it doesn't know
+        /// gives null, so the host keeps its own value.
+        /// </summary>
+        [Fact]
+        public void DefaultParametersAnswerTheirPlainNamedSettings()
+        {
+            var defaults = (IUdDefaultParameters)CreatePlugin().GetService(typeof(IUdDefaultParameters));
+
+            Assert.Equal("137438953472", defaults["DEVELOP_OPT"]);
+            Assert.Equal("0x00000114", defaults["ENCRYPT_DATA_STORAGE"]);
+            Assert.Null(defaults["UNKNOWN_SETTING"]);
+        }
+
+        /// <summary>
+        /// Without the firmware update address in the settings (BraleNix.FirmwareUpdateUrl), the plug-in's
+        /// smart notifications list no channel and format no message.
+        /// </summary>
+        [Fact]
+        public void NotificationChannelsNeedTheUpdateAddressSetting()
+        {
+            var channels = (IUdSmartNotyficationChannels)CreatePlugin().GetService(typeof(IUdSmartNotyficationChannels));
+
+            Assert.Empty(channels.GetChannels(null));
+            Assert.Null(channels.FormatMessage(new Uri("http://127.0.0.1/"), "MR_4.1"));
+        }
     }
 }
