@@ -33,9 +33,7 @@ namespace BraleNixAPlugin
                 .Register<IUdSchedulerInfo>(() => new SchedulerInfo())
                 .Register<IUdResourceDataProvider>(() => new ResourceDataProvider())
                 .Register<IUdGuiProvider>(() => new BraleNixPlugin.GuiProvider())
-#if DEVICE_PLUGIN
                 .Register<IUdDefaultParameters>(provider => new DefaultParameterProvider(provider.Resolve<IUdEnvironmentInfo>()))
-#endif
                 .Register<IUdExportManager>(provider => new ExportManager(() => provider.Resolve<IUdScrambler>()))
                 .Register<IUdImportManager>(provider => new ImportManager(provider.Resolve<IUdFailureLog>(), () => provider.Resolve<IUdScrambler>(), provider.Resolve<ZalvaRel.Templates.IUdDeviceTemplateProvider>()))
                 .Register<IUdProbe>(provider => new Probe(provider))
@@ -43,13 +41,13 @@ namespace BraleNixAPlugin
                 .Register<IUdUsb>(() => new UsbDeviceRecognizer())
 #if DEVICE_PLUGIN
                 .Register<IUdCommonUsers>(provider => new CommonUsers(provider))
+#endif
                 .Register<IUdSmartNotyficationChannels>(provider => new SmartNotificationChannels(provider))
+#if DEVICE_PLUGIN
                 .Register<IUdQueryActivator>(provider => new QueryActivator(provider.Resolve<IUdDbConnectionFactory>()))
 #endif
             .Register<IUdC4UsersProvider>(() => new C4UsersProvider())
-#if CONFIGURATION_CONTROL
             .RegisterConfigurationControl()
-#endif
             .RegisterPanelManager()
             .RegisterUtils()
             .ToServiceProvider();
