@@ -1,5 +1,6 @@
 using System;
 using ZENBEZA.ConfigurationControl;
+using ZENBEZA.ConfigurationControl.Helpers.CommonUsers;
 using ZENBEZA.Log;
 using ZENBEZA.Panel.Connection;
 using ZENBEZA.PanelManager;
@@ -39,6 +40,7 @@ namespace ZENBEZA.Plugin
                 .Register<IUdAsyncProbe>(s => CreateAsyncProbe(s))
                 .Register<IUdUsb>(() => CreateUsb())
                 .Register<IUdCommonUsers>(s => CreateCommonUsers(s))
+                .Register<IOnlineDeviceTypeDescriptionsProvider>(s => new OnlineDeviceTypeDescriptionsProvider(s.Resolve<IUdDbConnectionFactory>()))
                 .Register<IUdSmartNotyficationChannels>(s => CreateSmartNotificationChannels(s))
                 .Register<IUdQueryActivator>(s => CreateQueryActivator(s))
                 .Register<IUdC4UsersProvider>(() => CreateC4UsersProvider())

@@ -1,5 +1,5 @@
 // The device-type service the privilege loaders (CommonUsersLoadAllPrivileges/LoadSelectedPrivileges) resolve from the
-// first device's context for the descriptions of its card identification formats (access levels); no part registers one.
+// first device's context for the descriptions of its card identification formats (access levels); 040's plug-in class registers OnlineDeviceTypeDescriptionsProvider.
 using System.Collections.Generic;
 
 namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
