@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using RalroLin.Api;
@@ -31,18 +32,36 @@ namespace Tests.Zenbeza
         private sealed class Panel : IUdContext, IUdContextInfo, IUdDbConnectionFactory, IUdPocketCipher, IUdCommonUsersSettings
         {
             private readonly string database;
+            private readonly IServiceProvider plugin;
 
-            internal Panel(string database, int deviceIdentifier)
+            internal Panel(string database, int deviceIdentifier, bool withPlugin = false)
             {
                 this.database = database;
                 DeviceIdentifier = deviceIdentifier;
+                if (withPlugin)
+                    plugin = new ZENBEZA.Plugin.ZENBEZAPanelPlugin(new Host(new Panel(database, 0)));
+            }
+
+            // The plug-in class's host: the environment and the database.
+            private sealed class Host : IServiceProvider, IUdEnvironmentInfo
+            {
+                private readonly Panel panel;
+                internal Host(Panel panel) => this.panel = panel;
+                public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : panel.GetService(serviceType);
+                public bool IsStandalone => true;
+                public bool IsMultiuser => false;
+                public string SettingsLocation => Path.GetTempPath();
+                public DateTime GetCurrentTime() => DateTime.Now;
+                public bool IsClient => false;
+                public bool IsScheduler => false;
+                public bool IsService => false;
             }
 
             public int DeviceIdentifier { get; }
             public string GetDeviceDescription(bool full) => "panel";
             public byte[] EncryptData(string plaintext) => Encoding.UTF8.GetBytes(plaintext);
             public string DecryptData(byte[] encryptedData) => Encoding.UTF8.GetString(encryptedData);
-            public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
+            public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : plugin?.GetService(serviceType);
             public UdCommonUsers.Duress Duress => UdCommonUsers.Duress.Disable;
             public int PinLength => 4;
             public int MinimumUserNumber => 10;
@@ -202,6 +221,21 @@ namespace Tests.Zenbeza
             var error = Assert.ThrowsAny<DbException>(() => commonUsers.AssignInstance(Device(5), false, new Dictionary<int, IUdCommonUserData>(), null));
 
             Assert.Contains("#908861342", error.Message);
+        }
+
+        /// <summary>
+        /// Listing all privileges of shared user 12 on panels 5 and 6 (the panels' contexts over the plug-in class)
+        /// describes each access level by its card identification format: level 3 of panel 5, and the public level 0,
+        /// which panel 6 has, for the first panel with it.
+        /// </summary>
+        [Fact]
+        public void AllPrivilegesAreDescribedByTheirCardFormats()
+        {
+            Execute("INSERT INTO [DEVICE] ([ID_DEVICE], [TACCESSLEVEL], [ID_CARDIDENTIFICATIONFORMAT]) VALUES (5, 3, 7), (6, 0, 1)");
+
+            var privileges = commonUsers.LoadPrivileges(new Dictionary<int, IUdContext> { { 5, new Panel(database, 5, true) }, { 6, Device(6) } }, 12, true);
+
+            Assert.Equal(new[] { "7:5", "1:6" }, privileges.Select(privilege => privilege.PrivilegeIndexDescription + ":" + privilege.DeviceIdentifier));
         }
     }
 
