@@ -265,3 +265,29 @@ CREATE TABLE [CONDITION_FILTERS] (
     [ID_INDEX]  [int]           NOT NULL,
     [FLTA_NAME] [nvarchar](255) NULL
 );
+
+-- The plug-in's templates of panel types, activity types, PTRX and programs, each of a plug-in (PLUGIN_NAME) and made
+-- by an operator (CREATED_BY), which the data anonymization clears (009 TemplateAnonymization.cs).
+CREATE TABLE [PANEL_TYPE_TEMPLATES] (
+    [PLUGIN_NAME] [nvarchar](255) NULL,
+    [NAME]        [nvarchar](255) NULL,
+    [CREATED_BY]  [nvarchar](255) NULL
+);
+
+CREATE TABLE [ACTIVITY_TYPE_TEMPLATES] (
+    [PLUGIN_NAME] [nvarchar](255) NULL,
+    [NAME]        [nvarchar](255) NULL,
+    [CREATED_BY]  [nvarchar](255) NULL
+);
+
+CREATE TABLE [PTRX_TEMPLATES] (
+    [PLUGIN_NAME] [nvarchar](255) NULL,
+    [NAME]        [nvarchar](255) NULL,
+    [CREATED_BY]  [nvarchar](255) NULL
+);
+
+CREATE TABLE [PROGRAM_TEMPLATES] (
+    [PLUGIN_NAME] [nvarchar](255) NULL,
+    [NAME]        [nvarchar](255) NULL,
+    [CREATED_BY]  [nvarchar](255) NULL
+);

@@ -43,9 +43,7 @@ namespace BraleNixAPlugin
                 .Register<IUdCommonUsers>(provider => new CommonUsers(provider))
 #endif
                 .Register<IUdSmartNotyficationChannels>(provider => new SmartNotificationChannels(provider))
-#if DEVICE_PLUGIN
                 .Register<IUdQueryActivator>(provider => new QueryActivator(provider.Resolve<IUdDbConnectionFactory>()))
-#endif
             .Register<IUdC4UsersProvider>(() => new C4UsersProvider())
             .RegisterConfigurationControl()
             .RegisterPanelManager()
