@@ -27,6 +27,15 @@ internal static class StringTable
     internal static string ZoneSqlFormat => "#ZoneSqlFormat";
     internal static string XDefaultDeviceNameFormat => "#XDefaultDeviceNameFormat";
     internal static string DuressPanelTypeDBCommandText => "#DuressPanelTypeDBCommandText";
+    // DeviceConfigReader's panel query, its parameter and column names, the duress PIN loader name and the flagged-type message.
+    internal static string Key_GetDuressValue_SQL => "#Key_GetDuressValue_SQL";
+    internal static string Key_ParamIndex_SQL => "#Key_ParamIndex_SQL";
+    internal static string Key_PanelType_SQL => "#Key_PanelType_SQL";
+    internal static string Key_DuressPinLength_SQL => "#Key_DuressPinLength_SQL";
+    internal static string Key_PanelModel_SQL => "#Key_PanelModel_SQL";
+    internal static string Key_LoaderParams_SQL => "#Key_LoaderParams_SQL";
+    internal static string Key_DuressPin_Loader => "#Key_DuressPin_Loader";
+    internal static string InvalidTypeDurressException => "#InvalidTypeDurressException";
 
     internal static string bdb(int key)
     {

@@ -6,6 +6,7 @@ using BraleNix.ConfigurationControl.Helpers;
 using BraleNix.Utilities;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
+using Duress = UdPluginApi.Utilities.CommonUsers.UdCommonUsers.Duress;
 
 /// <summary>Encapsulates SQL access logic to duress data. Spares the content from storage mechanism details.</summary>
 sealed class DeviceConfigReader

@@ -7,7 +7,7 @@ using System.Data;
 using UdPluginApi.Utilities;
 using ZalvaRel.Extensions;
 
-internal static class FieldWriter
+internal sealed partial class FieldWriter
 {
     /// <summary>
     /// The panel's users that have a code (neither NULL nor the encryption of the empty code).

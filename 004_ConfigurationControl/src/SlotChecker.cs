@@ -4,7 +4,7 @@ using System;
 using System.Data;
 using ZalvaRel.Extensions;
 
-internal static class SlotChecker
+internal sealed partial class SlotChecker
 {
     /// <summary>
     /// True when a user of the panel already holds <paramref name="storedCard"/> (format 0).

@@ -138,6 +138,12 @@ CREATE TABLE [DevComPrivilegeReaderGroup] (
     [ID_DEVICE] [int] NULL
 );
 
+-- The shared users whose accounts a panel must be written again (004's AccessGroupWriter).
+CREATE TABLE [DevComUserUpdate] (
+    [ID_DEVICE] [int] NULL,
+    [USER_INDEX] [int] NULL
+);
+
 CREATE TABLE [USER_T] (
     [USERRIF] [int] NULL,
     [USRPIN] [varbinary](16) NULL,
