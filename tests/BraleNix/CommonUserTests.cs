@@ -1,0 +1,107 @@
+extern alias BraleNixConfiguration;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Diagnostics;
+using System.IO;
+using UdPluginApi.Framework;
+using Xunit;
+using CommonUserRemoveDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveDoorGroup;
+using CommonUserRemoveUserGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveUserGroup;
+
+namespace BraleNix.Tests
+{
+    /// <summary>
+    /// Users shared between panels, through 004's common-user helpers on the SQL Server stand-in with the family's setup
+    /// script (051 Scripts/1.0.sql). Shared user record 100 is user 12 of panel 5 (DEF_CON), record 101 the same user on
+    /// panel 6; door group 40 is privilege 2 of panel 5.
+    /// </summary>
+    public sealed class CommonUserTests : IDisposable, IUdDbConnectionFactory
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "BraleNixCommonUsers" + Guid.NewGuid().ToString("N"));
+        private readonly string database;
+
+        public CommonUserTests()
+        {
+            Directory.CreateDirectory(folder);
+            database = Path.Combine(folder, "BraleNix.db");
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "051_BraleNixA", "Scripts", "1.0.sql");
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
+                { UseShellExecute = false, RedirectStandardError = true };
+            using (Process process = Process.Start(start))
+            {
+                string errors = process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                Assert.True(process.ExitCode == 0, errors);
+            }
+            Execute("INSERT INTO [DEF_CON] ([ID], [PANEL_ID], [DEVICE_NO]) VALUES (100, 5, 12), (101, 6, 12)",
+                "INSERT INTO [DevComPrivilegeReaderGroup] ([ID_DEVCOMPRIVILEGE], [ID_DOORTIMEGROUP], [ID_DEVICE]) VALUES (2, 40, 5), (100, 40, 5), (101, 40, 6)");
+        }
+
+        public void Dispose() => Directory.Delete(folder, true);
+
+        public IDbConnection CreateConnection()
+        {
+            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=BraleNixASetup";
+            connection.Open();
+            return connection;
+        }
+
+        private void Execute(params string[] statements)
+        {
+            using (IDbConnection connection = CreateConnection())
+                foreach (string sql in statements)
+                    using (IDbCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+        }
+
+        private string Rows(string sql)
+        {
+            var rows = new List<string>();
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                using (IDataReader reader = command.ExecuteReader())
+                    while (reader.Read())
+                    {
+                        var values = new object[reader.FieldCount];
+                        reader.GetValues(values);
+                        rows.Add(string.Join(":", values));
+                    }
+            }
+            return string.Join(" ", rows);
+        }
+
+        /// <summary>
+        /// Taking door group privilege 2 of panel 5 from user 12 removes the user's door group there, marks the user for
+        /// writing to panel 5, and, with no group left, deletes the user's record on panel 5; panel 6 keeps its own.
+        /// </summary>
+        [Fact]
+        public void RemovingTheLastDoorGroupDeletesTheUsersRecordOnThatPanel()
+        {
+            new CommonUserRemoveDoorGroup(5, this, 12, 2).Execute();
+
+            Assert.Equal("2:40:5 101:40:6", Rows("SELECT * FROM [DevComPrivilegeReaderGroup] ORDER BY [ID_DEVCOMPRIVILEGE]"));
+            Assert.Equal("101", Rows("SELECT [ID] FROM [DEF_CON]"));
+            Assert.Equal("5:12", Rows("SELECT [ID_DEVICE], [USER_INDEX] FROM [DevComUserUpdate]"));
+        }
+
+        /// <summary>
+        /// Shared user 1 belongs to no user group: removing one from it is refused before anything is read.
+        /// </summary>
+        [Fact]
+        public void UserOneHasNoUserGroupToRemove()
+        {
+            var error = Assert.Throws<NotSupportedException>(() => new CommonUserRemoveUserGroup(5, this, 1, 2).Execute());
+
+            Assert.Equal("Common ID 1 hasn't assigned to any group.", error.Message);
+            Assert.Equal("100 101", Rows("SELECT [ID] FROM [DEF_CON] ORDER BY [ID]"));
+        }
+    }
+}
