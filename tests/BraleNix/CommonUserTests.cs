@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using UdPluginApi.Framework;
 using Xunit;
+using CommonUserAddDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserAddDoorGroup;
 using CommonUserRemoveDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveDoorGroup;
 using CommonUserRemoveUserGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveUserGroup;
 
@@ -90,6 +91,19 @@ namespace BraleNix.Tests
             Assert.Equal("2:40:5 101:40:6", Rows("SELECT * FROM [DevComPrivilegeReaderGroup] ORDER BY [ID_DEVCOMPRIVILEGE]"));
             Assert.Equal("101", Rows("SELECT [ID] FROM [DEF_CON]"));
             Assert.Equal("5:12", Rows("SELECT [ID_DEVICE], [USER_INDEX] FROM [DevComUserUpdate]"));
+        }
+
+        /// <summary>
+        /// Giving a door group starts with the panel's door group at the privilege index, whose query is a hidden string
+        /// (StringTable.bdb(-1942077089)): the job stops there and writes nothing.
+        /// </summary>
+        [Fact]
+        public void AddingADoorGroupStopsAtTheHiddenDoorGroupQuery()
+        {
+            var error = Assert.ThrowsAny<DbException>(() => new CommonUserAddDoorGroup(5, this, null, 12, null, 2).Execute());
+
+            Assert.Contains("unrecognized token: \"#\"", error.Message);
+            Assert.Equal("", Rows("SELECT * FROM [DevComUserUpdate]"));
         }
 
         /// <summary>
