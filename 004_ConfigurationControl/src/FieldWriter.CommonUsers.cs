@@ -1,5 +1,5 @@
 // The shared-user code checks PanelRecordWriter makes before it inserts a shared user's record (to, tn), joined from EvteTix
-// 012's EncryptedLookup (IsNumberAvailableAnyOrder, IsNumberAvailable; its SQL is hidden) onto BraleNix's DEF_CON: a record
+// 012's EncryptedLookup (IsNumberAvailableAnyOrder, IsNumberAvailable; its SQL is hidden; CommonUserUpdate calls them by longer names) onto BraleNix's DEF_CON: a record
 // (PANEL_ID, user DEVICE_NO) holds its two codes encrypted in AREA and AREA_NO.
 using System;
 using System.Collections.Generic;
@@ -67,6 +67,16 @@ internal sealed partial class FieldWriter : IDisposable
                 return false;
         }
         return !IsHeld("AREA_NO", encrypted, userIndex);
+    }
+
+    internal bool CheckDifferentUserForBothIrisSamples(string code, Duress duress, int userIndex)
+    {
+        return to(code, duress, userIndex);
+    }
+
+    internal bool CheckDifferentUserForBothFingerprintTemplates(string code, Duress duress, int userIndex)
+    {
+        return tn(code, duress, userIndex);
     }
 
     /// <summary>

@@ -1,5 +1,5 @@
 // The shared-user address check PanelRecordWriter makes before it inserts a shared user's record (bch), joined from EvteTix
-// 012's IdLookup (ExistsInSet; its SQL is hidden) onto BraleNix's DEF_CON: a record (PANEL_ID, user DEVICE_NO) keeps the
+// 012's IdLookup (ExistsInSet; its SQL is hidden; CommonUserUpdate calls it IsUsedByOtherUser) onto BraleNix's DEF_CON: a record (PANEL_ID, user DEVICE_NO) keeps the
 // address in ADDRESS.
 using System;
 using System.Collections.Generic;
@@ -33,6 +33,11 @@ internal sealed partial class SlotChecker : IDisposable
                 return true;
         }
         return names.Count > 0 && RunBatch(address, userIndex, names);
+    }
+
+    internal bool IsUsedByOtherUser(string address, int userIndex)
+    {
+        return bch(address, userIndex);
     }
 
     private bool RunBatch(string address, int userIndex, List<string> names)

@@ -1,5 +1,6 @@
 // Joined from EvteTix 012 (CommonUserDataExtensions.cs): the shared user's fields PanelRecordWriter writes, by property id,
-// under the names PanelRecordWriter calls them by; the card goes through BraleNix's CardDataConverter.
+// under the names PanelRecordWriter calls them by, and under the names CommonUserUpdate calls the same fields by (it writes
+// them to the same places); the card goes through BraleNix's CardDataConverter.
 using System;
 using BraleNix.Utilities;
 using UdPluginApi.Utilities.CommonUsers;
@@ -141,6 +142,106 @@ static class UserDataAccessor
 	static internal int? dog(IUdCommonUserData data)
 	{
 		return GetInt(data, true, 1003);
+	}
+
+	static internal string GetCard(IUdCommonUserData data)
+	{
+		return cgv(data);
+	}
+
+	static internal string GetFinger1(IUdCommonUserData data)
+	{
+		return cgw(data);
+	}
+
+	static internal string GetFinger2(IUdCommonUserData data)
+	{
+		return cgx(data);
+	}
+
+	static internal string GetFinger3(IUdCommonUserData data)
+	{
+		return cgy(data);
+	}
+
+	static internal string GetFinger4(IUdCommonUserData data)
+	{
+		return cgz(data);
+	}
+
+	static internal string GetFinger5(IUdCommonUserData data)
+	{
+		return cha(data);
+	}
+
+	static internal string GetFinger6(IUdCommonUserData data)
+	{
+		return chb(data);
+	}
+
+	static internal string GetFinger7(IUdCommonUserData data)
+	{
+		return chc(data);
+	}
+
+	static internal string GetFinger8(IUdCommonUserData data)
+	{
+		return chd(data);
+	}
+
+	static internal string GetFinger9(IUdCommonUserData data)
+	{
+		return che(data);
+	}
+
+	static internal string GetFinger10(IUdCommonUserData data)
+	{
+		return chf(data);
+	}
+
+	static internal string GetPassword(IUdCommonUserData data)
+	{
+		return chg(data);
+	}
+
+	static internal string GetCardNumber(IUdCommonUserData data)
+	{
+		return chh(data);
+	}
+
+	static internal string GetFingerprintData(IUdCommonUserData data)
+	{
+		return chj(data);
+	}
+
+	static internal string GetFacesample(IUdCommonUserData data)
+	{
+		return chi(data);
+	}
+
+	static internal int? GetCode(IUdCommonUserData data)
+	{
+		return dod(data);
+	}
+
+	static internal bool? GetCardActive(IUdCommonUserData data)
+	{
+		return doe(data);
+	}
+
+	static internal bool? GetDoorAntipassback(IUdCommonUserData data)
+	{
+		return dof(data);
+	}
+
+	static internal bool? GetDispAccess(IUdCommonUserData data)
+	{
+		return doh(data);
+	}
+
+	static internal int? GetCardMode(IUdCommonUserData data)
+	{
+		return dog(data);
 	}
 
 	private static string GetShortString(this IUdCommonUserData data, bool isSpecialIndex, int index, int maxLen)

@@ -138,6 +138,32 @@ CREATE TABLE [DevComPrivilegeReaderGroup] (
     [ID_DEVICE] [int] NULL
 );
 
+-- A shared user's data (ID_DEVCOMPRIVILEGE: the user index) on a panel, as 004's CommonUserUpdate writes it.
+CREATE TABLE [DevComPrivilege] (
+    [ID_DEVCOMPRIVILEGE] [int] NULL,
+    [ID_DEVICE_UD6] [int] NULL,
+    [CARD] [nvarchar](32) NULL,
+    [FINGER1] [nvarchar](32) NULL,
+    [FINGER2] [nvarchar](32) NULL,
+    [FINGER3] [nvarchar](32) NULL,
+    [FINGER4] [nvarchar](32) NULL,
+    [FINGER5] [nvarchar](32) NULL,
+    [FINGER6] [nvarchar](32) NULL,
+    [FINGER7] [nvarchar](32) NULL,
+    [FINGER8] [nvarchar](16) NULL,
+    [FINGER9] [nvarchar](20) NULL,
+    [FINGER10] [nvarchar](16) NULL,
+    [PASSWORD] [nvarchar](16) NULL,
+    [FACESAMPLE] [varbinary](16) NULL,
+    [DEVCOM] [nvarchar](59) NULL,
+    [CODE] [int] NULL,
+    [DURESS] [varbinary](16) NULL,
+    [CARDACTIVE] [bit] NULL,
+    [DOORANTIPASSBACK] [bit] NULL,
+    [DISPACCESS] [bit] NULL,
+    [CARDMODE] [int] NULL
+);
+
 -- The shared users whose accounts a panel must be written again (004's AccessGroupWriter).
 CREATE TABLE [DevComUserUpdate] (
     [ID_DEVICE] [int] NULL,

@@ -5,9 +5,13 @@ using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using UdPluginApi.Framework;
+using UdPluginApi.Utilities;
+using UdPluginApi.Utilities.CommonUsers;
 using Xunit;
 using CommonUserAddDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserAddDoorGroup;
+using CommonUserUpdate = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserUpdate;
 using CommonUserRemoveDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveDoorGroup;
 using CommonUserRemoveUserGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveUserGroup;
 
@@ -18,7 +22,7 @@ namespace BraleNix.Tests
     /// script (051 Scripts/1.0.sql). Shared user record 100 is user 12 of panel 5 (DEF_CON), record 101 the same user on
     /// panel 6; door group 40 is privilege 2 of panel 5.
     /// </summary>
-    public sealed class CommonUserTests : IDisposable, IUdDbConnectionFactory
+    public sealed class CommonUserTests : IDisposable, IUdDbConnectionFactory, IUdContext, IUdPocketCipher
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "BraleNixCommonUsers" + Guid.NewGuid().ToString("N"));
         private readonly string database;
@@ -48,6 +52,15 @@ namespace BraleNix.Tests
             connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=BraleNixASetup";
             connection.Open();
             return connection;
+        }
+
+        public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
+        public byte[] EncryptData(string plaintext) => Encoding.UTF8.GetBytes(plaintext);
+        public string DecryptData(byte[] encryptedData) => Encoding.UTF8.GetString(encryptedData);
+
+        private sealed class NoData : IUdCommonUserData
+        {
+            public object GetProperty(bool custom, int id) => null;
         }
 
         private void Execute(params string[] statements)
@@ -103,6 +116,20 @@ namespace BraleNix.Tests
             var error = Assert.ThrowsAny<DbException>(() => new CommonUserAddDoorGroup(5, this, null, 12, null, 2).Execute());
 
             Assert.Contains("unrecognized token: \"#\"", error.Message);
+            Assert.Equal("", Rows("SELECT * FROM [DevComUserUpdate]"));
+        }
+
+        /// <summary>
+        /// Shared user 1 must keep a card: an edit of it without one is refused before anything is checked or written.
+        /// </summary>
+        [Fact]
+        public void UserOneCantBeEditedWithoutACard()
+        {
+            var devices = new Dictionary<int, IUdContext> { { 5, this } };
+
+            var error = Assert.Throws<ArgumentException>(() => new CommonUserUpdate(devices, 1, new NoData()).Execute());
+
+            Assert.Equal("strEmptyCommonUserCard", error.Message);
             Assert.Equal("", Rows("SELECT * FROM [DevComUserUpdate]"));
         }
 

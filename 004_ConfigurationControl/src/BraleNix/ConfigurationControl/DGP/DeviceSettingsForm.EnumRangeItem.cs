@@ -49,4 +49,9 @@ internal static class CollectionHelper
 	{
 		return items != null && items.Any();
 	}
+
+	internal static bool HasItems<T>(IEnumerable<T> items)
+	{
+		return bfk(items);
+	}
 }
