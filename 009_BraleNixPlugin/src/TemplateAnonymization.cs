@@ -6,97 +6,71 @@ using UdPluginApi.Framework;
 using ZalvaRel.Extensions;
 
 /// <summary>
-/// Clears the creator of the panel type templates of one plug-in; answers the number of templates cleared as JSON.
+/// Clears the creator of one plug-in's templates in a template table; answers the number of templates cleared as JSON.
 /// </summary>
-internal sealed class PanelTypeTemplateAnonymization : DatabaseTaskBase
+internal abstract class TemplateAnonymization : DatabaseTaskBase
 {
+    private readonly string table;
     private readonly string pluginName;
 
+    protected TemplateAnonymization(IUdDbConnectionFactory factory, string table, string pluginName) :
+        base(factory)
+    {
+        this.table = table;
+        this.pluginName = pluginName;
+    }
+
+    internal override string Execute()
+    {
+        using (var command = this.rx().CreateCommand())
+        {
+            command.CommandText = "UPDATE [" + this.table + "] SET [CREATED_BY] = NULL WHERE [PLUGIN_NAME] = @pluginName AND [CREATED_BY] IS NOT NULL";
+            command.AddParameter("@pluginName", DbType.String).Value = this.pluginName;
+            return JsonConvert.SerializeObject(command.ExecuteNonQuery());
+        }
+    }
+}
+
+/// <summary>
+/// The panel type templates.
+/// </summary>
+internal sealed class PanelTypeTemplateAnonymization : TemplateAnonymization
+{
     internal PanelTypeTemplateAnonymization(IUdDbConnectionFactory factory, string pluginName) :
-        base(factory)
+        base(factory, "PANEL_TYPE_TEMPLATES", pluginName)
     {
-        this.pluginName = pluginName;
-    }
-
-    internal override string Execute()
-    {
-        using (var command = this.rx().CreateCommand())
-        {
-            command.CommandText = "UPDATE [PANEL_TYPE_TEMPLATES] SET [CREATED_BY] = NULL WHERE [PLUGIN_NAME] = @pluginName AND [CREATED_BY] IS NOT NULL";
-            command.AddParameter("@pluginName", DbType.String).Value = this.pluginName;
-            return JsonConvert.SerializeObject(command.ExecuteNonQuery());
-        }
     }
 }
 
 /// <summary>
-/// Clears the creator of the activity type templates of one plug-in; answers the number of templates cleared as JSON.
+/// The activity type templates.
 /// </summary>
-internal sealed class ActivityTypeTemplateAnonymization : DatabaseTaskBase
+internal sealed class ActivityTypeTemplateAnonymization : TemplateAnonymization
 {
-    private readonly string pluginName;
-
     internal ActivityTypeTemplateAnonymization(IUdDbConnectionFactory factory, string pluginName) :
-        base(factory)
+        base(factory, "ACTIVITY_TYPE_TEMPLATES", pluginName)
     {
-        this.pluginName = pluginName;
-    }
-
-    internal override string Execute()
-    {
-        using (var command = this.rx().CreateCommand())
-        {
-            command.CommandText = "UPDATE [ACTIVITY_TYPE_TEMPLATES] SET [CREATED_BY] = NULL WHERE [PLUGIN_NAME] = @pluginName AND [CREATED_BY] IS NOT NULL";
-            command.AddParameter("@pluginName", DbType.String).Value = this.pluginName;
-            return JsonConvert.SerializeObject(command.ExecuteNonQuery());
-        }
     }
 }
 
 /// <summary>
-/// Clears the creator of the PTRX templates of one plug-in; answers the number of templates cleared as JSON.
+/// The PTRX templates.
 /// </summary>
-internal sealed class PtrxTemplateAnonymization : DatabaseTaskBase
+internal sealed class PtrxTemplateAnonymization : TemplateAnonymization
 {
-    private readonly string pluginName;
-
     internal PtrxTemplateAnonymization(IUdDbConnectionFactory factory, string pluginName) :
-        base(factory)
+        base(factory, "PTRX_TEMPLATES", pluginName)
     {
-        this.pluginName = pluginName;
-    }
-
-    internal override string Execute()
-    {
-        using (var command = this.rx().CreateCommand())
-        {
-            command.CommandText = "UPDATE [PTRX_TEMPLATES] SET [CREATED_BY] = NULL WHERE [PLUGIN_NAME] = @pluginName AND [CREATED_BY] IS NOT NULL";
-            command.AddParameter("@pluginName", DbType.String).Value = this.pluginName;
-            return JsonConvert.SerializeObject(command.ExecuteNonQuery());
-        }
     }
 }
 
 /// <summary>
-/// Clears the creator of the program templates of one plug-in; answers the number of templates cleared as JSON.
+/// The program templates.
 /// </summary>
-internal sealed class ProgramTemplateAnonymization : DatabaseTaskBase
+internal sealed class ProgramTemplateAnonymization : TemplateAnonymization
 {
-    private readonly string pluginName;
-
     internal ProgramTemplateAnonymization(IUdDbConnectionFactory factory, string pluginName) :
-        base(factory)
+        base(factory, "PROGRAM_TEMPLATES", pluginName)
     {
-        this.pluginName = pluginName;
-    }
-
-    internal override string Execute()
-    {
-        using (var command = this.rx().CreateCommand())
-        {
-            command.CommandText = "UPDATE [PROGRAM_TEMPLATES] SET [CREATED_BY] = NULL WHERE [PLUGIN_NAME] = @pluginName AND [CREATED_BY] IS NOT NULL";
-            command.AddParameter("@pluginName", DbType.String).Value = this.pluginName;
-            return JsonConvert.SerializeObject(command.ExecuteNonQuery());
-        }
     }
 }
