@@ -238,8 +238,8 @@ CREATE TABLE [PERIODS] (
 );
 
 -- Schedules of a panel (004 ScheduleRepository, after EvteTix's in 050 Scripts/1.0.sql): the schedule and its numbered
--- time frame, action and special day slots, which go with it when it is deleted; seq is the schedule's number as 004's
--- SelectionDialog and ScheduleEditor list it, DEFAULT_ marks a schedule reset to its default (ScheduleUsageValidator).
+-- time frame, action and special day slots, which go with it when it is deleted (seq is the schedule's number as 004's
+-- SelectionDialog and ScheduleEditor list it, DEFAULT_ marks a schedule reset to its default, ScheduleUsageValidator).
 -- The panel's named special days and condition filters are what 004's ScheduleInfoBuilder offers a schedule.
 CREATE TABLE [SCHEDULES] (
     [ID_SCHEDULE]   [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
