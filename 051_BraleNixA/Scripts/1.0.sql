@@ -170,6 +170,12 @@ CREATE TABLE [DevComUserUpdate] (
     [USER_INDEX] [int] NULL
 );
 
+-- Each panel's shared user range start (004's CommonUserDetach clears it).
+CREATE TABLE [DevComUserRange] (
+    [ID_DEVICE] [int] NULL,
+    [MIN_USER_NO] [int] NULL
+);
+
 CREATE TABLE [USER_T] (
     [USERRIF] [int] NULL,
     [USRPIN] [varbinary](16) NULL,
