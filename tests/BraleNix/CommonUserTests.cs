@@ -11,6 +11,8 @@ using UdPluginApi.Utilities;
 using UdPluginApi.Utilities.CommonUsers;
 using Xunit;
 using CommonUserAddDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserAddDoorGroup;
+using CommonUserDelete = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserDelete;
+using CommonUserDetach = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserDetach;
 using CommonUserUpdate = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserUpdate;
 using CommonUserRemoveDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveDoorGroup;
 using CommonUserRemoveUserGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveUserGroup;
@@ -143,6 +145,38 @@ namespace BraleNix.Tests
 
             Assert.Equal("Common ID 1 hasn't assigned to any group.", error.Message);
             Assert.Equal("100 101", Rows("SELECT [ID] FROM [DEF_CON] ORDER BY [ID]"));
+        }
+
+        /// <summary>
+        /// Detaching panel 5, whose shared range starts at user 10, clears the range and takes its shared users' records
+        /// and group memberships; the panel's own door group (privilege 2) and panel 6's shared user stay.
+        /// </summary>
+        [Fact]
+        public void DetachingAPanelRemovesItsSharedUsers()
+        {
+            Execute("INSERT INTO [DevComUserRange] ([ID_DEVICE], [MIN_USER_NO]) VALUES (5, 10)");
+
+            new CommonUserDetach(5, this).Execute();
+
+            Assert.Equal("5:", Rows("SELECT * FROM [DevComUserRange]"));
+            Assert.Equal("101", Rows("SELECT [ID] FROM [DEF_CON]"));
+            Assert.Equal("2:40:5 101:40:6", Rows("SELECT * FROM [DevComPrivilegeReaderGroup] ORDER BY [ID_DEVCOMPRIVILEGE]"));
+        }
+
+        /// <summary>
+        /// Deleting shared user 12 on panels 5 and 6 takes its door groups on both and marks it for writing to both, once
+        /// the caller commits the transaction it hands back.
+        /// </summary>
+        [Fact]
+        public void DeletingASharedUserTakesItsGroupsOnEveryPanel()
+        {
+            var devices = new Dictionary<int, IUdContext> { { 5, this }, { 6, this } };
+
+            using (var transaction = new CommonUserDelete(devices, 12).Execute())
+                transaction.Commit();
+
+            Assert.Equal("2:40:5", Rows("SELECT * FROM [DevComPrivilegeReaderGroup]"));
+            Assert.Equal("5:12 6:12", Rows("SELECT [ID_DEVICE], [USER_INDEX] FROM [DevComUserUpdate] ORDER BY [ID_DEVICE]"));
         }
     }
 }
