@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UdPluginApi.Framework;
 using UdPluginApi.Utilities;
@@ -13,6 +14,7 @@ using Xunit;
 using CommonUserAddDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserAddDoorGroup;
 using CommonUserDelete = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserDelete;
 using CommonUserDetach = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserDetach;
+using CommonUsersLoadSelectedPrivileges = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUsersLoadSelectedPrivileges;
 using CommonUserUpdate = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserUpdate;
 using CommonUserRemoveDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveDoorGroup;
 using CommonUserRemoveUserGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveUserGroup;
@@ -177,6 +179,20 @@ namespace BraleNix.Tests
 
             Assert.Equal("2:40:5", Rows("SELECT * FROM [DevComPrivilegeReaderGroup]"));
             Assert.Equal("5:12 6:12", Rows("SELECT [ID_DEVICE], [USER_INDEX] FROM [DevComUserUpdate] ORDER BY [ID_DEVICE]"));
+        }
+
+        /// <summary>
+        /// User 12's privileges: door group privilege 2 of panel 5, whose door group its record there holds; panel 6 has
+        /// no privileges of its own and is skipped.
+        /// </summary>
+        [Fact]
+        public void ASharedUsersPrivilegesAreThoseOfItsPanelsGroups()
+        {
+            var devices = new Dictionary<int, IUdContext> { { 5, this }, { 6, this } };
+
+            var privileges = new CommonUsersLoadSelectedPrivileges(devices, 12).Execute().ToList();
+
+            Assert.Equal("5:2:2", string.Join(" ", privileges.Select(p => p.DeviceIdentifier + ":" + p.PrivilegeIndex + ":" + p.PrivilegeType)));
         }
     }
 }
