@@ -170,10 +170,13 @@ CREATE TABLE [DevComUserUpdate] (
     [USER_INDEX] [int] NULL
 );
 
--- Each panel's shared user range start (004's CommonUserDetach clears it).
+-- Each panel's shared user range start, PIN length and duress mode (004's CommonUserAssign sets them, CommonUserDetach
+-- clears the range).
 CREATE TABLE [DevComUserRange] (
     [ID_DEVICE] [int] NULL,
-    [MIN_USER_NO] [int] NULL
+    [MIN_USER_NO] [int] NULL,
+    [PIN_LENGTH] [int] NULL,
+    [DURESS] [int] NULL
 );
 
 CREATE TABLE [USER_T] (

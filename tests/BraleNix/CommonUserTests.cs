@@ -160,7 +160,7 @@ namespace BraleNix.Tests
 
             new CommonUserDetach(5, this).Execute();
 
-            Assert.Equal("5:", Rows("SELECT * FROM [DevComUserRange]"));
+            Assert.Equal("5:", Rows("SELECT [ID_DEVICE], [MIN_USER_NO] FROM [DevComUserRange]"));
             Assert.Equal("101", Rows("SELECT [ID] FROM [DEF_CON]"));
             Assert.Equal("2:40:5 101:40:6", Rows("SELECT * FROM [DevComPrivilegeReaderGroup] ORDER BY [ID_DEVCOMPRIVILEGE]"));
         }
