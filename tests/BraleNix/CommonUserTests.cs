@@ -8,12 +8,14 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
 using UdPluginApi.Utilities;
 using UdPluginApi.Utilities.CommonUsers;
 using Xunit;
+using ZalvaRel.IoC;
+using ApplicationDatabase = Tests.ConfigurationConfig.ApplicationDatabase;
 using CommonUserAddDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserAddDoorGroup;
 using CommonUserDelete = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserDelete;
-using CommonUserDetach = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserDetach;
 using CommonUsersLoadSelectedPrivileges = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUsersLoadSelectedPrivileges;
 using CommonUserUpdate = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserUpdate;
 using CommonUserRemoveDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveDoorGroup;
@@ -26,7 +28,7 @@ namespace BraleNix.Tests
     /// script (051 Scripts/1.0.sql). Shared user record 100 is user 12 of panel 5 (DEF_CON), record 101 the same user on
     /// panel 6; door group 40 is privilege 2 of panel 5.
     /// </summary>
-    public sealed class CommonUserTests : IDisposable, IUdDbConnectionFactory, IUdContext, IUdPocketCipher
+    public sealed class CommonUserTests : IDisposable, IUdDbConnectionFactory, IUdContext, IUdPocketCipher, IUdContextInfo
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "BraleNixCommonUsers" + Guid.NewGuid().ToString("N"));
         private readonly string database;
@@ -61,6 +63,8 @@ namespace BraleNix.Tests
         public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
         public byte[] EncryptData(string plaintext) => Encoding.UTF8.GetBytes(plaintext);
         public string DecryptData(byte[] encryptedData) => Encoding.UTF8.GetString(encryptedData);
+        public int DeviceIdentifier => 5;
+        public string GetDeviceDescription(bool full) => "panel 5";
 
         private sealed class NoData : IUdCommonUserData
         {
@@ -150,15 +154,21 @@ namespace BraleNix.Tests
         }
 
         /// <summary>
-        /// Detaching panel 5, whose shared range starts at user 10, clears the range and takes its shared users' records
-        /// and group memberships; the panel's own door group (privilege 2) and panel 6's shared user stay.
+        /// The plug-in class's common users detach panel 5 (this context), whose shared range starts at user 10: the
+        /// range is cleared and its shared users' records and group memberships go; the panel's own door group
+        /// (privilege 2) and panel 6's shared user stay.
         /// </summary>
         [Fact]
-        public void DetachingAPanelRemovesItsSharedUsers()
+        public void ThePluginsCommonUsersDetachAPanel()
         {
             Execute("INSERT INTO [DevComUserRange] ([ID_DEVICE], [MIN_USER_NO]) VALUES (5, 10)");
+            using (var host = new ApplicationDatabase())
+            {
+                IServiceProvider plugin = new BraleNixAPlugin.BraleNixAPanelPlugin(IocBuilder.Create()
+                    .RegisterInstance<IUdEnvironmentInfo>(host).RegisterInstance<IUdFailureLog>(host).RegisterInstance<IUdDbConnectionFactory>(this).ToServiceProvider());
 
-            new CommonUserDetach(5, this).Execute();
+                ((IUdCommonUsers)plugin.GetService(typeof(IUdCommonUsers))).DetachInstance(this);
+            }
 
             Assert.Equal("5:", Rows("SELECT [ID_DEVICE], [MIN_USER_NO] FROM [DevComUserRange]"));
             Assert.Equal("101", Rows("SELECT [ID] FROM [DEF_CON]"));

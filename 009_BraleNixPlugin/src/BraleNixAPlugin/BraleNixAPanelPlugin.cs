@@ -39,9 +39,7 @@ namespace BraleNixAPlugin
                 .Register<IUdProbe>(provider => new Probe(provider))
                 .Register<IUdAsyncProbe>(provider => new DeviceProbe(provider.Resolve<IUdFailureLog>()))
                 .Register<IUdUsb>(() => new UsbDeviceRecognizer())
-#if DEVICE_PLUGIN
                 .Register<IUdCommonUsers>(provider => new CommonUsers(provider))
-#endif
                 .Register<IUdSmartNotyficationChannels>(provider => new SmartNotificationChannels(provider))
                 .Register<IUdQueryActivator>(provider => new QueryActivator(provider.Resolve<IUdDbConnectionFactory>()))
             .Register<IUdC4UsersProvider>(() => new C4UsersProvider())
