@@ -5,12 +5,18 @@ using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
 using UdPluginApi.Utilities;
 using UdPluginApi.Utilities.CommonUsers;
 using Xunit;
+using ZalvaRel.IoC;
+using ApplicationDatabase = Tests.ConfigurationConfig.ApplicationDatabase;
 using CommonUserAddDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserAddDoorGroup;
+using CommonUserDelete = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserDelete;
+using CommonUsersLoadSelectedPrivileges = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUsersLoadSelectedPrivileges;
 using CommonUserUpdate = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserUpdate;
 using CommonUserRemoveDoorGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveDoorGroup;
 using CommonUserRemoveUserGroup = BraleNixConfiguration::BraleNix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveUserGroup;
@@ -22,7 +28,7 @@ namespace BraleNix.Tests
     /// script (051 Scripts/1.0.sql). Shared user record 100 is user 12 of panel 5 (DEF_CON), record 101 the same user on
     /// panel 6; door group 40 is privilege 2 of panel 5.
     /// </summary>
-    public sealed class CommonUserTests : IDisposable, IUdDbConnectionFactory, IUdContext, IUdPocketCipher
+    public sealed class CommonUserTests : IDisposable, IUdDbConnectionFactory, IUdContext, IUdPocketCipher, IUdContextInfo
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "BraleNixCommonUsers" + Guid.NewGuid().ToString("N"));
         private readonly string database;
@@ -57,6 +63,8 @@ namespace BraleNix.Tests
         public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
         public byte[] EncryptData(string plaintext) => Encoding.UTF8.GetBytes(plaintext);
         public string DecryptData(byte[] encryptedData) => Encoding.UTF8.GetString(encryptedData);
+        public int DeviceIdentifier => 5;
+        public string GetDeviceDescription(bool full) => "panel 5";
 
         private sealed class NoData : IUdCommonUserData
         {
@@ -143,6 +151,58 @@ namespace BraleNix.Tests
 
             Assert.Equal("Common ID 1 hasn't assigned to any group.", error.Message);
             Assert.Equal("100 101", Rows("SELECT [ID] FROM [DEF_CON] ORDER BY [ID]"));
+        }
+
+        /// <summary>
+        /// The plug-in class's common users detach panel 5 (this context), whose shared range starts at user 10: the
+        /// range is cleared and its shared users' records and group memberships go; the panel's own door group
+        /// (privilege 2) and panel 6's shared user stay.
+        /// </summary>
+        [Fact]
+        public void ThePluginsCommonUsersDetachAPanel()
+        {
+            Execute("INSERT INTO [DevComUserRange] ([ID_DEVICE], [MIN_USER_NO]) VALUES (5, 10)");
+            using (var host = new ApplicationDatabase())
+            {
+                IServiceProvider plugin = new BraleNixAPlugin.BraleNixAPanelPlugin(IocBuilder.Create()
+                    .RegisterInstance<IUdEnvironmentInfo>(host).RegisterInstance<IUdFailureLog>(host).RegisterInstance<IUdDbConnectionFactory>(this).ToServiceProvider());
+
+                ((IUdCommonUsers)plugin.GetService(typeof(IUdCommonUsers))).DetachInstance(this);
+            }
+
+            Assert.Equal("5:", Rows("SELECT [ID_DEVICE], [MIN_USER_NO] FROM [DevComUserRange]"));
+            Assert.Equal("101", Rows("SELECT [ID] FROM [DEF_CON]"));
+            Assert.Equal("2:40:5 101:40:6", Rows("SELECT * FROM [DevComPrivilegeReaderGroup] ORDER BY [ID_DEVCOMPRIVILEGE]"));
+        }
+
+        /// <summary>
+        /// Deleting shared user 12 on panels 5 and 6 takes its door groups on both and marks it for writing to both, once
+        /// the caller commits the transaction it hands back.
+        /// </summary>
+        [Fact]
+        public void DeletingASharedUserTakesItsGroupsOnEveryPanel()
+        {
+            var devices = new Dictionary<int, IUdContext> { { 5, this }, { 6, this } };
+
+            using (var transaction = new CommonUserDelete(devices, 12).Execute())
+                transaction.Commit();
+
+            Assert.Equal("2:40:5", Rows("SELECT * FROM [DevComPrivilegeReaderGroup]"));
+            Assert.Equal("5:12 6:12", Rows("SELECT [ID_DEVICE], [USER_INDEX] FROM [DevComUserUpdate] ORDER BY [ID_DEVICE]"));
+        }
+
+        /// <summary>
+        /// User 12's privileges: door group privilege 2 of panel 5, whose door group its record there holds; panel 6 has
+        /// no privileges of its own and is skipped.
+        /// </summary>
+        [Fact]
+        public void ASharedUsersPrivilegesAreThoseOfItsPanelsGroups()
+        {
+            var devices = new Dictionary<int, IUdContext> { { 5, this }, { 6, this } };
+
+            var privileges = new CommonUsersLoadSelectedPrivileges(devices, 12).Execute().ToList();
+
+            Assert.Equal("5:2:2", string.Join(" ", privileges.Select(p => p.DeviceIdentifier + ":" + p.PrivilegeIndex + ":" + p.PrivilegeType)));
         }
     }
 }
