@@ -12,9 +12,8 @@ namespace Tests.Zenbeza
 {
     /// <summary>
     /// 036's configuration editors (ZENBEZA.ConfigurationControl) on the SQL Server stand-in with
-    /// the family's setup script (059 Scripts/1.0.sql). The plug-in's container can't register
-    /// them yet (RegisterConfigurationControl is not built), so the dialogs are made as their
-    /// editors make them.
+    /// the family's setup script (059 Scripts/1.0.sql). The dialogs are made as their editors
+    /// make them.
     /// </summary>
     public sealed class ConfigurationTests : IDisposable
     {

@@ -20,9 +20,8 @@ namespace Tests.Zenbeza
     /// <summary>
     /// The ZENBEZA panel link (038's ProbePanel, through 040's DeviceProbe) against the panel stand-in on
     /// 127.0.0.1. Its messages come from the family's driver file (ZENBEZA\ZENBEZA.Panel.Connection.dll beside
-    /// the assembly, a name patterned on EvteTix's), written here in 065's format. The plug-in's container
-    /// is not built (036's registration), so the provider gives the probe and the connection (038's PanelConnection, as the device's
-    /// context) 038's message factories itself.
+    /// the assembly, a name patterned on EvteTix's), written here in 065's format. The provider gives the probe and the
+    /// connection (038's PanelConnection, as the device's context) 038's message factories itself.
     /// </summary>
     public sealed class ConnectionTests : IUdContext, IUdContextInfo, IPanelConnectionEvents, IUdConnection, IUdFailureLog, IDisposable
     {

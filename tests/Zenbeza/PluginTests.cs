@@ -21,8 +21,8 @@ namespace Tests.Zenbeza
     /// <summary>
     /// The ZENBEZA plug-in's (040) manager, import manager and probe over one device, with the
     /// panel manager's and utilities' registrations the plug-in's container makes, on the SQL
-    /// Server stand-in with the family's setup script (059 Scripts/1.0.sql). The plug-in class
-    /// itself is not built (036's registration), so its parts are made directly.
+    /// Server stand-in with the family's setup script (059 Scripts/1.0.sql). Its parts are made
+    /// directly.
     /// </summary>
     public sealed class PluginTests : IDisposable
     {
