@@ -28,14 +28,7 @@ namespace BraleNix.Tests
             Directory.CreateDirectory(folder);
             string database = Path.Combine(folder, "BraleNix.db");
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "051_BraleNixA", "Scripts", "1.0.sql");
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
-                { UseShellExecute = false, RedirectStandardError = true };
-            using (Process process = Process.Start(start))
-            {
-                string errors = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, errors);
-            }
+            global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, script);
             context = new Context(database, 1);
         }
 

@@ -113,14 +113,7 @@ namespace Classic.Tests
             database = Path.Combine(folder, "Classic.db");
             string scripts = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "058_AtsClassic", "Scripts");
             var chain = new[] { "ClassicCreateTables.sql", "04_11_01.sql", "04_11_09.sql", "04_11_11.sql", "04_11_11_1.sql", "04_11_11_2.sql" };
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" " +
-                string.Join(" ", chain.Select(file => "\"" + Path.Combine(scripts, file) + "\""))) { UseShellExecute = false, RedirectStandardError = true };
-            using (Process process = Process.Start(start))
-            {
-                string errors = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, errors);
-            }
+            global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, chain.Select(file => Path.Combine(scripts, file)).ToArray());
             plugin = new Classic::ClassicPlugin.ClassicPlugin(new Services(database, 0));
         }
 

@@ -38,14 +38,7 @@ namespace Tests.Components
             Directory.CreateDirectory(folder);
             string database = Path.Combine(folder, "Zenbeza.db");
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
-                { UseShellExecute = false, RedirectStandardError = true };
-            using (Process process = Process.Start(start))
-            {
-                string errors = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, errors);
-            }
+            global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, script);
             connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
             connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
             connection.Open();

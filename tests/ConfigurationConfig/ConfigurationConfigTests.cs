@@ -40,16 +40,25 @@ namespace Tests.ConfigurationConfig
             string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..");
             var scripts = new[] { Path.Combine(root, "stubs", "SqlServerStub", "sql", "UdTables.sql") }
                 .Concat(Directory.GetFiles(Path.Combine(root, "053_Ats8550Setup", "Scripts"), "app*.sql").OrderBy(x => x, StringComparer.Ordinal));
-            var start = new ProcessStartInfo("mono", string.Join(" ", new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe"), database, "--schema=UD" }
-                .Concat(scripts).Select(x => "\"" + x + "\""))) { UseShellExecute = false, RedirectStandardError = true };
+            CreateStandIn(database, new[] { "--schema=UD" }.Concat(scripts).ToArray());
+            var settings = new ConnectionStringSettings("Downloader", "Data Source=" + database + ";Initial Catalog=AlarmSuite", "SqlServerStub");
+            provider = new global::DatabaseProvider.DBProvider(settings, global::DatabaseProvider.DownloaderTypeDB.Standard, new Guid("afff4abe-bc41-43f8-bd27-60bbd039f467"), out context);
+        }
+
+        /// <summary>
+        /// Makes a database on the SQL Server stand-in from scripts, as the README's create command does
+        /// (mono bin/SqlServerStub.exe DATABASE [--schema=NAME] SCRIPT...), and fails the test with the stand-in's errors.
+        /// </summary>
+        public static void CreateStandIn(string database, params string[] arguments)
+        {
+            var start = new ProcessStartInfo("mono", string.Join(" ", new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe"), database }
+                .Concat(arguments).Select(x => "\"" + x + "\""))) { UseShellExecute = false, RedirectStandardError = true };
             using (Process process = Process.Start(start))
             {
                 string errors = process.StandardError.ReadToEnd();
                 process.WaitForExit();
                 Assert.True(process.ExitCode == 0, errors);
             }
-            var settings = new ConnectionStringSettings("Downloader", "Data Source=" + database + ";Initial Catalog=AlarmSuite", "SqlServerStub");
-            provider = new global::DatabaseProvider.DBProvider(settings, global::DatabaseProvider.DownloaderTypeDB.Standard, new Guid("afff4abe-bc41-43f8-bd27-60bbd039f467"), out context);
         }
 
         public string Folder => folder;

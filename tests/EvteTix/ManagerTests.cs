@@ -27,14 +27,7 @@ namespace Tests.EvteTix
             Directory.CreateDirectory(folder);
             database = Path.Combine(folder, "EvteTix.db");
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "050_BraleNixAVDS", "Scripts", "1.0.sql");
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
-                { UseShellExecute = false, RedirectStandardError = true };
-            using (Process process = Process.Start(start))
-            {
-                string errors = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, errors);
-            }
+            global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, script);
         }
 
         public void Dispose() => Directory.Delete(folder, true);

@@ -84,14 +84,7 @@ namespace IXRIREL.Tests
             Directory.CreateDirectory(folder);
             database = Path.Combine(folder, "Ats1000a.db");
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "055_AtsAdvanced", "Scripts", "019.019.0082.sql");
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
-                { UseShellExecute = false, RedirectStandardError = true };
-            using (Process process = Process.Start(start))
-            {
-                string errors = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, errors);
-            }
+            global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, script);
         }
 
         public void Dispose() => Directory.Delete(folder, true);

@@ -130,8 +130,7 @@ namespace Tests.Zenbeza
             {
                 string database = System.IO.Path.Combine(folder, "Zenbeza.db");
                 string script = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
-                using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"") { UseShellExecute = false }))
-                    process.WaitForExit();
+                global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, script);
                 using (var connection = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStub").CreateConnection())
                 {
                     connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";

@@ -85,14 +85,7 @@ namespace Tests.Zenbeza
             Directory.CreateDirectory(folder);
             database = Path.Combine(folder, "Zenbeza.db");
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServerStub.exe") + "\" \"" + database + "\" \"" + script + "\"")
-                { UseShellExecute = false, RedirectStandardError = true };
-            using (Process process = Process.Start(start))
-            {
-                string errors = process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                Assert.True(process.ExitCode == 0, errors);
-            }
+            global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, script);
             commonUsers = (IUdCommonUsers)Activator.CreateInstance(Assembly.Load("ZENBEZA.Plugin").GetType("CommonUsers", true),
                 BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { null }, null);
             Execute("INSERT INTO [t_property] ([x_id], [c_object_id], [c_property_id]) VALUES (100, 5, 12), (101, 6, 12), (102, 8, 12), (103, 5, 3)",
