@@ -141,7 +141,9 @@ internal enum DgpFeature
     DGPLifts = 15,
     DGPLiftsControlLevel = 16,
     DGPFloorOutputs = 17,
-    DGPFloorInputs = 18
+    DGPFloorInputs = 18,
+    // Named by DgpPropertyGridController (the sensor pages).
+    DGPSensors = 19
 }
 
 /// <summary>

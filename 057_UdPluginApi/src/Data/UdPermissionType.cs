@@ -152,6 +152,12 @@ namespace UdPluginApi.Data
         VotesOverride = 3001,
         Round = 3002,
         VC_SEQZONE_PERMITION = 3003,
+        // ZENBEZA's configuration editor (036 DeviceConfigService): editing panels, the administrator, and the report
+        // and data-mining viewers of another product, which no group holds.
+        Configurator = EditPanelConfigurationDataAccess,
+        ApplicationAdmin = AllPanelsAccess,
+        VisualReports = 3004,
+        DataMiner = 3005,
 
         // The Classic configuration editor's grid permissions: browsing the device tree and editing its grid.
         UD_UZ_VIRTUAL_GRID_READ_ACCESS = BrowsePanelDataAccess,

@@ -145,6 +145,36 @@ namespace ZENBEZA.Utilities
         // Named by 036's EventDisplayEditor, the event mapping whose row it deletes after an edit; no tree gives it
         // a number, so it is written after the others.
         CDC8 = 130,
+        // Named by 036's configuration editor service and device hooks (DeviceConfigService, DeviceConfigurator),
+        // kinds of another version of the code base; their numbers are not in the tree (written after the others,
+        // each its own value: the editor compares their names with a device's DevType).
+        LoopDevice = 131,
+        Dgp = 132,
+        Terminal = 133,
+        PointDevice = 134,
+        CDC4Device = 135,
+        User = 136,
+        Input = 137,
+        VisualReport = 138,
+        Trigger = 139,
+        QuickButtonDevice = 140,
+        OutputModule = 141,
+        DataMiner = 142,
+        CircuitPath = 143,
+        CircuitElement = 144,
+        ApplicationPoint = 145,
+        ApertureArray = 146,
+        AnalyticsReport = 147,
+        UserGroup = 148,
+        NACSystem = 149,
+        ModemModule = 150,
+        LoopElement = 151,
+        LEDModule = 152,
+        JunctionBox = 153,
+        DIALModule = 154,
+        DIALCard = 155,
+        CommPath = 156,
+        AccessGroup = 157,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);

@@ -80,7 +80,9 @@ namespace ZalvaRel.Configuration
     nrEnumeration = nrRange,
     None = nrFirst,
     SINGLE = nrAtPos,
-    FROMRANGE = nrRange
+    FROMRANGE = nrRange,
+    AddNewRecord = nrAtPos,
+    AddRangeOfRecords = nrRange
   };
   /// <summary>
   /// Outcome of checking a requested range; rcOK is the only value that allows the add to go ahead.
@@ -143,7 +145,11 @@ namespace ZalvaRel.Configuration
     Pred = custom,
     EqualValue = compare,
     EqualText = compare,
-    AllMatch = custom
+    AllMatch = custom,
+    GreaterThan = grater,
+    LessThan = smaller,
+    Text = compare,
+    Format = custom
   };
   public enum PropertyType
   {

@@ -43,6 +43,11 @@ namespace ZENBEZA.Utilities.common
 		iVarRecTable = 1009,
 		iVarEvTable = 1010,
 		CP = 1011,
-		System = 1012
+		System = 1012,
+		// Named by 036's DeviceConfigurator, the CDC4 kinds whose references a deleted DGP or terminal clears.
+		Door = 1013,
+		Reader = 1014,
+		DoorGroup = 1015,
+		FloorGroup = 1016
 	};
 }
