@@ -236,6 +236,35 @@ internal sealed class DatabaseQueries : CommandContext, IUdDeviceEvents, IPanelC
 
     #endregion
 
+    #region The device's view (GuiProvider)
+
+    private ZalvaRel.Configuration.ConfigurationControl configurationView;
+    private ZENBEZA.ConfigurationControl.ConfigPresenter configPresenter;
+
+    /// <summary>
+    /// The device's configuration editor (036's presenter and service on ZalvaRel's configuration view, as
+    /// the other families' devices build theirs), made on first use.
+    /// </summary>
+    internal System.Windows.Forms.Control GetHostControl()
+    {
+        if (configurationView == null)
+        {
+            configurationView = new ZalvaRel.Configuration.ConfigurationControl(context.Resolve<IUdDeviceExists>(), context.Resolve<IUdEnvironmentInfo>().IsMultiuser);
+            configPresenter = new ZENBEZA.ConfigurationControl.ConfigPresenter(context, configurationView, ReadOnly, new Dictionary<string, List<int>>());
+        }
+        return configurationView;
+    }
+
+    internal void DisposeViews()
+    {
+        ((IDisposable)configPresenter)?.Dispose();
+        configPresenter = null;
+        configurationView?.Dispose();
+        configurationView = null;
+    }
+
+    #endregion
+
     #region CommandContext (the commands' jobs, over the panel session)
 
     /// <summary>

@@ -5,8 +5,8 @@ using UdPluginApi.Plugin;
 
 /// <summary>
 /// The device views for the host, in the form of the other families' GuiProvider: only the
-/// plug-in's own devices have views. Its device class (DatabaseQueries, made by
-/// PluginActivator.CreateInstance) is not in the tree, so no device passed here is one of them.
+/// plug-in's own devices (DatabaseQueries, made by PluginActivator.CreateInstance) have views,
+/// their configuration editor.
 /// </summary>
 internal sealed class GuiProvider : IUdGuiProvider
 {
@@ -19,13 +19,19 @@ internal sealed class GuiProvider : IUdGuiProvider
     {
         if (device == null)
             throw new ArgumentNullException(nameof(device));
-        throw new ArgumentException();
+        var panel = device as DatabaseQueries;
+        if (panel == null)
+            throw new ArgumentException();
+        return panel.GetHostControl();
     }
 
     void IUdGuiProvider.CloseView(IUdDevice device)
     {
         if (device == null)
             throw new ArgumentNullException(nameof(device));
-        throw new ArgumentException();
+        var panel = device as DatabaseQueries;
+        if (panel == null)
+            throw new ArgumentException();
+        panel.DisposeViews();
     }
 }

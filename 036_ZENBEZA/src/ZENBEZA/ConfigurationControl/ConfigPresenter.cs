@@ -16,7 +16,7 @@ namespace ZENBEZA.ConfigurationControl
     /// a rewrite of the UI, this class acts as a barrier to decouple the dependency of the UI controls
     /// and the model.
     /// </summary>
-    public class ConfigPresenter : IDisposable
+    public partial class ConfigPresenter : IDisposable
     {
         #region Fields
         IConfigService _configData;
