@@ -25,7 +25,7 @@ internal static class BatchQueries {
         }
       }
       // Sends the ids left over after the last full chunk.
-      if (ArrayHelper.bgn(parameterNames)) {
+      if (ArrayHelper.HasItems(parameterNames)) {
         command.CommandText = string.Format("delete from DeviceFunction where IdDev = @parentDeviceId and IdFec not in ({0})", string.Join(",", parameterNames));
         command.ExecuteNonQuery();
       }
@@ -60,7 +60,7 @@ internal static class BatchQueries {
           command.AddParameter("@idDev", System.Data.DbType.Int32).Value = deviceId;
         }
       }
-      if (ArrayHelper.bgn(parameterNames)) {
+      if (ArrayHelper.HasItems(parameterNames)) {
         command.CommandText = string.Format("delete from DeviceFunction where IdDev = @idDev and IdFefField not in ({0})", string.Join(",", parameterNames));
         command.ExecuteNonQuery();
       }

@@ -248,7 +248,7 @@ namespace ZENBEZA.Utilities
             }
         }
 
-        public XmlPropertyParser GetPropertyParser(IUdFailureLog failureLog, String firmwareVersion, String extraClasses)
+        public XmlPropertyParser GetPropertyParser(IUdFailureLog failureLog, String firmwareVersion, String extraClasses = null)
         {
             PanelVariant cs = FindConfigSet(firmwareVersion);
             using (LoaderStream xmlDataStream = new LoaderStream("Entities.xml"))
@@ -283,7 +283,7 @@ namespace ZENBEZA.Utilities
             }
         }
 
-        public TypeMaker GetTypeMaker(IUdFailureLog failureLog, String firmwareVersion, String extraClasses)
+        public TypeMaker GetTypeMaker(IUdFailureLog failureLog, String firmwareVersion, String extraClasses = null)
         {
             PanelVariant cs = FindConfigSet(firmwareVersion);
 
@@ -309,7 +309,7 @@ namespace ZENBEZA.Utilities
             return "Entities.xml";
         }
 
-        public ILoaderContext GetLoaderContext(String firmwareVersion, String extraClasses)
+        public ILoaderContext GetLoaderContext(String firmwareVersion, String extraClasses = null)
         {
             FindConfigSet(firmwareVersion);
             // The first lookup is repeated by this call; both lookups throw for an unsupported
