@@ -308,7 +308,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             dateQuery.SetPanelId((int)ids[0]);
             dateQuery.SetTableName(StringTable.GetString2(908914753));
             dateQuery.SetSortField(StringTable.GetString2(908914771));
-            dateQuery.SetTableData(ly.Date);
+            dateQuery.SetTableData(LookupTableData.Date);
             dateQuery.SetReadOnly(false);
 
             using (var dateConstraint = new ValueConstraint<DateTime>(dateQuery))
@@ -319,9 +319,9 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
                 }
             }
 
-            Func<il<int>, int> firstSelector = DelegateCache.CountGetterOne ?? (DelegateCache.CountGetterOne = new Func<il<int>, int>(DelegateCache.Instance.FirstValue));
-            Func<il<int>, int> secondSelector = DelegateCache.CountGetterTwo ?? (DelegateCache.CountGetterTwo = new Func<il<int>, int>(DelegateCache.Instance.SecondValue));
-            Func<il<int>, int> thirdSelector = DelegateCache.CountGetterThree ?? (DelegateCache.CountGetterThree = new Func<il<int>, int>(DelegateCache.Instance.ThirdValue));
+            Func<Triple<int>, int> firstSelector = DelegateCache.CountGetterOne ?? (DelegateCache.CountGetterOne = new Func<Triple<int>, int>(DelegateCache.Instance.FirstValue));
+            Func<Triple<int>, int> secondSelector = DelegateCache.CountGetterTwo ?? (DelegateCache.CountGetterTwo = new Func<Triple<int>, int>(DelegateCache.Instance.SecondValue));
+            Func<Triple<int>, int> thirdSelector = DelegateCache.CountGetterThree ?? (DelegateCache.CountGetterThree = new Func<Triple<int>, int>(DelegateCache.Instance.ThirdValue));
 
             var dayQuery = new QueryParameters();
             dayQuery.SetCommand(_command);
@@ -331,7 +331,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             dayQuery.SetPanelId((int)ids[0]);
             dayQuery.SetTableName(StringTable.GetString2(908914693));
             dayQuery.SetSortField(StringTable.GetString2(908914709));
-            dayQuery.SetTableData(ly.Number);
+            dayQuery.SetTableData(LookupTableData.Number);
             dayQuery.SetReadOnly(true);
 
             using (var dayConstraint = new ValueConstraint<int>(dayQuery))
@@ -350,7 +350,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             monthQuery.SetPanelId((int)ids[0]);
             monthQuery.SetTableName(StringTable.GetString2(908914727));
             monthQuery.SetSortField(StringTable.GetString2(908914740));
-            monthQuery.SetTableData(ly.Number);
+            monthQuery.SetTableData(LookupTableData.Number);
             monthQuery.SetReadOnly(true);
 
             using (var monthConstraint = new ValueConstraint<int>(monthQuery))
@@ -408,7 +408,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
 
             using (var timeFrames = new TimeFrameDb(_command, descriptor, ids, schedule))
             {
-                accepted = accepted && timeFrames.ama(newValue);
+                accepted = accepted && timeFrames.ConfirmOneDayChange(newValue);
             }
 
             if (!accepted)
@@ -696,46 +696,46 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
         if (page.Equals(StringTable.GetString2(908918321), StringComparison.InvariantCultureIgnoreCase)
             || page.Equals(StringTable.GetString2(908918735), StringComparison.InvariantCultureIgnoreCase))
         {
-            PropertyBuilder builder = kt.bvn(_failureLog, DgpPageKind.Standard, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
+            PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Standard, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908918744), builder, Resources2.GetLocalizedText27());
 
-            builder = kt.bvn(_failureLog, DgpPageKind.Standard, DgpFeature.DGPFob, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
+            builder = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Standard, DgpFeature.DGPFob, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908918771), builder, Resources2.GetLocalizedText25());
         }
 
         if (page.Equals(StringTable.GetString2(908918671), StringComparison.InvariantCultureIgnoreCase))
         {
-            DgpPropertyGridController controller = kt.bvn(_failureLog, DgpPageKind.Wireless, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
+            DgpPropertyGridController controller = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Wireless, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
             addEditor.Invoke(StringTable.GetString2(908918744), controller.GetPropertyBuilder(), Resources2.GetLocalizedText27());
 
-            controller = kt.bvn(_failureLog, DgpPageKind.Wireless, DgpFeature.DGPFob, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
+            controller = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Wireless, DgpFeature.DGPFob, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
             PropertyGrid grid = addEditor.Invoke(StringTable.GetString2(908918771), controller.GetPropertyBuilder(), Resources2.GetLocalizedText25());
             controller.BuildContextMenu(grid);
         }
 
         if (page.Equals(StringTable.GetString2(908918680), StringComparison.InvariantCultureIgnoreCase))
         {
-            DgpPropertyGridController controller = kt.bvn(_failureLog, DgpPageKind.Repeater, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
+            DgpPropertyGridController controller = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Repeater, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
             addEditor.Invoke(StringTable.GetString2(908918744), controller.GetPropertyBuilder(), CultureResources.GetString(StringTable.GetString2(908918705)));
 
-            controller = kt.bvn(_failureLog, DgpPageKind.Repeater, DgpFeature.DGPFob, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
+            controller = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Repeater, DgpFeature.DGPFob, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
             PropertyGrid grid = addEditor.Invoke(StringTable.GetString2(908918771), controller.GetPropertyBuilder(), CultureResources.GetString(StringTable.GetString2(908918592)));
             controller.BuildContextMenu(grid);
         }
 
         if (page.Equals(StringTable.GetString2(908918608), StringComparison.InvariantCultureIgnoreCase))
         {
-            DgpPropertyGridController controller = kt.bvn(_failureLog, DgpPageKind.Extended, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
+            DgpPropertyGridController controller = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Extended, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
             addEditor.Invoke(StringTable.GetString2(908918744), controller.GetPropertyBuilder(), CultureResources.GetString(StringTable.GetString2(908918705)));
 
-            controller = kt.bvn(_failureLog, DgpPageKind.Extended, DgpFeature.DGPFob, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
+            controller = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Extended, DgpFeature.DGPFob, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
             PropertyGrid grid = addEditor.Invoke(StringTable.GetString2(908918771), controller.GetPropertyBuilder(), CultureResources.GetString(StringTable.GetString2(908918592)));
             controller.BuildContextMenu(grid);
         }
 
         if (page.Equals(StringTable.GetString2(908918633), StringComparison.InvariantCultureIgnoreCase))
         {
-            PropertyBuilder builder = kt.bvn(_failureLog, DgpPageKind.DoorController, DgpFeature.DGPMacroLogic, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
+            PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.DoorController, DgpFeature.DGPMacroLogic, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908918650), builder, Resources2.GetLocalizedText28());
         }
 
@@ -744,34 +744,34 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             DgpPageKind kind = DeviceDataAccess.GetPanelModel(_command.Connection, deviceId);
             TypeMaker typeMaker = DeviceDataAccess.GetTypeMaker2(_command.Connection, _failureLog, _panelId, kind) ?? _typeMaker;
 
-            PropertyBuilder builder = kt.bvn(_failureLog, kind, DgpFeature.DGPAssignedRAS, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
+            PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPAssignedRAS, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908916099), builder, Resources2.GetLocalizedText37());
 
-            builder = kt.bvn(_failureLog, kind, DgpFeature.DGPAssignedDGP, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
+            builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPAssignedDGP, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908916203), builder, Resources2.GetLocalizedText36());
 
-            builder = kt.bvn(_failureLog, kind, DgpFeature.DGPAssignedInputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
+            builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPAssignedInputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908918561), builder, Resources2.GetLocalizedText39());
 
-            builder = kt.bvn(_failureLog, kind, DgpFeature.DGPAssignedOutputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, _formatter).GetPropertyBuilder();
+            builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPAssignedOutputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, _formatter).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908918590), builder, Resources2.GetLocalizedText40());
 
-            builder = kt.bvn(_failureLog, kind, DgpFeature.DGPCommPaths, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
+            builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPCommPaths, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908916938), builder, Resources2.GetLocalizedText21());
 
-            builder = kt.bvn(_failureLog, kind, DgpFeature.DGPDoorControllerMacroLogic, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
+            builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPDoorControllerMacroLogic, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908916967), builder, Resources2.GetLocalizedText28());
 
-            builder = kt.bvn(_failureLog, kind, DgpFeature.DGPScheduledAction, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
+            builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPScheduledAction, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908916985), builder, Resources2.GetLocalizedText35());
 
-            builder = kt.bvn(_failureLog, kind, DgpFeature.DGPRegionConfiguration, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, _formatter).GetPropertyBuilder();
+            builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPRegionConfiguration, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, _formatter).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908916895), builder, Resources2.GetLocalizedText31());
 
-            builder = kt.bvn(_failureLog, kind, DgpFeature.DGPAlarmControlLevel, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
+            builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPAlarmControlLevel, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908916914), builder, Resources2.GetLocalizedText52());
 
-            builder = kt.bvn(_failureLog, kind, DgpFeature.DGPLiftsControlLevel, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
+            builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPLiftsControlLevel, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
             addEditor.Invoke(StringTable.GetString2(908916821), builder, Resources2.GetLocalizedText62());
         }
 
@@ -784,15 +784,15 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
 
             if (DeviceDataAccess.GetCountByPanelId(_command, deviceId) == 3)
             {
-                PropertyBuilder builder = kt.bvn(_failureLog, kind, DgpFeature.DGPFloorOutputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, doorNumber).GetPropertyBuilder();
+                PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPFloorOutputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, doorNumber).GetPropertyBuilder();
                 addEditor.Invoke(StringTable.GetString2(908916737), builder, Resources2.GetLocalizedText61());
 
-                builder = kt.bvn(_failureLog, kind, DgpFeature.DGPFloorInputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, doorNumber).GetPropertyBuilder();
+                builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPFloorInputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, doorNumber).GetPropertyBuilder();
                 addEditor.Invoke(StringTable.GetString2(908916761), builder, Resources2.GetLocalizedText60());
 
                 AddDoorEditor(StringTable.GetString2(908916786), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917184), StringTable.GetString2(908917216), Resources2.GetLocalizedText50());
 
-                builder = kt.bvn(_failureLog, kind, DgpFeature.DGPDoorReades, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
+                builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPDoorReades, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
                 addEditor.Invoke(StringTable.GetString2(908917123), builder, Resources2.GetLocalizedText57());
 
                 AddDoorEditor(StringTable.GetString2(908917136), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917167), StringTable.GetString2(908917060), Resources2.GetLocalizedText63());
@@ -803,7 +803,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
                 AddDoorEditor(StringTable.GetString2(908916786), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917184), StringTable.GetString2(908917006), Resources2.GetLocalizedText50());
                 AddDoorEditor(StringTable.GetString2(908917030), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917045), StringTable.GetString2(908917450), Resources2.GetLocalizedText58());
 
-                PropertyBuilder builder = kt.bvn(_failureLog, kind, DgpFeature.DGPDoorReades, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
+                PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPDoorReades, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
                 addEditor.Invoke(StringTable.GetString2(908917123), builder, Resources2.GetLocalizedText57());
 
                 AddDoorEditor(StringTable.GetString2(908917477), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917501), StringTable.GetString2(908917403), Resources2.GetLocalizedText51());
@@ -815,7 +815,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             string sql = string.Format(StringTable.GetString2(908915724) + deviceId.ToString());
             if (DBMgr.GetArray(_command, sql).Count > 0)
             {
-                PropertyBuilder builder = kt.bvn(_failureLog, DgpPageKind.Network, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
+                PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Network, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
                 addEditor.Invoke(StringTable.GetString2(908918744), builder, Resources2.GetLocalizedText27());
             }
         }
@@ -830,7 +830,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             rowId = DeviceDataAccess.GetNullableValueByName(_command, StringTable.GetString2(908917088), context.panelIndex, doorNumber);
         }
 
-        var builder = new PropertyBuilder(_failureLog, _propertyParser, typeMaker, _command, rowId.Value, new GetTextDelegate(CultureResources.GetString), _types, new AfterDBDataChanged(DeviceSqlHelper.DeleteDeviceRow));
+        var builder = new PropertyBuilder(_failureLog, _propertyParser, typeMaker, _command, rowId.Value, new GetTextDelegate(CultureResources.GetString), _types, new AfterDBDataChanged(DeviceSqlHelper.DeleteDeviceEntries));
         builder.PropertyCreator(section);
         builder.FillPropertiesWithData(StringTable.GetString2(908917317), rowId.Value);
         builder.ApplyAccessLimits(section, rowId.Value, false);
@@ -1337,7 +1337,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
         XmlLocationParser locationParser = model.GetLocationDevice(panel.FwVersion);
         TypeMaker typeMaker = model.GetTypeMaker(_failureLog, panel.FwVersion, null);
         XmlPropertyParser propertyParser = model.GetPropertyParser(_failureLog, panel.FwVersion, null);
-        ImageList images = ImageResources.bfu();
+        ImageList images = ImageResources.CreateImageList();
         using (var stream = new LoaderStream(model.GetMenuTreeDefinition(panel.FwVersion)))
         {
             _treeDef = new ATS1000DeviceTreeDef(model.GetLoaderContext(panel.FwVersion, null), stream, images, new GetTextDelegate(CultureResources.GetString), new Func<string, bool>(AcceptAll));
@@ -1411,7 +1411,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             {
                 var keys = new List<long>();
                 keys.Add(terminalId);
-                var builder = new PropertyBuilder(_failureLog, _propertyParser, _typeMaker, _command, terminalId, new GetTextDelegate(CultureResources.GetString), _types, new AfterDBDataChanged(DeviceSqlHelper.DeleteDeviceRow));
+                var builder = new PropertyBuilder(_failureLog, _propertyParser, _typeMaker, _command, terminalId, new GetTextDelegate(CultureResources.GetString), _types, new AfterDBDataChanged(DeviceSqlHelper.DeleteDeviceEntries));
                 PropBag firstBag = builder.PropertyBagCreator(StringTable.GetString2(908914296));
                 PropBag secondBag = builder.PropertyBagCreator(StringTable.GetString2(908914194));
                 IDictionary<string, object> firstDefaults = firstBag.GetDefaultsForDB();
@@ -1500,7 +1500,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
         if (!DeviceExists(tableName, dgpKey, number))
         {
             var device = new TTreeDeviceData(section, tableName, StringTable.GetString2(908915972), StringTable.GetString2(908917317), StringTable.GetString2(908904359)) { PanelId = dgpKey };
-            var builder = new PropertyBuilder(_failureLog, _propertyParser, _typeMaker, _command, dgpKey, new GetTextDelegate(CultureResources.GetString), _types, new AfterDBDataChanged(DeviceSqlHelper.DeleteDeviceRow));
+            var builder = new PropertyBuilder(_failureLog, _propertyParser, _typeMaker, _command, dgpKey, new GetTextDelegate(CultureResources.GetString), _types, new AfterDBDataChanged(DeviceSqlHelper.DeleteDeviceEntries));
             builder.PropertyCreator(section);
             builder.CreateNewRec(device, number, null, null);
         }
@@ -1912,7 +1912,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             return null;
         }
 
-        PropertyBuilder builder = kt.bvn(_failureLog, kind, DgpFeature.DGPFob, deviceId, _command, parser, _typeMaker, panelId, types).GetPropertyBuilder();
+        PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPFob, deviceId, _command, parser, _typeMaker, panelId, types).GetPropertyBuilder();
         var items = new List<ReportItem>();
         builder.GetPropertyValues(items);
         return items;
@@ -1938,7 +1938,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             return null;
         }
 
-        PropertyBuilder builder = kt.bvn(_failureLog, kind, DgpFeature.DGPZone, deviceId, _command, parser, _typeMaker, panelId, types).GetPropertyBuilder();
+        PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPZone, deviceId, _command, parser, _typeMaker, panelId, types).GetPropertyBuilder();
         var items = new List<ReportItem>();
         builder.GetPropertyValues(items);
         return items;
@@ -2253,9 +2253,9 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
     private sealed partial class DelegateCache
     {
         public static Predicate<byte> ByteMatcher;
-        public static Func<il<int>, int> CountGetterOne;
-        public static Func<il<int>, int> CountGetterTwo;
-        public static Func<il<int>, int> CountGetterThree;
+        public static Func<Triple<int>, int> CountGetterOne;
+        public static Func<Triple<int>, int> CountGetterTwo;
+        public static Func<Triple<int>, int> CountGetterThree;
         public static Predicate<int> IntMatcher;
         public static readonly DelegateCache Instance = new DelegateCache();
     }

@@ -103,6 +103,18 @@ internal interface IConfigurationProcessor
     /// The callback receives an integer and an Action to run.
     /// </summary>
     void Process(Action<int, Action> callback);
+
+    /// <summary>
+    /// Checks the panel's devices against their validation rules; the message of the first failure, or null.
+    /// </summary>
+    string VerifyConfiguration();
+
+    List<ExtraReportDelegate> GetExtraReportDelegates();
+
+    /// <summary>
+    /// Called last in the service's initialisation, after the type editor and context menus exist.
+    /// </summary>
+    void CompleteInitialization();
 }
 
 internal interface ILayoutBinder

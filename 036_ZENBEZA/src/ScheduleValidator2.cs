@@ -224,8 +224,8 @@ internal sealed class ScheduleValidator2 : IDisposable
             {
                 // Both DB calls go through the shared command. Their order here is the reverse of
                 // the order in ConfirmDayRemoval.
-                TimeFrameDb.DeleteDaysForSpecificTimeFrameInDB(_idbCommand, this.GetScheduleId());
-                TimeFrameDb.CleanDaysForSpecificTimeFrameInDB(_idbCommand, this.GetScheduleId(), timeFrameID);
+                TimeFrameDb.ResetScheduleDays(_idbCommand, this.GetScheduleId());
+                TimeFrameDb.DisableOtherDaySchedules(_idbCommand, this.GetScheduleId(), timeFrameID);
             }
             else
             {
@@ -236,7 +236,7 @@ internal sealed class ScheduleValidator2 : IDisposable
         // shown.
         if (GetSchedule().IsOneDaySchedule(null))
         {
-            TimeFrameDb.ResetDaysForSpecificTimeFrameInDB(_idbCommand, this.GetScheduleId(), timeFrameID);
+            TimeFrameDb.SetActiveTimeFrame(_idbCommand, this.GetScheduleId(), timeFrameID);
         }
 
         return true;
@@ -273,8 +273,8 @@ internal sealed class ScheduleValidator2 : IDisposable
                 MessageBoxDefaultButton.Button1, 0);
             if (userDecision == DialogResult.Yes)
             {
-                TimeFrameDb.CleanDaysForSpecificTimeFrameInDB(_idbCommand, this.GetScheduleId(), savedInDbTimeFrameIndex);
-                TimeFrameDb.DeleteDaysForSpecificTimeFrameInDB(_idbCommand, this.GetScheduleId());
+                TimeFrameDb.DisableOtherDaySchedules(_idbCommand, this.GetScheduleId(), savedInDbTimeFrameIndex);
+                TimeFrameDb.ResetScheduleDays(_idbCommand, this.GetScheduleId());
             }
             else
             {

@@ -197,6 +197,18 @@ namespace ZENBEZA.ConfigurationControl.Schedules.Entities
             if (frame != null) frame.Active = true;
         }
 
+        /// <summary>
+        /// Switches every day of frame <paramref name="id"/> off (ScheduleValidator2's overlap checks run on a copy
+        /// changed this way).
+        /// </summary>
+        public void CleanTimeFrameDays(int id)
+        {
+            TimeFrame frame = GetTimeFrameById(id);
+            if (frame == null) return;
+            foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+                frame.SetDay(day, false);
+        }
+
         public TimeFrame GetTimeFrameById(int id)
         {
             // SingleOrDefault returns null when nothing matches and throws if two frames share the
