@@ -1453,7 +1453,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
                     DbCommandExtensions.UpdateField(_command, device.TableName, device.KeyField, keys, string.Format(StringTable.GetString2(908914650), optionIndex), true);
                 }
 
-                new DeviceFilterEditorBase.cv().agy(_command.Connection, _panelId, terminalId);
+                new DeviceFilterEditorBase.FirstFilterEditor().SaveDefaultMapping(_command.Connection, _panelId, terminalId);
                 string sql = StringTable.GetString2(908914679);
                 sql += StringTable.GetString2(908914597);
                 sql += StringTable.GetString2(908914514);

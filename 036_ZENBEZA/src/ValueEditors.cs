@@ -121,7 +121,7 @@ internal sealed class CustomValueEditor : DropDownEditorBase<TextBox>
 /// Filters devices: checks any of the property's devices; the value is the comma list of the
 /// checked devices' indexes. The three filters are the three filter properties.
 /// </summary>
-internal abstract class DeviceFilterEditorBase : CheckedListEditorBase
+internal abstract partial class DeviceFilterEditorBase : CheckedListEditorBase
 {
     internal sealed class FirstFilterEditor : DeviceFilterEditorBase
     {

@@ -1,0 +1,198 @@
+// The default door-function mapping DeviceConfigurator gives a new terminal (FirstFilterEditor's SaveDefaultMapping,
+// named cv/agy in its call), joined from EvteTix 012's EntryListDisplay, whose three function editors DeviceFilterEditorBase's
+// three filters are (EditorTypeProvider maps them in 012's order): 012's ValidityPeriod is ZENBEZA's AccessRecord and its
+// FunctionAssignment writes are FunctionSlot's WriteSettings/WriteLinks. 012's hidden names stay EvteTix's numbers
+// (StringLookup) and stop there.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using ZENBEZA.Utilities;
+using ZalvaRel.Extensions;
+
+internal abstract partial class DeviceFilterEditorBase
+{
+	/// <summary>
+	/// The door function each filter stands for (012's editors: 34, 35, 36).
+	/// </summary>
+	private FunctionType GetFunctionType()
+	{
+		if (this is FirstFilterEditor)
+		{
+			return FunctionType.DoorRTE;
+		}
+		if (this is SecondFilterEditor)
+		{
+			return FunctionType.DoorLS;
+		}
+		return FunctionType.DoorUnlocked;
+	}
+
+	internal void SaveDefaultMapping(IDbConnection connection, int panelId, int itemId)
+	{
+		int num = LookupIndex(connection, panelId, itemId);
+		Dictionary<int, AccessRecord> dictionary = QueryEntries(connection, panelId).ToDictionary(entry => entry.GetId());
+		// The default mapping applies only when a period with id 1 exists; otherwise nothing is
+		// written.
+		if (dictionary.ContainsKey(1))
+		{
+			HashSet<int> hashSet = new HashSet<int>();
+			HashSet<int> hashSet2 = new HashSet<int>();
+			// Starting from an empty previous set makes id 1 a pure addition.
+			hashSet2.Add(1);
+			SyncAssignments(connection, panelId, num, dictionary, hashSet, hashSet2);
+		}
+	}
+
+	/// <summary>
+	/// Lazy iterator; the reader stays open until enumeration finishes, so callers materialise it
+	/// with ToDictionary or ToArray before running other commands.
+	/// </summary>
+	private IEnumerable<AccessRecord> QueryEntries(IDbConnection connection, int panelId)
+	{
+		using (IDataReader dataReader = connection.Fetch(StringLookup.Lookup(653556330), connection.CreateCommand().AddParameter(StringLookup.Lookup(653557873), DbType.Int32).SafeSetValue(panelId)
+			.AddParameter(StringLookup.Lookup(653556086), DbType.Int32)
+			.SafeSetValue((int)GetFunctionType())))
+		{
+			while (dataReader.Read())
+			{
+				yield return new AccessRecord(Convert.ToInt32(dataReader[StringLookup.Lookup(653556216)]), Convert.ToInt32(dataReader[StringLookup.Lookup(653557304)]), null, Convert.ToDateTime(dataReader[StringLookup.Lookup(653557172)]), Convert.ToDateTime(dataReader[StringLookup.Lookup(653557087)]));
+			}
+		}
+	}
+
+	private int LookupIndex(IDbConnection connection, int panelId, int itemId)
+	{
+		using (IDbCommand dbCommand = connection.CreateCommand())
+		{
+			dbCommand.CommandText = StringLookup.Lookup(653555786);
+			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
+			dbCommand.AddParameter(StringLookup.Lookup(653549997), DbType.Int32).Value = itemId;
+			return Convert.ToInt32(dbCommand.ExecuteScalar());
+		}
+	}
+
+	private void SyncAssignments(IDbConnection connection, int panelId, int index, IDictionary<int, AccessRecord> entries, HashSet<int> previousIds, HashSet<int> selectedIds)
+	{
+		// Ids that were assigned before and are no longer selected, i.e. removals.
+		HashSet<int> hashSet = new HashSet<int>(previousIds);
+		hashSet.ExceptWith(selectedIds);
+		// Ids newly selected that were not assigned before, i.e. additions.
+		HashSet<int> hashSet2 = new HashSet<int>(selectedIds);
+		hashSet2.ExceptWith(previousIds);
+		// An unchanged selection writes nothing.
+		if (!hashSet.Any() && !hashSet2.Any())
+		{
+			return;
+		}
+		// The index is split into two 32-bit masks: 1..32 go to the first mask, 33..64 to the
+		// second. For example, index 5 gives 0x10 and 0; index 40 gives 0 and 0x80. Out-of-range
+		// indexes give both masks as 0.
+		int num = ((index >= 1 && index <= 32) ? (1 << index - 1) : 0);
+		int num2 = ((index >= 33 && index <= 64) ? (1 << index - 33) : 0);
+		using (IDbCommand dbCommand = connection.CreateCommand())
+		{
+			dbCommand.CommandText = StringLookup.Lookup(653555843);
+			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
+			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = (int)GetFunctionType();
+			// Inverted masks are passed so that the update can clear just this index's bit.
+			dbCommand.AddParameter(StringLookup.Lookup(653555836), DbType.Int32).Value = ~num;
+			dbCommand.AddParameter(StringLookup.Lookup(653555831), DbType.Int32).Value = ~num2;
+			IDbDataParameter parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
+			foreach (int item in hashSet)
+			{
+				parameter.Value = item;
+				dbCommand.ExecuteNonQuery();
+			}
+			// Removed ids map to the value the scalar query returns; ids whose result is null or
+			// not an int are skipped.
+			Dictionary<int, int> dictionary = new Dictionary<int, int>();
+			dbCommand.CommandText = StringLookup.Lookup(653557569);
+			dbCommand.Parameters.Clear();
+			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
+			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = (int)GetFunctionType();
+			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
+			foreach (int item2 in hashSet)
+			{
+				parameter.Value = item2;
+				object value = dbCommand.ExecuteScalar();
+				if (value != DBNull.Value && value != null && value is int)
+				{
+					dictionary.Add(item2, (int)value);
+				}
+			}
+			FunctionSlot.WriteSettings(dbCommand, panelId, dictionary, false);
+			FunctionSlot.WriteLinks(dbCommand, panelId, dictionary);
+			HashSet<int> hashSet3 = new HashSet<int>();
+			dbCommand.Parameters.Clear();
+			dbCommand.CommandText = StringLookup.Lookup(653557297);
+			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
+			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = (int)GetFunctionType();
+			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
+			// Only additions whose count query returns zero or less go on to get a new entry.
+			foreach (int item3 in hashSet2)
+			{
+				parameter.Value = item3;
+				if (Convert.ToInt32(dbCommand.ExecuteScalar()) <= 0)
+				{
+					hashSet3.Add(item3);
+				}
+			}
+			Dictionary<int, int> dictionary2 = new Dictionary<int, int>(hashSet2.Count);
+			dbCommand.Parameters.Clear();
+			dbCommand.CommandText = StringLookup.Lookup(653551382);
+			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
+			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
+			foreach (int item4 in hashSet3)
+			{
+				parameter.Value = item4;
+				// A new value is fetched for each id with no existing entry, and both are stored
+				// in dictionary2.
+				int value2 = Convert.ToInt32(dbCommand.ExecuteScalar());
+				dictionary2.Add(item4, value2);
+			}
+			dbCommand.Parameters.Clear();
+			dbCommand.CommandText = StringLookup.Lookup(653557405);
+			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
+			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = (int)GetFunctionType();
+			IDbDataParameter parameter2 = dbCommand.AddParameter(StringLookup.Lookup(653551230), DbType.Int32);
+			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
+			foreach (KeyValuePair<int, int> item5 in dictionary2)
+			{
+				parameter.Value = item5.Key;
+				parameter2.Value = item5.Value;
+				dbCommand.ExecuteNonQuery();
+			}
+			FunctionSlot.WriteSettings(dbCommand, panelId, dictionary2, true);
+			dbCommand.Parameters.Clear();
+			dbCommand.CommandText = StringLookup.Lookup(653557008);
+			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
+			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = (int)GetFunctionType();
+			// The uninverted masks are used here, so this update sets this index's bit for each
+			// added id.
+			dbCommand.AddParameter(StringLookup.Lookup(653555836), DbType.Int32).Value = num;
+			dbCommand.AddParameter(StringLookup.Lookup(653555831), DbType.Int32).Value = num2;
+			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
+			foreach (int item6 in hashSet2)
+			{
+				parameter.Value = item6;
+				dbCommand.ExecuteNonQuery();
+			}
+			dbCommand.Parameters.Clear();
+			dbCommand.CommandText = StringLookup.Lookup(653551182);
+			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
+			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
+			// The final command runs for both removed and added ids, using the same parameter.
+			foreach (int item7 in hashSet)
+			{
+				parameter.Value = item7;
+				dbCommand.ExecuteNonQuery();
+			}
+			foreach (int item8 in hashSet2)
+			{
+				parameter.Value = item8;
+				dbCommand.ExecuteNonQuery();
+			}
+		}
+	}
+}
