@@ -122,7 +122,7 @@ internal sealed class BitmaskFormBinder : TableLayoutBuilder, ILayoutBinder
         SetComboBoxSelectedIndex(ctrlName, data);
     }
                     
-    protected override void Ctrl_SelectedIndexChanged(object sender, EventArgs e)
+    protected override void OnComboSelectionChanged(object sender, EventArgs e)
     {
         ComboBox cmbBox = (ComboBox)sender;
         // The combo box's Tag must hold the target TextBox, or the cast throws before the try

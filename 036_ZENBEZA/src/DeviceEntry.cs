@@ -27,4 +27,26 @@ internal sealed class DeviceEntry
     {
         get { return this.caption; }
     }
+
+    // Written from TableLayoutBuilder's device-point combo (its value and display members and its filter): the index is the
+    // point's address, 256 points to a network, as the builder's own address arithmetic counts them.
+    public int addressWithZero
+    {
+        get { return deviceIndex; }
+    }
+
+    public string NameAndAddress
+    {
+        get { return caption; }
+    }
+
+    public int network
+    {
+        get { return deviceIndex / 256; }
+    }
+
+    public int pointNumber
+    {
+        get { return deviceIndex % 256; }
+    }
 }

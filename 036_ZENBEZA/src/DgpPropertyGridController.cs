@@ -638,7 +638,7 @@ internal sealed class DgpPropertyGridController
                     case DgpFeature.DGPAlarmControlLevel:
                         using (IDbCommand tmpCommand = mCommand.Connection.CreateCommand())
                         {
-                            return SingleSelectDialog.GetSelectedText(tmpCommand, this.mBoxId, aId, this.referRegionPropIdWithStringValues);
+                            return SingleSelectDialog.LookupEnumName(tmpCommand, this.mBoxId, aId, this.referRegionPropIdWithStringValues);
                         }
                     case DgpFeature.DGPDoorControllerMacroLogic:
                         using (IDbCommand tmpCommand = mCommand.Connection.CreateCommand())

@@ -23,7 +23,7 @@ internal sealed class PropertyDialogBase : DevicePropertyDialog
     private IContainer components;
     #region "Constractor"
     internal PropertyDialogBase(IUdFailureLog log, int panelID, int nodeNum, int dlgTypeEdit, IDbCommand dbCmd, TypeEditorClass typeEditor)
-        : base(log, panelID, nodeNum, dlgTypeEdit, dbCmd, CDC4Devices.f, typeEditor)
+        : base(log, panelID, nodeNum, dlgTypeEdit, dbCmd, CDC4Devices.AssignedRAS, typeEditor)
     {
         Text = CultureResources.GetString(StringTable.GetString2(908897661));
         // -1 marks "not read yet"; it matches no switch case below, so a failed query leaves the
