@@ -154,8 +154,8 @@ internal enum DgpFeature
     DGPLiftsControlLevel = 16,
     DGPFloorOutputs = 17,
     DGPFloorInputs = 18,
-    // Named by DgpPropertyGridController (the sensor pages).
-    DGPSensors = 19
+    // DgpPropertyGridController's name for a DGP's zones (its sensor points) on its sensor pages.
+    DGPSensors = DGPZone
 }
 
 /// <summary>
