@@ -1,6 +1,7 @@
 // The WPF report designer's controller and its device element, as DeviceConfigService uses them (no part
 // holds them; 036's left-out ReportTreeController.cs and App/ViewModel.cs name the element). Written from
-// DeviceConfigService's calls: only the members it calls.
+// DeviceConfigService's calls: only the members it calls. A plain stand-in for the designer: its WPF view is in no
+// part, so the controller keeps the designer's state and opens no window.
 using System;
 using System.Collections.Generic;
 using System.Data;
