@@ -149,7 +149,8 @@ namespace ZENBEZA.Utilities
         // kinds of another version of the code base; their numbers are not in the tree (written after the others,
         // each its own value: the editor compares their names with a device's DevType).
         LoopDevice = 131,
-        Dgp = 132,
+        // The configurator's name for the DGP kind (its DGP rows are deleted under DGP's key, DeviceSqlHelper.GetDeviceKey).
+        Dgp = DGP,
         Terminal = 133,
         PointDevice = 134,
         CDC4Device = 135,
