@@ -467,7 +467,7 @@ internal sealed partial class SettingsForm : Form
 			// Parameters are cleared because DeleteDeviceRow reuses this command with its own
 			// parameters.
 			update.Parameters.Clear();
-			DeviceSqlHelper.DeleteDeviceRow(boardId, ZENBEZADevices.DGP, conNo, update);
+			DeviceSqlHelper.DeleteDeviceRow(boardId, ZENBEZADevices.AiDevices, conNo, update);
 			FeatureAsAi(eqpNo, inNo);
 		}
 	}
@@ -587,7 +587,7 @@ internal sealed partial class SettingsForm : Form
 
 			command.ExecuteNonQuery();
 			command.Parameters.Clear();
-			DeviceSqlHelper.DeleteDeviceRow(boardId, ZENBEZADevices.DGP, conNo, command);
+			DeviceSqlHelper.DeleteDeviceRow(boardId, ZENBEZADevices.AiDevices, conNo, command);
 			FeatureAsAi(eqpNo, inNo);
 		}
 	}

@@ -176,6 +176,8 @@ namespace ZENBEZA.Utilities
         DIALCard = 155,
         CommPath = 156,
         AccessGroup = 157,
+        // Named by 036's SettingsForm: the analogue-input cards whose device data it clears.
+        AiDevices = 158,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);
