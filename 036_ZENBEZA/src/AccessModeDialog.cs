@@ -14,9 +14,17 @@ internal static class AccessModeDialog
     /// </summary>
     internal static string BuildModeText(IDbCommand command, int dgpId, int actionIndex, TypeMaker typeMaker, Dictionary<int, string> names)
     {
+        return GetCachedName(command, "SELECT TypeIndex, Name FROM DGPSchedule WHERE DGPMacroLogic_ID = @DGPMacroLogic_ID", dgpId, actionIndex, names);
+    }
+
+    /// <summary>
+    /// One entry's name from a DGP page's table (TypeIndex, Name rows of the DGP), the table read once per cache (key -1
+    /// marks it loaded); an unknown entry, or a failed query, gives an empty string.
+    /// </summary>
+    internal static string GetCachedName(IDbCommand command, string sql, int dgpId, int index, Dictionary<int, string> names)
+    {
         if (!names.ContainsKey(-1))
         {
-            string sql = "SELECT TypeIndex, Name FROM DGPSchedule WHERE DGPMacroLogic_ID = @DGPMacroLogic_ID";
             command.CommandText = sql;
             command.Parameters.Clear();
             IDbDataParameter parameter = command.CreateParameter();
@@ -38,6 +46,6 @@ internal static class AccessModeDialog
             {
             }
         }
-        return names.ContainsKey(actionIndex) ? names[actionIndex] : string.Empty;
+        return names.ContainsKey(index) ? names[index] : string.Empty;
     }
 }

@@ -60,31 +60,7 @@ internal sealed class DeviceSettingsDialog : DevicePropertyDialog
     /// </summary>
     internal static string BuildGroupText(IDbCommand command, int dgpId, int readerIndex, TypeMaker typeMaker, System.Collections.Generic.Dictionary<int, string> names)
     {
-        if (!names.ContainsKey(-1))
-        {
-            string sql = "SELECT TypeIndex, Name FROM DGPDoorReaders WHERE DGPMacroLogic_ID = @DGPMacroLogic_ID";
-            command.CommandText = sql;
-            command.Parameters.Clear();
-            IDbDataParameter parameter = command.CreateParameter();
-            parameter.ParameterName = "@DGPMacroLogic_ID";
-            parameter.DbType = DbType.Int32;
-            parameter.Value = dgpId;
-            command.Parameters.Add(parameter);
-            try
-            {
-                foreach (object[] row in DBMgr.GetArray(command, sql))
-                {
-                    int key = System.Convert.ToInt32(row[0]);
-                    if (!names.ContainsKey(key))
-                        names.Add(key, System.Convert.ToString(row[1]));
-                }
-                names.Add(-1, string.Empty);
-            }
-            catch (System.Exception)
-            {
-            }
-        }
-        return names.ContainsKey(readerIndex) ? names[readerIndex] : string.Empty;
+        return AccessModeDialog.GetCachedName(command, "SELECT TypeIndex, Name FROM DGPDoorReaders WHERE DGPMacroLogic_ID = @DGPMacroLogic_ID", dgpId, readerIndex, names);
     }
 }
 
