@@ -33,14 +33,10 @@ internal abstract partial class DeviceFilterEditorBase
 		int num = LookupIndex(connection, panelId, itemId);
 		Dictionary<int, AccessRecord> dictionary = QueryEntries(connection, panelId).ToDictionary(entry => entry.GetId());
 		// The default mapping applies only when a period with id 1 exists; otherwise nothing is
-		// written.
+		// written. It adds id 1 to a terminal that has none assigned, so only 012's addition steps run.
 		if (dictionary.ContainsKey(1))
 		{
-			HashSet<int> hashSet = new HashSet<int>();
-			HashSet<int> hashSet2 = new HashSet<int>();
-			// Starting from an empty previous set makes id 1 a pure addition.
-			hashSet2.Add(1);
-			SyncAssignments(connection, panelId, num, dictionary, hashSet, hashSet2);
+			AddAssignments(connection, panelId, num, new HashSet<int> { 1 });
 		}
 	}
 
@@ -72,19 +68,11 @@ internal abstract partial class DeviceFilterEditorBase
 		}
 	}
 
-	private void SyncAssignments(IDbConnection connection, int panelId, int index, IDictionary<int, AccessRecord> entries, HashSet<int> previousIds, HashSet<int> selectedIds)
+	/// <summary>
+	/// 012's SyncAssignments for a selection that only adds ids (<paramref name="hashSet2"/>) to the index.
+	/// </summary>
+	private void AddAssignments(IDbConnection connection, int panelId, int index, HashSet<int> hashSet2)
 	{
-		// Ids that were assigned before and are no longer selected, i.e. removals.
-		HashSet<int> hashSet = new HashSet<int>(previousIds);
-		hashSet.ExceptWith(selectedIds);
-		// Ids newly selected that were not assigned before, i.e. additions.
-		HashSet<int> hashSet2 = new HashSet<int>(selectedIds);
-		hashSet2.ExceptWith(previousIds);
-		// An unchanged selection writes nothing.
-		if (!hashSet.Any() && !hashSet2.Any())
-		{
-			return;
-		}
 		// The index is split into two 32-bit masks: 1..32 go to the first mask, 33..64 to the
 		// second. For example, index 5 gives 0x10 and 0; index 40 gives 0 and 0x80. Out-of-range
 		// indexes give both masks as 0.
@@ -92,37 +80,7 @@ internal abstract partial class DeviceFilterEditorBase
 		int num2 = ((index >= 33 && index <= 64) ? (1 << index - 33) : 0);
 		using (IDbCommand dbCommand = connection.CreateCommand())
 		{
-			dbCommand.CommandText = StringLookup.Lookup(653555843);
-			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
-			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = (int)GetFunctionType();
-			// Inverted masks are passed so that the update can clear just this index's bit.
-			dbCommand.AddParameter(StringLookup.Lookup(653555836), DbType.Int32).Value = ~num;
-			dbCommand.AddParameter(StringLookup.Lookup(653555831), DbType.Int32).Value = ~num2;
-			IDbDataParameter parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (int item in hashSet)
-			{
-				parameter.Value = item;
-				dbCommand.ExecuteNonQuery();
-			}
-			// Removed ids map to the value the scalar query returns; ids whose result is null or
-			// not an int are skipped.
-			Dictionary<int, int> dictionary = new Dictionary<int, int>();
-			dbCommand.CommandText = StringLookup.Lookup(653557569);
-			dbCommand.Parameters.Clear();
-			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
-			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = (int)GetFunctionType();
-			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (int item2 in hashSet)
-			{
-				parameter.Value = item2;
-				object value = dbCommand.ExecuteScalar();
-				if (value != DBNull.Value && value != null && value is int)
-				{
-					dictionary.Add(item2, (int)value);
-				}
-			}
-			FunctionSlot.WriteSettings(dbCommand, panelId, dictionary, false);
-			FunctionSlot.WriteLinks(dbCommand, panelId, dictionary);
+			IDbDataParameter parameter;
 			HashSet<int> hashSet3 = new HashSet<int>();
 			dbCommand.Parameters.Clear();
 			dbCommand.CommandText = StringLookup.Lookup(653557297);
@@ -182,12 +140,6 @@ internal abstract partial class DeviceFilterEditorBase
 			dbCommand.CommandText = StringLookup.Lookup(653551182);
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			// The final command runs for both removed and added ids, using the same parameter.
-			foreach (int item7 in hashSet)
-			{
-				parameter.Value = item7;
-				dbCommand.ExecuteNonQuery();
-			}
 			foreach (int item8 in hashSet2)
 			{
 				parameter.Value = item8;
