@@ -60,6 +60,26 @@ CREATE TABLE [dbo].[ServiceappSessions] (
     [status]     [int]             NULL
 );
 
+-- The running sessions of the programs (069 ApplicationSession): a row's ID is the session identifier
+-- the programs hand each other; the row goes when the session ends.
+CREATE TABLE [SYS_SESSION] (
+    [ID]         [int]          IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TYPE]       [int]          NOT NULL,
+    [PC_ID]      [nvarchar](50) NOT NULL,
+    [PROCESS_ID] [int]          NOT NULL
+);
+
+-- Panel locks (069 DeviceLocker): the session that holds a panel, at which level and for which
+-- operator; RELEASE is set when the monitor asks the holder to let the panel go.
+CREATE TABLE [SYS_DEVICE_WRITER] (
+    [DEVICE_ID]  [int]          NOT NULL PRIMARY KEY,
+    [LEVEL]      [int]          NOT NULL,
+    [OWNER_ID]   [int]          NOT NULL,
+    [OWNER_NAME] [nvarchar](50) NULL,
+    [PC_ID]      [nvarchar](50) NULL,
+    [RELEASE]    [bit]          NOT NULL DEFAULT 0
+);
+
 -- Application log, probed by the GUI client at start.
 CREATE TABLE [SYS_LOG] (
     [ID]      [bigint]         IDENTITY(1,1) NOT NULL PRIMARY KEY,

@@ -22,13 +22,15 @@ namespace CommService.Tests
 {
     /// <summary>
     /// The communication service as CommServiceApplication hosts it (WCFCommService in a ServiceHost,
-    /// net.tcp on 127.0.0.1), reached by a duplex client; the service's start (database and licence)
-    /// is not run, and the database identity comes from a test environment.
+    /// net.tcp on 127.0.0.1), reached by a duplex client, over an application database on the SQL
+    /// Server stand-in; the service's start (database and licence) is not run, and the database
+    /// identity comes from a test environment.
     /// </summary>
     public sealed class CommServiceTests : IDisposable
     {
         private const string DatabaseUid = "5D1F3A0C-TEST";
 
+        private readonly ApplicationDatabase database = new ApplicationDatabase();
         private readonly WCFCommService service;
         private readonly ServiceHost host;
         private readonly DuplexChannelFactory<IPanelConnection> factory;
@@ -38,6 +40,8 @@ namespace CommService.Tests
         public CommServiceTests()
         {
             IServiceProvider appTools = IocExtensions.RegisterAppTools(IocBuilder.Create(null), DefaultAppType.MINETEC, SessionType.Primary, Guid.Empty)
+                .RegisterInstance<IUdDbConnectionFactory>(database)
+                .RegisterInstance<IUdEnvironmentInfo>(database)
                 .Register<IApplicationEnvironmentInfo>(sp => new TestEnvironment())
                 .ToServiceProvider();
             service = new WCFCommService(appTools);
@@ -55,6 +59,7 @@ namespace CommService.Tests
             ((IClientChannel)client).Abort();
             factory.Abort();
             host.Abort();
+            database.Dispose();
         }
 
         [Fact]

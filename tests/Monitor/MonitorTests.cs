@@ -38,7 +38,8 @@ namespace Tests.Monitor
     /// <summary>
     /// The communication service as CommServiceApplication hosts it (WCFCommService in a ServiceHost)
     /// on the client endpoint of the domain's configuration (see <see cref="MonitorDomain"/>); its
-    /// modem list comes from a service settings file with one modem.
+    /// modem list comes from a service settings file with one modem, and it works in an application
+    /// database on the SQL Server stand-in, which the monitor shares (its session, its panel locks).
     /// The service's start (database and licence) is not run.
     /// </summary>
     public sealed class CommServiceFixture : IDisposable, ISettingsLocations
@@ -53,6 +54,8 @@ namespace Tests.Monitor
             settings.SaveToFile(settingsFile);
 
             IServiceProvider appTools = global::RalroLin.IocExtensions.RegisterAppTools(IocBuilder.Create(null), DefaultAppType.MINETEC, SessionType.Primary, Guid.Empty)
+                .RegisterInstance<IUdDbConnectionFactory>(Database)
+                .RegisterInstance<IUdEnvironmentInfo>(Database)
                 .Register<IApplicationEnvironmentInfo>(sp => new TestEnvironment())
                 .RegisterInstance<ISettingsLocations>(this)
                 .ToServiceProvider();
@@ -67,6 +70,8 @@ namespace Tests.Monitor
         }
 
         internal WCFCommService Service { get; }
+
+        internal ApplicationDatabase Database { get; } = new ApplicationDatabase();
 
         internal Uri Address { get; }
 
@@ -87,6 +92,7 @@ namespace Tests.Monitor
         {
             host.Abort();
             File.Delete(settingsFile);
+            Database.Dispose();
         }
 
         internal sealed class TestEnvironment : IApplicationEnvironmentInfo
@@ -132,12 +138,18 @@ namespace Tests.Monitor
     public sealed class MonitorDomain : MarshalByRefObject
     {
         /// <summary>
+        /// What a job reports when the monitor's registration with the service never settled.
+        /// </summary>
+        internal const string RegistrationUnsettled = "the registration did not settle";
+
+        /// <summary>
         /// Runs the job in a new domain, left loaded (Mono hangs unloading a domain that has run a
         /// window and a WCF channel), whose configuration is CommunicationMonitor.exe.config with
         /// the service's endpoint moved to a free port on 127.0.0.1. The window's first refresh
         /// starts in its constructor, before it has a handle, so the status handlers may rebuild
         /// its lists from a pool thread; under Mono that fails at times and the registration never
-        /// settles. A job that fails is run again, in a new domain, up to four times in all.
+        /// settles. A job whose registration didn't settle is run again, in a new domain, up to
+        /// four times in all; any other failure fails the test at once.
         /// </summary>
         internal static void Run(string test)
         {
@@ -148,7 +160,7 @@ namespace Tests.Monitor
                     RunInNewDomain(test);
                     return;
                 }
-                catch (Exception) when (attempt < 4)
+                catch (Exception exception) when (attempt < 4 && exception.Message.Contains(RegistrationUnsettled))
                 {
                 }
             }
@@ -195,13 +207,15 @@ namespace Tests.Monitor
 
     /// <summary>
     /// The monitor's main window built as Program builds it (services from RegisterAppTools and
-    /// RegisterConfigurationConfig). The application log keeps its events in memory instead of the
+    /// RegisterConfigurationConfig), over an application database on the SQL Server stand-in (the
+    /// service's, when it runs). The application log keeps its events in memory instead of the
     /// database table. Without a service the window watches none (the test host's configuration
     /// names none); the jobs that watch the service run through <see cref="MonitorServiceTests"/>.
     /// </summary>
     public sealed class MonitorTests : IDisposable
     {
         private readonly CommServiceFixture fixture;
+        private readonly ApplicationDatabase database;
         private readonly RecordingFailureLog failureLog = new RecordingFailureLog();
         private readonly MemoryLogStorage logStorage = new MemoryLogStorage();
         private readonly MemorySysConfig sysConfig = new MemorySysConfig();
@@ -216,13 +230,8 @@ namespace Tests.Monitor
         internal MonitorTests(CommServiceFixture fixture)
         {
             this.fixture = fixture;
-            services = IocBuilder.Create()
-                .RegisterAppTools(DefaultAppType.CommMonitor, SessionType.ClientApp, Program.MonitorPlugin)
-                .RegisterConfigurationConfig()
-                .RegisterInstance<IUdFailureLog>(failureLog)
-                .RegisterInstance<ILogEventStorage>(logStorage)
-                .Register<IApplicationEnvironmentInfo>(sp => new CommServiceFixture.TestEnvironment())
-                .ToServiceProvider();
+            database = fixture?.Database ?? new ApplicationDatabase();
+            services = Services(database);
             Program.UserSettings = new UserSettings();
             // No refresh during a test: after the first, which registers the monitor, a refresh
             // renews the Faulted connection (see WaitForRegistration) and stops at 068's next log line.
@@ -259,6 +268,7 @@ namespace Tests.Monitor
         {
             Manager().UnregisterAsync().Wait(TimeSpan.FromSeconds(10));
             form.Dispose();
+            if (fixture == null) database.Dispose();
         }
 
         /// <summary>
@@ -332,23 +342,49 @@ namespace Tests.Monitor
         }
 
         /// <summary>
-        /// Release marks a panel whose lock is held elsewhere, so the holder releases it.
+        /// Panel locks shared through the database by two sessions, a client's and the monitor's: the
+        /// client's lock is refused to the monitor's session and shown in the monitor's panel list
+        /// with its operator; the monitor's Release has the client let the panel go (the client's
+        /// release check, as GUIClient's timer runs it), and a session that ends frees its locks.
         /// </summary>
         [Fact]
-        public void ReleaseMarksAStuckLock()
+        public void PanelLocksAreSharedThroughTheDatabase()
         {
-            var locker = services.Resolve<IDeviceLocker>();
-            var holder = services.Resolve<IApplicationSession>().StartNew(SessionType.Client);
-            Assert.True(locker.LockDevice(holder, EditLevel.SingleUser, 5, "other", "PC2"));
-            typeof(MainForm).GetField("panelList", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(form, new Dictionary<int, IOwnerPanel> { { 5, new OwnerPanel() } });
-            Invoke(form, "RefreshPanels");
-            Assert.Empty(locker.SelectDevicesToBeReleased(new[] { 5 }));
+            database.Execute("INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (1, N'Panel 1')");
+            IServiceProvider client = IocBuilder.Create()
+                .RegisterAppTools(DefaultAppType.GuiClient, SessionType.Client, Guid.Empty)
+                .RegisterInstance<IUdDbConnectionFactory>(database)
+                .ToServiceProvider();
+            IDeviceLocker clientLocker = client.Resolve<IDeviceLocker>();
+            IApplicationSession clientSession = client.Resolve<IApplicationSession>();
+            IDeviceLocker monitorLocker = services.Resolve<IDeviceLocker>();
+            IApplicationSession monitorSession = services.Resolve<IApplicationSession>();
 
-            Row(5).Selected = true;
+            Assert.True(clientLocker.LockDevice(clientSession, EditLevel.Instance, 1, "other", "PC2"));
+            Assert.False(monitorLocker.LockDevice(monitorSession, EditLevel.Instance, 1, "op", "PC1"));
+            Assert.False(monitorLocker.IsDeviceAvailable(1, monitorSession.SessionIdentifier));
+
+            Invoke(form, "logTimer_Tick");
+            ListViewItem row = Row(1);
+            Assert.Equal("Panel 1", row.SubItems[4].Text);
+            Assert.Equal("other", row.SubItems[row.SubItems.Count - 1].Text);
+            Assert.Empty(clientLocker.SelectDevicesToBeReleased(new[] { 1 }));
+
+            row.Selected = true;
             Invoke(form, "cmiRelease_Click");
+            Assert.Equal(new[] { 1 }, clientLocker.SelectDevicesToBeReleased(new[] { 1 }));
+            Assert.True(clientLocker.ReleaseDevice(1));
+            Assert.True(monitorLocker.LockDevice(monitorSession, EditLevel.Instance, 1, "op", "PC1"));
+            Assert.True(monitorLocker.ReleaseDevice(1));
 
-            Assert.Equal(new[] { 5 }, locker.SelectDevicesToBeReleased(new[] { 5 }));
+            Assert.True(clientLocker.LockDevice(clientSession, EditLevel.Instance, 1, "other", "PC2"));
+            Invoke(form, "logTimer_Tick");
+            Assert.NotNull(Row(1));
+            clientSession.End();
+            Assert.False(clientSession.KeepAlive());
+            Invoke(form, "logTimer_Tick");
+            Assert.Null(Row(1));
+            Assert.True(monitorLocker.LockDevice(monitorSession, EditLevel.Instance, 1, "op", "PC1"));
         }
 
         /// <summary>
@@ -419,33 +455,29 @@ namespace Tests.Monitor
         [Fact]
         public void ChangePasswordFromTheWindow()
         {
-            using (var database = new ApplicationDatabase())
+            database.AddOperator(services, "secret1");
+            IAuthorizationManager authorization = services.Resolve<IAuthorizationManager>();
+            Assert.Equal(LoginUserResult.Success, authorization.Login("op", "secret1"));
+
+            using (MainForm window = Window(services, authorization))
             {
-                IServiceProvider withDatabase = Services(database);
-                database.AddOperator(withDatabase, "secret1");
-                IAuthorizationManager authorization = withDatabase.Resolve<IAuthorizationManager>();
-                Assert.Equal(LoginUserResult.Success, authorization.Login("op", "secret1"));
-
-                using (MainForm window = Window(withDatabase, authorization))
+                ApplicationDatabase.OnDialog("PasswordChangeDialog", dialog =>
                 {
-                    ApplicationDatabase.OnDialog("PasswordChangeDialog", dialog =>
+                    foreach (var box in new[] { "oldPasswordTextBox:secret1", "newPasswordTextBox:changed2", "confirmPasswordTextBox:changed2" })
                     {
-                        foreach (var box in new[] { "oldPasswordTextBox:secret1", "newPasswordTextBox:changed2", "confirmPasswordTextBox:changed2" })
-                        {
-                            ((Control)dialog.GetType().GetField(box.Split(':')[0], BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = box.Split(':')[1];
-                        }
-                        Invoke(dialog, "OkButton_Click");
-                        if (dialog.Visible) dialog.Close();
-                    });
+                        ((Control)dialog.GetType().GetField(box.Split(':')[0], BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = box.Split(':')[1];
+                    }
+                    Invoke(dialog, "OkButton_Click");
+                    if (dialog.Visible) dialog.Close();
+                });
 
-                    Invoke(window, "tsChangePass_Click");
-                    ((IDisposable)typeof(MainForm).GetField("authorizationTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).Dispose();
-                }
-
-                authorization.Logout();
-                Assert.Equal(LoginUserResult.InvalidPassword, authorization.Login("op", "secret1"));
-                Assert.Equal(LoginUserResult.Success, authorization.Login("op", "changed2"));
+                Invoke(window, "tsChangePass_Click");
+                ((IDisposable)typeof(MainForm).GetField("authorizationTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).Dispose();
             }
+
+            authorization.Logout();
+            Assert.Equal(LoginUserResult.InvalidPassword, authorization.Login("op", "secret1"));
+            Assert.Equal(LoginUserResult.Success, authorization.Login("op", "changed2"));
         }
 
         /// <summary>
@@ -457,20 +489,16 @@ namespace Tests.Monitor
         [Fact]
         public void StartLoginRefusesAWrongHash()
         {
-            using (var database = new ApplicationDatabase())
-            {
-                IServiceProvider withDatabase = Services(database);
-                database.AddOperator(withDatabase, "secret1");
-                string hash = withDatabase.Resolve<IUserService>().GetByName("op").Hash;
-                IAuthorizationManager authorization = withDatabase.Resolve<IAuthorizationManager>();
-                bool dialogShown = false;
-                ApplicationDatabase.OnDialog("LoginForm", dialog => { dialogShown = true; dialog.DialogResult = DialogResult.Cancel; });
+            database.AddOperator(services, "secret1");
+            string hash = services.Resolve<IUserService>().GetByName("op").Hash;
+            IAuthorizationManager authorization = services.Resolve<IAuthorizationManager>();
+            bool dialogShown = false;
+            ApplicationDatabase.OnDialog("LoginForm", dialog => { dialogShown = true; dialog.DialogResult = DialogResult.Cancel; });
 
-                Assert.False(authorization.Login(Monitor::CommunicationMonitor.Properties.Resources.MonitorProductTitle, CommandLine("op", ApplicationDatabase.Hash("wrong"))));
-                Assert.True(dialogShown);
-                Assert.True(authorization.Login(Monitor::CommunicationMonitor.Properties.Resources.MonitorProductTitle, CommandLine("op", hash)));
-                Assert.Equal("op", authorization.GetUserName());
-            }
+            Assert.False(authorization.Login(Monitor::CommunicationMonitor.Properties.Resources.MonitorProductTitle, CommandLine("op", ApplicationDatabase.Hash("wrong"))));
+            Assert.True(dialogShown);
+            Assert.True(authorization.Login(Monitor::CommunicationMonitor.Properties.Resources.MonitorProductTitle, CommandLine("op", hash)));
+            Assert.Equal("op", authorization.GetUserName());
         }
 
         /// <summary>
@@ -513,7 +541,7 @@ namespace Tests.Monitor
         /// </summary>
         private int WaitForRegistration()
         {
-            WaitFor(() => Manager().Single().ServiceId != 0 && failureLog.Lines.Any(line => line.StartsWith("Service_ClientRegisterAsync Exception")));
+            WaitFor(() => Manager().Single().ServiceId != 0 && failureLog.Lines.Any(line => line.StartsWith("Service_ClientRegisterAsync Exception")), MonitorDomain.RegistrationUnsettled);
             Assert.Equal(ServiceStatus.Faulted, Manager().Single().Status);
             return Manager().Single().ServiceId;
         }
@@ -537,12 +565,12 @@ namespace Tests.Monitor
             info.Invoke(target, info.GetParameters().Length == 0 ? new object[0] : new object[] { target, EventArgs.Empty });
         }
 
-        private void WaitFor(Func<bool> condition)
+        private void WaitFor(Func<bool> condition, string timedOut = "timed out")
         {
             DateTime end = DateTime.UtcNow.AddSeconds(30);
             while (!condition())
             {
-                Assert.True(DateTime.UtcNow < end, "timed out; failure log: " + string.Join(Environment.NewLine, failureLog.Lines));
+                Assert.True(DateTime.UtcNow < end, timedOut + "; failure log: " + string.Join(Environment.NewLine, failureLog.Lines));
                 Application.DoEvents();
                 Thread.Sleep(20);
             }
@@ -630,13 +658,6 @@ namespace Tests.Monitor
             {
                 return Entries.OrderByDescending(entry => entry.Item1).Take(maxCount).ToList();
             }
-        }
-
-        private sealed class OwnerPanel : IOwnerPanel
-        {
-            public string Owner => "other";
-
-            public string PanelName => "Panel 5";
         }
     }
 }

@@ -232,3 +232,48 @@ namespace Tests.RalroLin
         }
     }
 }
+
+namespace Tests.RalroLin
+{
+    /// <summary>
+    /// Panel locks held by sessions that have gone without ending (their process stopped), in the
+    /// application database two programs share.
+    /// </summary>
+    public sealed class DeviceLockTests : IDisposable
+    {
+        private readonly Tests.ConfigurationConfig.ApplicationDatabase database = new Tests.ConfigurationConfig.ApplicationDatabase();
+        private readonly IServiceProvider services;
+
+        public DeviceLockTests()
+        {
+            services = database.Services();
+            // A client on this computer whose process has stopped, holding panels 1 and 2.
+            database.Execute(
+                "INSERT INTO [SYS_SESSION] ([TYPE], [PC_ID], [PROCESS_ID]) VALUES (1, '" + Environment.MachineName + "', " + int.MaxValue + ")",
+                "INSERT INTO [SYS_DEVICE_WRITER] ([DEVICE_ID], [LEVEL], [OWNER_ID], [OWNER_NAME]) VALUES (1, 4, 1, N'gone')",
+                "INSERT INTO [SYS_DEVICE_WRITER] ([DEVICE_ID], [LEVEL], [OWNER_ID], [OWNER_NAME]) VALUES (2, 4, 1, N'gone')");
+        }
+
+        public void Dispose() => database.Dispose();
+
+        /// <summary>
+        /// The stopped session is not alive: its panel is available and a live session takes its
+        /// lock over; the monitor's Release frees its other panel at once, as no holder is left to
+        /// release it.
+        /// </summary>
+        [Fact]
+        public void LocksOfAStoppedSessionAreTakenOverOrReleased()
+        {
+            IApplicationSession session = services.Resolve<IApplicationSession>();
+            IDeviceLocker locker = services.Resolve<IDeviceLocker>();
+
+            Assert.False(session.IsSessionAlive(1));
+            Assert.True(locker.IsDeviceAvailable(1, session.SessionIdentifier));
+            Assert.True(locker.LockDevice(session, EditLevel.Instance, 1, "op", "PC1"));
+            Assert.Equal("op", locker.GetOperatorName(1));
+
+            locker.MarkDeviceToBeReleased(2);
+            Assert.False(locker.IsDeviceLocked(2));
+        }
+    }
+}
