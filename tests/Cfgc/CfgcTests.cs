@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml;
 using Xunit;
@@ -35,33 +36,42 @@ namespace Tests.Cfgc
             return path;
         }
 
+        /// <summary>
+        /// Each program's config holds the Downloader connection, protected, the mode given (where its
+        /// template has one: GUIClient's mode 2 drops the modem strings) and the service's address and
+        /// DNS identity. On Mono the protection fails (no DPAPI) while the configuration is saved
+        /// again, and the file is left holding only its template's section declarations.
+        /// </summary>
         [Theory]
-        [InlineData(1, "GUIClient.exe.config")]
-        [InlineData(2, "ATS8550CommService.exe.config")]
-        [InlineData(4, "CommunicationMonitor.exe.config")]
-        [InlineData(8, "ATS8550SchedulerService.exe.config")]
-        [InlineData(16, "Scheduler.exe.config")]
-        [InlineData(32, "OperatorManager.exe.config")]
-        [InlineData(64, "DbBackup.exe.config")]
-        public void WritesProgramConfigWithConnectionAndServiceAddress(int component, string fileName)
+        [InlineData(1, "GUIClient.exe.config", true)]
+        [InlineData(2, "ATS8550CommService.exe.config", true)]
+        [InlineData(4, "CommunicationMonitor.exe.config", false)]
+        [InlineData(8, "ATS8550SchedulerService.exe.config", true)]
+        [InlineData(16, "Scheduler.exe.config", false)]
+        [InlineData(32, "OperatorManager.exe.config", true)]
+        [InlineData(64, "DbBackup.exe.config", true)]
+        public void WritesProgramConfigWithConnectionAndServiceAddress(int component, string fileName, bool withMode)
         {
-            int code = Run(component.ToString(), folder, ConnectionString, EndPoint, "x", "localhost", "x", "2", "3");
+            int code = Run(component.ToString(), folder, ConnectionString, EndPoint, "x", "cfgc-host", "x", "2", "3");
 
-            string file = Path.Combine(folder, fileName);
-            Assert.True(File.Exists(file));
+            var doc = new XmlDocument();
+            doc.Load(Path.Combine(folder, fileName));
             if (OnMono)
             {
                 Assert.Equal((int)global::cfgc.ExitCode.ErrProtectingSec, code);
+                Assert.Equal(withMode ? new[] { "configSections" } : new string[0], doc.DocumentElement.ChildNodes.Cast<XmlNode>().Select(node => node.Name));
+                Assert.Equal(withMode ? "customOptions" : null, doc.SelectSingleNode("configuration/configSections/section/@name")?.Value);
                 return;
             }
 
             Assert.Equal((int)global::cfgc.ExitCode.Success, code);
-            var doc = new XmlDocument();
-            doc.Load(file);
             Assert.Equal("DataProtectionConfigurationProvider", doc.SelectSingleNode("configuration/connectionStrings/@configProtectionProvider")?.Value);
+            Assert.Equal(withMode ? "2" : null, doc.SelectSingleNode("configuration/customOptions/@dlmode")?.Value);
+            Assert.Null(doc.SelectSingleNode("configuration/modemInitializationStrings"));
             if (component == 2)
             {
                 Assert.Equal(EndPoint, doc.SelectSingleNode("configuration/system.serviceModel/services/service/host/baseAddresses/add/@baseAddress").Value);
+                Assert.Equal("cfgc-host", doc.SelectSingleNode("configuration/system.serviceModel/services/service/endpoint/identity/dns/@value").Value);
                 Assert.True(File.Exists(Path.Combine(folder, "ATS8550CommServiceSettings.xml")));
             }
         }
@@ -104,18 +114,28 @@ namespace Tests.Cfgc
 
             if (OnMono)
             {
+                // The connection is read from a copy, which is protected again before it is
+                // written out: the output file is left empty and the config as it was.
                 Assert.Equal((int)global::cfgc.ExitCode.ErrProtectingSec, code);
+                Assert.Equal(string.Empty, File.ReadAllText(output));
+                Assert.Contains(ConnectionString, File.ReadAllText(config));
                 return;
             }
             Assert.Equal(0, code);
             Assert.Equal(ConnectionString, File.ReadAllText(output));
         }
 
-        [Fact]
-        public void ListSqlServersEndsOnCatchAllWhereEnumeratorIsMissing()
+        /// <summary>
+        /// Listing the SQL servers (SqlDataSourceEnumerator, or SMO 10 loaded by name) ends on the
+        /// catch-all where the host lacks them: Mono's enumerator throws NotImplementedException and
+        /// no SMO assembly is installed.
+        /// </summary>
+        [Theory]
+        [InlineData("/nservers")]
+        [InlineData("/smoservers")]
+        public void ListSqlServersEndsOnCatchAllWhereEnumeratorIsMissing(string job)
         {
-            // Mono's SqlDataSourceEnumerator throws NotImplementedException.
-            Assert.Equal(OnMono ? (int)global::cfgc.ExitCode.UnknownError : 0, Run("/nservers"));
+            Assert.Equal(OnMono ? (int)global::cfgc.ExitCode.UnknownError : 0, Run(job));
         }
 
         [Theory]
