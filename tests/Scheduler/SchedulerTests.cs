@@ -8,6 +8,8 @@ using System.Linq;
 using System.Resources;
 using System.Windows.Forms;
 using System.Xml;
+using ConfigurationConfig;
+using RalroLin;
 using RalroLin.Api;
 using Scheduler.Config;
 using Scheduler.Control;
@@ -20,6 +22,7 @@ using UdPluginApi.Framework.Context;
 using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
 using Xunit;
+using ZalvaRel.IoC;
 
 namespace Tests.TaskScheduler
 {
@@ -139,31 +142,45 @@ namespace Tests.TaskScheduler
             return new SchedulerControl(plugins, database, database, database, sysConfig, null, database);
         }
 
+        /// <summary>
+        /// A new task through the wizard: its trigger page, then the actions page, where the plugin's
+        /// Upload is added to the task and the panel is chosen from the database's panels; the
+        /// finished task is listed with them.
+        /// </summary>
         [Fact]
         public void TaskAddedThroughTheWizardIsListed()
         {
             using (SchedulerControl control = CreateControl())
             {
                 TaskData task = control.CreateTask();
-                task.DeviceList.Add(new Device(plugins.GetPlugin(TestPlugin.Type)) { Id = 5, PanelId = "1234" });
-                task.ActionList.Add(new TaskAction(7, plugins.GetPlugin(TestPlugin.Type), null));
-                task.PluginType = TestPlugin.Type;
 
                 using (var wizard = control.CreateTaskWizard(task))
                 {
                     wizard.Show();
                     Assert.IsType<TriggerDateTimeTab>(wizard.CurrentPage);
                     wizard.MoveForward();
-                    Assert.IsType<ActionsTab>(wizard.CurrentPage);
+                    ActionsTab actions = Assert.IsType<ActionsTab>(wizard.CurrentPage);
+                    var commands = (ListView)actions.Controls.Find("actionSelectListView", true).Single();
+                    commands.Items.Cast<ListViewItem>().Single(item => item.Text == "Upload").Selected = true;
+                    ((Button)actions.Controls.Find("addActionButton", true).Single()).PerformClick();
+                    Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("PanelSelectForm", form =>
+                    {
+                        var panels = form.Controls.OfType<CheckedListBox>().Single();
+                        panels.SetItemChecked(panels.Items.Cast<PanelData>().ToList().FindIndex(panel => panel.PanelCode == "1234"), true);
+                        ((Button)form.AcceptButton).PerformClick();
+                    });
+                    ((Button)actions.Controls.Find("RefreshPanelsButton", true).Single()).PerformClick();
                     Assert.True(wizard.Finish());
                 }
                 control.AddTask(task);
 
-                ListViewItem item = Assert.Single(control.TaskListView.Items.Cast<ListViewItem>());
-                Assert.Equal("Task (1)", item.Text);
-                var listed = (TaskData)item.Tag;
-                Assert.Equal("1234", Assert.Single(listed.DeviceList).PanelId);
+                ListViewItem listedItem = Assert.Single(control.TaskListView.Items.Cast<ListViewItem>());
+                Assert.Equal("Task (1)", listedItem.Text);
+                var listed = (TaskData)listedItem.Tag;
+                Device device = Assert.Single(listed.DeviceList);
+                Assert.Equal(new object[] { 5, "1234" }, new object[] { device.Id, device.PanelId });
                 Assert.Equal(7, Assert.Single(listed.ActionList).Identifier);
+                Assert.Equal(TestPlugin.Type, listed.PluginType);
                 Trigger trigger = Assert.Single(listed.TriggerList);
                 Assert.Equal(TriggerType.OneTime, trigger.Type);
                 Assert.Equal(database.Now, listed.ExecutionTime);
@@ -273,6 +290,87 @@ namespace Tests.TaskScheduler
                 tab.OnShowPage();
                 Assert.True(tab.CanMoveForward());
             }
+        }
+    }
+
+    /// <summary>
+    /// Scheduler.exe's start (Program.Main), as GUIClient starts it with -user and /hash.
+    /// </summary>
+    public sealed class SchedulerStartTests
+    {
+        /// <summary>
+        /// Started from bin/, the login's first database call goes through 069's database start,
+        /// which stops at the application's hidden plug-in id.
+        /// </summary>
+        [Fact]
+        public void StartStopsAtTheHiddenApplicationPluginId()
+        {
+            var start = new System.Diagnostics.ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Scheduler.exe") + "\" -user op /hash=0")
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                UseShellExecute = false,
+                RedirectStandardError = true,
+            };
+            using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(start))
+            {
+                string errors = process.StandardError.ReadToEnd();
+                Assert.True(process.WaitForExit(60000));
+                Assert.NotEqual(0, process.ExitCode);
+                Assert.Contains("FormatException", errors);
+                Assert.Contains("DatabaseInitializer.GetPluginId", errors);
+                Assert.Contains("Scheduler.Program.Main", errors);
+            }
+        }
+
+        /// <summary>
+        /// Behind that stop, Main's login over the application database with its services: the
+        /// operator's hash logs in (a wrong one falls back to the login dialog), and the task list
+        /// is shown only to an operator whose group may run the scheduler.
+        /// </summary>
+        [Fact]
+        public void LoginByHashNeedsTheSchedulerRight()
+        {
+            using (var database = new Tests.ConfigurationConfig.ApplicationDatabase())
+            {
+                IServiceProvider services = ZalvaRel.IoC.IocBuilder.Create()
+                    .RegisterAppTools(DefaultAppType.GuiClient, SessionType.ClientApp, new Guid("afff4abe-bc41-43f8-bd27-60bbd039f467"))
+                    .RegisterConfigurationConfig()
+                    .RegisterInstance<IUdDbConnectionFactory>(database)
+                    .RegisterInstance<IUdEnvironmentInfo>(database)
+                    .RegisterInstance<IUdFailureLog>(database)
+                    .RegisterInstance<ISettingsLocations>(database)
+                    .ToServiceProvider();
+                // Group 1 is the administrators', whose operators may do everything; "op" is in group 2.
+                database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Administrators')", "INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
+                var users = services.Resolve<global::ConfigurationConfig.Api.IUserService>();
+                Assert.True(users.Add(new global::ConfigurationConfig.Models.User { Name = "op", Hash = Tests.ConfigurationConfig.ApplicationDatabase.Hash("secret1"), UserGroup = services.Resolve<global::ConfigurationConfig.Api.IGroupService>().GetById(2), Customer = new global::ConfigurationConfig.Models.UserCustomer() }));
+                string hash = users.GetByName("op").Hash;
+                var authorization = services.Resolve<global::ConfigurationConfig.Api.IAuthorizationManager>();
+                string told = null;
+                bool refusalShown = false;
+
+                // A wrong hash falls back to the login dialog, which first looks for operators in
+                // category 0: an operator added there has no category row, which the listing's
+                // inner join needs, so the operator is told there are none and no dialog opens.
+                Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("MessageBoxForm", box => { told = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box); box.Close(); });
+                Assert.False(authorization.Login("Scheduler", CommandLine("op", Tests.ConfigurationConfig.ApplicationDatabase.Hash("wrong"))));
+                Assert.Equal(global::ConfigurationConfig.Properties.Resources.UsersDoNotExist, told);
+
+                Assert.True(authorization.Login("Scheduler", CommandLine("op", hash)));
+                Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("MessageBoxForm", box => { refusalShown = true; box.Close(); });
+                Assert.False(authorization.IsAuthorized(UdPermissionType.RunSchedulerAccess, true, null));
+                Assert.True(refusalShown);
+
+                database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (2, " + (int)UdPermissionType.RunSchedulerAccess + ", 1)");
+                authorization.Logout();
+                Assert.True(authorization.Login("Scheduler", CommandLine("op", hash)));
+                Assert.True(authorization.IsAuthorized(UdPermissionType.RunSchedulerAccess, true, null));
+            }
+        }
+
+        private static ZalvaRel.CommonCommandLineArgs CommandLine(string user, string hash)
+        {
+            return new ZalvaRel.CommonCommandLineArgs { Args = new Dictionary<string, string> { { "user", user }, { "hash", hash } } };
         }
     }
 }
