@@ -132,6 +132,23 @@ namespace Tests.ConfigurationConfig
             return loaders.ToArray();
         }
 
+        /// <summary>
+        /// Sets the services' own 069 database start (DatabaseInitializer) past the hidden application
+        /// plug-in id with this database's DBProvider, as <see cref="ScanPlugin"/> does for its scanner,
+        /// so that what 069 reaches through its own connections (its settings store…) works here.
+        /// </summary>
+        public void PassDatabaseStart(IServiceProvider services)
+        {
+            Type initializerType = typeof(IAppType).Assembly.GetType("DatabaseInitializer");
+            Type providerType = initializerType.GetNestedType("PluginProvider", BindingFlags.NonPublic);
+            object pluginProvider = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(providerType);
+            for (Type type = typeof(global::DatabaseProvider.DBProvider); type != typeof(object); type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    field.SetValue(pluginProvider, field.GetValue(provider));
+            providerType.GetField("_connectionString", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(pluginProvider, context);
+            initializerType.GetField("_provider", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(services.GetService(initializerType), pluginProvider);
+        }
+
         public IDbConnection CreateConnection() => provider.GetDbConnection(context);
 
         public object Scalar(string sql)

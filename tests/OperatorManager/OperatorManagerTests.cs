@@ -39,8 +39,10 @@ namespace Tests.OperatorManager
             services = database.Services();
             database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Administrators')");
             database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
-            AddOperator("admin", 1);
-            AddOperator("op", 2);
+            // Category 1, as the category editor stores a first category (see AddsACategory).
+            database.Execute("INSERT INTO [CATEGORIES] ([NAMN], [LFT], [RGT]) VALUES (N'Region', 1, 2)");
+            AddOperator("admin", 1, 1);
+            AddOperator("op", 2, 1);
             authorization = services.Resolve<IAuthorizationManager>();
             Assert.Equal(LoginUserResult.Success, authorization.Login("admin", "secret"));
             typeof(OperatorForm).Assembly.GetType("OperatorManager.Program")
@@ -73,13 +75,14 @@ namespace Tests.OperatorManager
             database.Dispose();
         }
 
-        private void AddOperator(string name, int groupId)
+        /// <summary>
+        /// Adds an operator through the program's user service, which stores its category as a
+        /// cog_user_category row, except category 0, which it stores as no row.
+        /// </summary>
+        private void AddOperator(string name, int groupId, int category)
         {
-            User user = new User { Name = name, Hash = ApplicationDatabase.Hash("secret"), UserGroup = services.Resolve<IGroupService>().GetById(groupId), Customer = new UserCustomer() };
+            User user = new User { Name = name, Hash = ApplicationDatabase.Hash("secret"), UserGroup = services.Resolve<IGroupService>().GetById(groupId), Customer = new UserCustomer(), Category = category };
             Assert.True(services.Resolve<IUserService>().Add(user));
-            // UserService.GetUserList lists only operators with a category row equal to the viewer's
-            // category; Add stores category 0 as no row, so the row is written here.
-            database.Execute("INSERT INTO [dbo].[cog_user_category] ([userId], [categoryId]) VALUES (" + user.Id + ", 0)");
         }
 
         private static T Field<T>(object owner, string name)
@@ -166,12 +169,17 @@ namespace Tests.OperatorManager
         private string[] ActivityCodes => ((string)database.Scalar("SELECT GROUP_CONCAT(DATA_1) FROM actlog") ?? string.Empty).Split(',');
 
         /// <summary>
-        /// The list shows every operator; filtering by a right keeps those whose group holds it.
+        /// The list shows the operators of the logged operator's category; one of category 0, which
+        /// the user service stores as no category row, is left out by the listing's inner join.
+        /// Filtering by a right keeps those whose group holds it.
         /// </summary>
         [Fact]
         public void ListsAndFiltersOperators()
         {
+            AddOperator("unsorted", 2, 0);
+            Click("btnClear_Click");
             Assert.Equal(new[] { "admin", "op" }, ListedLogins);
+            Assert.Equal(3, Count("SELECT COUNT(*) FROM cog_user"));
 
             ToolStripCheckedComboBox rights = Field<ToolStripCheckedComboBox>(form, "cRights");
             rights.SetItemChecked(rights.Items.Cast<Permission>().ToList().FindIndex(p => p.Type == UdPermissionType.AdminOperators), true);
@@ -336,7 +344,8 @@ namespace Tests.OperatorManager
         }
 
         /// <summary>
-        /// A category added in the category editor is stored when the editor is confirmed.
+        /// A category added in the category editor is stored, beside the operators' category, when
+        /// the editor is confirmed.
         /// </summary>
         [Fact]
         public void AddsACategory()
@@ -348,7 +357,7 @@ namespace Tests.OperatorManager
             });
             Click("toolStripButtonCategories_Click");
 
-            Assert.Equal(1, Count("SELECT COUNT(*) FROM CATEGORIES"));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM CATEGORIES"));
         }
 
         /// <summary>
@@ -390,6 +399,32 @@ namespace Tests.OperatorManager
             Assert.Equal(0, Count("SELECT COUNT(*) FROM actlog WHERE DATA_1 = 'old'"));
             Assert.Contains(((int)ActivityType.activityCleanup).ToString(), ActivityCodes);
             Assert.Equal(100, UserSettings.LoadFromFile(services.Resolve<IUdFailureLog>(), services.Resolve<ISettingsLocations>().User).Value.ActivityLogCleanupLevel);
+        }
+
+        /// <summary>
+        /// User management off (the toolstrip's switch): the operator is told to restart, and the
+        /// groups and the customers and sites are closed until then. The switch goes through 069's
+        /// settings store (IUdSysConfig), past its database start here, whose SQL is hidden
+        /// (StringLookup -1350916292, then -1350916225): its failure is logged and nothing is stored.
+        /// </summary>
+        [Fact]
+        public void SwitchesUserManagementOff()
+        {
+            database.PassDatabaseStart(services);
+            ToolStripButton usersOn = Field<ToolStripButton>(form, "tsEnable");
+            usersOn.Checked = false;
+            string told = null;
+            OnDialogs(box =>
+            {
+                told = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+                box.Close();
+            });
+            typeof(OperatorForm).GetMethod("tsEnable_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { usersOn, EventArgs.Empty });
+
+            Assert.Equal(typeof(OperatorForm).Assembly.GetType("OperatorManager.Properties.Resources").GetProperty("RestartApplicationText", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(null), told);
+            Assert.False(Field<ToolStripItem>(form, "miOperatorGroups").Enabled);
+            Assert.False(Field<ToolStripItem>(form, "miCustomerAndSites").Enabled);
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM SYS_CONFIG"));
         }
     }
 }
