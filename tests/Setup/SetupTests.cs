@@ -165,6 +165,22 @@ namespace Tests.Setup
             Assert.Contains("InstallStandalone.Program." + step + " ", result.Item2);
         }
 
+        /// <summary>
+        /// The typical install takes none of the command line's server settings: it goes to its fixed
+        /// local instance (.\ATS8550), whose port it asks this machine's SQL Server Browser for,
+        /// which isn't here.
+        /// </summary>
+        [Fact]
+        public void TypicalInstallGoesToTheFixedLocalInstance()
+        {
+            Tuple<int, string> result = Run("/tp=standaloneTypical", "/s=127.0.0.1,1;Connect Timeout=1", "/database=Other");
+
+            Assert.Equal(255, result.Item1);
+            Assert.Contains("SqlException", result.Item2);
+            Assert.Contains("SSRP.GetPortByInstanceName", result.Item2);
+            Assert.Contains("InstallStandalone.Program.CreateAdvanced ", result.Item2);
+        }
+
         [Fact]
         public void AnUnknownJobEndsWithoutTouchingTheDatabase()
         {
