@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -8,12 +9,14 @@ using System.Threading;
 using CommunicationManager;
 using RalroLin;
 using RalroLin.Api;
+using RalroLin.Connection.Data;
 using RalroLin.Contract.CommunicationManager;
 using Tests.ConfigurationConfig;
 using UdPluginApi;
 using UdPluginApi.Data;
 using UdPluginApi.Events;
 using UdPluginApi.Framework;
+using UdPluginApi.Plugin;
 using UdPluginApi.Utilities;
 using Xunit;
 using ZalvaRel.IoC;
@@ -36,15 +39,18 @@ namespace CommService.Tests
         private readonly DuplexChannelFactory<IPanelConnection> factory;
         private readonly IPanelConnection client;
         private readonly CallbackRecorder callbacks = new CallbackRecorder();
+        private readonly List<string> failures = new List<string>();
 
         public CommServiceTests()
         {
             IServiceProvider appTools = IocExtensions.RegisterAppTools(IocBuilder.Create(null), DefaultAppType.MINETEC, SessionType.Primary, Guid.Empty)
                 .RegisterInstance<IUdDbConnectionFactory>(database)
                 .RegisterInstance<IUdEnvironmentInfo>(database)
+                .RegisterInstance<IUdFailureLog>(new FailureLines(failures))
                 .Register<IApplicationEnvironmentInfo>(sp => new TestEnvironment())
                 .ToServiceProvider();
             service = new WCFCommService(appTools);
+            database.Execute("INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (1, N'Panel 1')");
             host = new ServiceHost(service);
             string address = "net.tcp://127.0.0.1:" + FreePort() + "/CommServiceTests/";
             host.AddServiceEndpoint(typeof(IPanelConnection), new NetTcpBinding(), address);
@@ -91,23 +97,41 @@ namespace CommService.Tests
             Assert.False(unknown.Registered);
         }
 
+        /// <summary>
+        /// The monitor's device list replays the info of each device the service holds: the info of a
+        /// held device is read with hidden SQL (its plug-in GUID, PluginRepositoryExtensions), so the
+        /// replay stops there, is logged, and sends the monitor nothing.
+        /// </summary>
         [Fact]
-        public void MonitorsDeviceListCallAnswers()
+        public void MonitorsDeviceListStopsAtTheDevicesHiddenPluginQuery()
         {
-            // The service holds no device here: a held device's info is read with hidden SQL
-            // (the plug-in GUID), so the list the call replays stays empty.
             client.ClientRegister(13, ClientType.Monitor, null, DatabaseUid);
+            var plugin = new PluginData(new global::Tests.RalroLin.CompletePlugin(), Guid.NewGuid(), UdCommunicationType.Direct, Guid.Empty, 1, "AlarmSuite");
+            var device = new DeviceHandle(1, plugin, null, "Panel 1");
+            device.SetDeviceEvents((IUdDeviceEvents)global::Tests.RalroLin.ServiceProxy.Create(typeof(IUdDeviceEvents)));
+            Services().Resolve<DeviceRegistry2>().SetDevice(1, device);
 
             client.RequestDeviceInfo(13);
 
-            Assert.True(client.GetServiceParams(13).Registered);
+            Assert.Contains(LoggedFailures(), line => line == "#282932604");
+            Assert.Equal(0, callbacks.DeviceInfos);
         }
 
+        /// <summary>
+        /// Restarting the modems reloads the service's settings, whose file name is hidden
+        /// (StringLookup -1350917777): the file isn't found and nothing is restarted.
+        /// </summary>
         [Fact]
-        public void ServiceControlAnswersAndABadCallFaultsWithItsCode()
+        public void RestartModemsStopsAtTheHiddenSettingsFileName()
         {
             client.ServiceControl(ServiceControlAction.RestartModems);
 
+            Assert.Contains(LoggedFailures(), line => line.Contains("#-1350917777 could not be loaded"));
+        }
+
+        [Fact]
+        public void ABadServiceControlFaultsWithItsCode()
+        {
             // Suspending a modem needs the modem's identifier; without it the call fails. The fault
             // is taken from the service object itself: Mono's duplex client cannot read a SOAP
             // fault (the call waits for its timeout instead).
@@ -144,6 +168,177 @@ namespace CommService.Tests
                 Assert.True(environment.ServicesCounted);
                 Assert.Empty(failures);
             }
+        }
+
+        /// <summary>
+        /// The GUI client registers as the active configurator, which the licence caps (the licensing
+        /// stand-in allows no GUI client): it is not registered, where a monitor is. Logging the
+        /// refusal stops at 031's hidden resource name, so the call faults, which Mono's duplex
+        /// client reads as its timeout.
+        /// </summary>
+        [Fact]
+        public void GuiClientRegistrationIsRefusedByTheLicence()
+        {
+            // Mono's net.tcp service takes one session at a time: each client's channel goes before
+            // the next one connects.
+            ((IClientChannel)client).Abort();
+            Assert.Throws<TimeoutException>(() => Connect(TimeSpan.FromSeconds(3), gui => gui.ClientRegister(11, ClientType.ConfiguratorActive, null, DatabaseUid)));
+
+            Connect(TimeSpan.FromMinutes(1), monitor =>
+            {
+                monitor.ClientRegister(12, ClientType.Monitor, null, DatabaseUid);
+                Assert.False(monitor.GetServiceParams(11).Registered);
+                Assert.True(monitor.GetServiceParams(12).Registered);
+            });
+        }
+
+        /// <summary>
+        /// Runs calls on a client channel of its own, with the given timeout, and aborts it.
+        /// </summary>
+        private void Connect(TimeSpan timeout, Action<IPanelConnection> calls)
+        {
+            var channels = new DuplexChannelFactory<IPanelConnection>(new InstanceContext(new CallbackRecorder()), new NetTcpBinding { SendTimeout = timeout }, factory.Endpoint.Address);
+            IPanelConnection channel = channels.CreateChannel();
+            try
+            {
+                calls(channel);
+            }
+            finally
+            {
+                ((IClientChannel)channel).Abort();
+                channels.Abort();
+            }
+        }
+
+        /// <summary>
+        /// Connect (VerifyAccountCode with the panel's TCP connection): the service opens the link to
+        /// the panel, then the channel's description is a hidden resource (031's resource name,
+        /// StringLookup 282946810) and logging that stops at the service's hidden GUID; the verify
+        /// fails.
+        /// </summary>
+        [Fact]
+        public void ConnectOpensTheLinkThenStopsAtTheChannelsHiddenDescription()
+        {
+            var panel = new TcpListener(IPAddress.Loopback, 0);
+            panel.Start();
+            try
+            {
+                TcpIpClientConnectionData.Register();
+                Uri connection = new TcpIpClientConnectionData("127.0.0.1", ((IPEndPoint)panel.LocalEndpoint).Port).Uri;
+
+                ErrorHandling fault = Fault(() => service.VerifyAccountCode(11, 1, connection));
+
+                Assert.True(panel.Pending());
+                Assert.Contains("Resources.get_DeviceAccountCodeVerificationFailed", fault.StackTrace);
+            }
+            finally
+            {
+                panel.Stop();
+            }
+        }
+
+        /// <summary>
+        /// Discover and probe: the service probes with the plug-in of the type asked for; it has
+        /// loaded none (its plug-in scan needs a hidden file pattern), so the discovery fails.
+        /// </summary>
+        [Fact]
+        public void DiscoverFindsNoPluginOfTheType()
+        {
+            TcpIpClientConnectionData.Register();
+
+            ErrorHandling fault = Fault(() => service.DiscoverDevice(11, new TcpIpClientConnectionData("127.0.0.1", 9004).Uri, Guid.NewGuid()));
+
+            Assert.Contains("Resources.get_CommServiceReturnDiscovery", fault.StackTrace);
+            Assert.Contains("DiscoveryListenerBase.Discover", fault.StackTrace);
+        }
+
+        /// <summary>
+        /// Import and assign of a connected device end with Error at the hidden SQL that clears the
+        /// device's former plug-in record (PluginRepositoryExtensions.DeletePluginRecord); resolving one
+        /// stops at its request's hidden log text.
+        /// </summary>
+        [Fact]
+        public void ImportAndAssignEndWithAnErrorAndResolveStops()
+        {
+            TcpIpClientConnectionData.Register();
+            Uri connection = new TcpIpClientConnectionData("127.0.0.1", 9004).Uri;
+
+            Assert.Equal(ImportDeviceStatus.Error, client.ImportNewDevice(11, 1, Guid.NewGuid(), "1234", connection));
+            Assert.Equal(ImportDeviceStatus.Error, client.AssignDevice(11, 1, Guid.NewGuid(), Guid.Empty, "1234", connection));
+            ErrorHandling fault = Fault(() => service.ResolveDevice(11, new ServiceDeviceInfo { DeviceIdentifier = 1 }, UdAccVerificationAction.ReidentifyDevice));
+            Assert.Contains("Resources.get_ImportDeviceResponseFailed", fault.StackTrace);
+        }
+
+        /// <summary>
+        /// Select: a registered client's panel is loaded from the database, where its plug-in is read
+        /// with hidden SQL (PluginRepositoryExtensions.TryGetPluginNameAndId), so the selection fails.
+        /// </summary>
+        [Fact]
+        public void SelectStopsAtThePanelsHiddenPluginQuery()
+        {
+            client.ClientRegister(11, ClientType.Monitor, null, DatabaseUid);
+
+            ErrorHandling fault = Fault(() => service.DeviceSelected(11, 1, AccessType.ReadAccess));
+
+            Assert.Contains("Resources.get_FailedSelectDevice", fault.StackTrace);
+            Assert.Contains("PanelSelector.IPanelSelector.NotifyAccess", fault.StackTrace);
+        }
+
+        /// <summary>
+        /// Command and control: starting it stops at its request's hidden log text; a command for a
+        /// panel the service doesn't hold isn't run.
+        /// </summary>
+        [Fact]
+        public void CommandAndControlStopsAtItsHiddenLogText()
+        {
+            ErrorHandling fault = Fault(() => service.StartCommandAndControl(11, 1));
+
+            Assert.Contains("Resources.get_FailedStartCommandControl", fault.StackTrace);
+            Assert.False(client.ExecuteCommand(11, 1, 2));
+        }
+
+        /// <summary>
+        /// The connection-test report is made on the service's thread pool, which reads the panel's
+        /// connections with hidden SQL: the failure is logged and no report reaches the client.
+        /// </summary>
+        [Fact]
+        public void ConnectionTestReportStopsAtItsHiddenQuery()
+        {
+            client.ClientRegister(11, ClientType.Monitor, null, DatabaseUid);
+
+            client.RequestReport(11, 1, DocumentType.DeviceConection, ContentType.PlainText);
+
+            DateTime until = DateTime.UtcNow.AddSeconds(10);
+            while (!LoggedFailures().Contains("#282924831") && DateTime.UtcNow < until) Thread.Sleep(50);
+            Assert.Contains("#282924831", LoggedFailures());
+            Assert.Equal(0, callbacks.Files);
+        }
+
+        /// <summary>
+        /// A full upload and an engineer's reset code are asked of the panel the service holds; it
+        /// holds none here (connecting stops earlier, see above), so neither runs.
+        /// </summary>
+        [Fact]
+        public void FullUploadAndResetCodeNeedAHeldPanel()
+        {
+            Assert.False(client.ExecuteFullUpload(11, 1));
+            Assert.Equal(0, client.RequestEngineerResetCode(11, 1));
+        }
+
+        /// <summary>
+        /// A call that fails on the service, made on the service object: Mono's duplex client can't
+        /// read the fault it would get.
+        /// </summary>
+        private static ErrorHandling Fault(Action call)
+        {
+            ErrorHandling detail = Assert.Throws<FaultException<ErrorHandling>>(call).Detail;
+            Assert.Contains("#282946810", detail.Reason);
+            return detail;
+        }
+
+        private string[] LoggedFailures()
+        {
+            lock (failures) return failures.ToArray();
         }
 
         private IServiceProvider Services()
@@ -209,7 +404,10 @@ namespace CommService.Tests
 
             public bool LogOn => true;
 
-            public void Write(string message) => lines.Add(message);
+            public void Write(string message)
+            {
+                lock (lines) lines.Add(message);
+            }
         }
 
         [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
@@ -219,6 +417,8 @@ namespace CommService.Tests
             public readonly ManualResetEventSlim Progress = new ManualResetEventSlim();
             public Tuple<int, UdDeviceState> LastState;
             public int LastProgress;
+            public int DeviceInfos;
+            public int Files;
 
             public void DeviceStateChanged(int deviceIdentifier, UdDeviceState deviceState, int commServiceId)
             {
@@ -246,6 +446,7 @@ namespace CommService.Tests
 
             public void FileInfo(int deviceIdentifier, byte[] content, ContentType type, DocumentType docType)
             {
+                Interlocked.Increment(ref Files);
             }
 
             public void TestCall()
@@ -266,6 +467,7 @@ namespace CommService.Tests
 
             public void PhysicalDeviceInfo(ServiceDeviceInfo info)
             {
+                Interlocked.Increment(ref DeviceInfos);
             }
         }
     }
