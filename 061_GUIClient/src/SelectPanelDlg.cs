@@ -148,9 +148,10 @@ namespace GUIClient
 
         private void addAllBtn_Click(object sender, System.EventArgs e)
         {
-            foreach (ListViewItem item in this.listView1.Items)
+            // listView1 is virtual: its items can't be enumerated, so they are selected by index.
+            for (int i = 0; i < this.listView1.VirtualListSize; i++)
             {
-                item.Selected = true;
+                this.listView1.SelectedIndices.Add(i);
             }
 
             MoveItems(this.listView1, this.listView2);

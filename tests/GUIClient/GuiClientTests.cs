@@ -25,21 +25,22 @@ namespace Tests.GUIClient
     /// provider's plug-in id and version, the plug-in file pattern and count) and its log table.
     /// Modal dialogs are answered from a timer on the test thread, as a user would.
     /// </summary>
-    public sealed class GuiClientTests : IDisposable
+    public abstract class GuiClientTestBase : IDisposable
     {
-        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+        protected const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
-        private readonly ApplicationDatabase database = new ApplicationDatabase();
-        private readonly IServiceProvider services;
-        private readonly MemoryLogStorage logStorage = new MemoryLogStorage();
-        private PanelExplorer loaded;
+        protected readonly ApplicationDatabase database = new ApplicationDatabase();
+        protected readonly IServiceProvider services;
+        protected readonly MemoryLogStorage logStorage = new MemoryLogStorage();
+        protected readonly FailureLines failures = new FailureLines();
+        private protected PanelExplorer loaded;
 
-        public GuiClientTests()
+        protected GuiClientTestBase()
         {
             services = Program.Register(IocBuilder.Create())
                 .RegisterInstance<IUdDbConnectionFactory>(database)
                 .RegisterInstance<IUdEnvironmentInfo>(database)
-                .RegisterInstance<IUdFailureLog>(database)
+                .RegisterInstance<IUdFailureLog>(failures)
                 .RegisterInstance<ISettingsLocations>(new SettingsFiles(database.Folder))
                 .RegisterInstance<IApplicationEnvironmentInfo>(new TestEnvironment())
                 .RegisterInstance<ILogEventStorage>(logStorage)
@@ -52,7 +53,7 @@ namespace Tests.GUIClient
         /// <summary>
         /// A loaded main window's keep-alive and authorization timers stop before the database goes.
         /// </summary>
-        public void Dispose()
+        public virtual void Dispose()
         {
             if (loaded != null)
             {
@@ -62,6 +63,102 @@ namespace Tests.GUIClient
             database.Dispose();
         }
 
+        /// <summary>
+        /// The main window as GuiClientApp makes it: user settings loaded first.
+        /// </summary>
+        private protected PanelExplorer MainWindow()
+        {
+            services.Resolve<IUserSettingsManager>().Load();
+            return services.Resolve<PanelExplorer>();
+        }
+
+        /// <summary>
+        /// The main window after its load, with the operator logged in as GuiClientApp does first;
+        /// the message that no service was found is answered.
+        /// </summary>
+        private protected PanelExplorer LoadedMainWindow()
+        {
+            PanelExplorer explorer = loaded = MainWindow();
+            Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
+            bool told = false;
+            ApplicationDatabase.OnDialog("MessageBoxForm", box => { told = true; box.Close(); });
+
+            Invoke(explorer, "PanelExplorer_Load");
+
+            DateTime until = DateTime.Now.AddSeconds(20);
+            while (Field(explorer, "keepAliveTimer") == null && DateTime.Now < until) Application.DoEvents();
+            Assert.True(told);
+            return explorer;
+        }
+
+        protected static object Field(object target, string name) => target.GetType().GetField(name, Private).GetValue(target);
+
+        private protected static void Invoke(PanelExplorer explorer, string handler) =>
+            typeof(PanelExplorer).GetMethod(handler, Private).Invoke(explorer, new object[] { null, EventArgs.Empty });
+
+        protected static IEnumerable<Control> Descendants(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
+
+        protected sealed class TestEnvironment : IApplicationEnvironmentInfo
+        {
+            public string DatabaseUID => "5D1F3A0C-GUI";
+            public int DownloaderTypeDB => 0;
+            public int GetCommServicesNumber() => 1;
+            public int GetDevicesNumber() => 0;
+            public string GetInformativeConnectionString(string connectionString) => connectionString;
+        }
+
+        protected sealed class SettingsFiles : ISettingsLocations
+        {
+            private readonly string folder;
+            public SettingsFiles(string folder) { this.folder = folder; }
+            public string User => System.IO.Path.Combine(folder, "user.xml");
+            public string Service => System.IO.Path.Combine(folder, "service.xml");
+        }
+
+        /// <summary>
+        /// The failure log's lines.
+        /// </summary>
+        protected sealed class FailureLines : IUdFailureLog
+        {
+            private readonly List<string> lines = new List<string>();
+
+            internal string[] Lines
+            {
+                get { lock (lines) return lines.ToArray(); }
+            }
+
+            public bool LogOn => true;
+
+            public void Write(string message)
+            {
+                lock (lines) lines.Add(message);
+            }
+        }
+
+        protected sealed class NoPlugins : IPluginLoader
+        {
+            public void LoadPlugins(IServiceProvider appServices) { }
+        }
+
+        protected sealed class MemoryLogStorage : ILogEventStorage
+        {
+            private readonly List<LogEvent> events = new List<LogEvent>();
+
+            public void StoreEvent(int sessionIdentifier, LogEvent logEvent) => events.Add(logEvent);
+
+            public IEnumerable<LogEvent> LoadNewEvents(long lastEventIdentifier, Predicate<LogEvent> accceptable) =>
+                events.Skip((int)lastEventIdentifier).Where(e => accceptable(e)).ToList();
+
+            public IEnumerable<LogEvent> LoadTaskEvents(DateTime fromDate, int taskIdentifier, int deviceIdentifier) => new LogEvent[0];
+        }
+    }
+
+    /// <summary>
+    /// The main window's own jobs.
+    /// </summary>
+    public sealed class GuiClientTests : GuiClientTestBase
+    {
         /// <summary>
         /// The start: the bootstrap resolves the app (one instance behind both of its interfaces) and
         /// the main window with its panel list, application log and main toolstrip.
@@ -241,74 +338,5 @@ namespace Tests.GUIClient
             Assert.Contains(logStorage.LoadNewEvents(0, logEvent => true), helpError);
         }
 
-        /// <summary>
-        /// The main window as GuiClientApp makes it: user settings loaded first.
-        /// </summary>
-        private PanelExplorer MainWindow()
-        {
-            services.Resolve<IUserSettingsManager>().Load();
-            return services.Resolve<PanelExplorer>();
-        }
-
-        /// <summary>
-        /// The main window after its load, with the operator logged in as GuiClientApp does first;
-        /// the message that no service was found is answered.
-        /// </summary>
-        private PanelExplorer LoadedMainWindow()
-        {
-            PanelExplorer explorer = loaded = MainWindow();
-            Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
-            bool told = false;
-            ApplicationDatabase.OnDialog("MessageBoxForm", box => { told = true; box.Close(); });
-
-            Invoke(explorer, "PanelExplorer_Load");
-
-            DateTime until = DateTime.Now.AddSeconds(20);
-            while (Field(explorer, "keepAliveTimer") == null && DateTime.Now < until) Application.DoEvents();
-            Assert.True(told);
-            return explorer;
-        }
-
-        private static object Field(object target, string name) => target.GetType().GetField(name, Private).GetValue(target);
-
-        private static void Invoke(PanelExplorer explorer, string handler) =>
-            typeof(PanelExplorer).GetMethod(handler, Private).Invoke(explorer, new object[] { null, EventArgs.Empty });
-
-        private static IEnumerable<Control> Descendants(Control parent) =>
-            parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
-
-        private sealed class TestEnvironment : IApplicationEnvironmentInfo
-        {
-            public string DatabaseUID => "5D1F3A0C-GUI";
-            public int DownloaderTypeDB => 0;
-            public int GetCommServicesNumber() => 1;
-            public int GetDevicesNumber() => 0;
-            public string GetInformativeConnectionString(string connectionString) => connectionString;
-        }
-
-        private sealed class SettingsFiles : ISettingsLocations
-        {
-            private readonly string folder;
-            public SettingsFiles(string folder) { this.folder = folder; }
-            public string User => System.IO.Path.Combine(folder, "user.xml");
-            public string Service => System.IO.Path.Combine(folder, "service.xml");
-        }
-
-        private sealed class NoPlugins : IPluginLoader
-        {
-            public void LoadPlugins(IServiceProvider appServices) { }
-        }
-
-        private sealed class MemoryLogStorage : ILogEventStorage
-        {
-            private readonly List<LogEvent> events = new List<LogEvent>();
-
-            public void StoreEvent(int sessionIdentifier, LogEvent logEvent) => events.Add(logEvent);
-
-            public IEnumerable<LogEvent> LoadNewEvents(long lastEventIdentifier, Predicate<LogEvent> accceptable) =>
-                events.Skip((int)lastEventIdentifier).Where(e => accceptable(e)).ToList();
-
-            public IEnumerable<LogEvent> LoadTaskEvents(DateTime fromDate, int taskIdentifier, int deviceIdentifier) => new LogEvent[0];
-        }
     }
 }
