@@ -1,3 +1,4 @@
+using SYTELOR.Panel.Connection;
 using SYTELOR.Panel.Connection.Log;
 using SYTELOR.Utilities.Configuration;
 

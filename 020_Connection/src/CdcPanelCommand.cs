@@ -1,3 +1,4 @@
+using SYTELOR.Config;
 using System;
 using System.Collections.Generic;
 

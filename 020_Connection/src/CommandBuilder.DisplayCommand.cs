@@ -7,8 +7,8 @@ internal sealed partial class CommandBuilder
             // Both messages are created but never sent, so this step reports nothing to the panel.
             return new global::ActionStep(delegate
             {
-                request.nt().CreateMessage("disable acceptSecurityChange:all");
-                request.nt().CreateMessage("setdiagnoseallowedforservice");
+                request.GetContext().CreateMessage("disable acceptSecurityChange:all");
+                request.GetContext().CreateMessage("setdiagnoseallowedforservice");
             });
         }
     }

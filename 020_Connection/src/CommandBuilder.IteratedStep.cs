@@ -8,18 +8,18 @@ internal sealed partial class CommandBuilder
     {
         IPanelSession ISessionFactory.CreateSession(RecordSequence request)
         {
-            return new RetryCounter(request.nt(), request.azs().Count(), _ => IterateAsync(request, _));
+            return new RetryCounter(request.GetContext(), request.EnumerateKeys().Count(), _ => IterateAsync(request, _));
         }
 
         private async Task IterateAsync(RecordSequence request, Action onItem)
         {
-            foreach (var id in request.azs())
+            foreach (var id in request.EnumerateKeys())
             {
-                if (request.nt("PresenceSupervision", id) == null || !System.Convert.ToBoolean(request.nt("PresenceSupervision", id)))
+                if (request.GetValue("PresenceSupervision", id) == null || !System.Convert.ToBoolean(request.GetValue("PresenceSupervision", id)))
                 {
-                    var message = request.nt().CreateMessage(StringTable.tg(-1149626753));
+                    var message = request.GetContext().CreateMessage(StringTable.tg(-1149626753));
                     message.SetProperty("object/id", 0, id);
-                    await request.nt().SendMessageAsync(message);
+                    await request.GetContext().SendMessageAsync(message);
                 }
 
                 onItem();

@@ -8,13 +8,13 @@ internal sealed partial class CommandBuilder
         IPanelSession ISessionFactory.CreateSession(RecordSequence request)
         {
             // The count is one probe plus the configured number of indexed attempts.
-            return new RetryCounter(request.nt(), ComputeRepeatCount(request), _ => RunRepeatedAsync(request, _));
+            return new RetryCounter(request.GetContext(), ComputeRepeatCount(request), _ => RunRepeatedAsync(request, _));
         }
 
         private static int ParseLimit(RecordSequence request)
         {
             // Throws when the stored value is missing or not an integer, which stops the step.
-            return int.Parse(request.nt().GetLoaderContext2().TryLoadIntegerValue(StringTable.tg(-1149617479)));
+            return int.Parse(request.GetContext().GetLoaderContext2().TryLoadIntegerValue(StringTable.tg(-1149617479)));
         }
 
         private static int ComputeRepeatCount(RecordSequence request)
@@ -39,20 +39,20 @@ internal sealed partial class CommandBuilder
 
         private async Task SendProbeAsync(RecordSequence request)
         {
-            var message = request.nt().CreateMessage(StringTable.tg(-1149617830));
-            await request.nt().SendMessageAsync(message);
+            var message = request.GetContext().CreateMessage(StringTable.tg(-1149617830));
+            await request.GetContext().SendMessageAsync(message);
         }
 
         private async Task RepeatAttemptAsync(RecordSequence request, int messageIndex)
         {
-            var message = request.nt().CreateMessage(StringTable.tg(-1149617810));
+            var message = request.GetContext().CreateMessage(StringTable.tg(-1149617810));
             message.SetProperty(StringTable.tg(-1149626336), 0, messageIndex);
             message.SetProperty(StringTable.tg(-1149626319), 0, messageIndex);
-            var response = await request.nt().SendMessageAsync(message);
+            var response = await request.GetContext().SendMessageAsync(message);
             // When the reply has this id, it is sent back to the panel unchanged.
             if (StringComparer.Ordinal.Equals(StringTable.tg(-1149617804), response.Info.Id))
             {
-                await request.nt().SendMessageAsync(response);
+                await request.GetContext().SendMessageAsync(response);
             }
         }
     }

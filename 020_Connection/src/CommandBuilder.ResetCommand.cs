@@ -9,13 +9,13 @@ internal sealed partial class CommandBuilder
         {
             // The count is one probe plus the configured number of indexed attempts, so each
             // onAttempt call advances progress by one unit.
-            return new RetryCounter(request.nt(), GetAttemptCount(request), _ => RetryAsync(request, _));
+            return new RetryCounter(request.GetContext(), GetAttemptCount(request), _ => RetryAsync(request, _));
         }
 
         private static int ParseCountValue(RecordSequence request)
         {
             // int.Parse throws on a missing or non-numeric value, which stops the reset.
-            return int.Parse(request.nt().GetLoaderContext2().TryLoadIntegerValue(StringTable.tg(-1149617607)));
+            return int.Parse(request.GetContext().GetLoaderContext2().TryLoadIntegerValue(StringTable.tg(-1149617607)));
         }
 
         private static int GetAttemptCount(RecordSequence request)
@@ -38,20 +38,20 @@ internal sealed partial class CommandBuilder
 
         private async Task SendProbeAsync(RecordSequence request)
         {
-            var message = request.nt().CreateMessage(StringTable.tg(-1149617445));
-            await request.nt().SendMessageAsync(message);
+            var message = request.GetContext().CreateMessage(StringTable.tg(-1149617445));
+            await request.GetContext().SendMessageAsync(message);
         }
 
         private async Task AttemptAsync(RecordSequence request, int messageIndex)
         {
-            var message = request.nt().CreateMessage(StringTable.tg(-1149617427));
+            var message = request.GetContext().CreateMessage(StringTable.tg(-1149617427));
             message.SetProperty(StringTable.tg(-1149626336), 0, messageIndex);
             message.SetProperty(StringTable.tg(-1149626319), 0, messageIndex);
-            var response = await request.nt().SendMessageAsync(message);
+            var response = await request.GetContext().SendMessageAsync(message);
             // When the reply has this id, it is sent back to the panel unchanged.
             if (StringComparer.Ordinal.Equals(StringTable.tg(-1149617422), response.Info.Id))
             {
-                await request.nt().SendMessageAsync(response);
+                await request.GetContext().SendMessageAsync(response);
             }
         }
     }

@@ -53,7 +53,7 @@ internal sealed partial class CommandBuilder
         var count = 0;
 
         Action<RecordSequence> addSessions = state.ack;
-        foreach (IPanelInfo panel in itemSource.aga())
+        foreach (IPanelInfo panel in itemSource.GetEntries())
         {
             var stepName = panel.GetPanelName();
             if (!string.IsNullOrEmpty(stepName))
@@ -184,7 +184,7 @@ internal sealed partial class CommandBuilder
                 {
                     { StringTable.tg(-1149618089), request.Info.Id },
                     { StringTable.tg(-1149617755), response.Info.Id },
-                    { StringTable.tg(-1149617742), MessageFormatter.ank(response) }
+                    { StringTable.tg(-1149617742), MessageFormatter.Format(response) }
                 }
             };
         }
@@ -246,7 +246,7 @@ internal sealed partial class CommandBuilder
 
     private void ReportProgress(string status)
     {
-        var done = steps.Sum((Func<IPanelSession, long>)((IPanelSession _) => _.__ndb7fb84749b8b8d5d8a04158()));
+        var done = steps.Sum((Func<IPanelSession, long>)((IPanelSession _) => _.GetTimeout()));
         // Integer percentage, truncated: 37 done of 120 total gives 30.
         var percent = 100 * done / totalWeight;
         progressIndicator.Progress((int)percent, status);

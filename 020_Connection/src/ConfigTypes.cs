@@ -7,7 +7,9 @@ using System.Xml;
 /// <summary>How an event record was taken (the number is stored as the record's kind).</summary>
 internal enum SnapshotKind
 {
-    Live
+    Live,
+    /// <summary>Read from the panel's event log (LogUploadOperation).</summary>
+    Log
 }
 
 /// <summary>

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using SYTELOR.Utilities;
+using SYTELOR.Utilities.common;
 using UdPluginApi.Utilities;
 
 namespace SYTELOR.Panel.Connection
@@ -50,13 +52,25 @@ namespace SYTELOR.Panel.Connection
 
     /// <summary>
     /// The command &amp; control session on a connected panel: a worker that owns the connection
-    /// between StartCommandAndControl and EndControl (written from CDC4Connection's calls).
+    /// between StartCommandAndControl and EndControl (written from CDC4Connection's calls). While it runs, the
+    /// panel's live events go to its observer; it creates the controls its callers ask for.
     /// </summary>
     internal sealed class PanelControlSession : ControlHandle
     {
+        /// <summary>
+        /// The controls a session creates, by the interface their callers ask for.
+        /// </summary>
+        private static readonly Dictionary<Type, PanelControlFactory> Controls = new Dictionary<Type, PanelControlFactory>
+        {
+            { typeof(IControlCDC), CdcController.Create }
+        };
+
+        private readonly IPanelStatusObserver observer;
+
         internal PanelControlSession(CDC4Connection connection, IPanelStatusObserver observer, IDisposable resource)
             : base(connection, observer, resource)
         {
+            this.observer = observer;
         }
 
         internal void StartCommandAndControl()
@@ -64,14 +78,42 @@ namespace SYTELOR.Panel.Connection
             RunOnWorker();
         }
 
+        /// <summary>
+        /// Creates the control of the kind asked for, on the given devices; a kind no control is written for is
+        /// refused.
+        /// </summary>
         internal T BeginControl<T>(int[] siteIndices) where T : SYTELOR.Utilities.IPanelControl
         {
-            // The panel's control classes (IControlCDC's door, lift and reader commands) exist nowhere in the tree.
-            throw new NotSupportedException(typeof(T).Name);
+            PanelControlFactory factory;
+            if (!Controls.TryGetValue(typeof(T), out factory))
+            {
+                throw new NotSupportedException(typeof(T).Name);
+            }
+            return (T)factory(this, GetConnection(), siteIndices);
         }
 
+        /// <summary>
+        /// Hands the panel's live events to the observer (the command &amp; control controller listens for them).
+        /// </summary>
         protected override void DoWork()
         {
+            GetConnection().SetLiveEventListener(observer as ILiveEventListener);
+        }
+
+        /// <summary>
+        /// Runs the session: its work, then the worker's wait for the stop; the live events stop with it.
+        /// </summary>
+        protected override void RunWorkLoop()
+        {
+            DoWork();
+            try
+            {
+                base.RunWorkLoop();
+            }
+            finally
+            {
+                GetConnection().SetLiveEventListener(null);
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using SYTELOR.Config;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 internal sealed class DisplayNameMap : PanelCommandBase
@@ -21,35 +22,35 @@ internal sealed class DisplayNameMap : PanelCommandBase
 	};
 
 	[SpecialName]
-	internal override Dictionary<string, string> GetProfileNames()
+	internal override Dictionary<string, string> PropertyMap
 	{
-		return profileNames;
+		get { return profileNames; }
 	}
 
 	[SpecialName]
-	internal override string GetResultCodeProperty()
+	internal override string GetResultCodeProperty
 	{
 		// This value is itself one of the keys of profileNames.
-		return "PanelConfigurationByWCD";
+		get { return "PanelConfigurationByWCD"; }
 	}
 
 	[SpecialName]
-	internal override string GetDefaultProfileId()
+	internal override string MsgID
 	{
 		// The default profile id is also a key of profileNames, so it resolves to a name.
-		return "panel-60x2_mode-device";
+		get { return "panel-60x2_mode-device"; }
 	}
 
 	[SpecialName]
-	internal override string GetDisplayName()
+	internal override string GetDisplayName
 	{
-		return Messages.GetDefaultProfileDescription();
+		get { return Messages.GetDefaultProfileDescription(); }
 	}
 
 	[SpecialName]
-	internal override string GetCommandIdProperty()
+	internal override string GetCommandIdProperty
 	{
-		return "panel-60x2-v2_mode-server";
+		get { return "panel-60x2-v2_mode-server"; }
 	}
 
 	public DisplayNameMap()

@@ -19,15 +19,15 @@ internal interface IPanelInfo
     IEnumerable<KeyValuePair<int, int>> GetCodeMap();
     string GetFirmwareVersion();
     string GetHardwareRevision();
-    string GetModelCode();
+    string GetCurrentSlotColumn();
     string GetSerialPrefix();
     IEnumerable<KeyValuePair<string, string>> GetOptionPairs();
     string GetRegion();
     string GetLocation();
     string GetTimeZone();
     string GetLanguage();
-    string GetCountryCode();
-    string GetContactName();
+    string GetBoardColumn();
+    string GetSlotColumn();
     string GetContactPhone();
     string GetInstallerId();
     string GetSiteCode();
@@ -43,7 +43,7 @@ internal interface IPanelInfo
     /// Field descriptors give name, database type, size, kind and default value.
     /// </summary>
     IEnumerable<IFieldDescriptor> GetFields();
-    IEnumerable<KeyValuePair<string, ColumnType>> GetColumns();
+    IEnumerable<KeyValuePair<string, ColumnType>> GetColumnTypes();
     IEnumerable<IPanelDefinition> GetDefinitions();
 }
 /// <summary>
@@ -56,6 +56,16 @@ internal interface IFieldDescriptor
     int GetSize();
     FieldKind GetFieldKind();
     object GetDefaultValue();
+    /// <summary>
+    /// What the field is to a period grid (PeriodGrid): the panel's column, the board's, the record number's,
+    /// one of these three, and whether its value is read from and written to the panel's message.
+    /// </summary>
+    bool IsUsername { get; }
+    bool IsSystemId { get; }
+    bool IsEnquiry { get; }
+    bool IsSystem { get; }
+    bool IsReadable { get; }
+    bool IsWriteable { get; }
 }
 /// <summary>
 /// A named panel definition with its value ranges and fields.

@@ -1,3 +1,4 @@
+using SYTELOR.Config;
 using System.Collections.Generic;
 
 /// <summary>
@@ -51,11 +52,11 @@ internal sealed class LocalizedTexts : PanelCommandBase
       { StringTable.tg(-1149632111), StringTable.tg(-1149632014) },
 };
 
-   internal override Dictionary<string, string> GetTexts () { return texts; }
-   internal override string GetCommandName () { return StringTable.tg(-1149632037); }
-   internal override string GetCommandIdProperty () { return StringTable.tg(-1149632219); }
-   internal override string GetDisplayName () { return Messages.km(); }
-   internal override string GetResultCodeProperty () { return StringTable.tg(-1149626460); }
+   internal override Dictionary<string, string> PropertyMap { get { return texts; } }
+   internal override string MsgID { get { return StringTable.tg(-1149632037); } }
+   internal override string GetCommandIdProperty { get { return StringTable.tg(-1149632219); } }
+   internal override string GetDisplayName { get { return Messages.km(); } }
+   internal override string GetResultCodeProperty { get { return StringTable.tg(-1149626460); } }
    internal override string GetValueProperty () { return StringTable.tg(-1149626460); }
 
    public LocalizedTexts ()

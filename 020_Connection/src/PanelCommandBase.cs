@@ -1,3 +1,4 @@
+using SYTELOR.Config;
 using SYTELOR.Panel.Connection;
 using SYTELOR.Utilities;
 using System;
@@ -187,7 +188,7 @@ internal abstract class PanelCommandBase
         {
             //  get the data and pass over
             return await connection.CreateMessage(msgReq.Info.Id, msgReq.GetData());
-        });
+        }, null);
     }
 
     internal virtual Dictionary<String, Boolean> ProcessSuccessResponse(Ace.IMessage msgRsp)

@@ -55,7 +55,7 @@ internal sealed class PeriodGrid : IPanelOperations
 	{
 		using (var command = this.GetContext().CreateDbCommand())
 		{
-			command.CommandText = @"select * from " + pageDefinition.GetSource() + @" where " + this.GetUsernameColumnName() + @" = :username";
+			command.CommandText = @"select * from " + pageDefinition.GetName() + @" where " + this.GetUsernameColumnName() + @" = :username";
 			command.AddParameter(":username", DbType.Int32).Value = this.GetContext().GetDeviceNumber();
 			command.ExecuteNonQuery();
 		}
@@ -66,7 +66,7 @@ internal sealed class PeriodGrid : IPanelOperations
 		using (var command = this.GetContext().CreateDbCommand())
 		{
 			var columns = pageDefinition.GetFieldList().Where(x => !x.IsSystem).Select(x => x.GetFieldName());
-			command.CommandText = @"select " + String.Join(@",", columns) + @"," + this.GetEnquiryColumnName() + @" from " + pageDefinition.GetSource() + @" where " + this.GetUsernameColumnName() + @" = :username";
+			command.CommandText = @"select " + String.Join(@",", columns) + @"," + this.GetEnquiryColumnName() + @" from " + pageDefinition.GetName() + @" where " + this.GetUsernameColumnName() + @" = :username";
 			command.AddParameter(":username", DbType.Int32).Value = this.GetContext().GetDeviceNumber();
 
 			using (var rdr = command.ExecuteReader())
@@ -109,17 +109,17 @@ internal sealed class PeriodGrid : IPanelOperations
 				columnNames.Add(columnName);
 				var param = command.CreateParameter();
 				param.ParameterName = columnName;
-				param.DbType = column.GetColumnType();
-				if (column.GetLength() > 0)
+				param.DbType = column.GetDbType();
+				if (column.GetSize() > 0)
 				{
-					param.Size = column.GetLength();
+					param.Size = column.GetSize();
 				}
 
 				insertValues.Add(column.GetFieldName(), param);
 				command.Parameters.Add(param);
 			}
 
-			command.CommandText = @"insert into " + this.pageDefinition.GetSource() + @" ( " + string.Join(@",", bindings) + @" ) values ( " + string.Join(@",", columnNames) + @" )";
+			command.CommandText = @"insert into " + this.pageDefinition.GetName() + @" ( " + string.Join(@",", bindings) + @" ) values ( " + string.Join(@",", columnNames) + @" )";
 
 			insertValues[this.GetUsernameColumnName()].Value = this.GetContext().GetDeviceNumber();
 			insertValues[this.GetSystemIdColumnName()].Value = startRow;

@@ -1,3 +1,4 @@
+using SYTELOR.Config;
 using System;
 using System.Threading.Tasks;
 using Ace;
@@ -185,7 +186,7 @@ internal sealed partial class PropertyUpdater
 			}
 			}
 			// Blocks the calling thread until the send completes.
-			IMessage response = ZalvaRel.Utilities.FromTask<IMessage>(new Func<Task<IMessage>>(context.SendAsync), (string)null);
+			IMessage response = ZalvaRel.Utilities.FromTask<IMessage>(new Func<Task<IMessage>>(context.SendAsync), null);
 			if (response.Info.Id == "Communication_Completed")
 			{
 				int resultCode = (int)response.GetProperty("Result", 0, typeof(int));

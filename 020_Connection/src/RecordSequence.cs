@@ -10,7 +10,7 @@ using Ace.Ats;
 
 using ZalvaRel.Extensions;
 
-internal sealed class RecordSequence {
+internal sealed partial class RecordSequence {
     private readonly IPanelInfo configuration;
     private readonly IDictionary<string, IFieldDescriptor> columns;
     private readonly IDictionary<string, object[]> values;
@@ -586,7 +586,7 @@ internal sealed class RecordSequence {
                 ParseRow(complete, slot, configuration.GetTimeZone() != null);
 
                 // When no handler exists, the message is kept.
-                if (GetContext().GetOrCreateHandler(configuration.GetPanelDescription())?.Matches(GetContext().GetLoaderContext2(), complete) ?? true) {
+                if (GetContext().GetOrCreateHandler(configuration.GetPanelDescription())?.IsMatch(GetContext().GetLoaderContext2(), complete) ?? true) {
                     messages.Add(complete);
                 }
             }

@@ -8,4 +8,7 @@ internal static class StringTable
     internal static string GetString(int id) => "#" + id;
 
     internal static string tg(int id) => "#" + id;
+
+    /// <summary>The lookup of the control joined from BraleNix (CdcController).</summary>
+    internal static string aeq(int id) => "#" + id;
 }

@@ -4,7 +4,7 @@ using ZalvaRel.Configuration;
 
 internal struct ThresholdRule2 : IMessageFilter
 {
-	bool IMessageFilter.CanProceedOnLargeIndex(ILoaderContext context, IMessage message)
+	bool IMessageFilter.IsMatch(ILoaderContext context, IMessage message)
 	{
 		if (!message.Info.Id.Equals("MC_ABORT_OUTPUT", StringComparison.InvariantCulture))
 		{

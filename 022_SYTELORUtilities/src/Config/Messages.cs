@@ -11,5 +11,14 @@ namespace SYTELOR.Config
         public static string UcsError() { return CultureResources.GetString("UcsError"); }
         public static string FirmwareDowngradeWarning() { return CultureResources.GetString("FirmwareDowngradeWarning"); }
         public static string FirmwareUpgradeFromDb() { return CultureResources.GetString("FirmwareUpgradeFromDb"); }
+
+        // The texts of 020's panel commands (PropertyUpdater, PanelCommandBase and its commands).
+        public static string GetConnectionErrorFormat() { return CultureResources.GetString("ConnectionErrorFormat"); }
+        public static string GetDefaultProfileDescription() { return CultureResources.GetString("DefaultProfileDescription"); }
+        public static string km() { return CultureResources.GetString("LocalizedTexts"); }
+        public static string CRLSWLS { get { return CultureResources.GetString("CRLSWLS"); } }
+        public static string AlreadyLoaded { get { return CultureResources.GetString("AlreadyLoaded"); } }
+        public static string MaskZero { get { return CultureResources.GetString("MaskZero"); } }
+        public static string ErrorMsg { get { return CultureResources.GetString("ErrorMsg"); } }
     }
 }

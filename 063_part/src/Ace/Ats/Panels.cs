@@ -13,6 +13,15 @@ namespace Ace.Ats
             : base(protocolType, addressingMode, address)
         {
         }
+
+        /// <summary>
+        /// A builder packing messages of the factory into one message, as AdvancedControlPanel's (020's record
+        /// sequences batch their row requests with it).
+        /// </summary>
+        public static IMessageBuilder CreateMessageBuilder(IMessageFactory factory, string id)
+        {
+            return new CompoundMessageBuilder(factory);
+        }
     }
 
     /// <summary>

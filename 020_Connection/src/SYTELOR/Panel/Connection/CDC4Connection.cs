@@ -792,13 +792,7 @@ namespace SYTELOR.Panel.Connection
         /// </summary>
         public Task UploadFull(IDbConnection conn, IUdProgressIndicator progress)
         {
-            // The configuration table loader (CommandBuilder and its steps, RecordSequence, CacheEntryReader) has half
-            // its classes missing and reads its definitions by hidden XPaths: it is built only with CONFIG_TABLE_LOADER.
-#if CONFIG_TABLE_LOADER
             return new CommandBuilder(progress, conn, this, ConfigSource.Upload).LoadAsync();
-#else
-            throw new NotSupportedException("CommandBuilder");
-#endif
         }
 
         /// <summary>
@@ -814,13 +808,7 @@ namespace SYTELOR.Panel.Connection
         /// </summary>
         public Task DownloadFull(IDbConnection conn, IUdProgressIndicator progress)
         {
-            // The configuration table loader (CommandBuilder and its steps, RecordSequence, CacheEntryReader) has half
-            // its classes missing and reads its definitions by hidden XPaths: it is built only with CONFIG_TABLE_LOADER.
-#if CONFIG_TABLE_LOADER
             return new CommandBuilder(progress, conn, this, ConfigSource.Download).LoadAsync();
-#else
-            throw new NotSupportedException("CommandBuilder");
-#endif
         }
 
         /// <summary>
