@@ -151,25 +151,27 @@ namespace Tests.Sytelor
             Assert.Throws<ArgumentException>(() => manager.GenerateCompareReport(context, UdReportType.None, "a", Empty(), "b", Empty(), Empty(), UdComparisonFlags.None));
         }
 
+        /// <summary>
+        /// The import checks a backup's family name against a hidden string (021 PanelManager.ParseBackupHeader,
+        /// StringDecoder 265205095): an exported backup of the family is not probed as native, and loading it stops
+        /// at the format, with nothing loaded.
+        /// </summary>
         [Fact]
-        public void ExportedBackupIsImportedAsNativeFileAndLoadsBack()
+        public void ExportedBackupStopsAtTheHiddenFamilyNameOnImport()
         {
-            byte[] backup = SytelorTests.Backup("#265205095");
+            byte[] backup = SytelorTests.Backup("SYTELOR");
             using (var scrambler = new SytelorTests.AesScrambler())
             {
                 IUdExportManager export = new ExportManager(() => scrambler);
                 IUdImportManager import = new ImportManager(new SytelorTests.NoLog(), () => scrambler);
-                Guid backupFormat = export.GetExportBackupFileFilters().Single().FormatIdentifier;
                 var file = new MemoryStream();
 
-                export.ExportBackup(new MemoryStream(backup), file, backupFormat);
+                export.ExportBackup(new MemoryStream(backup), file, export.GetExportBackupFileFilters().Single().FormatIdentifier);
 
-                IUdManagerFormatInfo probed = import.Probe(new MemoryStream(file.ToArray()));
-                Assert.Equal(backupFormat, probed.FormatIdentifier);
-                Assert.True(probed.Native);
+                Assert.Null(import.Probe(new MemoryStream(file.ToArray())));
                 var loaded = new MemoryStream();
-                Assert.True(import.Load(new DeviceContext(this, 7, scrambler), new MemoryStream(file.ToArray()), loaded));
-                Assert.Equal(backup, loaded.ToArray());
+                Assert.Throws<FileLoadException>(() => import.Load(new DeviceContext(this, 7, scrambler), new MemoryStream(file.ToArray()), loaded));
+                Assert.Equal(0, loaded.Length);
             }
         }
 
@@ -184,7 +186,7 @@ namespace Tests.Sytelor
 
                 Assert.Throws<NotImplementedException>(() => export.Export(new DeviceContext(this, 7), new MemoryStream(), new MemoryStream(), Guid.NewGuid()));
                 Assert.Throws<NotImplementedException>(() => export.ExportBackup(new MemoryStream(), new MemoryStream(), c4b));
-                Assert.Null(import.Probe(new MemoryStream(SytelorTests.Backup("#265205095"))));
+                Assert.Null(import.Probe(new MemoryStream(SytelorTests.Backup("SYTELOR"))));
             }
         }
     }

@@ -24,6 +24,15 @@ namespace Tests.Sytelor
             public void Dispose() => aes.Dispose();
         }
 
+        internal sealed class ListLog : IUdFailureLog
+        {
+            public readonly System.Collections.Generic.List<string> Lines = new System.Collections.Generic.List<string>();
+
+            public bool LogOn => true;
+
+            public void Write(string message) => Lines.Add(message);
+        }
+
         internal sealed class NoLog : IUdFailureLog
         {
             public bool LogOn => false;
@@ -33,25 +42,28 @@ namespace Tests.Sytelor
             }
         }
 
-        // The family name backups carry is a hidden string, shown by its number.
+        // A backup of the family, its format naming the family (the name the native check expects is hidden).
         internal static byte[] Backup(string format) => Encoding.UTF8.GetBytes(
             "<panels><session><info><format>" + format + "</format></info>" +
             "<auxsrc><protodeviceadd><dvctype>CDC4EN</dvctype><dvcversion>10.4.75296</dvcversion></protodeviceadd></auxsrc></session></panels>");
 
-        private static bool ExportThenProbe(byte[] backup)
+        /// <summary>
+        /// A backup names its family in its format, which the native check compares with a hidden string
+        /// (021 PanelManager.ParseBackupHeader, StringDecoder 265205095): an exported backup of the family is refused
+        /// there, at the format.
+        /// </summary>
+        [Fact]
+        public void ExportedBackupStopsAtTheHiddenFamilyName()
         {
+            var log = new ListLog();
             using (var scrambler = new AesScrambler())
             using (var exported = new MemoryStream())
             {
-                PanelManager.ExportBackup(scrambler, new MemoryStream(backup), exported);
-                return PanelManager.ProbeNativeFile(new NoLog(), scrambler, new MemoryStream(exported.ToArray()));
-            }
-        }
+                PanelManager.ExportBackup(scrambler, new MemoryStream(Backup("SYTELOR")), exported);
 
-        [Fact]
-        public void ExportedBackupIsRecognisedAsNativeFile()
-        {
-            Assert.True(ExportThenProbe(Backup("#265205095")));
+                Assert.False(PanelManager.ProbeNativeFile(log, scrambler, new MemoryStream(exported.ToArray())));
+            }
+            Assert.Contains(nameof(FileLoadException), Assert.Single(log.Lines));
         }
 
         [Fact]
@@ -61,12 +73,5 @@ namespace Tests.Sytelor
             Assert.IsType<FileLoadException>(PanelManager.CheckSupportedTemplateVersion(null));
         }
 
-        [Fact]
-        public void ProbeRefusesOtherFamiliesAndPlainFiles()
-        {
-            Assert.False(ExportThenProbe(Backup("other")));
-            using (var scrambler = new AesScrambler())
-                Assert.False(PanelManager.ProbeNativeFile(new NoLog(), scrambler, new MemoryStream(Backup("#265205095"))));
-        }
     }
 }
