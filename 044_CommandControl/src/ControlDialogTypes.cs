@@ -46,12 +46,16 @@ internal sealed class ItemProvider
 
 /// <summary>
 /// The state of one zone in the walk-test progress list (the panel's number); only a passed zone
-/// is marked.
+/// is marked. The walk test (WalkTestController) names a zone not yet walked Pending, a walked
+/// one Tested, and one still in alarm when the test ends Failed.
 /// </summary>
 internal enum AlarmWalkState
 {
     none,
-    pass
+    pass,
+    Failed,
+    Pending = none,
+    Tested = pass
 }
 
 /// <summary>
@@ -77,6 +81,14 @@ internal sealed class AlarmWalkEntry
     internal void tj(AlarmWalkState value)
     {
         state = value;
+    }
+
+    /// <summary>
+    /// The row's state.
+    /// </summary>
+    internal AlarmWalkState tj()
+    {
+        return state;
     }
 
     /// <summary>

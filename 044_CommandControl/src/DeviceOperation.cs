@@ -40,7 +40,7 @@ internal sealed class DeviceOperation :
 	/// <summary>
 	/// Returns null for kinds not listed, so callers must handle a missing operation name.
 	/// </summary>
-	protected internal override string GetOperationName(OperationKind deviceCommand)
+	protected internal override string GetLabel(OperationKind deviceCommand)
 	{
 		switch (deviceCommand)
 		{
@@ -61,7 +61,7 @@ internal sealed class DeviceOperation :
 		}
 	}
 
-	protected internal override string[] GetResourceNames(OperationKind deviceCommand)
+	protected internal override string[] GetStatusKeys(OperationKind deviceCommand)
 	{
 		// The same single target resource name is used for every operation kind.
 		return new string[] { Resources.ControlDeviceUppercaseTargetSensor };
@@ -70,7 +70,7 @@ internal sealed class DeviceOperation :
 	/// <summary>
 	/// ChannelAction stays unset for unlisted kinds, so no channel call is made for them.
 	/// </summary>
-	protected internal override void BindOperation(OperationKind deviceCommand)
+	protected internal override void BindHandler(OperationKind deviceCommand)
 	{
 		switch (deviceCommand)
 		{
@@ -78,21 +78,21 @@ internal sealed class DeviceOperation :
 				// The lambdas resolve the active system control on each call instead of capturing
 				// it now, so they always use the current control.
 				ChannelAction =
-					(slot) => GetActiveSystemControl().Isolate(slotNumber, slot);
+					(slot) => GetDevice().Isolate(slotNumber, slot);
 				break;
 			case OperationKind.Unisolate:
 				ChannelAction =
-					(slot) => GetActiveSystemControl().UnIsolate(slotNumber, slot);
+					(slot) => GetDevice().UnIsolate(slotNumber, slot);
 				break;
 			case OperationKind.BatteryTest:
 				ChannelAction =
-					(slot) => GetActiveSystemControl().StartBatteryTest(
+					(slot) => GetDevice().StartBatteryTest(
 						slotNumber,
 						slot);
 				break;
 			case OperationKind.CancelBatteryTest:
 				ChannelAction =
-					(slot) => GetActiveSystemControl().CancelBatteryTest(
+					(slot) => GetDevice().CancelBatteryTest(
 						slotNumber,
 						slot);
 				break;

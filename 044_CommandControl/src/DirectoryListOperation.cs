@@ -69,21 +69,21 @@ internal sealed class DirectoryListOperation : CameraOperation
         }
     }
 
-    protected override void __ndbdec17b20c658bbe867958a()
+    protected override void Subscribe()
     {
         GetCamera().OnPebMemoryStatus += HandleMemoryStatus;
         GetCamera().OnSessionCompleted += HandleSessionCompleted;
         GetCamera().OnDirectoryChunk += HandleDirectoryChunk;
     }
 
-    protected override void UnsubscribeDeviceEvents()
+    protected override void Detach()
     {
         GetCamera().OnPebMemoryStatus -= HandleMemoryStatus;
         GetCamera().OnDirectoryChunk -= HandleDirectoryChunk;
         GetCamera().OnSessionCompleted -= HandleSessionCompleted;
     }
 
-    protected override void BeginDirectoryRequest()
+    protected override void Start()
     {
         // The request id is stored before OperationStart, so events for it can match as soon as
         // they arrive.
@@ -91,7 +91,7 @@ internal sealed class DirectoryListOperation : CameraOperation
         GetCamera().OperationStart(requestId);
     }
 
-    protected override bool __n820beea46a519e348037f55a()
+    protected override bool CancelRequest()
     {
         return GetCamera().CancelOperation(requestId);
     }

@@ -35,31 +35,31 @@ internal sealed class FullSetAreaControl: ControlAreaBase<IControlFullSetArea> {
                 // The popup is shown at 100 before the step is completed, whereas EnterMonitor
                 // below completes first and shows the popup afterwards.
                 ExitMonitorMode( false );
-                LogPopUp(100, UiResources.ResourceText46(), UdLogSeverity.Information );
+                ReportProgress(100, UiResources.ResourceText46(), UdLogSeverity.Information );
                 CompleteProgramStep();
                 break;
             case ControlState.EnterMonitor:
                 EnterMonitorMode( false );
                 CompleteProgramStep();
 
-                LogPopUp(100, UiResources.ResourceText46(), UdLogSeverity.Information);
+                ReportProgress(100, UiResources.ResourceText46(), UdLogSeverity.Information);
                 break;
             case ControlState.Reset:
                 Reset( false );
-                LogPopUp(100, UiResources.ResourceText46(), UdLogSeverity.Information);
+                ReportProgress(100, UiResources.ResourceText46(), UdLogSeverity.Information);
                 CompleteProgramStep();
                 break;
             case ControlState.Initializing:
                 ResetAreas();
                 // A Clear popup with empty text wipes any message left from a previous command
                 // before the areas are reset.
-                LogPopUp(100, string.Empty, UdLogSeverity.Clear );
+                ReportProgress(100, string.Empty, UdLogSeverity.Clear );
 
                 break;
         }
     }
 
-    protected internal override void StateStart( ControlState newState ) {
+    protected internal override void OnStateConfirmed( ControlState newState ) {
         switch( newState ) {
             case ControlState.EnterMonitor:
                 break;

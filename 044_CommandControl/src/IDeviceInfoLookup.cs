@@ -7,4 +7,9 @@ internal interface IDeviceInfoLookup
     /// Returns information for the device with the given identifier.
     /// </summary>
     IDeviceInfo GetInfo(int identifier);
+
+    /// <summary>
+    /// The identifiers of the devices it knows (the range test's cameras when none is chosen).
+    /// </summary>
+    int[] GetCameraIds();
 }

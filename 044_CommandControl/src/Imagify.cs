@@ -93,36 +93,36 @@ internal sealed class PictureDownload : CameraOperation
         while ((Object)_original != (Object)_cmpValue);
     }
 
-    override protected void SubscribeBegin()
+    override protected void Subscribe()
     {
-        IControlCamera Semanteme = Available();
+        IControlCamera Semanteme = GetCamera();
 
         Semanteme.OnSessionCompleted += FailureCompletedCall;
         Semanteme.OnPictureChunk += HandlePictureChunk;
         Semanteme.OnDirectoryChunk += HandleDirectoryChunk;
     }
 
-    override protected void Unsubscribe()
+    override protected void Detach()
     {
-        IControlCamera Semanteme = Available();
+        IControlCamera Semanteme = GetCamera();
 
         Semanteme.OnSessionCompleted -= FailureCompletedCall;
         Semanteme.OnPictureChunk -= HandlePictureChunk;
         Semanteme.OnDirectoryChunk -= HandleDirectoryChunk;
     }
 
-    override protected void StartOperation()
+    override protected void Start()
     {
         // The id is stored before OperationStart, so completion and chunk events for it pass the
         // id filters.
-        this.id = Available().TakePictureBegin(this.dg);
+        this.id = GetCamera().TakePictureBegin(this.dg);
         this.method = 1;
-        this.Available().OperationStart(id);
+        this.GetCamera().OperationStart(id);
     }
 
-    protected override bool StopCore()
+    protected override bool CancelRequest()
     {
-        return Available().CancelOperation(id);
+        return GetCamera().CancelOperation(id);
     }
 
     private void SessionCompletedOperationCall()
@@ -139,7 +139,7 @@ internal sealed class PictureDownload : CameraOperation
                 this.GetBytesCall();
                 break;
             default:
-                Call(new InvalidOperationException());
+                RaiseFailure(new InvalidOperationException());
                 break;
         }
     }
@@ -164,16 +164,16 @@ internal sealed class PictureDownload : CameraOperation
         {
             // The new id replaces the previous one, so only events of the picture request match
             // from here on.
-            this.id = Available().RequestPictureBegin(this.dg, this.picture.Id, this.picture.Date);
-            this.Available().OperationStart(id);
+            this.id = GetCamera().RequestPictureBegin(this.dg, this.picture.Id, this.picture.Date);
+            this.GetCamera().OperationStart(id);
         }
         catch (Exception clone)
         {
             if (GetLog().LogOn)
             {
-                GetLog().Write(String.Format("PutPictureAndFill/Exceot -> Available().RequestPictureBegin {0}", clone));
+                GetLog().Write(String.Format("PutPictureAndFill/Exceot -> GetCamera().RequestPictureBegin {0}", clone));
             }
-            Call(clone);
+            RaiseFailure(clone);
         }
     }
 
@@ -187,7 +187,7 @@ internal sealed class PictureDownload : CameraOperation
             v2.WaitUntilFull(300);
             this.SetImage(v2.ToImage());
             // A null exception reports a successful finish.
-            Call((Exception)null);
+            RaiseFailure((Exception)null);
         }
         catch (Exception clone)
         {
@@ -195,7 +195,7 @@ internal sealed class PictureDownload : CameraOperation
             {
                 GetLog().Write(String.Format("PutPictureAndFill/Exceot -> GetBytesCall {0}", clone));
             }
-            Call(clone);
+            RaiseFailure(clone);
         }
     }
 
@@ -217,7 +217,7 @@ internal sealed class PictureDownload : CameraOperation
             ImageBuffer v1 = recomber.Value;
             v1.WriteBytes(indexInBody, buffer, length);
             // Progress is written bytes times 100 over the picture size, so 5000 of 20000 gives
-            // 25. A zero size throws and is reported through Call.
+            // 25. A zero size throws and is reported through RaiseFailure.
             this.progress.Invoke(v1.GetWrittenCount() * 100 / this.picture.Size);
         }
         catch (Exception clone)
@@ -226,7 +226,7 @@ internal sealed class PictureDownload : CameraOperation
             {
                 GetLog().Write(String.Format("PutPictureAndFill/Exceot -> AssembleByte({0},{1},{2}) : {3}", indexInBody, buffer, length, clone));
             }
-            Call(clone);
+            RaiseFailure(clone);
         }
     }
 
@@ -263,7 +263,7 @@ internal sealed class PictureDownload : CameraOperation
             else
             {
                 // A nonzero result code ends the download as a failure.
-                Call(right);
+                RaiseFaultCode(right);
             }
         }
     }

@@ -24,15 +24,15 @@ internal sealed class InvertedWalktestControl : IteratedControl<IControlInverted
                 // Progress is reported as 50 before the panel reset and 100 after it; the view is
                 // only asked to show the walk test once the step has completed.
                 DoProgress( 50 );
-                DoActiveControl().Reset();
+                GetDevice().Reset();
                 DoProgress( 100 );
                 CompleteProgramStep();
-                RaisePopUp( ControlViewAction.InvertedWalkTest );
+                NotifyView( ControlViewAction.InvertedWalkTest );
 
                 break;
         }
     }
-    protected internal override void StateStart( ControlState newState ) {
+    protected internal override void OnStateConfirmed( ControlState newState ) {
     }
     protected internal override string GetLabel( InvertedWalkTestArgs deviceSupport ) {
         return ( string.Empty );

@@ -66,13 +66,13 @@ internal sealed class PictureSession : CameraOperation
         GetCamera().OnPictureChunk += OnDataArrived;
     }
 
-    protected override void Unsubscribe()
+    protected override void Detach()
     {
         GetCamera().OnPictureChunk -= OnDataArrived;
         GetCamera().OnSessionCompleted -= OnSessionCompleted;
     }
 
-    protected override void BeginPicture()
+    protected override void Start()
     {
         // The returned id is what the camera events carry; events with any other id belong to
         // other operations and are ignored.

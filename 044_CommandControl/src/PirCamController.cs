@@ -33,7 +33,7 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
         try
         {
             // Any exception from this assignment is swallowed, so construction still completes.
-            jr = ATSDevices.Pir;
+            ATSDevice = ATSDevices.Pir;
         }
         catch (Exception)
         {
@@ -59,14 +59,14 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
         case PirCamCommand.GetPEPs:
             // The log handler is added again every time GetPEPs runs, so repeated requests add
             // duplicate subscriptions.
-            if (ki() != null)
+            if (GetDevice() != null)
             {
-                ki().OnLogEvent += OnCameraLog;
+                GetDevice().OnLogEvent += OnCameraLog;
             }
 
             array = null;
             Dictionary<int, CameraData[]> dictionary = new Dictionary<int, CameraData[]>();
-            array = ki().GetPebs();
+            array = GetDevice().GetPebs();
             // If there is no unit list, nothing is sent to the view.
             if (array == null)
             {
@@ -76,7 +76,7 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
             PEBData[] array2 = array;
             foreach (PEBData pEBData in array2)
             {
-                CameraData[] cameras = ki().GetCameras(pEBData.Id);
+                CameraData[] cameras = GetDevice().GetCameras(pEBData.Id);
                 dictionary.Add(pEBData.Id, cameras);
             }
 
@@ -188,9 +188,9 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
         PirPictureDeletion deletion = null;
         try
         {
-            deletion = new PirPictureDeletion(kg(), GetDeletionCamera, pebId, progress);
+            deletion = new PirPictureDeletion(GetFailureLog(), GetDeletionCamera, pebId, progress);
             deletion.AddFailureHandler(OnDeletionFinished);
-            Utilities.FireAndForget(kg(), ManifestStringTable.ResolveString(-1378802615), RunOperation, deletion);
+            Utilities.FireAndForget(GetFailureLog(), ManifestStringTable.ResolveString(-1378802615), RunOperation, deletion);
         }
         catch (Exception ex)
         {
@@ -231,10 +231,10 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
         PebStatusOperation statusOperation = null;
         try
         {
-            statusOperation = new PebStatusOperation(kg(), GetStatusCamera, null, pebId);
+            statusOperation = new PebStatusOperation(GetFailureLog(), GetStatusCamera, null, pebId);
             statusOperation.AddFailureHandler(OnPebStatusFinished);
-            statusOperation.ts(OnPebStatus);
-            Utilities.FireAndForget(kg(), ManifestStringTable.ResolveString(-1378802615), RunOperation, statusOperation);
+            statusOperation.AddStatusHandler(OnPebStatus);
+            Utilities.FireAndForget(GetFailureLog(), ManifestStringTable.ResolveString(-1378802615), RunOperation, statusOperation);
         }
         catch (Exception ex)
         {
@@ -279,11 +279,11 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
         DirectoryListOperation listOperation = null;
         try
         {
-            listOperation = new DirectoryListOperation(kg(), GetDirectoryCamera, cameraId, progress);
+            listOperation = new DirectoryListOperation(GetFailureLog(), GetDirectoryCamera, cameraId, progress);
             currentOperation = listOperation;
             listOperation.AddFailureHandler(OnDirectoryListFinished);
             listOperation.AddChunkHandler(OnDirectoryEntry);
-            Utilities.FireAndForget(kg(), ManifestStringTable.ResolveString(-1378811330), RunOperation, listOperation);
+            Utilities.FireAndForget(GetFailureLog(), ManifestStringTable.ResolveString(-1378811330), RunOperation, listOperation);
         }
         catch (Exception ex)
         {
@@ -365,11 +365,11 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
         progressInfo = progress;
         try
         {
-            pictureSession = new PictureSession(kg(), GetPictureCamera, cameraId, picture, progress);
+            pictureSession = new PictureSession(GetFailureLog(), GetPictureCamera, cameraId, picture, progress);
             currentOperation = pictureSession;
             pictureSession.AddFailureHandler(OnPictureFinished);
             pictureSession.AddPictureHandler(OnImageReceived);
-            Utilities.FireAndForget(kg(), ManifestStringTable.ResolveString(-1378811345), RunOperation, pictureSession);
+            Utilities.FireAndForget(GetFailureLog(), ManifestStringTable.ResolveString(-1378811345), RunOperation, pictureSession);
         }
         catch (Exception ex)
         {
@@ -408,11 +408,11 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
             PictureDownload download = null;
             try
             {
-                download = new PictureDownload(kg(), GetDownloadCamera, cameraId, progress);
+                download = new PictureDownload(GetFailureLog(), GetDownloadCamera, cameraId, progress);
                 download.AddFailureHandler(OnTakePictureFinished);
                 download.AddImageHandler(OnImageReceived);
                 download.AddImageHandler(OnPictureEntry);
-                Utilities.FireAndForget(kg(), ManifestStringTable.ResolveString(-1378811364), RunOperation, download);
+                Utilities.FireAndForget(GetFailureLog(), ManifestStringTable.ResolveString(-1378811364), RunOperation, download);
             }
             catch (Exception ex)
             {
@@ -454,31 +454,31 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
     }
 
     /// <summary>
-    /// Each provider returns the current camera at call time, so sessions see whatever ki() returns
+    /// Each provider returns the current camera at call time, so sessions see whatever GetDevice() returns
     /// when they use it.
     /// </summary>
     private IControlCamera GetDeletionCamera()
     {
-        return ki();
+        return GetDevice();
     }
 
     private IControlCamera GetStatusCamera()
     {
-        return ki();
+        return GetDevice();
     }
 
     private IControlCamera GetDirectoryCamera()
     {
-        return ki();
+        return GetDevice();
     }
 
     private IControlCamera GetPictureCamera()
     {
-        return ki();
+        return GetDevice();
     }
 
     private IControlCamera GetDownloadCamera()
     {
-        return ki();
+        return GetDevice();
     }
 }

@@ -28,7 +28,7 @@ internal sealed class RangeTestController : TypedControl<IControlRangeTest, Came
         // cameras are tested in ascending id order.
         this.cameraIds = (int[])cameraIds.Clone();
         Array.Sort(this.cameraIds);
-        jr = ATSDevices.LRUDP;
+        ATSDevice = ATSDevices.LRUDP;
         this.deviceInfoLookup = deviceInfoLookup;
     }
 
@@ -74,7 +74,7 @@ internal sealed class RangeTestController : TypedControl<IControlRangeTest, Came
         }
     }
 
-    protected internal override void __n55cdff994813c21dec8ef91e(ControlState controlState)
+    protected internal override void OnStateConfirmed(ControlState controlState)
     {
     }
 
@@ -93,7 +93,7 @@ internal sealed class RangeTestController : TypedControl<IControlRangeTest, Came
 
         SendModeView(TestAction.Ready);
 
-        ZalvaRel.Utilities.FireAndForget(kg(), ManifestStringTable.ResolveString(-1378802615), RunStart, null);
+        ZalvaRel.Utilities.FireAndForget(GetFailureLog(), ManifestStringTable.ResolveString(-1378802615), RunStart, null);
     }
 
     private void BeginTesting()
@@ -103,16 +103,16 @@ internal sealed class RangeTestController : TypedControl<IControlRangeTest, Came
             return;
         }
 
-        ZalvaRel.Utilities.FireAndForget(kg(), ManifestStringTable.ResolveString(-1378802631), RunTests, null);
+        ZalvaRel.Utilities.FireAndForget(GetFailureLog(), ManifestStringTable.ResolveString(-1378802631), RunTests, null);
     }
 
     private void OnUserCanceled()
     {
-        ku();
-        kt( ControlViewAction.Control_CompleteSuccess );
+        UnsafeClose();
+        NotifyView( ControlViewAction.Control_CompleteSuccess );
         // The handler is removed on cancel. RunTests adds it again only on the first run, when
         // testState goes from 0 to 1.
-        ki().OnTested -= OnRangeTested;
+        GetDevice().OnTested -= OnRangeTested;
     }
 
     #endregion
@@ -127,7 +127,7 @@ internal sealed class RangeTestController : TypedControl<IControlRangeTest, Came
 
         try
         {
-            if (!kw(() => ranges = deviceInfoLookup.aql()))
+            if (!TryExecute(() => ranges = deviceInfoLookup.GetCameraIds()))
             {
                 return false;
             }
@@ -158,7 +158,7 @@ internal sealed class RangeTestController : TypedControl<IControlRangeTest, Came
             var rangeStatus = deviceInfoLookup.GetInfo(rangeValue);
             try
             {
-                if (!kw(() => rangeStatus = ki().Test(rangeValue)))
+                if (!TryExecute(() => GetDevice().AddCamera(rangeValue)))
                 {
                     return false;
                 }
@@ -188,14 +188,14 @@ internal sealed class RangeTestController : TypedControl<IControlRangeTest, Came
 
     private void RunStart(object state)
     {
-        kt( ControlViewAction.Control_Active );
+        NotifyView( ControlViewAction.Control_Active );
 
         try
         {
-            if (kw(() => ki().Start()))
+            if (TryExecute(() => GetDevice().Start()))
             {
                 SendResultView(ControlCommand.Started);
-                kt( default(ControlViewAction) );
+                NotifyView( default(ControlViewAction) );
             }
         }
         catch
@@ -210,7 +210,7 @@ internal sealed class RangeTestController : TypedControl<IControlRangeTest, Came
         // handle a pending restart.
         if (Interlocked.CompareExchange(ref testState, 1, 0) == 0)
         {
-            ki().OnTested += OnRangeTested;
+            GetDevice().OnTested += OnRangeTested;
 
             if (cameraIds.Length > 0 ? TestRanges(cameraIds) : TestDiscoveredDevices())
             {

@@ -75,14 +75,14 @@ internal sealed class SmsControl : IteratedControl<IControlUser, SmsAction> {
     /// area alarm 2.
     /// </summary>
     private void SetSmsControlLogout( short address) {
-        DoActiveControl().SetSmsReporting((int)address, 1);
+        GetDevice().SetSmsReporting((int)address, 1);
     }
 
     private void SetSmsControlMuteProhibited( short address ) {
-        DoActiveControl().SetSmsReporting((int)address, 0);
+        GetDevice().SetSmsReporting((int)address, 0);
     }
     private void SetSmsControlReportingAreaAlarm(short address) {
-        DoActiveControl().SetSmsReporting((int)address, 2);
+        GetDevice().SetSmsReporting((int)address, 2);
     }
 
     /// <summary>
@@ -90,11 +90,11 @@ internal sealed class SmsControl : IteratedControl<IControlUser, SmsAction> {
     /// the reporting mode.
     /// </summary>
     private void SetSmsControlEnabled(short address) {
-        DoActiveControl().SetSmsControl((int)address, true);
+        GetDevice().SetSmsControl((int)address, true);
     }
 
     private void SetSmsControlDisabled(short address) {
-        DoActiveControl().SetSmsControl((int)address, false);
+        GetDevice().SetSmsControl((int)address, false);
     }
 
 

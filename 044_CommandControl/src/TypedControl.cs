@@ -52,7 +52,7 @@ internal abstract class TypedControl<T0, T1, T2, T3> : ControlBase<T0, T1> where
         }
     }
 
-    protected void SendParameterView(short _index, object[] _args)
+    protected void SendParameterView(short _index, params object[] _args)
     {
         if (ViewChanged != null)
         {

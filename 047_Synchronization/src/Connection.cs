@@ -118,28 +118,3 @@ internal sealed class CommandBuilder
         return System.StringComparer.OrdinalIgnoreCase.Compare(first.qi(), second.qi());
     }
 }
-
-internal sealed class TestingPanelControl : ControlBase, IXRIREL.Utilities.IControlTestCall, IXRIREL.Utilities.IControlGeneric, IXRIREL.Utilities.IPanelControl, System.IDisposable
-{
-    private TestingPanelControl(ControlPort port, int[] addresses) : base(port, addresses, ResourceLookup.rc(42298093))
-    {
-    }
-
-    bool IXRIREL.Utilities.IControlTestCall.StartTest(int testNumber)
-    {
-        return ControlBase.aqo(base.aqn(ResourceLookup.rc(42298100), testNumber));
-    }
-
-    short IXRIREL.Utilities.IControlTestCall.GetTestState()
-    {
-        return ControlBase.aqp(base.aqo(ResourceLookup.rc(42298073)));
-    }
-
-    /// <summary>
-    /// The constructor is private, so instances are made only through this method.
-    /// </summary>
-    internal static IXRIREL.Utilities.IControlTestCall Create(ControlPort port, int[] addresses)
-    {
-        return new TestingPanelControl(port, addresses);
-    }
-}

@@ -77,7 +77,30 @@ namespace IXRIREL.Utilities
         CIW_Ready = (19 << 8) + 0,
         CIW_Active = (19 << 8) + 1,
         CIW_Finished = (19 << 8) + 2,
-        CWM_Active = (20 << 8) + 0
+        CWM_Active = (20 << 8) + 0,
+        // 044's controls name the states of their panel control: the full set's (FullSetAreaControl:
+        // ready, faults, active states, inhibited, set), the walk test's, the inverted walk test's
+        // (InvertedWalkTest, InvertedWalktestControl), the range test's, the device control's
+        // (DeviceOperation). A range test the user cancelled, and the step SmsControl and
+        // InvertedWalktestControl wait for, have no state above.
+        ReadAreaCapability = FC_Ready,
+        ExitMonitor = FC_Faults,
+        EnterMonitor = FC_ActiveStates,
+        Reset = FC_Inhibited,
+        Initializing = FC_Set,
+        WalkTestPreparing = WC_Ready,
+        WalkTestStopped = WC_Active,
+        WalkTestCompleted = WC_Finished,
+        InvertedWalkTestStarting = CIW_Ready,
+        InvertedWalkTestRunning = CIW_Active,
+        InvertedWalkTestDone = CIW_Finished,
+        InvertedWalkTest = CIW_Active,
+        InvertedWalktest = CIW_Ready,
+        CompleteSuccess = CRT_Ready,
+        Failure = CRT_Finished,
+        LoadControl = DIC_Active,
+        UserCanceled = CWM_Active + 1,
+        ProgramStep
     };
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);

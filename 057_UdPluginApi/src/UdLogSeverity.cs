@@ -20,6 +20,9 @@ namespace UdPluginApi
         Verbose = Debug,
         // IXRIREL (001, 044).
         Unknown = None,
-        Warn = Warning
+        Warn = Warning,
+        // IXRIREL (044): a progress line that clears the last message (the unset control sends
+        // None's number, with empty text, at the same step).
+        Clear = None
     }
 }

@@ -10,12 +10,24 @@ using UdPluginApi.Utilities;
 
 internal sealed partial class ControlRegistry : ContextBase
 {
+    /// <summary>
+    /// The panel controls the link holds, by the control interface they serve; any other kind is
+    /// refused.
+    /// </summary>
+    private static readonly Dictionary<Type, Func<ControlPort, int[], IPanelControl>> ControlFactories = new Dictionary<Type, Func<ControlPort, int[], IPanelControl>>
+    {
+        { typeof(IControlUser), ControlMessageProxy.CreateControl },
+        { typeof(IControlTestCall), TestingPanelControl.Create }
+    };
+
     private readonly IPanelStatusObserver observer;
+    private readonly ControlPort port;
     private bool started;
 
     internal ControlRegistry(PanelConnection connection, IPanelStatusObserver observer, IUdProgressIndicator progress) : base(connection, progress)
     {
         this.observer = observer;
+        this.port = new ControlPort(connection);
     }
 
     /// <summary>
@@ -47,21 +59,31 @@ internal sealed partial class ControlRegistry : ContextBase
     internal override void Stop()
     {
         started = false;
+        port.Close();
         base.Stop();
     }
 
     /// <summary>
-    /// The panel controls (LearnCardControl, TestCallControl, MonitorPanelControl) are built on
-    /// ControlBase, which is in no part of the tree.
+    /// A control opened for privileges: the kinds the link holds take no devices.
     /// </summary>
     internal T BeginControl<T>(string[] privileges) where T : IPanelControl
     {
-        throw new NotSupportedException(typeof(T).Name);
+        return BeginControl<T>(new int[0]);
     }
 
+    /// <summary>
+    /// Opens the panel control of the asked kind for the devices (areas, users, outputs…); a kind
+    /// the link holds no control for is refused (NotSupportedException).
+    /// </summary>
     internal T BeginControl<T>(int[] areas) where T : IPanelControl
     {
-        throw new NotSupportedException(typeof(T).Name);
+        Func<ControlPort, int[], IPanelControl> factory;
+        if (!ControlFactories.TryGetValue(typeof(T), out factory))
+        {
+            throw new NotSupportedException(typeof(T).Name);
+        }
+
+        return (T)factory(port, areas);
     }
 
     /// <summary>

@@ -72,6 +72,14 @@ namespace UdPluginApi.Data
         EditedClass1PriValue,
         OperationComplete,
         TestComplete,
-        SetRssi
+        SetRssi,
+        // IXRIREL command & control controls (044): the set control's list is cleared (the unset
+        // control sends Clear's number at the same step), a report's result, a range test's
+        // completion and start, the inverted walk test's view.
+        Update = Clear,
+        ShowResult = SetRssi + 1,
+        Control_CompleteSuccess,
+        Control_Active,
+        InvertedWalkTest
     }
 }

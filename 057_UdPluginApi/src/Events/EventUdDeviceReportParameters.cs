@@ -91,5 +91,7 @@ namespace UdPluginApi
         Stamp = IsolatedZonesReport,
         TemplateUserInfo = LocalReport + 3,
         History,
+        // IXRIREL (044): the inverted walk test's report.
+        InvertedWalkTest = InvertedWalkTestReport,
     }
 }

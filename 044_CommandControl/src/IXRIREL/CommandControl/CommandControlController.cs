@@ -43,6 +43,7 @@ namespace IXRIREL.CommandControl
         private DateTime snapshotTime = DateTime.Now;
         private Timer refreshTimer;
         private volatile bool stopped = true;
+        private readonly Dictionary<KeyValuePair<int, int>, Action<ServiceActions, object[]>> runningControls = new Dictionary<KeyValuePair<int, int>, Action<ServiceActions, object[]>>();
 
         /// <summary>
         /// The login (PIN) the session runs under.
@@ -296,14 +297,58 @@ namespace IXRIREL.CommandControl
         }
 
         /// <summary>
-        /// Runs a device operation from the view (PanelDevicePlugin.PerformOperation): the action is
-        /// logged and the devices' status is requested again from the panel.
+        /// Runs a device operation from the view or the plug-in (PanelDevicePlugin.PerformOperation):
+        /// an operation starts the control of its kind on the panel, and an action (Confirm, Skip,
+        /// Start…) goes to the control running under that device type and command, as the view's
+        /// dialogs send it back. The devices' status is then requested again from the panel.
         /// </summary>
         public void PerformOperation(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
         {
             DeviceLogCallback?.Invoke(this, new EventUdDeviceLog(deviceIdentifier, UdLogSeverity.Info, LogCategoryId, string.Format("{0} {1} {2}", device, operation, action)));
 
+            if (action != ServiceActions.None)
+            {
+                Action<ServiceActions, object[]> running;
+                lock (runningControls)
+                {
+                    runningControls.TryGetValue(new KeyValuePair<int, int>((int)device, operation), out running);
+                }
+                running?.Invoke(action, args ?? new object[0]);
+            }
+            else
+            {
+                StartControl(device, operation, indexes ?? new int[0], control);
+            }
+
             control.RequestStatus((int)device, indexes ?? new int[0]);
+        }
+
+        /// <summary>
+        /// Creates the control the operation names (ControlOperations.Create) and starts it; a
+        /// control the view sends actions to is kept under the device type and command it reports.
+        /// A failed start is logged and thrown to the caller.
+        /// </summary>
+        private void StartControl(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control)
+        {
+            ControlOperations.Created created = ControlOperations.Create(failureLog, deviceIdentifier, this, device, operation, indexes, control);
+            if (created.Control == null)
+            {
+                return;
+            }
+
+            if (created.Actions != null)
+            {
+                lock (runningControls)
+                {
+                    runningControls[created.Key] = created.Actions;
+                }
+            }
+
+            Exception error = created.Control.GetException();
+            if (error != null)
+            {
+                Warn(error);
+            }
         }
 
         /// <summary>

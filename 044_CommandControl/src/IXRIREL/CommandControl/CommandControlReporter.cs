@@ -569,24 +569,20 @@ namespace IXRIREL.CommandControl
 
         private void GenerateInvertedWalkTestReport(Html strHtml)
         {
-            // WALK_TEST_CONTROL: the inverted walk test is a control of the control framework
-            // (ControlBase<,>, IteratedControl, InvertedWalkTest and its report builder), which is
-            // in no part of the tree; without it the section is left out of the report.
-#if WALK_TEST_CONTROL
             try
             {
                 var radioCommunication = new InvertedWalkTest(failureLog, activeSysConn, deviceIdentifier, InvertedWalkTestArgs.GetInvertedWalkTestReport, null,
                     null, null);
-                // Blocks until the panel reports the walk test's first completion. A returned
-                // exception logs to the device log and leaves the section out of the report.
-                Exception exception = ((IFailureCarrier)radioCommunication).WaitForReportComplete();
+                // Starts the test's control on the panel. A returned exception logs to the device
+                // log and leaves the section out of the report.
+                Exception exception = ((IFailureCarrier)radioCommunication).GetException();
 
                 if (exception != null)
                 {
                     //End of Diagnostic Report if failure
                     controller.DeviceLogCallback(null, new EventUdDeviceLog(deviceIdentifier, UdLogSeverity.Error, 0, exception.Message));
 
-                    radioCommunication.CloseProgress();
+                    radioCommunication.UnsafeClose();
                     return;
                 }
 
@@ -603,7 +599,6 @@ namespace IXRIREL.CommandControl
             {
                 throw ex;
             }
-#endif
         }
 
         private void GenerateRssiReport(Html strHtml)

@@ -23,7 +23,7 @@ namespace IXRIREL.CommandControl
         private EventHandler inhibited;
         internal ControlAreaBase(UdPluginApi.Utilities.IUdFailureLog failureLog, IXRIREL.Utilities.IActiveSystemControl systemControl, int controlId, IXRIREL.CommandControl.AreaCommand command, int[] areas, System.EventHandler<UdPluginApi.Events.EventUdDeviceLog> logHandler, System.EventHandler<UdPluginApi.Events.EventUdDeviceControlViewChangedParameters> viewChangedHandler, System.EventHandler<UdPluginApi.Events.EventUdDeviceControlProgressChangedParameters> progressHandler) : base(failureLog, systemControl, controlId, command, areas, viewChangedHandler, logHandler, progressHandler, ControlMode2.Area)
         {
-            this.jr = IXRIREL.Utilities.ATSDevices.ControlPanel;
+            this.ATSDevice = IXRIREL.Utilities.ATSDevices.ControlPanel;
         }
         /// <summary>
         /// Set while CollectAlarms runs, so two evaluations never fetch alarms at the same time.
@@ -31,7 +31,7 @@ namespace IXRIREL.CommandControl
         /// </summary>
         private readonly Utilities.AtomicBool evaluating = new IXRIREL.Utilities.AtomicBool(false);
         /// <summary>
-        /// Repeats kw until it reports that the action ran, then throws if SetAreas returned false.
+        /// Repeats TryExecute until it reports that the action ran, then throws if SetAreas returned false.
         /// Clears the inhibited handler first, so no earlier subscriber is told about this arming.
         /// </summary>
         protected internal void WaitForSetAreas()
@@ -40,13 +40,13 @@ namespace IXRIREL.CommandControl
             this.inhibited = null;
             System.Action setAreas = () =>
             {
-                succeeded = this.ki().SetAreas();
+                succeeded = this.GetDevice().SetAreas();
             };
             // The loop body is empty on purpose. All the retrying happens in the loop condition.
             do
             {
             }
-            while (!this.kw(setAreas));
+            while (!this.TryExecute(setAreas));
             if (!succeeded)
             {
                 throw new System.Exception(UiResources.ResourceText65());
@@ -72,7 +72,7 @@ namespace IXRIREL.CommandControl
         }
 
         /// <summary>
-        /// Puts the state back to Idle and publishes it before calling ku. Then it sends Completed
+        /// Puts the state back to Idle and publishes it before calling UnsafeClose. Then it sends Completed
         /// and updates and closes the view, in that order.
         /// </summary>
         protected internal void ResetAreas()
@@ -81,15 +81,15 @@ namespace IXRIREL.CommandControl
             this.SendResultView(AreaPhase.Resetting);
             System.Threading.Interlocked.Exchange(ref this.state, (int)(AreaState.Idle));
             this.PublishState();
-            this.ku();
+            this.UnsafeClose();
             this.SendResultView(AreaPhase.Completed);
-            this.kt(ControlViewAction.Update);
-            this.kt(ControlViewAction.Close);
+            this.NotifyView(ControlViewAction.Update);
+            this.NotifyView(ControlViewAction.Close);
         }
 
         protected void LogAlarmEntry(short eventId, Utilities.ControlAreaAlarm.Kind kind)
         {
-            if (this.ju != null)
+            if (this.ViewChanged != null)
             {
                 this.SendView(new object[] { eventId, (int)(kind.EventType), (int)(kind.ClassId), kind.ObjectNumber });
             }
@@ -114,7 +114,7 @@ namespace IXRIREL.CommandControl
             bool succeeded = false;
             System.Action setAreas = () =>
             {
-                succeeded = this.ki().SetAreas();
+                succeeded = this.GetDevice().SetAreas();
             };
             // Stops at once when the state no longer equals 2048, for example after a reset. An
             // exception also ends the work silently, with no failure text sent.
@@ -126,7 +126,7 @@ namespace IXRIREL.CommandControl
                 }
                 try
                 {
-                    if (this.kw(setAreas))
+                    if (this.TryExecute(setAreas))
                     {
                         break;
                     }
@@ -136,13 +136,13 @@ namespace IXRIREL.CommandControl
                     return;
                 }
 
-                // Gives up the rest of the time slice between kw attempts instead of blocking.
+                // Gives up the rest of the time slice between TryExecute attempts instead of blocking.
                 System.Threading.Thread.Sleep(0);
             }
             if (!succeeded)
             {
                 this.SendText(UiResources.ResourceText65());
-                this.kv();
+                this.StartAsyncWork();
             }
         }
 
@@ -165,7 +165,7 @@ namespace IXRIREL.CommandControl
 
         /// <summary>
         /// Works like ConfirmWork but polls for state 256. An exception here breaks out of the
-        /// loop, so when SetAreas has not succeeded the failure text is still sent and kv still
+        /// loop, so when SetAreas has not succeeded the failure text is still sent and StartAsyncWork still
         /// runs.
         /// </summary>
         private void ForcedWork(object workState)
@@ -173,7 +173,7 @@ namespace IXRIREL.CommandControl
             bool succeeded = false;
             System.Action forcedSetAreas = () =>
             {
-                succeeded = this.ki().ForcedSetAreas();
+                succeeded = this.GetDevice().ForcedSetAreas();
             };
             while (true)
             {
@@ -183,7 +183,7 @@ namespace IXRIREL.CommandControl
                 }
                 try
                 {
-                    if (this.kw(forcedSetAreas))
+                    if (this.TryExecute(forcedSetAreas))
                     {
                         break;
                     }
@@ -198,14 +198,14 @@ namespace IXRIREL.CommandControl
             if (!succeeded)
             {
                 this.SendText(UiResources.ResourceText64());
-                this.kv();
+                this.StartAsyncWork();
             }
         }
 
         /// <summary>
         /// Steps through a snapshot of alarm ids while the state still equals expectedState. When
         /// action returns true for an id still held as active, that id is removed and its view
-        /// entry is released. kv always runs at the end, however the loop ends.
+        /// entry is released. StartAsyncWork always runs at the end, however the loop ends.
         /// </summary>
         private void ProcessEvents(IEnumerator<short> events, AreaState expectedState, System.Func<short, bool> action)
         {
@@ -234,7 +234,7 @@ namespace IXRIREL.CommandControl
                     }
                     try
                     {
-                        if (!this.kw(evaluate))
+                        if (!this.TryExecute(evaluate))
                         {
                             break;
                         }
@@ -261,7 +261,7 @@ namespace IXRIREL.CommandControl
                     }
                 }
             }
-            this.kv();
+            this.StartAsyncWork();
         }
 
         private void RaiseInhibited(object sender, System.EventArgs e)
@@ -275,12 +275,12 @@ namespace IXRIREL.CommandControl
 
         private void OnSet(object sender, System.EventArgs e)
         {
-            this.StartWork(AreaState.SetAllowed, AreaState.Setting, this.wr);
+            this.StartWork(AreaState.SetAllowed, AreaState.Setting, this.InhibitFaults);
         }
 
         private void OnUnset(object sender, System.EventArgs e)
         {
-            this.StartWork(AreaState.UnsetAllowed, AreaState.Unsetting, this.wt);
+            this.StartWork(AreaState.UnsetAllowed, AreaState.Unsetting, this.InhibitActives);
         }
 
         /// <summary>
@@ -312,10 +312,10 @@ namespace IXRIREL.CommandControl
                     {
                         alarm = fetchAlarm(firstPass);
                     };
-                    // When kw reports that the fetch did not run, this returns true at once and
+                    // When TryExecute reports that the fetch did not run, this returns true at once and
                     // skips the release step. A thrown exception leaves the loop instead, so the
                     // release step still runs.
-                    if (!this.kw(fetch))
+                    if (!this.TryExecute(fetch))
                     {
                         return true;
                     }
@@ -344,7 +344,7 @@ namespace IXRIREL.CommandControl
                 {
                     this.LogAlarmEntry(eventId, alarm.Key);
                     string message = string.Format(UiResources.ResourceText45(), alarm.Value.Areas.ToDelimitedString(), alarm.Key.ToString());
-                    this.kr(50, message, UdPluginApi.UdLogSeverity.Warning);
+                    this.ReportProgress(50, message, UdPluginApi.UdLogSeverity.Warning);
                 }
             }
             foreach (var releasedId in remaining)
@@ -366,7 +366,7 @@ namespace IXRIREL.CommandControl
                 System.Threading.Interlocked.Exchange(ref this.state, (int)(newState));
                 this.PublishState();
                 this.SendResultView(phase);
-                this.kt(ControlViewAction.Update);
+                this.NotifyView(ControlViewAction.Update);
                 lock (this.activeAlarms)
                 {
                     this.activeAlarms.Clear();
@@ -422,7 +422,7 @@ namespace IXRIREL.CommandControl
                         // lock.
                         events = (new List<short>(activeAlarms)).GetEnumerator();
                     }
-                    ZalvaRel.Utilities.FireAndForget(this.kg(), ManifestStringTable.ResolveString(-1378802567), work, events);
+                    ZalvaRel.Utilities.FireAndForget(this.GetFailureLog(), ManifestStringTable.ResolveString(-1378802567), work, events);
                     this.PublishState();
                     return;
                 }

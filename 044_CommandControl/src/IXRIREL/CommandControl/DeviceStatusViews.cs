@@ -106,6 +106,11 @@ namespace IXRIREL.CommandControl
             return record == null ? null : new RecordInfo(record, data.Name ?? deviceType.ToString());
         }
 
+        int[] IDeviceInfoLookup.GetCameraIds()
+        {
+            return data == null || data.DeviceList == null ? new int[0] : data.DeviceList.Where(r => r.Enable).Select(r => r.Index).ToArray();
+        }
+
         private sealed class RecordInfo : IDeviceInfo
         {
             private readonly RecordData record;

@@ -19,7 +19,7 @@ namespace IXRIREL.CommandControl
         private volatile bool finished;
         internal InvertedWalkTest(UdPluginApi.Utilities.IUdFailureLog failureLog, IXRIREL.Utilities.IActiveSystemControl systemControl, int controlId, InvertedWalkTestArgs args, System.EventHandler<UdPluginApi.Events.EventUdDeviceControlProgressChangedParameters> progressHandler, System.EventHandler<UdPluginApi.Events.EventUdDeviceLog> logHandler, System.EventHandler<UdPluginApi.Events.EventUdFileParameters> fileHandler) : base(failureLog, systemControl, controlId, args, new int[0], progressHandler, logHandler, ControlMode2.Report, ControlState.InvertedWalkTest)
         {
-            this.kk(fileHandler);
+            this.SetFileHandler(fileHandler);
         }
 
         internal bool HasFinished()
@@ -38,7 +38,7 @@ namespace IXRIREL.CommandControl
             writer.WriteStartElement(ManifestStringTable.ResolveString(-1378802469));
             foreach (var row in reportRows)
             {
-                row.za(writer);
+                row.Write(writer);
             }
             writer.WriteEndElement();
             writer.WriteEndDocument();
@@ -61,33 +61,33 @@ namespace IXRIREL.CommandControl
             switch (newState)
             {
                 case ControlState.InvertedWalkTestStarting:
-                    this.kp(1);
+                    this.DoProgress(1);
                     // StartReport is called only on the first 0 to 1 transition, so entering
                     // Starting again does not restart the report.
                     if (System.Threading.Interlocked.CompareExchange(ref this.reportState, 1, 0) == 0)
                     {
                         this.finished = false;
-                        this.ki().StartReport();
+                        this.GetDevice().StartReport();
                     }
                     break;
                 case ControlState.InvertedWalkTestRunning:
                     System.Threading.Thread.VolatileWrite(ref this.reportState, 2);
-                    this.kp(2);
+                    this.DoProgress(2);
                     break;
                 case ControlState.InvertedWalkTestDone:
                     this.finished = true;
-                    this.kp(100);
-                    ku();
-                    byte[] report = ReportBuilder.abo(this);
-                    ks(report, ContentType.Xml, DocumentType.InvertedWalkTest);
-                    kt(ControlViewAction.ShowResult);
+                    this.DoProgress(100);
+                    UnsafeClose();
+                    byte[] report = ReportBuilder.GetReportXml(this);
+                    SendFile(report, ContentType.Xml, DocumentType.InvertedWalkTest);
+                    NotifyView(ControlViewAction.ShowResult);
                     break;
                 default:
                     break;
             }
         }
 
-        protected internal override void __n55cdff994813c21dec8ef91e(IXRIREL.Utilities.ControlState oldState)
+        protected internal override void OnStateConfirmed(IXRIREL.Utilities.ControlState oldState)
         {
             switch (oldState)
             {
@@ -122,20 +122,20 @@ namespace IXRIREL.CommandControl
         {
             this.rows[areaId] = new ReportRow(areaId, passed, seconds, text);
             // Progress stays in 2..100. From 128 areas on it shows 100.
-            this.kp(Scale(this.rows.Count, 128, 2, 100));
+            this.DoProgress(Scale(this.rows.Count, 128, 2, 100));
         }
 
-        protected internal override string GetTitle(InvertedWalkTestArgs args)
+        protected internal override string GetLabel(InvertedWalkTestArgs args)
         {
             return UiResources.ResourceText57();
         }
 
-        protected internal override string[] GetExtraFiles(InvertedWalkTestArgs args)
+        protected internal override string[] GetStatusKeys(InvertedWalkTestArgs args)
         {
             return null;
         }
 
-        protected internal override void OnInitialize(InvertedWalkTestArgs args)
+        protected internal override void BindHandler(InvertedWalkTestArgs args)
         {
         }
 

@@ -21,7 +21,7 @@ namespace IXRIREL.CommandControl
             // A copy, so later changes to the caller's array do not affect which areas are
             // omitted.
             this.omittedAreas = (options & WalkTestOptions.OmitOuterBlocksFromTest) != 0 ? (int[])areas.Clone() : null;
-            this.jr = IXRIREL.Utilities.ATSDevices.ControlPanel;
+            this.ATSDevice = IXRIREL.Utilities.ATSDevices.ControlPanel;
         }
 
         protected internal override void HandleServiceAction(IXRIREL.CommandControl.ServiceActions action, params object[] args)
@@ -50,7 +50,7 @@ namespace IXRIREL.CommandControl
             }
         }
 
-        protected internal override void __n55cdff994813c21dec8ef91e(IXRIREL.Utilities.ControlState oldState)
+        protected internal override void OnStateConfirmed(IXRIREL.Utilities.ControlState oldState)
         {
             switch (oldState)
             {
@@ -78,13 +78,13 @@ namespace IXRIREL.CommandControl
         {
             this.CollectFailedAlarms();
             this.SendFailedAlarms();
-            this.ku();
-            this.kt(ControlViewAction.Close);
+            this.UnsafeClose();
+            this.NotifyView(ControlViewAction.Close);
         }
 
         /// <summary>
         /// Omits outer blocks area by area. The first exception stops the remaining areas, and a
-        /// false result from kw is ignored.
+        /// false result from TryExecute is ignored.
         /// </summary>
         private void OmitAreas()
         {
@@ -96,11 +96,11 @@ namespace IXRIREL.CommandControl
                     int areaId = areas[index];
                     System.Action omitArea = () =>
                     {
-                        this.ki().OmitOuterBlocksFromTest(areaId);
+                        this.GetDevice().AddZone(areaId);
                     };
                     try
                     {
-                        this.kw(omitArea);
+                        this.TryExecute(omitArea);
                     }
                     catch (System.Exception)
                     {
@@ -116,18 +116,18 @@ namespace IXRIREL.CommandControl
         /// </summary>
         private void LoadUnconfirmedAlarms()
         {
-            this.kt(ControlViewAction.Update);
+            this.NotifyView(ControlViewAction.Update);
             bool firstPass = true;
             IXRIREL.Utilities.ControlAreaAlarm alarm = null;
             System.Action fetch = () =>
             {
-                alarm = ki().GetUnconfirmedAlarms(firstPass);
+                alarm = GetDevice().GetWalkList(firstPass);
             };
             while (true)
             {
                 try
                 {
-                    if (!this.kw(fetch))
+                    if (!this.TryExecute(fetch))
                     {
                         break;
                     }
@@ -142,7 +142,7 @@ namespace IXRIREL.CommandControl
                     break;
                 }
                 firstPass = false;
-                AlarmWalkEntry entry = new AlarmWalkEntry(alarm.Key.ObjectNumber, alarm.Key.EventType, alarm.Key.ToString(ki()));
+                AlarmWalkEntry entry = new AlarmWalkEntry(alarm.Key.ObjectNumber, alarm.Key.EventType, alarm.Key.ToString(GetDevice()));
                 alarms.Add(alarm.Key, entry);
                 this.SendAlarm(entry.tg, alarm.Key.EventType, entry);
             }
@@ -180,9 +180,9 @@ namespace IXRIREL.CommandControl
                 {
                     System.Action startWalk = () =>
                     {
-                        this.ki().StartWalk((options & WalkTestOptions.WithoutFrontAlarms) != 0);
+                        this.GetDevice().StartWalk((options & WalkTestOptions.WithoutFrontAlarms) != 0);
                     };
-                    this.kw(startWalk);
+                    this.TryExecute(startWalk);
                 }
                 catch (System.Exception)
                 { }
@@ -216,13 +216,13 @@ namespace IXRIREL.CommandControl
             IXRIREL.Utilities.ControlAreaAlarm alarm = null;
             System.Action fetch = () =>
             {
-                alarm = ki().GetConfirmedAlarm(firstPass);
+                alarm = GetDevice().GetWalkEvent(firstPass);
             };
             while (true)
             {
                 try
                 {
-                    if (!this.kw(fetch))
+                    if (!this.TryExecute(fetch))
                     {
                         return;
                     }
@@ -263,13 +263,13 @@ namespace IXRIREL.CommandControl
             IXRIREL.Utilities.ControlAreaAlarm alarm = null;
             System.Action fetch = () =>
             {
-                alarm = ki().GetConfirmedAlarm(firstPass);
+                alarm = GetDevice().GetWalkEvent(firstPass);
             };
             while (true)
             {
                 try
                 {
-                    if (!this.kw(fetch))
+                    if (!this.TryExecute(fetch))
                     {
                         break;
                     }
