@@ -225,7 +225,7 @@ namespace IXRIREL.PanelManager
 				using (XmlWriter w = XmlWriter.Create(memoryStream, settings))
 				{
 					int highestDatabaseVersion = PanelModelData.GetHighestDatabaseVersion();
-					PanelReportWriter.WriteReport(device, stream, argsDictionary, w, highestDatabaseVersion);
+					ReportXmlBuilder.WriteReport(new TemplateInfo(device.ToString(), device.GetFileInfo(), device.GetModel()), stream, argsDictionary, w, highestDatabaseVersion);
 				}
 				memoryStream.Seek(0L, SeekOrigin.Begin);
 				XmlDocument xmlDocument = new XmlDocument();

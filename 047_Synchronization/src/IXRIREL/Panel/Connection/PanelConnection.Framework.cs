@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
@@ -413,9 +414,34 @@ namespace IXRIREL.Panel.Connection
             DefinitionLoaded(bdj().GetSynchronizationDefinition2());
         }
 
+        /// <summary>
+        /// Reads each block's records from the panel; a download puts them in the database in
+        /// place of the panel's rows. The users' block is read only with the download record
+        /// handler (Download, SynchronizationDLMaster; not DownloadWithoutUsers).
+        /// </summary>
         protected virtual void DefinitionLoaded(string definition)
         {
             bdj().VerifyConfigurationOptions(false, true);
+
+            IList<DownloadBlock> blocks = GetBlocks(definition);
+            for (int block = 0; block < blocks.Count; block++)
+            {
+                for (int index = 1; index <= blocks[block].RecordsLimit; index++)
+                {
+                    IDictionary<string, object> record = blocks[block].ReadPanel(bdj(), index);
+                    if ((options & DownloadOptions.Download) != 0)
+                    {
+                        blocks[block].Write(database, bdj().GetPanelId(), index, record);
+                    }
+                }
+
+                GetProgressIndicator()?.Progress((block + 1) * 100 / blocks.Count, blocks[block].DeviceName);
+            }
+        }
+
+        protected IList<DownloadBlock> GetBlocks(string definition)
+        {
+            return DownloadBlock.Read(definition).Where(block => block.DeviceName != "UserDev" || (options & DownloadOptions.UseDownloadRecordHandler) != 0).ToList();
         }
 
         protected override void OnFinished()
@@ -435,9 +461,28 @@ namespace IXRIREL.Panel.Connection
 
         internal IList<SynchronizeReport> Result { get; private set; }
 
+        /// <summary>
+        /// Compares each block's records on the panel with the database's: one report a block (its
+        /// place in the definition), holding the state of each of its records when any differs.
+        /// </summary>
         protected override void DefinitionLoaded(string definition)
         {
-            Result = new List<SynchronizeReport>();
+            var result = new List<SynchronizeReport>();
+            IList<DownloadBlock> blocks = GetBlocks(definition);
+            for (int block = 0; block < blocks.Count; block++)
+            {
+                var states = new ChangeRange<RecordChangedStatus>(1, Math.Max(1, blocks[block].RecordsLimit));
+                bool differs = false;
+                for (int index = 1; index <= blocks[block].RecordsLimit; index++)
+                {
+                    states[index] = DownloadBlock.Compare(blocks[block].ReadPanel(bdj(), index), blocks[block].ReadDatabase(GetDatabase(), bdj().GetPanelId(), index));
+                    differs |= states[index] != RecordChangedStatus.Normal;
+                }
+
+                result.Add(new SynchronizeReport(block, differs ? states : null));
+            }
+
+            Result = result;
         }
     }
 
