@@ -26,8 +26,9 @@ namespace IXRIREL.CommandControl
         /// <summary>
         /// The control of the operation: areas (set kinds, unset, walk test), test call, startup
         /// device and output trigger outputs, camera range test and pictures, users' SMS control,
-        /// the inverted walk test, and the device operations (isolate, battery test) of any other
-        /// device type. An operation of no control's kind gives none.
+        /// the inverted walk test, and the device operations (isolate, battery test) of zones and DGPs.
+        /// An operation of no control's kind gives none (the view's own panel commands: time, reset
+        /// profile, voice annunciator, visible devices…).
         /// </summary>
         internal static Created Create(IUdFailureLog log, int deviceIdentifier, CommandControlController controller, ATSDevices device, int operation, int[] indexes, IActiveSystemControl control)
         {
@@ -82,12 +83,19 @@ namespace IXRIREL.CommandControl
                 case ATSDevices.PanelDev when operation == (int)InvertedWalkTestArgs.Reset:
                     return Iterated(new InvertedWalktestControl(log, control, deviceIdentifier, InvertedWalkTestArgs.Reset, progressHandler, logHandler));
 
-                default:
+                case ATSDevices.ZonesDev:
+                case ATSDevices.DgpDev:
+                case ATSDevices.AdvDGP:
+                case ATSDevices.WirelessDGP:
+                case ATSDevices.PiDDGP:
                     if (Enum.IsDefined(typeof(OperationKind), operation))
                     {
                         return Iterated(new DeviceOperation(log, control, deviceIdentifier, (OperationKind)operation, (short)device, indexes, progressHandler, logHandler));
                     }
 
+                    return default(Created);
+
+                default:
                     return default(Created);
             }
         }
