@@ -2,7 +2,10 @@
 // PanelConnection.cs shows the same controls on a ControlBase of readable names: CreateMessage,
 // SendMessage, CreateAndSendMessage, GetAvailableNames, IsOperable, State). Written from their callers,
 // ControlMessageProxy and TestingPanelControl, under the names they call; ControlRegistry.BeginControl
-// creates the controls on its ControlPort.
+// creates the controls on its ControlPort. A control's state is the panel's answer to the control's own
+// request for its devices: the properties Index and State are named by this file, as the family's other
+// requests name theirs (Ats:QueryDeviceStatus); the family's message driver file names them (a real panel
+// may differ).
 using System;
 using System.Collections.Generic;
 using Ace;

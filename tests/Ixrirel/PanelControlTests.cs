@@ -103,15 +103,17 @@ namespace IXRIREL.Tests
         }
 
         /// <summary>
-        /// The download (001's "read from panel") and the synchronisation report first ask the panel for
+        /// The download, the synchronisation with the database as master and the synchronisation report
+        /// (001's read, insert and report commands) first ask the panel for
         /// download access, which needs the accepted panel's information: the accept stops at the hidden
-        /// firmware pattern, so both end there (NullReferenceException) before anything is sent.
+        /// firmware pattern, so each ends there (NullReferenceException) before anything is sent.
         /// </summary>
         [Fact]
-        public void DownloadAndSynchronisationReportStopBeforeAskingAccessOfAnUnacceptedPanel()
+        public void DownloadAndSynchronisationsStopBeforeAskingAccessOfAnUnacceptedPanel()
         {
             Assert.Contains("ConnectWithOptions", Assert.Throws<NullReferenceException>(() => connection.Download(null, null)).StackTrace);
             Assert.Contains("ConnectWithOptions", Assert.Throws<NullReferenceException>(() => connection.SynchronizeReport(null, null)).StackTrace);
+            Assert.Contains("ConnectWithOptions", Assert.Throws<NullReferenceException>(() => connection.SynchronizationDLMaster(null, null)).StackTrace);
             Assert.Empty(panel.Requests);
         }
 

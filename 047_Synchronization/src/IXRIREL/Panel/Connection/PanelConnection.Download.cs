@@ -1,10 +1,13 @@
 // The download of the panel's blocks into the database and the synchronisation report's comparison
 // (DownloadOperation.DefinitionLoaded, SynchronizeOperation), which no family holds: written from their
-// callers on the session framework (PanelConnection.Framework.cs). The synchronization definition names
+// callers on the session framework (PanelConnection.Framework.cs); a synchronisation with the database as
+// master (SynchronizationDLMaster) puts the database's differing records on the panel. The synchronization
+// definition names
 // the blocks as the family's entities definition names its devices (044 XmlBasicPropertyParser):
 // DeviceConfiguration elements with DeviceName, TableName and RecordsLimit, here with the index column
 // (IndexField) and the record's fields (Field elements: the panel's property, the table's column). Each
-// record is read with the request this file names Ats:ReadRecord (DeviceType, Index), as the family's
+// record is read with the request this file names Ats:ReadRecord (DeviceType, Index), and written or deleted
+// with Ats:WriteRecord and Ats:DeleteRecord, as the family's
 // other requests are named (Ats:QueryDeviceStatus); the family's message driver file names it (a real
 // panel may differ). A record the panel answers without its first field is one it doesn't hold.
 using System;
@@ -82,6 +85,29 @@ namespace IXRIREL.Panel.Connection
             }
 
             return record;
+        }
+
+        /// <summary>
+        /// Puts the database's record on the panel (Ats:WriteRecord with the record's fields); a
+        /// record the database doesn't hold is deleted there (Ats:DeleteRecord).
+        /// </summary>
+        internal void WritePanel(PanelConnection connection, int index, IDictionary<string, object> record)
+        {
+            IMessage request = connection.CreateMessage(record == null ? "Ats:DeleteRecord" : "Ats:WriteRecord");
+            request.SetProperty("DeviceType", 0, DeviceName);
+            request.SetProperty("Index", 0, index);
+            if (record != null)
+            {
+                foreach (KeyValuePair<string, string> field in Fields)
+                {
+                    if (record[field.Value] != null)
+                    {
+                        request.SetProperty(field.Key, 0, record[field.Value]);
+                    }
+                }
+            }
+
+            connection.EndSendRequest(connection.BeginSendRequest(request, null));
         }
 
         /// <summary>

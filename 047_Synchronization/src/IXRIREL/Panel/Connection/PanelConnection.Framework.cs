@@ -416,8 +416,9 @@ namespace IXRIREL.Panel.Connection
 
         /// <summary>
         /// Reads each block's records from the panel; a download puts them in the database in
-        /// place of the panel's rows. The users' block is read only with the download record
-        /// handler (Download, SynchronizationDLMaster; not DownloadWithoutUsers).
+        /// place of the panel's rows, a synchronisation with the database as master puts the
+        /// database's differing records on the panel. The users' block is read only with the
+        /// download record handler (Download, SynchronizationDLMaster; not their WithoutUsers forms).
         /// </summary>
         protected virtual void DefinitionLoaded(string definition)
         {
@@ -432,6 +433,14 @@ namespace IXRIREL.Panel.Connection
                     if ((options & DownloadOptions.Download) != 0)
                     {
                         blocks[block].Write(database, bdj().GetPanelId(), index, record);
+                    }
+                    else
+                    {
+                        IDictionary<string, object> stored = blocks[block].ReadDatabase(database, bdj().GetPanelId(), index);
+                        if (DownloadBlock.Compare(record, stored) != RecordChangedStatus.Normal)
+                        {
+                            blocks[block].WritePanel(bdj(), index, stored);
+                        }
                     }
                 }
 
