@@ -14,7 +14,7 @@ internal sealed class ControlContext : IPanelStatusSource
 		_isSecondaryReady = secondaryReady;
 	}
 
-	ConnectionProbe IPanelStatusSource.GetConnectionProbe()
+	ConnectionProbe IPanelStatusSource.GetProbe()
 	{
 		return properties;
 	}
@@ -24,7 +24,7 @@ internal sealed class ControlContext : IPanelStatusSource
 		return _isReady;
 	}
 
-	bool IPanelStatusSource.IsSecondaryReady()
+	bool IPanelStatusSource.IsConnected()
 	{
 		return _isSecondaryReady;
 	}

@@ -32,7 +32,7 @@ internal sealed class UserInfoAdapter : IUserInfo
 	{
 		// The adapter reads from the root connection, so every instance reports the same logged-in
 		// user.
-		return new UserInfoAdapter(connection.GetRoot());
+		return new UserInfoAdapter(connection.GetConnection());
 	}
 
 	/// <summary>

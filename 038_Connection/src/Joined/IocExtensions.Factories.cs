@@ -1,7 +1,7 @@
 // The factories half of RegisterPanelConnection's delegate cache (IocExtensions.cs holds the registrations), written
 // from the registrations and the services' callers, as 040's ZENBEZAPanelPlugin.Factories.cs is: the family's message
-// factories (MessageFactoryProvider), the reply-rule sessions, the batch timeouts, the panel controls and the key
-// exchange's challenge.
+// factories (MessageFactoryProvider), the reply-rule sessions, the batch timeouts, the panel controls (ControlResolver)
+// and the key exchange's challenge.
 using System;
 using System.Security.Cryptography;
 using Ace;
@@ -19,7 +19,7 @@ namespace ZENBEZA.Panel.Connection
 
             internal IMessageStatusReader CreateMessageStatusReader() => new BatchTimeoutReader();
 
-            internal IControlFactory CreateControlFactory() => new PanelControlFactory();
+            internal IControlFactory CreateControlFactory() => new ControlResolver();
 
             internal IPayloadProcessor CreatePayloadProcessor() => new ChallengeGenerator();
         }
@@ -47,18 +47,6 @@ namespace ZENBEZA.Panel.Connection
         int IMessageStatusReader.GetMessageStatus(IMessage message)
         {
             return 0;
-        }
-    }
-
-    /// <summary>
-    /// The panel controls of command and control (IActiveSystemControl.BeginControl): their
-    /// handlers (ControlResolver's table) are built on a control framework that is in no part.
-    /// </summary>
-    internal sealed class PanelControlFactory : IControlFactory
-    {
-        T IControlFactory.CreateControl2<T>(PanelDeviceCache cache, int[] arguments)
-        {
-            throw new NotSupportedException(typeof(T).Name);
         }
     }
 

@@ -238,7 +238,7 @@ internal abstract class CancelableOperation : ProtocolOperation
         this.observerCookie = observerCookie;
     }
 
-    protected PanelConnection GetConnection()
+    internal PanelConnection GetConnection()
     {
         return GetContext();
     }
@@ -342,6 +342,14 @@ internal abstract class CancelableOperation : ProtocolOperation
                 observer?.Cancelled(exception);
             }
         }
+    }
+
+    /// <summary>
+    /// True once the job was cancelled (or stopped on a fault).
+    /// </summary>
+    internal bool IsCancelled()
+    {
+        return cancelled.WaitOne(0);
     }
 
     internal void Cancel()

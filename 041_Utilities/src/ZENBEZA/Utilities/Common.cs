@@ -178,6 +178,8 @@ namespace ZENBEZA.Utilities
         AccessGroup = 157,
         // Named by 036's SettingsForm: the analogue-input cards whose device data it clears.
         AiDevices = 158,
+        // ZENBEZA 038 (UserControlProxy): the panel's regions, which a user may be put in.
+        LocalizationSettings = AiDevices + 1,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);
@@ -574,6 +576,10 @@ namespace ZENBEZA.Utilities
         Reader = 39,
         SubDGP = 43,
         SubRAS = 44,
+        // ZENBEZA 038 (DgpCdcControlAdapter): the access-control controller and the camera unit a
+        // command's session is reserved for; their numbers are in no part of the tree.
+        CDC = SubRAS + 1,
+        CCTV,
     }
 
     [Flags]

@@ -1,0 +1,13 @@
+using System;
+
+namespace ZENBEZA.Utilities
+{
+	/// <summary>
+	/// The part set of areas (038's control factory, 035's area controllers): the
+	/// set-area control under the kind it is asked for. No file of the tree declares it; written from
+	/// its users, which call only IControlSetArea's members.
+	/// </summary>
+	public interface IControlPartSetArea : IControlSetArea, IControlGeneric, IPanelControl, IDisposable
+	{
+	}
+}
