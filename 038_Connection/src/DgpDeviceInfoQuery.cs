@@ -48,7 +48,7 @@ internal sealed class DgpDeviceInfoQuery : DeviceCommand
 	/// <summary>
 	/// This query only builds requests; reading a response always throws.
 	/// </summary>
-	protected internal override void ReadResponse(IMessage response)
+	protected internal override void OnReceiving(IMessage response)
 	{
 		throw new InvalidOperationException(CultureResources.GetString(StringResolver.Lookup(1061049358)));
 	}

@@ -40,7 +40,7 @@ internal sealed class DgpWarmupStep : DeviceCommand
             }
         }
     }
-    protected internal override void HandleResponse(IMessage message)
+    protected internal override void OnReceiving(IMessage message)
     {
         // This step only sends; receiving a response for it is treated as an error.
         throw new InvalidOperationException(CultureResources.GetString(StringResolver.Lookup(1061049358)));

@@ -22,7 +22,7 @@ sealed class DiagnosticsReportWriter : DiscoveryTask
     internal DiagnosticsReportWriter(PanelDeviceCache writer, XmlWriter xmlWriter) : base(writer, xmlWriter, @"PanelCommon")
     {
         // Translator used to format panel values for the report.
-        _valueTranslator = writer.zi().Resolve<IValueTranslator>();
+        _valueTranslator = writer.GetPanelConnection().Resolve<IValueTranslator>();
         _entries = new List<ReportEntry>();
         // build list of messages to read
         var alarmActionTimeoutMessage = CreateFactoryMessage(@"ALARM_ACTION_TIMOUT");
@@ -31,8 +31,8 @@ sealed class DiagnosticsReportWriter : DiscoveryTask
 
         // Counts come from host properties; a missing property gives the default, which is assumed
         // to produce no loop iterations.
-        var afbCount = (int) writer.zi().GetPropertyOrDefault(@"PANELCOMMON_AFB_COUNT", typeof(int));
-        var afCount = (int) writer.zi().GetPropertyOrDefault(@"PANELCOMMON_AF_COUNT", typeof(int));
+        var afbCount = (int) writer.GetPanelConnection().GetPropertyOrDefault(@"PANELCOMMON_AFB_COUNT", typeof(int));
+        var afCount = (int) writer.GetPanelConnection().GetPropertyOrDefault(@"PANELCOMMON_AF_COUNT", typeof(int));
 
         // Requests run in the order added, and the time-of-day request is added last so it runs
         // after every timeout request has filled the entry list.
@@ -114,7 +114,7 @@ sealed class DiagnosticsReportWriter : DiscoveryTask
         DateTime dt = DateTime.Now.ToUniversalTime();
         if (message == null) return;
         var prevAssignTime = (DateTime)message.GetProperty(@"PNLCMN_DST_AT", 0, typeof(DateTime));
-        var panelTimeZone = GetPanelHost().zi().GetTimeZoneInfo();
+        var panelTimeZone = GetPanelHost().GetPanelConnection().GetTimeZoneInfo();
         GetXmlWriter().WriteStartElement(@"TimeAssignment");
 
         // system time info
@@ -207,7 +207,7 @@ sealed class DiagnosticsReportWriter : DiscoveryTask
         var deafultAat = assignTimeAanT(message);
         var deafultAat10 = alarmActionTimeout10(message);
         GetXmlWriter().WriteStartElement(StringResolver.Lookup(1061112342));
-        GetXmlWriter().WriteElementString(@"Id", count.azj().ToString());
+        GetXmlWriter().WriteElementString(@"Id", count.GetDeviceId().ToString());
         GetXmlWriter().WriteStartElement(StringResolver.Lookup(1061112325));
         GetXmlWriter().WriteElementString(@"Value", deafultAat.ToString());
         GetXmlWriter().WriteElementString(@"Time", AaToString(deafultAat));
@@ -243,7 +243,7 @@ sealed class DiagnosticsReportWriter : DiscoveryTask
         }
         var deafultAat = assignTimeAanT(message);
         GetXmlWriter().WriteStartElement(StringResolver.Lookup(1061112471));
-        GetXmlWriter().WriteElementString(@"Id", count.azj().ToString());
+        GetXmlWriter().WriteElementString(@"Id", count.GetDeviceId().ToString());
         GetXmlWriter().WriteStartElement(StringResolver.Lookup(1061112325));
         GetXmlWriter().WriteElementString(@"Value", deafultAat.ToString());
         GetXmlWriter().WriteElementString(@"Time", AaToString(deafultAat));
@@ -300,20 +300,20 @@ sealed class DiagnosticsReportWriter : DiscoveryTask
         if (message == null)
         {
             // On failure, the remaining requests for this code are dropped.
-            RemoveRequestsByCode(count.azj());
+            RemoveRequestsByCode(count.GetDeviceId());
             return;
         }
-        addEntry(StringResolver.Lookup(1061112623), count.azj(), message);
+        addEntry(StringResolver.Lookup(1061112623), count.GetDeviceId(), message);
     }
 
     void afTimeoutCallback(PendingRequest count, IMessage message, AtsFaultException ex)
     {
         if (message == null)
         {
-            RemoveRequestsByIndex(count.azj());
+            RemoveRequestsByIndex(count.GetDeviceId());
             return;
         }
-        addEntry(StringResolver.Lookup(1061112605), count.azj(), message);
+        addEntry(StringResolver.Lookup(1061112605), count.GetDeviceId(), message);
     }
 
     void addEntry(string idName, int id, IMessage message)

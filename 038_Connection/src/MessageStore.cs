@@ -17,7 +17,7 @@ internal sealed class MessageStore : DeviceCommand
     {
     }
 
-    protected internal override void __ndda3854b12cd7624c2d508bb(IMessage message)
+    protected internal override void OnReceiving(IMessage message)
     {
         // The message is stored into a memory stream, and that stream is not read again here.
         var stream = new MemoryStream();

@@ -44,14 +44,14 @@ internal sealed class ChannelStatusWriter : DiscoveryTask
 		IMessage request, AtsFaultException exception)
 	{
 		OnPrint("$.PanelGangInput",
-			print.GetOrdinal(), request, exception);
+			print.GetDeviceId(), request, exception);
 	}
 
 	private void OnPrintOutputs(PendingRequest print,
 		IMessage request, AtsFaultException exception)
 	{
 		OnPrint("$.PanelGangOutput",
-			print.GetOrdinal(), request, exception);
+			print.GetDeviceId(), request, exception);
 	}
 
 	private void OnPrint(String element, int ordinal,

@@ -65,7 +65,7 @@ internal delegate void PanelAction();
 internal interface IDatabaseContext
 {
     IDbConnection GetDbConnection();
-    PanelConnection GetPanelConnection();
+    PanelConnection GetConnection();
     int GetRetryLimit();
     void ReportError(Exception error);
 }

@@ -24,7 +24,6 @@ internal static class LearnCardHandlers { internal static IPanelControl Create(P
 internal static class TestCallHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IControlTestCall>(); }
 internal static class MonitorHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IMonitorControl>(); }
 internal static class SensorHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<ISensorStateCheck>(); }
-internal static class DiagnosticsHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IDiagnostics>(); }
 internal static class CameraHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IControlCamera>(); }
 internal static class RangeTestHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IControlRangeTest>(); }
 internal static class InvertedWalkTestHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IControlInvertedWalktest>(); }

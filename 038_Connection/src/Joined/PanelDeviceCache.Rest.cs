@@ -6,10 +6,19 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Ace;
+using ZENBEZA.Panel.Connection;
 using ZENBEZA.Utilities;
 
 internal sealed partial class PanelDeviceCache
 {
+    /// <summary>
+    /// The connection the cache runs on (the discovery and diagnostics reports' name for it).
+    /// </summary>
+    internal PanelConnection GetPanelConnection()
+    {
+        return GetConnection();
+    }
+
     private sealed partial class DeviceTable
     {
         public DeviceDescriptor this[ZENBEZADevices key] { get { lock (_entries) return _entries[key]; } set { throw new NotSupportedException(); } }

@@ -25,6 +25,11 @@ namespace Ace.Ats
             Code = code;
         }
 
+        public AtsFaultException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+
         protected AtsFaultException(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
