@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Both matchers compare trimmed enum names case-insensitively under the current culture.
 /// </summary>
-internal sealed class EnumNameMatchers
+internal sealed partial class EnumNameMatchers
 
 {
 

@@ -12,7 +12,7 @@ using ZalvaRel.Extensions;
 /// Holds the search criteria for events and turns them into one SQL query; a null or whitespace
 /// text filter and a zero number filter are left out of the query.
 /// </summary>
-internal sealed class EnumNameMatchers
+internal sealed partial class EnumNameMatchers
 {
 	private readonly TypeMaker typeResolver;
 	private readonly ZENBEZA.Log.Api.IEventClassificationMap classificationMap;

@@ -122,7 +122,7 @@ internal sealed class ProtocolRuleSet : IMessageReader
 		var arrays = new System.Text.StringBuilder();
 		for (var i = 0;i < identifications.Length; ++i)
 		{
-			_ = arrays.Append(ValueFormatter.GetSafeMessage(identifications[i]));
+			_ = arrays.Append(identifications[i]).Append('\n');
 		}
 
 		return arrays.ToString();
