@@ -69,8 +69,8 @@ internal sealed class CommandSetBuilder
             foreach (var location in _parameters)
             {
                 var param = cmd.CreateParameter();
-                param.ParameterName = location.aaa();
-                switch (location.aab())
+                param.ParameterName = location.GetName();
+                switch (location.GetKind())
                 {
                     case DbParameterKind.Boolean:
                         param.DbType = DbType.Boolean;
@@ -82,14 +82,14 @@ internal sealed class CommandSetBuilder
                         param.DbType = DbType.String;
                         // A declared size of 0 falls back to 64, for strings and byte arrays
                         // alike.
-                        param.Size = location.aac() != 0 ? location.aac() : 64;
+                        param.Size = location.GetSize() != 0 ? location.GetSize() : 64;
                         break;
                     case DbParameterKind.DbDateTime:
                         param.DbType = DbType.DateTime;
                         break;
                     case DbParameterKind.ByteArray:
                         param.DbType = DbType.Binary;
-                        param.Size = location.aac() != 0 ? location.aac() : 64;
+                        param.Size = location.GetSize() != 0 ? location.GetSize() : 64;
                         break;
                 }
                 cmd.Parameters.Add(param);
@@ -108,12 +108,12 @@ internal sealed class CommandSetBuilder
         List<ParameterDefinition> parameters = new List<ParameterDefinition>();
         foreach (var row in defRows)
         {
-            parameters.Add(new ParameterDefinition(row.qy(), row.qz().ti(), row.qz().tj()));
+            parameters.Add(new ParameterDefinition(row.GetName(), row.GetValueSource().GetKind(), row.GetValueSource().GetSize()));
         }
         return parameters;
     }
     static int Compare(ParameterDefinition a, ParameterDefinition b)
     {
-        return StringComparer.OrdinalIgnoreCase.Compare(a.aaa(), b.aaa());
+        return StringComparer.OrdinalIgnoreCase.Compare(a.GetName(), b.GetName());
     }
 }

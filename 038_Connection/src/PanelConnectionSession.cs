@@ -26,7 +26,7 @@ internal sealed class PanelConnectionSession : PanelTaskBase, IEventListener, IL
     private PingSettings savedPingSettings;
 
     internal PanelConnectionSession(PanelConnection panelConnection, PanelLink panelLink)
-        : base(panelLink.bfg(), CultureResources.GetString(StringResolver.Lookup(1061103521)))
+        : base(panelLink.GetExpectedCount(), CultureResources.GetString(StringResolver.Lookup(1061103521)))
     {
         this.connection = panelConnection;
         this.link = panelLink;
@@ -45,7 +45,7 @@ internal sealed class PanelConnectionSession : PanelTaskBase, IEventListener, IL
         {
             if ((int) message.GetProperty(StringResolver.Lookup(1061054650), 0, typeof (int)) != this.sessionId)
                 return false;
-            this.link.bfg(message);
+            this.link.Add(message);
             return true;
         }
         if (id == StringResolver.Lookup(1061103598))
@@ -84,12 +84,12 @@ internal sealed class PanelConnectionSession : PanelTaskBase, IEventListener, IL
         }
     }
 
-    internal override void Execute()
+    internal override void ExecuteWorker()
     {
         try
         {
             this.connection.GetLogCallback()?.Invoke(StringResolver.Lookup(1061103685));
-            PollScheduler scheduler = new PollScheduler(new Action<int>(this.asu));
+            PollScheduler scheduler = new PollScheduler(new Action<int>(this._AddStep));
             this.BeginSession();
             this.lastActivity = Environment.TickCount;
             int timeout = this.connection.GetSendTimeout();
@@ -98,7 +98,7 @@ internal sealed class PanelConnectionSession : PanelTaskBase, IEventListener, IL
             // the session started.
             while (!this.completed.WaitOne(100))
             {
-                scheduler.ats(this.link.bfh());
+                scheduler.Advance(this.link.GetReceivedCount());
                 // Subtracting tick counts keeps the elapsed time correct when
                 // Environment.TickCount wraps around.
                 if (Environment.TickCount - this.lastActivity > timeout)

@@ -53,12 +53,10 @@ internal enum PanelPermissions
     Reconnect = 256,
 }
 
-#if CONFIG_DOCUMENT // ConfigDocument's reader (its Parser, ChannelRecord, ConfigGroup, XmlAttributeDef, BatchItem...) exists nowhere
 internal interface IEntryLookup
 {
     ConfigDocument FindEntry(string name);
 }
-#endif
 
 internal delegate void PanelAction();
 

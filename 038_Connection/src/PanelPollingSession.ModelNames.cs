@@ -1,6 +1,5 @@
 // The model-name lists of PanelPollingSession, in a file of their own: PanelConnection's IsSupportedSYTELOR reads
-// them, while the polling session itself (PanelPollingSession.cs) stays out of the build behind its licence gate
-// (LicenseTier read by LicenseReader, which is in no part).
+// them, and the polling session (PanelPollingSession.cs) its supported firmware.
 using System.Collections.Generic;
 
 internal sealed partial class PanelPollingSession

@@ -2557,7 +2557,7 @@ internal sealed partial class PanelPollingSession : DatabaseOperation
                 {
                     // A combined response is split; after each part the index jumps to that part's
                     // key, and then moves one past the last one.
-                    IMessage[] parts = ClassicControlPanel.Split(response);
+                    IMessage[] parts = ClassicControlPanel.Split(response).ToArray();
                     string label = StringResolver.Lookup(1061078803);
                     int partCount = parts.Length;
                     Log(label, partCount.ToString());

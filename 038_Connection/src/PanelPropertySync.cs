@@ -31,7 +31,7 @@ sealed class PanelPropertySync : PanelTaskBase
     /// Sends one request for the class and waits for the reply synchronously by ending the begin
     /// call at once.
     /// </summary>
-    internal override void __ndd1c62de3badd8f32a061e26()
+    internal override void ExecuteWorker()
     {
         // Build a request to read info from the class.
 

@@ -53,40 +53,40 @@ internal abstract partial class PanelSyncOperation2(
     {
     }
 
-    protected internal override void RunFirstPhase(IPanelFlags flags)
+    protected internal override void ExecuteRequest(IPanelFlags flags)
     {
         // The request is filled in a fixed order: subclass fields, then item properties with
         // grouping marks, then item status and limits.
-        IMessage request = agw().CreateMessage(StringResolver.Lookup(1061076694));
+        IMessage request = GetMessageFactory().CreateMessage(StringResolver.Lookup(1061076694));
         FillMessage(request);
         LoadItemProperties(request);
         LoadItemStatus(request);
-        IMessage response = agw(request);
+        IMessage response = ParallelOperationsHandler(request);
         // Any reply id other than the expected one is a fault; the reply id and the converted
         // address go into the exception data.
         if (!StringResolver.Lookup(1061030327).Equals(response.Info.Id))
             throw new AtsFaultException(StringResolver.Lookup(1061030313))
             {
-                Data = { { (object) StringResolver.Lookup(1061030396), (object) response.Info.Id }, { (object) StringResolver.Lookup(1061030381), (object) AddressConverter.aso(response) } }
+                Data = { { (object) StringResolver.Lookup(1061030396), (object) response.Info.Id }, { (object) StringResolver.Lookup(1061030381), (object) AddressConverter.Format(response) } }
             };
     }
 
-    protected internal override void RunSecondPhase(IPanelFlags flags)
+    protected internal override void SynchronizeAttributes(IPanelFlags flags)
     {
-        IMessage request = agw().CreateMessage(StringResolver.Lookup(1061076684));
-        IMessage response = agw(request);
+        IMessage request = GetMessageFactory().CreateMessage(StringResolver.Lookup(1061076684));
+        IMessage response = ParallelOperationsHandler(request);
         // This phase expects a reply whose id matches the request id used in the first phase, not
         // the one the first phase checks.
         if (!StringResolver.Lookup(1061076694).Equals(response.Info.Id))
             throw new AtsFaultException(StringResolver.Lookup(1061030313))
             {
-                Data = { { (object) StringResolver.Lookup(1061030396), (object) response.Info.Id }, { (object) StringResolver.Lookup(1061030381), (object) AddressConverter.aso(response) } }
+                Data = { { (object) StringResolver.Lookup(1061030396), (object) response.Info.Id }, { (object) StringResolver.Lookup(1061030381), (object) AddressConverter.Format(response) } }
             };
         // The reset runs only after the reply id is accepted and before anything is stored, so a
         // rejected reply leaves stored rows as they were.
-        using (PanelSyncOperation2.ResetStatement reset = new(agz()))
+        using (PanelSyncOperation2.ResetStatement reset = new(GetDbConnection()))
         {
-            reset.aae(agy());
+            reset.aae(GetPanelId());
             reset.apt();
         }
         HandleResponse(response);
@@ -148,9 +148,9 @@ internal abstract partial class PanelSyncOperation2(
 
     private void LoadItemProperties(IMessage message)
     {
-        using (PanelSyncOperation2.ItemPropertyQuery query = new(agz()))
+        using (PanelSyncOperation2.ItemPropertyQuery query = new(GetDbConnection()))
         {
-            query.aae(agy());
+            query.aae(GetPanelId());
             using (IDataReader reader = query.aqn())
             {
                 string optionalKey;
@@ -236,9 +236,9 @@ internal abstract partial class PanelSyncOperation2(
 
     private void LoadItemStatus(IMessage message)
     {
-        using (PanelSyncOperation2.ItemStatusQuery query = new(agz()))
+        using (PanelSyncOperation2.ItemStatusQuery query = new(GetDbConnection()))
         {
-            query.aae(agy());
+            query.aae(GetPanelId());
             using (IDataReader reader = query.aqc())
             {
                 int item;
@@ -265,9 +265,9 @@ internal abstract partial class PanelSyncOperation2(
 
     private void StoreItems(IMessage message)
     {
-        using (PanelSyncOperation2.ItemStoreCommand command = new PanelSyncOperation2.ItemStoreCommand(agz()))
+        using (PanelSyncOperation2.ItemStoreCommand command = new PanelSyncOperation2.ItemStoreCommand(GetDbConnection()))
         {
-            command.aae(agy());
+            command.aae(GetPanelId());
             for (int item = 1; item <= 32; ++item)
             {
                 int? type;
@@ -283,7 +283,7 @@ internal abstract partial class PanelSyncOperation2(
                         Exception exception = new Exception(StringResolver.Lookup(1061109770));
                         exception.Data.Add((object)StringResolver.Lookup(1061109837), (object)item);
                         exception.Data.Add((object)StringResolver.Lookup(1061109938), (object)type);
-                        agn(exception);
+                        ErrorHandler(exception);
                     }
                     else
                     {
@@ -306,10 +306,10 @@ internal abstract partial class PanelSyncOperation2(
                         }
                         catch (Exception ex)
                         {
-                            if (agx().LogOn)
-                                agx().Write(string.Format(StringResolver.Lookup(1061029464), (object)message, (object)ex));
+                            if (GetFailureLog().LogOn)
+                                GetFailureLog().Write(string.Format(StringResolver.Lookup(1061029464), (object)message, (object)ex));
                             ex.Data.Add((object)StringResolver.Lookup(1061109837), (object)item);
-                            agn(ex);
+                            ErrorHandler(ex);
                         }
                     }
                 }
@@ -319,9 +319,9 @@ internal abstract partial class PanelSyncOperation2(
 
     private void StoreSlots(IMessage message, int targetId)
     {
-        using (PanelSyncOperation2.SlotUpdateCommand command = new PanelSyncOperation2.SlotUpdateCommand(agz(), targetId))
+        using (PanelSyncOperation2.SlotUpdateCommand command = new PanelSyncOperation2.SlotUpdateCommand(GetDbConnection(), targetId))
         {
-            command.aae(agy());
+            command.aae(GetPanelId());
             for (int slot = 1; slot <= 16; ++slot)
             {
                 int? item;
@@ -351,10 +351,10 @@ internal abstract partial class PanelSyncOperation2(
                     }
                     catch (Exception ex)
                     {
-                        if (agx().LogOn)
-                            agx().Write(string.Format(StringResolver.Lookup(1061110006), (object)message.Info.Id, (object)targetId, (object)ex));
+                        if (GetFailureLog().LogOn)
+                            GetFailureLog().Write(string.Format(StringResolver.Lookup(1061110006), (object)message.Info.Id, (object)targetId, (object)ex));
                         ex.Data.Add((object)StringResolver.Lookup(1061029458), (object)slot);
-                        agn(ex);
+                        ErrorHandler(ex);
                     }
                 }
             }

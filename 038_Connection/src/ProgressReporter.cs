@@ -10,7 +10,7 @@ internal sealed class ProgressReporter : PanelTaskBase
         work = action;
     }
 
-    internal override void __ndd1c62de3badd8f32a061e26()
+    internal override void ExecuteWorker()
     {
         // The counter is reset so a rerun reports its full weight again.
         reported = 0;
@@ -25,10 +25,10 @@ internal sealed class ProgressReporter : PanelTaskBase
         // Progress is scaled to this task's weight. With a weight of 40 and 25 percent, done is
         // 10. Only the increase since the last report is passed on, so repeated or falling
         // percents add nothing.
-        int done = asu() * percent / 100;
+        int done = GetWeight() * percent / 100;
         if (done > reported)
         {
-            asu(done - reported, string.Format(StringResolver.Lookup(1061049717), percent));
+            _AddStep(done - reported, string.Format(StringResolver.Lookup(1061049717), percent));
             reported = done;
         }
     }

@@ -163,8 +163,8 @@ internal sealed partial class RecordSynchronizer : System.IDisposable
 	internal static IEnumerable<KeyValuePair<int, int>> CollectPairs(SyncContext context, IEnumerable<ConnectionTarget> targets)
 	{
 		return targets
-			.Where(target => target.Matches(context))
-			.Select(target => new KeyValuePair<int, int>(ParseIndex(context, target.Start), ParseIndex(context, target.Count)))
+			.Where(target => target.GetTarget().Matches(context))
+			.Select(target => new KeyValuePair<int, int>(ParseIndex(context, target.GetName()), ParseIndex(context, target.GetKey())))
 			.Where(range => range.Value > 0);
 	}
 

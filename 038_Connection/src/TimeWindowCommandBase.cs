@@ -52,11 +52,11 @@ internal abstract class TimeWindowCommandBase : PanelSyncOperation2
             // minute of the hour read below. The failure is logged and reported as a warning, not
             // thrown.
             minutes = 59;
-            if (agx().LogOn)
+            if (GetFailureLog().LogOn)
             {
-                agx().Write(string.Format(StringResolver.Lookup(1061029230), message, hoursProperty, minutesProperty, ex));
+                GetFailureLog().Write(string.Format(StringResolver.Lookup(1061029230), message, hoursProperty, minutesProperty, ex));
             }
-            agn.Invoke(new WarningException(StringResolver.Lookup(1061029375), ex));
+            ErrorHandler.Invoke(new WarningException(StringResolver.Lookup(1061029375), ex));
         }
         // The hours read is not guarded, so a failure here propagates to the caller. For example,
         // 2 hours and 30 minutes gives 150.
@@ -66,7 +66,7 @@ internal abstract class TimeWindowCommandBase : PanelSyncOperation2
         if (total > 1920)
         {
             total = 1920;
-            agn.Invoke(new WarningException(StringResolver.Lookup(1061029421)));
+            ErrorHandler.Invoke(new WarningException(StringResolver.Lookup(1061029421)));
         }
         return total;
     }

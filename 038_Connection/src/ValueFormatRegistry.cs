@@ -23,7 +23,7 @@ internal sealed class ValueFormatRegistry : IFormatterFactory
 	/// <summary>
 	/// A null name gets plain ToString; an unknown name throws instead of falling back.
 	/// </summary>
-	Func<int, string> IFormatterFactory.GetFormatter(string name)
+	Func<int, string> IFormatterFactory.CreateFormatter(string name)
 	{
 		if (name == null)
 		{

@@ -40,6 +40,11 @@ internal sealed class WrappedXmlReader : XmlReader
     public override XmlNameTable NameTable => baseReader.NameTable;
 
     /// <summary>
+    /// The formatters the definition's formats section named.
+    /// </summary>
+    internal IFormatterFactory GetFormats() => formats;
+
+    /// <summary>
     /// The top child reader is the innermost nested document, so it answers every node query until
     /// it runs out.
     /// </summary>
@@ -170,13 +175,13 @@ internal sealed class WrappedXmlReader : XmlReader
         return childReaders.Count == 0
             && formats.IsEmpty()
             && reader.NodeType == XmlNodeType.Element
-            && (object)reader.LocalName == (object)schema.wl()
-            && (object)reader.NamespaceURI == (object)schema.wk();
+            && (object)reader.LocalName == (object)schema.GetFormatsElementName()
+            && (object)reader.NamespaceURI == (object)schema.GetNamespace();
     }
 
     private bool TryCreateChildReader(XmlReader reader, out XmlReader child)
     {
-        if (ChildReader.bfr(schema, reader))
+        if (ChildReader.IsInclude(schema, reader))
         {
             child = new ChildReader(reader, schema, formats);
             return true;
@@ -188,7 +193,7 @@ internal sealed class WrappedXmlReader : XmlReader
 
     private void ReadFormats(XmlReader reader)
     {
-        reader.ReadStartElement(schema.wl(), schema.wk());
+        reader.ReadStartElement(schema.GetFormatsElementName(), schema.GetNamespace());
 
         // Each formatter read has to move the reader forward. Other elements are skipped whole, so
         // the loop ends at the section's closing tag.

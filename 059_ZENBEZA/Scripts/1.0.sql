@@ -428,3 +428,25 @@ CREATE TABLE [SCHE_CALENDAR] (
     [ACTIVEDAY] [int] NULL,
     [RECURRING] [bit] NULL
 );
+
+CREATE TABLE [EVENT] (
+    [Id] [int] IDENTITY(1,1) NOT NULL,
+    [PanelId] [int] NULL,
+    [LogIndex] [int] NULL,
+    [Time] [datetime] NULL,
+    [EventTypeId] [int] NULL,
+    [Source] [int] NULL,
+    [Module] [int] NULL,
+    [State] [int] NULL,
+    [Data] [int] NULL,
+    [ExtraUser] [int] NULL,
+    [EventText] [nvarchar](max) NULL,
+    [Details] [bigint] NULL
+);
+
+CREATE TABLE [SYNC_VALUES] (
+    [ID_DEVICE] [int] NOT NULL,
+    [GROUP_INDEX] [int] NOT NULL,
+    [ITEM_INDEX] [int] NOT NULL,
+    [VALUE] [int] NOT NULL
+);

@@ -1,14 +1,16 @@
 // The factories half of RegisterPanelConnection's delegate cache (IocExtensions.cs holds the registrations), written
 // from the registrations and the services' callers, as 040's ZENBEZAPanelPlugin.Factories.cs is: the family's message
 // factories (MessageFactoryProvider), the reply-rule sessions (ProtocolRuleSet), the batch timeouts, the panel controls (ControlResolver)
-// and the key exchange's challenge.
+// the key exchange's challenge, and the synchronisation definitions and group values the record synchronizer reads.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Xml;
 using Ace;
 using ZENBEZA.Config;
 using ZENBEZA.Utilities;
+using ZalvaRel.IoC;
 
 namespace ZENBEZA.Panel.Connection
 {
@@ -25,6 +27,111 @@ namespace ZENBEZA.Panel.Connection
             internal IControlFactory CreateControlFactory() => new ControlResolver();
 
             internal IPayloadProcessor CreatePayloadProcessor() => new ChallengeGenerator();
+
+            internal IEntryLookup CreateEntryLookup() => new DefinitionLookup();
+
+            internal INamedIndexLookup CreateNamedIndexLookup() => new GroupIndexLookup();
+
+            internal IIndexedValues CreateIndexedValues(IServiceProvider serviceProvider) => new GroupValues(serviceProvider.Resolve<INamedIndexLookup>());
+        }
+    }
+
+    /// <summary>
+    /// The synchronisation definitions by file name (PanelModelData's definitions, family data
+    /// files), each read once.
+    /// </summary>
+    internal sealed class DefinitionLookup : IEntryLookup
+    {
+        private readonly Dictionary<string, ConfigDocument> documents = new Dictionary<string, ConfigDocument>(StringComparer.OrdinalIgnoreCase);
+
+        ConfigDocument IEntryLookup.FindEntry(string name)
+        {
+            lock (documents)
+            {
+                ConfigDocument document;
+                if (!documents.TryGetValue(name, out document))
+                {
+                    using (var stream = new LoaderStream(name))
+                    {
+                        document = ConfigDocument.ReadFrom(stream);
+                    }
+                    documents.Add(name, document);
+                }
+                return document;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The synchronisation groups by the name of the property that carries a group's value in the
+    /// panel's reply (the group's value-tree message): the groups of the synchronisation definition,
+    /// which PanelModelData names alike for every model.
+    /// </summary>
+    internal sealed class GroupIndexLookup : INamedIndexLookup
+    {
+        private IDictionary<string, int> groups;
+
+        IEnumerable<string> INamedIndexLookup.GetKeys()
+        {
+            return GetGroups().Keys;
+        }
+
+        bool INamedIndexLookup.TryGetIndex(string key, out int index)
+        {
+            return GetGroups().TryGetValue(key, out index);
+        }
+
+        private IDictionary<string, int> GetGroups()
+        {
+            if (groups == null)
+            {
+                ConfigDocument document;
+                using (var stream = new LoaderStream("Synchronization.xml"))
+                {
+                    document = ConfigDocument.ReadFrom(stream);
+                }
+                var byName = new Dictionary<string, int>(StringComparer.Ordinal);
+                foreach (ConfigGroup group in document.GetGroups())
+                {
+                    byName[group.GetTitle()] = group.GetIndex();
+                }
+                groups = byName;
+            }
+            return groups;
+        }
+    }
+
+    /// <summary>
+    /// The groups' values as the panel reported them (PanelPropertySync), kept by group index.
+    /// </summary>
+    internal sealed class GroupValues : IIndexedValues
+    {
+        private readonly INamedIndexLookup lookup;
+        private readonly SortedDictionary<int, int> values = new SortedDictionary<int, int>();
+
+        internal GroupValues(INamedIndexLookup lookup)
+        {
+            this.lookup = lookup;
+        }
+
+        int IIndexedValues.GetMinimum() => values.Count == 0 ? 0 : values.Keys.First();
+
+        int IIndexedValues.GetMaximum() => values.Count == 0 ? 0 : values.Keys.Last();
+
+        int IIndexedValues.GetCount() => values.Count;
+
+        void IIndexedValues.SetValue(string name, int value)
+        {
+            int index;
+            if (lookup.TryGetIndex(name, out index))
+            {
+                values[index] = value;
+            }
+        }
+
+        bool IIndexedValues.TryGetValue(int index, out int value)
+        {
+            return values.TryGetValue(index, out value);
         }
     }
 

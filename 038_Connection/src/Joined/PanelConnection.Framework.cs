@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Threading;
 using Ace;
 using Ace.Ats;
@@ -15,6 +16,7 @@ using ZENBEZA.Panel.Connection;
 using ZENBEZA.Panel.Connection.Synchronization;
 using ZENBEZA.Utilities;
 using ZalvaRel.Extensions;
+using ZalvaRel.IoC;
 
 /// <summary>
 /// One request sent through the panel link and its reply (EvteTix's MessageSendOperation). The
@@ -120,7 +122,7 @@ internal abstract class ProtocolOperation
         this.progress = progress;
     }
 
-    protected PanelConnection GetContext()
+    protected internal PanelConnection GetContext()
     {
         return connection;
     }
@@ -433,96 +435,248 @@ internal abstract class PanelJobOperation : ProtocolOperation
     }
 
     /// <summary>
-    /// The job's panel messages are named in no part of the tree.
+    /// The state the job leaves the panel's sessions in: logged in with the job's access.
     /// </summary>
-    protected void NotNamed()
+    protected IPanelFlags GetFlags()
     {
-        throw new NotSupportedException(name + ": the panel messages of this job are named in no part of the tree.");
+        return new SessionFlags(true, GetContext().GetUserInfoIndex() != null, true, false);
     }
 }
 
 /// <summary>
-/// Read of the panel configuration into the database, by the model's synchronization (or users)
-/// definition (EvteTix's DownloadOperation).
+/// A job of the record synchronizer: each group of the definitions its options name is compared
+/// with the database and, unless the job only compares, moved in its direction (a read pushes the
+/// panel's records into the database, a write pulls the database's records to the panel). Its
+/// tasks' steps make its progress.
 /// </summary>
-internal sealed class PanelSyncOperation : PanelJobOperation
+internal abstract class RecordSyncOperation : PanelJobOperation
 {
     private readonly IDbConnection database;
+    private readonly SyncMode mode;
+    private IList<SynchronizeReport> reports;
+
+    protected RecordSyncOperation(IDbConnection database, PanelConnection connection, IUdProgressIndicator progress, PanelPermissions required, string name, SyncMode mode) : base(connection, progress, required, PanelPermissions.None, name)
+    {
+        this.database = database;
+        this.mode = mode;
+    }
+
+    protected IDbConnection GetDatabase()
+    {
+        return database;
+    }
+
+    /// <summary>
+    /// The synchronisation reports of the groups, once the job ran.
+    /// </summary>
+    internal IList<SynchronizeReport> Reports => reports;
+
+    /// <summary>
+    /// The definitions (family data files) whose groups the job moves.
+    /// </summary>
+    protected abstract IEnumerable<string> GetDefinitions();
+
+    /// <summary>
+    /// The host's check of the panel's configuration before the job moves anything.
+    /// </summary>
+    protected virtual void Verify()
+    {
+    }
+
+    /// <summary>
+    /// True when the panel's communication settings may have come with the job: the session is
+    /// set up again on them afterwards.
+    /// </summary>
+    protected virtual bool ResetsCommunication()
+    {
+        return false;
+    }
+
+    protected override void RunUpload()
+    {
+        Verify();
+        Synchronize();
+        if (ResetsCommunication())
+        {
+            GetContext().ResetConnection();
+        }
+    }
+
+    private void Synchronize()
+    {
+        PanelConnection connection = GetContext();
+        var root = new SyncContext(database, connection);
+        IPanelStatusSource status = new ControlContext(true, true);
+        var tasks = new List<PanelTaskBase> { new RecordSynchronizer.ConnectionCloseTask(connection, status.GetProbe()) };
+        var synchronizers = new List<KeyValuePair<RecordSynchronizer, IIndexedValues>>();
+        try
+        {
+            foreach (string definition in GetDefinitions())
+            {
+                ConfigDocument document = connection.Resolve<IEntryLookup>().FindEntry(definition);
+                IIndexedValues values = null;
+                if (!string.IsNullOrEmpty(document.GetTitle()))
+                {
+                    values = connection.Resolve<IIndexedValues>();
+                    tasks.Add(new PanelPropertySync(connection, document.GetTitle(), values));
+                }
+                foreach (ConfigGroup group in document.GetGroups())
+                {
+                    synchronizers.Add(new KeyValuePair<RecordSynchronizer, IIndexedValues>(new RecordSynchronizer(root, ReportError, database, connection, group, mode), values));
+                }
+            }
+            var link = new PanelLink(synchronizers.Sum(entry => entry.Key.EnumerateIndices(false).Count()));
+            tasks.Add(new PanelConnectionSession(connection, link));
+            foreach (KeyValuePair<RecordSynchronizer, IIndexedValues> entry in synchronizers)
+            {
+                RecordSynchronizer synchronizer = entry.Key;
+                if (mode == SyncMode.PushAll || mode == SyncMode.PushChanged)
+                {
+                    tasks.Add(new ProgressReporter(1, synchronizer.GetTargetName(), report => synchronizer.RunInitialPass(root)));
+                }
+                tasks.Add(new RecordSynchronizer.ValueLoadTask(synchronizer, entry.Value, link));
+                if (mode != SyncMode.Compare)
+                {
+                    tasks.Add(new RecordSynchronizer.PopulateTask(synchronizer, link, SyncStrategy.Resolve));
+                    tasks.Add(new RecordSynchronizer.ChangeResolverTask(synchronizer, status));
+                    tasks.Add(new RecordSynchronizer.BitmaskSyncTask(synchronizer, false));
+                }
+                if (mode == SyncMode.PullAll || mode == SyncMode.PullChanged)
+                {
+                    tasks.Add(new ProgressReporter(1, synchronizer.GetTargetName(), report => synchronizer.RunFinalPass(root)));
+                }
+            }
+            Run(tasks);
+            reports = synchronizers.Select(entry => entry.Key.BuildReport()).ToList();
+        }
+        finally
+        {
+            foreach (KeyValuePair<RecordSynchronizer, IIndexedValues> entry in synchronizers)
+            {
+                entry.Key.Dispose();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs the tasks in turn; the steps they report, out of all their weights, are the job's
+    /// progress.
+    /// </summary>
+    private void Run(IList<PanelTaskBase> tasks)
+    {
+        int total = Math.Max(1, tasks.Sum(task => task.GetWeight()));
+        int done = 0;
+        IUdProgressIndicator progress = GetProgressIndicator();
+        foreach (PanelTaskBase task in tasks)
+        {
+            progress?.Progress(Math.Min(100, done * 100 / total), task.GetDescription());
+            task.Run((steps, text) =>
+            {
+                done += steps;
+                progress?.Progress(Math.Min(100, done * 100 / total), text);
+            });
+        }
+    }
+
+    /// <summary>
+    /// The definitions a job's options name: the configuration, the users, the access-control
+    /// (SYTELOR) data and its communication settings.
+    /// </summary>
+    protected IEnumerable<string> GetDefinitions(bool panel, bool users, bool access, bool communication)
+    {
+        PanelConnection connection = GetContext();
+        if (panel)
+        {
+            yield return connection.ResolveSynchronizationDefinition();
+        }
+        if (users)
+        {
+            yield return connection.ResolveUsersDefinition();
+        }
+        if (access)
+        {
+            yield return connection.ResolveAccessDefinition();
+        }
+        if (communication)
+        {
+            yield return connection.ResolveNotificationsDefinition();
+        }
+    }
+}
+
+/// <summary>
+/// Read of the panel configuration into the database (EvteTix's DownloadOperation): all of it
+/// (SelectedRead) or what changed (SynchronizationPanelMaster).
+/// </summary>
+internal sealed class PanelSyncOperation : RecordSyncOperation
+{
     private readonly PanelSyncFlags options;
 
-    internal PanelSyncOperation(IDbConnection database, PanelConnection connection, IUdProgressIndicator progress, PanelSyncFlags options) : base(connection, progress, PanelPermissions.Download, PanelPermissions.None, "Download")
+    internal PanelSyncOperation(IDbConnection database, PanelConnection connection, IUdProgressIndicator progress, PanelSyncFlags options)
+        : base(database, connection, progress, PanelPermissions.Download, "Download", (options & (PanelSyncFlags.General | PanelSyncFlags.ResetCommunication)) != 0 ? SyncMode.PushAll : SyncMode.PushChanged)
     {
-        this.database = database;
         this.options = options;
     }
 
-    protected override void RunUpload()
+    protected override IEnumerable<string> GetDefinitions()
     {
-        // The definition names the panel's blocks and the tables they go to.
-        string definition = (options & PanelSyncFlags.Panel) != 0 ? GetContext().ResolveSynchronizationDefinition() : GetContext().ResolveUsersDefinition();
+        return GetDefinitions((options & PanelSyncFlags.Panel) != 0, (options & PanelSyncFlags.Users) != 0, (options & PanelSyncFlags.SYTELOR) != 0, (options & PanelSyncFlags.CDC4Communication) != 0);
+    }
+
+    protected override void Verify()
+    {
         GetContext().VerifyPanelConfiguration(false, true);
-        NotNamed();
+    }
+
+    protected override bool ResetsCommunication()
+    {
+        return (options & PanelSyncFlags.ResetCommunication) != 0;
     }
 }
 
 /// <summary>
-/// Write of the database to the panel, by the model's synchronization (or users) definition.
+/// Write of the database to the panel: all of it (SelectedWrite) or what changed
+/// (SynchronizationDLMaster).
 /// </summary>
-internal sealed class DeviceSyncOperation : PanelJobOperation
+internal sealed class DeviceSyncOperation : RecordSyncOperation
 {
-    private readonly IDbConnection database;
     private readonly DeviceSyncFlags options;
 
-    internal DeviceSyncOperation(IDbConnection database, PanelConnection connection, IUdProgressIndicator progress, DeviceSyncFlags options) : base(connection, progress, PanelPermissions.Upload, PanelPermissions.None, "Upload")
+    internal DeviceSyncOperation(IDbConnection database, PanelConnection connection, IUdProgressIndicator progress, DeviceSyncFlags options)
+        : base(database, connection, progress, PanelPermissions.Upload, "Upload", (options & (DeviceSyncFlags.General | DeviceSyncFlags.ResetCommunication)) != 0 ? SyncMode.PullAll : SyncMode.PullChanged)
     {
-        this.database = database;
         this.options = options;
     }
 
-    protected override void RunUpload()
+    protected override IEnumerable<string> GetDefinitions()
     {
-        string definition = (options & DeviceSyncFlags.Panel) != 0 ? GetContext().ResolveSynchronizationDefinition() : GetContext().ResolveUsersDefinition();
+        return GetDefinitions((options & DeviceSyncFlags.Panel) != 0, (options & DeviceSyncFlags.Users) != 0, (options & DeviceSyncFlags.SYTELOR) != 0, (options & DeviceSyncFlags.CDC4Communication) != 0);
+    }
+
+    protected override void Verify()
+    {
         GetContext().VerifyPanelConfiguration(true, false);
-        NotNamed();
+    }
+
+    protected override bool ResetsCommunication()
+    {
+        return (options & DeviceSyncFlags.ResetCommunication) != 0;
     }
 }
 
 /// <summary>
-/// Upload of the panel's event log into the database (EvteTix's LogUploadOperation).
+/// Comparison of the panel configuration with the database (EvteTix's SynchronizeOperation): the
+/// synchronisation definition's groups are compared and reported, nothing is moved.
 /// </summary>
-internal sealed partial class EventDetails : PanelJobOperation
+internal sealed class SynchronizeReportOperation : RecordSyncOperation
 {
-    private readonly IDbConnection database;
-
-    internal EventDetails(IDbConnection database, PanelConnection connection, IUdProgressIndicator progress) : base(connection, progress, PanelPermissions.LogRead, PanelPermissions.None, "LogRead")
+    internal SynchronizeReportOperation(IDbConnection database, PanelConnection connection, IUdProgressIndicator progress) : base(database, connection, progress, PanelPermissions.Download, "Download", SyncMode.Compare)
     {
-        this.database = database;
     }
 
-    protected override void RunUpload()
+    protected override IEnumerable<string> GetDefinitions()
     {
-        NotNamed();
-    }
-}
-
-/// <summary>
-/// Comparison of the panel configuration with the database (EvteTix's SynchronizeOperation).
-/// </summary>
-internal sealed class SynchronizeReportOperation : PanelJobOperation
-{
-    private readonly IDbConnection database;
-
-    internal SynchronizeReportOperation(IDbConnection database, PanelConnection connection, IUdProgressIndicator progress) : base(connection, progress, PanelPermissions.Download, PanelPermissions.None, "Download")
-    {
-        this.database = database;
-    }
-
-    internal IList<SynchronizeReport> Reports { get; private set; }
-
-    protected override void RunUpload()
-    {
-        GetContext().ResolveSynchronizationDefinition();
-        Reports = new List<SynchronizeReport>();
+        return GetDefinitions(true, false, false, false);
     }
 }
 
@@ -545,121 +699,5 @@ internal sealed class AccountCodeChangeOperation : PanelJobOperation
         request.SetProperty("AccountCode", 0, accountCode);
 
         GetContext().EndReceiveMessage(GetContext().BeginSendMessage(request, null));
-    }
-}
-
-/// <summary>
-/// Change of the panel's master encryption key.
-/// </summary>
-internal sealed class MasterKeyChangeOperation : PanelJobOperation
-{
-    private readonly EncryptionMode encryptionMode;
-    private readonly string[] passwords;
-
-    internal MasterKeyChangeOperation(PanelConnection connection, IUdProgressIndicator progress, EncryptionMode encryptionMode, string[] passwords) : base(connection, progress, PanelPermissions.Upload, PanelPermissions.None, "ChangeMasterEncryptionKey")
-    {
-        this.encryptionMode = encryptionMode;
-        this.passwords = passwords;
-    }
-
-    protected override void RunUpload()
-    {
-        NotNamed();
-    }
-}
-
-/// <summary>
-/// Upgrade of the panel's firmware.
-/// </summary>
-internal sealed class FirmwareUpgradeOperation : PanelJobOperation
-{
-    private readonly RfuDetails rfuDetails;
-    private readonly byte[] imageData;
-    private readonly string login;
-    private readonly string password;
-
-    internal FirmwareUpgradeOperation(PanelConnection connection, IUdProgressIndicator progress, RfuDetails rfuDetails, byte[] imageData, string login, string password) : base(connection, progress, PanelPermissions.FirmwareUpgrade, PanelPermissions.None, "FirmwareUpgrade")
-    {
-        this.rfuDetails = rfuDetails;
-        this.imageData = imageData;
-        this.login = login;
-        this.password = password;
-    }
-
-    internal override KeyValuePair<string, string>? GetHeader()
-    {
-        return new KeyValuePair<string, string>(login, password);
-    }
-
-    protected override void RunUpload()
-    {
-        NotNamed();
-    }
-}
-
-/// <summary>
-/// Upgrade of a device on the panel's bus.
-/// </summary>
-internal sealed class DeviceUpgradeOperation : PanelJobOperation
-{
-    private readonly byte[] imageData;
-    private readonly string login;
-    private readonly string password;
-
-    internal DeviceUpgradeOperation(PanelConnection connection, IUdProgressIndicator progress, byte[] imageData, string login, string password) : base(connection, progress, PanelPermissions.FirmwareUpgrade, PanelPermissions.None, "DeviceUpgrade")
-    {
-        this.imageData = imageData;
-        this.login = login;
-        this.password = password;
-    }
-
-    internal override KeyValuePair<string, string>? GetHeader()
-    {
-        return new KeyValuePair<string, string>(login, password);
-    }
-
-    protected override void RunUpload()
-    {
-        NotNamed();
-    }
-}
-
-/// <summary>
-/// Read and write of the panel's access-control (CDC) records.
-/// </summary>
-internal static class CdcOperations
-{
-    internal sealed class CdcReadOperation : PanelJobOperation
-    {
-        private readonly IDbConnection database;
-        private readonly int[] indexes;
-
-        internal CdcReadOperation(IDbConnection database, PanelConnection connection, IUdProgressIndicator progress, int[] indexes) : base(connection, progress, PanelPermissions.Download, PanelPermissions.None, "CDCRead")
-        {
-            this.database = database;
-            this.indexes = indexes;
-        }
-
-        protected override void RunUpload()
-        {
-            NotNamed();
-        }
-    }
-
-    internal sealed class CdcWriteOperation : PanelJobOperation
-    {
-        private readonly IDbConnection database;
-        private readonly int[] indexes;
-
-        internal CdcWriteOperation(IDbConnection database, PanelConnection connection, IUdProgressIndicator progress, int[] indexes) : base(connection, progress, PanelPermissions.Upload, PanelPermissions.None, "CDCWrite")
-        {
-            this.database = database;
-            this.indexes = indexes;
-        }
-
-        protected override void RunUpload()
-        {
-            NotNamed();
-        }
     }
 }

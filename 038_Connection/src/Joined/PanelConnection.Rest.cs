@@ -1,6 +1,6 @@
 // The rest of PanelConnection's nested helpers and of the classes it names that no part holds, written from
-// PanelConnection's calls: the log callback, the delayed reconnect, the supported-version list, and the upload job
-// FileUploadTask runs.
+// PanelConnection's calls: the log callback, the delayed reconnect, the login code the controllers' sessions read
+// their licence from, the supported-version list, and the upload job FileUploadTask runs.
 using System;
 using System.Collections.Generic;
 using ZENBEZA.Panel.Connection;
@@ -9,6 +9,15 @@ namespace ZENBEZA.Panel.Connection
 {
     public partial class PanelConnection
     {
+        /// <summary>
+        /// The code of the host's login, which the controllers' polling sessions read their licence
+        /// from.
+        /// </summary>
+        internal string GetDevicePassword(Action<Exception> warn)
+        {
+            return this.events.GetLoginCredentials(warn).Value;
+        }
+
         private sealed partial class ConnectionContext
         {
             /// <summary>
@@ -54,8 +63,9 @@ internal static class PanelVersionCatalog
 }
 
 /// <summary>
-/// The project-file upload FileUploadTask runs (CDCUpgrade). Its panel messages are named in no
-/// part of the tree, so sending reports NotSupportedException.
+/// The project-file upload FileUploadTask runs (CDCUpgrade): the file goes to the controller the
+/// project code names (FirmwareTransfer), its progress to the task's handler; a failure fails the
+/// task.
 /// </summary>
 internal sealed class UploadJob
 {
@@ -87,7 +97,14 @@ internal sealed class UploadJob
 
     internal void Send()
     {
-        this.fail(new NotSupportedException("CDCUpgrade: the panel messages of the project upload are named in no part of the tree."));
+        try
+        {
+            FirmwareTransfer.Send(this.connection, this.projectCode, this.projectName, null, this.data, percent => this.handler?.Invoke(this, new ProgressEventArgs(percent, null)));
+        }
+        catch (Exception exception)
+        {
+            this.fail(exception);
+        }
     }
 }
 

@@ -23,6 +23,10 @@ internal sealed class RangeArray<T> {
 
     internal int MaxRangeExclusive { get { return this.end; } }
 
+    internal int MinimumIndex { get { return this.start; } }
+
+    internal int MaximumIndex { get { return this.end; } }
+
     internal T this[int index] {
         get { return this.items[this.ToIndex(index)]; }
 

@@ -366,7 +366,10 @@ namespace ZENBEZA.Utilities
 		ATS3700 = 730,
 		ATS4700 = 750,
 		Axon2600 = 735,
-		Axon4800 = 745
+		Axon4800 = 745,
+		// ZENBEZA 038 (ConfigDatabaseLoader): the model whose definitions hold the panel information
+		// it imports; its number is in no part of the tree.
+		Spectral = Axon4800 + 1
 	};
 
 	/// <summary>

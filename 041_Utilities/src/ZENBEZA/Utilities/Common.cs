@@ -180,6 +180,9 @@ namespace ZENBEZA.Utilities
         AiDevices = 158,
         // ZENBEZA 038 (UserControlProxy): the panel's regions, which a user may be put in.
         LocalizationSettings = AiDevices + 1,
+        // ZENBEZA 038 (PanelPollingSession): the access-control controller, whose linked records a
+        // changed controller id or relay setting removes.
+        Controller,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);

@@ -9,19 +9,13 @@ public static partial class IocExtensions
 	/// <summary>Registration helper.</summary>
 	public static IIocBuilder RegisterPanelConnection(this IIocBuilder builder)
 		=> builder.RegisterSingle<IMessageFactoryProvider>(IocDelegateCache.IrFactory ?? (IocDelegateCache.IrFactory = IocDelegateCache.Instance.CreateMessageFactoryProvider))
-#if CONFIG_DOCUMENT // ConfigDocument's reader exists nowhere (PanelContracts.cs), and nothing resolves IEntryLookup
 			.RegisterSingle<IEntryLookup>(IocDelegateCache.CiFactory ?? (IocDelegateCache.CiFactory = IocDelegateCache.Instance.CreateEntryLookup))
-#endif
 			.RegisterSingle<ISessionFactory>(IocDelegateCache.LpFactory ?? (IocDelegateCache.LpFactory = IocDelegateCache.Instance.CreateSessionFactory))
 			.RegisterWeak<IMessageStatusReader>(IocDelegateCache.LmFactory ?? (IocDelegateCache.LmFactory = IocDelegateCache.Instance.CreateMessageStatusReader))
-#if RECORD_SYNCHRONIZER // only the record synchronizer (RecordSynchronizer, PanelPropertySync: out, their framework exists nowhere) resolves these; their implementations are in no part
 			.RegisterWeak<INamedIndexLookup>(IocDelegateCache.FcFactory ?? (IocDelegateCache.FcFactory = IocDelegateCache.Instance.CreateNamedIndexLookup))
-#endif
 			.RegisterWeak<IControlFactory>(IocDelegateCache.AwFactory ?? (IocDelegateCache.AwFactory = IocDelegateCache.Instance.CreateControlFactory))
 			.RegisterWeak<IPayloadProcessor>(IocDelegateCache.GrFactory ?? (IocDelegateCache.GrFactory = IocDelegateCache.Instance.CreatePayloadProcessor))
-#if RECORD_SYNCHRONIZER
 			.Register<IIndexedValues>(IocDelegateCache.CfFactory ?? (IocDelegateCache.CfFactory = IocDelegateCache.Instance.CreateIndexedValues))
-#endif
 #if QUERY_EXECUTOR // nothing in the tree resolves IQueryExecutor, and its implementation is in no part
 			.Register<IQueryExecutor>(IocDelegateCache.KcFactory ?? (IocDelegateCache.KcFactory = IocDelegateCache.Instance.CreateQueryExecutor))
 #endif
@@ -35,9 +29,7 @@ public static partial class IocExtensions
 		/// shared Instance. Later calls reuse the stored delegate instead of making a new one.
 		/// </summary>
 		public static Func<IServiceProvider, IMessageFactoryProvider> IrFactory;
-#if CONFIG_DOCUMENT
 		public static Func<IEntryLookup> CiFactory;
-#endif
 		public static Func<ISessionFactory> LpFactory;
 		public static Func<IMessageStatusReader> LmFactory;
 		public static Func<INamedIndexLookup> FcFactory;

@@ -518,9 +518,9 @@ namespace ZENBEZA.Panel.Connection
         /// <summary>
         ///     Adds event listeners. Is used to handle events from the panel.
         /// </summary>
-        /// <param name="listener">Any object implementing <see cref="IEventListener" />.</param>
+        /// <param name="listener">Any object implementing <see cref="IEventListener" /> or <see cref="IConnectionStateListener" />.</param>
         /// <seealso cref="Ace.IEventListener" />
-        public void AddListener(IEventListener listener)
+        public void AddListener(IListener listener)
         {
             this.panel.AddListener(listener);
         }
@@ -530,7 +530,7 @@ namespace ZENBEZA.Panel.Connection
         /// </summary>
         /// <param name="listener">The listener.</param>
         /// <seealso cref="Ace.IEventListener" />
-        public void RemoveListener(IEventListener listener)
+        public void RemoveListener(IListener listener)
         {
             this.panel.RemoveListener(listener);
         }

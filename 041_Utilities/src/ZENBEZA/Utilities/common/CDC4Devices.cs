@@ -48,6 +48,29 @@ namespace ZENBEZA.Utilities.common
 		Door = 1013,
 		Reader = 1014,
 		DoorGroup = 1015,
-		FloorGroup = 1016
+		FloorGroup = 1016,
+		// ZENBEZA 038 (PanelPollingSession): the controller's record kinds its polling session's
+		// modules keep; their numbers are not in the tree.
+		Input = FloorGroup + 1,
+		Output,
+		Schedule,
+		Partition,
+		Zone,
+		AccessTime,
+		Keypad,
+		Controller,
+		Tracker,
+		ControllerLink,
+		Relay,
+		Timestamp,
+		Status,
+		Card,
+		Sensor,
+		ReaderLink,
+		Label,
+		Panel,
+		Timer,
+		Loop,
+		Activation
 	};
 }
