@@ -102,7 +102,7 @@ internal sealed partial class NavigatedNodeSource
         yield break;
     }
 
-    internal sealed class CatalogEntry
+    internal sealed partial class CatalogEntry
     {
         internal readonly int Index;
 

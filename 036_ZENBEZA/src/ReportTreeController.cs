@@ -138,7 +138,7 @@ internal sealed class ReportTreeController
     // the user is warned instead.
     if (this.additionialDevices != null)
     {
-      newDeviceWindow.getPopup().GetSubDevices(this.additionialDevices, this.additionialTable, this.additionialKeyList, this.interlocks, toolBoxElement.DeviceType, deviceName, toolBoxElement.DeviceType == ZENBEZADevices.Panel);
+      newDeviceWindow.getPopup().SetupView(this.additionialDevices, this.additionialTable, this.additionialKeyList, this.interlocks, toolBoxElement.DeviceType, deviceName, toolBoxElement.DeviceType == ZENBEZADevices.Panel);
       if (this.additionialDevices.Count > 0)
       {
         newDeviceWindow.ShowDialog();
@@ -196,11 +196,11 @@ internal sealed class ReportTreeController
       return;
     }
 
-    ((DeviceEditorViewModel)newDeviceWindow.getPopup().addDeviceControl1.DataContext).DeviceTypeToAdd = deviceToAdd.DeviceType;
-    ((DeviceEditorViewModel)newDeviceWindow.getPopup().addDeviceControl1.DataContext).DeviceSpecificTypeToAdd = deviceToAdd.DeviceSpecificType;
+    ((DeviceEditorViewModel)newDeviceWindow.getPopup().addDeviceView.DataContext).DeviceTypeToAdd = deviceToAdd.DeviceType;
+    ((DeviceEditorViewModel)newDeviceWindow.getPopup().addDeviceView.DataContext).DeviceSpecificTypeToAdd = deviceToAdd.DeviceSpecificType;
 
     // Unlike AddDevice this assumes names were queued: a null queue makes the Count check throw.
-    newDeviceWindow.getPopup().GetSubDevices(this.additionialDevices, this.additionialTable, this.additionialKeyList, this.interlocks, deviceToAdd.DeviceType, deviceToAdd.DeviceSpecificType, deviceToAdd.DeviceType == ZENBEZADevices.Panel);
+    newDeviceWindow.getPopup().SetupView(this.additionialDevices, this.additionialTable, this.additionialKeyList, this.interlocks, deviceToAdd.DeviceType, deviceToAdd.DeviceSpecificType, deviceToAdd.DeviceType == ZENBEZADevices.Panel);
 
     if (this.additionialDevices.Count > 0)
     {

@@ -183,6 +183,11 @@ namespace ZENBEZA.Utilities
         // ZENBEZA 038 (PanelPollingSession): the access-control controller, whose linked records a
         // changed controller id or relay setting removes.
         Controller,
+        // ZENBEZA 036 (the WPF report designer's view models): the report tree's grouping nodes and the
+        // device kind whose nodes can't be deleted.
+        Cluster,
+        ClusterGroup,
+        MMPTIP,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);

@@ -1,30 +1,19 @@
-// The WPF report designer's controller and its device element, as DeviceConfigService uses them (no part
-// holds them; 036's left-out ReportTreeController.cs and App/ViewModel.cs name the element). Written from
-// DeviceConfigService's calls: only the members it calls. A plain stand-in for the designer: its WPF view is in no
-// part, so the controller keeps the designer's state and opens no window.
+// The report designer as DeviceConfigService opens it (no part holds this controller; 036's
+// ReportTreeController and App view models are the designer it opens): written from
+// DeviceConfigService's calls. It collects the service's callbacks, the device kinds with their
+// captions and locations, and, once the service hands it the type maker, opens the designer: the
+// report tree (ReportTreeController over the ReportTree view) in a window of its own, rooted at the
+// panel. The item positions the service offers for a device being added go to the tree.
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
+using System.Windows;
 using ZalvaRel.Configuration;
 using ZENBEZA.Utilities;
 
 namespace ZENBEZA.ConfigurationControl.Reports
 {
-    /// <summary>
-    /// A device shown in the report designer's tree.
-    /// </summary>
-    internal sealed class WPFGraphicalReportElement
-    {
-        public ZENBEZADevices DeviceType { get; set; }
-
-        public string DeviceName { get; set; }
-    }
-
-    /// <summary>
-    /// Holds what the report designer works with: the service's callbacks for adding, deleting and
-    /// showing devices, the report device types with their locations and captions, and the free item
-    /// positions the service offers for the device being added.
-    /// </summary>
     internal sealed class ReportDesignerController
     {
         private readonly IDbCommand command;
@@ -35,15 +24,12 @@ namespace ZENBEZA.ConfigurationControl.Reports
         private Action<int, ZENBEZADevices> showDeviceAction;
         private Action<int, ZENBEZADevices, string, ZENBEZADevices> toolBoxDeviceCheck;
         private Action<int, WPFGraphicalReportElement, string, ZENBEZADevices> childDeviceCheck;
-        private readonly List<string> availableDeviceTypes = new List<string>();
+        private Array availableDevices = new object[0];
         private readonly Dictionary<ZENBEZADevices, IDictionary<string, DeviceLocation>> deviceLocations =
             new Dictionary<ZENBEZADevices, IDictionary<string, DeviceLocation>>();
         private readonly Dictionary<ZENBEZADevices, string> deviceCaptions = new Dictionary<ZENBEZADevices, string>();
-        private List<string> pendingItems;
-        private string pendingName = string.Empty;
-        private string pendingTitle = string.Empty;
         private TypeMaker typeMaker;
-        private bool isNewReport;
+        private ReportTreeController tree;
 
         internal ReportDesignerController(IDbCommand command, int panelId, Func<string, string> getText)
         {
@@ -51,6 +37,11 @@ namespace ZENBEZA.ConfigurationControl.Reports
             this.panelId = panelId;
             this.getText = getText;
         }
+
+        /// <summary>
+        /// The designer's tree, once it is open.
+        /// </summary>
+        internal ReportTreeController Tree => tree;
 
         internal void Configure(Action<int, ZENBEZADevices, string, int, string> addDevice)
         {
@@ -78,15 +69,11 @@ namespace ZENBEZA.ConfigurationControl.Reports
         }
 
         /// <summary>
-        /// The device types that can be added, kept as their names.
+        /// The device kinds a device can be added as.
         /// </summary>
         internal void Configure(Array availableDevices)
         {
-            availableDeviceTypes.Clear();
-            foreach (object deviceType in availableDevices)
-            {
-                availableDeviceTypes.Add(deviceType.ToString());
-            }
+            this.availableDevices = availableDevices;
         }
 
         internal void Configure(ZENBEZADevices deviceType, string caption)
@@ -100,26 +87,17 @@ namespace ZENBEZA.ConfigurationControl.Reports
         }
 
         /// <summary>
-        /// Free item positions for the device being added, with its proposed name and the title.
-        /// Positions add up over the calls until they are cleared; name and title are the latest.
+        /// Free item positions for the device being added, with its proposed name and the title: they
+        /// go to the tree's next add (positions add up until cleared).
         /// </summary>
         internal void Configure(List<string> items, string name, string title)
         {
-            if (pendingItems == null)
-            {
-                pendingItems = new List<string>();
-            }
-
-            pendingItems.AddRange(items);
-            pendingName = name;
-            pendingTitle = title;
+            tree?.QueueDeviceNames(items, name, title);
         }
 
         internal void ClearItems()
         {
-            pendingItems = null;
-            pendingName = string.Empty;
-            pendingTitle = string.Empty;
+            tree?.ClearPending();
         }
 
         /// <summary>
@@ -131,12 +109,11 @@ namespace ZENBEZA.ConfigurationControl.Reports
         }
 
         /// <summary>
-        /// Opens the designer on the existing reports.
+        /// Opens the designer on the existing reports (read only until edit mode is switched on).
         /// </summary>
         internal void Configure(TypeMaker maker)
         {
-            typeMaker = maker;
-            isNewReport = false;
+            Open(maker, false);
         }
 
         /// <summary>
@@ -144,8 +121,19 @@ namespace ZENBEZA.ConfigurationControl.Reports
         /// </summary>
         internal void ConfigureNew(TypeMaker maker)
         {
+            Open(maker, true);
+        }
+
+        private void Open(TypeMaker maker, bool isNew)
+        {
             typeMaker = maker;
-            isNewReport = true;
+            string panelCaption;
+            deviceCaptions.TryGetValue(ZENBEZADevices.Panel, out panelCaption);
+            var root = new WPFGraphicalReportElement { DeviceType = ZENBEZADevices.Panel, DeviceName = panelCaption, DeviceIndex = panelId, IsExpanded = true };
+            List<ToolBoxElement> toolbox = deviceCaptions.Select(caption => new ToolBoxElement { DeviceType = caption.Key, DeviceName = caption.Value }).ToList();
+            tree = new ReportTreeController(panelId, panelCaption, root, panelCaption, toolbox.Count.ToString(), toolbox, deviceLocations,
+                addDeviceAction, deleteDeviceAction, showDeviceAction, toolBoxDeviceCheck, availableDevices, childDeviceCheck, isNew);
+            new Window { Title = panelCaption, Content = tree.ReportTreeControl, SizeToContent = SizeToContent.WidthAndHeight }.Show();
         }
     }
 }
