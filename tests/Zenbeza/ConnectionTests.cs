@@ -23,6 +23,7 @@ namespace Tests.Zenbeza
     /// the assembly, a name patterned on EvteTix's), written here in 065's format. The provider gives the probe and the
     /// connection (038's PanelConnection, as the device's context) 038's message factories itself.
     /// </summary>
+    [Collection("ZENBEZA panel link")]
     public sealed class ConnectionTests : IUdContext, IUdContextInfo, IPanelConnectionEvents, IUdConnection, IUdFailureLog, IDisposable
     {
         private static readonly Assembly Connection = Assembly.Load("ZENBEZA.Panel.Connection");

@@ -53,7 +53,7 @@ internal abstract class ControlProxyBase : IControlGeneric
 	/// <summary>
 	/// True when the panel acknowledged the request.
 	/// </summary>
-	protected static bool CheckAckAccess(IMessage reply)
+	internal static bool CheckAckAccess(IMessage reply)
 	{
 		return reply != null && StringResolver.Lookup(1061049247).Equals(reply.Info.Id);
 	}

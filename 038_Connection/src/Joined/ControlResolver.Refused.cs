@@ -22,7 +22,6 @@ internal static class RemotePcHandlers { internal static IPanelControl Create(Pa
 internal static class OutputTestHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IControlOutputTest>(); }
 internal static class LearnCardHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IControlLearnCard>(); }
 internal static class TestCallHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IControlTestCall>(); }
-internal static class MonitorHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IMonitorControl>(); }
 internal static class SensorHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<ISensorStateCheck>(); }
 internal static class CameraHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IControlCamera>(); }
 internal static class RangeTestHandlers { internal static IPanelControl Create(PanelDeviceCache cache, int[] indexes) => throw ControlRefusal.Of<IControlRangeTest>(); }
