@@ -6,7 +6,7 @@
 //   <Synchronization UDIVersion="1.00" version="title">
 //     <formats><format name="f"><item key="1" value="text"/></format></formats>
 //     <include file="More.xml"/>                           (its root's children are read in its place)
-//     <query name="q"><sql>SELECT ...</sql><parameter name="@index" type="Int" size="0"/></query>
+//     <query name="q"><sql>SELECT ...</sql><parameter name="@index" type="Int" size="0" value="index"/></query>
 //     <message name="MessageId" when="condition"><property name="Id" type="Int" value="index" format="f"/></message>
 //     <messages name="set" store="q"><use message="MessageId"/></messages>
 //     <group index="1" title="TreeMessageId" label="Zones" note="MaskMessageId" source="None" target="set" left="q" right="set">
@@ -143,6 +143,7 @@ internal sealed partial class ConfigDocument
 	private sealed partial class Parser
 	{
 		private readonly List<ChannelRecord> records = new List<ChannelRecord>();
+		private readonly Dictionary<string, ItemBatch> queries = new Dictionary<string, ItemBatch>();
 		private readonly List<ConfigGroup> groups = new List<ConfigGroup>();
 
 		/// <summary>
@@ -185,8 +186,9 @@ internal sealed partial class ConfigDocument
 		private void ReadQuery(XmlReader reader)
 		{
 			string name = Required(reader, "name");
+			string condition = reader.GetAttribute("when");
 			var queries = new List<string>();
-			var parameters = new List<ParameterDefinition>();
+			var parameters = new List<BatchItem>();
 			foreach (XmlReader child in Children(reader))
 			{
 				if (child.LocalName == "sql")
@@ -195,7 +197,8 @@ internal sealed partial class ConfigDocument
 				}
 				else if (child.LocalName == "parameter")
 				{
-					parameters.Add(new ParameterDefinition(Required(child, "name"), ReadKind(child), ReadSize(child)));
+					string parameter = Required(child, "name");
+					parameters.Add(new BatchItem(parameter, new BatchValue(ReadKind(child), ReadSize(child), child.GetAttribute("value") ?? parameter.TrimStart('@'), null)));
 					child.Skip();
 				}
 				else
@@ -203,9 +206,10 @@ internal sealed partial class ConfigDocument
 					child.Skip();
 				}
 			}
-			var commands = new CommandSetBuilder(queries, parameters);
-			auxoutputs[name] = commands;
-			records.Add(new ChannelRecord(name, commands));
+			var batch = new ItemBatch(queries, parameters, condition == null ? BatchOptions.GetDefault() : new BatchOptions(condition));
+			auxoutputs[name] = batch.GetHeader();
+			this.queries[name] = batch;
+			records.Add(new ChannelRecord(name, batch));
 			hasAuxOutputs = true;
 		}
 
@@ -239,7 +243,7 @@ internal sealed partial class ConfigDocument
 				}
 				child.Skip();
 			}
-			maps[name] = new XmlAttributeDef(name, messages, store == null ? null : Lookup(auxoutputs, store, reader));
+			maps[name] = new XmlAttributeDef(name, messages, store == null ? null : Lookup(queries, store, reader));
 			hasMaps = true;
 		}
 
@@ -251,7 +255,7 @@ internal sealed partial class ConfigDocument
 			string note = reader.GetAttribute("note");
 			string source = reader.GetAttribute("source");
 			XmlAttributeDef target = Optional(maps, reader.GetAttribute("target"), reader);
-			CommandSetBuilder left = Optional(auxoutputs, reader.GetAttribute("left"), reader);
+			ItemBatch left = Optional(queries, reader.GetAttribute("left"), reader);
 			XmlAttributeDef right = Optional(maps, reader.GetAttribute("right"), reader);
 			var ranges = new List<ConnectionTarget>();
 			foreach (XmlReader child in Children(reader))

@@ -297,9 +297,9 @@ internal sealed class XmlAttributeDef
 {
 	private readonly string name;
 	private readonly List<NamedGroup> groups = new List<NamedGroup>();
-	private readonly CommandSetBuilder store;
+	private readonly ItemBatch store;
 
-	internal XmlAttributeDef(string name, IList<NamedGroup> groups, CommandSetBuilder store)
+	internal XmlAttributeDef(string name, IList<NamedGroup> groups, ItemBatch store)
 	{
 		this.name = name;
 		this.groups.AddRange(groups);
@@ -316,24 +316,24 @@ internal sealed class XmlAttributeDef
 		return groups.AsReadOnly();
 	}
 
-	internal CommandSetBuilder GetStore()
+	internal ItemBatch GetStore()
 	{
 		return store;
 	}
 }
 
 /// <summary>
-/// A named database command set of a definition (ConfigDocument.GetEntries).
+/// A named database command set of a definition, with its parameters' values (ConfigDocument.GetEntries).
 /// </summary>
 internal sealed class ChannelRecord
 {
 	private readonly string name;
-	private readonly CommandSetBuilder commands;
+	private readonly ItemBatch batch;
 
-	internal ChannelRecord(string name, CommandSetBuilder commands)
+	internal ChannelRecord(string name, ItemBatch batch)
 	{
 		this.name = name;
-		this.commands = commands;
+		this.batch = batch;
 	}
 
 	internal string GetName()
@@ -341,9 +341,9 @@ internal sealed class ChannelRecord
 		return name;
 	}
 
-	internal CommandSetBuilder GetCommands()
+	internal ItemBatch GetBatch()
 	{
-		return commands;
+		return batch;
 	}
 }
 
@@ -359,10 +359,10 @@ internal sealed class ConfigGroup
 	private readonly DeviceSource source;
 	private readonly List<ConnectionTarget> entries = new List<ConnectionTarget>();
 	private readonly XmlAttributeDef target;
-	private readonly CommandSetBuilder left;
+	private readonly ItemBatch left;
 	private readonly XmlAttributeDef right;
 
-	internal ConfigGroup(int index, string title, string label, string note, DeviceSource source, IList<ConnectionTarget> entries, XmlAttributeDef target, CommandSetBuilder left, XmlAttributeDef right)
+	internal ConfigGroup(int index, string title, string label, string note, DeviceSource source, IList<ConnectionTarget> entries, XmlAttributeDef target, ItemBatch left, XmlAttributeDef right)
 	{
 		this.index = index;
 		this.title = title;
@@ -432,7 +432,7 @@ internal sealed class ConfigGroup
 	/// <summary>
 	/// The database query that reads a record.
 	/// </summary>
-	internal CommandSetBuilder GetLeft()
+	internal ItemBatch GetLeft()
 	{
 		return left;
 	}
@@ -516,16 +516,17 @@ internal abstract class RecordOperation
 	}
 
 	/// <summary>
-	/// Runs the command set with its parameters taken from the context (by name, without '@').
+	/// The batch's commands with their parameters' values worked out in the context.
 	/// </summary>
-	protected IList<IDbCommand> Prepare(CommandSetBuilder commands)
+	protected IList<IDbCommand> Prepare(ItemBatch batch)
 	{
-		IList<IDbCommand> prepared = commands.CreateCommands(context.GetConnection());
+		IList<IDbCommand> prepared = batch.GetHeader().CreateCommands(context.GetConnection());
 		foreach (IDbCommand command in prepared)
 		{
 			foreach (IDbDataParameter parameter in command.Parameters)
 			{
-				parameter.Value = context.Evaluate(parameter.ParameterName.TrimStart('@'), null) ?? DBNull.Value;
+				BatchItem item = batch.GetItems().First(candidate => StringComparer.OrdinalIgnoreCase.Equals(candidate.GetName(), parameter.ParameterName));
+				parameter.Value = item.GetValueSource().Evaluate(context) ?? DBNull.Value;
 			}
 		}
 		return prepared;
@@ -591,10 +592,10 @@ internal sealed class PushOperation : RecordOperation
 /// </summary>
 internal sealed class PullOperation : RecordOperation
 {
-	private readonly CommandSetBuilder left;
+	private readonly ItemBatch left;
 	private readonly XmlAttributeDef right;
 
-	internal PullOperation(RecordSynchronizer owner, SyncContext context, CommandSetBuilder left, XmlAttributeDef right) : base(owner, context)
+	internal PullOperation(RecordSynchronizer owner, SyncContext context, ItemBatch left, XmlAttributeDef right) : base(owner, context)
 	{
 		this.left = left;
 		this.right = right;
