@@ -178,6 +178,16 @@ namespace ZENBEZA.Utilities
         AccessGroup = 157,
         // Named by 036's SettingsForm: the analogue-input cards whose device data it clears.
         AiDevices = 158,
+        // ZENBEZA 038 (UserControlProxy): the panel's regions, which a user may be put in.
+        LocalizationSettings = AiDevices + 1,
+        // ZENBEZA 038 (PanelPollingSession): the access-control controller, whose linked records a
+        // changed controller id or relay setting removes.
+        Controller,
+        // ZENBEZA 036 (the WPF report designer's view models): the report tree's grouping nodes and the
+        // device kind whose nodes can't be deleted.
+        Cluster,
+        ClusterGroup,
+        MMPTIP,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);
@@ -574,6 +584,10 @@ namespace ZENBEZA.Utilities
         Reader = 39,
         SubDGP = 43,
         SubRAS = 44,
+        // ZENBEZA 038 (DgpCdcControlAdapter): the access-control controller and the camera unit a
+        // command's session is reserved for; their numbers are in no part of the tree.
+        CDC = SubRAS + 1,
+        CCTV,
     }
 
     [Flags]
