@@ -34,7 +34,7 @@ namespace Tests.Zenbeza
         private readonly string familyDriver = Path.Combine(Path.GetDirectoryName(new Uri(typeof(PanelConnection).Assembly.EscapedCodeBase).LocalPath), "ZENBEZA", "ZENBEZA.Panel.Connection.dll");
         private readonly string folder = Path.Combine(Path.GetTempPath(), "ZenbezaSession" + Guid.NewGuid().ToString("N"));
         private readonly ICommunicationChannel channel;
-        private readonly IMessageFactoryProvider factories = new MessageFactoryProvider();
+        private readonly IMessageFactoryProvider factories = new ZENBEZA.Panel.Connection.MessageFactoryProvider();
         private readonly IServiceProvider plugin = new ZENBEZA.Plugin.ZENBEZAPanelPlugin(new Host());
         private object registry;
 
