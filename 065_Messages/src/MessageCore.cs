@@ -13,7 +13,8 @@ using Ace;
 // offsets are 3 bytes):
 //   0..3   AC E2 4D 44 (PrimaryDriverFactory)   4..7  protocol type   8..11 file length
 //   12..15 format flag (0)    16 version record [min][max][identifier]    19 name table
-//   22 key table    25 header table    28 message count
+//   22 key table    25 header table    28 the largest data tag a packed request may make (the Label
+//   attribute, AtsTag.ATTR_MAX_DATA_TAG_SIZE of 063's header-tag builder)
 // A table is a count followed by its entries. Name table: offsets of the zero-terminated names,
 // sorted by their UTF-8 bytes; a name's offset is its label. Key table: offsets of the type records,
 // sorted by their first number (the message's label; 0 = the factory's own record). Header table:

@@ -52,6 +52,7 @@ namespace AcePanel
         private readonly int protocolType;
         private readonly List<Message> messages = new List<Message>();
         private List<byte> bytes;
+        private int? maxDataTagSize;
 
         public DriverImage(int protocolType)
         {
@@ -100,6 +101,16 @@ namespace AcePanel
             return this;
         }
 
+        /// <summary>
+        /// The largest data tag a packed request may make (byte 28, the driver's Label attribute, which the
+        /// Ace.Ats header-tag builder reads); when it is not set, the message count is written there.
+        /// </summary>
+        public DriverImage MaxDataTagSize(int size)
+        {
+            maxDataTagSize = size;
+            return this;
+        }
+
         public void Save(string path)
         {
             File.WriteAllBytes(path, ToArray());
@@ -143,7 +154,7 @@ namespace AcePanel
             foreach (int[] type in types.Where(t => t[0] != 0).OrderBy(t => t[2]))
                 codes.AddRange(new[] { type[2], type[1] });
             Set(25, Numbers(codes.ToArray()));
-            Set(28, types.Count(t => t[0] != 0));
+            Set(28, maxDataTagSize ?? types.Count(t => t[0] != 0));
 
             byte[] image = bytes.ToArray();
             new byte[] { 0xAC, 0xE2, 0x4D, 0x44, (byte)(protocolType >> 24), (byte)(protocolType >> 16), (byte)(protocolType >> 8), (byte)protocolType,

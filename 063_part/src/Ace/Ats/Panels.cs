@@ -61,12 +61,12 @@ namespace Ace.Ats
         }
 
         /// <summary>
-        /// A builder packing messages of the factory into one message (see IMessageBuilder.cs). id
-        /// names the packed message; the plain builder always packs into the compound tag 0x7F.
+        /// A builder packing messages of the factory into one message behind a header tag
+        /// (TagData.MessageBuilder.cs): id names the message whose tag data is the header.
         /// </summary>
         public static IMessageBuilder CreateMessageBuilder(IMessageFactory factory, string id)
         {
-            return new CompoundMessageBuilder(factory);
+            return new MessageBuilder(factory, SecureUtil.GetTagData(factory.CreateMessage(id), FrameFactory.IsDataTagId));
         }
 
         /// <summary>
