@@ -8,9 +8,9 @@ internal sealed class KeyedNode : ElementAccessor {
 
     internal KeyedNode( DataSource source, int position ) : base( source, position ) { }
 
-    internal override void Reset() { }
+    internal override void Initialize() { }
 
-    internal override void Read( System.IO.Stream stream ) {
+    internal override void Load( System.IO.Stream stream ) {
         // Read and Write must agree: the element body follows the key only when the key is
         // nonzero.
         currentKey = decimal.ToUInt64( ReadNumber( stream, 0, (decimal) ulong.MaxValue ) );
@@ -22,29 +22,29 @@ internal sealed class KeyedNode : ElementAccessor {
         }
     }
 
-    internal override void Write( System.IO.Stream stream ) {
+    internal override void Save( System.IO.Stream stream ) {
         WriteNumber( stream, currentKey );
         if( currentKey != 0UL ) {
-            currentElement.Write( stream );
+            currentElement.Save( stream );
         }
     }
 
-    internal override bool HasEntries( int position ) {
+    internal override bool IsFirst( int position ) {
         ulong key = GetKeyAt( position );
         if( key == 0 ) { return false; }
         return FindIndex( key ) > 0;
     }
 
-    internal override bool MatchesValue( int position, int value ) {
+    internal override bool IsIndexInRange( int position, int value ) {
         if( position == 0 ) {
             return value == 0;
         }
         ElementAccessor element;
         GetElement( position, out element );
-        return element.MatchesValue( 0, value );
+        return element.IsIndexInRange( 0, value );
     }
 
-    internal override bool MatchesObject( int position, object value ) {
+    internal override bool MatchElement( int position, object value ) {
         // At position 0, another node matches when it has the same driver and cursor position, not
         // when it has the same contents.
         if( position == 0 ) {
@@ -62,10 +62,10 @@ internal sealed class KeyedNode : ElementAccessor {
         }
         ElementAccessor element;
         GetElement( position, out element );
-        return element.MatchesObject( 0, value );
+        return element.MatchElement( 0, value );
     }
 
-    internal override object GetValue( int position, int index ) {
+    internal override object GetElement( int position, int index ) {
         if( position == 0 ) {
             // The copy is taken through a serialize round trip, so changes to it do not reach this
             // node.
@@ -76,10 +76,10 @@ internal sealed class KeyedNode : ElementAccessor {
         if( currentKey != key ) {
             return null;
         }
-        return currentElement.GetValue( 0, index );
+        return currentElement.GetElement( 0, index );
     }
 
-    internal override void SetValueAt( int position, int index, object value ) {
+    internal override void SetElement( int position, int index, object value ) {
         KeyedNode other;
         if( position == 0 ) {
             other = value as KeyedNode;
@@ -102,7 +102,7 @@ internal sealed class KeyedNode : ElementAccessor {
         }
         ElementAccessor element;
         bool isCurrent = GetElement( position, out element );
-        element.SetValueAt( 0, index, value );
+        element.SetElement( 0, index, value );
         // The selection switches only after the element accepted the value, so a throwing set
         // leaves the current key unchanged.
         if( !isCurrent ) {
@@ -111,66 +111,66 @@ internal sealed class KeyedNode : ElementAccessor {
         }
     }
 
-    internal override bool TryReadValueAt( int position, object key, ref object value ) {
+    internal override bool TryGetElement( int position, object key, ref object value ) {
         if( position == 0 ) { return false; }
         ElementAccessor element;
         GetElement( position, out element );
-        return element.TryReadValueAt( 0, key, ref value );
+        return element.TryGetElement( 0, key, ref value );
     }
 
-    internal override bool TryFindAt( int position, ref object value ) {
+    internal override bool TryGetElementValue( int position, ref object value ) {
         if( position == 0 ) { return false; }
         ElementAccessor element;
         GetElement( position, out element );
-        return element.TryFindAt( 0, ref value );
+        return element.TryGetElementValue( 0, ref value );
     }
 
-    internal override int GetElementTypeId( int position ) {
+    internal override int ResolveOffset( int position ) {
         ulong key = GetKeyAt( position );
         int index = FindIndex( key );
         KeyLocator locator = new KeyLocator( GetSource().GetDriver().GetTableView( index ) );
         return locator.GetTypeId();
     }
 
-    internal override bool IsValid() {
+    internal override bool ValidateAll() {
         if( currentKey == 0UL ) {
             return true;
         }
         int index = FindIndex( currentKey );
         KeyLocator locator = new KeyLocator( GetSource().GetDriver().GetTableView( index ) );
-        return GetSource().Supports( locator.GetTypeKey() ) &&
-            currentElement.IsValid();
+        return GetSource().Matches( locator.GetTypeKey() ) &&
+            currentElement.ValidateAll();
     }
 
-    internal override bool IsValidAt( int position, int index ) {
+    internal override bool IsElementValid( int position, int index ) {
         if( position == 0 ) {
-            return IsValid();
+            return ValidateAll();
         }
         ulong key = GetKeyAt( position );
         if( currentKey != key ) {
             // Positions that are not selected count as valid.
             return true;
         }
-        return currentElement.IsValid();
+        return currentElement.ValidateAll();
     }
 
-    internal override decimal ComputeMetric( AggregateKind kind, ByteCursor cursor ) {
+    internal override decimal Aggregate( AggregateKind kind, ByteCursor cursor ) {
         ElementAccessor element;
         switch( kind ) {
             // The nested kinds read a position from the cursor and ask that position's element for
             // the plain kind. An unselected position gets a freshly created element.
             case AggregateKind.NestedMin:
                 GetElement( cursor.ReadCheckedInt( false ), out element );
-                return element.ComputeMetric( AggregateKind.Min, cursor );
+                return element.Aggregate( AggregateKind.Min, cursor );
             case AggregateKind.NestedMax:
                 GetElement( cursor.ReadCheckedInt( false ), out element );
-                return element.ComputeMetric( AggregateKind.Max, cursor );
+                return element.Aggregate( AggregateKind.Max, cursor );
             case AggregateKind.NestedCount:
                 GetElement( cursor.ReadCheckedInt( false ), out element );
-                return element.ComputeMetric( AggregateKind.Count, cursor );
+                return element.Aggregate( AggregateKind.Count, cursor );
             case AggregateKind.NestedSum:
                 GetElement( cursor.ReadCheckedInt( false ), out element );
-                return element.ComputeMetric( AggregateKind.Sum, cursor );
+                return element.Aggregate( AggregateKind.Sum, cursor );
             case AggregateKind.Key:
                 return (decimal) currentKey;
             case AggregateKind.Count:
@@ -218,9 +218,9 @@ internal sealed class KeyedNode : ElementAccessor {
         System.IO.MemoryStream stream = new System.IO.MemoryStream();
         try {
             KeyedNode copy = new KeyedNode( GetSource(), GetCursor().GetPosition() );
-            Write( stream );
+            Save( stream );
             stream.Seek( 0, System.IO.SeekOrigin.Begin );
-            copy.Read( stream );
+            copy.Load( stream );
             return copy;
         }
         finally {
@@ -240,7 +240,7 @@ internal sealed class KeyedNode : ElementAccessor {
         try {
             // The other element is copied through a stream, so the two nodes never share one
             // element instance.
-            other.currentElement.Write( stream );
+            other.currentElement.Save( stream );
             stream.Seek( 0, System.IO.SeekOrigin.Begin );
             currentElement = Create( GetSource(), locator.GetTypeId(), stream );
         }

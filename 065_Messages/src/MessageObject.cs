@@ -12,11 +12,11 @@ internal sealed class MessageObject : IMessage {
     internal MessageObject(DataSource source, int index) {
         dataSource = source;
         headerIndex = index;
-        MessageHeader header = new MessageHeader(source.sz().GetTableView(index));
+        MessageHeader header = new MessageHeader(source.GetDriver().GetTableView(index));
         int elementIndex = header.nf();
         
         // Zero means the header has no element layout, so no accessor is built.
-        accessor = elementIndex == 0 ? null : ElementAccessor.adh(source, header.nf());
+        accessor = elementIndex == 0 ? null : ElementAccessor.Create(source, header.nf());
     }
     /// <summary>
     /// Decodes a message from bytes: a leading key selects the header, then the element layout
@@ -24,20 +24,20 @@ internal sealed class MessageObject : IMessage {
     /// </summary>
     internal MessageObject(DataSource source, byte[] data) {
         dataSource = source;
-        TableProtocolDriver driver = dataSource.sz();
+        TableProtocolDriver driver = dataSource.GetDriver();
         using (System.IO.MemoryStream stream = new System.IO.MemoryStream(data)) {
-            ulong key = ElementAccessor.adh(stream);
+            ulong key = ElementAccessor.ReadKey(stream);
             headerIndex = IndexTable.FindByKey(driver, key);
             // A negative result means no header carries the key read from the stream.
             if (headerIndex < 0) throw new System.ArgumentException(ErrorMessages2.xu());
-            MessageHeader header = new MessageHeader(source.sz().GetTableView(headerIndex));
-            if (header.nf() != 0) accessor = ElementAccessor.adh(source, header.nf(), stream);
+            MessageHeader header = new MessageHeader(source.GetDriver().GetTableView(headerIndex));
+            if (header.nf() != 0) accessor = ElementAccessor.Create(source, header.nf(), stream);
             // Every input byte must be consumed; trailing bytes after the last element are
             // rejected rather than ignored.
             if (stream.Position < stream.Length) throw new InternalErrorException(12723981);
         }
     }
-    private MessageObject(DataSource source, int index, ElementAccessor elementAccessor) {
+    internal MessageObject(DataSource source, int index, ElementAccessor elementAccessor) {
         dataSource = source;
         headerIndex = index;
         accessor = elementAccessor;
@@ -55,43 +55,43 @@ internal sealed class MessageObject : IMessage {
         }
     }
     IMessageInfo IMessage.Info {
-        get { return new MessageInfoView(dataSource.sz(), headerIndex); }
+        get { return new MessageInfoView(dataSource.GetDriver(), headerIndex); }
     }
     bool IMessage.Valid {
         get { 
-            MessageHeader header = new MessageHeader(dataSource.sz().GetTableView(headerIndex));
+            MessageHeader header = new MessageHeader(dataSource.GetDriver().GetTableView(headerIndex));
             // Valid needs both the header-level check and, when an accessor exists, the
             // element-level check; a message without an accessor passes on the header check alone.
-            return dataSource.ta(header.nh()) && (accessor == null || accessor.__ncad3780e74246eeb3806b6d7(0, 0));
+            return dataSource.Matches(header.nh()) && (accessor == null || accessor.IsElementValid(0, 0));
         }
     }
     internal DataSource GetFactory() {
         return dataSource;
     }
     internal bool IsEmpty() {
-        MessageHeader header = new MessageHeader(dataSource.sz().GetTableView(headerIndex));
+        MessageHeader header = new MessageHeader(dataSource.GetDriver().GetTableView(headerIndex));
         return header.ne().uw();
     }
     object IMessage.GetProperty(string name, int index, object type) {
-        int nameIndex = dataSource.sz().FindStringIndex(name);
+        int nameIndex = dataSource.GetDriver().FindStringIndex(name);
         // FindStringIndex returns zero for a name absent from the string table, so zero is treated
         // as an unknown name.
         if (nameIndex == 0) throw new System.ArgumentNullException(ErrorMessages2.xc(), StringTable.we(126759647));
         // The checks run in order: name known, accessor present, property defined, index in range,
         // type supported; each failure throws a different exception type.
         if (accessor == null) throw new System.ArgumentException(string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages2.xp(), name));
-        if (!accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex)) throw new System.ArgumentException(string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages2.xp(), name));
-        if (!accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex, index)) throw new System.IndexOutOfRangeException(string.Format(ErrorMessages2.xm(), name, index));
-        if (!accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex, type)) throw new System.NotSupportedException(ErrorMessages2.xr());
+        if (!accessor.IsFirst(nameIndex)) throw new System.ArgumentException(string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages2.xp(), name));
+        if (!accessor.IsIndexInRange(nameIndex, index)) throw new System.IndexOutOfRangeException(string.Format(ErrorMessages2.xm(), name, index));
+        if (!accessor.MatchElement(nameIndex, type)) throw new System.NotSupportedException(ErrorMessages2.xr());
         TableProtocolDriver driver;
-        object value = accessor.__neef5bb016af1a6010dc6aacd(nameIndex, index);
+        object value = accessor.GetElement(nameIndex, index);
         // A nested accessor is wrapped back into a MessageObject, so callers see sub-messages
         // through the same interface.
         ElementAccessor nested = value as ElementAccessor;
         if (nested != null) {
             int messageIndex;
-            int elementIndex = accessor.__ncad3780e74246eeb3806b6d7(nameIndex);
-            driver = dataSource.sz();
+            int elementIndex = accessor.ResolveOffset(nameIndex);
+            driver = dataSource.GetDriver();
             ElementHeader element = new ElementHeader(driver.GetTableView(elementIndex));
             // An alias element is followed once to the element it refers to before its message
             // count is read.
@@ -111,15 +111,15 @@ internal sealed class MessageObject : IMessage {
             return new MessageObject(dataSource, messageIndex, nested);
         }
         // Null values are returned without a conversion attempt.
-        if (value != null && !accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex, type, ref value)) throw new System.InvalidCastException(ErrorMessages2.xs());
+        if (value != null && !accessor.TryGetElement(nameIndex, type, ref value)) throw new System.InvalidCastException(ErrorMessages2.xs());
         return value;
     }
     void IMessage.SetProperty(string name, int index, object value) {
-        int nameIndex = dataSource.sz().FindStringIndex(name);
+        int nameIndex = dataSource.GetDriver().FindStringIndex(name);
         if (nameIndex == 0) throw new System.ArgumentNullException(ErrorMessages2.xc(), StringTable.we(126759647));
         if (accessor == null) throw new System.ArgumentException(string.Format(string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages2.xp(), name), name));
-        if (!accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex)) throw new System.ArgumentException(string.Format(string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages2.xp(), name), name));
-        if (!accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex, index)) throw new System.IndexOutOfRangeException(string.Format(ErrorMessages2.xm(), name, index));
+        if (!accessor.IsFirst(nameIndex)) throw new System.ArgumentException(string.Format(string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages2.xp(), name), name));
+        if (!accessor.IsIndexInRange(nameIndex, index)) throw new System.IndexOutOfRangeException(string.Format(ErrorMessages2.xm(), name, index));
         // A MessageObject value is stored as its accessor; empty messages are refused before any
         // write happens.
         MessageObject other = value as MessageObject;
@@ -127,18 +127,18 @@ internal sealed class MessageObject : IMessage {
             if (other.IsEmpty()) throw new System.ArgumentException(ErrorMessages2.xo(), StringTable.we(126759648));
             value = other.accessor;
             if (value == null) throw new InternalErrorException(12724480);
-            if (!accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex, value)) throw new System.ArgumentException(ErrorMessages2.xr(), StringTable.we(126759659));
-        } else if (!accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex, ref value)) throw new System.ArgumentException(ErrorMessages2.xr(), StringTable.we(126759678));
-        accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex, index, value);
+            if (!accessor.MatchElement(nameIndex, value)) throw new System.ArgumentException(ErrorMessages2.xr(), StringTable.we(126759659));
+        } else if (!accessor.TryGetElementValue(nameIndex, ref value)) throw new System.ArgumentException(ErrorMessages2.xr(), StringTable.we(126759678));
+        accessor.SetElement(nameIndex, index, value);
     }
     PropertyStatus IMessage.GetPropertyStatus(string name, int index) {
-        int nameIndex = dataSource.sz().FindStringIndex(name);
+        int nameIndex = dataSource.GetDriver().FindStringIndex(name);
         if (nameIndex == 0) throw new System.ArgumentNullException(ErrorMessages2.xc(), StringTable.we(126759647));
         if (accessor == null) throw new System.ArgumentException(string.Format(string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages2.xp(), name), name));
-        if (!accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex)) throw new System.ArgumentException(string.Format(string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages2.xp(), name), name));
-        if (!accessor.__n56c26bf423cd6e4ddb4d44d3(nameIndex, index)) throw new System.IndexOutOfRangeException(string.Format(ErrorMessages2.xm(), name, index));
+        if (!accessor.IsFirst(nameIndex)) throw new System.ArgumentException(string.Format(string.Format(System.Globalization.CultureInfo.CurrentCulture, ErrorMessages2.xp(), name), name));
+        if (!accessor.IsIndexInRange(nameIndex, index)) throw new System.IndexOutOfRangeException(string.Format(ErrorMessages2.xm(), name, index));
         // The status is only Invalid or No_error here; unknown names and indexes throw instead.
-        return !accessor.__ncad3780e74246eeb3806b6d7(nameIndex, index) ? PropertyStatus.Invalid : PropertyStatus.No_error;
+        return !accessor.IsElementValid(nameIndex, index) ? PropertyStatus.Invalid : PropertyStatus.No_error;
     }
     /// <summary>
     /// Returns null when the header has no key to write or the accessor cannot encode its current
@@ -146,12 +146,12 @@ internal sealed class MessageObject : IMessage {
     /// constructor.
     /// </summary>
     internal byte[] ToBytes() {
-        MessageHeader header = new MessageHeader(dataSource.sz().GetTableView(headerIndex));
+        MessageHeader header = new MessageHeader(dataSource.GetDriver().GetTableView(headerIndex));
         if (header.ni() == 0) return null;
-        if (accessor != null && !accessor.__nf8172604645f29418e280bb2()) return null;
+        if (accessor != null && !accessor.ValidateAll()) return null;
         using (System.IO.MemoryStream stream = new System.IO.MemoryStream()) {
-            ElementAccessor.adh(stream, header.ni());
-            if (accessor != null) accessor.__neef5bb016af1a6010dc6aacd(stream);
+            ElementAccessor.WriteKey(stream, header.ni());
+            if (accessor != null) accessor.Save(stream);
             return stream.ToArray();
         }
     }

@@ -17,10 +17,10 @@ internal sealed class ArrayPropertyAccessor : ElementAccessor
     internal ArrayPropertyAccessor(DataSource container, int val)
         : base(container, val)
     {
-        ByteCursor buf = container.GetTable().GetTableView(val);
+        ByteCursor buf = container.GetDriver().GetTableView(val);
         ScalarElement element = new ScalarElement(buf);
         // Capacity is fixed from the table at construction; Load and Initialize fill all slots.
-        elements = new ElementAccessor[element.ResolveIndex(container.GetTable())];
+        elements = new ElementAccessor[element.ResolveIndex(container.GetDriver())];
     }
 
     internal override void Initialize()

@@ -10,7 +10,7 @@ using Ace;
 /// Driver over a binary protocol table; every section is found through the directory whose address
 /// is stored in bytes 12 and 13.
 /// </summary>
-internal sealed class TableProtocolDriver: MessageDriverBase {
+internal sealed partial class TableProtocolDriver: MessageDriverBase {
 	private readonly byte[] data;
 	private readonly IDictionary<int, WeakReference> regexCache = new Dictionary<int, WeakReference>();
 

@@ -25,10 +25,8 @@ namespace Ace.Messages
             // with the primary driver.
             if (MessageDriverLoader.TryLoadDriver(buf1, inputStream, (MessageDriverBase.IDriverFactory)default(MetadataReader.PrimaryDriverFactory), out driver))
                 return driver;
-#if TABLE_PROTOCOL_DRIVER // the table-protocol driver is out of the build (its message side is missing)
             if (MessageDriverLoader.TryLoadDriver(buf1, inputStream, (MessageDriverBase.IDriverFactory)default(TableProtocolDriver.FallbackDriverFactory), out driver))
                 return driver;
-#endif
             throw new ArgumentException(ErrorMessages2.UnsupportedFormat());
         }
 
