@@ -192,7 +192,7 @@ internal sealed class WalkTestForm : Form, IFormActionHandler
         {
             // Checking stores the position so that the next AddResults report is filed under it.
             this.LastCheckedIndex = selected;
-            ((IFormActionHandler)this).Handle(this, new WalkTestEventArgs(WalkTestAction.TestUid, new object[] { selected }));
+            ((IFormActionHandler)this).Handle(this, new WalkTestEventArgs(WalkTestAction.TestUid, new object[] { selected, this.TheOperation }));
         }
     }
 

@@ -10,7 +10,7 @@ using UdPluginApi.Events;
 /// Drives walk tests on the panel and reports progress to the configurator as object arrays whose
 /// first element is a numeric message code.
 /// </summary>
-sealed class WalkTestController : ControllerBase<IControlWalkTest, SetOperation>
+sealed class WalkTestController : ControlViewPanelBase<IControlWalkTest, SetOperation>
 {
     private static readonly TimeSpan WALK_TEST_TIMER_DELAY = TimeSpan.FromMilliseconds(100);
 

@@ -89,5 +89,7 @@ namespace Classic.Utilities
         ST4560CP,
         // Classic expansion modules and data blocks the panel engine (026) routes by name
         DSP44HW, RM44HW, RM88, SC106, DVUS, DVUC, DVUP, AreaData, ZoneData, ClassicUnlockPassword, CommonData2, CommonData3,
+        // The walk-test controller's (024) name for no device.
+        None = NoneDevice,
     }
 }

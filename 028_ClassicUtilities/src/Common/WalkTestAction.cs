@@ -50,20 +50,37 @@ namespace Classic.Utilities.Common
         /// </summary>
         CheckIfLiveLogIsOn = 10,
 
-        Retrieve = 11,
+        // The names the walk-test form (024 FrmWT) sends its actions by: the form sends an action's number and
+        // the walk-test controller (024 WalkTestController) reads it by its own names, so each is the action the
+        // controller answers as the form expects (areas, an area's zones, the areas' status, start, cancel,
+        // close).
+        Retrieve = GetAreas,
 
-        InitialTest = 12,
+        InitialTest = CancelEngWalkTest,
 
-        IniFinished = 13,
+        IniFinished = StartEngWalkTest,
 
-        StartTest = 14,
+        StartTest = CancelUserWalkTest,
 
-        SetFinished = 15,
+        SetFinished = StartUserWalkTest,
 
-        StopTest = 16,
+        StopTest = GetAreasStatus,
 
-        Stop = 17,
+        Stop = Close,
 
-        TestUid = 18
+        TestUid = GetZones,
+
+        // The controller's names.
+        UserStart = StartUserWalkTest,
+
+        UserStop = CancelUserWalkTest,
+
+        EngineerStart = StartEngWalkTest,
+
+        EngineerStop = CancelEngWalkTest,
+
+        SetLiveLog = CheckIfLiveLogIsOn,
+
+        GetStatusInformation = GetAreasStatus
     }
 }

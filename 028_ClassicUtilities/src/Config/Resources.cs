@@ -1,13 +1,16 @@
 namespace Classic.Config
 {
     /// <summary>
-    /// The names of the family's texts in CultureResources.
+    /// The names of the family's texts in CultureResources, and the walk-test form's (024 FrmWT) format texts.
     /// </summary>
     public static class Resources
     {
         public const string FrmWt009 = "FrmWt009";
-        public const string FrmWt010 = "FrmWt010";
-        public const string FrmWt011 = "FrmWt011";
+        // FrmWt010, FrmWt011, MsgSep and TextBranchPosition are the walk-test form's format texts (its progress,
+        // a position's result suffix, the separator of a list of positions, a position's label, whose second word
+        // the form reads back as its number): data the tree lacks, in its plainest form.
+        public const string FrmWt010 = "{0} %";
+        public const string FrmWt011 = " {0}";
         public const string FrmWt012 = "FrmWt012";
         public const string FrmWta000 = "FrmWta000";
         public const string FrmWta001 = "FrmWta001";
@@ -22,7 +25,7 @@ namespace Classic.Config
         public const string FrmWta010 = "FrmWta010";
         public const string FrmWtd005 = "FrmWtd005";
         public const string FrmWtd006 = "FrmWtd006";
-        public const string MsgSep = "MsgSep";
-        public const string TextBranchPosition = "TextBranchPosition";
+        public const string MsgSep = ", ";
+        public const string TextBranchPosition = "{0} {1}";
     }
 }

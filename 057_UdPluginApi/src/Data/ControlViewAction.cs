@@ -72,6 +72,9 @@ namespace UdPluginApi.Data
         EditedClass1PriValue,
         OperationComplete,
         TestComplete,
-        SetRssi
+        SetRssi,
+        // Classic walk test (024 ControlViewPanelBase): a view task asks its view to open, which the view's router
+        // does for an Operation.
+        LoadDevice = Operation
     }
 }

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using Classic.Utilities;
+using Classic.Utilities.Common;
 using Classic.Utilities.Configuration;
 using UdPluginApi;
 using UdPluginApi.Events;
@@ -68,6 +69,11 @@ namespace Classic.CommandControl
         private volatile bool stopped = true;
 
         private int statusRefreshDueTime = 500;
+
+        /// <summary>
+        /// The walk test the view started, until command and control stops or another starts.
+        /// </summary>
+        private WalkTestController walkTest;
 
         /// <summary>
         /// Reads the panel model and firmware from the database and builds the status device lists
@@ -178,6 +184,11 @@ namespace Classic.CommandControl
         /// </summary>
         public void PerformOperation(int deviceType, int commandId, int[] deviceList, int actionType, params object[] args)
         {
+            if (deviceType == (int)ATSDevices.Transit)
+            {
+                this.PerformWalkTestOperation(commandId, deviceList, actionType, args);
+                return;
+            }
             if (actionType == 1)
             {
                 lock (this.requestedDevices)
@@ -202,6 +213,48 @@ namespace Classic.CommandControl
             }
         }
 
+        /// <summary>
+        /// The walk test, as the view offers it (device kind Transit; command 10 the user walk test, 11 the
+        /// engineer's, as the view's router opens its form): action 0 starts it on the selected areas, which opens
+        /// its form; the form's actions (WalkTestAction) go to the running walk test, whose replies reach the form
+        /// as view changes. A failure is reported as a warning.
+        /// </summary>
+        private void PerformWalkTestOperation(int commandId, int[] areas, int actionType, object[] args)
+        {
+            try
+            {
+                if (actionType == 0)
+                {
+                    this.StopWalkTest();
+                    this.walkTest = new WalkTestController(this.panelConnection, this.deviceIdentifier, (SetOperation)commandId, areas ?? new int[0], this.DeviceControlViewActionCallback, this.DeviceLogCallback);
+                    this.walkTest.Device = ATSDevices.Transit;
+                    Exception error = ((IPanelTask)this.walkTest).HandleLoad();
+                    if (error != null)
+                    {
+                        this.Warn(error);
+                    }
+                    return;
+                }
+                if (this.walkTest != null)
+                {
+                    this.walkTest.PerformOperation((WalkTestAction)actionType, args);
+                }
+            }
+            catch (Exception ex)
+            {
+                this.Warn(ex);
+            }
+        }
+
+        private void StopWalkTest()
+        {
+            WalkTestController running = Interlocked.Exchange(ref this.walkTest, null);
+            if (running != null)
+            {
+                ((IPanelTask)running).HandleUnload();
+            }
+        }
+
         void ICommandController.Start()
         {
             this.stopped = false;
@@ -209,11 +262,13 @@ namespace Classic.CommandControl
         }
 
         /// <summary>
-        /// Only sets a flag; a pending timer still fires once, sees the flag and does not re-arm.
+        /// Sets a flag (a pending timer still fires once, sees the flag and does not re-arm) and ends the walk
+        /// test.
         /// </summary>
         void ICommandController.Stop()
         {
             this.stopped = true;
+            this.StopWalkTest();
         }
 
         void ICommandController.Reconnect(string login)
