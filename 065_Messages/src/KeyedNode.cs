@@ -11,7 +11,7 @@ internal sealed class KeyedNode : ElementAccessor {
     internal override void Initialize() { }
 
     internal override void Load( System.IO.Stream stream ) {
-        // Read and Write must agree: the element body follows the key only when the key is
+        // Load and Save must agree: the element body follows the key only when the key is
         // nonzero.
         currentKey = decimal.ToUInt64( ReadNumber( stream, 0, (decimal) ulong.MaxValue ) );
         if( currentKey > 0UL ) {
