@@ -190,11 +190,18 @@ namespace Classic.Tests
                     string result = null, zones = null;
                     int progress = -1;
                     WalkTestForm form = null;
+                    var clock = Stopwatch.StartNew();
                     script.Tick += (sender, e) =>
                     {
                         form = form ?? Application.OpenForms.OfType<WalkTestForm>().FirstOrDefault();
                         if (form == null)
                             return;
+                        // The form is modal: a walk test that doesn't end is closed here, so that the test ends.
+                        if (clock.Elapsed > TimeSpan.FromSeconds(30))
+                        {
+                            form.Close();
+                            return;
+                        }
                         ListView areas = Field<ListView>(form, "Lsv2"), walked = Field<ListView>(form, "Lsv1");
                         if (step == 0 && areas.Items.Count == 2)
                         {
@@ -218,8 +225,7 @@ namespace Classic.Tests
                     script.Start();
 
                     controller.PerformOperation((int)ATSDevices.Transit, 10, new[] { 1, 2 }, 0);
-                    var clock = Stopwatch.StartNew();
-                    while ((step < 3 || form.Visible) && clock.Elapsed < TimeSpan.FromSeconds(30))
+                    while ((form == null || form.Visible) && clock.Elapsed < TimeSpan.FromSeconds(35))
                     {
                         Application.DoEvents();
                         Thread.Sleep(10);
