@@ -80,6 +80,9 @@ namespace UdPluginApi.Data
         ShowResult = SetRssi + 1,
         Control_CompleteSuccess,
         Control_Active,
-        InvertedWalkTest
+        InvertedWalkTest,
+        // Classic walk test (024 ControlViewPanelBase): a view task asks its view to open, which the view's router
+        // does for an Operation.
+        LoadDevice = Operation
     }
 }
