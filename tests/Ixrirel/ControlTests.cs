@@ -13,6 +13,10 @@ using Xunit;
 
 namespace IXRIREL.Tests
 {
+    // IXRIREL's own, not the global-namespace ones other families' assemblies show the tests.
+    using ClassID = IXRIREL.Utilities.ClassID;
+    using ControlState = IXRIREL.Utilities.ControlState;
+
     /// <summary>
     /// IXRIREL's command &amp; control controls (044) as the controller starts them for an operation
     /// (CommandControlController.PerformOperation → ControlOperations.Create, then the control's
@@ -105,7 +109,7 @@ namespace IXRIREL.Tests
         private sealed class UnsetArea : FakeControl, IControlUnsetArea
         {
             public bool UnsetAreas() => Call("UnsetAreas");
-            public ControlAreaAlarm GetAlarm(bool getFirst) => getFirst ? new ControlAreaAlarm(new ControlAreaAlarm.Kind(default(EventType), IXRIREL.Utilities.ClassID.Zone, 4), new ControlAreaAlarm.Details(21, new[] { 1 }, default(EventCategory))) : null;
+            public ControlAreaAlarm GetAlarm(bool getFirst) => getFirst ? new ControlAreaAlarm(new ControlAreaAlarm.Kind(default(EventType), ClassID.Zone, 4), new ControlAreaAlarm.Details(21, new[] { 1 }, default(EventCategory))) : null;
             public bool ConfirmAlarm(short eventId) => Call("ConfirmAlarm " + eventId);
             public ControlAreaAlarm GetFault(bool getFirst) => null;
             public bool ConfirmFault(short eventId) => Call("ConfirmFault " + eventId);
@@ -114,7 +118,7 @@ namespace IXRIREL.Tests
 
         private sealed class Walk : FakeControl, IControlWalkTest
         {
-            public ControlAreaAlarm GetWalkList(bool getFirst) => Call("GetWalkList") && getFirst ? new ControlAreaAlarm(new ControlAreaAlarm.Kind(default(EventType), IXRIREL.Utilities.ClassID.Zone, 2), new ControlAreaAlarm.Details(5, null, default(EventCategory))) : null;
+            public ControlAreaAlarm GetWalkList(bool getFirst) => Call("GetWalkList") && getFirst ? new ControlAreaAlarm(new ControlAreaAlarm.Kind(default(EventType), ClassID.Zone, 2), new ControlAreaAlarm.Details(5, null, default(EventCategory))) : null;
             public ControlAreaAlarm GetWalkEvent(bool getFirst) => null;
             public ControlAreaAlarm GetWalkResult(bool getFirst) => null;
             public bool StartWalk(bool reporting) => Call("StartWalk " + reporting);

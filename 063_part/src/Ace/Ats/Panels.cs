@@ -15,12 +15,12 @@ namespace Ace.Ats
         }
 
         /// <summary>
-        /// A builder packing messages of the factory into one message, as AdvancedControlPanel's (020's record
-        /// sequences batch their row requests with it).
+        /// The builder packing messages of the factory behind the header the id names, AdvancedControlPanel's (020's
+        /// record sequences batch their row requests with it).
         /// </summary>
         public static IMessageBuilder CreateMessageBuilder(IMessageFactory factory, string id)
         {
-            return new CompoundMessageBuilder(factory);
+            return AdvancedControlPanel.CreateMessageBuilder(factory, id);
         }
     }
 
