@@ -1,37 +1,57 @@
 // The rest of ControlRegistry (ControlRegistry.cs holds only its device table): the command and
 // control session PanelConnection starts, written from PanelConnection's calls.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Ace;
 using EvteTix.Panel.Connection;
 using EvteTix.Utilities;
+using UdPluginApi.Controls;
 using UdPluginApi.Utilities;
 
 /// <summary>
-/// Names of one device type's texts (the table's five slots).
+/// The panel's names for one device type (ZENBEZA's PanelDeviceCache.DeviceDescriptor, 038, is the
+/// same table): its status flag, item property, read request, bulk read request (the valid objects)
+/// and name request. A null member means the type lacks that feature.
 /// </summary>
 internal sealed class DeviceInfo
 {
-    internal DeviceInfo(string name, string plural, string description, string activeText, string inactiveText)
+    internal DeviceInfo(string enabledPropertyName, string itemPropertyName, string readRequest, string bulkReadRequest, string nameRequest)
     {
-        Name = name;
-        Plural = plural;
-        Description = description;
-        ActiveText = activeText;
-        InactiveText = inactiveText;
+        EnabledPropertyName = enabledPropertyName;
+        ItemPropertyName = itemPropertyName;
+        ReadRequest = readRequest;
+        BulkReadRequest = bulkReadRequest;
+        NameRequest = nameRequest;
     }
 
-    internal string Name { get; }
-    internal string Plural { get; }
-    internal string Description { get; }
-    internal string ActiveText { get; }
-    internal string InactiveText { get; }
+    internal string EnabledPropertyName { get; }
+    internal string ItemPropertyName { get; }
+    internal string ReadRequest { get; }
+    internal string BulkReadRequest { get; }
+    internal string NameRequest { get; }
 }
 
 internal sealed partial class ControlRegistry
 {
     private readonly IPanelStatusObserver observer;
+    private readonly DeviceInfoTable devices = new DeviceInfoTable();
+    private readonly List<ControlBase> controls = new List<ControlBase>();
+    private readonly Dictionary<ATSDevices, BitArray> validObjects = new Dictionary<ATSDevices, BitArray>();
+    private readonly Dictionary<ATSDevices, IDictionary<int, string>> names = new Dictionary<ATSDevices, IDictionary<int, string>>();
     private bool started;
+
+    /// <summary>
+    /// The panel controls the session creates, by the interface asked for (ZENBEZA's ControlResolver,
+    /// 038, maps its controls the same way); any other kind is refused.
+    /// </summary>
+    private static readonly IDictionary<Type, Func<ControlRegistry, int[], IPanelControl>> factories = new Dictionary<Type, Func<ControlRegistry, int[], IPanelControl>>
+    {
+        [typeof(IControlLearnCard)] = LearnCardControl.CreateLearnCard,
+        [typeof(IControlTestCall)] = TestCallControl.CreateTestCall,
+        [typeof(IMonitorControl)] = MonitorPanelControl.CreateMonitor,
+        [typeof(IUserInfo)] = PanelUserInfo.Create,
+    };
 
     internal ControlRegistry(PanelConnection connection, IPanelStatusObserver observer, IUdProgressIndicator progress) : base(connection, progress)
     {
@@ -69,20 +89,176 @@ internal sealed partial class ControlRegistry
     {
         started = false;
         base.Stop();
+
+        foreach (ControlBase control in GetControls())
+        {
+            control.OnConnectionLost();
+        }
+    }
+
+    internal PanelConnection GetConnection()
+    {
+        return bdj();
     }
 
     /// <summary>
-    /// The panel controls (LearnCardControl, TestCallControl, MonitorPanelControl) are built on
-    /// ControlBase, which is in no part of the tree.
+    /// A control for the devices of the named types (ATSDevices names); names that match no type
+    /// leave the control without access.
     /// </summary>
-    internal T BeginControl<T>(string[] privileges) where T : UdPluginApi.Controls.IPanelControl
+    internal T BeginControl<T>(string[] privileges) where T : IPanelControl
     {
-        throw new NotSupportedException(typeof(T).Name);
+        List<int> ids = new List<int>();
+
+        foreach (string name in privileges)
+        {
+            ATSDevices device;
+
+            if (Enum.TryParse(name, out device))
+            {
+                ids.Add((int)device);
+            }
+        }
+
+        if (privileges.Length > 0 && ids.Count == 0)
+        {
+            throw new UnauthorizedAccessException();
+        }
+
+        return BeginControl<T>(ids.ToArray());
     }
 
-    internal T BeginControl<T>(int[] areas) where T : UdPluginApi.Controls.IPanelControl
+    internal T BeginControl<T>(int[] areas) where T : IPanelControl
     {
-        throw new NotSupportedException(typeof(T).Name);
+        Func<ControlRegistry, int[], IPanelControl> factory;
+
+        if (!factories.TryGetValue(typeof(T), out factory))
+        {
+            throw new NotSupportedException(typeof(T).Name);
+        }
+
+        return (T)factory(this, areas);
+    }
+
+    internal void AddControl(ControlBase control)
+    {
+        lock (controls)
+        {
+            controls.Add(control);
+        }
+    }
+
+    internal void RemoveControl(ControlBase control)
+    {
+        lock (controls)
+        {
+            controls.Remove(control);
+        }
+    }
+
+    private ControlBase[] GetControls()
+    {
+        lock (controls)
+        {
+            return controls.ToArray();
+        }
+    }
+
+    /// <summary>
+    /// The valid objects of a device type (bit i for object i + 1), read once with the type's bulk
+    /// request and kept; null for a type without one.
+    /// </summary>
+    internal BitArray GetDeviceBits(ATSDevices device)
+    {
+        DeviceInfo info;
+
+        lock (validObjects)
+        {
+            BitArray bits;
+
+            if (validObjects.TryGetValue(device, out bits))
+            {
+                return new BitArray(bits);
+            }
+        }
+
+        if (!devices.TryGetValue(device, out info) || info.BulkReadRequest == null)
+        {
+            return null;
+        }
+
+        IMessage reply = bdj().EndSendRequest(bdj().BeginSendRequest(bdj().CreateMessage(info.BulkReadRequest), null));
+        BitArray map = new BitArray((byte[])reply.GetProperty("Valid", 0, typeof(byte[])));
+
+        lock (validObjects)
+        {
+            validObjects[device] = map;
+        }
+
+        return new BitArray(map);
+    }
+
+    /// <summary>
+    /// The name of object number (one-based) of a device type: null for an invalid object or a type
+    /// without a name request. One reply may carry several consecutive names; all are kept.
+    /// </summary>
+    internal string ReadDeviceName(ATSDevices device, int number)
+    {
+        DeviceInfo info;
+
+        if (!devices.TryGetValue(device, out info) || info.NameRequest == null)
+        {
+            return null;
+        }
+
+        BitArray bits = GetDeviceBits(device);
+
+        if (bits != null && (number < 1 || number > bits.Length || !bits[number - 1]))
+        {
+            return null;
+        }
+
+        lock (names)
+        {
+            IDictionary<int, string> known;
+            string name;
+
+            if (names.TryGetValue(device, out known) && known.TryGetValue(number, out name))
+            {
+                return name;
+            }
+        }
+
+        IMessage request = bdj().CreateMessage(info.NameRequest);
+
+        request.SetProperty("Index", 0, number);
+
+        IMessage reply = bdj().EndSendRequest(bdj().BeginSendRequest(request, null));
+        int first = (int)reply.GetProperty("Index", 0, typeof(int));
+        string result = null;
+
+        lock (names)
+        {
+            IDictionary<int, string> known;
+
+            if (!names.TryGetValue(device, out known))
+            {
+                names[device] = known = new Dictionary<int, string>();
+            }
+
+            for (int i = 0; i < reply.Count; i++)
+            {
+                string value = (string)reply.GetProperty("Name", i, typeof(string));
+
+                known[first + i] = value;
+
+                if (first + i == number)
+                {
+                    result = value;
+                }
+            }
+        }
+
+        return result;
     }
 
     /// <summary>
@@ -136,8 +312,19 @@ internal sealed partial class ControlRegistry
         return flags;
     }
 
+    /// <summary>
+    /// A panel event is the session's when one of its controls takes it.
+    /// </summary>
     internal override bool IsRelevant(IMessage message)
     {
+        foreach (ControlBase control in GetControls())
+        {
+            if (control.HandleEvent(message))
+            {
+                return true;
+            }
+        }
+
         return false;
     }
 

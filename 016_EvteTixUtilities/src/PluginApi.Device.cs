@@ -15,7 +15,11 @@ namespace EvteTix.Utilities
         Door = 11,
         CommPath = 17,
         Fob = 28,
-        Reader = 39
+        Reader = 39,
+
+        // The class of protocol-independent panel events (014's LearnCardControl): they carry a
+        // subsystem and a user number instead of a device class and number.
+        ProtocolIndependent = 0
     }
 
 

@@ -46,7 +46,15 @@ namespace Tests.EvteTix
         /// </summary>
         internal static void WriteFamilyDriver(string path)
         {
-            new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType)
+            FamilyDriver().Save(path);
+        }
+
+        /// <summary>
+        /// The family driver's messages, for tests that add the messages of their own job.
+        /// </summary>
+        internal static DriverImage FamilyDriver()
+        {
+            return new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType)
                 .Add("Ats:Disconnect", 0x50, 2)
                 .Add("Ats:ChangeAccess", 0x51, 17).With("PinCode", DriverValue.Bytes, 2, 6).With("Download", DriverValue.Unsigned, 8, 1)
                     .With("Upload", DriverValue.Unsigned, 9, 1).With("LogRead", DriverValue.Unsigned, 10, 1).With("Control", DriverValue.Unsigned, 11, 1)
@@ -57,8 +65,7 @@ namespace Tests.EvteTix
                     .With("GrantedLogRead", DriverValue.Unsigned, 4, 1).With("GrantedControl", DriverValue.Unsigned, 5, 1)
                     .With("GrantedDiagnostics", DriverValue.Unsigned, 6, 1).With("GrantedMonitor", DriverValue.Unsigned, 7, 1)
                 .Factory(15).With("RequestPanelId", DriverValue.Bytes, 0, 8).With("SoftwareVersion", DriverValue.Unsigned, 8, 4)
-                    .With("LocationId", DriverValue.Unsigned, 12, 1).With("Configured", DriverValue.Unsigned, 13, 1).With("Expander", DriverValue.Unsigned, 14, 1)
-                .Save(path);
+                    .With("LocationId", DriverValue.Unsigned, 12, 1).With("Configured", DriverValue.Unsigned, 13, 1).With("Expander", DriverValue.Unsigned, 14, 1);
         }
 
         /// <summary>

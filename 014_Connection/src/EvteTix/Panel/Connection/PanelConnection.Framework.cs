@@ -264,9 +264,9 @@ namespace EvteTix.Panel.Connection
         }
 
         /// <summary>
-        /// The connection the operation runs on.
+        /// The connection the operation runs on (also read by the session's controls, PanelUserInfo).
         /// </summary>
-        protected PanelConnection bdj()
+        internal PanelConnection bdj()
         {
             return connection;
         }

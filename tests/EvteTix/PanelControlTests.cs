@@ -1,0 +1,214 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Ace;
+using Ace.Communication;
+using AcePanel;
+using global::EvteTix.Panel.Connection;
+using global::EvteTix.Utilities;
+using UdPluginApi.Utilities;
+using Xunit;
+
+namespace Tests.EvteTix
+{
+    /// <summary>
+    /// The panel controls of EvteTix's command and control session (014 ControlRegistry), as the
+    /// host reaches them through the connection's IActiveSystemControl, against stubs/AcePanel: the
+    /// family driver (ConnectionTests.FamilyDriver) gets the controls' messages.
+    /// </summary>
+    [Collection("EvteTix panel link")]
+    public sealed class PanelControlTests : IPanelConnectionEvents, IUdFailureLog, IPanelStatusObserver, IDisposable
+    {
+        private readonly PanelStandIn panel = new PanelStandIn(0);
+        private readonly string linkDriver = Path.Combine(Path.GetDirectoryName(typeof(global::Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
+        private readonly string familyDriver = Path.Combine(Path.GetDirectoryName(new Uri(typeof(PanelConnection).Assembly.EscapedCodeBase).LocalPath), "EvteTix", "EvteTix.Panel.Connection.dll");
+        private readonly PanelConnection connection;
+        private ICommunicationChannel channel;
+
+        public PanelControlTests()
+        {
+            ConnectionTests.WriteLinkDriver(linkDriver);
+            Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
+            ConnectionTests.FamilyDriver()
+                .Add("Ats:NetworkInfoUser", 0x5A, 20).With("GrantedUpload", DriverValue.Unsigned, 2, 1).With("GrantedDownload", DriverValue.Unsigned, 3, 1)
+                    .With("GrantedLogRead", DriverValue.Unsigned, 4, 1).With("GrantedControl", DriverValue.Unsigned, 5, 1)
+                    .With("GrantedDiagnostics", DriverValue.Unsigned, 6, 1).With("GrantedMonitor", DriverValue.Unsigned, 7, 1)
+                    .With("Protocol", DriverValue.Unsigned, 8, 1).With("ReconnectCount", DriverValue.Unsigned, 9, 1).With("UserName", DriverValue.Bytes, 10, 10)
+                .Add("Ats:CommandTestCallRequest", 0x60, 3).With("TestCallRequestDevice", DriverValue.Unsigned, 2, 1)
+                .Add("Ats:CommandTestCallReply", 0x61, 4).With("Operable", DriverValue.Unsigned, 2, 1).With("TestCallState", DriverValue.Unsigned, 3, 1)
+                .Add("Ats:LearnCardRequestIdentityIn", 0x62, 12).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1).With("LearnCardIdentity", DriverValue.Bytes, 3, 9)
+                .Add("Ats:LearnCardIdentityIn", 0x63, 3).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1)
+                .Add("Ats:LearnCardIn", 0x64, 12).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1).With("LearnCardIdentity", DriverValue.Bytes, 3, 9)
+                .Add("Ats:StartCommandRequest", 0x65, 2)
+                .Add("Ats:CommandReply", 0x66, 3).With("Operable", DriverValue.Unsigned, 2, 1)
+                .Save(familyDriver);
+            ForgetLoadedDrivers();
+
+            ConnectionTests.AnswerProbe(panel);
+            panel.Answer(0x51, new byte[] { 0x51, 0 });
+            panel.Answer(0x44, new byte[] { 0x45, 2, 3, 0xF1 });
+            panel.Answer(0x52, new byte[] { 0x5A, 18, 1, 1, 1, 1, 1, 1, 7, 2, 5, (byte)'A', (byte)'l', (byte)'i', (byte)'c', (byte)'e', 0, 0, 0, 0 });
+            channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
+            connection = new PanelConnection(this, null, null, 1, this);
+            connection.BindConnection(channel);
+            connection.EndAcceptConnection(connection.BeginAcceptConnection(5000, 0, PanelConnection.ConnectionFlags.Default, data => { }, null, null));
+        }
+
+        public void Dispose()
+        {
+            connection.Dispose();
+            (channel as IDisposable)?.Dispose();
+            panel.Dispose();
+            File.Delete(linkDriver);
+            Directory.Delete(Path.GetDirectoryName(familyDriver), true);
+            ForgetLoadedDrivers();
+        }
+
+        /// <summary>
+        /// The connection keeps its drivers while they are alive (MessageFactoryProvider's weak
+        /// references): a test that writes other messages makes it load them again.
+        /// </summary>
+        internal static void ForgetLoadedDrivers()
+        {
+            Type provider = typeof(PanelConnection).Assembly.GetType("MessageFactoryProvider");
+            foreach (FieldInfo field in provider.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(WeakReference)))
+                ((WeakReference)field.GetValue(null)).Target = null;
+        }
+
+        private IActiveSystemControl Control()
+        {
+            IActiveSystemControl control = connection;
+            control.StartCommandAndControl(this);
+            return control;
+        }
+
+        /// <summary>
+        /// Command and control asks for control and monitor access; a test call goes to the panel
+        /// with the door number, and its state comes from the panel's reply.
+        /// </summary>
+        [Fact]
+        public void TestCallStartsOnTheDoorAndReadsItsState()
+        {
+            panel.Answer(0x60, new byte[] { 0x61, 2, 1, 3 });
+            using (IControlTestCall testCall = Control().BeginControl<IControlTestCall>(new int[0]))
+            {
+                Assert.True(testCall.StartTest(4));
+                Assert.Equal(3, testCall.GetTestState());
+            }
+
+            byte[] access = panel.Requests.First(request => request[0] == 0x51);
+            Assert.Equal(new byte[] { 1, 1 }, new[] { access[11], access[13] });
+            Assert.Equal(4, panel.Requests.First(request => request[0] == 0x60)[2]);
+        }
+
+        /// <summary>
+        /// A panel that answers the test call as not operable gives false.
+        /// </summary>
+        [Fact]
+        public void TestCallTheDoorCannotRunIsRefused()
+        {
+            panel.Answer(0x60, new byte[] { 0x61, 2, 0, 0 });
+            using (IControlTestCall testCall = Control().BeginControl<IControlTestCall>(new int[0]))
+                Assert.False(testCall.StartTest(2));
+        }
+
+        /// <summary>
+        /// Learning a card: the combined request's reply name is hidden (StringLookup 1514107423),
+        /// so the reader request pair goes out together and the card comes from the second reply,
+        /// under the reader number the panel gives.
+        /// </summary>
+        [Fact]
+        public void LearnCardFallsBackToTheReaderRequestsAndReportsTheCard()
+        {
+            byte[] card = { 0xDE, 0xAD, 0xBE, 0xEF };
+            panel.Answer(0x62, new byte[] { 0x66, 1, 1 });
+            panel.Answer(0x63, new byte[] { 0x64, 10, 6, 4, 0xDE, 0xAD, 0xBE, 0xEF, 0, 0, 0, 0 });
+            var learned = new List<KeyValuePair<int, byte[]>>();
+            using (IControlLearnCard learn = Control().BeginControl<IControlLearnCard>(new int[0]))
+            {
+                learn.OnLearnCard += (user, data) => learned.Add(new KeyValuePair<int, byte[]>(user, data));
+                learn.LearnCardForUser(9, new byte[] { 1, 2 });
+            }
+
+            Assert.Equal(6, learned.Single().Key);
+            Assert.Equal(card, learned.Single().Value);
+            Assert.Equal(9, panel.Requests.First(request => request[0] == 0x63)[2]);
+        }
+
+        /// <summary>
+        /// The readers a card can be learned on are the panel's valid readers, read by the reader
+        /// type's bulk request, whose name is hidden (StringLookup 1514098956): nothing is sent.
+        /// Other device types offer none.
+        /// </summary>
+        [Fact]
+        public void LearnCardReadersStopAtTheHiddenRequestName()
+        {
+            using (IControlLearnCard learn = Control().BeginControl<IControlLearnCard>(new int[0]))
+            {
+                int sent = panel.Requests.Count;
+                Assert.NotNull(Record.Exception(() => learn.GetAvailableDevices((int)ATSDevices.In)));
+                Assert.Null(learn.GetAvailableDevices((int)ATSDevices.Zone));
+                Assert.Equal(sent, panel.Requests.Count);
+            }
+        }
+
+        /// <summary>
+        /// The monitor sends its start command; the user information is the connection's network
+        /// information; a control kind the family has no control for is refused.
+        /// </summary>
+        [Fact]
+        public void MonitorStartsAndUserInfoReadsTheConnectionsUser()
+        {
+            panel.Answer(0x65, new byte[] { 0x66, 1, 1 });
+            IActiveSystemControl control = Control();
+            using (IMonitorControl monitor = control.BeginControl<IMonitorControl>(new int[0]))
+                Assert.True(monitor.Start());
+            using (IUserInfo user = control.BeginControl<IUserInfo>(new int[0]))
+            {
+                Assert.Equal("Alice", user.Name);
+                Assert.Equal(7, user.Index);
+                Assert.Equal(2, user.Language);
+            }
+
+            Assert.IsType<NotSupportedException>(Record.Exception(() => control.BeginControl<IControlZone>(new int[0])));
+        }
+
+        /// <summary>
+        /// Stopping command and control tells the session's controls the connection is gone.
+        /// </summary>
+        [Fact]
+        public void StoppingCommandAndControlTellsTheControls()
+        {
+            IActiveSystemControl control = Control();
+            bool lost = false;
+            using (IControlTestCall testCall = control.BeginControl<IControlTestCall>(new int[0]))
+            {
+                testCall.ConnectionLost += () => lost = true;
+                control.StopCommandAndControl();
+            }
+
+            Assert.True(lost);
+            Assert.False(control.IsActive);
+        }
+
+        void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download) { }
+        void IPanelConnectionEvents.CommunicationTimeout(string message) { }
+        string IPanelConnectionEvents.ReadConfigurationSetting(string name) => null;
+        int IPanelConnectionEvents.ReadConfigurationSetting(string name, int defaultValue) => defaultValue;
+        byte[] IPanelConnectionEvents.GetMasterEncryptionKey(EncryptionMode mode) => null;
+        string IPanelConnectionEvents.GetPin(Action<Exception> warn) => "1234";
+        bool IPanelConnectionEvents.CommonUsers() => false;
+        void IPanelConnectionEvents.ChangeSystemIdentifier(DeviceDiscoveryData deviceInfo) { }
+        bool IUdFailureLog.LogOn => false;
+        void IUdFailureLog.Write(string message) { }
+        void IPanelStatusObserver.UpdateDeviceFlags(int deviceType, int deviceIndex, IDictionary<string, bool> deviceFlags) { }
+        void IPanelStatusObserver.UpdateAlarms(PanelStatusEvent[] alarms) { }
+        void IPanelStatusObserver.UpdateTime(TimeSpan timeSpan, int startMonth, int startWeek, int endMonth, int endWeek, int utc) { }
+        bool IPanelStatusObserver.LogEvent(DateTime timeStamp, int uniqueId, int type, int eventId, int eventSource, int sourceId, string eventText, int? area, long? details) => false;
+        void IPanelStatusObserver.Cancelled(Exception reason) { }
+        void IPanelStatusObserver.Warn(Exception warning) { }
+        void IPanelStatusObserver.Restarted() { }
+    }
+}
