@@ -21,11 +21,11 @@ internal sealed class AtsPanelSession : ProcessStep
     /// <summary>
     /// Fixed at five for every device and message.
     /// </summary>
-    internal override int StepCount() => 0x5;
-    protected internal override void OnStart()
+    internal override int StageCount() => 0x5;
+    protected internal override void InitializeMessages()
     {
     }
-    protected internal override void OnStop()
+    protected internal override void RunStages()
     {
     }
 }

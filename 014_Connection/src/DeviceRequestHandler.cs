@@ -180,12 +180,12 @@ internal sealed class DeviceRequestHandler : IPanelContext
 
     private Action Continue(ChainBuilder chain)
     {
-        return chain.__ncd580bfc4c176e18cc259f01(new Action(Complete));
+        return chain.BuildChain(new Action(Complete));
     }
 
     private Action ContinueAlternate(ChainBuilder chain)
     {
-        return chain.__na558896416f22ffcf014f3fd(new Action(Complete));
+        return chain.BuildRetryChain(new Action(Complete));
     }
 
     private void Complete()

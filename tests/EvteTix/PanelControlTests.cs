@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Ace;
-using Ace.Communication;
 using AcePanel;
 using global::EvteTix.Panel.Connection;
 using global::EvteTix.Utilities;
@@ -19,67 +16,27 @@ namespace Tests.EvteTix
     /// family driver (ConnectionTests.FamilyDriver) gets the controls' messages.
     /// </summary>
     [Collection("EvteTix panel link")]
-    public sealed class PanelControlTests : IPanelConnectionEvents, IUdFailureLog, IPanelStatusObserver, IDisposable
+    public sealed class PanelControlTests : IPanelStatusObserver, IDisposable
     {
-        private readonly PanelStandIn panel = new PanelStandIn(0);
-        private readonly string linkDriver = Path.Combine(Path.GetDirectoryName(typeof(global::Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
-        private readonly string familyDriver = Path.Combine(Path.GetDirectoryName(new Uri(typeof(PanelConnection).Assembly.EscapedCodeBase).LocalPath), "EvteTix", "EvteTix.Panel.Connection.dll");
-        private readonly PanelConnection connection;
-        private ICommunicationChannel channel;
+        private readonly PanelLink link = new PanelLink(driver => driver
+            .Add("Ats:CommandTestCallRequest", 0x60, 3).With("TestCallRequestDevice", DriverValue.Unsigned, 2, 1)
+            .Add("Ats:CommandTestCallReply", 0x61, 4).With("Operable", DriverValue.Unsigned, 2, 1).With("TestCallState", DriverValue.Unsigned, 3, 1)
+            .Add("Ats:LearnCardRequestIdentityIn", 0x62, 12).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1).With("LearnCardIdentity", DriverValue.Bytes, 3, 9)
+            .Add("Ats:LearnCardIdentityIn", 0x63, 3).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1)
+            .Add("Ats:LearnCardIn", 0x64, 12).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1).With("LearnCardIdentity", DriverValue.Bytes, 3, 9)
+            .Add("Ats:StartCommandRequest", 0x65, 2)
+            .Add("Ats:CommandReply", 0x66, 3).With("Operable", DriverValue.Unsigned, 2, 1));
 
-        public PanelControlTests()
-        {
-            ConnectionTests.WriteLinkDriver(linkDriver);
-            Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
-            ConnectionTests.FamilyDriver()
-                .Add("Ats:NetworkInfoUser", 0x5A, 20).With("GrantedUpload", DriverValue.Unsigned, 2, 1).With("GrantedDownload", DriverValue.Unsigned, 3, 1)
-                    .With("GrantedLogRead", DriverValue.Unsigned, 4, 1).With("GrantedControl", DriverValue.Unsigned, 5, 1)
-                    .With("GrantedDiagnostics", DriverValue.Unsigned, 6, 1).With("GrantedMonitor", DriverValue.Unsigned, 7, 1)
-                    .With("Protocol", DriverValue.Unsigned, 8, 1).With("ReconnectCount", DriverValue.Unsigned, 9, 1).With("UserName", DriverValue.Bytes, 10, 10)
-                .Add("Ats:CommandTestCallRequest", 0x60, 3).With("TestCallRequestDevice", DriverValue.Unsigned, 2, 1)
-                .Add("Ats:CommandTestCallReply", 0x61, 4).With("Operable", DriverValue.Unsigned, 2, 1).With("TestCallState", DriverValue.Unsigned, 3, 1)
-                .Add("Ats:LearnCardRequestIdentityIn", 0x62, 12).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1).With("LearnCardIdentity", DriverValue.Bytes, 3, 9)
-                .Add("Ats:LearnCardIdentityIn", 0x63, 3).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1)
-                .Add("Ats:LearnCardIn", 0x64, 12).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1).With("LearnCardIdentity", DriverValue.Bytes, 3, 9)
-                .Add("Ats:StartCommandRequest", 0x65, 2)
-                .Add("Ats:CommandReply", 0x66, 3).With("Operable", DriverValue.Unsigned, 2, 1)
-                .Save(familyDriver);
-            ForgetLoadedDrivers();
-
-            ConnectionTests.AnswerProbe(panel);
-            panel.Answer(0x51, new byte[] { 0x51, 0 });
-            panel.Answer(0x44, new byte[] { 0x45, 2, 3, 0xF1 });
-            panel.Answer(0x52, new byte[] { 0x5A, 18, 1, 1, 1, 1, 1, 1, 7, 2, 5, (byte)'A', (byte)'l', (byte)'i', (byte)'c', (byte)'e', 0, 0, 0, 0 });
-            channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
-            connection = new PanelConnection(this, null, null, 1, this);
-            connection.BindConnection(channel);
-            connection.EndAcceptConnection(connection.BeginAcceptConnection(5000, 0, PanelConnection.ConnectionFlags.Default, data => { }, null, null));
-        }
+        private PanelStandIn panel => link.Panel;
 
         public void Dispose()
         {
-            connection.Dispose();
-            (channel as IDisposable)?.Dispose();
-            panel.Dispose();
-            File.Delete(linkDriver);
-            Directory.Delete(Path.GetDirectoryName(familyDriver), true);
-            ForgetLoadedDrivers();
-        }
-
-        /// <summary>
-        /// The connection keeps its drivers while they are alive (MessageFactoryProvider's weak
-        /// references): a test that writes other messages makes it load them again.
-        /// </summary>
-        internal static void ForgetLoadedDrivers()
-        {
-            Type provider = typeof(PanelConnection).Assembly.GetType("MessageFactoryProvider");
-            foreach (FieldInfo field in provider.GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => f.FieldType == typeof(WeakReference)))
-                ((WeakReference)field.GetValue(null)).Target = null;
+            link.Dispose();
         }
 
         private IActiveSystemControl Control()
         {
-            IActiveSystemControl control = connection;
+            IActiveSystemControl control = link.Connection;
             control.StartCommandAndControl(this);
             return control;
         }
@@ -193,16 +150,6 @@ namespace Tests.EvteTix
             Assert.False(control.IsActive);
         }
 
-        void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download) { }
-        void IPanelConnectionEvents.CommunicationTimeout(string message) { }
-        string IPanelConnectionEvents.ReadConfigurationSetting(string name) => null;
-        int IPanelConnectionEvents.ReadConfigurationSetting(string name, int defaultValue) => defaultValue;
-        byte[] IPanelConnectionEvents.GetMasterEncryptionKey(EncryptionMode mode) => null;
-        string IPanelConnectionEvents.GetPin(Action<Exception> warn) => "1234";
-        bool IPanelConnectionEvents.CommonUsers() => false;
-        void IPanelConnectionEvents.ChangeSystemIdentifier(DeviceDiscoveryData deviceInfo) { }
-        bool IUdFailureLog.LogOn => false;
-        void IUdFailureLog.Write(string message) { }
         void IPanelStatusObserver.UpdateDeviceFlags(int deviceType, int deviceIndex, IDictionary<string, bool> deviceFlags) { }
         void IPanelStatusObserver.UpdateAlarms(PanelStatusEvent[] alarms) { }
         void IPanelStatusObserver.UpdateTime(TimeSpan timeSpan, int startMonth, int startWeek, int endMonth, int endWeek, int utc) { }
