@@ -10,6 +10,7 @@ using System.Globalization;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
+using System.Xml;
 using Ace;
 using Ace.Ats;
 using EvteTix.Config;
@@ -407,15 +408,45 @@ namespace EvteTix.Panel.Connection
             bdj().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
         }
 
+        /// <summary>
+        /// Reads the configuration's blocks, with the record handler also the users', then lets the
+        /// application verify what was read (not for the device simulator).
+        /// </summary>
         protected override void Execute()
         {
             // The definition names the panel's blocks and the tables they go to.
             DefinitionLoaded(bdj().GetSynchronizationDefinition2());
+
+            if ((options & DownloadOptions.UseDownloadRecordHandler) != 0)
+            {
+                DefinitionLoaded(bdj().GetUsersDefinition2());
+            }
+
+            if ((options & DownloadOptions.Simulator) == 0)
+            {
+                bdj().VerifyConfigurationOptions(false, true);
+            }
         }
 
         protected virtual void DefinitionLoaded(string definition)
         {
-            bdj().VerifyConfigurationOptions(false, true);
+            ReadBlocks(new PanelHost(bdj(), definition).Load());
+        }
+
+        /// <summary>
+        /// Reads each block of the definition from the panel into the database: a download writes
+        /// the blocks' rows again, a synchronization only the records that differ.
+        /// </summary>
+        internal virtual void ReadBlocks(XmlDocument definition)
+        {
+            IList<PanelBlock> blocks = PanelBlock.Read(definition);
+
+            for (int i = 0; i < blocks.Count; i++)
+            {
+                blocks[i].Write(database, bdj().GetPanelId(), blocks[i].ReadPanel(bdj()), (options & DownloadOptions.Download) != 0);
+
+                GetProgressIndicator()?.Progress((i + 1) * 100 / blocks.Count, null);
+            }
         }
 
         protected override void OnFinished()
@@ -436,6 +467,7 @@ namespace EvteTix.Panel.Connection
         protected override void Execute()
         {
             DefinitionLoaded(bdj().GetUsersDefinition2());
+            bdj().VerifyConfigurationOptions(false, true);
         }
     }
 
@@ -450,9 +482,36 @@ namespace EvteTix.Panel.Connection
 
         internal IList<SynchronizeReport> Result { get; private set; }
 
-        protected override void DefinitionLoaded(string definition)
+        /// <summary>
+        /// Only the configuration is compared, and nothing is verified.
+        /// </summary>
+        protected override void Execute()
         {
-            Result = new List<SynchronizeReport>();
+            DefinitionLoaded(bdj().GetSynchronizationDefinition2());
+        }
+
+        /// <summary>
+        /// Compares each block of the panel with the database: one report per block, listing the
+        /// records that differ (none when the block is the same on both sides).
+        /// </summary>
+        internal override void ReadBlocks(XmlDocument definition)
+        {
+            List<SynchronizeReport> reports = new List<SynchronizeReport>();
+
+            foreach (PanelBlock block in PanelBlock.Read(definition))
+            {
+                ChangeRange<RecordChangedStatus> states = block.Compare(block.ReadPanel(bdj()), block.ReadDatabase(GetDatabase(), bdj().GetPanelId()));
+                bool changed = false;
+
+                for (int index = block.First; index <= block.Last; index++)
+                {
+                    changed |= states[index] != RecordChangedStatus.Normal;
+                }
+
+                reports.Add(new SynchronizeReport(block.Type, changed ? states : null));
+            }
+
+            Result = reports;
         }
     }
 
