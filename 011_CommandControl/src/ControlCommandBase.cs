@@ -9,11 +9,11 @@ using UdPluginApi.Utilities;
 /// Base for controls that report state to the control view. Its state hooks do nothing. Subclasses
 /// handle service actions.
 /// </summary>
-internal abstract class ControlCommandBase<T0, T1, T2, T3> : dj<T0, T1> where T0 : IControlGeneric where T1 : struct where T2 : struct where T3 : struct
+internal abstract class ControlCommandBase<T0, T1, T2, T3> : ControlBase<T0, T1> where T0 : IControlGeneric where T1 : struct where T2 : struct where T3 : struct
 {
 	protected int[] channelIndices;
 
-	internal ControlCommandBase(IUdFailureLog failureLog, IActiveSystemControl systemControl, int deviceId, T1 initialState, int[] channels, EventHandler<EventUdDeviceControlViewChangedParameters> viewChanged, EventHandler<EventUdDeviceLog> deviceLog, EventHandler<EventUdDeviceControlProgressChangedParameters> progressChanged, aa mode)
+	internal ControlCommandBase(IUdFailureLog failureLog, IActiveSystemControl systemControl, int deviceId, T1 initialState, int[] channels, EventHandler<EventUdDeviceControlViewChangedParameters> viewChanged, EventHandler<EventUdDeviceLog> deviceLog, EventHandler<EventUdDeviceControlProgressChangedParameters> progressChanged, ControlMode mode)
 		: base(failureLog, systemControl, deviceId, initialState, channels, progressChanged, deviceLog, viewChanged, mode)
 	{
 		// Cloned so later changes to the caller's array do not reach this control. A null array
@@ -21,95 +21,95 @@ internal abstract class ControlCommandBase<T0, T1, T2, T3> : dj<T0, T1> where T0
 		channelIndices = (int[])channels.Clone();
 	}
 
-	protected internal override string GetStatusText(T1 state)
+	protected internal override string GetDescription(T1 state)
 	{
 		return string.Empty;
 	}
 
-	protected internal override string[] GetStatusLines(T1 state)
+	protected internal override string[] GetArguments(T1 state)
 	{
 		return new string[0];
 	}
 
-	protected internal override void ApplyState(T1 state)
+	protected internal override void BindActions(T1 state)
 	{
 	}
 
-	protected internal override void OnActivated(ControlState state)
+	protected internal override void OnControlState(ControlState state)
 	{
 	}
 
-	protected internal override void OnDeactivated(ControlState state)
+	protected internal override void OnControlStateFailed(ControlState state)
 	{
 	}
 
 	protected internal abstract void HandleServiceAction(ServiceActions action, params object[] parameters);
 
 	/// <summary>
-	/// Every Raise method sends nothing when aes has no subscribers. The data and command variants
+	/// Every Raise method sends nothing when the view handler has no subscribers. The data and command variants
 	/// also skip the log line in that case.
 	/// </summary>
 	protected void RaiseDataEvent(short code, byte[] data)
 	{
-		if (aes != null)
+		if (ViewChangedHandler != null)
 		{
-			afm(StringResolver.GetString(1527009879), new object[0]);
-			aes(this, new EventUdDeviceControlViewChangedParameters(aeo, (int)aep, (int)(object)aff(), ControlViewAction.ShowMeasurement, code, (object[])null, code, data));
+			LogInfoFormat(StringResolver.GetString(1527009879), new object[0]);
+			ViewChangedHandler(this, new EventUdDeviceControlViewChangedParameters(DeviceId, (int)Device, (int)(object)GetParameter(), ControlViewAction.ShowMeasurement, code, (object[])null, code, data));
 		}
 	}
 
 	protected void RaiseCommandEvent(short code, params object[] parameters)
 	{
-		if (aes != null)
+		if (ViewChangedHandler != null)
 		{
-			afm(StringResolver.GetString(1527009907), parameters);
-			aes(this, new EventUdDeviceControlViewChangedParameters(aeo, (int)aep, (int)(object)aff(), ControlViewAction.ShowButtonState, code, parameters, code));
+			LogInfoFormat(StringResolver.GetString(1527009907), parameters);
+			ViewChangedHandler(this, new EventUdDeviceControlViewChangedParameters(DeviceId, (int)Device, (int)(object)GetParameter(), ControlViewAction.ShowButtonState, code, parameters, code));
 		}
 	}
 
 	protected void RaiseStatusEvent(params object[] parameters)
 	{
 		// Logged before the subscriber check, so status is recorded even with no listener.
-		afm(StringResolver.GetString(1527009811), parameters);
-		if (aes != null)
+		LogInfoFormat(StringResolver.GetString(1527009811), parameters);
+		if (ViewChangedHandler != null)
 		{
-			afm(StringResolver.GetString(1527009849), parameters);
-			aes(this, new EventUdDeviceControlViewChangedParameters(aeo, (int)aep, (int)(object)aff(), ControlViewAction.ShowDipSwitch, 0, parameters));
+			LogInfoFormat(StringResolver.GetString(1527009849), parameters);
+			ViewChangedHandler(this, new EventUdDeviceControlViewChangedParameters(DeviceId, (int)Device, (int)(object)GetParameter(), ControlViewAction.ShowDipSwitch, 0, parameters));
 		}
 	}
 
 	protected void RaiseValueEvent(T2 value)
 	{
-		afm(StringResolver.GetString(1527010269), new object[1] { value });
-		if (aes != null)
+		LogInfoFormat(StringResolver.GetString(1527010269), new object[1] { value });
+		if (ViewChangedHandler != null)
 		{
 			// Convert.ToInt32 needs T2 to be IConvertible. An enum gives its underlying number,
 			// and other structs throw InvalidCastException.
-			aes(this, new EventUdDeviceControlViewChangedParameters(aeo, (int)aep, (int)(object)aff(), ControlViewAction.ShowInputState, 0, new object[1] { Convert.ToInt32(value) }));
+			ViewChangedHandler(this, new EventUdDeviceControlViewChangedParameters(DeviceId, (int)Device, (int)(object)GetParameter(), ControlViewAction.ShowInputState, 0, new object[1] { Convert.ToInt32(value) }));
 		}
 	}
 
 	protected void RaiseCodeEvent(T3 code)
 	{
-		afm(StringResolver.GetString(1527010301), new object[1] { code });
-		if (aes != null)
+		LogInfoFormat(StringResolver.GetString(1527010301), new object[1] { code });
+		if (ViewChangedHandler != null)
 		{
 			// Same IConvertible requirement as RaiseValueEvent, here for T3.
-			aes(this, new EventUdDeviceControlViewChangedParameters(aeo, (int)aep, (int)(object)aff(), ControlViewAction.ShowControllerState, Convert.ToInt32(code)));
+			ViewChangedHandler(this, new EventUdDeviceControlViewChangedParameters(DeviceId, (int)Device, (int)(object)GetParameter(), ControlViewAction.ShowControllerState, Convert.ToInt32(code)));
 		}
 	}
 
 	protected void RaiseKeyEvent(short key)
 	{
-		afm(StringResolver.GetString(1527010203), new object[1] { key });
-		if (aes != null)
+		LogInfoFormat(StringResolver.GetString(1527010203), new object[1] { key });
+		if (ViewChangedHandler != null)
 		{
-			aes(this, new EventUdDeviceControlViewChangedParameters(aeo, (int)aep, (int)(object)aff(), ControlViewAction.ShowKeyState, 0, new object[1] { key }));
+			ViewChangedHandler(this, new EventUdDeviceControlViewChangedParameters(DeviceId, (int)Device, (int)(object)GetParameter(), ControlViewAction.ShowKeyState, 0, new object[1] { key }));
 		}
 	}
 
 	protected void LogMessage(string message)
 	{
-		afl(message, new object[0]);
+		LogWarningFormat(message, new object[0]);
 	}
 }

@@ -15,12 +15,12 @@ internal sealed partial class OutputTestControl : ControlCommandBase<IControlOut
 	private int activationState;
 
 	internal OutputTestControl(IUdFailureLog failureLog, IActiveSystemControl systemControl, int deviceId, int[] channels, EventHandler<EventUdDeviceLog> deviceLog, EventHandler<EventUdDeviceControlViewChangedParameters> viewChanged)
-		: base(failureLog, systemControl, deviceId, bw.Ready, new int[0], viewChanged, deviceLog, null, aa.Standard)
+		: base(failureLog, systemControl, deviceId, bw.Ready, new int[0], viewChanged, deviceLog, null, ControlMode.Standard)
 	{
-		aep = ATSDevices.OutputTest;
+		Device = ATSDevices.OutputTest;
 	}
 
-	protected internal override string[] GetStatusLines(bw state)
+	protected internal override string[] GetArguments(bw state)
 	{
 		return new string[1] { StringResolver.GetString(1527018491) };
 	}
@@ -38,12 +38,12 @@ internal sealed partial class OutputTestControl : ControlCommandBase<IControlOut
 			StopTest((short)parameters[0]);
 			break;
 		case ServiceActions.Close:
-			afs();
+			((IErrorHolder)this).ClearError();
 			break;
 		}
 	}
 
-	protected internal override void OnActivated(ControlState state)
+	protected internal override void OnControlState(ControlState state)
 	{
 		// Only the first activation reports Enabled. Later activations do nothing.
 		if (Interlocked.CompareExchange(ref activationState, 1, 0) == 0)
@@ -52,7 +52,7 @@ internal sealed partial class OutputTestControl : ControlCommandBase<IControlOut
 		}
 	}
 
-	protected internal override void OnDeactivated(ControlState state)
+	protected internal override void OnControlStateFailed(ControlState state)
 	{
 	}
 
@@ -70,7 +70,7 @@ internal sealed partial class OutputTestControl : ControlCommandBase<IControlOut
 		if (Interlocked.CompareExchange(ref activationState, (int)closure.state, 1) == 1)
 		{
 			RaiseValueEvent(ActivationMode.None);
-			Utilities.FireAndForget(afe(), StringResolver.GetString(1527018381), waitCallback, null);
+			Utilities.FireAndForget(GetFailureLog(), StringResolver.GetString(1527018381), waitCallback, null);
 		}
 	}
 

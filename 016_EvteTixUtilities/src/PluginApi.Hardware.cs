@@ -155,7 +155,10 @@ namespace EvteTix.Utilities
         MenuGroup,
         FloorGroup,
         Lift,
-        MacroLogic
+        MacroLogic,
+
+        // The output test control of the command & control (011 OutputTestControl).
+        OutputTest
     }
 
     /// <summary>

@@ -72,6 +72,16 @@ namespace UdPluginApi.Data
         EditedClass1PriValue,
         OperationComplete,
         TestComplete,
-        SetRssi
+        SetRssi,
+        // EvteTix command & control (011): the actions its controls (ControlCommandBase and the base
+        // joined from ZENBEZA 035) raise; each is the router's action of the same arguments.
+        StartControl = InitialValues,
+        EndControl = PrintViewToBitmap,
+        ShowMeasurement = EmbeddedViewClosed,
+        ShowButtonState = TwoStepOperation,
+        ShowDipSwitch = SetControlValues,
+        ShowInputState = SetCommandIdentifier,
+        ShowKeyState = SetControlValue,
+        ShowControllerState = SetRssi + 1
     }
 }

@@ -6,6 +6,7 @@ using System.Threading;
 using EvteTix.Config;
 using EvteTix.Utilities;
 using UdPluginApi;
+using UdPluginApi.Data;
 using UdPluginApi.Events;
 using UdPluginApi.Framework;
 using UdPluginApi.Utilities;
@@ -252,14 +253,95 @@ namespace EvteTix.CommandControl
         }
 
         /// <summary>
-        /// Runs a device operation from the view (PanelPlugin.PerformOperation): the action is
-        /// logged and the devices' flags are read again from the panel.
+        /// Runs a device operation from the view (PanelPlugin.PerformOperation) through its control:
+        /// an output test through OutputTestControl, kept per command until the view closes it;
+        /// clearing a PIR camera board's pictures (the camera window's command 16, the board in
+        /// args[0]) through DeletePebPicturesOperation. Any other operation reads the devices' flags
+        /// again from the panel.
         /// </summary>
         public void PerformOperation(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
         {
             DeviceLogCallback?.Invoke(this, new EventUdDeviceLog(deviceIdentifier, UdLogSeverity.Info, LogCategoryId, string.Format("{0} {1} {2}", device, operation, action)));
 
-            control.RequestStatus((int)device, indexes ?? new int[0]);
+            if (device == ATSDevices.OutputTest)
+            {
+                PerformOutputTest(operation, indexes ?? new int[0], control, action, args);
+            }
+            else if (device == ATSDevices.PIRCam && (int)action == ClearPebMemory)
+            {
+                DeletePebPictures(control, indexes ?? new int[0], (int)args[0]);
+            }
+            else
+            {
+                control.RequestStatus((int)device, indexes ?? new int[0]);
+            }
+        }
+
+        private const int ClearPebMemory = 16;
+
+        private const int ClearPebMemoryProgress = 17;
+
+        private readonly Dictionary<int, OutputTestControl> outputTests = new Dictionary<int, OutputTestControl>();
+
+        /// <summary>
+        /// The command's output test is begun on the panel when the view first asks for it; a start
+        /// the panel refuses forgets the control and passes the refusal on.
+        /// </summary>
+        private void PerformOutputTest(int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
+        {
+            OutputTestControl test;
+            bool created = false;
+
+            lock (outputTests)
+            {
+                if (!outputTests.TryGetValue(operation, out test))
+                {
+                    outputTests[operation] = test = new OutputTestControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback);
+                    created = true;
+                }
+
+                if (action == ServiceActions.Close)
+                {
+                    outputTests.Remove(operation);
+                }
+            }
+
+            if (created)
+            {
+                try
+                {
+                    ((IErrorHolder)test).LastException();
+                }
+                catch
+                {
+                    lock (outputTests)
+                    {
+                        outputTests.Remove(operation);
+                    }
+
+                    throw;
+                }
+            }
+
+            test.HandleServiceAction(action, args);
+        }
+
+        /// <summary>
+        /// Clears the board's pictures on the panel's camera control; its progress goes to the view.
+        /// </summary>
+        private void DeletePebPictures(IActiveSystemControl control, int[] indexes, int board)
+        {
+            var operation = new DeletePebPicturesOperation(failureLog, () => control.BeginControl<IControlCamera>(indexes), board,
+                progress => DeviceControlViewActionCallback?.Invoke(this, new EventUdDeviceControlViewChangedParameters(deviceIdentifier, (int)ATSDevices.PIRCam, ClearPebMemory, ControlViewAction.TwoStepOperation, ClearPebMemoryProgress, new object[] { progress })));
+
+            operation.AddCompletedHandler((finished, error) =>
+            {
+                if (error != null)
+                {
+                    Warn(error);
+                }
+            });
+            operation.Start();
         }
 
         /// <summary>

@@ -1,0 +1,172 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using EvteTix.CommandControl;
+using EvteTix.CommandControl.PirCam;
+using EvteTix.Utilities;
+using EvteTix.Utilities.common;
+using UdPluginApi.Controls;
+using UdPluginApi.Data;
+using UdPluginApi.Events;
+using UdPluginApi.Utilities;
+using Xunit;
+
+namespace Tests.EvteTix
+{
+    /// <summary>
+    /// 011's device controls: the output test (OutputTestControl on ControlCommandBase and the
+    /// control base joined from ZENBEZA 035) and the PIR camera's picture deletion
+    /// (DeletePebPicturesOperation), as the controller's PerformOperation creates them. The panel
+    /// side is EvteTix's connection (014), which has no output test or camera control, and, for the
+    /// controls' own rules, a panel that grants them.
+    /// </summary>
+    [Collection("EvteTix panel link")]
+    public sealed class OutputTestTests : IUdFailureLog
+    {
+        bool IUdFailureLog.LogOn => false;
+        void IUdFailureLog.Write(string message) { }
+
+        /// <summary>
+        /// A panel that grants the controls it is asked for and records what they do.
+        /// </summary>
+        private sealed class GrantingPanel : IActiveSystemControl, IControlOutputTest, IControlCamera
+        {
+            internal readonly List<string> Calls = new List<string>();
+            internal bool Accept = true;
+            public bool IsActive => true;
+            public T BeginControl<T>(string[] commands) where T : IPanelControl { Calls.Add("begin " + typeof(T).Name); return (T)(object)this; }
+            public T BeginControl<T>(int[] onOff) where T : IPanelControl { Calls.Add("begin " + typeof(T).Name); return (T)(object)this; }
+            public bool Activate(short outputId) { Calls.Add("on " + outputId); return Accept; }
+            public bool Deactivate(short outputId) { Calls.Add("off " + outputId); return Accept; }
+            public event Action ConnectionLost { add { } remove { } }
+            public ControlState Status() => ControlState.Created;
+            public BitArray GetValidObjects(ATSDevices deviceType) => null;
+            public string GetObjectName(ATSDevices deviceType, int index) => null;
+            public void Dispose() { Calls.Add("released"); }
+            public event PictureChunkDelegate OnPictureChunk { add { } remove { } }
+            public event DirectoryChunkDelegate OnDirectoryChunk { add { } remove { } }
+            public event SessionCompletedDelegate OnSessionCompleted;
+            public event PebMemoryStatusDelegate OnPebMemoryStatus { add { } remove { } }
+            public event PebDeletionProgressDelegate OnDeletionProgress;
+            public event LogEventDelegate OnLogEvent { add { } remove { } }
+            public int RequestPictureBegin(int cameraId, int pictureId, DateTime dateTime) => 0;
+            public int RequestDirectoryBegin(int camerId) => 0;
+            public bool CancelOperation(int sessionId) => false;
+            public int TakePictureBegin(int camerId) => 0;
+            public void OperationStart(int sessionId) { Calls.Add("start " + sessionId); OnDeletionProgress?.Invoke(sessionId, 0, 40); OnDeletionProgress?.Invoke(sessionId + 1, 0, 90); OnSessionCompleted?.Invoke(sessionId, 0); }
+            public int DeleteAllPEBPicturesBegin(int PEBId) { Calls.Add("delete " + PEBId); return 5; }
+            public int GetMemoryStatusBegin(int PEBid) => 0;
+            public PEBData[] GetPebs() => null;
+            public CameraData[] GetCameras(int PEBId) => null;
+            public void RequestStatus(int outputType, int[] outputAddresses) { }
+            public void StartCommandAndControl(IPanelStatusObserver observer) { }
+            public void StopCommandAndControl() { }
+            public IDictionary<string, bool> UpdateDeviceStatus(int outputType, int outputAddress) => null;
+            public IList<IDictionary<string, bool>> UpdateDeviceStatuses(KeyValuePair<int, int>[] outputs) => null;
+            public DateTime GetPanelDateTime() => DateTime.Now;
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(50);
+            Assert.True(condition());
+        }
+
+        /// <summary>
+        /// The view's start begins the output test on the panel, which shows the outputs enabled
+        /// once the panel's control reports its state; activating an output runs the
+        /// panel's command on a worker and shows the output as activated; closing releases the
+        /// panel's control.
+        /// </summary>
+        [Fact]
+        public void OutputTestActivatesTheOutputAndShowsItsMode()
+        {
+            var panel = new GrantingPanel();
+            var shown = new List<object>();
+            var test = new OutputTestControl(this, panel, 7, new int[0], null, (s, e) => { lock (shown) shown.Add(e.ObjectValue?.FirstOrDefault()); });
+            ((IErrorHolder)test).LastException();
+            WaitFor(() => { lock (shown) return shown.Contains((int)ActivationMode.Enabled); });
+
+            test.HandleServiceAction(ServiceActions.Activate, (short)3);
+            WaitFor(() => { lock (shown) return shown.Contains((int)ActivationMode.Activate); });
+            test.HandleServiceAction(ServiceActions.Close);
+
+            Assert.Equal(new[] { "begin IControlOutputTest", "on 3", "released" }, panel.Calls);
+            lock (shown)
+                Assert.Equal(new object[] { null, (int)ActivationMode.None, (int)ActivationMode.Activate }, shown.Where(value => !(value is int) || (int)value != (int)ActivationMode.Enabled).ToArray());
+        }
+
+        /// <summary>
+        /// An output the panel won't switch goes back to enabled, not activated.
+        /// </summary>
+        [Fact]
+        public void OutputTestThePanelRefusesShowsTheOutputEnabledAgain()
+        {
+            var panel = new GrantingPanel { Accept = false };
+            var shown = new List<object>();
+            var test = new OutputTestControl(this, panel, 7, new int[0], null, (s, e) => { lock (shown) shown.Add(e.ObjectValue?.FirstOrDefault()); });
+            ((IErrorHolder)test).LastException();
+            WaitFor(() => { lock (shown) return shown.Contains((int)ActivationMode.Enabled); });
+
+            test.HandleServiceAction(ServiceActions.Deactivate, (short)2);
+            WaitFor(() => { lock (shown) return shown.Count(value => value is int && (int)value == (int)ActivationMode.Enabled) >= 2; });
+
+            Assert.Contains("off 2", panel.Calls);
+            lock (shown)
+                Assert.DoesNotContain((int)ActivationMode.Deactivate, shown);
+        }
+
+        /// <summary>
+        /// Clearing a camera board's pictures starts the deletion on the panel's camera and passes
+        /// on its progress for that session only, then reports it done.
+        /// </summary>
+        [Fact]
+        public void DeletePebPicturesReportsProgressAndCompletes()
+        {
+            var panel = new GrantingPanel();
+            var progress = new List<int>();
+            Exception result = new Exception("not completed");
+            var operation = new DeletePebPicturesOperation(this, () => panel, 2, progress.Add);
+            operation.AddCompletedHandler((finished, error) => result = error);
+
+            operation.Start();
+
+            Assert.Null(result);
+            Assert.Equal(new[] { 40 }, progress);
+            Assert.Equal(new[] { "delete 2", "start 5" }, panel.Calls);
+        }
+
+        /// <summary>
+        /// On EvteTix's own connection neither control exists panel-side: the output test's begin
+        /// names the hidden status line (StringResolver 1527018491), which matches no device, and the
+        /// camera control is refused.
+        /// </summary>
+        [Fact]
+        public void OnTheEvteTixConnectionOutputTestAndCameraStopAtThePanel()
+        {
+            using (var link = new PanelLink(driver => driver))
+            {
+                IActiveSystemControl control = link.Connection;
+                control.StartCommandAndControl(new CommandControlObserver());
+                var test = new OutputTestControl(this, control, 7, new int[0], null, null);
+
+                Assert.IsType<UnauthorizedAccessException>(Record.Exception(() => ((IErrorHolder)test).LastException()));
+                Assert.IsType<NotSupportedException>(Record.Exception(() => new DeletePebPicturesOperation(this, () => control.BeginControl<IControlCamera>(new int[0]), 2, step => { })));
+            }
+        }
+
+        private sealed class CommandControlObserver : IPanelStatusObserver
+        {
+            public void UpdateDeviceFlags(int deviceType, int deviceIndex, IDictionary<string, bool> deviceFlags) { }
+            public void UpdateAlarms(PanelStatusEvent[] alarms) { }
+            public void UpdateTime(TimeSpan timeSpan, int startMonth, int startWeek, int endMonth, int endWeek, int utc) { }
+            public bool LogEvent(DateTime timeStamp, int uniqueId, int type, int eventId, int eventSource, int sourceId, string eventText, int? area, long? details) => true;
+            public void Cancelled(Exception reason) { }
+            public void Warn(Exception warning) { }
+            public void Restarted() { }
+        }
+    }
+}
