@@ -12,6 +12,7 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using BraleNixAVDSPlugin;
+using CheckCompatibility = BraleNixAVDSPlugin.CheckCompatibility;
 using EvteTix.CommandControl;
 using EvteTix.Config;
 using EvteTix.ConfigurationControl;
@@ -1669,7 +1670,6 @@ sealed partial class PanelPlugin : IUdCommandAndControl, IStatusSink, IUdDeviceE
 
     void IStatusSink.Refresh()
     {
-#if VDS_COMPATIBILITY_REPORT
         using (CompatibilityReportView view = new CompatibilityReportView())
         {
             if (view.ShowDialog() == DialogResult.OK)
@@ -1696,11 +1696,6 @@ sealed partial class PanelPlugin : IUdCommandAndControl, IStatusSink, IUdDeviceE
                 }
             }
         }
-#else
-        // VdsCompatibilityReport is out of the build: the configuration tables, columns, SQL and
-        // texts its checks read are in no part of the tree.
-        throw new NotSupportedException("VdsCompatibilityReport");
-#endif
     }
 
     /// <summary>

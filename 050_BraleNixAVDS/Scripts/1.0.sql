@@ -453,3 +453,143 @@ CREATE TABLE [SCHEDULE_SPECIALDAYS] (
     [STARTTIME]    [int] NOT NULL,
     [ENDTIME]      [int] NOT NULL
 );
+
+-- The VdS compatibility report (010 VdsCompatibilityReport): the configuration it checks, one
+-- row per instance (Name) of a panel, and the zones, areas, SIP counters and locks its SQL reads.
+
+CREATE TABLE [DevicesConfig] (
+    [PanelId]              [int] NULL,
+    [Name]                 [nvarchar](255) NULL,
+    [GetAccountCode]       [int] NULL,
+    [GetReporting]         [int] NULL,
+    [Battery60mA]          [int] NULL,
+    [GraceTime]            [int] NULL,
+    [NOTEBattery60mA]      [int] NULL,
+    [VdsParamZone1302Desc] [int] NULL
+);
+
+CREATE TABLE [FireConfig] (
+    [PanelId]         [int] NULL,
+    [Name]            [nvarchar](255) NULL,
+    [Transformer]     [int] NULL,
+    [FireBattery60mA] [int] NULL
+);
+
+CREATE TABLE [EncryptionConfig] (
+    [PanelId]        [int] NULL,
+    [Name]           [nvarchar](255) NULL,
+    [EncryptionType] [int] NULL
+);
+
+CREATE TABLE [FannPanelConfig] (
+    [PanelId]               [int] NULL,
+    [Name]                  [nvarchar](255) NULL,
+    [SupervisionTime]       [int] NULL,
+    [NOTESupervision]       [int] NULL,
+    [Ursl1NormalTime]       [int] NULL,
+    [Ursl1Active]           [int] NULL,
+    [FailOpenTime]          [int] NULL,
+    [NormalReportTime]      [int] NULL,
+    [FannConfiguration]     [nvarchar](255) NULL,
+    [User]                  [nvarchar](255) NULL,
+    [DeviceType]            [int] NULL,
+    [SilenceAlarm]          [int] NULL,
+    [SuperEvent001]         [int] NULL,
+    [SuperEvent002]         [int] NULL,
+    [SuperEvent003]         [int] NULL,
+    [SuperEvent004]         [int] NULL,
+    [SuperEvent005]         [int] NULL,
+    [SuperEvent006]         [int] NULL,
+    [SuperEvent007]         [int] NULL,
+    [SuperEvent008]         [int] NULL,
+    [SuperEvent009]         [int] NULL,
+    [SuperEvent010]         [int] NULL,
+    [SuperEvent011]         [int] NULL,
+    [SuperEvent012]         [int] NULL,
+    [SuperEvent013]         [int] NULL,
+    [SuperEvent014]         [int] NULL,
+    [SuperEvent015]         [int] NULL,
+    [SuperEvent016]         [int] NULL,
+    [SuperEvent017]         [int] NULL,
+    [SuperEvent018]         [int] NULL,
+    [SuperEvent101]         [int] NULL,
+    [SuperEvent102]         [int] NULL,
+    [SuperEvent103]         [int] NULL,
+    [SuperEvent104]         [int] NULL,
+    [SuperEvent105]         [int] NULL,
+    [SuperEvent106]         [int] NULL,
+    [SuperEvent107]         [int] NULL,
+    [SuperEvent108]         [int] NULL,
+    [SuperEvent109]         [int] NULL,
+    [SuperEvent110]         [int] NULL,
+    [SuperEvent111]         [int] NULL,
+    [SuperEvent112]         [int] NULL,
+    [SuperEvent113]         [int] NULL,
+    [SuperEvent114]         [int] NULL,
+    [SuperEvent115]         [int] NULL,
+    [SuperEvent116]         [int] NULL,
+    [ExtendedSupervision]   [int] NULL,
+    [VdsZoneSev1]           [int] NULL,
+    [VdsZoneSev2]           [int] NULL,
+    [Attribute4]            [int] NULL,
+    [FANDefinition]         [int] NULL,
+    [Id]                    [int] NULL,
+    [Location]              [int] NULL,
+    [TechnicalDifficulties] [int] NULL
+);
+
+CREATE TABLE [AreaConfig] (
+    [PanelId]       [int] NULL,
+    [Name]          [nvarchar](255) NULL,
+    [AreaWithZones] [int] NULL
+);
+
+CREATE TABLE [FannDeviceConfig] (
+    [PanelId]    [int] NULL,
+    [Name]       [nvarchar](255) NULL,
+    [Loop]       [int] NULL,
+    [LoopCables] [int] NULL
+);
+
+CREATE TABLE [FannHeaterConfig] (
+    [PanelId]        [int] NULL,
+    [Name]           [nvarchar](255) NULL,
+    [CablesToHeater] [int] NULL
+);
+
+CREATE TABLE [VdsZones] (
+    [PanelId]    [int] NULL,
+    [Name]       [nvarchar](255) NULL,
+    [AvdEnabled] [int] NULL
+);
+
+CREATE TABLE [VdsAreas] (
+    [PanelId]         [int] NULL,
+    [Name]            [nvarchar](255) NULL,
+    [AreaType]        [int] NULL,
+    [HasParams]       [int] NULL,
+    [CalculatedZones] [int] NULL,
+    [Zones]           [int] NULL
+);
+
+CREATE TABLE [VdsSip] (
+    [PanelId] [int] NULL,
+    [SipKey]  [int] NULL,
+    [Kind]    [nvarchar](255) NULL,
+    [Value]   [int] NULL
+);
+
+CREATE TABLE [VdsLocks] (
+    [PanelId] [int] NULL,
+    [LockId]  [int] NULL,
+    [Name]    [nvarchar](255) NULL,
+    [SipKey]  [int] NULL,
+    [Code]    [int] NULL
+);
+
+CREATE TABLE [VdsLockFunctions] (
+    [LockId] [int] NULL,
+    [Kind]   [nvarchar](255) NULL,
+    [Code]   [int] NULL,
+    [Name]   [nvarchar](255) NULL
+);

@@ -18,7 +18,7 @@ namespace BraleNixAVDSPlugin
 	/// WriteChecks builds the list and FillCheckResult reads the database, validates the checks and
 	/// renders the HTML table.
 	/// </summary>
-	public class VdsCompatibilityReport : CompatibilityReport
+	public partial class VdsCompatibilityReport : CompatibilityReport
 	{
 		private readonly ZalvaRel.Configuration.TypeMaker fullTypeMaker;
 		private string[] resultTextList;
@@ -217,8 +217,8 @@ namespace BraleNixAVDSPlugin
 		{
 			// Table or column checks go one way and free SQL checks the other. The first kind are
 			// batched per group into one SELECT. The second kind run their own statement each.
-			List<BaseItemToCheckCompatibility> lstItemsPerInstance = itemsToCheck.Where( or => !( or is SqlValueItemToCheckCompatibility ) ).ToList();
-			List<BaseItemToCheckCompatibility> lstSqlValueItemsToChecks = itemsToCheck.Where( or => or is SqlValueItemToCheckCompatibility ).ToList();
+			List<BaseItemToCheckCompatibility> lstItemsPerInstance = itemsToCheck.Where( or => !( or is SqlValueItemToCheckCompatibility || or is SqlManyValuesItemToCheckCompatibility ) ).ToList();
+			List<BaseItemToCheckCompatibility> lstSqlValueItemsToChecks = itemsToCheck.Where( or => or is SqlValueItemToCheckCompatibility || or is SqlManyValuesItemToCheckCompatibility ).ToList();
 
 			// Grouping is by the Group text as set in WriteChecks. Items are later renamed with an
 			// instance suffix, but grouping has already been done on a copy of the list, so

@@ -6,7 +6,7 @@ namespace EvteTix.Config
     /// <summary>
     /// Localized texts of the EvteTix family, looked up by resource name.
     /// </summary>
-    public static class CultureResources
+    public static partial class CultureResources
     {
         private static readonly ResourceManager Resources =
             new ResourceManager("EvteTix.Config.CultureResources", typeof(CultureResources).Assembly);

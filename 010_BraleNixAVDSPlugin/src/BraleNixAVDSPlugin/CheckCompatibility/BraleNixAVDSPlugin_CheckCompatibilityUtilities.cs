@@ -84,7 +84,10 @@ namespace BraleNixAVDSPlugin.CheckCompatibility
       /// </summary>
       Ok      = 0,
       Warning = 1,
-      Error   = 2
+      Error   = 2,
+
+      // The check items' name for Error (a failed check that is an error, not a warning).
+      Ko      = Error
     }
 
     /// <summary>
