@@ -47,7 +47,7 @@ internal sealed partial class DeviceListDisplay : UITypeEditorDisplay
 		// context.Instance is assumed to be a PropBag, and the first key value is taken as the
 		// logical line id.
 		PropBag propBag = (PropBag)context.Instance;
-		AdditionalData additionalData = propBag.AdditionlData;
+		TTableData additionalData = propBag.AdditionlData;
 		IList<long> keyValues = additionalData.keyValuesList;
 
 		if (keyValues == null || keyValues.Count <= 0)

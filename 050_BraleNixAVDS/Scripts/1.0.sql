@@ -56,7 +56,14 @@ CREATE TABLE [TB_CALENDAR] (
     [IdSpecialDay] [nvarchar](255) NULL
 );
 
+-- The gate mappings (validity periods) of a device, read by position (012 DeviceListDisplay,
+-- EntryListDisplay): id, ordinal, name, first and last day, then the device.
 CREATE TABLE [ChannelEventType] (
+    [Id] [int] NULL,
+    [Ordinal] [int] NULL,
+    [Name] [nvarchar](255) NULL,
+    [FirstDay] [datetime] NULL,
+    [LastDay] [datetime] NULL,
     [DeviceId] [int] NULL
 );
 
@@ -108,9 +115,9 @@ CREATE TABLE [subscribers] (
 );
 
 CREATE TABLE [HDWR_UIDEVICE] (
-    [CODE] [nvarchar](255) NULL,
+    [CODE] [int] NULL,
     [PORT] [int] NULL,
-    [UNIT] [nvarchar](255) NULL,
+    [UNIT] [int] NULL,
     [PANEL_ID] [int] NULL,
     [ID] [int] NULL,
     [TYPE] [int] NULL

@@ -1617,7 +1617,10 @@ namespace EvteTix.ConfigurationControl
 				StringLookup.Lookup(653565338),
 				typeof(DbRecordDisplayEditor)
 			},
-			// DeviceListDisplay (the gate-mapping editor) stays out of the build: its MappingDialog is missing.
+			{
+				StringLookup.Lookup(653565439),
+				typeof(DeviceListDisplay)
+			},
 			{
 				StringLookup.Lookup(653565381),
 				typeof(EntryListDisplay.ThirdFunctionEditor)

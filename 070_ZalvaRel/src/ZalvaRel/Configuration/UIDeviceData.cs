@@ -17,6 +17,7 @@ namespace ZalvaRel.Configuration
 		public UIDeviceData(int id, int index, string name)
 		{
 			Id = id;
+			Code = id;
 			Index = index;
 			Name = name;
 		}
@@ -42,6 +43,14 @@ namespace ZalvaRel.Configuration
 			get { return this.deviceName; }
 			set { this.deviceName = value; }
 		}
+
+		/// <summary>
+		/// The device's code, the first value it is made with (012's DeviceListDisplay keys its
+		/// devices by it and then sets Id to the device's row id), and its type.
+		/// </summary>
+		public Int32 Code { get; set; }
+
+		public Int32 Type { get; set; }
 
 		/// <summary>
 		/// The format is filled with the index and then the name.
