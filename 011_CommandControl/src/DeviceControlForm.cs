@@ -7,8 +7,8 @@ using UdPluginApi.Events;
 using UdPluginApi.Framework;
 
 /// <summary>
-/// A device control window the router opens for a (device, command) pair whose own window is not
-/// in the tree (failure log, device setup, PIR camera): it lists the values the panel sends and
+/// A device control window the router opens for a (device, command) pair whose own window no family
+/// holds (failure log, device setup): it lists the values the panel sends and
 /// reports Start, Close and activation to the host, like the sensor list window.
 /// </summary>
 internal class DeviceControlForm : Form, ICommandExecutor
