@@ -48,6 +48,24 @@ namespace Tests.EvteTix
         /// </summary>
         private static byte DeviceCode(byte[] request) => request.Length > 3 && request[0] == 0x5E ? request[3] : (byte)0;
 
+        /// <summary>
+        /// The device answers its identify request as a DGP and each step with the status given
+        /// (1 performed, 2 failed); the steps' codes are kept in order.
+        /// </summary>
+        private List<byte> AnswerDevice(Func<byte, byte> status)
+        {
+            var steps = new List<byte>();
+            link.Panel.Responder = request =>
+            {
+                byte code = DeviceCode(request);
+                if (code == 0x70)
+                    return new byte[] { 0x71, 4, 3, (byte)'D', (byte)'G', (byte)'P' };
+                steps.Add(code);
+                return new byte[] { 0x77, 1, status(code) };
+            };
+            return steps;
+        }
+
         private DeviceRequestHandler Handler() => new DeviceRequestHandler(failures.Add, null, link.Connection, 6);
 
         /// <summary>
@@ -72,15 +90,7 @@ namespace Tests.EvteTix
         {
             link.Panel.Answer(0x6A, new byte[] { 0x6B, 6, 1, 3, 3, (byte)'D', (byte)'G', (byte)'P' });
             WriteDeviceDriver();
-            var steps = new List<byte>();
-            link.Panel.Responder = request =>
-            {
-                byte code = DeviceCode(request);
-                if (code == 0x70)
-                    return new byte[] { 0x71, 4, 3, (byte)'D', (byte)'G', (byte)'P' };
-                steps.Add(code);
-                return new byte[] { 0x77, 1, 1 };
-            };
+            List<byte> steps = AnswerDevice(code => 1);
 
             Handler().SendRequest();
 
@@ -116,15 +126,7 @@ namespace Tests.EvteTix
         {
             link.Panel.Answer(0x6A, new byte[] { 0x6B, 6, 1, 3, 3, (byte)'D', (byte)'G', (byte)'P' });
             WriteDeviceDriver();
-            var steps = new List<byte>();
-            link.Panel.Responder = request =>
-            {
-                byte code = DeviceCode(request);
-                if (code == 0x70)
-                    return new byte[] { 0x71, 4, 3, (byte)'D', (byte)'G', (byte)'P' };
-                steps.Add(code);
-                return new byte[] { 0x77, 1, 1 };
-            };
+            List<byte> steps = AnswerDevice(code => 1);
 
             Handler().SendRequestAlternate();
 
@@ -140,15 +142,7 @@ namespace Tests.EvteTix
         {
             link.Panel.Answer(0x6A, new byte[] { 0x6B, 6, 1, 3, 3, (byte)'D', (byte)'G', (byte)'P' });
             WriteDeviceDriver();
-            var steps = new List<byte>();
-            link.Panel.Responder = request =>
-            {
-                byte code = DeviceCode(request);
-                if (code == 0x70)
-                    return new byte[] { 0x71, 4, 3, (byte)'D', (byte)'G', (byte)'P' };
-                steps.Add(code);
-                return new byte[] { 0x77, 1, (byte)(code == 0x75 ? 2 : 1) };
-            };
+            List<byte> steps = AnswerDevice(code => (byte)(code == 0x75 ? 2 : 1));
 
             Handler().SendRequest();
 
