@@ -83,6 +83,16 @@ namespace UdPluginApi.Data
         InvertedWalkTest,
         // Classic walk test (024 ControlViewPanelBase): a view task asks its view to open, which the view's router
         // does for an Operation.
-        LoadDevice = Operation
+        LoadDevice = Operation,
+        // EvteTix command & control (011): the actions its controls (ControlCommandBase and the base
+        // joined from ZENBEZA 035) raise; each is the router's action of the same arguments.
+        StartControl = InitialValues,
+        EndControl = PrintViewToBitmap,
+        ShowMeasurement = EmbeddedViewClosed,
+        ShowButtonState = TwoStepOperation,
+        ShowDipSwitch = SetControlValues,
+        ShowInputState = SetCommandIdentifier,
+        ShowKeyState = SetControlValue,
+        ShowControllerState = InvertedWalkTest + 1
     }
 }
