@@ -1,3 +1,4 @@
+extern alias Ixrirel;
 using System;
 using System.IO;
 using System.Linq;
@@ -5,8 +6,8 @@ using System.Text;
 using Ace;
 using Ace.Communication;
 using AcePanel;
-using IXRIREL.Panel.Connection;
-using IXRIREL.Panel.Connection.Probe;
+using Ixrirel::IXRIREL.Panel.Connection;
+using Ixrirel::IXRIREL.Panel.Connection.Probe;
 using IXRIREL.Utilities;
 using UdPluginApi.Utilities;
 using Xunit;

@@ -1,9 +1,10 @@
+extern alias Ixrirel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Threading;
-using IXRIREL.CommandControl;
+using Ixrirel::IXRIREL.CommandControl;
 using IXRIREL.Utilities;
 using IXRIREL.Utilities.common;
 using UdPluginApi.Data;
@@ -13,6 +14,24 @@ using Xunit;
 
 namespace IXRIREL.Tests
 {
+    // IXRIREL's global-namespace types, by the assemblies' alias (EvteTix's of the same names are visible too).
+    using ActivationState = Ixrirel::ActivationState;
+    using AreaControl = Ixrirel::AreaControl;
+    using AreaEvent = Ixrirel::AreaEvent;
+    using AreaPhase = Ixrirel::AreaPhase;
+    using CameraOperationMode = Ixrirel::CameraOperationMode;
+    using FullSetAreaControl = Ixrirel::FullSetAreaControl;
+    using IFailureCarrier = Ixrirel::IFailureCarrier;
+    using InvertedWalkTestArgs = Ixrirel::InvertedWalkTestArgs;
+    using OutputTrigger = Ixrirel::OutputTrigger;
+    using OutputTriggerControl = Ixrirel::OutputTriggerControl;
+    using SmsAction = Ixrirel::SmsAction;
+    using TestKind = Ixrirel::TestKind;
+    using WalkTestPhase = Ixrirel::WalkTestPhase;
+    using ControlMode = Ixrirel::ControlMode;
+    using TestCallControl = Ixrirel::TestCallControl;
+    using PirCamCommand = Ixrirel::PirCamCommand;
+
     // IXRIREL's own, not the global-namespace ones other families' assemblies show the tests.
     using ClassID = IXRIREL.Utilities.ClassID;
     using ControlState = IXRIREL.Utilities.ControlState;

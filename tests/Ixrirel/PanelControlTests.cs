@@ -1,3 +1,4 @@
+extern alias Ixrirel;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -7,15 +8,19 @@ using System.Runtime.Serialization;
 using Ace;
 using Ace.Communication;
 using AcePanel;
-using IXRIREL.CommandControl;
-using IXRIREL.Panel.Connection;
-using IXRIREL.Panel.Connection.Synchronization;
+using Ixrirel::IXRIREL.CommandControl;
+using Ixrirel::IXRIREL.Panel.Connection;
+using Ixrirel::IXRIREL.Panel.Connection.Synchronization;
 using IXRIREL.Utilities;
 using UdPluginApi.Utilities;
 using Xunit;
 
 namespace IXRIREL.Tests
 {
+    // IXRIREL's global-namespace types, by the assemblies' alias (EvteTix's of the same names are visible too).
+    using FullSetAreaControl = Ixrirel::FullSetAreaControl;
+    using ControlRegistry = Ixrirel::ControlRegistry;
+
     /// <summary>
     /// The controls and configuration jobs on IXRIREL's panel link (047's PanelConnection, bound to
     /// the panel stand-in on 127.0.0.1 with the family's driver files, as ConnectionTests writes them).

@@ -1,3 +1,4 @@
+extern alias Ixrirel;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -122,7 +123,7 @@ namespace IXRIREL.Tests
         [Fact]
         public void DiagnosticsViewListsItsDataReports()
         {
-            using (var view = new global::ATS1000APlugin.DiagnosticsView(database, database, 0, database.CreateConnection, global::IXRIREL.CommandControl.DiagnosticReportElement.All))
+            using (var view = new global::ATS1000APlugin.DiagnosticsView(database, database, 0, database.CreateConnection, Ixrirel::IXRIREL.CommandControl.DiagnosticReportElement.All))
             {
                 var lists = view.Controls.Find("listDevices", true).Concat(view.Controls.Find("listPreview", true)).OfType<System.Windows.Forms.CheckedListBox>().ToList();
 
@@ -140,7 +141,7 @@ namespace IXRIREL.Tests
         [Fact]
         public void CommandControlViewStopsAtItsHiddenLayoutResources()
         {
-            var stop = Assert.Throws<NullReferenceException>(() => new global::IXRIREL.CommandControl.CommandControlView(database, database, database.CreateConnection, permission => true));
+            var stop = Assert.Throws<NullReferenceException>(() => new Ixrirel::IXRIREL.CommandControl.CommandControlView(database, database, database.CreateConnection, permission => true));
 
             Assert.Contains("InitializeComponent", stop.StackTrace);
         }
