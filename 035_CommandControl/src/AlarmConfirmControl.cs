@@ -103,7 +103,7 @@ internal sealed class AlarmConfirmControl :
                 {
                     // When the guard refuses, the loop stops; a thrown error ends it silently, yet
                     // the finally block still reports completion.
-                    if (!RunGuarded(() => performed = GetControl().Confirm(localEventId)))
+                    if (!RunGuarded(() => performed = GetControl().ConfirmEvent(localEventId)))
                     {
                         break;
                     }
@@ -149,6 +149,7 @@ internal sealed class AlarmConfirmControl :
                     }
 
                     bool moreDataAvailableInConsole = true;
+                    bool first = true;
                     while (moreDataAvailableInConsole)
                     {
                         ControlAreaAlarm localInformation = null;
@@ -162,7 +163,7 @@ internal sealed class AlarmConfirmControl :
 
                             try
                             {
-                                if (!RunGuarded(() => localInformation = GetControl().RequestNextAlarm()))
+                                if (!RunGuarded(() => localInformation = GetControl().GetEvent(first)))
                                 {
                                     return;
                                 }
@@ -173,6 +174,7 @@ internal sealed class AlarmConfirmControl :
                             }
 
                             moreDataAvailableInConsole = localInformation != null;
+                            first = false;
                         }
 
                         if (localInformation != null)

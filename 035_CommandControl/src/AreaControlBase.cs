@@ -316,7 +316,7 @@ abstract partial class AreaControlBase<T> : GenericControlBase<T, AreaCommand, A
 
             ReportAlarm(eventId, areasAlarms.Key);
             String message = String.Format(LocalizedStrings.GetResourceText072(), areasAlarms.Value.Areas.ToDelimitedString(), areasAlarms.Key.ToString());
-            ReportProgress(50, message, UdLogSeverity.Notice);
+            ReportProgress(50, message, UdLogSeverity.Warning);
         } while (true);
         foreach (var fuchAlarm in fuchAlarms)
             ResolveEvent(fuchAlarm);

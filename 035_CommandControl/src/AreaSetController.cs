@@ -21,7 +21,7 @@ internal sealed class AreaSetController : AreaControlBase<IControlFullSetArea>
 
     /// <summary>
     /// Rejected, timed out and busy all report the same error text at 100 percent and end the
-    /// command; each undoes the area with a different call first.
+    /// command; each lists its step (faults, active states, inhibited) first.
     /// </summary>
     protected internal override void OnControlState(ControlState aNewState)
     {
@@ -32,25 +32,25 @@ internal sealed class AreaSetController : AreaControlBase<IControlFullSetArea>
                 SetAreasBlocking();
                 break;
             case ControlState.eRejected:
-                DisarmArea(false);
-                ReportProgress(100, LocalizedStrings.GetResourceText073(), UdLogSeverity.eError);
-                SendCommandCompleteEvent();
+                HandlePartsetGetting(false);
+                ReportProgress(100, LocalizedStrings.GetResourceText073(), UdLogSeverity.Error);
+                CompleteOperation();
                 break;
             case ControlState.eTimedOut:
-                ArmArea(false);
-                ReportProgress(100, LocalizedStrings.GetResourceText073(), UdLogSeverity.eError);
-                SendCommandCompleteEvent();
+                HandlePartsetSetting(false);
+                ReportProgress(100, LocalizedStrings.GetResourceText073(), UdLogSeverity.Error);
+                CompleteOperation();
                 break;
             case ControlState.eBusy:
-                AbortImplicitArea(false);
-                ReportProgress(100, LocalizedStrings.GetResourceText073(), UdLogSeverity.eError);
-                SendCommandCompleteEvent();
+                HandlePartsetSet(false);
+                ReportProgress(100, LocalizedStrings.GetResourceText073(), UdLogSeverity.Error);
+                CompleteOperation();
                 break;
             // On success the state is reset before the final progress, and no command-complete
             // event is sent here.
             case ControlState.eComplete:
                 Reset();
-                ReportProgress(100, String.Empty, UdLogSeverity.eInformation);
+                ReportProgress(100, String.Empty, UdLogSeverity.Information);
                 break;
         }
     }

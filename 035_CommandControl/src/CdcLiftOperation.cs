@@ -47,7 +47,7 @@ internal sealed class CdcLiftOperation : IndexedProgressControl<IControlCDCLift,
             case CDCLiftCommand.Enable:
                 {
                     // Both commands send the same single argument; only the bound action differs.
-                    return new[] { Stags.Clift };
+                    return new[] { ResourceDecoder.GetString(1698622584) };
                 }
         }
 

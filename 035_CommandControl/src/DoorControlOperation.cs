@@ -44,7 +44,7 @@ internal sealed class DoorControlOperation : IndexedProgressControl<IControlDoor
     #region Methods
 
     /// <inheritdoc />
-    protected internal override string GetCommandName(DoorCommand command)
+    protected internal override string GetDescription(DoorCommand command)
     {
         // Each of the six door commands maps to its localized caption, and any other value returns
         // null.
@@ -68,7 +68,7 @@ internal sealed class DoorControlOperation : IndexedProgressControl<IControlDoor
     }
 
     /// <inheritdoc />
-    protected internal override string[] GetRequiredResources(DoorCommand command)
+    protected internal override string[] GetArguments(DoorCommand command)
     {
         // All six door commands need the same single resource. An unknown command returns null,
         // not an empty array.
@@ -87,7 +87,7 @@ internal sealed class DoorControlOperation : IndexedProgressControl<IControlDoor
     }
 
     /// <inheritdoc />
-    protected internal override void BindCommandAction(DoorCommand command)
+    protected internal override void BindActions(DoorCommand command)
     {
         // The per-identifier action for the command is stored in alarmIdSink. An unknown command
         // returns early and leaves the previous sink in place.
@@ -123,7 +123,7 @@ internal sealed class DoorControlOperation : IndexedProgressControl<IControlDoor
     private void OperationOpen(short identifier)
     {
         // Every handler fetches the control resource again on each call, once per identifier.
-        this.GetControlResource().Open(identifier);
+        this.GetControl().Open(identifier);
     }
 
     /// <summary>
@@ -134,7 +134,7 @@ internal sealed class DoorControlOperation : IndexedProgressControl<IControlDoor
     {
         // The first argument must be a boxed byte. A boxed int makes the unboxing cast throw
         // InvalidCastException, and a null or empty array throws before the call is made.
-        this.GetControlResource().TimeOpen(identifier, (byte)this.arguments[0]);
+        this.GetControl().TimeOpen(identifier, (byte)this.arguments[0]);
     }
 
     /// <summary>
@@ -143,7 +143,7 @@ internal sealed class DoorControlOperation : IndexedProgressControl<IControlDoor
     /// <param name="identifier">Identifier.</param>
     private void OperationLock(short identifier)
     {
-        this.GetControlResource().Lock(identifier);
+        this.GetControl().Lock(identifier);
     }
 
     /// <summary>
@@ -152,7 +152,7 @@ internal sealed class DoorControlOperation : IndexedProgressControl<IControlDoor
     /// <param name="identifier">Identifier.</param>
     private void OperationUnlock(short identifier)
     {
-        this.GetControlResource().Unlock(identifier);
+        this.GetControl().Unlock(identifier);
     }
 
     /// <summary>
@@ -161,7 +161,7 @@ internal sealed class DoorControlOperation : IndexedProgressControl<IControlDoor
     /// <param name="identifier">Identifier.</param>
     private void OperationDisable(short identifier)
     {
-        this.GetControlResource().Disable(identifier);
+        this.GetControl().Disable(identifier);
     }
 
     /// <summary>
@@ -170,7 +170,7 @@ internal sealed class DoorControlOperation : IndexedProgressControl<IControlDoor
     /// <param name="identifier">Identifier.</param>
     private void OperationEnable(short identifier)
     {
-        this.GetControlResource().Enable(identifier);
+        this.GetControl().Enable(identifier);
     }
 
     #endregion

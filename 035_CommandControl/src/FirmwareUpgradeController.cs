@@ -57,7 +57,7 @@ internal sealed class FirmwareUpgradeController : GenericControlBase<IControlFir
 		EventHandler<EventUdDeviceControlProgressChangedParameters> progressChanged)
 		: base(failureLog, activeSystemControl, deviceIdentifier, deviceType, deviceAddresses, viewChanged, log, null, ControlMode.StatusAsProgress)
 	{
-		deviceClass = ZENBEZADevices.Firmware;
+		Device = ZENBEZADevices.Firmware;
 	}
 
 	#region CPM Control Action Handlers
@@ -97,16 +97,16 @@ internal sealed class FirmwareUpgradeController : GenericControlBase<IControlFir
 			switch ( operation )
 			{
 				case ServiceActions.Begin:
-					GetDevice().BeginUpdate();
+					GetControl().BeginUpdate();
 					break;
 				case ServiceActions.Abort:
-					GetDevice().CancelUpdate();
+					GetControl().CancelUpdate();
 					break;
 				case ServiceActions.Execute:
-					GetDevice().ExecuteUpdate();
+					GetControl().ExecuteUpdate();
 					break;
 				case ServiceActions.BeginAuto:
-					GetDevice().BeginAutoUpdate();
+					GetControl().BeginAutoUpdate();
 					break;
 				default:
 					break;
@@ -115,7 +115,7 @@ internal sealed class FirmwareUpgradeController : GenericControlBase<IControlFir
 		catch ( Exception ex )
 		{
 			// Any failure from the device is passed to HandleFailure instead of propagating.
-			HandleFailure(ex, 2691328);
+			LogError(ex, 2691328);
 		}
 	}
 	#endregion
@@ -137,14 +137,14 @@ internal sealed class FirmwareUpgradeController : GenericControlBase<IControlFir
 		}
 		RefreshVersions(true);
 		FirmwareUpgradeDateTimeLogMessage();
-		List<DeviceData> deviceNames = GetDevice().GetDeviceNames(upgradeStatus.DeviceType);
+		List<DeviceData> deviceNames = GetControl().GetDeviceNames(upgradeStatus.DeviceType);
 		bool hasDevices = false;
 		for ( int index = 1; index <= MaxDeviceNumber; index++ )
 		{
 			string version = versions[index];
 			// SingleOrDefault throws if two entries share a device number. A number with no entry
 			// gives a null name.
-			string displayName = deviceNames.SingleOrDefault(x => x.DeviceNumber == index)?.Description;
+			string displayName = deviceNames.SingleOrDefault(x => x.DeviceIndex == index)?.Description;
 			// A slot is listed when it has either a version or a name.
 			if ( !string.IsNullOrWhiteSpace(version) || !string.IsNullOrWhiteSpace(displayName) )
 			{
@@ -285,7 +285,7 @@ internal sealed class FirmwareUpgradeController : GenericControlBase<IControlFir
 		try
 		{
 			// If this throws, upgradeStatus keeps the value from the previous load.
-			upgradeStatus = GetDevice().GetUpgradeStatus();
+			upgradeStatus = GetControl().GetUpgradeStatus();
 		}
 		catch ( Exception ) // Exception ignored - firmware state not captured
 		{
@@ -304,7 +304,7 @@ internal sealed class FirmwareUpgradeController : GenericControlBase<IControlFir
 		{
 			try
 			{
-				versions = GetDevice().GetVersionStatus();
+				versions = GetControl().GetVersionStatus();
 			}
 			catch ( Exception ) // Exception ignored - version status not captured
 			{

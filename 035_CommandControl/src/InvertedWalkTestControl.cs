@@ -81,7 +81,7 @@ sealed partial class InvertedWalkTestControl : IndexedProgressControl<IControlIn
                 // The control is completed before the report is built, and the report reads the
                 // records collected so far.
                 byte[] report = DeviceTestReporter.CreateReport(this);
-                SendFile(report, ContentType.Xml, DocumentType.WalkTestReport);
+                SendFile(report, ContentType.Xml, DocumentType.InvertedWalkTestReport);
                 ReportViewChange(ControlViewAction.Completed);
                 break;
         }

@@ -41,7 +41,7 @@ internal abstract class OperationBase : Operation
         var obj = this.displayState.GetAndSet(null);
         if (obj != null)
         {
-            obj.Close();
+            obj.Reset();
             obj.RemoveEnabledChanged(this.DeviceChanged);
         }
     }
@@ -57,7 +57,7 @@ internal abstract class OperationBase : Operation
         IDisplayState device = this.displayState.Value;
         if (device != null)
         {
-            device.Notify(deviceIdentifier);
+            device.SetProgress(deviceIdentifier);
         }
     }
 

@@ -30,7 +30,7 @@ internal sealed class PhoneAuthControl :
              null,
              ControlMode.Immediate)
     {
-        DeviceType = ZENBEZADevices.User;
+        Device = ZENBEZADevices.User;
         this.clientNumber = uniqueClientNumber;
 
         // Clients numbered above 1000 have MoCCAvailable cleared before the first view action. For
@@ -57,9 +57,9 @@ internal sealed class PhoneAuthControl :
             OnSetControlValues(phoneNumber, pin);
         }
 
-        CloseForm();
+        CompleteOperation();
 
-        ExecuteDeviceControl(ControlViewAction.Execute);
+        ReportViewChange(ControlViewAction.Execute);
     }
 
     /// <summary>
@@ -87,18 +87,18 @@ internal sealed class PhoneAuthControl :
     {
         try
         {
-            if (!GetActiveChannelsControl().SetPhoneNumber(clientNumber, phoneNumber))
+            if (!GetControl().SetPhoneNumber(clientNumber, phoneNumber))
             {
-                DisplayMessageBox(LocalizedStrings.GetResourceText133());
+                LogWarningFormat("{0}", new object[] { LocalizedStrings.GetResourceText133() });
             }
         }
         catch (Exception ex)
         {
-            if (GetUdLog().LogOn)
+            if (GetFailureLog().LogOn)
             {
-                GetUdLog().Write(String.Format(ResourceDecoder.GetString(1698607764), phoneNumber, clientNumber, ex));
+                GetFailureLog().Write(String.Format(ResourceDecoder.GetString(1698607764), phoneNumber, clientNumber, ex));
             }
-            DisplayErrorMessageBox(LocalizedStrings.GetResourceText132(), ex.Message);
+            LogErrorFormat("{0} {1}", new object[] { LocalizedStrings.GetResourceText132(), ex.Message });
         }
     }
 
@@ -109,18 +109,18 @@ internal sealed class PhoneAuthControl :
     {
         try
         {
-            if (!GetActiveChannelsControl().SetPin(clientNumber, pin))
+            if (!GetControl().SetPin(clientNumber, pin))
             {
-                DisplayMessageBox(LocalizedStrings.GetResourceText135());
+                LogWarningFormat("{0}", new object[] { LocalizedStrings.GetResourceText135() });
             }
         }
         catch (Exception ex)
         {
-            if (GetUdLog().LogOn)
+            if (GetFailureLog().LogOn)
             {
-                GetUdLog().Write(String.Format(ResourceDecoder.GetString(1698606396), clientNumber, ex));
+                GetFailureLog().Write(String.Format(ResourceDecoder.GetString(1698606396), clientNumber, ex));
             }
-            DisplayErrorMessageBox(LocalizedStrings.GetResourceText134(), ex.Message);
+            LogErrorFormat("{0} {1}", new object[] { LocalizedStrings.GetResourceText134(), ex.Message });
         }
     }
 }

@@ -128,7 +128,7 @@ internal sealed class PictureDirectoryOperation : OperationBase
     {
         if (mRequestedNo == id)
         {
-            CompleteOperation(camera);
+            Complete(camera);
         }
     }
 

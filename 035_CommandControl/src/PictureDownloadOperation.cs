@@ -52,26 +52,26 @@ internal sealed class PictureDownloadOperation : OperationBase
         while (action != comparand);
     }
 
-    protected override void AttachEvents()
+    protected override void SubscribeEvents()
     {
         this.GetControl().OnSessionCompleted += new SessionCompletedDelegate(this.OnSessionCompleted);
         this.GetControl().OnPictureChunk += new PictureChunkDelegate(this.OnPictureChunk);
     }
 
-    protected override void DetachEvents()
+    protected override void UnsubscribeEvents()
     {
         this.GetControl().OnPictureChunk -= new PictureChunkDelegate(this.OnPictureChunk);
         this.GetControl().OnSessionCompleted -= new SessionCompletedDelegate(this.OnSessionCompleted);
     }
 
-    protected override void BeginRequest()
+    protected override void StartOperation()
     {
         // The returned id filters the control's shared events down to this download.
         this.requestId = this.GetControl().RequestPictureBegin(this.cameraId, this.picture.Id, this.picture.Date);
         this.GetControl().OperationStart(this.requestId);
     }
 
-    protected override bool CancelRequest()
+    protected override bool TryCancel()
     {
         return this.GetControl().CancelOperation(this.requestId);
     }

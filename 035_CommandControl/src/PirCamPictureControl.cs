@@ -55,7 +55,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
     /// </summary>
     private void OnLogReceived(DateTime time, int pebId, int cameraId, int totalPackets, int lostPackets, int speed, string rawLine, int? port, long? ping)
     {
-        this.SendViewChangedWithArgs(20, new object[]
+        this.SendViewUpdate(20, new object[]
         {
             time, pebId, cameraId, totalPackets, lostPackets, speed, rawLine, port, ping
         });
@@ -87,7 +87,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
                 dictionary.Add(pebdata.Id, cameras);
             }
             object[] pebArgs = this.BuildPebList(pebList, dictionary);
-            this.SendViewChangedWithArgs(3, pebArgs);
+            this.SendViewUpdate(3, pebArgs);
             return;
         case PirCamCommand.GetPictureList:
             this.progressCommand = PirCamCommand.GetPictureListProgress;
@@ -130,7 +130,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
     /// </summary>
     private void OnProgress(int progress)
     {
-        this.SendViewChangedWithArgs((short)this.progressCommand, new object[]
+        this.SendViewUpdate((short)this.progressCommand, new object[]
         {
             progress
         });
@@ -190,7 +190,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
                 // Removes the handler so a failed start leaves no subscription behind.
                 this.DetachDeleter(deleter);
             }
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 ex.Message
             });
@@ -208,7 +208,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
         this.DetachDeleter(deleter);
         if (error != null)
         {
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 error.Message
             });
@@ -216,7 +216,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
         }
         // Success is reported as view change 18 and failure as 19, the error code shared by all
         // operations.
-        this.SendViewChangedWithArgs(18, new object[]
+        this.SendViewUpdate(18, new object[]
         {
             0
         });
@@ -242,7 +242,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
             {
                 this.DetachStatus(session);
             }
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 ex.Message
             });
@@ -254,7 +254,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
     /// </summary>
     private void OnStatusProgress(int first, int second, int third)
     {
-        this.SendViewChangedWithArgs(15, new object[]
+        this.SendViewUpdate(15, new object[]
         {
             first, second, third
         });
@@ -276,7 +276,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
         // handler.
         if (error != null)
         {
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 error.Message
             });
@@ -306,7 +306,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
             {
                 this.DetachDirectory(directory);
             }
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 ex.Message
             });
@@ -317,7 +317,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
     {
         // Throws NullReferenceException if no list or download has been started yet.
         this.currentOperation.Cancel();
-        this.SendViewChangedWithArgs(6, new object[]
+        this.SendViewUpdate(6, new object[]
         {
             0
         });
@@ -341,7 +341,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
         {
             // Calls the finish path by hand because a throwing Run may never raise completion.
             this.OnOperationFinished(operation, ex);
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 ex.Message
             });
@@ -368,7 +368,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
         this.DetachDirectory(directory);
         if (error != null)
         {
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 error.Message
             });
@@ -376,7 +376,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
         }
         // View change 9 marks the end of the list; the entries were already sent one at a time as
         // view change 8.
-        this.SendViewChangedWithArgs(9, new object[]
+        this.SendViewUpdate(9, new object[]
         {
             0
         });
@@ -386,7 +386,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
     {
         // Same layout as OnThumbnailPicture, so the view handles listed and newly taken pictures
         // the same way.
-        this.SendViewChangedWithArgs(8, new object[]
+        this.SendViewUpdate(8, new object[]
         {
             picture.Id,
             cameraId,
@@ -421,7 +421,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
                 download.RemoveCompletedHandler(new Action<Operation, Exception>(this.OnDownloadCompleted));
                 download.RemoveChunkListener(new Action<int, Image, PictureData>(this.OnImageReceived));
             }
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 ex.Message
             });
@@ -440,7 +440,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
         this.DetachDownload(download);
         if (error != null)
         {
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 error.Message
             });
@@ -472,7 +472,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
             {
                 this.DetachThumbnail(session);
             }
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 ex.Message
             });
@@ -492,7 +492,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
         this.DetachThumbnail(session);
         if (error != null)
         {
-            this.SendViewChangedWithArgs(19, new object[]
+            this.SendViewUpdate(19, new object[]
             {
                 error.Message
             });
@@ -501,7 +501,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
 
     private void OnThumbnailPicture(int cameraId, PictureData picture)
     {
-        this.SendViewChangedWithArgs(8, new object[]
+        this.SendViewUpdate(8, new object[]
         {
             picture.Id,
             cameraId,

@@ -23,7 +23,7 @@ internal sealed partial class ProgressForm : Form, IDisplayState
     /// The closing handlers are kept in the form's own event list under a private key, so they are
     /// separate from the standard FormClosing event.
     /// </summary>
-    void IDisplayState.FormClosing(EventHandler value)
+    void IDisplayState.AddEnabledChanged(EventHandler value)
     {
         this.Events.AddHandler(EventFormClosing, value);
     }
@@ -33,7 +33,7 @@ internal sealed partial class ProgressForm : Form, IDisplayState
         this.Events.RemoveHandler(EventFormClosing, value);
     }
 
-    void IDisplayState.ShowProgress(string text)
+    void IDisplayState.SetStatus(string text)
     {
         this.InvokeSafely(this._logger, () =>
         {
@@ -44,7 +44,7 @@ internal sealed partial class ProgressForm : Form, IDisplayState
         });
     }
 
-    void IDisplayState.ShowProgress(int percent)
+    void IDisplayState.SetProgress(int percent)
     {
         this.InvokeSafely(this._logger, () =>
         {
@@ -55,7 +55,7 @@ internal sealed partial class ProgressForm : Form, IDisplayState
         });
     }
 
-    void IDisplayState.ShowConfirmation()
+    void IDisplayState.Reset()
     {
         this.InvokeSafely(this._logger, this.CloseDialog);
     }

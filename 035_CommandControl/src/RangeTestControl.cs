@@ -108,10 +108,10 @@ internal sealed class RangeTestControl : GenericControlBase<IControlRangeTest, C
 
     private void StopTest()
     {
-        this.ReleaseControl();
-        this.ReportViewChange(ControlViewAction.Close);
-        // Removes the OnTested handler added in PrepareTestRun.
+        // Removes the OnTested handler added in PrepareTestRun, while the control is still attached.
         this.GetControl().OnTested -= new Action<IControlRangeTestStatus>(this.OnTested);
+        this.StartRetry();
+        this.ReportViewChange(ControlViewAction.Close);
     }
 
     private bool SetupAllCameras()
@@ -119,7 +119,7 @@ internal sealed class RangeTestControl : GenericControlBase<IControlRangeTest, C
         int[] foundCameraIds = new int[0];
         try
         {
-            if (!this.RunGuarded(new Action(() => { foundCameraIds = this.deviceInfoProvider.GetCameraIds(); })))
+            if (!this.RunGuarded(new Action(() => { foundCameraIds = this.GetControl().GetCameras(); })))
             {
                 return false;
             }
@@ -145,7 +145,7 @@ internal sealed class RangeTestControl : GenericControlBase<IControlRangeTest, C
             IDeviceInfo deviceInfo = this.deviceInfoProvider.GetDeviceInfo(cameraId);
             try
             {
-                if (!this.RunGuarded(new Action(() => this.GetControl().StartRangetest(deviceInfo))))
+                if (!this.RunGuarded(new Action(() => this.GetControl().AddCamera(deviceInfo.GetDeviceId()))))
                 {
                     // Stops at the first camera that fails, so cameras already started stay
                     // started.
@@ -167,7 +167,7 @@ internal sealed class RangeTestControl : GenericControlBase<IControlRangeTest, C
         {
             return;
         }
-        this.SendViewChangedWithArgs(2, new object[]
+        this.SendViewUpdate(2, new object[]
         {
             status.Camera,
             status.Status,

@@ -30,7 +30,7 @@ internal sealed partial class RegionControl :
              null,
              ControlMode.Deferred)
     {
-        DeviceType = ZENBEZADevices.User;
+        Device = ZENBEZADevices.User;
     }
 
     /// <summary>
@@ -56,7 +56,7 @@ internal sealed partial class RegionControl :
     {
         if (serviceAction == ServiceActions.Start)
         {
-            ZalvaRel.Utilities.FireAndForget(GetUdLog(), nameof(ReadParameters), new WaitCallback(state => ReadParameters(args)), null);
+            ZalvaRel.Utilities.FireAndForget(GetFailureLog(), nameof(ReadParameters), new WaitCallback(state => ReadParameters(args)), null);
         }
     }
 
@@ -65,7 +65,7 @@ internal sealed partial class RegionControl :
         if ((int) controlState == 0xf00)
         {
             // Initialization runs off the calling thread through the WaitCallback overload.
-            ZalvaRel.Utilities.FireAndForget(GetUdLog(), nameof(Initialize), new WaitCallback(Initialize), null);
+            ZalvaRel.Utilities.FireAndForget(GetFailureLog(), nameof(Initialize), new WaitCallback(Initialize), null);
         }
     }
 
@@ -97,7 +97,7 @@ internal sealed partial class RegionControl :
     /// </summary>
     private void FillAvailableRegions()
     {
-        KeyValuePair<int, string>[] allRegions = GetActiveChannelsControl().GetAvailableRegions();
+        KeyValuePair<int, string>[] allRegions = GetControl().GetAvailableRegions();
         int length = allRegions.Length;
         object[] parameters = new object[length + length + 2];
 
@@ -119,23 +119,23 @@ internal sealed partial class RegionControl :
     /// </summary>
     private void FillRegion()
     {
-        if (selectedIndices.Length != 1)
+        if (viewIds.Length != 1)
         {
             return;
         }
 
         try
         {
-            int systemId = selectedIndices[0];
-            int? region = GetActiveChannelsControl().GetRegion(systemId);
+            int systemId = viewIds[0];
+            int? region = GetControl().GetRegion(systemId);
 
             SendViewUpdate(1, systemId, region);
         }
         catch (Exception ex)
         {
-            if (GetUdLog().LogOn)
+            if (GetFailureLog().LogOn)
             {
-                GetUdLog().Write(String.Format(ResourceDecoder.GetString(1698606588), ex));
+                GetFailureLog().Write(String.Format(ResourceDecoder.GetString(1698606588), ex));
             }
         }
     }
@@ -152,7 +152,7 @@ internal sealed partial class RegionControl :
             try
             {
                 // ApplyRegions runs on the UI thread. If it throws, the method returns before
-                // Terminated, CloseForm and Execute.
+                // Terminated, the end of the control and Execute.
                 SynchronizeInvoke(() => ApplyRegions(args));
             }
             catch (Exception)
@@ -161,8 +161,8 @@ internal sealed partial class RegionControl :
             }
 
             SendViewCode(ViewState.Terminated);
-            CloseForm();
-            ExecuteDeviceControl(ControlViewAction.Execute);
+            CompleteOperation();
+            ReportViewChange(ControlViewAction.Execute);
         }
     }
 
@@ -174,7 +174,7 @@ internal sealed partial class RegionControl :
     {
         int? newRegion = (int?) args[0];
 
-        foreach (int systemId in selectedIndices)
+        foreach (int systemId in viewIds)
         {
             yield return new KeyValuePair<int, int?>(systemId, newRegion);
         }

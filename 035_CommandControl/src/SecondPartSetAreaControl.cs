@@ -27,15 +27,15 @@ internal sealed class SecondPartSetAreaControl : AreaControlBase<IControlSecondP
                 break;
 
             case ControlState.ResetPartSetArea:
-                OnResetSecondPartSetAreaUpdateComplete( false );
+                HandlePartsetGetting( false );
                 break;
 
             case ControlState.PartSetAreaPerimeterOnly:
-                OnPartSetAreaPerimeterOnlyUpdateComplete( false );
+                HandlePartsetSetting( false );
                 break;
 
             case ControlState.PartSetAreaInteriorOnly:
-                OnPartSetAreaInteriorOnlyUpdateComplete( false );
+                HandlePartsetSet( false );
                 break;
 
             // Once the final reset delay has completed, the control is returned to its starting
@@ -55,15 +55,15 @@ internal sealed class SecondPartSetAreaControl : AreaControlBase<IControlSecondP
         switch( failedControlState )
         {
             case ControlState.ResetPartSetArea:
-                OnResetSecondPartSetAreaUpdateComplete( true );
+                HandlePartsetGetting( true );
                 break;
 
             case ControlState.PartSetAreaPerimeterOnly:
-                OnPartSetAreaPerimeterOnlyUpdateComplete( true );
+                HandlePartsetSetting( true );
                 break;
 
             case ControlState.PartSetAreaInteriorOnly:
-                OnPartSetAreaInteriorOnlyUpdateComplete( true );
+                HandlePartsetSet( true );
                 break;
         }
     }

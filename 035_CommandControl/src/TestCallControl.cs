@@ -26,7 +26,7 @@ internal sealed class TestCallControl :
              null,
              ControlMode.Immediate)
     {
-        DeviceType = ZENBEZADevices.TestCall;
+        Device = ZENBEZADevices.TestCall;
         // Only the first system is used. An empty array throws IndexOutOfRangeException.
         systemId = systemIds[0];
     }
@@ -35,7 +35,7 @@ internal sealed class TestCallControl :
     {
         if (serviceAction == ServiceActions.Close)
         {
-            CloseForm();
+            CompleteOperation();
         }
     }
 
@@ -48,7 +48,7 @@ internal sealed class TestCallControl :
         switch (controlState)
         {
             case ControlState.Start:
-                GetActiveChannelsControl().StartTest(systemId);
+                GetControl().StartTest(systemId);
                 break;
             case ControlState.Ready:
                 OnReady(true);
@@ -74,7 +74,7 @@ internal sealed class TestCallControl :
                 break;
             case ControlState.Suspend:
                 OnReady(false);
-                CloseForm();
+                CompleteOperation();
                 break;
             default:
                 break;
@@ -87,11 +87,11 @@ internal sealed class TestCallControl :
     /// </summary>
     private void OnReady(bool start)
     {
-        TestCallState currentTestCallState = (TestCallState) GetActiveChannelsControl().GetTestState();
+        TestCallState currentTestCallState = (TestCallState) GetControl().GetTestState();
 
         if (testCallState != currentTestCallState)
         {
-            csInfo = GetActiveChannelsControl().GetCSInfo(systemId);
+            csInfo = GetControl().GetCSInfo(systemId);
         }
 
         SendViewUpdate((short) 0, (int) currentTestCallState, start, csInfo.Receiver, csInfo.Line, csInfo.Account, csInfo.AuthCode, csInfo.AuthCode);

@@ -100,7 +100,7 @@ sealed class WalkTestControl : GenericControlBase<IControlWalkTest, AreaCommand,
                 int areaNumber = areaList[i];
                 try
                 {
-                    RunGuarded(() => GetControl().Walktest(areaNumber));
+                    RunGuarded(() => GetControl().AddZone(areaNumber));
                 }
                 catch (Exception)
                 {
@@ -119,7 +119,7 @@ sealed class WalkTestControl : GenericControlBase<IControlWalkTest, AreaCommand,
         ReportViewChange(ControlViewAction.Clear);
         bool leading = true;
         ControlAreaAlarm areasAlarms = null;
-        Action function = () => areasAlarms = GetControl().FuchAreasAlarms(leading);
+        Action function = () => areasAlarms = GetControl().GetWalkList(leading);
         do
         {
             try
@@ -198,7 +198,7 @@ sealed class WalkTestControl : GenericControlBase<IControlWalkTest, AreaCommand,
     {
         bool first = true;
         ControlAreaAlarm arguments = null;
-        Action function = () => arguments = GetControl().FuchAreasAlarms(first);
+        Action function = () => arguments = GetControl().GetWalkResult(first);
         do
         {
             try
@@ -236,7 +236,7 @@ sealed class WalkTestControl : GenericControlBase<IControlWalkTest, AreaCommand,
     {
         bool first = true;
         ControlAreaAlarm arguments = null;
-        Action function = () => arguments = GetControl().FuchAreasAlarms(first);
+        Action function = () => arguments = GetControl().GetWalkEvent(first);
         do
         {
             try

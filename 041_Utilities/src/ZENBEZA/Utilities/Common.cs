@@ -178,6 +178,51 @@ namespace ZENBEZA.Utilities
         AccessGroup = 157,
         // Named by 036's SettingsForm: the analogue-input cards whose device data it clears.
         AiDevices = 158,
+        // ZENBEZA command & control (035): the device types its controls report under and its view router
+        // (ControlHost2) keys its windows by; the area controls (set, confirm, reset) report under the
+        // security panel the router keys the area windows by, the camera controls under the camera's.
+        // Then the CDC view's, the CDC device controller's, the reporter's and the location loader's kinds.
+        // Their numbers are not in the tree (written here, after the others).
+        SecurityPanel = AiDevices + 1,
+        ASIK55 = SecurityPanel,
+        AloneArea = SecurityPanel,
+        ControlArea = SecurityPanel,
+        CameraPTZ = AiDevices + 2,
+        ElevatorDevice,
+        LocalNetworkConfiguration,
+        MiddlewareDevice,
+        Clock,
+        PIRWithCamera,
+        PowerpackLink = PIRWithCamera,
+        Firmware = PIRWithCamera + 1,
+        TestCall,
+        SignalReceiver,
+        KKeypad,
+        MKeypad,
+        AZ,
+        Areas,
+        BUA,
+        CCU3,
+        CUA,
+        DOR,
+        DORDevices,
+        Doors,
+        Exit,
+        GMU,
+        Readers,
+        Vouchers,
+        CDCDGP,
+        CDCDoor,
+        CDCFloor,
+        CDCLift,
+        CDCRAS,
+        eFiberAlarm,
+        eModule,
+        eNSTD,
+        eNetworkDevice,
+        ePirCam,
+        eSmartLoop321Eol,
+        eTiltDevice,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);
@@ -574,6 +619,15 @@ namespace ZENBEZA.Utilities
         Reader = 39,
         SubDGP = 43,
         SubRAS = 44,
+        // ZENBEZA command & control (035): the classes its image list (UiExtensions) gives an image;
+        // their numbers are not in the tree (written here, after the others).
+        ZoneOK = SubRAS + 1,
+        Point,
+        Floor,
+        ANUnitSingle,
+        Output,
+        PCModule,
+        Relay,
     }
 
     [Flags]
@@ -671,7 +725,52 @@ namespace ZENBEZA.Utilities
         CSMS_SecureData_Active = 0x1600,
         CSMS_FU_Active = 0x1700,
         CSMS_RC_CnfEvents = 0x1800,
-        CSMS_RC_Reset = 0x1801
+        CSMS_RC_Reset = 0x1801,
+        // ZENBEZA command & control (035): its controls' names of the states above, each control by its
+        // kind's code group (the value a control begins in for the indexed controls); the range test's
+        // closing step follows its group.
+        Offline = Destroyed,
+        Callima = CC_Ready,
+        Panel = CC_CnfEvents,
+        Scan = CC_Confirmed,
+        Activate = WC_Ready,
+        Deactivate = WC_Active,
+        Complete = WC_Finished,
+        Idle = CSMS_RC_CnfEvents,
+        Started = CSMS_RC_Reset,
+        eForcedIdle = FC_Ready,
+        eRejected = FC_Faults,
+        eTimedOut = FC_ActiveStates,
+        eBusy = FC_Inhibited,
+        eComplete = FC_Set,
+        PartsetBlocking = PC_Ready,
+        PartsetGetting = PC_Faults,
+        PartsetSetting = PC_ActiveStates,
+        PartsetSet = PC_Inhibited,
+        PartsetReset = PC_Set,
+        PartSetArea = PC2_Ready,
+        ResetPartSetArea = PC2_Faults,
+        PartSetAreaPerimeterOnly = PC2_ActiveStates,
+        PartSetAreaInteriorOnly = PC2_Inhibited,
+        FinalResetDelay = PC2_Set,
+        Start = CTS_Active,
+        Ready = CTS_Ready,
+        Suspend = CTS_Finished,
+        RangeTestReady = CRT_Ready,
+        RangeTestIdle = CRT_Finished,
+        RangeTestClosed = CRT_Finished + 1,
+        InvertedWalkTestStart = CIW_Ready,
+        InvertedWalkTestStop = CIW_Active,
+        InvertedWalkTestComplete = CIW_Finished,
+        Mask = CIW_Active,
+        RetrieveSucceeded = CSMS_FU_Active,
+        OutputTrigger = OC_Active,
+        DeviceOperation = DIC_Active,
+        StartPCConnection = PCSC_Active,
+        SmsControl = UC_Active,
+        CdcDoorOperation = DOORC_Active,
+        Busy = DOORC_Active,
+        DispatchCommand = DOORC_Active
     }
 
     public enum EventSrcType
