@@ -5,7 +5,6 @@ using ZENBEZA.CommandControl;
 using ZENBEZA.CommandControl.CDC;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
-using UdPluginApi.UserInterface;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 using ZENBEZA.Config;
@@ -123,7 +122,7 @@ internal sealed partial class CdcDevicePanel : Form, IUserEditView
 
         _mControlContext.Action(this,
             new UdPluginApi.Events.EventUdDevicePerformOperationParameters
-                (_mControlContext.DeviceIdentifier, _mControlContext.DeviceType, _mControlContext.CommandIdentifier));
+                (_mControlContext.DeviceIdentifier, _mControlContext.DeviceType, _mControlContext.CommandIdentifier, null, 0));
     }
 
     void IUserEditView.ReceiveIntObject(int nCommandID, object objCookie)
@@ -152,7 +151,7 @@ internal sealed partial class CdcDevicePanel : Form, IUserEditView
                         // The message must be [ControlType tag, version string, device number as
                         // text]; it is matched against the second int of each button's Tag list.
                         if (_msg[0] is string && _msg.Length >= 3
-                                              && _msg[0].Equals(Stags.ControlType) && _msg[2].Equals(configdata[1].ToString()))
+                                              && _msg[0].Equals(ResourceDecoder.GetString(1698622630)) && _msg[2].Equals(configdata[1].ToString()))
                         {
                             // Every button whose configured number matches is updated, so
                             // duplicates all get the same version.

@@ -114,7 +114,7 @@ internal enum DeviceKind
 
 internal enum DeviceTestKind2 { None = 0, Start }
 
-internal enum ControlKind { None = 0, RangeTest, PirCam }
+internal enum ControlKind { None = 0, PirCam, RangeTest }
 
 internal enum ControlKind2 { None = 0, TestCallHardware }
 

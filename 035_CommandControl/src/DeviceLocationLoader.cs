@@ -97,7 +97,7 @@ internal sealed class DeviceLocationLoader : IStatusDataReceiver
 
         string fieldNames;
         int count;
-        mSqlCommandBuilder.GetPropertyTableFieldNames(device, out fieldNames, out count);
+        mSqlCommandBuilder.GetEntityCount(device, out fieldNames, out count);
         // Range covers all property fields counted for the device, starting at 1.
         aData.Min = 1;
         aData.Max = count;

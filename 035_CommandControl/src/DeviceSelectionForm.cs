@@ -366,6 +366,8 @@ internal sealed partial class DeviceSelectionForm : Form, IUserEditView
 			this.name = name;
 		}
 
+		internal short GetAddress() => address;
+
 		public override string ToString()
 		{
 			return name;

@@ -1,6 +1,7 @@
 // The rest of InvertedWalkTestControl, written from its callers: a report line writes itself into the
 // report (WriteReport), and DeviceTestReporter makes the report the control sends as its file.
 using System.Globalization;
+using System.Linq;
 using System.IO;
 using System.Xml;
 
@@ -43,6 +44,29 @@ internal static partial class DeviceTestReporter
             }
 
             return memory.ToArray();
+        }
+    }
+}
+
+internal static partial class DeviceTestReporter
+{
+    /// <summary>
+    /// Adds the control's report to a diagnostic report: one line per tested input, with its
+    /// number, whether it passed, the seconds it took and its caption.
+    /// </summary>
+    internal static void bfy(InvertedWalkTestControl control, ZalvaRel.Html.Html html)
+    {
+        var document = new XmlDocument();
+        using (var stream = new MemoryStream(CreateReport(control)))
+        {
+            document.Load(stream);
+        }
+
+        foreach (XmlElement entry in document.DocumentElement.ChildNodes.OfType<XmlElement>())
+        {
+            ZalvaRel.Html.Div row = html.AddTag<ZalvaRel.Html.Div>(string.Empty, "box", string.Empty);
+            row.AddTag<ZalvaRel.Html.Span>(string.Empty, entry.GetAttribute("passed") == "true" ? "state_result_on" : "state_result_off",
+                string.Join(" ", entry.GetAttribute("number"), entry.GetAttribute("duration"), entry.GetAttribute("caption")));
         }
     }
 }

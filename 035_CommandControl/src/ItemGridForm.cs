@@ -117,7 +117,8 @@ internal sealed partial class ItemGridForm : Form, IUserEditView {
   }
 
   /// <summary>
-  /// In this view the operation kind carries the number of rows for the virtual list.
+  /// In this view the operation kind says whether the sensor list is being refilled (None) or is
+  /// complete (Enabled), as WirelessSensorMonitor sends it.
   /// </summary>
   void IUserEditView.SetOperationKind(int count) {
     UiExtensions.InvokeSafely(this, log, () => SetRowCount(count));

@@ -26,6 +26,7 @@ internal static class LocalizedStrings
     internal static Bitmap GetResourceImage017() => Image();
     internal static Bitmap GetResourceImage018() => Image();
     internal static Bitmap GetResourceImage080() => Image();
+    internal static string GetResourceText007() => Text(7);
     internal static string GetResourceText009() => Text(9);
     internal static string GetResourceText019() => Text(19);
     internal static string GetResourceText021() => Text(21);
@@ -35,6 +36,7 @@ internal static class LocalizedStrings
     internal static string GetResourceText025() => Text(25);
     internal static string GetResourceText026() => Text(26);
     internal static string GetResourceText027() => Text(27);
+    internal static string GetResourceText053() => Text(53);
     internal static string GetResourceText059() => Text(59);
     internal static string GetResourceText060() => Text(60);
     internal static string GetResourceText061() => Text(61);

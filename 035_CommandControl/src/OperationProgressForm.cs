@@ -143,7 +143,7 @@ internal sealed partial class OperationProgressForm : Form, IUserEditView
 
   void IUserEditView.OnOperationClick(object sender, EventArgs e)
   {
-    ServiceActions action = ((ServiceActionEventArgs)e).bwv();
+    ServiceActions action = ((ServiceActionEventArgs)e).GetActions();
     // Only actions from Release through Hold are forwarded. This relies on the enum order of
     // ServiceActions.
     if (action >= ServiceActions.Release && action <= ServiceActions.Hold)

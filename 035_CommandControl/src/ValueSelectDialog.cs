@@ -35,8 +35,7 @@ internal sealed partial class ValueSelectDialog : Form
 
         if (lifts != null)
         {
-            cbLifts.Items.AddRange(lifts.Select(liftResource => new ItemData(
-                liftResource.Name, liftResource.Id)).ToArray());
+            cbLifts.Items.AddRange(lifts.Select(liftResource => _NewItemData(liftResource)).ToArray());
         }
 
         // UpdateDeviceName runs before _loaded is set, so the timer cannot start a lookup until

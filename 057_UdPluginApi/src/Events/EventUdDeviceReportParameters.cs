@@ -91,5 +91,8 @@ namespace UdPluginApi
         Stamp = IsolatedZonesReport,
         TemplateUserInfo = LocalReport + 3,
         History,
+        // ZENBEZA (035's CommandControlReporter): the diagnostic report and the isolated-zones report.
+        Report = DiagnosticReport,
+        Input = IsolatedZonesReport,
     }
 }

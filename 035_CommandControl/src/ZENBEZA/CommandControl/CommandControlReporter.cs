@@ -1,6 +1,6 @@
-using ZENBEZA.Communication;
+
 using ZENBEZA.Config;
-using ZENBEZA.Controls.Utilities;
+
 using ZENBEZA.Utilities;
 
 using System;
@@ -559,14 +559,14 @@ namespace ZENBEZA.CommandControl
         private void AddInvertedWalkTestReport(IUdFailureLog failureLog, ZalvaRel.Html.Html e)
         {
             InvertedWalkTestControl vTestMessage = new InvertedWalkTestControl(failureLog, panelConnection, deviceIdentifier, DeviceTestKind2.Start, null, null, null);
-            // If starting the test failed, the error goes to the device log, bsf is called on the
-            // test object, and the report gets no walk test section.
+            // If starting the test failed, the error goes to the device log, the test object is
+            // stopped, and the report gets no walk test section.
             var ex = ((IErrorHolder)vTestMessage).LastException();
             if (ex != null)
             {
                 controller.DeviceLogCallback.Invoke(null, new UdPluginApi.Events.EventUdDeviceLog(deviceIdentifier, UdPluginApi.UdLogSeverity.Error, 0, ex.Message));
 
-                vTestMessage.bsf();
+                ((IErrorHolder)vTestMessage).ClearError();
                 return;
             }
 

@@ -9,9 +9,9 @@ namespace ZENBEZA.CommandControl
     #region public enumerations
     /// <summary>
     /// None is 0 and so is the default of an unset field; callers should not read it as a real
-    /// action.
+    /// action. The firmware window (OperationProgressForm) sends the actions from Release to Hold.
     /// </summary>
-    public enum ServiceActions { None, Close, Start, Activate, Deactivate, Confirm, Forced, Inhibit, Begin, Abort, Execute, BeginAuto, Hold, Release };
+    public enum ServiceActions { None, Close, Start, Activate, Deactivate, Confirm, Forced, Inhibit, Begin, Release, Abort, Execute, BeginAuto, Hold };
     #endregion
     #region public interfaces definitions
     /// <summary>

@@ -223,6 +223,19 @@ namespace ZENBEZA.Utilities
         ePirCam,
         eSmartLoop321Eol,
         eTiltDevice,
+        // The command and control view's kinds (035's CommandControlView, joined from EvteTix 011): the
+        // entities it lists its own way and the commands it sends for the panel itself.
+        Lists,
+        EntryExit,
+        Terminals,
+        PalletTrays,
+        DualInterlock,
+        CardReader,
+        ReaderConfig,
+        Unknown,
+        WIN,
+        General,
+        EventLog,
     }
 
     public delegate void ControlLearnCard_LearnCardDelegate(int user, byte[] cardData);

@@ -288,7 +288,7 @@ namespace ZENBEZA.CommandControl.CDC
                 }
                 else
                 {
-                    ApplyQueryType(_toolstripComboHeadingDevices.GetSelectedFilter());
+                    ApplyQueryType(_toolstripComboHeadingDevices.GetSelectedLocation());
                 }
 
                 _deviceStatus.SetContextMenu(_idName[_currentDevice]);
@@ -352,32 +352,32 @@ namespace ZENBEZA.CommandControl.CDC
             StatusDeviceData deviceLocation = null;
             _queryType = queryType;
 
-            _toolstripComboHeadingDevices.SetFilterVisible(true);
+            _toolstripComboHeadingDevices.SetLocationEnabled(true);
 
             if (_queryType == DeviceInfo.NotMatchingCheckBox)
             {
-                _toolstripComboHeadingDevices.SetFilterVisible(false);
+                _toolstripComboHeadingDevices.SetLocationEnabled(false);
             }
             else if ((DeviceInfo.All == _queryType) || (DeviceInfo.Enabled == _queryType))
             {
-                _toolstripComboHeadingDevices.SetRangeVisible(false);
+                _toolstripComboHeadingDevices.SetOptionsEnabled(false);
             }
             else if (DeviceInfo.MatchingRange == _queryType)
             {
-                _toolstripComboHeadingDevices.SetRangeVisible(true);
-                _toolstripComboHeadingDevices.GetLocationCombo().ChangeSelectedList(CheckState.Checked);
+                _toolstripComboHeadingDevices.SetOptionsEnabled(true);
+                _toolstripComboHeadingDevices.GetCheckList().ChangeSelectedList(CheckState.Checked);
 
                 for (Int32 i = 0; i < _panelDeviceList.Count; i++)
                 {
                     if (_panelDeviceList[i].Id == (int)_currentDevice)
                     {
-                        _toolstripComboHeadingDevices.SetMin(_panelDeviceList[i].Min);
-                        _toolstripComboHeadingDevices.SetMax(_panelDeviceList[i].Max);
+                        _toolstripComboHeadingDevices.SetOffsetValue(_panelDeviceList[i].Min);
+                        _toolstripComboHeadingDevices.SetLimitValue(_panelDeviceList[i].Max);
                         break;
                     }
                 }
 
-                deviceLocation = UpdateDeviceLocation(_toolstripComboHeadingDevices.GetMin().Value, _toolstripComboHeadingDevices.GetMax().Value, _toolstripComboHeadingDevices.GetSelectedData());
+                deviceLocation = UpdateDeviceLocation(_toolstripComboHeadingDevices.GetOffsetValue().Value, _toolstripComboHeadingDevices.GetLimitValue().Value, _toolstripComboHeadingDevices.GetSelectedLocations());
             }
 
             UpdateCommandControl(_currentDevice, _queryType, deviceLocation);
@@ -536,14 +536,14 @@ namespace ZENBEZA.CommandControl.CDC
                     deviceItems.Add(new LocationItemData(location.Id, 0, location.Name));
                 }
 
-                _toolstripComboHeadingDevices.SetLocationVisible(true);
+                _toolstripComboHeadingDevices.SetDeviceButtonVisible(true);
             }
             else
             {
-                _toolstripComboHeadingDevices.SetLocationVisible(false);
+                _toolstripComboHeadingDevices.SetDeviceButtonVisible(false);
             }
 
-            _toolstripComboHeadingDevices.GetLocationCombo().UpdateList(deviceItems);
+            _toolstripComboHeadingDevices.GetCheckList().UpdateList(deviceItems);
         }
 
         /// <summary>
@@ -813,7 +813,7 @@ namespace ZENBEZA.CommandControl.CDC
                 ToggleItem dev = control as ToggleItem;
                 if (dev != null)
                 {
-                    dev.ClearState();
+                    dev.MarkWarning();
                 }
             }
         }
@@ -941,9 +941,9 @@ namespace ZENBEZA.CommandControl.CDC
                     CreateCommandMenu(null, out _voucherStatus, _panelVouchers);
                 }
 
-                Image imgEnableIndication = ImageLoader.GetImageResource(typeof(CommandControlView), "Resources.IcoEnable.ico");
-                Image imgNotLoadedIndication = ImageLoader.GetImageResource(typeof(CommandControlView), "Resources.IcoNotLoaded.ico");
-                Image imgDisableIndication = ImageLoader.GetImageResource(typeof(CommandControlView), "Resources.IcoDisable.ico");
+                Image imgEnableIndication = ImageLoader.LoadBitmap(typeof(CommandControlView), "Resources.IcoEnable.ico");
+                Image imgNotLoadedIndication = ImageLoader.LoadBitmap(typeof(CommandControlView), "Resources.IcoNotLoaded.ico");
+                Image imgDisableIndication = ImageLoader.LoadBitmap(typeof(CommandControlView), "Resources.IcoDisable.ico");
                 _deviceStatus.SetStatusImages(imgEnableIndication, imgNotLoadedIndication, imgDisableIndication);
                 _voucherStatus.SetStatusImages(imgEnableIndication, imgNotLoadedIndication, imgDisableIndication);
 
@@ -956,7 +956,7 @@ namespace ZENBEZA.CommandControl.CDC
 
                 _firstPanel = -1;
 
-                DeviceSelectionDialog.LoadDevices(panelDevices);
+                DeviceSelectionDialog.LoadSavedStatus(panelDevices);
 
                 String appData = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
@@ -1006,24 +1006,24 @@ namespace ZENBEZA.CommandControl.CDC
                     }
                 }
 
-                _toolstripComboHeadingDevices.SetItems(panelTypes);
+                _toolstripComboHeadingDevices.SetLocationList(panelTypes);
 
                 // Slot 0 is Enabled, the default set just below.
                 _filters[2] = new LabeledValue(DeviceInfo.All, CultureResources.GetString(ResourceDecoder.GetString(1698625163)));
                 _filters[1] = new LabeledValue(DeviceInfo.MatchingRange, CultureResources.GetString(ResourceDecoder.GetString(1698625254)));
                 _filters[0] = new LabeledValue(DeviceInfo.Enabled, CultureResources.GetString(ResourceDecoder.GetString(1698625266)));
-                _toolstripComboHeadingDevices.SetFilters(_filters);
+                _toolstripComboHeadingDevices.SetLocationItems(_filters);
 
                 _queryType = DeviceInfo.Enabled;
 
-                _toolstripComboHeadingDevices.SetMin(null);
-                _toolstripComboHeadingDevices.SetMax(null);
+                _toolstripComboHeadingDevices.SetOffsetValue(null);
+                _toolstripComboHeadingDevices.SetLimitValue(null);
 
                 // This requires at least one device. An empty list throws and the method returns
                 // false.
                 UpdateComboBoxDeviceItems(panelDevices[0]);
 
-                _toolstripComboHeadingDevices.SetRangeVisible(false);
+                _toolstripComboHeadingDevices.SetOptionsEnabled(false);
 
                 // The first device is shown with the Enabled filter and no range.
                 UpdateCommandControl((ZENBEZADevices)_firstPanel, _queryType, null);
@@ -1574,13 +1574,13 @@ namespace ZENBEZA.CommandControl.CDC
             // filter.
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                this._panelDeviceList = dialog.GetDevicesList();
+                this._panelDeviceList = dialog.GetClonedDevices();
                 StatusDeviceData deviceRange = LoadDeviceUsingRage();
                 UpdateCommandControl(_currentDevice, _queryType, deviceRange);
             }
             else
             {
-                _panelDeviceList = dialog.GetDevicesList();
+                _panelDeviceList = dialog.GetClonedDevices();
             }
         }
 
@@ -1686,21 +1686,21 @@ namespace ZENBEZA.CommandControl.CDC
                 return null;
             }
 
-            LocationItemData[] locationRecords = _toolstripComboHeadingDevices.GetSelectedData();
+            LocationItemData[] locationRecords = _toolstripComboHeadingDevices.GetSelectedLocations();
 
             // A blank minimum defaults to 1, and a blank maximum then copies the minimum. A blank
             // range shows a single index.
-            if (!_toolstripComboHeadingDevices.GetMin().HasValue)
+            if (!_toolstripComboHeadingDevices.GetOffsetValue().HasValue)
             {
-                _toolstripComboHeadingDevices.SetMin(1);
+                _toolstripComboHeadingDevices.SetOffsetValue(1);
             }
 
-            if (!_toolstripComboHeadingDevices.GetMax().HasValue)
+            if (!_toolstripComboHeadingDevices.GetLimitValue().HasValue)
             {
-                _toolstripComboHeadingDevices.SetMax(_toolstripComboHeadingDevices.GetMin());
+                _toolstripComboHeadingDevices.SetLimitValue(_toolstripComboHeadingDevices.GetOffsetValue());
             }
 
-            return  UpdateDeviceLocation(_toolstripComboHeadingDevices.GetMin().Value, _toolstripComboHeadingDevices.GetMax().Value, locationRecords);
+            return  UpdateDeviceLocation(_toolstripComboHeadingDevices.GetOffsetValue().Value, _toolstripComboHeadingDevices.GetLimitValue().Value, locationRecords);
         }
 
         /// <summary>
@@ -1733,14 +1733,14 @@ namespace ZENBEZA.CommandControl.CDC
                     {
                         // Reader, DOR and exit flags update the device list. Device flags update
                         // controls in the voucher panel.
-                        case (int)CDCCommComand.Readers:
-                        case (int)CDCCommComand.DOR:
-                        case (int)CDCCommComand.Exit:
+                        case (int)ZENBEZADevices.Readers:
+                        case (int)ZENBEZADevices.DOR:
+                        case (int)ZENBEZADevices.Exit:
                             {
                                 DisablePanelHandler(panelDevicesList.Controls, deviceFlags);
                                 break;
                             }
-                        case (int)CDCCommComand.Devices:
+                        case (int)ZENBEZADevices.Vouchers:
                             {
                                 DisablePanelHandler(_panelVouchers.Controls, deviceFlags);
                                 break;
@@ -1791,12 +1791,12 @@ namespace ZENBEZA.CommandControl.CDC
                         {
                             if (flag.Value)
                             {
-                                device.EnableControl();
+                                device.ActivateIcon();
                                 break;
                             }
                             else
                             {
-                                device.DisableControl();
+                                device.DeactivateIcon();
                                 break;
                             }
                         }

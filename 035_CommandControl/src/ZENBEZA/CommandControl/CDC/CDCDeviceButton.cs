@@ -1,5 +1,4 @@
 using ZENBEZA.Utilities;
-using UdPluginApi.Devices;
 using ZalvaRel;
 using System;
 using System.Windows.Forms;

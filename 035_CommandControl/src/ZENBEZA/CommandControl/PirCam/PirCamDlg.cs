@@ -165,7 +165,7 @@ namespace ZENBEZA.CommandControl.PirCam
             return settingsDialog;
         }
 
-        IDisplayState IPirCamViewSurface.ShowProgress()
+        IDisplayState IPirCamViewSurface.GetDisplayState()
         {
             ProgressForm progressForm = null;
             // Same pattern as the playback controller. The caller gets the form at once and uses
@@ -201,12 +201,12 @@ namespace ZENBEZA.CommandControl.PirCam
             this.Events.RemoveHandler(ImageDataRequestEvent, value);
         }
 
-        void IPirCamViewSurface.AddPictureRequested(EventHandler<PirCamViewSelectionEventArgs> value)
+        void IPirCamViewSurface.AddPictureListRequested(EventHandler<PirCamViewSelectionEventArgs> value)
         {
             this.Events.AddHandler(PictureRequestEvent, value);
         }
 
-        void IPirCamViewSurface.RemovePictureRequested(EventHandler<PirCamViewSelectionEventArgs> value)
+        void IPirCamViewSurface.RemovePictureListRequested(EventHandler<PirCamViewSelectionEventArgs> value)
         {
             this.Events.RemoveHandler(PictureRequestEvent, value);
         }
@@ -221,12 +221,12 @@ namespace ZENBEZA.CommandControl.PirCam
             this.Events.RemoveHandler(DetailPictureViewEvent, value);
         }
 
-        void IPirCamViewSurface.AddDetailClosed(EventHandler<PirCamViewSelectionEventArgs> value)
+        void IPirCamViewSurface.AddCaptureRequested(EventHandler<PirCamViewSelectionEventArgs> value)
         {
             this.Events.AddHandler(DetailPictureCloseEvent, value);
         }
 
-        void IPirCamViewSurface.RemoveDetailClosed(EventHandler<PirCamViewSelectionEventArgs> value)
+        void IPirCamViewSurface.RemoveCaptureRequested(EventHandler<PirCamViewSelectionEventArgs> value)
         {
             this.Events.RemoveHandler(DetailPictureCloseEvent, value);
         }
@@ -319,14 +319,14 @@ namespace ZENBEZA.CommandControl.PirCam
                 ((IPirCamViewSurface)this).StopViewing();
                 requestImageDataAction(this,
                 new EventUdDevicePerformOperationParameters(pirCamContext.DeviceIdentifier, pirCamContext.DeviceType, pirCamContext.CommandIdentifier,
-                                                            null, (int)AtsOller2Ui.PebCamIdRequest, new object[] { args.PebId, args.CameraId }));
+                                                            null, (int)PirCamCommand.GetPictureList, new object[] { args.PebId, args.CameraId }));
 
                 // A wait dialog is shown only when a camera is chosen (positive CameraId).
                 // Selecting a peb alone sends the request without one.
                 if (0 < args.CameraId)
                 {
-                    fwUpgradeProgressDlg = ((IPirCamViewSurface)this).ShowProgress();
-                    fwUpgradeProgressDlg.AddCancelHandler(RequestImageData_DataRefresh);
+                    fwUpgradeProgressDlg = ((IPirCamViewSurface)this).GetDisplayState();
+                    fwUpgradeProgressDlg.AddEnabledChanged(RequestImageData_DataRefresh);
                 }
             }
         }
@@ -342,9 +342,9 @@ namespace ZENBEZA.CommandControl.PirCam
             {
                 requestImageDataAction(this,
                     new EventUdDevicePerformOperationParameters(pirCamContext.DeviceIdentifier, pirCamContext.DeviceType, pirCamContext.CommandIdentifier,
-                                                            null, (int)AtsOller2Ui.TableDataRefresh, null));
+                                                            null, (int)PirCamCommand.CanacelOperation, null));
 
-                if (null != fwUpgradeProgressDlg) fwUpgradeProgressDlg.Cleanup();
+                if (null != fwUpgradeProgressDlg) fwUpgradeProgressDlg.Reset();
             }
         }
 
@@ -363,10 +363,10 @@ namespace ZENBEZA.CommandControl.PirCam
             {
                 requestImageDataAction(this,
                 new EventUdDevicePerformOperationParameters(pirCamContext.DeviceIdentifier, pirCamContext.DeviceType, pirCamContext.CommandIdentifier,
-                                                            null, (int)AtsOller2Ui.ImageCameraIdRequest,
+                                                            null, (int)PirCamCommand.GetPicture,
                                                             new object[] { args.PebId, args.CameraId, args.Picture.Id, args.Picture.Size, args.Picture.Date }));
-                IDisplayState progressDlg = ((IPirCamViewSurface)this).ShowProgress();
-                progressDlg.AddCancelHandler(RequestImageData_DataRefresh);
+                IDisplayState progressDlg = ((IPirCamViewSurface)this).GetDisplayState();
+                progressDlg.AddEnabledChanged(RequestImageData_DataRefresh);
                 // Replaces the tracked dialog; only this one is closed by later responses.
                 fwUpgradeProgressDlg = progressDlg;
             }
@@ -379,9 +379,9 @@ namespace ZENBEZA.CommandControl.PirCam
             {
                 requestImageDataAction(this,
                 new EventUdDevicePerformOperationParameters(pirCamContext.DeviceIdentifier, pirCamContext.DeviceType, pirCamContext.CommandIdentifier,
-                                                            null, (int)AtsOller2Ui.ImageDetailRequest, new object[] { args.PebId }));
-                fwUpgradeProgressDlg = ((IPirCamViewSurface)this).ShowProgress();
-                fwUpgradeProgressDlg.AddCancelHandler(RequestImageData_DataRefresh);
+                                                            null, (int)PirCamCommand.ClearPebMemory, new object[] { args.PebId }));
+                fwUpgradeProgressDlg = ((IPirCamViewSurface)this).GetDisplayState();
+                fwUpgradeProgressDlg.AddEnabledChanged(RequestImageData_DataRefresh);
             }
         }
 
@@ -395,9 +395,9 @@ namespace ZENBEZA.CommandControl.PirCam
             {
                 requestImageDataAction(this,
                 new EventUdDevicePerformOperationParameters(pirCamContext.DeviceIdentifier, pirCamContext.DeviceType, pirCamContext.CommandIdentifier,
-                                                            null, (int)AtsOller2Ui.ImageDetailCloseRequest, new object[] { args.PebId, args.CameraId }));
-                fwUpgradeProgressDlg = ((IPirCamViewSurface)this).ShowProgress();
-                fwUpgradeProgressDlg.AddCancelHandler(RequestImageData_DataRefresh);
+                                                            null, (int)PirCamCommand.TakeAndGetPicture, new object[] { args.PebId, args.CameraId }));
+                fwUpgradeProgressDlg = ((IPirCamViewSurface)this).GetDisplayState();
+                fwUpgradeProgressDlg.AddEnabledChanged(RequestImageData_DataRefresh);
             }
         }
 
@@ -408,7 +408,7 @@ namespace ZENBEZA.CommandControl.PirCam
             {
                 requestImageDataAction(this,
                 new EventUdDevicePerformOperationParameters(pirCamContext.DeviceIdentifier, pirCamContext.DeviceType, pirCamContext.CommandIdentifier,
-                                                            null, (int)AtsOller2Ui.ImageDetailPebRequest, new object[] { args.PebId }));
+                                                            null, (int)PirCamCommand.GetPebStatus, new object[] { args.PebId }));
 
                 // Kept so PlaybackTiming responses can configure the controller.
                 settingsDlg = ((IPirCamViewSurface)this).GetPlaybackController();
@@ -482,7 +482,7 @@ namespace ZENBEZA.CommandControl.PirCam
         void IUserEditView.ReceiveIntArrays(int resposeCode, object[] args, byte[] data)
         {
             // Only image payloads are decoded here; other codes go through ReceiveIntObject.
-            if (resposeCode != (int)UiMessage.ImagePicturePix)
+            if (resposeCode != (int)PirCamCommand.GetPictureComplete)
             {
                 return;
             }
@@ -514,7 +514,7 @@ namespace ZENBEZA.CommandControl.PirCam
             {
                 if (null != fwUpgradeProgressDlg)
                 {
-                    fwUpgradeProgressDlg.Cleanup();
+                    fwUpgradeProgressDlg.Reset();
                 }
             }
         }
@@ -548,7 +548,7 @@ namespace ZENBEZA.CommandControl.PirCam
             object[] args = data as object[];
             switch (resposeCode)
             {
-                case (int)UiMessage.EnableTree:
+                case (int)PirCamCommand.GetPEPs:
                     ((IPirCamViewSurface)this).StartViewing();
                     UpdateCameraTree(args);
                     foreach (PEBData pebData in pebDataList)
@@ -571,12 +571,12 @@ namespace ZENBEZA.CommandControl.PirCam
                     }
                     break;
 
-                case (int)UiMessage.ListPicture:
+                case (int)PirCamCommand.GetPictureList:
                     ((IPirCamViewSurface)this).ShowPicture(null, new PictureData((int)args[0], (int)args[1], (DateTime)args[2], (int)args[3], (int)args[4], (int)args[5], (int)args[6]));
                     break;
-                case (int)UiMessage.ImagePicturePix:
-                case (int)UiMessage.BreakPix:
-                case (int)UiMessage.FailPix:
+                case (int)PirCamCommand.GetPictureComplete:
+                case (int)PirCamCommand.GetPictureListCompleted:
+                case (int)PirCamCommand.ClearPebMemoryComplete:
                     if (null == fwUpgradeProgressDlg)
                     {
                         //
@@ -586,34 +586,34 @@ namespace ZENBEZA.CommandControl.PirCam
                     }
                     // Cleanup does not clear the reference, so a later duplicate reaches Cleanup
                     // again.
-                    fwUpgradeProgressDlg.Cleanup();
+                    fwUpgradeProgressDlg.Reset();
                     break;
-                case (int)UiMessage.ClosePix:
+                case (int)PirCamCommand.Stop:
                     if (null != fwUpgradeProgressDlg)
                     {
-                        fwUpgradeProgressDlg.Cleanup();
+                        fwUpgradeProgressDlg.Reset();
                     }
                     ((IPirCamViewSurface)this).StopViewing();
                     break;
-                case (int)UiMessage.ProgressPix:
-                case (int)UiMessage.ProgressDetail:
-                case (int)UiMessage.ProgressPeb:
+                case (int)PirCamCommand.GetPictureListProgress:
+                case (int)PirCamCommand.GetPictureProgress:
+                case (int)PirCamCommand.ClearPebMemoryProgress:
                     if (null != fwUpgradeProgressDlg)
                     {
-                        fwUpgradeProgressDlg.UpdateProgress((int)args[0]);
+                        fwUpgradeProgressDlg.SetProgress((int)args[0]);
                     }
                     break;
-                case (int)UiMessage.PlaybackTiming:
+                case (int)PirCamCommand.GetPebStatus:
                     if (null != settingsDlg)
                     {
                         settingsDlg.Configure((int)args[0], (int)args[1], (int)args[2]);
                     }
                     break;
-                case (int)UiMessage.FinishedPix:
+                case (int)PirCamCommand.PirCamError:
                     {
                         if (null != fwUpgradeProgressDlg)
                         {
-                            fwUpgradeProgressDlg.Cleanup();
+                            fwUpgradeProgressDlg.Reset();
                         }
                         // A non-null first argument carries a failure text that is shown as an
                         // error.
@@ -623,7 +623,7 @@ namespace ZENBEZA.CommandControl.PirCam
                         }
                         break;
                     }
-                case (int)UiMessage.TextFromDevice:
+                case (int)PirCamCommand.EventArrived:
                     {
                         // Argument order: time, unique id, category, event id, source, source id,
                         // text (6), area (7), and a long (8). A missing long becomes 0. The

@@ -16,7 +16,7 @@ namespace ZENBEZA.CommandControl.Views {
         readonly IUdFailureLog failureLog;
         FormActionRequest operation;
         Int32 deviceNumber;
-        ColumnState operationKind;
+        PhotoSettings operationKind;
         IContainer components;
         CheckBox checkBoxTakePhoto;
         TextBox textBoxTakePhotoPeriodPerSec;
@@ -139,7 +139,7 @@ namespace ZENBEZA.CommandControl.Views {
         /// Applies the enabled and checked state to the controls on the UI thread through
         /// InvokeSafely. This can overwrite choices the operator has already made.
         /// </summary>
-        void ApplyOperationKind(ColumnState kind) {
+        void ApplyOperationKind(PhotoSettings kind) {
             UiExtensions.InvokeSafely(this, failureLog,
                    () => {
                        checkBoxTakePhoto.Enabled = kind.pt.Enabled;
@@ -171,8 +171,8 @@ namespace ZENBEZA.CommandControl.Views {
             UiExtensions.InvokeSafely(this, failureLog, UpdateControlsState);
         }
         void IUserEditView.SetOperationKind(Int32 kind) {
-            // The integer is cast straight to ColumnState and then applied to the controls.
-            operationKind = (ColumnState)kind;
+            // The integer is converted to PhotoSettings and then applied to the controls.
+            operationKind = (PhotoSettings)kind;
             ApplyOperationKind(operationKind);
         }
         void IUserEditView.ResetFormIndex(Int32 index) {
