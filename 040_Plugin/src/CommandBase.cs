@@ -111,4 +111,9 @@ internal abstract class CommandContext
     internal abstract void __n9dba3171684f5e96d8057773();
 
     internal abstract void __n3d189637fd694a20bb46f54b(params object[] args);
+
+    /// <summary>
+    /// The diagnostics view, with the failure log and database the report is written with.
+    /// </summary>
+    internal abstract void ShowDiagnostics(UdPluginApi.Utilities.IUdFailureLog log, UdPluginApi.Framework.IUdDbConnectionFactory dbFactory);
 }

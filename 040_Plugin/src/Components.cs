@@ -36,12 +36,33 @@ internal sealed class PluginActivator : IUdActivator
     {
         bool done;
         // The short overload never requests a backup; the completion flag is discarded.
-        return PluginConfigurator.Configure(pluginId, parameters, validate, false, out done);
+        return Configure(pluginId, parameters, validate, false, out done);
     }
 
     IUdConfigurationParameters IUdActivator.Configure(string pluginId, IUdConfigurationParameters parameters, ValidateConfigurationParameters validate, bool f_backup, out bool done)
     {
-        return PluginConfigurator.Configure(pluginId, parameters, validate, f_backup, out done);
+        return Configure(pluginId, parameters, validate, f_backup, out done);
+    }
+
+    /// <summary>
+    /// The connection's keys, edited in the plug-in's key dialog (MasterEncryptionKeyEditor: the
+    /// token, the PIN and the account code); OK is taken when the host's validate delegate accepts the
+    /// settings, and done tells the caller to go on (back up) after OK when that was asked for.
+    /// </summary>
+    private static IUdConfigurationParameters Configure(string pluginId, IUdConfigurationParameters parameters, ValidateConfigurationParameters validate, bool backup, out bool done)
+    {
+        done = false;
+        var settings = new ConnectionSettings(parameters);
+        string[] keys = ZENBEZA.Plugin.Forms.MasterEncryptionKeyEditor.EditKey(pluginId, settings.ToString());
+        if (keys == null)
+            return null;
+        settings.SetToken(keys[0]);
+        settings.SetPin(keys[1]);
+        settings.SetAccountCode(keys[2]);
+        if (validate != null && !validate(settings))
+            return null;
+        done = backup;
+        return settings;
     }
 
     IUdConfigurationParameters IUdActivator.Configure(IUdConfigurationParameters parameters)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Ace;
 using UdPluginApi;
 using UdPluginApi.Data;
@@ -22,10 +23,8 @@ using ZENBEZA.Utilities;
 /// to the panel through 038's panel session (PanelConnection), whose host half (IPanelConnectionEvents)
 /// is joined from EvteTix 010's PanelPlugin and IXRIREL 001's PanelDevicePlugin.
 /// </summary>
-internal sealed class DatabaseQueries : CommandContext, IUdDeviceEvents, IPanelConnectionEvents
+internal sealed partial class DatabaseQueries : CommandContext, IUdDeviceEvents, IPanelConnectionEvents
 {
-    private const string NoPanelSession = "The ZENBEZA panel session (038 PanelConnection) names this job only by a hidden name.";
-
     private PanelConnection panel;
 
     private readonly IUdContext context;
@@ -247,6 +246,8 @@ internal sealed class DatabaseQueries : CommandContext, IUdDeviceEvents, IPanelC
     /// </summary>
     internal System.Windows.Forms.Control GetHostControl()
     {
+        if (currentView != null)
+            return currentView;
         if (configurationView == null)
         {
             configurationView = new ZalvaRel.Configuration.ConfigurationControl(context.Resolve<IUdDeviceExists>(), context.Resolve<IUdEnvironmentInfo>().IsMultiuser);
@@ -257,6 +258,7 @@ internal sealed class DatabaseQueries : CommandContext, IUdDeviceEvents, IPanelC
 
     internal void DisposeViews()
     {
+        DisposeControlViews();
         ((IDisposable)configPresenter)?.Dispose();
         configPresenter = null;
         configurationView?.Dispose();
@@ -334,13 +336,21 @@ internal sealed class DatabaseQueries : CommandContext, IUdDeviceEvents, IPanelC
     internal override void ReceiveEventData() =>
         ExecuteDbCommand(db => Panel.UploadLog(db, null));
 
-    internal override void __n6d4cfab0e0eb17776866eec4() => throw new NotSupportedException(NoPanelSession);
+    // The icon command's job (IconCommand2, id 13: read and write rights, a connection): the command and
+    // control view.
+    internal override void __n6d4cfab0e0eb17776866eec4() => ShowCommandControlView();
 
-    internal override void __n5ef121ab259d35be04124944() => throw new NotSupportedException(NoPanelSession);
+    // The view command's job (ViewCommand, id 1: the event log upload right): the event log.
+    internal override void __n5ef121ab259d35be04124944() => ShowLogControl();
 
-    internal override void __n9dba3171684f5e96d8057773() => throw new NotSupportedException(NoPanelSession);
+    // The scheduler's synchronous command (SyncCommand, id 100): the diagnostic report, of every report
+    // section (the scheduler's report devices are chosen in its own diagnostics view).
+    internal override void __n9dba3171684f5e96d8057773() => ((IUdCommandAndControl)this).PerformCommandReport(DocumentType.Report);
 
-    internal override void __n3d189637fd694a20bb46f54b(params object[] args) => throw new NotSupportedException(NoPanelSession);
+    // The pass-through command (id 3141): a command and control operation as the host passes it on
+    // (device type, command, devices, action, then its arguments).
+    internal override void __n3d189637fd694a20bb46f54b(params object[] args) =>
+        ((IUdCommandAndControl)this).PerformOperation((int)args[0], (int)args[1], (int[])args[2], (int)args[3], args.Skip(4).ToArray());
 
     #endregion
 }

@@ -233,8 +233,8 @@ internal sealed class ActionCommand : CommandBase
 }
 
 /// <summary>
-/// The diagnostic report: the panel's information, with the failure log and database the report
-/// is written with.
+/// The diagnostic report: its sections chosen in the diagnostics view (DiagnosticsView), with the
+/// failure log and database the view lists the panel's report devices with.
 /// </summary>
 internal sealed class DiagnosticReportCommand : CommandBase
 {
@@ -251,9 +251,7 @@ internal sealed class DiagnosticReportCommand : CommandBase
 
     internal override void Execute(CommandContext context, params object[] args)
     {
-        if (log.LogOn)
-            log.Write("Diagnostic report requested.");
-        context.GetInfo();
+        context.ShowDiagnostics(log, dbFactory);
     }
 
     protected override CommandCategory GetGroup() => CommandCategory.Panel;
