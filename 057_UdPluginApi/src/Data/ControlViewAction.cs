@@ -93,6 +93,32 @@ namespace UdPluginApi.Data
         ShowDipSwitch = SetControlValues,
         ShowInputState = SetCommandIdentifier,
         ShowKeyState = SetControlValue,
-        ShowControllerState = InvertedWalkTest + 1
+        ShowControllerState = InvertedWalkTest + 1,
+        // ZENBEZA command & control (035): the actions its controls raise (ControlBase, GenericControlBase,
+        // the CDC and sensor monitors) and its view router (ControlHost2) handles; its StartControl and
+        // EndControl are EvteTix's above (no ZENBEZA router tells them from those).
+        Initialize = ShowControllerState + 1,
+        RefreshDevice,
+        SetOperationStepAsInteger,
+        SetOperationStepAsIntArray,
+        SetOperationStepAsObject,
+        SetOperationStepAsByte,
+        Report,
+        SetOperationStepAsStringIntByteArray,
+        DataManipulationResult,
+        SetOperationStep,
+        Enabled,
+        Disabled,
+        Busy,
+        Abort,
+        Execute,
+        Completed,
+        ShowDialog,
+        Status,
+        Version,
+        Details,
+        DeviceAction,
+        ChangeOriginalAction,
+        ChangeSubOriginalAction
     }
 }

@@ -93,5 +93,8 @@ namespace UdPluginApi
         History,
         // IXRIREL (044): the inverted walk test's report.
         InvertedWalkTest = InvertedWalkTestReport,
+        // ZENBEZA (035's CommandControlReporter): the diagnostic report and the isolated-zones report.
+        Report = DiagnosticReport,
+        Input = IsolatedZonesReport,
     }
 }
