@@ -15,9 +15,6 @@ using Xunit;
 
 namespace Tests.EvteTix
 {
-    // EvteTix's own, not the global-namespace one Classic 024's assembly shows the tests.
-    using ControlState = global::EvteTix.Utilities.ControlState;
-
     /// <summary>
     /// 011's device controls: the output test (OutputTestControl on ControlCommandBase and the
     /// control base joined from ZENBEZA 035) and the PIR camera's picture deletion

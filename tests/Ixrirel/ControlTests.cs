@@ -32,9 +32,8 @@ namespace IXRIREL.Tests
     using TestCallControl = Ixrirel::TestCallControl;
     using PirCamCommand = Ixrirel::PirCamCommand;
 
-    // IXRIREL's own, not the global-namespace ones other families' assemblies show the tests.
+    // IXRIREL's own, not the global-namespace one SYTELOR 020's assembly shows the tests.
     using ClassID = IXRIREL.Utilities.ClassID;
-    using ControlState = IXRIREL.Utilities.ControlState;
 
     /// <summary>
     /// IXRIREL's command &amp; control controls (044) as the controller starts them for an operation
