@@ -12,6 +12,7 @@ using UdPluginApi.Utilities;
 
 using BraleNix.CommandControl;
 using BraleNix.Utilities;
+using BraleNix.Config;
 
 internal sealed partial class AreaCommandControl : ControlViewBase<IControlUnsetArea, AreaCommand, RunMode, ControlPhase>
 {

@@ -4,6 +4,7 @@ using UdPluginApi.Utilities;
 
 using BraleNix.CommandControl;
 using BraleNix.Utilities;
+using BraleNix.Config;
 
 internal sealed class CdcFloorControl : ControlOperationBase<IControlCDCFloor, CDCFloorCommand>
 {
@@ -22,7 +23,7 @@ internal sealed class CdcFloorControl : ControlOperationBase<IControlCDCFloor, C
     }
     #region -- Command handling --
 
-    protected internal override string GetCommandText(CDCFloorCommand command)
+    protected internal override string GetStatusText(CDCFloorCommand command)
     {
         switch (command)
         {
@@ -35,7 +36,7 @@ internal sealed class CdcFloorControl : ControlOperationBase<IControlCDCFloor, C
         return null;
     }
 
-    protected internal override string[] GetCommandResources(CDCFloorCommand command)
+    protected internal override string[] GetDescriptors(CDCFloorCommand command)
     {
         switch (command)
         {
@@ -50,7 +51,7 @@ internal sealed class CdcFloorControl : ControlOperationBase<IControlCDCFloor, C
     /// Runs from the base constructor while arguments is still null. The delegates read it only
     /// when they are invoked, after construction.
     /// </summary>
-    protected internal override void BindAction(CDCFloorCommand command)
+    protected internal override void BindActions(CDCFloorCommand command)
     {
         switch (command)
         {

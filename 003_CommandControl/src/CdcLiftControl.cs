@@ -1,6 +1,7 @@
 using System;
 using BraleNix.CommandControl;
 using BraleNix.Utilities;
+using BraleNix.Config;
 using UdPluginApi.Events;
 using UdPluginApi.Utilities;
 
@@ -19,7 +20,7 @@ internal sealed class CdcLiftControl : ControlOperationBase<IControlCDCLift, CDC
         _parameters = parameters;
     }
 
-    protected internal override string GetCommandText(CDCLiftCommand command)
+    protected internal override string GetStatusText(CDCLiftCommand command)
     {
         switch (command)
         {
@@ -32,7 +33,7 @@ internal sealed class CdcLiftControl : ControlOperationBase<IControlCDCLift, CDC
         return null;
     }
 
-    protected internal override string[] GetCommandArguments(CDCLiftCommand command)
+    protected internal override string[] GetDescriptors(CDCLiftCommand command)
     {
         switch (command)
         {
@@ -47,16 +48,16 @@ internal sealed class CdcLiftControl : ControlOperationBase<IControlCDCLift, CDC
     /// <summary>
     /// Any other command leaves ControllerAction as it was.
     /// </summary>
-    protected internal override void RegisterCommandHandlers(CDCLiftCommand command)
+    protected internal override void BindActions(CDCLiftCommand command)
     {
         switch (command)
         {
             case CDCLiftCommand.Disable: //disable
-                ControllerAction = new Action<short>(CallbackDisable);
+                itemAction = new Action<short>(CallbackDisable);
                 break;
 
             case CDCLiftCommand.Enable: //enable
-                ControllerAction = new Action<short>(CallbackEnable);
+                itemAction = new Action<short>(CallbackEnable);
                 break;
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using BraleNix.CommandControl;
 using BraleNix.Utilities;
+using BraleNix.Config;
 using UdPluginApi;
 using UdPluginApi.Data;
 using UdPluginApi.Events;

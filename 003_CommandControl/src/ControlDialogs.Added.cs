@@ -82,9 +82,10 @@ internal sealed class ActionDispatcher
 internal enum ViewMode2 { None, All, Enabled, RangeMask }
 
 /// <summary>
-/// What the CDC command handler asks a controller for.
+/// What the CDC command handler asks a controller for (the CDC view sends its device commands as
+/// operation 3; the handler's diagnostics are its view's command 1).
 /// </summary>
-internal enum DeviceRequest { DeviceAction, Diagnostics, States, Version }
+internal enum DeviceRequest { Diagnostics = 1, States = 2, DeviceAction = 3, Version = 4 }
 
 /// <summary>
 /// An entry of the CDC view's list-mode selector: the mode and its text (Classic's ModeMenuItem,

@@ -40,11 +40,11 @@ internal abstract class ControlOperationBase<TControl, TCmd> : DeviceControlBase
         this.targetState = executingState;
         // Virtual call made from the constructor, so it runs before the derived constructor body.
         // Actions must read derived fields only when they are invoked.
-        this.BindAction(command);
+        this.BindActions(command);
     }
     #region -- View report handling --
 
-    protected internal override void ProcessItems(ControlState newViewState)
+    protected internal override void OnControlStateEnter(ControlState newViewState)
     {
         // Loop over all input ids (either just one, or multiple ones)
         for (int i = 0; i < itemIds.Length; i++)
@@ -77,7 +77,7 @@ internal abstract class ControlOperationBase<TControl, TCmd> : DeviceControlBase
     }
 
 
-    protected internal override void OnStateReset(ControlState newViewState)
+    protected internal override void OnControlStateExit(ControlState newViewState)
     {
         // nothing to do.
     }

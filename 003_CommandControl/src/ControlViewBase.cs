@@ -20,7 +20,7 @@ internal abstract class ControlViewBase<T0, T1, T2, T3> : DeviceControlBase<T0, 
     /// </summary>
     /// <param name="action">Service action</param>
     /// <param name="arguments">Action arguments</param>
-    protected internal abstract void ExecuteServiceAction(ServiceActions action, object[] arguments);
+    protected internal abstract override void ExecuteServiceAction(ServiceActions action, object[] arguments);
 
     /// <summary>
     /// Default constructor

@@ -1,5 +1,6 @@
 using System;
 using BraleNix.Utilities;
+using BraleNix.Config;
 using UdPluginApi.Events;
 using UdPluginApi.Utilities;
 
@@ -72,31 +73,31 @@ internal sealed class DeviceControlOperation : ControlOperationBase<IControlDevi
         switch (id)
         {
             case DeviceControlAction.Isolate:
-                LineAction = Isolate;
+                itemAction = Isolate;
                 break;
             case DeviceControlAction.UnIsolate:
-                LineAction = UnIsolate;
+                itemAction = UnIsolate;
                 break;
             case DeviceControlAction.BatteryTest:
-                LineAction = StartBatteryTest;
+                itemAction = StartBatteryTest;
                 break;
             case DeviceControlAction.BatteryTestCancel:
-                LineAction = CancelBatteryTest;
+                itemAction = CancelBatteryTest;
                 break;
             case DeviceControlAction.ForceActivate:
-                LineAction = ForceActivate;
+                itemAction = ForceActivate;
                 break;
             case DeviceControlAction.ForceInactivate:
-                LineAction = ForceInactivate;
+                itemAction = ForceInactivate;
                 break;
             case DeviceControlAction.ForceCancel:
-                LineAction = ForceCancel;
+                itemAction = ForceCancel;
                 break;
             case DeviceControlAction.DoorStatus:
-                LineAction = GetDoorCDCData;
+                itemAction = GetDoorCDCData;
                 break;
             case DeviceControlAction.SCKeyReset:
-                LineAction = ResetSCKey;
+                itemAction = ResetSCKey;
                 break;
         }
     }

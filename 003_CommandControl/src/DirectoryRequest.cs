@@ -70,10 +70,11 @@ internal sealed class DirectoryRequest : CameraOperation
     /// </summary>
     protected override void SubscribeOperationEvents()
     {
-        // Directory entries arrive through the OnPebMemoryStatus event with this signature.
-        Control().OnPebMemoryStatus += Camera_OnDirectoryEntry;
+        // Directory entries arrive through the OnDirectoryChunk event, the number of pictures
+        // through OnPebMemoryStatus.
+        Control().OnDirectoryChunk += Camera_OnDirectoryEntry;
         Control().OnSessionCompleted += Camera_OnSessionCompleted;
-        Control().OnDirectoryChunk += Camera_OnDirectoryChunk;
+        Control().OnPebMemoryStatus += Camera_OnDirectoryChunk;
     }
 
     /// <summary>
@@ -81,8 +82,8 @@ internal sealed class DirectoryRequest : CameraOperation
     /// </summary>
     protected override void UnsubscribeOperationEvents()
     {
-        Control().OnPebMemoryStatus -= Camera_OnDirectoryEntry;
-        Control().OnDirectoryChunk -= Camera_OnDirectoryChunk;
+        Control().OnDirectoryChunk -= Camera_OnDirectoryEntry;
+        Control().OnPebMemoryStatus -= Camera_OnDirectoryChunk;
         Control().OnSessionCompleted -= Camera_OnSessionCompleted;
     }
 

@@ -1,6 +1,7 @@
 using System;
 using BraleNix.CommandControl;
 using BraleNix.Utilities;
+using BraleNix.Config;
 using UdPluginApi.Data;
 using UdPluginApi.Events;
 using UdPluginApi.Utilities;

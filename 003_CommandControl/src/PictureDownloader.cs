@@ -143,7 +143,7 @@ internal sealed class PictureDownloader : CameraOperation
     /// <summary>
     /// Subscribes to camera events
     /// </summary>
-    protected override void OnSubscribe()
+    protected override void SubscribeOperationEvents()
     {
         {
             GetCamera().OnSessionCompleted += OnSessionCompleted;
@@ -155,7 +155,7 @@ internal sealed class PictureDownloader : CameraOperation
     /// <summary>
     /// Unsubscribes from camera events
     /// </summary>
-    protected override void OnUnsubscribe()
+    protected override void UnsubscribeOperationEvents()
     {
         {
             GetCamera().OnSessionCompleted -= OnSessionCompleted;
@@ -167,7 +167,7 @@ internal sealed class PictureDownloader : CameraOperation
     /// <summary>
     /// Begins operation
     /// </summary>
-    protected override void OnStart()
+    protected override void StartOperation()
     {
         // The id returned here is what the event filters compare against, so it must be stored
         // before the operation starts and its events can arrive.
@@ -183,7 +183,7 @@ internal sealed class PictureDownloader : CameraOperation
     /// Requests discontinue of the operation
     /// </summary>
     /// <returns>Returns true if control has been initiated discontinue of the operation, otherwise - false.</returns>
-    protected override bool OnCancel() => GetCamera().CancelOperation(_operationId);
+    protected override bool CancelRequest() => GetCamera().CancelOperation(_operationId);
 
     /// <summary>
     /// Handles the completion of the current stage: after taking the picture requests its data, after receiving the data finalizes the function.

@@ -1,5 +1,6 @@
 using System;
 using BraleNix.Utilities;
+using BraleNix.Config;
 using UdPluginApi.Events;
 using UdPluginApi.Utilities;
 
@@ -15,7 +16,7 @@ internal sealed class RemotePCConnectionControl : ControlOperationBase<IControlR
     {
     }
 
-    protected internal override string GetCommandText(PcConnectionCommand command)
+    protected internal override string GetStatusText(PcConnectionCommand command)
     {
         switch (command)
         {
@@ -29,7 +30,7 @@ internal sealed class RemotePCConnectionControl : ControlOperationBase<IControlR
         }
     }
 
-    protected internal override string[] GetCommandArguments(PcConnectionCommand command)
+    protected internal override string[] GetDescriptors(PcConnectionCommand command)
     {
         // These commands take no arguments.
         return null;
@@ -38,16 +39,16 @@ internal sealed class RemotePCConnectionControl : ControlOperationBase<IControlR
     /// <summary>
     /// Any other command leaves ControllerAction as it was.
     /// </summary>
-    protected internal override void RegisterCommandHandlers(PcConnectionCommand command)
+    protected internal override void BindActions(PcConnectionCommand command)
     {
         switch (command)
         {
             case PcConnectionCommand.Connect:
-                ControllerAction = new Action<short>(StartPCConnect);
+                itemAction = new Action<short>(StartPCConnect);
                 break;
 
             case PcConnectionCommand.Disconnect:
-                ControllerAction = new Action<short>(StopPCConnect);
+                itemAction = new Action<short>(StopPCConnect);
                 break;
         }
     }

@@ -86,7 +86,7 @@ internal static class ReportExporter
 	{
 		var data =
 			WriteXml(
-				new Action<XmlWriter>(source.rv));
+				new Action<XmlWriter>(source.WriteReport));
 
 		data =
 			ApplyTransform(

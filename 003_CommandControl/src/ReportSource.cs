@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Xml;
 using BraleNix.Utilities;
+using BraleNix.Config;
 using UdPluginApi.Data;
 using UdPluginApi.Events;
 using UdPluginApi.Utilities;
@@ -69,7 +70,7 @@ internal sealed partial class ReportSource : ControlOperationBase<IControlInvert
     /// <summary>
     /// Progress is 1 at start, 2 while receiving, 2 to 100 as data arrives, and 100 at completion.
     /// </summary>
-    protected internal override void HandleControlState(ControlState state)
+    protected internal override void OnControlStateEnter(ControlState state)
     {
         switch (state)
         {
@@ -126,17 +127,17 @@ internal sealed partial class ReportSource : ControlOperationBase<IControlInvert
         Update(DistributeQuantum(_invertedWalktest.Count, 128, 2, 100));
     }
 
-    protected internal override string GetCommandText(TestMode command)
+    protected internal override string GetStatusText(TestMode command)
     {
         return ConfigValues.InvertedWalkTestText();
     }
 
-    protected internal override string[] GetCommandArguments(TestMode command)
+    protected internal override string[] GetDescriptors(TestMode command)
     {
         return null;
     }
 
-    protected internal override void RegisterCommandHandlers(TestMode command)
+    protected internal override void BindActions(TestMode command)
     {
     }
 

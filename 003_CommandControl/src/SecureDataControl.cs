@@ -54,7 +54,7 @@ sealed internal class SecureDataControl : ControlViewBase<IControlConfigureSecur
             byte[] userBytes;
             bool block7, block6;
             int incorrectLengthCounter, oldLengthCounter;
-            ((IControlSecureData)this.Control).GetData(out userBytes, out block7, out block6, out incorrectLengthCounter, out oldLengthCounter);
+            ((IControlSecureData)this.Control()).GetData(out userBytes, out block7, out block6, out incorrectLengthCounter, out oldLengthCounter);
             // The leading 1 marks a data refresh. Kind 2 carries an error message instead.
             this.RaiseRefresh(new object[] { 1, userBytes, block7, block6, incorrectLengthCounter, oldLengthCounter });
 
@@ -74,7 +74,7 @@ sealed internal class SecureDataControl : ControlViewBase<IControlConfigureSecur
             int incorrectLengthCounter, oldLengthCounter, facilityCode, pulseWidth;
             bool format2;
             int format;
-            ((IControlSecureData)this.Control).GetData49(out userBytes, out block7, out block6, out incorrectLengthCounter, out oldLengthCounter, out facilityCode, out pulseWidth, out format2, out format);
+            ((IControlSecureData)this.Control()).GetData49(out userBytes, out block7, out block6, out incorrectLengthCounter, out oldLengthCounter, out facilityCode, out pulseWidth, out format2, out format);
             this.RaiseRefresh(new object[] { 1, userBytes, block7, block6, incorrectLengthCounter, oldLengthCounter, facilityCode, pulseWidth, format2, format });
 
             Interlocked.CompareExchange(ref this.busy, 2, 1);
@@ -86,7 +86,7 @@ sealed internal class SecureDataControl : ControlViewBase<IControlConfigureSecur
         this.RaiseStateChanged(OperationState.Saving);
         try
         {
-            ((IControlSecureData)this.Control).SetData(userBytes, block7, block6, incorrectLengthCounter, oldLengthCounter);
+            ((IControlSecureData)this.Control()).SetData(userBytes, block7, block6, incorrectLengthCounter, oldLengthCounter);
             // Occupied is reported only after a successful write. On failure the error is sent as
             // refresh kind 2 instead.
             this.RaiseStateChanged(OperationState.Occupied);
@@ -108,7 +108,7 @@ sealed internal class SecureDataControl : ControlViewBase<IControlConfigureSecur
         this.RaiseStateChanged(OperationState.Saving);
         try
         {
-            ((IControlSecureData)this.Control).SetData49(userBytes, block7, block6, incorrectLengthCounter, oldLengthCounter, facilityCode, pulseWidth, format2, format);
+            ((IControlSecureData)this.Control()).SetData49(userBytes, block7, block6, incorrectLengthCounter, oldLengthCounter, facilityCode, pulseWidth, format2, format);
             // Same success and failure handling as the reader overload, but through the extended
             // SetData49 call.
             this.RaiseStateChanged(OperationState.Occupied);

@@ -54,5 +54,11 @@ namespace BraleNix.Utilities
         bool ForceInactivate(short deviceClassId, short deviceId);
 
         bool ForceCancel(short deviceClassId, short deviceId);
+
+        // The device control of BraleNix's command and control (003 DeviceControlOperation) also
+        // resets a device's SC key and reads a door's CDC data.
+        bool ResetSCKey(short deviceClassId, short deviceId);
+
+        bool GetDoorCDCData(short deviceId);
     }
 }

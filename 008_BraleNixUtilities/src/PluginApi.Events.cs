@@ -123,7 +123,37 @@ namespace BraleNix.Utilities
         CSMS_SecureData_Active = 0x1600,
         #endregion
         #region CSMS_ST CSMS_FU Control
-        CSMS_FU_Active = 0x1700
+        CSMS_FU_Active = 0x1700,
         #endregion
+        // 003's controls (DeviceControlBase<,>) name the states of their panel controls: the names
+        // they give the states above, then the states of the CDC controls and the panel's loss.
+        Offline = Destroyed,
+        Activated = UC_Ready,
+        Deactivating = UC_Unsetting,
+        Deactivated = UC_CnfEvents,
+        Invalid = UC_Unset,
+        AreasClosed = PC_Faults,
+        AreasEntryDelayStarted = PC_ActiveStates,
+        AreasOpen = PC_Inhibited,
+        AreasExitDelayStarted = PC_Setting,
+        Closed = PC_Set,
+        WalkTestStarted = WC_Ready,
+        WalkTestRunning = WC_Active,
+        WalkTestCompleted = WC_Finished,
+        DiagnosticsReady = CRT_Ready,
+        DiagnosticsRangeTest104 = CRT_Active,
+        StoppedFromDevice = CRT_Finished,
+        StartToIdleTest = CTS_Active,
+        IdleTestStarted = CTS_Ready,
+        IdleTestFinished = CTS_Finished,
+        InvertedWalkTest = CIW_Ready,
+        InvertedWalkTestStarted = CIW_Ready,
+        InvertedWalkTestReceiving = CIW_Active,
+        InvertedWalkTestCompleted = CIW_Finished,
+        AccessCard = CSMS_SecureData_Active,
+        RemotePCConnection = PCSC_Active,
+        IndicatorsMask = DIC_Active,
+        Executing = CSMS_FU_Active + 1,
+        CDCLift
     }
 }

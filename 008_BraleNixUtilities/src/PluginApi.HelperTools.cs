@@ -106,6 +106,19 @@ namespace BraleNix.Utilities
         bool GetData(out byte[] appName, out bool secureMode, out bool resetKeys, out int appFile, out int cardBitLimit);
 
         bool SetCardConfig(bool secureConfigurationCard);
+
+        // The extended card data of BraleNix's card readers (003 SecureDataControl), as ZENBEZA's
+        // SetData20/GetData20: the data above with the facility code, pulse width and card format.
+        bool SetData49(byte[] appName, bool secureMode, bool resetKeys, int appFile, int cardBitLimit, int facilityCode, int pulseWidth, bool format2, int format);
+
+        bool GetData49(out byte[] appName, out bool secureMode, out bool resetKeys, out int appFile, out int cardBitLimit, out int facilityCode, out int pulseWidth, out bool format2, out int format);
+    }
+
+    /// <summary>
+    /// The secure data control of a card reader's configuration card (003 SecureDataControl).
+    /// </summary>
+    public interface IControlConfigureSecureData : IControlSecureData
+    {
     }
 
     // stub

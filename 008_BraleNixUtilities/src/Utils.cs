@@ -1113,6 +1113,21 @@ namespace BraleNix.Utilities {
                 string classText = CultureResources.Format("Label.Alarm.Area.ObjectClass." + ((int)this.ClassId).ToString(), this.ObjectNumber);
                 return String.Format(Messages.Id1021, classText, alarmText);
             }
+
+            /// <summary>
+            /// With a control that names the object, the alarm text is quoted and the object's name
+            /// appended (joined from ZENBEZA's ControlAreaAlarm.Kind, 041; 003's walk test names
+            /// its alarms so).
+            /// </summary>
+            public string ToString(IControlGeneric model) {
+                string alarmText = CultureResources.GetString("EventType." + this.EventType.ToString());
+                string classText = CultureResources.Format("Label.Alarm.Area.ObjectClass." + ((int)this.ClassId).ToString(), this.ObjectNumber);
+                string objectName = model != null ? model.GetObjectName(EventLogUtils.ClassID2ATSDevices(this.ClassId), this.ObjectNumber) : null;
+                if (!string.IsNullOrEmpty(objectName)) {
+                    return string.Format("{0}: \"{1}\" {2}", classText, alarmText, objectName);
+                }
+                return String.Format(Messages.Id1021, classText, alarmText);
+            }
         }
 
         /// <summary>

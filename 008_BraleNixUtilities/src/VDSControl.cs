@@ -109,6 +109,20 @@ namespace BraleNix.Utilities
         bool ForcedSetAreas();
     }
 
+    // The area controls BraleNix's command and control (003) and its session (006) name, on the set
+    // of areas above.
+    public interface IControlFullSetArea : IControlSetArea
+    {
+    }
+
+    public interface IControlPartSetArea : IControlSetArea
+    {
+    }
+
+    public interface IControlSecondPartSetArea : IControlSetArea
+    {
+    }
+
     public interface IControlWalkTest : IControlGeneric, IPanelControl, IDisposable
     {
         ControlAreaAlarm GetWalkList(bool getFirst);
@@ -140,6 +154,12 @@ namespace BraleNix.Utilities
         /// The short value is meant to be read as a TestCallState.
         /// </summary>
         short GetTestState();
+
+        /// <summary>
+        /// The receiver, line, account and authentication code the test call uses (003
+        /// TestCallControl shows them).
+        /// </summary>
+        CSInfo GetCSInfo(int index);
     }
 
     public interface IControlUser : IControlGeneric, IPanelControl, IDisposable
@@ -179,7 +199,9 @@ namespace BraleNix.Utilities
         // The names 003's test call dialog (DeviceOperationDialog) uses: waiting for the call,
         // and a call that failed.
         StandBy = Ready,
-        Malfunction = Error
+        Malfunction = Error,
+        // 003's test call control: no state read yet.
+        Undefined = -1
     }
 
     public interface IControlZone : IControlGeneric, IPanelControl, IDisposable

@@ -23,6 +23,15 @@ namespace BraleNix.Utilities
         }
 
         /// <summary>
+        /// A translator without a failure log (003's report exporter; ZENBEZA's translator takes the
+        /// resources alone): a text that fails to translate is kept as it is.
+        /// </summary>
+        public XHtmlTranslator(ResourceManager resourceManager)
+            : this(null, resourceManager)
+        {
+        }
+
+        /// <summary>
         /// The writer is disposed before ToArray so all of its output is flushed into the buffer.
         /// </summary>
         [SuppressMessage("Microsoft.Usage", "CA2202:Do not dispose objects multiple times")]
@@ -100,7 +109,7 @@ namespace BraleNix.Utilities
             }
             catch (Exception error)
             {
-                if (_failureLog.LogOn)
+                if (_failureLog != null && _failureLog.LogOn)
                     _failureLog.Write(string.Format("failed to translate '{0}' because of exception:\r\n{1}", text, error));
 
                 return text;

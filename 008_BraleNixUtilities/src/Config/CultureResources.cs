@@ -14,6 +14,11 @@ namespace BraleNix.Config
         private static readonly ResourceManager resources =
             new ResourceManager("BraleNix.Config.Strings", typeof(CultureResources).Assembly);
 
+        /// <summary>
+        /// The resources themselves (ConfigValues.aeh: the report exporter's XHTML translator).
+        /// </summary>
+        public static ResourceManager ResourceManager => resources;
+
         public static string GetStringDirect(string name)
         {
             try

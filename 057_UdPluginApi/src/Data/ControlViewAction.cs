@@ -72,6 +72,23 @@ namespace UdPluginApi.Data
         EditedClass1PriValue,
         OperationComplete,
         TestComplete,
-        SetRssi
+        SetRssi,
+        // BraleNix command & control (003): the actions its controls (DeviceControlBase<,>) raise. The
+        // six the view base (ControlViewBase) raises are the router's (ControlViewRouter) under the
+        // names the controls give them; the rest are the controls' own.
+        CurrentIndicator = None,
+        SelectedIndicators = Refresh,
+        IndicatorsData = ForwardedObjectValue,
+        Line_Number = DeviceBits,
+        Line_IndicatorsData = ContextMenuItemSelected,
+        Line_Response_Data = ContextMenuItemSelectedWithFolder,
+        StartControl = SetRssi + 1,
+        EndControl,
+        BeginAction,
+        EndAction,
+        Update,
+        Invalidate,
+        Completed,
+        Closed
     }
 }

@@ -91,5 +91,7 @@ namespace UdPluginApi
         Stamp = IsolatedZonesReport,
         TemplateUserInfo = LocalReport + 3,
         History,
+        // BraleNix (003 ReportSource): the inverted walk test's report.
+        CommandReport = InvertedWalkTestReport,
     }
 }

@@ -42,6 +42,7 @@ namespace BraleNix.CommandControl
         private ATSDevices selectedDevice = (ATSDevices)(-1);
         private Timer refreshTimer;
         private volatile bool stopped = true;
+        private readonly Dictionary<KeyValuePair<ATSDevices, int>, IDeviceControl> controls = new Dictionary<KeyValuePair<ATSDevices, int>, IDeviceControl>();
 
         /// <summary>
         /// The login and PIN the device class hands over before it starts the session.
@@ -233,14 +234,205 @@ namespace BraleNix.CommandControl
         }
 
         /// <summary>
-        /// Runs a device operation from the view (DevicePlugin.PerformOperation): the action is
-        /// logged and the devices' flags are read again from the panel.
+        /// Runs a device operation from the view (DevicePlugin.PerformOperation). An operation with
+        /// no action starts the control of its device and command (CreateControl) on the panel
+        /// connection, in place of the one running for it; the view's actions (Start, Confirm,
+        /// Inhibit...) go to that control, Close stops it. Setting the panel's time and reading
+        /// the visible records' flags run at once.
         /// </summary>
         public void PerformOperation(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
         {
-            DeviceLogCallback?.Invoke(this, new EventUdDeviceLog(deviceIdentifier, UdLogSeverity.Info, LogCategoryId, string.Format("{0} {1} {2}", device, operation, action)));
+            indexes = indexes ?? new int[0];
+            args = args ?? new object[0];
+            var key = new KeyValuePair<ATSDevices, int>(device, operation);
+            if (action != ServiceActions.None)
+            {
+                IDeviceControl running;
+                lock (controls)
+                {
+                    controls.TryGetValue(key, out running);
+                    if (action == ServiceActions.Close)
+                    {
+                        controls.Remove(key);
+                    }
+                }
 
-            control.RequestStatus((int)device, indexes ?? new int[0]);
+                if (running == null)
+                {
+                    Log(UdLogSeverity.Warning, string.Format("{0} {1} {2}", device, operation, action));
+                }
+                else if (action == ServiceActions.Close)
+                {
+                    running.Stop();
+                }
+                else
+                {
+                    running.ExecuteServiceAction(action, args);
+                }
+
+                return;
+            }
+
+            if (device == CommandControlView.NoneDevice && operation == 4)
+            {
+                using (IControlChangeDateTime dateTime = control.BeginControl<IControlChangeDateTime>(new int[0]))
+                {
+                    dateTime.SetTimeDate((DateTime)args[0]);
+                }
+
+                return;
+            }
+
+            if (device == CommandControlView.NoneDevice && operation == 7)
+            {
+                int[] visible = ((string)args[1]).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+                control.RequestStatus((int)args[0], visible);
+                return;
+            }
+
+            IDeviceControl created = CreateControl(device, operation, indexes, control, args);
+            if (created == null)
+            {
+                Log(UdLogSeverity.Warning, string.Format("{0} {1} {2}", device, operation, action));
+                return;
+            }
+
+            IDeviceControl replaced;
+            lock (controls)
+            {
+                controls.TryGetValue(key, out replaced);
+                controls[key] = created;
+            }
+
+            replaced?.Stop();
+            Exception error = created.Start();
+            if (error != null)
+            {
+                Warn(error);
+            }
+        }
+
+        /// <summary>
+        /// The control of a device's command, by the device the controls themselves stand for: the
+        /// areas' unset, part-set and walk test, the user's phone number and PIN, the keypad's test
+        /// call, the range test of the cameras (Complex), the card reader's secure data, the PC
+        /// connection, the Display's device actions, the CDC lifts and floors and the PIR cameras;
+        /// the CDC view's device commands (device 44) run their handler at once. Null: no control.
+        /// </summary>
+        private IDeviceControl CreateControl(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, object[] args)
+        {
+            switch (device)
+            {
+                case ATSDevices.AreasDev:
+                    switch ((AreaCommand)operation)
+                    {
+                        case AreaCommand.Unset:
+                            return new AreaCommandControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, DeviceControlProgressChangedCallback);
+                        case AreaCommand.Partset1:
+                            return new PartSetController(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback);
+                        case AreaCommand.Walktest:
+                            return new WalkTestControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, args.Length > 0 ? (WalktestParam)(int)args[0] : WalktestParam.None);
+                    }
+                    return null;
+                case ATSDevices.UserDev:
+                    if ((ItemIndex)operation != ItemIndex.PhoneNumber || indexes.Length == 0)
+                    {
+                        return null;
+                    }
+                    return new PhoneAndPinControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, indexes[0], global::ColumnFilter.PhoneNumber | global::ColumnFilter.Pin);
+                case ATSDevices.Keypad:
+                    return (TestKind)operation == TestKind.Test && indexes.Length > 0 ? new TestCallControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback) : null;
+                case ATSDevices.Complex:
+                    var cameras = new RangeTestCameras();
+                    var rangeTest = new RangeTestControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, cameras);
+                    cameras.Control = rangeTest.GetControl;
+                    return rangeTest;
+                case ATSDevices.AccessControllerLocal:
+                    return new SecureDataControl(failureLog, control, deviceIdentifier, (global::ControlStatus)operation, DeviceLogCallback, DeviceControlViewActionCallback);
+                case ATSDevices.PCConnDev:
+                    return new RemotePCConnectionControl(failureLog, control, deviceIdentifier, (PcConnectionCommand)operation, indexes, DeviceControlProgressChangedCallback, DeviceLogCallback);
+                case ATSDevices.Display:
+                    return new DeviceControlOperation(failureLog, control, deviceIdentifier, (DeviceControlAction)operation, (short)device, indexes, DeviceControlProgressChangedCallback, DeviceLogCallback, args);
+                case ATSDevices.Lift:
+                    return new CdcLiftControl(failureLog, control, deviceIdentifier, (CDCLiftCommand)operation, indexes, DeviceControlProgressChangedCallback, DeviceLogCallback, args);
+                case ATSDevices.Floor:
+                    return new CdcFloorControl(failureLog, control, deviceIdentifier, (CDCFloorCommand)operation, indexes, DeviceControlProgressChangedCallback, DeviceLogCallback, args);
+                case ATSDevices.PIRCamera:
+                    return (CommandGroup)operation == CommandGroup.PirCam ? new PirCamCommandHandler(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback) : null;
+                case (ATSDevices)44:
+                    new CdcDeviceCommandHandler(control, deviceIdentifier, indexes, (DeviceRequest)operation, DeviceLogCallback, DeviceControlViewActionCallback, ToDeviceData(indexes, args));
+                    return null;
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// The CDC view's command data (CDCCommandControlView.CreateCommandData: the device, its
+        /// command, then the block flag, the DGP index and a byte parameter where the device has
+        /// them) as the CDC handler reads it; the selected rows are its indexes.
+        /// </summary>
+        private static CDC.CDCDeviceData ToDeviceData(int[] indexes, object[] args)
+        {
+            var data = new CDC.CDCDeviceData();
+            data.SetChannels(indexes);
+            if (args.Length > 0)
+            {
+                data.SetDevice((ATSDevices)(int)args[0]);
+            }
+            if (args.Length > 1)
+            {
+                data.SetIndex((int)args[1]);
+            }
+            foreach (object value in args.Skip(2))
+            {
+                if (value is bool block)
+                {
+                    data.SetEnabled(block);
+                }
+                else if (value is int number)
+                {
+                    data.SetNumber(number);
+                }
+                else if (value is byte parameter)
+                {
+                    data.SetStatus(parameter);
+                }
+                else if (value is string indexSet)
+                {
+                    data.SetLabel(indexSet);
+                }
+            }
+            return data;
+        }
+
+        private void Log(UdLogSeverity severity, string message)
+        {
+            DeviceLogCallback?.Invoke(this, new EventUdDeviceLog(deviceIdentifier, severity, LogCategoryId, message));
+        }
+
+        /// <summary>
+        /// The range test's cameras (RangeTestControl): the ones the panel's range test reports,
+        /// each added to the test; the panel takes the camera alone, so its window is the whole day.
+        /// </summary>
+        private sealed class RangeTestCameras : global::DeviceModel
+        {
+            internal Func<IControlRangeTest> Control;
+
+            internal override int[] Cameras()
+            {
+                return Control().GetCameras();
+            }
+
+            internal override RangeTestTime GetRangeTestTimeOfDay(int cameraId)
+            {
+                return new RangeTestTime { TimeOfDayBegin = TimeSpan.Zero, TimeOfDayEnd = TimeSpan.FromDays(1) };
+            }
+
+            internal override void Test(int cameraId, TimeSpan begin, TimeSpan end, int step)
+            {
+                Control().AddCamera(cameraId);
+            }
         }
 
         /// <summary>

@@ -551,10 +551,6 @@ namespace BraleNix.CommandControl
         {
             // The inverted walk test runs live against the panel at report time. It is not taken
             // from CollectData.
-            // CONTROL_FRAMEWORK: the inverted walk test runs on the part's control framework
-            // (ReportSource on ControlOperationBase/DeviceControlBase<,>), which exists in no part;
-            // ReportSource and ReportExporter are left out of the build, so the section stays empty.
-#if CONTROL_FRAMEWORK
             ReportSource a7 = new ReportSource(this.GetLog(), m_panelConnection, m_deviceId, TestMode.InvertedWalkTest, null, null, null);
 
             Exception startError = a7.Start();
@@ -577,7 +573,6 @@ namespace BraleNix.CommandControl
             while (!a7.IsFinished());
 
             ReportExporter.MergeIntoHtml(a7, html);
-#endif
         }
 
         #endregion

@@ -11,12 +11,6 @@ namespace BraleNix.CommandControl
     internal enum RangeType { None, All, Range, UnitCode }
 
     /// <summary>
-    /// The operations of the Display device (ATSDevices 16) the view offers; only ModeVerbose
-    /// carries an argument (the timeout slider).
-    /// </summary>
-    internal enum DeviceControlAction { None, ModeVerbose, BatteryTest, BatteryTestCancel, DoorStatus, ForceActivate, ForceCancel, ForceInactivate, Isolate, UnIsolate, SCKeyReset }
-
-    /// <summary>
     /// The door commands; joined from SYTELOR's DoorCommand (022, same values).
     /// </summary>
     internal enum DoorCommand { None = 0, Lock = 1, Unlock = 2, TimeOpen = 3, Open = 4, Disable = 5, Enable = 6, OpenExtended = 7, TimeOpenExtended = 8 }
@@ -81,9 +75,16 @@ namespace BraleNix.CommandControl
 }
 
 /// <summary>
-/// The access levels the value dialog offers (ValueSelectDialog); UnInitialised: no selection.
+/// The operations of the Display device (ATSDevices.Display) the view offers and the device control
+/// (DeviceControlOperation) runs; only ModeVerbose carries an argument (the timeout slider).
 /// </summary>
-internal enum ItemIndex { UnInitialised = 0, Installer, Level2, Level3, Level4, Level5, Level6, Level7, Level8 }
+internal enum DeviceControlAction { None, ModeVerbose, BatteryTest, BatteryTestCancel, DoorStatus, ForceActivate, ForceCancel, ForceInactivate, Isolate, UnIsolate, SCKeyReset }
+
+/// <summary>
+/// The user commands the value dialog offers (ValueSelectDialog; UnInitialised: no selection) and
+/// the phone number and PIN edit (PhoneAndPinControl).
+/// </summary>
+internal enum ItemIndex { UnInitialised = 0, Installer, Level2, Level3, Level4, Level5, Level6, Level7, Level8, PhoneNumber }
 
 /// <summary>
 /// What a sensor-test event line stands for (NamedEvent); Begin and End mark a run.
