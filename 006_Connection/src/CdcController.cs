@@ -7,8 +7,9 @@ using BraleNix.Utilities.common;
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using UdPluginApi.Controls;
 
-internal sealed class CdcController : IControlCDC, IPanelControl
+internal sealed partial class CdcController : IControlCDC, IPanelControl
 {
     /// <summary>
     /// The messageFactory field initializer runs before this body, so the factory is ready when

@@ -1,6 +1,7 @@
 using Ace;
 using BraleNix.Utilities;
 using System;
+using UdPluginApi.Controls;
 
 internal sealed class ChangeDateTimeControl : PanelControlBase, IControlChangeDateTime, IControlGeneric, IPanelControl, IDisposable
 {

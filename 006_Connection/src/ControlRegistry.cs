@@ -1,7 +1,7 @@
 // Joined from EvteTix 014 (ControlRegistry.Session.cs, without EvteTix's device-text table) into the
 // BraleNix family: the command and control session PanelConnection starts, written there from
-// PanelConnection's calls. (BraleNix's own session, PanelStatusSync.cs, needs PanelStatusBase,
-// MessageDefinitions and the panel-control factory, which exist nowhere.)
+// PanelConnection's calls. Its panel controls come from BraleNix's own session (PanelStatusSync), which
+// it opens on the connection when the first control is begun.
 using System;
 using System.Collections.Generic;
 using Ace;
@@ -13,6 +13,7 @@ internal sealed class ControlRegistry : ContextBase
 {
     private readonly IPanelStatusObserver observer;
     private bool started;
+    private PanelStatusSync statusSync;
 
     internal ControlRegistry(PanelConnection connection, IPanelStatusObserver observer, IUdProgressIndicator progress) : base(connection, progress)
     {
@@ -48,22 +49,54 @@ internal sealed class ControlRegistry : ContextBase
 
     internal override void Stop()
     {
-        started = false;
+        PanelStatusSync sync;
+        lock (this)
+        {
+            started = false;
+            sync = statusSync;
+            statusSync = null;
+        }
+
+        sync?.Close();
         base.Stop();
     }
 
     /// <summary>
-    /// The panel controls (LearnCardControl, TestCallControl, MonitorPanelControl) are built on
-    /// ControlBase, which is in no part of the tree.
+    /// The panel control of the kind for the devices named (their type and card names) or given
+    /// (areas, users, lines), from BraleNix's session (PanelStatusSync), which refuses the kinds no
+    /// family holds.
     /// </summary>
     internal T BeginControl<T>(string[] privileges) where T : UdPluginApi.Controls.IPanelControl
     {
-        throw new NotSupportedException(typeof(T).Name);
+        return GetStatusSync().CreateControlByName<T>(privileges);
     }
 
     internal T BeginControl<T>(int[] areas) where T : UdPluginApi.Controls.IPanelControl
     {
-        throw new NotSupportedException(typeof(T).Name);
+        return GetStatusSync().CreateControl<T>(areas);
+    }
+
+    /// <summary>
+    /// The session the controls run on, opened on first use (it reads the panel's message table).
+    /// </summary>
+    private PanelStatusSync GetStatusSync()
+    {
+        lock (this)
+        {
+            if (!started)
+            {
+                throw new ObjectDisposedException(nameof(ControlRegistry));
+            }
+
+            if (statusSync == null)
+            {
+                var sync = new PanelStatusSync(bdj(), observer, null);
+                sync.Open();
+                statusSync = sync;
+            }
+
+            return statusSync;
+        }
     }
 
     /// <summary>
@@ -117,9 +150,12 @@ internal sealed class ControlRegistry : ContextBase
         return flags;
     }
 
+    /// <summary>
+    /// The panel's status events and the open controls' messages, while the session is open.
+    /// </summary>
     internal override bool IsRelevant(IMessage message)
     {
-        return false;
+        return statusSync?.Dispatch(message) ?? false;
     }
 
     protected override void OnStarted()

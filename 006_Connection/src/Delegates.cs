@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using BraleNix.Utilities;
 using Ace;
+using UdPluginApi.Controls;
 
 internal delegate void VoidCallback();
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Threading;
 using UdPluginApi.Utilities;
+using UdPluginApi.Controls;
 
 internal sealed class LearnCardControl : PanelControlBase, IControlLearnCard, IControlGeneric, IPanelControl, IDisposable
 {

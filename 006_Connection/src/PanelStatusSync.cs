@@ -5,6 +5,7 @@ using System.Linq;
 using Ace;
 using BraleNix.Panel.Connection;
 using BraleNix.Utilities;
+using UdPluginApi.Controls;
 
 internal sealed partial class PanelStatusSync : PanelStatusBase
 {

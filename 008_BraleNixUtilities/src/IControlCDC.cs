@@ -3,7 +3,7 @@ using UdPluginApi.Controls;
 using System.Collections.Generic;
 
 
-namespace BraleNix.Utilities
+namespace BraleNix.Utilities.common
 {
 	/// <summary>
 	/// Control surface for a CDC panel. Plain methods address a door or lift by its id alone; the

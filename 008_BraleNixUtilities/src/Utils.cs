@@ -246,6 +246,12 @@ namespace BraleNix.Utilities {
         public int Utc => this.utc;
 
         /// <summary>
+        /// Whether the zone keeps daylight time (as ZENBEZA's AtsTimeZoneInfo, 041: a zone without it
+        /// has no week to start it in).
+        /// </summary>
+        public bool DaylightEnabled => this.startDaylightWeek != 0;
+
+        /// <summary>
         /// Gets the index of a month to start daylight time.
         /// </summary>
         public int StartDaylightMonth => this.startDaylightMonth;

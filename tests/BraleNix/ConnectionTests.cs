@@ -44,7 +44,16 @@ namespace BraleNix.Tests
         /// </summary>
         internal static void WriteLinkDriver(string path)
         {
-            new DriverImage(Ace.Ats.BraleNixPanel.ProtocolType)
+            LinkDriver(15).Save(path);
+        }
+
+        /// <summary>
+        /// The link's messages, with a factory record of the size given (its first 15 bytes are the
+        /// probe's), to which other tests add their own.
+        /// </summary>
+        internal static DriverImage LinkDriver(int factorySize)
+        {
+            return new DriverImage(Ace.Ats.BraleNixPanel.ProtocolType)
                 .Add("ProbeRequest", 0x50, 2)
                 .Add("ProbeResponse", 0x51, 52)
                     .With("EncodingCode", DriverValue.Unsigned, 2, 1).With("PanelId", DriverValue.Bytes, 3, 9)
@@ -76,9 +85,22 @@ namespace BraleNix.Tests
                 .Add("FirmwareUpgradeBlock", 0x72, 137).With("Target", DriverValue.Unsigned, 2, 2)
                     .With("Offset", DriverValue.Unsigned, 4, 4).With("Data", DriverValue.Bytes, 8, 129)
                 .Add("FirmwareUpgradeEnd", 0x74, 4).With("Target", DriverValue.Unsigned, 2, 2)
-                .Factory(15).With("RequestPanelId", DriverValue.Bytes, 0, 8).With("SoftwareVersion", DriverValue.Unsigned, 8, 4)
-                    .With("LocationId", DriverValue.Unsigned, 12, 1).With("Configured", DriverValue.Unsigned, 13, 1).With("Expander", DriverValue.Unsigned, 14, 1)
-                .Save(path);
+                .Factory(factorySize).With("RequestPanelId", DriverValue.Bytes, 0, 8).With("SoftwareVersion", DriverValue.Unsigned, 8, 4)
+                    .With("LocationId", DriverValue.Unsigned, 12, 1).With("Configured", DriverValue.Unsigned, 13, 1).With("Expander", DriverValue.Unsigned, 14, 1);
+        }
+
+        /// <summary>
+        /// The panel's answers to the probe, its status and the disconnect (an ATS4500, protocol
+        /// MR_1.5, configured, with a time zone).
+        /// </summary>
+        internal static void AnswerProbe(PanelStandIn panel)
+        {
+            panel.Answer(0x50, new byte[] { 0x51, 50, 1 }
+                .Concat(Text("ATS4500", 9)).Concat(Text("MR_1.5", 9)).Concat(Text("12345678", 9)).Concat(Text("Hall", 5))
+                .Concat(new byte[] { 0, 7, 2 }).Concat(new byte[] { 6, 0, 1, 2, 0xA1, 0xA2, 0xA3 })
+                .Concat(new byte[] { 1, 0, 2, 5, 9, 5, 0 }).ToArray());
+            panel.Answer(0x52, new byte[] { 0x53, 6 }.Concat(Text("yes", 6)).ToArray());
+            panel.Answer(0x60, new byte[] { 0x60, 0 });
         }
 
         internal static byte[] Text(string text, int size)
@@ -112,12 +134,7 @@ namespace BraleNix.Tests
 
         private PanelConnection Accept(out DeviceDiscoveryData accepted)
         {
-            panel.Answer(0x50, new byte[] { 0x51, 50, 1 }
-                .Concat(Text("ATS4500", 9)).Concat(Text("MR_1.5", 9)).Concat(Text("12345678", 9)).Concat(Text("Hall", 5))
-                .Concat(new byte[] { 0, 7, 2 }).Concat(new byte[] { 6, 0, 1, 2, 0xA1, 0xA2, 0xA3 })
-                .Concat(new byte[] { 1, 0, 2, 5, 9, 5, 0 }).ToArray());
-            panel.Answer(0x52, new byte[] { 0x53, 6 }.Concat(Text("yes", 6)).ToArray());
-            panel.Answer(0x60, new byte[] { 0x60, 0 });
+            AnswerProbe(panel);
             channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
 
             var connection = new PanelConnection(this, null, null, 1, this);

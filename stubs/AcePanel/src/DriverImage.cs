@@ -22,7 +22,9 @@ namespace AcePanel
         /// <summary>Decimal digits, two a byte, low nibble first.</summary>
         Digits,
         /// <summary>Bytes or text behind a one-byte length.</summary>
-        Bytes
+        Bytes,
+        /// <summary>A date (year-2000, month, day in 7, 4 and 5 bits), big-endian.</summary>
+        PackedDate
     }
 
     /// <summary>
@@ -112,7 +114,7 @@ namespace AcePanel
             foreach (string name in messages.Where(m => m.Name != null).Select(m => m.Name).Concat(messages.SelectMany(m => m.Properties.Select(p => p.Name))))
                 if (!labels.ContainsKey(name))
                     labels[name] = Raw(Encoding.UTF8.GetBytes(name + "\0"));
-            int[] codecs = { Numbers(19, 0), Numbers(6, 0), Numbers(4, 0, 0), Numbers(4, 1, 0), Numbers(12) };
+            int[] codecs = { Numbers(19, 0), Numbers(6, 0), Numbers(4, 0, 0), Numbers(4, 1, 0), Numbers(12), Numbers(17, 0) };
 
             List<int[]> types = new List<int[]>();
             foreach (Message message in messages) {

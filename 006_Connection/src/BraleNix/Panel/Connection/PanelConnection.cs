@@ -964,9 +964,9 @@ namespace BraleNix.Panel.Connection
         internal IAsyncResult BeginSendRequest(IMessage message, AsyncCallback callback)
         {
             // The message doubles as the async state, which EndSendRequest depends on.
-            MessageSendOperation asyncResult = new MessageSendOperation(GetFailureLog(), panel, message, sendTimeout, sendRetries, 0, callback, message);
+            SendAsyncResult asyncResult = new SendAsyncResult(GetFailureLog(), panel, message, sendTimeout, sendRetries, callback, message);
 
-            asyncResult.StartSending();
+            asyncResult.Begin();
 
             return asyncResult;
         }
@@ -978,7 +978,7 @@ namespace BraleNix.Panel.Connection
 
             try
             {
-                IMessage result = ((MessageSendOperation)asyncResult).EndSending();
+                IMessage result = ((SendAsyncResult)asyncResult).End();
 
                 // A null reply is returned as is and skips validation.
                 if (result == null)
@@ -1060,13 +1060,19 @@ namespace BraleNix.Panel.Connection
             // Probes the connection with a message of the given type; faults come back translated
             // by fault code.
             IMessage message = CreateMessage("Logs:GetMessage");
-            MessageSendOperation operation = new MessageSendOperation(GetFailureLog(), panel, message, sendTimeout, sendRetries, messageType, null, null);
 
-            operation.StartSending();
+            if (messageType != 0)
+            {
+                message.SetProperty("MessageType", 0, messageType);
+            }
+
+            SendAsyncResult operation = new SendAsyncResult(GetFailureLog(), panel, message, sendTimeout, sendRetries, null, null);
+
+            operation.Begin();
 
             try
             {
-                operation.EndSending();
+                operation.End();
             }
             catch (TimeoutException exception)
             {
