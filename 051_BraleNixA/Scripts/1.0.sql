@@ -332,3 +332,12 @@ CREATE TABLE [PROGRAM_TEMPLATES] (
     [NAME]        [nvarchar](255) NULL,
     [CREATED_BY]  [nvarchar](255) NULL
 );
+
+-- The panel's configuration blocks the download reads and the synchronisation report compares (006
+-- PanelConnection.Blocks.cs): one row per configured record of a block, its reply's data as hex text.
+CREATE TABLE [PANEL_BLOCKS] (
+    [PANEL_ID]    [int]           NOT NULL,
+    [BLOCK_TYPE]  [int]           NOT NULL,
+    [BLOCK_INDEX] [int]           NOT NULL,
+    [DATA]        [nvarchar](max) NULL
+);

@@ -92,11 +92,6 @@ namespace BraleNix.Tests
             return controller;
         }
 
-        private static string Severity(UdPluginApi.UdLogSeverity severity)
-        {
-            return severity == UdPluginApi.UdLogSeverity.Error ? "Error" : severity == UdPluginApi.UdLogSeverity.Warning ? "Warning" : "Other";
-        }
-
         private static void Set(object target, string field, object value)
         {
             typeof(CommandControlController).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
@@ -145,7 +140,7 @@ namespace BraleNix.Tests
 
             Controller(control).PerformOperation(device, operation, new[] { 2 }, control, ServiceActions.None, null);
 
-            Assert.Equal(new[] { "Error", "Warning" }, deviceLog.Where(entry => entry.Value == kind).Select(entry => Severity(entry.Key)));
+            Assert.Equal(new[] { UdPluginApi.UdLogSeverity.Error, UdPluginApi.UdLogSeverity.Warning }, deviceLog.Where(entry => entry.Value == kind).Select(entry => entry.Key).ToArray());
             Assert.Contains(panel.Requests, request => request[0] == 0x82);
         }
 
@@ -162,7 +157,7 @@ namespace BraleNix.Tests
 
             Controller(control).PerformOperation(device, 1, new[] { 2 }, control, ServiceActions.None, new object[] { (short)1 });
 
-            Assert.Equal(new[] { "Error", "Warning" }, deviceLog.Where(entry => entry.Value == new UnauthorizedAccessException().Message).Select(entry => Severity(entry.Key)));
+            Assert.Equal(new[] { UdPluginApi.UdLogSeverity.Error, UdPluginApi.UdLogSeverity.Warning }, deviceLog.Where(entry => entry.Value == new UnauthorizedAccessException().Message).Select(entry => entry.Key).ToArray());
         }
 
         /// <summary>

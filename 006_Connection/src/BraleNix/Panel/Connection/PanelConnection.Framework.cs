@@ -11,6 +11,7 @@ using System.Globalization;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
+using System.Xml;
 using Ace;
 using Ace.Ats;
 using BraleNix.Config;
@@ -304,9 +305,27 @@ namespace BraleNix.Panel.Connection
             DefinitionLoaded(bdj().GetSynchronizationDefinition2());
         }
 
+        /// <summary>
+        /// Reads the panel's blocks the definition names into the database.
+        /// </summary>
         protected virtual void DefinitionLoaded(string definition)
         {
             bdj().VerifyConfigurationOptions(false, true);
+            Download(new PanelHost(bdj(), definition).Load());
+        }
+
+        /// <summary>
+        /// Each block's configured records, read from the panel, replace the database's.
+        /// </summary>
+        internal void Download(XmlDocument definition)
+        {
+            IList<PanelBlock> blocks = PanelBlock.Read(definition);
+            for (int i = 0; i < blocks.Count; i++)
+            {
+                int done = i;
+                IDictionary<int, string> records = blocks[i].ReadPanel(bdj(), percent => GetProgressIndicator()?.Progress((done * 100 + percent) / blocks.Count, null));
+                blocks[i].Store(database, bdj().GetPanelId(), records);
+            }
         }
 
         protected override void OnFinished()
@@ -328,7 +347,47 @@ namespace BraleNix.Panel.Connection
 
         protected override void DefinitionLoaded(string definition)
         {
-            Result = new List<SynchronizeReport>();
+            Result = Compare(new PanelHost(bdj(), definition).Load());
+        }
+
+        /// <summary>
+        /// For each block, its records on the panel against the database's: a block with any
+        /// difference is reported over all its records (Database: only the database has it, Panel:
+        /// only the panel, Both: they differ).
+        /// </summary>
+        internal IList<SynchronizeReport> Compare(XmlDocument definition)
+        {
+            var result = new List<SynchronizeReport>();
+            foreach (PanelBlock block in PanelBlock.Read(definition))
+            {
+                IDictionary<int, string> panel = block.ReadPanel(bdj(), null);
+                IDictionary<int, string> stored = block.ReadDatabase(GetDatabase(), bdj().GetPanelId());
+                ChangeRange<RecordChangedStatus> changes = null;
+                for (int index = 1; index <= block.Count; index++)
+                {
+                    bool inPanel = panel.TryGetValue(index, out string panelRecord);
+                    bool inDatabase = stored.TryGetValue(index, out string storedRecord);
+                    RecordChangedStatus status = inPanel && inDatabase
+                        ? (StringComparer.Ordinal.Equals(panelRecord, storedRecord) ? RecordChangedStatus.Normal : RecordChangedStatus.Both)
+                        : inDatabase ? RecordChangedStatus.Database : inPanel ? RecordChangedStatus.Panel : RecordChangedStatus.Normal;
+                    if (status != RecordChangedStatus.Normal)
+                    {
+                        if (changes == null)
+                        {
+                            changes = new ChangeRange<RecordChangedStatus>(1, block.Count);
+                        }
+
+                        changes[index] = status;
+                    }
+                }
+
+                if (changes != null)
+                {
+                    result.Add(new SynchronizeReport(block.Type, changes));
+                }
+            }
+
+            return result;
         }
     }
 

@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Ace;
+using Ace.Communication;
+using AcePanel;
+using global::BraleNix.Panel.Connection;
+using global::BraleNix.Panel.Connection.Synchronization;
+using global::BraleNix.Utilities;
+using UdPluginApi.Utilities;
+using Xunit;
+
+namespace BraleNix.Tests
+{
+    /// <summary>
+    /// The configuration download and the synchronisation report (006 PanelConnection.Download,
+    /// SynchronizeReport) against stubs/AcePanel, into the family's database (051 Scripts/1.0.sql):
+    /// both ask the panel for download access, then stop at the model's synchronisation definition
+    /// (the family's definition files are not in the tree); behind that stop, with a definition of one
+    /// block, the download reads the block's records into the database and the report lists where the
+    /// panel and the database differ.
+    /// </summary>
+    [Collection("BraleNix panel link")]
+    public sealed class DownloadTests : IPanelConnectionEvents, IUdFailureLog, IDisposable
+    {
+        private readonly PanelStandIn panel = new PanelStandIn(0);
+        private readonly string driver = Path.Combine(Path.GetDirectoryName(typeof(Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "BraleNixDownload" + Guid.NewGuid().ToString("N"));
+        private readonly DbConnection database;
+        private ICommunicationChannel channel;
+        private PanelConnection connection;
+
+        public DownloadTests()
+        {
+            ConnectionTests.LinkDriver(15)
+                .Add("ReadZone", 0x90, 4).With("Index", DriverValue.Unsigned, 2, 2)
+                .Add("Zone", 0x91, 8).With("Name", DriverValue.Bytes, 2, 6)
+                .Add("NoRecord", 0x92, 2)
+                .Save(driver);
+            Ace.Messages.MessageDriverLoader.LoadDriver(driver, true);
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, "BraleNix.db");
+            global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(file, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "051_BraleNixA", "Scripts", "1.0.sql"));
+            database = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            database.ConnectionString = "Data Source=" + file;
+            database.Open();
+        }
+
+        public void Dispose()
+        {
+            database.Dispose();
+            connection?.Dispose();
+            (channel as IDisposable)?.Dispose();
+            panel.Dispose();
+            File.Delete(driver);
+            Directory.Delete(folder, true);
+        }
+
+        private PanelConnection Accepted(params byte[] granted)
+        {
+            ConnectionTests.AnswerProbe(panel);
+            panel.Answer(0x61, new byte[] { 0x62, 0 });
+            panel.Answer(0x63, new byte[] { 0x64, 2, 0x0F, 0xA4 });
+            panel.Answer(0x65, new byte[] { 0x66, 6 }.Concat(granted).ToArray());
+            channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
+            connection = new PanelConnection(this, null, null, 5, this);
+            connection.BindConnection(channel);
+            connection.EndAcceptConnection(connection.BeginAcceptConnection(5000, 0, PanelConnection.ConnectionFlags.None, data => { }, null, null));
+            return connection;
+        }
+
+        /// <summary>
+        /// A definition of one block: the zones (type 1), three records read by ReadZone.
+        /// </summary>
+        private static XmlDocument ZoneDefinition()
+        {
+            var definition = new XmlDocument();
+            definition.LoadXml("<Synchronization><Block Type=\"1\" Request=\"ReadZone\" Reply=\"Zone\" Index=\"Index\" Count=\"3\"/></Synchronization>");
+            return definition;
+        }
+
+        private static byte[] Zone(string name)
+        {
+            return new byte[] { 0x91, 6 }.Concat(ConnectionTests.Text(name, 6)).ToArray();
+        }
+
+        /// <summary>
+        /// The download and the report ask for download access alone, then stop at the definition.
+        /// </summary>
+        [Fact]
+        public void DownloadAndReportAskForDownloadAccessThenStopAtTheDefinition()
+        {
+            PanelConnection accepted = Accepted(0, 1, 0, 0, 0, 0);
+
+            Exception download = Record.Exception(() => accepted.Download(database, null));
+            Exception report = Record.Exception(() => accepted.SynchronizeReport(database, null));
+
+            Assert.IsType<FileNotFoundException>(download);
+            Assert.IsType<FileNotFoundException>(report);
+            Assert.All(panel.Requests.Where(request => request[0] == 0x61), access => Assert.Equal(new byte[] { 1, 0, 0, 0, 0, 0 }, access.Skip(9).Take(6).ToArray()));
+        }
+
+        /// <summary>
+        /// The download keeps each configured record of the block (a record the panel answers with
+        /// another reply is not configured), in place of what the database held for the panel.
+        /// </summary>
+        [Fact]
+        public void DownloadReadsTheBlocksConfiguredRecordsIntoTheDatabase()
+        {
+            PanelConnection accepted = Accepted(0, 1, 0, 0, 0, 0);
+            Execute("INSERT INTO PANEL_BLOCKS (PANEL_ID, BLOCK_TYPE, BLOCK_INDEX, DATA) VALUES (5, 1, 3, 'old')");
+            panel.Answer(0x90, Zone("Hall"), Zone("Door"), new byte[] { 0x92, 0 });
+
+            new DownloadOperation(database, accepted, null, DownloadOperation.DownloadOptions.Download).Download(ZoneDefinition());
+
+            Assert.Equal(new[] { 1, 2 }, Rows().Keys);
+            Assert.Equal(new byte[] { 0, 1, 0, 2, 0, 3 }, panel.Requests.Where(request => request[0] == 0x90).SelectMany(request => request.Skip(2).Take(2)));
+        }
+
+        /// <summary>
+        /// The report lists, for a block with differences, each record: one the panel lacks
+        /// (Database), one the database lacks (Panel), one that differs (Both), one alike (Normal).
+        /// </summary>
+        [Fact]
+        public void ReportListsWherePanelAndDatabaseDiffer()
+        {
+            PanelConnection accepted = Accepted(0, 1, 0, 0, 0, 0);
+            panel.Answer(0x90, Zone("Hall"), Zone("Door"), new byte[] { 0x92, 0 });
+            new DownloadOperation(database, accepted, null, DownloadOperation.DownloadOptions.Download).Download(ZoneDefinition());
+            Execute("INSERT INTO PANEL_BLOCKS (PANEL_ID, BLOCK_TYPE, BLOCK_INDEX, DATA) VALUES (5, 1, 3, 'added')");
+            Execute("DELETE FROM PANEL_BLOCKS WHERE BLOCK_INDEX = 1");
+            panel.Answer(0x90, Zone("Hall"), Zone("Gate"), new byte[] { 0x92, 0 });
+
+            IList<SynchronizeReport> report = new SynchronizeOperation(database, accepted, null).Compare(ZoneDefinition());
+
+            SynchronizeReport zones = Assert.Single(report);
+            Assert.Equal(1, zones.RecordType);
+            Assert.Equal(new[] { RecordChangedStatus.Panel, RecordChangedStatus.Both, RecordChangedStatus.Database }, zones.GetItems().Select(item => item.Status).ToArray());
+        }
+
+        private void Execute(string sql)
+        {
+            using (IDbCommand command = database.CreateCommand())
+            {
+                command.CommandText = sql;
+                command.ExecuteNonQuery();
+            }
+        }
+
+        private IDictionary<int, string> Rows()
+        {
+            var rows = new SortedDictionary<int, string>();
+            using (IDbCommand command = database.CreateCommand())
+            {
+                command.CommandText = "SELECT BLOCK_INDEX, DATA FROM PANEL_BLOCKS WHERE PANEL_ID = 5";
+                using (IDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        rows.Add(Convert.ToInt32(reader.GetValue(0)), reader.GetString(1));
+                    }
+                }
+            }
+
+            return rows;
+        }
+
+        void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download) { }
+        void IPanelConnectionEvents.CommunicationTimeout(string message) { }
+        void IPanelConnectionEvents.AppLogInfo(string message) { }
+        string IPanelConnectionEvents.ReadConfigurationSetting(string name) => null;
+        int IPanelConnectionEvents.ReadConfigurationSetting(string name, int defaultValue) => defaultValue;
+        byte[] IPanelConnectionEvents.GetMasterEncryptionKey(EncryptionMode mode) => null;
+        KeyValuePair<string, string> IPanelConnectionEvents.GetCredentials(Action<Exception> warn) => new KeyValuePair<string, string>("1234", "installer");
+        bool IPanelConnectionEvents.CommonUsers() => false;
+        void IPanelConnectionEvents.ChangeSystemIdentifier(DeviceDiscoveryData deviceInfo) { }
+        bool IUdFailureLog.LogOn => false;
+        void IUdFailureLog.Write(string message) { }
+    }
+}
