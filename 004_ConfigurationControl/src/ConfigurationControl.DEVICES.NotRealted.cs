@@ -8,7 +8,6 @@ using BraleNix.ConfigurationControl.ExternalCalendar;
 using BraleNix.ConfigurationControl.Helpers.Schedule;
 using BraleNix.Utilities;
 using ZalvaRel.Configuration;
-using ZalvaRel.DBManager;
 using ZalvaRel.Extensions;
 
 /// <summary>Special day lookup, calendar day collections and their save.</summary>

@@ -1,5 +1,5 @@
 // Joined from EvteTix 012 (DoorGroupScheduleCells.cs) into the BraleNix family with the members ScheduleSlotUpdater's
-// period check calls (Initialize, BuildAccessStatus): the door groups and doors are DoorDataSource's, the period is
+// period check calls (Initialize, BuildAccessStatus) and the calendar service's DeleteSchedule: the door groups and doors are DoorDataSource's, the period is
 // AdditionalRecord (012's ValidityPeriod); its query and parameter names are the part's named string-table entries
 // (012's Literals), named here as markers.
 using System;
@@ -26,6 +26,7 @@ internal sealed class DoorGroupScheduleCells
     private const string SelectFromDoorGroupsVW = "#SelectFromDoorGroupsVW";
     private const string IdCommandParameter = "#IdCommand";
     private const string ScheduleIdParameter = "#ScheduleId";
+    private const string UpdateCommandRevalidateDoorGroups = "#UpdateCommandRevalidateDoorGroups";
 
     private readonly IUdFailureLog logger;
     private readonly IDbCommand command;
@@ -177,5 +178,19 @@ internal sealed class DoorGroupScheduleCells
         command.AddParameter(ScheduleIdParameter, DbType.Int32).Value = companyId;
 
         return DBMgr.GetList<DoorGroupDoorSchedule>(logger, command);
+    }
+
+    /// <summary>
+    /// Touches only the command's door groups and needs no loaded grid state (012's DeleteSchedule, for the calendar
+    /// service's commit).
+    /// </summary>
+    public static void DeleteSchedule(IDbCommand command, int idCommand)
+    {
+        var queryText = UpdateCommandRevalidateDoorGroups;
+
+        command.Parameters.Clear();
+        command.AddParameter(IdCommandParameter, DbType.Int32).Value = idCommand;
+
+        DBMgr.ModifyData(command, queryText);
     }
 }

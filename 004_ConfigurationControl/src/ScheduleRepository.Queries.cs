@@ -24,10 +24,10 @@ internal static partial class ScheduleRepository
         "INSERT INTO SCHEDULE_SPECIALDAYS (ID_SCHEDULE, SPECIALDAYID, ACTIVE, STARTTIME, ENDTIME) VALUES (@idschedule, {0}, @active, @start_time, @end_time)";
 
     /// <summary>
-    /// The schedules of an index.
+    /// The schedules of a panel (its one caller, the calendar service's ScheduleStore, passes the panel's id as 012's does).
     /// </summary>
     private const string SELECT_ALL_SCHEDULES_QUERY =
-        "SELECT ID_SCHEDULE, ID_PANEL, ID_INDEX, SCHEDULE_NAME, EXTRA_INFO, FILTER, STARTDT, ENDDT, ACTIVE FROM SCHEDULES WHERE ID_INDEX = @idindex ORDER BY ID_SCHEDULE";
+        "SELECT ID_SCHEDULE, ID_PANEL, ID_INDEX, SCHEDULE_NAME, EXTRA_INFO, FILTER, STARTDT, ENDDT, ACTIVE FROM SCHEDULES WHERE ID_PANEL = @idindex ORDER BY ID_SCHEDULE";
 
     /// <summary>
     /// One schedule by its id.

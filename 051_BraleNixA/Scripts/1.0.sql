@@ -301,6 +301,15 @@ CREATE TABLE [SCHE_SPECIALDAYS] (
     [SPECIALDAY_NAME] [nvarchar](255) NULL
 );
 
+-- The days of a special day's calendar (004 CalendarDataAccess, the calendar editor's special-day calendars): the day
+-- of the 2016 calendar year, whether it recurs, and its day type (calendar days are 0).
+CREATE TABLE [SCHE_CALENDAR] (
+    [ID_SPECIALDAY] [int] NOT NULL REFERENCES [SCHE_SPECIALDAYS] ([ID_SPECIALDAY]) ON DELETE CASCADE,
+    [DAYTYPE]       [int] NOT NULL,
+    [ACTIVEDAY]     [int] NOT NULL,
+    [RECURRING]     [bit] NOT NULL
+);
+
 CREATE TABLE [CONDITION_FILTERS] (
     [ID_PANEL]  [int]           NOT NULL,
     [ID_INDEX]  [int]           NOT NULL,

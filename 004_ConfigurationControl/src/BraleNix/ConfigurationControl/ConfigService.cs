@@ -204,13 +204,9 @@ namespace BraleNix.ConfigurationControl
                     var actionName = item.ActionName;
                     switch (actionName)
                     {
-#if EXTERNAL_CALENDAR
-                        // EvteTix 012's calendar editor action: BraleNix's calendar service (IMINETECCalendarEvent over
-                        // its ExternalCalendar tables) is in no part, and EvteTix's needs its whole schedule stack.
                         case ContextMenuDescriptor.SHOW_EXTERNAL_EDITOR:
                             item.SetAction(new ContextMenuActions(failureLog, GetCommand(), mTypeMaker, actualPanelID, isReadOnly).ShowExternalCalendarEditor);
                             break;
-#endif
                         case ContextMenuDescriptor.ADD_NEW_USER:
                             item.SetAction(AddUserRecord);
                             break;

@@ -6,7 +6,7 @@ namespace BraleNix.ConfigurationControl.Helpers.Schedule
     /// Represents the properties in the SCHE_CALENDAR database table.
     /// </summary>
     [DbTable("SCHE_CALENDAR")]
-    public class ScheCalendar
+    public partial class ScheCalendar
     {
         /// <summary>
         /// Represents the special day id.
