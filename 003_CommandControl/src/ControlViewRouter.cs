@@ -1,8 +1,6 @@
 using BraleNix.CommandControl;
-#if CONTROL_VIEWS
 using BraleNix.CommandControl.PirCam;
 using BraleNix.CommandControl.Views;
-#endif
 using BraleNix.Config;
 using BraleNix.Utilities;
 using System;
@@ -137,10 +135,16 @@ internal sealed class ControlViewRouter
     /// </summary>
     private void CreateViews()
     {
-        // CONTROL_VIEWS: the other views BraleNix registers (the Views and PirCam namespaces,
-        // SelectionView, DeviceDetailView, the AsyncControl, Type* and Alert views) exist in no
-        // part, and CardUserForm and ServiceStatusForm lack their method halves (README "Files left
-        // out"); a change for one of them is logged as one with no view.
+        // Commands 1, 2 and 3 each get their own SelectionView holder, so they keep separate
+        // instances.
+        CreateView<SelectionView>(ATSDevices.Panel, 1,
+            () => new SelectionView());
+        CreateView<DeviceDetailView>(ATSDevices.Panel, 4,
+            () => new DeviceDetailView());
+        CreateView<SelectionView>(ATSDevices.Panel, 2,
+            () => new SelectionView());
+        CreateView<SelectionView>(ATSDevices.Panel, 3,
+            () => new SelectionView());
         CreateView<EventLogView>(ATSDevices.Panel, 6,
             () => new EventLogView());
         CreateView<SensorTestForm>(ATSDevices.Panel, 5,
@@ -153,25 +157,14 @@ internal sealed class ControlViewRouter
             () => new CommandListView(m_Devices));
         CreateView<FailureLogForm>(ATSDevices.FailureLog, 1,
             () => new FailureLogForm(FailureLog()));
-        CreateView<CDCDiagnosticsForm>(ATSDevices.CardDataCrossCheck, 1,
-            () => new CDCDiagnosticsForm(FailureLog()));
-#if CONTROL_VIEWS
-        // Commands 1, 2 and 3 each get their own SelectionView holder, so they keep separate
-        // instances.
-        CreateView<SelectionView>(ATSDevices.Panel, 1,
-            () => new SelectionView());
-        CreateView<DeviceDetailView>(ATSDevices.Panel, 4,
-            () => new DeviceDetailView());
-        CreateView<SelectionView>(ATSDevices.Panel, 2,
-            () => new SelectionView());
-        CreateView<SelectionView>(ATSDevices.Panel, 3,
-            () => new SelectionView());
         CreateView<AsyncControlUserEditView>(ATSDevices.AsyncControl, 6,
             () => new AsyncControlUserEditView());
         CreateView<AsyncControlUserMoveRegionView>(ATSDevices.AsyncControl, 7,
             () => new AsyncControlUserMoveRegionView());
         CreateView<CardUserForm>(ATSDevices.AsyncControl, 8,
             () => new CardUserForm());
+        CreateView<CDCDiagnosticsForm>(ATSDevices.CardDataCrossCheck, 1,
+            () => new CDCDiagnosticsForm(FailureLog()));
         // The second constructor argument is passed as null.
         CreateView<PirCamDlg>(ATSDevices.CameraControl, 1,
             () => new PirCamDlg(FailureLog(), null));
@@ -185,7 +178,6 @@ internal sealed class ControlViewRouter
             () => new TypeListView(GetTypeMaker()));
         CreateView<AlertView>(ATSDevices.Panel, 11,
             () => new AlertView());
-#endif
     }
 
     /// <summary>
