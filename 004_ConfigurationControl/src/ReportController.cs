@@ -116,7 +116,7 @@ internal sealed partial class ReportController
         // message is shown. An empty pending list skips the dialog.
         if(_pendingDevices != null)
         {
-            dialog.GetDeviceViewModel().cab(_pendingDevices, _pendingDbAddress, _pendingNumber, _availableDeviceTypes, toolBoxElementType.DeviceType, description, toolBoxElementType.DeviceType == default(ATSDevices));
+            dialog.GetDeviceViewModel().LoadDeviceFields(_pendingDevices, _pendingDbAddress, _pendingNumber, _availableDeviceTypes, toolBoxElementType.DeviceType, description, toolBoxElementType.DeviceType == default(ATSDevices));
             if(_pendingDevices.Count > 0)
             {
                 dialog.ShowDialog();
@@ -167,9 +167,9 @@ internal sealed partial class ReportController
             MessageBox.Show(CultureResources.GetString("Confirm_The_Adding_NA_DC"), CultureResources.GetString("G124_Param_Changing"), MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.OK, MessageBoxOptions.None);
             return;
         } // конец if
-        ( (DeviceAddViewModel)dialog.GetDeviceViewModel().caa.DataContext ).DeviceTypeToAdd = reportGraphicalElementLink.DeviceType;
-        ( (DeviceAddViewModel)dialog.GetDeviceViewModel().caa.DataContext ).DeviceSpecificTypeToAdd = reportGraphicalElementLink.DeviceSpecificType;
-        dialog.GetDeviceViewModel().cab(_pendingDevices, _pendingDbAddress, _pendingNumber, _availableDeviceTypes, reportGraphicalElementLink.DeviceType, reportGraphicalElementLink.DeviceSpecificType, reportGraphicalElementLink.DeviceType == default(ATSDevices));
+        ( (DeviceAddViewModel)dialog.GetDeviceViewModel().addDeviceView.DataContext ).DeviceTypeToAdd = reportGraphicalElementLink.DeviceType;
+        ( (DeviceAddViewModel)dialog.GetDeviceViewModel().addDeviceView.DataContext ).DeviceSpecificTypeToAdd = reportGraphicalElementLink.DeviceSpecificType;
+        dialog.GetDeviceViewModel().LoadDeviceFields(_pendingDevices, _pendingDbAddress, _pendingNumber, _availableDeviceTypes, reportGraphicalElementLink.DeviceType, reportGraphicalElementLink.DeviceSpecificType, reportGraphicalElementLink.DeviceType == default(ATSDevices));
         if(_pendingDevices.Count > 0)
         {
             dialog.ShowDialog();
