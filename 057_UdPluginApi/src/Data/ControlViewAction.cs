@@ -119,6 +119,20 @@ namespace UdPluginApi.Data
         Details,
         DeviceAction,
         ChangeOriginalAction,
-        ChangeSubOriginalAction
+        ChangeSubOriginalAction,
+        // BraleNix command & control (003): the actions its controls (DeviceControlBase<,>) raise. The
+        // six the view base (ControlViewBase) raises are the router's (ControlViewRouter) under the
+        // names the controls give them; the rest are the controls' own (StartControl, EndControl, Update and Completed
+        // are the names above).
+        CurrentIndicator = None,
+        SelectedIndicators = Refresh,
+        IndicatorsData = ForwardedObjectValue,
+        Line_Number = DeviceBits,
+        Line_IndicatorsData = ContextMenuItemSelected,
+        Line_Response_Data = ContextMenuItemSelectedWithFolder,
+        BeginAction = ChangeSubOriginalAction + 1,
+        EndAction,
+        Invalidate,
+        Closed
     }
 }

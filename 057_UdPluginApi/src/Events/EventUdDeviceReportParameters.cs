@@ -96,5 +96,7 @@ namespace UdPluginApi
         // ZENBEZA (035's CommandControlReporter): the diagnostic report and the isolated-zones report.
         Report = DiagnosticReport,
         Input = IsolatedZonesReport,
+        // BraleNix (003 ReportSource): the inverted walk test's report.
+        CommandReport = InvertedWalkTestReport,
     }
 }

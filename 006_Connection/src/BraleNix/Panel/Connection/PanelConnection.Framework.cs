@@ -11,6 +11,7 @@ using System.Globalization;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
+using System.Xml;
 using Ace;
 using Ace.Ats;
 using BraleNix.Config;
@@ -136,100 +137,6 @@ namespace BraleNix.Panel.Connection
 
             return replies.TryGetValue(requestId, out keys) && Array.IndexOf(keys, message.Info.Id) >= 0;
         }
-    }
-
-    /// <summary>
-    /// One request sent through the panel link and its reply. A message type other than 0 is put
-    /// into the request's "MessageType" property.
-    /// </summary>
-    internal sealed class MessageSendOperation : IAsyncResult
-    {
-        private readonly IUdFailureLog failureLog;
-        private readonly AtsPanel panel;
-        private readonly IMessage message;
-        private readonly int timeout;
-        private readonly int retries;
-        private readonly int messageType;
-        private readonly AsyncCallback callback;
-        private readonly object asyncState;
-        private readonly ManualResetEvent done = new ManualResetEvent(false);
-        private IMessage response;
-        private Exception exception;
-        private bool isCompleted;
-
-        internal MessageSendOperation(IUdFailureLog failureLog, AtsPanel panel, IMessage message, int timeout, int retries, int messageType, AsyncCallback callback, object asyncState)
-        {
-            this.failureLog = failureLog;
-            this.panel = panel;
-            this.message = message;
-            this.timeout = timeout;
-            this.retries = retries;
-            this.messageType = messageType;
-            this.callback = callback;
-            this.asyncState = asyncState;
-        }
-
-        internal void StartSending()
-        {
-            if (messageType != 0)
-            {
-                message.SetProperty("MessageType", 0, messageType);
-            }
-
-            panel.BeginSend(message, timeout, retries, Received, null);
-        }
-
-        internal IMessage EndSending()
-        {
-            done.WaitOne();
-
-            if (exception != null)
-            {
-                ExceptionExtensions.PreserveStackTrace(exception);
-
-                throw exception;
-            }
-
-            return response;
-        }
-
-        private void Received(IAsyncResult asyncResult)
-        {
-            try
-            {
-                response = panel.EndSend(asyncResult);
-            }
-            catch (Exception caught)
-            {
-                exception = caught;
-            }
-
-            isCompleted = true;
-            done.Set();
-
-            if (callback != null)
-            {
-                try
-                {
-                    callback(this);
-                }
-                catch (Exception caught)
-                {
-                    if (failureLog != null && failureLog.LogOn)
-                    {
-                        failureLog.Write(caught.ToString());
-                    }
-                }
-            }
-        }
-
-        object IAsyncResult.AsyncState => asyncState;
-
-        WaitHandle IAsyncResult.AsyncWaitHandle => done;
-
-        bool IAsyncResult.CompletedSynchronously => false;
-
-        bool IAsyncResult.IsCompleted => isCompleted;
     }
 
     /// <summary>
@@ -398,9 +305,27 @@ namespace BraleNix.Panel.Connection
             DefinitionLoaded(bdj().GetSynchronizationDefinition2());
         }
 
+        /// <summary>
+        /// Reads the panel's blocks the definition names into the database.
+        /// </summary>
         protected virtual void DefinitionLoaded(string definition)
         {
             bdj().VerifyConfigurationOptions(false, true);
+            Download(new PanelHost(bdj(), definition).Load());
+        }
+
+        /// <summary>
+        /// Each block's configured records, read from the panel, replace the database's.
+        /// </summary>
+        internal void Download(XmlDocument definition)
+        {
+            IList<PanelBlock> blocks = PanelBlock.Read(definition);
+            for (int i = 0; i < blocks.Count; i++)
+            {
+                int done = i;
+                IDictionary<int, string> records = blocks[i].ReadPanel(bdj(), percent => GetProgressIndicator()?.Progress((done * 100 + percent) / blocks.Count, null));
+                blocks[i].Store(database, bdj().GetPanelId(), records);
+            }
         }
 
         protected override void OnFinished()
@@ -422,7 +347,47 @@ namespace BraleNix.Panel.Connection
 
         protected override void DefinitionLoaded(string definition)
         {
-            Result = new List<SynchronizeReport>();
+            Result = Compare(new PanelHost(bdj(), definition).Load());
+        }
+
+        /// <summary>
+        /// For each block, its records on the panel against the database's: a block with any
+        /// difference is reported over all its records (Database: only the database has it, Panel:
+        /// only the panel, Both: they differ).
+        /// </summary>
+        internal IList<SynchronizeReport> Compare(XmlDocument definition)
+        {
+            var result = new List<SynchronizeReport>();
+            foreach (PanelBlock block in PanelBlock.Read(definition))
+            {
+                IDictionary<int, string> panel = block.ReadPanel(bdj(), null);
+                IDictionary<int, string> stored = block.ReadDatabase(GetDatabase(), bdj().GetPanelId());
+                ChangeRange<RecordChangedStatus> changes = null;
+                for (int index = 1; index <= block.Count; index++)
+                {
+                    bool inPanel = panel.TryGetValue(index, out string panelRecord);
+                    bool inDatabase = stored.TryGetValue(index, out string storedRecord);
+                    RecordChangedStatus status = inPanel && inDatabase
+                        ? (StringComparer.Ordinal.Equals(panelRecord, storedRecord) ? RecordChangedStatus.Normal : RecordChangedStatus.Both)
+                        : inDatabase ? RecordChangedStatus.Database : inPanel ? RecordChangedStatus.Panel : RecordChangedStatus.Normal;
+                    if (status != RecordChangedStatus.Normal)
+                    {
+                        if (changes == null)
+                        {
+                            changes = new ChangeRange<RecordChangedStatus>(1, block.Count);
+                        }
+
+                        changes[index] = status;
+                    }
+                }
+
+                if (changes != null)
+                {
+                    result.Add(new SynchronizeReport(block.Type, changes));
+                }
+            }
+
+            return result;
         }
     }
 
