@@ -1,3 +1,4 @@
+extern alias BraleNixParts;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Messaging;
@@ -9,6 +10,9 @@ using Xunit;
 
 namespace BraleNix.Tests
 {
+    // BraleNix's global-namespace types, by the assemblies' alias (other families' of the same names are visible too).
+    using DirectoryRequest = BraleNixParts::DirectoryRequest;
+
     /// <summary>
     /// The PIR camera's picture list (003 DirectoryRequest, which PirCamCommandHandler runs for the view's
     /// GetPictureList). No family holds the panel's camera control (the session refuses IControlCamera), so a camera

@@ -1,3 +1,4 @@
+extern alias BraleNixParts;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,14 +8,18 @@ using System.Runtime.Serialization;
 using Ace;
 using Ace.Communication;
 using AcePanel;
-using global::BraleNix.CommandControl;
-using global::BraleNix.Panel.Connection;
+using BraleNixParts::BraleNix.CommandControl;
+using BraleNixParts::BraleNix.Panel.Connection;
 using global::BraleNix.Utilities;
 using UdPluginApi.Utilities;
 using Xunit;
 
 namespace BraleNix.Tests
 {
+    // BraleNix's global-namespace types, by the assemblies' alias (other families' of the same names are visible too).
+    using ItemIndex = BraleNixParts::ItemIndex;
+    using IDeviceControl = BraleNixParts::IDeviceControl;
+
     /// <summary>
     /// BraleNix's command and control as the device class runs it: the controller's PerformOperation
     /// starts the control of each operation (003) on the panel connection, whose command and control

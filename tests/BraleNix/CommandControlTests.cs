@@ -1,6 +1,7 @@
+extern alias BraleNixParts;
 using System;
 using System.Collections.Generic;
-using global::BraleNix.CommandControl;
+using BraleNixParts::BraleNix.CommandControl;
 using global::BraleNix.Utilities;
 using UdPluginApi.Data;
 using UdPluginApi.Events;
@@ -10,6 +11,9 @@ using Xunit;
 
 namespace BraleNix.Tests
 {
+    // BraleNix's global-namespace types, by the assemblies' alias (other families' of the same names are visible too).
+    using ControlViewRouter = BraleNixParts::ControlViewRouter;
+
     /// <summary>
     /// BraleNix's command and control (003) as the device class (009) uses it.
     /// </summary>

@@ -1,3 +1,4 @@
+extern alias BraleNixParts;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,7 +7,7 @@ using System.Text;
 using Ace;
 using Ace.Communication;
 using AcePanel;
-using global::BraleNix.Panel.Connection;
+using BraleNixParts::BraleNix.Panel.Connection;
 using global::BraleNix.Utilities;
 using UdPluginApi.Utilities;
 using Xunit;

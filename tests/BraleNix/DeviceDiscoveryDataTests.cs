@@ -1,5 +1,6 @@
+extern alias BraleNixParts;
 using System.Net.NetworkInformation;
-using BraleNix.Panel.Connection;
+using BraleNixParts::BraleNix.Panel.Connection;
 using BraleNix.Utilities;
 using Xunit;
 

@@ -1,3 +1,4 @@
+extern alias BraleNixParts;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -8,8 +9,8 @@ using System.Xml;
 using Ace;
 using Ace.Communication;
 using AcePanel;
-using global::BraleNix.Panel.Connection;
-using global::BraleNix.Panel.Connection.Synchronization;
+using BraleNixParts::BraleNix.Panel.Connection;
+using BraleNixParts::BraleNix.Panel.Connection.Synchronization;
 using global::BraleNix.Utilities;
 using UdPluginApi.Utilities;
 using Xunit;

@@ -1,10 +1,11 @@
+extern alias BraleNixParts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using global::BraleNix.CommandControl;
-using global::BraleNix.CommandControl.PirCam;
+using BraleNixParts::BraleNix.CommandControl;
+using BraleNixParts::BraleNix.CommandControl.PirCam;
 using global::BraleNix.Utilities;
 using UdPluginApi.Data;
 using UdPluginApi.Events;
@@ -13,6 +14,12 @@ using Xunit;
 
 namespace BraleNix.Tests
 {
+    // BraleNix's global-namespace types, by the assemblies' alias (other families' of the same names are visible too).
+    using ControlViewRouter = BraleNixParts::ControlViewRouter;
+    using ColumnSettings = BraleNixParts::ColumnSettings;
+    using DeviceOperation = BraleNixParts::DeviceOperation;
+    using PirCamCommand = BraleNixParts::PirCamCommand;
+
     /// <summary>
     /// The PIR camera window the router registers for the camera control's command 1 (PirCamDlg, joined from IXRIREL)
     /// as the camera handler (PirCamCommandHandler) talks to it.
