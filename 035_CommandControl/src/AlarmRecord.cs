@@ -6,7 +6,8 @@ using ZENBEZA.Utilities;
 internal sealed class AlarmRecord
 {
     private readonly string text;
-    private AlarmStatus state;
+    // A new line is not walked yet: the walk test releases only the lines still Incipient.
+    private AlarmStatus state = AlarmStatus.Incipient;
 
     internal AlarmRecord(short id, EventType eventType, string text)
     {

@@ -2,8 +2,8 @@
 // on), written from the controls' constructors and the windows ControlHost2 opens for them: an operation
 // with no service action starts the control of its device type and command on the panel connection
 // (IErrorHolder.LastException begins it through IActiveSystemControl.BeginControl); a service action goes
-// to the running control of that device type and command (its window sends them under the device type the
-// control reports, ControlBase.Device), and Close stops it. Which control each device type runs is read
+// to the running control of that device type and command (its window sends them under the device type and
+// command the control reports, ControlBase.Device and its command), and Close stops it. Which control each device type runs is read
 // from the controls: the areas run the area commands (AreaCommand), the zones, keypads and DGPs the device
 // commands (DeviceCommand), the doors, the CDC doors, floors and lifts, the outputs, the PC connection, the
 // users, the communication systems' test call, the cameras' pictures and range test, and the firmware
@@ -125,13 +125,13 @@ namespace ZENBEZA.CommandControl
         private static RunningControl Entry<T0, T1, T2, T3>(GenericControlBase<T0, T1, T2, T3> control)
             where T0 : IControlGeneric where T1 : struct where T2 : struct where T3 : struct
         {
-            return new RunningControl(control, () => (int)control.Device, control.HandleServiceAction);
+            return new RunningControl(control, () => (int)control.Device, () => (int)(object)control.GetParameter(), control.HandleServiceAction);
         }
 
         private static RunningControl Entry<T0, T1>(ControlBase<T0, T1> control)
             where T0 : IControlGeneric where T1 : struct
         {
-            return new RunningControl(control, () => (int)control.Device, null);
+            return new RunningControl(control, () => (int)control.Device, () => (int)(object)control.GetParameter(), null);
         }
 
         /// <summary>
@@ -239,22 +239,24 @@ namespace ZENBEZA.CommandControl
         }
 
         /// <summary>
-        /// A started control: the device type and command it was started for, the device type it
-        /// reports under (its windows send back under that one), and its service actions (none for
-        /// the controls that only run their command on each index).
+        /// A started control: the device type and command it was started for, the device type and
+        /// command it reports under (its windows send back under those), and its service actions
+        /// (none for the controls that only run their command on each index).
         /// </summary>
         private sealed class RunningControl
         {
             private readonly IErrorHolder control;
             private readonly Func<int> reportedDevice;
+            private readonly Func<int> reportedCommand;
             private readonly Action<ServiceActions, object[]> serve;
             private int deviceType;
             private int commandId;
 
-            internal RunningControl(IErrorHolder control, Func<int> reportedDevice, Action<ServiceActions, object[]> serve)
+            internal RunningControl(IErrorHolder control, Func<int> reportedDevice, Func<int> reportedCommand, Action<ServiceActions, object[]> serve)
             {
                 this.control = control;
                 this.reportedDevice = reportedDevice;
+                this.reportedCommand = reportedCommand;
                 this.serve = serve;
             }
 
@@ -268,7 +270,7 @@ namespace ZENBEZA.CommandControl
 
             internal bool Matches(int type, int command)
             {
-                return command == commandId && (type == deviceType || type == reportedDevice());
+                return (command == commandId && type == deviceType) || (command == reportedCommand() && type == reportedDevice());
             }
 
             internal void Serve(ServiceActions action, object[] args)

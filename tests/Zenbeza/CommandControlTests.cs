@@ -17,6 +17,7 @@ using UdPluginApi.Utilities;
 using Xunit;
 using ZENBEZA.CommandControl;
 using ZENBEZA.Utilities;
+using ZENBEZA.Utilities.common;
 
 namespace Tests.Zenbeza
 {
@@ -72,13 +73,7 @@ namespace Tests.Zenbeza
             public string GetPanelAccountCode(int deviceIdentifier) => "1234";
             public string GetPanelName(int deviceIdentifier) => "device";
 
-            public IDbConnection CreateConnection()
-            {
-                DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
-                connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
-                connection.Open();
-                return connection;
-            }
+            public IDbConnection CreateConnection() => Open(database);
 
             object IUdConnection.Channel => channel;
             IUdDeviceInfo IUdConnection.ProbeInfo => null;
@@ -99,10 +94,20 @@ namespace Tests.Zenbeza
         {
             Directory.CreateDirectory(folder);
             string database = Path.Combine(folder, "Zenbeza.db");
+            StorePanel(database);
+            device = new Device(database, panel.Port);
+            Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
+            new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType).Add("ProbeResponse", 0x41, 2).Save(familyDriver);
+        }
+
+        /// <summary>
+        /// The family's database on the SQL Server stand-in (its setup script) with the stored panel.
+        /// </summary>
+        internal static void StorePanel(string database)
+        {
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
             global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, script);
-            device = new Device(database, panel.Port);
-            using (IDbConnection connection = device.CreateConnection())
+            using (IDbConnection connection = Open(database))
             using (IDbCommand command = connection.CreateCommand())
             {
                 command.CommandText = "INSERT INTO [Region.Panel] (panelName, regionIndex, regionId) VALUES ('Panel', 1, 7)";
@@ -110,8 +115,14 @@ namespace Tests.Zenbeza
                 command.CommandText = "INSERT INTO [panel] (panelid, panelModel, panelFwVersion, panelSerialNumber, panelLanguage, panelZoneScheme, panelWithXtdMode, panelWithOsdpSupport) VALUES (7, 'ATS1700', 'RTM_4.1.0', '123', 0, 0, 0, 0)";
                 command.ExecuteNonQuery();
             }
-            Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
-            new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType).Add("ProbeResponse", 0x41, 2).Save(familyDriver);
+        }
+
+        internal static IDbConnection Open(string database)
+        {
+            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
+            connection.Open();
+            return connection;
         }
 
         public void Dispose()
@@ -234,25 +245,49 @@ namespace Tests.Zenbeza
     /// view asks for, and the control framework (ControlBase, GenericControlBase, IndexedProgressControl)
     /// runs it on the panel's control states.
     /// </summary>
-    public sealed class CommandControlControllerTests
+    public sealed class CommandControlControllerTests : IDisposable
     {
         private readonly List<EventUdDeviceLog> log = new List<EventUdDeviceLog>();
         private readonly List<EventUdDeviceControlProgressChangedParameters> progress = new List<EventUdDeviceControlProgressChangedParameters>();
         private readonly List<EventUdDeviceControlViewChangedParameters> views = new List<EventUdDeviceControlViewChangedParameters>();
         private readonly Panel panel = new Panel();
+        private readonly FailureLog failureLog = new FailureLog();
+        private readonly Database database = new Database();
         private readonly ZENBEZA.CommandControl.CommandControlController controller;
 
         private sealed class FailureLog : IUdFailureLog
         {
-            public bool LogOn => false;
-            public void Write(string message) { }
+            internal readonly List<string> Lines = new List<string>();
+            public bool LogOn => true;
+            public void Write(string message) { lock (Lines) Lines.Add(message); }
+        }
+
+        /// <summary>
+        /// The family's database with the stored panel (the device tests' set-up), made when the
+        /// controller first asks for it.
+        /// </summary>
+        private sealed class Database : IUdDbConnectionFactory
+        {
+            internal readonly string Folder = Path.Combine(Path.GetTempPath(), "ZenbezaController" + Guid.NewGuid().ToString("N"));
+
+            public IDbConnection CreateConnection()
+            {
+                string file = Path.Combine(Folder, "Zenbeza.db");
+                if (!File.Exists(file))
+                {
+                    Directory.CreateDirectory(Folder);
+                    CommandControlDeviceTests.StorePanel(file);
+                }
+
+                return CommandControlDeviceTests.Open(file);
+            }
         }
 
         /// <summary>
         /// A panel control of every kind these tests start: it records its calls and reports the state
         /// the test sets.
         /// </summary>
-        private sealed class Control : IControlFullSetArea, IControlDoor, IControlOutputTrigger
+        private sealed class Control : IControlFullSetArea, IControlDoor, IControlOutputTrigger, IControlWalkTest, IControlRangeTest, IControlCamera
         {
             internal readonly List<string> Calls = new List<string>();
             internal volatile bool Disposed;
@@ -293,6 +328,55 @@ namespace Tests.Zenbeza
             public bool Deactivate(short outputId) { Call("Deactivate " + outputId); return true; }
             public bool SheduleActivate(short outputId) { Call("SheduleActivate " + outputId); return true; }
             public bool SheduleDeactivate(short outputId) { Call("SheduleDeactivate " + outputId); return true; }
+
+            internal ControlAreaAlarm[] WalkList = new ControlAreaAlarm[0], WalkEvents = new ControlAreaAlarm[0], WalkResult = new ControlAreaAlarm[0];
+            private int walkList, walkEvents, walkResult;
+
+            private static ControlAreaAlarm Next(ControlAreaAlarm[] alarms, ref int next, bool getFirst)
+            {
+                next = getFirst ? 0 : next;
+                return next < alarms.Length ? alarms[next++] : null;
+            }
+
+            public ControlAreaAlarm GetWalkList(bool getFirst) => Next(WalkList, ref walkList, getFirst);
+            public ControlAreaAlarm GetWalkEvent(bool getFirst) => Next(WalkEvents, ref walkEvents, getFirst);
+            public ControlAreaAlarm GetWalkResult(bool getFirst) => Next(WalkResult, ref walkResult, getFirst);
+            public bool StartWalk(bool reporting) { Call("StartWalk " + reporting); return true; }
+            public int GetWalkWarnTime() => 0;
+            public bool AddZone(int zoneIndex) { Call("AddZone " + zoneIndex); return true; }
+
+            public event Action<IControlRangeTestStatus> OnTested;
+            internal bool Tested => OnTested != null;
+            public int[] GetCameras() => new int[0];
+            public bool AddCamera(int cameraIndex) { Call("AddCamera " + cameraIndex); return true; }
+            public bool Start() { Call("Start"); return true; }
+
+            public event PictureChunkDelegate OnPictureChunk;
+            public event SessionCompletedDelegate OnSessionCompleted;
+            public event DirectoryChunkDelegate OnDirectoryChunk { add { } remove { } }
+            public event PebMemoryStatusDelegate OnPebMemoryStatus { add { } remove { } }
+            public event PebDeletionProgressDelegate OnDeletionProgress { add { } remove { } }
+            public event LogEventDelegate OnLogEvent { add { } remove { } }
+            public int RequestPictureBegin(int cameraId, int pictureId, DateTime dateTime) { Call("RequestPictureBegin " + cameraId + " " + pictureId); return 41; }
+            public int RequestDirectoryBegin(int camerId) => 0;
+            public bool CancelOperation(int sessionId) => false;
+            public int TakePictureBegin(int camerId) => 0;
+            public void OperationStart(int sessionId) => Call("OperationStart " + sessionId);
+            public int DeleteAllPEBPicturesBegin(int PEBId) => 0;
+            public int GetMemoryStatusBegin(int PEBid) => 0;
+            public PEBData[] GetPebs() => null;
+            public CameraData[] GetCameras(int PEBId) => null;
+
+            /// <summary>
+            /// The session's picture in two chunks, then the session's end.
+            /// </summary>
+            internal void SendPicture(int session, byte[] picture)
+            {
+                int half = picture.Length / 2;
+                OnPictureChunk?.Invoke(session, 0, picture.Take(half).ToArray(), half);
+                OnPictureChunk?.Invoke(session, half, picture.Skip(half).ToArray(), picture.Length - half);
+                OnSessionCompleted?.Invoke(session, 0);
+            }
         }
 
         /// <summary>
@@ -330,12 +414,37 @@ namespace Tests.Zenbeza
 
         public CommandControlControllerTests()
         {
-            controller = new ZENBEZA.CommandControl.CommandControlController(new FailureLog(), panel, 7, null)
+            controller = new ZENBEZA.CommandControl.CommandControlController(failureLog, panel, 7, database)
             {
                 DeviceLogCallback = (sender, e) => { lock (log) log.Add(e); },
                 DeviceControlProgressChangedCallback = (sender, e) => { lock (progress) progress.Add(e); },
                 DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); },
             };
+        }
+
+        public void Dispose()
+        {
+            ((ZalvaRel.Configuration.ICommandController)controller).Stop();
+            if (Directory.Exists(database.Folder))
+                Directory.Delete(database.Folder, true);
+        }
+
+        /// <summary>
+        /// The window ControlHost2 opens for the control's view changes sends its actions under their
+        /// device type and command.
+        /// </summary>
+        private void SendFromWindow(int action, params object[] args)
+        {
+            EventUdDeviceControlViewChangedParameters opened;
+            lock (views)
+                opened = views.First();
+            controller.PerformOperation(opened.DeviceType, opened.CommandIdentifier, null, action, args);
+        }
+
+        private EventUdDeviceControlViewChangedParameters[] Views(ControlViewAction action)
+        {
+            lock (views)
+                return views.Where(v => v.ViewAction == action).ToArray();
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -350,6 +459,12 @@ namespace Tests.Zenbeza
         {
             lock (progress)
                 return progress.Select(p => p.Progress).ToArray();
+        }
+
+        private string[] FailureLines()
+        {
+            lock (failureLog.Lines)
+                return failureLog.Lines.ToArray();
         }
 
         private ControlViewAction[] ViewActions()
@@ -429,6 +544,110 @@ namespace Tests.Zenbeza
             Assert.Equal(new[] { "IControlOutputTrigger 2,4" }, panel.Begun);
             Assert.Equal(new[] { "Activate 2", "Activate 4" }, panel.Control.CallList());
             Assert.Equal(100, Progress().Last());
+        }
+
+        /// <summary>
+        /// A walk test of area 1 begins the walk-test control on it: the panel's ready state lists the
+        /// zones to walk (zone 5, a line not yet walked), the window's Start starts the walk, the zone
+        /// the panel reports walked while the walk runs is shown released, and the panel's finished
+        /// state ends the control.
+        /// </summary>
+        [Fact]
+        public void WalkTestListsTheZonesShowsTheWalkedOnesReleasedAndEnds()
+        {
+            var zone = new ControlAreaAlarm(new ControlAreaAlarm.Kind(EventType.AlarmAction, ZENBEZA.Utilities.ClassID.Zone, 5), new ControlAreaAlarm.Details(12, new[] { 1 }, EventCategory.ActiveZones));
+            panel.Control.WalkList = panel.Control.WalkEvents = new[] { zone };
+            panel.Control.State = () => ControlState.WC_Ready;
+
+            controller.PerformOperation((int)ZENBEZADevices.AreasDev, (int)AreaCommand.Walktest, new[] { 1 }, 0);
+            WaitFor(() => Views(ControlViewAction.SetOperationStep).Any(v => v.OperationStep == 1)); // activated
+            SendFromWindow((int)ServiceActions.Start);
+            WaitFor(() => panel.Control.CallList().Contains("StartWalk False"));
+            panel.Control.State = () => ControlState.WC_Active;
+            WaitFor(() => Views(ControlViewAction.SetOperationStepAsIntArray).Length == 2);
+            panel.Control.State = () => ControlState.WC_Finished;
+
+            WaitFor(() => panel.Control.Disposed);
+            Assert.Equal(new[] { "IControlWalkTest 1" }, panel.Begun);
+            object[][] lines = Views(ControlViewAction.SetOperationStepAsIntArray).Select(v => v.ObjectValue).ToArray();
+            Assert.All(lines, line => Assert.Equal((short)5, line[0]));
+            Assert.Equal(new[] { 2, 4 }, lines.Select(line => (int)line[3])); // Incipient, then Released
+            Assert.Contains(ControlViewAction.EndControl, ViewActions());
+        }
+
+        /// <summary>
+        /// A walk test with reporting reports to its window under the walk test's command, and the
+        /// window's Start, sent under that command, starts the walk with reporting.
+        /// </summary>
+        [Fact]
+        public void WalkTestWithReportingIsStartedFromItsWindow()
+        {
+            panel.Control.State = () => ControlState.WC_Ready;
+
+            controller.PerformOperation((int)ZENBEZADevices.AreasDev, (int)AreaCommand.WalktestWithReporting, new[] { 1 }, 0);
+            WaitFor(() => Views(ControlViewAction.SetOperationStep).Any(v => v.OperationStep == 1)); // activated
+            SendFromWindow((int)ServiceActions.Start);
+
+            WaitFor(() => panel.Control.CallList().Contains("StartWalk True"));
+            Assert.All(views, v => Assert.Equal((int)AreaCommand.Walktest, v.CommandIdentifier));
+        }
+
+        /// <summary>
+        /// A range test of camera 2 begins the range-test control with no indexes; once the panel is
+        /// ready and the window activates it, it listens for the results and asks for the camera's
+        /// record among the status devices, whose control definition (Control.xml) is in no part: no
+        /// camera is added and the window is not told that the test is ready.
+        /// </summary>
+        [Fact]
+        public void RangeTestStopsAtTheCameraRecordFromTheControlDefinition()
+        {
+            panel.Control.State = () => ControlState.RangeTestReady;
+
+            controller.PerformOperation((int)ZENBEZADevices.CameraDev, 2, new[] { 2 }, 0); // ControlKind.RangeTest
+            SendFromWindow((int)ServiceActions.Activate);
+
+            WaitFor(() => FailureLines().Any(line => line.Contains("Control.xml")));
+            string stop = FailureLines().First(line => line.Contains("Control.xml"));
+            Assert.Contains("FileNotFoundException", stop);
+            Assert.Contains("CommandControlController.LoadStatusDevices", stop);
+            Assert.Contains("RangeTestControl.SetupCameras", stop);
+            Assert.Equal(new[] { "IControlRangeTest " }, panel.Begun);
+            Assert.True(panel.Control.Tested);
+            Assert.Empty(panel.Control.CallList());
+            Assert.Empty(Views(ControlViewAction.SetOperationStep));
+        }
+
+        /// <summary>
+        /// The cameras' pictures begin the camera control with no indexes and enable its window; the
+        /// window's GetPicture (unit 1, camera 3, picture 12) downloads the picture in the panel's
+        /// session: each chunk reports the progress, and the whole picture goes to the window.
+        /// </summary>
+        [Fact]
+        public void CameraPictureIsDownloadedInChunksAndPassedToTheWindow()
+        {
+            byte[] picture;
+            using (var image = new System.Drawing.Bitmap(4, 4))
+            using (var stream = new MemoryStream())
+            {
+                image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                picture = stream.ToArray();
+            }
+            panel.Control.State = () => ControlState.PIC_Ready;
+
+            controller.PerformOperation((int)ZENBEZADevices.CameraDev, 1, new int[0], 0); // ControlKind.PirCam
+            WaitFor(() => Views(ControlViewAction.SetOperationStepAsInteger).Any());
+            SendFromWindow(5, 1, 3, 12, picture.Length, new DateTime(2024, 3, 5, 14, 7, 9)); // PirCamCommand.GetPicture
+            WaitFor(() => panel.Control.CallList().Contains("OperationStart 41"));
+            panel.Control.SendPicture(41, picture);
+
+            Assert.Equal(new[] { "IControlCamera " }, panel.Begun);
+            Assert.Equal(new[] { "RequestPictureBegin 3 12", "OperationStart 41" }, panel.Control.CallList());
+            Assert.Equal(1, Views(ControlViewAction.SetOperationStepAsInteger).First().ObjectValue[0]); // PirCamCommand.Enabled
+            int[] percent = Views(ControlViewAction.SetOperationStepAsStringIntByteArray).Where(v => v.OperationStep == 11).Select(v => (int)v.ObjectValue[0]).ToArray(); // GetPictureProgress
+            Assert.Equal(new[] { picture.Length / 2 * 100 / picture.Length, 100 }, percent);
+            var result = Assert.Single(Views(ControlViewAction.DataManipulationResult));
+            Assert.Equal(6, result.ResultType);
+            Assert.Equal(picture, result.File);
         }
 
         /// <summary>
