@@ -246,6 +246,12 @@ namespace BraleNix.Utilities {
         public int Utc => this.utc;
 
         /// <summary>
+        /// Whether the zone keeps daylight time (as ZENBEZA's AtsTimeZoneInfo, 041: a zone without it
+        /// has no week to start it in).
+        /// </summary>
+        public bool DaylightEnabled => this.startDaylightWeek != 0;
+
+        /// <summary>
         /// Gets the index of a month to start daylight time.
         /// </summary>
         public int StartDaylightMonth => this.startDaylightMonth;
@@ -1111,6 +1117,21 @@ namespace BraleNix.Utilities {
                 // renaming an enum member or renumbering a class changes which text is found.
                 string alarmText = CultureResources.GetString("EventType." + this.EventType.ToString());
                 string classText = CultureResources.Format("Label.Alarm.Area.ObjectClass." + ((int)this.ClassId).ToString(), this.ObjectNumber);
+                return String.Format(Messages.Id1021, classText, alarmText);
+            }
+
+            /// <summary>
+            /// With a control that names the object, the alarm text is quoted and the object's name
+            /// appended (joined from ZENBEZA's ControlAreaAlarm.Kind, 041; 003's walk test names
+            /// its alarms so).
+            /// </summary>
+            public string ToString(IControlGeneric model) {
+                string alarmText = CultureResources.GetString("EventType." + this.EventType.ToString());
+                string classText = CultureResources.Format("Label.Alarm.Area.ObjectClass." + ((int)this.ClassId).ToString(), this.ObjectNumber);
+                string objectName = model != null ? model.GetObjectName(EventLogUtils.ClassID2ATSDevices(this.ClassId), this.ObjectNumber) : null;
+                if (!string.IsNullOrEmpty(objectName)) {
+                    return string.Format("{0}: \"{1}\" {2}", classText, alarmText, objectName);
+                }
                 return String.Format(Messages.Id1021, classText, alarmText);
             }
         }

@@ -53,19 +53,17 @@ internal enum PanelPermissions
     Reconnect = 256,
 }
 
-#if CONFIG_DOCUMENT // ConfigDocument's reader (its Parser, ChannelRecord, ConfigGroup, XmlAttributeDef, BatchItem...) exists nowhere
 internal interface IEntryLookup
 {
     ConfigDocument FindEntry(string name);
 }
-#endif
 
 internal delegate void PanelAction();
 
 internal interface IDatabaseContext
 {
     IDbConnection GetDbConnection();
-    PanelConnection GetPanelConnection();
+    PanelConnection GetConnection();
     int GetRetryLimit();
     void ReportError(Exception error);
 }

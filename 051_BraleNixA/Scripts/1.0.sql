@@ -301,6 +301,15 @@ CREATE TABLE [SCHE_SPECIALDAYS] (
     [SPECIALDAY_NAME] [nvarchar](255) NULL
 );
 
+-- The days of a special day's calendar (004 CalendarDataAccess, the calendar editor's special-day calendars): the day
+-- of the 2016 calendar year, whether it recurs, and its day type (calendar days are 0).
+CREATE TABLE [SCHE_CALENDAR] (
+    [ID_SPECIALDAY] [int] NOT NULL REFERENCES [SCHE_SPECIALDAYS] ([ID_SPECIALDAY]) ON DELETE CASCADE,
+    [DAYTYPE]       [int] NOT NULL,
+    [ACTIVEDAY]     [int] NOT NULL,
+    [RECURRING]     [bit] NOT NULL
+);
+
 CREATE TABLE [CONDITION_FILTERS] (
     [ID_PANEL]  [int]           NOT NULL,
     [ID_INDEX]  [int]           NOT NULL,
@@ -331,4 +340,13 @@ CREATE TABLE [PROGRAM_TEMPLATES] (
     [PLUGIN_NAME] [nvarchar](255) NULL,
     [NAME]        [nvarchar](255) NULL,
     [CREATED_BY]  [nvarchar](255) NULL
+);
+
+-- The panel's configuration blocks the download reads and the synchronisation report compares (006
+-- PanelConnection.Blocks.cs): one row per configured record of a block, its reply's data as hex text.
+CREATE TABLE [PANEL_BLOCKS] (
+    [PANEL_ID]    [int]           NOT NULL,
+    [BLOCK_TYPE]  [int]           NOT NULL,
+    [BLOCK_INDEX] [int]           NOT NULL,
+    [DATA]        [nvarchar](max) NULL
 );

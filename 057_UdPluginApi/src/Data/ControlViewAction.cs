@@ -72,6 +72,67 @@ namespace UdPluginApi.Data
         EditedClass1PriValue,
         OperationComplete,
         TestComplete,
-        SetRssi
+        SetRssi,
+        // IXRIREL command & control controls (044): the set control's list is cleared (the unset
+        // control sends Clear's number at the same step), a report's result, a range test's
+        // completion and start, the inverted walk test's view.
+        Update = Clear,
+        ShowResult = SetRssi + 1,
+        Control_CompleteSuccess,
+        Control_Active,
+        InvertedWalkTest,
+        // Classic walk test (024 ControlViewPanelBase): a view task asks its view to open, which the view's router
+        // does for an Operation.
+        LoadDevice = Operation,
+        // EvteTix command & control (011): the actions its controls (ControlCommandBase and the base
+        // joined from ZENBEZA 035) raise; each is the router's action of the same arguments.
+        StartControl = InitialValues,
+        EndControl = PrintViewToBitmap,
+        ShowMeasurement = EmbeddedViewClosed,
+        ShowButtonState = TwoStepOperation,
+        ShowDipSwitch = SetControlValues,
+        ShowInputState = SetCommandIdentifier,
+        ShowKeyState = SetControlValue,
+        ShowControllerState = InvertedWalkTest + 1,
+        // ZENBEZA command & control (035): the actions its controls raise (ControlBase, GenericControlBase,
+        // the CDC and sensor monitors) and its view router (ControlHost2) handles; its StartControl and
+        // EndControl are EvteTix's above (no ZENBEZA router tells them from those).
+        Initialize = ShowControllerState + 1,
+        RefreshDevice,
+        SetOperationStepAsInteger,
+        SetOperationStepAsIntArray,
+        SetOperationStepAsObject,
+        SetOperationStepAsByte,
+        Report,
+        SetOperationStepAsStringIntByteArray,
+        DataManipulationResult,
+        SetOperationStep,
+        Enabled,
+        Disabled,
+        Busy,
+        Abort,
+        Execute,
+        Completed,
+        ShowDialog,
+        Status,
+        Version,
+        Details,
+        DeviceAction,
+        ChangeOriginalAction,
+        ChangeSubOriginalAction,
+        // BraleNix command & control (003): the actions its controls (DeviceControlBase<,>) raise. The
+        // six the view base (ControlViewBase) raises are the router's (ControlViewRouter) under the
+        // names the controls give them; the rest are the controls' own (StartControl, EndControl, Update and Completed
+        // are the names above).
+        CurrentIndicator = None,
+        SelectedIndicators = Refresh,
+        IndicatorsData = ForwardedObjectValue,
+        Line_Number = DeviceBits,
+        Line_IndicatorsData = ContextMenuItemSelected,
+        Line_Response_Data = ContextMenuItemSelectedWithFolder,
+        BeginAction = ChangeSubOriginalAction + 1,
+        EndAction,
+        Invalidate,
+        Closed
     }
 }

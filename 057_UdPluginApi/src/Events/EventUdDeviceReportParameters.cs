@@ -91,5 +91,12 @@ namespace UdPluginApi
         Stamp = IsolatedZonesReport,
         TemplateUserInfo = LocalReport + 3,
         History,
+        // IXRIREL (044): the inverted walk test's report.
+        InvertedWalkTest = InvertedWalkTestReport,
+        // ZENBEZA (035's CommandControlReporter): the diagnostic report and the isolated-zones report.
+        Report = DiagnosticReport,
+        Input = IsolatedZonesReport,
+        // BraleNix (003 ReportSource): the inverted walk test's report.
+        CommandReport = InvertedWalkTestReport,
     }
 }

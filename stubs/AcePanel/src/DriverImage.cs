@@ -22,7 +22,9 @@ namespace AcePanel
         /// <summary>Decimal digits, two a byte, low nibble first.</summary>
         Digits,
         /// <summary>Bytes or text behind a one-byte length.</summary>
-        Bytes
+        Bytes,
+        /// <summary>A date (year-2000, month, day in 7, 4 and 5 bits), big-endian.</summary>
+        PackedDate
     }
 
     /// <summary>
@@ -52,6 +54,7 @@ namespace AcePanel
         private readonly int protocolType;
         private readonly List<Message> messages = new List<Message>();
         private List<byte> bytes;
+        private int? maxDataTagSize;
 
         public DriverImage(int protocolType)
         {
@@ -100,6 +103,16 @@ namespace AcePanel
             return this;
         }
 
+        /// <summary>
+        /// The largest data tag a packed request may make (byte 28, the driver's Label attribute, which the
+        /// Ace.Ats header-tag builder reads); when it is not set, the message count is written there.
+        /// </summary>
+        public DriverImage MaxDataTagSize(int size)
+        {
+            maxDataTagSize = size;
+            return this;
+        }
+
         public void Save(string path)
         {
             File.WriteAllBytes(path, ToArray());
@@ -112,7 +125,7 @@ namespace AcePanel
             foreach (string name in messages.Where(m => m.Name != null).Select(m => m.Name).Concat(messages.SelectMany(m => m.Properties.Select(p => p.Name))))
                 if (!labels.ContainsKey(name))
                     labels[name] = Raw(Encoding.UTF8.GetBytes(name + "\0"));
-            int[] codecs = { Numbers(19, 0), Numbers(6, 0), Numbers(4, 0, 0), Numbers(4, 1, 0), Numbers(12) };
+            int[] codecs = { Numbers(19, 0), Numbers(6, 0), Numbers(4, 0, 0), Numbers(4, 1, 0), Numbers(12), Numbers(17, 0) };
 
             List<int[]> types = new List<int[]>();
             foreach (Message message in messages) {
@@ -143,7 +156,7 @@ namespace AcePanel
             foreach (int[] type in types.Where(t => t[0] != 0).OrderBy(t => t[2]))
                 codes.AddRange(new[] { type[2], type[1] });
             Set(25, Numbers(codes.ToArray()));
-            Set(28, types.Count(t => t[0] != 0));
+            Set(28, maxDataTagSize ?? types.Count(t => t[0] != 0));
 
             byte[] image = bytes.ToArray();
             new byte[] { 0xAC, 0xE2, 0x4D, 0x44, (byte)(protocolType >> 24), (byte)(protocolType >> 16), (byte)(protocolType >> 8), (byte)protocolType,

@@ -1,0 +1,683 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using Ace;
+using Ace.Communication;
+using AcePanel;
+using UdPluginApi;
+using UdPluginApi.Data;
+using UdPluginApi.Events;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
+using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZENBEZA.CommandControl;
+using ZENBEZA.Utilities;
+using ZENBEZA.Utilities.common;
+
+namespace Tests.Zenbeza
+{
+    /// <summary>
+    /// The device tests write the family's driver file (ZENBEZA\ZENBEZA.Panel.Connection.dll beside the
+    /// assembly), which ConnectionTests writes and deletes too: they run alone.
+    /// </summary>
+    [CollectionDefinition("ZENBEZA driver file, alone", DisableParallelization = true)]
+    public sealed class ZenbezaDriverFileCollection
+    {
+    }
+
+    /// <summary>
+    /// The ZENBEZA device's command and control jobs (040 DatabaseQueries, as the host runs its commands) on
+    /// the SQL Server stand-in with the family's setup script and a stored panel (device 7, ATS1700,
+    /// RTM_4.1.0), its connection's channel on the panel stand-in at 127.0.0.1.
+    /// </summary>
+    [Collection("ZENBEZA driver file, alone")]
+    public sealed class CommandControlDeviceTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ZenbezaControl" + Guid.NewGuid().ToString("N"));
+        private readonly PanelStandIn panel = new PanelStandIn(0);
+        private readonly Device device;
+        private readonly string familyDriver = Path.Combine(Path.GetDirectoryName(new Uri(System.Reflection.Assembly.Load("ZENBEZA.Panel.Connection").EscapedCodeBase).LocalPath), "ZENBEZA", "ZENBEZA.Panel.Connection.dll");
+
+        private sealed class Device : IUdContext, IUdContextInfo, IUdFailureLog, IUdContextAuthorization, IUdDeviceExists, IUdEnvironmentInfo, IUdDbConnectionFactory, IUdConnection, IUdAccountCodeHelper
+        {
+            private readonly IServiceProvider plugin;
+            private readonly string database;
+            private readonly ICommunicationChannel channel;
+            internal readonly List<string> Lines = new List<string>();
+
+            internal Device(string database, int port)
+            {
+                this.database = database;
+                channel = new TcpCommunicationChannel("127.0.0.1", port);
+                plugin = new ZENBEZA.Plugin.ZENBEZAPanelPlugin(this);
+            }
+
+            public int DeviceIdentifier => 7;
+            public string GetDeviceDescription(bool full) => "device";
+            public bool LogOn => true;
+            public void Write(string message) { lock (Lines) Lines.Add(message); }
+            public bool IsAuthorized(UdPermissionType permissionType) => true;
+            public bool Test(int deviceIdentifier) => true;
+            public bool IsStandalone => true;
+            public bool IsMultiuser => false;
+            public string SettingsLocation => Path.GetTempPath();
+            public DateTime GetCurrentTime() => DateTime.Now;
+            public bool IsClient => true;
+            public bool IsScheduler => false;
+            public bool IsService => false;
+            public string GetPanelAccountCode(int deviceIdentifier) => "1234";
+            public string GetPanelName(int deviceIdentifier) => "device";
+
+            public IDbConnection CreateConnection() => Open(database);
+
+            object IUdConnection.Channel => channel;
+            IUdDeviceInfo IUdConnection.ProbeInfo => null;
+            string IUdConnection.Parameters => string.Empty;
+            UdConnectionType IUdConnection.Type => UdConnectionType.None;
+            UdConnectionMode IUdConnection.Mode => UdConnectionMode.Online;
+            bool IUdConnection.IsReliable => true;
+            int IUdConnection.Speed => 0;
+            int IUdConnection.Delay => 0;
+            void IUdConnection.Disconnect() { }
+
+            internal void Close() => (channel as IDisposable)?.Dispose();
+
+            public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : plugin?.GetService(serviceType);
+        }
+
+        public CommandControlDeviceTests()
+        {
+            Directory.CreateDirectory(folder);
+            string database = Path.Combine(folder, "Zenbeza.db");
+            StorePanel(database);
+            device = new Device(database, panel.Port);
+            Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
+            new DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType).Add("ProbeResponse", 0x41, 2).Save(familyDriver);
+        }
+
+        /// <summary>
+        /// The family's database on the SQL Server stand-in (its setup script) with the stored panel.
+        /// </summary>
+        internal static void StorePanel(string database)
+        {
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
+            global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, script);
+            using (IDbConnection connection = Open(database))
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO [Region.Panel] (panelName, regionIndex, regionId) VALUES ('Panel', 1, 7)";
+                command.ExecuteNonQuery();
+                command.CommandText = "INSERT INTO [panel] (panelid, panelModel, panelFwVersion, panelSerialNumber, panelLanguage, panelZoneScheme, panelWithXtdMode, panelWithOsdpSupport) VALUES (7, 'ATS1700', 'RTM_4.1.0', '123', 0, 0, 0, 0)";
+                command.ExecuteNonQuery();
+            }
+        }
+
+        internal static IDbConnection Open(string database)
+        {
+            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
+            connection.Open();
+            return connection;
+        }
+
+        public void Dispose()
+        {
+            device.Close();
+            panel.Dispose();
+            Directory.Delete(folder, true);
+            Directory.Delete(Path.GetDirectoryName(familyDriver), true);
+        }
+
+        private IUdDeviceEvents CreateDevice() => ((IUdActivator)device.GetService(typeof(IUdActivator))).CreateInstance(device);
+
+        /// <summary>
+        /// The event log (ViewCommand, id 1) is 037's LogControl, shown for the stored panel: it reads the
+        /// panel's model and firmware and stops at the log's type maker, whose definition XPath is hidden
+        /// (070 XmlConfigLoader, StringTable -649232767), as the configuration editor does.
+        /// </summary>
+        [Fact]
+        public void EventLogJobShowsTheLogControlWhichStopsAtTheTypeMaker()
+        {
+            IUdDeviceEvents instance = CreateDevice();
+
+            var error = Assert.Throws<System.Xml.XPath.XPathException>(() => instance.ExecuteCommand(1));
+            Assert.Contains("PanelModelData.GetTypeMaker", error.StackTrace);
+            Assert.Contains("ZENBEZA.Log.LogControl.InitializeLog", error.StackTrace);
+            Assert.Contains("DatabaseQueries.ShowLogControl", error.StackTrace);
+        }
+
+        /// <summary>
+        /// The command and control view (IconCommand2, id 13) is 035's CommandControlView: its designer
+        /// stops at the help provider's navigator, a form resource under a hidden name (ResourceDecoder
+        /// 1527007679) that the view's resources, in no part, would hold; no view is left shown.
+        /// </summary>
+        [Fact]
+        public void CommandControlJobBuildsTheViewWhichStopsAtItsHiddenFormResource()
+        {
+            IUdDeviceEvents instance = CreateDevice();
+
+            var error = Assert.Throws<NullReferenceException>(() => instance.ExecuteCommand(13));
+            Assert.Contains("ZENBEZA.CommandControl.CommandControlView.InitializeComponent", error.StackTrace);
+            Assert.Contains("DatabaseQueries.ShowCommandControlView", error.StackTrace);
+        }
+
+        /// <summary>
+        /// The diagnostic report's sections (DiagnosticReportCommand, id 14) are chosen in 040's
+        /// DiagnosticsView, which lists the panel's report devices from its control definition: the
+        /// stored panel's model names Control.xml, which is in no part.
+        /// </summary>
+        [Fact]
+        public void DiagnosticsJobListsTheReportDevicesFromTheControlDefinition()
+        {
+            IUdDeviceEvents instance = CreateDevice();
+
+            var error = Assert.Throws<FileNotFoundException>(() => instance.ExecuteCommand(14));
+            Assert.Contains("Control.xml", error.Message);
+            Assert.Contains("ZENBEZA.Plugin.Forms.DiagnosticsView..ctor", error.StackTrace);
+            Assert.Contains("CommandControlReporter.GetReportDevices", error.StackTrace);
+        }
+
+        /// <summary>
+        /// The scheduler's report (SyncCommand, id 100) is made by 035's CommandControlReporter on the
+        /// panel connection: it reads the device states through the controller, whose status devices
+        /// come from the same Control.xml; no file is sent.
+        /// </summary>
+        [Fact]
+        public void ScheduledReportReadsTheStatusDevicesFromTheControlDefinition()
+        {
+            IUdDeviceEvents instance = CreateDevice();
+            int files = 0;
+            instance.OnFile += (sender, e) => files++;
+
+            var error = Assert.Throws<FileNotFoundException>(() => instance.ExecuteCommand(100));
+            Assert.Contains("Control.xml", error.Message);
+            Assert.Contains("CommandControlController.LoadStatusDevices", error.StackTrace);
+            Assert.Contains("CommandControlReporter.GetReport", error.StackTrace);
+            Assert.Equal(0, files);
+            Assert.Empty(panel.Requests);
+        }
+
+        /// <summary>
+        /// An operation passed on by the host (PassThroughCommand, id 3141: device type, command, devices,
+        /// action) makes the controller start the control on the panel connection: the full set of area 1
+        /// asks 038's PanelConnection to begin the set-area control, which refuses it while no command and
+        /// control session runs (ControlModeCheck; its texts are hidden names). The error is the device
+        /// log's and is passed on; nothing is sent.
+        /// </summary>
+        [Fact]
+        public void PassedOnOperationStartsItsControlOnThePanelConnection()
+        {
+            IUdDeviceEvents instance = CreateDevice();
+
+            var error = Assert.Throws<ArgumentNullException>(() => instance.ExecuteCommand(3141, (int)ZENBEZA.Utilities.ZENBEZADevices.AreasDev, (int)ZENBEZA.CommandControl.AreaCommand.Set, new[] { 1 }, 0));
+            Assert.Contains("PanelConnection.ControlModeCheck", error.StackTrace);
+            Assert.Contains("IActiveSystemControl.BeginControl", error.StackTrace);
+            Assert.Contains("CommandControlController.StartControl", error.StackTrace);
+            Assert.Contains(device.Lines, line => line.StartsWith("#1698627428", StringComparison.Ordinal));
+            Assert.Empty(panel.Requests);
+        }
+
+        /// <summary>
+        /// Starting command and control (IUdCommandAndControl, as the service does before the operations)
+        /// gives the panel connection the controller as its status observer: 038's device cache stops at
+        /// its first request's hidden message name (StringResolver), which the driver has no message for,
+        /// so it never reaches the control factory; nothing is sent.
+        /// </summary>
+        [Fact]
+        public void StartingCommandAndControlStopsAtTheDeviceCachesHiddenMessageName()
+        {
+            var instance = (IUdCommandAndControl)CreateDevice();
+
+            var error = Assert.Throws<System.Resources.MissingManifestResourceException>(() => instance.StartCommandAndControl());
+            Assert.Contains("PanelDeviceCache..ctor", error.StackTrace);
+            Assert.Empty(panel.Requests);
+        }
+    }
+
+    /// <summary>
+    /// 035's CommandControlController on a panel connection that gives it controls (IActiveSystemControl,
+    /// as 038's PanelConnection does once its session runs): it starts the control of each operation the
+    /// view asks for, and the control framework (ControlBase, GenericControlBase, IndexedProgressControl)
+    /// runs it on the panel's control states.
+    /// </summary>
+    public sealed class CommandControlControllerTests : IDisposable
+    {
+        private readonly List<EventUdDeviceLog> log = new List<EventUdDeviceLog>();
+        private readonly List<EventUdDeviceControlProgressChangedParameters> progress = new List<EventUdDeviceControlProgressChangedParameters>();
+        private readonly List<EventUdDeviceControlViewChangedParameters> views = new List<EventUdDeviceControlViewChangedParameters>();
+        private readonly Panel panel = new Panel();
+        private readonly FailureLog failureLog = new FailureLog();
+        private readonly Database database = new Database();
+        private readonly ZENBEZA.CommandControl.CommandControlController controller;
+
+        private sealed class FailureLog : IUdFailureLog
+        {
+            internal readonly List<string> Lines = new List<string>();
+            public bool LogOn => true;
+            public void Write(string message) { lock (Lines) Lines.Add(message); }
+        }
+
+        /// <summary>
+        /// The family's database with the stored panel (the device tests' set-up), made when the
+        /// controller first asks for it.
+        /// </summary>
+        private sealed class Database : IUdDbConnectionFactory
+        {
+            internal readonly string Folder = Path.Combine(Path.GetTempPath(), "ZenbezaController" + Guid.NewGuid().ToString("N"));
+
+            public IDbConnection CreateConnection()
+            {
+                string file = Path.Combine(Folder, "Zenbeza.db");
+                if (!File.Exists(file))
+                {
+                    Directory.CreateDirectory(Folder);
+                    CommandControlDeviceTests.StorePanel(file);
+                }
+
+                return CommandControlDeviceTests.Open(file);
+            }
+        }
+
+        /// <summary>
+        /// A panel control of every kind these tests start: it records its calls and reports the state
+        /// the test sets.
+        /// </summary>
+        private sealed class Control : IControlFullSetArea, IControlDoor, IControlOutputTrigger, IControlWalkTest, IControlRangeTest, IControlCamera
+        {
+            internal readonly List<string> Calls = new List<string>();
+            internal volatile bool Disposed;
+            internal Func<ControlState> State = () => ControlState.Unknown;
+            internal bool SetResult = true;
+
+            private void Call(string call)
+            {
+                lock (Calls)
+                    Calls.Add(call);
+            }
+
+            internal string[] CallList()
+            {
+                lock (Calls)
+                    return Calls.ToArray();
+            }
+
+            public event Action ConnectionLost { add { } remove { } }
+            public ControlState Status() => State();
+            public System.Collections.BitArray GetValidObjects(ZENBEZADevices deviceType) => new System.Collections.BitArray(0);
+            public string GetObjectName(ZENBEZADevices deviceType, int index) => string.Empty;
+            public void Dispose() => Disposed = true;
+            public bool SetAreas() { Call("SetAreas"); return SetResult; }
+            public ControlAreaAlarm GetFault(bool getFirst) => null;
+            public ControlAreaAlarm GetActive(bool getFirst) => null;
+            public ControlAreaAlarm GetInhibited(bool getFirst) => null;
+            public bool InhibitFault(short eventId) => true;
+            public bool InhibitActive(short eventId) => true;
+            public bool ForcedSetAreas() { Call("ForcedSetAreas"); return true; }
+            public bool Open(short doorId) { Call("Open " + doorId); return true; }
+            public bool TimeOpen(short doorId, byte timeOpen) { Call("TimeOpen " + doorId + " " + timeOpen); return true; }
+            public bool Lock(short doorId) { Call("Lock " + doorId); return true; }
+            public bool Unlock(short doorId) { Call("Unlock " + doorId); return true; }
+            public bool Disable(short doorId) { Call("Disable " + doorId); return true; }
+            public bool Enable(short doorId) { Call("Enable " + doorId); return true; }
+            public bool Activate(short outputId) { Call("Activate " + outputId); return true; }
+            public bool Deactivate(short outputId) { Call("Deactivate " + outputId); return true; }
+            public bool SheduleActivate(short outputId) { Call("SheduleActivate " + outputId); return true; }
+            public bool SheduleDeactivate(short outputId) { Call("SheduleDeactivate " + outputId); return true; }
+
+            internal ControlAreaAlarm[] WalkList = new ControlAreaAlarm[0], WalkEvents = new ControlAreaAlarm[0], WalkResult = new ControlAreaAlarm[0];
+            private int walkList, walkEvents, walkResult;
+
+            private static ControlAreaAlarm Next(ControlAreaAlarm[] alarms, ref int next, bool getFirst)
+            {
+                next = getFirst ? 0 : next;
+                return next < alarms.Length ? alarms[next++] : null;
+            }
+
+            public ControlAreaAlarm GetWalkList(bool getFirst) => Next(WalkList, ref walkList, getFirst);
+            public ControlAreaAlarm GetWalkEvent(bool getFirst) => Next(WalkEvents, ref walkEvents, getFirst);
+            public ControlAreaAlarm GetWalkResult(bool getFirst) => Next(WalkResult, ref walkResult, getFirst);
+            public bool StartWalk(bool reporting) { Call("StartWalk " + reporting); return true; }
+            public int GetWalkWarnTime() => 0;
+            public bool AddZone(int zoneIndex) { Call("AddZone " + zoneIndex); return true; }
+
+            public event Action<IControlRangeTestStatus> OnTested;
+            internal bool Tested => OnTested != null;
+            public int[] GetCameras() => new int[0];
+            public bool AddCamera(int cameraIndex) { Call("AddCamera " + cameraIndex); return true; }
+            public bool Start() { Call("Start"); return true; }
+
+            public event PictureChunkDelegate OnPictureChunk;
+            public event SessionCompletedDelegate OnSessionCompleted;
+            public event DirectoryChunkDelegate OnDirectoryChunk { add { } remove { } }
+            public event PebMemoryStatusDelegate OnPebMemoryStatus { add { } remove { } }
+            public event PebDeletionProgressDelegate OnDeletionProgress { add { } remove { } }
+            public event LogEventDelegate OnLogEvent { add { } remove { } }
+            public int RequestPictureBegin(int cameraId, int pictureId, DateTime dateTime) { Call("RequestPictureBegin " + cameraId + " " + pictureId); return 41; }
+            public int RequestDirectoryBegin(int camerId) => 0;
+            public bool CancelOperation(int sessionId) => false;
+            public int TakePictureBegin(int camerId) => 0;
+            public void OperationStart(int sessionId) => Call("OperationStart " + sessionId);
+            public int DeleteAllPEBPicturesBegin(int PEBId) => 0;
+            public int GetMemoryStatusBegin(int PEBid) => 0;
+            public PEBData[] GetPebs() => null;
+            public CameraData[] GetCameras(int PEBId) => null;
+
+            /// <summary>
+            /// The session's picture in two chunks, then the session's end.
+            /// </summary>
+            internal void SendPicture(int session, byte[] picture)
+            {
+                int half = picture.Length / 2;
+                OnPictureChunk?.Invoke(session, 0, picture.Take(half).ToArray(), half);
+                OnPictureChunk?.Invoke(session, half, picture.Skip(half).ToArray(), picture.Length - half);
+                OnSessionCompleted?.Invoke(session, 0);
+            }
+        }
+
+        /// <summary>
+        /// The panel connection: each control begun is the test's control, asked for by its interface and
+        /// its areas (or privileges).
+        /// </summary>
+        private sealed class Panel : IActiveSystemControl
+        {
+            internal readonly Control Control = new Control();
+            internal readonly List<string> Begun = new List<string>();
+            internal Exception Refusal;
+
+            public bool IsActive => true;
+            public void StartCommandAndControl(IPanelStatusObserver observer) { }
+            public void StopCommandAndControl() { }
+
+            public T BeginControl<T>(params int[] areas) where T : IPanelControl => Begin<T>(string.Join(",", areas));
+
+            public T BeginControl<T>(params string[] privileges) where T : IPanelControl => Begin<T>(string.Join(",", privileges));
+
+            private T Begin<T>(string scope) where T : IPanelControl
+            {
+                lock (Begun)
+                    Begun.Add(typeof(T).Name + " " + scope);
+                if (Refusal != null)
+                    throw Refusal;
+                return (T)(object)Control;
+            }
+
+            public void RequestStatus(int deviceType, int[] indexes) { }
+            public IDictionary<string, bool> UpdateDeviceStatus(int deviceType, int index) => null;
+            public IList<IDictionary<string, bool>> UpdateDeviceStatuses(KeyValuePair<int, int>[] devices) => null;
+            public DateTime GetPanelDateTime() => DateTime.Now;
+        }
+
+        public CommandControlControllerTests()
+        {
+            controller = new ZENBEZA.CommandControl.CommandControlController(failureLog, panel, 7, database)
+            {
+                DeviceLogCallback = (sender, e) => { lock (log) log.Add(e); },
+                DeviceControlProgressChangedCallback = (sender, e) => { lock (progress) progress.Add(e); },
+                DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); },
+            };
+        }
+
+        public void Dispose()
+        {
+            ((ZalvaRel.Configuration.ICommandController)controller).Stop();
+            if (Directory.Exists(database.Folder))
+                Directory.Delete(database.Folder, true);
+        }
+
+        /// <summary>
+        /// The window ControlHost2 opens for the control's view changes sends its actions under their
+        /// device type and command.
+        /// </summary>
+        private void SendFromWindow(int action, params object[] args)
+        {
+            EventUdDeviceControlViewChangedParameters opened;
+            lock (views)
+                opened = views.First();
+            controller.PerformOperation(opened.DeviceType, opened.CommandIdentifier, null, action, args);
+        }
+
+        private EventUdDeviceControlViewChangedParameters[] Views(ControlViewAction action)
+        {
+            lock (views)
+                return views.Where(v => v.ViewAction == action).ToArray();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(20);
+            while (!condition() && DateTime.UtcNow < end)
+                System.Threading.Thread.Sleep(20);
+            Assert.True(condition());
+        }
+
+        private int[] Progress()
+        {
+            lock (progress)
+                return progress.Select(p => p.Progress).ToArray();
+        }
+
+        private string[] FailureLines()
+        {
+            lock (failureLog.Lines)
+                return failureLog.Lines.ToArray();
+        }
+
+        private ControlViewAction[] ViewActions()
+        {
+            lock (views)
+                return views.Select(v => v.ViewAction).ToArray();
+        }
+
+        /// <summary>
+        /// The full set of areas 1 and 3 begins the full-set control on those areas; the panel's ready
+        /// state sets them, and once the panel reports them set the control resets its view, reports 100%
+        /// and ends (EndControl), disposing the panel's control.
+        /// </summary>
+        [Fact]
+        public void FullSetOfAreasSetsThemAndEndsWhenThePanelReportsThemSet()
+        {
+            panel.Control.State = () => panel.Control.CallList().Contains("SetAreas") ? ControlState.FC_Set : ControlState.FC_Ready;
+
+            controller.PerformOperation((int)ZENBEZADevices.AreasDev, (int)AreaCommand.Set, new[] { 1, 3 }, 0);
+
+            WaitFor(() => panel.Control.Disposed && Progress().Contains(100));
+            Assert.Equal(new[] { "IControlFullSetArea 1,3" }, panel.Begun);
+            Assert.Equal(new[] { "SetAreas" }, panel.Control.CallList());
+            ControlViewAction[] actions = ViewActions();
+            Assert.Equal(ControlViewAction.StartControl, actions.First());
+            Assert.Contains(ControlViewAction.EndControl, actions);
+            Assert.All(views, v => Assert.Equal(7, v.DeviceIdentifier));
+            Assert.All(views, v => Assert.Equal((int)AreaCommand.Set, v.CommandIdentifier));
+        }
+
+        /// <summary>
+        /// Closing a running control (ServiceActions.Close, for the device type and command it was
+        /// started for) stops it: the panel's control is disposed and no further state is handled.
+        /// </summary>
+        [Fact]
+        public void ClosingARunningControlDisposesThePanelsControl()
+        {
+            panel.Control.State = () => ControlState.FC_Setting;
+            controller.PerformOperation((int)ZENBEZADevices.AreasDev, (int)AreaCommand.Set, new[] { 2 }, 0);
+            Assert.False(panel.Control.Disposed);
+
+            controller.PerformOperation((int)ZENBEZADevices.AreasDev, (int)AreaCommand.Set, null, (int)ServiceActions.Close);
+
+            Assert.True(panel.Control.Disposed);
+            Assert.Empty(panel.Control.CallList());
+        }
+
+        /// <summary>
+        /// Opening doors 3 and 5 begins the door control by its privilege (activity.door) and opens each
+        /// door in turn, reporting 0, 50 and 100 percent, then ends and disposes the control.
+        /// </summary>
+        [Fact]
+        public void OpeningDoorsOpensEachThenEnds()
+        {
+            panel.Control.State = () => ControlState.DOORC_Active;
+
+            controller.PerformOperation((int)ZENBEZADevices.DoorDev, 4, new[] { 3, 5 }, 0);
+
+            WaitFor(() => panel.Control.Disposed);
+            Assert.Equal(new[] { "IControlDoor activity.door" }, panel.Begun);
+            Assert.Equal(new[] { "Open 3", "Open 5" }, panel.Control.CallList());
+            Assert.Equal(new[] { 0, 50, 100 }, Progress().Skip(1));
+        }
+
+        /// <summary>
+        /// Switching the generator on for outputs 2 and 4 begins the output-trigger control on them and
+        /// activates each.
+        /// </summary>
+        [Fact]
+        public void GeneratorOnActivatesEachOutput()
+        {
+            panel.Control.State = () => ControlState.OutputTrigger;
+
+            controller.PerformOperation((int)ZENBEZADevices.OutputDev, 1, new[] { 2, 4 }, 0);
+
+            WaitFor(() => panel.Control.Disposed);
+            Assert.Equal(new[] { "IControlOutputTrigger 2,4" }, panel.Begun);
+            Assert.Equal(new[] { "Activate 2", "Activate 4" }, panel.Control.CallList());
+            Assert.Equal(100, Progress().Last());
+        }
+
+        /// <summary>
+        /// A walk test of area 1 begins the walk-test control on it: the panel's ready state lists the
+        /// zones to walk (zone 5, a line not yet walked), the window's Start starts the walk, the zone
+        /// the panel reports walked while the walk runs is shown released, and the panel's finished
+        /// state ends the control.
+        /// </summary>
+        [Fact]
+        public void WalkTestListsTheZonesShowsTheWalkedOnesReleasedAndEnds()
+        {
+            var zone = new ControlAreaAlarm(new ControlAreaAlarm.Kind(EventType.AlarmAction, ZENBEZA.Utilities.ClassID.Zone, 5), new ControlAreaAlarm.Details(12, new[] { 1 }, EventCategory.ActiveZones));
+            panel.Control.WalkList = panel.Control.WalkEvents = new[] { zone };
+            panel.Control.State = () => ControlState.WC_Ready;
+
+            controller.PerformOperation((int)ZENBEZADevices.AreasDev, (int)AreaCommand.Walktest, new[] { 1 }, 0);
+            WaitFor(() => Views(ControlViewAction.SetOperationStep).Any(v => v.OperationStep == 1)); // activated
+            SendFromWindow((int)ServiceActions.Start);
+            WaitFor(() => panel.Control.CallList().Contains("StartWalk False"));
+            panel.Control.State = () => ControlState.WC_Active;
+            WaitFor(() => Views(ControlViewAction.SetOperationStepAsIntArray).Length == 2);
+            panel.Control.State = () => ControlState.WC_Finished;
+
+            WaitFor(() => panel.Control.Disposed);
+            Assert.Equal(new[] { "IControlWalkTest 1" }, panel.Begun);
+            object[][] lines = Views(ControlViewAction.SetOperationStepAsIntArray).Select(v => v.ObjectValue).ToArray();
+            Assert.All(lines, line => Assert.Equal((short)5, line[0]));
+            Assert.Equal(new[] { 2, 4 }, lines.Select(line => (int)line[3])); // Incipient, then Released
+            Assert.Contains(ControlViewAction.EndControl, ViewActions());
+        }
+
+        /// <summary>
+        /// A walk test with reporting reports to its window under the walk test's command, and the
+        /// window's Start, sent under that command, starts the walk with reporting.
+        /// </summary>
+        [Fact]
+        public void WalkTestWithReportingIsStartedFromItsWindow()
+        {
+            panel.Control.State = () => ControlState.WC_Ready;
+
+            controller.PerformOperation((int)ZENBEZADevices.AreasDev, (int)AreaCommand.WalktestWithReporting, new[] { 1 }, 0);
+            WaitFor(() => Views(ControlViewAction.SetOperationStep).Any(v => v.OperationStep == 1)); // activated
+            SendFromWindow((int)ServiceActions.Start);
+
+            WaitFor(() => panel.Control.CallList().Contains("StartWalk True"));
+            Assert.All(views, v => Assert.Equal((int)AreaCommand.Walktest, v.CommandIdentifier));
+        }
+
+        /// <summary>
+        /// A range test of camera 2 begins the range-test control with no indexes; once the panel is
+        /// ready and the window activates it, it listens for the results and asks for the camera's
+        /// record among the status devices, whose control definition (Control.xml) is in no part: no
+        /// camera is added and the window is not told that the test is ready.
+        /// </summary>
+        [Fact]
+        public void RangeTestStopsAtTheCameraRecordFromTheControlDefinition()
+        {
+            panel.Control.State = () => ControlState.RangeTestReady;
+
+            controller.PerformOperation((int)ZENBEZADevices.CameraDev, 2, new[] { 2 }, 0); // ControlKind.RangeTest
+            SendFromWindow((int)ServiceActions.Activate);
+
+            WaitFor(() => FailureLines().Any(line => line.Contains("Control.xml")));
+            string stop = FailureLines().First(line => line.Contains("Control.xml"));
+            Assert.Contains("FileNotFoundException", stop);
+            Assert.Contains("CommandControlController.LoadStatusDevices", stop);
+            Assert.Contains("RangeTestControl.SetupCameras", stop);
+            Assert.Equal(new[] { "IControlRangeTest " }, panel.Begun);
+            Assert.True(panel.Control.Tested);
+            Assert.Empty(panel.Control.CallList());
+            Assert.Empty(Views(ControlViewAction.SetOperationStep));
+        }
+
+        /// <summary>
+        /// The cameras' pictures begin the camera control with no indexes and enable its window; the
+        /// window's GetPicture (unit 1, camera 3, picture 12) downloads the picture in the panel's
+        /// session: each chunk reports the progress, and the whole picture goes to the window.
+        /// </summary>
+        [Fact]
+        public void CameraPictureIsDownloadedInChunksAndPassedToTheWindow()
+        {
+            byte[] picture;
+            using (var image = new System.Drawing.Bitmap(4, 4))
+            using (var stream = new MemoryStream())
+            {
+                image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                picture = stream.ToArray();
+            }
+            panel.Control.State = () => ControlState.PIC_Ready;
+
+            controller.PerformOperation((int)ZENBEZADevices.CameraDev, 1, new int[0], 0); // ControlKind.PirCam
+            WaitFor(() => Views(ControlViewAction.SetOperationStepAsInteger).Any());
+            SendFromWindow(5, 1, 3, 12, picture.Length, new DateTime(2024, 3, 5, 14, 7, 9)); // PirCamCommand.GetPicture
+            WaitFor(() => panel.Control.CallList().Contains("OperationStart 41"));
+            panel.Control.SendPicture(41, picture);
+
+            Assert.Equal(new[] { "IControlCamera " }, panel.Begun);
+            Assert.Equal(new[] { "RequestPictureBegin 3 12", "OperationStart 41" }, panel.Control.CallList());
+            Assert.Equal(1, Views(ControlViewAction.SetOperationStepAsInteger).First().ObjectValue[0]); // PirCamCommand.Enabled
+            int[] percent = Views(ControlViewAction.SetOperationStepAsStringIntByteArray).Where(v => v.OperationStep == 11).Select(v => (int)v.ObjectValue[0]).ToArray(); // GetPictureProgress
+            Assert.Equal(new[] { picture.Length / 2 * 100 / picture.Length, 100 }, percent);
+            var result = Assert.Single(Views(ControlViewAction.DataManipulationResult));
+            Assert.Equal(6, result.ResultType);
+            Assert.Equal(picture, result.File);
+        }
+
+        /// <summary>
+        /// A control the panel connection refuses is passed on to the caller and logged to the device as
+        /// an error; it is not kept running, so a later Close finds nothing.
+        /// </summary>
+        [Fact]
+        public void RefusedControlIsLoggedAndPassedOn()
+        {
+            panel.Refusal = new InvalidOperationException("refused");
+
+            var error = Assert.Throws<InvalidOperationException>(() => controller.PerformOperation((int)ZENBEZADevices.DoorDev, 4, new[] { 3 }, 0));
+
+            Assert.Equal("refused", error.Message);
+            Assert.Contains(log, e => e.Severity == UdLogSeverity.Error && e.Message == "refused");
+            controller.PerformOperation((int)ZENBEZADevices.DoorDev, 4, null, (int)ServiceActions.Close);
+            Assert.False(panel.Control.Disposed);
+        }
+
+        /// <summary>
+        /// A device type that runs no control (the panel's calendars here) begins nothing; the device
+        /// log gets a warning.
+        /// </summary>
+        [Fact]
+        public void DeviceTypeWithoutAControlBeginsNothing()
+        {
+            controller.PerformOperation((int)ZENBEZADevices.CalendarDev, 1, new[] { 1 }, 0);
+
+            Assert.Empty(panel.Begun);
+            Assert.Contains(log, e => e.Severity == UdLogSeverity.Warning);
+        }
+    }
+}
