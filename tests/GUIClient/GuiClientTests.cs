@@ -35,9 +35,22 @@ namespace Tests.GUIClient
         protected readonly FailureLines failures = new FailureLines();
         private protected PanelExplorer loaded;
 
-        protected GuiClientTestBase()
+        protected GuiClientTestBase() : this(null)
         {
-            services = Program.Register(IocBuilder.Create())
+        }
+
+        /// <summary>
+        /// The client started with the given command line (the program's name first), which the
+        /// program's own parser reads in place of the test host's.
+        /// </summary>
+        private protected GuiClientTestBase(string[] commandLine)
+        {
+            IIocBuilder builder = Program.Register(IocBuilder.Create());
+            if (commandLine != null)
+            {
+                builder = builder.Register<CommandLineArgsMultiuser>(sp => new CommandLineArgsMultiuser(sp.Resolve<IAppLog>(), commandLine));
+            }
+            services = builder
                 .RegisterInstance<IUdDbConnectionFactory>(database)
                 .RegisterInstance<IUdEnvironmentInfo>(database)
                 .RegisterInstance<IUdFailureLog>(failures)
@@ -265,7 +278,8 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
-        /// About shows the licence limits, which the refusing licence stand-in gives as none.
+        /// About shows the licence limits as the program reads them for its application type: the
+        /// licence is refused (no model, no panels).
         /// </summary>
         [Fact]
         public void AboutShowsTheLicenceLimits()
@@ -280,7 +294,10 @@ namespace Tests.GUIClient
 
             Invoke(explorer, "aboutBtn_Click");
 
-            Assert.Contains("panels: 0", text);
+            var limits = services.Resolve<LicensingModels.IModelLimits>();
+            Assert.Equal(LicensingModels.LicenseModel.None, limits.Model);
+            Assert.Contains("(" + services.Resolve<IAppType>().Value + ")", text);
+            Assert.Contains("Licence: None, panels: 0", text);
         }
 
         /// <summary>
@@ -303,24 +320,33 @@ namespace Tests.GUIClient
 
         /// <summary>
         /// Customers and sites: an operator whose group may edit them opens the customer/site view from
-        /// the main toolstrip, over the database's customers.
+        /// the main toolstrip and adds a customer; it is stored, and the view lists it.
         /// </summary>
         [Fact]
-        public void CustomersAndSitesOpenFromTheMainWindow()
+        public void CustomerIsAddedFromTheMainWindow()
         {
-            database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (1, " + (int)UdPermissionType.UD_DevAssignSite + ", 1)");
+            foreach (UdPermissionType permission in new[] { UdPermissionType.UD_DevAssignSite, UdPermissionType.ConfigurationConfigEditSyncGroup })
+                database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (1, " + (int)permission + ", 1)");
             PanelExplorer explorer = MainWindow();
             Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
-            string opened = null;
-            ApplicationDatabase.OnDialog("SiteAssignmentForm", form =>
+            string[] customersShown = null;
+            ApplicationDatabase.OnDialog("SiteAssignmentForm", view =>
             {
-                opened = form.GetType().Name;
-                form.Close();
+                ApplicationDatabase.OnDialog("CustomerEditForm", customer =>
+                {
+                    ((Control)Field(customer, "_txtName")).Text = "ACME";
+                    ((Button)Field(customer, "_btnOk")).PerformClick();
+                });
+                Assert.True(((Button)Field(view, "_newCustomerButton")).Enabled);
+                view.GetType().GetMethod("OnNewButtonClick", Private).Invoke(view, new object[] { null, EventArgs.Empty });
+                customersShown = ((ListView)Field(view, "_customersListView")).Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
+                view.Close();
             });
 
             Invoke(explorer, "customerBtn_Click");
 
-            Assert.Equal("SiteAssignmentForm", opened);
+            Assert.Equal(1L, Convert.ToInt64(database.Scalar("SELECT COUNT(*) FROM [dbo].[Customers] WHERE [name] = N'ACME'")));
+            Assert.Contains("ACME", customersShown);
         }
 
         /// <summary>
