@@ -478,11 +478,9 @@ CREATE TABLE [UsbPartitions] (
     [idUsbDriveUnit] [int] NULL
 );
 
--- Customers and contact persons of the configuration customers view.
-CREATE TABLE [Kunder] (
-    [Kunde_ID] [int]          IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [Fornavn]  [nvarchar](50) NOT NULL
-);
+-- Customers and contact persons of the configuration customers view; its customer list reads the customers
+-- under their older names.
+CREATE VIEW [Kunder] AS SELECT [id] AS [Kunde_ID], [name] AS [Fornavn] FROM [Customers];
 
 CREATE TABLE [KoppKontaktperson] (
     [Id]            [int]            IDENTITY(1,1) NOT NULL PRIMARY KEY,

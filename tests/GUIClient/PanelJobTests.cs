@@ -56,6 +56,8 @@ namespace Tests.GUIClient
         public override void Dispose()
         {
             messageBoxes.Dispose();
+            // A window a job left open would hold up the next test's dialogs.
+            foreach (Form form in Application.OpenForms.Cast<Form>().Where(form => !(form is PanelExplorer)).ToList()) form.Close();
             base.Dispose();
         }
 
@@ -80,7 +82,9 @@ namespace Tests.GUIClient
             // The window isn't shown (see GuiClientTestBase.LoadedMainWindow): the list's handle is
             // made for its selection to hold.
             Assert.NotEqual(IntPtr.Zero, ((ListView)Field(list, "listView")).Handle);
-            list.SelectPanel(panel);
+            // The list may still be filled from the database after the dialog: the panel is selected once it is there.
+            WaitFor(() => { list.SelectPanel(panel); return list.SelectedPanel?.Id == panel; });
+            Assert.Equal(panel, list.SelectedPanel?.Id);
             return explorer;
         }
 

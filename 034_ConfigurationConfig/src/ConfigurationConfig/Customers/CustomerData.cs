@@ -156,7 +156,7 @@ namespace ConfigurationConfig.Customers
             {
                 command.Transaction = transaction;
 
-                command.CommandText = "SELECT id,name FROM Customers ORDER BY name";
+                command.CommandText = "SELECT Kunde_ID,Fornavn FROM Kunder ORDER BY Fornavn";
 
                 using ( IDataReader reader = command.ExecuteReader() )
                 {
