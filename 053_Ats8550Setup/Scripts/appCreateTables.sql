@@ -424,9 +424,11 @@ CREATE TABLE [dbo].[CrossTableSitesPanels] (
     [panelId] [int] NOT NULL
 );
 
+-- A site has one customer; the site's save links it and the customer's AddSite links it again, and
+-- the second link is ignored.
 CREATE TABLE [dbo].[CrossTableCustomersSites] (
     [customerId] [int] NOT NULL REFERENCES [dbo].[Customers] ([id]),
-    [siteId]     [int] NOT NULL REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE
+    [siteId]     [int] NOT NULL PRIMARY KEY WITH (IGNORE_DUP_KEY = ON) REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE
 );
 
 CREATE TABLE [dbo].[CrossTableSitesCustomers] (

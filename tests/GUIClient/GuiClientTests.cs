@@ -320,33 +320,47 @@ namespace Tests.GUIClient
 
         /// <summary>
         /// Customers and sites: an operator whose group may edit them opens the customer/site view from
-        /// the main toolstrip and adds a customer; it is stored, and the view lists it.
+        /// the main toolstrip, adds a customer and a site of it; both are stored, the site linked to the customer,
+        /// and the view lists them.
         /// </summary>
         [Fact]
-        public void CustomerIsAddedFromTheMainWindow()
+        public void CustomerAndSiteAreAddedFromTheMainWindow()
         {
-            foreach (UdPermissionType permission in new[] { UdPermissionType.UD_DevAssignSite, UdPermissionType.ConfigurationConfigEditSyncGroup })
+            foreach (UdPermissionType permission in new[] { UdPermissionType.UD_DevAssignSite, UdPermissionType.ConfigurationConfigEditSyncGroup, UdPermissionType.AdminAllPanels })
                 database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (1, " + (int)permission + ", 1)");
             PanelExplorer explorer = MainWindow();
             Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
-            string[] customersShown = null;
+            string[] customersShown = null, sitesShown = null;
             ApplicationDatabase.OnDialog("SiteAssignmentForm", view =>
             {
                 ApplicationDatabase.OnDialog("CustomerEditForm", customer =>
                 {
-                    ((Control)Field(customer, "_txtName")).Text = "ACME";
+                    // The view takes its first row for the sites without a customer while there are any (the
+                    // empty site is one), and sorts its rows: the name sorts after that row's text.
+                    ((Control)Field(customer, "_txtName")).Text = "Northwind";
                     ((Button)Field(customer, "_btnOk")).PerformClick();
                 });
                 Assert.True(((Button)Field(view, "_newCustomerButton")).Enabled);
                 view.GetType().GetMethod("OnNewButtonClick", Private).Invoke(view, new object[] { null, EventArgs.Empty });
                 customersShown = ((ListView)Field(view, "_customersListView")).Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
+                ApplicationDatabase.OnDialog("CustomerSiteForm", site =>
+                {
+                    ((Control)Field(site, "txtName")).Text = "Warehouse";
+                    ((Button)Field(site, "btnOK")).PerformClick();
+                });
+                Assert.True(((Button)Field(view, "_newSiteButton")).Enabled);
+                ((Button)Field(view, "_newSiteButton")).PerformClick();
+                sitesShown = ((ListView)Field(view, "_sitesListView")).Items.Cast<ListViewItem>().Select(item => item.Text).ToArray();
                 view.Close();
             });
 
             Invoke(explorer, "customerBtn_Click");
 
-            Assert.Equal(1L, Convert.ToInt64(database.Scalar("SELECT COUNT(*) FROM [dbo].[Customers] WHERE [name] = N'ACME'")));
-            Assert.Contains("ACME", customersShown);
+            Assert.Equal(1L, Convert.ToInt64(database.Scalar("SELECT COUNT(*) FROM [dbo].[Customers] WHERE [name] = N'Northwind'")));
+            Assert.Contains("Northwind", customersShown);
+            Assert.Equal(1L, Convert.ToInt64(database.Scalar("SELECT COUNT(*) FROM [dbo].[CrossTableCustomersSites] cs INNER JOIN [dbo].[Sites] s ON s.[id] = cs.[siteId] " +
+                "INNER JOIN [dbo].[Customers] c ON c.[id] = cs.[customerId] WHERE s.[name] = N'Warehouse' AND c.[name] = N'Northwind'")));
+            Assert.Equal(new[] { "Warehouse" }, sitesShown);
         }
 
         /// <summary>

@@ -32,6 +32,8 @@ namespace SqlServerStub
 		private static readonly Regex BracketedSizedType = new Regex(@"\[((?:n?var)?char|(?:var)?binary|decimal|numeric|float|datetime2|datetimeoffset|time)\](?=\s*\()", Options);
 		private static readonly Regex MaxSize = new Regex(@"\(\s*max\s*\)", Options);
 		private static readonly Regex Clustered = new Regex(@"\s+(?:NON)?CLUSTERED\b", Options);
+		// A key that ignores a repeated row (WITH (IGNORE_DUP_KEY = ON)) is SQLite's key ON CONFLICT IGNORE.
+		private static readonly Regex IgnoreDuplicateKey = new Regex(@"\s+WITH\s*\(\s*IGNORE_DUP_KEY\s*=\s*ON\s*\)", Options);
 
 		private static readonly Regex CastBinary = new Regex(@"\bAS\s+\[?(?:var)?binary\]?(?:\s*\(\s*(?:\d+|max)\s*\))?", Options);
 		private static readonly Regex Now = new Regex(@"\b(?:GETDATE|SYSDATETIME)\s*\(\s*\)", Options);
@@ -95,6 +97,7 @@ namespace SqlServerStub
 			s = BracketedSizedType.Replace(s, "$1");
 			s = MaxSize.Replace(s, string.Empty);
 			s = Clustered.Replace(s, string.Empty);
+			s = IgnoreDuplicateKey.Replace(s, " ON CONFLICT IGNORE");
 			s = CastBinary.Replace(s, "AS BLOB");
 			s = Now.Replace(s, "(strftime('%Y-%m-%d %H:%M:%f','now','localtime'))");
 			s = LastIdentity.Replace(s, "last_insert_rowid()");
