@@ -104,6 +104,25 @@ namespace Tests.GUIClient
             return explorer;
         }
 
+        /// <summary>
+        /// Runs the window's messages until the condition holds, for twenty seconds at most.
+        /// </summary>
+        private protected static void WaitFor(Func<bool> condition)
+        {
+            DateTime until = DateTime.Now.AddSeconds(20);
+            while (!condition() && DateTime.Now < until)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
+        /// Gives the operator's group (1) the permission.
+        /// </summary>
+        private protected void Permit(UdPermissionType permission) =>
+            database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (1, " + (int)permission + ", 1)");
+
         protected static object Field(object target, string name) => target.GetType().GetField(name, Private).GetValue(target);
 
         private protected static void Invoke(PanelExplorer explorer, string handler) =>
@@ -327,7 +346,7 @@ namespace Tests.GUIClient
         public void CustomerAndSiteAreAddedFromTheMainWindow()
         {
             foreach (UdPermissionType permission in new[] { UdPermissionType.UD_DevAssignSite, UdPermissionType.ConfigurationConfigEditSyncGroup, UdPermissionType.AdminAllPanels })
-                database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (1, " + (int)permission + ", 1)");
+                Permit(permission);
             PanelExplorer explorer = MainWindow();
             Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
             string[] customersShown = null, sitesShown = null;

@@ -47,19 +47,6 @@ namespace Tests.GUIClient
             base.Dispose();
         }
 
-        private static void WaitFor(Func<bool> condition)
-        {
-            DateTime until = DateTime.Now.AddSeconds(20);
-            while (!condition() && DateTime.Now < until)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-        }
-
-        private void Permit(UdPermissionType permission) =>
-            database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (1, " + (int)permission + ", 1)");
-
         /// <summary>
         /// A device the communication service reports to the main window (its callback), not yet
         /// assigned to a panel, or in conflict with the panel; the connected devices dialog its

@@ -94,16 +94,6 @@ namespace Tests.GUIClient
         private static void Run(PanelExplorer explorer, string job) =>
             typeof(PanelExplorer).GetMethod(job, Private).Invoke(explorer, new object[0]);
 
-        private static void WaitFor(Func<bool> condition)
-        {
-            DateTime until = DateTime.Now.AddSeconds(20);
-            while (!condition() && DateTime.Now < until)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(10);
-            }
-        }
-
         private IServiceProvider OtherClient() => IocBuilder.Create()
             .RegisterAppTools(global::RalroLin.Api.DefaultAppType.GuiClient, global::RalroLin.Api.SessionType.Client, Guid.Empty)
             .RegisterInstance<UdPluginApi.Framework.IUdDbConnectionFactory>(database)
