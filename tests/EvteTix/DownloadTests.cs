@@ -23,7 +23,8 @@ namespace Tests.EvteTix
     {
         private readonly PanelLink link = new PanelLink(driver => driver
             .Add("Ats:QuerySpare", 0x68, 3).With("Index", DriverValue.Unsigned, 2, 1)
-            .Add("Ats:Spare", 0x69, 5).With("Used", DriverValue.Unsigned, 2, 1).With("Discrete", DriverValue.Unsigned, 3, 1).With("Blink", DriverValue.Unsigned, 4, 1));
+            .Add("Ats:Spare", 0x69, 5).With("Used", DriverValue.Unsigned, 2, 1).With("Discrete", DriverValue.Unsigned, 3, 1).With("Blink", DriverValue.Unsigned, 4, 1)
+            .Add("Ats:SetSpare", 0x6A, 6).With("Index", DriverValue.Unsigned, 2, 1).With("Used", DriverValue.Unsigned, 3, 1).With("Discrete", DriverValue.Unsigned, 4, 1).With("Blink", DriverValue.Unsigned, 5, 1));
         private readonly string folder = Path.Combine(Path.GetTempPath(), "EvteTixDownload" + Guid.NewGuid().ToString("N"));
         private readonly DbConnection database;
         private readonly XmlDocument definition = new XmlDocument();
@@ -36,12 +37,12 @@ namespace Tests.EvteTix
             database = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
             database.ConnectionString = "Data Source=" + file + ";Initial Catalog=EvteTix";
             database.Open();
-            definition.LoadXml("<Synchronization><Block Type='7' Request='Ats:QuerySpare' Table='Spare' Key='nId' First='1' Last='3' Used='Used'>"
+            definition.LoadXml("<Synchronization><Block Type='7' Request='Ats:QuerySpare' Write='Ats:SetSpare' Table='Spare' Key='nId' First='1' Last='3' Used='Used'>"
                 + "<Field Property='Discrete' Column='nDiscrete' /><Field Property='Blink' Column='nBlink' /></Block></Synchronization>");
 
             // The panel uses spares 1 (discrete 5) and 2 (discrete 7); the database holds panel 1's
             // spare 2 with discrete 6 and spare 3, and another panel's spare 1.
-            link.Panel.Responder = request => request[0] != 0x68 ? null
+            link.Panel.Responder = request => request[0] == 0x6A ? new byte[] { 0x69, 3, 1, 0, 0 } : request[0] != 0x68 ? null
                 : request[2] == 1 ? new byte[] { 0x69, 3, 1, 5, 1 } : request[2] == 2 ? new byte[] { 0x69, 3, 1, 7, 0 } : new byte[] { 0x69, 3, 0, 0, 0 };
             Execute("INSERT INTO Spare (PanelId, nId, nDiscrete, nBlink) VALUES (1, 2, 6, 0), (1, 3, 9, 0), (2, 1, 4, 4)");
         }
@@ -90,15 +91,17 @@ namespace Tests.EvteTix
         }
 
         /// <summary>
-        /// The download-master synchronization leaves the database as the download does, writing
-        /// only the records that differ.
+        /// The synchronization with the database as master (SynchronizationDLMaster) puts the
+        /// database's records that differ on the panel: spare 1, only in the panel, is written
+        /// unused, spares 2 and 3 with the database's values; the database stays as it was.
         /// </summary>
         [Fact]
-        public void SynchronizationFromThePanelWritesTheDifferences()
+        public void SynchronizationWithTheDatabaseAsMasterWritesTheDifferencesToThePanel()
         {
             new DownloadOperation(database, link.Connection, null, DownloadOperation.DownloadOptions.UseDownloadRecordHandler).ReadBlocks(definition);
 
-            Assert.Equal("1:1:5:1 1:2:7:0 2:1:4:4", Spares());
+            Assert.Equal(new[] { "1 0 0 0", "2 1 6 0", "3 1 9 0" }, link.Panel.Requests.Where(request => request[0] == 0x6A).Select(request => string.Join(" ", request.Skip(2).Take(4))));
+            Assert.Equal("1:2:6:0 1:3:9:0 2:1:4:4", Spares());
         }
 
         /// <summary>

@@ -2,12 +2,12 @@
 // report (PanelConnection.Framework.cs: DownloadOperation, SynchronizeOperation) read them: no family
 // holds the definition files or their reader, so their form is written here in its plainest form:
 //   <Synchronization>
-//     <Block Type="record type" Request="the panel's record request" Table="table" Key="index column"
-//            First="first index" Last="last index" [Used="the reply's in-use flag"]>
+//     <Block Type="record type" Request="the panel's record request" Write="the panel's record write request"
+//            Table="table" Key="index column" First="first index" Last="last index" [Used="the in-use flag"]>
 //       <Field Property="reply property" Column="column" />
 //     </Block>
 //   </Synchronization>
-// A record is asked for with its index ("Index"); the table's rows are the panel's (PanelId).
+// A record is asked for and written with its index ("Index"); the table's rows are the panel's (PanelId).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -25,6 +25,7 @@ namespace EvteTix.Panel.Connection
     internal sealed class PanelBlock
     {
         private readonly string request;
+        private readonly string write;
         private readonly string table;
         private readonly string key;
         private readonly string used;
@@ -36,6 +37,7 @@ namespace EvteTix.Panel.Connection
             First = int.Parse(block.GetAttribute("First"), CultureInfo.InvariantCulture);
             Last = int.Parse(block.GetAttribute("Last"), CultureInfo.InvariantCulture);
             request = block.GetAttribute("Request");
+            write = block.GetAttribute("Write");
             table = block.GetAttribute("Table");
             key = block.GetAttribute("Key");
             used = block.GetAttribute("Used");
@@ -164,28 +166,59 @@ namespace EvteTix.Panel.Connection
         }
 
         /// <summary>
-        /// Makes the database's rows of the block the panel's records: with replace, all rows are
-        /// written again; otherwise only the records that differ.
+        /// Makes the database's rows of the block the panel's records: all rows are written again.
         /// </summary>
-        internal void Write(IDbConnection database, int panelId, IDictionary<int, object[]> panel, bool replace)
+        internal void Write(IDbConnection database, int panelId, IDictionary<int, object[]> panel)
         {
-            ChangeRange<RecordChangedStatus> states = replace ? null : Compare(panel, ReadDatabase(database, panelId));
-
             for (int index = First; index <= Last; index++)
             {
-                RecordChangedStatus state = states == null ? RecordChangedStatus.Both : states[index];
-
-                if (state != RecordChangedStatus.Normal)
-                {
-                    Delete(database, panelId, index);
-                }
+                Delete(database, panelId, index);
 
                 object[] values;
 
-                if (state != RecordChangedStatus.Normal && panel.TryGetValue(index, out values))
+                if (panel.TryGetValue(index, out values))
                 {
                     Insert(database, panelId, index, values);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Puts the database's records that differ from the panel's on the panel (the write request
+        /// with the record's index, in-use flag and fields); a record only the panel holds is
+        /// written unused.
+        /// </summary>
+        internal void WritePanel(PanelConnection connection, IDictionary<int, object[]> panel, IDictionary<int, object[]> database)
+        {
+            ChangeRange<RecordChangedStatus> states = Compare(panel, database);
+
+            for (int index = First; index <= Last; index++)
+            {
+                if (states[index] == RecordChangedStatus.Normal)
+                {
+                    continue;
+                }
+
+                IMessage record = connection.CreateMessage(write);
+                object[] values;
+                bool stored = database.TryGetValue(index, out values);
+
+                record.SetProperty("Index", 0, index);
+
+                if (used.Length > 0)
+                {
+                    record.SetProperty(used, 0, stored);
+                }
+
+                for (int i = 0; stored && i < fields.Count; i++)
+                {
+                    if (values[i] != null)
+                    {
+                        record.SetProperty(fields[i].Key, 0, values[i]);
+                    }
+                }
+
+                connection.EndSendRequest(connection.BeginSendRequest(record, null));
             }
         }
 

@@ -434,8 +434,9 @@ namespace EvteTix.Panel.Connection
         }
 
         /// <summary>
-        /// Reads each block of the definition from the panel into the database: a download writes
-        /// the blocks' rows again, a synchronization only the records that differ.
+        /// Reads each block of the definition from the panel: a download writes the blocks' rows
+        /// into the database again, a synchronization with the database as master puts the
+        /// database's records that differ on the panel (as IXRIREL 047's DefinitionLoaded does).
         /// </summary>
         internal virtual void ReadBlocks(XmlDocument definition)
         {
@@ -443,7 +444,16 @@ namespace EvteTix.Panel.Connection
 
             for (int i = 0; i < blocks.Count; i++)
             {
-                blocks[i].Write(database, bdj().GetPanelId(), blocks[i].ReadPanel(bdj()), (options & DownloadOptions.Download) != 0);
+                IDictionary<int, object[]> panel = blocks[i].ReadPanel(bdj());
+
+                if ((options & DownloadOptions.Download) != 0)
+                {
+                    blocks[i].Write(database, bdj().GetPanelId(), panel);
+                }
+                else
+                {
+                    blocks[i].WritePanel(bdj(), panel, blocks[i].ReadDatabase(database, bdj().GetPanelId()));
+                }
 
                 GetProgressIndicator()?.Progress((i + 1) * 100 / blocks.Count, null);
             }
