@@ -291,25 +291,21 @@ internal sealed partial class ControlRegistry
         return (DateTime)response.GetProperty("DateTime", 0, typeof(DateTime));
     }
 
+    /// <summary>
+    /// The device's flags, read with its type's read request from the device table (with the
+    /// index for a type with items), as the reply's flags (ZENBEZA's PanelDeviceCache.ReadValues).
+    /// </summary>
     private IDictionary<string, bool> QueryDeviceStatus(int deviceType, int index)
     {
-        IMessage request = bdj().CreateMessage("Ats:QueryDeviceStatus");
+        DeviceInfo info = devices[(ATSDevices)deviceType];
+        IMessage request = bdj().CreateMessage(info.ReadRequest);
 
-        request.SetProperty("DeviceType", 0, deviceType);
-        request.SetProperty("Index", 0, index);
-
-        IMessage response = bdj().EndSendRequest(bdj().BeginSendRequest(request, null));
-        Dictionary<string, bool> flags = new Dictionary<string, bool>();
-
-        foreach (string flag in new[] { "Active", "Alarm", "Tamper", "Fault", "Isolated" })
+        if (info.ItemPropertyName != null)
         {
-            if (response.GetPropertyStatus(flag, 0) == PropertyStatus.Valid)
-            {
-                flags[flag] = (bool)response.GetProperty(flag, 0, typeof(bool));
-            }
+            request.SetProperty("Index", 0, index);
         }
 
-        return flags;
+        return new PropertyMap(bdj().EndSendRequest(bdj().BeginSendRequest(request, null)));
     }
 
     /// <summary>

@@ -25,7 +25,8 @@ namespace Tests.EvteTix
             .Add("Ats:LearnCardIdentityIn", 0x63, 3).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1)
             .Add("Ats:LearnCardIn", 0x64, 12).With("LearnCardDeviceIn", DriverValue.Unsigned, 2, 1).With("LearnCardIdentity", DriverValue.Bytes, 3, 9)
             .Add("Ats:StartCommandRequest", 0x65, 2)
-            .Add("Ats:CommandReply", 0x66, 3).With("Operable", DriverValue.Unsigned, 2, 1));
+            .Add("Ats:CommandReply", 0x66, 3).With("Operable", DriverValue.Unsigned, 2, 1)
+            .Add("Ats:QueryDeviceStatus", 0x67, 4).With("DeviceType", DriverValue.Unsigned, 2, 1).With("Index", DriverValue.Unsigned, 3, 1));
 
         private PanelStandIn panel => link.Panel;
 
@@ -109,6 +110,21 @@ namespace Tests.EvteTix
                 Assert.Null(learn.GetAvailableDevices((int)ATSDevices.Zone));
                 Assert.Equal(sent, panel.Requests.Count);
             }
+        }
+
+        /// <summary>
+        /// A device's status is read with its type's read request from the session's device table
+        /// (an area's: StringLookup 1514100369), whose name is hidden: nothing is sent, not even to a
+        /// panel that knows a status request by a plain name (Ats:QueryDeviceStatus).
+        /// </summary>
+        [Fact]
+        public void StatusReadStopsAtTheDeviceTablesHiddenRequestName()
+        {
+            IActiveSystemControl control = Control();
+            int sent = panel.Requests.Count;
+
+            Assert.IsType<System.Resources.MissingManifestResourceException>(Record.Exception(() => control.UpdateDeviceStatus((int)ATSDevices.Area, 3)));
+            Assert.Equal(sent, panel.Requests.Count);
         }
 
         /// <summary>
