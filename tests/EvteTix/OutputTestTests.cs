@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using EvteTix.CommandControl;
 using EvteTix.CommandControl.PirCam;
@@ -17,10 +19,10 @@ namespace Tests.EvteTix
 {
     /// <summary>
     /// 011's device controls: the output test (OutputTestControl on ControlCommandBase and the
-    /// control base joined from ZENBEZA 035) and the PIR camera's picture deletion
-    /// (DeletePebPicturesOperation), as the controller's PerformOperation creates them. The panel
-    /// side is EvteTix's connection (014), which has no output test or camera control, and, for the
-    /// controls' own rules, a panel that grants them.
+    /// control base joined from ZENBEZA 035) and the PIR camera's picture deletion (PirCamController
+    /// joined from IXRIREL 044, with DeletePebPicturesOperation), through the controller's
+    /// PerformOperation. The panel side is EvteTix's connection (014), which has no output test or
+    /// camera control, and, for the controls' own rules, a panel that grants them.
     /// </summary>
     [Collection("EvteTix panel link")]
     public sealed class OutputTestTests : IUdFailureLog
@@ -29,9 +31,10 @@ namespace Tests.EvteTix
         void IUdFailureLog.Write(string message) { }
 
         /// <summary>
-        /// A panel that grants the controls it is asked for and records what they do.
+        /// A panel that grants the controls it is asked for and records what they do; its camera
+        /// holds one board (1, Hall) with one camera (10, Door cam).
         /// </summary>
-        private sealed class GrantingPanel : IActiveSystemControl, IControlOutputTest, IControlCamera
+        internal sealed class GrantingPanel : IActiveSystemControl, IControlOutputTest, IControlCamera
         {
             internal readonly List<string> Calls = new List<string>();
             internal bool Accept = true;
@@ -58,8 +61,8 @@ namespace Tests.EvteTix
             public void OperationStart(int sessionId) { Calls.Add("start " + sessionId); OnDeletionProgress?.Invoke(sessionId, 0, 40); OnDeletionProgress?.Invoke(sessionId + 1, 0, 90); OnSessionCompleted?.Invoke(sessionId, 0); }
             public int DeleteAllPEBPicturesBegin(int PEBId) { Calls.Add("delete " + PEBId); return 5; }
             public int GetMemoryStatusBegin(int PEBid) => 0;
-            public PEBData[] GetPebs() => null;
-            public CameraData[] GetCameras(int PEBId) => null;
+            public PEBData[] GetPebs() { Calls.Add("boards"); return new[] { new PEBData(1, "Hall") }; }
+            public CameraData[] GetCameras(int PEBId) { Calls.Add("cameras " + PEBId); return new[] { new CameraData(10, "Door cam") }; }
             public void RequestStatus(int outputType, int[] outputAddresses) { }
             public void StartCommandAndControl(IPanelStatusObserver observer) { }
             public void StopCommandAndControl() { }
@@ -76,6 +79,19 @@ namespace Tests.EvteTix
         }
 
         /// <summary>
+        /// The controller behind its constructor's stop (the panel's control definition, Versions.xml),
+        /// with what the constructor sets and the view's handler of the controls' view changes.
+        /// </summary>
+        internal static CommandControlController Controller(IUdFailureLog log, IActiveSystemControl panel, EventHandler<EventUdDeviceControlViewChangedParameters> view)
+        {
+            var controller = (CommandControlController)FormatterServices.GetUninitializedObject(typeof(CommandControlController));
+            foreach (var field in new Dictionary<string, object> { ["failureLog"] = log, ["panelConnection"] = panel, ["deviceIdentifier"] = 7, ["runningControls"] = Activator.CreateInstance(typeof(CommandControlController).GetField("runningControls", BindingFlags.Instance | BindingFlags.NonPublic).FieldType) })
+                typeof(CommandControlController).GetField(field.Key, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, field.Value);
+            controller.DeviceControlViewActionCallback = view;
+            return controller;
+        }
+
+        /// <summary>
         /// The view's start begins the output test on the panel, which shows the outputs enabled
         /// once the panel's control reports its state; activating an output runs the
         /// panel's command on a worker and shows the output as activated; closing releases the
@@ -86,13 +102,13 @@ namespace Tests.EvteTix
         {
             var panel = new GrantingPanel();
             var shown = new List<object>();
-            var test = new OutputTestControl(this, panel, 7, new int[0], null, (s, e) => { lock (shown) shown.Add(e.ObjectValue?.FirstOrDefault()); });
-            ((IErrorHolder)test).LastException();
+            CommandControlController controller = Controller(this, panel, (s, e) => { lock (shown) shown.Add(e.ObjectValue?.FirstOrDefault()); });
+            controller.PerformOperation(ATSDevices.OutputTest, 1, new int[0], panel, ServiceActions.None, null);
             WaitFor(() => { lock (shown) return shown.Contains((int)ActivationMode.Enabled); });
 
-            test.HandleServiceAction(ServiceActions.Activate, (short)3);
+            controller.PerformOperation(ATSDevices.OutputTest, 1, new int[0], panel, ServiceActions.Activate, new object[] { (short)3 });
             WaitFor(() => { lock (shown) return shown.Contains((int)ActivationMode.Activate); });
-            test.HandleServiceAction(ServiceActions.Close);
+            controller.PerformOperation(ATSDevices.OutputTest, 1, new int[0], panel, ServiceActions.Close, null);
 
             Assert.Equal(new[] { "begin IControlOutputTest", "on 3", "released" }, panel.Calls);
             lock (shown)
@@ -107,12 +123,13 @@ namespace Tests.EvteTix
         {
             var panel = new GrantingPanel { Accept = false };
             var shown = new List<object>();
-            var test = new OutputTestControl(this, panel, 7, new int[0], null, (s, e) => { lock (shown) shown.Add(e.ObjectValue?.FirstOrDefault()); });
-            ((IErrorHolder)test).LastException();
+            CommandControlController controller = Controller(this, panel, (s, e) => { lock (shown) shown.Add(e.ObjectValue?.FirstOrDefault()); });
+            controller.PerformOperation(ATSDevices.OutputTest, 1, new int[0], panel, ServiceActions.None, null);
             WaitFor(() => { lock (shown) return shown.Contains((int)ActivationMode.Enabled); });
 
-            test.HandleServiceAction(ServiceActions.Deactivate, (short)2);
+            controller.PerformOperation(ATSDevices.OutputTest, 1, new int[0], panel, ServiceActions.Deactivate, new object[] { (short)2 });
             WaitFor(() => { lock (shown) return shown.Count(value => value is int && (int)value == (int)ActivationMode.Enabled) >= 2; });
+            controller.PerformOperation(ATSDevices.OutputTest, 1, new int[0], panel, ServiceActions.Close, null);
 
             Assert.Contains("off 2", panel.Calls);
             lock (shown)
@@ -120,29 +137,30 @@ namespace Tests.EvteTix
         }
 
         /// <summary>
-        /// Clearing a camera board's pictures starts the deletion on the panel's camera and passes
-        /// on its progress for that session only, then reports it done.
+        /// The camera window's request to clear a board's pictures (16) starts the deletion on the
+        /// panel's camera and passes on its progress for that session only (17), then its end
+        /// (18), under the key the router opens the window for (PIRCam, 1).
         /// </summary>
         [Fact]
-        public void DeletePebPicturesReportsProgressAndCompletes()
+        public void ClearingABoardsPicturesReportsProgressAndDoneToTheCameraWindow()
         {
             var panel = new GrantingPanel();
-            var progress = new List<int>();
-            Exception result = new Exception("not completed");
-            var operation = new DeletePebPicturesOperation(this, () => panel, 2, progress.Add);
-            operation.AddCompletedHandler((finished, error) => result = error);
+            var shown = new List<EventUdDeviceControlViewChangedParameters>();
+            CommandControlController controller = Controller(this, panel, (s, e) => { lock (shown) shown.Add(e); });
 
-            operation.Start();
+            controller.PerformOperation(ATSDevices.PIRCam, 1, new int[0], panel, (ServiceActions)PirCamCommand.ClearPebMemory, new object[] { 2 });
+            WaitFor(() => { lock (shown) return shown.Any(e => e.OperationStep == (int)PirCamCommand.ClearPebMemoryComplete); });
+            controller.PerformOperation(ATSDevices.PIRCam, 1, new int[0], panel, ServiceActions.Close, null);
 
-            Assert.Null(result);
-            Assert.Equal(new[] { 40 }, progress);
-            Assert.Equal(new[] { "delete 2", "start 5" }, panel.Calls);
+            lock (shown)
+                Assert.Equal(new[] { "PIRCam 1 17 40", "PIRCam 1 18 0" }, shown.Where(e => e.ViewAction == ControlViewAction.TwoStepOperation).Select(e => string.Join(" ", (ATSDevices)e.DeviceType, e.CommandIdentifier, e.OperationStep, e.ObjectValue.Single())));
+            Assert.Equal(new[] { "begin IControlCamera", "delete 2", "start 5", "released" }, panel.Calls);
         }
 
         /// <summary>
         /// On EvteTix's own connection neither control exists panel-side: the output test's begin
         /// names the hidden status line (StringResolver 1527018491), which matches no device, and the
-        /// camera control is refused.
+        /// camera control is refused; each refusal reaches the caller.
         /// </summary>
         [Fact]
         public void OnTheEvteTixConnectionOutputTestAndCameraStopAtThePanel()
@@ -151,10 +169,10 @@ namespace Tests.EvteTix
             {
                 IActiveSystemControl control = link.Connection;
                 control.StartCommandAndControl(new CommandControlObserver());
-                var test = new OutputTestControl(this, control, 7, new int[0], null, null);
+                CommandControlController controller = Controller(this, control, null);
 
-                Assert.IsType<UnauthorizedAccessException>(Record.Exception(() => ((IErrorHolder)test).LastException()));
-                Assert.IsType<NotSupportedException>(Record.Exception(() => new DeletePebPicturesOperation(this, () => control.BeginControl<IControlCamera>(new int[0]), 2, step => { })));
+                Assert.IsType<UnauthorizedAccessException>(Record.Exception(() => controller.PerformOperation(ATSDevices.OutputTest, 1, new int[0], control, ServiceActions.None, null)));
+                Assert.Equal("IControlCamera", Assert.IsType<NotSupportedException>(Record.Exception(() => controller.PerformOperation(ATSDevices.PIRCam, 1, new int[0], control, ServiceActions.None, null))).Message);
             }
         }
 

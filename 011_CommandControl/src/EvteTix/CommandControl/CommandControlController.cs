@@ -254,10 +254,10 @@ namespace EvteTix.CommandControl
 
         /// <summary>
         /// Runs a device operation from the view (PanelPlugin.PerformOperation) through its control:
-        /// an output test through OutputTestControl, kept per command until the view closes it;
-        /// clearing a PIR camera board's pictures (the camera window's command 16, the board in
-        /// args[0]) through DeletePebPicturesOperation. Any other operation reads the devices' flags
-        /// again from the panel.
+        /// an output test through OutputTestControl and the PIR camera window's requests (its
+        /// boards, pictures, status, the boards' picture deletion) through PirCamController, each kept
+        /// under its device type and command until the view closes it. Any other operation reads the
+        /// devices' flags again from the panel.
         /// </summary>
         public void PerformOperation(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
         {
@@ -265,11 +265,19 @@ namespace EvteTix.CommandControl
 
             if (device == ATSDevices.OutputTest)
             {
-                PerformOutputTest(operation, indexes ?? new int[0], control, action, args);
+                PerformControl(device, operation, action, args, () =>
+                {
+                    var test = new OutputTestControl(failureLog, control, deviceIdentifier, indexes ?? new int[0], DeviceLogCallback, DeviceControlViewActionCallback);
+                    return new RunningControl { Control = test, Actions = test.HandleServiceAction };
+                });
             }
-            else if (device == ATSDevices.PIRCam && (int)action == ClearPebMemory)
+            else if (device == ATSDevices.PIRCam && operation == (int)CameraOperationMode.Standard)
             {
-                DeletePebPictures(control, indexes ?? new int[0], (int)args[0]);
+                PerformControl(device, operation, action, args, () =>
+                {
+                    var camera = new PirCamController(failureLog, control, deviceIdentifier, indexes ?? new int[0], DeviceLogCallback, DeviceControlViewActionCallback);
+                    return new RunningControl { Control = camera, Actions = camera.HandleServiceAction };
+                });
             }
             else
             {
@@ -277,32 +285,39 @@ namespace EvteTix.CommandControl
             }
         }
 
-        private const int ClearPebMemory = 16;
+        /// <summary>
+        /// A control the view sends actions to: its start and release (IErrorHolder) and its action
+        /// handler.
+        /// </summary>
+        private sealed class RunningControl
+        {
+            internal IErrorHolder Control;
+            internal Action<ServiceActions, object[]> Actions;
+        }
 
-        private const int ClearPebMemoryProgress = 17;
-
-        private readonly Dictionary<int, OutputTestControl> outputTests = new Dictionary<int, OutputTestControl>();
+        private readonly Dictionary<KeyValuePair<ATSDevices, int>, RunningControl> runningControls = new Dictionary<KeyValuePair<ATSDevices, int>, RunningControl>();
 
         /// <summary>
-        /// The command's output test is begun on the panel when the view first asks for it; a start
+        /// The command's control is begun on the panel when the view first asks for it; a start
         /// the panel refuses forgets the control and passes the refusal on.
         /// </summary>
-        private void PerformOutputTest(int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
+        private void PerformControl(ATSDevices device, int operation, ServiceActions action, object[] args, Func<RunningControl> create)
         {
-            OutputTestControl test;
+            var key = new KeyValuePair<ATSDevices, int>(device, operation);
+            RunningControl running;
             bool created = false;
 
-            lock (outputTests)
+            lock (runningControls)
             {
-                if (!outputTests.TryGetValue(operation, out test))
+                if (!runningControls.TryGetValue(key, out running))
                 {
-                    outputTests[operation] = test = new OutputTestControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback);
+                    runningControls[key] = running = create();
                     created = true;
                 }
 
                 if (action == ServiceActions.Close)
                 {
-                    outputTests.Remove(operation);
+                    runningControls.Remove(key);
                 }
             }
 
@@ -310,38 +325,20 @@ namespace EvteTix.CommandControl
             {
                 try
                 {
-                    ((IErrorHolder)test).LastException();
+                    running.Control.LastException();
                 }
                 catch
                 {
-                    lock (outputTests)
+                    lock (runningControls)
                     {
-                        outputTests.Remove(operation);
+                        runningControls.Remove(key);
                     }
 
                     throw;
                 }
             }
 
-            test.HandleServiceAction(action, args);
-        }
-
-        /// <summary>
-        /// Clears the board's pictures on the panel's camera control; its progress goes to the view.
-        /// </summary>
-        private void DeletePebPictures(IActiveSystemControl control, int[] indexes, int board)
-        {
-            var operation = new DeletePebPicturesOperation(failureLog, () => control.BeginControl<IControlCamera>(indexes), board,
-                progress => DeviceControlViewActionCallback?.Invoke(this, new EventUdDeviceControlViewChangedParameters(deviceIdentifier, (int)ATSDevices.PIRCam, ClearPebMemory, ControlViewAction.TwoStepOperation, ClearPebMemoryProgress, new object[] { progress })));
-
-            operation.AddCompletedHandler((finished, error) =>
-            {
-                if (error != null)
-                {
-                    Warn(error);
-                }
-            });
-            operation.Start();
+            running.Actions(action, args ?? new object[0]);
         }
 
         /// <summary>

@@ -1,0 +1,169 @@
+// Joined from IXRIREL 044 (PictureSession.cs) with PirCamController: one stored picture of a camera, on
+// 011's SessionOperationBase (044's CameraOperation), its steps under the names 011's lifecycle gives them.
+using System;
+using System.Drawing;
+using System.Threading;
+using EvteTix.CommandControl.PirCam;
+using EvteTix.Utilities;
+using EvteTix.Utilities.common;
+using UdPluginApi.Utilities;
+
+/// <summary>
+/// Downloads one stored camera picture for a zone into a fixed-size buffer, reporting progress per
+/// chunk and handing the finished image to picture handlers.
+/// </summary>
+internal sealed class PictureSession : SessionOperationBase
+{
+    private readonly int zoneNumber;
+    private readonly PictureData header;
+    private readonly ImageBuffer buffer;
+    private int offsetRequestId;
+    private ProgressInfo Progress;
+    private Action<int, Image, PictureData> onLoaded;
+
+    internal PictureSession(IUdFailureLog failureLog, Func<IControlCamera> camera, int _zoneNumber, PictureData _header, ProgressInfo _progress) : base(failureLog, camera, null)
+    {
+        zoneNumber = _zoneNumber;
+        header = _header;
+        buffer = new ImageBuffer(_header.Size);
+        Progress = _progress;
+    }
+
+    /// <summary>
+    /// Lock-free add: retries the compare-exchange until no other thread changed the handler list
+    /// in between, so concurrent adds never lose a listener.
+    /// </summary>
+    internal void AddPictureHandler(Action<int, Image, PictureData> listener)
+    {
+        Action<int, Image, PictureData> action = onLoaded;
+        Action<int, Image, PictureData> action2;
+        do
+        {
+            action2 = action;
+            Action<int, Image, PictureData> value = (Action<int, Image, PictureData>)Delegate.Combine(action2, listener);
+            action = Interlocked.CompareExchange(ref onLoaded, value, action2);
+        }
+        while (action != action2);
+    }
+
+    /// <summary>
+    /// Same retry loop as the add, so a concurrent add or remove is never overwritten.
+    /// </summary>
+    internal void RemovePictureHandler(Action<int, Image, PictureData> listener)
+    {
+        Action<int, Image, PictureData> action = onLoaded;
+        Action<int, Image, PictureData> action2;
+        do
+        {
+            action2 = action;
+            Action<int, Image, PictureData> value = (Action<int, Image, PictureData>)Delegate.Remove(action2, listener);
+            action = Interlocked.CompareExchange(ref onLoaded, value, action2);
+        }
+        while (action != action2);
+    }
+
+    protected override void Subscribe()
+    {
+        GetCamera().OnSessionCompleted += OnSessionCompleted;
+        GetCamera().OnPictureChunk += OnDataArrived;
+    }
+
+    protected override void Unsubscribe()
+    {
+        GetCamera().OnPictureChunk -= OnDataArrived;
+        GetCamera().OnSessionCompleted -= OnSessionCompleted;
+    }
+
+    protected override void BeginOperation()
+    {
+        // The returned id is what the camera events carry; events with any other id belong to
+        // other operations and are ignored.
+        offsetRequestId = GetCamera().RequestPictureBegin(zoneNumber, header.Id, header.Date);
+        GetCamera().OperationStart(offsetRequestId);
+    }
+
+    protected override bool CanRepeat()
+    {
+        return GetCamera().CancelOperation(offsetRequestId);
+    }
+
+    private void OnSessionCompleted()
+    {
+        try
+        {
+            // Chunks may still be arriving when completion is signalled, so wait up to 300 before
+            // building the image.
+            buffer.WaitUntilFull(300);
+            OnLoadedHandler(buffer.ToImage());
+            // A null failure reports successful completion to the failure handlers.
+            Fail(null);
+        }
+        catch (Exception exception)
+        {
+            if (GetLog().LogOn)
+            {
+                GetLog().Write(StringResolver.GetString(-1378808777));
+            }
+
+            Fail(exception);
+        }
+    }
+
+    private void OnLoadedHandler(Image image)
+    {
+        // Copy to a local so a concurrent remove cannot null the field between the check and the
+        // call.
+        Action<int, Image, PictureData> action = onLoaded;
+        if (action != null)
+        {
+            action(zoneNumber, image, header);
+        }
+    }
+
+    private void OnDataArrived(int offset, byte[] data, int size)
+    {
+        try
+        {
+            buffer.WriteBytes(offset, data, size);
+            // Percent of the header size written so far, e.g. 3000 of 12000 bytes gives 25; a zero
+            // header size throws here and is reported as a failure.
+            Progress(buffer.GetWrittenCount() * 100 / header.Size);
+        }
+        catch (Exception exception)
+        {
+            if (GetLog().LogOn)
+            {
+                GetLog().Write(string.Format(StringResolver.GetString(-1378808609), offset, data, size, exception));
+            }
+
+            Fail(exception);
+        }
+    }
+
+    private void OnSessionCompleted(int operation, int status)
+    {
+        // Only the operation started by this session counts; completions of other requests are
+        // dropped.
+        if (offsetRequestId == operation)
+        {
+            if (status == 0)
+            {
+                OnSessionCompleted();
+            }
+            else
+            {
+                // Non-zero status is turned into an exception by the base, except status 30, which
+                // counts as success.
+                CompleteOperation(status);
+            }
+        }
+    }
+
+    private void OnDataArrived(int operation, int offset, byte[] data, int size)
+    {
+        if (operation == offsetRequestId)
+        {
+            OnDataArrived(offset, data, size);
+        }
+    }
+}
