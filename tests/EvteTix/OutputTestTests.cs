@@ -34,7 +34,7 @@ namespace Tests.EvteTix
         /// A panel that grants the controls it is asked for and records what they do; its camera
         /// holds one board (1, Hall) with one camera (10, Door cam).
         /// </summary>
-        internal sealed class GrantingPanel : IActiveSystemControl, IControlOutputTest, IControlCamera
+        internal sealed class GrantingPanel : IActiveSystemControl, IControlOutputTest, IControlCamera, IControlEngineerReset
         {
             internal readonly List<string> Calls = new List<string>();
             internal bool Accept = true;
@@ -69,6 +69,9 @@ namespace Tests.EvteTix
             public IDictionary<string, bool> UpdateDeviceStatus(int outputType, int outputAddress) => null;
             public IList<IDictionary<string, bool>> UpdateDeviceStatuses(KeyValuePair<int, int>[] outputs) => null;
             public DateTime GetPanelDateTime() => DateTime.Now;
+            public int GetResetCode() { Calls.Add("code"); return 4711; }
+            public void DoReset(int engineerResetCode) { Calls.Add("reset " + engineerResetCode); }
+            public bool GetResetResult() { Calls.Add("result"); return true; }
         }
 
         private static void WaitFor(Func<bool> condition)
@@ -155,6 +158,31 @@ namespace Tests.EvteTix
             lock (shown)
                 Assert.Equal(new[] { "PIRCam 1 17 40", "PIRCam 1 18 0" }, shown.Where(e => e.ViewAction == ControlViewAction.TwoStepOperation).Select(e => string.Join(" ", (ATSDevices)e.DeviceType, e.CommandIdentifier, e.OperationStep, e.ObjectValue.Single())));
             Assert.Equal(new[] { "begin IControlCamera", "delete 2", "start 5", "released" }, panel.Calls);
+        }
+
+        /// <summary>
+        /// The view's engineer reset runs on the session's engineer-reset control: the code the
+        /// view shows is the control's, the code then entered is the reset done on it (its result
+        /// read); powering down without waiting resets with the control's own code. EvteTix's own
+        /// session refuses the control: the refusal is the code's result.
+        /// </summary>
+        [Fact]
+        public void ResetCodeAndPowerDownRunOnTheEngineerResetControl()
+        {
+            var panel = new GrantingPanel();
+            CommandControlController controller = Controller(this, panel, null);
+
+            Assert.Equal(4711, controller.GetResetCode());
+            controller.PerformOperation(CommandControlView.NoneDevice, 5, new int[0], panel, ServiceActions.None, new object[] { 1234 });
+            controller.PerformOperation(ATSDevices.General, 4, new int[0], panel, ServiceActions.None, new object[0]);
+
+            Assert.Equal(new[] { "begin IControlEngineerReset", "code", "reset 1234", "result", "released", "begin IControlEngineerReset", "code", "reset 4711", "released" }, panel.Calls);
+            using (var link = new PanelLink(driver => driver))
+            {
+                IActiveSystemControl control = link.Connection;
+                control.StartCommandAndControl(new CommandControlObserver());
+                Assert.Equal("IControlEngineerReset", Assert.Throws<NotSupportedException>(() => Controller(this, control, null).GetResetCode()).Message);
+            }
         }
 
         /// <summary>

@@ -256,8 +256,9 @@ namespace EvteTix.CommandControl
         /// Runs a device operation from the view (PanelPlugin.PerformOperation) through its control:
         /// an output test through OutputTestControl and the PIR camera window's requests (its
         /// boards, pictures, status, the boards' picture deletion) through PirCamController, each kept
-        /// under its device type and command until the view closes it. Any other operation reads the
-        /// devices' flags again from the panel.
+        /// under its device type and command until the view closes it; the reset code (no device's
+        /// operation 5) and the power-down commands (General's 3 and 4) through the session's
+        /// engineer-reset control. Any other operation reads the devices' flags again from the panel.
         /// </summary>
         public void PerformOperation(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
         {
@@ -279,6 +280,10 @@ namespace EvteTix.CommandControl
                     return new RunningControl { Control = camera, Actions = camera.HandleServiceAction };
                 });
             }
+            else if ((device == CommandControlView.NoneDevice && operation == 5) || (device == ATSDevices.General && (operation == 3 || operation == 4)))
+            {
+                PerformEngineerReset(device, operation, control, indexes ?? new int[0], args ?? new object[0]);
+            }
             else
             {
                 control.RequestStatus((int)device, indexes ?? new int[0]);
@@ -296,6 +301,8 @@ namespace EvteTix.CommandControl
         }
 
         private readonly Dictionary<KeyValuePair<ATSDevices, int>, RunningControl> runningControls = new Dictionary<KeyValuePair<ATSDevices, int>, RunningControl>();
+
+        private IControlEngineerReset engineerReset;
 
         /// <summary>
         /// The command's control is begun on the panel when the view first asks for it; a start
@@ -342,11 +349,33 @@ namespace EvteTix.CommandControl
         }
 
         /// <summary>
-        /// The panel's reset code: the link has no request for it, so there is none (0).
+        /// The engineer reset on the session's engineer-reset control (the one GetResetCode began,
+        /// or a new one): with the view's code, or, powering down without waiting (General's 4),
+        /// with the code the control gives; otherwise its result is read and logged.
+        /// </summary>
+        private void PerformEngineerReset(ATSDevices device, int operation, IActiveSystemControl control, int[] indexes, object[] args)
+        {
+            using (IControlEngineerReset reset = Interlocked.Exchange(ref engineerReset, null) ?? control.BeginControl<IControlEngineerReset>(indexes))
+            {
+                reset.DoReset(args.Length > 0 ? Convert.ToInt32(args[0]) : reset.GetResetCode());
+                if (operation != 4)
+                {
+                    bool done = reset.GetResetResult();
+                    DeviceLogCallback?.Invoke(this, new EventUdDeviceLog(deviceIdentifier, done ? UdLogSeverity.Info : UdLogSeverity.Warning, LogCategoryId, string.Format("{0} {1} {2}", device, operation, done)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The panel's engineer reset code, from the session's engineer-reset control, which is kept
+        /// for the reset the view then sends with its code; a session that refuses the control
+        /// refuses the code.
         /// </summary>
         public int GetResetCode()
         {
-            return 0;
+            IControlEngineerReset reset = panelConnection.BeginControl<IControlEngineerReset>(new int[0]);
+            Interlocked.Exchange(ref engineerReset, reset)?.Dispose();
+            return reset.GetResetCode();
         }
 
         /// <summary>
