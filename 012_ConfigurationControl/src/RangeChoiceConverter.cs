@@ -486,29 +486,24 @@ internal abstract partial class RangeChoiceConverter : StringConverterValidate
         }
 
         /// <summary>
-        /// The groups of a local, one per row of HW_LIFT_GROUP (the statement is missing with the rest of
-        /// the lift tables; CreateEntryQuery reaches it only after LIFT_DECLARATION answered).
+        /// The groups of the lifts, one per car the family's lift table declares (HW_LIFT_DECLARATION,
+        /// which names no panel): the car (its parent and slot) on its board (its owner); the table
+        /// holds no other placements of a car, so they stay 0.
         /// </summary>
         internal static IList<RangeChoiceGroup> Load(IDbCommand command, int local)
         {
             var groups = new List<RangeChoiceGroup>();
             command.Parameters.Clear();
-            command.CommandText = "SELECT owner_id, parent_id, child_id, left_id, right_id, depth, group_id, locked FROM HW_LIFT_GROUP WHERE local = @local";
-            command.AddParameter("@local", DbType.Int32).Value = local;
+            command.CommandText = "SELECT car_num, door_num FROM HW_LIFT_DECLARATION";
             using (IDataReader reader = command.ExecuteReader())
             {
                 while (reader.Read())
                 {
                     groups.Add(new RangeChoiceGroup
                     {
-                        ownerId = reader.GetInt32(0),
-                        parentId = reader.GetInt32(1),
-                        childId = reader.GetInt32(2),
-                        leftId = reader.GetInt32(3),
-                        rightId = reader.GetInt32(4),
-                        depth = reader.GetInt32(5),
-                        groupId = reader.GetInt32(6),
-                        isLocked = Convert.ToBoolean(reader.GetValue(7))
+                        parentId = reader.GetInt32(0),
+                        groupId = reader.GetInt32(0),
+                        ownerId = reader.GetInt32(1)
                     });
                 }
             }

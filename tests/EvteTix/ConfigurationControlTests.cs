@@ -13,8 +13,8 @@ namespace Tests.EvteTix
 {
     /// <summary>
     /// EvteTix configuration editor (012): the calendar editor's adapter to 033's calendar on the
-    /// SQL Server stand-in with the plug-in's setup tables (050 Scripts/1.0.sql), and the
-    /// schedule editor's time-frame overlap check.
+    /// SQL Server stand-in with the plug-in's setup tables (050 Scripts/1.0.sql), a barrier's lines
+    /// beside the lift cars, and the schedule editor's time-frame overlap check.
     /// </summary>
     public sealed class ConfigurationControlTests : IDisposable
     {
@@ -58,6 +58,29 @@ namespace Tests.EvteTix
 
                 Assert.NotNull(stop);
                 Assert.Contains("Panels", stop.Message);
+            }
+        }
+
+        /// <summary>
+        /// A new barrier's door line (ConfigServiceExtra.InitializeBarriers asks the door converter)
+        /// is offered where the lifts' groups leave it free: the family's lift table declares the
+        /// cars (car 3 on board 2 for barrier 9), and a car's own line is taken.
+        /// </summary>
+        [Fact]
+        public void BarrierDoorLineIsOfferedBesideItsLiftCarsLine()
+        {
+            using (DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection())
+            {
+                connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=EvteTix";
+                connection.Open();
+                using (IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "INSERT INTO HW_LIFT_DECLARATION (car_num, door_num, local) VALUES (3, 2, '9')";
+                    command.ExecuteNonQuery();
+                }
+
+                Assert.True(new RangeChoiceConverter.DoorConverter().HasMatchingEntry(1, 9, 4, connection));
+                Assert.False(new RangeChoiceConverter.DoorConverter().HasMatchingEntry(1, 9, 3, connection));
             }
         }
 
