@@ -134,42 +134,57 @@ CREATE TABLE [SYS_DEVICE_BACKUP] (
     [SESSION_INITIAL] [int]           NULL
 );
 
--- Customers, sites and contact persons.
-CREATE TABLE [SYS_CUSTOMER] (
-    [ID]        [int]            IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [NUMBER]    [nvarchar](50)   NULL,
-    [FULL_NAME] [nvarchar](50)   NOT NULL,
-    [ADDRESS]   [nvarchar](50)   NULL,
-    [ZIP_CODE]  [nvarchar](10)   NULL,
-    [CITY]      [nvarchar](50)   NULL,
-    [COUNTRY]   [nvarchar](50)   NULL,
-    [PHONE]     [nvarchar](50)   NULL,
-    [FAX]       [nvarchar](50)   NULL,
-    [EMAIL]     [nvarchar](50)   NULL,
-    [NOTES]     [nvarchar](4000) NULL
+-- Customers, sites and contact persons: customers and sites as the customer editor (034) stores them.
+CREATE TABLE [dbo].[Customers] (
+    [id]      [int]            IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [name]    [nvarchar](50)   NOT NULL,
+    [number]  [nvarchar](50)   NULL,
+    [address] [nvarchar](50)   NULL,
+    [zipCode] [nvarchar](10)   NULL,
+    [city]    [nvarchar](50)   NULL,
+    [country] [nvarchar](50)   NULL,
+    [phone]   [nvarchar](50)   NULL,
+    [fax]     [nvarchar](50)   NULL,
+    [email]   [nvarchar](50)   NULL,
+    [notes]   [nvarchar](4000) NULL
 );
 
-CREATE TABLE [SYS_SITE] (
-    [ID]       [int]            IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [NAME]     [nvarchar](50)   NOT NULL,
-    [ADDRESS]  [nvarchar](50)   NULL,
-    [ZIP_CODE] [nvarchar](10)   NULL,
-    [CITY]     [nvarchar](50)   NULL,
-    [COUNTRY]  [nvarchar](50)   NULL,
-    [PHONE]    [nvarchar](50)   NULL,
-    [FAX]      [nvarchar](50)   NULL,
-    [EMAIL]    [nvarchar](50)   NULL,
-    [NOTES]    [nvarchar](4000) NULL
+CREATE TABLE [dbo].[Sites] (
+    [id]      [int]            IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [name]    [nvarchar](50)   NOT NULL,
+    [address] [nvarchar](50)   NULL,
+    [zipCode] [nvarchar](10)   NULL,
+    [city]    [nvarchar](50)   NULL,
+    [country] [nvarchar](50)   NULL,
+    [phone]   [nvarchar](50)   NULL,
+    [fax]     [nvarchar](50)   NULL,
+    [email]   [nvarchar](50)   NULL,
+    [notes]   [nvarchar](4000) NULL
 );
 
-CREATE TABLE [SYS_CUSTOMER_SITE] (
-    [CUSTOMER_ID] [int] NOT NULL REFERENCES [SYS_CUSTOMER] ([ID]) ON DELETE CASCADE,
-    [SITE_ID]     [int] NOT NULL REFERENCES [SYS_SITE] ([ID]) ON DELETE CASCADE,
-    CONSTRAINT [PK_SYS_CUSTOMER_SITE] PRIMARY KEY ([CUSTOMER_ID], [SITE_ID])
+-- A site has one customer; the site's save links it and the customer's AddSite links it again, and
+-- the second link is ignored.
+CREATE TABLE [dbo].[CrossTableCustomersSites] (
+    [customerId] [int] NOT NULL REFERENCES [dbo].[Customers] ([id]),
+    [siteId]     [int] NOT NULL PRIMARY KEY WITH (IGNORE_DUP_KEY = ON) REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE
 );
+
+-- The customers, sites and their links under the names the GUI client reads.
+CREATE VIEW [SYS_CUSTOMER] AS SELECT [id] AS [ID], [number] AS [NUMBER], [name] AS [FULL_NAME], [address] AS [ADDRESS], [zipCode] AS [ZIP_CODE],
+    [city] AS [CITY], [country] AS [COUNTRY], [phone] AS [PHONE], [fax] AS [FAX], [email] AS [EMAIL], [notes] AS [NOTES] FROM [Customers];
+
+CREATE VIEW [SYS_SITE] AS SELECT [id] AS [ID], [name] AS [NAME], [address] AS [ADDRESS], [zipCode] AS [ZIP_CODE],
+    [city] AS [CITY], [country] AS [COUNTRY], [phone] AS [PHONE], [fax] AS [FAX], [email] AS [EMAIL], [notes] AS [NOTES] FROM [Sites];
+
+CREATE VIEW [SYS_CUSTOMER_SITE] AS SELECT [customerId] AS [CUSTOMER_ID], [siteId] AS [SITE_ID] FROM [CrossTableCustomersSites];
+
+-- The customer names and sites under the names the customer links of the operators read.
+CREATE VIEW [Customer] AS SELECT [id] AS [CustomerIdentifier], [name] AS [CustomerName] FROM [Customers];
+
+CREATE VIEW [Site] AS SELECT [id] AS [Id], [id] AS [SiteIdentifier] FROM [Sites];
 
 CREATE TABLE [SYS_SITE_PANEL] (
-    [SITE_ID]  [int] NOT NULL REFERENCES [SYS_SITE] ([ID]) ON DELETE CASCADE,
+    [SITE_ID]  [int] NOT NULL REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE,
     [PANEL_ID] [int] NOT NULL PRIMARY KEY REFERENCES [{0}].[DEVICES] ([ID]) ON DELETE CASCADE
 );
 
@@ -185,28 +200,31 @@ CREATE TABLE [SYS_CONTACT_PERSON] (
 );
 
 CREATE TABLE [SYS_CUSTOMER_CONTACT_PERSON] (
-    [CUSTOMER_ID]       [int] NOT NULL REFERENCES [SYS_CUSTOMER] ([ID]) ON DELETE CASCADE,
+    [CUSTOMER_ID]       [int] NOT NULL REFERENCES [dbo].[Customers] ([id]) ON DELETE CASCADE,
     [CONTACT_PERSON_ID] [int] NOT NULL REFERENCES [SYS_CONTACT_PERSON] ([ID]) ON DELETE CASCADE,
     CONSTRAINT [PK_SYS_CUSTOMER_CONTACT_PERSON] PRIMARY KEY ([CUSTOMER_ID], [CONTACT_PERSON_ID])
 );
 
 CREATE TABLE [SYS_SITE_CONTACT_PERSON] (
-    [SITE_ID]           [int] NOT NULL REFERENCES [SYS_SITE] ([ID]) ON DELETE CASCADE,
+    [SITE_ID]           [int] NOT NULL REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE,
     [CONTACT_PERSON_ID] [int] NOT NULL REFERENCES [SYS_CONTACT_PERSON] ([ID]) ON DELETE CASCADE,
     CONSTRAINT [PK_SYS_SITE_CONTACT_PERSON] PRIMARY KEY ([SITE_ID], [CONTACT_PERSON_ID])
 );
 
--- Common users shared by the panels of a customer.
+-- Common users shared by the panels of a customer: the settings of the customer editor (duress mode,
+-- PIN length, user number range) and the stamp the GUI client raises as the panels of the customer change.
 CREATE TABLE [CUSTOMER_COMMON_USERS] (
-    [ID_CUSTOMER] [int] NOT NULL PRIMARY KEY REFERENCES [SYS_CUSTOMER] ([ID]) ON DELETE CASCADE,
-    [STAMP]       [int] NOT NULL DEFAULT 0,
-    [MINUSERNO]   [int] NOT NULL,
-    [MAXUSERNO]   [int] NOT NULL
+    [ID_CUSTOMER]     [int] NOT NULL PRIMARY KEY REFERENCES [dbo].[Customers] ([id]) ON DELETE CASCADE,
+    [STAMP]           [int] NOT NULL DEFAULT 0,
+    [ExtraDuressCode] [int] NOT NULL,
+    [PinLength]       [int] NOT NULL,
+    [MINUSERNO]       [int] NOT NULL,
+    [MAXUSERNO]       [int] NULL
 );
 
 CREATE TABLE [COMMON_USERS_INDEX] (
     [ID]          [int] IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [ID_CUSTOMER] [int] NOT NULL REFERENCES [SYS_CUSTOMER] ([ID]) ON DELETE CASCADE,
+    [ID_CUSTOMER] [int] NOT NULL REFERENCES [dbo].[Customers] ([id]) ON DELETE CASCADE,
     [ID_INDEX]    [int] NOT NULL
 );
 
@@ -219,7 +237,7 @@ CREATE TABLE [COMMON_USERS_PROPS] (
 );
 
 CREATE TABLE [COMMON_USER_WRITER] (
-    [ID_CUSTOMER] [int]           NOT NULL REFERENCES [SYS_CUSTOMER] ([ID]) ON DELETE CASCADE,
+    [ID_CUSTOMER] [int]           NOT NULL REFERENCES [dbo].[Customers] ([id]) ON DELETE CASCADE,
     [LEVEL]       [int]           NOT NULL,
     [OWNER_ID]    [int]           NOT NULL,
     [OWNER_NAME]  [nvarchar](50)  NULL,
@@ -308,16 +326,6 @@ CREATE TABLE [dbo].[UserSessions] (
     [Leaving]    [bit] NOT NULL DEFAULT 0
 );
 
-CREATE TABLE [Customer] (
-    [CustomerIdentifier] [int]          NOT NULL PRIMARY KEY,
-    [CustomerName]       [nvarchar](50) NOT NULL
-);
-
-CREATE TABLE [Site] (
-    [Id]             [int] IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [SiteIdentifier] [int] NOT NULL
-);
-
 CREATE TABLE [UserCustomer] (
     [Id]                 [int] IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [UserIdentifier]     [int] NOT NULL,
@@ -369,28 +377,6 @@ CREATE TABLE [log_events] (
 );
 
 -- Customer sites with their panels, tags and contact persons (configuration customers view).
-CREATE TABLE [dbo].[Customers] (
-    [id]      [int]            IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [name]    [nvarchar](50)   NOT NULL,
-    [number]  [nvarchar](50)   NULL,
-    [address] [nvarchar](50)   NULL,
-    [zipCode] [nvarchar](10)   NULL,
-    [city]    [nvarchar](50)   NULL,
-    [country] [nvarchar](50)   NULL,
-    [phone]   [nvarchar](50)   NULL,
-    [fax]     [nvarchar](50)   NULL,
-    [email]   [nvarchar](50)   NULL,
-    [notes]   [nvarchar](4000) NULL
-);
-
-CREATE TABLE [CustomerCommonUsers] (
-    [CustomerId]        [int] NOT NULL PRIMARY KEY,
-    [ExtraDuressCode]   [int] NOT NULL,
-    [PinLength]         [int] NOT NULL,
-    [MinimumUserNumber] [int] NOT NULL,
-    [MaximumUserNumber] [int] NULL
-);
-
 CREATE TABLE [dbo].[CrossTableCustomersTags] (
     [customerId] [int] NOT NULL,
     [tagId]      [int] NOT NULL
@@ -401,19 +387,6 @@ CREATE TABLE [dbo].[CrossTableCustomersContactPersons] (
     [contactPersonId] [int] NOT NULL
 );
 
-CREATE TABLE [dbo].[Sites] (
-    [id]      [int]            IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [name]    [nvarchar](50)   NOT NULL,
-    [address] [nvarchar](50)   NULL,
-    [zipCode] [nvarchar](10)   NULL,
-    [city]    [nvarchar](50)   NULL,
-    [country] [nvarchar](50)   NULL,
-    [phone]   [nvarchar](50)   NULL,
-    [fax]     [nvarchar](50)   NULL,
-    [email]   [nvarchar](50)   NULL,
-    [notes]   [nvarchar](4000) NULL
-);
-
 CREATE TABLE [dbo].[Panels] (
     [id]     [int] NOT NULL PRIMARY KEY,
     [siteId] [int] NULL REFERENCES [dbo].[Sites] ([id])
@@ -422,13 +395,6 @@ CREATE TABLE [dbo].[Panels] (
 CREATE TABLE [dbo].[CrossTableSitesPanels] (
     [siteId]  [int] NOT NULL REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE,
     [panelId] [int] NOT NULL
-);
-
--- A site has one customer; the site's save links it and the customer's AddSite links it again, and
--- the second link is ignored.
-CREATE TABLE [dbo].[CrossTableCustomersSites] (
-    [customerId] [int] NOT NULL REFERENCES [dbo].[Customers] ([id]),
-    [siteId]     [int] NOT NULL PRIMARY KEY WITH (IGNORE_DUP_KEY = ON) REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE
 );
 
 CREATE TABLE [dbo].[CrossTableSitesCustomers] (

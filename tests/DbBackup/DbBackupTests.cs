@@ -39,7 +39,7 @@ namespace Tests.DbBackupJobs
                 "INSERT INTO [SYS_PANEL_UUID] VALUES (2, '5b0e3f4e-8d0a-4c36-9f57-2f6f1d3f0a11')",
                 "INSERT INTO [CONNECTIONS] ([DEVICE_ID], [URI], [DEF]) VALUES (2, N'tcp://127.0.0.1:3001', 1)",
                 "INSERT INTO [SYS_LOG] ([Date], [AppType], [Text]) VALUES ('2024-05-06 07:08:09', 1, N'started')",
-                "INSERT INTO [SYS_CUSTOMER] ([FULL_NAME], [CITY]) VALUES (N'Customer', NULL)",
+                "INSERT INTO [dbo].[Customers] ([name], [city]) VALUES (N'Customer', NULL)",
                 "INSERT INTO [SYS_CONFIG] VALUES (N'monitor_refresh_delay', N'5')");
         }
 
@@ -113,12 +113,12 @@ namespace Tests.DbBackupJobs
             Query("SELECT [NAME], [NOTES] FROM [SYS_GROUPS] ORDER BY [NAME]"),
             Query("SELECT D.[DISPLAYED_NAME], C.[PANEL_CODE], U.[UUID], N.[URI], N.[DEF] FROM $DEVICES$ D LEFT JOIN [SYS_PANEL_CODE] C ON C.[PANEL_ID] = D.[ID] LEFT JOIN [SYS_PANEL_UUID] U ON U.[PANEL_ID] = D.[ID] LEFT JOIN [CONNECTIONS] N ON N.[DEVICE_ID] = D.[ID] ORDER BY D.[DISPLAYED_NAME]"),
             Query("SELECT [Date], [Text] FROM [SYS_LOG]"),
-            Query("SELECT [FULL_NAME], [CITY] FROM [SYS_CUSTOMER]"),
+            Query("SELECT [name], [city] FROM [dbo].[Customers]"),
             Query("SELECT [ID], [VALUE] FROM [SYS_CONFIG] ORDER BY [ID]"));
 
         private void EmptyDatabase()
         {
-            factory.Execute("DELETE FROM [SYS_PANEL_CODE]", "DELETE FROM [SYS_CUSTOMER]", "DELETE FROM [SYS_CONFIG]", "DELETE FROM [SYS_PANEL_UUID]", "DELETE FROM [CONNECTIONS]", "DELETE FROM [SYS_LOG]",
+            factory.Execute("DELETE FROM [SYS_PANEL_CODE]", "DELETE FROM [dbo].[Customers]", "DELETE FROM [SYS_CONFIG]", "DELETE FROM [SYS_PANEL_UUID]", "DELETE FROM [CONNECTIONS]", "DELETE FROM [SYS_LOG]",
                 "DELETE FROM $DEVICES$", "DELETE FROM [SYS_GROUPS] WHERE [ID] <> 1");
         }
 
@@ -140,6 +140,21 @@ namespace Tests.DbBackupJobs
             Assert.Equal("Process completed.", view.Messages.Last());
             Assert.Equal(before, Contents());
             Assert.Contains("Panel B|1234|5b0e3f4e-8d0a-4c36-9f57-2f6f1d3f0a11|tcp://127.0.0.1:3001|True", before);
+        }
+
+        /// <summary>
+        /// A restore over the database it was backed up from asks, clears the tables and gives the
+        /// customer back once.
+        /// </summary>
+        [Fact]
+        public void RestoreOverTheDatabaseGivesTheCustomerBackOnce()
+        {
+            Backup();
+
+            Restore(Password, false);
+
+            Assert.Equal(new[] { DbBackup.Properties.Resources.ConfirmClearDatabase, "Process completed." }, view.Messages.Skip(1));
+            Assert.Equal("Customer|", Query("SELECT [name], [city] FROM [dbo].[Customers]"));
         }
 
         [Fact]

@@ -180,15 +180,11 @@ namespace Tests.GUIClient
         [Fact]
         public void CommonUsersAddsAUser()
         {
-            // The customer, under the same number in each table the job reads: the customer (listed
-            // through Kunder) and its common-user settings (dbo.Customers, CustomerCommonUsers) and the
-            // client's common users' own (SYS_CUSTOMER, CUSTOMER_COMMON_USERS).
+            // The customer and its common-user settings, as the customer editor writes them.
             const int customer = 7;
             database.Execute(
                 "INSERT INTO [dbo].[Customers] ([id], [name]) VALUES (" + customer + ", N'Common Ltd')",
-                "INSERT INTO [CustomerCommonUsers] ([CustomerId], [ExtraDuressCode], [PinLength], [MinimumUserNumber], [MaximumUserNumber]) VALUES (" + customer + ", 0, 4, 5, 50)",
-                "INSERT INTO [SYS_CUSTOMER] ([ID], [FULL_NAME]) VALUES (" + customer + ", N'Common Ltd')",
-                "INSERT INTO [CUSTOMER_COMMON_USERS] ([ID_CUSTOMER], [MINUSERNO], [MAXUSERNO]) VALUES (" + customer + ", 5, 50)");
+                "INSERT INTO [CUSTOMER_COMMON_USERS] ([ID_CUSTOMER], [ExtraDuressCode], [PinLength], [MINUSERNO], [MAXUSERNO]) VALUES (" + customer + ", 0, 4, 5, 50)");
             PanelExplorer explorer = LoadedMainWindow();
             messageBoxes.Start();
             string[] customers = null;

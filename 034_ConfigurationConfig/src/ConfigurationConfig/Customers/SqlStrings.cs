@@ -2,14 +2,15 @@ namespace ConfigurationConfig.Customers
 {
     /// <summary>
     /// The statements of the customer data: customers in dbo.Customers, their sites, contact persons and
-    /// tags in the cross tables, and their common-user settings in CustomerCommonUsers.
+    /// tags in the cross tables, and their common-user settings in CUSTOMER_COMMON_USERS (the GUI client's common users
+    /// read the same row).
     /// </summary>
     internal static class SqlStrings
     {
         internal const string SelectCustomer =
             "SELECT k.number, k.name, k.address, k.zipCode, k.city, k.country, k.phone, k.fax, k.email, k.notes, " +
-            "COALESCE(c.ExtraDuressCode, 0), COALESCE(c.PinLength, 0), COALESCE(c.MinimumUserNumber, 0), c.MaximumUserNumber " +
-            "FROM dbo.Customers k LEFT JOIN CustomerCommonUsers c ON c.CustomerId = k.id WHERE k.id = @id";
+            "COALESCE(c.ExtraDuressCode, 0), COALESCE(c.PinLength, 0), COALESCE(c.MINUSERNO, 0), c.MAXUSERNO " +
+            "FROM dbo.Customers k LEFT JOIN CUSTOMER_COMMON_USERS c ON c.ID_CUSTOMER = k.id WHERE k.id = @id";
 
         internal const string InsertCustomer =
             "INSERT INTO dbo.Customers (number, name, address, zipCode, city, country, phone, fax, email, notes) " +
@@ -32,22 +33,22 @@ namespace ConfigurationConfig.Customers
         internal const string SelectMaxCommonUserIndexRecordCount = "SELECT MAX(ID_INDEX) FROM COMMON_USERS_INDEX WHERE ID_CUSTOMER = @customerId";
 
         internal const string ReadStoredCommonUserSettingsCommandText =
-            "SELECT ExtraDuressCode, PinLength, MinimumUserNumber, MaximumUserNumber FROM CustomerCommonUsers WHERE CustomerId = @CustomerId";
+            "SELECT ExtraDuressCode, PinLength, MINUSERNO AS MinimumUserNumber, MAXUSERNO AS MaximumUserNumber FROM CUSTOMER_COMMON_USERS WHERE ID_CUSTOMER = @CustomerId";
 
         internal const string UpdateStoredCommonUserSettingsCommandText =
-            "UPDATE CustomerCommonUsers SET ExtraDuressCode = @ExtraDuressCode, PinLength = @PinLength, MinimumUserNumber = @MinimumUserNumber, " +
-            "MaximumUserNumber = @MaximumUserNumber WHERE CustomerId = @CustomerId";
+            "UPDATE CUSTOMER_COMMON_USERS SET ExtraDuressCode = @ExtraDuressCode, PinLength = @PinLength, MINUSERNO = @MinimumUserNumber, " +
+            "MAXUSERNO = @MaximumUserNumber WHERE ID_CUSTOMER = @CustomerId";
 
         /// <summary>
         /// Sets the duress mode to Disabled (1), which turns the common users of the customer off.
         /// </summary>
-        internal const string DisableStoredCommonUserSettingsCommandText = "UPDATE CustomerCommonUsers SET ExtraDuressCode = 1 WHERE CustomerId = @CustomerId";
+        internal const string DisableStoredCommonUserSettingsCommandText = "UPDATE CUSTOMER_COMMON_USERS SET ExtraDuressCode = 1 WHERE ID_CUSTOMER = @CustomerId";
 
         internal const string InsertDisableCommonUserSettingsCommandText =
-            "INSERT INTO CustomerCommonUsers (CustomerId, ExtraDuressCode, PinLength, MinimumUserNumber, MaximumUserNumber) " +
+            "INSERT INTO CUSTOMER_COMMON_USERS (ID_CUSTOMER, ExtraDuressCode, PinLength, MINUSERNO, MAXUSERNO) " +
             "VALUES (@CustomerId, @ExtraDuressCode, @PinLength, @MinimumUserNumber, @MaximumUserNumber)";
 
-        internal const string SelectCustomerIdCommonUserEnabled = "SELECT CustomerId FROM CustomerCommonUsers WHERE ExtraDuressCode <> 1";
+        internal const string SelectCustomerIdCommonUserEnabled = "SELECT ID_CUSTOMER FROM CUSTOMER_COMMON_USERS WHERE ExtraDuressCode <> 1";
 
         internal const string SelectGetTagsInCustomer =
             "SELECT t.id, t.tag FROM dbo.Tags t INNER JOIN dbo.CrossTableCustomersTags ct ON ct.tagId = t.id WHERE ct.customerId = @kunde_id";

@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using ConfigurationConfig.Api;
+using ConfigurationConfig.Customers;
+using ConfigurationConfig.Models;
+using RalroLin.Api;
+using Xunit;
+using ZalvaRel.IoC;
+
+namespace Tests.ConfigurationConfig
+{
+    /// <summary>
+    /// Operators with the customers and sites of the customer editor: operator "op" of group 2
+    /// ("Operators"), customer "ACME" with site "North gate".
+    /// </summary>
+    public sealed class OperatorCustomerTests : IDisposable
+    {
+        private readonly ApplicationDatabase database = new ApplicationDatabase();
+        private readonly IServiceProvider services;
+        private readonly int customerId;
+        private readonly int siteId;
+        private readonly User user;
+
+        public OperatorCustomerTests()
+        {
+            services = database.Services();
+            database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Administrators')", "INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
+            customerId = CustomerData.StoreCustomerData(database, database, new CustomerData { FullName = "ACME" });
+            siteId = new SiteData { Name = "North gate" }.Store(database, customerId);
+            user = new User { Name = "op", Hash = ApplicationDatabase.Hash("secret"), UserGroup = services.Resolve<IGroupService>().GetById(2), Customer = new UserCustomer() };
+        }
+
+        public void Dispose() => database.Dispose();
+
+        private int Count(string sql) => Convert.ToInt32(database.Scalar(sql));
+
+        /// <summary>
+        /// An operator linked to a customer of the customer editor logs in, and is loaded with the
+        /// customer's name.
+        /// </summary>
+        [Fact]
+        public void OperatorWithACustomerLogsIn()
+        {
+            user.Customer = new UserCustomer { Details = new NameIdPair("ACME", customerId) };
+            Assert.True(services.Resolve<IUserService>().Add(user));
+
+            Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret"));
+            Assert.Equal("ACME", services.Resolve<IUserService>().GetById(user.Id).Customer.Details.Name);
+        }
+    }
+}
