@@ -15,6 +15,7 @@ internal sealed class PermissionsForm : Form
     private readonly User _user;
     private readonly List<SiteParenCustomer> _sites;
     private readonly List<Permission> _permissions;
+    private readonly List<UserPermission> _stored;
     private readonly DataGridView _grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersWidth = 200 };
 
     internal PermissionsForm(List<NameIdPair> customers, List<SiteParenCustomer> customerSites, IUserCustomerManager userCustomerManager,
@@ -32,14 +33,14 @@ internal sealed class PermissionsForm : Form
         {
             _grid.Columns.Add(new DataGridViewCheckBoxColumn { HeaderText = permission.Description });
         }
-        IEnumerable<UserPermission> stored = userPermissionStore.GetUserPermissions(user.Id);
+        _stored = userPermissionStore.GetUserPermissions(user.Id).ToList();
         foreach (SiteParenCustomer site in _sites)
         {
             int row = _grid.Rows.Add();
             _grid.Rows[row].HeaderCell.Value = site.ToString();
             for (int column = 0; column < _permissions.Count; column++)
             {
-                _grid.Rows[row].Cells[column].Value = stored.Any(p => p.SiteIdentifier == site.Id && p.PermissionType == _permissions[column].Type && p.Value == 1);
+                _grid.Rows[row].Cells[column].Value = _stored.Any(p => p.SiteIdentifier == site.Id && p.PermissionType == _permissions[column].Type && p.Value == 1);
             }
         }
 
@@ -59,6 +60,8 @@ internal sealed class PermissionsForm : Form
             {
                 permissions.Add(new UserPermission
                 {
+                    // The stored row of the site and permission is updated rather than added again.
+                    Id = _stored.FirstOrDefault(p => p.SiteIdentifier == _sites[row].Id && p.PermissionType == _permissions[column].Type)?.Id ?? 0,
                     UserIdentifier = _user.Id,
                     SiteIdentifier = _sites[row].Id,
                     PermissionType = _permissions[column].Type,

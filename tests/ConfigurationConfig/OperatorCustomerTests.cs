@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Windows.Forms;
 using ConfigurationConfig.Api;
 using ConfigurationConfig.Customers;
 using ConfigurationConfig.Models;
@@ -46,6 +47,27 @@ namespace Tests.ConfigurationConfig
 
             Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret"));
             Assert.Equal("ACME", services.Resolve<IUserService>().GetById(user.Id).Customer.Details.Name);
+        }
+
+        /// <summary>
+        /// The permissions dialog shows a panel right stored for a site as checked, and its OK
+        /// again updates the stored rows rather than adding a second set.
+        /// </summary>
+        [Fact]
+        public void SitePermissionIsShownAgainAndStoredOnce()
+        {
+            Assert.True(services.Resolve<IUserService>().Add(user));
+            IPresenterService presenter = services.Resolve<IPresenterService>();
+            object shown = null;
+            DataGridView Grid(Form form) => form.Controls.OfType<DataGridView>().Single();
+
+            ApplicationDatabase.OnDialog("PermissionsForm", form => { Grid(form).Rows[0].Cells[0].Value = true; ((Button)form.AcceptButton).PerformClick(); });
+            presenter.ShowPermissions(user.Id, null);
+            ApplicationDatabase.OnDialog("PermissionsForm", form => { shown = Grid(form).Rows[0].Cells[0].Value; ((Button)form.AcceptButton).PerformClick(); });
+            presenter.ShowPermissions(user.Id, null);
+
+            Assert.Equal(true, shown);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM UserPermission WHERE SiteIdentifier = " + siteId + " AND Value = 1"));
         }
     }
 }
