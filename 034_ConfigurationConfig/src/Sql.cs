@@ -29,18 +29,24 @@ internal static class Sql
     }
 
     /// <summary>
-    /// Voting rounds and per-user permission keys are not kept in this database; the permission
-    /// types that lead to these statements are not defined for any group here.
+    /// The follow-ups of a group's permission change on its operators' own (per-site) permissions:
+    /// a round granted drops the rows that grant nothing, a panel permission taken away drops that
+    /// permission of every site.
     /// </summary>
     internal static class Round
     {
-        internal const string DeleteIncompleteRounds = "";
-        internal const string PruneForCategory = "";
+        internal const string DeleteIncompleteRounds =
+            "DELETE FROM UserPermission WHERE Value = 0 AND UserIdentifier IN (SELECT UserId FROM dbo.UsersGroups WHERE GroupId = @GroupId)";
+        internal const string PruneForCategory =
+            "DELETE FROM UserPermission WHERE PermissionIdentifier = @PermissionType AND UserIdentifier IN (SELECT UserId FROM dbo.UsersGroups WHERE GroupId = @GroupId)";
     }
 
+    /// <summary>
+    /// An operator whose group overrides its own permissions loses them.
+    /// </summary>
     internal static class UserData
     {
         internal const string UserId = "UserId";
-        internal const string DeletePermissionKey = "";
+        internal const string DeletePermissionKey = "DELETE FROM UserPermission WHERE UserIdentifier = @UserId";
     }
 }

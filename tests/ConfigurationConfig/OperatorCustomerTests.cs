@@ -5,6 +5,7 @@ using ConfigurationConfig.Api;
 using ConfigurationConfig.Customers;
 using ConfigurationConfig.Models;
 using RalroLin.Api;
+using UdPluginApi.Data;
 using Xunit;
 using ZalvaRel.IoC;
 
@@ -68,6 +69,27 @@ namespace Tests.ConfigurationConfig
 
             Assert.Equal(true, shown);
             Assert.Equal(1, Count("SELECT COUNT(*) FROM UserPermission WHERE SiteIdentifier = " + siteId + " AND Value = 1"));
+        }
+
+        /// <summary>
+        /// A panel permission taken away from a group is taken from its operators' sites too.
+        /// </summary>
+        [Fact]
+        public void PanelPermissionTakenFromTheGroupLeavesItsOperatorsSites()
+        {
+            Assert.True(services.Resolve<IUserService>().Add(user));
+            services.Resolve<IUserPermissionStore>().SaveUserPermissions(new[] { new UserPermission { SiteIdentifier = siteId, PermissionType = UdPermissionType.PanelRead, Value = 1 } }, user.Id);
+            IGroupPermissionStore store = services.Resolve<IGroupPermissionStore>();
+            GroupPermission Read() => store.GetGroupPermissions().Single(p => p.GroupId == 2 && p.PermissionType == UdPermissionType.PanelRead);
+            GroupPermission read = Read();
+            read.Value = 1;
+            store.SaveGroupPermissions(services.Resolve<IUserService>(), new[] { read });
+
+            read = Read();
+            read.Value = 0;
+            store.SaveGroupPermissions(services.Resolve<IUserService>(), new[] { read });
+
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM UserPermission WHERE UserIdentifier = " + user.Id));
         }
     }
 }
