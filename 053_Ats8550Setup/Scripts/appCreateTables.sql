@@ -60,8 +60,8 @@ CREATE TABLE [dbo].[ServiceappSessions] (
     [status]     [int]             NULL
 );
 
--- The running sessions of the programs (069 ApplicationSession): a row's ID is the session identifier
--- the programs hand each other; the row goes when the session ends.
+-- The running sessions of the programs (069 ApplicationSession): the ID of a row is the session identifier
+-- the programs hand each other, and the row goes when the session ends.
 CREATE TABLE [SYS_SESSION] (
     [ID]         [int]          IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [TYPE]       [int]          NOT NULL,
@@ -70,7 +70,7 @@ CREATE TABLE [SYS_SESSION] (
 );
 
 -- Panel locks (069 DeviceLocker): the session that holds a panel, at which level and for which
--- operator; RELEASE is set when the monitor asks the holder to let the panel go.
+-- operator. RELEASE is set when the monitor asks the holder to let the panel go.
 CREATE TABLE [SYS_DEVICE_WRITER] (
     [DEVICE_ID]  [int]          NOT NULL PRIMARY KEY,
     [LEVEL]      [int]          NOT NULL,
@@ -162,7 +162,7 @@ CREATE TABLE [dbo].[Sites] (
     [notes]   [nvarchar](4000) NULL
 );
 
--- A site has one customer; the site's save links it and the customer's AddSite links it again, and
+-- A site has one customer: saving the site links it and AddSite of the customer links it again, and
 -- the second link is ignored.
 CREATE TABLE [dbo].[CrossTableCustomersSites] (
     [customerId] [int] NOT NULL REFERENCES [dbo].[Customers] ([id]),
@@ -446,7 +446,7 @@ CREATE TABLE [UsbPartitions] (
     [idUsbDriveUnit] [int] NULL
 );
 
--- Customers and contact persons of the configuration customers view; its customer list reads the customers
+-- Customers and contact persons of the configuration customers view. Its customer list reads the customers
 -- under their older names.
 CREATE VIEW [Kunder] AS SELECT [id] AS [Kunde_ID], [name] AS [Fornavn] FROM [Customers];
 
