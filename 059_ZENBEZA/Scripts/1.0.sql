@@ -417,10 +417,10 @@ CREATE TABLE [TBL_LPDC_LP_LINK] (
 );
 
 CREATE TABLE [SCHE_SPECIALDAYS] (
-    [ID_SPECIALDAY] [int] NULL,
-    [ID_PANEL] [int] NULL,
-    [ID_INDEX] [int] NULL,
-    [NAME] [nvarchar](255) NULL
+    [ID_SPECIALDAY]   [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ID_PANEL]        [int]           NOT NULL,
+    [ID_INDEX]        [int]           NOT NULL,
+    [SPECIALDAY_NAME] [nvarchar](255) NULL
 );
 
 CREATE TABLE [SCHE_CALENDAR] (

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
@@ -84,6 +85,54 @@ namespace Tests.Zenbeza
             Assert.Null(PanelManager.CheckSupportedTemplateVersion("4001"));
             Assert.IsType<FileLoadException>(PanelManager.CheckSupportedTemplateVersion("3002"));
             Assert.IsType<FileLoadException>(PanelManager.CheckSupportedTemplateVersion("17"));
+        }
+
+        /// <summary>
+        /// A special day as the function-schedule builder stores it (FunctionScheduleBuilder.SaveSpecialDay's
+        /// insert, its key left to the database) gets a key, so the calendar adapter's special-day store
+        /// (SpecialDayStore) saves its days and reads them back.
+        /// </summary>
+        [Fact]
+        public void StoredSpecialDayKeepsItsCalendarDays()
+        {
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                ZalvaRel.Configuration.DBMgr.InsertSingle(command, new ZENBEZA.ConfigurationControl.ExternalCalendar.ScheSpecialDay { IdPanel = 7, IdIndex = 3, Name = "Holidays" });
+            }
+            object store = Activator.CreateInstance(Assembly.Load("ZENBEZA.ConfigurationControl").GetType("SpecialDayStore", true), new FailureLog(), 7, connection);
+            var calendar = new global::Components.Api.Models.SpecialDayCalendar(3, new Dictionary<int, bool> { { 40, true }, { 41, false } });
+
+            Assert.True((bool)store.GetType().GetMethod("ModifySpecialDayCalendar").Invoke(store, new object[] { calendar }));
+            var read = (List<global::Components.Api.Models.SpecialDayCalendar>)store.GetType().GetMethod("GetSpecialDayCalendar").Invoke(store, null);
+            Assert.Equal(3, Assert.Single(read).Index);
+            Assert.Equal(calendar.DaysRecurrent, read[0].DaysRecurrent);
+        }
+
+        /// <summary>
+        /// The schedule editor's schedule-entity query (the one its command callback sets on the dialog's
+        /// command, with the door group's count as its limit) reads the family's schedule time frames.
+        /// </summary>
+        [Fact]
+        public void ScheduleEditorsEntityQueryReadsTheFamilysTimeFrames()
+        {
+            Execute("INSERT INTO [TimeFrame] (IdSchedule, IdType, Active) VALUES ('1', 1, 1)");
+            Execute("INSERT INTO [TimeFrame] (IdSchedule, IdType, Active) VALUES ('1', 2, 1)");
+            var query = (string)Assembly.Load("ZENBEZA.ConfigurationControl").GetType("SqlQueries", true).GetField("SelectScheduleEntitiesLimitSql", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = query;
+                IDbDataParameter limit = command.CreateParameter();
+                limit.ParameterName = "@Limit";
+                limit.Value = 1;
+                command.Parameters.Add(limit);
+                using (IDataReader reader = command.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(1, Convert.ToInt32(reader["IdType"]));
+                    Assert.False(reader.Read());
+                }
+            }
         }
     }
 }
