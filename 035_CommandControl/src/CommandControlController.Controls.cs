@@ -8,6 +8,7 @@
 // commands (DeviceCommand), the doors, the CDC doors, floors and lifts, the outputs, the PC connection, the
 // users, the communication systems' test call, the cameras' pictures and range test, and the firmware
 // upgrade their own; the panel's control definition would name each device's commands, and it is in no part.
+// The CDC view's requests run the CDC device controller (CdcDeviceController) at once.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -215,9 +216,60 @@ namespace ZENBEZA.CommandControl
 
                 case ZENBEZADevices.Firmware:
                     return Entry(new FirmwareUpgradeController(failureLog, panelConnection, deviceIdentifier, (UpgradeModel)commandId, indexes, log, view, progress));
+
+                // The CDC view's requests (CDCCommandControlView) run the CDC device controller on the
+                // session's CDC control at once, as BraleNix 003's controller runs its CDC handler: a
+                // command of its device list (AZ, 3), its version request (RequestService) and the states
+                // of the devices it lists (the none device's 7, for one of its kinds, AZ to CDCRAS).
+                case ZENBEZADevices.AZ:
+                    new CdcDeviceController(panelConnection, deviceIdentifier, indexes, StatusCategory.DeviceAction, log, view, ToCdcDeviceData(indexes, args));
+                    return null;
+                case ZENBEZADevices.Exit:
+                    new CdcDeviceController(panelConnection, deviceIdentifier, indexes, StatusCategory.Version, log, view, ToCdcDeviceData(indexes, args));
+                    return null;
+                case (ZENBEZADevices)(-1) when commandId == 7 && (int)args[0] >= (int)ZENBEZADevices.AZ && (int)args[0] <= (int)ZENBEZADevices.CDCRAS:
+                    new CdcDeviceController(panelConnection, deviceIdentifier, indexes, StatusCategory.States, log, view, ToCdcDeviceData(indexes, args));
+                    return null;
                 default:
                     return null;
             }
+        }
+
+        /// <summary>
+        /// The CDC view's request data (its device, then its command, block flag, numbers, byte parameter
+        /// and ';'-separated indexes where it sends them) as the CDC device controller reads it; the
+        /// selected rows are its channels. Joined from BraleNix 003's ToDeviceData.
+        /// </summary>
+        private static ZENBEZA.CommandControl.CDC.CDCDeviceData ToCdcDeviceData(int[] indexes, object[] args)
+        {
+            var data = new ZENBEZA.CommandControl.CDC.CDCDeviceData();
+            data.SetChannels(indexes);
+            data.SetDevice((ZENBEZADevices)(int)args[0]);
+            for (int i = 1; i < args.Length; i++)
+            {
+                if (i == 1 && args[i] is int command)
+                {
+                    data.SetIndex(command);
+                }
+                else if (args[i] is bool block)
+                {
+                    data.SetEnabled(block);
+                }
+                else if (args[i] is int number)
+                {
+                    data.SetNumber(number);
+                }
+                else if (args[i] is byte parameter)
+                {
+                    data.SetStatus(parameter);
+                }
+                else if (args[i] is string label)
+                {
+                    data.SetLabel(label);
+                }
+            }
+
+            return data;
         }
 
         /// <summary>

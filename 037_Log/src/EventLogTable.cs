@@ -39,8 +39,8 @@ internal static class GeneralQueries
 	{
 		/// <summary>
 		/// The panel's time zone: offset, daylight-saving start month and week, end month and week,
-		/// and whether the panel keeps UTC; {0} is the panel id.
+		/// and whether the panel keeps UTC; {0} is the panel id (the setup script's panel table).
 		/// </summary>
-		internal const string SelectTime = "SELECT TimeOffset, DstStartMonth, DstStartWeek, DstEndMonth, DstEndWeek, IsUtc FROM PANEL WHERE Id = {0}";
+		internal const string SelectTime = "SELECT TimeOffset, DstStartMonth, DstStartWeek, DstEndMonth, DstEndWeek, IsUtc FROM [panel] WHERE panelid = {0}";
 	}
 }

@@ -6,7 +6,7 @@ using ZalvaRel.Extensions;
 /// <summary>
 /// The plug-in's part of the host's data anonymisation (IUdManager.RunDataAnonymization), written
 /// from its caller: like the other families' purges, the panel event rows older than the end date
-/// (the setup script's RawEventLog) are removed.
+/// are removed: the setup script's RawEventLog and the uploaded log's EVENT (which the log view reads).
 /// </summary>
 internal sealed class DataAnonymizer
 {
@@ -26,6 +26,8 @@ internal sealed class DataAnonymizer
         {
             command.CommandText = "DELETE FROM [RawEventLog] WHERE [EventTime] < @endDate";
             command.AddParameter("@endDate", DbType.DateTime).Value = endDate;
+            command.ExecuteNonQuery();
+            command.CommandText = "DELETE FROM [EVENT] WHERE [Time] < @endDate";
             command.ExecuteNonQuery();
         }
     }

@@ -70,7 +70,7 @@ internal sealed partial class DatabaseQueries : IUdCommandAndControl, IUdProgres
         var view = new CommandControlView(FailureLog, context.Resolve<IUdDbConnectionFactory>(), DeviceIdentifier, isAuthorized, context);
         view.UpdateSelectedFlagsHandler = (sender, args) => OnSelectedDeviceFlagsChanged?.Invoke(this, args);
         view.PerformOperationHandler = (sender, args) => OnDevicePerformOperation?.Invoke(this, args);
-        view.DeviceLogHandler = (sender, args) => ((IPanelConnectionEvents)this).AppLogInfo(args.Message);
+        view.DeviceLogHandler = OnDeviceLog;
         view.DevicesReportHandler = (sender, args) => OnDevicePerformReport?.Invoke(this, args);
         view.RequestResetCodeAction = RequestResetCode;
         view.ReconnectCommandAndControlHandler = (sender, args) => OnDeviceReconnectControl?.Invoke(this, args);
@@ -121,7 +121,7 @@ internal sealed partial class DatabaseQueries : IUdCommandAndControl, IUdProgres
             commandController.UpdateFlagsCallback = (sender, args) => OnDeviceFlagsChanged?.Invoke(this, args);
             commandController.UpdateTimeCallback = (sender, args) => OnDeviceTimeChanged?.Invoke(this, args);
             commandController.UpdateLiveLogCallback = (sender, args) => OnDeviceLiveLogChanged?.Invoke(this, args);
-            commandController.DeviceLogCallback = (sender, args) => ((IPanelConnectionEvents)this).AppLogInfo(args.Message);
+            commandController.DeviceLogCallback = OnDeviceLog;
             commandController.DeviceControlProgressChangedCallback = (sender, args) => OnDeviceControlProgressChanged?.Invoke(this, args);
             commandController.DeviceReportCallback = (sender, args) => OnFile?.Invoke(this, args);
             commandController.DeviceControlViewActionCallback = (sender, args) => OnDeviceControlViewChanged?.Invoke(this, args);
@@ -147,8 +147,13 @@ internal sealed partial class DatabaseQueries : IUdCommandAndControl, IUdProgres
         ((ICommandController)commandController).Reconnect(login);
     }
 
+    // The device log (the view's and the controller's entries): the host's log, with their severity
+    // and code (as BraleNix 009's device).
     void IUdCommandAndControl.LogCommandAndControl(UdLogSeverity severity, int code, string message) =>
-        ((IPanelConnectionEvents)this).AppLogInfo(string.Format("{0} {1} {2}", severity, code, message));
+        context.Resolve<IUdContextLog>().Log(severity, code, message);
+
+    private void OnDeviceLog(object sender, EventUdDeviceLog e) =>
+        ((IUdCommandAndControl)this).LogCommandAndControl(e.Severity, e.Code, e.Message);
 
     void IUdCommandAndControl.RequestDeviceFlags(int deviceType) => commandController?.RequestDeviceFlags((ZENBEZADevices)deviceType);
 
@@ -163,7 +168,7 @@ internal sealed partial class DatabaseQueries : IUdCommandAndControl, IUdProgres
         if (commandController == null)
             commandController = new CommandControlController(FailureLog, Panel, DeviceIdentifier, context.Resolve<IUdDbConnectionFactory>())
             {
-                DeviceLogCallback = (sender, e) => ((IPanelConnectionEvents)this).AppLogInfo(e.Message),
+                DeviceLogCallback = OnDeviceLog,
                 DeviceControlProgressChangedCallback = (sender, e) => OnDeviceControlProgressChanged?.Invoke(this, e),
                 DeviceControlViewActionCallback = (sender, e) => OnDeviceControlViewChanged?.Invoke(this, e),
                 DeviceReportCallback = (sender, e) => OnFile?.Invoke(this, e),
@@ -173,14 +178,26 @@ internal sealed partial class DatabaseQueries : IUdCommandAndControl, IUdProgres
 
     /// <summary>
     /// The diagnostic report (DocumentType.Report) or the isolated zones (DocumentType.Input), read
-    /// from the panel and sent to the host as an HTML file.
+    /// from the panel and sent to the host as an HTML file. The reporter's reads need command and
+    /// control: without a running session it is started for the report and stopped after it (as
+    /// BraleNix 009's device does).
     /// </summary>
     void IUdCommandAndControl.PerformCommandReport(DocumentType docType, params object[] args)
     {
-        var controller = commandController ?? new CommandControlController(FailureLog, Panel, DeviceIdentifier, context.Resolve<IUdDbConnectionFactory>());
-        byte[] report = CommandControlReporter.GetReport(context.Resolve<IUdAccountCodeHelper>(), FailureLog, Panel, DeviceIdentifier, controller, args == null || args.Length == 0 ? null : args, this, docType, controller.UserLogin);
-        if (report != null)
-            OnFile?.Invoke(this, new EventUdFileParameters(0, DeviceIdentifier, report, ContentType.Html, docType));
+        bool started = commandController == null || !((IActiveSystemControl)Panel).IsActive;
+        try
+        {
+            if (started)
+                ((IUdCommandAndControl)this).StartCommandAndControl();
+            byte[] report = CommandControlReporter.GetReport(context.Resolve<IUdAccountCodeHelper>(), FailureLog, Panel, DeviceIdentifier, commandController, args == null || args.Length == 0 ? null : args, this, docType, commandController.UserLogin);
+            if (report != null)
+                OnFile?.Invoke(this, new EventUdFileParameters(0, DeviceIdentifier, report, ContentType.Html, docType));
+        }
+        finally
+        {
+            if (started)
+                ((IUdCommandAndControl)this).StopCommandAndControl();
+        }
     }
 
     /// <summary>

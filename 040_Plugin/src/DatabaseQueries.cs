@@ -175,15 +175,17 @@ internal sealed partial class DatabaseQueries : CommandContext, IUdDeviceEvents,
     public event EventHandler<EventUdExecuteCommand> OnExecuteCommand;
     public event EventHandler<EventUdConfigurationChanged> OnConfigurationChanged;
 
-    public void UpdateDeviceFlags(object sender, EventUdDeviceFlagsChangedParameters args) => OnDeviceFlagsChanged?.Invoke(null, args);
+    // The service's pushes, as the client delivers them, go to the open command and control view (as
+    // BraleNix 009's and EvteTix 010's devices pass them to theirs).
+    public void UpdateDeviceFlags(object sender, EventUdDeviceFlagsChangedParameters args) => commandControlView?.UpdateDeviceFlags(null, args);
 
-    public void UpdateDeviceTime(object sender, EventUdDeviceTimeChangedParameters args) => OnDeviceTimeChanged?.Invoke(null, args);
+    public void UpdateDeviceTime(object sender, EventUdDeviceTimeChangedParameters args) => commandControlView?.UpdateTime(null, args);
 
     public void UpdateDeviceAlarms(object sender, EventUdDeviceAlarmsChangedParameters args) => OnDeviceAlarmsChanged?.Invoke(null, args);
 
-    public void UpdateDeviceLiveLog(object sender, EventUdDeviceLiveLogChangedParameters args) => OnDeviceLiveLogChanged?.Invoke(null, args);
+    public void UpdateDeviceLiveLog(object sender, EventUdDeviceLiveLogChangedParameters args) => commandControlView?.UpdateLiveLog(null, args);
 
-    public void UpdateDeviceViewState(object sender, EventUdDeviceControlViewChangedParameters args) => OnDeviceControlViewChanged?.Invoke(null, args);
+    public void UpdateDeviceViewState(object sender, EventUdDeviceControlViewChangedParameters args) => commandControlView?.UpdateDeviceControlView(null, args);
 
     public void NotifyDeviceState() =>
         OnConnectionStateChanged?.Invoke(this, new EventUdConnectionStateChangedParameters(DeviceIdentifier, deviceState));
@@ -200,8 +202,15 @@ internal sealed partial class DatabaseQueries : CommandContext, IUdDeviceEvents,
         context.Resolve<IUdConnection>().Disconnect();
     }
 
-    // ZENBEZA's connection settings hold no encryption key.
-    byte[] IPanelConnectionEvents.GetMasterEncryptionKey(EncryptionMode mode) => null;
+    /// <summary>
+    /// The master key of an encrypted panel, from the keys the activator's Configure stored (token and
+    /// PIN, as BraleNix 009's device makes it from its password and PIN); none for a plain link.
+    /// </summary>
+    byte[] IPanelConnectionEvents.GetMasterEncryptionKey(EncryptionMode mode)
+    {
+        var settings = new ConnectionSettings(context.Resolve<IUdConnection>().Parameters);
+        return mode == EncryptionMode.Aes128 || mode == EncryptionMode.Aes256 ? Ace.Ats.AdvancedControlPanel.MakeEncryptionKey((int)mode, new[] { settings.GetToken(), settings.GetPin() }) : null;
+    }
 
     KeyValuePair<string, string> IPanelConnectionEvents.GetLoginCredentials(Action<Exception> warn)
     {
@@ -326,8 +335,14 @@ internal sealed partial class DatabaseQueries : CommandContext, IUdDeviceEvents,
     internal override void GenerateC4Users(params object[] args) =>
         ExecuteDbCommand(db => Panel.SelectedRead(db, null, false, true, false, false));
 
-    // Command and control: the command's panel message.
-    internal override void ExecuteCommand(params object[] args) => Panel.ExecuteMessage((IMessage)args[0]);
+    // A panel command (the scheduler's, 17): the panel message its settings hold, as the family's message
+    // factory stores it (the host passes the settings bytes); without settings there is none to send.
+    internal override void ExecuteCommand(params object[] args)
+    {
+        byte[] stored = args == null || args.Length == 0 ? null : args[0] as byte[];
+        if (stored != null && stored.Length > 0)
+            Panel.ExecuteMessage(Panel.LoadMessage(stored));
+    }
 
     // The device's account code, from its connection settings.
     internal override void Associate(params object[] args) =>

@@ -252,7 +252,15 @@ CREATE TABLE [panel] (
     [panelLanguage] [int] NULL,
     [panelZoneScheme] [int] NULL,
     [panelWithXtdMode] [int] NULL,
-    [panelWithOsdpSupport] [int] NULL
+    [panelWithOsdpSupport] [int] NULL,
+    -- The panel's time zone, which the event log (037 LogControl.CreateTimeZoneInfo) reads: its zone (041's
+    -- AtsTimeZoneInfo index), daylight-saving start and end (month, week) and whether they apply.
+    [TimeOffset] [int] NOT NULL DEFAULT 0,
+    [DstStartMonth] [int] NOT NULL DEFAULT 0,
+    [DstStartWeek] [int] NOT NULL DEFAULT 0,
+    [DstEndMonth] [int] NOT NULL DEFAULT 0,
+    [DstEndWeek] [int] NOT NULL DEFAULT 0,
+    [IsUtc] [bit] NOT NULL DEFAULT 0
 );
 
 CREATE TABLE [tZENBEZA_TempUSER_USER_MEMBERSHIP] (
@@ -430,7 +438,7 @@ CREATE TABLE [SCHE_CALENDAR] (
 );
 
 CREATE TABLE [EVENT] (
-    [Id] [int] IDENTITY(1,1) NOT NULL,
+    [Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [PanelId] [int] NULL,
     [LogIndex] [int] NULL,
     [Time] [datetime] NULL,

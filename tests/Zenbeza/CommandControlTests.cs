@@ -4,6 +4,9 @@ using System.Data;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
+using System.ComponentModel;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Ace;
 using Ace.Communication;
 using AcePanel;
@@ -43,12 +46,14 @@ namespace Tests.Zenbeza
         private readonly Device device;
         private readonly string familyDriver = Path.Combine(Path.GetDirectoryName(new Uri(System.Reflection.Assembly.Load("ZENBEZA.Panel.Connection").EscapedCodeBase).LocalPath), "ZENBEZA", "ZENBEZA.Panel.Connection.dll");
 
-        private sealed class Device : IUdContext, IUdContextInfo, IUdFailureLog, IUdContextAuthorization, IUdDeviceExists, IUdEnvironmentInfo, IUdDbConnectionFactory, IUdConnection, IUdAccountCodeHelper
+        private sealed class Device : IUdContext, IUdContextInfo, IUdFailureLog, IUdContextAuthorization, IUdDeviceExists, IUdEnvironmentInfo, IUdDbConnectionFactory, IUdConnection, IUdAccountCodeHelper, IUdContextLog
         {
             private readonly IServiceProvider plugin;
             private readonly string database;
             private readonly ICommunicationChannel channel;
             internal readonly List<string> Lines = new List<string>();
+            internal readonly List<Tuple<UdLogSeverity, int, string>> Logged = new List<Tuple<UdLogSeverity, int, string>>();
+            internal string Parameters = string.Empty;
 
             internal Device(string database, int port)
             {
@@ -61,6 +66,7 @@ namespace Tests.Zenbeza
             public string GetDeviceDescription(bool full) => "device";
             public bool LogOn => true;
             public void Write(string message) { lock (Lines) Lines.Add(message); }
+            public void Log(UdLogSeverity severity, int code, string message) { lock (Logged) Logged.Add(Tuple.Create(severity, code, message)); }
             public bool IsAuthorized(UdPermissionType permissionType) => true;
             public bool Test(int deviceIdentifier) => true;
             public bool IsStandalone => true;
@@ -77,7 +83,7 @@ namespace Tests.Zenbeza
 
             object IUdConnection.Channel => channel;
             IUdDeviceInfo IUdConnection.ProbeInfo => null;
-            string IUdConnection.Parameters => string.Empty;
+            string IUdConnection.Parameters => Parameters;
             UdConnectionType IUdConnection.Type => UdConnectionType.None;
             UdConnectionMode IUdConnection.Mode => UdConnectionMode.Online;
             bool IUdConnection.IsReliable => true;
@@ -183,21 +189,21 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
-        /// The scheduler's report (SyncCommand, id 100) is made by 035's CommandControlReporter on the
-        /// panel connection: it reads the device states through the controller, whose status devices
-        /// come from the same Control.xml; no file is sent.
+        /// The scheduler's report (SyncCommand, id 100) is made by 035's CommandControlReporter, whose reads
+        /// need command and control: the device starts it for the report (its device cache stops at its
+        /// first request's hidden message name) and stops it again, before the reporter; no file is sent.
         /// </summary>
         [Fact]
-        public void ScheduledReportReadsTheStatusDevicesFromTheControlDefinition()
+        public void ScheduledReportStartsCommandAndControlForItsReads()
         {
             IUdDeviceEvents instance = CreateDevice();
             int files = 0;
             instance.OnFile += (sender, e) => files++;
 
-            var error = Assert.Throws<FileNotFoundException>(() => instance.ExecuteCommand(100));
-            Assert.Contains("Control.xml", error.Message);
-            Assert.Contains("CommandControlController.LoadStatusDevices", error.StackTrace);
-            Assert.Contains("CommandControlReporter.GetReport", error.StackTrace);
+            var error = Assert.Throws<System.Resources.MissingManifestResourceException>(() => instance.ExecuteCommand(100));
+            Assert.Contains("PanelDeviceCache..ctor", error.StackTrace);
+            Assert.Contains("IUdCommandAndControl.PerformCommandReport", error.StackTrace);
+            Assert.DoesNotContain("CommandControlReporter.GetReport", error.StackTrace);
             Assert.Equal(0, files);
             Assert.Empty(panel.Requests);
         }
@@ -206,8 +212,8 @@ namespace Tests.Zenbeza
         /// An operation passed on by the host (PassThroughCommand, id 3141: device type, command, devices,
         /// action) makes the controller start the control on the panel connection: the full set of area 1
         /// asks 038's PanelConnection to begin the set-area control, which refuses it while no command and
-        /// control session runs (ControlModeCheck; its texts are hidden names). The error is the device
-        /// log's and is passed on; nothing is sent.
+        /// control session runs (ControlModeCheck; its texts are hidden names). The error goes to the
+        /// host's log as the device log's error and is passed on; nothing is sent.
         /// </summary>
         [Fact]
         public void PassedOnOperationStartsItsControlOnThePanelConnection()
@@ -219,6 +225,7 @@ namespace Tests.Zenbeza
             Assert.Contains("IActiveSystemControl.BeginControl", error.StackTrace);
             Assert.Contains("CommandControlController.StartControl", error.StackTrace);
             Assert.Contains(device.Lines, line => line.StartsWith("#1698627428", StringComparison.Ordinal));
+            Assert.Contains(Tuple.Create(UdLogSeverity.Error, 0, error.Message), device.Logged);
             Assert.Empty(panel.Requests);
         }
 
@@ -236,6 +243,99 @@ namespace Tests.Zenbeza
             var error = Assert.Throws<System.Resources.MissingManifestResourceException>(() => instance.StartCommandAndControl());
             Assert.Contains("PanelDeviceCache..ctor", error.StackTrace);
             Assert.Empty(panel.Requests);
+        }
+
+        private static T Field<T>(object owner, string name) =>
+            (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+
+        private static void SetField(object owner, string name, object value) =>
+            owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
+
+        /// <summary>
+        /// The service's pushes, as the client gives them to the device, reach the open command and
+        /// control view: a flags push of a record of the shown entity (zone 5) sets its status in the
+        /// view's grid, a live-log push adds the event to its live log. The view's designer stops at its
+        /// hidden form resource (above), so the open view here holds only the parts the pushes change.
+        /// </summary>
+        [Fact]
+        public void PushesReachTheOpenCommandControlView()
+        {
+            IUdDeviceEvents instance = CreateDevice();
+            var view = (CommandControlView)FormatterServices.GetUninitializedObject(typeof(CommandControlView));
+            var liveLog = new BindingList<LiveEventLogItem>();
+            var grid = (System.Windows.Forms.DataGridView)typeof(CommandControlView).Assembly.GetType("ContextStatusControl", true)
+                .GetMethod("CreateControl", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { null, null });
+            var set = new System.Drawing.Bitmap(1, 1);
+            grid.GetType().GetMethod("SetStatusImages").Invoke(grid, new object[] { set, null, null });
+            grid.Columns.Add(new System.Windows.Forms.DataGridViewImageColumn { Name = "Fire" });
+            grid.Rows[grid.Rows.Add()].Tag = 5;
+            SetField(view, "liveLogItems", liveLog);
+            SetField(view, "currentEntity", ZENBEZADevices.ZonesDev);
+            SetField(view, "currentDataGrid", grid);
+            SetField(instance, "commandControlView", view);
+
+            instance.UpdateDeviceFlags(null, new EventUdDeviceFlagsChangedParameters(7, (int)ZENBEZADevices.ZonesDev, 5, new Dictionary<string, bool> { { "Fire", true } }));
+            instance.UpdateDeviceLiveLog(null, new EventUdDeviceLiveLogChangedParameters(7, DateTime.UtcNow, 1, 2, 41, 3, 5, null, 1, 0));
+
+            Assert.Same(set, grid.Rows[0].Cells["Fire"].Value);
+            Assert.Equal(41, Assert.Single(liveLog).EventId);
+        }
+
+        /// <summary>
+        /// An encrypted panel's login asks the device for the master key of the panel's mode: it is made
+        /// from the keys the activator's Configure stored (token and PIN, lines 3 and 4 of the connection);
+        /// a plain link has none.
+        /// </summary>
+        [Fact]
+        public void MasterKeyIsMadeFromTheStoredKeys()
+        {
+            device.Parameters = "user\npassword\nToken1\nPin22\n1234";
+            var events = (ZENBEZA.Panel.Connection.IPanelConnectionEvents)CreateDevice();
+
+            Assert.Equal(global::Ace.Ats.AdvancedControlPanel.MakeEncryptionKey(1, new[] { "Token1", "Pin22" }), events.GetMasterEncryptionKey(EncryptionMode.Aes128));
+            Assert.Null(events.GetMasterEncryptionKey(EncryptionMode.None));
+        }
+
+        /// <summary>
+        /// The scheduler's panel command (SchedulerCommand2, id 17) gets its settings bytes from the host:
+        /// the panel message they hold, as the family's message factory stores it, is sent to the panel.
+        /// </summary>
+        [Fact]
+        public void ScheduledPanelCommandSendsTheMessageItsSettingsHold()
+        {
+            IMessageFactory factory = ((IMessageFactoryProvider)new ZENBEZA.Panel.Connection.MessageFactoryProvider()).GetMessageFactory();
+            var stored = new MemoryStream();
+            factory.StoreMessage(stored, factory.CreateMessage("ProbeResponse"));
+
+            // No connection was accepted (the probe's message name is hidden), so the link waits no time
+            // for the panel's reply: the command ends in the connection's timeout once it has sent.
+            Assert.Throws<Exception>(() => CreateDevice().ExecuteCommand(17, stored.ToArray()));
+
+            Assert.True(panel.WaitForRequest(5000));
+            Assert.Equal(new byte[] { 0x41, 0 }, Assert.Single(panel.Requests));
+        }
+
+        /// <summary>
+        /// The event log (037's LogControl) reads the stored panel's time zone from its row in 059's panel
+        /// table, once the type maker's hidden XPath (where the log stops, above) is passed.
+        /// </summary>
+        [Fact]
+        public void EventLogReadsThePanelsTimeZoneFromItsRow()
+        {
+            using (IDbConnection connection = device.CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "UPDATE [panel] SET TimeOffset = 13, DstStartMonth = 2, DstStartWeek = 5, DstEndMonth = 9, DstEndWeek = 4, IsUtc = 1 WHERE panelid = 7";
+                command.ExecuteNonQuery();
+            }
+            IUdDeviceEvents instance = CreateDevice();
+            Assert.Throws<System.Xml.XPath.XPathException>(() => instance.ExecuteCommand(1));
+
+            var log = Field<ZENBEZA.Log.LogControl>(instance, "logControl");
+            log.CreateTimeZoneInfo();
+
+            var zone = Field<AtsTimeZoneInfo>(log, "deviceTzInfo");
+            Assert.Equal(new[] { 13, 3, 5, 10, 4 }, new[] { zone.Utc, zone.StartDaylightMonth, zone.StartDaylightWeek, zone.EndDaylightMonth, zone.EndDaylightWeek });
         }
     }
 
@@ -287,7 +387,7 @@ namespace Tests.Zenbeza
         /// A panel control of every kind these tests start: it records its calls and reports the state
         /// the test sets.
         /// </summary>
-        private sealed class Control : IControlFullSetArea, IControlDoor, IControlOutputTrigger, IControlWalkTest, IControlRangeTest, IControlCamera
+        private sealed class Control : IControlFullSetArea, IControlDoor, IControlOutputTrigger, IControlWalkTest, IControlRangeTest, IControlCamera, IControlEngineerReset
         {
             internal readonly List<string> Calls = new List<string>();
             internal volatile bool Disposed;
@@ -328,6 +428,9 @@ namespace Tests.Zenbeza
             public bool Deactivate(short outputId) { Call("Deactivate " + outputId); return true; }
             public bool SheduleActivate(short outputId) { Call("SheduleActivate " + outputId); return true; }
             public bool SheduleDeactivate(short outputId) { Call("SheduleDeactivate " + outputId); return true; }
+            public int GetResetCode() => 4321;
+            public void DoReset(int engineerResetCode) => Call("DoReset " + engineerResetCode);
+            public bool GetResetResult() => true;
 
             internal ControlAreaAlarm[] WalkList = new ControlAreaAlarm[0], WalkEvents = new ControlAreaAlarm[0], WalkResult = new ControlAreaAlarm[0];
             private int walkList, walkEvents, walkResult;
@@ -380,12 +483,36 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
-        /// The panel connection: each control begun is the test's control, asked for by its interface and
-        /// its areas (or privileges).
+        /// The session's CDC control (IControlCDC): it records its calls, and each device's state reads
+        /// as open.
+        /// </summary>
+        private sealed class CdcControl : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            internal readonly List<string> Calls = new List<string>();
+
+            internal CdcControl() : base(typeof(IControlCDC))
+            {
+            }
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage message)
+            {
+                var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)message;
+                lock (Calls)
+                    Calls.Add(call.MethodName + " " + string.Join(" ", call.Args));
+                object state = call.MethodName.EndsWith("State", StringComparison.Ordinal) ? new Dictionary<string, bool> { { "Open", true } } : null;
+                return new System.Runtime.Remoting.Messaging.ReturnMessage(state, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        /// <summary>
+        /// The panel connection: each control begun is the test's control (the CDC control its own),
+        /// asked for by its interface and its areas (or privileges).
         /// </summary>
         private sealed class Panel : IActiveSystemControl
         {
             internal readonly Control Control = new Control();
+            internal readonly CdcControl Cdc = new CdcControl();
+            internal readonly DateTime Time = new DateTime(2019, 6, 1, 8, 30, 0);
             internal readonly List<string> Begun = new List<string>();
             internal Exception Refusal;
 
@@ -403,13 +530,13 @@ namespace Tests.Zenbeza
                     Begun.Add(typeof(T).Name + " " + scope);
                 if (Refusal != null)
                     throw Refusal;
-                return (T)(object)Control;
+                return typeof(T) == typeof(IControlCDC) ? (T)Cdc.GetTransparentProxy() : (T)(object)Control;
             }
 
             public void RequestStatus(int deviceType, int[] indexes) { }
             public IDictionary<string, bool> UpdateDeviceStatus(int deviceType, int index) => null;
             public IList<IDictionary<string, bool>> UpdateDeviceStatuses(KeyValuePair<int, int>[] devices) => null;
-            public DateTime GetPanelDateTime() => DateTime.Now;
+            public DateTime GetPanelDateTime() => Time;
         }
 
         public CommandControlControllerTests()
@@ -678,6 +805,45 @@ namespace Tests.Zenbeza
 
             Assert.Empty(panel.Begun);
             Assert.Contains(log, e => e.Severity == UdLogSeverity.Warning);
+        }
+
+        /// <summary>
+        /// The reports' panel date (CommandControlReporter's header) is the panel's, read from the session.
+        /// </summary>
+        [Fact]
+        public void ReportsPanelDateIsReadFromTheSession()
+        {
+            Assert.Equal(panel.Time, controller.cch());
+        }
+
+        /// <summary>
+        /// The engineer reset code the view's reset item asks for is the session's engineer-reset
+        /// control's, which is let go after the read.
+        /// </summary>
+        [Fact]
+        public void ResetCodeIsReadFromTheEngineerResetControl()
+        {
+            Assert.Equal(4321, controller.GetResetCode());
+            Assert.Equal(new[] { "IControlEngineerReset " }, panel.Begun);
+            Assert.True(panel.Control.Disposed);
+        }
+
+        /// <summary>
+        /// The CDC view's state request (the none device's 7: a device kind of its list and the indexes it
+        /// shows) runs the CDC device controller on the session's CDC control: each listed device's state
+        /// is read and passed to the view under the CDC device type (44).
+        /// </summary>
+        [Fact]
+        public void CdcViewsStateRequestReadsEachListedDeviceOnTheCdcControl()
+        {
+            controller.PerformOperation(-1, 7, new int[0], 0, (int)ZENBEZADevices.Doors, "12;14;");
+
+            Assert.Equal(new[] { "IControlCDC #1698622548" }, panel.Begun);
+            Assert.Equal(new[] { "ReadCDCState 0 12", "ReadCDCState 0 14" }, panel.Cdc.Calls);
+            EventUdDeviceControlViewChangedParameters[] states = Views(ControlViewAction.DeviceAction);
+            Assert.Equal(new[] { 12, 14 }, states.Select(v => (int)v.ObjectValue[1]));
+            Assert.All(states, v => Assert.Equal(44, v.DeviceType));
+            Assert.Equal(new object[] { "Open", true }, (object[])states[0].ObjectValue[2]);
         }
     }
 }

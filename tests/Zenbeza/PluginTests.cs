@@ -3,8 +3,10 @@ using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
+using System.Xml.Linq;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
@@ -224,16 +226,66 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
-        /// Without the firmware update address in the settings, the smart notifications list no
-        /// channel and format no message.
+        /// The host's data anonymization removes the panel events older than its date: the raw events and
+        /// the uploaded log's EVENT rows, which the event log view reads.
+        /// </summary>
+        [Fact]
+        public void AnonymizationRemovesTheLogsOlderEvents()
+        {
+            var manager = Create<IUdManager>("ZENBEZA.Plugin.UdManagerAdapter", (IServiceProvider)device);
+            device.Scalar("INSERT INTO [EVENT] ([PanelId], [LogIndex], [Time]) VALUES (7, 1, '2020-01-01 00:00:00')");
+            device.Scalar("INSERT INTO [EVENT] ([PanelId], [LogIndex], [Time]) VALUES (7, 2, '2024-01-01 00:00:00')");
+
+            manager.RunDataAnonymization(null, new DateTime(2022, 1, 1));
+
+            Assert.Equal(2L, Convert.ToInt64(device.Scalar("SELECT [LogIndex] FROM [EVENT]")));
+            Assert.Equal(1L, Convert.ToInt64(device.Scalar("SELECT COUNT(*) FROM [EVENT]")));
+        }
+
+        /// <summary>
+        /// Without the firmware update address in the settings (ZENBEZA.FirmwareUpdateUrl), the smart
+        /// notifications list no channel and format no message. With it (a domain whose configuration
+        /// file sets it), the address is the channel while the database holds a panel, and a notification
+        /// on it is the panel's version text.
         /// </summary>
         [Fact]
         public void NotificationChannelsNeedTheUpdateAddressSetting()
         {
             var channels = Create<IUdSmartNotyficationChannels>("NotificationChannels", (IUdDbConnectionFactory)device);
+            device.Scalar("INSERT INTO [panel] (panelid, panelModel, panelSerialNumber) VALUES (7, 'ZB', '123')");
 
             Assert.Empty(channels.GetChannels(null));
-            Assert.Null(channels.FormatMessage(new Uri("http://127.0.0.1/"), "RTM_4.1.10"));
+            Assert.Null(channels.FormatMessage(new Uri(UpdateAddress), "RTM_4.1.10"));
+
+            XDocument configuration = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+            configuration.Root.Add(new XElement("appSettings", new XElement("add", new XAttribute("key", "ZENBEZA.FirmwareUpdateUrl"), new XAttribute("value", UpdateAddress))));
+            configuration.Save(Path.Combine(folder, "Tests.config"));
+            AppDomain domain = AppDomain.CreateDomain("ZenbezaSettings", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = Path.Combine(folder, "Tests.config") });
+            try
+            {
+                domain.SetData("database", Path.Combine(folder, "Zenbeza.db"));
+                domain.DoCallBack(NotifyWithTheUpdateAddress);
+                Assert.Equal(new[] { UpdateAddress }, (string[])domain.GetData("channels"));
+                Assert.Equal(new[] { "RTM_4.1.10", null }, (string[])domain.GetData("messages"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private const string UpdateAddress = "http://127.0.0.1/update/";
+
+        /// <summary>
+        /// In the domain with the update address set: the channels, and the messages on the update
+        /// address and on another.
+        /// </summary>
+        private static void NotifyWithTheUpdateAddress()
+        {
+            AppDomain domain = AppDomain.CurrentDomain;
+            var channels = Create<IUdSmartNotyficationChannels>("NotificationChannels", (IUdDbConnectionFactory)new Device((string)domain.GetData("database")));
+            domain.SetData("channels", channels.GetChannels(null).Select(channel => channel.ToString()).ToArray());
+            domain.SetData("messages", new[] { channels.FormatMessage(new Uri(UpdateAddress), "RTM_4.1.10"), channels.FormatMessage(new Uri("http://127.0.0.1/"), "RTM_4.1.10") });
         }
     }
 }

@@ -191,9 +191,12 @@ namespace ZENBEZA.CommandControl
             return StatusDevices.Where(d => d.ReportId != 0 && ((long)reportElements & d.ReportId) == d.ReportId).ToArray();
         }
 
+        /// <summary>
+        /// The panel's date and time, read from the command and control session (the report's panel date).
+        /// </summary>
         public DateTime cch()
         {
-            return DateTime.UtcNow;
+            return panelConnection.GetPanelDateTime();
         }
 
         /// <summary>
@@ -299,11 +302,14 @@ namespace ZENBEZA.CommandControl
         }
 
         /// <summary>
-        /// The panel's reset code: the link has no request for it, so there is none (0).
+        /// The panel's engineer reset code, asked of the session's engineer-reset control.
         /// </summary>
         public int GetResetCode()
         {
-            return 0;
+            using (IControlEngineerReset control = panelConnection.BeginControl<IControlEngineerReset>(new int[0]))
+            {
+                return control.GetResetCode();
+            }
         }
 
         /// <summary>

@@ -18,6 +18,15 @@ namespace ZENBEZA.Panel.Connection
             return this.events.GetLoginCredentials(warn).Value;
         }
 
+        /// <summary>
+        /// A message as the family's message factory stored it (IMessageFactory.StoreMessage), for
+        /// ExecuteMessage: the device's scheduled command keeps its message so.
+        /// </summary>
+        public Ace.IMessage LoadMessage(byte[] stored)
+        {
+            return this.messageFactory.LoadMessage(new System.IO.MemoryStream(stored));
+        }
+
         private sealed partial class ConnectionContext
         {
             /// <summary>
