@@ -252,7 +252,15 @@ CREATE TABLE [panel] (
     [panelLanguage] [int] NULL,
     [panelZoneScheme] [int] NULL,
     [panelWithXtdMode] [int] NULL,
-    [panelWithOsdpSupport] [int] NULL
+    [panelWithOsdpSupport] [int] NULL,
+    -- The panel's time zone, which the event log (037 LogControl.CreateTimeZoneInfo) reads: its zone (041's
+    -- AtsTimeZoneInfo index), daylight-saving start and end (month, week) and whether they apply.
+    [TimeOffset] [int] NOT NULL DEFAULT 0,
+    [DstStartMonth] [int] NOT NULL DEFAULT 0,
+    [DstStartWeek] [int] NOT NULL DEFAULT 0,
+    [DstEndMonth] [int] NOT NULL DEFAULT 0,
+    [DstEndWeek] [int] NOT NULL DEFAULT 0,
+    [IsUtc] [bit] NOT NULL DEFAULT 0
 );
 
 CREATE TABLE [tZENBEZA_TempUSER_USER_MEMBERSHIP] (
@@ -417,10 +425,10 @@ CREATE TABLE [TBL_LPDC_LP_LINK] (
 );
 
 CREATE TABLE [SCHE_SPECIALDAYS] (
-    [ID_SPECIALDAY] [int] NULL,
-    [ID_PANEL] [int] NULL,
-    [ID_INDEX] [int] NULL,
-    [NAME] [nvarchar](255) NULL
+    [ID_SPECIALDAY]   [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ID_PANEL]        [int]           NOT NULL,
+    [ID_INDEX]        [int]           NOT NULL,
+    [SPECIALDAY_NAME] [nvarchar](255) NULL
 );
 
 CREATE TABLE [SCHE_CALENDAR] (
@@ -430,7 +438,7 @@ CREATE TABLE [SCHE_CALENDAR] (
 );
 
 CREATE TABLE [EVENT] (
-    [Id] [int] IDENTITY(1,1) NOT NULL,
+    [Id] [int] IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [PanelId] [int] NULL,
     [LogIndex] [int] NULL,
     [Time] [datetime] NULL,
