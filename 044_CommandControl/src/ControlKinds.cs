@@ -114,10 +114,12 @@ internal enum TestOutcome
 
 /// <summary>
 /// The camera controls: pictures (PirCamController) and the range test (RangeTestController).
+/// The pictures are the camera's command 1, the command the router keys PirCamDlg under (as
+/// ZENBEZA 035's ControlKind.PirCam).
 /// </summary>
 internal enum CameraOperationMode
 {
-    Standard,
+    Standard = 1,
     RangeTest
 }
 

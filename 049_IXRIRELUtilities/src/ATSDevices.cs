@@ -56,8 +56,11 @@ namespace IXRIREL.Utilities
         LogicSequence,
         OutputElement,
         PIRCAM,
+        // The PIR camera as PirCamController reports it and ControlOperations dispatches it: the
+        // device the router keys PirCamDlg and the service form under, one number. Placed right
+        // after PIRCAM, whose name ToString keeps giving (DeviceServiceForm's caption).
+        Pir = PIRCAM,
         Panel,
-        Pir,
         Printer,
         Relay,
         RemoteInput,

@@ -2,6 +2,7 @@ extern alias Ixrirel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
 using Ixrirel::IXRIREL.CommandControl;
@@ -31,6 +32,10 @@ namespace IXRIREL.Tests
     using ControlMode = Ixrirel::ControlMode;
     using TestCallControl = Ixrirel::TestCallControl;
     using PirCamCommand = Ixrirel::PirCamCommand;
+    using CommandRouter = Ixrirel::CommandRouter;
+    using DeviceCommandKey = Ixrirel::DeviceCommandKey;
+    using IAsyncControlView = Ixrirel::IAsyncControlView;
+    using PirCamDlg = Ixrirel::IXRIREL.CommandControl.PirCam.PirCamDlg;
 
     // IXRIREL's own, not the global-namespace one SYTELOR 020's assembly shows the tests.
     using ClassID = IXRIREL.Utilities.ClassID;
@@ -208,6 +213,18 @@ namespace IXRIREL.Tests
             public int GetMemoryStatusBegin(int PEBid) => 1;
             public PEBData[] GetPebs() => Call("GetPebs") ? new[] { new PEBData(3, "Hall") } : null;
             public CameraData[] GetCameras(int PEBId) => new[] { new CameraData(8, "Door") };
+        }
+
+        private sealed class EngineerReset : FakeControl, IControlEngineerReset
+        {
+            public int GetResetCode() => Call("GetResetCode") ? 4321 : 0;
+            public void DoReset(int engineerResetCode) => Call("DoReset " + engineerResetCode);
+            public bool GetResetResult() => true;
+        }
+
+        private void Set(string field, object value)
+        {
+            typeof(CommandControlController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, value);
         }
 
         private ControlOperations.Created Start(ATSDevices device, int operation, int[] indexes, Session session)
@@ -408,6 +425,51 @@ namespace IXRIREL.Tests
                 var units = views.Single(view => view.ViewAction == ControlViewAction.GetResult && view.ResultType == 3);
                 Assert.Equal(new object[] { "#-1378811322", 3, "Hall", 8, "Door" }, (object[])units.ObjectValue);
             }
+        }
+
+        /// <summary>
+        /// A camera operation from the view (the PIR camera's command 1, PerformOperation) starts the camera
+        /// control, whose views reach the window the router keys under that device and command (PirCamDlg): the
+        /// window is set up on them, and its request for the boards goes back through PerformOperation to the control.
+        /// </summary>
+        [Fact]
+        public void CameraOperationOpensThePirCameraWindowThroughTheRouter()
+        {
+            Set("runningControls", new Dictionary<KeyValuePair<int, int>, Action<ServiceActions, object[]>>());
+            Set("failureLog", this);
+            var session = new Session(new Camera());
+            // The router's registration (RegisterHandlers) stops at another window's hidden image-list name
+            // (OperationProgressForm, ManifestStringTable -1378807925): the camera window is entered as it enters it.
+            var router = new CommandRouter { OperationRequested = (sender, e) => controller.PerformOperation((ATSDevices)e.DeviceType, e.CommandId, e.DeviceList, session, (ServiceActions)e.ActionType, e.Args) };
+            using (var dialog = new PirCamDlg(this, null))
+            {
+                ((Dictionary<DeviceCommandKey, IAsyncControlView>)typeof(CommandRouter).GetField("handlers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(router)).Add(new DeviceCommandKey(ATSDevices.PIRCAM, 1), dialog);
+                controller.DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); router.DispatchControlViewChange(this, null, e); };
+
+                controller.PerformOperation(ATSDevices.PIRCAM, 1, new int[0], session, ServiceActions.None, null);
+
+                IAsyncControlView window = router.FindHandler(ATSDevices.PIRCAM, 1);
+                Assert.Equal((int)ATSDevices.PIRCAM, window.GetAction().DeviceType);
+                session.Control.State = (int)ControlState.PIC_Ready;
+                WaitFor(() => ShownMode((int)PirCamCommand.Enabled));
+                window.OnButtonClicked(PirCamCommand.GetPEPs, null);
+                Assert.Contains("GetPebs", session.Control.Calls);
+            }
+        }
+
+        /// <summary>
+        /// The engineer reset code the view's reset items ask for (001's RequestResetCode) is read from the panel
+        /// through the session's engineer-reset control, which is closed again.
+        /// </summary>
+        [Fact]
+        public void ResetCodeIsReadThroughTheEngineerResetControl()
+        {
+            var session = new Session(new EngineerReset());
+            Set("panelConnection", session);
+
+            Assert.Equal(4321, controller.GetResetCode());
+            Assert.Equal(new[] { typeof(IControlEngineerReset) }, session.Opened);
+            Assert.True(session.Control.Disposed);
         }
 
         /// <summary>

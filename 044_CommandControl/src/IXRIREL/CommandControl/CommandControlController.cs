@@ -352,11 +352,15 @@ namespace IXRIREL.CommandControl
         }
 
         /// <summary>
-        /// The panel's engineer reset code: the link has no request for it, so there is none (0).
+        /// The panel's engineer reset code, read through the session's engineer-reset control; a
+        /// session that holds no such control refuses it (its exception reaches the caller).
         /// </summary>
         public int GetResetCode()
         {
-            return 0;
+            using (IControlEngineerReset control = panelConnection.BeginControl<IControlEngineerReset>(new int[0]))
+            {
+                return control.GetResetCode();
+            }
         }
 
         /// <summary>
