@@ -11,8 +11,10 @@ using UdPluginApi.Utilities;
 /// The plug-in's command catalogue: each command runs one of the device's ILogSink handlers and is
 /// enabled in the device states that handler accepts. (Written from the calls in PluginActivator and
 /// PanelDevicePlugin; the class was not in the tree. Which handler each identifier runs is chosen
-/// from the identifiers the code uses: 3 is the full upload, 11 the panel-code change, the scheduler's
-/// 3-7, 14 and 16-20; their names are hidden strings.)
+/// from the identifiers the code uses: 3 is the full upload, 11 the panel-code change (on the connection
+/// string AdjustPanelCode passes), the scheduler's 3-7, 14 and 16-20; 4 and 6 have a form without users
+/// (id | 0x10000, AdjustCommandIdentifier), 6's panel-master synchronisation reading no other; their
+/// names are hidden strings.)
 /// </summary>
 internal sealed class PanelCommands : IUdCommandInfo
 {
@@ -42,15 +44,17 @@ internal sealed class PanelCommands : IUdCommandInfo
             new PanelCommands(2, ResourceStrings.GetResourceText49, (sink, p) => sink.Insert(), false, false, UdPermissionType.UploadingEventLogAccess),
             new PanelCommands(3, ResourceStrings.GetResourceText55, (sink, p) => sink.Send(), true, true, UdPermissionType.ReadFromPanelAccess),
             new PanelCommands(4, ResourceStrings.GetResourceText47, (sink, p) => sink.Append(true), true, true, UdPermissionType.ReadAndWriteToPanelAccess),
+            new PanelCommands(4 | 0x10000, ResourceStrings.GetResourceText47, (sink, p) => sink.Append(false), true, true, UdPermissionType.ReadAndWriteToPanelAccess),
             new PanelCommands(5, ResourceStrings.GetResourceText47, (sink, p) => sink.Append(false), true, true, UdPermissionType.ReadAndWriteToPanelAccess),
             new PanelCommands(6, ResourceStrings.GetResourceText53, (sink, p) => sink.Update(), true, true, UdPermissionType.ReadAndWriteToPanelAccess),
+            new PanelCommands(6 | 0x10000, ResourceStrings.GetResourceText53, (sink, p) => sink.Update(), true, true, UdPermissionType.ReadAndWriteToPanelAccess),
             new PanelCommands(7, ResourceStrings.GetResourceText56, (sink, p) => sink.Submit(), true, true, UdPermissionType.UploadingEventLogAccess),
             new PanelCommands(8, ResourceStrings.GetResourceText52, (sink, p) => sink.Insert(true), true, false, UdPermissionType.ReadAndWriteToPanelAccess),
             new PanelCommands(9, ResourceStrings.GetResourceText52, (sink, p) => sink.Insert(false), true, false, UdPermissionType.ReadAndWriteToPanelAccess),
             new PanelCommands(10, ResourceStrings.GetResourceText51, (sink, p) => sink.Start2(), true, false, UdPermissionType.DiagnosticsAccess),
-            new PanelCommands(11, ResourceStrings.GetResourceText69, (sink, p) => sink.Reset(), true, false, UdPermissionType.SecureAccess),
+            new PanelCommands(11, ResourceStrings.GetResourceText69, (sink, p) => sink.Append(p != null && p.Length != 0 ? p[0] as string : null), true, false, UdPermissionType.SecureAccess),
             new PanelCommands(12, ResourceStrings.GetResourceText69, (sink, p) => sink.Flush(), false, false, UdPermissionType.SecureAccess),
-            new PanelCommands(13, ResourceStrings.GetResourceText69, (sink, p) => sink.Append(p != null && p.Length != 0 ? p[0] as string : null), true, false, UdPermissionType.SecureAccess),
+            new PanelCommands(13, ResourceStrings.GetResourceText69, (sink, p) => sink.Reset(), true, false, UdPermissionType.SecureAccess),
             new PanelCommands(14, ResourceStrings.GetResourceText51, (sink, p) => sink.Commit2(), true, true, UdPermissionType.ReadFromPanelAccess),
             new PanelCommands(15, ResourceStrings.GetResourceText51, (sink, p) => sink.Remove(), true, false, UdPermissionType.ReadFromPanelAccess),
             new PanelCommands(16, ResourceStrings.GetResourceText64, (sink, p) => sink.Insert(p), false, true, UdPermissionType.CommandAndControlActionsAccess),

@@ -43,7 +43,9 @@ using WarningException = System.ComponentModel.WarningException;
 internal sealed partial class PanelDevicePlugin
 {
     /// <summary>
-    /// The keys go to connection lines 2, 3 and 4, as ILogSink.Flush maps them.
+    /// The panel's key is changed first (the connection's master-key change, with the keys of lines 2
+    /// and 3 the key is made of, as BraleNix's device changes it); once the panel has taken it, the
+    /// keys go to connection lines 2, 3 and 4, as ILogSink.Flush maps them.
     /// </summary>
     private void ApplyMasterKeys(string[] keys)
     {
@@ -54,7 +56,7 @@ internal sealed partial class PanelDevicePlugin
             parameters.ConnectionLine3(keys[1]);
             parameters.ConnectionLine4(keys[2]);
             parameters.DeviceIdentifier = GetDeviceIdentifier();
-            ApplyConnectionParameters(parameters);
+            panelConnection.ChangeMasterEncryptionKey(this, () => ApplyConnectionParameters(parameters), keys[0], keys[1]);
         }
         catch (Exception exception)
         {

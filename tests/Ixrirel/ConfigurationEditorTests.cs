@@ -145,7 +145,7 @@ namespace IXRIREL.Tests
             // the tree: one is written in 065's format (as ConnectionTests does).
             string driver = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Ixrirel::IXRIREL.Panel.Connection.PanelConnection).Assembly.EscapedCodeBase).LocalPath), "IXRIREL", "IXRIREL.Panel.Connection.dll");
             Directory.CreateDirectory(Path.GetDirectoryName(driver));
-            new global::AcePanel.DriverImage(global::Ace.Ats.BraleNixPanel.ProtocolType).Add("Ats:Disconnect", 0x50, 2).Save(driver);
+            ConnectionTests.WriteFamilyDriver(driver);
             var device = new Context(database, 5);
             try
             {

@@ -33,7 +33,7 @@ namespace IXRIREL.Tests
         {
             global::Tests.EvteTix.ConnectionTests.WriteLinkDriver(linkDriver);
             Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
-            global::Tests.EvteTix.ConnectionTests.WriteFamilyDriver(familyDriver);
+            WriteFamilyDriver(familyDriver);
 
             // The panel's answers: model ATS1000, version A_1.4, MAC 00:0A:0B:0C:0D:0E, status text SITE-3.
             byte[] identity = new byte[54];
@@ -61,6 +61,19 @@ namespace IXRIREL.Tests
             panel.Dispose();
             File.Delete(linkDriver);
             Directory.Delete(Path.GetDirectoryName(familyDriver), true);
+        }
+
+        /// <summary>
+        /// The family's driver file, as every IXRIREL test that makes a connection writes it: EvteTix's messages (the
+        /// link is joined from 014) and the request of the master-key change (BuildRequestCommand, its two 12-byte
+        /// values). One content for all: the connections keep the driver first loaded while it is referenced
+        /// (MessageFactoryProvider).
+        /// </summary>
+        internal static void WriteFamilyDriver(string path)
+        {
+            global::Tests.EvteTix.ConnectionTests.FamilyDriver()
+                .Add("AutoConfigureRequest", 0x54, 37).With("Mode", DriverValue.Bytes, 2, 9).With("MacAddress", DriverValue.Bytes, 11, 13).With("VersionNo", DriverValue.Bytes, 24, 13)
+                .Save(path);
         }
 
         private static void Text(byte[] message, int offset, string text)

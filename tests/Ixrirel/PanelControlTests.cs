@@ -41,7 +41,7 @@ namespace IXRIREL.Tests
         {
             global::Tests.EvteTix.ConnectionTests.WriteLinkDriver(linkDriver);
             Directory.CreateDirectory(Path.GetDirectoryName(familyDriver));
-            global::Tests.EvteTix.ConnectionTests.WriteFamilyDriver(familyDriver);
+            ConnectionTests.WriteFamilyDriver(familyDriver);
             channel = new TcpCommunicationChannel("127.0.0.1", panel.Port);
             connection = new PanelConnection(1, this);
             connection.BindConnection(channel);

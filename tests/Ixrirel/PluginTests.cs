@@ -75,7 +75,7 @@ namespace IXRIREL.Tests
                 IServiceProvider services = plugin;
                 var activator = services.Resolve<IUdActivator>();
 
-                Assert.Equal(22, activator.GetCommandsInfo().Length);
+                Assert.Equal(24, activator.GetCommandsInfo().Length);
                 Assert.True(activator.IsCommandEnabled(3, UdDeviceState.Connected));
                 Assert.False(activator.IsCommandEnabled(3, UdDeviceState.Offline));
                 Assert.True(activator.IsCommandEnabled(1, UdDeviceState.Offline));

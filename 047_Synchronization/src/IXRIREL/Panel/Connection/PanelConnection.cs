@@ -1757,7 +1757,20 @@ namespace IXRIREL.Panel.Connection
 
         #region Maintenance and control
 
-        
+        /// <summary>
+        /// Change the master encryption keys.
+        /// </summary>
+        /// <param name="progressIndicator">User interface to display upload progress.</param>
+        /// <param name="done">Call back when completed successfully.</param>
+        /// <param name="passwords">Encryption passwords</param>
+        public void ChangeMasterEncryptionKey(IUdProgressIndicator progressIndicator, Action done, params string[] passwords)
+        {
+            BuildRequestCommand technician = new BuildRequestCommand(this, progressIndicator, passwords);
+
+            technician.Start(done);
+
+            GC.KeepAlive(technician);
+        }
         #endregion
 
         #region Synchronization
