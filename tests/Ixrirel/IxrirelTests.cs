@@ -147,12 +147,32 @@ namespace IXRIREL.Tests
             public void Dispose() => aes.Dispose();
         }
 
-        private sealed class NoLog : IUdFailureLog
+        private sealed class Log : IUdFailureLog
         {
-            public bool LogOn => false;
+            internal readonly List<string> Lines = new List<string>();
 
-            public void Write(string message)
+            public bool LogOn => true;
+
+            public void Write(string message) => Lines.Add(message);
+        }
+
+        /// <summary>
+        /// A backup the device exports as a native file (compressed, then scrambled: ExportBackup, which 001's
+        /// export manager calls) is read back by the probe (001's import manager) down to the backup's template
+        /// key, and stops at the key's hidden element name (ReadTemplateKey: StringPool 1068079697 read as an
+        /// XPath), where plain XML never gets.
+        /// </summary>
+        [Fact]
+        public void ExportedBackupIsProbedToItsHiddenKeyElement()
+        {
+            using (var scrambler = new AesScrambler())
+            using (var file = new MemoryStream())
             {
+                var log = new Log();
+                IXRIREL.PanelManager.PanelManager.ExportBackup(scrambler, new MemoryStream(Encoding.UTF8.GetBytes("<PanelManager><firmware>PanelManager</firmware><panelId>5</panelId></PanelManager>")), file);
+
+                Assert.False(IXRIREL.PanelManager.PanelManager.ProbeNativeFile(log, scrambler, null, new MemoryStream(file.ToArray())));
+                Assert.Contains("ReadTemplateKey", Assert.Single(log.Lines));
             }
         }
 
@@ -162,7 +182,7 @@ namespace IXRIREL.Tests
             using (var scrambler = new AesScrambler())
             {
                 var plain = new MemoryStream(Encoding.UTF8.GetBytes("<PanelManager><firmware>PanelManager</firmware></PanelManager>"));
-                Assert.False(IXRIREL.PanelManager.PanelManager.ProbeNativeFile(new NoLog(), scrambler, null, plain));
+                Assert.False(IXRIREL.PanelManager.PanelManager.ProbeNativeFile(new Log(), scrambler, null, plain));
             }
         }
 
