@@ -15,14 +15,15 @@ using UdPluginApi.Framework;
 sealed internal partial class CardUserForm
 {
     /// <summary>
-    /// The state of the form: reading (a reader chosen), waiting, or out of use.
+    /// The state of the form: reading (a reader chosen), waiting, or out of use (its learn card
+    /// control, LearnCardUserControl, sets it).
     /// </summary>
-    private enum ViewMode { Undefined = 0, Disconnected, Connected }
+    internal enum ViewMode { Undefined = 0, Disconnected, Connected }
 
     /// <summary>
     /// Whether the waiting picture shows.
     /// </summary>
-    private enum ViewVisibility { Hide = 0, Close, View, Show }
+    internal enum ViewVisibility { Hide = 0, Close, View, Show }
 
     /// <summary>
     /// The reader and its port as the list shows them.

@@ -7,9 +7,10 @@ namespace BraleNix.CommandControl
 {
     /// <summary>
     /// The area commands (the panel's views 1 to 3 list the areas' events, 5 is the walk test's
-    /// sensor list).
+    /// sensor list); the device's arm all and disarm all (DevicePlugin.PerformArmAll/PerformDisarmAll)
+    /// are the family's scheduler set and unset (035/044 AreaCommand).
     /// </summary>
-    public enum AreaCommand { None = 0, Unset = 1, Set = 2, Partset1 = 3, Walktest = 5 }
+    public enum AreaCommand { None = 0, Unset = 1, Set = 2, Partset1 = 3, Walktest = 5, SchedulerArm = 9, SchedulerDisarm = 10 }
 }
 
 /// <summary>
@@ -161,3 +162,8 @@ internal enum PirCamResponse { None = 0 }
 /// data, or the extended card data.
 /// </summary>
 internal enum ControlStatus { None = 0, AccessCardReader = 1, AccessCardData = 2 }
+
+/// <summary>
+/// The learn card of the card user view (CardUserForm, the router's AsyncControl command 8).
+/// </summary>
+internal enum LearnCardCommand { None = 0, LearnCard = 8 }

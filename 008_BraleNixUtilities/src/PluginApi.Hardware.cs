@@ -111,9 +111,13 @@ namespace BraleNix.Utilities
         Lift = 161,
         MIU = 162,
         OccDevice = 163,
-        PANEL = 164,
+        // The panel's controls (003 WalkTestControl, CommandHandlerBase) report under PANEL, the view router
+        // (ControlViewRouter) keys their views by Panel: one device type.
+        PANEL = Panel,
         PHONE = 165,
-        PIRCamera = 166,
+        // The PIR camera handler (003 PirCamCommandHandler) reports under PIRCamera, the router keys its
+        // window by CameraControl: one device type.
+        PIRCamera = CameraControl,
         Panel = 167,
         Panel_DevBoard = 168,
         PointCalendar = 169,

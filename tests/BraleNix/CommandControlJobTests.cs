@@ -11,6 +11,8 @@ using AcePanel;
 using BraleNixParts::BraleNix.CommandControl;
 using BraleNixParts::BraleNix.Panel.Connection;
 using global::BraleNix.Utilities;
+using UdPluginApi.Data;
+using UdPluginApi.Events;
 using UdPluginApi.Utilities;
 using Xunit;
 
@@ -19,6 +21,7 @@ namespace BraleNix.Tests
     // BraleNix's global-namespace types, by the assemblies' alias (other families' of the same names are visible too).
     using ItemIndex = BraleNixParts::ItemIndex;
     using IDeviceControl = BraleNixParts::IDeviceControl;
+    using ControlViewRouter = BraleNixParts::ControlViewRouter;
 
     /// <summary>
     /// BraleNix's command and control as the device class runs it: the controller's PerformOperation
@@ -35,19 +38,23 @@ namespace BraleNix.Tests
         private readonly string driver = Path.Combine(Path.GetDirectoryName(typeof(Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
         private readonly List<KeyValuePair<UdPluginApi.UdLogSeverity, string>> deviceLog = new List<KeyValuePair<UdPluginApi.UdLogSeverity, string>>();
         private readonly List<TimeSpan> panelTimes = new List<TimeSpan>();
+        private readonly List<EventUdDeviceControlViewChangedParameters> views = new List<EventUdDeviceControlViewChangedParameters>();
         private ICommunicationChannel channel;
         private PanelConnection connection;
 
         public CommandControlJobTests()
         {
             // The link's messages, and the session's: the message definitions (one hardware message,
-            // a factory constant), the message table's entries (each names a "Line"), the panel time.
+            // a factory constant), the message table's entries (each names a "Line"), the panel time, the
+            // learn card's request and result.
             ConnectionTests.LinkDriver(16).With("GetMessageDefinitions_NumHardwareMessages", DriverValue.Unsigned, 15, 1).Bytes(15, 1)
                 .Add("GetMessageDefinitions", 0x80, 2)
                 .Add("GetMessage", 0x82, 4).With("GetMessage_MessageId", DriverValue.Unsigned, 2, 2)
                 .Add("MessageEntry", 0x83, 3).With("Line", DriverValue.Unsigned, 2, 1)
                 .Add("GetPanelTime", 0x84, 2)
                 .Add("PanelTime", 0x85, 4).With("GetPanelTime_PanelTimeInUTC", DriverValue.PackedDate, 2, 2)
+                .Add("LearnCardForUser", 0x86, 2)
+                .Add("LearnCardForUserResult", 0x87, 2)
                 .Save(driver);
             // The loader keeps a driver it loaded while it is in use: this file's replaces it.
             Ace.Messages.MessageDriverLoader.LoadDriver(driver, true);
@@ -94,7 +101,20 @@ namespace BraleNix.Tests
             Set(controller, "statusDevices", new List<StatusDeviceData>());
             Set(controller, "controls", new Dictionary<KeyValuePair<ATSDevices, int>, IDeviceControl>());
             controller.DeviceLogCallback = (sender, e) => { lock (deviceLog) deviceLog.Add(new KeyValuePair<UdPluginApi.UdLogSeverity, string>(e.Severity, e.Message)); };
+            controller.DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); };
             return controller;
+        }
+
+        /// <summary>
+        /// An action of the control's view, which the view sends under the device type and command
+        /// the control reported it under (the router hands the view those of the change it opened it for).
+        /// </summary>
+        private void SendFromView(CommandControlController controller, IActiveSystemControl control, ServiceActions action, params object[] args)
+        {
+            EventUdDeviceControlViewChangedParameters opened;
+            lock (views)
+                opened = views.First();
+            controller.PerformOperation((ATSDevices)opened.DeviceType, opened.CommandIdentifier, null, control, action, args);
         }
 
         private static void Set(object target, string field, object value)
@@ -133,6 +153,8 @@ namespace BraleNix.Tests
         [InlineData(ATSDevices.AreasDev, (int)AreaCommand.Unset, "IControlUnsetArea")]
         [InlineData(ATSDevices.AreasDev, (int)AreaCommand.Partset1, "IControlPartSetArea")]
         [InlineData(ATSDevices.AreasDev, (int)AreaCommand.Walktest, "IControlWalkTest")]
+        [InlineData(ATSDevices.AreasDev, (int)AreaCommand.SchedulerArm, "IControlFullSetArea")]
+        [InlineData(ATSDevices.AreasDev, (int)AreaCommand.SchedulerDisarm, "IControlUnsetArea")]
         [InlineData(ATSDevices.Keypad, 1, "IControlTestCall")]
         [InlineData(ATSDevices.Complex, 0, "IControlRangeTest")]
         [InlineData(ATSDevices.AccessControllerLocal, 1, "IControlSecureData")]
@@ -177,7 +199,7 @@ namespace BraleNix.Tests
             CommandControlController controller = Controller(control);
 
             controller.PerformOperation(ATSDevices.UserDev, (int)ItemIndex.PhoneNumber, new[] { 5 }, control, ServiceActions.None, null);
-            controller.PerformOperation(ATSDevices.UserDev, (int)ItemIndex.PhoneNumber, new[] { 5 }, control, ServiceActions.Start, new object[] { null, "0123456", "1234" });
+            SendFromView(controller, control, ServiceActions.Start, null, "0123456", "1234");
 
             Assert.Equal(new[] { "PhoneNumberError", "PinError" }, deviceLog.Where(entry => entry.Key == UdPluginApi.UdLogSeverity.Error).Select(entry => entry.Value));
         }
@@ -197,20 +219,94 @@ namespace BraleNix.Tests
         }
 
         /// <summary>
-        /// A view's action goes to the control running for its device and command; Close stops it,
-        /// and a later action finds none and is logged.
+        /// The PIR camera handler reports its view under its device type and command; the router opens
+        /// the view registered for them (the camera window), and the view's Close, sent back under them,
+        /// stops the control (it reports the view's end); a later action finds no control and is logged.
         /// </summary>
         [Fact]
         public void ActionsGoToTheRunningControlAndCloseStopsIt()
         {
             PanelConnection control = Started();
             CommandControlController controller = Controller(control);
-            controller.PerformOperation(ATSDevices.AreasDev, (int)AreaCommand.Unset, new[] { 1 }, control, ServiceActions.None, null);
+            var routerLog = new List<string>();
+            var router = new ControlViewRouter(this, null);
+            router.Initialize((sender, e) => routerLog.Add(e.Message), null, null);
+            controller.DeviceControlViewActionCallback += (sender, e) => router.HandleViewChanged(null, e);
+            controller.PerformOperation(ATSDevices.PIRCamera, 1, new[] { 2 }, control, ServiceActions.None, null);
 
-            controller.PerformOperation(ATSDevices.AreasDev, (int)AreaCommand.Unset, new[] { 1 }, control, ServiceActions.Close, null);
-            controller.PerformOperation(ATSDevices.AreasDev, (int)AreaCommand.Unset, new[] { 1 }, control, ServiceActions.Confirm, null);
+            SendFromView(controller, control, ServiceActions.Close);
+            SendFromView(controller, control, ServiceActions.Start);
 
-            Assert.Equal("AreasDev 1 Confirm", deviceLog.Last().Value);
+            Assert.Empty(routerLog);
+            Assert.Equal(new[] { ControlViewAction.StartControl, ControlViewAction.EndControl }, views.Select(v => v.ViewAction).ToArray());
+            Assert.Equal(ATSDevices.CameraControl + " 1 Start", deviceLog.Last().Value);
+        }
+
+        /// <summary>
+        /// The view's own panel commands ask the session for their panel control: the walk-test mode,
+        /// the engineer reset (the code the view sends) and the configuration card switch, each refused
+        /// by its factory (no family holds them panel-side).
+        /// </summary>
+        [Theory]
+        [InlineData(3, 1, "IControlWalkTestMode")]
+        [InlineData(5, 4321, "IControlEngineerReset")]
+        [InlineData(10, true, "IControlSecureData")]
+        public void ViewsPanelCommandsAskForTheirControl(int operation, object argument, string kind)
+        {
+            PanelConnection control = Started();
+
+            Exception refused = Record.Exception(() => Controller(control).PerformOperation(CommandControlView.NoneDevice, operation, new int[0], control, ServiceActions.None, new[] { argument }));
+
+            Assert.IsType<NotSupportedException>(refused);
+            Assert.Equal(kind, refused.Message);
+        }
+
+        /// <summary>
+        /// The reset code the view offers is asked of the session's engineer reset control (refused).
+        /// </summary>
+        [Fact]
+        public void ResetCodeIsAskedOfTheEngineerResetControl()
+        {
+            PanelConnection control = Started();
+
+            Exception refused = Record.Exception(() => Controller(control).GetResetCode());
+
+            Assert.Equal("IControlEngineerReset", refused?.Message);
+        }
+
+        /// <summary>
+        /// The card user view's operation starts the learn card control on the panel's (006): the view
+        /// is told the user (kind 1: number, name) and the readers (kind 2) and is set reading; the card
+        /// it sends is learned for the user, which stops at the panel control's hidden property names
+        /// (StringTable -305082095), and the error reaches the view (kind 5).
+        /// </summary>
+        [Fact]
+        public void CardUserViewsCardIsLearnedOnThePanelsLearnCardControl()
+        {
+            PanelConnection control = Started();
+            CommandControlController controller = Controller(control);
+
+            controller.PerformOperation(ATSDevices.AsyncControl, 8, new[] { 5 }, control, ServiceActions.None, null);
+            WaitFor(() => Views(ControlViewAction.SelectedIndicators).Any());
+            SendFromView(controller, control, ServiceActions.Activate, new byte[] { 1, 2, 3 });
+            WaitFor(() => Views(ControlViewAction.IndicatorsData).Length == 3);
+
+            Assert.Equal(new[] { 1, 2, 5 }, Views(ControlViewAction.IndicatorsData).Select(v => (int)v.ObjectValue[0]));
+            Assert.Equal(new object[] { 1, 5, null }, Views(ControlViewAction.IndicatorsData)[0].ObjectValue);
+        }
+
+        private EventUdDeviceControlViewChangedParameters[] Views(ControlViewAction action)
+        {
+            lock (views)
+                return views.Where(v => v.ViewAction == action).ToArray();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(10);
+            while (!condition() && DateTime.UtcNow < end)
+                System.Threading.Thread.Sleep(20);
+            Assert.True(condition());
         }
 
         void IPanelStatusObserver.UpdateDeviceFlags(int deviceType, int deviceIndex, IDictionary<string, bool> deviceFlags) { }

@@ -4,6 +4,7 @@
 // polls and releases its panel control the same way. The rest are the names BraleNix's controls call
 // the base's members by (each file of 003 names them its own way).
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using BraleNix.CommandControl;
 using BraleNix.Utilities;
@@ -41,6 +42,12 @@ internal interface IDeviceControl
     void Stop();
     bool IsFinished();
     void ExecuteServiceAction(ServiceActions action, object[] arguments);
+
+    /// <summary>
+    /// The device type and command the control reports its view changes under; its view sends its
+    /// actions back under them.
+    /// </summary>
+    KeyValuePair<ATSDevices, int> ViewKey { get; }
 }
 
 internal abstract partial class DeviceControlBase<ConfigurationType, CommandEnumType> : IDeviceControl
@@ -59,6 +66,8 @@ internal abstract partial class DeviceControlBase<ConfigurationType, CommandEnum
     bool IDeviceControl.IsFinished() => this.IsFinished();
 
     void IDeviceControl.ExecuteServiceAction(ServiceActions action, object[] arguments) => this.ExecuteServiceAction(action, arguments);
+
+    KeyValuePair<ATSDevices, int> IDeviceControl.ViewKey => new KeyValuePair<ATSDevices, int>(this.Device, (int)(object)this.GetParameter());
 
     /// <summary>
     /// Asks the panel for the control, attaches the control's listeners and handles its first

@@ -236,9 +236,11 @@ namespace BraleNix.CommandControl
         /// <summary>
         /// Runs a device operation from the view (DevicePlugin.PerformOperation). An operation with
         /// no action starts the control of its device and command (CreateControl) on the panel
-        /// connection, in place of the one running for it; the view's actions (Start, Confirm,
-        /// Inhibit...) go to that control, Close stops it. Setting the panel's time and reading
-        /// the visible records' flags run at once.
+        /// connection, in place of the one running for it; the actions of its view (Start, Confirm,
+        /// Inhibit...), which the view sends under the device type and command the control reports
+        /// it under, go to that control, Close stops it. The view's own panel commands (walk-test
+        /// mode, the panel's time, the reset code, the visible records' flags, the configuration
+        /// card switch) run at once.
         /// </summary>
         public void PerformOperation(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
         {
@@ -250,10 +252,11 @@ namespace BraleNix.CommandControl
                 IDeviceControl running;
                 lock (controls)
                 {
-                    controls.TryGetValue(key, out running);
-                    if (action == ServiceActions.Close)
+                    KeyValuePair<KeyValuePair<ATSDevices, int>, IDeviceControl> entry = controls.LastOrDefault(c => c.Key.Equals(key) || c.Value.ViewKey.Equals(key));
+                    running = entry.Value;
+                    if (running != null && action == ServiceActions.Close)
                     {
-                        controls.Remove(key);
+                        controls.Remove(entry.Key);
                     }
                 }
 
@@ -273,11 +276,41 @@ namespace BraleNix.CommandControl
                 return;
             }
 
+            if (device == CommandControlView.NoneDevice && operation == 3)
+            {
+                using (IControlWalkTestMode walkTestMode = control.BeginControl<IControlWalkTestMode>(new int[0]))
+                {
+                    walkTestMode.ChangeWalkTestMode((WalkTestMode)(int)args[0]);
+                }
+
+                return;
+            }
+
             if (device == CommandControlView.NoneDevice && operation == 4)
             {
                 using (IControlChangeDateTime dateTime = control.BeginControl<IControlChangeDateTime>(new int[0]))
                 {
                     dateTime.SetTimeDate((DateTime)args[0]);
+                }
+
+                return;
+            }
+
+            if (device == CommandControlView.NoneDevice && operation == 5)
+            {
+                using (IControlEngineerReset reset = control.BeginControl<IControlEngineerReset>(new int[0]))
+                {
+                    reset.DoReset((int)args[0]);
+                }
+
+                return;
+            }
+
+            if (device == CommandControlView.NoneDevice && operation == 10)
+            {
+                using (IControlSecureData secureData = control.BeginControl<IControlSecureData>(new int[0]))
+                {
+                    secureData.SetCardConfig((bool)args[0]);
                 }
 
                 return;
@@ -314,7 +347,8 @@ namespace BraleNix.CommandControl
 
         /// <summary>
         /// The control of a device's command, by the device the controls themselves stand for: the
-        /// areas' unset, part-set and walk test, the user's phone number and PIN, the keypad's test
+        /// areas' unset, part-set and walk test (arming all areas sets them, disarming all unsets them),
+        /// the card user view's learn card, the user's phone number and PIN, the keypad's test
         /// call, the range test of the cameras (Complex), the card reader's secure data, the PC
         /// connection, the Display's device actions, the CDC lifts and floors and the PIR cameras;
         /// the CDC view's device commands (device 44) run their handler at once. Null: no control.
@@ -327,13 +361,18 @@ namespace BraleNix.CommandControl
                     switch ((AreaCommand)operation)
                     {
                         case AreaCommand.Unset:
+                        case AreaCommand.SchedulerDisarm:
                             return new AreaCommandControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, DeviceControlProgressChangedCallback);
+                        case AreaCommand.SchedulerArm:
+                            return new FullSetController(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, AreaCommand.SchedulerArm);
                         case AreaCommand.Partset1:
                             return new PartSetController(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback);
                         case AreaCommand.Walktest:
                             return new WalkTestControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, args.Length > 0 ? (WalktestParam)(int)args[0] : WalktestParam.None);
                     }
                     return null;
+                case ATSDevices.AsyncControl:
+                    return (LearnCardCommand)operation == LearnCardCommand.LearnCard && indexes.Length > 0 ? new LearnCardUserControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback) : null;
                 case ATSDevices.UserDev:
                     if ((ItemIndex)operation != ItemIndex.PhoneNumber || indexes.Length == 0)
                     {
@@ -436,11 +475,14 @@ namespace BraleNix.CommandControl
         }
 
         /// <summary>
-        /// The panel's reset code: the link has no request for it, so there is none (0).
+        /// The panel's reset code, asked of the session's engineer reset control.
         /// </summary>
         public int GetResetCode()
         {
-            return 0;
+            using (IControlEngineerReset reset = panelConnection.BeginControl<IControlEngineerReset>(new int[0]))
+            {
+                return reset.GetResetCode();
+            }
         }
 
         /// <summary>
