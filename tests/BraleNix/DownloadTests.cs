@@ -22,8 +22,9 @@ namespace BraleNix.Tests
     /// SynchronizeReport) against stubs/AcePanel, into the family's database (051 Scripts/1.0.sql):
     /// both ask the panel for download access, then stop at the model's synchronisation definition
     /// (the family's definition files are not in the tree); behind that stop, with a definition of one
-    /// block, the download reads the block's records into the database and the report lists where the
-    /// panel and the database differ.
+    /// block, the download reads the block's records into the database, the synchronisation with the
+    /// database as master writes the database's differing records to the panel, and the report lists
+    /// where the panel and the database differ.
     /// </summary>
     [Collection("BraleNix panel link")]
     public sealed class DownloadTests : IPanelConnectionEvents, IUdFailureLog, IDisposable
@@ -141,6 +142,33 @@ namespace BraleNix.Tests
             SynchronizeReport zones = Assert.Single(report);
             Assert.Equal(1, zones.RecordType);
             Assert.Equal(new[] { RecordChangedStatus.Panel, RecordChangedStatus.Both, RecordChangedStatus.Database }, zones.GetItems().Select(item => item.Status).ToArray());
+        }
+
+        /// <summary>
+        /// The synchronisation with the database as master (SynchronizationDLMaster's options, no Download)
+        /// reads the block's records from the panel and writes the database's that differ to it, as their
+        /// reply: one the panel holds otherwise, one it lacks; the one alike isn't written, and the
+        /// database keeps its records.
+        /// </summary>
+        [Fact]
+        public void DatabaseMasterSynchronisationWritesTheDatabasesDifferingRecordsToThePanel()
+        {
+            PanelConnection accepted = Accepted(0, 1, 0, 0, 0, 0);
+            Execute("INSERT INTO PANEL_BLOCKS (PANEL_ID, BLOCK_TYPE, BLOCK_INDEX, DATA) VALUES (5, 1, 1, '" + Hex(Zone("Hall")) + "')");
+            Execute("INSERT INTO PANEL_BLOCKS (PANEL_ID, BLOCK_TYPE, BLOCK_INDEX, DATA) VALUES (5, 1, 2, '" + Hex(Zone("Gate")) + "')");
+            Execute("INSERT INTO PANEL_BLOCKS (PANEL_ID, BLOCK_TYPE, BLOCK_INDEX, DATA) VALUES (5, 1, 3, '" + Hex(Zone("Yard")) + "')");
+            panel.Answer(0x90, Zone("Hall"), Zone("Door"), new byte[] { 0x92, 0 });
+            panel.Answer(0x91, new byte[] { 0x92, 0 });
+
+            new DownloadOperation(database, accepted, null, DownloadOperation.DownloadOptions.UseDownloadRecordHandler).Download(ZoneDefinition());
+
+            Assert.Equal(new[] { Zone("Gate"), Zone("Yard") }, panel.Requests.Where(request => request[0] == 0x91).ToArray());
+            Assert.Equal(new[] { Hex(Zone("Hall")), Hex(Zone("Gate")), Hex(Zone("Yard")) }, Rows().Values);
+        }
+
+        private static string Hex(byte[] data)
+        {
+            return BitConverter.ToString(data).Replace("-", string.Empty);
         }
 
         private void Execute(string sql)

@@ -4,11 +4,13 @@
 // names each block: its record type, the request that reads a record by its index, the reply a
 // configured record comes back as and the number of records. Written in its plainest form:
 //   <Synchronization><Block Type="1" Request="..." Reply="..." Index="..." Count="..."/></Synchronization>
-// A record is kept as the hex text of the reply's data, in the family's PANEL_BLOCKS table (051).
+// A record is kept as the hex text of the reply's data, in the family's PANEL_BLOCKS table (051); the
+// synchronisation with the database as master sends a kept record back to the panel as that reply.
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.IO;
 using System.Xml;
 using Ace;
 using Ace.Ats;
@@ -70,6 +72,28 @@ namespace BraleNix.Panel.Connection
             }
 
             return records;
+        }
+
+        /// <summary>
+        /// Writes a record the database keeps to the panel: its reply's data, loaded by the link's
+        /// message factory in its stored form (0xAC 0xE2, the protocol type, the length, the data), is
+        /// sent to the panel.
+        /// </summary>
+        internal void WritePanel(PanelConnection connection, string record)
+        {
+            var data = new byte[record.Length / 2];
+            for (int i = 0; i < data.Length; i++)
+            {
+                data[i] = byte.Parse(record.Substring(i * 2, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+            }
+
+            IMessageFactory factory = connection.CreateMessage(Reply).Factory;
+            int protocolType = factory.Driver.ProtocolType;
+            var stored = new MemoryStream();
+            stored.Write(new byte[] { 0xAC, 0xE2, (byte)(protocolType >> 24), (byte)(protocolType >> 16), (byte)(protocolType >> 8), (byte)protocolType, (byte)(data.Length >> 8), (byte)data.Length }, 0, 8);
+            stored.Write(data, 0, data.Length);
+            stored.Position = 0;
+            connection.EndSendRequest(connection.BeginSendRequest(factory.LoadMessage(stored), null));
         }
 
         /// <summary>

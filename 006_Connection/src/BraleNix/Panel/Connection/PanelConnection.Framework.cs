@@ -251,8 +251,8 @@ namespace BraleNix.Panel.Connection
     }
 
     /// <summary>
-    /// Download of the panel configuration into the database, by the model's synchronization
-    /// definition.
+    /// Download of the panel configuration into the database, or synchronisation with the database
+    /// as master, by the model's synchronization definition.
     /// </summary>
     internal class DownloadOperation : ConnectionOperation
     {
@@ -306,7 +306,7 @@ namespace BraleNix.Panel.Connection
         }
 
         /// <summary>
-        /// Reads the panel's blocks the definition names into the database.
+        /// Reads the panel's blocks the definition names (Download).
         /// </summary>
         protected virtual void DefinitionLoaded(string definition)
         {
@@ -315,7 +315,9 @@ namespace BraleNix.Panel.Connection
         }
 
         /// <summary>
-        /// Each block's configured records, read from the panel, replace the database's.
+        /// Each block's configured records, read from the panel: a download (Download) puts them in
+        /// the database in place of the database's; a synchronisation with the database as master
+        /// writes the database's records that the panel lacks or holds otherwise to the panel.
         /// </summary>
         internal void Download(XmlDocument definition)
         {
@@ -324,7 +326,19 @@ namespace BraleNix.Panel.Connection
             {
                 int done = i;
                 IDictionary<int, string> records = blocks[i].ReadPanel(bdj(), percent => GetProgressIndicator()?.Progress((done * 100 + percent) / blocks.Count, null));
-                blocks[i].Store(database, bdj().GetPanelId(), records);
+                if ((options & DownloadOptions.Download) != 0)
+                {
+                    blocks[i].Store(database, bdj().GetPanelId(), records);
+                    continue;
+                }
+
+                foreach (KeyValuePair<int, string> stored in blocks[i].ReadDatabase(database, bdj().GetPanelId()))
+                {
+                    if (!records.TryGetValue(stored.Key, out string panelRecord) || !StringComparer.Ordinal.Equals(panelRecord, stored.Value))
+                    {
+                        blocks[i].WritePanel(bdj(), stored.Value);
+                    }
+                }
             }
         }
 
