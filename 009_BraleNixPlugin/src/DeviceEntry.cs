@@ -3,7 +3,8 @@
 // Each command runs one of the device's entry points (ICommandSink). Which entry point each id runs
 // is chosen from DevicePlugin: 3 is the full upload (ExecuteFullUpload), 11 the panel-code change
 // (AdjustPanelCode, one string argument), 4 and 6 have a form without users (id | 0x10000,
-// AdjustCommandIdentifier), 22 is the firmware upgrade the image editor raises, and each dialog
+// AdjustCommandIdentifier), 22 is the firmware upgrade the image editor raises (its arguments come flat,
+// Rewind reads them as one array), and each dialog
 // command (even id from 5000) raises the odd id after it with the dialog's result. The captions are
 // not in the tree: the jobs' names stand in.
 using System;
@@ -63,7 +64,7 @@ internal sealed class DeviceEntry : IUdCommandInfo
             new DeviceEntry(19, "Command and control", UdPermissionType.CommandAndControlActionsAccess, true, false, (sink, args) => sink.Open(args)),
             new DeviceEntry(20, "Command and control", UdPermissionType.CommandAndControlFlagsSetupAccess, true, false, (sink, args) => sink.Close(args)),
             new DeviceEntry(21, "Controller file", UdPermissionType.ReadAndWriteToPanelAccess, true, false, (sink, args) => sink.Ping()),
-            new DeviceEntry(22, "Firmware upgrade", UdPermissionType.ReadAndWriteToPanelAccess, true, false, (sink, args) => sink.Rewind(args)),
+            new DeviceEntry(22, "Firmware upgrade", UdPermissionType.ReadAndWriteToPanelAccess, true, false, (sink, args) => sink.Rewind(new object[] { args })),
             new DeviceEntry(23, "Firmware image", UdPermissionType.EditPanelConfigurationDataAccess, false, true, (sink, args) => sink.Close()),
             new DeviceEntry(24, "Offline configuration", UdPermissionType.BrowsePanelDataAccess, false, true, (sink, args) => sink.Stop4()),
             new DeviceEntry(25, "Select devices", UdPermissionType.BrowsePanelDataAccess, false, true, (sink, args) => sink.SelectDevices(args)),

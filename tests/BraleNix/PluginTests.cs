@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Xml.Linq;
 using RalroLin.Api;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
@@ -104,15 +106,64 @@ namespace BraleNix.Tests
 
         /// <summary>
         /// Without the firmware update address in the settings (BraleNix.FirmwareUpdateUrl), the plug-in's
-        /// smart notifications list no channel and format no message.
+        /// smart notifications list no channel and format no message; with it (in a domain whose
+        /// configuration names it), the address is the channel while the database holds a panel, and a
+        /// panel's version is the message for it.
         /// </summary>
         [Fact]
         public void NotificationChannelsNeedTheUpdateAddressSetting()
         {
             var channels = (IUdSmartNotyficationChannels)CreatePlugin().GetService(typeof(IUdSmartNotyficationChannels));
+            string folder = Path.Combine(Path.GetTempPath(), "BraleNixChannels" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            XDocument configuration = XDocument.Load(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
+            configuration.Root.Add(new XElement("appSettings", new XElement("add", new XAttribute("key", "BraleNix.FirmwareUpdateUrl"), new XAttribute("value", "http://127.0.0.1/firmware/"))));
+            configuration.Save(Path.Combine(folder, "Tests.dll.config"));
+            AppDomain domain = AppDomain.CreateDomain("BraleNix.FirmwareUpdateUrl", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = Path.Combine(folder, "Tests.dll.config") });
+            try
+            {
+                Assert.Empty(channels.GetChannels(null));
+                Assert.Null(channels.FormatMessage(new Uri("http://127.0.0.1/firmware/"), "MR_4.1"));
 
-            Assert.Empty(channels.GetChannels(null));
-            Assert.Null(channels.FormatMessage(new Uri("http://127.0.0.1/"), "MR_4.1"));
+                domain.SetData("folder", folder);
+                domain.DoCallBack(ReadChannels);
+
+                Assert.Equal(new[] { "http://127.0.0.1/firmware/" }, (string[])domain.GetData("channels"));
+                Assert.Equal(new global::BraleNix.Utilities.PanelVersion("MR_4.1").ToString(), domain.GetData("message"));
+                Assert.Null(domain.GetData("other"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// The plug-in's smart notifications over a BraleNix database (051's script) holding a panel.
+        /// </summary>
+        private static void ReadChannels()
+        {
+            AppDomain domain = AppDomain.CurrentDomain;
+            string file = Path.Combine((string)domain.GetData("folder"), "BraleNix.db");
+            ApplicationDatabase.CreateStandIn(file, Path.Combine(domain.BaseDirectory, "..", "..", "051_BraleNixA", "Scripts", "1.0.sql"));
+            var panels = new PanelManagerDeviceTests.Context(file, 7);
+            using (System.Data.IDbConnection connection = panels.CreateConnection())
+            using (System.Data.IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO SYSTEM_T (PINLEN, CFGRECID) VALUES (4, 7)";
+                command.ExecuteNonQuery();
+            }
+
+            using (var environment = new ApplicationDatabase())
+            {
+                IServiceProvider host = IocBuilder.Create().RegisterInstance<IUdEnvironmentInfo>(environment).RegisterInstance<IUdDbConnectionFactory>(panels).RegisterInstance<IUdFailureLog>(panels).ToServiceProvider();
+                IServiceProvider plugin = new BraleNixAPlugin.BraleNixAPanelPlugin(host);
+                var channels = (IUdSmartNotyficationChannels)plugin.GetService(typeof(IUdSmartNotyficationChannels));
+                domain.SetData("channels", channels.GetChannels(null).Select(uri => uri.ToString()).ToArray());
+                domain.SetData("message", channels.FormatMessage(new Uri("http://127.0.0.1/firmware/"), "MR_4.1"));
+                domain.SetData("other", channels.FormatMessage(new Uri("http://127.0.0.1/other/"), "MR_4.1"));
+            }
         }
     }
 }
