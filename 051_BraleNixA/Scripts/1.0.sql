@@ -222,7 +222,43 @@ CREATE TABLE [InputUser] (
 
 CREATE TABLE [Person] (
     [ID] [int] NULL,
-    [PD_Name] [nvarchar](255) NULL
+    [PD_Name] [nvarchar](255) NULL,
+    [PD_DisplayID] [nvarchar](255) NULL
+);
+
+-- The panel's devices and input groups as 004's ConfigService (joined from EvteTix 012) reads and adds them: a
+-- device (PRPH_No, its serial SER_No, the user USR_NO it holds, its card CARD_No), an input group of a related
+-- device (InUSR_NO), both numbered from START_GLOBAL_NO. A device's module and board, and its firmware, as 004's
+-- CustomReportsProvider reads them (the device's Id is the panel's, ParentId its module, the module's Parent its board).
+CREATE TABLE [Device] (
+    [Id] [int] NULL,
+    [ParentId] [int] NULL,
+    [unit_firmware_version] [nvarchar](255) NULL,
+    [PANEL_NO] [int] NULL,
+    [PRPH_No] [int] NULL,
+    [RELATED_DEV] [int] NULL,
+    [START_GLOBAL_NO] [int] NULL,
+    [CARD_No] [int] NULL,
+    [Name] [nvarchar](255) NULL,
+    [USR_NO] [int] NULL,
+    [SER_No] [int] NULL
+);
+
+CREATE TABLE [Group] (
+    [PANEL_NO] [int] NULL,
+    [RELATED_DEV] [int] NULL,
+    [START_GLOBAL_NO] [int] NULL,
+    [InUSR_NO] [int] NULL
+);
+
+CREATE TABLE [Module] (
+    [Id] [int] NULL,
+    [Parent] [int] NULL
+);
+
+CREATE TABLE [CenturionBoard] (
+    [Id] [int] NULL,
+    [mac_address] [nvarchar](255) NULL
 );
 
 CREATE TABLE [OutputUser] (

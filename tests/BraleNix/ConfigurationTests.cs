@@ -6,13 +6,18 @@ using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
 using global::BraleNix.Utilities;
+using UdPluginApi;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
 using UdPluginApi.Utilities;
 using Xunit;
+using ZalvaRel.CustomReports;
 using DeviceDataCleaner = BraleNixConfiguration::DeviceDataCleaner;
 using Schedule = BraleNixConfiguration::BraleNix.ConfigurationControl.Schedules.Entities.Schedule;
 using BraleNixScheduleRepository = BraleNixConfiguration::ScheduleRepository;
 using ScheduleUsageValidator = BraleNixConfiguration::ScheduleUsageValidator;
 using TimeFrame = BraleNixConfiguration::BraleNix.ConfigurationControl.Schedules.Entities.TimeFrame;
+using BraleNixCustomReports = BraleNixConfiguration::CustomReportsProvider;
 
 namespace BraleNix.Tests
 {
@@ -43,6 +48,49 @@ namespace BraleNix.Tests
             public bool LogOn => false;
 
             public void Write(string message)
+            {
+            }
+        }
+
+        /// <summary>
+        /// The custom reports' device details (CustomReportsProvider, joined from EvteTix 012): the panel's MAC
+        /// address through its module's board, and its firmware, from the device tables 051's script creates.
+        /// </summary>
+        [Fact]
+        public void CustomReportsReadTheDevicesBoardAndFirmware()
+        {
+            var context = new ReportsContext(new PanelManagerDeviceTests.Context(database, 7));
+            using (IDbConnection connection = context.Database.CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO [Device] ([Id], [ParentId], [unit_firmware_version]) VALUES (7, 2, 'MR_4.1');"
+                    + "INSERT INTO [Module] ([Id], [Parent]) VALUES (2, 3);"
+                    + "INSERT INTO [CenturionBoard] ([Id], [mac_address]) VALUES (3, '00:11:22:33:44:55')";
+                command.ExecuteNonQuery();
+            }
+
+            IUdCustomReportsProvider reports = new BraleNixCustomReports(context);
+
+            Assert.Equal("00:11:22:33:44:55", reports.GetDeviceInfo(UdCustomReportDeviceInfo.MacAddress));
+            Assert.Equal(new PanelVersion("MR_4.1").ToString(), reports.GetDeviceInfo(UdCustomReportDeviceInfo.FirmwareVersion));
+        }
+
+        private sealed class ReportsContext : IUdContext, IUdContextLog
+        {
+            internal readonly PanelManagerDeviceTests.Context Database;
+
+            internal ReportsContext(PanelManagerDeviceTests.Context database)
+            {
+                Database = database;
+            }
+
+            public object GetService(Type serviceType)
+            {
+                if (serviceType.IsInstanceOfType(this)) return this;
+                return serviceType == typeof(IValueTranslator) ? global::BraleNix.Utilities.ValueTranslator.Instance : Database.GetService(serviceType);
+            }
+
+            public void Log(UdLogSeverity severity, int code, string message)
             {
             }
         }
