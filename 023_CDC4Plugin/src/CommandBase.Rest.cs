@@ -166,6 +166,7 @@ internal abstract partial class CommandBase
 
     /// <summary>
     /// Identifier 9; upgrades the firmware from the stored file whose blob id the parameters carry (PanelDevice.Close requests it).
+    /// The device sends the parameters flat and StopWith reads them as the first argument.
     /// </summary>
     private sealed partial class PendingCommand
     {
@@ -191,7 +192,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource42();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.StopWith(parameters);
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.StopWith(new object[] { parameters });
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 
@@ -200,6 +201,7 @@ internal abstract partial class CommandBase
 
     /// <summary>
     /// Identifier 11; changes the panel identifier and path key from the parameters (PanelDevice.AddDevice requests it).
+    /// The device sends the parameters flat and CancelWith reads them as the first argument.
     /// </summary>
     private sealed partial class FallbackCommand
     {
@@ -225,7 +227,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource30();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.CancelWith(parameters);
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.CancelWith(new object[] { parameters });
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 

@@ -217,7 +217,8 @@ namespace Tests.Sytelor
 
         /// <summary>
         /// The firmware upgrade (command 9, which command 7 requests with the staged image's blob id) on a device with no
-        /// panel link has no firmware target: the staged image is deleted and the configuration view shown instead.
+        /// panel link has no firmware target: the staged image is deleted and the configuration view shown instead. The
+        /// arguments go as the device requests them (PanelDevice.Close), flat.
         /// </summary>
         [Fact]
         public void FirmwareUpgradeWithoutAPanelLinkDeletesTheStagedImage()
@@ -226,7 +227,7 @@ namespace Tests.Sytelor
             int blob = Convert.ToInt32(database.Execute("SELECT MAX([Id]) FROM [Revision]"));
             var device = (IUdDevice)activator.CreateInstance(this);
 
-            device.ExecuteCommand(9, new object[] { new object[] { blob, 1, null } });
+            device.ExecuteCommand(9, new object[] { blob, 1, null });
 
             Assert.Equal(0, database.Count("Revision"));
         }
