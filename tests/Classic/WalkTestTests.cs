@@ -10,6 +10,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Classic.CommandControl;
 using Classic.Utilities;
+using Classic.Utilities.Common;
 using UdPluginApi.Data;
 using UdPluginApi.Events;
 using UdPluginApi.Utilities;
@@ -243,6 +244,36 @@ namespace Classic.Tests
             finally
             {
                 texts.SetValue(null, null);
+            }
+        }
+
+        /// <summary>
+        /// Command and control stopping while a user walk test polls the panel (started on area 1 of zones 3 and 4)
+        /// ends the walk test: the view is told to close it (status 8) and its poll stops with it, so no poll reads
+        /// the released panel control.
+        /// </summary>
+        [Fact]
+        public void StoppingCommandAndControlEndsTheWalkTestsPoll()
+        {
+            var panel = new ScriptedPanel(new[] { 1, 3 });
+            var changes = new List<EventUdDeviceControlViewChangedParameters>();
+            var controller = (CommandControlController)FormatterServices.GetUninitializedObject(typeof(CommandControlController));
+            typeof(CommandControlController).GetField("panelConnection", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, panel);
+            controller.DeviceControlViewActionCallback = (sender, e) => { lock (changes) changes.Add(e); };
+            controller.PerformOperation((int)ATSDevices.Transit, 10, new[] { 1 }, 0);
+            controller.PerformOperation((int)ATSDevices.Transit, 10, null, (int)WalkTestAction.UserStart, new object[] { 1 }, new object[] { 3, 4 });
+            Thread.Sleep(300);
+
+            ((ZalvaRel.Configuration.ICommandController)controller).Stop();
+            int reported;
+            lock (changes) reported = changes.Count;
+            Thread.Sleep(300);
+
+            Assert.True(panel.Released);
+            lock (changes)
+            {
+                Assert.Equal(reported, changes.Count);
+                Assert.Equal(8, changes.Last().ObjectValue[0]);
             }
         }
 

@@ -251,7 +251,8 @@ namespace Classic.CommandControl
             WalkTestController running = Interlocked.Exchange(ref this.walkTest, null);
             if (running != null)
             {
-                ((IPanelTask)running).HandleUnload();
+                // The walk test's own stop: its poll timer ends and its panel control is released.
+                running.PerformOperation(WalkTestAction.Stop);
             }
         }
 
