@@ -15,16 +15,21 @@ internal static class UdScheduler
 }
 
 /// <summary>
-/// The scheduler command identifiers; zero means an unknown command, so none is zero.
+/// The scheduler command identifiers: each is the number of the menu command (MenuCommand) the device runs for it, so
+/// the six commands the menu offers the scheduler are named and read back (3 the event log upload, 6 the full upload,
+/// 11 arm all, 12 disarm all, 13 the restore point comparison, 14 a restore point); which name stands for which is
+/// chosen, as the names (CommandSchedulerInfo's) say little of the menu. The menu has no firmware or time command:
+/// those two names take numbers no command has, which the device refuses. Zero means an unknown command, so none is
+/// zero.
 /// </summary>
 internal enum CommandIdentifier
 {
-    Redirect = 1,
-    Reject,
-    UploadChart,
-    File,
-    Program,
-    UploadFirmware,
-    SetTime,
-    Load,
+    Redirect = 11,
+    Reject = 12,
+    UploadChart = 3,
+    File = 13,
+    Program = 6,
+    UploadFirmware = 15,
+    SetTime = 16,
+    Load = 14,
 }

@@ -170,6 +170,20 @@ namespace Classic.Tests
         }
 
         /// <summary>
+        /// The commands the plug-in offers the scheduler (its activator's schedulable commands) are named by its
+        /// scheduler info, and each name reads back as its command.
+        /// </summary>
+        [Fact]
+        public void SchedulableCommandsAreNamedAndReadBack()
+        {
+            IUdSchedulerInfo scheduler = Service<IUdSchedulerInfo>();
+            int[] schedulable = Service<IUdActivator>().GetCommandsInfo().Where(command => command.SchedulerEnabled).Select(command => command.Identifier).ToArray();
+
+            Assert.Equal(6, schedulable.Length);
+            Assert.All(schedulable, id => Assert.Equal(id, scheduler.GetCommandIdentifier(scheduler.GetCommandName(id))));
+        }
+
+        /// <summary>
         /// Connection settings as the activator builds them without its dialog: the stored settings are read back
         /// in their order and carried over to a new configuration, the connection password from the plug-in's
         /// settings (none saved: their default), and an account code of the wrong form is refused.
