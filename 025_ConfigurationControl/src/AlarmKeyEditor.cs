@@ -12,8 +12,9 @@ using ZalvaRel.Configuration;
 /// Drop-down editor that picks items (zones, banks, alarm entries) of a numbered range. Before each edit the subclass
 /// sets the range from the edited row (its settings hook gets the row's key data and the database command): the first
 /// and last selectable item, how many may be checked (0: no limit), the two captions and whether the list may be
-/// edited. The subclasses name the same six settings in their own ways; the value is the checked numbers, comma
-/// separated.
+/// edited. The subclasses name the same six settings in their own ways (the value templates' maxValue, minValue and
+/// defaultValue are the last and first item and the item checked while the value holds none, and useDefaultSetting
+/// keeps the default: the list is not edited); the value is the checked numbers, comma separated.
 /// </summary>
 internal class AlarmKeyEditor : UITypeEditorDisplay
 {
@@ -23,6 +24,7 @@ internal class AlarmKeyEditor : UITypeEditorDisplay
     protected string fh;    // caption of the selection
     protected string fi;    // caption of what will be selected
     protected bool fj;      // whether the list may be edited
+    protected int fk;       // item checked while the value holds none; 0 for none
 
     protected int maxSelectableItem { get => fe; set => fe = value; }
     protected int firstSelectableItem { get => ff; set => ff = value; }
@@ -38,12 +40,12 @@ internal class AlarmKeyEditor : UITypeEditorDisplay
     protected string m_BName { get => fi; set => fi = value; }
     protected bool m_IsBankInfo { get => fj; set => fj = value; }
 
-    protected int maxValue { get => fe; set => fe = value; }
+    protected int maxValue { get => fg; set => fg = value; }
     protected int minValue { get => ff; set => ff = value; }
-    protected int defaultValue { get => fg; set => fg = value; }
+    protected int defaultValue { get => fk; set => fk = value; }
     protected string EN54_conf_sounder { get => fh; set => fh = value; }
     protected string EN54_tstep_sounder { get => fi; set => fi = value; }
-    protected bool useDefaultSetting { get => fj; set => fj = value; }
+    protected bool useDefaultSetting { get => !fj; set => fj = !value; }
 
     public AlarmKeyEditor()
     {
@@ -97,6 +99,8 @@ internal class AlarmKeyEditor : UITypeEditorDisplay
 
         var selected = new HashSet<int>(Convert.ToString(value).Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries)
             .Select(text => int.TryParse(text, out int item) ? item : -1));
+        if (selected.Count == 0 && fk != 0)
+            selected.Add(fk);
         var panel = new Panel { Height = 230 };
         var list = new CheckedListBox { CheckOnClick = true, Dock = DockStyle.Fill, Enabled = fj };
         panel.Controls.Add(list);

@@ -1,14 +1,52 @@
 using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
 using Xunit;
 
 namespace Classic.Tests
 {
     /// <summary>
-    /// The Classic configuration editor's value rules (025): the seven-part address a panel property takes and the
-    /// h:m:s durations it stores as seconds.
+    /// The Classic configuration editor's value rules (025): the seven-part address a panel property takes, the
+    /// h:m:s durations it stores as seconds, and the alarm entry picker's range.
     /// </summary>
     public class ConfigurationControlTests
     {
+        /// <summary>
+        /// The grid's drop-down service and the edited row, as the property grid hands them to an editor.
+        /// </summary>
+        private sealed class Grid : ITypeDescriptorContext, IWindowsFormsEditorService, IServiceProvider
+        {
+            public CheckedListBox List;
+
+            public object Instance { get; } = new ZalvaRel.Configuration.PropBag(null, 7, null, null);
+            public IContainer Container => null;
+            public PropertyDescriptor PropertyDescriptor => null;
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() => true;
+            public object GetService(Type serviceType) => serviceType == typeof(IWindowsFormsEditorService) ? this : null;
+            public void CloseDropDown() { }
+            public void DropDownControl(Control control) => List = control.Controls.OfType<CheckedListBox>().Single();
+            public DialogResult ShowDialog(Form dialog) => DialogResult.OK;
+        }
+
+        /// <summary>
+        /// A standard alarm entry is picked from 1 to 255, its list editable, and an empty value shows its default
+        /// (138) checked.
+        /// </summary>
+        [Fact]
+        public void StandardAlarmEntriesArePickedFromTheirWholeRange()
+        {
+            var grid = new Grid();
+
+            new StandardItemTemplate().EditValue(grid, grid, "");
+
+            Assert.Equal(Enumerable.Range(1, 255), grid.List.Items.Cast<int>());
+            Assert.Equal(new[] { 138 }, grid.List.CheckedItems.Cast<int>());
+            Assert.True(grid.List.Enabled);
+        }
+
         [Fact]
         public void SevenPartAddressesFollowTheModuleRules()
         {
