@@ -51,8 +51,8 @@ internal sealed partial class MessageRouter {
 		this.AddRoute(ATSDevices.DVUP, new MessageCommand(2, (MessageKind)6, StringResolver.ResolveString(-296950025), StringResolver.ResolveString(-296950048)));
 	}
 	/// <summary>
-	/// A kind of 0 does nothing. Any exception, including an unknown device or no matching command,
-	/// is swallowed, so the caller gets no sign of failure.
+	/// A kind of 0 does nothing. A device or command without a route is refused through onError, as is any
+	/// failure, so the caller's user is told.
 	/// </summary>
 	public static void Dispatch(ATSDevices device, int kind, int[] ids, IPanelConnection connection, Action<int, string> onProgress, Action<Exception> onError, object[] args) {
 		RouteFilter filter = new RouteFilter();
@@ -62,12 +62,18 @@ internal sealed partial class MessageRouter {
 				return;
 			}
 			// A new router is built on each call, so every dispatch re-registers all routes.
-			MessageCommand command = new MessageRouter().Routes[device].Find(new Predicate<MessageCommand>(filter.Matches));
+			List<MessageCommand> commands;
+			MessageCommand command = new MessageRouter().Routes.TryGetValue(device, out commands) ? commands.Find(new Predicate<MessageCommand>(filter.Matches)) : null;
+			if (command == null) {
+				onError(new NotSupportedException(device + "/" + kind));
+				return;
+			}
 			// Commands run one id at a time in array order; a throw for one id stops the rest.
 			foreach (int id in ids) {
 				command.Execute(connection, id, onProgress, onError, args);
 			}
-		} catch (Exception) {
+		} catch (Exception ex) {
+			onError(ex);
 		}
 	}
 	private sealed partial class RouteFilter {

@@ -18,7 +18,7 @@ internal sealed partial class ClassicDevice
     private CommandControl commandControl;
 
     /// <summary>
-    /// Tree node the configuration view selects when it opens.
+    /// Tree node the configuration view selects when it opens: the one the last view had selected.
     /// </summary>
     private int selectedTreeNode;
 

@@ -927,7 +927,11 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         {
             GetLog().Log(SeverityInfo, 0, LocalizedStrings.GetStringResource59());
             ((IActiveSystemControl)connection).StopCommandAndControl();
-            ((ICommandController)commandController).Stop();
+            // A start that failed building the controller stops here with none.
+            if (commandController != null)
+            {
+                ((ICommandController)commandController).Stop();
+            }
             this.SetDeviceState(DeviceStateConnected);
             // The controller is dropped last, after both the panel and the controller have been
             // stopped.
@@ -1875,6 +1879,8 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         // so only one of each is alive.
         if (configurationControl != null)
         {
+            // The new view opens on the tree node the old one had selected.
+            selectedTreeNode = configurationControl.SelectedTreeNode;
             ((Component)configurationControl).Dispose();
         }
         if (configPresenter != null)

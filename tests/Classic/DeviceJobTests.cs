@@ -32,7 +32,7 @@ namespace Classic.Tests
         private readonly string database;
         private readonly IServiceProvider plugin;
 
-        private sealed class Services : IServiceProvider, IUdContext, IUdContextInfo, IUdFailureLog, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdScrambler, IUdConnection, IUdSysConfig, IUdContextLog, IUdPocketCipher
+        private sealed class Services : IServiceProvider, IUdContext, IUdContextInfo, IUdFailureLog, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdScrambler, IUdConnection, IUdSysConfig, IUdContextLog, IUdPocketCipher, IUdDeviceExists
         {
             private readonly string database;
             // One key for the plug-in's and the devices' contexts, as the host's one scrambler.
@@ -45,6 +45,11 @@ namespace Classic.Tests
             }
 
             public int DeviceIdentifier { get; }
+
+            /// <summary>
+            /// The errors the device logged for the host.
+            /// </summary>
+            public readonly System.Collections.Generic.List<string> Errors = new System.Collections.Generic.List<string>();
 
             public object Channel { get; set; }
 
@@ -99,12 +104,33 @@ namespace Classic.Tests
             public void SetBool(string key, bool value) { }
             public void SetInt(string key, int value) { }
 
-            public void Log(UdLogSeverity severity, int code, string message) { }
+            public void Log(UdLogSeverity severity, int code, string message)
+            {
+                if (severity == UdLogSeverity.Error)
+                    lock (Errors) Errors.Add(message);
+            }
+
+            public bool Test(int deviceIdentifier) => true;
             public byte[] EncryptData(string plaintext) => System.Text.Encoding.UTF8.GetBytes(plaintext);
             public string DecryptData(byte[] encryptedData) => System.Text.Encoding.UTF8.GetString(encryptedData);
 
             public object GetService(Type serviceType) =>
-                serviceType == typeof(IUdConnection) && Channel == null ? null : serviceType.IsInstanceOfType(this) ? this : Plugin?.GetService(serviceType);
+                serviceType == typeof(IUdConnection) && Channel == null ? null : serviceType.IsInstanceOfType(this) ? this :
+                serviceType == typeof(IUdAccountValidatorHelper) || serviceType == typeof(IUdAuthorizationParametersHelper) ? new HostHelper(serviceType).GetTransparentProxy() :
+                Plugin?.GetService(serviceType);
+        }
+
+        /// <summary>
+        /// The host's account-code helpers, which a device's panel link holds for its open: none of these tests opens a
+        /// link, so none is called.
+        /// </summary>
+        private sealed class HostHelper : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            internal HostHelper(Type type) : base(type)
+            {
+            }
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage message) => throw new NotSupportedException();
         }
 
         public DeviceJobTests()
@@ -126,6 +152,38 @@ namespace Classic.Tests
         private Services Device(int id) => new Services(database, id) { Plugin = plugin };
 
         private T Service<T>() => (T)plugin.GetService(typeof(T));
+
+        /// <summary>
+        /// Runs an action on the device the activator creates in the context, past the hidden file name of the plug-in's
+        /// message driver (StringLookup 2076192300: a driver is written here) and, with texts, past the hidden resource
+        /// name of its texts (LocalizedStrings, StringLookup 2076193546: each text answers its name), which a command's
+        /// caption is read from before it runs.
+        /// </summary>
+        private void OnDevice(Services context, bool texts, Action<IUdDevice> action)
+        {
+            Ace.IMessageDriver driver = Ace.Messages.MessageDriverLoader.LoadDriver(new MemoryStream(new DriverImage(0x41545334).Add("Ats:Test", 0x21, 7).ToArray()));
+            var drivers = (WeakReference)typeof(Classic::ClassicDevice).GetField("messageDriverReference", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            FieldInfo resources = typeof(Classic::LocalizedStrings).GetField("resourceManager", BindingFlags.Static | BindingFlags.NonPublic);
+            drivers.Target = driver;
+            resources.SetValue(null, texts ? new WalkTestTests.NamedTexts() : null);
+            try
+            {
+                action((IUdDevice)Service<IUdActivator>().CreateInstance(context));
+            }
+            finally
+            {
+                drivers.Target = null;
+                resources.SetValue(null, null);
+                GC.KeepAlive(driver);
+            }
+        }
+
+        /// <summary>
+        /// The error a hidden XPath (its string's number in its place) gives.
+        /// </summary>
+        private static string HiddenXPathError(string xpath) => Assert.Throws<XPathException>(() => new System.Xml.XmlDocument().SelectNodes(xpath)).Message;
+
+        private static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
         private void Execute(string sql)
         {
@@ -246,41 +304,102 @@ namespace Classic.Tests
         }
 
         /// <summary>
-        /// The configuration editor and the event log view as the device opens them (ClassicDevice.ShowConfigurationView,
-        /// ShowLogView: LogControl.Show with the device's id), for a panel with its PANEL row: both build the family's
+        /// The configuration editor and the event log view as the device's commands open them (1: ShowConfigurationView;
+        /// 4: ShowLogView, LogControl.Show with the device's id), for a panel with its PANEL row: both build the family's
         /// type maker, whose loader selects its nodes by a hidden XPath (070 XmlConfigLoader, StringTable -649232767);
-        /// the editor, and the log's list, filters and reports, stop there.
+        /// the editor, and the log's list, filters and reports, stop there, and each command fails with it.
         /// </summary>
         [Fact]
         public void ConfigurationEditorAndEventLogStopAtTheTypeMakersHiddenXPath()
         {
             Execute("INSERT INTO PANEL (PANEL_ID, PANEL_NAME, PANEL_MODEL, FIRMWARE_VERSION) VALUES (7, 'panel', 'ATS4000', '4.21')");
-            var tabs = new System.Collections.Generic.Dictionary<ZalvaRel.Configuration.TabDeviceIdentifier, string>();
+            Services context = Device(7);
 
-            using (var editor = new ZalvaRel.Configuration.ConfigurationControl(null, false, false, Classic.Utilities.Extensions.HelpFilePath, 0, tabs, tabs))
-            using (var view = new Classic::Classic.Log.LogControl(Device(7), Device(7)))
+            OnDevice(context, true, device =>
             {
-                Assert.Throws<XPathException>(() => new Classic.ConfigurationControl.GUI.ConfigPresenter(Device(7), editor, new Classic.ConfigurationControl.GUI.ConfigServiceExtra(Device(7)), false));
-                Assert.Throws<XPathException>(() => view.Show(7, null));
-            }
+                Assert.False(device.ExecuteCommand(1, null));
+                Assert.False(device.ExecuteCommand(4, null));
+            });
+
+            Assert.Equal(new[] { HiddenXPathError("#-649232767"), HiddenXPathError("#-649232767") }, context.Errors);
         }
 
         /// <summary>
-        /// Command and control as the device starts it (its controller on the panel link and a database connection)
-        /// stops at the device list of the panel's control definition, which is selected by a hidden XPath
-        /// (024 DeviceConfigReader, StringResources 492847481).
+        /// The configuration view opened again by its command (1) opens on the tree node its last view had selected.
+        /// Its view is built before the editor stops at the type maker's hidden XPath (above), so the tree is filled
+        /// here, as the editor would fill it.
+        /// </summary>
+        [Fact]
+        public void ConfigurationViewReopensOnTheSelectedNode()
+        {
+            Execute("INSERT INTO PANEL (PANEL_ID, PANEL_NAME, PANEL_MODEL, FIRMWARE_VERSION) VALUES (7, 'panel', 'ATS4000', '4.21')");
+
+            OnDevice(Device(7), true, device =>
+            {
+                device.ExecuteCommand(1, null);
+                var view = Field<ZalvaRel.Configuration.ConfigurationControl>(device, "configurationControl");
+                view.EntityTree = new[] { new TreeNode("areas"), new TreeNode("zones") };
+                TreeView tree = Field<TreeView>(view, "deviceListing");
+                IntPtr handle = tree.Handle;
+                tree.SelectedNode = tree.Nodes[1];
+
+                device.ExecuteCommand(1, null);
+
+                Assert.Equal(1, Field<ZalvaRel.Configuration.ConfigurationControl>(device, "configurationControl").SelectedTreeNode);
+            });
+        }
+
+        /// <summary>
+        /// Command and control as the device starts it for the host (its controller on the panel link and a database
+        /// connection), on a connected device (its link's open, whose probe names its messages by hidden strings, is
+        /// passed by giving the link the panel's information), stops at the device list of the panel's control
+        /// definition, which is selected by a hidden XPath (024 DeviceConfigReader, StringResources 492847481): the
+        /// device logs it and stays connected.
         /// </summary>
         [Fact]
         public void CommandAndControlStopsAtTheDeviceListsHiddenXPath()
         {
             Execute("INSERT INTO PANEL (PANEL_ID, PANEL_NAME, PANEL_MODEL, FIRMWARE_VERSION) VALUES (7, 'panel', 'ATS4000', '4.21')");
+            Services context = Device(7);
+
+            OnDevice(context, true, device =>
+            {
+                typeof(Classic.Panel.Connection.ClassicConnection).GetField("info", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Field<object>(device, "connection"), "ATS4000 4.21");
+                device.GetType().GetField("deviceState", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(device, (UdDeviceState)2);
+
+                ((IUdCommandAndControl)device).StartCommandAndControl();
+
+                Assert.Equal((UdDeviceState)2, device.DeviceState);
+            });
+
+            Assert.Equal(HiddenXPathError("#492847481"), Assert.Single(context.Errors));
+        }
+
+        /// <summary>
+        /// Command and control's operations as its controller hands them to the panel link (026 ClassicConnection, as
+        /// its open leaves it: the panel and its settings): the view's live-log switch (device kind Log, 8: the set
+        /// operation of that number) turns the link's live log on; arm all (areas, 1, as the device sends it), which no
+        /// panel command handles, reaches the user as a refusal. The controller is built past its hidden stop (above).
+        /// </summary>
+        [Fact]
+        public void CommandAndControlOperationsReachTheirHandlersOrAreRefused()
+        {
             byte[] driver = new DriverImage(0x41545334).Add("Ats:Test", 0x21, 7).ToArray();
             var link = new Classic.Panel.Connection.ClassicConnection(Device(7), null, Ace.Messages.MessageDriverLoader.LoadDriver(new MemoryStream(driver)), 7, new PanelTests.Events());
+            typeof(Classic.Panel.Connection.ClassicConnection).GetField("panel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(link, new Ace.Ats.AtsClassicPanel(Ace.Ats.ClassicAddressingMode.Stand_alone, 0));
+            typeof(Classic.Panel.Connection.ClassicConnection).GetField("probeData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(link,
+                System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Classic.Panel.Connection.ClassicConnection.UdProbeData)));
+            var controller = (Classic.CommandControl.CommandControlController)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Classic.CommandControl.CommandControlController));
+            typeof(Classic.CommandControl.CommandControlController).GetField("panelConnection", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(controller, link);
+            var warnings = new System.Collections.Generic.List<string>();
+            controller.DeviceLogCallback = (sender, e) => warnings.Add(e.Message);
 
-            using (IDbConnection connection = Device(7).CreateConnection())
-            {
-                Assert.Throws<XPathException>(() => new Classic.CommandControl.CommandControlController(Device(7), link, 7, connection));
-            }
+            controller.PerformOperation((int)Classic.Utilities.ATSDevices.Log, 8, new int[0], 0, 0);
+            Assert.True(link.EnabledLiveLog);
+            Assert.Empty(warnings);
+
+            controller.PerformOperation((int)Classic.Utilities.ATSDevices.AreasDev, 1, new[] { 1, 2 }, 0, null);
+            Assert.Equal("AreasDev/1", Assert.Single(warnings));
         }
 
         /// <summary>
@@ -309,13 +428,15 @@ namespace Classic.Tests
         }
 
         /// <summary>
-        /// The diagnostics view, as the device creates it, stops at its caption resource: the plug-in's string
-        /// resources are named by a hidden string (LocalizedStrings, StringLookup 2076193546).
+        /// The diagnostics view, as the device's command (0) opens it, stops at the plug-in's texts, whose resource is
+        /// named by a hidden string (LocalizedStrings, StringLookup 2076193546): the command's caption is read from them
+        /// before the view's own captions.
         /// </summary>
         [Fact]
         public void DiagnosticsViewStopsAtTheHiddenResourceName()
         {
-            Assert.Throws<System.Resources.MissingManifestResourceException>(() => new Classic::ClassicPlugin.GUI.Diagnostics());
+            OnDevice(Device(7), false, device =>
+                Assert.Contains("#2076193546", Assert.Throws<System.Resources.MissingManifestResourceException>(() => device.ExecuteCommand(0, null)).Message));
         }
 
         /// <summary>

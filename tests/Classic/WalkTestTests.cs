@@ -111,7 +111,7 @@ namespace Classic.Tests
         /// Answers the view's and the form's texts past their hidden resource name (Resources2's resource name is hidden:
         /// StringResources 492849204): a blank icon, and each text's name.
         /// </summary>
-        private sealed class NamedTexts : ResourceManager
+        internal sealed class NamedTexts : ResourceManager
         {
             public override object GetObject(string name, CultureInfo culture) => SystemIcons.Application;
             public override string GetString(string name, CultureInfo culture) => name;

@@ -189,6 +189,11 @@ namespace Classic.CommandControl
                 this.PerformWalkTestOperation(commandId, deviceList, actionType, args);
                 return;
             }
+            if (deviceType == (int)ATSDevices.Log)
+            {
+                this.PerformSetOperation((SetOperation)commandId, args);
+                return;
+            }
             if (actionType == 1)
             {
                 lock (this.requestedDevices)
@@ -238,6 +243,26 @@ namespace Classic.CommandControl
                 if (this.walkTest != null)
                 {
                     this.walkTest.PerformOperation((WalkTestAction)actionType, args);
+                }
+            }
+            catch (Exception ex)
+            {
+                this.Warn(ex);
+            }
+        }
+
+        /// <summary>
+        /// The view's log and live-log commands (device kind Log) are the panel's set operations by number, as its
+        /// review commands send them (SetOperation), with the command's first argument as the value. An operation the
+        /// panel link doesn't perform, or a failure, is reported as a warning.
+        /// </summary>
+        private void PerformSetOperation(SetOperation operation, object[] args)
+        {
+            try
+            {
+                if (!this.panelConnection.PerformSetOperation(operation, args != null && args.Length > 0 ? args[0] : null))
+                {
+                    this.Warn(new NotSupportedException(ATSDevices.Log + "/" + operation));
                 }
             }
             catch (Exception ex)
