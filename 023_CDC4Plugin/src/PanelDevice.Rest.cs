@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using UdPluginApi.Data;
 using UdPluginApi;
 using UdPluginApi.Plugin;
+using SYTELOR.Utilities;
 
 // The members of PanelDevice's interfaces that PanelDevice.cs has under other names or not at all: the command
 // sink's Run/Apply/Maintain/RunWith/ResumeWith (see CommandBase.Rest.cs) run the device's public jobs with the
@@ -54,10 +55,16 @@ internal sealed partial class PanelDevice
 		PerformReport(docType, args);
 	}
 
-	// An access-control panel: its command & control has door, lift and reader commands (PerformOperation), no
-	// arming; these leave the panel as it is.
+	// Arm all and disarm all go through the family's command & control to the connection as Classic's device sends
+	// them (the areas' command 1 to arm, 3 to disarm), run at once for all areas (no list: the request names no
+	// area). The connection's route table (020 OperationDispatcher) has door, lift and reader commands and none for
+	// areas, so it refuses them with a warning.
 	void IUdCommandAndControl.PerformArmAll()
 	{
+		if (m_commandControlController != null)
+		{
+			m_commandControlController.PerformOperation((int)CDC4Devices.AreasDev, 1, null, 2, null);
+		}
 	}
 
 	void IUdCommandAndControl.PerformArmWithZones()
@@ -66,6 +73,10 @@ internal sealed partial class PanelDevice
 
 	void IUdCommandAndControl.PerformDisarmAll()
 	{
+		if (m_commandControlController != null)
+		{
+			m_commandControlController.PerformOperation((int)CDC4Devices.AreasDev, 3, null, 2, null);
+		}
 	}
 
 	/// <summary>

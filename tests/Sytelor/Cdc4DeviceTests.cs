@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Ace;
 using AcePanel;
 using UdPluginApi;
@@ -230,6 +232,29 @@ namespace Tests.Sytelor
             device.ExecuteCommand(9, new object[] { blob, 1, null });
 
             Assert.Equal(0, database.Count("Revision"));
+        }
+
+        /// <summary>
+        /// Arm all and disarm all (the schedulable commands 6 and 5) send the areas' arm (1) and disarm (3) through command
+        /// &amp; control to the connection, whose route table holds no area commands: each is refused with a warning.
+        /// The controller is given past its stop (the empty firmware list, above), on a connection past its event index
+        /// (Cdc4ConnectionTests).
+        /// </summary>
+        [Fact]
+        public void ArmAllAndDisarmAllAreRefusedByTheConnection()
+        {
+            var device = (IUdDevice)activator.CreateInstance(this);
+            var controller = (global::SYTELOR.CommandControl.CommandControlController)FormatterServices.GetUninitializedObject(typeof(global::SYTELOR.CommandControl.CommandControlController));
+            typeof(global::SYTELOR.CommandControl.CommandControlController).GetField("panelConnection", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(controller, FormatterServices.GetUninitializedObject(typeof(global::SYTELOR.Panel.Connection.CDC4Connection)));
+            var warnings = new System.Collections.Generic.List<string>();
+            controller.DeviceLogCallback = (sender, e) => warnings.Add(e.Message);
+            device.GetType().GetField("m_commandControlController", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(device, controller);
+
+            device.ExecuteCommand(6, new object[0]);
+            device.ExecuteCommand(5, new object[0]);
+
+            Assert.Equal(new[] { "AreasDev/1", "AreasDev/3" }, warnings);
         }
 
         public object GetService(Type serviceType)
