@@ -42,9 +42,10 @@ internal static class Tools
     public const string cUpdateCalendarScheduleTable = "UPDATE [BACObjects] SET [ModuleID] = {0}, [Address] = {2} WHERE [ID] = {1}";
     // {0}..{6} firmware version parts, {7} panel, {8} location.
     public const string cUpdateFirmwareScheduleTable = "UPDATE [FirmwareSchedule] SET [V1] = {0}, [V2] = {1}, [V3] = {2}, [V4] = {3}, [V5] = {4}, [V6] = {5}, [V7] = {6} WHERE [PanelID] = {7} AND [ID] = {8}";
-    // {0} panel.
+    // {0} panel. The panel's row of the family's PNLDATA (058's script) holds its firmware (027's PanelManager stores it
+    // in defined_model), by which the firmware helper (AtsFwHelper.xml) names its tables.
     public const string cPanelRelatedModelQuerry = "SELECT [defined_model] FROM [PNLDATA] WHERE [ID] = {0}";
-    public const string cReadSelectedAddress = "SELECT [Address] FROM [PNLDATA] WHERE [ID] = {0}";
+    public const string cReadSelectedAddress = "SELECT [defined_model] FROM [PNLDATA] WHERE [ID] = {0}";
     // {0} location.
     public const string cExtraModeUsageQuery = "SELECT [ID] FROM [Zones] WHERE [ExtraMode] = {0}";
     public const string cSegmentDisplayQuery = "SELECT [SegmentDisplay] FROM [Zones] WHERE [ID] = {0}";

@@ -350,6 +350,22 @@ namespace Classic.Tests
         }
 
         /// <summary>
+        /// The configuration editor finds the panel's entry of its firmware helper by the panel's row of the family's
+        /// own PNLDATA (ConfigService.ReadSelectedAddress, which adding devices runs first); the editor is built past
+        /// its stop at the type maker's hidden XPath (above), on the device's database.
+        /// </summary>
+        [Fact]
+        public void ConfigurationEditorReadsThePanelFromItsOwnTable()
+        {
+            Execute("INSERT INTO PNLDATA (ID, defined_model) VALUES (7, '4.21')");
+            var editor = (Classic.ConfigurationControl.GUI.ConfigService)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(Classic.ConfigurationControl.GUI.ConfigService));
+            typeof(Classic.ConfigurationControl.GUI.ConfigService).GetField("panelId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(editor, 7);
+            typeof(Classic.ConfigurationControl.GUI.ConfigService).GetField("connection", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(editor, Device(7).CreateConnection());
+
+            Assert.Equal("4.21", typeof(Classic.ConfigurationControl.GUI.ConfigService).GetMethod("ReadSelectedAddress", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, null));
+        }
+
+        /// <summary>
         /// Command and control as the device starts it for the host (its controller on the panel link and a database
         /// connection), on a connected device (its link's open, whose probe names its messages by hidden strings, is
         /// passed by giving the link the panel's information), stops at the device list of the panel's control
