@@ -7,7 +7,7 @@ internal abstract partial class MessageBuffer
 	/// Walks the ring in age order: from the slot after lastIndex to the end, then from 0 up to
 	/// lastIndex, skipping empty slots.
 	/// </summary>
-	private IEnumerable<KeyValuePair<int, IMessage>> EnumerateMessages()
+	internal IEnumerable<KeyValuePair<int, IMessage>> EnumerateMessages()
 	{
 		for (int index = this.lastIndex + 1; index < this.slotCount; index++)
 		{

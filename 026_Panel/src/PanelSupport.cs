@@ -215,7 +215,9 @@ internal static class ConnectionProbe
 }
 
 /// <summary>
-/// Maintenance run: records the panel's diagnostics rows for the panel.
+/// The event log upload (Program.RunMaintenance): reads the panel's event buffer (ClassicPanelSource, whose snapshot and
+/// item names are hidden strings) and stores its events in PANELEVENTS, the table the event log view lists and purges,
+/// decoded as the live events are (the link's event definitions; an event without one is passed over).
 /// </summary>
 internal sealed class StatusRecorder
 {
@@ -234,7 +236,49 @@ internal sealed class StatusRecorder
 
     internal void RecordAll()
     {
-        new DiagnosticsEngine(null, dbConnection).ExecuteDiagnostics(connection, progress, panelId);
+        Record(new ClassicPanelSource(connection));
+    }
+
+    /// <summary>
+    /// Fetches the buffer's missing slots, reporting the share in, then stores its events oldest first, each with what
+    /// a live event carries: its slot as ID, its definition's priority as type, its options, its values and their
+    /// kinds, and its key.
+    /// </summary>
+    internal void Record(MessageBuffer buffer)
+    {
+        int count = buffer.SlotCount();
+        while (buffer.FetchMissing() > 0)
+        {
+            progress.Progress((count - buffer.CountMissing()) * 100 / count, null);
+        }
+        foreach (KeyValuePair<int, IMessage> slot in buffer.EnumerateMessages())
+        {
+            ParsedRecord record = connection.ParseEvent(slot.Value);
+            if (record == null)
+            {
+                continue;
+            }
+            using (IDbCommand command = dbConnection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO PANELEVENTS (PANID, EVT_TIME, ID, EVT_TYPE_ID, EVB_TYPE_ID, EVT_ID1, EVT_DATA1, EVT_ID2, EVT_DATA2, EVT_ID3, EVT_DATA3, EVT_ID4, EVT_DATA4, EVT_ID5, EVT_DATA5, SERVER_TIME, MISC_DATA) " +
+                    "VALUES (@PANID, @EVT_TIME, @ID, @EVT_TYPE_ID, @EVB_TYPE_ID, @EVT_ID1, @EVT_DATA1, @EVT_ID2, @EVT_DATA2, @EVT_ID3, @EVT_DATA3, @EVT_ID4, @EVT_DATA4, 0, '', @SERVER_TIME, @MISC_DATA)";
+                command.AddParameter("@PANID", DbType.Int32).Value = panelId;
+                command.AddParameter("@EVT_TIME", DbType.DateTime).Value = record.GetTimestamp();
+                command.AddParameter("@ID", DbType.Int32).Value = slot.Key;
+                command.AddParameter("@EVT_TYPE_ID", DbType.Int32).Value = record.Rank();
+                command.AddParameter("@EVB_TYPE_ID", DbType.Int32).Value = record.Flags();
+                int[] kinds = { record.FirstRawValue(), record.SecondRawValue(), record.ThirdRawValue(), record.FourthRawValue() };
+                int[] values = { record.FirstValue(), record.SecondValue(), record.ThirdValue(), record.FourthValue() };
+                for (int i = 0; i < 4; i++)
+                {
+                    command.AddParameter("@EVT_ID" + (i + 1), DbType.Int32).Value = kinds[i];
+                    command.AddParameter("@EVT_DATA" + (i + 1), DbType.String).Value = values[i].ToString();
+                }
+                command.AddParameter("@SERVER_TIME", DbType.DateTime).Value = DateTime.Now;
+                command.AddParameter("@MISC_DATA", DbType.String).Value = record.GetKey();
+                command.ExecuteNonQuery();
+            }
+        }
     }
 }
 
@@ -291,6 +335,14 @@ namespace Classic.Panel.Connection
 {
     public partial class ClassicConnection
     {
+        /// <summary>
+        /// An event message decoded as DispatchLiveEvent decodes the live ones; null for one without a definition.
+        /// </summary>
+        internal ParsedRecord ParseEvent(Ace.IMessage message)
+        {
+            return definitionLoader.definitions.ContainsKey(message.Info.Id) ? new ParsedRecord(definitionLoader, message, 0, default(EventOptions), null) : null;
+        }
+
         private sealed partial class FireAndForgetState
         {
             /// <summary>

@@ -419,6 +419,53 @@ namespace Classic.Tests
         }
 
         /// <summary>
+        /// The event log upload (026 Program.RunMaintenance's StatusRecorder) stores the events of the panel's event buffer
+        /// in PANELEVENTS, oldest first, decoded by the link's event definitions as live events are: the slot as ID, the
+        /// definition's priority as type, the first value and its kind; an event without a definition is passed over.
+        /// The buffer (ClassicPanelSource) is given past its snapshot's and items' hidden names, the definition past the
+        /// definitions' hidden resource name.
+        /// </summary>
+        [Fact]
+        public void LogUploadStoresTheBuffersEventsInPanelEvents()
+        {
+            Ace.IMessageFactory messages = Ace.Messages.MessageDriverLoader.LoadDriver(new MemoryStream(new DriverImage(0x41545334)
+                .Add("Ats:Event", 0x22, 4).With("Zone", DriverValue.Unsigned, 2, 2).Add("Ats:Other", 0x23, 2).ToArray())).CreateFactory();
+            Ace.IMessage Event(int zone)
+            {
+                Ace.IMessage message = messages.CreateMessage("Ats:Event");
+                message.SetProperty("Zone", 0, zone);
+                return message;
+            }
+            var link = new Classic.Panel.Connection.ClassicConnection(Device(7), null, Ace.Messages.MessageDriverLoader.LoadDriver(new MemoryStream(new DriverImage(0x41545334).Add("Ats:Test", 0x21, 7).ToArray())), 7, new PanelTests.Events());
+            var zone = (FieldDescriptor)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(FieldDescriptor));
+            zone.Name = "ZONE";
+            zone.Title = "Zone";
+            zone.Size = 2;
+            zone.ValueType = typeof(int);
+            var definition = (GroupDefinition)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(GroupDefinition));
+            definition.Priority = 5;
+            definition.Members = new System.Collections.Generic.Dictionary<string, FieldDescriptor> { { "Zone", zone } };
+            Field<ResourceDefinitionLoader>(link, "definitionLoader").definitions.Add("Ats:Event", definition);
+            var buffer = (ClassicPanelSource)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ClassicPanelSource));
+            foreach (var field in new (string, object)[] { ("slotCount", 3), ("lastIndex", 0), ("slotsFilled", new System.Collections.BitArray(3, true)),
+                ("messages", new[] { Event(4), messages.CreateMessage("Ats:Other"), Event(3) }) })
+                typeof(MessageBuffer).GetField(field.Item1, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(buffer, field.Item2);
+
+            using (IDbConnection connection = Device(7).CreateConnection())
+            {
+                new StatusRecorder(link, 7, connection, null).Record(buffer);
+
+                using (IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "SELECT PANID, ID, EVT_TYPE_ID, EVT_ID1, EVT_DATA1 FROM PANELEVENTS";
+                    var rows = new DataTable();
+                    rows.Load(command.ExecuteReader());
+                    Assert.Equal(new[] { "7 2 5 2 3", "7 0 5 2 4" }, rows.Rows.Cast<DataRow>().Select(row => string.Join(" ", row.ItemArray)));
+                }
+            }
+        }
+
+        /// <summary>
         /// Removing log entries in the event log view (open, for a panel without its PANEL row, with no type maker):
         /// the entries of the panel up to the chosen day (today, answered) go, no other panel's.
         /// </summary>
