@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Ace;
 using AcePanel;
 using UdPluginApi;
@@ -217,7 +219,8 @@ namespace Tests.Sytelor
 
         /// <summary>
         /// The firmware upgrade (command 9, which command 7 requests with the staged image's blob id) on a device with no
-        /// panel link has no firmware target: the staged image is deleted and the configuration view shown instead.
+        /// panel link has no firmware target: the staged image is deleted and the configuration view shown instead. The
+        /// arguments go as the device requests them (PanelDevice.Close), flat.
         /// </summary>
         [Fact]
         public void FirmwareUpgradeWithoutAPanelLinkDeletesTheStagedImage()
@@ -226,9 +229,32 @@ namespace Tests.Sytelor
             int blob = Convert.ToInt32(database.Execute("SELECT MAX([Id]) FROM [Revision]"));
             var device = (IUdDevice)activator.CreateInstance(this);
 
-            device.ExecuteCommand(9, new object[] { new object[] { blob, 1, null } });
+            device.ExecuteCommand(9, new object[] { blob, 1, null });
 
             Assert.Equal(0, database.Count("Revision"));
+        }
+
+        /// <summary>
+        /// Arm all and disarm all (the schedulable commands 6 and 5) send the areas' arm (1) and disarm (3) through command
+        /// &amp; control to the connection, whose route table holds no area commands: each is refused with a warning.
+        /// The controller is given past its stop (the empty firmware list, above), on a connection past its event index
+        /// (Cdc4ConnectionTests).
+        /// </summary>
+        [Fact]
+        public void ArmAllAndDisarmAllAreRefusedByTheConnection()
+        {
+            var device = (IUdDevice)activator.CreateInstance(this);
+            var controller = (global::SYTELOR.CommandControl.CommandControlController)FormatterServices.GetUninitializedObject(typeof(global::SYTELOR.CommandControl.CommandControlController));
+            typeof(global::SYTELOR.CommandControl.CommandControlController).GetField("panelConnection", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(controller, FormatterServices.GetUninitializedObject(typeof(global::SYTELOR.Panel.Connection.CDC4Connection)));
+            var warnings = new System.Collections.Generic.List<string>();
+            controller.DeviceLogCallback = (sender, e) => warnings.Add(e.Message);
+            device.GetType().GetField("m_commandControlController", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(device, controller);
+
+            device.ExecuteCommand(6, new object[0]);
+            device.ExecuteCommand(5, new object[0]);
+
+            Assert.Equal(new[] { "AreasDev/1", "AreasDev/3" }, warnings);
         }
 
         public object GetService(Type serviceType)

@@ -189,6 +189,11 @@ namespace Classic.CommandControl
                 this.PerformWalkTestOperation(commandId, deviceList, actionType, args);
                 return;
             }
+            if (deviceType == (int)ATSDevices.Log)
+            {
+                this.PerformSetOperation((SetOperation)commandId, args);
+                return;
+            }
             if (actionType == 1)
             {
                 lock (this.requestedDevices)
@@ -246,12 +251,33 @@ namespace Classic.CommandControl
             }
         }
 
+        /// <summary>
+        /// The view's log and live-log commands (device kind Log) are the panel's set operations by number, as its
+        /// review commands send them (SetOperation), with the command's first argument as the value. An operation the
+        /// panel link doesn't perform, or a failure, is reported as a warning.
+        /// </summary>
+        private void PerformSetOperation(SetOperation operation, object[] args)
+        {
+            try
+            {
+                if (!this.panelConnection.PerformSetOperation(operation, args != null && args.Length > 0 ? args[0] : null))
+                {
+                    this.Warn(new NotSupportedException(ATSDevices.Log + "/" + operation));
+                }
+            }
+            catch (Exception ex)
+            {
+                this.Warn(ex);
+            }
+        }
+
         private void StopWalkTest()
         {
             WalkTestController running = Interlocked.Exchange(ref this.walkTest, null);
             if (running != null)
             {
-                ((IPanelTask)running).HandleUnload();
+                // The walk test's own stop: its poll timer ends and its panel control is released.
+                running.PerformOperation(WalkTestAction.Stop);
             }
         }
 
