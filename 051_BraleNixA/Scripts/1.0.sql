@@ -138,7 +138,7 @@ CREATE TABLE [DevComPrivilegeReaderGroup] (
     [ID_DEVICE] [int] NULL
 );
 
--- A shared user's data (ID_DEVCOMPRIVILEGE: the user index) on a panel, as 004's CommonUserUpdate writes it.
+-- A shared user’s data (ID_DEVCOMPRIVILEGE: the user index) on a panel, as 004’s CommonUserUpdate writes it.
 CREATE TABLE [DevComPrivilege] (
     [ID_DEVCOMPRIVILEGE] [int] NULL,
     [ID_DEVICE_UD6] [int] NULL,
@@ -164,13 +164,13 @@ CREATE TABLE [DevComPrivilege] (
     [CARDMODE] [int] NULL
 );
 
--- The shared users whose accounts a panel must be written again (004's AccessGroupWriter).
+-- The shared users whose accounts a panel must be written again (004’s AccessGroupWriter).
 CREATE TABLE [DevComUserUpdate] (
     [ID_DEVICE] [int] NULL,
     [USER_INDEX] [int] NULL
 );
 
--- Each panel's shared user range start, PIN length and duress mode (004's CommonUserAssign sets them, CommonUserDetach
+-- Each panel’s shared user range start, PIN length and duress mode (004’s CommonUserAssign sets them, CommonUserDetach
 -- clears the range).
 CREATE TABLE [DevComUserRange] (
     [ID_DEVICE] [int] NULL,
@@ -210,8 +210,8 @@ CREATE TABLE [UtcSettings] (
     [EndDaylightWeek]    [int] NOT NULL
 );
 
--- Zones, outputs, reader slots and periods of a panel as 004's configuration editors read them. A zone is an input
--- user (InUSR_NO) of the panel named by its device (Person, through PD_NO), as 004's ConfigService reads them. An output
+-- Zones, outputs, reader slots and periods of a panel as 004’s configuration editors read them. A zone is an input
+-- user (InUSR_NO) of the panel named by its device (Person, through PD_NO), as 004’s ConfigService reads them. An output
 -- is an output user (OutUSR_NO), PD_NO being the device that holds it, as for inputs. A reader slot assignment belongs
 -- to a record (ID). A period is numbered (ORDINAL) and runs from its first to its last day.
 CREATE TABLE [InputUser] (
@@ -226,10 +226,10 @@ CREATE TABLE [Person] (
     [PD_DisplayID] [nvarchar](255) NULL
 );
 
--- The panel's devices and input groups as 004's ConfigService (joined from EvteTix 012) reads and adds them: a
+-- The panel’s devices and input groups as 004’s ConfigService (joined from EvteTix 012) reads and adds them: a
 -- device (PRPH_No, its serial SER_No, the user USR_NO it holds, its card CARD_No), an input group of a related
--- device (InUSR_NO), both numbered from START_GLOBAL_NO. A device's module and board, and its firmware, as 004's
--- CustomReportsProvider reads them (the device's Id is the panel's, ParentId its module, the module's Parent its board).
+-- device (InUSR_NO), both numbered from START_GLOBAL_NO. A device’s module and board, and its firmware, as 004’s
+-- CustomReportsProvider reads them (the device’s Id is the panel’s, ParentId its module, the module’s Parent its board).
 CREATE TABLE [Device] (
     [Id] [int] NULL,
     [ParentId] [int] NULL,
@@ -282,10 +282,10 @@ CREATE TABLE [PERIODS] (
     [LAST_DAY] [datetime] NULL
 );
 
--- Schedules of a panel (004 ScheduleRepository, after EvteTix's in 050 Scripts/1.0.sql): the schedule and its numbered
--- time frame, action and special day slots, which go with it when it is deleted (seq is the schedule's number as 004's
+-- Schedules of a panel (004 ScheduleRepository, after EvteTix’s in 050 Scripts/1.0.sql): the schedule and its numbered
+-- time frame, action and special day slots, which go with it when it is deleted (seq is the schedule’s number as 004’s
 -- SelectionDialog and ScheduleEditor list it, DEFAULT_ marks a schedule reset to its default, ScheduleUsageValidator).
--- The panel's named special days and condition filters are what 004's ScheduleInfoBuilder offers a schedule.
+-- The panel’s named special days and condition filters are what 004’s ScheduleInfoBuilder offers a schedule.
 CREATE TABLE [SCHEDULES] (
     [ID_SCHEDULE]   [int]           IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [ID_PANEL]      [int]           NOT NULL,
@@ -337,7 +337,7 @@ CREATE TABLE [SCHE_SPECIALDAYS] (
     [SPECIALDAY_NAME] [nvarchar](255) NULL
 );
 
--- The days of a special day's calendar (004 CalendarDataAccess, the calendar editor's special-day calendars): the day
+-- The days of a special day’s calendar (004 CalendarDataAccess, the calendar editor’s special-day calendars): the day
 -- of the 2016 calendar year, whether it recurs, and its day type (calendar days are 0).
 CREATE TABLE [SCHE_CALENDAR] (
     [ID_SPECIALDAY] [int] NOT NULL REFERENCES [SCHE_SPECIALDAYS] ([ID_SPECIALDAY]) ON DELETE CASCADE,
@@ -352,7 +352,7 @@ CREATE TABLE [CONDITION_FILTERS] (
     [FLTA_NAME] [nvarchar](255) NULL
 );
 
--- The plug-in's templates of panel types, activity types, PTRX and programs, each of a plug-in (PLUGIN_NAME) and made
+-- The plug-in’s templates of panel types, activity types, PTRX and programs, each of a plug-in (PLUGIN_NAME) and made
 -- by an operator (CREATED_BY), which the data anonymization clears (009 TemplateAnonymization.cs).
 CREATE TABLE [PANEL_TYPE_TEMPLATES] (
     [PLUGIN_NAME] [nvarchar](255) NULL,
@@ -378,8 +378,8 @@ CREATE TABLE [PROGRAM_TEMPLATES] (
     [CREATED_BY]  [nvarchar](255) NULL
 );
 
--- The panel's configuration blocks the download reads and the synchronisation report compares (006
--- PanelConnection.Blocks.cs): one row per configured record of a block, its reply's data as hex text.
+-- The panel’s configuration blocks the download reads and the synchronisation report compares (006
+-- PanelConnection.Blocks.cs): one row per configured record of a block, its reply’s data as hex text.
 CREATE TABLE [PANEL_BLOCKS] (
     [PANEL_ID]    [int]           NOT NULL,
     [BLOCK_TYPE]  [int]           NOT NULL,

@@ -77,7 +77,7 @@ CREATE TABLE [CSM_BELL_MODELS] (
     [ACC_CD] [nvarchar](255) NULL
 );
 
--- The panel event log that 029's log view (Classic.Log.LogControl) lists, filters, reports and purges.
+-- The panel event log that 029’s log view (Classic.Log.LogControl) lists, filters, reports and purges.
 CREATE TABLE [PANELEVENTS] (
     [ID] [int] NULL,
     [PANID] [int] NULL,

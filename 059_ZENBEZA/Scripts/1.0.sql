@@ -253,7 +253,7 @@ CREATE TABLE [panel] (
     [panelZoneScheme] [int] NULL,
     [panelWithXtdMode] [int] NULL,
     [panelWithOsdpSupport] [int] NULL,
-    -- The panel's time zone, which the event log (037 LogControl.CreateTimeZoneInfo) reads: its zone (041's
+    -- The panel’s time zone, which the event log (037 LogControl.CreateTimeZoneInfo) reads: its zone (041’s
     -- AtsTimeZoneInfo index), daylight-saving start and end (month, week) and whether they apply.
     [TimeOffset] [int] NOT NULL DEFAULT 0,
     [DstStartMonth] [int] NOT NULL DEFAULT 0,
@@ -381,8 +381,8 @@ CREATE TABLE [relay_point] (
 );
 
 
--- Users shared between panels (036's ChgSQLDBQuery): each panel's users (ResID the user number, CAppID the shared
--- user it is, the C* columns the user data CommonUserRecord reads) and each panel's shared range.
+-- Users shared between panels (036’s ChgSQLDBQuery): each panel’s users (ResID the user number, CAppID the shared
+-- user it is, the C* columns the user data CommonUserRecord reads) and each panel’s shared range.
 CREATE TABLE [tZENBEZA_USER] (
     [ID_DEVICE] [int] NOT NULL,
     [ResID] [int] NOT NULL,
