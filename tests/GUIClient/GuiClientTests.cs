@@ -397,5 +397,37 @@ namespace Tests.GUIClient
             Assert.Contains(logStorage.LoadNewEvents(0, logEvent => true), helpError);
         }
 
+        /// <summary>
+        /// The start connects the services its configuration names up to the licence's number of
+        /// services: with the program's own configuration (GUIClient.exe.config names one; run in an
+        /// application domain of its own, left loaded as tests/Monitor's are) and the licensing
+        /// stand-in, none is connected and the limit is logged.
+        /// </summary>
+        [Fact]
+        public void StartLogsTheServiceLimitAndConnectsNoService()
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            AppDomain.CreateDomain("GUIClient", null, new AppDomainSetup { ApplicationBase = folder, ConfigurationFile = System.IO.Path.Combine(folder, "GUIClient.exe.config") })
+                .DoCallBack(StartWithTheProgramsConfiguration);
+        }
+
+        private static void StartWithTheProgramsConfiguration()
+        {
+            try
+            {
+                using (var client = new GuiClientTests())
+                using (PanelExplorer explorer = client.MainWindow())
+                {
+                    Assert.Contains(client.logStorage.LoadNewEvents(0, logEvent => true), logEvent => logEvent.Code == 983150 && logEvent.Severity == UdLogSeverity.Error);
+                    Assert.Empty((IEnumerable<global::ServicesManager.ICommunicationServiceClientData>)Field(explorer, "serviceManager"));
+                }
+            }
+            catch (Exception exception)
+            {
+                // Only the text crosses back: the test framework's exceptions need not serialize.
+                throw new Exception(exception.ToString());
+            }
+        }
+
     }
 }

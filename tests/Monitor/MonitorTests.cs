@@ -237,6 +237,10 @@ namespace Tests.Monitor
             // renews the Faulted connection (see WaitForRegistration) and stops at 068's next log line.
             sysConfig.SetInt("monitor_refresh_delay", 120);
             form = Window(services, (IAuthorizationManager)services.GetService(typeof(IAuthorizationManager).Assembly.GetType("AllowAllAuthorizationManager")));
+            if (fixture != null)
+            {
+                ConnectTheService();
+            }
             form.Show();
         }
 
@@ -525,6 +529,21 @@ namespace Tests.Monitor
                 .RegisterInstance<ILogEventStorage>(logStorage)
                 .Register<IApplicationEnvironmentInfo>(sp => new CommServiceFixture.TestEnvironment())
                 .ToServiceProvider();
+        }
+
+        /// <summary>
+        /// The monitor's start connects the services its configuration names up to the licence's
+        /// number of services, which the licensing stand-in makes none: the service is connected from
+        /// behind that check (068's ServiceManager.Init with one service licensed), and the services
+        /// are refreshed as the window's start does.
+        /// </summary>
+        private void ConnectTheService()
+        {
+            var manager = (ServiceManager)typeof(MonitorServiceManager).GetProperty("ServiceManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Manager());
+            Assert.Empty(manager.Cast<object>());
+            manager.Init(1, ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None), null);
+            ((IServiceManager)manager).UpdaterInit();
+            Invoke(form, "tsRefresh_Click");
         }
 
         private IMonitorServiceManager Manager()
