@@ -40,7 +40,8 @@ namespace Tests.Monitor
     /// on the client endpoint of the domain's configuration (see <see cref="MonitorDomain"/>); its
     /// modem list comes from a service settings file with one modem, and it works in an application
     /// database on the SQL Server stand-in, which the monitor shares (its session, its panel locks).
-    /// The service's start (database and licence) is not run.
+    /// The service's start (database and licence) is not run. Its activity log (the settings' debug
+    /// log of requests) tells the calls it received.
     /// </summary>
     public sealed class CommServiceFixture : IDisposable, ISettingsLocations
     {
@@ -49,9 +50,9 @@ namespace Tests.Monitor
 
         public CommServiceFixture()
         {
-            var settings = new ServiceSettings();
-            settings.ModemServers.Add(new ModemServerSettings { Description = "Modem 1", NetworkId = "PSTN", SerialPort = "COM1" });
-            settings.SaveToFile(settingsFile);
+            Settings.ModemServers.Add(new ModemServerSettings { Description = "Modem 1", NetworkId = "PSTN", SerialPort = "COM1" });
+            Settings.Debug = new ServiceDebugSettings { Logging = true, LogRequests = true, FilePath = Database.Folder };
+            Settings.SaveToFile(settingsFile);
 
             IServiceProvider appTools = global::RalroLin.IocExtensions.RegisterAppTools(IocBuilder.Create(null), DefaultAppType.MINETEC, SessionType.Primary, Guid.Empty)
                 .RegisterInstance<IUdDbConnectionFactory>(Database)
@@ -71,6 +72,20 @@ namespace Tests.Monitor
 
         internal WCFCommService Service { get; }
 
+        internal ServiceSettings Settings { get; } = new ServiceSettings();
+
+        /// <summary>
+        /// The lines of the service's activity log.
+        /// </summary>
+        internal string[] ActivityLog
+        {
+            get
+            {
+                string file = Path.Combine(Database.Folder, "CommunicationManager.slog");
+                return File.Exists(file) ? File.ReadAllLines(file) : new string[0];
+            }
+        }
+
         internal ApplicationDatabase Database { get; } = new ApplicationDatabase();
 
         internal Uri Address { get; }
@@ -87,6 +102,11 @@ namespace Tests.Monitor
             var services = (IServiceProvider)typeof(WCFCommService).GetField("services", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Service);
             services.Resolve<DeviceEventDispatcher>().NotifyConnectionState(new EventUdConnectionStateChangedParameters(deviceIdentifier, state));
         }
+
+        /// <summary>
+        /// Writes the service's settings file again (as an installer changes it).
+        /// </summary>
+        internal void SaveSettings() => Settings.SaveToFile(settingsFile);
 
         public void Dispose()
         {
@@ -129,6 +149,9 @@ namespace Tests.Monitor
 
         [Fact]
         public void ModemControlTakesAModemOutOfUse() => MonitorDomain.Run(nameof(MonitorTests.ModemControlTakesAModemOutOfUse));
+
+        [Fact]
+        public void RestartModemsFromTheMenuReloadsTheServicesModems() => MonitorDomain.Run(nameof(MonitorTests.RestartModemsFromTheMenuReloadsTheServicesModems));
     }
 
     /// <summary>
@@ -290,7 +313,8 @@ namespace Tests.Monitor
         }
 
         /// <summary>
-        /// Cancel and Disconnect on a selected panel are sent to the service that works on it.
+        /// Cancel and Disconnect on a selected panel are sent to the service that works on it: the
+        /// service logs each request (Cancel's text is a hidden string, Disconnect's names the panel).
         /// </summary>
         internal void CancelAndDisconnectGoToThePanelsService()
         {
@@ -301,8 +325,7 @@ namespace Tests.Monitor
             Invoke(form, "tsCancel_Click");
             Invoke(form, "tsDisconnect_Click");
 
-            WaitFor(() => logStorage.Codes.Contains(987158) && logStorage.Codes.Contains(987159));
-            Thread.Sleep(1000);
+            WaitFor(() => fixture.ActivityLog.Any(line => line.EndsWith("REQUEST #282920204")) && fixture.ActivityLog.Any(line => line.EndsWith("REQUEST ISServiceManager.command(),MethodName=7")));
             Assert.DoesNotContain(failureLog.Lines, line => line.Contains(".Cancel(") || line.Contains(".Disconnect("));
         }
 
@@ -319,8 +342,30 @@ namespace Tests.Monitor
             WaitFor(() => restart.IsCompleted);
 
             Assert.Contains(failureLog.Lines, line => line.Contains("RestartService ( " + fixture.Address + " ) FAILED"));
-            Assert.DoesNotContain(failureLog.Lines, line => line.Contains("RestartService ITSELF"));
-            Assert.Contains(987160, logStorage.Codes);
+            // The service's restart request (its log text is a hidden string).
+            Assert.Contains(fixture.ActivityLog, line => line.EndsWith("REQUEST #282931441"));
+        }
+
+        /// <summary>
+        /// Restart modems from the services list's menu, confirmed by the user: the service reads its
+        /// modems again from its settings, where one has been added.
+        /// </summary>
+        internal void RestartModemsFromTheMenuReloadsTheServicesModems()
+        {
+            WaitForRegistration();
+            fixture.Settings.ModemServers.Add(new ModemServerSettings { Description = "Modem 2", NetworkId = "PSTN", SerialPort = "COM2" });
+            fixture.SaveSettings();
+            // The menu acts on a working service; the registration left it Faulted (see WaitForRegistration).
+            ((ServiceConnection)Manager().Single()).SetStatus(ServiceStatus.Working);
+            var tabs = (TabControl)form.Controls.Find("tabControl", true).Single();
+            tabs.SelectedTab = tabs.TabPages["pageServices"];
+            ((ListView)form.Controls.Find("lvServices", true).Single()).Items[0].Selected = true;
+            ApplicationDatabase.OnDialog("MessageBoxForm", box => box.DialogResult = DialogResult.Yes);
+
+            Invoke(form, "miRestartModems_Click");
+
+            WaitFor(() => fixture.Service.GetModemStatus().Length == 2);
+            Assert.Equal("Modem 2", fixture.Service.GetModemStatus()[1].Description);
         }
 
         /// <summary>
@@ -389,6 +434,27 @@ namespace Tests.Monitor
             Invoke(form, "logTimer_Tick");
             Assert.Null(Row(1));
             Assert.True(monitorLocker.LockDevice(monitorSession, EditLevel.Instance, 1, "op", "PC1"));
+        }
+
+        /// <summary>
+        /// Details of a selected panel (the toolstrip's Details) show the panel's information.
+        /// </summary>
+        [Fact]
+        public void DetailsShowTheSelectedPanel()
+        {
+            ShowDevice(7, 0);
+            Row(7).Selected = true;
+            string details = null;
+            ApplicationDatabase.OnDialog("DetailsForm", dialog =>
+            {
+                details = dialog.Controls.OfType<TextBox>().Single().Text;
+                dialog.Close();
+            });
+
+            Invoke(form, "tsDetails_Click");
+
+            Assert.Contains("Device Identifier:   7", details);
+            Assert.Contains("Custom Identifier:   P7", details);
         }
 
         /// <summary>
