@@ -402,6 +402,62 @@ namespace Tests.OperatorManager
         }
 
         /// <summary>
+        /// The activity export (the cleanup's export form) writes, besides the events it deletes, the
+        /// activity of the period it keeps, which the report's data source reads from the application
+        /// database the program's configuration names: run in an application domain whose
+        /// configuration names this test's database (left loaded, as tests/Monitor's are).
+        /// </summary>
+        [Fact]
+        public void ExportWritesTheActivityOfThePeriod()
+        {
+            string config = Path.Combine(Path.GetTempPath(), "operators_" + Guid.NewGuid().ToString("N") + ".config");
+            File.Copy(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile, config);
+            try
+            {
+                AppDomain.CreateDomain("OperatorManager", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config })
+                    .DoCallBack(ExportWithTheDatabaseConfigured);
+            }
+            finally
+            {
+                File.Delete(config);
+            }
+        }
+
+        private static void ExportWithTheDatabaseConfigured()
+        {
+            try
+            {
+                using (var tests = new OperatorManagerTests())
+                {
+                    string config = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+                    System.Xml.Linq.XDocument document = System.Xml.Linq.XDocument.Load(config);
+                    document.Root.Add(System.Xml.Linq.XElement.Parse("<connectionStrings><clear /><add name=\"Downloader\" providerName=\"SqlServerStub\" connectionString=\"Data Source=" +
+                        Path.Combine(tests.database.Folder, "AlarmSuite.db") + ";Initial Catalog=AlarmSuite\" /></connectionStrings>"));
+                    document.Save(config);
+                    tests.services.Resolve<IActivityLogger>().StoreEvent(new ActivityEvent("op", "PC-RECENT", 1) { Timestamp = DateTime.Now.AddDays(-1) });
+                    string file = Path.Combine(tests.database.Folder, "activity.xml");
+                    tests.OnDialogs(export =>
+                    {
+                        Field<TextBox>(export, "fileNameTextBox").Text = file;
+                        Field<NumericUpDown>(export, "timeSpanPicker").Value = 100;
+                        Field<Button>(export, "startButton").PerformClick();
+                    });
+                    tests.database.Execute("INSERT INTO actlog (EVENT_DATE, SOURCE_NAME, ORIGINATOR_USER_NAME, DATA_1) VALUES ('2001-02-03 04:05:06', N'PC-OLD', N'op', N'old')");
+
+                    tests.Click("toolStripButtonActivityCleanup_Click");
+
+                    Assert.Contains("PC-RECENT", File.ReadAllText(file));
+                    Assert.Equal(1, tests.Count("SELECT COUNT(*) FROM actlog WHERE SOURCE_NAME = 'PC-RECENT'"));
+                }
+            }
+            catch (Exception exception)
+            {
+                // Only the text crosses back: the test framework's exceptions need not serialize.
+                throw new Exception(exception.ToString());
+            }
+        }
+
+        /// <summary>
         /// User management off (the toolstrip's switch): the operator is told to restart, and the
         /// groups and the customers and sites are closed until then. The switch goes through 069's
         /// settings store (IUdSysConfig), past its database start here, whose SQL is hidden

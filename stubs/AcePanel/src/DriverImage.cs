@@ -15,8 +15,6 @@ namespace AcePanel
     {
         /// <summary>Whole number 0 .. 2^bits - 1, big-endian.</summary>
         Unsigned,
-        /// <summary>Two's complement whole number, big-endian.</summary>
-        Signed,
         /// <summary>Hex digits, two a byte, low nibble first.</summary>
         Hex,
         /// <summary>Decimal digits, two a byte, low nibble first.</summary>
@@ -125,7 +123,7 @@ namespace AcePanel
             foreach (string name in messages.Where(m => m.Name != null).Select(m => m.Name).Concat(messages.SelectMany(m => m.Properties.Select(p => p.Name))))
                 if (!labels.ContainsKey(name))
                     labels[name] = Raw(Encoding.UTF8.GetBytes(name + "\0"));
-            int[] codecs = { Numbers(19, 0), Numbers(6, 0), Numbers(4, 0, 0), Numbers(4, 1, 0), Numbers(12), Numbers(17, 0) };
+            int[] codecs = { Numbers(19, 0), Numbers(4, 0, 0), Numbers(4, 1, 0), Numbers(12), Numbers(17, 0) };
 
             List<int[]> types = new List<int[]>();
             foreach (Message message in messages) {

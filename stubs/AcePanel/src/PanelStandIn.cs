@@ -17,7 +17,7 @@ namespace AcePanel
     /// A panel on the Ace.Ats wire: frames start with 0x5E (a data 0x5E is sent as 0x5E 0xFF), have a
     /// 4-byte header (direction, type, multidrop address, sequence) and end with a CRC-16 (0xA001),
     /// low byte first. Requests are answered with the reply set for their first byte (or by
-    /// Responder), polls are answered, and events can be sent to the PC.
+    /// Responder), and polls are answered.
     /// </summary>
     public sealed class PanelStandIn : IDisposable
     {
@@ -25,11 +25,9 @@ namespace AcePanel
         private readonly int address;
         private readonly Dictionary<byte, Queue<byte[]>> answers = new Dictionary<byte, Queue<byte[]>>();
         private readonly List<byte[]> requests = new List<byte[]>();
-        private readonly AutoResetEvent requestSeen = new AutoResetEvent(false);
         private readonly Thread thread;
         private volatile Stream stream;
         private volatile bool stopped;
-        private int eventSequence;
         private List<byte> frame;
         private bool escape;
         private volatile Func<IBlockCipher> engine;
@@ -73,14 +71,6 @@ namespace AcePanel
         }
 
         /// <summary>
-        /// Waits for the next request.
-        /// </summary>
-        public bool WaitForRequest(int milliseconds)
-        {
-            return requestSeen.WaitOne(milliseconds);
-        }
-
-        /// <summary>
         /// Encrypts the link from now on, or after the reply being sent when called from Responder
         /// (as a panel confirms a new key in clear); null goes back to plain.
         /// </summary>
@@ -88,14 +78,6 @@ namespace AcePanel
         {
             pendingEngine = aes ? (Func<IBlockCipher>)(() => new AesEngine()) : () => new TwofishEngine();
             pendingKey = cipherKey;
-        }
-
-        /// <summary>
-        /// Sends data to the PC unasked, as the panel reports an event.
-        /// </summary>
-        public void SendEvent(byte[] data)
-        {
-            Send(Interlocked.Increment(ref eventSequence) & 0xFF, 0, data);
         }
 
         public void Dispose()
@@ -244,7 +226,6 @@ namespace AcePanel
                 reply = Responder(data);
             if (reply != null)
                 Send(sequence, 0, reply);
-            requestSeen.Set();
         }
 
         /// <summary>

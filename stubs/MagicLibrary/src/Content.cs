@@ -10,13 +10,11 @@ namespace Crownwood.Magic.Docking
     /// </summary>
     public class Content
     {
-        internal Content(Control control, string title, ImageList imageList, int imageIndex)
+        internal Content(Control control, string title)
         {
             this.Control = control;
             this.Title = title;
             this.FullTitle = title;
-            this.ImageList = imageList;
-            this.ImageIndex = imageIndex;
         }
 
         public Control Control { get; }
@@ -24,10 +22,6 @@ namespace Crownwood.Magic.Docking
         public string Title { get; }
 
         public string FullTitle { get; set; }
-
-        public ImageList ImageList { get; }
-
-        public int ImageIndex { get; }
 
         public Size AutoHideSize { get; set; }
 

@@ -17,8 +17,6 @@ namespace Crownwood.Magic.Docking
         {
         }
 
-        public int Count => this.contents.Count;
-
         /// <summary>
         /// The content with this title, or null.
         /// </summary>
@@ -26,7 +24,7 @@ namespace Crownwood.Magic.Docking
 
         public Content Add(Control control, string title, ImageList imageList, int imageIndex)
         {
-            var content = new Content(control, title, imageList, imageIndex);
+            var content = new Content(control, title);
             this.contents.Add(content);
             return content;
         }

@@ -20,14 +20,14 @@ namespace Crownwood.Magic.Docking
     {
         private readonly ContainerControl host;
 
+        /// <summary>
+        /// The plain panels have one look: the visual style is not needed.
+        /// </summary>
         public DockingManager(ContainerControl host, VisualStyle style)
         {
             this.host = host;
-            this.Style = style;
             this.Contents = new ContentCollection();
         }
-
-        public VisualStyle Style { get; }
 
         public ContentCollection Contents { get; }
 
@@ -37,9 +37,13 @@ namespace Crownwood.Magic.Docking
         public Control InnerControl { get; set; }
 
         /// <summary>
-        /// The last of the host's controls that stays outside the docked contents.
+        /// The last of the host's controls that stays outside the docked contents. The docked windows
+        /// are placed next to the inner control, inside every other control, so it is not needed.
         /// </summary>
-        public Control OuterControl { get; set; }
+        public Control OuterControl
+        {
+            set { }
+        }
 
         /// <summary>
         /// Docks the content at the side the state names and shows it.

@@ -1,3 +1,5 @@
+// SqlServerStub (a stand-in for SQL Server, which can't be had here): stands in for running T-SQL scripts on a
+// database with SQL Server's tools, as the README's create command and the tests make the programs' databases.
 using System;
 using System.Data.Common;
 using System.IO;

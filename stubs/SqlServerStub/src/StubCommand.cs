@@ -1,3 +1,5 @@
+// SqlServerStub (a stand-in for SQL Server, which can't be had here): stands in for SqlClient's command, running
+// the suite's T-SQL, rewritten, on SQLite.
 using System.Data;
 using System.Data.Common;
 using Mono.Data.Sqlite;

@@ -1,3 +1,5 @@
+// SqlServerStub (a stand-in for SQL Server, which can't be had here): stands in for SqlClient's connection and
+// transaction, over one SQLite file per database.
 using System;
 using System.Data;
 using System.Data.Common;

@@ -1,3 +1,5 @@
+// SqlServerStub (a stand-in for SQL Server, which can't be had here): stands in for SqlClient's data reader,
+// giving SQL Server's answers where SQLite's differ.
 using System;
 using System.Collections;
 using System.Data;

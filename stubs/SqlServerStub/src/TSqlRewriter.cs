@@ -1,3 +1,5 @@
+// SqlServerStub (a stand-in for SQL Server, which can't be had here): stands in for SQL Server's T-SQL dialect,
+// rewriting the constructs the suite's code sends into SQLite's.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
