@@ -261,6 +261,24 @@ namespace Tests.Ace
             }
         }
 
+        /// <summary>
+        /// A polling change goes to the link, which polls with pings only: the log polling Classic's
+        /// live event log asks for is refused, and Default sets the link's pings.
+        /// </summary>
+        [Fact]
+        public void PollingModeIsTheLinks()
+        {
+            using (var peer = new global::AcePanel.PanelStandIn(PanelAddress))
+            using (var panel = new AtsClassicPanel(ClassicAddressingMode.Multidrop, PanelAddress))
+            {
+                panel.Open(new TcpCommunicationChannel("127.0.0.1", peer.Port), true);
+
+                Assert.Throws<ArgumentOutOfRangeException>(() => panel.Polling = ClassicPollingMode.Log);
+                panel.Polling = ClassicPollingMode.Default;
+                Assert.Equal(ClassicPollingMode.Ping, panel.Polling);
+            }
+        }
+
         [Theory]
         [InlineData(CipherType.TwoFish)]
         [InlineData(CipherType.AES256)]

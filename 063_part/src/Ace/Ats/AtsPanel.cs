@@ -13,7 +13,6 @@ namespace Ace.Ats
         private readonly PingChannel link;
         private readonly MessageDispatcher dispatcher;
         private readonly ClassicAddressingMode addressingMode;
-        private ClassicPollingMode polling = ClassicPollingMode.Ping;
 
         protected AtsPanel(int protocolType, ClassicAddressingMode addressingMode, int address)
         {
@@ -55,12 +54,13 @@ namespace Ace.Ats
         }
 
         /// <summary>
-        /// The link polls with pings (see PingSettings); the mode is kept for the callers.
+        /// The link's polling mode; Default is the link's own, pings (see PingSettings), the only
+        /// polling the link has: it refuses the other modes.
         /// </summary>
         public ClassicPollingMode Polling
         {
-            get { return polling; }
-            set { polling = value; }
+            get { return link.PollingMode; }
+            set { link.PollingMode = value == ClassicPollingMode.Default ? ClassicPollingMode.Ping : value; }
         }
 
         public void Open(ICommunicationChannel channel, bool ownsChannel)
