@@ -28,9 +28,10 @@ namespace Tests.TaskScheduler
 {
     /// <summary>
     /// The application database (with the scheduler's task tables), one AlarmPanel row of the test
-    /// plugin, and the services the scheduler code takes.
+    /// plugin, and the services the scheduler code takes; the application log's task events are
+    /// kept in memory.
     /// </summary>
-    public sealed class SchedulerDatabase : IDisposable, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdFailureLog, ILog
+    public sealed class SchedulerDatabase : IDisposable, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdFailureLog, ILog, ILogEventStorage
     {
         private readonly Tests.ConfigurationConfig.ApplicationDatabase database = new Tests.ConfigurationConfig.ApplicationDatabase();
 
@@ -61,6 +62,15 @@ namespace Tests.TaskScheduler
         public List<LogEvent> Events { get; } = new List<LogEvent>();
         Guid ILog.DefaultComponent => Guid.Empty;
         void ILog.Add(LogEvent logEvent) => Events.Add(logEvent);
+
+        /// <summary>
+        /// The events of a task's runs: task, panel (database id), event.
+        /// </summary>
+        public List<Tuple<int, int, LogEvent>> TaskEvents { get; } = new List<Tuple<int, int, LogEvent>>();
+        void ILogEventStorage.StoreEvent(int sessionIdentifier, LogEvent logEvent) { }
+        IEnumerable<LogEvent> ILogEventStorage.LoadNewEvents(long lastEventIdentifier, Predicate<LogEvent> accceptable) => new LogEvent[0];
+        IEnumerable<LogEvent> ILogEventStorage.LoadTaskEvents(DateTime fromDate, int taskIdentifier, int deviceIdentifier) =>
+            TaskEvents.Where(e => e.Item1 == taskIdentifier && e.Item2 == deviceIdentifier && e.Item3.Timestamp >= fromDate).Select(e => e.Item3);
     }
 
     /// <summary>
@@ -139,7 +149,138 @@ namespace Tests.TaskScheduler
 
         private SchedulerControl CreateControl(IUdSysConfig sysConfig = null)
         {
-            return new SchedulerControl(plugins, database, database, database, sysConfig, null, database);
+            return new SchedulerControl(plugins, database, database, database, sysConfig, null, database, database);
+        }
+
+        /// <summary>
+        /// The task list in a window, as Scheduler.exe shows it (a list view selects only once shown);
+        /// the window goes with the list.
+        /// </summary>
+        private SchedulerControl ShownControl()
+        {
+            SchedulerControl control = CreateControl();
+            var window = new Window();
+            window.Controls.Add(control);
+            control.Disposed += (sender, args) => window.Dispose();
+            window.Show();
+            return control;
+        }
+
+        /// <summary>
+        /// Imports a task file with the daily task "Nightly" (Upload on panel 1234), as the list's
+        /// Import does; the import's closing message comes from the scheduler's hidden string table.
+        /// </summary>
+        private void ImportNightly()
+        {
+            string importFile = database.File("import.xml");
+            System.IO.File.WriteAllText(importFile,
+                "<Tasks><Task><PluginType>" + TestPlugin.Type + "</PluginType><Name>Nightly</Name><TaskType>1</TaskType>" +
+                "<TaskActions><Module><Name>Upload</Name></Module></TaskActions>" +
+                "<TaskDevices><Device><AccountCode>1234</AccountCode></Device></TaskDevices>" +
+                "<TaskTriggers><Trigger><TriggerType>2</TriggerType><StartDate>2026-01-06T08:00:00</StartDate><EndDate>2026-01-06T08:00:00</EndDate></Trigger></TaskTriggers>" +
+                "</Task></Tasks>");
+            Assert.Throws<MissingManifestResourceException>(() =>
+                TaskWriter.Import(plugins, database, database, database, importFile, database, false));
+        }
+
+        /// <summary>
+        /// The listed task selected, then the list's toolstrip item clicked.
+        /// </summary>
+        private static void ClickOnTheTask(SchedulerControl control, string item)
+        {
+            control.RefreshTasks();
+            control.TaskListView.Items[0].Selected = true;
+            control.Controls.OfType<ToolStrip>().Single().Items.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
+        }
+
+        private sealed class Window : Form
+        {
+        }
+
+        private static TaskData Listed(SchedulerControl control) => (TaskData)Assert.Single(control.TaskListView.Items.Cast<ListViewItem>()).Tag;
+
+        /// <summary>
+        /// Edit: the selected task in the wizard, made a one-time task there, is stored so.
+        /// </summary>
+        [Fact]
+        public void TaskIsEditedWithTheWizardFromTheList()
+        {
+            ImportNightly();
+            using (SchedulerControl control = ShownControl())
+            {
+                Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("WizardPage", form =>
+                {
+                    var wizard = (global::UnifiedPlugins.WizardPage)form;
+                    ((RadioButton)wizard.Controls.Find("rbTypeOnce", true).Single()).Checked = true;
+                    wizard.MoveForward();
+                    Assert.True(wizard.Finish());
+                });
+
+                ClickOnTheTask(control, "Edit");
+
+                Assert.Equal(TriggerType.OneTime, Assert.Single(Listed(control).TriggerList).Type);
+            }
+        }
+
+        /// <summary>
+        /// Delete: the selected task is removed from the database.
+        /// </summary>
+        [Fact]
+        public void TaskIsDeletedFromTheList()
+        {
+            ImportNightly();
+            using (SchedulerControl control = ShownControl())
+            {
+                ClickOnTheTask(control, "Delete");
+
+                Assert.Empty(control.TaskListView.Items);
+                Assert.Empty(new TaskReader(database, database, database).GetTasksList(plugins).TaskList);
+            }
+        }
+
+        /// <summary>
+        /// Disable and Enable: the selected task is stored disabled, then enabled again.
+        /// </summary>
+        [Fact]
+        public void TaskIsDisabledAndEnabledFromTheList()
+        {
+            ImportNightly();
+            using (SchedulerControl control = ShownControl())
+            {
+                ClickOnTheTask(control, "Disable");
+                Assert.False(Listed(control).Enabled);
+
+                ClickOnTheTask(control, "Enable");
+                Assert.True(Listed(control).Enabled);
+            }
+        }
+
+        /// <summary>
+        /// Log: the selected task's events on its panel are listed, not another task's.
+        /// </summary>
+        [Fact]
+        public void TaskLogListsTheTasksEventsFromTheList()
+        {
+            ImportNightly();
+            using (SchedulerControl control = ShownControl())
+            {
+                control.RefreshTasks();
+                int task = Listed(control).Identifier;
+                database.TaskEvents.Add(Tuple.Create(task, 5, new LogEvent(1, Guid.Empty, UdLogSeverity.Error, "upload failed")));
+                database.TaskEvents.Add(Tuple.Create(task + 1, 5, new LogEvent(1, Guid.Empty, UdLogSeverity.Information, "other task")));
+                string[][] listed = null;
+                Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("Form", form =>
+                {
+                    listed = form.Controls.OfType<ListView>().Single().Items.Cast<ListViewItem>()
+                        .Select(item => item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text).ToArray()).ToArray();
+                    form.Close();
+                });
+
+                ClickOnTheTask(control, "Log");
+
+                string[] row = Assert.Single(listed);
+                Assert.Equal(new[] { "1234", UdLogSeverity.Error.ToString(), "upload failed" }, new[] { row[0], row[2], row[3] });
+            }
         }
 
         /// <summary>
@@ -218,17 +359,7 @@ namespace Tests.TaskScheduler
         [Fact]
         public void TaskFileIsImportedAndExported()
         {
-            string importFile = database.File("import.xml");
-            System.IO.File.WriteAllText(importFile,
-                "<Tasks><Task><PluginType>" + TestPlugin.Type + "</PluginType><Name>Nightly</Name><TaskType>1</TaskType>" +
-                "<TaskActions><Module><Name>Upload</Name></Module></TaskActions>" +
-                "<TaskDevices><Device><AccountCode>1234</AccountCode></Device></TaskDevices>" +
-                "<TaskTriggers><Trigger><TriggerType>2</TriggerType><StartDate>2026-01-06T08:00:00</StartDate><EndDate>2026-01-06T08:00:00</EndDate></Trigger></TaskTriggers>" +
-                "</Task></Tasks>");
-
-            // The import's closing message comes from the scheduler's hidden string table.
-            Assert.Throws<MissingManifestResourceException>(() =>
-                TaskWriter.Import(plugins, database, database, database, importFile, database, false));
+            ImportNightly();
 
             var reader = new TaskReader(database, database, database);
             Tasks tasks = reader.GetTasksList(plugins);
@@ -323,9 +454,9 @@ namespace Tests.TaskScheduler
         }
 
         /// <summary>
-        /// Behind that stop, Main's login over the application database with its services: the
-        /// operator's hash logs in (a wrong one falls back to the login dialog), and the task list
-        /// is shown only to an operator whose group may run the scheduler.
+        /// Behind that stop, Main's login and its gate (Program.LogIn) over the application database
+        /// with its services: the operator's hash logs in (a wrong one falls back to the login
+        /// dialog), and the task list is shown only to an operator whose group may run the scheduler.
         /// </summary>
         [Fact]
         public void LoginByHashNeedsTheSchedulerRight()
@@ -353,18 +484,18 @@ namespace Tests.TaskScheduler
                 // category 0: an operator added there has no category row, which the listing's
                 // inner join needs, so the operator is told there are none and no dialog opens.
                 Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("MessageBoxForm", box => { told = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box); box.Close(); });
-                Assert.False(authorization.Login("Scheduler", CommandLine("op", Tests.ConfigurationConfig.ApplicationDatabase.Hash("wrong"))));
+                Assert.False(global::Scheduler.Program.LogIn(services, CommandLine("op", Tests.ConfigurationConfig.ApplicationDatabase.Hash("wrong"))));
                 Assert.Equal(global::ConfigurationConfig.Properties.Resources.UsersDoNotExist, told);
+                Assert.Null(authorization.GetUserName());
 
-                Assert.True(authorization.Login("Scheduler", CommandLine("op", hash)));
                 Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("MessageBoxForm", box => { refusalShown = true; box.Close(); });
-                Assert.False(authorization.IsAuthorized(UdPermissionType.RunSchedulerAccess, true, null));
+                Assert.False(global::Scheduler.Program.LogIn(services, CommandLine("op", hash)));
                 Assert.True(refusalShown);
+                Assert.Equal("op", authorization.GetUserName());
 
                 database.Execute("INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (2, " + (int)UdPermissionType.RunSchedulerAccess + ", 1)");
                 authorization.Logout();
-                Assert.True(authorization.Login("Scheduler", CommandLine("op", hash)));
-                Assert.True(authorization.IsAuthorized(UdPermissionType.RunSchedulerAccess, true, null));
+                Assert.True(global::Scheduler.Program.LogIn(services, CommandLine("op", hash)));
             }
         }
 

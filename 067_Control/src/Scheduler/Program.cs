@@ -40,12 +40,7 @@ namespace Scheduler
             var settingsLocations = serviceProvider.Resolve<ISettingsLocations>();
             SchedulerControl.Settings = BaseSettings<UserSettings>.LoadFromFile(failureLog, settingsLocations.User).Value;
 
-            var authorizationManager = serviceProvider.Resolve<IAuthorizationManager>();
-            if (!authorizationManager.Login("Scheduler", new CommonCommandLineArgs()))
-            {
-                return;
-            }
-            if (!authorizationManager.IsAuthorized(UdPermissionType.RunSchedulerAccess, true, null))
+            if (!LogIn(serviceProvider, new CommonCommandLineArgs()))
             {
                 return;
             }
@@ -57,7 +52,8 @@ namespace Scheduler
                 serviceProvider.Resolve<IUdDbConnectionFactory>(),
                 serviceProvider.Resolve<IUdSysConfig>(),
                 serviceProvider.Resolve<ISupportedUILanguages>(),
-                serviceProvider.Resolve<ILog>());
+                serviceProvider.Resolve<ILog>(),
+                serviceProvider.Resolve<ILogEventStorage>());
             control.Dock = DockStyle.Fill;
 
             using (var form = new Form { Text = "Scheduler", Width = 800, Height = 500 })
@@ -68,6 +64,17 @@ namespace Scheduler
             }
 
             SchedulerControl.Settings.SaveCulture(failureLog, settingsLocations.User);
+        }
+
+        /// <summary>
+        /// The start's login (the command line's -user and /hash, else the login dialog) and its
+        /// gate: the task list is for an operator whose group may run the scheduler.
+        /// </summary>
+        internal static bool LogIn(IServiceProvider serviceProvider, CommonCommandLineArgs commandLine)
+        {
+            var authorizationManager = serviceProvider.Resolve<IAuthorizationManager>();
+            return authorizationManager.Login("Scheduler", commandLine)
+                && authorizationManager.IsAuthorized(UdPermissionType.RunSchedulerAccess, true, null);
         }
     }
 }

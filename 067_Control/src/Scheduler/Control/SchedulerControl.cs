@@ -13,9 +13,10 @@ using ZalvaRel.Settings;
 namespace Scheduler.Control
 {
     /// <summary>
-    /// The scheduler's main screen: the task list (TaskReader) with the task wizard, task file
-    /// import and export (TaskWriter) and the options dialog. The static members are the host's
-    /// settings the screens share.
+    /// The scheduler's main screen: the task list (TaskReader) with the task wizard (new and edit),
+    /// delete, enable and disable, the task's log (TaskLog), task file import and export
+    /// (TaskWriter) and the options dialog. The static members are the host's settings the screens
+    /// share.
     /// </summary>
     public class SchedulerControl : UserControl
     {
@@ -47,12 +48,14 @@ namespace Scheduler.Control
         private readonly IUdSysConfig sysConfig;
         private readonly ISupportedUILanguages supportedUILanguages;
         private readonly ILog log;
+        private readonly ILogEventStorage logEventStorage;
 
         private readonly ToolStrip toolStrip = new ToolStrip();
         private readonly ListView taskListView = new ListView();
 
         public SchedulerControl(IRunningPlugins plugins, IUdFailureLog failureLog, IUdEnvironmentInfo environmentInfo,
-            IUdDbConnectionFactory appDbFactory, IUdSysConfig sysConfig, ISupportedUILanguages supportedUILanguages, ILog log)
+            IUdDbConnectionFactory appDbFactory, IUdSysConfig sysConfig, ISupportedUILanguages supportedUILanguages, ILog log,
+            ILogEventStorage logEventStorage)
         {
             this.plugins = plugins;
             this.failureLog = failureLog;
@@ -61,8 +64,14 @@ namespace Scheduler.Control
             this.sysConfig = sysConfig;
             this.supportedUILanguages = supportedUILanguages;
             this.log = log;
+            this.logEventStorage = logEventStorage;
 
             this.toolStrip.Items.Add("New task", null, (s, e) => this.NewTask());
+            this.toolStrip.Items.Add("Edit", null, (s, e) => this.EditTask());
+            this.toolStrip.Items.Add("Delete", null, (s, e) => this.DeleteTasks());
+            this.toolStrip.Items.Add("Enable", null, (s, e) => this.EnableTasks(true));
+            this.toolStrip.Items.Add("Disable", null, (s, e) => this.EnableTasks(false));
+            this.toolStrip.Items.Add("Log", null, (s, e) => this.ShowTaskLog());
             this.toolStrip.Items.Add("Import", null, (s, e) => this.ImportTasks());
             this.toolStrip.Items.Add("Export", null, (s, e) => this.ExportTasks());
             this.toolStrip.Items.Add("Options", null, (s, e) => SchedulerOptionsForm.DisplayDialog(this.sysConfig, this.supportedUILanguages));
@@ -152,6 +161,89 @@ namespace Scheduler.Control
                 {
                     this.AddTask(task);
                 }
+            }
+        }
+
+        private TaskData[] SelectedTasks()
+        {
+            return this.taskListView.SelectedItems.Cast<ListViewItem>().Select(item => (TaskData)item.Tag).ToArray();
+        }
+
+        /// <summary>
+        /// The selected task, read again from the database, in the wizard; written back when the
+        /// wizard is finished.
+        /// </summary>
+        private void EditTask()
+        {
+            TaskData selected = this.SelectedTasks().FirstOrDefault();
+            if (selected == null)
+            {
+                return;
+            }
+            new TaskReader(this.failureLog, this.environmentInfo, this.appDbFactory).EditTaskWithDialog(this.plugins, selected.Identifier, task =>
+            {
+                using (WizardPage wizard = this.CreateTaskWizard(task))
+                {
+                    return wizard.ShowDialog(this);
+                }
+            });
+            this.RefreshTasks();
+        }
+
+        private void DeleteTasks()
+        {
+            new TaskWriter(this.failureLog, this.environmentInfo, this.appDbFactory).DeleteTask(this.SelectedTasks().Select(task => (long)task.Identifier).ToArray());
+            this.RefreshTasks();
+        }
+
+        /// <summary>
+        /// Enables the selected tasks (TaskWriter.EnableTask), or disables them, each stored again
+        /// with its flag cleared.
+        /// </summary>
+        private void EnableTasks(bool enable)
+        {
+            var writer = new TaskWriter(this.failureLog, this.environmentInfo, this.appDbFactory);
+            if (enable)
+            {
+                writer.EnableTask(this.SelectedTasks().Select(task => (long)task.Identifier).ToArray());
+            }
+            else
+            {
+                foreach (TaskData task in this.SelectedTasks())
+                {
+                    task.Enabled = false;
+                    writer.UpdateSchedulerTask(task);
+                }
+            }
+            this.RefreshTasks();
+        }
+
+        /// <summary>
+        /// The selected task's log since the task's date, panel by panel (TaskLog), in a plain form.
+        /// </summary>
+        private void ShowTaskLog()
+        {
+            TaskData task = this.SelectedTasks().FirstOrDefault();
+            if (task == null)
+            {
+                return;
+            }
+            using (var form = new Form { Text = task.Name, Width = 700, Height = 400, StartPosition = FormStartPosition.CenterParent })
+            {
+                var events = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true };
+                events.Columns.Add("Panel", 100);
+                events.Columns.Add("Time", 140);
+                events.Columns.Add("Severity", 80);
+                events.Columns.Add("Message", 360);
+                foreach (Device device in task.DeviceList)
+                {
+                    foreach (LogEvent logEvent in new TaskLog(this.logEventStorage, task, device.PanelId).LoadEvents(task.Date, task.Identifier, device.Id))
+                    {
+                        events.Items.Add(new ListViewItem(new[] { device.PanelId, logEvent.Timestamp.ToLocalTime().ToString(), logEvent.Severity.ToString(), logEvent.Message }));
+                    }
+                }
+                form.Controls.Add(events);
+                form.ShowDialog(this);
             }
         }
 
