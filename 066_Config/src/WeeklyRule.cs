@@ -26,9 +26,8 @@ internal sealed class WeeklyRule : TriggerRuleBase
             // Offset from the local weekday of Now to the target weekday d, e.g. Monday(1) to
             // Friday(5) gives 4; it can be negative.
             Int32 ADays = d - (Int32)StartDate.DayOfWeek;
-            // The offset is applied to the date of Now at the trigger's time of day.
-            StartDate = Now.Date.Add(Trigger.StartDate.TimeOfDay);
-            DateTime aTime = StartDate.AddDays(ADays);
+            // The offset is applied to that same local date, at the trigger's local time of day.
+            DateTime aTime = StartDate.Date.Add(Trigger.StartDate.ToLocalTime().TimeOfDay).AddDays(ADays).ToUniversalTime();
             // A day already past moves one week on, so each candidate lands at or after Now.
             if(aTime < Now)
                 aTime = aTime.AddDays(7);

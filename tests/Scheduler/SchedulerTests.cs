@@ -400,6 +400,33 @@ namespace Tests.TaskScheduler
             Assert.Null(NextRun(TriggerType.Daily, t => { t.EnabledEndDate = true; t.EndDate = new DateTime(2026, 1, 3, 0, 0, 0, DateTimeKind.Utc); }));
         }
 
+        /// <summary>
+        /// A weekly run takes its weekday and its date from one local date: at 20:00 UTC on Monday it
+        /// is Tuesday in Tokyo, and a Friday trigger (08:00 UTC, 17:00 in Tokyo) runs that Friday.
+        /// </summary>
+        [Fact]
+        public void WeeklyRunCountsItsWeekdayOnTheLocalDate()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                database.Now = new DateTime(2026, 1, 5, 20, 0, 0, DateTimeKind.Utc);
+                var task = new TaskData(database);
+                var trigger = new Trigger(new DateTime(2026, 1, 1, 8, 0, 0, DateTimeKind.Utc)) { Type = TriggerType.Weekly };
+                trigger.ScheduleByDaysOfWeek.Add((int)DayOfWeek.Friday);
+                task.TriggerList.Add(trigger);
+
+                Assert.Equal(new DateTime(2026, 1, 9, 8, 0, 0, DateTimeKind.Utc), new TaskExecutionHelper(database, database, database).GetNextRunTime(task));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
         [Fact]
         public void TriggerEndingBeforeItsStartIsRefused()
         {
