@@ -340,7 +340,7 @@ namespace ConfigurationConfig.Customers
                     name = maps.CustomerNames[p.Value];
                 }
 
-                var data = new SiteData { Name = name };
+                var data = new SiteData { Id = p.Value, Name = name };
                 yield return new KeyValuePair<int, SiteData>(p.Key, data);
             }
         }
