@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Text;
 using System.Xml.XPath;
 using ZalvaRel.Export;
 
@@ -6,13 +8,14 @@ internal sealed partial class AppDeviceDataHelper : IUdAppDeviceDataHelper
 {
     private sealed partial class AppDeviceDataReader : IUdAppDeviceDataReader
     {
-        public string ConnectionString => ReadValue("ConnectionString");
+        // Written as Base64 of its UTF-8 bytes (GUIClient's DeviceAppTemplateBuilder).
+        public string ConnectionString => ReadValue("connection-string") is string encoded ? Encoding.UTF8.GetString(Convert.FromBase64String(encoded)) : null;
 
-        public string Account => ReadValue("Account");
+        public string Account => ReadValue("account-code");
 
-        public string Name => ReadValue("Name");
+        public string Name => ReadValue("name");
 
-        public string Location => ReadValue("Location");
+        public string Location => ReadValue("location");
 
         public string DescriptiveLocation => ReadValue("DescriptiveLocation");
 

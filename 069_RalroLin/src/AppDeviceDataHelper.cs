@@ -107,13 +107,14 @@ internal sealed partial class AppDeviceDataHelper : IUdAppDeviceDataHelper
         // the connection entry
         private readonly XPathNavigator cNode;
 
-        public Uri Uri => cUri;
+        // The connection as GUIClient's DeviceAppTemplateBuilder writes it.
+        public Uri Uri => cNode.SelectSingleNode("./uri") is XPathNavigator aUri ? new Uri(aUri.Value) : null;
 
-        public Boolean Default => cNode.SelectSingleNode("./Default")?.ValueAsBoolean ?? false;
+        public Boolean Default => cNode.SelectSingleNode("./def")?.ValueAsBoolean ?? false;
 
-        public Boolean OHCallback => cNode.SelectSingleNode("./OHCallback")?.ValueAsBoolean ?? false;
+        public Boolean OHCallback => cNode.SelectSingleNode("./oh")?.ValueAsBoolean ?? false;
 
-        public String Description => cNode.SelectSingleNode("./Description")?.Value;
+        public String Description => cNode.SelectSingleNode("./description")?.Value;
 
         // Builds the object.
         internal AppDeviceConnectionInfo(XPathNavigator inReader)

@@ -347,6 +347,32 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
+        /// The universal template of the panel, as the export builds it (its connection parameters
+        /// given here: 069's own account-code query is hidden, see above), read back through the
+        /// plug-ins' device data helper, as the C4B exporters read it: name, location, account
+        /// code and connection string are the panel's. Its connections stop at the helper's
+        /// hidden selection (StringLookup -1350911738).
+        /// </summary>
+        [Fact]
+        public void ExportTemplateIsReadBackByTheDeviceDataHelper()
+        {
+            database.Execute("UPDATE [UD].[DEVICES] SET [LOCATION] = N'Hall' WHERE [ID] = " + panel);
+            var parameters = Fake.Create((method, arguments) => method == "get_AccountCode" ? "4711" : method == "get_ConnectionString" ? "Data Source=ü" : null, plugin.Calls, typeof(IUdConfigurationParameters));
+            var authorization = (UdPluginApi.Framework.IUdAuthorizationParametersHelper)Fake.Create((method, arguments) => parameters, plugin.Calls, typeof(UdPluginApi.Framework.IUdAuthorizationParametersHelper));
+            var template = new System.IO.MemoryStream();
+            using (var writer = System.Xml.XmlWriter.Create(template))
+            {
+                new DeviceAppTemplateBuilder(database, failures, authorization, SysPanelData.GetPanelData(database, services.Resolve<global::RalroLin.Api.IRunningPlugins>(), panel), writer, DeviceAppTemplateBuilder.DefaultVersion).Prepare();
+            }
+            template.Position = 0;
+
+            var read = ((IServiceProvider)plugin).Resolve<ZalvaRel.Export.IUdAppDeviceDataHelper>().Read(template);
+
+            Assert.Equal(new[] { "Panel 1", "Hall", "4711", "Data Source=ü" }, new[] { read.Name, read.Location, read.Account, read.ConnectionString });
+            Assert.Throws<System.Xml.XPath.XPathException>(() => read.EnumConnections().ToList());
+        }
+
+        /// <summary>
         /// Connect opens the panel's connection list, which names each connection by its type from
         /// 069's resources, whose resource name is hidden (StringLookup -1350922246): the connection
         /// is listed as not supported, which disables Connect for it.
