@@ -16,6 +16,9 @@ internal sealed class DeviceLocker : IDeviceLocker
 
 	private readonly IApplicationSession session;
 
+	// The devices this locker has locked and not released since.
+	private readonly HashSet<int> locked = new HashSet<int>();
+
 	private DeviceLocker(IUdDbConnectionFactory connectionFactory, IApplicationSession session)
 	{
 		this.connectionFactory = connectionFactory;
@@ -41,7 +44,7 @@ internal sealed class DeviceLocker : IDeviceLocker
 		if (Execute("INSERT INTO [SYS_DEVICE_WRITER] ([DEVICE_ID], [LEVEL], [OWNER_ID], [OWNER_NAME], [PC_ID]) " +
 		            "SELECT @DEVICE, @LEVEL, @OWNER_ID, @OWNER_NAME, @PC_ID WHERE NOT EXISTS (SELECT * FROM [SYS_DEVICE_WRITER] WHERE [DEVICE_ID] = @DEVICE)", values) == 1)
 		{
-			return true;
+			return Held(deviceId);
 		}
 		int? owner = Owner(deviceId);
 		if (owner == null)
@@ -51,7 +54,7 @@ internal sealed class DeviceLocker : IDeviceLocker
 		}
 		if (owner == appSession.SessionIdentifier)
 		{
-			return true;
+			return Held(deviceId);
 		}
 		if (appSession.IsSessionAlive(owner.Value))
 		{
@@ -59,7 +62,19 @@ internal sealed class DeviceLocker : IDeviceLocker
 		}
 		// The WHERE repeats the holder just read, so of two sessions taking over the row one wins.
 		return Execute("UPDATE [SYS_DEVICE_WRITER] SET [LEVEL] = @LEVEL, [OWNER_ID] = @OWNER_ID, [OWNER_NAME] = @OWNER_NAME, [PC_ID] = @PC_ID, [RELEASE] = 0 " +
-		               "WHERE [DEVICE_ID] = @DEVICE AND [OWNER_ID] = @OLD_OWNER", values.Concat(new object[] { "@OLD_OWNER", owner.Value }).ToArray()) == 1;
+		               "WHERE [DEVICE_ID] = @DEVICE AND [OWNER_ID] = @OLD_OWNER", values.Concat(new object[] { "@OLD_OWNER", owner.Value }).ToArray()) == 1 && Held(deviceId);
+	}
+
+	/// <summary>
+	/// Notes a device this locker has locked; answers true.
+	/// </summary>
+	private bool Held(int deviceId)
+	{
+		lock (locked)
+		{
+			locked.Add(deviceId);
+		}
+		return true;
 	}
 
 	/// <summary>
@@ -67,12 +82,17 @@ internal sealed class DeviceLocker : IDeviceLocker
 	/// </summary>
 	bool IDeviceLocker.ReleaseDevice(int deviceId)
 	{
+		lock (locked)
+		{
+			locked.Remove(deviceId);
+		}
 		return Execute("DELETE FROM [SYS_DEVICE_WRITER] WHERE [DEVICE_ID] = @DEVICE AND [OWNER_ID] = @OWNER_ID", "@DEVICE", deviceId, "@OWNER_ID", session.SessionIdentifier) == 1;
 	}
 
 	/// <summary>
-	/// Devices are released by the service when they are locked by no session, or when this
-	/// session holds them and they were marked to be released (the monitor's Release).
+	/// Devices this locker has locked are released when they were marked to be released (the
+	/// monitor's Release) or their lock was lost (freed, or taken by another session); a device
+	/// opened without a lock (read-only) is kept.
 	/// </summary>
 	IEnumerable<int> IDeviceLocker.SelectDevicesToBeReleased(IEnumerable<int> deviceIdentifiers)
 	{
@@ -80,7 +100,7 @@ internal sealed class DeviceLocker : IDeviceLocker
 		using (IDbConnection connection = connectionFactory.CreateConnection())
 		using (IDbCommand command = connection.CreateCommand())
 		{
-			command.CommandText = "SELECT [DEVICE_ID] FROM [SYS_DEVICE_WRITER] WHERE [OWNER_ID] <> @OWNER_ID OR [RELEASE] = 0";
+			command.CommandText = "SELECT [DEVICE_ID] FROM [SYS_DEVICE_WRITER] WHERE [OWNER_ID] = @OWNER_ID AND [RELEASE] = 0";
 			command.AddParameter("@OWNER_ID", DbType.Int32).Value = session.SessionIdentifier;
 			using (IDataReader reader = command.ExecuteReader())
 			{
@@ -90,7 +110,10 @@ internal sealed class DeviceLocker : IDeviceLocker
 				}
 			}
 		}
-		return deviceIdentifiers.Where(deviceIdentifier => !kept.Contains(deviceIdentifier)).ToList();
+		lock (locked)
+		{
+			return deviceIdentifiers.Where(deviceIdentifier => locked.Contains(deviceIdentifier) && !kept.Contains(deviceIdentifier)).ToList();
+		}
 	}
 
 	/// <summary>

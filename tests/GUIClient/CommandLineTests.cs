@@ -1,10 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Resources;
 using GUIClient;
 using GUIClient.Api;
 using ConfigurationConfig.Api;
+using RalroLin;
 using RalroLin.Api;
 using Scheduler.Config;
 using Tests.ConfigurationConfig;
@@ -16,7 +18,8 @@ namespace Tests.GUIClient
     /// <summary>
     /// The client's command-line batch, started as GuiClientApp starts it (the program's own parser
     /// on the given command line, then ProgramBatch's anonymous and authorized runs), its results
-    /// read from the application database and the status file.
+    /// read from the application database and the status file; and the main window opening the
+    /// panel the command line names.
     /// </summary>
     public sealed class CommandLineTests : IDisposable
     {
@@ -141,6 +144,56 @@ namespace Tests.GUIClient
             Assert.Equal(1, batch.SuggestedExitCode);
         }
 
+        /// <summary>
+        /// /panel with /mode: the main window opens the panel named on the command line; offline and
+        /// online lock it for the session, read-only doesn't; the Scheduler's button (the operator
+        /// may start it) is enabled only online.
+        /// </summary>
+        [Theory]
+        [InlineData("offline", true, false)]
+        [InlineData("online", true, true)]
+        [InlineData("readonly", false, false)]
+        public void PanelModeOpensTheNamedPanel(string mode, bool locked, bool scheduler)
+        {
+            Client started = Start("/panel:'1234'", "/mode:" + mode);
+
+            PanelExplorer explorer = started.LoadWithPanel(out int panel);
+
+            Assert.NotNull(Client.Panels(explorer)[panel]);
+            Assert.Equal(locked, started.Services.Resolve<IDeviceLocker>().IsDeviceLocked(panel));
+            Assert.Equal(scheduler, Client.Button(explorer, global::GUIClient.Properties.Resources.Scheduler).Enabled);
+        }
+
+        /// <summary>
+        /// The main window's release check (its two-second log timer) closes only a panel this
+        /// session locked and was asked to let go: a panel opened read-only (without a lock) stays
+        /// open past it; a panel opened offline (locked) stays until the Monitor's Release marks
+        /// it, then is closed and its lock freed.
+        /// </summary>
+        [Fact]
+        public void ReleaseCheckKeepsAReadOnlyPanelAndClosesAReleasedOne()
+        {
+            PanelExplorer explorer = Start("/panel:'1234'", "/mode:readonly").LoadWithPanel(out int panel);
+            DateTime checkedAgain = DateTime.Now.AddSeconds(3);
+            Client.Until(() => DateTime.Now > checkedAgain);
+            Assert.NotNull(Client.Panels(explorer)[panel]);
+            explorer.Dispose();
+            client.Dispose();
+
+            Client started = Start("/panel:'1234'", "/mode:offline");
+            explorer = started.LoadWithPanel(out panel);
+            checkedAgain = DateTime.Now.AddSeconds(3);
+            Client.Until(() => DateTime.Now > checkedAgain);
+            Assert.NotNull(Client.Panels(explorer)[panel]);
+            IocBuilder.Create().RegisterAppTools(DefaultAppType.CommMonitor, SessionType.ClientApp, Guid.Empty)
+                .RegisterInstance<UdPluginApi.Framework.IUdDbConnectionFactory>(started.Database).ToServiceProvider()
+                .Resolve<IDeviceLocker>().MarkDeviceToBeReleased(panel);
+            Client.Until(() => Client.Panels(explorer)[panel] == null);
+
+            Assert.Null(Client.Panels(explorer)[panel]);
+            Assert.False(started.Services.Resolve<IDeviceLocker>().IsDeviceLocked(panel));
+        }
+
         private sealed class Client : GuiClientTestBase
         {
             internal Client(string[] commandLine) : base(commandLine)
@@ -152,6 +205,30 @@ namespace Tests.GUIClient
             internal ApplicationDatabase Database => database;
 
             internal void Login() => Assert.Equal(LoginUserResult.Success, services.Resolve<IAuthorizationManager>().Login("op", "secret1"));
+
+            /// <summary>
+            /// The main window loaded, with a panel of the test plug-in whose code is 1234 (the
+            /// command line's) and the operator logged in, whose group may start the Scheduler.
+            /// </summary>
+            internal PanelExplorer LoadWithPanel(out int panel)
+            {
+                database.PassDatabaseStart(services);
+                TestPanelPlugin.Register(services, database);
+                panel = TestPanelPlugin.AddPanel(database, "Panel 1");
+                database.Execute("INSERT INTO [SYS_PANEL_CODE] ([PANEL_ID], [PANEL_CODE]) VALUES (" + panel + ", N'1234')");
+                Permit(UdPluginApi.Data.UdPermissionType.ManagementAccessSchedulerApplication);
+                return LoadedMainWindow();
+            }
+
+            internal static PanelList Panels(PanelExplorer explorer) => (PanelList)Field(explorer, "panelList");
+
+            internal static System.Windows.Forms.ToolStripItem Button(PanelExplorer explorer, string text) =>
+                ((System.Windows.Forms.ToolStrip)Field(explorer, "appMainToolStrip")).Items.Cast<System.Windows.Forms.ToolStripItem>().Single(item => item.Text == text);
+
+            /// <summary>
+            /// Runs the window's messages until the condition holds (twenty seconds at most).
+            /// </summary>
+            internal static void Until(Func<bool> condition) => WaitFor(condition);
 
             /// <summary>
             /// The scheduler tests' plug-in (a scheduler command, devices by account code) among the
