@@ -145,10 +145,10 @@ internal sealed partial class AppEventLog : IAppLog, ILog {
 		public AppEventLog owner;
 		public IApplicationSession session;
 
-		// The session starts once the database can take its events.
+		// The session starts once the database can take its events; in UTC, as the events are dated.
 		internal void OnDatabaseInitialized()
 		{
-			owner.sessionTimeStamp = DateTime.Now;
+			owner.sessionTimeStamp = DateTime.UtcNow;
 		}
 	}
 	private sealed class BoundedQueue<T> : IEnumerable<RalroLin.Api.LogEvent>, IEnumerable {

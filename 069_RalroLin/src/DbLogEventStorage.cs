@@ -19,7 +19,7 @@ internal sealed partial class DbLogEventStorage : ILogEventStorage
     }
 
     // Stores the specified event in the end of the log.
-    void ILogEventStorage.StoreEvent(int inTimeStamp, LogEvent inEvent)
+    void ILogEventStorage.StoreEvent(int inSessionIdentifier, LogEvent inEvent)
     {
         // connect to the database
         using (var aConnection = connectionFactory.CreateConnection())
@@ -33,9 +33,8 @@ internal sealed partial class DbLogEventStorage : ILogEventStorage
                 aCommand.CommandText = "INSERT INTO log_events (timestamp,code,severity,component,object_index,message,operator,task_identifier,task,session_context) VALUES(@timestamp,@code,@severity,@component,@index,@message,@operator,@task_identifier,@task,@context)";
 
                 // add command parameters (provide them all at once - prepared statements require this)
-                aCommand.AddParameter("@timestamp", DbType.Int64, 8).Value = inTimeStamp;
-                // The int timestamp is widened to a 64-bit column; values keep their magnitude, so
-                // a reader comparing against Ticks sees small numbers.
+                // The event's own time, in UTC ticks, as the readers take it.
+                aCommand.AddParameter("@timestamp", DbType.Int64, 8).Value = inEvent.Timestamp.ToUniversalTime().Ticks;
                 aCommand.AddParameter("@code", DbType.Int32).Value = inEvent.Code;
                 aCommand.AddParameter("@severity", DbType.Byte).Value = inEvent.Severity;
                 aCommand.AddParameter("@component", DbType.Guid).Value = inEvent.Component;

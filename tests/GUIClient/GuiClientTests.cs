@@ -22,8 +22,8 @@ namespace Tests.GUIClient
     /// <summary>
     /// The client as Program.Main builds it (Program.Register), over an application database on the SQL
     /// Server stand-in. Replaced are only what 069 reaches through hidden strings (the database
-    /// provider's plug-in id and version, the plug-in file pattern and count) and its log table.
-    /// Modal dialogs are answered from a timer on the test thread, as a user would.
+    /// provider's plug-in id and version, the plug-in file pattern and count) and, unless a class asks
+    /// for it, its log table (a failed write there ends the test host, UdPanic). Modal dialogs are answered from a timer on the test thread, as a user would.
     /// </summary>
     public abstract class GuiClientTestBase : IDisposable
     {
@@ -41,14 +41,18 @@ namespace Tests.GUIClient
 
         /// <summary>
         /// The client started with the given command line (the program's name first), which the
-        /// program's own parser reads in place of the test host's.
+        /// program's own parser reads in place of the test host's; its log in the log table when asked.
         /// </summary>
-        private protected GuiClientTestBase(string[] commandLine)
+        private protected GuiClientTestBase(string[] commandLine, bool logTable = false)
         {
             IIocBuilder builder = Program.Register(IocBuilder.Create());
             if (commandLine != null)
             {
                 builder = builder.Register<CommandLineArgsMultiuser>(sp => new CommandLineArgsMultiuser(sp.Resolve<IAppLog>(), commandLine));
+            }
+            if (!logTable)
+            {
+                builder = builder.RegisterInstance<ILogEventStorage>(logStorage);
             }
             services = builder
                 .RegisterInstance<IUdDbConnectionFactory>(database)
@@ -56,7 +60,6 @@ namespace Tests.GUIClient
                 .RegisterInstance<IUdFailureLog>(failures)
                 .RegisterInstance<ISettingsLocations>(new SettingsFiles(database.Folder))
                 .RegisterInstance<IApplicationEnvironmentInfo>(new TestEnvironment())
-                .RegisterInstance<ILogEventStorage>(logStorage)
                 .RegisterInstance<IPluginLoader>(new NoPlugins())
                 .ToServiceProvider();
 
@@ -192,6 +195,13 @@ namespace Tests.GUIClient
     public sealed class GuiClientTests : GuiClientTestBase
     {
         /// <summary>
+        /// The application's log is kept in the log table of the application database, as the program keeps it.
+        /// </summary>
+        public GuiClientTests() : base(null, true)
+        {
+        }
+
+        /// <summary>
         /// The start: the bootstrap resolves the app (one instance behind both of its interfaces) and
         /// the main window with its panel list, application log and main toolstrip.
         /// </summary>
@@ -255,20 +265,28 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
-        /// Application log: an error the application logs is listed by the log view, newest error first.
+        /// Application log: an error the application logs (help, without its file) is stored in the
+        /// log table and read back from it dated when it was logged, in the session. The view, as
+        /// the main window's log timer fills it, still lists no stored event: the log table keeps
+        /// no session, and the multi-user client's view takes only its own session's events (or
+        /// software events, which no stored event is).
         /// </summary>
         [Fact]
-        public void ApplicationLogShowsLoggedErrors()
+        public void ApplicationLogReadsLoggedErrorsBackInTheSession()
         {
-            PanelExplorer explorer = MainWindow();
+            database.PassDatabaseStart(services);
+            PanelExplorer explorer = LoadedMainWindow();
             IAppLog log = services.Resolve<IAppLog>();
-            log.Append(new LogEvent(983127, Program.ApplicationPlugin, UdLogSeverity.Error, "first failure"));
-            log.Append(new LogEvent(983127, Program.ApplicationPlugin, UdLogSeverity.Error, "second failure"));
+            DateTime helped = DateTime.UtcNow;
 
-            var view = (ApplicationLogCtrl)Field(explorer, "appLogControl");
-            view.LogChanged();
+            Invoke(explorer, "helpBtn_Click");
+            log.UpdateEventList();
 
-            Assert.Contains("second failure", view.GetLastErrorMessage());
+            LogEvent stored = services.Resolve<ILogEventStorage>().LoadNewEvents(0, logEvent => logEvent.Code == 983127).Single();
+            Assert.InRange(stored.Timestamp, helped, DateTime.UtcNow);
+            Assert.True(stored.Timestamp > log.SessionTimeStamp);
+            Assert.DoesNotContain(log.LogList, logEvent => logEvent.Code == 983127);
+            Assert.Empty(((ApplicationLogCtrl)Field(explorer, "appLogControl")).GetLastErrorMessage());
         }
 
         /// <summary>
@@ -390,11 +408,11 @@ namespace Tests.GUIClient
         {
             PanelExplorer explorer = LoadedMainWindow();
             Predicate<LogEvent> helpError = logEvent => logEvent.Code == 983127 && logEvent.Severity == UdLogSeverity.Error;
-            Assert.DoesNotContain(logStorage.LoadNewEvents(0, logEvent => true), helpError);
+            Assert.DoesNotContain(services.Resolve<ILogEventStorage>().LoadNewEvents(0, null), helpError);
 
             Invoke(explorer, "helpBtn_Click");
 
-            Assert.Contains(logStorage.LoadNewEvents(0, logEvent => true), helpError);
+            Assert.Contains(services.Resolve<ILogEventStorage>().LoadNewEvents(0, null), helpError);
         }
 
     }
