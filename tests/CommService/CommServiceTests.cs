@@ -315,14 +315,30 @@ namespace CommService.Tests
         }
 
         /// <summary>
-        /// A full upload and an engineer's reset code are asked of the panel the service holds; it
-        /// holds none here (connecting stops earlier, see above), so neither runs.
+        /// A full upload and an engineer's reset code are asked of the panel the service holds (held
+        /// here as its selection would hold it, which stops earlier, see above): the upload runs on
+        /// the panel's device and the device's reset code is answered; for a panel the service
+        /// doesn't hold, neither runs.
         /// </summary>
         [Fact]
         public void FullUploadAndResetCodeNeedAHeldPanel()
         {
-            Assert.False(client.ExecuteFullUpload(11, 1));
-            Assert.Equal(0, client.RequestEngineerResetCode(11, 1));
+            var uploaded = new ManualResetEventSlim();
+            var calls = new List<string>();
+            object device = global::Tests.GUIClient.Fake.Create((method, arguments) =>
+            {
+                if (method == nameof(IUdDevice.ExecuteFullUpload)) uploaded.Set();
+                return method == nameof(IUdCommandAndControl.RequestResetCode) ? (object)4711 : null;
+            }, calls, typeof(IUdDeviceEvents), typeof(IUdCommandAndControl));
+            var held = new DeviceHandle(1, new PluginData(new global::Tests.RalroLin.CompletePlugin(), Guid.NewGuid(), UdCommunicationType.Direct, Guid.Empty, 1, "AlarmSuite"), null, "Panel 1");
+            held.SetDeviceEvents((IUdDeviceEvents)device);
+            Services().Resolve<DeviceRegistry2>().SetDevice(1, held);
+
+            Assert.True(client.ExecuteFullUpload(11, 1));
+            Assert.Equal(4711, client.RequestEngineerResetCode(11, 1));
+            Assert.True(uploaded.Wait(TimeSpan.FromSeconds(10)));
+            Assert.False(client.ExecuteFullUpload(11, 2));
+            Assert.Equal(0, client.RequestEngineerResetCode(11, 2));
         }
 
         /// <summary>

@@ -284,12 +284,15 @@ namespace Tests.GUIClient
 
         /// <summary>
         /// The idle warning, with a panel online: other windows are closed, the warning counts down
-        /// five minutes; Disconnect disconnects nothing, as the communication service is missing.
+        /// five minutes; Disconnect has the panel disconnected, and finds no communication service
+        /// for it (the one found at the start, as a panel online has it, has gone since): the
+        /// failure is logged.
         /// </summary>
         [Fact]
         public void IdleWarningCountsDownAndFindsNoServiceToDisconnect()
         {
             PanelExplorer explorer = LoadedMainWindow();
+            typeof(PanelExplorer).GetField("commServiceInFault", Private).SetValue(explorer, false);
             var list = (global::GUIClient.PanelList)Field(explorer, "panelList");
             // The panel in the working set, as its arrival adds it, and online.
             list.Add(panel, SysPanelData.GetPanelData(database, services.Resolve<global::RalroLin.Api.IRunningPlugins>(), panel));
@@ -304,10 +307,11 @@ namespace Tests.GUIClient
             });
 
             ((IPanelExplorer)explorer).IdleDetector_OnWarningPopup(null, EventArgs.Empty);
+            WaitFor(() => failures.Lines.Any(line => line.StartsWith("GUIClient.PanelExplorer.DisconnectServiceAsync")));
 
             Assert.Equal("05:00", countdown);
             Assert.True(other.IsDisposed);
-            Assert.True(list[panel].IsOnline());
+            Assert.Contains(failures.Lines, line => line.StartsWith("GUIClient.PanelExplorer.DisconnectServiceAsync 1 ERROR System.NullReferenceException"));
         }
 
         /// <summary>

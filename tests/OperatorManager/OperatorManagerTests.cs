@@ -33,10 +33,16 @@ namespace Tests.OperatorManager
         private readonly Queue<Action<Form>> answers = new Queue<Action<Form>>();
         private readonly Timer dialogTimer = new Timer { Interval = 50 };
         private Form answeredDialog;
+        private readonly Tests.Sytelor.SytelorTests.ListLog failures = new Tests.Sytelor.SytelorTests.ListLog();
 
         public OperatorManagerTests()
         {
-            services = database.Services();
+            // The program's settings store writes its failures to a log the tests read.
+            Assembly ralroLin = typeof(IAppType).Assembly;
+            services = IocBuilder.Create(database.Services())
+                .RegisterInstance<IUdFailureLog>(failures)
+                .RegisterSingle<IUdSysConfig>(ralroLin.GetType("ConfigStore", true), ralroLin.GetType("ConnectionFactory", true), typeof(IUdFailureLog))
+                .ToServiceProvider();
             database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Administrators')");
             database.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')");
             // Category 1, as the category editor stores a first category (see AddsACategory).
@@ -405,7 +411,8 @@ namespace Tests.OperatorManager
         /// User management off (the toolstrip's switch): the operator is told to restart, and the
         /// groups and the customers and sites are closed until then. The switch goes through 069's
         /// settings store (IUdSysConfig), past its database start here, whose SQL is hidden
-        /// (StringLookup -1350916292, then -1350916225): its failure is logged and nothing is stored.
+        /// (StringLookup -1350916292, then -1350916225): both tries fail, the failure is logged
+        /// (its hidden text, -1350916477) and nothing is stored.
         /// </summary>
         [Fact]
         public void SwitchesUserManagementOff()
@@ -425,6 +432,7 @@ namespace Tests.OperatorManager
             Assert.False(Field<ToolStripItem>(form, "miOperatorGroups").Enabled);
             Assert.False(Field<ToolStripItem>(form, "miCustomerAndSites").Enabled);
             Assert.Equal(0, Count("SELECT COUNT(*) FROM SYS_CONFIG"));
+            Assert.Contains("#-1350916477", failures.Lines);
         }
     }
 }
