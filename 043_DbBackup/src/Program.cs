@@ -33,15 +33,20 @@ namespace DbBackup
             {
                 model = sp.Resolve<IApplicationEnvironmentInfo>().DownloaderTypeDB;
             }
-            IBackupProvider[] providers = sp.Resolve<IAvailablePlugins>()
-                .Select(plugin => (IBackupProvider)new PluginBackupProvider(dbProvider, plugin))
-                .Where(provider => provider.BackupTemplate != null)
-                .Prepend(new ApplicationBackupProvider(appDbFactory))
-                .ToArray();
             Application.EnableVisualStyles();
             Application.Run(new AppForm(new ProcessTasks(dbProvider.GetSchemaForTable, model,
-                Licensing.GetModelLimits(appDbFactory.CreateConnection, model), appDbFactory, providers)));
+                Licensing.GetModelLimits(appDbFactory.CreateConnection, model), appDbFactory, BackupProviders(sp))));
         }
+
+        /// <summary>
+        /// The application's backup provider, then one for each available plug-in whose assembly
+        /// holds its backup template.
+        /// </summary>
+        internal static IBackupProvider[] BackupProviders(IServiceProvider sp) => sp.Resolve<IAvailablePlugins>()
+            .Select(plugin => (IBackupProvider)new PluginBackupProvider(sp.Resolve<IBackupDbProvider>(), plugin))
+            .Where(provider => provider.BackupTemplate != null)
+            .Prepend(new ApplicationBackupProvider(sp.Resolve<IUdDbConnectionFactory>()))
+            .ToArray();
 
         /// <summary>
         /// Registers the application tools as a plugin with manual session close on every use.

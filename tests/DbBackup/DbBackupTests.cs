@@ -9,6 +9,7 @@ using DbBackup;
 using LicensingModels;
 using UdPluginApi.Framework;
 using Xunit;
+using ZalvaRel.IoC;
 
 namespace Tests.DbBackupJobs
 {
@@ -169,6 +170,44 @@ namespace Tests.DbBackupJobs
             Assert.Equal("Backup file version is different from the current database version. Could not restore from backup.", view.Messages.Last());
 
             Assert.Equal(before, Contents());
+        }
+
+        /// <summary>
+        /// The plug-ins' backup providers, as Main builds them: a plug-in whose assembly holds its
+        /// backup template (a plug-in assembly made here: none in the tree holds one) gets a
+        /// provider after the application's; its table is backed up and restored with the
+        /// application's.
+        /// </summary>
+        [Fact]
+        public void PluginWithABackupTemplateIsBackedUpAndRestored()
+        {
+            string name = "BackupPlugin" + Guid.NewGuid().ToString("N");
+            var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name), System.Reflection.Emit.AssemblyBuilderAccess.Save, AppDomain.CurrentDomain.BaseDirectory);
+            assembly.DefineDynamicModule(name, name + ".dll").DefineManifestResource(name + ".DbBackupManifest.xml",
+                new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<backup-template version=\"1.0\" devices-table=\"DEVICES\"><table name=\"PLUGIN_NOTES\" /></backup-template>")), ResourceAttributes.Public);
+            assembly.Save(name + ".dll");
+            Guid type = Guid.NewGuid();
+            factory.Execute("INSERT INTO [UD].[PLUGINS] VALUES (1, '" + type + "', N'2.0', N'AlarmSuite', N'AlarmSuite')",
+                "CREATE TABLE [PLUGIN_NOTES] ([NOTE] nvarchar(50))", "INSERT INTO [PLUGIN_NOTES] VALUES (N'gate code')");
+            var plugins = new Plugins { new global::RalroLin.Api.PluginDataLoader { AssemblyName = name, Class = type, Identifier = 1, Context = "AlarmSuite", Version = "2.0", DbBackupManifest = name + ".DbBackupManifest" } };
+            IServiceProvider services = IocBuilder.Create(factory.Services()).RegisterInstance<global::RalroLin.Api.IAvailablePlugins>(plugins).ToServiceProvider();
+            factory.PassDatabaseStart(services);
+
+            IBackupProvider[] providers = Program.BackupProviders(services);
+            var tasks = new ProcessTasks(factory.Provider.GetSchemaForTable, 1, new SingleUserLicence(), factory, providers);
+            new BackupJob(view, tasks, file, Password).Run().Wait();
+            EmptyDatabase();
+            factory.Execute("DELETE FROM [PLUGIN_NOTES]");
+            new RestoreJob(view, tasks, file, Password, false).Run().Wait();
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name + ".dll"));
+
+            Assert.Equal(new[] { Guid.Parse("afff4abe-bc41-43f8-bd27-60bbd039f467"), type }, providers.Select(provider => provider.Identity));
+            Assert.Equal("Process completed.", view.Messages.Last());
+            Assert.Equal("gate code", Query("SELECT [NOTE] FROM [PLUGIN_NOTES]"));
+        }
+
+        private sealed class Plugins : List<global::RalroLin.Api.PluginDataLoader>, global::RalroLin.Api.IAvailablePlugins
+        {
         }
     }
 

@@ -315,6 +315,40 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
+        /// Smart notifications: the engine the client starts reads the plug-ins' notification
+        /// channels; a channel with a message brings up the main window's notifications item,
+        /// whose click lists the message.
+        /// </summary>
+        [Fact]
+        public void SmartNotificationsAreListedFromTheMainWindow()
+        {
+            string channel = System.IO.Path.Combine(database.Folder, "notice.txt");
+            System.IO.File.WriteAllText(channel, "firmware 2.1");
+            var own = (Dictionary<Type, object>)Field(plugin, "own");
+            own[typeof(UdPluginApi.Utilities.IUdSmartNotyficationChannels)] = Fake.Create(
+                (method, arguments) => method == "GetChannels" ? new[] { new Uri(channel) } : method == "FormatMessage" ? (object)("Panels: " + arguments[1]) : null,
+                plugin.Calls, typeof(UdPluginApi.Utilities.IUdSmartNotyficationChannels));
+            PanelExplorer explorer = LoadedMainWindow();
+            var engine = services.Resolve<ISmartNotificationEngine>();
+            engine.SetMessageReader(services.Resolve<ISmartMessageReader>());
+            engine.Start();
+            var item = (ToolStripItem)Field(explorer, "smartMessageslToolStripItem");
+            WaitFor(() => item.Enabled);
+            Assert.True(item.Enabled && item.Available);
+            string listed = null;
+            ApplicationDatabase.OnDialog("Form", form =>
+            {
+                listed = Descendants(form).OfType<TextBox>().Single().Text;
+                form.Close();
+            });
+
+            item.PerformClick();
+
+            Assert.Equal("Panels: firmware 2.1", listed);
+            Assert.False(item.Enabled);
+        }
+
+        /// <summary>
         /// Anonymization: the period set in the options is stored, and the anonymizer the client
         /// starts has each plug-in anonymize its data older than that many days.
         /// </summary>

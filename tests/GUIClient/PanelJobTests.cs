@@ -122,6 +122,45 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
+        /// A double click on the panel opens its editor: the plug-in's device runs its view command
+        /// (0) and the panel's tab shows the plug-in's view. A plug-in command of the panel's menu,
+        /// enabled by the operator's rights and the plug-in, runs on the device by its number.
+        /// </summary>
+        [Fact]
+        public void DoubleClickAndPluginCommandsRunOnThePanelsDevice()
+        {
+            Permit(UdPermissionType.UEReadCore);
+            Permit(UdPermissionType.DeviceAccessBrowse);
+            var run = new List<int>();
+            var users = (UdPluginApi.Plugin.IUdCommandInfo)Fake.Create((property, arguments) => property == "get_Identifier" ? 5 : property == "get_IconEnabled" ? (object)true : null, plugin.Calls, typeof(UdPluginApi.Plugin.IUdCommandInfo));
+            plugin.Answer = (method, arguments) =>
+            {
+                switch (method)
+                {
+                    case "GetCommandsInfo": return new[] { users };
+                    case "IsCommandEnabled": return true;
+                    case "ExecuteCommand": lock (run) run.Add((int)arguments[0]); return true;
+                    default: return null;
+                }
+            };
+            PanelExplorer explorer = OpenPanel();
+            SysPanelData data = ((global::GUIClient.PanelList)Field(explorer, "panelList"))[panel];
+
+            typeof(PanelExplorer).GetMethod("PanelDblClickAsyncEvent", Private).Invoke(explorer, new object[] { data });
+            WaitFor(() => run.Count == 1);
+            ToolStripItem command = data.DeviceBinData.ContextMenu.Single(item => item.Tag == users);
+            WaitFor(() => command.Enabled);
+            Assert.True(command.Enabled);
+            command.PerformClick();
+            WaitFor(() => run.Count == 2);
+
+            Assert.Equal(new[] { 0, 5 }, run);
+            TabPage tab = ((TabControl)Field(explorer, "tabControl1")).TabPages.Cast<TabPage>().Single();
+            Assert.Equal(panel, tab.Tag);
+            Assert.IsType<Panel>(Assert.Single(tab.Controls.Cast<Control>()));
+        }
+
+        /// <summary>
         /// New panel and import from a file stop at the licence: the refusing licence stand-in
         /// allows no panel in the database, and the operator is told so.
         /// </summary>
