@@ -280,12 +280,15 @@ namespace Tests.GUIClient
 
         /// <summary>
         /// The idle warning, with a panel online: other windows are closed, the warning counts down
-        /// five minutes; Disconnect disconnects nothing, as the communication service is missing.
+        /// five minutes; Disconnect has the panel disconnected, and finds no communication service
+        /// for it (the one found at the start, as a panel online has it, has gone since): the
+        /// failure is logged.
         /// </summary>
         [Fact]
         public void IdleWarningCountsDownAndFindsNoServiceToDisconnect()
         {
             PanelExplorer explorer = LoadedMainWindow();
+            typeof(PanelExplorer).GetField("commServiceInFault", Private).SetValue(explorer, false);
             var list = (global::GUIClient.PanelList)Field(explorer, "panelList");
             // The panel in the working set, as its arrival adds it, and online.
             list.Add(panel, SysPanelData.GetPanelData(database, services.Resolve<global::RalroLin.Api.IRunningPlugins>(), panel));
@@ -300,10 +303,45 @@ namespace Tests.GUIClient
             });
 
             ((IPanelExplorer)explorer).IdleDetector_OnWarningPopup(null, EventArgs.Empty);
+            WaitFor(() => failures.Lines.Any(line => line.StartsWith("GUIClient.PanelExplorer.DisconnectServiceAsync")));
 
             Assert.Equal("05:00", countdown);
             Assert.True(other.IsDisposed);
-            Assert.True(list[panel].IsOnline());
+            Assert.Contains(failures.Lines, line => line.StartsWith("GUIClient.PanelExplorer.DisconnectServiceAsync 1 ERROR System.NullReferenceException"));
+        }
+
+        /// <summary>
+        /// Smart notifications: the engine the client starts reads the plug-ins' notification
+        /// channels; a channel with a message brings up the main window's notifications item,
+        /// whose click lists the message.
+        /// </summary>
+        [Fact]
+        public void SmartNotificationsAreListedFromTheMainWindow()
+        {
+            string channel = System.IO.Path.Combine(database.Folder, "notice.txt");
+            System.IO.File.WriteAllText(channel, "firmware 2.1");
+            var own = (Dictionary<Type, object>)Field(plugin, "own");
+            own[typeof(UdPluginApi.Utilities.IUdSmartNotyficationChannels)] = Fake.Create(
+                (method, arguments) => method == "GetChannels" ? new[] { new Uri(channel) } : method == "FormatMessage" ? (object)("Panels: " + arguments[1]) : null,
+                plugin.Calls, typeof(UdPluginApi.Utilities.IUdSmartNotyficationChannels));
+            PanelExplorer explorer = LoadedMainWindow();
+            var engine = services.Resolve<ISmartNotificationEngine>();
+            engine.SetMessageReader(services.Resolve<ISmartMessageReader>());
+            engine.Start();
+            var item = (ToolStripItem)Field(explorer, "smartMessageslToolStripItem");
+            WaitFor(() => item.Enabled);
+            Assert.True(item.Enabled && item.Available);
+            string listed = null;
+            ApplicationDatabase.OnDialog("Form", form =>
+            {
+                listed = Descendants(form).OfType<TextBox>().Single().Text;
+                form.Close();
+            });
+
+            item.PerformClick();
+
+            Assert.Equal("Panels: firmware 2.1", listed);
+            Assert.False(item.Enabled);
         }
 
         /// <summary>
