@@ -311,7 +311,7 @@ namespace Tests.Zenbeza
             // for the panel's reply: the command ends in the connection's timeout once it has sent.
             Assert.Throws<Exception>(() => CreateDevice().ExecuteCommand(17, stored.ToArray()));
 
-            Assert.True(panel.WaitForRequest(5000));
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => panel.Requests.Count > 0, 5000));
             Assert.Equal(new byte[] { 0x41, 0 }, Assert.Single(panel.Requests));
         }
 
