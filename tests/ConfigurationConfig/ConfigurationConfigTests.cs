@@ -209,6 +209,8 @@ namespace Tests.ConfigurationConfig
         string ISettingsLocations.Service => folder;
     }
 
+    // Logging in fills 034's permission list once, unguarded: the classes that log in don't run side by side.
+    [Collection("ConfigurationConfig login")]
     public sealed class LoginTests : IDisposable
     {
         private readonly ApplicationDatabase database = new ApplicationDatabase();

@@ -15,6 +15,7 @@ namespace Tests.ConfigurationConfig
     /// Operators with the customers and sites of the customer editor: operator "op" of group 2
     /// ("Operators"), customer "ACME" with site "North gate".
     /// </summary>
+    [Collection("ConfigurationConfig login")]
     public sealed class OperatorCustomerTests : IDisposable
     {
         private readonly ApplicationDatabase database = new ApplicationDatabase();

@@ -436,7 +436,7 @@ namespace Tests.GUIClient
                 using (var client = new GuiClientTests())
                 using (PanelExplorer explorer = client.MainWindow())
                 {
-                    Assert.Contains(client.logStorage.LoadNewEvents(0, logEvent => true), logEvent => logEvent.Code == 983150 && logEvent.Severity == UdLogSeverity.Error);
+                    Assert.Contains(client.services.Resolve<ILogEventStorage>().LoadNewEvents(0, logEvent => true), logEvent => logEvent.Code == 983150 && logEvent.Severity == UdLogSeverity.Error);
                     Assert.Empty((IEnumerable<global::ServicesManager.ICommunicationServiceClientData>)Field(explorer, "serviceManager"));
                 }
             }
