@@ -37,6 +37,7 @@ internal sealed class PluginContext : IUdContext, IServiceProvider, IFlushable
 			.RegisterWeak<IUdContextUpdate>(typeof(ContextUpdater), new object[] { typeof(IUdAuthorizationParametersHelper), typeof(IUdContextInfo), typeof(IUdConnection), pluginData })
 			.RegisterWeak<IUdContextAuthorization>(typeof(ContextAuthorization), new object[] { commandPermission })
 			.RegisterWeak<IUdContextActivity>(typeof(ActivityRecorder), new object[] { attachedToDatabase, typeof(IUdContextInfo), typeof(IActivityLogger), typeof(ConnectionFactory) })
+			.RegisterWeak<IUdAccountValidatorHelper>(typeof(AccountValidatorHelper), new object[] { typeof(ConnectionFactory), typeof(IUdAuthorizationParametersHelper), typeof(IUdActivator), typeof(IUdProbe) })
 			.ToServiceProvider();
 		// Resolving the log here also checks that the registrations can be built during
 		// construction.

@@ -159,7 +159,7 @@ namespace Classic.Tests
         /// name of its texts (LocalizedStrings, StringLookup 2076193546: each text answers its name), which a command's
         /// caption is read from before it runs.
         /// </summary>
-        private void OnDevice(Services context, bool texts, Action<IUdDevice> action)
+        private void OnDevice(IUdContext context, bool texts, Action<IUdDevice> action)
         {
             Ace.IMessageDriver driver = Ace.Messages.MessageDriverLoader.LoadDriver(new MemoryStream(new DriverImage(0x41545334).Add("Ats:Test", 0x21, 7).ToArray()));
             var drivers = (WeakReference)typeof(Classic::ClassicDevice).GetField("messageDriverReference", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
@@ -192,6 +192,31 @@ namespace Classic.Tests
             {
                 command.CommandText = sql;
                 command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// A device context as the host opens one (069 ContextFactory: a PluginContext over the plug-in's PluginData,
+        /// the plug-in made over the application's services as PluginDataLoader.Load makes it) serves the host's
+        /// account-code helper (069 AccountValidatorHelper): the Classic device made in it gets past its panel link's
+        /// lookup and holds the helper. The host has no pocket cipher, which the device takes first: the application's
+        /// services are given one here.
+        /// </summary>
+        [Fact]
+        public void DeviceInTheHostsContextHoldsTheHostsAccountHelper()
+        {
+            using (var application = new global::Tests.ConfigurationConfig.ApplicationDatabase())
+            {
+                Assembly host = typeof(RalroLin.Api.IAppType).Assembly;
+                IServiceProvider services = ZalvaRel.IoC.IocBuilderExtensions.RegisterInstance<IUdPocketCipher>(ZalvaRel.IoC.IocBuilder.Create(application.Services()), new Services(database, 0)).ToServiceProvider();
+                Type providerType = host.GetType("RalroLin.Tools.PluginServiceProvider", true);
+                object provider = Activator.CreateInstance(providerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { services, "AlarmSuite" }, null);
+                var data = new RalroLin.Api.PluginData(new Classic::ClassicPlugin.ClassicPlugin((IServiceProvider)provider), new Guid("28630D7E-A20B-4a99-9DD7-181B4C4217C9"), UdCommunicationType.Test, Guid.Empty, 4, "AlarmSuite");
+                providerType.GetMethod("SetPluginData", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(provider, new object[] { data });
+                var context = (IUdContext)Activator.CreateInstance(host.GetType("PluginContext", true), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                    new object[] { data, 7, null, false, new Predicate<UdPermissionType>(permission => true), true, null }, null);
+
+                OnDevice(context, false, device => Assert.Same(host, Field<object>(Field<object>(device, "connection"), "accountValidatorHelper").GetType().Assembly));
             }
         }
 
