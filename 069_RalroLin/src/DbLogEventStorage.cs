@@ -95,8 +95,8 @@ internal sealed partial class DbLogEventStorage : ILogEventStorage
         }
     }
 
-    // Retrieves log events attributed to a given task.
-    IEnumerable<LogEvent> ILogEventStorage.LoadTaskEvents(DateTime inStartTime, int inInterval, int inTaskIdentifier)
+    // Retrieves the log events of a task on a device, from the given date on.
+    IEnumerable<LogEvent> ILogEventStorage.LoadTaskEvents(DateTime inStartTime, int inTaskIdentifier, int inDeviceIdentifier)
     {
         // connect to the database
         using (var aConnection = connectionFactory.CreateConnection())
@@ -104,26 +104,27 @@ internal sealed partial class DbLogEventStorage : ILogEventStorage
             // create a standard command
             using (var aCommand = aConnection.CreateCommand())
             {
-                // BETWEEN includes both ends, so an event exactly at start plus interval is
-                // returned.
                 aCommand.CommandText = "SELECT rowid AS row_id,timestamp,code,severity,component,object_index,message,operator,task_identifier,task,session_context FROM log_events WHERE timestamp BETWEEN @start_time AND @end_time AND task_identifier=@task_identifier ORDER BY rowid";
 
                 // add command parameters (provide them all at once - prepared statement require this)
                 aCommand.AddParameter("@start_time", DbType.Int64, 8).Value = inStartTime.ToUniversalTime().Ticks;
-                // The interval is added in ticks, so 10,000,000 covers one second; a start of 1000
-                // ticks and interval 50 selects 1000 through 1050.
-                aCommand.AddParameter("@end_time", DbType.Int64, 8).Value = inStartTime.ToUniversalTime().Ticks + inInterval;
+                // No end: every event from the start on.
+                aCommand.AddParameter("@end_time", DbType.Int64, 8).Value = DateTime.MaxValue.Ticks;
                 // Rows stored with no task hold NULL here and never match any identifier.
                 aCommand.AddParameter("@task_identifier", DbType.Int32).Value = inTaskIdentifier;
 
                 // execute
                 using (var aReader = aCommand.ExecuteReader())
                 {
-                    // return all records
+                    // return the records of the device (an event's object index, as the device context logs it)
                     while (aReader.Read())
                     {
-                        // report
-                        yield return new LogEvent(aReader);
+                        LogEvent aEvent = new LogEvent(aReader);
+                        if (aEvent.ObjectIndex == inDeviceIdentifier)
+                        {
+                            // report
+                            yield return aEvent;
+                        }
                     }
                 }
             }

@@ -28,17 +28,20 @@ namespace Tests.TaskScheduler
 {
     /// <summary>
     /// The application database (with the scheduler's task tables), one AlarmPanel row of the test
-    /// plugin, and the services the scheduler code takes; the application log's task events are
-    /// kept in memory.
+    /// plugin, and the services the scheduler code takes; the application log's events are kept by the
+    /// program's own log (069's, over the database) in <see cref="Program"/>.
     /// </summary>
-    public sealed class SchedulerDatabase : IDisposable, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdFailureLog, ILog, ILogEventStorage
+    public sealed class SchedulerDatabase : IDisposable, IUdDbConnectionFactory, IUdEnvironmentInfo, IUdFailureLog, ILog
     {
         private readonly Tests.ConfigurationConfig.ApplicationDatabase database = new Tests.ConfigurationConfig.ApplicationDatabase();
 
         public SchedulerDatabase()
         {
             database.Execute("INSERT INTO AlarmPanel (Id, PanelName, PanelCode, Type) VALUES (5, N'Front', N'1234', " + TestPlugin.Identifier + ")");
+            Program = database.Services();
         }
+
+        public IServiceProvider Program { get; }
 
         public DateTime Now { get; set; } = new DateTime(2026, 1, 5, 10, 0, 0, DateTimeKind.Utc);
 
@@ -62,15 +65,6 @@ namespace Tests.TaskScheduler
         public List<LogEvent> Events { get; } = new List<LogEvent>();
         Guid ILog.DefaultComponent => Guid.Empty;
         void ILog.Add(LogEvent logEvent) => Events.Add(logEvent);
-
-        /// <summary>
-        /// The events of a task's runs: task, panel (database id), event.
-        /// </summary>
-        public List<Tuple<int, int, LogEvent>> TaskEvents { get; } = new List<Tuple<int, int, LogEvent>>();
-        void ILogEventStorage.StoreEvent(int sessionIdentifier, LogEvent logEvent) { }
-        IEnumerable<LogEvent> ILogEventStorage.LoadNewEvents(long lastEventIdentifier, Predicate<LogEvent> accceptable) => new LogEvent[0];
-        IEnumerable<LogEvent> ILogEventStorage.LoadTaskEvents(DateTime fromDate, int taskIdentifier, int deviceIdentifier) =>
-            TaskEvents.Where(e => e.Item1 == taskIdentifier && e.Item2 == deviceIdentifier && e.Item3.Timestamp >= fromDate).Select(e => e.Item3);
     }
 
     /// <summary>
@@ -149,7 +143,7 @@ namespace Tests.TaskScheduler
 
         private SchedulerControl CreateControl(IUdSysConfig sysConfig = null)
         {
-            return new SchedulerControl(plugins, database, database, database, sysConfig, null, database, database);
+            return new SchedulerControl(plugins, database, database, database, sysConfig, null, database, database.Program.Resolve<ILogEventStorage>());
         }
 
         /// <summary>
@@ -256,7 +250,8 @@ namespace Tests.TaskScheduler
         }
 
         /// <summary>
-        /// Log: the selected task's events on its panel are listed, not another task's.
+        /// Log: the selected task's events on its panel, as the program's log stores them, are listed,
+        /// not another task's.
         /// </summary>
         [Fact]
         public void TaskLogListsTheTasksEventsFromTheList()
@@ -266,8 +261,10 @@ namespace Tests.TaskScheduler
             {
                 control.RefreshTasks();
                 int task = Listed(control).Identifier;
-                database.TaskEvents.Add(Tuple.Create(task, 5, new LogEvent(1, Guid.Empty, UdLogSeverity.Error, "upload failed")));
-                database.TaskEvents.Add(Tuple.Create(task + 1, 5, new LogEvent(1, Guid.Empty, UdLogSeverity.Information, "other task")));
+                // Each with its operator, as a logged-in program's log gives it (without one, the log looks the panel's up by a hidden query).
+                ILog log = database.Program.Resolve<ILog>();
+                log.Add(new LogEvent(1, Guid.Empty, UdLogSeverity.Error, "upload failed") { TaskIdentifier = task, ObjectIndex = 5, Operator = "op" });
+                log.Add(new LogEvent(1, Guid.Empty, UdLogSeverity.Information, "other task") { TaskIdentifier = task + 1, ObjectIndex = 5, Operator = "op" });
                 string[][] listed = null;
                 Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("Form", form =>
                 {
