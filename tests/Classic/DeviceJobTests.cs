@@ -199,8 +199,7 @@ namespace Classic.Tests
         /// A device context as the host opens one (069 ContextFactory: a PluginContext over the plug-in's PluginData,
         /// the plug-in made over the application's services as PluginDataLoader.Load makes it) serves the host's
         /// account-code helper (069 AccountValidatorHelper): the Classic device made in it gets past its panel link's
-        /// lookup and holds the helper. The host has no pocket cipher, which the device takes first: the application's
-        /// services are given one here.
+        /// lookup (past the host's pocket cipher, which it takes first) and holds the helper.
         /// </summary>
         [Fact]
         public void DeviceInTheHostsContextHoldsTheHostsAccountHelper()
@@ -208,7 +207,7 @@ namespace Classic.Tests
             using (var application = new global::Tests.ConfigurationConfig.ApplicationDatabase())
             {
                 Assembly host = typeof(RalroLin.Api.IAppType).Assembly;
-                IServiceProvider services = ZalvaRel.IoC.IocBuilderExtensions.RegisterInstance<IUdPocketCipher>(ZalvaRel.IoC.IocBuilder.Create(application.Services()), new Services(database, 0)).ToServiceProvider();
+                IServiceProvider services = application.Services();
                 Type providerType = host.GetType("RalroLin.Tools.PluginServiceProvider", true);
                 object provider = Activator.CreateInstance(providerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { services, "AlarmSuite" }, null);
                 var data = new RalroLin.Api.PluginData(new Classic::ClassicPlugin.ClassicPlugin((IServiceProvider)provider), new Guid("28630D7E-A20B-4a99-9DD7-181B4C4217C9"), UdCommunicationType.Test, Guid.Empty, 4, "AlarmSuite");

@@ -84,7 +84,8 @@ namespace RalroLin
 			              .RegisterSingle<IUdAccountCodeHelper>(typeof(PanelAccountCodeHelper), typeof(IUdDbConnectionFactory), typeof(IUdFailureLog))
 			              .RegisterSingle<IUdComparisonReportHelper>(typeof(ComparisonReportHelper), typeof(IUdDbConnectionFactory))
 			              .RegisterSingle<IUdAppDeviceDataHelper>(typeof(AppDeviceDataHelper))
-			              .RegisterSingle<IUdScrambler>(typeof(ScramblerTransform));
+			              .RegisterSingle<IUdScrambler>(typeof(ScramblerTransform))
+			              .RegisterSingle<IUdPocketCipher>(typeof(PocketCipher));
 		}
 	}
 }
