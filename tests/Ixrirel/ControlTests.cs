@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
+using System.Windows.Forms;
 using Ixrirel::IXRIREL.CommandControl;
 using IXRIREL.Utilities;
 using IXRIREL.Utilities.common;
@@ -430,7 +431,8 @@ namespace IXRIREL.Tests
         /// <summary>
         /// A camera operation from the view (the PIR camera's command 1, PerformOperation) starts the camera
         /// control, whose views reach the window the router keys under that device and command (PirCamDlg): the
-        /// window is set up on them, and its request for the boards goes back through PerformOperation to the control.
+        /// window is set up on them, the control's ready mode makes it ask for the boards, which go back through
+        /// PerformOperation to the control, are read from the panel's camera and listed in the window.
         /// </summary>
         [Fact]
         public void CameraOperationOpensThePirCameraWindowThroughTheRouter()
@@ -441,20 +443,27 @@ namespace IXRIREL.Tests
             // The router's registration (RegisterHandlers) stops at another window's hidden image-list name
             // (OperationProgressForm, ManifestStringTable -1378807925): the camera window is entered as it enters it.
             var router = new CommandRouter { OperationRequested = (sender, e) => controller.PerformOperation((ATSDevices)e.DeviceType, e.CommandId, e.DeviceList, session, (ServiceActions)e.ActionType, e.Args) };
+            string[] listed;
             using (var dialog = new PirCamDlg(this, null))
             {
                 ((Dictionary<DeviceCommandKey, IAsyncControlView>)typeof(CommandRouter).GetField("handlers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(router)).Add(new DeviceCommandKey(ATSDevices.PIRCAM, 1), dialog);
-                controller.DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); router.DispatchControlViewChange(this, null, e); };
+                controller.DeviceControlViewActionCallback = (sender, e) => router.DispatchControlViewChange(this, null, e);
+                dialog.Show();
 
                 controller.PerformOperation(ATSDevices.PIRCAM, 1, new int[0], session, ServiceActions.None, null);
-
-                IAsyncControlView window = router.FindHandler(ATSDevices.PIRCAM, 1);
-                Assert.Equal((int)ATSDevices.PIRCAM, window.GetAction().DeviceType);
                 session.Control.State = (int)ControlState.PIC_Ready;
-                WaitFor(() => ShownMode((int)PirCamCommand.Enabled));
-                window.OnButtonClicked(PirCamCommand.GetPEPs, null);
-                Assert.Contains("GetPebs", session.Control.Calls);
+                Func<string[]> items = () => dialog.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<ListBox>()).SelectMany(list => list.Items.Cast<object>()).Select(item => item.ToString()).OrderBy(item => item).ToArray();
+                for (int i = 0; i < 100 && items().Length < 2; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(50);
+                }
+
+                listed = items();
+                dialog.Close();
             }
+
+            Assert.Equal(new[] { "Door", "Hall" }, listed);
         }
 
         /// <summary>

@@ -59,7 +59,9 @@ namespace UdPluginApi.Data
         ChangeOption = Visibility + 13,
         AddListItem = Visibility + 14,
         AddCaption = Visibility + 15,
-        // IXRIREL command & control (044): the actions its dialog router and RSSI updater use.
+        // IXRIREL command & control (044): the actions its dialog router and RSSI updater use. The
+        // router's mode, result and file actions are the numbers 044's controls send them under
+        // (TypedControl: mode 6, parameters 10, bytes 11).
         AddingControl = Create,
         UserFinished = Finished,
         ClearArea = Clear,
@@ -67,12 +69,12 @@ namespace UdPluginApi.Data
         MakeVisibleToLaunchContext = Show,
         ListViewSelectionChanged = Visibility + 16,
         AddingFilenames,
-        DelayValue,
-        SecondsValueArray,
+        DelayValue = EnableActions,
+        SecondsValueArray = Visibility + 19,
         EditedClass1PriValue,
-        OperationComplete,
-        TestComplete,
-        SetRssi,
+        OperationComplete = GetResult,
+        TestComplete = GetFile,
+        SetRssi = Visibility + 23,
         // IXRIREL command & control controls (044): the set control's list is cleared (the unset
         // control sends Clear's number at the same step), a report's result, a range test's
         // completion and start, the inverted walk test's view.
