@@ -189,7 +189,7 @@ namespace Tests.DbBackupJobs
 
         /// <summary>
         /// The plug-ins' backup providers, as Main builds them: a plug-in whose assembly holds its
-        /// backup template (a plug-in assembly made here: none in the tree holds one) gets a
+        /// backup template (a plug-in assembly made here) gets a
         /// provider after the application's; its table is backed up and restored with the
         /// application's.
         /// </summary>
@@ -219,6 +219,82 @@ namespace Tests.DbBackupJobs
             Assert.Equal(new[] { Guid.Parse("afff4abe-bc41-43f8-bd27-60bbd039f467"), type }, providers.Select(provider => provider.Identity));
             Assert.Equal("Process completed.", view.Messages.Last());
             Assert.Equal("gate code", Query("SELECT [NOTE] FROM [PLUGIN_NOTES]"));
+        }
+
+        /// <summary>
+        /// ZENBEZA.Plugin.dll from bin as 069's scanner finds it, its tables in a database of their own
+        /// made by its install script (059; on the stand-in, one file is one database, and 059's panel
+        /// table would meet the application's Panels.Panel): its template names them, and a panel's
+        /// common-user row comes back with the restored panel's new key.
+        /// </summary>
+        [Fact]
+        public void ZenbezaPluginTablesAreBackedUpAndRestoredWithTheirPanel()
+        {
+            var zenbeza = new PluginDatabase(factory, Path.Combine(factory.Folder, "ZENBEZA.db"));
+            Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(zenbeza.File, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql"));
+            factory.Execute("INSERT INTO [UD].[PLUGINS] VALUES (6, '1739a7bd-4a8e-4d51-9202-818e54696662', N'4.0.9990', N'AlarmSuite', N'AlarmSuite')",
+                "INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (6, N'Panel Z')");
+            zenbeza.Execute("INSERT INTO [tZENBEZA_COMMONUSERS] ([ID_DEVICE], [MinUserNo]) VALUES (3, 200)");
+            var plugins = new Plugins();
+            plugins.AddRange(factory.ScanPlugin("ZENBEZA.Plugin.dll", factory));
+            IServiceProvider services = IocBuilder.Create(factory.Services()).RegisterInstance<global::RalroLin.Api.IAvailablePlugins>(plugins)
+                .RegisterInstance<global::RalroLin.Api.IBackupDbProvider>(zenbeza).ToServiceProvider();
+            var tasks = new ProcessTasks(factory.Provider.GetSchemaForTable, 1, new SingleUserLicence(), factory, Program.BackupProviders(services));
+
+            new BackupJob(view, tasks, file, Password).Run().Wait();
+            EmptyDatabase();
+            factory.Execute("INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (0, N'Panel N')");
+            zenbeza.Execute("DELETE FROM [tZENBEZA_COMMONUSERS]");
+            new RestoreJob(view, tasks, file, Password, false).Run().Wait();
+
+            Assert.Equal("Process completed.", view.Messages.Last());
+            Assert.Equal(factory.Scalar("SELECT [ID] FROM $DEVICES$ WHERE [DISPLAYED_NAME] = N'Panel Z'") + "|200", zenbeza.Query("SELECT [ID_DEVICE], [MinUserNo] FROM [tZENBEZA_COMMONUSERS]"));
+        }
+
+        /// <summary>A plug-in's own database on the stand-in, as 069 hands a plug-in's context to DbBackup.</summary>
+        private sealed class PluginDatabase : global::RalroLin.Api.IBackupDbProvider
+        {
+            private readonly Tests.ConfigurationConfig.ApplicationDatabase application;
+            internal readonly string File;
+
+            internal PluginDatabase(Tests.ConfigurationConfig.ApplicationDatabase application, string file)
+            {
+                this.application = application;
+                File = file;
+            }
+
+            public DatabaseProvider.ITableSchemaInfo GetSchemaForTable(IDbConnection connection, string tableName) => application.Provider.GetSchemaForTable(connection, tableName);
+
+            public IDbConnection GetDbConnection(string context)
+            {
+                var connection = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+                connection.ConnectionString = "Data Source=" + File + ";Initial Catalog=" + context;
+                connection.Open();
+                return connection;
+            }
+
+            internal void Execute(string sql)
+            {
+                using (IDbConnection connection = GetDbConnection("ZENBEZA"))
+                using (IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = sql;
+                    command.ExecuteNonQuery();
+                }
+            }
+
+            internal string Query(string sql)
+            {
+                using (IDbConnection connection = GetDbConnection("ZENBEZA"))
+                using (IDbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = sql;
+                    using (IDataReader reader = command.ExecuteReader())
+                    {
+                        return reader.Read() ? reader.GetValue(0) + "|" + reader.GetValue(1) : null;
+                    }
+                }
+            }
         }
 
         private sealed class Plugins : List<global::RalroLin.Api.PluginDataLoader>, global::RalroLin.Api.IAvailablePlugins
