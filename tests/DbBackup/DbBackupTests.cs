@@ -145,17 +145,20 @@ namespace Tests.DbBackupJobs
 
         /// <summary>
         /// A restore over the database it was backed up from asks, clears the tables and gives the
-        /// customer back once.
+        /// customer back once, with its common users' properties.
         /// </summary>
         [Fact]
         public void RestoreOverTheDatabaseGivesTheCustomerBackOnce()
         {
+            factory.Execute("INSERT INTO [COMMON_USERS_INDEX] ([ID_CUSTOMER], [ID_INDEX]) SELECT [id], 7 FROM [dbo].[Customers]",
+                "INSERT INTO [COMMON_USERS_PROPS] SELECT [ID], 1, 2, X'0A0B' FROM [COMMON_USERS_INDEX]");
             Backup();
 
             Restore(Password, false);
 
             Assert.Equal(new[] { DbBackup.Properties.Resources.ConfirmClearDatabase, "Process completed." }, view.Messages.Skip(1));
             Assert.Equal("Customer|", Query("SELECT [name], [city] FROM [dbo].[Customers]"));
+            Assert.Equal("Customer|7|0A0B", Query("SELECT C.[name], I.[ID_INDEX], hex(P.[VALUE]) FROM [COMMON_USERS_PROPS] P JOIN [COMMON_USERS_INDEX] I ON I.[ID] = P.[ID] JOIN [dbo].[Customers] C ON C.[id] = I.[ID_CUSTOMER]"));
         }
 
         [Fact]
