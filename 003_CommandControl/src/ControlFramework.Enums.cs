@@ -78,10 +78,10 @@ internal enum WalkTestPhase { None = 0, Collecting, Ready, Walking }
 internal enum WalktestParam { None = 0, AllControlledAreas = 1, Bypass = 2 }
 
 /// <summary>
-/// The diagnostics controls' commands: the range test (Idle) and the PIR cameras (the camera
-/// view is the router's command 1).
+/// The camera controls' commands: the PIR cameras (the camera view is the router's command 1) and
+/// the range test (Idle; its status window is the router's command 2).
 /// </summary>
-internal enum CommandGroup { Idle = 0, PirCam = 1 }
+internal enum CommandGroup { Idle = 2, PirCam = 1 }
 
 internal enum ProcessState { None = 0, ActionOk, ActionFailed }
 

@@ -41,6 +41,11 @@ internal sealed class PhoneAndPinControl : ControlViewBase<IControlUser, ItemInd
         NotifyView(ControlViewAction.Completed);
     }
 
+    /// <summary>
+    /// Its view is the user edit view, which the router keys by the asynchronous control's command 6.
+    /// </summary>
+    protected internal override int ViewCommand => 6;
+
     #region Private methods
 
     /// <summary>

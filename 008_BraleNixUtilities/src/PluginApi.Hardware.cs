@@ -58,10 +58,7 @@ namespace BraleNix.Utilities
         BPC = 108,
         BrakePipeDevice = 109,
         CameraControl = 110,
-        CardDataCrossCheck = 111,
         CommandList = 112,
-        Complex = 113,
-        ControlUnsetArea = 114,
         Controller = 115,
         DGP = 116,
         DH = 117,
@@ -107,14 +104,12 @@ namespace BraleNix.Utilities
         HW_DS_39_MUX = 157,
         HW_DS_41_IPU = 158,
         HW_DS_42_ACL = 159,
-        Keypad = 160,
         Lift = 161,
         MIU = 162,
         OccDevice = 163,
         // The panel's controls (003 WalkTestControl, CommandHandlerBase) report under PANEL, the view router
         // (ControlViewRouter) keys their views by Panel: one device type.
         PANEL = Panel,
-        PHONE = 165,
         // The PIR camera handler (003 PirCamCommandHandler) reports under PIRCamera, the router keys its
         // window by CameraControl: one device type.
         PIRCamera = CameraControl,
@@ -146,7 +141,19 @@ namespace BraleNix.Utilities
         AUTOFIRE_GROUP = 190,
         // EvteTix device names the DGP forms joined from EvteTix 012 (004's DGPSensor_PID, ZoneSensorValue) clean up under.
         CONFIGURATION = 191,
-        PowerPoint = 192
+        PowerPoint = 192,
+        // One device type under two names, one number each: 003's controls report their views under the first
+        // name, the view router (ControlViewRouter) keys the view by the second. The user's phone and PIN
+        // (PhoneAndPinControl) and its user edit view:
+        PHONE = AsyncControl,
+        // the test call (TestCallControl) and its dialog (DeviceOperationDialog):
+        Keypad = DeviceOperation,
+        // the unset of areas (AreaCommandControl) and the panel's area views:
+        ControlUnsetArea = Panel,
+        // the cameras' range test (RangeTestControl) and its status window (ServiceStatusForm):
+        Complex = CameraControl,
+        // the CDC (CdcDeviceCommandHandler and CDCCommandControlView name it 44) and its diagnostics window:
+        CardDataCrossCheck = 44
     }
 
     /// <summary>

@@ -117,6 +117,19 @@ namespace BraleNix.Tests
             controller.PerformOperation((ATSDevices)opened.DeviceType, opened.CommandIdentifier, null, control, action, args);
         }
 
+        /// <summary>
+        /// The view's router (ControlViewRouter) given each view change the controller's controls report, as the
+        /// view passes them on (CommandControlView.UpdateDeviceControlView); what it logs.
+        /// </summary>
+        private List<string> Routed(CommandControlController controller)
+        {
+            var routerLog = new List<string>();
+            var router = new ControlViewRouter(this, null);
+            router.Initialize((sender, e) => routerLog.Add(e.Message), null, null);
+            controller.DeviceControlViewActionCallback += (sender, e) => router.HandleViewChanged(null, e);
+            return routerLog;
+        }
+
         private static void Set(object target, string field, object value)
         {
             typeof(CommandControlController).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
@@ -189,18 +202,22 @@ namespace BraleNix.Tests
 
         /// <summary>
         /// The user's phone number and PIN (PhoneAndPinControl) get the panel's user control (joined
-        /// from ZENBEZA); the view's Start sets both, and each stops at the control's hidden message
-        /// name (the user control's names are ZENBEZA's hidden ones), reported as an error.
+        /// from ZENBEZA) and report their view under the router's key of the user edit view (AsyncControl 6),
+        /// which is made and told the columns; the view's Start, sent back under that key, sets both, and
+        /// each stops at the control's hidden message name (the user control's names are ZENBEZA's hidden
+        /// ones), reported as an error.
         /// </summary>
         [Fact]
         public void PhoneAndPinReachTheUserControlAndStopAtItsHiddenMessages()
         {
             PanelConnection control = Started();
             CommandControlController controller = Controller(control);
+            List<string> routerLog = Routed(controller);
 
             controller.PerformOperation(ATSDevices.UserDev, (int)ItemIndex.PhoneNumber, new[] { 5 }, control, ServiceActions.None, null);
             SendFromView(controller, control, ServiceActions.Start, null, "0123456", "1234");
 
+            Assert.Equal(new[] { "DebugMessageViewChangedRefresh" }, routerLog);
             Assert.Equal(new[] { "PhoneNumberError", "PinError" }, deviceLog.Where(entry => entry.Key == UdPluginApi.UdLogSeverity.Error).Select(entry => entry.Value));
         }
 
@@ -219,27 +236,49 @@ namespace BraleNix.Tests
         }
 
         /// <summary>
-        /// The PIR camera handler reports its view under its device type and command; the router opens
-        /// the view registered for them (the camera window), and the view's Close, sent back under them,
-        /// stops the control (it reports the view's end); a later action finds no control and is logged.
+        /// The CDC view's device commands run their handler, which shows its window under the CDC's device
+        /// number (44, the router's CardDataCrossCheck): the router makes the CDC diagnostics window for it
+        /// (a door command that needs no CDC control, so none is asked for).
         /// </summary>
         [Fact]
-        public void ActionsGoToTheRunningControlAndCloseStopsIt()
+        public void CdcHandlersWindowIsTheRoutersCdcDiagnostics()
         {
             PanelConnection control = Started();
             CommandControlController controller = Controller(control);
-            var routerLog = new List<string>();
-            var router = new ControlViewRouter(this, null);
-            router.Initialize((sender, e) => routerLog.Add(e.Message), null, null);
-            controller.DeviceControlViewActionCallback += (sender, e) => router.HandleViewChanged(null, e);
-            controller.PerformOperation(ATSDevices.PIRCamera, 1, new[] { 2 }, control, ServiceActions.None, null);
+            List<string> routerLog = Routed(controller);
+
+            controller.PerformOperation((ATSDevices)44, 3, new[] { 1 }, control, ServiceActions.None, new object[] { (int)ATSDevices.Door, 0 });
+
+            Assert.Equal(new[] { ControlViewAction.Show }, views.Select(v => v.ViewAction).ToArray());
+            Assert.Empty(routerLog);
+        }
+
+        /// <summary>
+        /// Each control reports its view under the device type and command the router keys the view by (one number
+        /// each for the names control and router give the device): the router finds it (the PIR camera window, the
+        /// test call's dialog, the area views of the unset and of the full set of arm all, the range test's status
+        /// window), and the view's Close, sent back under them, stops the control (it reports the view's end); a later
+        /// action finds no control and is logged.
+        /// </summary>
+        [Theory]
+        [InlineData(ATSDevices.PIRCamera, 1, ATSDevices.CameraControl, 1)]
+        [InlineData(ATSDevices.Keypad, 1, ATSDevices.DeviceOperation, 1)]
+        [InlineData(ATSDevices.AreasDev, (int)AreaCommand.Unset, ATSDevices.Panel, 1)]
+        [InlineData(ATSDevices.AreasDev, (int)AreaCommand.SchedulerArm, ATSDevices.Panel, 2)]
+        [InlineData(ATSDevices.Complex, 0, ATSDevices.CameraControl, 2)]
+        public void ActionsGoToTheRunningControlAndCloseStopsIt(ATSDevices device, int operation, ATSDevices viewDevice, int viewCommand)
+        {
+            PanelConnection control = Started();
+            CommandControlController controller = Controller(control);
+            List<string> routerLog = Routed(controller);
+            controller.PerformOperation(device, operation, new[] { 2 }, control, ServiceActions.None, null);
 
             SendFromView(controller, control, ServiceActions.Close);
             SendFromView(controller, control, ServiceActions.Start);
 
             Assert.Empty(routerLog);
             Assert.Equal(new[] { ControlViewAction.StartControl, ControlViewAction.EndControl }, views.Select(v => v.ViewAction).ToArray());
-            Assert.Equal(ATSDevices.CameraControl + " 1 Start", deviceLog.Last().Value);
+            Assert.Equal(viewDevice + " " + viewCommand + " Start", deviceLog.Last().Value);
         }
 
         /// <summary>

@@ -67,7 +67,13 @@ internal abstract partial class DeviceControlBase<ConfigurationType, CommandEnum
 
     void IDeviceControl.ExecuteServiceAction(ServiceActions action, object[] arguments) => this.ExecuteServiceAction(action, arguments);
 
-    KeyValuePair<ATSDevices, int> IDeviceControl.ViewKey => new KeyValuePair<ATSDevices, int>(this.Device, (int)(object)this.GetParameter());
+    KeyValuePair<ATSDevices, int> IDeviceControl.ViewKey => new KeyValuePair<ATSDevices, int>(this.Device, this.ViewCommand);
+
+    /// <summary>
+    /// The command the control reports its view changes under, the one the router keys its view by:
+    /// the control's command (an enum on int), unless its view is keyed by another number.
+    /// </summary>
+    protected internal virtual int ViewCommand => (int)(object)this.GetParameter();
 
     /// <summary>
     /// Asks the panel for the control, attaches the control's listeners and handles its first
@@ -175,7 +181,7 @@ internal abstract partial class DeviceControlBase<ConfigurationType, CommandEnum
     protected internal ConfigurationType GetHandle() => this.GetControl();
     protected internal ConfigurationType GetDevice() => this.GetControl();
 
-    protected internal CommandEnumType GetActionType() => this.GetParameter();
+    protected internal CommandEnumType GetActionType() => (CommandEnumType)(object)this.ViewCommand;
     protected CommandEnumType View => this.GetParameter();
 
     protected IUdFailureLog GetLog() => this.GetFailureLog();

@@ -234,9 +234,7 @@ internal abstract partial class DeviceControlBase<ConfigurationType, CommandEnum
         this.LogInfoFormat(ResourceStrings.GetString(1698627559), new object[] { action });
         if (this.ViewChangedHandler != null)
         {
-            // The command enum is boxed and then cast to int, so CommandEnumType must be an enum
-            // whose underlying type is int, or this cast throws.
-            this.ViewChangedHandler(this, new EventUdDeviceControlViewChangedParameters(this.DeviceId, (int)this.Device, (int)(object)this.GetParameter(), action));
+            this.ViewChangedHandler(this, new EventUdDeviceControlViewChangedParameters(this.DeviceId, (int)this.Device, this.ViewCommand, action));
         }
     }
 

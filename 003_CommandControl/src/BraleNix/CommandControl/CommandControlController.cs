@@ -349,8 +349,8 @@ namespace BraleNix.CommandControl
         /// The control of a device's command, by the device the controls themselves stand for: the
         /// areas' unset, part-set and walk test (arming all areas sets them, disarming all unsets them),
         /// the card user view's learn card, the user's phone number and PIN, the keypad's test
-        /// call, the range test of the cameras (Complex), the card reader's secure data, the PC
-        /// connection, the Display's device actions, the CDC lifts and floors and the PIR cameras;
+        /// call, the cameras' (Complex, PIRCamera: one device type) PIR camera command and range test,
+        /// the card reader's secure data, the PC connection, the Display's device actions, the CDC lifts and floors;
         /// the CDC view's device commands (device 44) run their handler at once. Null: no control.
         /// </summary>
         private IDeviceControl CreateControl(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, object[] args)
@@ -364,7 +364,7 @@ namespace BraleNix.CommandControl
                         case AreaCommand.SchedulerDisarm:
                             return new AreaCommandControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, DeviceControlProgressChangedCallback);
                         case AreaCommand.SchedulerArm:
-                            return new FullSetController(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, AreaCommand.SchedulerArm);
+                            return new FullSetController(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, AreaCommand.Set);
                         case AreaCommand.Partset1:
                             return new PartSetController(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback);
                         case AreaCommand.Walktest:
@@ -382,6 +382,10 @@ namespace BraleNix.CommandControl
                 case ATSDevices.Keypad:
                     return (TestKind)operation == TestKind.Test && indexes.Length > 0 ? new TestCallControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback) : null;
                 case ATSDevices.Complex:
+                    if ((CommandGroup)operation == CommandGroup.PirCam)
+                    {
+                        return new PirCamCommandHandler(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback);
+                    }
                     var cameras = new RangeTestCameras();
                     var rangeTest = new RangeTestControl(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback, cameras);
                     cameras.Control = rangeTest.GetControl;
@@ -396,8 +400,6 @@ namespace BraleNix.CommandControl
                     return new CdcLiftControl(failureLog, control, deviceIdentifier, (CDCLiftCommand)operation, indexes, DeviceControlProgressChangedCallback, DeviceLogCallback, args);
                 case ATSDevices.Floor:
                     return new CdcFloorControl(failureLog, control, deviceIdentifier, (CDCFloorCommand)operation, indexes, DeviceControlProgressChangedCallback, DeviceLogCallback, args);
-                case ATSDevices.PIRCamera:
-                    return (CommandGroup)operation == CommandGroup.PirCam ? new PirCamCommandHandler(failureLog, control, deviceIdentifier, indexes, DeviceLogCallback, DeviceControlViewActionCallback) : null;
                 case (ATSDevices)44:
                     new CdcDeviceCommandHandler(control, deviceIdentifier, indexes, (DeviceRequest)operation, DeviceLogCallback, DeviceControlViewActionCallback, ToDeviceData(indexes, args));
                     return null;
