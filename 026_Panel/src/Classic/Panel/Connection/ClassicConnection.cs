@@ -774,11 +774,11 @@ namespace Classic.Panel.Connection
             {
                 return;
             }
-            if (!definitionLoader.definitions.ContainsKey(message.Info.Id))
+            ParsedRecord record = ParseEvent(message);
+            if (record == null)
             {
                 return;
             }
-            ParsedRecord record = new ParsedRecord(definitionLoader, message, 0, default(EventOptions), null);
             SetEventSourceZone(record.FirstValue());
             liveEventListener.SetEventData(new object[]
             {
