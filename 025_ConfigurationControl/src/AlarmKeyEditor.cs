@@ -14,7 +14,8 @@ using ZalvaRel.Configuration;
 /// and last selectable item, how many may be checked (0: no limit), the two captions and whether the list may be
 /// edited. The subclasses name the same six settings in their own ways (the value templates' maxValue, minValue and
 /// defaultValue are the last and first item and the item checked while the value holds none, and useDefaultSetting
-/// keeps the default: the list is not edited); the value is the checked numbers, comma separated.
+/// keeps the default: the list is not edited); the value is the checked numbers, comma separated, and stays as it was
+/// when nothing was picked.
 /// </summary>
 internal class AlarmKeyEditor : UITypeEditorDisplay
 {
@@ -107,13 +108,15 @@ internal class AlarmKeyEditor : UITypeEditorDisplay
         panel.Controls.Add(new Label { Text = fh + " " + fi, Dock = DockStyle.Top });
         for (int item = ff; item <= fg; item++)
             list.Items.Add(item, selected.Contains(item));
+        bool picked = false;
         list.ItemCheck += (sender, e) =>
         {
+            picked = true;
             if (fe > 0 && e.NewValue == CheckState.Checked && list.CheckedItems.Count >= fe)
                 e.NewValue = CheckState.Unchecked;
         };
 
         service.DropDownControl(panel);
-        return string.Join(",", list.CheckedItems.Cast<int>());
+        return picked ? string.Join(",", list.CheckedItems.Cast<int>()) : value;
     }
 }

@@ -47,6 +47,18 @@ namespace Classic.Tests
             Assert.True(grid.List.Enabled);
         }
 
+        /// <summary>
+        /// The alternate alarm entry's picker keeps its default (its list is not edited): opened and closed on a
+        /// stored value, it gives the value back.
+        /// </summary>
+        [Fact]
+        public void AlternateAlarmEntryPickerKeepsTheStoredValue()
+        {
+            var grid = new Grid();
+
+            Assert.Equal("255", new AlternateItemTemplate().EditValue(grid, grid, "255"));
+        }
+
         [Fact]
         public void SevenPartAddressesFollowTheModuleRules()
         {
