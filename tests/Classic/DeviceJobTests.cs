@@ -418,8 +418,9 @@ namespace Classic.Tests
         /// <summary>
         /// Command and control's operations as its controller hands them to the panel link (026 ClassicConnection, as
         /// its open leaves it: the panel and its settings): the view's live-log switch (device kind Log, 8: the set
-        /// operation of that number) turns the link's live log on; arm all (areas, 1, as the device sends it), which no
-        /// panel command handles, reaches the user as a refusal. The controller is built past its hidden stop (above).
+        /// operation of that number) and its menu's enable live log (5) turn the link's live log on, its stop live log
+        /// (4) off; its copy log (7), which no set operation is, and arm all (areas, 1, as the device sends it), which
+        /// no panel command handles, reach the user as refusals. The controller is built past its hidden stop (above).
         /// </summary>
         [Fact]
         public void CommandAndControlOperationsReachTheirHandlersOrAreRefused()
@@ -434,12 +435,17 @@ namespace Classic.Tests
             var warnings = new System.Collections.Generic.List<string>();
             controller.DeviceLogCallback = (sender, e) => warnings.Add(e.Message);
 
+            controller.PerformOperation((int)Classic.Utilities.ATSDevices.Log, 5, new int[0], 0, 0);
+            Assert.True(link.EnabledLiveLog);
+            controller.PerformOperation((int)Classic.Utilities.ATSDevices.Log, 4, new int[0], 0, 0);
+            Assert.False(link.EnabledLiveLog);
             controller.PerformOperation((int)Classic.Utilities.ATSDevices.Log, 8, new int[0], 0, 0);
             Assert.True(link.EnabledLiveLog);
             Assert.Empty(warnings);
 
+            controller.PerformOperation((int)Classic.Utilities.ATSDevices.Log, 7, new int[0], 0, 0);
             controller.PerformOperation((int)Classic.Utilities.ATSDevices.AreasDev, 1, new[] { 1, 2 }, 0, null);
-            Assert.Equal("AreasDev/1", Assert.Single(warnings));
+            Assert.Equal(new[] { "Log/7", "AreasDev/1" }, warnings);
         }
 
         /// <summary>

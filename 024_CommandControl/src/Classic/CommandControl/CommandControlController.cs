@@ -191,6 +191,20 @@ namespace Classic.CommandControl
             }
             if (deviceType == (int)ATSDevices.Log)
             {
+                switch (commandId)
+                {
+                    case 4:
+                        commandId = (int)SetOperation.DisableLiveEventsLog;
+                        break;
+                    case 5:
+                        commandId = (int)SetOperation.EnableLiveEventsLog;
+                        break;
+                    case 3:
+                    case 6:
+                    case 7:
+                        this.Warn(new NotSupportedException(ATSDevices.Log + "/" + commandId));
+                        return;
+                }
                 this.PerformSetOperation((SetOperation)commandId, args);
                 return;
             }
@@ -253,8 +267,10 @@ namespace Classic.CommandControl
 
         /// <summary>
         /// The view's log and live-log commands (device kind Log) are the panel's set operations by number, as its
-        /// review commands send them (SetOperation), with the command's first argument as the value. An operation the
-        /// panel link doesn't perform, or a failure, is reported as a warning.
+        /// review commands send them (SetOperation), with the command's first argument as the value; its menu's stop
+        /// and enable live log (4 and 5) are the live log's off and on, and its log options, disable log and copy log
+        /// (3, 6 and 7) have no set operation and are refused. An operation the panel link doesn't perform, or a
+        /// failure, is reported as a warning.
         /// </summary>
         private void PerformSetOperation(SetOperation operation, object[] args)
         {
