@@ -56,14 +56,13 @@ internal sealed partial class PanelDevice
 	}
 
 	// Arm all and disarm all go through the family's command & control to the connection as Classic's device sends
-	// them (the areas' command 1 to arm, 3 to disarm), run at once for all areas (no list: the request names no
-	// area). The connection's route table (020 OperationDispatcher) has door, lift and reader commands and none for
-	// areas, so it refuses them with a warning.
+	// them (the areas' command 1 to arm, 3 to disarm, on all the panel's areas). The connection's route table (020
+	// OperationDispatcher) has door, lift and reader commands and none for areas, so it refuses them with a warning.
 	void IUdCommandAndControl.PerformArmAll()
 	{
 		if (m_commandControlController != null)
 		{
-			m_commandControlController.PerformOperation((int)CDC4Devices.AreasDev, 1, null, 2, null);
+			m_commandControlController.PerformOperation((int)CDC4Devices.AreasDev, 1, m_commandControlController.GetAllAreas(), 0, null);
 		}
 	}
 
@@ -75,7 +74,7 @@ internal sealed partial class PanelDevice
 	{
 		if (m_commandControlController != null)
 		{
-			m_commandControlController.PerformOperation((int)CDC4Devices.AreasDev, 3, null, 2, null);
+			m_commandControlController.PerformOperation((int)CDC4Devices.AreasDev, 3, m_commandControlController.GetAllAreas(), 0, null);
 		}
 	}
 

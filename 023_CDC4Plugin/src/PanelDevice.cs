@@ -590,7 +590,11 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		{
 			GetFailureLog().Log(UdLogSeverity.Info, 0, LocalizedResources.GetTextResource57());
 			((IActiveSystemControl)m_panelConnection).StopCommandAndControl();
-			((ICommandController)m_commandControlController).Stop();
+			// A start that failed building the controller stops here with none.
+			if (m_commandControlController != null)
+			{
+				((ICommandController)m_commandControlController).Stop();
+			}
 			SetConnectionState(UdDeviceState.Connected);
 			// Cleared after Stop so RequestDeviceFlags and PerformOperation become no-ops until
 			// control restarts.

@@ -235,26 +235,59 @@ namespace Tests.Sytelor
         }
 
         /// <summary>
-        /// Arm all and disarm all (the schedulable commands 6 and 5) send the areas' arm (1) and disarm (3) through command
-        /// &amp; control to the connection, whose route table holds no area commands: each is refused with a warning.
-        /// The controller is given past its stop (the empty firmware list, above), on a connection past its event index
-        /// (Cdc4ConnectionTests).
+        /// The panel link the command &amp; control controller sends the areas' commands to, recording each request (the
+        /// connection's route table holds no area commands and refuses them, as any command it lacks).
+        /// </summary>
+        private sealed class AreaLink : global::SYTELOR.Utilities.IPanelConnection
+        {
+            public readonly System.Collections.Generic.List<string> Requests = new System.Collections.Generic.List<string>();
+            public global::SYTELOR.Utilities.IFlagsUpdater CreateFlagsUpdater() => null;
+            public void PerformOperation(global::SYTELOR.Utilities.CDC4Devices deviceType, int commandId, int[] deviceList, Action<int, string> info, Action<Exception> warn, object[] args)
+                => Requests.Add(deviceType + "/" + commandId + " " + string.Join(",", deviceList));
+            public object PerformGetOperation(global::SYTELOR.Utilities.GetOperation operation) => null;
+            public T BeginControl<T>(params int[] areas) where T : global::SYTELOR.Utilities.IPanelControl => default(T);
+            public System.Threading.Tasks.Task<IMessage> CreateMessage(string id, byte[] data) => null;
+        }
+
+        private static void Set(object owner, string field, object value) => owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
+
+        /// <summary>
+        /// Arm all (the schedulable command 6) on a connected device (its connection as its open leaves it, past its
+        /// event index: Cdc4ConnectionTests): building the controller stops at the empty firmware list (above), and the
+        /// device leaves command &amp; control; with the controller given past that stop, the panel's areas 1 and 2
+        /// configured and 3 not, the areas' arm (1) goes to the panel link for areas 1 and 2, and the device leaves
+        /// command &amp; control again.
         /// </summary>
         [Fact]
-        public void ArmAllAndDisarmAllAreRefusedByTheConnection()
+        public void ArmAllSendsEveryAreasArmAndAFailedControllerLeavesControl()
         {
+            database.Execute("INSERT INTO [Panel] ([Id], [Caption], [HWId], [FwVersion]) VALUES (@p0, 'panel 7', 'ProNic7', '10.4.75296')", DeviceIdentifier);
             var device = (IUdDevice)activator.CreateInstance(this);
-            var controller = (global::SYTELOR.CommandControl.CommandControlController)FormatterServices.GetUninitializedObject(typeof(global::SYTELOR.CommandControl.CommandControlController));
-            typeof(global::SYTELOR.CommandControl.CommandControlController).GetField("panelConnection", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(controller, FormatterServices.GetUninitializedObject(typeof(global::SYTELOR.Panel.Connection.CDC4Connection)));
-            var warnings = new System.Collections.Generic.List<string>();
-            controller.DeviceLogCallback = (sender, e) => warnings.Add(e.Message);
-            device.GetType().GetField("m_commandControlController", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(device, controller);
+            var connection = (global::SYTELOR.Panel.Connection.CDC4Connection)FormatterServices.GetUninitializedObject(typeof(global::SYTELOR.Panel.Connection.CDC4Connection));
+            Set(connection, "info", new global::SYTELOR.Panel.Connection.DeviceDiscoveryData(4, new global::SYTELOR.Utilities.PanelVersion("10.4.75296"), "12345678", '2', "CDC4"));
+            Set(connection, "liveEventListener", FormatterServices.GetUninitializedObject(connection.GetType().GetNestedType("EventListener", BindingFlags.NonPublic)));
+            Set(device, "m_panelConnection", connection);
+            Set(device, "m_panelConnectionState", UdDeviceState.Connected);
 
             device.ExecuteCommand(6, new object[0]);
-            device.ExecuteCommand(5, new object[0]);
+            Assert.Equal(UdDeviceState.Connected, device.DeviceState);
 
-            Assert.Equal(new[] { "AreasDev/1", "AreasDev/3" }, warnings);
+            var controller = (global::SYTELOR.CommandControl.CommandControlController)FormatterServices.GetUninitializedObject(typeof(global::SYTELOR.CommandControl.CommandControlController));
+            var link = new AreaLink();
+            Set(controller, "panelConnection", link);
+            object loader = FormatterServices.GetUninitializedObject(controller.GetType().GetField("controlLoader", BindingFlags.Instance | BindingFlags.NonPublic).FieldType);
+            Set(loader, "tmpDevice", new System.Collections.Generic.List<global::SYTELOR.Utilities.StatusDeviceData> { new global::SYTELOR.Utilities.StatusDeviceData
+            {
+                Id = (int)global::SYTELOR.Utilities.CDC4Devices.AreasDev,
+                DeviceList = new[] { 1, 2, 3 }.Select(area => new global::SYTELOR.Utilities.RecordData { Index = area, Enable = area < 3 }).ToList()
+            } });
+            Set(controller, "controlLoader", loader);
+            Set(device, "m_commandControlController", controller);
+
+            device.ExecuteCommand(6, new object[0]);
+
+            Assert.Equal("AreasDev/1 1,2", Assert.Single(link.Requests));
+            Assert.Equal(UdDeviceState.Connected, device.DeviceState);
         }
 
         public object GetService(Type serviceType)

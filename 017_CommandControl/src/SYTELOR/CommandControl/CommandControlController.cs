@@ -129,6 +129,16 @@ namespace SYTELOR.CommandControl
         }
 
         /// <summary>
+        /// The indexes of the panel's configured areas (written after Classic's controller, for arm all and disarm
+        /// all).
+        /// </summary>
+        public int[] GetAllAreas()
+        {
+            global::SYTELOR.Utilities.StatusDeviceData areas = this.controlLoader.SelectDeviceList().FirstOrDefault(d => d.Id == (int)CDC4Devices.AreasDev);
+            return areas == null || areas.DeviceList == null ? new int[0] : areas.DeviceList.Where(r => r.Enable).Select(r => r.Index).ToArray();
+        }
+
+        /// <summary>
         /// Switches the device type the poll walks; a poll already running notices the change and
         /// reschedules after 200 ms.
         /// </summary>
