@@ -263,7 +263,8 @@ namespace Tests.Ace
 
         /// <summary>
         /// A polling change goes to the link, which polls with pings only: the log polling Classic's
-        /// live event log asks for is refused, and Default sets the link's pings.
+        /// live event log asks for is refused, and Default sets the link's pings, as does NONE, which
+        /// CDC4's open sets.
         /// </summary>
         [Fact]
         public void PollingModeIsTheLinks()
@@ -274,6 +275,7 @@ namespace Tests.Ace
                 panel.Open(new TcpCommunicationChannel("127.0.0.1", peer.Port), true);
 
                 Assert.Throws<ArgumentOutOfRangeException>(() => panel.Polling = ClassicPollingMode.Log);
+                panel.Polling = ClassicPollingMode.NONE;
                 panel.Polling = ClassicPollingMode.Default;
                 Assert.Equal(ClassicPollingMode.Ping, panel.Polling);
             }

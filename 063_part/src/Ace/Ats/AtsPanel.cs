@@ -55,12 +55,12 @@ namespace Ace.Ats
 
         /// <summary>
         /// The link's polling mode; Default is the link's own, pings (see PingSettings), the only
-        /// polling the link has: it refuses the other modes.
+        /// polling the link has, and so is NONE (no polling beyond the pings): it refuses the other modes.
         /// </summary>
         public ClassicPollingMode Polling
         {
             get { return link.PollingMode; }
-            set { link.PollingMode = value == ClassicPollingMode.Default ? ClassicPollingMode.Ping : value; }
+            set { link.PollingMode = value == ClassicPollingMode.Default || value == ClassicPollingMode.NONE ? ClassicPollingMode.Ping : value; }
         }
 
         public void Open(ICommunicationChannel channel, bool ownsChannel)
