@@ -345,14 +345,17 @@ internal sealed partial class ControlRegistry
     {
         private readonly IDictionary<ATSDevices, DeviceInfo> devices;
 
-        public DeviceInfo this[ATSDevices key] { get { lock (devices) return devices[key]; } set { throw new NotSupportedException(); } }
+        // The session's callers name zones by the panel's number (ZonesDev); the table keys them as Zone.
+        private static ATSDevices TableKey(ATSDevices key) => key == ATSDevices.ZonesDev ? ATSDevices.Zone : key;
+
+        public DeviceInfo this[ATSDevices key] { get { lock (devices) return devices[TableKey(key)]; } set { throw new NotSupportedException(); } }
         public ICollection<ATSDevices> Keys { get { lock (devices) return new List<ATSDevices>(devices.Keys); } }
         public ICollection<DeviceInfo> Values { get { lock (devices) return new List<DeviceInfo>(devices.Values); } }
         public int Count { get { lock (devices) return devices.Count; } }
         public bool IsReadOnly => true;
 
-        public bool ContainsKey(ATSDevices key) { lock (devices) return devices.ContainsKey(key); }
-        public bool TryGetValue(ATSDevices key, out DeviceInfo value) { lock (devices) return devices.TryGetValue(key, out value); }
+        public bool ContainsKey(ATSDevices key) { lock (devices) return devices.ContainsKey(TableKey(key)); }
+        public bool TryGetValue(ATSDevices key, out DeviceInfo value) { lock (devices) return devices.TryGetValue(TableKey(key), out value); }
         public bool Contains(KeyValuePair<ATSDevices, DeviceInfo> item) { lock (devices) return ((ICollection<KeyValuePair<ATSDevices, DeviceInfo>>)devices).Contains(item); }
         public void CopyTo(KeyValuePair<ATSDevices, DeviceInfo>[] array, int arrayIndex) { lock (devices) ((ICollection<KeyValuePair<ATSDevices, DeviceInfo>>)devices).CopyTo(array, arrayIndex); }
 

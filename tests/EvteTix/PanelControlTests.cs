@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Ace;
 using AcePanel;
+using global::EvteTix.CommandControl;
 using global::EvteTix.Panel.Connection;
 using global::EvteTix.Utilities;
 using UdPluginApi.Utilities;
@@ -114,8 +115,9 @@ namespace Tests.EvteTix
 
         /// <summary>
         /// A device's status is read with its type's read request from the session's device table
-        /// (an area's: StringLookup 1514100369), whose name is hidden: nothing is sent, not even to a
-        /// panel that knows a status request by a plain name (Ats:QueryDeviceStatus).
+        /// (a zone's, which the host's operation on 011's controller names ZonesDev and the table
+        /// keys as Zone: StringLookup 1514100278), whose name is hidden: nothing is sent, not even to
+        /// a panel that knows a status request by a plain name (Ats:QueryDeviceStatus).
         /// </summary>
         [Fact]
         public void StatusReadStopsAtTheDeviceTablesHiddenRequestName()
@@ -123,7 +125,7 @@ namespace Tests.EvteTix
             IActiveSystemControl control = Control();
             int sent = panel.Requests.Count;
 
-            Assert.IsType<System.Resources.MissingManifestResourceException>(Record.Exception(() => control.UpdateDeviceStatus((int)ATSDevices.Area, 3)));
+            Assert.IsType<System.Resources.MissingManifestResourceException>(Record.Exception(() => OutputTestTests.Controller(link, control, null).PerformOperation(ATSDevices.ZonesDev, 1, new[] { 3 }, control, ServiceActions.None, null)));
             Assert.Equal(sent, panel.Requests.Count);
         }
 
