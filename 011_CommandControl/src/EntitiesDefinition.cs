@@ -77,8 +77,9 @@ internal sealed class EntitiesDefinition
     /// <param name="limit">Record limit</param>
     internal void GetDeviceInfo(ATSDevices device, out string name, out int limit)
     {
-        // Devices are matched by the enum name; with duplicate names, the first entry wins.
-        var entry = _devices.Where(t => t.DeviceName == device.ToString()).FirstOrDefault();
+        // Devices are matched by the value their name parses to (a type with two names prints
+        // either); with duplicate entries, the first wins.
+        var entry = _devices.Where(t => System.Enum.TryParse(t.DeviceName, out ATSDevices named) && named == device).FirstOrDefault();
         if (entry != null)
         {
             limit = entry.MaxRecordsLimit;

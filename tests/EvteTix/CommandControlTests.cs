@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Threading;
 using EvteTix.CommandControl;
 using EvteTix.Utilities;
@@ -9,6 +11,7 @@ using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
 using UdPluginApi.Utilities;
 using Xunit;
+using ZalvaRel.Configuration;
 
 namespace Tests.EvteTix
 {
@@ -74,6 +77,23 @@ namespace Tests.EvteTix
 
             Assert.False(sent);
             Assert.Contains(logged, m => m.StartsWith("Missing factory entry", StringComparison.Ordinal));
+        }
+
+        /// <summary>
+        /// The controller's entities definition finds a device type by the name its entry gives
+        /// (DgpDev), whichever of the type's two names (DgpDev, Dgp) the runtime prints. (The
+        /// definition file can't be parsed here, its query's m prefix is registered nowhere: the
+        /// entry is set as ParseDevices makes it.)
+        /// </summary>
+        [Fact]
+        public void EntitiesOfADeviceTypeWithTwoNamesAreFound()
+        {
+            var entities = (EntitiesDefinition)FormatterServices.GetUninitializedObject(typeof(EntitiesDefinition));
+            typeof(EntitiesDefinition).GetField("_devices", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(entities, new[] { new TDeviceData { DeviceName = "DgpDev", TableName = "DGP", MaxRecordsLimit = 16 } });
+
+            entities.GetDeviceInfo(ATSDevices.DgpDev, out string table, out int limit);
+
+            Assert.Equal("DGP 16", table + " " + limit);
         }
     }
 }
