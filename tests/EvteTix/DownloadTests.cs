@@ -93,7 +93,9 @@ namespace Tests.EvteTix
         /// <summary>
         /// The synchronization with the database as master (SynchronizationDLMaster) puts the
         /// database's records that differ on the panel: spare 1, only in the panel, is written
-        /// unused, spares 2 and 3 with the database's values; the database stays as it was.
+        /// unused, spares 2 and 3 with the database's values; the database stays as it was. The job
+        /// asks the panel for download and upload (write) access (Ats:ChangeAccess), then stops at
+        /// the definition file (Versions.xml); the report asks for download access only.
         /// </summary>
         [Fact]
         public void SynchronizationWithTheDatabaseAsMasterWritesTheDifferencesToThePanel()
@@ -102,6 +104,12 @@ namespace Tests.EvteTix
 
             Assert.Equal(new[] { "1 0 0 0", "2 1 6 0", "3 1 9 0" }, link.Panel.Requests.Where(request => request[0] == 0x6A).Select(request => string.Join(" ", request.Skip(2).Take(4))));
             Assert.Equal("1:2:6:0 1:3:9:0 2:1:4:4", Spares());
+
+            Assert.Contains("Versions.xml", Record.Exception(() => link.Connection.SynchronizationDLMaster(database, null))?.ToString());
+            byte[] access = link.Panel.Requests.Last(request => request[0] == 0x51);
+            Assert.Contains("Versions.xml", Record.Exception(() => link.Connection.SynchronizeReport(database, null))?.ToString());
+            byte[] reportAccess = link.Panel.Requests.Last(request => request[0] == 0x51);
+            Assert.Equal("1 1, 1 0", string.Join(" ", access[8], access[9]) + ", " + string.Join(" ", reportAccess[8], reportAccess[9]));
         }
 
         /// <summary>

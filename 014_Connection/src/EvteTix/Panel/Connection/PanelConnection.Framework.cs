@@ -403,9 +403,13 @@ namespace EvteTix.Panel.Connection
             GetProgressIndicator()?.Progress(0, null);
         }
 
+        /// <summary>
+        /// A download reads the panel; the synchronization with the database as master (no Download
+        /// option) also writes it, so it asks for write access (Upload) too.
+        /// </summary>
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
+            bdj().ConnectWithOptions((options & DownloadOptions.Download) != 0 ? ConnectOptions.Download : ConnectOptions.Download | ConnectOptions.Upload, ConnectOptions.None, "Download");
         }
 
         /// <summary>
@@ -491,6 +495,14 @@ namespace EvteTix.Panel.Connection
         }
 
         internal IList<SynchronizeReport> Result { get; private set; }
+
+        /// <summary>
+        /// The comparison only reads the panel.
+        /// </summary>
+        protected override void Prepare()
+        {
+            bdj().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
+        }
 
         /// <summary>
         /// Only the configuration is compared, and nothing is verified.
