@@ -32,7 +32,8 @@ namespace Tests.EvteTix
 
         /// <summary>
         /// A panel that grants the controls it is asked for and records what they do; its camera
-        /// holds one board (1, Hall) with one camera (10, Door cam).
+        /// holds one board (1, Hall) with one camera (10, Door cam), whose directory lists picture 21
+        /// (900 bytes); a picture asked for is never sent.
         /// </summary>
         internal sealed class GrantingPanel : IActiveSystemControl, IControlOutputTest, IControlCamera, IControlEngineerReset
         {
@@ -49,16 +50,16 @@ namespace Tests.EvteTix
             public string GetObjectName(ATSDevices deviceType, int index) => null;
             public void Dispose() { Calls.Add("released"); }
             public event PictureChunkDelegate OnPictureChunk { add { } remove { } }
-            public event DirectoryChunkDelegate OnDirectoryChunk { add { } remove { } }
+            public event DirectoryChunkDelegate OnDirectoryChunk;
             public event SessionCompletedDelegate OnSessionCompleted;
             public event PebMemoryStatusDelegate OnPebMemoryStatus { add { } remove { } }
             public event PebDeletionProgressDelegate OnDeletionProgress;
             public event LogEventDelegate OnLogEvent { add { } remove { } }
-            public int RequestPictureBegin(int cameraId, int pictureId, DateTime dateTime) => 0;
+            public int RequestPictureBegin(int cameraId, int pictureId, DateTime dateTime) { Calls.Add("picture " + cameraId + " " + pictureId); return 7; }
             public int RequestDirectoryBegin(int camerId) => 0;
             public bool CancelOperation(int sessionId) => false;
             public int TakePictureBegin(int camerId) => 0;
-            public void OperationStart(int sessionId) { Calls.Add("start " + sessionId); OnDeletionProgress?.Invoke(sessionId, 0, 40); OnDeletionProgress?.Invoke(sessionId + 1, 0, 90); OnSessionCompleted?.Invoke(sessionId, 0); }
+            public void OperationStart(int sessionId) { Calls.Add("start " + sessionId); if (sessionId == 7) return; OnDirectoryChunk?.Invoke(sessionId, 21, 900, new DateTime(2026, 1, 5), 10, 0, 0); OnDeletionProgress?.Invoke(sessionId, 0, 40); OnDeletionProgress?.Invoke(sessionId + 1, 0, 90); OnSessionCompleted?.Invoke(sessionId, 0); }
             public int DeleteAllPEBPicturesBegin(int PEBId) { Calls.Add("delete " + PEBId); return 5; }
             public int GetMemoryStatusBegin(int PEBid) => 0;
             public PEBData[] GetPebs() { Calls.Add("boards"); return new[] { new PEBData(1, "Hall") }; }

@@ -2,6 +2,7 @@
 // methods, written there from PirCamDlg's calls) into the EvteTix family with the dialog.
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using EvteTix.Utilities.common;
 using ZalvaRel.Extensions;
@@ -93,11 +94,20 @@ namespace EvteTix.CommandControl.PirCam
         {
             if (item == null)
                 pictureList.Items.Clear();
-            else
+            else if (!pictureList.Items.Cast<PictureData>().Any(listed => listed.Id == item.Id && listed.CameraId == item.CameraId))
                 pictureList.Items.Add(item);
         }
 
-        internal void ShowImage(Image image, PictureData item) => picture.Image = image;
+        /// <summary>
+        /// Shows the image; its picture entry (the controller reports each entry without an image)
+        /// is listed, once.
+        /// </summary>
+        internal void ShowImage(Image image, PictureData item)
+        {
+            picture.Image = image;
+            if (item != null)
+                AddPicture(item);
+        }
 
         internal void AddStatus(string text) => statusList.Items.Add(text);
 
