@@ -8,7 +8,8 @@
 // commands (DeviceCommand), the doors, the CDC doors, floors and lifts, the outputs, the PC connection, the
 // users, the communication systems' test call, the cameras' pictures and range test, and the firmware
 // upgrade their own; the panel's control definition would name each device's commands, and it is in no part.
-// The CDC view's requests run the CDC device controller (CdcDeviceController) at once.
+// The CDC view's requests run the CDC device controller (CdcDeviceController) at once, the engineer reset and
+// the power-downs the session's engineer-reset control.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -89,6 +90,11 @@ namespace ZENBEZA.CommandControl
 
         private void StartControl(int deviceType, int commandId, int[] indexes, object[] args)
         {
+            if (RunPanelCommand((ZENBEZADevices)deviceType, commandId, indexes, args))
+            {
+                return;
+            }
+
             RunningControl running = CreateControl((ZENBEZADevices)deviceType, commandId, indexes, args);
             if (running == null)
             {
@@ -217,21 +223,98 @@ namespace ZENBEZA.CommandControl
                 case ZENBEZADevices.Firmware:
                     return Entry(new FirmwareUpgradeController(failureLog, panelConnection, deviceIdentifier, (UpgradeModel)commandId, indexes, log, view, progress));
 
-                // The CDC view's requests (CDCCommandControlView) run the CDC device controller on the
-                // session's CDC control at once, as BraleNix 003's controller runs its CDC handler: a
-                // command of its device list (AZ, 3), its version request (RequestService) and the states
-                // of the devices it lists (the none device's 7, for one of its kinds, AZ to CDCRAS).
-                case ZENBEZADevices.AZ:
-                    new CdcDeviceController(panelConnection, deviceIdentifier, indexes, StatusCategory.DeviceAction, log, view, ToCdcDeviceData(indexes, args));
-                    return null;
-                case ZENBEZADevices.Exit:
-                    new CdcDeviceController(panelConnection, deviceIdentifier, indexes, StatusCategory.Version, log, view, ToCdcDeviceData(indexes, args));
-                    return null;
-                case (ZENBEZADevices)(-1) when commandId == 7 && (int)args[0] >= (int)ZENBEZADevices.AZ && (int)args[0] <= (int)ZENBEZADevices.CDCRAS:
-                    new CdcDeviceController(panelConnection, deviceIdentifier, indexes, StatusCategory.States, log, view, ToCdcDeviceData(indexes, args));
-                    return null;
                 default:
                     return null;
+            }
+        }
+
+        /// <summary>
+        /// Runs the view's requests that start no control of their own, and says whether it was one:
+        /// the CDC view's (CDCCommandControlView), which run the CDC device controller on the session's
+        /// CDC control at once, as BraleNix 003's controller runs its CDC handler: a command of its
+        /// device list (AZ, 3; the view's device kind as the controller's), its version request
+        /// (RequestService) and the states of the devices it lists (the none device's 7, for one of its
+        /// kinds, AZ to CDCRAS); and the engineer reset (the none device's 5, with the view's code) and the
+        /// power-downs (General's 3 and 4), as EvteTix 011's controller runs them.
+        /// </summary>
+        private bool RunPanelCommand(ZENBEZADevices device, int commandId, int[] indexes, object[] args)
+        {
+            var log = DeviceLogCallback;
+            var view = DeviceControlViewActionCallback;
+            switch (device)
+            {
+                case ZENBEZADevices.AZ:
+                    ZENBEZA.CommandControl.CDC.CDCDeviceData command = ToCdcDeviceData(indexes, args);
+                    command.SetDevice(ToCdcCommandKind(command.GetDevice()));
+                    new CdcDeviceController(panelConnection, deviceIdentifier, indexes, StatusCategory.DeviceAction, log, view, command);
+                    return true;
+                case ZENBEZADevices.Exit:
+                    new CdcDeviceController(panelConnection, deviceIdentifier, indexes, StatusCategory.Version, log, view, ToCdcDeviceData(indexes, args));
+                    return true;
+                case (ZENBEZADevices)(-1) when commandId == 7 && (int)args[0] >= (int)ZENBEZADevices.AZ && (int)args[0] <= (int)ZENBEZADevices.CDCRAS:
+                    new CdcDeviceController(panelConnection, deviceIdentifier, indexes, StatusCategory.States, log, view, ToCdcDeviceData(indexes, args));
+                    return true;
+                case (ZENBEZADevices)(-1) when commandId == 5:
+                case ZENBEZADevices.General when commandId == 3 || commandId == 4:
+                    PerformEngineerReset(device, commandId, indexes, args);
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        /// <summary>
+        /// The CDC device controller's kind of a command the CDC view sends from a device menu, as the
+        /// two pair them by the command's data (CDCCommandControlView.GetParametersFromMenu and the
+        /// controller's commands): the doors and the CCU3 send the block flag and the timed byte of the
+        /// door and lift commands (plain or Extended), the readers and the exits the device number alone,
+        /// as the RAS and sub-DGP commands take it, the vouchers a byte and the number, as the floor
+        /// commands take them. Any other kind is passed as it is.
+        /// </summary>
+        private static ZENBEZADevices ToCdcCommandKind(ZENBEZADevices device)
+        {
+            switch (device)
+            {
+                case ZENBEZADevices.Doors:
+                    return ZENBEZADevices.CDCDoor;
+                case ZENBEZADevices.CCU3:
+                    return ZENBEZADevices.CDCLift;
+                case ZENBEZADevices.Readers:
+                    return ZENBEZADevices.CDCRAS;
+                case ZENBEZADevices.Exit:
+                    return ZENBEZADevices.CDCDGP;
+                case ZENBEZADevices.Vouchers:
+                    return ZENBEZADevices.CDCFloor;
+                default:
+                    return device;
+            }
+        }
+
+        /// <summary>
+        /// The engineer reset on the session's engineer-reset control (joined from EvteTix 011's
+        /// PerformEngineerReset): with the view's code, or, powering down without waiting (General's 4),
+        /// with the code the control gives; otherwise its result is read and logged. A session that
+        /// refuses the control (ZENBEZA's does) has the refusal logged to the device log as an error
+        /// and passed on to the caller.
+        /// </summary>
+        private void PerformEngineerReset(ZENBEZADevices device, int operation, int[] indexes, object[] args)
+        {
+            try
+            {
+                using (IControlEngineerReset reset = panelConnection.BeginControl<IControlEngineerReset>(indexes))
+                {
+                    reset.DoReset(args.Length > 0 ? Convert.ToInt32(args[0]) : reset.GetResetCode());
+                    if (operation != 4)
+                    {
+                        bool done = reset.GetResetResult();
+                        DeviceLogCallback?.Invoke(this, new EventUdDeviceLog(deviceIdentifier, done ? UdLogSeverity.Info : UdLogSeverity.Warning, LogCategoryId, string.Format("{0} {1} {2}", device, operation, done)));
+                    }
+                }
+            }
+            catch (Exception error)
+            {
+                DeviceLogCallback?.Invoke(this, new EventUdDeviceLog(deviceIdentifier, UdLogSeverity.Error, LogCategoryId, error.Message));
+                throw;
             }
         }
 

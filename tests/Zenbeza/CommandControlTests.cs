@@ -345,7 +345,7 @@ namespace Tests.Zenbeza
     /// view asks for, and the control framework (ControlBase, GenericControlBase, IndexedProgressControl)
     /// runs it on the panel's control states.
     /// </summary>
-    public sealed class CommandControlControllerTests : IDisposable
+    public sealed class CommandControlControllerTests : IDisposable, IServiceProvider
     {
         private readonly List<EventUdDeviceLog> log = new List<EventUdDeviceLog>();
         private readonly List<EventUdDeviceControlProgressChangedParameters> progress = new List<EventUdDeviceControlProgressChangedParameters>();
@@ -483,8 +483,8 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
-        /// The session's CDC control (IControlCDC): it records its calls, and each device's state reads
-        /// as open.
+        /// The session's CDC control (IControlCDC): it records its calls; each device's state reads as open, its
+        /// version as V2.1, and each command succeeds.
         /// </summary>
         private sealed class CdcControl : System.Runtime.Remoting.Proxies.RealProxy
         {
@@ -499,7 +499,7 @@ namespace Tests.Zenbeza
                 var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)message;
                 lock (Calls)
                     Calls.Add(call.MethodName + " " + string.Join(" ", call.Args));
-                object state = call.MethodName.EndsWith("State", StringComparison.Ordinal) ? new Dictionary<string, bool> { { "Open", true } } : null;
+                object state = call.MethodName.EndsWith("State", StringComparison.Ordinal) ? new Dictionary<string, bool> { { "Open", true } } : call.MethodName.EndsWith("Version", StringComparison.Ordinal) ? "V2.1" : ((System.Reflection.MethodInfo)call.MethodBase).ReturnType == typeof(bool) ? (object)true : null;
                 return new System.Runtime.Remoting.Messaging.ReturnMessage(state, null, 0, call.LogicalCallContext, call);
             }
         }
@@ -548,6 +548,9 @@ namespace Tests.Zenbeza
                 DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); },
             };
         }
+
+        // The host's context the router resolves its windows' services from.
+        object IServiceProvider.GetService(Type serviceType) => serviceType.IsInstanceOfType(failureLog) ? failureLog : serviceType.IsInstanceOfType(database) ? (object)database : null;
 
         public void Dispose()
         {
@@ -844,6 +847,60 @@ namespace Tests.Zenbeza
             Assert.Equal(new[] { 12, 14 }, states.Select(v => (int)v.ObjectValue[1]));
             Assert.All(states, v => Assert.Equal(44, v.DeviceType));
             Assert.Equal(new object[] { "Open", true }, (object[])states[0].ObjectValue[2]);
+        }
+
+        /// <summary>
+        /// The CDC view's version request runs the CDC device controller, whose reply goes through the router
+        /// (ControlHost2, over the host's context) to the CDC window it registers (CdcDevicePanel): the
+        /// window's device button of that device number shows the version read.
+        /// </summary>
+        [Fact]
+        public void CdcVersionReplyReachesTheOpenCdcWindow()
+        {
+            Type routerType = typeof(CommandControlView).Assembly.GetType("ControlHost2", true);
+            object router = Activator.CreateInstance(routerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { this }, null);
+            routerType.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { null, null, null });
+            object window = routerType.GetMethod("ResolveControl", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { ZENBEZADevices.Clock, 1 });
+            var button = new ZENBEZA.CommandControl.CDC.CDCDeviceButton { Tag = new List<int> { 1, 0 } };
+            ((List<ZENBEZA.CommandControl.CDC.CDCDeviceButton>)window.GetType().GetField("listbutton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).Add(button);
+            MethodInfo route = routerType.GetMethod("OnControlViewChanged", BindingFlags.Instance | BindingFlags.NonPublic);
+            controller.DeviceControlViewActionCallback = (sender, e) => route.Invoke(router, new object[] { null, e });
+
+            controller.PerformOperation((int)ZENBEZADevices.Exit, 1, new int[0], 0, (int)ZENBEZADevices.Exit, true);
+
+            Assert.Equal(new[] { "ReadCDCVersion 0" }, panel.Cdc.Calls);
+            Assert.Equal("V2.1", button.DeviceVersion);
+        }
+
+        /// <summary>
+        /// A command of the CDC view's door menu (Open, on doors 5 and 6) runs on the CDC device controller's
+        /// door kind: the session's CDC control is begun for the doors and opens each; the request starts no
+        /// control of its own, and nothing is warned.
+        /// </summary>
+        [Fact]
+        public void CdcViewsDoorCommandOpensTheDoorsOnTheCdcControl()
+        {
+            controller.PerformOperation((int)ZENBEZADevices.AZ, 3, new[] { 5, 6 }, 0, (int)ZENBEZADevices.Doors, 4, false);
+
+            Assert.Equal(new[] { "IControlCDC #1698622584" }, panel.Begun);
+            Assert.Equal(new[] { "Open 5", "Open 6" }, panel.Cdc.Calls);
+            Assert.DoesNotContain(log, e => e.Severity == UdLogSeverity.Warning);
+        }
+
+        /// <summary>
+        /// The view's engineer reset (the none device's 5, with the code entered) asks the session for its
+        /// engineer-reset control; a session that refuses it has the refusal logged to the device log as an
+        /// error and passed on.
+        /// </summary>
+        [Fact]
+        public void EngineerResetAsksTheSessionAndItsRefusalIsLogged()
+        {
+            panel.Refusal = new NotSupportedException("IControlEngineerReset");
+
+            var error = Assert.Throws<NotSupportedException>(() => controller.PerformOperation(-1, 5, new int[0], 0, 1234));
+
+            Assert.Equal(new[] { "IControlEngineerReset " }, panel.Begun);
+            Assert.Contains(log, e => e.Severity == UdLogSeverity.Error && e.Message == error.Message);
         }
     }
 }

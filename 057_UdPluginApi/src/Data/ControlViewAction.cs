@@ -117,10 +117,12 @@ namespace UdPluginApi.Data
         Completed,
         ShowDialog,
         Status,
-        Version,
-        Details,
-        DeviceAction,
-        ChangeOriginalAction,
+        // The CDC device controller's version and its devices' states are the router's object and int-array
+        // steps, which hand them to the CDC window (CdcDevicePanel's ReceiveObject and ReceiveParams).
+        Version = SetOperationStepAsObject,
+        Details = Status + 2,
+        DeviceAction = SetOperationStepAsIntArray,
+        ChangeOriginalAction = Status + 4,
         ChangeSubOriginalAction,
         // BraleNix command & control (003): the actions its controls (DeviceControlBase<,>) raise. The
         // six the view base (ControlViewBase) raises are the router's (ControlViewRouter) under the

@@ -201,8 +201,9 @@ namespace ZENBEZA.Utilities
         ElevatorDevice,
         LocalNetworkConfiguration,
         MiddlewareDevice,
-        Clock,
-        PIRWithCamera,
+        // The CDC window's kind: the CDC device type (44) its controller (CdcDeviceController) reports under.
+        Clock = DGP_EUDC,
+        PIRWithCamera = MiddlewareDevice + 2,
         PowerpackLink = PIRWithCamera,
         Firmware = PIRWithCamera + 1,
         TestCall,
