@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
+using System.Text;
+using System.Xml.Linq;
 using Ace;
 using UdPluginApi;
 using UdPluginApi.Data;
@@ -14,6 +18,7 @@ using UdPluginApi.Utilities.CommonUsers;
 using ZalvaRel.Extensions;
 using ZalvaRel.IoC;
 using ZENBEZA.Panel.Connection;
+using ZENBEZA.Panel.Connection.Synchronization;
 using ZENBEZA.Utilities;
 
 /// <summary>
@@ -218,8 +223,33 @@ internal sealed partial class DatabaseQueries : CommandContext, IUdDeviceEvents,
         return new KeyValuePair<string, string>(settings.GetUsername(), settings.GetPassword());
     }
 
-    void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download)
+    void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download) =>
+        MatchPanel((DeviceDiscoveryData)onlineInfo, warn);
+
+    /// <summary>
+    /// The panel reached compared with the one the device stands for (its [panel] row), as EvteTix 010's
+    /// FindPanelInstanceToMatch compares them: another model or serial number is a warning; a panel whose
+    /// firmware protocol is older than the stored firmware's is another panel, refused.
+    /// </summary>
+    private void MatchPanel(DeviceDiscoveryData data, Action<Exception> warn)
     {
+        using (IDbConnection databaseConnection = context.Resolve<IUdDbConnectionFactory>().CreateConnection())
+        using (IDbCommand command = databaseConnection.CreateCommand())
+        {
+            command.CommandText = "SELECT [panelModel], [panelSerialNumber], [panelFwVersion] FROM [panel] WHERE [panelid] = @panelId";
+            command.AddParameter("@panelId", DbType.Int32).Value = DeviceIdentifier;
+            using (IDataReader reader = command.ExecuteReader())
+            {
+                if (!reader.Read())
+                    return;
+                if (!reader.IsDBNull(0) && !StringComparer.OrdinalIgnoreCase.Equals(reader.GetString(0), data.Model))
+                    warn(new WarningException(string.Format(CultureInfo.CurrentCulture, Resources.WarningConnectingDifferentModel, data.Model, reader.GetString(0))));
+                if (!reader.IsDBNull(1) && !StringComparer.OrdinalIgnoreCase.Equals(reader.GetString(1), data.SerialNumber))
+                    warn(new WarningException(string.Format(CultureInfo.CurrentCulture, Resources.WarningDifferentSerialNumber, data.SerialNumber, reader.GetString(1))));
+                if (!reader.IsDBNull(2) && new PanelVersion(reader.GetString(2)).Protocol > data.PanelVersion.Protocol)
+                    throw new IncorrectPanelException(data.Model, data.SerialNumber, data.Version, data.Language);
+            }
+        }
     }
 
     int IPanelConnectionEvents.ReadConfigurationSetting(string name, int defaultValue) => AppSettingReader.GetSettingOrDefault(name, defaultValue);
@@ -318,7 +348,8 @@ internal sealed partial class DatabaseQueries : CommandContext, IUdDeviceEvents,
     internal override void GetInfo()
     {
         bool reliable = context.Resolve<IUdConnection>().IsReliable;
-        Panel.EndAcceptConnection(Panel.BeginAcceptConnection(reliable ? 20000 : 3000, reliable ? 0 : 3, PanelConnection.ConnectionFlags.None, data => { }, null, null));
+        Panel.EndAcceptConnection(Panel.BeginAcceptConnection(reliable ? 20000 : 3000, reliable ? 0 : 3, PanelConnection.ConnectionFlags.None,
+            data => MatchPanel(data, warning => context.Resolve<IUdContextLog>().Log(UdLogSeverity.Warning, 28575745, warning.Message)), null, null));
     }
 
     internal override void Download() =>
@@ -327,9 +358,23 @@ internal sealed partial class DatabaseQueries : CommandContext, IUdDeviceEvents,
     internal override void Write(params object[] args) =>
         ExecuteDbCommand(db => Panel.SelectedWrite(db, null, true, true, false, false));
 
-    // Reads the panel and compares it with the device (the synchronisation report).
+    // Reads the panel and compares it with the device: the synchronisation report goes to the host as its file.
     internal override void ReadAndVerify(params object[] args) =>
-        ExecuteDbCommand(db => Panel.SynchronizeReport(db, null));
+        ExecuteDbCommand(db => SendSynchronizationReport(Panel.SynchronizeReport(db, null)));
+
+    /// <summary>
+    /// The synchronisation report, as a file to the host (DocumentType.SynchronizationReport, as EvteTix 010's
+    /// device sends its own): each group's records that differ between panel and device, and where.
+    /// </summary>
+    private void SendSynchronizationReport(IList<SynchronizeReport> reports)
+    {
+        var document = new XElement("synchronization", reports.Where(report => report.Count > 0).Select(report => new XElement("group",
+            new XAttribute("index", report.RecordType),
+            report.GetItems().Where(item => item.Status != RecordChangedStatus.Normal).Select(item => new XElement("record",
+                new XAttribute("index", item.Index),
+                new XAttribute("status", item.Status))))));
+        OnFile?.Invoke(this, new EventUdFileParameters(0, DeviceIdentifier, Encoding.UTF8.GetBytes(document.ToString()), ContentType.Xml, DocumentType.SynchronizationReport));
+    }
 
     // The panel's users (a users-only read).
     internal override void GenerateC4Users(params object[] args) =>

@@ -26,6 +26,8 @@ internal static class Resources
     internal static string cmdReadAndVerifyCommandDesc => CultureResources.GetString("cmdReadAndVerifyCommandDesc");
     internal static string cmdWriteCommand => CultureResources.GetString("cmdWriteCommand");
     internal static string cmdWriteCommandDesc => CultureResources.GetString("cmdWriteCommandDesc");
+    internal static string WarningConnectingDifferentModel => CultureResources.GetString("WarningConnectingDifferentModel");
+    internal static string WarningDifferentSerialNumber => CultureResources.GetString("WarningDifferentSerialNumber");
 
     internal static string GetAssociateHint() => CultureResources.GetString("GetAssociateHint");
     internal static string GetAssociateText() => CultureResources.GetString("GetAssociateText");

@@ -316,6 +316,51 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
+        /// Read and verify (command 18) hands the session's synchronisation report to the host as its file.
+        /// The session's login stops at its hidden message name (SessionTests), so the report here is the
+        /// one the session would give for a panel that differs: group 3, whose record 2 the panel changed,
+        /// and group 4, unchanged.
+        /// </summary>
+        [Fact]
+        public void ReadAndVerifySendsTheSynchronisationReportToTheHost()
+        {
+            IUdDeviceEvents instance = CreateDevice();
+            EventUdFileParameters file = null;
+            instance.OnFile += (sender, e) => file = e;
+            var changed = new RangeArray<ZENBEZA.Panel.Connection.Synchronization.RecordChangedStatus>(1, 2, ZENBEZA.Panel.Connection.Synchronization.RecordChangedStatus.Normal);
+            changed[2] = ZENBEZA.Panel.Connection.Synchronization.RecordChangedStatus.Panel;
+            var reports = new List<ZENBEZA.Panel.Connection.Synchronization.SynchronizeReport> { new ZENBEZA.Panel.Connection.Synchronization.SynchronizeReport(3, changed), new ZENBEZA.Panel.Connection.Synchronization.SynchronizeReport(4, null) };
+
+            instance.GetType().GetMethod("SendSynchronizationReport", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(instance, new object[] { reports });
+
+            Assert.Equal(DocumentType.SynchronizationReport, file.DocumentType);
+            Assert.Equal(7, file.DeviceIdentifier);
+            var record = Assert.Single(System.Xml.Linq.XDocument.Parse(System.Text.Encoding.UTF8.GetString(file.Content)).Descendants("record"));
+            Assert.Equal("3", record.Parent.Attribute("index").Value);
+            Assert.Equal("2", record.Attribute("index").Value);
+            Assert.Equal("Panel", record.Attribute("status").Value);
+        }
+
+        /// <summary>
+        /// The session has the device check the panel it reached against the device's [panel] row (ATS1700,
+        /// serial 123, RTM_4.1.0): another model and serial number are warned, and a panel whose firmware
+        /// protocol is older than the stored one's is refused as another panel.
+        /// </summary>
+        [Fact]
+        public void DifferentPanelIsReported()
+        {
+            var events = (ZENBEZA.Panel.Connection.IPanelConnectionEvents)CreateDevice();
+            var warnings = new List<Exception>();
+            var reached = new ZENBEZA.Panel.Connection.DeviceDiscoveryData("ATS4500", new PanelVersion("RTM_4.0.5"), "999", 0, "panel", null, 0, null, 0);
+
+            var refused = Assert.Throws<ZENBEZA.Panel.Connection.IncorrectPanelException>(() => events.VerifyConfiguration(reached, warnings.Add, false, true));
+
+            Assert.Equal("999", refused.SerialNumber);
+            Assert.Equal(2, warnings.Count);
+            Assert.All(warnings, warning => Assert.IsType<WarningException>(warning));
+        }
+
+        /// <summary>
         /// The event log (037's LogControl) reads the stored panel's time zone from its row in 059's panel
         /// table, once the type maker's hidden XPath (where the log stops, above) is passed.
         /// </summary>
