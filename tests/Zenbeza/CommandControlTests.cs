@@ -316,6 +316,51 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
+        /// Read and verify (command 18) hands the session's synchronisation report to the host as its file.
+        /// The session's login stops at its hidden message name (SessionTests), so the report here is the
+        /// one the session would give for a panel that differs: group 3, whose record 2 the panel changed,
+        /// and group 4, unchanged.
+        /// </summary>
+        [Fact]
+        public void ReadAndVerifySendsTheSynchronisationReportToTheHost()
+        {
+            IUdDeviceEvents instance = CreateDevice();
+            EventUdFileParameters file = null;
+            instance.OnFile += (sender, e) => file = e;
+            var changed = new RangeArray<ZENBEZA.Panel.Connection.Synchronization.RecordChangedStatus>(1, 2, ZENBEZA.Panel.Connection.Synchronization.RecordChangedStatus.Normal);
+            changed[2] = ZENBEZA.Panel.Connection.Synchronization.RecordChangedStatus.Panel;
+            var reports = new List<ZENBEZA.Panel.Connection.Synchronization.SynchronizeReport> { new ZENBEZA.Panel.Connection.Synchronization.SynchronizeReport(3, changed), new ZENBEZA.Panel.Connection.Synchronization.SynchronizeReport(4, null) };
+
+            instance.GetType().GetMethod("SendSynchronizationReport", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(instance, new object[] { reports });
+
+            Assert.Equal(DocumentType.SynchronizationReport, file.DocumentType);
+            Assert.Equal(7, file.DeviceIdentifier);
+            var record = Assert.Single(System.Xml.Linq.XDocument.Parse(System.Text.Encoding.UTF8.GetString(file.Content)).Descendants("record"));
+            Assert.Equal("3", record.Parent.Attribute("index").Value);
+            Assert.Equal("2", record.Attribute("index").Value);
+            Assert.Equal("Panel", record.Attribute("status").Value);
+        }
+
+        /// <summary>
+        /// The session has the device check the panel it reached against the device's [panel] row (ATS1700,
+        /// serial 123, RTM_4.1.0): another model and serial number are warned, and a panel whose firmware
+        /// protocol is older than the stored one's is refused as another panel.
+        /// </summary>
+        [Fact]
+        public void DifferentPanelIsReported()
+        {
+            var events = (ZENBEZA.Panel.Connection.IPanelConnectionEvents)CreateDevice();
+            var warnings = new List<Exception>();
+            var reached = new ZENBEZA.Panel.Connection.DeviceDiscoveryData("ATS4500", new PanelVersion("RTM_4.0.5"), "999", 0, "panel", null, 0, null, 0);
+
+            var refused = Assert.Throws<ZENBEZA.Panel.Connection.IncorrectPanelException>(() => events.VerifyConfiguration(reached, warnings.Add, false, true));
+
+            Assert.Equal("999", refused.SerialNumber);
+            Assert.Equal(2, warnings.Count);
+            Assert.All(warnings, warning => Assert.IsType<WarningException>(warning));
+        }
+
+        /// <summary>
         /// The event log (037's LogControl) reads the stored panel's time zone from its row in 059's panel
         /// table, once the type maker's hidden XPath (where the log stops, above) is passed.
         /// </summary>
@@ -345,7 +390,7 @@ namespace Tests.Zenbeza
     /// view asks for, and the control framework (ControlBase, GenericControlBase, IndexedProgressControl)
     /// runs it on the panel's control states.
     /// </summary>
-    public sealed class CommandControlControllerTests : IDisposable
+    public sealed class CommandControlControllerTests : IDisposable, IServiceProvider
     {
         private readonly List<EventUdDeviceLog> log = new List<EventUdDeviceLog>();
         private readonly List<EventUdDeviceControlProgressChangedParameters> progress = new List<EventUdDeviceControlProgressChangedParameters>();
@@ -483,8 +528,8 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
-        /// The session's CDC control (IControlCDC): it records its calls, and each device's state reads
-        /// as open.
+        /// The session's CDC control (IControlCDC): it records its calls; each device's state reads as open, its
+        /// version as V2.1, and each command succeeds.
         /// </summary>
         private sealed class CdcControl : System.Runtime.Remoting.Proxies.RealProxy
         {
@@ -499,7 +544,7 @@ namespace Tests.Zenbeza
                 var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)message;
                 lock (Calls)
                     Calls.Add(call.MethodName + " " + string.Join(" ", call.Args));
-                object state = call.MethodName.EndsWith("State", StringComparison.Ordinal) ? new Dictionary<string, bool> { { "Open", true } } : null;
+                object state = call.MethodName.EndsWith("State", StringComparison.Ordinal) ? new Dictionary<string, bool> { { "Open", true } } : call.MethodName.EndsWith("Version", StringComparison.Ordinal) ? "V2.1" : ((System.Reflection.MethodInfo)call.MethodBase).ReturnType == typeof(bool) ? (object)true : null;
                 return new System.Runtime.Remoting.Messaging.ReturnMessage(state, null, 0, call.LogicalCallContext, call);
             }
         }
@@ -548,6 +593,9 @@ namespace Tests.Zenbeza
                 DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); },
             };
         }
+
+        // The host's context the router resolves its windows' services from.
+        object IServiceProvider.GetService(Type serviceType) => serviceType.IsInstanceOfType(failureLog) ? failureLog : serviceType.IsInstanceOfType(database) ? (object)database : null;
 
         public void Dispose()
         {
@@ -844,6 +892,60 @@ namespace Tests.Zenbeza
             Assert.Equal(new[] { 12, 14 }, states.Select(v => (int)v.ObjectValue[1]));
             Assert.All(states, v => Assert.Equal(44, v.DeviceType));
             Assert.Equal(new object[] { "Open", true }, (object[])states[0].ObjectValue[2]);
+        }
+
+        /// <summary>
+        /// The CDC view's version request runs the CDC device controller, whose reply goes through the router
+        /// (ControlHost2, over the host's context) to the CDC window it registers (CdcDevicePanel): the
+        /// window's device button of that device number shows the version read.
+        /// </summary>
+        [Fact]
+        public void CdcVersionReplyReachesTheOpenCdcWindow()
+        {
+            Type routerType = typeof(CommandControlView).Assembly.GetType("ControlHost2", true);
+            object router = Activator.CreateInstance(routerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { this }, null);
+            routerType.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { null, null, null });
+            object window = routerType.GetMethod("ResolveControl", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { ZENBEZADevices.Clock, 1 });
+            var button = new ZENBEZA.CommandControl.CDC.CDCDeviceButton { Tag = new List<int> { 1, 0 } };
+            ((List<ZENBEZA.CommandControl.CDC.CDCDeviceButton>)window.GetType().GetField("listbutton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).Add(button);
+            MethodInfo route = routerType.GetMethod("OnControlViewChanged", BindingFlags.Instance | BindingFlags.NonPublic);
+            controller.DeviceControlViewActionCallback = (sender, e) => route.Invoke(router, new object[] { null, e });
+
+            controller.PerformOperation((int)ZENBEZADevices.Exit, 1, new int[0], 0, (int)ZENBEZADevices.Exit, true);
+
+            Assert.Equal(new[] { "ReadCDCVersion 0" }, panel.Cdc.Calls);
+            Assert.Equal("V2.1", button.DeviceVersion);
+        }
+
+        /// <summary>
+        /// A command of the CDC view's door menu (Open, on doors 5 and 6) runs on the CDC device controller's
+        /// door kind: the session's CDC control is begun for the doors and opens each; the request starts no
+        /// control of its own, and nothing is warned.
+        /// </summary>
+        [Fact]
+        public void CdcViewsDoorCommandOpensTheDoorsOnTheCdcControl()
+        {
+            controller.PerformOperation((int)ZENBEZADevices.AZ, 3, new[] { 5, 6 }, 0, (int)ZENBEZADevices.Doors, 4, false);
+
+            Assert.Equal(new[] { "IControlCDC #1698622584" }, panel.Begun);
+            Assert.Equal(new[] { "Open 5", "Open 6" }, panel.Cdc.Calls);
+            Assert.DoesNotContain(log, e => e.Severity == UdLogSeverity.Warning);
+        }
+
+        /// <summary>
+        /// The view's engineer reset (the none device's 5, with the code entered) asks the session for its
+        /// engineer-reset control; a session that refuses it has the refusal logged to the device log as an
+        /// error and passed on.
+        /// </summary>
+        [Fact]
+        public void EngineerResetAsksTheSessionAndItsRefusalIsLogged()
+        {
+            panel.Refusal = new NotSupportedException("IControlEngineerReset");
+
+            var error = Assert.Throws<NotSupportedException>(() => controller.PerformOperation(-1, 5, new int[0], 0, 1234));
+
+            Assert.Equal(new[] { "IControlEngineerReset " }, panel.Begun);
+            Assert.Contains(log, e => e.Severity == UdLogSeverity.Error && e.Message == error.Message);
         }
     }
 }
