@@ -99,9 +99,13 @@ internal enum InvertedWalkTestArgs
     GetInvertedWalkTestReport
 }
 
+/// <summary>
+/// The test call is the central-station device's command 1, the command the router keys
+/// CallResultDialog under.
+/// </summary>
 internal enum TestKind
 {
-    Call
+    Call = 1
 }
 
 internal enum TestPhase

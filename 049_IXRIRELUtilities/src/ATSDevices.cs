@@ -43,8 +43,10 @@ namespace IXRIREL.Utilities
         CoreInput,
         DGP,
         DIALEDAUDIO,
-        ECCSAPPLICATION,
-        FILEXFER,
+        // The central-station device as TestCallControl reports it: the device the router keys
+        // CallResultDialog under, one number. FILEXFER and those after it keep their numbers.
+        ECCSAPPLICATION = CSDev,
+        FILEXFER = DIALEDAUDIO + 2,
         Fob,
         FobInfo,
         HolidayModes_Pult,

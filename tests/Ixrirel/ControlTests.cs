@@ -37,6 +37,7 @@ namespace IXRIREL.Tests
     using DeviceCommandKey = Ixrirel::DeviceCommandKey;
     using IAsyncControlView = Ixrirel::IAsyncControlView;
     using PirCamDlg = Ixrirel::IXRIREL.CommandControl.PirCam.PirCamDlg;
+    using CallResultDialog = Ixrirel::CallResultDialog;
 
     // IXRIREL's own, not the global-namespace one SYTELOR 020's assembly shows the tests.
     using ClassID = IXRIREL.Utilities.ClassID;
@@ -200,16 +201,17 @@ namespace IXRIREL.Tests
         private sealed class Camera : FakeControl, IControlCamera
         {
             public event PictureChunkDelegate OnPictureChunk { add { } remove { } }
-            public event DirectoryChunkDelegate OnDirectoryChunk { add { } remove { } }
+            public event DirectoryChunkDelegate OnDirectoryChunk;
             public event SessionCompletedDelegate OnSessionCompleted { add { } remove { } }
             public event PebMemoryStatusDelegate OnPebMemoryStatus { add { } remove { } }
             public event PebDeletionProgressDelegate OnDeletionProgress { add { } remove { } }
             public event LogEventDelegate OnLogEvent { add { } remove { } }
-            public int RequestPictureBegin(int cameraId, int pictureId, DateTime dateTime) => 1;
-            public int RequestDirectoryBegin(int camerId) => 1;
+            public int RequestPictureBegin(int cameraId, int pictureId, DateTime dateTime) => Call("RequestPictureBegin " + cameraId + " " + pictureId) ? 1 : 0;
+            // The directory of camera 8 holds picture 21 (900 bytes).
+            public int RequestDirectoryBegin(int camerId) => 2;
             public bool CancelOperation(int sessionId) => true;
             public int TakePictureBegin(int camerId) => 1;
-            public void OperationStart(int sessionId) { }
+            public void OperationStart(int sessionId) { if (sessionId == 2) OnDirectoryChunk?.Invoke(2, 21, 900, new DateTime(2026, 1, 5), 8, 0, 0); }
             public int DeleteAllPEBPicturesBegin(int PEBId) => 1;
             public int GetMemoryStatusBegin(int PEBid) => 1;
             public PEBData[] GetPebs() => Call("GetPebs") ? new[] { new PEBData(3, "Hall") } : null;
@@ -429,6 +431,45 @@ namespace IXRIREL.Tests
         }
 
         /// <summary>
+        /// The router as the view joins it, the controller's views going to it and its operations back to the
+        /// controller on the session, with the window the router keys under the device and command: its
+        /// registration (RegisterHandlers) stops at another window's hidden image-list name
+        /// (OperationProgressForm, ManifestStringTable -1378807925), so the window is entered as it enters it.
+        /// </summary>
+        private void Route(Session session, DeviceCommandKey key, IAsyncControlView window)
+        {
+            Set("runningControls", new Dictionary<KeyValuePair<int, int>, Action<ServiceActions, object[]>>());
+            Set("failureLog", this);
+            var router = new CommandRouter { OperationRequested = (sender, e) => controller.PerformOperation((ATSDevices)e.DeviceType, e.CommandId, e.DeviceList, session, (ServiceActions)e.ActionType, e.Args) };
+            ((Dictionary<DeviceCommandKey, IAsyncControlView>)typeof(CommandRouter).GetField("handlers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(router)).Add(key, window);
+            controller.DeviceControlViewActionCallback = (sender, e) => { router.DispatchControlViewChange(this, null, e); lock (views) views.Add(e); };
+        }
+
+        /// <summary>
+        /// The camera window (PirCamDlg), shown, with the camera control of the PIR camera's command 1 started
+        /// and ready: the window asks for the boards and lists them with their cameras. Gives its lists.
+        /// </summary>
+        private Func<ListBox[]> OpenCameraWindow(Session session, PirCamDlg dialog)
+        {
+            Route(session, new DeviceCommandKey(ATSDevices.PIRCAM, 1), dialog);
+            dialog.Show();
+            controller.PerformOperation(ATSDevices.PIRCAM, 1, new int[0], session, ServiceActions.None, null);
+            session.Control.State = (int)ControlState.PIC_Ready;
+            Func<ListBox[]> lists = () => dialog.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<ListBox>()).ToArray();
+            Pump(() => lists().Sum(list => list.Items.Count) >= 2);
+            return lists;
+        }
+
+        private static void Pump(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
         /// A camera operation from the view (the PIR camera's command 1, PerformOperation) starts the camera
         /// control, whose views reach the window the router keys under that device and command (PirCamDlg): the
         /// window is set up on them, the control's ready mode makes it ask for the boards, which go back through
@@ -437,33 +478,58 @@ namespace IXRIREL.Tests
         [Fact]
         public void CameraOperationOpensThePirCameraWindowThroughTheRouter()
         {
-            Set("runningControls", new Dictionary<KeyValuePair<int, int>, Action<ServiceActions, object[]>>());
-            Set("failureLog", this);
             var session = new Session(new Camera());
-            // The router's registration (RegisterHandlers) stops at another window's hidden image-list name
-            // (OperationProgressForm, ManifestStringTable -1378807925): the camera window is entered as it enters it.
-            var router = new CommandRouter { OperationRequested = (sender, e) => controller.PerformOperation((ATSDevices)e.DeviceType, e.CommandId, e.DeviceList, session, (ServiceActions)e.ActionType, e.Args) };
             string[] listed;
             using (var dialog = new PirCamDlg(this, null))
             {
-                ((Dictionary<DeviceCommandKey, IAsyncControlView>)typeof(CommandRouter).GetField("handlers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(router)).Add(new DeviceCommandKey(ATSDevices.PIRCAM, 1), dialog);
-                controller.DeviceControlViewActionCallback = (sender, e) => router.DispatchControlViewChange(this, null, e);
-                dialog.Show();
-
-                controller.PerformOperation(ATSDevices.PIRCAM, 1, new int[0], session, ServiceActions.None, null);
-                session.Control.State = (int)ControlState.PIC_Ready;
-                Func<string[]> items = () => dialog.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<ListBox>()).SelectMany(list => list.Items.Cast<object>()).Select(item => item.ToString()).OrderBy(item => item).ToArray();
-                for (int i = 0; i < 100 && items().Length < 2; i++)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(50);
-                }
-
-                listed = items();
+                listed = OpenCameraWindow(session, dialog)().SelectMany(list => list.Items.Cast<object>()).Select(item => item.ToString()).OrderBy(item => item).ToArray();
                 dialog.Close();
             }
 
             Assert.Equal(new[] { "Door", "Hall" }, listed);
+        }
+
+        /// <summary>
+        /// A camera's pictures (the window's Image button asks the control for the camera's directory, 8):
+        /// each entry the control reports is listed in the window once, however often it comes; the entry
+        /// chosen there is fetched (the Video button asks for the picture, 5), which reaches the camera.
+        /// The fetch's progress window is modal: it is closed once the camera has the request.
+        /// </summary>
+        [Fact]
+        public void APictureEntryFromTheControllerIsListedAndFetched()
+        {
+            var session = new Session(new Camera());
+            using (var dialog = new PirCamDlg(this, null))
+            {
+                ListBox[] lists = OpenCameraWindow(session, dialog)();
+                lists.First(list => list.Items.Cast<object>().Any(item => item.ToString() == "Door")).SelectedIndex = 0;
+                for (int i = 0; i < 2; i++)
+                {
+                    controller.PerformOperation(ATSDevices.PIRCAM, 1, null, session, (ServiceActions)PirCamCommand.GetPictureList, new object[] { 3, 8 });
+                }
+
+                Pump(() => { lock (views) return views.Count(view => view.ViewAction == ControlViewAction.OperationComplete && view.OperationStep == 8) >= 2; });
+                ListBox pictures = lists.Single(list => list.Items.OfType<PictureData>().Any());
+                Assert.Equal(1, pictures.Items.Count);
+                pictures.SelectedIndex = 0;
+
+                var progress = new System.Windows.Forms.Timer { Interval = 50 };
+                progress.Tick += (sender, e) =>
+                {
+                    var shown = typeof(PirCamDlg).GetField("activeDownloadProgressDlg", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog) as Form;
+                    if (shown != null && shown.Visible && session.Control.Calls.Contains("RequestPictureBegin 8 21"))
+                    {
+                        progress.Stop();
+                        shown.Close();
+                    }
+                };
+                progress.Start();
+                dialog.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).SelectMany(c => c.Controls.OfType<Button>()).Single(button => button.Text == "Video").PerformClick();
+                Pump(() => !progress.Enabled);
+                dialog.Close();
+            }
+
+            Assert.Contains("RequestPictureBegin 8 21", session.Control.Calls);
         }
 
         /// <summary>
@@ -479,6 +545,67 @@ namespace IXRIREL.Tests
             Assert.Equal(4321, controller.GetResetCode());
             Assert.Equal(new[] { typeof(IControlEngineerReset) }, session.Opened);
             Assert.True(session.Control.Disposed);
+        }
+
+        /// <summary>
+        /// The view's engineer reset (its reset items: the whole panel's command 5, with the reset code) runs on
+        /// the session's engineer-reset control with that code, which is closed again.
+        /// </summary>
+        [Fact]
+        public void EngineerResetReachesTheControlWithItsCode()
+        {
+            var session = new Session(new EngineerReset());
+
+            controller.PerformOperation(CommandControlView.NoneDevice, 5, new int[0], session, ServiceActions.None, new object[] { 1234 });
+
+            Assert.Equal(new[] { typeof(IControlEngineerReset) }, session.Opened);
+            Assert.Equal(new[] { "DoReset 1234" }, session.Control.Calls);
+            Assert.True(session.Control.Disposed);
+        }
+
+        /// <summary>
+        /// A test call's result (the control's array of the panel's test state) reaches the window the router
+        /// keys under the central-station device's command 1 (CallResultDialog), which shows the state. The
+        /// window's images are read by hidden resource names (ManifestStringTable -1378785530…), so it is made
+        /// without its constructor, with its message, picture and close button.
+        /// </summary>
+        [Fact]
+        public void TestCallResultReachesTheCallResultDialog()
+        {
+            var dialog = (CallResultDialog)FormatterServices.GetUninitializedObject(typeof(CallResultDialog));
+            var message = new Label();
+            foreach (var part in new object[] { message, new PictureBox(), new Button() })
+            {
+                typeof(CallResultDialog).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Single(field => field.FieldType == part.GetType()).SetValue(dialog, part);
+            }
+
+            var session = new Session(new TestCall());
+            Route(session, new DeviceCommandKey(ATSDevices.ECCSAPPLICATION, 1), dialog);
+            controller.PerformOperation(ATSDevices.CSDev, (int)TestKind.Call, new[] { 3 }, session, ServiceActions.None, null);
+            session.Control.State = (int)ControlState.CTS_Ready;
+            WaitFor(() => session.Control.Calls.Contains("StartTest 3"));
+            session.Control.State = (int)ControlState.CTS_Finished;
+
+            WaitFor(() => message.Text == TestCallState.CallSuccess.ToString());
+        }
+
+        /// <summary>
+        /// The controller's device list asks the entities definition (XmlBasicPropertyParser) for a status device's
+        /// table and limit by the device type's name as the runtime prints it: an aliased type (the PIR camera, Pir
+        /// and PIRCAM) is found under either name. The definition file is in no part: the parser is given the
+        /// entry it would read, naming the camera by the name the runtime doesn't print.
+        /// </summary>
+        [Fact]
+        public void AnAliasedDeviceTypesEntitiesAreFound()
+        {
+            var parser = (XmlBasicPropertyParser)FormatterServices.GetUninitializedObject(typeof(XmlBasicPropertyParser));
+            string printed = Enum.GetName(typeof(ATSDevices), ATSDevices.Pir);
+            typeof(XmlBasicPropertyParser).GetField("devicesData", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(parser, new[] { new ZalvaRel.Configuration.TDeviceData { DeviceName = printed == "Pir" ? "PIRCAM" : "Pir", TableName = "PirCams", MaxRecordsLimit = 4 } });
+
+            parser.GetDeviceData(printed, out string table, out int limit);
+
+            Assert.Equal("PirCams", table);
+            Assert.Equal(4, limit);
         }
 
         /// <summary>

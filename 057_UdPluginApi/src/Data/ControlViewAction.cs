@@ -60,8 +60,8 @@ namespace UdPluginApi.Data
         AddListItem = Visibility + 14,
         AddCaption = Visibility + 15,
         // IXRIREL command & control (044): the actions its dialog router and RSSI updater use. The
-        // router's mode, result and file actions are the numbers 044's controls send them under
-        // (TypedControl: mode 6, parameters 10, bytes 11).
+        // router's mode, array, result and file actions are the numbers 044's controls send them under
+        // (TypedControl: mode 6, array 7, parameters 10, bytes 11).
         AddingControl = Create,
         UserFinished = Finished,
         ClearArea = Clear,
@@ -70,8 +70,8 @@ namespace UdPluginApi.Data
         ListViewSelectionChanged = Visibility + 16,
         AddingFilenames,
         DelayValue = EnableActions,
-        SecondsValueArray = Visibility + 19,
-        EditedClass1PriValue,
+        SecondsValueArray = AddObject,
+        EditedClass1PriValue = Visibility + 20,
         OperationComplete = GetResult,
         TestComplete = GetFile,
         SetRssi = Visibility + 23,

@@ -300,7 +300,9 @@ namespace IXRIREL.CommandControl
         /// Runs a device operation from the view or the plug-in (PanelDevicePlugin.PerformOperation):
         /// an operation starts the control of its kind on the panel, and an action (Confirm, Skip,
         /// Start…) goes to the control running under that device type and command, as the view's
-        /// dialogs send it back. The devices' status is then requested again from the panel.
+        /// dialogs send it back. The devices' status is then requested again from the panel. The
+        /// view's engineer reset (NoneDevice's 5, with the reset code) runs on the session's
+        /// engineer-reset control instead, as EvteTix's controller runs it.
         /// </summary>
         public void PerformOperation(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
         {
@@ -314,6 +316,11 @@ namespace IXRIREL.CommandControl
                     runningControls.TryGetValue(new KeyValuePair<int, int>((int)device, operation), out running);
                 }
                 running?.Invoke(action, args ?? new object[0]);
+            }
+            else if (device == CommandControlView.NoneDevice && operation == 5)
+            {
+                PerformEngineerReset(device, operation, control, args ?? new object[0]);
+                return;
             }
             else
             {
@@ -348,6 +355,20 @@ namespace IXRIREL.CommandControl
             if (error != null)
             {
                 Warn(error);
+            }
+        }
+
+        /// <summary>
+        /// The engineer reset on the session's engineer-reset control, with the view's code (or the
+        /// code the control gives); its result is logged.
+        /// </summary>
+        private void PerformEngineerReset(ATSDevices device, int operation, IActiveSystemControl control, object[] args)
+        {
+            using (IControlEngineerReset reset = control.BeginControl<IControlEngineerReset>(new int[0]))
+            {
+                reset.DoReset(args.Length > 0 ? Convert.ToInt32(args[0]) : reset.GetResetCode());
+                bool done = reset.GetResetResult();
+                DeviceLogCallback?.Invoke(this, new EventUdDeviceLog(deviceIdentifier, done ? UdLogSeverity.Info : UdLogSeverity.Warning, LogCategoryId, string.Format("{0} {1} {2}", device, operation, done)));
             }
         }
 

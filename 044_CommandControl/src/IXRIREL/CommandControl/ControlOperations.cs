@@ -27,8 +27,8 @@ namespace IXRIREL.CommandControl
         /// The control of the operation: areas (set kinds, unset, walk test), test call, startup
         /// device and output trigger outputs, camera range test and pictures, users' SMS control,
         /// the inverted walk test, and the device operations (isolate, battery test) of zones and DGPs.
-        /// An operation of no control's kind gives none (the view's own panel commands: time, reset
-        /// profile, voice annunciator, visible devices…).
+        /// An operation of no control's kind gives none (the view's own panel commands: time, voice
+        /// annunciator, visible devices…; its reset profile the controller runs itself).
         /// </summary>
         internal static Created Create(IUdFailureLog log, int deviceIdentifier, CommandControlController controller, ATSDevices device, int operation, int[] indexes, IActiveSystemControl control)
         {

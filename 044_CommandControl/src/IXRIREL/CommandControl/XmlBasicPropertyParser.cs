@@ -1,6 +1,7 @@
 namespace IXRIREL.CommandControl
 {
     using IXRIREL.Config;
+    using IXRIREL.Utilities;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -89,8 +90,12 @@ namespace IXRIREL.CommandControl
         /// <param name="recordsLimit">Maximum number of records.</param>
         public void GetDeviceData(string deviceName, out string tableName, out int recordsLimit)
         {
-            // When several entries share a device name, only the first in file order is used.
-            TDeviceData myData = devicesData.Where(data => data.DeviceName == deviceName).FirstOrDefault();
+            // When several entries share a device name, only the first in file order is used. A
+            // device type's names are compared by value: an aliased type (ATSDevices' Pir and
+            // PIRCAM, ECCSAPPLICATION and CSDev) prints whichever name the runtime picks.
+            ATSDevices device;
+            bool typed = Enum.TryParse(deviceName, out device);
+            TDeviceData myData = devicesData.Where(data => data.DeviceName == deviceName || (typed && Enum.TryParse(data.DeviceName, out ATSDevices named) && named == device)).FirstOrDefault();
 
             if (myData != null)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using IXRIREL.Utilities.common;
 using UdPluginApi.Utilities;
@@ -90,11 +91,20 @@ namespace IXRIREL.CommandControl.PirCam
         {
             if (item == null)
                 pictureList.Items.Clear();
-            else
+            else if (!pictureList.Items.Cast<PictureData>().Any(listed => listed.Id == item.Id && listed.CameraId == item.CameraId))
                 pictureList.Items.Add(item);
         }
 
-        internal void ShowImage(Image image, PictureData item) => picture.Image = image;
+        /// <summary>
+        /// Shows the image; its picture entry (the controller reports each entry without an image)
+        /// is listed, once.
+        /// </summary>
+        internal void ShowImage(Image image, PictureData item)
+        {
+            picture.Image = image;
+            if (item != null)
+                AddPicture(item);
+        }
 
         internal void AddStatus(string text) => statusList.Items.Add(text);
 
