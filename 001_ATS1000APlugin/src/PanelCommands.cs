@@ -11,10 +11,10 @@ using UdPluginApi.Utilities;
 /// The plug-in's command catalogue: each command runs one of the device's ILogSink handlers and is
 /// enabled in the device states that handler accepts. (Written from the calls in PluginActivator and
 /// PanelDevicePlugin; the class was not in the tree. Which handler each identifier runs is chosen
-/// from the identifiers the code uses: 3 is the full upload, 11 the panel-code change (on the connection
-/// string AdjustPanelCode passes), the scheduler's 3-7, 14 and 16-20; 4 and 6 have a form without users
-/// (id | 0x10000, AdjustCommandIdentifier), 6's panel-master synchronisation reading no other; their
-/// names are hidden strings.)
+/// from the identifiers the code uses: 0 is the editor (the host's double-click), 3 the full upload, 11 the
+/// panel-code change (on the connection string AdjustPanelCode passes), the scheduler's 3-7, 14 and 16-20; 4
+/// and 6 have a form without users (id | 0x10000, AdjustCommandIdentifier), 6's panel-master
+/// synchronisation reading no other; their names are hidden strings.)
 /// </summary>
 internal sealed class PanelCommands : IUdCommandInfo
 {
@@ -40,7 +40,7 @@ internal sealed class PanelCommands : IUdCommandInfo
     {
         return new[]
         {
-            new PanelCommands(1, ResourceStrings.GetResourceText46, (sink, p) => sink.Append(), false, false, UdPermissionType.BrowsePanelDataAccess),
+            new PanelCommands(0, ResourceStrings.GetResourceText46, (sink, p) => sink.Append(), false, false, UdPermissionType.BrowsePanelDataAccess),
             new PanelCommands(2, ResourceStrings.GetResourceText49, (sink, p) => sink.Insert(), false, false, UdPermissionType.UploadingEventLogAccess),
             new PanelCommands(3, ResourceStrings.GetResourceText55, (sink, p) => sink.Send(), true, true, UdPermissionType.ReadFromPanelAccess),
             new PanelCommands(4, ResourceStrings.GetResourceText47, (sink, p) => sink.Append(true), true, true, UdPermissionType.ReadAndWriteToPanelAccess),

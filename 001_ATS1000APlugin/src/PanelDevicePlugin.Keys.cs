@@ -69,13 +69,20 @@ internal sealed partial class PanelDevicePlugin
         }
     }
 
+    /// <summary>
+    /// The panel-code change (command 11, with the connection string AdjustPanelCode passes): the
+    /// string's account code (line 4) goes to the panel first (the connection's account-code change,
+    /// as BraleNix's device changes it); once the panel has taken it, the string's parameters are
+    /// stored and the account code becomes the identifier.
+    /// </summary>
     private void ApplyCustomIdentifier(string customIdentifier)
     {
         try
         {
-            ConfigurationParameters parameters = new ConfigurationParameters(ServiceProviderExtensions.Resolve<IUdConnection>(this.GetContext()).Parameters);
+            ConfigurationParameters parameters = new ConfigurationParameters(customIdentifier);
             parameters.DeviceIdentifier = GetDeviceIdentifier();
-            ApplyConnectionParametersAndRecordIdentifier(parameters, customIdentifier);
+            string accountCode = parameters.ConnectionLine4();
+            panelConnection.ChangeAccountCode(this, () => ApplyConnectionParametersAndRecordIdentifier(parameters, accountCode), accountCode);
         }
         catch (Exception exception)
         {

@@ -142,13 +142,51 @@ namespace IXRIREL.Tests
         [Fact]
         public void PanelCodeChangeRunsOnTheStringItIsGiven()
         {
+            Assert.Equal(new[] { "Append(" + Parameters + ")" }, RunCommand(11, Parameters));
+        }
+
+        /// <summary>
+        /// The device's command (001's PanelCommands), run on recorded handlers: the handlers it calls.
+        /// </summary>
+        private static List<string> RunCommand(int identifier, params object[] parameters)
+        {
             Assembly plugin = typeof(global::ATS1000APlugin.ATS1000APanelPlugin).Assembly;
             var handlers = new Handlers(plugin.GetType("ILogSink"));
-            object command = plugin.GetType("PanelCommands").GetMethod("Load", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(IUdEnvironmentInfo), typeof(IUdDbConnectionFactory), typeof(IUdFailureLog), typeof(int) }, null).Invoke(null, new object[] { null, null, null, 11 });
+            object command = plugin.GetType("PanelCommands").GetMethod("Load", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(IUdEnvironmentInfo), typeof(IUdDbConnectionFactory), typeof(IUdFailureLog), typeof(int) }, null).Invoke(null, new object[] { null, null, null, identifier });
 
-            command.GetType().GetMethod("Execute", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(command, new object[] { handlers.GetTransparentProxy(), new object[] { Parameters } });
+            command.GetType().GetMethod("Execute", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(command, new object[] { handlers.GetTransparentProxy(), parameters });
+            return handlers.Calls;
+        }
 
-            Assert.Equal(new[] { "Append(" + Parameters + ")" }, handlers.Calls);
+        /// <summary>
+        /// The host's double-click (GUIClient's PanelExplorer.PanelDblClick) runs the device's command 0: the
+        /// device has it, and it runs to its caption; the command is the editor's (ILogSink.Append()).
+        /// </summary>
+        [Fact]
+        public void DoubleClickRunsTheEditor()
+        {
+            Assert.Contains("#1258782949", Assert.Throws<MissingManifestResourceException>(() => device.ExecuteCommand(0)).Message);
+            Assert.Equal(new[] { "Append()" }, RunCommand(0));
+        }
+
+        /// <summary>
+        /// The panel-code change's work (ILogSink.Append(string) starts it behind its progress's hidden caption),
+        /// with a new account code in the string's fourth line: the account code goes to the panel first — the
+        /// account-code change asks the panel's access, which takes the operator's PIN, read from the device's
+        /// database — and nothing is stored while the panel hasn't taken it. On the unaccepted link it stops
+        /// asking the access, its warning at its hidden text.
+        /// </summary>
+        [Fact]
+        public void PanelCodeChangeSendsTheAccountCodeToThePanelBeforeStoringIt()
+        {
+            MethodInfo apply = device.GetType().GetMethod("ApplyCustomIdentifier", BindingFlags.Instance | BindingFlags.NonPublic);
+            connections = 0;
+
+            var stop = Assert.Throws<TargetInvocationException>(() => apply.Invoke(device, new object[] { "1234\nabc\ndef\n99" }));
+
+            Assert.Contains("#1258782949", stop.InnerException.Message);
+            Assert.Equal(1, connections);
+            Assert.Empty(stored);
         }
 
         /// <summary>

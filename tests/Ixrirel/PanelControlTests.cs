@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using Ace;
 using Ace.Communication;
@@ -110,8 +111,12 @@ namespace IXRIREL.Tests
         /// <summary>
         /// The download, the synchronisation with the database as master and the synchronisation report
         /// (001's read, insert and report commands) first ask the panel for
-        /// download access, which needs the accepted panel's information: the accept stops at the hidden
-        /// firmware pattern, so each ends there (NullReferenceException) before anything is sent.
+        /// their access, which needs the accepted panel's information: the accept stops at the hidden
+        /// firmware pattern, so each ends there (NullReferenceException) before anything is sent. With the
+        /// information (set here as the accept sets it), each asks its access (Ats:ChangeAccess) and stops
+        /// waiting for the answer (the link's send timeout, which the accept sets too, is 0): the download and
+        /// the report ask to read the panel, the synchronisation with the database as master, which writes the
+        /// panel, to read and write it.
         /// </summary>
         [Fact]
         public void DownloadAndSynchronisationsStopBeforeAskingAccessOfAnUnacceptedPanel()
@@ -120,6 +125,15 @@ namespace IXRIREL.Tests
             Assert.Contains("ConnectWithOptions", Assert.Throws<NullReferenceException>(() => connection.SynchronizeReport(null, null)).StackTrace);
             Assert.Contains("ConnectWithOptions", Assert.Throws<NullReferenceException>(() => connection.SynchronizationDLMaster(null, null)).StackTrace);
             Assert.Empty(panel.Requests);
+
+            foreach (Action job in new Action[] { () => connection.Download(null, null), () => connection.SynchronizeReport(null, null), () => connection.SynchronizationDLMaster(null, null) })
+            {
+                typeof(PanelConnection).GetField("deviceDiscoveryData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(connection, new DeviceDiscoveryData("ATS1000", null, null, 0, null, null, 0, null, 0));
+                Assert.Throws<TimeoutException>(job);
+            }
+
+            // Download and Upload of each access request (the family driver's Ats:ChangeAccess, bytes 8 and 9).
+            Assert.Equal(new[] { "10", "10", "11" }, panel.Requests.Where(request => request[0] == 0x51).Select(request => request[8] + "" + request[9]));
         }
 
         bool IPanelConnectionEvents.CommonUsers() => false;

@@ -78,8 +78,8 @@ namespace IXRIREL.Tests
                 Assert.Equal(24, activator.GetCommandsInfo().Length);
                 Assert.True(activator.IsCommandEnabled(3, UdDeviceState.Connected));
                 Assert.False(activator.IsCommandEnabled(3, UdDeviceState.Offline));
-                Assert.True(activator.IsCommandEnabled(1, UdDeviceState.Offline));
-                Assert.False(activator.IsCommandEnabled(1, UdDeviceState.ConfigurationActivity));
+                Assert.True(activator.IsCommandEnabled(0, UdDeviceState.Offline));
+                Assert.False(activator.IsCommandEnabled(0, UdDeviceState.ConfigurationActivity));
                 Assert.NotNull(services.GetService(typeof(IUdProbe)));
                 Assert.NotNull(services.GetService(typeof(IUdUsb)));
                 Assert.Contains(UdGuiType.Features, services.Resolve<IUdGuiProvider>().GetSupportedGuiTypes());

@@ -403,9 +403,12 @@ namespace IXRIREL.Panel.Connection
             GetProgressIndicator()?.Progress(0, null);
         }
 
+        /// <summary>
+        /// A download reads the panel; a synchronisation with the database as master also writes it.
+        /// </summary>
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
+            bdj().ConnectWithOptions((options & DownloadOptions.Download) != 0 ? ConnectOptions.Download : ConnectOptions.Download | ConnectOptions.Upload, ConnectOptions.None, "Download");
         }
 
         protected override void Execute()
@@ -469,6 +472,14 @@ namespace IXRIREL.Panel.Connection
         }
 
         internal IList<SynchronizeReport> Result { get; private set; }
+
+        /// <summary>
+        /// The report only reads the panel.
+        /// </summary>
+        protected override void Prepare()
+        {
+            bdj().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
+        }
 
         /// <summary>
         /// Compares each block's records on the panel with the database's: one report a block (its

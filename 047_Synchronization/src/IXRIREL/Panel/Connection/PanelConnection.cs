@@ -1771,6 +1771,21 @@ namespace IXRIREL.Panel.Connection
 
             GC.KeepAlive(technician);
         }
+
+        /// <summary>
+        /// Change the account code.
+        /// </summary>
+        /// <param name="progressIndicator">User interface to display upload progress.</param>
+        /// <param name="done">Call back when completed successfully.</param>
+        /// <param name="accountCode">Account code.</param>
+        public void ChangeAccountCode(IUdProgressIndicator progressIndicator, Action done, string accountCode)
+        {
+            AccountCodeChange technician = new AccountCodeChange(this, progressIndicator, accountCode);
+
+            technician.Start(done);
+
+            GC.KeepAlive(technician);
+        }
         #endregion
 
         #region Synchronization
