@@ -454,8 +454,10 @@ namespace Tests.TaskScheduler
     public sealed class SchedulerStartTests
     {
         /// <summary>
-        /// Started from bin/, the login's first database call goes through 069's database start,
-        /// which stops at the application's hidden plug-in id.
+        /// Started from bin/, Main loads the plug-ins as GUIClient does (069's PluginLoader): the files
+        /// are found by a hidden pattern, and their count is checked against the registered plug-ins
+        /// before any is loaded, by a query whose first database call goes through 069's database start,
+        /// which stops at the application's hidden plug-in id (the count query names it too).
         /// </summary>
         [Fact]
         public void StartStopsAtTheHiddenApplicationPluginId()
@@ -473,6 +475,7 @@ namespace Tests.TaskScheduler
                 Assert.NotEqual(0, process.ExitCode);
                 Assert.Contains("FormatException", errors);
                 Assert.Contains("DatabaseInitializer.GetPluginId", errors);
+                Assert.Contains("PluginLoader.CountRegisteredPlugins", errors);
                 Assert.Contains("Scheduler.Program.Main", errors);
             }
         }

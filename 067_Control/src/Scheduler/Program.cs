@@ -39,6 +39,7 @@ namespace Scheduler
             var failureLog = serviceProvider.Resolve<IUdFailureLog>();
             var settingsLocations = serviceProvider.Resolve<ISettingsLocations>();
             SchedulerControl.Settings = BaseSettings<UserSettings>.LoadFromFile(failureLog, settingsLocations.User).Value;
+            serviceProvider.Resolve<IPluginLoader>().LoadPlugins(serviceProvider);
 
             if (!LogIn(serviceProvider, new CommonCommandLineArgs()))
             {
