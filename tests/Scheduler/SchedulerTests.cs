@@ -49,6 +49,10 @@ namespace Tests.TaskScheduler
 
         public string File(string name) => Path.Combine(database.Folder, name);
 
+        public void Execute(params string[] statements) => database.Execute(statements);
+
+        public object Scalar(string sql) => database.Scalar(sql);
+
         public void Dispose() => database.Dispose();
 
         bool IUdEnvironmentInfo.IsStandalone => true;
@@ -233,16 +237,19 @@ namespace Tests.TaskScheduler
         }
 
         /// <summary>
-        /// Disable and Enable: the selected task is stored disabled, then enabled again.
+        /// Disable and Enable: the selected task is stored disabled, then enabled again; an auto-delete
+        /// task keeps its flag (only editing the task clears it, UpdateSchedulerTask).
         /// </summary>
         [Fact]
         public void TaskIsDisabledAndEnabledFromTheList()
         {
             ImportNightly();
+            database.Execute("INSERT INTO autoDelete (tskNumber) VALUES (1)", "UPDATE tasks SET autoDelete = 1");
             using (SchedulerControl control = ShownControl())
             {
                 ClickOnTheTask(control, "Disable");
                 Assert.False(Listed(control).Enabled);
+                Assert.Equal(1, Convert.ToInt32(database.Scalar("SELECT autoDelete FROM tasks")));
 
                 ClickOnTheTask(control, "Enable");
                 Assert.True(Listed(control).Enabled);

@@ -474,6 +474,24 @@ namespace Scheduler.Config
 		}
 
 		/// <summary>
+		/// Clears the tasks' enabled flag, as EnableTask sets it; the rest of each task is left as stored.
+		/// </summary>
+		public void DisableTask(long[] identifiers)
+		{
+			using (var conn = this.appDbFactory.CreateConnection())
+			using (var cmd = conn.CreateCommand())
+			{
+				cmd.CommandText = Resources.TaskDisableAction;
+				var taskParameter = cmd.AddParameter(ParameterNames.TaskID, DbType.Int64);
+				foreach (var taskId in identifiers)
+				{
+					taskParameter.Value = taskId;
+					cmd.ExecuteNonQuery();
+				}
+			}
+		}
+
+		/// <summary>
 		/// A task with no next run time has its stored execution time reset instead of being given
 		/// a new one.
 		/// </summary>

@@ -197,23 +197,19 @@ namespace Scheduler.Control
         }
 
         /// <summary>
-        /// Enables the selected tasks (TaskWriter.EnableTask), or disables them, each stored again
-        /// with its flag cleared.
+        /// Enables the selected tasks (TaskWriter.EnableTask), or disables them (TaskWriter.DisableTask).
         /// </summary>
         private void EnableTasks(bool enable)
         {
             var writer = new TaskWriter(this.failureLog, this.environmentInfo, this.appDbFactory);
+            long[] identifiers = this.SelectedTasks().Select(task => (long)task.Identifier).ToArray();
             if (enable)
             {
-                writer.EnableTask(this.SelectedTasks().Select(task => (long)task.Identifier).ToArray());
+                writer.EnableTask(identifiers);
             }
             else
             {
-                foreach (TaskData task in this.SelectedTasks())
-                {
-                    task.Enabled = false;
-                    writer.UpdateSchedulerTask(task);
-                }
+                writer.DisableTask(identifiers);
             }
             this.RefreshTasks();
         }

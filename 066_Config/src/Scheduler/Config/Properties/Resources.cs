@@ -14,6 +14,7 @@ namespace Scheduler.Config.Properties
 		internal const string TaskCreateId = "SELECT SCOPE_IDENTITY()";
 		internal const string TaskDeleteAction = "DELETE FROM taskActions WHERE tskNumber = @tskNumber; DELETE FROM taskProcesses WHERE tskNumber = @tskNumber; DELETE FROM taskTriggers WHERE tskNumber = @tskNumber; DELETE FROM autoDelete WHERE tskNumber = @tskNumber; DELETE FROM tasks WHERE tskNumber = @tskNumber";
 		internal const string TaskEnableAction = "UPDATE tasks SET tskEnabled = 1 WHERE tskNumber = @tskNumber";
+		internal const string TaskDisableAction = "UPDATE tasks SET tskEnabled = 0 WHERE tskNumber = @tskNumber";
 
 		#endregion Tasks
 
