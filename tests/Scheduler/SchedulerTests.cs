@@ -49,6 +49,10 @@ namespace Tests.TaskScheduler
 
         public string File(string name) => Path.Combine(database.Folder, name);
 
+        public void Execute(params string[] statements) => database.Execute(statements);
+
+        public object Scalar(string sql) => database.Scalar(sql);
+
         public void Dispose() => database.Dispose();
 
         bool IUdEnvironmentInfo.IsStandalone => true;
@@ -233,16 +237,19 @@ namespace Tests.TaskScheduler
         }
 
         /// <summary>
-        /// Disable and Enable: the selected task is stored disabled, then enabled again.
+        /// Disable and Enable: the selected task is stored disabled, then enabled again; an auto-delete
+        /// task keeps its flag (only editing the task clears it, UpdateSchedulerTask).
         /// </summary>
         [Fact]
         public void TaskIsDisabledAndEnabledFromTheList()
         {
             ImportNightly();
+            database.Execute("INSERT INTO autoDelete (tskNumber) VALUES (1)", "UPDATE tasks SET autoDelete = 1");
             using (SchedulerControl control = ShownControl())
             {
                 ClickOnTheTask(control, "Disable");
                 Assert.False(Listed(control).Enabled);
+                Assert.Equal(1, Convert.ToInt32(database.Scalar("SELECT autoDelete FROM tasks")));
 
                 ClickOnTheTask(control, "Enable");
                 Assert.True(Listed(control).Enabled);
@@ -454,8 +461,10 @@ namespace Tests.TaskScheduler
     public sealed class SchedulerStartTests
     {
         /// <summary>
-        /// Started from bin/, the login's first database call goes through 069's database start,
-        /// which stops at the application's hidden plug-in id.
+        /// Started from bin/, Main loads the plug-ins as GUIClient does (069's PluginLoader): the files
+        /// are found by a hidden pattern, and their count is checked against the registered plug-ins
+        /// before any is loaded, by a query whose first database call goes through 069's database start,
+        /// which stops at the application's hidden plug-in id (the count query names it too).
         /// </summary>
         [Fact]
         public void StartStopsAtTheHiddenApplicationPluginId()
@@ -473,6 +482,7 @@ namespace Tests.TaskScheduler
                 Assert.NotEqual(0, process.ExitCode);
                 Assert.Contains("FormatException", errors);
                 Assert.Contains("DatabaseInitializer.GetPluginId", errors);
+                Assert.Contains("PluginLoader.CountRegisteredPlugins", errors);
                 Assert.Contains("Scheduler.Program.Main", errors);
             }
         }
