@@ -38,6 +38,14 @@ CREATE TABLE [panels] (
     [panelId] [int] NULL
 );
 
+CREATE TABLE [app_data] (
+    [accessID] [int] NULL,
+    [manageCode] [varbinary](16) NULL,
+    [manager] [varbinary](16) NULL,
+    [deviceID] [int] NULL,
+    [pinLength] [int] NULL
+);
+
 CREATE TABLE [dbo].[LogsDesc1] (
     [HourCounter] [nvarchar](255) NULL,
     [panelId_FK] [int] NULL,

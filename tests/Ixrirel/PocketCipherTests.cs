@@ -2,7 +2,10 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
 using UdPluginApi.Utilities;
 using Xunit;
 using ZalvaRel.IoC;
@@ -11,9 +14,9 @@ namespace IXRIREL.Tests
 {
     /// <summary>
     /// The host's pocket cipher (069's, as a plug-in's services give it) under IXRIREL's codes, on the
-    /// SQL Server stand-in with the tables of 055's setup script.
+    /// SQL Server stand-in with the tables of 055's setup script; the test is device 7's context.
     /// </summary>
-    public sealed class PocketCipherTests : IDisposable
+    public sealed class PocketCipherTests : IDisposable, IUdContext, IUdContextInfo, IUdFailureLog, IUdDbConnectionFactory
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "IxrirelCipher" + Guid.NewGuid().ToString("N"));
         private readonly string database;
@@ -30,7 +33,19 @@ namespace IXRIREL.Tests
 
         public void Dispose() => Directory.Delete(folder, true);
 
-        private IDbConnection CreateConnection()
+        public int DeviceIdentifier => 7;
+
+        public string GetDeviceDescription(bool full) => "device";
+
+        public bool LogOn => false;
+
+        public void Write(string message)
+        {
+        }
+
+        public object GetService(Type serviceType) => serviceType == typeof(IUdPocketCipher) ? cipher : serviceType.IsInstanceOfType(this) ? this : null;
+
+        public IDbConnection CreateConnection()
         {
             DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
             connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ATS1000A";
@@ -60,6 +75,43 @@ namespace IXRIREL.Tests
 
                 Assert.False((bool)isCodeUnique.Invoke(null, new object[] { cipher, "1234", 5, 0, 3, connection }));
                 Assert.True((bool)isCodeUnique.Invoke(null, new object[] { cipher, "4321", 5, 0, 3, connection }));
+            }
+        }
+    
+        /// <summary>
+        /// The device's manage codes, stored as the cipher writes them, are read back by the panel manager
+        /// (048 AdjustPins, run when a device is created) and brought to the panel's PIN length.
+        /// </summary>
+        [Fact]
+        public void PinLengthChangeReadsTheStoredManageCodes()
+        {
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO app_data (accessID, manageCode, manager, deviceID, pinLength) VALUES (1, @code, @manager, 7, 4)";
+                IDbDataParameter code = command.CreateParameter();
+                code.ParameterName = "@code";
+                code.Value = cipher.EncryptData("1234");
+                command.Parameters.Add(code);
+                IDbDataParameter manager = command.CreateParameter();
+                manager.ParameterName = "@manager";
+                manager.Value = cipher.EncryptData("123456");
+                command.Parameters.Add(manager);
+                command.ExecuteNonQuery();
+            }
+
+            new IXRIREL.PanelManager.PanelManager(this).AdjustPins(6);
+
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT manageCode, manager, pinLength FROM app_data WHERE deviceID = 7";
+                using (IDataReader reader = command.ExecuteReader())
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(new[] { "123400", "123456" }, new[] { 0, 1 }.Select(column => cipher.DecryptData((byte[])reader[column])));
+                    Assert.Equal(6L, Convert.ToInt64(reader[2]));
+                }
             }
         }
     }

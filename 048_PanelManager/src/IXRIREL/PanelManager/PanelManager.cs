@@ -75,7 +75,7 @@ namespace IXRIREL.PanelManager
 			using (IDbConnection dbConnection = context.Resolve<IUdDbConnectionFactory>().CreateConnection())
 			using (IDbCommand dbCommand = dbConnection.CreateCommand())
 			{
-				dbCommand.CommandText = "SELECT manageCode, manager FROM app_data WHERE deviceID = @DeviceID";
+				dbCommand.CommandText = "SELECT accessID, manageCode, manager FROM app_data WHERE deviceID = @DeviceID";
 				dbCommand.AddParameter("@DeviceID", DbType.Int32).Value = GetDeviceId();
 				using (IDataReader reader = dbCommand.ExecuteReader())
 				{
@@ -84,9 +84,8 @@ namespace IXRIREL.PanelManager
 					byte[] array = new byte[16];
 					while (reader.Read())
 					{
-						// Column 0 is read as the key for the later UPDATEs on accessID, though
-						// this SELECT names only manageCode and manager. The key must be unique
-						// per row, because Dictionary.Add throws on a duplicate.
+						// Column 0 is the key for the later UPDATEs on accessID. The key must be
+						// unique per row, because Dictionary.Add throws on a duplicate.
 						int @int = reader.GetInt32(0);
 						if (!reader.IsDBNull(1))
 						{
@@ -103,8 +102,6 @@ namespace IXRIREL.PanelManager
 								dictionary.Add(@int, value);
 							}
 						}
-						// Index 2 is read here while the SELECT lists two columns (indexes 0 and
-						// 1), so this branch depends on the reader returning a third field.
 						if (!reader.IsDBNull(2))
 						{
 							reader.GetBytes(2, 0L, array, 0, array.Length);
@@ -132,6 +129,7 @@ namespace IXRIREL.PanelManager
 				// before the second loop.
 				IDbDataParameter dbParam = dbCommand.AddParameter("@Data", DbType.Binary, 16);
 				IDbDataParameter dbParam2 = dbCommand.AddParameter("@AccessID", DbType.Int32);
+				dbCommand.AddParameter("@DeviceID", DbType.Int32).Value = GetDeviceId();
 				dbCommand.Prepare();
 				foreach (KeyValuePair<int, byte[]> item in dictionary)
 				{
