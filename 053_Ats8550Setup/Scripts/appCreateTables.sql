@@ -388,9 +388,14 @@ CREATE TABLE [dbo].[CrossTableCustomersContactPersons] (
 );
 
 CREATE TABLE [dbo].[Panels] (
-    [id]     [int] NOT NULL PRIMARY KEY,
+    [id]     [int] NOT NULL PRIMARY KEY REFERENCES [{0}].[DEVICES] ([ID]) ON DELETE CASCADE,
     [siteId] [int] NULL REFERENCES [dbo].[Sites] ([id])
 );
+
+-- Every device has its row here, whose site the customer editor sets.
+CREATE TRIGGER [{0}].[DEVICES_Panels] ON [{0}].[DEVICES] AFTER INSERT AS
+    SET NOCOUNT ON
+    INSERT INTO [dbo].[Panels] ([id]) SELECT [ID] FROM inserted;
 
 CREATE TABLE [dbo].[CrossTableSitesPanels] (
     [siteId]  [int] NOT NULL REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE,

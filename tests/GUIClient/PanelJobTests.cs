@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using ConfigurationConfig.Api;
+using ConfigurationConfig.Customers;
 using GUIClient;
 using Tests.ConfigurationConfig;
 using UdPluginApi.Data;
@@ -62,15 +63,18 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
-        /// Opens the panel as the operator does: Panels, all panels to the working set, OK; the
-        /// panel is locked for this session and shown selected in the panel list.
+        /// Opens the panel as the operator does: Panels (the dialog lists its panels to look at),
+        /// all panels to the working set, OK; the panel is locked for this session and shown selected
+        /// in the panel list.
         /// </summary>
-        private PanelExplorer OpenPanel()
+        private PanelExplorer OpenPanel(int? opened = null, Action<IList<PanelDescription>> look = null)
         {
+            int panel = opened ?? this.panel;
             PanelExplorer explorer = LoadedMainWindow();
             messageBoxes.Start();
             ApplicationDatabase.OnDialog("SelectPanelDlg", dialog =>
             {
+                look?.Invoke((IList<PanelDescription>)dialog.GetType().GetProperty("allAvailablePanels", Private).GetValue(dialog));
                 dialog.GetType().GetMethod("addAllBtn_Click", Private).Invoke(dialog, new object[] { null, EventArgs.Empty });
                 ((Button)Field(dialog, "OkBtn")).PerformClick();
             });
@@ -175,6 +179,26 @@ namespace Tests.GUIClient
 
             Assert.Equal(new[] { global::GUIClient.Properties.Resources.PanelNumbersLimitReached, global::GUIClient.Properties.Resources.PanelNumbersLimitReached }, told);
             Assert.DoesNotContain("CreateDevice", plugin.Calls);
+        }
+
+        /// <summary>
+        /// A new panel on a site, from where the panel form's OK stores it (the new-panel path
+        /// stops at the licence before): the device row has its site row, so the panel selection
+        /// lists the panel with its site, and selecting it reads its site.
+        /// </summary>
+        [Fact]
+        public void NewPanelOnASiteIsSelectedWithItsSite()
+        {
+            int site = new SiteData { Name = "South gate" }.Store(database, CustomerData.StoreCustomerData(database, database, new CustomerData { FullName = "Initech" }));
+            var data = new SysPanelData { Name = "Panel 2", PluginData = global::RalroLin.Api.PluginDataExtensions.GetPlugin(services.Resolve<global::RalroLin.Api.IRunningPlugins>(), TestPanelPlugin.Type), Site = new NameIdPair("South gate", site) };
+            int created = SysPanelData.StorePanelData(database, data, skipSite: false);
+
+            string listed = null;
+
+            OpenPanel(created, panels => listed = panels.Single(p => p.Id == created).SiteName);
+
+            Assert.Equal("South gate", listed);
+            Assert.Equal(site, DeviceSiteMapping.GetSite(database, created));
         }
 
         /// <summary>

@@ -168,15 +168,12 @@ namespace Tests.GUIClient
 
         /// <summary>
         /// Adds a panel of the plug-in's type to the database, on a site of a customer, and answers
-        /// its identifier. The client reads each panel's site from dbo.Panels (DeviceSiteMapping, over
-        /// 034's SiteData, which reads only panels with a site), whose rows no code in the tree adds:
-        /// the panel's row is added here, and its site assigned through SiteData.
+        /// its identifier; its site is assigned through SiteData.
         /// </summary>
         internal static int AddPanel(ApplicationDatabase database, string name)
         {
             database.Execute("INSERT INTO [UD].[DEVICES] ([TYPE], [DISPLAYED_NAME]) VALUES (" + Identifier + ", N'" + name + "')");
             int panel = Convert.ToInt32(database.Scalar("SELECT MAX([ID]) FROM [UD].[DEVICES]"));
-            database.Execute("INSERT INTO [dbo].[Panels] ([id]) VALUES (" + panel + ")");
             int site = new SiteData { Name = "North gate" }.Store(database, CustomerData.StoreCustomerData(database, database, new CustomerData { FullName = "ACME" }));
             SiteData.AddPanelSiteAssigment(database, panel, site);
             return panel;

@@ -69,6 +69,11 @@ namespace SqlServerStub
 		public const string Procedures = "sqlserverstub_procedures";
 		private static readonly Regex CreateProcedure = new Regex(@"\bCREATE\s+PROC(?:EDURE)?\s+(?:(?:\[[^\]]*\]|\w+)\.)?\[?(\w+)\]?[^;]*?\bAS\b\s*([^;]*)", Options);
 
+		// CREATE TRIGGER name ON table AFTER INSERT AS [SET NOCOUNT ON] statement is SQLite's row trigger: the
+		// statement reads the inserted rows (inserted) as the row just inserted.
+		private static readonly Regex CreateTrigger = new Regex(@"\bCREATE\s+TRIGGER\s+(\[[^\]]*\]|\w+)\s+ON\s+(\[[^\]]*\]|\w+)\s+AFTER\s+INSERT\s+AS\s+(?:SET\s+NOCOUNT\s+ON\s+)?([^;]*)", Options);
+		private static readonly Regex Inserted = new Regex(@"\binserted\b", Options);
+
 		/// <summary>
 		/// Splits a script on lines holding only GO; empty batches are dropped.
 		/// </summary>
@@ -95,6 +100,8 @@ namespace SqlServerStub
 			s = Use.Replace(s, "$1");
 			s = CreateSchema.Replace(s, string.Empty);
 			s = Schema.Replace(s, string.Empty);
+			s = CreateTrigger.Replace(s, m => "CREATE TRIGGER " + m.Groups[1].Value + " AFTER INSERT ON " + m.Groups[2].Value + " FOR EACH ROW BEGIN " +
+				Inserted.Replace(m.Groups[3].Value.TrimEnd(), "(SELECT * FROM " + m.Groups[2].Value + " WHERE rowid = NEW.rowid)") + "; END");
 			s = Identity.Replace(s, "INTEGER");
 			s = BracketedSizedType.Replace(s, "$1");
 			s = MaxSize.Replace(s, string.Empty);
