@@ -5,8 +5,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using ConfigurationConfig.Api;
+using ConfigurationConfig.Customers;
+using ConfigurationConfig.Models;
 using DbBackup;
 using LicensingModels;
+using UdPluginApi.Data;
 using UdPluginApi.Framework;
 using Xunit;
 using ZalvaRel.IoC;
@@ -120,7 +124,7 @@ namespace Tests.DbBackupJobs
         private void EmptyDatabase()
         {
             factory.Execute("DELETE FROM [SYS_PANEL_CODE]", "DELETE FROM [dbo].[Customers]", "DELETE FROM [SYS_CONFIG]", "DELETE FROM [SYS_PANEL_UUID]", "DELETE FROM [CONNECTIONS]", "DELETE FROM [SYS_LOG]",
-                "DELETE FROM $DEVICES$", "DELETE FROM [SYS_GROUPS] WHERE [ID] <> 1");
+                "DELETE FROM $DEVICES$", "DELETE FROM [SYS_GROUPS] WHERE [ID] <> 1", "DELETE FROM [GroupPermission]");
         }
 
         [Fact]
@@ -159,6 +163,42 @@ namespace Tests.DbBackupJobs
             Assert.Equal(new[] { DbBackup.Properties.Resources.ConfirmClearDatabase, "Process completed." }, view.Messages.Skip(1));
             Assert.Equal("Customer|", Query("SELECT [name], [city] FROM [dbo].[Customers]"));
             Assert.Equal("Customer|7|0A0B", Query("SELECT C.[name], I.[ID_INDEX], hex(P.[VALUE]) FROM [COMMON_USERS_PROPS] P JOIN [COMMON_USERS_INDEX] I ON I.[ID] = P.[ID] JOIN [dbo].[Customers] C ON C.[id] = I.[ID_CUSTOMER]"));
+        }
+
+        /// <summary>
+        /// An operator with a customer, a site right and a group with a right, restored over the
+        /// emptied database, where the operators, groups, customers and sites get other keys (rows
+        /// removed before the backup left gaps): the operator logs in with the customer, the site
+        /// right and the group's right.
+        /// </summary>
+        [Fact]
+        public void OperatorWithACustomerLogsInWithTheGroupsRightsAfterARestore()
+        {
+            IServiceProvider services = factory.Services();
+            // Group 1 has every right by default: the operators' group is another.
+            factory.Execute("INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Administrators')", "INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Old')",
+                "INSERT INTO [dbo].[Groups] ([Name]) VALUES (N'Operators')",
+                "INSERT INTO [dbo].[cog_user] ([name]) VALUES (N'old')", "INSERT INTO [dbo].[Sites] ([name]) VALUES (N'Old')",
+                "INSERT INTO [GroupPermission] ([GroupId], [PermissionType], [Value]) VALUES (3, " + (int)UdPermissionType.AdminCreatePanels + ", 1)");
+            int customer = CustomerData.StoreCustomerData(factory, factory, new CustomerData { FullName = "ACME" });
+            int site = new SiteData { Name = "North gate" }.Store(factory, customer);
+            var user = new User { Name = "op", Hash = Tests.ConfigurationConfig.ApplicationDatabase.Hash("secret"), UserGroup = services.Resolve<IGroupService>().GetById(3), Customer = new UserCustomer { Details = new NameIdPair("ACME", customer) } };
+            Assert.True(services.Resolve<IUserService>().Add(user));
+            services.Resolve<IUserPermissionStore>().SaveUserPermissions(new[] { new UserPermission { SiteIdentifier = site, PermissionType = UdPermissionType.PanelRead, Value = 1 } }, user.Id);
+            factory.Execute("DELETE FROM [dbo].[Groups] WHERE [Name] = N'Old'", "DELETE FROM [dbo].[cog_user] WHERE [name] = N'old'",
+                "DELETE FROM [dbo].[Sites] WHERE [name] = N'Old'", "DELETE FROM [dbo].[Customers] WHERE [name] = N'Customer'");
+            Backup();
+            factory.Execute("DELETE FROM [dbo].[Sites]");
+            EmptyDatabase();
+
+            Restore(Password, false);
+
+            IAuthorizationManager manager = services.Resolve<IAuthorizationManager>();
+            Assert.Equal("Process completed.", view.Messages.Last());
+            Assert.Equal(LoginUserResult.Success, manager.Login("op", "secret"));
+            Assert.Equal("ACME", manager.Customer?.Details?.Name);
+            Assert.True(manager.IsAuthorized(UdPermissionType.PanelRead, false, Convert.ToInt32(factory.Scalar("SELECT [id] FROM [dbo].[Sites]"))));
+            Assert.True(manager.IsAuthorized(UdPermissionType.AdminCreatePanels, false, null));
         }
 
         [Fact]
