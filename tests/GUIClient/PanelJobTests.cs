@@ -184,7 +184,7 @@ namespace Tests.GUIClient
         /// <summary>
         /// A new panel on a site, from where the panel form's OK stores it (the new-panel path
         /// stops at the licence before): the device row has its site row, so the panel selection
-        /// lists the panel with its site, and selecting it reads its site.
+        /// lists the panel with its site, and selecting it reads its site; a new panel without a site reads none.
         /// </summary>
         [Fact]
         public void NewPanelOnASiteIsSelectedWithItsSite()
@@ -199,6 +199,7 @@ namespace Tests.GUIClient
 
             Assert.Equal("South gate", listed);
             Assert.Equal(site, DeviceSiteMapping.GetSite(database, created));
+            Assert.Null(DeviceSiteMapping.GetSite(database, SysPanelData.StorePanelData(database, new SysPanelData { Name = "Panel 3", PluginData = data.PluginData }, skipSite: false)));
         }
 
         /// <summary>

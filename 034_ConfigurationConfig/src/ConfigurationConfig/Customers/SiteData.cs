@@ -301,7 +301,7 @@ namespace ConfigurationConfig.Customers
         {
             var maps = new LookupMaps
             {
-                SiteCustomerIds = new Dictionary<int, int>(),
+                SiteCustomerIds = new Dictionary<int, int?>(),
                 CustomerNames = new Dictionary<int, string>()
             };
             using var conn = appDbFactory.CreateConnection();
@@ -333,11 +333,17 @@ namespace ConfigurationConfig.Customers
 
             foreach (var p in maps.SiteCustomerIds)
             {
+                // A panel without a site has a null site.
+                if (!p.Value.HasValue)
+                {
+                    yield return new KeyValuePair<int, SiteData>(p.Key, null);
+                    continue;
+                }
                 string name = null;
                 // The name map is keyed by site id, so panels sharing a site reuse one entry.
-                if (maps.CustomerNames.ContainsKey(p.Value))
+                if (maps.CustomerNames.ContainsKey(p.Value.Value))
                 {
-                    name = maps.CustomerNames[p.Value];
+                    name = maps.CustomerNames[p.Value.Value];
                 }
 
                 var data = new SiteData { Id = p.Value, Name = name };
@@ -359,16 +365,14 @@ namespace ConfigurationConfig.Customers
             while (r.Read())
             {
                 var panelId = r.GetInt32(indexId);
-                // GetInt32 on a panel whose siteId is NULL throws; only panels with a site
-                // assigned can be read here.
-                var siteId = r.GetInt32(indexSiteId);
+                int? siteId = !r.IsDBNull(indexSiteId) ? r.GetInt32(indexSiteId) : null;
                 maps.SiteCustomerIds.Add(panelId, siteId);
                 // Only the first name seen for a site is kept; later rows for the same site only
                 // add their panel mapping.
-                if (!maps.CustomerNames.ContainsKey(siteId))
+                if (siteId.HasValue && !maps.CustomerNames.ContainsKey(siteId.Value))
                 {
                     var name = !r.IsDBNull(indexName) ? r.GetString(indexName) : null;
-                    maps.CustomerNames.Add(siteId, name);
+                    maps.CustomerNames.Add(siteId.Value, name);
                 }
             }
         }
@@ -692,7 +696,7 @@ namespace ConfigurationConfig.Customers
 
         private struct LookupMaps
         {
-            public Dictionary<int, int> SiteCustomerIds;
+            public Dictionary<int, int?> SiteCustomerIds;
             public Dictionary<int, string> CustomerNames;
         }
 
