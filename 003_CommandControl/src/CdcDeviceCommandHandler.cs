@@ -84,9 +84,9 @@ internal sealed partial class CdcDeviceCommandHandler
 				break;
 		}
 
-		// Show is raised before the command is dispatched, so the view exists before list items or
-		// captions are added.
-		DisplayControl(ControlViewAction.Show);
+		// The view is displayed before the command is dispatched, so it has its context before list
+		// items or captions are added.
+		DisplayControl(ControlViewAction.DisplayingView);
 		DisplayControl(commandsScheme, deviceData);
 	}
 

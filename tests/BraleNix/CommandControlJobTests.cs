@@ -1,6 +1,8 @@
 extern alias BraleNixParts;
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,6 +15,8 @@ using BraleNixParts::BraleNix.Panel.Connection;
 using global::BraleNix.Utilities;
 using UdPluginApi.Data;
 using UdPluginApi.Events;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
 using UdPluginApi.Utilities;
 using Xunit;
 
@@ -22,6 +26,9 @@ namespace BraleNix.Tests
     using ItemIndex = BraleNixParts::ItemIndex;
     using IDeviceControl = BraleNixParts::IDeviceControl;
     using ControlViewRouter = BraleNixParts::ControlViewRouter;
+    using ColumnSettings = BraleNixParts::ColumnSettings;
+    using DeviceOperationDialog = BraleNixParts::DeviceOperationDialog;
+    using CdcDeviceCommandHandler = BraleNixParts::CdcDeviceCommandHandler;
 
     /// <summary>
     /// BraleNix's command and control as the device class runs it: the controller's PerformOperation
@@ -29,18 +36,21 @@ namespace BraleNix.Tests
     /// session (006 ControlRegistry) opens BraleNix's own session (PanelStatusSync: the panel's message
     /// table, its time) on the first control and takes the control from it; the panel is
     /// stubs/AcePanel. The controller's constructor stops at the view's hidden resource keys
-    /// (CommandControlTests), so the tests take it from behind that stop.
+    /// (CommandControlTests), so the tests take it from behind that stop, and the view as the router's host
+    /// (its context is the device's, this class).
     /// </summary>
     [Collection("BraleNix panel link")]
-    public sealed class CommandControlJobTests : IPanelConnectionEvents, IPanelStatusObserver, IUdFailureLog, IDisposable
+    public sealed class CommandControlJobTests : IPanelConnectionEvents, IPanelStatusObserver, IUdFailureLog, IUdContext, IUdContextInfo, IUdDbConnectionFactory, IDisposable
     {
         private readonly PanelStandIn panel = new PanelStandIn(0);
         private readonly string driver = Path.Combine(Path.GetDirectoryName(typeof(Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
         private readonly List<KeyValuePair<UdPluginApi.UdLogSeverity, string>> deviceLog = new List<KeyValuePair<UdPluginApi.UdLogSeverity, string>>();
         private readonly List<TimeSpan> panelTimes = new List<TimeSpan>();
         private readonly List<EventUdDeviceControlViewChangedParameters> views = new List<EventUdDeviceControlViewChangedParameters>();
+        private readonly string databaseFile = Path.Combine(Path.GetTempPath(), "BraleNixControl" + Guid.NewGuid().ToString("N") + ".db");
         private ICommunicationChannel channel;
         private PanelConnection connection;
+        private ControlViewRouter router;
 
         public CommandControlJobTests()
         {
@@ -66,6 +76,7 @@ namespace BraleNix.Tests
             (channel as IDisposable)?.Dispose();
             panel.Dispose();
             File.Delete(driver);
+            File.Delete(databaseFile);
         }
 
         /// <summary>
@@ -99,7 +110,7 @@ namespace BraleNix.Tests
             Set(controller, "panelConnection", control);
             Set(controller, "deviceIdentifier", 7);
             Set(controller, "statusDevices", new List<StatusDeviceData>());
-            Set(controller, "controls", new Dictionary<KeyValuePair<ATSDevices, int>, IDeviceControl>());
+            Set(controller, "controls", new List<KeyValuePair<KeyValuePair<ATSDevices, int>, IDeviceControl>>());
             controller.DeviceLogCallback = (sender, e) => { lock (deviceLog) deviceLog.Add(new KeyValuePair<UdPluginApi.UdLogSeverity, string>(e.Severity, e.Message)); };
             controller.DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); };
             return controller;
@@ -119,15 +130,27 @@ namespace BraleNix.Tests
 
         /// <summary>
         /// The view's router (ControlViewRouter) given each view change the controller's controls report, as the
-        /// view passes them on (CommandControlView.UpdateDeviceControlView); what it logs.
+        /// view passes them on (CommandControlView.UpdateDeviceControlView, the view holding the device's context);
+        /// the operations its views perform go to the controller as the host passes them to the device
+        /// (IUdCommandAndControl.PerformOperation: type, command, devices, action, arguments); what it logs.
         /// </summary>
-        private List<string> Routed(CommandControlController controller)
+        private List<string> Routed(CommandControlController controller, IActiveSystemControl control)
         {
             var routerLog = new List<string>();
-            var router = new ControlViewRouter(this, null);
-            router.Initialize((sender, e) => routerLog.Add(e.Message), null, null);
-            controller.DeviceControlViewActionCallback += (sender, e) => router.HandleViewChanged(null, e);
+            var view = (CommandControlView)FormatterServices.GetUninitializedObject(typeof(CommandControlView));
+            typeof(CommandControlView).GetField("optionalContext", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(view, this);
+            router = new ControlViewRouter(this, null);
+            router.Initialize((sender, e) => routerLog.Add(e.Message), (sender, e) => controller.PerformOperation((ATSDevices)e.DeviceType, e.CommandId, e.DeviceList, control, (ServiceActions)e.ActionType, e.Args), null);
+            controller.DeviceControlViewActionCallback += (sender, e) => router.HandleViewChanged(view, e);
             return routerLog;
+        }
+
+        /// <summary>
+        /// The view the router holds for a device type and command.
+        /// </summary>
+        private ColumnSettings RoutedView(ATSDevices device, int command)
+        {
+            return (ColumnSettings)typeof(ControlViewRouter).GetMethod("GetView", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { device, command });
         }
 
         private static void Set(object target, string field, object value)
@@ -203,21 +226,21 @@ namespace BraleNix.Tests
         /// <summary>
         /// The user's phone number and PIN (PhoneAndPinControl) get the panel's user control (joined
         /// from ZENBEZA) and report their view under the router's key of the user edit view (AsyncControl 6),
-        /// which is made and told the columns; the view's Start, sent back under that key, sets both, and
-        /// each stops at the control's hidden message name (the user control's names are ZENBEZA's hidden
-        /// ones), reported as an error.
+        /// which is made, told the columns and displayed; the view's Start, sent back under that key, sets both,
+        /// each stopping at the control's hidden message name (the user control's names are ZENBEZA's hidden
+        /// ones), reported as an error, and ends the control, which hides the view.
         /// </summary>
         [Fact]
         public void PhoneAndPinReachTheUserControlAndStopAtItsHiddenMessages()
         {
             PanelConnection control = Started();
             CommandControlController controller = Controller(control);
-            List<string> routerLog = Routed(controller);
+            List<string> routerLog = Routed(controller, control);
 
             controller.PerformOperation(ATSDevices.UserDev, (int)ItemIndex.PhoneNumber, new[] { 5 }, control, ServiceActions.None, null);
             SendFromView(controller, control, ServiceActions.Start, null, "0123456", "1234");
 
-            Assert.Equal(new[] { "DebugMessageViewChangedRefresh" }, routerLog);
+            Assert.Equal(new[] { "DebugMessageViewChangedRefresh", "DebugMessageViewChangedDisplayedView", "MessageViewChangedHiddenView" }, routerLog);
             Assert.Equal(new[] { "PhoneNumberError", "PinError" }, deviceLog.Where(entry => entry.Key == UdPluginApi.UdLogSeverity.Error).Select(entry => entry.Value));
         }
 
@@ -236,29 +259,37 @@ namespace BraleNix.Tests
         }
 
         /// <summary>
-        /// The CDC view's device commands run their handler, which shows its window under the CDC's device
-        /// number (44, the router's CardDataCrossCheck): the router makes the CDC diagnostics window for it
-        /// (a door command that needs no CDC control, so none is asked for).
+        /// The CDC view's device commands run their handler, which displays its window under the CDC's device
+        /// number (44, the router's CardDataCrossCheck; a door command that needs no CDC control, so none is
+        /// asked for): the router hands the CDC diagnostics window the view's context, with which it reads its
+        /// stations, and stops at 070's hidden SQL keywords (SqlCommandBuilder). The handler's list items and
+        /// captions (a controller's states, its version) go to the window's list and version handlers; the
+        /// list has no station panel to show them in, as the stations stay unread.
         /// </summary>
         [Fact]
-        public void CdcHandlersWindowIsTheRoutersCdcDiagnostics()
+        public void CdcHandlersWindowGetsTheViewsContextAndItsListItemsAndCaptions()
         {
             PanelConnection control = Started();
             CommandControlController controller = Controller(control);
-            List<string> routerLog = Routed(controller);
+            List<string> routerLog = Routed(controller, control);
+            var states = new Dictionary<string, bool> { { "Open", true } };
 
-            controller.PerformOperation((ATSDevices)44, 3, new[] { 1 }, control, ServiceActions.None, new object[] { (int)ATSDevices.Door, 0 });
+            Exception stop = Record.Exception(() => controller.PerformOperation((ATSDevices)44, 3, new[] { 1 }, control, ServiceActions.None, new object[] { (int)ATSDevices.Door, 0 }));
+            Exception listed = Record.Exception(() => controller.DeviceControlViewActionCallback(null, new EventUdDeviceControlViewChangedParameters(7, 44, 1, ControlViewAction.AddListItem, 0, new object[] { (int)ATSDevices.Door, 2, CdcDeviceCommandHandler.FlattenStates(states) })));
+            controller.DeviceControlViewActionCallback(null, new EventUdDeviceControlViewChangedParameters(7, 44, 1, ControlViewAction.AddCaption, 0, new object[] { 2, 0, new object[] { "GetStatusComplete", "1.2", "2" } }));
 
-            Assert.Equal(new[] { ControlViewAction.Show }, views.Select(v => v.ViewAction).ToArray());
-            Assert.Empty(routerLog);
+            Assert.Contains("\"#\"", Assert.IsAssignableFrom<DbException>(stop).Message);
+            Assert.Equal(new[] { "DebugMessageViewChangedDisplayedView", "MessageViewChangedForwardedObjectValue", "MessageViewChangedByteStream" }, routerLog);
+            Assert.Equal(7, RoutedView((ATSDevices)44, 1).Data.DeviceIdentifier);
+            Assert.IsType<NullReferenceException>(listed);
         }
 
         /// <summary>
         /// Each control reports its view under the device type and command the router keys the view by (one number
         /// each for the names control and router give the device): the router finds it (the PIR camera window, the
         /// test call's dialog, the area views of the unset and of the full set of arm all, the range test's status
-        /// window), and the view's Close, sent back under them, stops the control (it reports the view's end); a later
-        /// action finds no control and is logged.
+        /// window) and displays it as the control starts; the view's Close, sent back under them, stops the control,
+        /// whose end hides the view; a later action finds no control and is logged.
         /// </summary>
         [Theory]
         [InlineData(ATSDevices.PIRCamera, 1, ATSDevices.CameraControl, 1)]
@@ -270,15 +301,58 @@ namespace BraleNix.Tests
         {
             PanelConnection control = Started();
             CommandControlController controller = Controller(control);
-            List<string> routerLog = Routed(controller);
+            List<string> routerLog = Routed(controller, control);
             controller.PerformOperation(device, operation, new[] { 2 }, control, ServiceActions.None, null);
 
             SendFromView(controller, control, ServiceActions.Close);
             SendFromView(controller, control, ServiceActions.Start);
 
-            Assert.Empty(routerLog);
+            Assert.Equal(new[] { "DebugMessageViewChangedDisplayedView", "MessageViewChangedHiddenView" }, routerLog);
             Assert.Equal(new[] { ControlViewAction.StartControl, ControlViewAction.EndControl }, views.Select(v => v.ViewAction).ToArray());
             Assert.Equal(viewDevice + " " + viewCommand + " Start", deviceLog.Last().Value);
+        }
+
+        /// <summary>
+        /// The test call started through command and control displays its dialog through the router, which hands it
+        /// the device's context and the view's operation handler: the dialog's OK, performed through that handler
+        /// as the host passes it back, reaches the control and stops it, and its end closes the dialog.
+        /// </summary>
+        [Fact]
+        public void ViewsActionReachesTheControlThatDisplayedIt()
+        {
+            PanelConnection control = Started();
+            CommandControlController controller = Controller(control);
+            List<string> routerLog = Routed(controller, control);
+            controller.PerformOperation(ATSDevices.Keypad, 1, new[] { 2 }, control, ServiceActions.None, null);
+            var dialog = (DeviceOperationDialog)RoutedView(ATSDevices.DeviceOperation, 1);
+
+            ((ColumnSettings)dialog).RunAction(typeof(DeviceOperationDialog).GetField("_BtnOk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog), EventArgs.Empty);
+
+            Assert.Equal(new[] { ControlViewAction.StartControl, ControlViewAction.EndControl }, views.Select(v => v.ViewAction).ToArray());
+            Assert.Equal(new[] { "DebugMessageViewChangedDisplayedView", "MessageViewChangedHiddenView" }, routerLog);
+            Assert.True(dialog.IsDisposed);
+        }
+
+        /// <summary>
+        /// Disarming all areas starts an unset of its own, reported under the unset's view (Panel 1): with the
+        /// unset still running, the view's actions go to the control started last for the view, disarm all.
+        /// </summary>
+        [Fact]
+        public void ViewsActionGoesToTheControlStartedLastForTheView()
+        {
+            PanelConnection control = Started();
+            CommandControlController controller = Controller(control);
+            var senders = new List<KeyValuePair<object, ControlViewAction>>();
+            controller.DeviceControlViewActionCallback += (sender, e) => { lock (senders) senders.Add(new KeyValuePair<object, ControlViewAction>(sender, e.ViewAction)); };
+            controller.PerformOperation(ATSDevices.Keypad, 1, new[] { 2 }, control, ServiceActions.None, null);
+            controller.PerformOperation(ATSDevices.AreasDev, (int)AreaCommand.Unset, new[] { 2 }, control, ServiceActions.None, null);
+            controller.PerformOperation(ATSDevices.DeviceOperation, 1, null, control, ServiceActions.Close, null);
+            controller.PerformOperation(ATSDevices.AreasDev, (int)AreaCommand.SchedulerDisarm, new[] { 2 }, control, ServiceActions.None, null);
+
+            controller.PerformOperation(ATSDevices.Panel, 1, null, control, ServiceActions.Close, null);
+
+            Assert.Same(senders.Last(entry => entry.Value == ControlViewAction.StartControl).Key, senders.Last().Key);
+            Assert.Equal(ControlViewAction.EndControl, senders.Last().Value);
         }
 
         /// <summary>
@@ -367,5 +441,16 @@ namespace BraleNix.Tests
         void IPanelConnectionEvents.ChangeSystemIdentifier(DeviceDiscoveryData deviceInfo) { }
         bool IUdFailureLog.LogOn => false;
         void IUdFailureLog.Write(string message) { }
+        object IServiceProvider.GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : null;
+        int IUdContextInfo.DeviceIdentifier => 7;
+        string IUdContextInfo.GetDeviceDescription(bool full) => "panel 7";
+
+        IDbConnection IUdDbConnectionFactory.CreateConnection()
+        {
+            DbConnection database = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            database.ConnectionString = "Data Source=" + databaseFile;
+            database.Open();
+            return database;
+        }
     }
 }

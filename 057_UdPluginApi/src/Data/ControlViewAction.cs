@@ -43,11 +43,15 @@ namespace UdPluginApi.Data
         DataAddition,
         OperationStart,
         Visibility,
-        // BraleNix command & control (003): the actions its ControlViewRouter and view handle.
-        DisplayingView = Visibility + 1,
-        DisplayingViewOnNewThread = Visibility + 2,
-        HidingViewOnOldThread = Visibility + 3,
-        HiddenView = Visibility + 4,
+        // BraleNix command & control (003): the actions its ControlViewRouter and view handle. Its display
+        // and hide actions are the numbers their senders use: the control base's start and end
+        // (DeviceControlBase: EvteTix's StartControl and EndControl below), the set controls' Reset and the
+        // unset's Close (the range test's BeginAction and EndAction below are these two); which sender's
+        // action is which is written here, after what each view does with it.
+        DisplayingView = StartControl,
+        DisplayingViewOnNewThread = Reset,
+        HidingViewOnOldThread = Close,
+        HiddenView = EndControl,
         DeviceBits = Visibility + 5,
         Refresh = Visibility + 6,
         ForwardedObjectValue = Visibility + 7,
@@ -57,8 +61,9 @@ namespace UdPluginApi.Data
         Method = Visibility + 11,
         Data = Visibility + 12,
         ChangeOption = Visibility + 13,
-        AddListItem = Visibility + 14,
-        AddCaption = Visibility + 15,
+        // The CDC handler's list items and captions (CdcDeviceCommandHandler) are the router's lists and bytes.
+        AddListItem = ForwardedObjectValue,
+        AddCaption = ByteStream,
         // IXRIREL command & control (044): the actions its dialog router and RSSI updater use. The
         // router's mode, result and file actions are the numbers 044's controls send them under
         // (TypedControl: mode 6, parameters 10, bytes 11).
@@ -132,9 +137,9 @@ namespace UdPluginApi.Data
         Line_Number = DeviceBits,
         Line_IndicatorsData = ContextMenuItemSelected,
         Line_Response_Data = ContextMenuItemSelectedWithFolder,
-        BeginAction = ChangeSubOriginalAction + 1,
-        EndAction,
-        Invalidate,
+        BeginAction = HidingViewOnOldThread,
+        EndAction = DisplayingViewOnNewThread,
+        Invalidate = ChangeSubOriginalAction + 3,
         Closed
     }
 }

@@ -42,7 +42,10 @@ namespace BraleNix.CommandControl
         private ATSDevices selectedDevice = (ATSDevices)(-1);
         private Timer refreshTimer;
         private volatile bool stopped = true;
-        private readonly Dictionary<KeyValuePair<ATSDevices, int>, IDeviceControl> controls = new Dictionary<KeyValuePair<ATSDevices, int>, IDeviceControl>();
+        /// <summary>
+        /// The controls started, by their operation, in the order they were started.
+        /// </summary>
+        private readonly List<KeyValuePair<KeyValuePair<ATSDevices, int>, IDeviceControl>> controls = new List<KeyValuePair<KeyValuePair<ATSDevices, int>, IDeviceControl>>();
 
         /// <summary>
         /// The login and PIN the device class hands over before it starts the session.
@@ -238,9 +241,9 @@ namespace BraleNix.CommandControl
         /// no action starts the control of its device and command (CreateControl) on the panel
         /// connection, in place of the one running for it; the actions of its view (Start, Confirm,
         /// Inhibit...), which the view sends under the device type and command the control reports
-        /// it under, go to that control, Close stops it. The view's own panel commands (walk-test
-        /// mode, the panel's time, the reset code, the visible records' flags, the configuration
-        /// card switch) run at once.
+        /// it under, go to that control (the one started last of those reporting them), Close stops
+        /// it. The view's own panel commands (walk-test mode, the panel's time, the reset code, the
+        /// visible records' flags, the configuration card switch) run at once.
         /// </summary>
         public void PerformOperation(ATSDevices device, int operation, int[] indexes, IActiveSystemControl control, ServiceActions action, object[] args)
         {
@@ -252,11 +255,11 @@ namespace BraleNix.CommandControl
                 IDeviceControl running;
                 lock (controls)
                 {
-                    KeyValuePair<KeyValuePair<ATSDevices, int>, IDeviceControl> entry = controls.LastOrDefault(c => c.Key.Equals(key) || c.Value.ViewKey.Equals(key));
+                    KeyValuePair<KeyValuePair<ATSDevices, int>, IDeviceControl> entry = controls.LastOrDefault(c => c.Value.ViewKey.Equals(key));
                     running = entry.Value;
                     if (running != null && action == ServiceActions.Close)
                     {
-                        controls.Remove(entry.Key);
+                        controls.Remove(entry);
                     }
                 }
 
@@ -333,8 +336,9 @@ namespace BraleNix.CommandControl
             IDeviceControl replaced;
             lock (controls)
             {
-                controls.TryGetValue(key, out replaced);
-                controls[key] = created;
+                replaced = controls.FirstOrDefault(c => c.Key.Equals(key)).Value;
+                controls.RemoveAll(c => c.Key.Equals(key));
+                controls.Add(new KeyValuePair<KeyValuePair<ATSDevices, int>, IDeviceControl>(key, created));
             }
 
             replaced?.Stop();
