@@ -23,8 +23,8 @@ namespace BraleNix.Tests
     /// both ask the panel for download access, then stop at the model's synchronisation definition
     /// (the family's definition files are not in the tree); behind that stop, with a definition of one
     /// block, the download reads the block's records into the database, the synchronisation with the
-    /// database as master writes the database's differing records to the panel, and the report lists
-    /// where the panel and the database differ.
+    /// database as master and a write to the panel write the database's differing records to the panel,
+    /// and the report lists where the panel and the database differ.
     /// </summary>
     [Collection("BraleNix panel link")]
     public sealed class DownloadTests : IPanelConnectionEvents, IUdFailureLog, IDisposable
@@ -33,6 +33,7 @@ namespace BraleNix.Tests
         private readonly string driver = Path.Combine(Path.GetDirectoryName(typeof(Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
         private readonly string folder = Path.Combine(Path.GetTempPath(), "BraleNixDownload" + Guid.NewGuid().ToString("N"));
         private readonly DbConnection database;
+        private readonly List<bool> verified = new List<bool>();
         private ICommunicationChannel channel;
         private PanelConnection connection;
 
@@ -166,6 +167,28 @@ namespace BraleNix.Tests
             Assert.Equal(new[] { Hex(Zone("Hall")), Hex(Zone("Gate")), Hex(Zone("Yard")) }, Rows().Values);
         }
 
+        /// <summary>
+        /// A write to the panel (WriteOperation: the full upload, the CDC write, the write after a firmware
+        /// upgrade) checks the configuration, with the panel code when it writes it, then writes the
+        /// database's records that differ to the panel: one the panel holds otherwise, not the one alike.
+        /// </summary>
+        [Fact]
+        public void WriteChecksTheConfigurationThenWritesTheDatabasesDifferingRecords()
+        {
+            PanelConnection accepted = Accepted(1, 0, 0, 0, 0, 0);
+            Execute("INSERT INTO PANEL_BLOCKS (PANEL_ID, BLOCK_TYPE, BLOCK_INDEX, DATA) VALUES (5, 1, 1, '" + Hex(Zone("Hall")) + "')");
+            Execute("INSERT INTO PANEL_BLOCKS (PANEL_ID, BLOCK_TYPE, BLOCK_INDEX, DATA) VALUES (5, 1, 2, '" + Hex(Zone("Gate")) + "')");
+            panel.Answer(0x90, Zone("Hall"), Zone("Door"), new byte[] { 0x92, 0 });
+            panel.Answer(0x91, new byte[] { 0x92, 0 });
+            var write = new WriteOperation(database, accepted, null, true);
+            accepted.AttachOperation(write);
+
+            write.Write(ZoneDefinition());
+
+            Assert.Equal(new[] { true }, verified);
+            Assert.Equal(new[] { Zone("Gate") }, panel.Requests.Where(request => request[0] == 0x91).ToArray());
+        }
+
         private static string Hex(byte[] data)
         {
             return BitConverter.ToString(data).Replace("-", string.Empty);
@@ -198,7 +221,7 @@ namespace BraleNix.Tests
             return rows;
         }
 
-        void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download) { }
+        void IPanelConnectionEvents.VerifyConfiguration(IDeviceDiscoveryData onlineInfo, Action<Exception> warn, bool upload, bool download) { verified.Add(upload); }
         void IPanelConnectionEvents.CommunicationTimeout(string message) { }
         void IPanelConnectionEvents.AppLogInfo(string message) { }
         string IPanelConnectionEvents.ReadConfigurationSetting(string name) => null;

@@ -6,6 +6,7 @@
 // XPath of 070's XmlConfigLoader, so every transfer stops there, as EvteTix's download does.
 using System;
 using System.Data;
+using System.Xml;
 using UdPluginApi.Utilities;
 
 namespace BraleNix.Panel.Connection
@@ -89,7 +90,18 @@ namespace BraleNix.Panel.Connection
 
         protected override void DefinitionLoaded(string definition)
         {
+            Write(new PanelHost(bdj(), definition).Load());
+        }
+
+        /// <summary>
+        /// Checks the configuration, then writes the database's records of the definition's blocks
+        /// that the panel lacks or holds otherwise to the panel (as the synchronisation with the
+        /// database as master does).
+        /// </summary>
+        internal void Write(XmlDocument definition)
+        {
             bdj().VerifyConfigurationOptions(verifyPanelCode, false);
+            Download(definition);
         }
     }
 }
