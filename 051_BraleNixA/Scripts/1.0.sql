@@ -194,10 +194,26 @@ CREATE TABLE [SYSTEM_T] (
 
 
 -- Event log of the panels and their time zone settings, newest last (005 LogControl through 070 DBMgr).
+-- The log upload (006 LogUploadOperation, its Sql/LogUpload.sql) stores each event of the panel with
+-- its place in the panel’s event log (PanelEventId) and the columns the log view reads, and LogFetchInfo
+-- keeps, per panel, the place the last upload read the log to.
 CREATE TABLE [Events] (
-    [Id]        [bigint]   IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [DeviceId]  [int]      NOT NULL,
-    [EventTime] [datetime] NOT NULL
+    [Id]           [bigint]       IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [DeviceId]     [int]          NOT NULL,
+    [EventTime]    [datetime]     NOT NULL,
+    [PanelEventId] [int]          NULL,
+    [EventType]    [int]          NULL,
+    [Ccr]          [int]          NULL,
+    [Room]         [int]          NULL,
+    [Category]     [int]          NULL,
+    [EventDetails] [bigint]       NULL,
+    [UserId]       [int]          NULL,
+    [CardNo]       [nvarchar](59) NULL
+);
+
+CREATE TABLE [LogFetchInfo] (
+    [DeviceId]  [int] NOT NULL PRIMARY KEY,
+    [LastIndex] [int] NULL
 );
 
 CREATE TABLE [UtcSettings] (

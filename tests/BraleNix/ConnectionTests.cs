@@ -224,21 +224,17 @@ namespace BraleNix.Tests
 
         /// <summary>
         /// The panel-master synchronisation (EvteTix's job framework, joined) asks for download and
-        /// upload access, then stops at the model's definition; the log upload stops at its SQL,
-        /// read by name from an embedded file that is in no part, before anything is sent.
+        /// upload access, then stops at the model's definition.
         /// </summary>
         [Fact]
-        public void SynchronisationAndLogUploadStopWhereTheirDataIsMissing()
+        public void PanelMasterSynchronisationStopsAtTheDefinition()
         {
             using (var connection = Accept(out _))
             {
                 panel.Answer(0x61, new byte[] { 0x62, 0 });
                 panel.Answer(0x63, new byte[] { 0x64, 2, 0x0F, 0xA4 });
                 panel.Answer(0x65, new byte[] { 0x66, 6, 1, 1, 0, 0, 1, 0 });
-                int before = panel.Requests.Count();
 
-                Assert.ThrowsAny<Exception>(() => connection.UploadLog(null, null));
-                Assert.Equal(before, panel.Requests.Count());
                 Exception stop = Record.Exception(() => connection.SynchronizationPanelMaster(null, null));
 
                 Assert.IsType<FileNotFoundException>(stop);

@@ -24,10 +24,11 @@ namespace BraleNix.Tests
     /// (the family's definition files are not in the tree); behind that stop, with a definition of one
     /// block, the download reads the block's records into the database, the synchronisation with the
     /// database as master and a write to the panel write the database's differing records to the panel,
-    /// and the report lists where the panel and the database differ.
+    /// and the report lists where the panel and the database differ. The log upload reads the panel's
+    /// event log into the database.
     /// </summary>
     [Collection("BraleNix panel link")]
-    public sealed class DownloadTests : IPanelConnectionEvents, IUdFailureLog, IDisposable
+    public sealed class DownloadTests : IPanelConnectionEvents, IUdFailureLog, IUdProgressIndicator, IDisposable
     {
         private readonly PanelStandIn panel = new PanelStandIn(0);
         private readonly string driver = Path.Combine(Path.GetDirectoryName(typeof(Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
@@ -39,10 +40,16 @@ namespace BraleNix.Tests
 
         public DownloadTests()
         {
-            ConnectionTests.LinkDriver(15)
+            ConnectionTests.LinkDriver(17).With("ServerCode", DriverValue.Unsigned, 15, 2)
                 .Add("ReadZone", 0x90, 4).With("Index", DriverValue.Unsigned, 2, 2)
                 .Add("Zone", 0x91, 8).With("Name", DriverValue.Bytes, 2, 6)
                 .Add("NoRecord", 0x92, 2)
+                .Add("LogUploadStartNotice", 0xA0, 2).Add("LogNoticeAck", 0xA1, 2).Add("LogUploadEndNotice", 0xA2, 2)
+                .Add("RetrieveLogsRequest", 0xA3, 12).With("ml_eventCode", DriverValue.Bytes, 2, 10)
+                .Add("LogEvent", 0xA4, 25).With("ti_logPointer", DriverValue.Unsigned, 2, 2).With("_mP_alterDateTime", DriverValue.PackedDate, 4, 2)
+                    .With("ServerCode", DriverValue.Unsigned, 6, 2).With("mp_state", DriverValue.Unsigned, 8, 1).With("mp_aipoNo", DriverValue.Unsigned, 9, 1)
+                    .With("mp_groupNo", DriverValue.Unsigned, 10, 1).With("mp_point", DriverValue.Unsigned, 11, 1).With("mp_mDetails", DriverValue.Unsigned, 12, 4)
+                    .With("PCardNumber", DriverValue.Bytes, 16, 9)
                 .Save(driver);
             Ace.Messages.MessageDriverLoader.LoadDriver(driver, true);
             Directory.CreateDirectory(folder);
@@ -189,6 +196,52 @@ namespace BraleNix.Tests
             Assert.Equal(new[] { Zone("Gate") }, panel.Requests.Where(request => request[0] == 0x91).ToArray());
         }
 
+        /// <summary>
+        /// The log upload reads the panel's event log, its first event then its last, into the event log the
+        /// log view reads (Events: time, event type, details, card, with the event's place in the panel's log),
+        /// and keeps how far it read (LogFetchInfo), where the next upload starts.
+        /// </summary>
+        [Fact]
+        public void LogUploadStoresThePanelsEventsWhereTheLogViewReadsThem()
+        {
+            PanelConnection accepted = Accepted(0, 0, 1, 0, 1, 0);
+            panel.Answer(0xA0, new byte[] { 0xA1, 0 });
+            panel.Answer(0xA2, new byte[] { 0xA1, 0 });
+            panel.Answer(0xA3, LogEvent(1, 1201, "1234"), LogEvent(2, 1305, "5678"));
+
+            accepted.UploadLog(database, this);
+
+            Assert.Equal(new[] { "1 2024-03-05 1201 7 1234", "2 2024-03-05 1305 7 5678" }, Query("SELECT PanelEventId, EventTime, EventType, EventDetails, CardNo FROM Events WHERE DeviceId = 5 ORDER BY PanelEventId"));
+            Assert.Equal(new[] { "2" }, Query("SELECT LastIndex FROM LogFetchInfo WHERE DeviceId = 5"));
+        }
+
+        /// <summary>
+        /// An event of the panel's log at its place in the log, dated 5 March 2024, with its code, details 7
+        /// and a card number.
+        /// </summary>
+        private static byte[] LogEvent(int place, int code, string card)
+        {
+            return new byte[] { 0xA4, 23, 0, (byte)place, 0x30, 0x65, (byte)(code >> 8), (byte)code, 1, 2, 3, 4, 0, 0, 0, 7 }.Concat(ConnectionTests.Text(card, 9)).ToArray();
+        }
+
+        private IEnumerable<string> Query(string sql)
+        {
+            var rows = new List<string>();
+            using (IDbCommand command = database.CreateCommand())
+            {
+                command.CommandText = sql;
+                using (IDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        rows.Add(string.Join(" ", Enumerable.Range(0, reader.FieldCount).Select(i => reader.GetValue(i) is DateTime date ? date.ToString("yyyy-MM-dd") : reader.GetValue(i).ToString())));
+                    }
+                }
+            }
+
+            return rows;
+        }
+
         private static string Hex(byte[] data)
         {
             return BitConverter.ToString(data).Replace("-", string.Empty);
@@ -232,5 +285,10 @@ namespace BraleNix.Tests
         void IPanelConnectionEvents.ChangeSystemIdentifier(DeviceDiscoveryData deviceInfo) { }
         bool IUdFailureLog.LogOn => false;
         void IUdFailureLog.Write(string message) { }
+        void IUdProgressIndicator.Progress(int percent, string message) { }
+        void IUdProgressIndicator.Warn(string message, Exception exception) { }
+        void IUdProgressIndicator.Finish() { }
+        void IUdProgressIndicator.Start(string description, int completeCommandIdentifier) { }
+        void IUdProgressIndicator.Cancel() { }
     }
 }

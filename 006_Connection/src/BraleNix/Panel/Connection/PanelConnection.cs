@@ -302,14 +302,18 @@ namespace BraleNix.Panel.Connection
         }
 
         // The log upload's SQL and parameter names (LogUploadOperation), which no part declares: its
-        // statements are read by name from an embedded "<name>.sql"; none is in the tree.
+        // statements are read by name from the embedded Sql/LogUpload.sql, in the order named here (under a
+        // name of its own: EvteTix's and IXRIREL's log uploads look for theirs in every loaded assembly by
+        // the statement's name).
         internal const string PanelIdName = "@panelId";
 
         internal const string CountLimit = "@countLimit";
 
+        private static readonly string[] LogUploadStatements = { "fetcher_ac2500bse", "fetcher_createInsert", "fetcher_readLog", "fetcher_updateInfo", "fetcher_resetInfo", "fetcher_isUsed" };
+
         internal static string GetSql(string name)
         {
-            return CultureResources.GetFormatedSql(name + ".sql", 0);
+            return CultureResources.GetFormatedSql("BraleNix.Panel.Connection.Sql.LogUpload.sql", Array.IndexOf(LogUploadStatements, name));
         }
 
         internal MessageKeyCache GetResponseHandler()
