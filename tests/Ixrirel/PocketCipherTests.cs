@@ -53,6 +53,24 @@ namespace IXRIREL.Tests
             return connection;
         }
 
+        // Runs the statement with the codes, as the cipher writes them, for @p0, @p1...
+        private void Insert(string sql, params string[] codes)
+        {
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                for (int i = 0; i < codes.Length; i++)
+                {
+                    IDbDataParameter parameter = command.CreateParameter();
+                    parameter.ParameterName = "@p" + i;
+                    parameter.Value = cipher.EncryptData(codes[i]);
+                    command.Parameters.Add(parameter);
+                }
+                command.ExecuteNonQuery();
+            }
+        }
+
         /// <summary>
         /// A user's code, stored as the cipher writes it, is found again by the editor's validator
         /// (045 CipherRecordChecker.IsCodeUnique), which encrypts the code given and compares the bytes.
@@ -61,23 +79,14 @@ namespace IXRIREL.Tests
         public void StoredCodeIsFoundAgainByTheValidator()
         {
             MethodInfo isCodeUnique = typeof(IXRIREL.ConfigurationControl.ConfigServiceExtra).Assembly.GetType("IXRIREL.ConfigurationControl.CipherRecordChecker", true).GetMethod("IsCodeUnique");
+            Insert("INSERT INTO pessoa.cfg2 (cfg2id, cfg2data, cfgtype, cfg2type) VALUES (1, @p0, 5, 3)", "1234");
             using (IDbConnection connection = CreateConnection())
             {
-                using (IDbCommand command = connection.CreateCommand())
-                {
-                    command.CommandText = "INSERT INTO pessoa.cfg2 (cfg2id, cfg2data, cfgtype, cfg2type) VALUES (1, @data, 5, 3)";
-                    IDbDataParameter data = command.CreateParameter();
-                    data.ParameterName = "@data";
-                    data.Value = cipher.EncryptData("1234");
-                    command.Parameters.Add(data);
-                    command.ExecuteNonQuery();
-                }
-
                 Assert.False((bool)isCodeUnique.Invoke(null, new object[] { cipher, "1234", 5, 0, 3, connection }));
                 Assert.True((bool)isCodeUnique.Invoke(null, new object[] { cipher, "4321", 5, 0, 3, connection }));
             }
         }
-    
+
         /// <summary>
         /// The device's manage codes, stored as the cipher writes them, are read back by the panel manager
         /// (048 AdjustPins, run when a device is created) and brought to the panel's PIN length.
@@ -85,20 +94,7 @@ namespace IXRIREL.Tests
         [Fact]
         public void PinLengthChangeReadsTheStoredManageCodes()
         {
-            using (IDbConnection connection = CreateConnection())
-            using (IDbCommand command = connection.CreateCommand())
-            {
-                command.CommandText = "INSERT INTO app_data (accessID, manageCode, manager, deviceID, pinLength) VALUES (1, @code, @manager, 7, 4)";
-                IDbDataParameter code = command.CreateParameter();
-                code.ParameterName = "@code";
-                code.Value = cipher.EncryptData("1234");
-                command.Parameters.Add(code);
-                IDbDataParameter manager = command.CreateParameter();
-                manager.ParameterName = "@manager";
-                manager.Value = cipher.EncryptData("123456");
-                command.Parameters.Add(manager);
-                command.ExecuteNonQuery();
-            }
+            Insert("INSERT INTO app_data (accessID, manageCode, manager, deviceID, pinLength) VALUES (1, @p0, @p1, 7, 4)", "1234", "123456");
 
             new IXRIREL.PanelManager.PanelManager(this).AdjustPins(6);
 
