@@ -8,6 +8,8 @@ using UdPluginApi.Framework;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 using ZENBEZA.Config;
+using UdPluginApi.Framework.Context;
+using ZalvaRel.IoC;
 
 internal sealed partial class CdcDevicePanel : Form, IUserEditView
 {
@@ -27,12 +29,17 @@ internal sealed partial class CdcDevicePanel : Form, IUserEditView
         _failureLog = failureLog;
         _udDbConnFact = udDbConnFact;
         InitializeComponent();
+        // The window makes its CDC view over the two services the router hands it, as BraleNix 003's CDC
+        // window (CDCDiagnosticsForm) makes its own; the view sends through the window's operation and asks
+        // the window's context for permissions. No table in the tree lists the panel's CDC devices (the
+        // window's buttons), so the view stands for DGP 0.
+        _cdcList = new CDCCommandControlView(failureLog, udDbConnFact, permission => !_dGetContext().TryResolve(out IUdContextAuthorization authorization) || authorization.IsAuthorized(permission), () => _dGetContext(), 0, 0) { Dock = DockStyle.Fill };
+        _cdcList.SetContextSettings(this);
+        Controls.Add(_cdcList);
     }
 
     private void CDCCommandControlConfig_Load(object sender, EventArgs e)
     {
-        // _cdcList is never assigned in this class, so Load shows nothing unless something sets it
-        // first.
         if (_cdcList != null)
         {
             ((IPluginControl) _cdcList).Show(_deviceIdentifier, null);
@@ -183,6 +190,7 @@ internal sealed partial class CdcDevicePanel : Form, IUserEditView
     void IUserEditView.SetOperation(FormActionRequest value)
     {
         _mControlContext = value;
+        _cdcList.operationSource = value;
     }
 
     #endregion

@@ -877,14 +877,34 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
+        /// The controller's view changes go through the router (ControlHost2, over the host's context), as the host
+        /// joins them, and are kept; the CDC window the router registers (CdcDevicePanel) is made.
+        /// </summary>
+        private object RouteToCdcWindow()
+        {
+            Type routerType = typeof(CommandControlView).Assembly.GetType("ControlHost2", true);
+            object router = Activator.CreateInstance(routerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { this }, null);
+            routerType.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { null, null, null });
+            MethodInfo route = routerType.GetMethod("OnControlViewChanged", BindingFlags.Instance | BindingFlags.NonPublic);
+            controller.DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); route.Invoke(router, new object[] { null, e }); };
+            return routerType.GetMethod("ResolveControl", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { ZENBEZADevices.Clock, 1 });
+        }
+
+        private static object Field(object owner, string name) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+
+        /// <summary>
         /// The CDC view's state request (the none device's 7: a device kind of its list and the indexes it
         /// shows) runs the CDC device controller on the session's CDC control: each listed device's state
-        /// is read and passed to the view under the CDC device type (44).
+        /// is read and passed on under the CDC device type (44), through the router to the CDC window, which
+        /// hands it to its CDC view's device flags (the view's device list has no items here: they stop at
+        /// their hidden image-list resource name).
         /// </summary>
         [Fact]
         public void CdcViewsStateRequestReadsEachListedDeviceOnTheCdcControl()
         {
-            controller.PerformOperation(-1, 7, new int[0], 0, (int)ZENBEZADevices.Doors, "12;14;");
+            RouteToCdcWindow();
+
+            controller.PerformOperation(-1, 7, new int[0], 0, (int)ZENBEZADevices.Readers, "12;14;");
 
             Assert.Equal(new[] { "IControlCDC #1698622548" }, panel.Begun);
             Assert.Equal(new[] { "ReadCDCState 0 12", "ReadCDCState 0 14" }, panel.Cdc.Calls);
@@ -896,20 +916,15 @@ namespace Tests.Zenbeza
 
         /// <summary>
         /// The CDC view's version request runs the CDC device controller, whose reply goes through the router
-        /// (ControlHost2, over the host's context) to the CDC window it registers (CdcDevicePanel): the
-        /// window's device button of that device number shows the version read.
+        /// to the CDC window it registers: the window's device button of that device number shows the version
+        /// read.
         /// </summary>
         [Fact]
         public void CdcVersionReplyReachesTheOpenCdcWindow()
         {
-            Type routerType = typeof(CommandControlView).Assembly.GetType("ControlHost2", true);
-            object router = Activator.CreateInstance(routerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { this }, null);
-            routerType.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { null, null, null });
-            object window = routerType.GetMethod("ResolveControl", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { ZENBEZADevices.Clock, 1 });
+            object window = RouteToCdcWindow();
             var button = new ZENBEZA.CommandControl.CDC.CDCDeviceButton { Tag = new List<int> { 1, 0 } };
-            ((List<ZENBEZA.CommandControl.CDC.CDCDeviceButton>)window.GetType().GetField("listbutton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window)).Add(button);
-            MethodInfo route = routerType.GetMethod("OnControlViewChanged", BindingFlags.Instance | BindingFlags.NonPublic);
-            controller.DeviceControlViewActionCallback = (sender, e) => route.Invoke(router, new object[] { null, e });
+            ((List<ZENBEZA.CommandControl.CDC.CDCDeviceButton>)Field(window, "listbutton")).Add(button);
 
             controller.PerformOperation((int)ZENBEZADevices.Exit, 1, new int[0], 0, (int)ZENBEZADevices.Exit, true);
 
