@@ -72,9 +72,10 @@ namespace ZENBEZA.CommandControl
 internal enum DoorCommand { None = 0, Lock = 1, Unlock = 2, TimeOpen = 3, Open = 4, Disable = 5, Enable = 6, OpenExtended = 7, TimeOpenExtended = 8 }
 
 /// <summary>
-/// The CDC door commands: the door commands' values.
+/// The CDC door commands: the door commands' values, but for the timed opening, which the CDC view sends as 2
+/// (CDCCommandControlView's TimedCommandId, the command it adds the time to), and the unlock, which takes its 3.
 /// </summary>
-internal enum CDCDoorCommand { None = 0, Lock = 1, Unlock = 2, TimeOpen = 3, Open = 4, Disable = 5, Enable = 6 }
+internal enum CDCDoorCommand { None = 0, Lock = 1, Unlock = 3, TimeOpen = 2, Open = 4, Disable = 5, Enable = 6 }
 
 internal enum CDCFloorCommand { None = 0, Access, Secure }
 

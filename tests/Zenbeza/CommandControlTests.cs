@@ -933,17 +933,17 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
-        /// A command of the CDC view's door menu (Open, on doors 5 and 6) runs on the CDC device controller's
-        /// door kind: the session's CDC control is begun for the doors and opens each; the request starts no
-        /// control of its own, and nothing is warned.
+        /// A command of the CDC view's door menu (its timed opening, 2, with the menu's time, 30, on doors 5 and 6)
+        /// runs on the CDC device controller's door kind: the session's CDC control is begun for the doors and
+        /// opens each for that time; the request starts no control of its own, and nothing is warned.
         /// </summary>
         [Fact]
-        public void CdcViewsDoorCommandOpensTheDoorsOnTheCdcControl()
+        public void CdcViewsTimedDoorCommandOpensTheDoorsForItsTimeOnTheCdcControl()
         {
-            controller.PerformOperation((int)ZENBEZADevices.AZ, 3, new[] { 5, 6 }, 0, (int)ZENBEZADevices.Doors, 4, false);
+            controller.PerformOperation((int)ZENBEZADevices.AZ, 3, new[] { 5, 6 }, 0, (int)ZENBEZADevices.Doors, 2, false, (byte)30);
 
             Assert.Equal(new[] { "IControlCDC #1698622584" }, panel.Begun);
-            Assert.Equal(new[] { "Open 5", "Open 6" }, panel.Cdc.Calls);
+            Assert.Equal(new[] { "TimeOpen 5 30", "TimeOpen 6 30" }, panel.Cdc.Calls);
             Assert.DoesNotContain(log, e => e.Severity == UdLogSeverity.Warning);
         }
 
