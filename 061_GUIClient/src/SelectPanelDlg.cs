@@ -252,7 +252,7 @@ namespace GUIClient
         private void StartFiltering(string text)
         {
             this.UseWaitCursor = true;
-            this.listView1.Items.Clear();
+            // listView1 is virtual: its items can't be cleared; setting panelsToDisplay below resizes it.
 
             IList<PanelDescription> filteredPanels;
 
