@@ -1,7 +1,7 @@
 // The other half of BlobStorage, which the tree lacks: its SQL and parameter names and the XZ
 // argument it decompresses with (as ZalvaRel's UdFiles: "-d"). Written from the constants' names: one
-// row per stored file in TbraleNixBackupConfig (date, detail, data), appended in chunks and read back by
-// length and substring. No setup script creates that table, so storing a file stops there.
+// row per stored file in TbraleNixBackupConfig (date, detail, data; 051's 1.0.sql creates it), appended in
+// chunks and read back by length and substring.
 internal sealed partial class BlobStorage
 {
     private const string TYPE_CLASS = "-d";

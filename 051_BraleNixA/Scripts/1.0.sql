@@ -402,3 +402,12 @@ CREATE TABLE [PANEL_BLOCKS] (
     [BLOCK_INDEX] [int]           NOT NULL,
     [DATA]        [nvarchar](max) NULL
 );
+
+-- The firmware and image files staged for the firmware upgrade (009 BlobStorage.Sql.cs): one row per stored file, its
+-- time (UTC), its detail (kind and file name) and its data, written in chunks and deleted once upgraded or refused.
+CREATE TABLE [TbraleNixBackupConfig] (
+    [Id]           [int]            IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CreationDate] [datetime]       NULL,
+    [Detail]       [nvarchar](255)  NULL,
+    [Data]         [varbinary](max) NULL
+);

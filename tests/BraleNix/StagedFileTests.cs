@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using Ace;
+using UdPluginApi;
+using UdPluginApi.Framework;
+using UdPluginApi.Framework.Context;
+using UdPluginApi.Plugin;
+using UdPluginApi.Utilities;
+using Xunit;
+using ZalvaRel.IoC;
+using ApplicationDatabase = Tests.ConfigurationConfig.ApplicationDatabase;
+
+namespace BraleNix.Tests
+{
+    /// <summary>
+    /// The firmware and image files the device stages for its firmware upgrade (009 BlobStorage) in the family's
+    /// database (051 Scripts/1.0.sql), with the device instance the plug-in's activator creates running the upgrade
+    /// command as the host passes it on (IUdDevice.ExecuteCommand), as DeviceCommandTests does.
+    /// </summary>
+    [Collection("BraleNix panel link")]
+    public sealed class StagedFileTests : IUdContext, IUdContextInfo, IUdContextLog, IUdPocketCipher, IUdDbConnectionFactory, IDisposable
+    {
+        private readonly string driver = Path.Combine(Path.GetDirectoryName(typeof(Ace.Messages.MessageDriverLoader).Assembly.Location), MessageFactories.DriverFileName);
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "BraleNixStaged" + Guid.NewGuid().ToString("N"));
+        private readonly string file;
+        private readonly ApplicationDatabase host = new ApplicationDatabase();
+        private readonly List<string> log = new List<string>();
+        private readonly IServiceProvider plugin;
+
+        public StagedFileTests()
+        {
+            ConnectionTests.WriteLinkDriver(driver);
+            Directory.CreateDirectory(folder);
+            file = Path.Combine(folder, "BraleNix.db");
+            ApplicationDatabase.CreateStandIn(file, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "051_BraleNixA", "Scripts", "1.0.sql"));
+            plugin = new BraleNixAPlugin.BraleNixAPanelPlugin(IocBuilder.Create()
+                .RegisterInstance<IUdEnvironmentInfo>(host)
+                .RegisterInstance<IUdDbConnectionFactory>(this)
+                .RegisterInstance<IUdFailureLog>(host)
+                .ToServiceProvider());
+        }
+
+        public void Dispose()
+        {
+            host.Dispose();
+            File.Delete(driver);
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// A CDC firmware file stored as the device stores it (BlobStorage.InsertBlob), then the firmware upgrade
+        /// command (22, flat arguments: the file's row, user name and code, the CDC class 4, its slot) on a device
+        /// with no panel link: the panel refuses it and the stored file is deleted; the refusal's log message is a
+        /// resource of the plug-in's hidden resource file (#-721622105), so logging the refusal stops there (the
+        /// device logs that stop as the command's error).
+        /// </summary>
+        [Fact]
+        public void RefusedFirmwareUpgradeDeletesTheStoredFileAndLogsTheRefusal()
+        {
+            int stored;
+            using (IDbConnection connection = CreateConnection())
+                stored = (int)typeof(BraleNixAPlugin.BraleNixAPanelPlugin).Assembly.GetType("BlobStorage")
+                    .GetMethod("InsertBlob", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { connection, "CDC cdc.rfu", new byte[] { 1, 2, 3 } });
+            var device = (IUdDevice)((IUdActivator)plugin.GetService(typeof(IUdActivator))).CreateInstance(this);
+
+            device.ExecuteCommand(22, new object[] { stored, string.Empty, string.Empty, 4, 1 });
+
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT COUNT(*) FROM [TbraleNixBackupConfig]";
+                Assert.Equal(0L, Convert.ToInt64(command.ExecuteScalar()));
+            }
+            Assert.Contains(log, line => line.Contains("#-721622105.resources"));
+        }
+
+        public IDbConnection CreateConnection()
+        {
+            DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+            connection.ConnectionString = "Data Source=" + file + ";Initial Catalog=BraleNixASetup";
+            connection.Open();
+            return connection;
+        }
+
+        public object GetService(Type serviceType)
+        {
+            if (serviceType.IsInstanceOfType(this)) return this;
+            return serviceType.IsInstanceOfType(host) ? host : plugin.GetService(serviceType);
+        }
+
+        public int DeviceIdentifier => 7;
+        public string GetDeviceDescription(bool full) => "panel 7";
+        void IUdContextLog.Log(UdLogSeverity severity, int code, string message) { log.Add(message); }
+        public byte[] EncryptData(string plaintext) => Encoding.UTF8.GetBytes(plaintext);
+        public string DecryptData(byte[] encryptedData) => Encoding.UTF8.GetString(encryptedData);
+    }
+}
