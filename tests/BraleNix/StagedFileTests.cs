@@ -20,7 +20,7 @@ namespace BraleNix.Tests
     /// <summary>
     /// The firmware and image files the device stages for its firmware upgrade (009 BlobStorage) in the family's
     /// database (051 Scripts/1.0.sql), with the device instance the plug-in's activator creates running the upgrade
-    /// command as the host passes it on (IUdDevice.ExecuteCommand), as DeviceCommandTests does.
+    /// command as the host passes it on (IUdDevice.ExecuteCommand).
     /// </summary>
     [Collection("BraleNix panel link")]
     public sealed class StagedFileTests : IUdContext, IUdContextInfo, IUdContextLog, IUdPocketCipher, IUdDbConnectionFactory, IDisposable
@@ -53,7 +53,8 @@ namespace BraleNix.Tests
         }
 
         /// <summary>
-        /// A CDC firmware file stored as the device stores it (BlobStorage.InsertBlob), then the firmware upgrade
+        /// A CDC firmware file stored as the device stores it (BlobStorage.InsertBlob: its first 200 bytes, then the rest
+        /// appended), then the firmware upgrade
         /// command (22, flat arguments: the file's row, user name and code, the CDC class 4, its slot) on a device
         /// with no panel link: the panel refuses it and the stored file is deleted; the refusal's log message is a
         /// resource of the plug-in's hidden resource file (#-721622105), so logging the refusal stops there (the
@@ -65,7 +66,7 @@ namespace BraleNix.Tests
             int stored;
             using (IDbConnection connection = CreateConnection())
                 stored = (int)typeof(BraleNixAPlugin.BraleNixAPanelPlugin).Assembly.GetType("BlobStorage")
-                    .GetMethod("InsertBlob", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { connection, "CDC cdc.rfu", new byte[] { 1, 2, 3 } });
+                    .GetMethod("InsertBlob", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { connection, "CDC cdc.rfu", new byte[300] });
             var device = (IUdDevice)((IUdActivator)plugin.GetService(typeof(IUdActivator))).CreateInstance(this);
 
             device.ExecuteCommand(22, new object[] { stored, string.Empty, string.Empty, 4, 1 });

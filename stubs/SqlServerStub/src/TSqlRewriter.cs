@@ -47,6 +47,9 @@ namespace SqlServerStub
 		// Schemas are dropped from names, so CREATE SCHEMA has nothing to do.
 		private static readonly Regex CreateSchema = new Regex(@"\bCREATE\s+SCHEMA\s+(?:\[[^\]]*\]|\w+)", Options);
 		private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(", Options);
+		// DATALENGTH of a blob is SQLite's LENGTH; SET col.WRITE(@x, NULL, 0) appends @x to col, kept a blob.
+		private static readonly Regex DataLength = new Regex(@"\bDATALENGTH\s*\(", Options);
+		private static readonly Regex WriteAppend = new Regex(@"(\[\w+\]|\b\w+)\.WRITE\s*\(\s*(@\w+)\s*,\s*NULL\s*,\s*0\s*\)", Options);
 		// Table hints (FROM dbo.Items AS i WITH (SNAPSHOT)) mean nothing to SQLite; CONVERT(type, x) of a plain operand is CAST(x AS type).
 		private static readonly Regex TableHint = new Regex(@"\s+WITH\s*\(\s*(?:NOLOCK|SNAPSHOT|READUNCOMMITTED|ROWLOCK|UPDLOCK|HOLDLOCK)\s*\)", Options);
 		private static readonly Regex ConvertCall = new Regex(@"\bCONVERT\s*\(\s*(\w+)(?:\s*\(\s*\d+\s*\))?\s*,\s*([^(),]+?)\s*\)", Options);
@@ -113,6 +116,8 @@ namespace SqlServerStub
 			s = DatabaseTimestamp.Replace(s, "total_changes()");
 			s = DatabaseName.Replace(s, "'" + (database ?? string.Empty).Replace("'", "''") + "'");
 			s = IsNull.Replace(s, "IFNULL(");
+			s = DataLength.Replace(s, "LENGTH(");
+			s = WriteAppend.Replace(s, "$1 = CAST($1 || $2 AS BLOB)");
 			s = TableHint.Replace(s, string.Empty);
 			s = ConvertCall.Replace(s, "CAST($2 AS $1)");
 			s = GuidColumn.Replace(s, "$1$2 COLLATE NOCASE");
