@@ -80,6 +80,23 @@ namespace BraleNix.Tests
             Assert.Contains(log, line => line.Contains("#-721622105.resources"));
         }
 
+        /// <summary>
+        /// A file past the first row's 200 bytes and one append's 8040 is stored in chunks (BlobStorage.InsertBlob)
+        /// and read back whole, by its length and substrings (ReadBlobBytes), as the queued CDC upgrade reads it.
+        /// </summary>
+        [Fact]
+        public void StoredFileReadsBackWhole()
+        {
+            var data = new byte[9000];
+            for (int i = 0; i < data.Length; i++) data[i] = (byte)(i % 251);
+            Type storage = typeof(BraleNixAPlugin.BraleNixAPanelPlugin).Assembly.GetType("BlobStorage");
+            using (IDbConnection connection = CreateConnection())
+            {
+                object stored = storage.GetMethod("InsertBlob", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { connection, "CDC cdc.rfu", data });
+                Assert.Equal(data, (byte[])storage.GetMethod("ReadBlobBytes", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { connection, stored }));
+            }
+        }
+
         public IDbConnection CreateConnection()
         {
             DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();

@@ -14,6 +14,7 @@ namespace SqlServerStub
 	public sealed class StubCommand : DbCommand
 	{
 		private readonly SqliteCommand m_Command = new SqliteCommand();
+		private readonly SqliteCommand m_Bound = new SqliteCommand();
 		private StubConnection m_Connection;
 		private StubTransaction m_Transaction;
 
@@ -50,7 +51,7 @@ namespace SqlServerStub
 
 		public override void Cancel()
 		{
-			m_Command.Cancel();
+			m_Bound.Cancel();
 		}
 
 		/// <summary>
@@ -116,18 +117,36 @@ namespace SqlServerStub
 			}
 		}
 
+		/// <summary>
+		/// Runs on copies of the parameters: as SqlClient, a binary value is sent up to its Size only, and the
+		/// caller's buffer stays as it is.
+		/// </summary>
 		private SqliteCommand Bind(string sql)
 		{
-			m_Command.Connection = m_Connection.Inner;
-			m_Command.Transaction = m_Transaction?.Inner;
-			m_Command.CommandText = sql;
-			return m_Command;
+			m_Bound.Connection = m_Connection.Inner;
+			m_Bound.Transaction = m_Transaction?.Inner;
+			m_Bound.CommandText = sql;
+			m_Bound.Parameters.Clear();
+			foreach (SqliteParameter parameter in m_Command.Parameters)
+			{
+				var bound = (SqliteParameter) parameter.Clone();
+				if (parameter.Value is byte[] bytes && parameter.Size > 0 && parameter.Size < bytes.Length)
+				{
+					System.Array.Resize(ref bytes, parameter.Size);
+					bound.Value = bytes;
+				}
+				m_Bound.Parameters.Add(bound);
+			}
+			return m_Bound;
 		}
 
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
+			{
 				m_Command.Dispose();
+				m_Bound.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 	}
