@@ -399,6 +399,7 @@ namespace Tests.Zenbeza
         private readonly FailureLog failureLog = new FailureLog();
         private readonly Database database = new Database();
         private readonly ZENBEZA.CommandControl.CommandControlController controller;
+        private JoinedView joined;
 
         private sealed class FailureLog : IUdFailureLog
         {
@@ -600,6 +601,7 @@ namespace Tests.Zenbeza
         public void Dispose()
         {
             ((ZalvaRel.Configuration.ICommandController)controller).Stop();
+            joined?.Dispose();
             if (Directory.Exists(database.Folder))
                 Directory.Delete(database.Folder, true);
         }
@@ -877,17 +879,14 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
-        /// The controller's view changes go through the router (ControlHost2, over the host's context), as the host
-        /// joins them, and are kept; the CDC window the router registers (CdcDevicePanel) is made.
+        /// The controller's view changes go through the view and its router (ControlHost2, over the host's
+        /// context), as the host joins them, and are kept; the CDC window the router registers (CdcDevicePanel) is made.
         /// </summary>
         private object RouteToCdcWindow()
         {
-            Type routerType = typeof(CommandControlView).Assembly.GetType("ControlHost2", true);
-            object router = Activator.CreateInstance(routerType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { this }, null);
-            routerType.GetMethod("Initialize", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { null, null, null });
-            MethodInfo route = routerType.GetMethod("OnControlViewChanged", BindingFlags.Instance | BindingFlags.NonPublic);
-            controller.DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); route.Invoke(router, new object[] { null, e }); };
-            return routerType.GetMethod("ResolveControl", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(router, new object[] { ZENBEZADevices.Clock, 1 });
+            joined = new JoinedView(this, null);
+            controller.DeviceControlViewActionCallback = (sender, e) => { lock (views) views.Add(e); joined.View.UpdateDeviceControlView(sender, e); };
+            return joined.Window(ZENBEZADevices.Clock, 1);
         }
 
         private static object Field(object owner, string name) => owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);

@@ -103,9 +103,11 @@ namespace UdPluginApi.Data
         ShowControllerState = InvertedWalkTest + 1,
         // ZENBEZA command & control (035): the actions its controls raise (ControlBase, GenericControlBase,
         // the CDC and sensor monitors) and its view router (ControlHost2) handles; its StartControl and
-        // EndControl are EvteTix's above (no ZENBEZA router tells them from those).
-        Initialize = ShowControllerState + 1,
-        RefreshDevice,
+        // EndControl are EvteTix's above (no ZENBEZA router tells them from those). The router's Initialize
+        // is the number its senders start a window with: the controls' StartControl and the CDC device
+        // controller's Status.
+        Initialize = StartControl,
+        RefreshDevice = ShowControllerState + 2,
         SetOperationStepAsInteger,
         SetOperationStepAsIntArray,
         SetOperationStepAsObject,
@@ -121,13 +123,13 @@ namespace UdPluginApi.Data
         Execute,
         Completed,
         ShowDialog,
-        Status,
+        Status = Initialize,
         // The CDC device controller's version and its devices' states are the router's object and int-array
         // steps, which hand them to the CDC window (CdcDevicePanel's ReceiveObject and ReceiveParams).
         Version = SetOperationStepAsObject,
-        Details = Status + 2,
+        Details = ShowDialog + 3,
         DeviceAction = SetOperationStepAsIntArray,
-        ChangeOriginalAction = Status + 4,
+        ChangeOriginalAction = ShowDialog + 5,
         ChangeSubOriginalAction,
         // BraleNix command & control (003): the actions its controls (DeviceControlBase<,>) raise. The
         // six the view base (ControlViewBase) raises are the router's (ControlViewRouter) under the
