@@ -183,11 +183,6 @@ CREATE VIEW [Customer] AS SELECT [id] AS [CustomerIdentifier], [name] AS [Custom
 
 CREATE VIEW [Site] AS SELECT [id] AS [Id], [id] AS [SiteIdentifier] FROM [Sites];
 
-CREATE TABLE [SYS_SITE_PANEL] (
-    [SITE_ID]  [int] NOT NULL REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE,
-    [PANEL_ID] [int] NOT NULL PRIMARY KEY REFERENCES [{0}].[DEVICES] ([ID]) ON DELETE CASCADE
-);
-
 CREATE TABLE [SYS_CONTACT_PERSON] (
     [ID]               [int]            IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [NAME]             [nvarchar](50)   NOT NULL,
@@ -397,10 +392,19 @@ CREATE TRIGGER [{0}].[DEVICES_Panels] ON [{0}].[DEVICES] AFTER INSERT AS
     SET NOCOUNT ON
     INSERT INTO [dbo].[Panels] ([id]) SELECT [ID] FROM inserted;
 
-CREATE TABLE [dbo].[CrossTableSitesPanels] (
-    [siteId]  [int] NOT NULL REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE,
-    [panelId] [int] NOT NULL
-);
+-- A panel's site under the names the GUI client and the customer editor read it by; the GUI client's
+-- writes into SYS_SITE_PANEL set or clear the panel's site.
+CREATE VIEW [SYS_SITE_PANEL] AS SELECT [siteId] AS [SITE_ID], [id] AS [PANEL_ID] FROM [dbo].[Panels] WHERE [siteId] IS NOT NULL;
+
+CREATE TRIGGER [SYS_SITE_PANEL_Insert] ON [SYS_SITE_PANEL] INSTEAD OF INSERT AS
+    SET NOCOUNT ON
+    UPDATE [dbo].[Panels] SET [siteId] = inserted.[SITE_ID] FROM inserted WHERE [id] = inserted.[PANEL_ID];
+
+CREATE TRIGGER [SYS_SITE_PANEL_Delete] ON [SYS_SITE_PANEL] INSTEAD OF DELETE AS
+    SET NOCOUNT ON
+    UPDATE [dbo].[Panels] SET [siteId] = NULL FROM deleted WHERE [id] = deleted.[PANEL_ID];
+
+CREATE VIEW [dbo].[CrossTableSitesPanels] AS SELECT [siteId], [id] AS [panelId] FROM [dbo].[Panels] WHERE [siteId] IS NOT NULL;
 
 CREATE TABLE [dbo].[CrossTableSitesCustomers] (
     [siteId]     [int] NOT NULL REFERENCES [dbo].[Sites] ([id]) ON DELETE CASCADE,

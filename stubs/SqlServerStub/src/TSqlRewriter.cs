@@ -70,9 +70,11 @@ namespace SqlServerStub
 		private static readonly Regex CreateProcedure = new Regex(@"\bCREATE\s+PROC(?:EDURE)?\s+(?:(?:\[[^\]]*\]|\w+)\.)?\[?(\w+)\]?[^;]*?\bAS\b\s*([^;]*)", Options);
 
 		// CREATE TRIGGER name ON table AFTER INSERT AS [SET NOCOUNT ON] statement is SQLite's row trigger: the
-		// statement reads the inserted rows (inserted) as the row just inserted.
-		private static readonly Regex CreateTrigger = new Regex(@"\bCREATE\s+TRIGGER\s+(\[[^\]]*\]|\w+)\s+ON\s+(\[[^\]]*\]|\w+)\s+AFTER\s+INSERT\s+AS\s+(?:SET\s+NOCOUNT\s+ON\s+)?([^;]*)", Options);
+		// statement reads the inserted rows (inserted) as the row just inserted. So is one INSTEAD OF INSERT or
+		// DELETE (on a view): its FROM inserted (deleted) goes and inserted.c (deleted.c) is the row's NEW.c (OLD.c).
+		private static readonly Regex CreateTrigger = new Regex(@"\bCREATE\s+TRIGGER\s+(\[[^\]]*\]|\w+)\s+ON\s+(\[[^\]]*\]|\w+)\s+(AFTER\s+INSERT|INSTEAD\s+OF\s+(?:INSERT|DELETE))\s+AS\s+(?:SET\s+NOCOUNT\s+ON\s+)?([^;]*)", Options);
 		private static readonly Regex Inserted = new Regex(@"\binserted\b", Options);
+		private static readonly Regex RowTable = new Regex(@"\s+FROM\s+(?:inserted|deleted)\b|\b(?:(?<new>inserted)|(?<old>deleted))\.", Options);
 
 		/// <summary>
 		/// Splits a script on lines holding only GO; empty batches are dropped.
@@ -100,8 +102,10 @@ namespace SqlServerStub
 			s = Use.Replace(s, "$1");
 			s = CreateSchema.Replace(s, string.Empty);
 			s = Schema.Replace(s, string.Empty);
-			s = CreateTrigger.Replace(s, m => "CREATE TRIGGER " + m.Groups[1].Value + " AFTER INSERT ON " + m.Groups[2].Value + " FOR EACH ROW BEGIN " +
-				Inserted.Replace(m.Groups[3].Value.TrimEnd(), "(SELECT * FROM " + m.Groups[2].Value + " WHERE rowid = NEW.rowid)") + "; END");
+			s = CreateTrigger.Replace(s, m => "CREATE TRIGGER " + m.Groups[1].Value + " " + m.Groups[3].Value + " ON " + m.Groups[2].Value + " FOR EACH ROW BEGIN " +
+				(m.Groups[3].Value.StartsWith("AFTER", System.StringComparison.OrdinalIgnoreCase)
+					? Inserted.Replace(m.Groups[4].Value.TrimEnd(), "(SELECT * FROM " + m.Groups[2].Value + " WHERE rowid = NEW.rowid)")
+					: RowTable.Replace(m.Groups[4].Value.TrimEnd(), r => r.Groups["new"].Success ? "NEW." : r.Groups["old"].Success ? "OLD." : string.Empty)) + "; END");
 			s = Identity.Replace(s, "INTEGER");
 			s = BracketedSizedType.Replace(s, "$1");
 			s = MaxSize.Replace(s, string.Empty);
