@@ -465,8 +465,7 @@ namespace ConfigurationConfig.Customers
         }
 
         /// <summary>
-        /// Returns the distinct site ids referenced by panels. A NULL siteId row makes GetInt32
-        /// throw.
+        /// Returns the distinct site ids referenced by panels; a panel without a site (NULL siteId) names none.
         /// </summary>
         public static ISet<int> GetSitesWithPanels(IUdDbConnectionFactory appDbFactory)
         {
@@ -480,6 +479,8 @@ namespace ConfigurationConfig.Customers
                     int indexSiteId = r.GetOrdinal("siteId");
                     while (r.Read())
                     {
+                        if (r.IsDBNull(indexSiteId))
+                            continue;
                         var siteId = r.GetInt32(indexSiteId);
                         result.Add(siteId);
                     }
