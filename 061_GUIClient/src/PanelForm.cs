@@ -566,8 +566,8 @@ namespace GUIClient
             else if (siteChanged && (actualService != null) && !insertNewPanel)
             {
                 // With no old service to detach from, the stale site assignment of an existing
-                // device is cleared here. StorePanelData then writes the new one, since
-                // skipSite is false.
+                // device is cleared here. AssignInstance then writes the new one, since
+                // skipSite is true.
                 SiteData.ClearPanelSiteAssigment(this.appDbFactory, this.panelData.Id.Value);
             }
 
@@ -579,8 +579,8 @@ namespace GUIClient
                 // buttonCategory_Click.
                 this.panelData.Category = (int)this.textBoxCategory.Tag;
 
-                // A site assignment is added only when the new site has a shared-user service.
-                id = SysPanelData.StorePanelData(this.appDbFactory, this.panelData, skipSite: actualService == null);
+                // Where the new site has a shared-user service, its assignment writes the site.
+                id = SysPanelData.StorePanelData(this.appDbFactory, this.panelData, skipSite: actualService != null);
             }
             catch (Exception ex)
             {
@@ -592,7 +592,7 @@ namespace GUIClient
 
             // Assigning to the new service needs the stored id, so it runs after StorePanelData. A
             // failure here only logs and shows a message. The form still writes parameters and
-            // closes with OK, because the device and its site are already saved.
+            // closes with OK, because the device is already saved.
             if (siteChanged && (actualService != null) && !insertNewPanel)
             {
                 try
