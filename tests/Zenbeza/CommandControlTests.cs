@@ -412,7 +412,7 @@ namespace Tests.Zenbeza
         /// The family's database with the stored panel (the device tests' set-up), made when the
         /// controller first asks for it.
         /// </summary>
-        private sealed class Database : IUdDbConnectionFactory
+        internal sealed class Database : IUdDbConnectionFactory
         {
             internal readonly string Folder = Path.Combine(Path.GetTempPath(), "ZenbezaController" + Guid.NewGuid().ToString("N"));
 

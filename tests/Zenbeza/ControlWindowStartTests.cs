@@ -93,7 +93,7 @@ namespace Tests.Zenbeza
     public sealed class ControlWindowStartTests : IDisposable, IServiceProvider
     {
         private readonly FailureLog failureLog = new FailureLog();
-        private readonly Database database = new Database();
+        private readonly CommandControlControllerTests.Database database = new CommandControlControllerTests.Database();
         private readonly EventHandler<EventUdDevicePerformOperationParameters> performOperation = (sender, e) => { };
         private readonly ZENBEZA.CommandControl.CommandControlController controller;
         private readonly JoinedView joined;
@@ -102,26 +102,6 @@ namespace Tests.Zenbeza
         {
             public bool LogOn => false;
             public void Write(string message) { }
-        }
-
-        /// <summary>
-        /// The family's database with the stored panel (the device tests' set-up).
-        /// </summary>
-        private sealed class Database : IUdDbConnectionFactory
-        {
-            internal readonly string Folder = Path.Combine(Path.GetTempPath(), "ZenbezaWindow" + Guid.NewGuid().ToString("N"));
-
-            public IDbConnection CreateConnection()
-            {
-                string file = Path.Combine(Folder, "Zenbeza.db");
-                if (!File.Exists(file))
-                {
-                    Directory.CreateDirectory(Folder);
-                    CommandControlDeviceTests.StorePanel(file);
-                }
-
-                return CommandControlDeviceTests.Open(file);
-            }
         }
 
         /// <summary>
