@@ -653,7 +653,15 @@ internal sealed partial class PanelDevicePlugin : IUdCommandAndControl, ILogSink
 		int timeout = udConnection.IsReliable ? NonZeroAppSettingHelper("DirectAcceptConnectionTimeout", 20000) : NonZeroAppSettingHelper("SerialAcceptConnectionTimeout", 20000);
 		int repetitions = udConnection.IsReliable ? NonZeroAppSettingHelper("DirectAcceptConnectionRepetitions", 0) : NonZeroAppSettingHelper("SerialAcceptConnectionRepetitions", 3);
 
-		panelConnection.BeginAcceptConnection(timeout, repetitions, fast, EndAcceptConnectionCompleted, EndAcceptConnection, state);
+		try
+		{
+			panelConnection.BeginAcceptConnection(timeout, repetitions, fast, EndAcceptConnectionCompleted, EndAcceptConnection, state);
+		}
+		catch
+		{
+			Upload(state);
+			throw;
+		}
 	}
 
 	private void EndAcceptConnection(IAsyncResult result)
@@ -1033,7 +1041,7 @@ internal sealed partial class PanelDevicePlugin : IUdCommandAndControl, ILogSink
 			}
 			finally
 			{
-				((IUdCommandAndControl)this).StopCommandAndControl();
+				((IActiveSystemControl)panelConnection).StopCommandAndControl();
 				((ICommandController)commandController).Stop();
 				((IUdProgressIndicator)this).Finish();
 				this.UpdateDeviceStateLocal(UdDeviceState.Connected);
@@ -1048,8 +1056,14 @@ internal sealed partial class PanelDevicePlugin : IUdCommandAndControl, ILogSink
 		{
 			((IUdCommandAndControl)this).PerformOperation(1, 9, this.commandController.GetAllAreas(), 0, null);
 		}
-		catch
+		catch (Exception exception)
 		{
+			if (FailureLog.LogOn)
+			{
+				this.FailureLog.Write(string.Format("IUdCommandAndControl.PerformArmAll {0}", exception));
+			}
+			this.Log.Log(UdLogSeverity.Error, 0x00b33100, exception.Message);
+			UpdateDeviceProgressState(GetDeviceIdentifier(), 100, exception.Message, UdLogSeverity.Error);
 		}
 	}
 
@@ -1783,8 +1797,8 @@ internal sealed partial class PanelDevicePlugin : IUdCommandAndControl, ILogSink
 								{
 									eventTime = reader.GetString(0);
 									eventDate = reader.GetString(1);
-									eventLogId = reader.GetString(2);
-									eventLogType = reader.GetString(3);
+									eventLogType = reader.GetString(2);
+									eventLogId = reader.GetString(3);
 									// Rows whose columns are not strings throw in GetString and
 									// are skipped without error. Values are zero-padded, e.g. time
 									// "930" becomes "0930".
