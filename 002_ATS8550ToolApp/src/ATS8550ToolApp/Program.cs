@@ -98,8 +98,8 @@ namespace ATS8550ToolApp
             }
             // When the settings file names no connection, the first connection string in this
             // tool's own config is used.
-            string name = DatabaseConnectionName ?? ConnectionStrings.ConnectionStrings[0].Name;
-            ConnectionStringSettings connectionStringsSectionSettings = ConnectionStrings.ConnectionStrings[name];
+            string name = DatabaseConnectionName ?? FirstLocalConnectionName(ConnectionStrings);
+            ConnectionStringSettings connectionStringsSectionSettings = name == null ? null : ConnectionStrings.ConnectionStrings[name];
             if (connectionStringsSectionSettings == null)
             {
                 throw new Exception("No connection settings!");
@@ -146,6 +146,18 @@ namespace ATS8550ToolApp
                     return null;
                 }
             }
+        }
+
+        private static string FirstLocalConnectionName(ConnectionStringsSection section)
+        {
+            foreach (ConnectionStringSettings settings in section.ConnectionStrings)
+            {
+                if (settings.ElementInformation.IsPresent)
+                {
+                    return settings.Name;
+                }
+            }
+            return null;
         }
 
         private static string GetSettingsLocation()
