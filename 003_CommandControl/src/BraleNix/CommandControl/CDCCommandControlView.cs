@@ -357,7 +357,7 @@ namespace BraleNix.CommandControl
                 // thread and blocks the caller until it completes.
                 MethodInvoker update = delegate
                 {
-                    UpdateFlagItems(this.Controls, deviceFlags);
+                    UpdateFlagItems(this.flagsFlowPanel.Controls, deviceFlags);
                 };
                 if (this.InvokeRequired)
                 {
@@ -1249,12 +1249,13 @@ namespace BraleNix.CommandControl
             EventHandler<EventUdDevicePerformOperationParameters> handler = this.DeviceEvents.Action;
             if (handler != null)
             {
-                // The work item reads visibleIndices when it runs on the thread pool, not when it
-                // is queued. It therefore sees whatever the list holds at that moment.
+                // The work item uses a copy of visibleIndices taken when it is queued, so later
+                // changes to the list do not affect it.
+                List<int> indices = new List<int>(this.visibleIndices);
                 System.Threading.ThreadPool.QueueUserWorkItem(
                     delegate
                     {
-                        RequestDeviceMask(deviceId, this.visibleIndices);
+                        RequestDeviceMask(deviceId, indices);
                     }
                 );
             }
@@ -1415,7 +1416,7 @@ namespace BraleNix.CommandControl
         {
             deviceData.DeviceList = new List<BraleNix.Utilities.RecordData>();
 
-            string query = string.Format("SELECT Idx, Descrip FROM OprRstDataGroupEntry WHERE DgpId = {0} AND DgpOnPanelIndex = {1} Order By Idx", this.dgpId, this.panelId, selectedIndex);
+            string query = string.Format("SELECT Idx, Descrip FROM OprRstDataGroupEntry WHERE DgpId = {0} AND DgpOnPanelIndex = {1} Order By Idx", this.dgpId, selectedIndex);
 
             List<object[]> rows = null;
             using (var connection = this.getContext().Resolve<IUdDbConnectionFactory>().CreateConnection())
