@@ -63,7 +63,7 @@ sealed internal partial class CardUserForm : Form, ColumnSettings
                 ForwardData(data);
                 break;
             case 3:
-                UpdateCardData((int)data[1], (int)data[2], (byte[])data[3]);
+                this.InvokeIfRequired(() => UpdateCardData((int)data[1], (int)data[2], (byte[])data[3]));
                 break;
             case 1:
                 SetUser((int)data[1], (string)data[2]);
@@ -107,7 +107,7 @@ sealed internal partial class CardUserForm : Form, ColumnSettings
         switch ((ViewMode)state)
         {
             case ViewMode.Disconnected:
-                SetState(false, true);
+                SetState(false, false);
                 break;
             case ViewMode.Connected:
                 SetState(true, true);
