@@ -386,7 +386,16 @@ internal abstract partial class CommandHandlerBase<T> : ControlViewBase<T, AreaC
 
         foreach (var eventId in eventIdInactiveAlarmCache)
         {
-            RemoveAlarm(eventId);
+            bool contains;
+            lock (_containsCache)
+            {
+                contains = _containsCache.Remove(eventId);
+            }
+
+            if (contains)
+            {
+                RemoveAlarm(eventId);
+            }
         }
 
         return true;
