@@ -129,7 +129,8 @@ sealed partial class ResetCodeDialog : Form
         if (displayCol == null)
           continue;
 
-        if (!_itemMap.TryGetValue(displayCol.Name, out var rowColInfo))
+        if (!_itemMap.TryGetValue(displayCol.Name, out var rowColInfo)
+            && !_itemMap.TryGetValue("Acc_Comando." + displayCol.Name, out rowColInfo))
           continue;
 
         var value = rowColInfo.GetValue(row, null);
@@ -153,7 +154,7 @@ sealed partial class ResetCodeDialog : Form
       var sqlColumns = new System.Text.StringBuilder("Select ");
 
       foreach (var enhancedColumn in ColumnDefinition.Columns)
-        sqlColumns.Append("[Acc_Comando].[").Append(enhancedColumn.Name).Append(']');
+        sqlColumns.Append("[Acc_Comando].[").Append(enhancedColumn.Name).Append("], ");
 
       sqlColumns.Append("[Acc_Comando.Id_Comando] ");
 
