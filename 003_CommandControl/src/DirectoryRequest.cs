@@ -143,6 +143,7 @@ internal sealed class DirectoryRequest : CameraOperation
             // Next image id is always 0 for directory entries.
             var data = new PictureData(imageId, flags, imageTime, alarmType, size, partNumber, 0);
             OnGetPicture(data);
+            IncrementImages();
         }
     }
 
