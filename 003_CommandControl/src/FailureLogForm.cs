@@ -39,11 +39,12 @@ internal sealed class FailureLogForm : Form, ColumnSettings
 		dispatcher = new ActionDispatcher(this);
 
 		// The result image is loaded once from an embedded resource. Image.FromStream needs the
-		// stream to stay open for the image's lifetime, so disposing the stream here is a known
-		// constraint of that API.
+		// stream to stay open for the image's lifetime, so the image is copied into a Bitmap
+		// before the stream is disposed.
 		using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(ResourceStrings.aze(366792077)))
+		using (var image = Image.FromStream(stream))
 		{
-			resultImage = Image.FromStream(stream);
+			resultImage = new Bitmap(image);
 		}
 
 		actionButton.Click += ((ColumnSettings)this).RunAction;
@@ -163,6 +164,7 @@ internal sealed class FailureLogForm : Form, ColumnSettings
 
 			item.SubItems[0].Text = record.o;
 			item.SubItems[1].Text = record.s;
+			item.SubItems[2].Text = record.a;
 
 			switch (record.t)
 			{
@@ -331,18 +333,18 @@ internal sealed class FailureLogForm : Form, ColumnSettings
 		{
 			var wasVisible = Visible;
 
-			if (!wasVisible)
+			if (wasVisible)
 			{
-				Show();
+				Hide();
 			}
 
 			Focus();
 
 			ShowDialog(owner);
 
-			if (!wasVisible)
+			if (wasVisible)
 			{
-				Hide();
+				Show();
 			}
 		}
 
