@@ -90,13 +90,14 @@ internal sealed class PirCamCommandHandler : ControlViewBase<IControlCamera, Com
             case PirCamCommand.GetPEPs:
                 if (ControlTarget() != null)
                 {
-                    // A handler is added on every GetPEPs, so repeated calls add it again.
+                    // The handler is removed before it is added, so repeated calls keep a single one.
+                    ControlTarget().OnLogEvent -= OnLogEvent;
                     ControlTarget().OnLogEvent += OnLogEvent;
                 }
 
                 PEBData[] pebs = null;
                 var data = new Dictionary<int, CameraData[]>();
-                pebs = ControlTarget().GetPebs();
+                pebs = ControlTarget() != null ? ControlTarget().GetPebs() : null;
                 // No boards means no reply is raised at all.
                 if (pebs == null) return;
 
@@ -338,8 +339,12 @@ internal sealed class PirCamCommandHandler : ControlViewBase<IControlCamera, Com
 
     public void CancelCurrentOperation()
     {
-        // Throws if no directory request or picture download has been started since construction.
-        m_operation.Abort();
+        // Cancels every running operation, then aborts the current directory request or picture
+        // download, if any.
+        var cancel = m_cancelCommand;
+        if (cancel != null) cancel();
+        var operation = m_operation;
+        if (operation != null) operation.Abort();
         RaiseActionChanged((short)PirCamCommand.Cancelled, new object[] { 0 });
     }
 
@@ -368,6 +373,7 @@ internal sealed class PirCamCommandHandler : ControlViewBase<IControlCamera, Com
     void OnOperationFinished(IOperation control, Exception exception)
     {
         m_cancelCommand -= control.Cancel;
+        if (ReferenceEquals(m_operation, control)) m_operation = null;
         control.CloseService(OnOperationFinished);
     }
 
