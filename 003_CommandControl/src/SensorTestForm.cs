@@ -190,7 +190,7 @@ internal sealed partial class SensorTestForm : Form, ColumnSettings
 
 	/// <summary>
 	/// Shows the form modally on the UI thread and returns true only when it closed with OK. If the
-	/// form was hidden beforehand, it is hidden again afterwards.
+	/// form was visible beforehand, it is hidden for the dialog and shown again afterwards.
 	/// </summary>
 	bool ColumnSettings.CanRemove(IWin32Window owner)
 	{
@@ -202,18 +202,18 @@ internal sealed partial class SensorTestForm : Form, ColumnSettings
 			{
 				var wasVisible = Visible;
 
-				if (!wasVisible)
+				if (wasVisible)
 				{
-					Show();
+					Hide();
 				}
 
 				Focus();
 
 				result = DialogResult.OK == ShowDialog(owner);
 
-				if (!wasVisible)
+				if (wasVisible)
 				{
-					Hide();
+					Show();
 				}
 			});
 
