@@ -523,9 +523,7 @@ internal sealed partial class AtsDeviceConfigurator : IDeviceConfigurator
         return false;
       if (!slotUpdater.CanStore(schedule.IdSchedule, newValue))
         return false;
-      // Apply runs before the consistency checks below. A later rejection returns false after the
-      // slot change has already been applied.
-      slotUpdater.Apply(schedule.IdSchedule, newValue);
+      // Apply runs only after the consistency checks below have all passed.
 
       // Start, end and days fail immediately. Holidays, exceptions and usage are combined through
       // valid, and are skipped once an earlier one has failed.
@@ -547,6 +545,7 @@ internal sealed partial class AtsDeviceConfigurator : IDeviceConfigurator
       }
       if (!valid)
         return false;
+      slotUpdater.Apply(schedule.IdSchedule, newValue);
     }
 
     if (devType.Equals(RasDevice.ToString(), StringComparison.InvariantCultureIgnoreCase)
@@ -1166,7 +1165,7 @@ internal sealed partial class AtsDeviceConfigurator : IDeviceConfigurator
       return DeviceDeleteResult.None;
     }
     // Records are deleted by controller number first. Further down, a second delete by controller
-    // record id runs only if rows were removed.
+    // number runs only if rows were removed.
     DeviceDataCleaner.DeleteDeviceRecords(panelId, DgpDevice, controllerNumber, _dbCmd);
 
     removed = 0;
@@ -1215,7 +1214,7 @@ internal sealed partial class AtsDeviceConfigurator : IDeviceConfigurator
     removed += _dbCmd.ExecuteNonQuery();
     // Device records are cleared again only when at least one row was removed.
     if (removed > 0)
-      DeviceDataCleaner.DeleteDeviceRecords(_panelId, DgpDevice, controllerId, _dbCmd);
+      DeviceDataCleaner.DeleteDeviceRecords(_panelId, DgpDevice, controllerNumber, _dbCmd);
     return DeviceDeleteResult.Deleted;
   }
 
@@ -2198,7 +2197,7 @@ internal sealed partial class AtsDeviceConfigurator : IDeviceConfigurator
       return DeviceDeleteResult.None;
 
     StringBuilder condition = new StringBuilder();
-    string range = SqlCommandBuilder.BuildINConditions(device.IndexField, first, last, second);
+    string range = SqlCommandBuilder.BuildINConditions(node.IndexField, first, last, second);
     condition.Append(node.PanelField);
     condition.Append(StringTable.Get(-1942055671));
     condition.Append(_panelId);
