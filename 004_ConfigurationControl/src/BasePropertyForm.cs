@@ -256,7 +256,7 @@ internal abstract class BasePropertyForm : Form
         parmVals = new System.Collections.ArrayList();
         string modifyData = String.Format(
             "SELECT p0.id FROM panel_types p0, panel_type_levels_2_8 p1 WHERE p0.id != {0} AND p1.n = {1} AND p0.panel = {2} AND p1.id = p0.{3}",
-            GetItemKey(), "n", "panel_id", PanelId);
+            GetItemKey(), "n", PanelId, "panel_id");
         foundVals = ZalvaRel.Configuration.DBMgr.GetSingleValuesArray(DbCommand,
             modifyData);
 
@@ -297,8 +297,9 @@ internal abstract class BasePropertyForm : Form
         OnPropertyBound(PropertyBuilders[specCenter], this.GetValueKey(), recordId);
         PropertyBuilders[specCenter].ApplyTypesModifiers();
         parentGrid.SelectedObject = PropertyBuilders[specCenter].GetPropertyBag();
-        // The handler is added on every bind, so binding the same grid more than once makes each
-        // edit run the handler once per bind.
+        // The handler is removed before it is added, so each edit runs it once however often the
+        // grid is bound.
+        parentGrid.PropertyValueChanged -= new PropertyValueChangedEventHandler(this.PropertyValueChanged);
         parentGrid.PropertyValueChanged += new PropertyValueChangedEventHandler(this.PropertyValueChanged);
         parentGrid.Invalidate();
         parentGrid.Refresh();
@@ -334,9 +335,8 @@ internal abstract class BasePropertyForm : Form
         DbCommand.Parameters.Add(CreateParameter(DbCommand, string.Format("@{0}", GetItemKey()), DbType.Int32, Sequence));
         var result = DbCommand.ExecuteScalar();
         DbCommand.Parameters.Clear();
-        // A DBNull result is not null and would fail the int cast below. Only a missing row
-        // returns false here.
-        if (result == null)
+        // A missing row or a NULL column returns false here.
+        if (result == null || result is DBNull)
         {
             return false;
         }
@@ -433,9 +433,9 @@ internal abstract class BasePropertyForm : Form
             );
             DbCommand.Parameters.Clear();
             DbCommand.Parameters.Add(CreateParameter(DbCommand, $"@nodeID",
-                DbType.Int32, PanelId));
-            DbCommand.Parameters.Add(CreateParameter(DbCommand, $"@panel_Type_ID",
                 DbType.Int32, Sequence));
+            DbCommand.Parameters.Add(CreateParameter(DbCommand, $"@panel_Type_ID",
+                DbType.Int32, PanelId));
             DbCommand.CommandText = updateStringForEasternWesternMountStatus;
             DbCommand.ExecuteScalar();
             DbCommand.Parameters.Clear();
@@ -450,9 +450,9 @@ internal abstract class BasePropertyForm : Form
             );
             DbCommand.Parameters.Clear();
             DbCommand.Parameters.Add(CreateParameter(DbCommand, $"@nodeID",
-                DbType.Int32, PanelId));
-            DbCommand.Parameters.Add(CreateParameter(DbCommand, $"@panel_Type_ID",
                 DbType.Int32, Sequence));
+            DbCommand.Parameters.Add(CreateParameter(DbCommand, $"@panel_Type_ID",
+                DbType.Int32, PanelId));
             DbCommand.CommandText = updateStringForEasternWesternMountStatus;
             DbCommand.ExecuteScalar();
             DbCommand.Parameters.Clear();
@@ -519,7 +519,7 @@ internal abstract class BasePropertyForm : Form
         {
             modifyData = String.Format(
                 "SELECT p0.id FROM panel_types p0, panel_type_levels_2_8 p1 WHERE p0.id != {0} AND p1.n = {1} AND p0.panel = {2} AND p1.id = p0.{3}",
-                GetItemKey(), "n", "panel_id", PanelId);
+                GetItemKey(), "n", PanelId, "panel_id");
             var allNodesUpdatedArray = ZalvaRel.Configuration.DBMgr.GetSingleValuesArray(
                 DbCommand, modifyData);
             if (allNodesUpdatedArray.Count > 0)
