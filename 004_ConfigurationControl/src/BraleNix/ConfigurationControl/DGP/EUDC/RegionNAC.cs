@@ -71,9 +71,12 @@ namespace BraleNix.ConfigurationControl.DGP.EUDC
             }
 
             this.cboRegion.Items.AddRange(this.regionList.Values.ToArray());
-            // Throws if the panel has no regions, because index 0 does not exist in an empty
-            // combo.
-            this.cboRegion.SelectedIndex = 0;
+            // Selects the first region when the panel has any. An empty combo keeps no
+            // selection.
+            if (this.cboRegion.Items.Count > 0)
+            {
+                this.cboRegion.SelectedIndex = 0;
+            }
 
             // An unusable name skips reading the current value, so the dialog shows the "none"
             // state from NoRegion.
