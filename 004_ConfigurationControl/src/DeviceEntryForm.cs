@@ -13,7 +13,7 @@ using ZalvaRel.Extensions;
 #pragma warning disable 1591 // Отсутствует комментарий XML для открытого видимого типа или члена
 /// <summary>
 /// Dialog for one device row in PROJECTS_DEVICES, keyed by project and device id. OK inserts or
-/// updates the row, No deletes it, Cancel changes nothing. OK and No then clean dependent records
+/// updates the row, No deletes it, Cancel changes nothing. OK and No also clean dependent records
 /// and refresh the reports.
 /// </summary>
 internal sealed class DeviceEntryForm : Form
@@ -132,16 +132,16 @@ internal sealed class DeviceEntryForm : Form
                 {
                     CreateRecord();
                 } // конец вложенного else
-                // Cleaning runs after the insert, update or delete, so it reads the project rows
-                // as they are after the change.
+                // Cleaning runs after the insert or update, so it reads the device row as it is
+                // after the change.
                 CleanDeviceRecords();
                 _updateReportAction();
                 break;
             } // конец секции case OK
             case DialogResult.No:
             {
-                DeleteRecord();
                 CleanDeviceRecords();
+                DeleteRecord();
                 _updateReportAction();
                 break;
             } // конец секции case No
@@ -183,10 +183,11 @@ internal sealed class DeviceEntryForm : Form
     { // Метод извлекает данные устройства проекта и удаляет связанные с ним записи.
         using(IDbCommand update = _connection.CreateCommand())
         {
-            // Only the first project row is read, and Read is not checked. A project with no rows
+            // Only the row of this device is read, and Read is not checked. A device with no row
             // makes GetInt32 throw.
-            update.CommandText = "SELECT ProjectDeviceId, DeviceIndex FROM PROJECTS_DEVICES WHERE ProjectId = :ProjectId";
+            update.CommandText = "SELECT ProjectDeviceId, DeviceIndex FROM PROJECTS_DEVICES WHERE ProjectId = :ProjectId AND DeviceId = :DeviceId";
             update.AddParameter("ProjectId", DbType.Int32).Value = _projectId;
+            update.AddParameter("DeviceId", DbType.Int32).Value = _deviceId;
             int projectDeviceId;
             int deviceIndex;
             using(IDataReader reader = update.ExecuteReader())
@@ -196,8 +197,8 @@ internal sealed class DeviceEntryForm : Form
                 projectDeviceId = reader.GetInt32(0);
                 deviceIndex = reader.GetInt32(1);
             } // конец using чтения
-            // The same command object is reused for the cleanup, so the ProjectId parameter must
-            // be cleared first.
+            // The same command object is reused for the cleanup, so the ProjectId and DeviceId
+            // parameters must be cleared first.
             update.Parameters.Clear();
             DeviceDataCleaner.DeleteDeviceRecords(projectDeviceId, ATSDevices.DPR, deviceIndex, update);
         } // конец using команды
