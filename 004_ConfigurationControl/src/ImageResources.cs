@@ -81,19 +81,21 @@ internal static class ImageResources
 
     internal static Image LoadImage(string pName)
     {
-        // The resource stream is disposed as soon as the bitmap is built, but GDI+ may keep
-        // reading the stream later.
+        // The resource stream is disposed as soon as the bitmap is built, so the bitmap is
+        // copied first and the copy does not read the stream later.
         using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(StringTable.Get(-1942064629) + pName))
+        using (var source = new Bitmap(stream))
         {
-            return new Bitmap(stream);
+            return new Bitmap(source);
         }
     }
 
     internal static Bitmap LoadBitmap(string pName)
     {
         using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(StringTable.Get(-1942064629) + pName))
+        using (var source = new Bitmap(stream))
         {
-            return new Bitmap(stream);
+            return new Bitmap(source);
         }
     }
 
