@@ -28,6 +28,7 @@ internal sealed partial class LookupTable
         // The whole resource is read and parsed once for each table, and the entries are held as
         // an array so later lookups do not touch the XML again.
         mEntries = ReadEntries(LoadDocument(), pDesign).ToArray();
+        SetQuery(pDesign);
     }
     #endregion
 
