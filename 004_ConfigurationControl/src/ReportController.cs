@@ -93,6 +93,10 @@ internal sealed partial class ReportController
         if(reportGraphicalElementLink.DBIndex == 0 && reportGraphicalElementLink.DeviceIndex == 0)
         {
             reportGraphicalElementLink = ResolveParent(reportGraphicalElementLink);
+            if(reportGraphicalElementLink == null)
+            {
+                return;
+            } // конец if
         } // конец if
         AddDeviceForm dialog = new AddDeviceForm(_addDeviceAction) { Owner = (Window)tree.Parent, WindowStartupLocation = WindowStartupLocation.CenterOwner };
         try
@@ -144,6 +148,10 @@ internal sealed partial class ReportController
         if(reportGraphicalElementLink2.DBIndex == 0 && reportGraphicalElementLink2.DeviceIndex == 0)
         {
             reportGraphicalElementLink2 = ResolveParent(reportGraphicalElementLink2);
+            if(reportGraphicalElementLink2 == null)
+            {
+                return;
+            } // конец if
         } // конец if
         AddDeviceForm dialog = new AddDeviceForm(_addDeviceAction) { Owner = (Window)tree.Parent, WindowStartupLocation = WindowStartupLocation.CenterOwner };
         try
