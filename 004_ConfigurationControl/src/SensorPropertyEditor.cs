@@ -94,7 +94,7 @@ internal sealed class SensorPropertyEditor
         var context = sender as ContextMenu;
         // The copy item is enabled only when the selected entry has a value, so an empty entry
         // cannot be copied.
-        if (!(context.MenuItems[0].Tag as PropertyGrid).SelectedGridItem.Value.ToString().Equals(string.Empty, StringComparison.InvariantCulture))
+        if (!Convert.ToString((context.MenuItems[0].Tag as PropertyGrid).SelectedGridItem.Value).Equals(string.Empty, StringComparison.InvariantCulture))
         {
             context.MenuItems[0].Enabled = true;
         }
