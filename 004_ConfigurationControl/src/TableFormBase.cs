@@ -125,7 +125,7 @@ internal class TableFormBase
                 }
                 else if (val <= ((baseValue - 1) * 16))
                 {
-                    combobox_value = val + (baseValue * 16);
+                    combobox_value = val + ((baseValue - 1) * 16);
                 }
                 else if ((val > ((baseValue + 1) * 16)) && (baseValue > 1))
                 {
