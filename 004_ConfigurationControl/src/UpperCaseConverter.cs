@@ -10,9 +10,9 @@ internal sealed class UpperCaseConverter : StringConverterValidate
 {
 	public override bool Validate(PropBag propbag, string value)
 	{
-		// The alternation is split at the middle "|". The first branch is anchored only at the
-		// start and the second only at the end, so a longer string can still match either branch.
-		return Regex.IsMatch(value, "^(?:Channel)(?:[012]x?[0-9]|3[0-2]|0?[1-9])|Channel(?:3[3-9]|4[0-9]|5[0-4])$");
+		// The whole alternation is grouped and anchored at both ends, so only a complete
+		// channel name matches either branch.
+		return Regex.IsMatch(value, "^(?:(?:Channel)(?:[012]x?[0-9]|3[0-2]|0?[1-9])|Channel(?:3[3-9]|4[0-9]|5[0-4]))$");
 	}
 
 	public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
