@@ -15,6 +15,7 @@ internal sealed partial class DatePickerDialog : Form
         InitializeComponent();
         // This value is returned by SelectedDate unless OK replaces it.
         _timeValue = timeValue;
+        _dateTimePicker.Value = timeValue;
     }
 
     // Accessors:
