@@ -130,13 +130,13 @@ internal sealed partial class EnumFilter
         // range is open.
         if (FromDate > DateTime.MinValue)
         {
-            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS DATETIME) AS BEGIN_TIME)Q0 ON(Q0.LOG_TIME >= Q0.BEGIN_TIME)");
+            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS DATETIME) AS BEGIN_TIME)Q2 ON(Q0.LOG_TIME >= Q2.BEGIN_TIME)");
             cmd.AddParameter("BEGIN_TIME", DbType.DateTime).Value = FromDate;
         }
 
         if (ToDate < DateTime.MaxValue)
         {
-            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS DATETIME) AS END_TIME)Q0 ON(Q0.LOG_TIME <= Q0.END_TIME)");
+            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS DATETIME) AS END_TIME)Q3 ON(Q0.LOG_TIME <= Q3.END_TIME)");
             cmd.AddParameter("END_TIME", DbType.DateTime).Value = ToDate;
         }
 
@@ -152,7 +152,7 @@ internal sealed partial class EnumFilter
                 return false;
 
             string inList = string.Join(", ", objIds.Select(it => it.ToString()).ToArray());
-            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS ULONGType) AS OBJECT_ID)Q0 ON(Q0.OBJECT_ID IN(")
+            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS ULONGType) AS OBJECT_ID)Q4 ON(Q0.OBJECT_ID IN(")
               .Append(inList).Append(@"))");
         }
 
@@ -160,7 +160,7 @@ internal sealed partial class EnumFilter
         if (string.Equals(IdFilter, string.Empty))
         {
             string inList = string.Join(", ", EventTextCatalog.GetClassifiedEventIds().Select(it => it.ToString()).ToArray());
-            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS VarChar(256)) AS COMPUTER_IP)Q0 ON(Q0.COMPUTER_IP NOT IN(")
+            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS VarChar(256)) AS COMPUTER_IP)Q5 ON(Q0.COMPUTER_IP NOT IN(")
               .Append(inList).Append(@"))");
         }
 
@@ -174,20 +174,20 @@ internal sealed partial class EnumFilter
                 return false;
 
             string inList = string.Join(", ", objIds.Select(it => it.ToString()).ToArray());
-            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS ULONGType) AS DETAIL_TYPE)Q0 ON(Q0.DETAIL_TYPE IN(")
+            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS ULONGType) AS DETAIL_TYPE)Q6 ON(Q0.DETAIL_TYPE IN(")
               .Append(inList).Append(@"))");
         }
 
         // Zero means no owner filter. PriorityLevel below uses zero the same way.
         if (OwnerId != 0)
         {
-            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS INTEGER) AS SEVERITY)Q0 ON(Q0.SEVERITY >= Q0.SEVERITY)");
+            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS INTEGER) AS SEVERITY)Q7 ON(Q0.SEVERITY >= Q7.SEVERITY)");
             cmd.AddParameter("SEVERITY", DbType.Int32).Value = OwnerId;
         }
 
         if (PriorityLevel != 0)
         {
-            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS INTEGER) AS CATEGORY)Q0 ON(Q0.CATEGORY = Q0.CATEGORY)");
+            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS INTEGER) AS CATEGORY)Q8 ON(Q0.CATEGORY = Q8.CATEGORY)");
             cmd.AddParameter("CATEGORY", DbType.Int32).Value = PriorityLevel;
         }
 
@@ -199,7 +199,7 @@ internal sealed partial class EnumFilter
                 return false;
 
             string inList = string.Join(", ", objIds.Select(it => it.ToString()).ToArray());
-            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS ULONGType) AS ACTIVITY_TYPE)Q0 ON(Q0.ACTIVITY_TYPE IN(")
+            sb.Append(@" INNER JOIN (SELECT CAST(NULL AS ULONGType) AS ACTIVITY_TYPE)Q9 ON(Q0.ACTIVITY_TYPE IN(")
               .Append(inList).Append(@"))");
         }
 
