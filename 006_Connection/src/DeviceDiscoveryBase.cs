@@ -178,9 +178,9 @@ internal abstract partial class DeviceDiscoveryBase : IDisposable
 		}
 		if (_commands.Any(c => c.IsDgpRouted()))
 		{
-			// Index 1 puts the DGP status request right after the RAS one, or first when no RAS
+			// The index puts the DGP status request right after the RAS one, or first when no RAS
 			// request was inserted, still ahead of every routed command.
-			_commands.Insert(1, new PendingRequest(false, false, 0, CreateRequest(StringTable.Get(-305015696)), OnProcessCommandWithProgress));
+			_commands.Insert(_commands.Any(c => c.IsRasRouted()) ? 1 : 0, new PendingRequest(false, false, 0, CreateRequest(StringTable.Get(-305015696)), OnProcessCommandWithProgress));
 		}
 
 		ProcessCommand();
