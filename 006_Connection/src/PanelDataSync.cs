@@ -205,9 +205,11 @@ internal sealed class PanelDataSync : DeviceSessionBase
 			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305087229));
 			using (IDataReader dataReader = dbCommand.ExecuteReader())
 			{
-				// The return value of Read is not checked, so if the panel has no settings row the
-				// GetInt32 calls below throw.
-				dataReader.Read();
+				// If the panel has no settings row there is nothing to load.
+				if (!dataReader.Read())
+				{
+					return;
+				}
 				imessage.SetProperty(StringTable.aeq(-305101441), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305096847))));
 				imessage.SetProperty(StringTable.aeq(-305099306), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305096832))));
 				imessage.SetProperty(StringTable.aeq(-305099295), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305096747))));
