@@ -251,7 +251,7 @@ sealed class XmlStatusReport : DeviceDiscoveryBase
         this.GetXmlWriter().WriteStartElement(XmlStringResources.TagEntries);
         for (int i = 1; i <= message.Count; ++i)
         {
-            int level = (int)message.GetProperty(PropertyNames.Level, i, typeof(Int32));
+            int level = (int)message.GetProperty(PropertyNames.Level, i - 1, typeof(Int32));
             // Each entry's threshold is scaled from the page threshold by its level.
             int levelThreshold = ValueConverter.ScaleThreshold(level, threshold);
             this.GetXmlWriter().WriteStartElement(XmlStringResources.TagEntry);
