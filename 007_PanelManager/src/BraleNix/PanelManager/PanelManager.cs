@@ -294,6 +294,7 @@ namespace BraleNix.PanelManager
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 
@@ -1059,11 +1060,11 @@ namespace BraleNix.PanelManager
 
 		public void RestoreDevice(Stream source)
 		{
-			// Existing lookup rows are removed before the restored XML is loaded, and the XML is
-			// parsed only after the removal.
-			RemoveLookupData();
+			// Existing lookup rows are removed before the restored XML is loaded, and only after
+			// the XML has been parsed.
 			XmlDocument xdoc = new XmlDocument();
 			xdoc.Load(source);
+			RemoveLookupData();
 			using (IDbConnection connection = context.Resolve<IUdDbConnectionFactory>().CreateConnection())
 				LoadPanel(CurrentTemplateManager, xdoc, connection, false, GetDeviceId());
 		}
@@ -1350,9 +1351,9 @@ namespace BraleNix.PanelManager
 				// convert boolean values to text
 				foreach (XmlNode node in xdoc.SelectNodes("//*/boolean"))
 				{
-					// Only elements literally named BOOL in any case are rewritten; an element
-					// without content becomes "False".
-					if (node.Name.Equals("BOOL", StringComparison.InvariantCultureIgnoreCase))
+					// Only elements whose type attribute is BOOL in any case are rewritten; an
+					// element without content becomes "False".
+					if (((XmlElement)node).GetAttribute("type").Equals("BOOL", StringComparison.InvariantCultureIgnoreCase))
 						node.InnerText = node != null && node.FirstChild != null && node.InnerText.Equals("1", StringComparison.InvariantCultureIgnoreCase) ? "True" : "False";
 				}
 
@@ -1687,7 +1688,7 @@ namespace BraleNix.PanelManager
 							{
 								// The device list is used only when one exists at the converted
 								// position; otherwise the node index stays out of the description.
-								if (eventNodeIndex.FirstChild != null && eventSrcType.FirstChild != null && eventNodeTypeList != null && eventNodeTypeList.Count > srcTypeIndex && eventNodeTypeList[srcTypeIndex] != null)
+								if (eventNodeIndex.FirstChild != null && eventSrcType != null && eventSrcType.FirstChild != null && eventNodeTypeList != null && eventNodeTypeList.Count > srcTypeIndex && eventNodeTypeList[srcTypeIndex] != null)
 								{
 									int devIndex;
 									if (int.TryParse(eventNodeIndex.FirstChild.Value, out devIndex))
