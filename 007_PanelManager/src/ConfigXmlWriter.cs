@@ -364,8 +364,8 @@ sealed class ConfigXmlWriter
         XPathNavigator auxref = mref.SelectSingleNode("./CCIFF");
         string auxstr = auxref != null ? auxref.Value : null;
         if (auxstr == StringTable.ki(-700307450) || auxstr == StringTable.ki(-700307503) || auxstr == StringTable.ki(-700288417))
-            return res ?? StringTable.ki(-700307490);
-        return StringTable.ki(-700288221);
+            return StringTable.ki(-700307490);
+        return res ?? StringTable.ki(-700288221);
     }
 
     static object BuildCalledNamesDisplayValue(PanelVersion v, XPathNavigator exref, XPathNavigator mref, XPathNavigator sref, XPathNavigator cref)
