@@ -410,10 +410,9 @@ internal sealed partial class FirmwareUpgradeDialog : Form
 			MessageBox.Show(FormatHelper.dp());
 			return;
 		}
-		context.Model = (PanelModel)Enum.Parse(typeof(PanelModel), context.Panel.lb());
-		// The loaded model must already be one of the listed upgrade targets. The cast assumes the
-		// model list's data source is the IList set in UpdateUpgradeModels.
-		if (!(this.newModelText.DataSource as IList<PanelModel>).Contains(context.Model))
+		// The loaded model must already be one of the listed upgrade targets. A model list without
+		// the IList set in UpdateUpgradeModels has no targets.
+		if (!Enum.TryParse(context.Panel.lb(), out context.Model) || !(this.newModelText.DataSource is IList<PanelModel> upgradeModels) || !upgradeModels.Contains(context.Model))
 		{
 			MessageBox.Show(string.Format(FormatHelper.dr(), context.Panel.lb()));
 			return;
