@@ -568,7 +568,7 @@ namespace BraleNix.Utilities
 
     private static string GetDeviceDescription(ulong x)
     {
-      return string.Format("{0} D{1} G{2}", CultureResources.GetString("Domain"), x >> 32, CultureResources.GetString("device.group4"), (uint)x);
+      return string.Format("{0} D{1} {2} G{3}", CultureResources.GetString("Domain"), x >> 32, CultureResources.GetString("device.group4"), (uint)x);
     }
 
     /// <summary>
