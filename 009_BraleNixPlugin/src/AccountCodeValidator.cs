@@ -177,11 +177,10 @@ internal sealed class AccountCodeValidator : IUdAccountCodeValidation
                 if (this._accountValidatorHelper.IsGuidInDB(physicalConnectionID))
                 {
                     int? maybeIdPanel = this._accountValidatorHelper.GetPanelId(physicalConnectionID);
-                    // A missing panel ID ends in BadFirmwareVersion; the cast in the next line is
-                    // then evaluated on a null value.
+                    // A missing panel ID ends in BadFirmwareVersion with an empty error message.
                     if (!maybeIdPanel.HasValue || !this._accountValidatorHelper.CheckPanelFirmware(maybeIdPanel.Value, deviceInfo))
                     {
-                        errorMessage = this._accountValidatorHelper.GetPanelName((int)this._accountValidatorHelper.GetPanelId(physicalConnectionID));
+                        errorMessage = maybeIdPanel.HasValue ? this._accountValidatorHelper.GetPanelName(maybeIdPanel.Value) : string.Empty;
                         return UdAccVerificationStatus.BadFirmwareVersion;
                     }
                     else
