@@ -31,7 +31,7 @@ namespace BraleNixPlugin
 
 			// PipeOptions.Asynchronous is needed for the BeginRead/BeginWrite calls below to run
 			// as overlapped I/O.
-			this.pipe = new NamedPipeClientStream("127.0.0.1/luna", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+			this.pipe = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
 			Diagnostics2.abf().WriteLine("Named pipe client is created: {0}", pipeName);
 
 
