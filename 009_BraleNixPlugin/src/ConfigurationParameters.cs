@@ -56,7 +56,7 @@ internal sealed class ConfigurationParameters : IUdConfigurationParameters, IUdT
     /// </summary>
     private static readonly Predicate<string>[] _rules =
     {
-        IsValidUserName, IsValidPassword, IsValidPassword, IsValidPin
+        IsValidUserName, IsValidPassword, IsValidPin, IsValidPin
     };
 
     /// <summary>
