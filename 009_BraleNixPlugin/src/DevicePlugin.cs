@@ -731,6 +731,28 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
   {
   }
 
+  private List<KeyValuePair<int, int>> TakePendingCdcUpgrades()
+  {
+    lock (this.pendingCdcUpgrades)
+    {
+      List<KeyValuePair<int, int>> batch = this.pendingCdcUpgrades.ToList<KeyValuePair<int, int>>();
+      this.pendingCdcUpgrades.Clear();
+      // An empty queue ends the batch, so the next request schedules a new worker.
+      if (batch.Count == 0)
+        this.cdcUpgradeRunning = false;
+      return batch;
+    }
+  }
+
+  private IEnumerable<KeyValuePair<int, int>> DrainPendingCdcUpgrades()
+  {
+    for (List<KeyValuePair<int, int>> batch = this.TakePendingCdcUpgrades(); batch.Count > 0; batch = this.TakePendingCdcUpgrades())
+    {
+      foreach (KeyValuePair<int, int> upgrade in batch)
+        yield return upgrade;
+    }
+  }
+
   internal Control GetHostControl() => (Control) this.hostControl;
 
   internal void DisposeViews()
@@ -912,7 +934,7 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
       }
       finally
       {
-        ((IUdCommandAndControl) this).StopCommandAndControl();
+        ((IActiveSystemControl) this.panelConnection).StopCommandAndControl();
         ((BraleNix.CommandControl.IX500CommandController) this.commandController).Stop();
         ((IUdProgressIndicator) this).Finish();
         this.ChangeDeviceState(UdDeviceState.Connected);
@@ -1449,6 +1471,7 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
         {
           if (this.GetFailureLog().LogOn)
             this.GetFailureLog().Write(string.Format(StringDecoder.Decode(-721631535), (object) "***", (object) ex));
+          throw;
         }
         ((IUdProgressIndicator) this).Progress(100, ResourceStrings.LocalizedText111());
         this.GetContextLog().Log(UdLogSeverity.Information, 11994371, ResourceStrings.LocalizedText111());
@@ -1892,7 +1915,8 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
           panelClass = HardwareClass.Cdc;
           // The blob id is the key, so queuing the same blob twice throws from Dictionary.Add
           // before the state changes.
-          this.pendingCdcUpgrades.Add(blobId, cdcSlot);
+          lock (this.pendingCdcUpgrades)
+            this.pendingCdcUpgrades.Add(blobId, cdcSlot);
           break;
         default:
           // Standard and Extended both flash as the Standard variant, and Advanced as Advanced.
@@ -1927,7 +1951,8 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
     {
       using (IDbConnection connection = ServiceProviderExtensions.Resolve<IUdDbConnectionFactory>((IServiceProvider) this.GetContext()).CreateConnection())
         BlobStorage.DeleteBlob(connection, blobId);
-      this.pendingCdcUpgrades.Remove(blobId);
+      lock (this.pendingCdcUpgrades)
+        this.pendingCdcUpgrades.Remove(blobId);
       // The two codes tell the log whether the panel could not be classified at all (None) or was
       // classified but refused this file.
       int code = panelClass == HardwareClass.None ? 660480 : 1579008;
@@ -1979,7 +2004,7 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
             // The 20 second wait gives other CDC requests time to join pendingCdcUpgrades, so one
             // worker flashes the whole batch in a single pass.
             Thread.Sleep(TimeSpan.FromSeconds(20.0));
-            foreach (KeyValuePair<int, int> upgrade in this.pendingCdcUpgrades)
+            foreach (KeyValuePair<int, int> upgrade in this.DrainPendingCdcUpgrades())
             {
               try
               {
@@ -2005,10 +2030,8 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
             }
             this.ChangeDeviceState(UdDeviceState.Connected);
             ((IUdProgressIndicator) this).Finish();
-            // The queue is cleared and the flag reset only after every entry has been tried. Until
-            // then, new requests keep joining the running batch instead of starting a second one.
-            this.pendingCdcUpgrades.Clear();
-            this.cdcUpgradeRunning = false;
+            // The queue is drained and the flag reset only once no entry is left. Until then, new
+            // requests keep joining the running batch instead of starting a second one.
           });
         }
         break;
