@@ -43,8 +43,8 @@ internal sealed class FailureLogArchiver : IHandlerRegistry
         {
             using (var contentXzFile = File.OpenRead(contentXzFileName))
             {
-                // The length passed to the callback is the compressed file size, capped at
-                // int.MaxValue, not the unpacked size.
+                // The length starts as the compressed file size, capped at int.MaxValue; it is
+                // replaced by the unpacked size before the callback runs.
                 outStreamLength = (int)Math.Min(contentXzFile.Length, int.MaxValue);
                 new UdXz(this._failureLog, "Xz2PackagingCompression").Execute(contentXzFile, contentFile);
             }
@@ -56,7 +56,8 @@ internal sealed class FailureLogArchiver : IHandlerRegistry
             using(var contentFile = File.OpenRead(contentFileName))
             {
                 contentFile.CopyTo(outStream);
-                // The callback gets offset 0, the compressed length and the full unpacked bytes as
+                outStreamLength = (int)Math.Min(outStream.Length, int.MaxValue);
+                // The callback gets offset 0, the unpacked length and the full unpacked bytes as
                 // one array.
                 onStreamCreated(0, outStreamLength, outStream.ToArray());
             }
