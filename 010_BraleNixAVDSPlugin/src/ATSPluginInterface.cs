@@ -478,9 +478,12 @@ sealed internal class AccountCodeValidator:IUdAccountCodeValidation
                 int? panelId = this.validatorHelper.GetPanelId(hardwareId);
                 if(!panelId.HasValue || !this.validatorHelper.CheckPanelFirmware(panelId.Value, device))
                 {
-                    // This runs when panelId has no value too, so the second GetPanelId lookup
-                    // also has to return a value.
-                    panelName = this.validatorHelper.GetPanelName(this.validatorHelper.GetPanelId(hardwareId).Value);
+                    // This runs when panelId has no value too, in which case the panel name
+                    // stays empty.
+                    if (panelId.HasValue)
+                    {
+                        panelName = this.validatorHelper.GetPanelName(panelId.Value);
+                    }
                     return UdAccVerificationStatus.FirmwareVersionCollision;
                 }
                 if (string.IsNullOrEmpty(this.validatorHelper.GetPanelCodeByHardwareID(hardwareId)))
