@@ -148,7 +148,7 @@ namespace BraleNixAVDSPlugin.CheckCompatibility
                     // A mismatch is a failure only when IsError is set; otherwise it is a warning.
                     if (!ResultBools[i])
                     {
-                        resultTexts[i] = IsError ? State.Ko : State.Warning;
+                        resultTexts[i] = IsError ? State.Error : State.Warning;
                     }
                 }
             }
