@@ -37,7 +37,7 @@ namespace BraleNixAVDSPlugin
 			// The eight '|' characters appended before splitting mean resultTextList always has at
 			// least nine entries. The lookups of indices 0 to 2 during rendering therefore cannot
 			// go out of range, even if the resource string has fewer separators.
-			string resultText = CultureResources.GetString( CultureResources.TextResult + "||||||||" );
+			string resultText = CultureResources.GetString( CultureResources.TextResult ) + "||||||||";
 			resultTextList = resultText.Split( new char[] { '|' } );
 		}
 
@@ -83,10 +83,8 @@ namespace BraleNixAVDSPlugin
 			// InfoAreaParams query, so those three read the same value.
 			string areaWithZonesOnlyValue = "17";
 
-			// Items sharing a Group string must also share Table, InstanceNameCol and
-			// AdditionalWhere. FillCheckResult takes those from the first item of the group only.
-			// A check added under an existing group but with a different table would be queried
-			// against the wrong table.
+			// Items are queried together only when they share Group, Table, InstanceNameCol and
+			// AdditionalWhere. FillCheckResult takes those from the first item of each such set.
 			List<BaseItemToCheckCompatibility> itemsToCheck =
 				new List<BaseItemToCheckCompatibility>
 				{
@@ -220,16 +218,16 @@ namespace BraleNixAVDSPlugin
 			List<BaseItemToCheckCompatibility> lstItemsPerInstance = itemsToCheck.Where( or => !( or is SqlValueItemToCheckCompatibility || or is SqlManyValuesItemToCheckCompatibility ) ).ToList();
 			List<BaseItemToCheckCompatibility> lstSqlValueItemsToChecks = itemsToCheck.Where( or => or is SqlValueItemToCheckCompatibility || or is SqlManyValuesItemToCheckCompatibility ).ToList();
 
-			// Grouping is by the Group text as set in WriteChecks. Items are later renamed with an
-			// instance suffix, but grouping has already been done on a copy of the list, so
-			// renaming does not regroup them.
-			foreach( IGrouping<string, BaseItemToCheckCompatibility> gorupcheckresult in lstItemsPerInstance.GroupBy( or => or.Group ) )
+			// Grouping is by the Group text as set in WriteChecks, together with table, instance
+			// column and extra WHERE. Items are later renamed with an instance suffix, but grouping
+			// has already been done on a copy of the list, so renaming does not regroup them.
+			foreach( var gorupcheckresult in lstItemsPerInstance.GroupBy( or => new { or.Group, or.Table, or.InstanceNameCol, or.AdditionalWhere } ) )
 			{
 				StringBuilder sql = new StringBuilder();
-				string checkkey = gorupcheckresult.Key;
+				string checkkey = gorupcheckresult.Key.Group;
 				using( IDbCommand dbCommand = DbConnection.CreateCommand() )
 				{
-					List<BaseItemToCheckCompatibility> groupItems = lstItemsPerInstance.Where( or => or.Group == checkkey ).ToList();
+					List<BaseItemToCheckCompatibility> groupItems = gorupcheckresult.ToList();
 					// The first item of the group supplies table, instance column and extra WHERE
 					// for the whole SELECT. A null here means nothing to query, and the group's
 					// items stay unvalidated in the list.
@@ -248,7 +246,7 @@ namespace BraleNixAVDSPlugin
 						// instance and row[1..3] belong to items 0 to 2.
 						if( sql.Length > 0 )
 						{
-							sql.Append( CultureResources.SqlColumnSeparator + checkresult.ColumnName + Constants.GroupSubgroupSeparatorCustomGroup );
+							sql.Append( CultureResources.SqlColumnSeparator + checkresult.ColumnName );
 						}
 						else
 						{
