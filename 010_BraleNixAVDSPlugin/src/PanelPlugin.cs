@@ -729,9 +729,10 @@ sealed partial class PanelPlugin : IUdCommandAndControl, IStatusSink, IUdDeviceE
             update.owner = this;
             update.enabled = access.HasConnection(value);
             update.identifier = access.Identifier;
-            // Throws KeyNotFoundException for a record identifier that was not present when the
-            // dictionary was filled.
-            if (this.identifierState[update.identifier] != update.enabled)
+            // A record identifier that was not present when the dictionary was filled is treated
+            // as changed.
+            bool knownEnabled;
+            if (!this.identifierState.TryGetValue(update.identifier, out knownEnabled) || knownEnabled != update.enabled)
             {
                 this.identifierState[update.identifier] = update.enabled;
                 ZalvaRel.Utilities.FireAndForget(UdFailureLog, StringTable.Get(-1373208431), update.Run, null);
