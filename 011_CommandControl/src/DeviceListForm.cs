@@ -14,7 +14,7 @@ internal sealed partial class DeviceListForm : Form, ICommandExecutor
     #region ctors
 
     /// <summary>
-    /// Binds the start button to the shared click dispatcher, which sends the request matching
+    /// Binds the start and cancel buttons to the shared click dispatcher, which sends the request matching
     /// whichever button raised it.
     /// </summary>
     public DeviceListForm()
@@ -23,6 +23,7 @@ internal sealed partial class DeviceListForm : Form, ICommandExecutor
         m_Presenter = new DeviceListPresenter(this);
         m_ListViewController = new ListViewController(m_listViewSensor);
         contButton.Click += new EventHandler(((ICommandExecutor)this).Execute);
+        cancelButton.Click += new EventHandler(((ICommandExecutor)this).Execute);
     }
 
     #endregion
