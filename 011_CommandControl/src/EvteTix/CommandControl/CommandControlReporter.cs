@@ -462,7 +462,7 @@ namespace EvteTix.CommandControl
           {
             bool errors = item.Value[devices.Id];
 
-            mainView.AddTag<Span>(String.Empty, errors ? "DevicesOk" : "DevicesError", devices.Name);
+            mainView.AddTag<Span>(String.Empty, errors ? "DevicesError" : "DevicesOk", devices.Name);
             mainView.AddTag<Span>(String.Empty, errors ? "SpanError" : "SpanOk", CultureResources.GetString(errors ? "SensorError_IsErrored" : "Ok"));
             
             // Only rows whose partner index lies inside the list get a second column, which
@@ -475,7 +475,7 @@ namespace EvteTix.CommandControl
               {
                 errors = item.Value[devices.Id];
 
-                mainView.AddTag<Span>(String.Empty, errors ? "DevicesOk" : "DevicesError", devices.Name);
+                mainView.AddTag<Span>(String.Empty, errors ? "DevicesError" : "DevicesOk", devices.Name);
                 mainView.AddTag<Span>(String.Empty, errors ? "SpanError" : "SpanOk", CultureResources.GetString(errors ? "SensorError_IsErrored" : "Ok"));
               }
             }
