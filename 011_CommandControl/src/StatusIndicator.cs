@@ -150,6 +150,7 @@ internal sealed class StatusIndicator : UserControl
 		imageList.TransparentColor = System.Drawing.Color.Transparent;
 		imageList.Images.SetKeyName(0, "green.png");
 		imageList.Images.SetKeyName(1, "red.png");
+		imageList.Images.SetKeyName(2, "orange.png");
 		base.AutoScaleDimensions = new System.Drawing.SizeF(8f, 16f);
 		base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 		base.AutoSize = true;
