@@ -36,7 +36,7 @@ static class BulkParameterUpdater
                 if (cmd.Parameters.Count >= 1000)
                 {
                     // Execute in batches of 1000 to prevent Max Limit Expection
-                    cmd.CommandText = $"UPDATE Device SET AttachedID = 1 WHERE id in ({string.Join(",", inArray)}); ";
+                    cmd.CommandText = $"UPDATE Device SET AttachedID = @AttachedID WHERE id in ({string.Join(",", inArray)}); ";
                     cmd.ExecuteNonQuery();
                     // Parameters and the name list are cleared together so each batch binds only
                     // its own ids.
@@ -51,7 +51,7 @@ static class BulkParameterUpdater
             // Execute if anything still remaining
             if (inArray.IsNotEmpty())
             {
-                cmd.CommandText = $"UPDATE Device SET AttachedID = 1 WHERE id in ({string.Join(",", inArray)}); ";
+                cmd.CommandText = $"UPDATE Device SET AttachedID = @AttachedID WHERE id in ({string.Join(",", inArray)}); ";
                 cmd.ExecuteNonQuery();
             }
         }
