@@ -308,10 +308,10 @@ internal sealed class CalendarView : UserControl
 			else
 			{
 				grid.Rows[e.RowIndex].HeaderCell.Value = StringLookup.Lookup(653553460);
-				// Rewrites the day number on every format pass so it follows weekStart rather than
+				// Shows the day number on every format pass so it follows weekStart rather than
 				// what BuildGrid stored.
 				int day = weekStart.AddDays((double)e.ColumnIndex).Day;
-				grid.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = day.ToString();
+				e.Value = day.ToString();
 			}
 		}
 	}
@@ -448,7 +448,7 @@ internal sealed class CalendarView : UserControl
 
 	private void ClearWeekCells()
 	{
-		// Clears rows 0 to 23; the day-number row 0 is refilled by OnGridCellFormatting, and hour
+		// Clears rows 0 to 23; OnGridCellFormatting shows the day numbers of row 0, and hour
 		// row 24 is left untouched.
 		for (int row = 0; row < 24; row++)
 		{
