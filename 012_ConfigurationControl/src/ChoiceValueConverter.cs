@@ -553,7 +553,7 @@ using ZalvaRel.Extensions;
                 }
 
                 cmd.Parameters.Clear();
-                cmd.CommandText = "SELECT MAX_SIDE FROM MAX_I";
+                cmd.CommandText = "SELECT MAX_SIDE FROM MAX_I WHERE PANEL_ID=@panelId";
                 cmd.AddParameter("@panelId", DbType.Int32).Value = panelId;
 
                 using (var reader = cmd.ExecuteReader())
