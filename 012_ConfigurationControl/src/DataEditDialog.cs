@@ -13,19 +13,14 @@ internal sealed partial class DataEditDialog : Form
     /// Placeholders are filled by position from the single string.Format call in OkButton_Click,
     /// which passes the built SET list, ctrlId and armType in that order.
     /// </summary>
-    private string sql = "UPDATE [Control] SET " +
-           "[Arm{0}ToEnable] = {1}" +
-           ",[Arm{0}UnArm1] = {2}" +
-           ",[Arm{0}UnArm2] = {3}" +
-           ",[Arm{0}UnArm3] = {4}" +
-           ",[Arm{0}UnArm4] = {5}" +
-           " WHERE [idControl] = {0} and [idSubSystem] = {6}";
+    private string sql = "UPDATE [Control] SET {0}" +
+           " WHERE [idControl] = {1} and [idSubSystem] = {2}";
     /// <summary>
     /// One template per stored entry slot, indexed by the entry's position in the list. The first
     /// three take the extra {4} argument; the fourth has none. With more than four entries uparm[i]
     /// throws, and the catch in OkButton_Click reports that.
     /// </summary>
-    private string[] uparm = { ",[Arm{0}UnArm{1}] = {2}", ",[Arm{0}UnArm{1}] = {2}{4}", ",[Arm{0}UnArm{1}] = {2}{4}", ",[Arm{0}UnArm{1}] = {2}" };
+    private string[] uparm = { "[Arm{0}UnArm{1}] = {2}", "[Arm{0}UnArm{1}] = {2}{4}", "[Arm{0}UnArm{1}] = {2}{4}", "[Arm{0}UnArm{1}] = {2}" };
     /// <summary>
     /// Read in order by ReadParams, which stops at the first query whose first cell is DBNull. A
     /// later template is therefore only read when every earlier one returned a value.
@@ -500,7 +495,7 @@ internal sealed class TimeFrameValidator : IDisposable
             return true;
 
         int pvalue;
-        int.TryParse(propId.Substring(6), out pvalue);
+        int.TryParse(propId.Substring(propId.Length-1), out pvalue);
         var findResult = GetSchedule().FindFirstEmptyActiveTimeFrameIndex();
         // If no empty active frame is found on a one-day schedule, the first active frame becomes
         // the only one allowed.
@@ -600,7 +595,7 @@ internal sealed class TimeFrameValidator : IDisposable
             return true;
 
         int idTimeFrame;
-        int.TryParse(propId.Substring(6), out idTimeFrame);
+        int.TryParse(propId.Substring(propId.Length-1), out idTimeFrame);
 
         // Enabling a frame that has every day switched off asks for confirmation. Yes sets
         // default_ and then disables the other frames. No rejects the change.
