@@ -162,8 +162,8 @@ internal sealed class DayTimeEntry : ICloneable
     public string BuildShortText()
     {
         System.Text.StringBuilder str = new System.Text.StringBuilder();
-        // The title comes after the time with no separator before it.
-        str.AppendFormat("{0} {1}:{2} ", GetMinutes() / 60, GetMinutes() % 60, GetTitle());
+        // The title follows the time, after a space.
+        str.AppendFormat("{0}:{1} {2} ", GetMinutes() / 60, GetMinutes() % 60, GetTitle());
         str.AppendFormat("{0} - {1}", EvteTix.Config.CultureResources.GetString(StringLookup.Lookup(653570802)), GetLabel());
 
         if (HasReason())
