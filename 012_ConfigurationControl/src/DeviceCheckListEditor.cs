@@ -77,7 +77,7 @@ internal sealed class DeviceCheckListEditor : DeviceListEditor
 			ArrayList list = DBMgr.GetSingleValuesArray(propBag.DBCommand, commandText);
 			// A stored value picks the query that includes the current device; a null value picks
 			// the plain query.
-			string commandText2 = ((list[0] != DBNull.Value) ? string.Format(GetDeviceQuery(), propBag.PanelID, tableData.keyValuesList[0], propBag.PanelID, (int)list[0]) : string.Format(GetQueryFormat(), propBag.PanelID, tableData.keyValuesList[0]));
+			string commandText2 = ((list != null && list.Count > 0 && list[0] != DBNull.Value) ? string.Format(GetDeviceQuery(), propBag.PanelID, tableData.keyValuesList[0], propBag.PanelID, (int)list[0]) : string.Format(GetQueryFormat(), propBag.PanelID, tableData.keyValuesList[0]));
 			foreach (object[] item in DBMgr.GetArray(propBag.DBCommand, commandText2))
 			{
 				UIDeviceData uIDeviceData = new UIDeviceData((int)item[0], (int)item[1], item[2].ToString());
