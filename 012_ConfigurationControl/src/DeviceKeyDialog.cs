@@ -447,7 +447,13 @@ internal sealed partial class DeviceKeyDialog : Form
 
     private void TxtCodeValue_TextChanged(object sender, EventArgs e)
     {
-        // This only refreshes the code field from the text. Submit state is not re-evaluated here.
+        // Refreshes the code field from the text and re-evaluates Submit state when the gate number
+        // is usable.
         _ = TryGetCodeValue();
+
+        if (editMode || TryGetGateAndUnitValue())
+        {
+            UpdateSubmitValidationState();
+        }
     }
 }
