@@ -32,7 +32,7 @@ internal sealed class DeviceNames
     public static ATSDevices? FindDeviceByName(string str_)
     {
         return str.Where(x => x.Value == str_).
-                   Select(x => x.Key).SingleOrDefault();
+                   Select(x => (ATSDevices?)x.Key).SingleOrDefault();
     }
 
     /// <summary>
