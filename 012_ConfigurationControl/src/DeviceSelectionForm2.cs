@@ -227,6 +227,9 @@ internal sealed partial class DeviceSelectionForm2 : Form
 	private void OnSelectedDeviceChanged(object sender, EventArgs e)
 	{
 		PopulateItems();
+
+		KeyValuePair<int, int> counts = CountSelectedItems();
+		UpdateButtonStates(counts.Key, counts.Value);
 	}
 
 	private void OnDrawColumnHeader(object sender, DrawListViewColumnHeaderEventArgs e)
