@@ -117,7 +117,7 @@ internal sealed class DoorGroupScheduleCells
                 validation.SetSecondText(doors.Where(d => d.IdDoor == cell.Key.IdDoor).Single().Name);
                 validation.SetFirstText(doorGroups.Where(dg => dg.IdDoorGroup == cell.Key.IdDoorGroup).Single().Name);
 
-                var innerListOfSchedules = doorGroupsSchedules.Where(dls => dls.IdDoorGroup == cell.Key.IdDoorGroup && dls.IdDoor == cell.Key.IdDoor).ToList();
+                var innerListOfSchedules = doorGroupsSchedules.Where(dls => dls.IdDoorGroup == cell.Key.IdDoorGroup && dls.IdDoor == cell.Key.IdDoor && dls.ScheduleId != companyId).ToList();
                 // One other assignment names its owning period; several mean a conflict; none
                 // leaves the schedule and owner unset.
                 if (innerListOfSchedules.Count == 1)
