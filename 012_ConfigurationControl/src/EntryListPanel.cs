@@ -178,6 +178,10 @@ internal sealed class EntryListPanel : UserControl
     /// </summary>
     public List<SpecialDayRecord> ToEntries()
     {
+        if (entries == null)
+        {
+            entries = new List<SpecialDayRecord>();
+        }
         entries.Clear();
         entryCount = 0;
         foreach (EnumPairSelector item in pnTopNames.Controls)
