@@ -105,8 +105,8 @@ internal sealed class EnumPairSelector : UserControl
         if (record != null)
         {
             int num = -1;
-            // If the id is not found, num stays -1, and indexing monthTypes and dayLists with it
-            // throws.
+            // If the id is not found, num stays -1, the id box is cleared and the rest of the
+            // record is not applied.
             num = this.IndexOfValue(this.idType, record.Id);
             if (num > -1)
             {
@@ -115,6 +115,7 @@ internal sealed class EnumPairSelector : UserControl
             else
             {
                 this.idComboBox.SelectedIndex = -1;
+                return;
             }
             int index = this.IndexOfValue(this.monthTypes[num], record.Month);
             if (index > -1)
@@ -142,7 +143,7 @@ internal sealed class EnumPairSelector : UserControl
                     this.dayComboBox.SelectedIndex = -1;
                 }
             }
-            index = this.IndexOfValue(this.kindType, record.Kind);
+            index = this.kindType != null ? this.IndexOfValue(this.kindType, record.Kind) : -1;
             if (index > -1)
             {
                 this.kindComboBox.Enabled = true;
@@ -220,7 +221,7 @@ internal sealed class EnumPairSelector : UserControl
         {
             this.selection.Id = (int)Enum.Parse(this.idType, this.idComboBox.SelectedItem.ToString().Trim());
         }
-        this.selection.Month = (int)Enum.Parse(this.monthTypes[this.idComboBox.SelectedIndex], this.monthComboBox.SelectedItem.ToString().Trim());
+        this.selection.Month = this.monthTypes[this.idComboBox.SelectedIndex] == null ? -1 : (int)Enum.Parse(this.monthTypes[this.idComboBox.SelectedIndex], this.monthComboBox.SelectedItem.ToString().Trim());
         if (this.dayLists[this.idComboBox.SelectedIndex] == null)
         {
             this.selection.Day = -1;
