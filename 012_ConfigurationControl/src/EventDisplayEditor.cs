@@ -136,9 +136,9 @@ internal sealed class EventDisplayEditor : UITypeEditorDisplay
 
             // Column 4 of a group is written only when the next group's type column holds a value,
             // so a trailing last group is not named.
-            if (i == 4 || i == 9 || i == 14)
+            if (i == 4 || i == 9 || i == 14 || i == 19)
             {
-                if (rowData[i + 1] == (object)System.DBNull.Value)
+                if (i + 1 >= rowData.Length || rowData[i + 1] == (object)System.DBNull.Value)
                     break;
 
                 sb.Append(Enum.GetName(TypeMaker.GetDefType(StringLookup.Lookup(653561319)), rowData[i]));
