@@ -256,7 +256,7 @@ namespace EvteTix.ConfigurationControl.Blocklock
                         {
                             sb.AppendLine(string.Format(Config.CultureResources.GetString("I18nConfig.Blocklock.notThereAreASpaceFor") + Environment.NewLine +
                                     Config.CultureResources.GetString("I18nConfig.Blocklock.requiredBy") + cboBlocklock.SelectedItem?.ToString() + Environment.NewLine + Environment.NewLine + "Key",
-                                11));
+                                filtersDevice.Caption, 11));
                             sb.AppendLine();
                         }
                         else
@@ -275,10 +275,10 @@ namespace EvteTix.ConfigurationControl.Blocklock
                             }
                         }
 
-                        // With three or fewer entries in outputsOut, a warning is added whose
-                        // count is 3 minus the list size. For example, 1 entry gives 2 and 3
-                        // entries give 0.
-                        if (outputsOut.Count <= 3)
+                        // With fewer than three entries in outputsOut, a warning is added whose
+                        // count is 3 minus the list size. For example, 1 entry gives 2 and 2
+                        // entries give 1.
+                        if (outputsOut.Count < 3)
                         {
                             sb.AppendLine(string.Format(Config.CultureResources.GetString("I18nConfig.Blocklock.notThereAreASpaceFor") + Environment.NewLine +
                                     Config.CultureResources.GetString("I18nConfig.Blocklock.requiredBy") + cboBlocklock.SelectedItem?.ToString() + Environment.NewLine + Environment.NewLine + "Key",
@@ -404,7 +404,7 @@ namespace EvteTix.ConfigurationControl.Blocklock
             // The panel number tag is looked up in the panels dictionary from the latest
             // drop-down.
             SetTagFromSelection(sender, e,
-                panels,
+                panels.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value)),
                 new Dictionary<int, string>()
                 );
         }
@@ -923,7 +923,7 @@ namespace EvteTix.ConfigurationControl.Blocklock
         private void cboOutConf_SelectedIndexChanged(object sender, EventArgs e)
         {
             SetTagFromSelection(sender, e,
-                panels,
+                panels.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value)),
                 new Dictionary<int, string>()
             );
         }
