@@ -145,7 +145,7 @@ namespace EvteTix.ConfigurationControl.Blocklock.Creators
         /// <param name="tableName">Name of the table.</param>
         protected void InsertSQLBuilder(IDbCommand command, IDictionary<string, object> insertDefaults, string tableName)
         {
-            // Builds "insert into T(k1,k2,...)) values (v1,v2,...)". Keys and values are walked in
+            // Builds "insert into T(k1,k2,...) values (v1,v2,...)". Keys and values are walked in
             // two separate loops, so they line up only because one dictionary, unchanged between
             // loops, yields them in the same order.
             command.Parameters.Clear();
@@ -159,11 +159,11 @@ namespace EvteTix.ConfigurationControl.Blocklock.Creators
             foreach (string key in insertDefaults.Keys)
             {
                 
-                // The last key closes the column list with ")". Line 148 then adds another ")"
-                // before " values (", so the text always holds two closing brackets there.
+                // The last key is written with no separator. The ")" that closes the column list
+                // is added with " values (" after the loop.
                 if (i == insertDefaults.Count)
                 {
-                    queryBuilder.Append(key + ")");
+                    queryBuilder.Append(key);
                 }
                 else
                 {
