@@ -551,7 +551,7 @@ WHERE PANEL_NO = @PANEL_NO ORDER BY OutUSR_NO";
                 {
                     while (dataReader.Read())
                     {
-                        result.Add(dataReader.GetInt32(0), dataReader.GetString(1));
+                        result.Add(dataReader.GetInt32(0), dataReader.GetInt32(0).ToString(CultureInfo.InvariantCulture));
                     }
                 }
             }
@@ -573,7 +573,7 @@ SER_NO
 FROM InputUser u
 LEFT JOIN Person p ON u.PD_NO = p.ID
 LEFT JOIN [Device] d ON u.InUSR_NO = d.USR_NO
-WHERE InputUser.PANEL_NO = @PANEL_NO ORDER BY InUSR_NO";
+WHERE u.PANEL_NO = @PANEL_NO ORDER BY InUSR_NO";
                 comm.AddParameter("@PANEL_NO", DbType.Int32).Value = actualPanelID;
                 using (var dataReader = comm.ExecuteReader())
                 {
@@ -727,7 +727,7 @@ LEFT JOIN InputUser ON inUsr.InUSR_NO = InputUser.InUSR_NO LEFT JOIN Person ON I
 LEFT JOIN Person ON InputUser.PD_NO = Person.ID 
 WHERE InputUser.PANEL_NO = @PNO AND
 InUSR_NO NOT IN 
-(SELECT USR_NO FROM Device WHERE USR_NO IN (SELECT InUSR_NO FROM GROUP WHERE PANEL_NO = @PNO)) AND InUSR_NO NOT IN (SELECT InUSR_NO - 7 FROM InputUser WHERE PANEL_NO = @PNO)  AND 
+(SELECT USR_NO FROM Device WHERE USR_NO IN (SELECT InUSR_NO FROM [Group] WHERE PANEL_NO = @PNO)) AND InUSR_NO NOT IN (SELECT InUSR_NO - 7 FROM InputUser WHERE PANEL_NO = @PNO)  AND 
 InUSR_NO NOT IN (SELECT InUSR_NO + 1 FROM InputUser WHERE PANEL_NO = @PNO)
 ORDER BY InUSR_NO";
                                 comm.AddParameter("@PNO", DbType.Int32).Value = actualPanelID;
@@ -769,6 +769,7 @@ ORDER BY InUSR_NO";
                 var deviceNoParameter = command.AddParameter("@DNO", DbType.Int32);
                 var startParameter = command.AddParameter("@STG", DbType.Int32);
                 var cardNoParameter = command.AddParameter("@CNO", DbType.Int32);
+                command.AddParameter("@PNO", DbType.Int32).Value = actualPanelID;
                 switch (selectedEntityData.DevType)
                 {
                     case nameof(ATSDevices.DEVICE):
@@ -825,7 +826,7 @@ ORDER BY InUSR_NO";
             Cursor.Current = Cursors.Default;
             // The list is reloaded only when at least one record was created. AfterDeviceAdded
             // sees only the first new key of each location.
-            if (minIndex > 0)
+            if (minIndex >= 0)
             {
 
                 ToolStripItem[] toolStripItems = null;
