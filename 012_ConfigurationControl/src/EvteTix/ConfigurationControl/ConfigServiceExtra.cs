@@ -841,6 +841,7 @@ namespace EvteTix.ConfigurationControl
 				text2 = new string(array);
 				num3 = Convert.ToUInt64(text2);
 			}
+			ulong num4 = num3;
 			do
 			{
 				// DBNull is passed as the record id because the device row does not own an ID yet.
@@ -856,6 +857,10 @@ namespace EvteTix.ConfigurationControl
 					if (num3 > Convert.ToUInt64(max))
 					{
 						num3 = 0UL;
+					}
+					if (num3 == num4)
+					{
+						break;
 					}
 					text2 = string.Format(StringLookup.Lookup(653563015) + text + StringLookup.Lookup(653563033), num3);
 				}
@@ -904,7 +909,7 @@ namespace EvteTix.ConfigurationControl
 			{
 				return null;
 			}
-			return string.Format(text, deviceLocation.DeviceNo, itemNo);
+			return string.Format(CultureResources.GetString(text), deviceLocation.DeviceNo, itemNo);
 		}
 
 		private DeviceLocation[] GetDeviceLocations(ATSDevices deviceType)
@@ -1255,7 +1260,7 @@ namespace EvteTix.ConfigurationControl
 			if (System.Net.IPAddress.TryParse(a.TrimEnd(Array.Empty<char>()), out ipaddress) && ipaddress.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
 			{
 				string text = ipaddress.ToString();
-				return StringComparer.InvariantCultureIgnoreCase.Equals(a, text);
+				return StringComparer.InvariantCultureIgnoreCase.Equals(a.TrimEnd(Array.Empty<char>()), text);
 			}
 			return false;
 		}
