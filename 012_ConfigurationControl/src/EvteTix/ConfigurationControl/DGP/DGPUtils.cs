@@ -24,7 +24,7 @@ namespace EvteTix.ConfigurationControl.DGP
                 if ((resValue == null) || (resValue.Length == 0))
                     resValue = "NULL";
                 else
-                    resValue = string.Format(@"'{0}'", resValue);
+                    resValue = string.Format(@"'{0}'", resValue.Replace("'", "''"));
                 return resValue;
             }
 
