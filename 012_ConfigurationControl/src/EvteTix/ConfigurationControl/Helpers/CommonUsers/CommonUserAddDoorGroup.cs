@@ -51,7 +51,7 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
         /// <exception cref="Exception">Pin cannot be applied.</exception>
         public void Execute()
         {
-            // All reads and writes share one transaction. Any exception, or the early return,
+            // All reads and writes share one transaction. Any exception
             // disposes the scope without Commit.
             using (var database = new DbTransactionScope(dbConnectionFactory))
             {
@@ -66,7 +66,10 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
 
                 // Door group already activated.
                 if (activatedDoorGroups.Contains(identifier))
+                {
+                    database.Commit();
                     return;
+                }
 
                 // Door group exclusion.
                 if (activatedDoorGroups.Count >= 1)
@@ -137,7 +140,7 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
                         USR_DOORGROUP(DEVICE_DATABASE_ID, USR_PIN, GRUSR_DRS_ID)
                     VALUES
                         (@DEVICE_DATABASE_ID, @USR_PIN, @GRUSR_DRS_ID)";
-                // @DEVICE_DATABASE_ID appears in the SQL but is never bound to a value.
+                command.AddParameter("@DEVICE_DATABASE_ID", DbType.Int32).Value = deviceIdentifier;
                 command.AddParameter("@USR_PIN", DbType.Int32).Value = pin;
                 command.AddParameter("@GRUSR_DRS_ID", DbType.Int32).Value = identifier;
                 command.ExecuteNonQuery();
