@@ -146,7 +146,8 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
                         USR_USERGROUP(DEVICE_DATABASE_ID, GRUSR_USR_ID, USR_PIN)
                     VALUES
                         (@DEVICE_DATABASE_ID, @GRUSR_USR_ID, @USR_PIN)";
-                // @DEVICE_DATABASE_ID is used in the SQL text but has no parameter bound here.
+                // @DEVICE_DATABASE_ID is bound to the device of the common user.
+                command.AddParameter("@DEVICE_DATABASE_ID", DbType.Int32).Value = deviceIdentifier;
                 command.AddParameter("@GRUSR_USR_ID", DbType.Int32).Value = identifier;
                 command.AddParameter("@USR_PIN", DbType.Int32).Value = pin;
                 command.ExecuteNonQuery();
