@@ -215,8 +215,8 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
                 throw new NotSupportedException(ResourceStrings.GetText07());
             }
 
-            // PINs are rewritten only when the length grows and MinimumUserNumber is above 1.
-            if (this.settings.PinLength > oldPinLength && this.settings.MinimumUserNumber > 1)
+            // PINs are rewritten only when the length grows.
+            if (this.settings.PinLength > oldPinLength)
             {
                 IDbCommand command = transaction.CreateCommand();
                 try
