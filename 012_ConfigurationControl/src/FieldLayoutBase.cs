@@ -32,11 +32,13 @@ internal partial class FieldLayoutBase
         tableLayout.ColumnCount = columnCount;
         tableLayout.RowCount = rowCount;
         tableLayout.Dock = DockStyle.Fill;
-        // Rows are only iterated up to RowStyles as configured on the panel. If the panel has
-        // fewer row styles than rowCount, indexing RowStyles[i] throws.
+        // Every row gets an AutoSize style. Row styles missing from the panel are added.
         for (int i = 0; i < tableLayout.RowCount; i++)
         {
-            tableLayout.RowStyles[i].SizeType = SizeType.AutoSize;
+            if (i < tableLayout.RowStyles.Count)
+                tableLayout.RowStyles[i].SizeType = SizeType.AutoSize;
+            else
+                tableLayout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
         }
     }
 
@@ -116,6 +118,9 @@ internal partial class FieldLayoutBase
         // the stored number to the group id used in the device list. The shift depends on Bank and
         // Mode.
         int groupId = int.Parse(textData.Text);
+        // "65535" is how the zero item is stored.
+        if (descr.Contains("Ground") && groupId == 65535)
+            groupId = 0;
         if (descr.Contains("Ground") && groupId != 0)
         {
             if (groupId > (Bank + 1) * 16 && Mode == 2 && Bank == 14 || Bank == 29 && groupId > (Bank + 1) * 8 && Mode == 2)
