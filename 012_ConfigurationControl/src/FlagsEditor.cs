@@ -61,10 +61,10 @@ internal sealed class FlagsEditor : UITypeEditorDisplay
 
                     int j = 0;
                     // Reads the binary string from the right so the lowest bit checks item 0; 5
-                    // ("101") checks items 0 and 2. A bit past the last item throws.
+                    // ("101") checks items 0 and 2. A bit past the last item is skipped.
                     for (int i = str.Length - 1; i >= 0; i--)
                     {
-                        if (str[i] == '1')
+                        if (str[i] == '1' && j < ckb.Items.Count)
                             ckb.SetItemCheckState(j, CheckState.Checked);
                         j++;
                     }
