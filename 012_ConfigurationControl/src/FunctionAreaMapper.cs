@@ -120,8 +120,6 @@ internal static class FunctionAreaMapper
 			case FunctionType.DisarmAlarm:
 			case FunctionType.ResetAlarm:
 			case FunctionType.ExecuteScript:
-			case FunctionType.TurnOnRelay:
-			case FunctionType.TurnOffRelay:
 			case FunctionType.ToggleContact:
 			case FunctionType.AreaOpen:
 			case FunctionType.OutputRequest:
