@@ -82,7 +82,7 @@ internal sealed class FunctionAssignment
         _colorId = colorId_;
     }
 
-    /// <summary>Index of the function entry, which schedule actions store as their function id.</summary>
+    /// <summary>Id of the entry's period: the index of the schedule whose action the function is.</summary>
     public int IdIndex { get { return GetBinding().GetId(); } }
 
     public int GetBindingPriority()
@@ -109,10 +109,9 @@ internal sealed class FunctionAssignment
         // Parameters are cleared first, because the same command object is shared with earlier
         // queries.
         Command.Parameters.Clear();
-        string queryset = $@"SELECT {Offset} + RSchedulerStateId, 
-                                   RSchedulerStateName, 
-                                   RSchedulerColor 
-                             FROM TB_FUNCTIONSCHEDULER 
+        string queryset = $@"UPDATE TB_FUNCTIONSCHEDULER 
+                             SET 
+                                   RSchedulerStateName = @CustomName 
                              WHERE FunctionDisplay=@FunctionId AND 
                                    RSchedulerStateId=@StateId";
 
@@ -122,8 +121,8 @@ internal sealed class FunctionAssignment
         IDbDataParameter param2 = Command.AddParameter("@CustomName", System.Data.DbType.String);
         foreach (var row in FunctionSchedulerList)
         {
-            // The format string has no placeholder, so each pass runs the same SELECT text; only
-            // @StateId changes.
+            // The format string has no placeholder, so each pass runs the same UPDATE text; only
+            // @StateId and @CustomName change. The colour is WriteSlotIds' to write.
             Command.CommandText = string.Format(queryset, RemoveOffset(row.Value));
 
             param1.Value = row.Key;
