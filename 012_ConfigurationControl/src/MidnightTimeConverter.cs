@@ -30,8 +30,8 @@ internal sealed class MidnightTimeConverter : MinuteSecondsConverter
     {
         var result = base.ConvertFrom(context, culture, value);
 
-        // Only used when the base could not turn the never label into a number.
-        if (!(result is int) && value is string && (string)value == CultureResources.GetString("NeverDuration"))
+        // The never label is always stored as the never value, whatever the base returned.
+        if (value is string && (string)value == CultureResources.GetString("NeverDuration"))
         {
             result = 1440;
         }
