@@ -32,11 +32,11 @@ internal class MinuteSecondsConverter : StringConverterValidate
         else if (value.ToString() == string.Empty)
             return string.Empty;
 
-        // Only Minutes and Seconds are shown, so values of an hour or more wrap. Example: 3725
-        // seconds shows 02:05, not 62:05, although Validate accepts up to 999 minutes.
+        // Only Minutes and Seconds are shown, so hours are folded into minutes. Example: 3725
+        // seconds shows 62:05. Validate accepts up to 999 minutes.
         var time = TimeSpan.FromSeconds(Convert.ToInt32(value));
 
-        return string.Format("{0:D2}:{1:D2}", time.Minutes, time.Seconds);
+        return string.Format("{0:D2}:{1:D2}", (int)time.TotalMinutes, time.Seconds);
     }
     /// <summary>
     /// Convert Text to database
@@ -49,9 +49,17 @@ internal class MinuteSecondsConverter : StringConverterValidate
     {
         if (value is string)
         {
-            // Text is prefixed as hours zero, so "1:30" parses as 00:1:30, which is 90 seconds.
-            // Text that does not parse returns -1. An empty string fails to parse and also gives
-            // -1.
+            // Minutes:Seconds text such as "1:30" or "75:00" gives the total seconds. Other text
+            // is prefixed as hours zero, so "1:30" parses as 00:1:30, which is 90 seconds.
+            // Text that does not parse returns -1. An empty string gives DBNull.
+            if (value.ToString() == string.Empty)
+                return DBNull.Value;
+            var parts = ((string)value).Split(':');
+            if (parts.Length == 2
+                && int.TryParse(parts[0], NumberStyles.None, CultureInfo.InvariantCulture, out int minutes)
+                && int.TryParse(parts[1], NumberStyles.None, CultureInfo.InvariantCulture, out int seconds)
+                && seconds < 60)
+                return minutes * 60 + seconds;
             if (TimeSpan.TryParse(string.Format("00:{0}", value), out TimeSpan time))
                 return (int)time.TotalSeconds;
             else
