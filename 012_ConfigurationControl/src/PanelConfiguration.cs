@@ -35,7 +35,7 @@ internal sealed class PanelConfiguration
     {
         const String mainQuery =
             //0              1                2                     3
-            "DURESSFUNCACTIONSTYPE, DURESSFUNCPASSCODELENGTH, BRALENIXUNITMODEL, UNITMODELVARIANT" +
+            "SELECT DURESSFUNCACTIONSTYPE, DURESSFUNCPASSCODELENGTH, BRALENIXUNITMODEL, UNITMODELVARIANT" +
             " FROM BRALENIXUNIT WHERE ID = @UnitId" +
             " ORDER BY ID ASC";
 
