@@ -70,8 +70,8 @@ internal struct RecurringDateRange
         // to January 31, never matches. A day of February 29 throws in a non-leap year.
         DateTime fromDate = new DateTime(d.Year, GetStartMonth(), GetStartDay());
         DateTime toDate = new DateTime(d.Year, GetEndMonth(), GetEndDay());
-        // The end bound is midnight of the end day, so times later on that day fall outside the
-        // range.
-        return IsEnabled() && (d.CompareTo(fromDate) >= 0 && d.CompareTo(toDate) <= 0);
+        // The end bound is compared with the date part of d, so any time on the end day falls
+        // inside the range.
+        return IsEnabled() && (d.CompareTo(fromDate) >= 0 && d.Date.CompareTo(toDate) <= 0);
     }
 }
