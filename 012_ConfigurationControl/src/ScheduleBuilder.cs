@@ -46,7 +46,7 @@ internal sealed class ScheduleBuilder
 
         string selectQuery =
             /*0               1  */
-            "NAME, INTRODUCTIONDATE FROM SCHEDULE "
+            "NAME, ID FROM SCHEDULE "
         + "WHERE BRALENIXUNIT = {0} ORDER BY ID ASC";
 
         selectQuery = string.Format(selectQuery, this.panelUnitID);
@@ -101,7 +101,7 @@ internal sealed class ScheduleBuilder
             for (var i = 0; i < data.Count; i++)
             {
 
-                foreach (var pair in BuildScheduleForPeriod(dateInMonth, (int)data[i][1], type))
+                foreach (var pair in BuildScheduleForPeriod(dateInMonth, (int)data[i][0], type))
                 {
                     // Later schedules fill a key only when the list already stored for it is
                     // empty, so the first schedule with entries for a day wins.
@@ -377,12 +377,12 @@ internal sealed class ScheduleBuilder
         // Both bounds use wDate's year. A null bound, from an invalid month, leaves that side
         // open.
         DateTime? wStartDate = this.GetMonthAndDayInMonth(wDate.Year, (int)wData[0][1], (int)wData[0][0]);
-        DateTime? wEndDate = this.GetMonthAndDayInMonth(wDate.Year, (int)wData[0][3], (int)wData[0][2]);
+        DateTime? wEndDate = this.GetMonthAndDayInMonth(wDate.Year, (int)wData[0][3], (int)wData[0][13]);
 
         // The array is indexed by DayOfWeek, where 0 is Sunday. Slot 0 is filled from
-        // SCHEDULEENABLE and slots 1 to 6 from MONDAY to SATURDAY.
+        // SUNDAY and slots 1 to 6 from MONDAY to SATURDAY.
         var wScheduleApplyDays = new bool[7];
-        wScheduleApplyDays[0] = (bool)wData[0][5];
+        wScheduleApplyDays[0] = (bool)wData[0][12];
         wScheduleApplyDays[1] = (bool)wData[0][6];
         wScheduleApplyDays[2] = (bool)wData[0][7];
         wScheduleApplyDays[3] = (bool)wData[0][8];
