@@ -121,12 +121,13 @@ internal sealed class ScheduleStore {
 	/// <param name="functions"></param>
 	private void BuildMatrix(Dictionary<int, Components.Api.Models.Schedule> schedules, List<FunctionAssignment> functions) {
 
-		foreach (var command in from sched in schedules.Values
+		foreach (var pair in from sched in schedules.Values
 								from command in sched.Actions
-								select command) {
-			// Throws if more than one function entry has this index; actions with no matching
-			// entry keep their stored id and empty selections.
-			var function = functions.SingleOrDefault(func => func.IdIndex == (int)((FunctionType)command.FunctionId));
+								select new { sched, command }) {
+			var command = pair.command;
+			// The action's function is saved under the schedule's index and the action's slot
+			// code; actions with no matching entry keep their stored id and empty selections.
+			var function = functions.SingleOrDefault(func => func.IdIndex == pair.sched.Index && func.GetSlot() == command.FunctionId);
 
 			if (function == null) continue;
 			command.FunctionId = (int)ActionIdConverter.Convert((FunctionType)function.GetFunctionData().Function);
@@ -293,7 +294,8 @@ internal sealed class ScheduleStore {
 	private Components.Api.Models.Action ConvertEntityToClass(Action action) {
 		var retAction = new Components.Api.Models.Action {
 			Index = action.ActionId,
-			Name = action.Name
+			Name = action.Name,
+			FunctionId = FunctionAssignment.OffsetIndex(action.ActionId)
 		};
 		return retAction;
 	}
