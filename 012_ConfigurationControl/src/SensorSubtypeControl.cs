@@ -64,6 +64,8 @@ internal sealed class SensorSubtypeControl : DgpSensorDialog
         }
         else
         {
+            DB_Pkgvar33Ctrl.DataSource = null;
+            DB_Pkgvar33Ctrl.Visible = false;
             sensorCountBox.SelectedIndex = 0;
             sensorCountBox.Enabled = false;
         }
