@@ -20,9 +20,9 @@ internal sealed class TypeEditorIy : StringConverterValidate
     /// <returns>Validation status</returns>
     public override bool Validate(PropBag bag, string strValue)
     {
-        // Passes when any one character from the set appears anywhere in the text, since the
-        // pattern is an unanchored character class.
-        return Regex.IsMatch(strValue, "[-12:0345+]");
+        // Passes only when the whole text is an optional sign, one or two hour digits and an
+        // optional ":" with two minute digits.
+        return Regex.IsMatch(strValue, @"^[-+]?\d{1,2}(:\d{2})?$");
     }
 
     /// <summary>
@@ -53,10 +53,11 @@ internal sealed class TypeEditorIy : StringConverterValidate
         if (value.ToString() == "-1")
             return "13:00";
         // Only the hour and minute parts are formatted, so 330 minutes gives "05:30"; a negative
-        // value such as -330 gives "-05:-30", and 1440 or more wraps so that 1440 shows as
+        // value such as -330 gives "-05:30", and 1440 or more wraps so that 1440 shows as
         // "00:00".
         var Hrs = TimeSpan.FromMinutes(Convert.ToInt32(value));
-        return string.Format("{0:00}:{1:00}",Hrs.Hours,Hrs.Minutes);
+        return string.Format("{0}{1:00}:{2:00}", Hrs < TimeSpan.Zero ? "-" : string.Empty,
+            Math.Abs(Hrs.Hours), Math.Abs(Hrs.Minutes));
     }
 
     /// <summary>
@@ -88,10 +89,10 @@ internal sealed class TypeEditorIy : StringConverterValidate
                 strTZ = value.ToString();
             }
 
-            // "13:00" is read back as 1440 rather than the -1 that ConvertTo turns into that text.
+            // "13:00" is read back as the -1 that ConvertTo turns into that text.
             if (strTZ == "13:00")
             {
-                return 1440;
+                return -1;
             }
             TimeSpan Hrs;
             // Converting time string to the time zone in minutes
