@@ -85,12 +85,12 @@ internal sealed class YearDate : IComparable
 
     public static bool operator ==(YearDate a, YearDate b)
     {
-        // Calls Equals on the left operand, so a null left side throws.
-        return a.Equals(b);
+        // Calls Equals on the left operand when it is not null.
+        return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
     }
 
     public static bool operator !=(YearDate a, YearDate b)
     {
-        return !a.Equals(b);
+        return !(a == b);
     }
 }
