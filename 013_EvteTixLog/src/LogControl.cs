@@ -273,12 +273,12 @@ namespace EvteTix.Log
                             arguments.Item.SubItems.Add(Enum.GetName(_tpMaker.GetDefType(DbSelectCommands.DevicetypeCmd), typeEvent)).Tag = EventStatus.GetStatus(typeEvent);
                             arguments.Item.SubItems.Add(Enum.GetName(_tpMaker.GetDefType(DbSelectCommands.EventtypeCmd), Convert.ToInt32(table[0][2].ToString())));
                             var cardNo = string.Empty;
-                            // The card text comes from column 7. A basic card number is
+                            // The card text comes from column 8. A basic card number is
                             // re-rendered in the current presentation format, which is why
                             // CardDataConverter_OnChanged repaints the list.
                             if (_device != null)
                             {
-                                cardNo = table[0][7].ToString();
+                                cardNo = table[0][8].ToString();
                                 if (CardDataConverter.IsBasicCardNo(cardNo))
                                 {
                                     var cd = CardDataConverter.ParseExact(0, cardNo);
@@ -659,9 +659,10 @@ namespace EvteTix.Log
                     {
                         return;
                     }
-                    // The cutoff is the last second of the chosen day, 23:59:59. The same value is
-                    // used to collect ids and to delete, both with "<".
-                    end = new DateTime(dlg.GetDate().Year, dlg.GetDate().Month, dlg.GetDate().Day, 23, 59, 59);
+                    // The cutoff is the last second of the chosen day, 23:59:59, converted to UTC
+                    // like the stored dates. The same value is used to collect ids and to delete,
+                    // both with "<".
+                    end = new DateTime(dlg.GetDate().Year, dlg.GetDate().Month, dlg.GetDate().Day, 23, 59, 59).ToUniversalTime();
                 }
 
                 //Collect old events.
@@ -810,9 +811,9 @@ namespace EvteTix.Log
                 strEventDescr.Append(dataEvents[0][3].ToString());
                 strEventDescr.Append(';');
 
-                // The raw column 7 value is written here. WriteXmlReport passes it through
+                // The raw column 8 value is written here. WriteXmlReport passes it through
                 // ConvertCardString; the text export writes it as is.
-                strEventDescr.Append(dataEvents[0][7] != DBNull.Value ? dataEvents[0][7].ToString() : string.Empty);
+                strEventDescr.Append(dataEvents[0][8] != DBNull.Value ? dataEvents[0][8].ToString() : string.Empty);
 
                 strEventDescr.Append(';');
                 strEventDescr.Append(Enum.GetName(_tpMaker.GetDefType(DbSelectCommands.EntrytypeCmd), Convert.ToInt32(dataEvents[0][4].ToString())));
