@@ -134,7 +134,14 @@ internal abstract class ActionDispatcher
             // this path blocks until the panel answers.
             if (exception.InnerException is TimeoutException)
             {
-                EndMessage(SendMessage(CreateMessage("Close"), null));
+                try
+                {
+                    EndMessage(SendMessage(CreateMessage("Close"), null));
+                }
+                catch (Exception closeException)
+                {
+                    GetHost().aol.Invoke(closeException);
+                }
             }
         }
         catch (Exception exception)
