@@ -1438,6 +1438,10 @@ namespace EvteTix.Panel.Connection
                     {
                         current = asyncEvent;
                     }
+                    else if (isCompleted)
+                    {
+                        current.Set();
+                    }
                 }
 
                 return current;
