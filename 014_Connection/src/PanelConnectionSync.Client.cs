@@ -209,6 +209,11 @@ internal abstract partial class DiscoveryJob : IDisposable
     /// </summary>
     private void StartRequest()
     {
+        if (this.requestTerminated)
+        {
+            return;
+        }
+
         if (this.requestInfos.Count == 0)
         {
             this.Finish(0);
@@ -219,7 +224,7 @@ internal abstract partial class DiscoveryJob : IDisposable
         this.requestInfos.RemoveAt(0);
 
         // A request that needs both an output and an interface device matches no branch. It is
-        // dropped, and no further request is started.
+        // dropped, and the next request is started.
         if (!requestInfo.NeedsOutputDevice() && !requestInfo.NeedsInterfaceDevice())
         {
             this.RequestDirect(requestInfo);
@@ -231,6 +236,10 @@ internal abstract partial class DiscoveryJob : IDisposable
         else if (requestInfo.NeedsOutputDevice() == false)
         {
             this.RequestInterfaceDevice(requestInfo);
+        }
+        else
+        {
+            this.StartRequest();
         }
     }
 
@@ -301,7 +310,6 @@ internal abstract partial class DiscoveryJob : IDisposable
         {
             exception = null;
             answer = null;
-            requestInfo.GetCallback().Invoke(requestInfo, null, null);
         }
         catch (Exception exception1)
         {
