@@ -231,7 +231,7 @@ internal sealed class DeviceStateSync : ProcessStep
                     nIdParameter.Value = i;
                     aDeviceParameter.Value = operation.GetProperty("Device", i, typeof(int));
                     nDiscreteParameter.Value = nKeyP;
-                    nBlinkParameter.Value = operation.GetProperty("Blink", i, typeof(bool));
+                    nBlinkParameter.Value = operation.GetProperty("Blink", i, typeof(int));
                     nTrainIndicationParameter.Value = train.GetProperty("Indication", i, typeof(long));
 
                     command.ExecuteNonQuery();
