@@ -237,8 +237,7 @@ namespace EvteTix.PanelManager
 
                 foreach (Dictionary<string, object> outputTuple in GetByteResults((byte)reportCaption))
                 {
-                    // Each row has four cells but the header declares three columns, so the
-                    // WordFormat cell shifts the last two under the wrong headings.
+                    // Each row has four cells, one under each of the four header columns.
                     newReport.Add(new XElement("tr",
                         new XElement("td", outputTuple["AbsoluteBytePosition"]),
                         new XElement("td", outputTuple["WordFormat"]),
@@ -253,6 +252,7 @@ namespace EvteTix.PanelManager
                     new XElement("table", new XAttribute("width", "100%"), new XAttribute("border", "1"),
                         new XElement("tr",
                             new XElement("th", new XAttribute("width", "35%"), new XAttribute("scope", "col"), "Index"),
+                            new XElement("th", new XAttribute("scope", "col"), "Fixed String"),
                             new XElement("th", new XAttribute("width", "30%"), new XAttribute("scope", "col"), "Low Frequency Status"),
                             new XElement("th", new XAttribute("width", "35%"), new XAttribute("scope", "col"), "High Frequency Status")
                         ),
