@@ -18,9 +18,8 @@ namespace EvteTix.Utilities
             if (Version == 0 || (Version >= 1 && Version <= 2))
                 yield return new CommonUserProperty(RemotePin, () => "Remote_Pin", () => "Remote_Pin", typeof(string), true, null, order++);
             var type = Type.GetDefType("ATS1UserType");
-            // The upper bound here compares Version against the RemotePin value, not against a
-            // fixed version number.
-            if (Version == 0 || (Version >= 1 && Version <= RemotePin + 0))
+            // The upper bound here compares Version against a fixed version number.
+            if (Version == 0 || (Version >= 1 && Version <= 2))
                 yield return new CommonUserProperty(Language, () => "Language", () => "Language", type, false, Enum.ToObject(type, 0), order++);
             type = Type.GetDefType("ATSUserAccess");
             // AccessType has no version check and is always yielded, defaulting to the zero value
