@@ -343,7 +343,7 @@ namespace EvteTix.Utilities
             {
                 return CultureResources.Format("ActiveFaultInvalidChannel",
                     GetDefTypeEventDetailName(setFailReasonType, activeFaultMask),
-                    GetDefTypeEventDetailName(areaStateType, eventDetail));
+                    GetDefTypeEventDetailName(areaStateType, (int)eventDetail));
 
             }
             else if (activeFaultMask == 0)
