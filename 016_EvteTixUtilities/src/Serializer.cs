@@ -43,19 +43,33 @@ namespace EvteTix.Utilities
         /// </summary>
         public static void SerializeData(object deviceDataList, string fileName)
         {
+            var tempName = fileName + ".tmp";
             try
             {
-                // FileMode.Create truncates any existing file first. A failure part way through is
-                // swallowed and can leave a partial file behind.
-                using (var stream = File.Open(fileName, FileMode.Create))
+                // The data is written to a temporary file first, so a failure part way through
+                // leaves any existing file untouched.
+                using (var stream = File.Open(tempName, FileMode.Create))
                 {
                     BinaryFormatter bf = new BinaryFormatter();
 
                     bf.Serialize(stream, deviceDataList);
                 }
+
+                if (File.Exists(fileName))
+                    File.Replace(tempName, fileName, null);
+                else
+                    File.Move(tempName, fileName);
             }
-            catch (Exception /* Could be ignored due to retry capability. */)
+            catch (Exception /* Passed on to the caller, which may retry. */)
             {
+                try
+                {
+                    File.Delete(tempName);
+                }
+                catch (Exception)
+                {
+                }
+                throw;
             }
         }
 
