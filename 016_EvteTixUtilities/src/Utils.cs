@@ -807,7 +807,7 @@ namespace EvteTix.Utilities {
         private static string ToPsString(byte[] data) {
             if (data[0] == (byte)0x05) {
                 StringBuilder builder = new StringBuilder("05");
-                return builder.Append(data[5]).Append('.')
+                return builder.Append('.').Append(data[5]).Append('.')
                        .Append(data[4]).Append('.')
                        .Append(data[3]).Append('.')
                        .Append(data[2]).Append('.')
