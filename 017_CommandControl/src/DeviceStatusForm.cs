@@ -61,8 +61,6 @@ sealed partial class DeviceStatusForm : System.Windows.Forms.Form
             copyList.Add(item.Clone() as SYTELOR.Utilities.StatusDeviceData);
         }
 
-        dataList[0].Id = 100;
-
         this.SetupTabControl(dataList, selectedDevice);
     }
 
