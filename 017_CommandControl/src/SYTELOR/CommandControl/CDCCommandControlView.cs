@@ -341,15 +341,15 @@ namespace SYTELOR.CommandControl
                     {
                         if (t.Id == (int)this._statusDevice)
                         {
-                            this._statusRange.SetMaximumValue(t.Min);
-                            this._statusRange.SetMinimumValue(t.Max);
+                            this._statusRange.SetMinimumValue(t.Min);
+                            this._statusRange.SetMaximumValue(t.Max);
                             break;
                         }
                     }
 
                     // The range bar's getters are passed in the order CreateSelection expects
                     // (min, max). The values are the ones set just above.
-                    selectedDevice = this.CreateSelection(this._statusRange.GetMaximumValue().Value, this._statusRange.GetMinimumValue().Value,
+                    selectedDevice = this.CreateSelection(this._statusRange.GetMinimumValue().Value, this._statusRange.GetMaximumValue().Value,
                         this._statusRange.GetSelectedLocations());
 
                     break;
@@ -1137,7 +1137,7 @@ namespace SYTELOR.CommandControl
                     this._statusRange.SetMinimumValue(this._statusRange.GetMaximumValue());
                 }
 
-                return this.CreateSelection(this._statusRange.GetMaximumValue().Value, this._statusRange.GetMinimumValue().Value, locations);
+                return this.CreateSelection(this._statusRange.GetMinimumValue().Value, this._statusRange.GetMaximumValue().Value, locations);
             }
 
             return null;
