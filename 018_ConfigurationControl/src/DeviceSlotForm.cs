@@ -37,7 +37,7 @@ internal sealed partial class DeviceSlotForm : Form
         mColumn = column;
 
         // first get SRID from StreamDataCollectorControl table
-        dbCommand.CommandText = "SELECT StreamDataCollectorId FROM StreamDataCollectorControl WHERE StreamDataCollectorControlId=@Id";
+        dbCommand.CommandText = "SELECT StreamDataCollectorId, StreamDataCollectorControlId FROM StreamDataCollectorControl WHERE StreamDataCollectorControlId=@Id";
 
         dbCommand.Parameters.Clear();
         dbCommand.AddParameter("@Id", DbType.Int32).Value = clientRecordId;
@@ -111,7 +111,7 @@ internal sealed partial class DeviceSlotForm : Form
         // The insert takes its rows from a select over StreamControl and Streams. A row is written
         // only for each control that matches the channel, the stream, type 54 and group 1. When
         // none match, no row is affected.
-        mDbCommand.CommandText = "INSERT OR REPLACE INTO StreamDataCollectorControlStatus(Index_,CanEdit,CanStart,CanStop,Enabled,StreamDataCollectorControlId, StreamControlId) SELECT @Index, @canEdit, @CanStart, @CanStop, @Enabled, @StreamControlId, c.RecordID FROM StreamControl AS c, Streams as sc WHERE c.Channel = @mColumn and c.StreamId = @mRecordId and c.StreamControlTypeId = @mStreamControlType and sc.StreamGroupId = @mStreamGroupId AND sc.RecordId = c.StreamId";
+        mDbCommand.CommandText = "INSERT OR REPLACE INTO StreamDataCollectorControlStatus(Index_,CanEdit,CanStart,CanStop,Enabled,StreamDataCollectorControlId, StreamControlId) SELECT @Index, @canEdit, @CanStart, @CanStop, @Enabled, @StreamDataCollectorControlId, c.RecordID FROM StreamControl AS c, Streams as sc WHERE c.Channel = @mColumn and c.StreamId = @mRecordId and c.StreamControlTypeId = @mStreamControlType and sc.StreamGroupId = @mStreamGroupId AND sc.RecordId = c.StreamId";
         mDbCommand.Parameters.Clear();
         mDbCommand.AddParameter("@Index", DbType.Int32).Value = (CmbDataCollectorList.SelectedItem as UIDeviceData).Index;
         mDbCommand.AddParameter("@canEdit", DbType.Boolean).Value = Cb_canEdit.Checked;
@@ -125,7 +125,7 @@ internal sealed partial class DeviceSlotForm : Form
         mDbCommand.AddParameter("@mStreamGroupId", DbType.Int32).Value = 1;
         if (mDbCommand.ExecuteNonQuery() == 0)
         {
-            mDbCommand.CommandText = "UDPATE INTO StreamDataCollectorControlStatus FROM StreamControl WHERE ";
+            mDbCommand.CommandText = "UPDATE StreamDataCollectorControlStatus SET Index_ = @Index, CanEdit = @canEdit, CanStart = @CanStart, CanStop = @CanStop, Enabled = @Enabled WHERE StreamDataCollectorControlId = @StreamDataCollectorControlId AND StreamControlId IN (SELECT RecordID FROM StreamControl WHERE Channel = @mColumn AND StreamId = @mRecordId AND StreamControlTypeId = @mStreamControlType)";
             mDbCommand.ExecuteNonQuery();
         }
 
@@ -223,7 +223,7 @@ internal sealed partial class DeviceSlotForm : Form
 
     private void btnClear_Click(object sender, EventArgs e)
     {
-        mDbCommand.CommandText = "DELETE FROM StreamDataCollectorControlStatus FROM StreamControl WHERE s.StreamDataCollectorControlId = @StreamDataCollectorControlId AND sc.StreamId = @mRecordId AND sc.Channel = @mColumn AND sc.StreamControlTypeId = @mStreamControlType;";
+        mDbCommand.CommandText = "DELETE FROM StreamDataCollectorControlStatus WHERE StreamDataCollectorControlId = @StreamDataCollectorControlId AND StreamControlId IN (SELECT sc.RecordID FROM StreamControl sc WHERE sc.StreamId = @mRecordId AND sc.Channel = @mColumn AND sc.StreamControlTypeId = @mStreamControlType);";
         mDbCommand.Parameters.Clear();
         mDbCommand.AddParameter("@StreamDataCollectorControlId", DbType.Int32).Value = mDataCollectorRecordId;
         mDbCommand.AddParameter("@mRecordId", DbType.Int32).Value = mClientRecordId;
