@@ -160,7 +160,7 @@ internal sealed class PanelPropertyEditor : UITypeEditorDisplay
             {
                 Key = ps.Key,
                 Command = dbCommand,
-                TableName = editBufferedPropId
+                TableName = typeDef.tableName
             };
 
             editor.SetProperties(propBuilder, proparams);
@@ -204,7 +204,7 @@ internal sealed class PanelPropertyEditor : UITypeEditorDisplay
     {
         using (var command = dbconn.CreateCommand())
         {
-            command.CommandText = $"Select [{columnName}] from [{tableName}] Where [panelNumber]=@panelNumber and [Peripherals1553DataKey]=@peripheralsE1553DataKey";
+            command.CommandText = $"Select [panelNumber], [NumberOfSubAddresses], [{columnName}] from [{tableName}] Where [panelNumber]=@panelNumber and [Peripherals1553DataKey]=@peripheralsE1553DataKey";
 
             command.AddParameter("@peripheralsE1553DataKey", System.Data.DbType.Int32).Value = panel1553eleKey;
             command.AddParameter("@panelNumber", System.Data.DbType.Int32).Value = id;
@@ -214,7 +214,11 @@ internal sealed class PanelPropertyEditor : UITypeEditorDisplay
                 var startIndex = rdr.GetOrdinal("panelNumber");
                 var endIndex = rdr.GetOrdinal("NumberOfSubAddresses");
 
-                rdr.Read();
+                if (!rdr.Read())
+                {
+                    throw new InvalidOperationException($"No row found in [{tableName}] for panel {id}.");
+                }
+
                 var val1 = rdr.GetInt32(startIndex);
                 var val2 = rdr.GetInt32(endIndex);
 
@@ -934,7 +938,7 @@ internal class SecondsTimeConverter : StringConverterValidate
         else
         {
             var ts = System.TimeSpan.FromSeconds(System.Convert.ToInt32(value));
-            return string.Format("{0:00}:{1:00}", ts.Minutes, ts.Seconds);
+            return string.Format("{0:00}:{1:00}:{2:00}", (int)ts.TotalHours, ts.Minutes, ts.Seconds);
         }
     }
 
@@ -1027,7 +1031,7 @@ internal sealed class EmptyTimeConverter2 : SecondsTimeConverter
     {
         var result = base.ConvertFrom(context, culture, value);
 
-        return !(result is int) && (value is string str && str == this._valueTranslator.EmptyTime)
+        return value is string str && str == this._valueTranslator.EmptyTime
             ? 0
             : result;
     }
