@@ -288,8 +288,8 @@ internal class ImageLoader
 			// Stored seconds are shown as days:hours:minutes:seconds without padding; 90061
 			// seconds shows as "1:1:1:1".
 			TimeSpan timeSpan = TimeSpan.FromSeconds(Convert.ToInt32(value));
-			// This format contains no dot, so reading it back in ConvertFrom goes through the
-			// zero-day prefix path.
+			// This format contains no dot, so reading it back in ConvertFrom turns its first
+			// colon into the day separator.
 			return $"{timeSpan.Days}:{timeSpan.Hours}:{timeSpan.Minutes}:{timeSpan.Seconds}";
 		}
 
@@ -298,12 +298,14 @@ internal class ImageLoader
 			if (value is string)
 			{
 				string input = null;
-				// TimeSpan.TryParse reads "d.hh:mm:ss", so input without a dot gets a zero-day
-				// prefix; "0:1:2:3" becomes "00.0:1:2:3", which parses as 1 hour, 2 minutes and 3
-				// seconds.
+				// TimeSpan.TryParse reads "d.hh:mm:ss", so four-part input without a dot has its
+				// first colon turned into the day dot and shorter input gets a zero-day prefix;
+				// "0:1:2:3" becomes "0.1:2:3", which parses as 1 hour, 2 minutes and 3 seconds.
 				if (!value.ToString().Contains("."))
 				{
-					input = $"00.{value}";
+					string text = value.ToString();
+					int colon = text.IndexOf(':');
+					input = text.Split(':').Length == 4 ? text.Substring(0, colon) + "." + text.Substring(colon + 1) : $"00.{value}";
 				}
 				else
 				{
