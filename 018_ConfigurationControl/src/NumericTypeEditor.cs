@@ -10,6 +10,7 @@ using SYTELOR.Utilities.Configuration;
 using System.Text.RegularExpressions;
 using System.Drawing.Design;
 using ZalvaRel.Configuration;
+using ZalvaRel.Extensions;
 
 /// <summary>
 /// Shows a location picker in the grid's drop-down for Column206 and Column620 properties, with the
@@ -157,12 +158,31 @@ internal sealed class NumericTypeEditor : UITypeEditorDisplay
 
     private static int FindOrAddDevice206(IDbConnection connection, int typeId, int perDevice, int location)
     {
-        return ExecCommand(connection, string.Format("SELECT LOCATION FROM CDC206_DEVINFO WHERE (DEVTYPE_ID={1}) AND (LOCATION={2})", typeId, perDevice, location));
+        return FindOrAddDevice(connection, "CDC206_DEVINFO", typeId, location);
     }
 
     private static int FindOrAddDevice620(IDbConnection connection, int typeId, int perDevice, int location)
     {
-        return ExecCommand(connection, string.Format("SELECT LOCATION FROM CDC620_DEVINFO WHERE (DEVTYPE_ID={1}) AND (LOCATION={2})", typeId, perDevice, location));
+        return FindOrAddDevice(connection, "CDC620_DEVINFO", typeId, location);
+    }
+
+    private static int FindOrAddDevice(IDbConnection connection, string devinfoTable, int typeId, int location)
+    {
+        using (IDbCommand command = connection.CreateCommand())
+        {
+            command.CommandText = string.Format("SELECT LOCATION FROM {0} WHERE (DEVTYPE_ID={1}) AND (LOCATION={2})", devinfoTable, typeId, location);
+            object found = command.ExecuteScalar();
+            if (found != null && found != DBNull.Value)
+            {
+                return Convert.ToInt32(found);
+            }
+            command.CommandText = string.Format("INSERT INTO {0} (DEVTYPE_ID, LOCATION) VALUES (@typeId, @location)", devinfoTable);
+            command.AddParameter("@typeId", DbType.Int32).Value = typeId;
+            command.AddParameter("@location", DbType.Int32).Value = location;
+            command.ExecuteNonQuery();
+            command.CommandText = "SELECT @@IDENTITY";
+            return Convert.ToInt32(command.ExecuteScalar());
+        }
     }
 
     private static KeyValuePair<int, int> FindOwner(IDbConnection connection, string ownertable, string ownerkey, int pmid)
