@@ -164,9 +164,9 @@ internal abstract class PropertyPanelForm : Form {
     }
     protected virtual bool TryFindRecordId(string table, out int recordId) {
         Command.Parameters.Clear();
-        // Only @DevID and @DevType appear in the SQL text; @PanelID is added to the command but
-        // the query text does not use it.
-        Command.CommandText = "SELECT [ID] FROM [" + table + "] WHERE [" + GetTableName() + "]=@DevID AND [" + GetParentFieldName() + "]=@DevType";
+        // The fields are matched as GetOrCreateRecordId's new record fills them: the table-name
+        // field with @PanelID and the parent field with @DevID.
+        Command.CommandText = "SELECT [ID] FROM [" + table + "] WHERE [" + GetTableName() + "]=@PanelID AND [" + GetParentFieldName() + "]=@DevID";
         Command.AddParameter("@PanelID", DbType.Int32).Value = PanelId;
         Command.AddParameter("@DevID", DbType.Int32).Value = ItemId;
         using (IDataReader reader = Command.ExecuteReader()) {
