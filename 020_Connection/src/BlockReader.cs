@@ -153,11 +153,11 @@ internal abstract class BlockReader
    {
       IMessage head = previous.Value;
       IMessage tail = next.Value;
-      // Consecutive slot numbers also count as mergeable here, but then merged is built from the
-      // pair anyway, so callers get both a merged entry and no plain one.
-      bool mergeable = previous.Key + 1 == next.Key
-         || (previous.Key == GetSlotCount () - 1
-            && next.Key == 0
+      // Only the last slot followed by slot 0 can be merged; slot numbers are taken modulo the
+      // ring size.
+      bool mergeable = head != null
+         && ((previous.Key + GetSlotCount ()) % GetSlotCount () == GetSlotCount () - 1
+            && next.Key % GetSlotCount () == 0
             && head.GetPropertyStatus ( StringTable.tg(-1149629184), 0 ) == PropertyStatus.Loading
             && tail.Count == 8
             && (byte) tail.GetProperty ( StringTable.tg(-1149629153), 1, typeof ( byte ) ) == 0xF1
@@ -213,7 +213,7 @@ internal abstract class BlockReader
          IMessage merged = null;
          // A slot yields itself only when it holds data and cannot be merged with the slot before
          // it; a merged pair is yielded with key -1 instead.
-         if (usedSlots[index % GetSlotCount ()] && slots[index % GetSlotCount ()] != null && !TryMergeMessages ( new KeyValuePair<int, IMessage> ( index - 1, slots[(index - 1) % GetSlotCount ()] ), new KeyValuePair<int, IMessage> ( index, slots[index % GetSlotCount ()] ), out merged )) yield return new KeyValuePair<int, IMessage> ( index % GetSlotCount (), slots[index % GetSlotCount ()] );
+         if (usedSlots[index % GetSlotCount ()] && slots[index % GetSlotCount ()] != null && !TryMergeMessages ( new KeyValuePair<int, IMessage> ( index - 1, slots[(index - 1 + GetSlotCount ()) % GetSlotCount ()] ), new KeyValuePair<int, IMessage> ( index, slots[index % GetSlotCount ()] ), out merged )) yield return new KeyValuePair<int, IMessage> ( index % GetSlotCount (), slots[index % GetSlotCount ()] );
 
          if (merged == null) continue;
          yield return new KeyValuePair<int, IMessage> ( -1, merged );
