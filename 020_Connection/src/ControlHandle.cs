@@ -106,7 +106,7 @@ internal abstract partial class ControlHandle : ControlSession
 	{
 		ThreadErrorHolder holder = new ThreadErrorHolder();
 		holder.owner = this;
-		if (workerThread.IsAlive)
+		if ((workerThread.ThreadState & System.Threading.ThreadState.Unstarted) == 0)
 		{
 			lock (syncRoot)
 			{
@@ -149,8 +149,11 @@ internal abstract partial class ControlHandle : ControlSession
 		}
 		// Waits with no time limit, polling every second. The resource is disposed only after the
 		// worker has ended.
-		while (!workerThread.Join(1000))
+		if ((workerThread.ThreadState & System.Threading.ThreadState.Unstarted) == 0)
 		{
+			while (!workerThread.Join(1000))
+			{
+			}
 		}
 		if (resource != null)
 		{
