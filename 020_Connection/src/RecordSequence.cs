@@ -337,7 +337,7 @@ internal sealed partial class RecordSequence {
             FillCommandParameters(command, slot);
 
             var columnTypes = configuration.GetColumnTypes().ToDictionary(x => x.Key, x => x.Value);
-            string setColumns = String.Join(StringTable.GetString(-1149628901), columns.Values.Where(x => columnTypes.ContainsKey(x.GetFieldName())).Select(x => x.GetFieldName()));
+            string setColumns = String.Join(StringTable.GetString(-1149628901), columns.Values.Where(x => columnTypes.ContainsKey(x.GetFieldName())).Select(x => x.GetFieldName() + StringTable.GetString(-1149623663) + x.GetFieldName()));
             IFieldDescriptor keyColumn = columns.Values.Single(x => x.GetFieldKind() == FieldKind.Device);
             IFieldDescriptor boardColumn = columns.Values.SingleOrDefault(x => x.GetFieldKind() == FieldKind.Board);
 
