@@ -217,7 +217,7 @@ namespace SYTELOR.Utilities.Configuration
                                     Index = 1,
                                     Caption = panelCaption,
                                     Model =
-                                        Enum.IsDefined(typeof(PanelModel), panelHWId) ?
+                                        panelHWId != null && Enum.IsDefined(typeof(PanelModel), panelHWId) ?
                                             (int)Enum.Parse(typeof(PanelModel), panelHWId) :
                                             0,
                                     FwVersion = panelFwVersion,
