@@ -78,6 +78,7 @@ namespace SYTELOR.Utilities
 			}
 			catch (Exception)
 			{            
+				throw;
 			}
 		}
 	}
@@ -244,6 +245,7 @@ namespace SYTELOR.Utilities
 			clone.DeviceList = this.DeviceList;
 			clone.DeviceStatusList = new List<StatusData>();
 			clone.LocationList = this.LocationList;
+			clone.CommandList = this.CommandList;
 			foreach (StatusData data in this.DeviceStatusList)
 			{
 				clone.DeviceStatusList.Add(data.Clone() as StatusData);
