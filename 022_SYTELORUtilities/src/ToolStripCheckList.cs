@@ -47,7 +47,7 @@ namespace SYTELOR.Utilities
 				int i = 0;
 				foreach (int selectedDevice in this.currentSelectedDevices)
 				{
-					result[i++] = this.locationList[selectedDevice - 1];
+					result[i++] = this.locationList.Find(loc => loc.Id == selectedDevice);
 				}
 
 				return result;
