@@ -84,8 +84,14 @@ namespace SYTELOR.Utilities
                                 continue;
 
                             default:
+                                bool isEmptyElement = reader.IsEmptyElement;
                                 writer.WriteAttributes(reader, true);
                                 reader.Read();
+                                if (isEmptyElement)
+                                {
+                                    writer.WriteEndElement();
+                                }
+
                                 continue;
                         }
 
