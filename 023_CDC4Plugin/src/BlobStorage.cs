@@ -30,10 +30,11 @@ internal sealed class BlobStorage
 					byte[] buffer = new byte[8040];
 					int read = stream.Read(buffer, 0, 200);
 
-					command.CommandText = "INSERT INTO Revision ([Modified], [Comment], [Data]) VALUES (?, ?, ?)";
+					command.CommandText = "INSERT INTO Revision ([Modified], [Comment], [Data], [TotalSize]) VALUES (?, ?, ?, ?)";
 					command.AddParameter("Modified", DbType.DateTime).Value = now;
 					command.AddParameter("Comment", DbType.String, 255).Value = comment;
 					command.AddParameter("Data", DbType.Binary, read).Value = buffer;
+					command.AddParameter("TotalSize", DbType.Int32).Value = data.Length;
 					command.ExecuteNonQuery();
 
 					command.Parameters.Clear();
@@ -45,6 +46,7 @@ internal sealed class BlobStorage
 					command.Parameters.Clear();
 					command.CommandText = "INSERT INTO RevisionData ([RevisionId], [Offset], [Data]) VALUES (?, ?, ?)";
 					command.AddParameter("Id", DbType.Int32).Value = revisionId;
+					IDbDataParameter offsetParameter = command.AddParameter("Offset", DbType.Int32);
 
 					IDbDataParameter dataParameter = command.AddParameter("Data", DbType.Binary, buffer.Length);
 
@@ -55,6 +57,7 @@ internal sealed class BlobStorage
 					while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
 					{
 						dataParameter.Size = read;
+						offsetParameter.Value = offset;
 						command.ExecuteNonQuery();
 						offset += read;
 					}
@@ -115,19 +118,25 @@ internal sealed class BlobStorage
 			command.CommandText = "SELECT TotalSize FROM Revision WHERE Id = ?";
 			command.AddParameter("Id", DbType.Int32).Value = revisionId;
 
-			// The cast requires TotalSize to come back as a 64-bit integer.
-			long totalSize = (long)command.ExecuteScalar();
+			// TotalSize is the int column SaveBlob writes with the data's length.
+			long totalSize = Convert.ToInt64(command.ExecuteScalar());
+
+			command.CommandText = "SELECT [Data] FROM Revision WHERE Id = ?";
+			byte[] head = (byte[])command.ExecuteScalar();
+			output.Write(head, 0, head.Length);
 
 			command.Parameters.Clear();
 			command.CommandText = "SELECT [Data] FROM RevisionData WHERE RevisionId = ? AND [Offset] >= ? AND [Offset] < ? + ? ORDER BY [Offset]";
 			command.AddParameter("Id", DbType.Int32).Value = revisionId;
 
 			IDbDataParameter offsetParameter = command.AddParameter("Offset", DbType.Int32);
+			IDbDataParameter offsetEndParameter = command.AddParameter("OffsetEnd", DbType.Int32);
 			IDbDataParameter lengthParameter = command.AddParameter("Length", DbType.Int32);
 
-			for (int offset = 0; offset < totalSize; )
+			for (int offset = head.Length; offset < totalSize; )
 			{
-				offsetParameter.Value = offset + 1;
+				offsetParameter.Value = offset;
+				offsetEndParameter.Value = offset;
 
 				int length = Math.Min((int)totalSize - offset, 200);
 
