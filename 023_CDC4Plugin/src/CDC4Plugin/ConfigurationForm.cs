@@ -200,6 +200,7 @@ internal sealed class ConfigurationForm : Form
 	{
 		if (!DeviceConfiguration.IsValidEncryptionKey(encryptionKeyTextBox.Text))
 		{
+			UpdateControlStates();
 			return 1;
 		}
 		configuration.SetEncryptionKeyText(encryptionKeyTextBox.Text);
