@@ -21,6 +21,7 @@ namespace CDC4Plugin.GUI
         /// second operation.
         /// </summary>
         private Action pendingCallback;
+        private EventHandler armedHandler;
         private bool finished;
         private IContainer components;
         private ProgressBar progressBar;
@@ -76,8 +77,8 @@ namespace CDC4Plugin.GUI
             finished = false;
             progressBar.Value = 0;
             buttonCancel.Text = ResourceStrings.GetString(-549371444);
-            // Handlers are added here and in ArmRunButton but never removed, so each operation
-            // adds another Click handler to the same button.
+            // The cancel handler added here is never removed, so each operation adds another
+            // Click handler to the same button; ArmRunButton replaces its previous handler.
             buttonCancel.Click += OnCancelClick;
             buttonCancel.Enabled = true;
 
@@ -257,6 +258,8 @@ namespace CDC4Plugin.GUI
             };
 
             buttonCancel.Text = ResourceStrings.GetString(-549371608);
+            buttonCancel.Click -= armedHandler;
+            armedHandler = handler;
             buttonCancel.Click += handler;
             buttonCancel.Enabled = true;
 
