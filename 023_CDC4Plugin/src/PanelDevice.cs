@@ -633,8 +633,8 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		GetFailureLog().Log(UdLogSeverity.Info, 0, LocalizedResources.GetTextResource44());
 		(this as IUdCommandAndControl).StartCommandAndControl();
 		(this as IUdCommandAndControl).PerformArmAll();
-		// Reports 100 with the panel identifier as the critical section value, then leaves Control
-		// once the arm request is issued.
+		// Reports progress 100 for the panel identifier (the event's device identifier, then its
+		// progress), then leaves Control once the arm request is issued.
 		DeviceControlProgressChanged(GetPanelIdentifier(), 100);
 		(this as IUdCommandAndControl).StopCommandAndControl();
 	}
@@ -1507,7 +1507,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		}
 	}
 
-	internal void ChangePanelAccount(Action<string> onError)
+	internal async void ChangePanelAccount(Action<string> onError)
 	{
 		// Only the None state returns early; Disconnected reaches PrepareForOperation and then
 		// does nothing, since the state is not Connected.
@@ -1525,9 +1525,9 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 			try
 			{
 				string panelAccountCode = GetContext().Resolve<IUdAccountCodeHelper>().GetPanelAccountCode(GetPanelIdentifier());
-				// The returned task is not awaited, so the state goes back to Connected and
-				// progress finishes while the identifier change may still be running.
-				m_panelConnection.ChangePanelId(this, panelAccountCode, null);
+				// The returned task is awaited, so the state goes back to Connected and
+				// progress finishes only after the identifier change has ended.
+				await m_panelConnection.ChangePanelId(this, panelAccountCode, null);
 			}
 			catch (Exception exception)
 			{
