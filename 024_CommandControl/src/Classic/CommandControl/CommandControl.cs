@@ -246,11 +246,10 @@ namespace Classic.CommandControl
 
 		private void UpdateDataNewRow(DataRow row)
 		{
-			// The "Object" text is the SystemEvent name of the source code, and the category text
-			// is the SystemEventSource name of the event code; the two are crossed over, and
-			// changing either side alters what the columns show.
-			row["Object"] = System.Convert.ToString(Enum.GetName(this.typeSystemEvent, (int)row["System Event Source"]));
-			row["SystemEventCategory"] = System.Convert.ToString(Enum.GetName(this.typeSystemEventSource, (int)row["System Event"]));
+			// The "Object" text is the SystemEventSource name of the source code, and the category
+			// text is the SystemEvent name of the event code.
+			row["Object"] = System.Convert.ToString(Enum.GetName(this.typeSystemEventSource, (int)row["System Event Source"]));
+			row["SystemEventCategory"] = System.Convert.ToString(Enum.GetName(this.typeSystemEvent, (int)row["System Event"]));
 
 			string arrayTags = string.Empty;
 
