@@ -49,8 +49,6 @@ internal sealed partial class DeviceStatusForm : Form
             _savedDevices.Add(item.Clone() as StatusDeviceData);
         }
 
-        // Overwrites the Id of the caller's first entry, but not its clone.
-        _devicesList[0].Id = 100;
         DisplayAvaliableSettings(_devicesList, deviceType);
     }
 
