@@ -778,10 +778,13 @@ internal sealed class ViewRouter
                 {
                     // Status reports are applied one at a time under the router lock, so two
                     // reports for the same view never update it concurrently.
-                    lock (this.syncRoot)
+                    ControlExtensions.InvokeSafe(commandControl, () =>
                     {
-                        view.Handle((object[])viewChange.ObjectValue);
-                    }
+                        lock (this.syncRoot)
+                        {
+                            view.Handle((object[])viewChange.ObjectValue);
+                        }
+                    });
                     break;
                 }
         }
