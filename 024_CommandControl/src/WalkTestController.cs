@@ -171,9 +171,9 @@ sealed class WalkTestController : ControlViewPanelBase<IControlWalkTest, SetOper
         if (areas.Count > 0)
         {
             areaIds.AddRange(areas);
-            // The second request starts at Count + 1. For example, 4 areas in the first page means
-            // the next request starts at 5.
-            int start = areas.Count + 1;
+            // The second request starts one past the last id returned. For example, a first page
+            // ending at area 4 means the next request starts at 5.
+            int start = (int)areas[areas.Count - 1] + 1;
             while (start <= 16)
             {
                 areas = _panelConnection.GetAreas(start, 16);
@@ -205,9 +205,9 @@ sealed class WalkTestController : ControlViewPanelBase<IControlWalkTest, SetOper
         if (zoneReasons.Count > 0)
         {
             zoneIds.AddRange(zoneReasons.Where(kv => kv.Value.Any(id => id == areaId)).Select(kv => kv.Key));
-            // For example, 16 entries in the first chunk means the next request starts at 17.
-            // Later chunks continue from the last key + 1.
-            int chunkStart = zoneReasons.Count + 1;
+            // For example, a first chunk ending at key 16 means the next request starts at 17.
+            // Every chunk continues from the last key + 1.
+            int chunkStart = (int)zoneReasons.Keys.Last() + 1;
             while (chunkStart <= 256)
             {
                 zoneReasons = _panelConnection.GetZones(areaId, operation, chunkStart, 256, 16);
