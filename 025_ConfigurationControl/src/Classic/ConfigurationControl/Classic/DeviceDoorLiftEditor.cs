@@ -51,13 +51,13 @@ namespace Classic.ConfigurationControl.Classic
                 {
                     CheckBox chk = (CheckBox)cs[0];
                     object data = row[0][i - 1];
-                    // An empty value or "-1" leaves the box unticked. Any other stored value ticks
-                    // it, so both 0 and 1 show as ticked here.
+                    // An empty value, "-1" or "0" leaves the box unticked. Any other stored value
+                    // ticks it.
                     if (string.IsNullOrEmpty(data.ToString()))
                     {
                         chk.Checked = false;
                     }
-                    else if (data.ToString() == "-1")
+                    else if (data.ToString() == "-1" || data.ToString() == "0")
                     {
                         chk.Checked = false;
                     }
