@@ -534,7 +534,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
 
             // 0 means OR and any other value means AND. SaveData writes 1 for AND, so the two
             // match.
-            if ((int) row[0] == 0)
+            if (row[0] == null || row[0] is DBNull || (int) row[0] == 0)
             {
                 orRB1.Checked = true;
             }
@@ -543,7 +543,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
                 andRB1.Checked = true;
             }
 
-            if ((int) row[1] == 0)
+            if (row[1] == null || row[1] is DBNull || (int) row[1] == 0)
             {
                 orRB2.Checked = true;
             }
@@ -552,7 +552,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
                 andRB2.Checked = true;
             }
 
-            if ((int) row[2] == 0)
+            if (row[2] == null || row[2] is DBNull || (int) row[2] == 0)
             {
                 orRB3.Checked = true;
             }
@@ -659,16 +659,18 @@ namespace Classic.ConfigurationControl.Classic.Editor
             string sqlCommand = string.Format(sql, id);
             List<object[]> resultAL = DBMgr.GetArray(dbCommand, sqlCommand);
 
+            // Tag must be set before SelectedIndex changes. The SelectedIndexChanged handler uses
+            // it to find the value combo to rebind.
+            logicalCB.Tag = objectCB;
+            objectCB.ValueMember = CN.TypeWord_ID;
+            objectCB.DisplayMember = CN.TypeWord_WordDesc;
+
             if (resultAL.Count == 0)
             {
                 return;
             }
 
             object[] row = resultAL[0];
-
-            // Tag must be set before SelectedIndex changes. The SelectedIndexChanged handler uses
-            // it to find the value combo to rebind.
-            logicalCB.Tag = objectCB;
 
             // An empty or null column leaves the logic combo at the value InitGUI chose.
             if (!string.IsNullOrEmpty(row[0].ToString()))
