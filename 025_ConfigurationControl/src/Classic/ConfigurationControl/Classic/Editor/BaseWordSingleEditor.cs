@@ -125,7 +125,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
 
         private void FilterTB_TextChanged(object sender, EventArgs e)
         {
-            var words = this.words.GetAll();
+            var words = Sort(this.words.GetAll());
             wordList.Items.Clear();
 
             foreach (var item in words)
