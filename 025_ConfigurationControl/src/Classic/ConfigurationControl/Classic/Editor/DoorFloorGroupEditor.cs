@@ -111,7 +111,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
         {
             // The group's rows are deleted first and then rewritten from the list, so a row whose
             // schedule was reset ends up with no stored schedule.
-            var query = "DELETE FROM DoorGroupTimeSchedule WHERE DoorGroupID = {0}";
+            var query = "DELETE FROM DoorGroupDoor WHERE DoorGroupID = {0}";
             query = String.Format(query, m_GroupID);
             DBMgr.ModifyData(m_DBComm, query);
 
@@ -120,7 +120,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
                 // Rows with only two sub-items have no schedule and are not written.
                 if (item.SubItems.Count == 4)
                 {
-                    query = @"INSERT INTO DoorGroupTimeSchedule (DoorGroupID,DoorNumber,TimezoneID) VALUES ({0},{1},{2})";
+                    query = @"INSERT INTO DoorGroupDoor (DoorGroupID,DoorNumber,Timezone) VALUES ({0},{1},{2})";
                     query = String.Format(query, m_GroupID, item.Text, item.SubItems[2].Text);
                     DBMgr.ModifyData(m_DBComm, query);
                 }
