@@ -52,7 +52,7 @@ namespace Classic.ConfigurationControl.DGP
         {
             string resKeyCaption = String.Format("DGP_ITEM_CAPTION_{0}", mDevType);
             // With starting index 1, item i=0 is shown as number 1.
-            return String.Format("DGP_ITEM_CAPTION", CultureResources.GetString(resKeyCaption), i + mStartingIndex);
+            return String.Format(CultureResources.GetString("DGP_ITEM_CAPTION"), CultureResources.GetString(resKeyCaption), i + mStartingIndex);
         }
 
         protected virtual TreeNodeCollection GenerateTreeNodeCollection()
