@@ -350,13 +350,13 @@ namespace Classic.ConfigurationControl.DGP
                 UpdateRecord();
             }
 
-            // SensorTypeNames is indexed without a check, so saving with a primary index outside 0
-            // to 6 throws KeyNotFoundException after the row is already written.
+            // SensorTypeNames is checked first, so a primary index outside 0 to 6 gives an empty
+            // subtype name instead of an exception after the row is written.
             SetResultText(string.Format("DGP {0} -> Adding {1} in {2} Zone: {3}", new object[] {
             CultureResources.GetString(TypesTableEntryNames.SensorType),
             System.Enum.GetName(TypeResolver.GetDefType(TypeMaker.CN_TYPE_DGP_SENSORTYPE), cbxPrimarySensorType.SelectedIndex),
             CultureResources.GetString(TypesTableEntryNames.SensorSubtype),
-            System.Enum.GetName(TypeResolver.GetDefType(SensorTypeNames[cbxPrimarySensorType.SelectedIndex]), cbxSecondarySensorType.SelectedIndex)
+            SensorTypeNames.ContainsKey(cbxPrimarySensorType.SelectedIndex) ? System.Enum.GetName(TypeResolver.GetDefType(SensorTypeNames[cbxPrimarySensorType.SelectedIndex]), cbxSecondarySensorType.SelectedIndex) : string.Empty
             }));
             DialogResult = DialogResult.OK;
         }
