@@ -55,7 +55,14 @@ internal partial class FieldPanelBuilder
         // Every row is set to auto size so the rows fit their controls.
         for (int i = 0; i < tableLayoutPanel.RowCount; i++)
         {
-            tableLayoutPanel.RowStyles[i].SizeType = System.Windows.Forms.SizeType.AutoSize;
+            if (i < tableLayoutPanel.RowStyles.Count)
+            {
+                tableLayoutPanel.RowStyles[i].SizeType = System.Windows.Forms.SizeType.AutoSize;
+            }
+            else
+            {
+                tableLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.AutoSize));
+            }
         }
     }
 
