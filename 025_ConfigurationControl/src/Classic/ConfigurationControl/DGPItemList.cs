@@ -209,7 +209,7 @@ namespace Classic.ConfigurationControl
                     dgpType = Enum.GetName(mEnumType, result[0][1]);//Zone type
 
                     Type timezoneType = typeMaker.GetDefType("Acc_TIMEZONES_TimeZoneTypes");
-                    string timeZoneTypeDesc = Enum.GetName(timezoneType, result[0][2]);
+                    string timeZoneTypeDesc = Enum.GetName(timezoneType, result[0][1]);
 
                     return string.Format("{0}-{1}[Action={2}-{3}]", result[0][0], dgpType, CultureResources.GetString("Access"), timeZoneTypeDesc);
                 }
