@@ -610,6 +610,10 @@ namespace Classic.ConfigurationControl.GUI
 				{
 					// EqualValue compares only the first row's value, as text and ignoring case,
 					// with the rule's result.
+					if (singleValuesArray.Count == 0)
+					{
+						break;
+					}
 					string text2 = singleValuesArray[0].ToString();
 					if (text2.Equals(validationRules.result.ToString(), StringComparison.InvariantCultureIgnoreCase))
 					{
