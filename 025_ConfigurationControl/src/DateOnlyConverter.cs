@@ -15,7 +15,7 @@ internal sealed class DateOnlyConverter: ZalvaRel.Configuration.StringConverterV
     public override bool Validate(ZalvaRel.Configuration.PropBag propBag, string text)
     {
         System.DateTime date;
-        if(!System.DateTime.TryParse(text, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.AllowLeadingWhite | System.Globalization.DateTimeStyles.AllowTrailingWhite | System.Globalization.DateTimeStyles.AllowInnerWhite | System.Globalization.DateTimeStyles.AssumeUniversal, out date))
+        if(!System.DateTime.TryParse(text, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.AllowLeadingWhite | System.Globalization.DateTimeStyles.AllowTrailingWhite | System.Globalization.DateTimeStyles.AllowInnerWhite | System.Globalization.DateTimeStyles.AssumeLocal, out date))
         {
             return false;
         }
