@@ -91,7 +91,7 @@ sealed internal class DeviceSettingsDialog: EditDialogBase
 		int index;
 
 		// The first query always runs because the LogicInPort branch reads its first row; an empty
-		// result throws there.
+		// result leaves the list empty.
 		string cmdText = string.Format("SELECT 0, NAME FROM TCPInBoxTable WHERE EXTERNALTCPBOX_ID={0} UNION SELECT INBOXTYPE_ID, NAME FROM INBOXTYPE WHERE EXTERNALTCPBOX_ID={0}", m_PopKey["LOGIC_GROUP_ID"]);
 		List<object[]> rows = DBMgr.GetArray(m_SQLCmd, cmdText);
 		
@@ -107,6 +107,7 @@ sealed internal class DeviceSettingsDialog: EditDialogBase
 		{
 			if (popType == populteType.LogicInPort)
 			{
+				if (rows.Count == 0) return;
 				// rows[0][0] comes from the first query, so this must run before rows is
 				// reassigned below.
 				cmdText = string.Format("SELECT * FROM LOGICINLABELTABLE WHERE TCPINBOXTABLE_ID ={0}", rows[0][0]);
@@ -355,13 +356,13 @@ sealed internal class DeviceSettingsDialog: EditDialogBase
 
 	/// <summary>
 	/// Returns null when typed text is not a number, and the update is then skipped. An empty port
-	/// leaves {1} or {3} blank in the SET text.
+	/// is written as NULL for {1} or {3} in the SET text.
 	/// </summary>
 	protected override string BuildWhereClause()
 	{
 		int index;
-		string val = String.Empty;
-		string val2 = String.Empty;
+		string val = "NULL";
+		string val2 = "NULL";
 		if (m_cbxLogicActiveOut.SelectedItem != null)
 		{
 			index = ((DeviceOption)m_cbxLogicActiveOut.SelectedItem).DeviceIndex;
