@@ -73,13 +73,13 @@ internal sealed class DoorLiftBitBinder : FieldPanelBuilder, ITypeEditorBuilder
 
     /// <summary>
     /// A combo index of 0 or -1 (not found) passes through unchanged. An index k above 0 gives
-    /// 2^(k+dec); for example, index 1 with dec -1 gives 1.
+    /// k shifted left by dec+1; for example, index 1 with dec -1 gives 1.
     /// </summary>
     private int GetSelectedCheckBox(string strFieldId, int dec)
     {
         int modval = GetSelectedComboBox(strFieldId);
         if (modval > 0)
-            modval = (int)Math.Pow(2, modval + dec);
+            modval = modval << (dec + 1);
         return modval;
     }
 
