@@ -11,16 +11,18 @@ internal static class ImageResources
     internal static System.Drawing.Image LoadImage(string name)
     {
         using(System.IO.Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(StringTable.ni(-593012205) + name))
+        using(System.Drawing.Bitmap source = new System.Drawing.Bitmap(stream))
         {
-            return new System.Drawing.Bitmap(stream);
+            return new System.Drawing.Bitmap(source);
         }
     }
 
     internal static System.Drawing.Bitmap LoadBitmap(string name)
     {
         using(System.IO.Stream stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(StringTable.ni(-593012205) + name))
+        using(System.Drawing.Bitmap source = new System.Drawing.Bitmap(stream))
         {
-            return new System.Drawing.Bitmap(stream);
+            return new System.Drawing.Bitmap(source);
         }
     }
 
