@@ -467,9 +467,8 @@ internal sealed class WirelessSettingsDialog : EditDialogBase
             string s = string.Empty;
             for (n = 1; n <= _focusPanel.SelectedIndex; n++)
             {
-                // szSQLModifySensor has five placeholders but only three arguments are passed, so
-                // string.Format throws FormatException.
-                s = string.Format(this.szSQLModifySensor, mTableName, mDataItem["SeSnsrNo"] + n, mDataItem["TGUID"]);
+                // Looks for an existing row with the same TGUID and the following sensor number.
+                s = string.Format(this.szSQLModifySensor, mTableName, "SeSnsrNo", mDataItem["SeSnsrNo"] + n, "TGUID", mDataItem["TGUID"]);
                 List<object[]> list = Common.DBMgr.GetArray(mDataBaseCommand, s);
                 if (list.Count > 0)
                 {
@@ -502,6 +501,8 @@ internal sealed class WirelessSettingsDialog : EditDialogBase
 
             foreach (string str in mFields)
             {
+                if (dataDic.ContainsKey(str))
+                    continue;
                 if (str.Equals("WirelessType", StringComparison.InvariantCultureIgnoreCase))
                 {
                     // Enum.Parse throws if the type text is not a member name of mWirelessType.
