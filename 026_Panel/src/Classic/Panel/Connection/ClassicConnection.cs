@@ -636,8 +636,8 @@ namespace Classic.Panel.Connection
         }
 
         /// <summary>
-        /// All failures here, including rejection of the device type, are only logged, so the
-        /// connection continues with the previous encoding and memory model.
+        /// All failures here, including rejection of the device type, are logged and rethrown, so
+        /// the open fails instead of continuing with the previous encoding and memory model.
         /// </summary>
         private void ReadHostInterfaceInfo(Ace.IMessage response)
         {
@@ -665,6 +665,7 @@ namespace Classic.Panel.Connection
                 {
                     GetFailureLog().Write(string.Format(StringResolver.ResolveString(-296945674), response, exception));
                 }
+                throw;
             }
         }
 
