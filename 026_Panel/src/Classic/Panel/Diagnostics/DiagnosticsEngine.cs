@@ -348,7 +348,7 @@ namespace Classic.Panel.Diagnostics
             using (IDbCommand comm = mDbConnection.CreateCommand())
             {
                 comm.CommandText = $"select panelversion from panelhwversion where facthwversionat =" +
-                                   $"(select hwversionat from panelinstall where panelinstallat = {diag_id});";
+                                   $"(select hwversionat from panelinstall where panelinstallat = {mPanelId});";
                 string version = Convert.ToString(comm.ExecuteScalar());
                 if (!string.IsNullOrEmpty(version))
                     WriteTextElement(writer, "Version",
