@@ -129,8 +129,8 @@ sealed class DeviceCalibrationWriter : DiagnosticTestBase
                 return;
             }
             // Devices whose description starts with the given prefix are skipped. A null
-            // description would throw here.
-            if (!((string)info.GetProperty(StringResolver.ResolveString(-296948055), 0, typeof(string))).StartsWith(StringResolver.ResolveString(-296953718)))
+            // description is treated as empty.
+            if (!((string)info.GetProperty(StringResolver.ResolveString(-296948055), 0, typeof(string)) ?? string.Empty).StartsWith(StringResolver.ResolveString(-296953718)))
             {
                 // Reuses the panel's original request object for each device.
                 reply = connection.SendToDgpDevice(device, request);
