@@ -1270,10 +1270,11 @@ namespace BraleNix.CommandControl
             EventHandler<EventUdDevicePerformOperationParameters> handler = this.DeviceEvents.Action;
             if (handler != null)
             {
+                List<int> indices = new List<int>(this.visibleIndices);
                 System.Threading.ThreadPool.QueueUserWorkItem(
                     delegate
                     {
-                        this.RequestDeviceMask(deviceId, this.visibleIndices);
+                        this.RequestDeviceMask(deviceId, indices);
                     }
                 );
             }
