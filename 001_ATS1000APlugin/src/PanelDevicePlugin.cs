@@ -1084,8 +1084,14 @@ internal sealed partial class PanelDevicePlugin : IUdCommandAndControl, ILogSink
 		{
 			((IUdCommandAndControl)this).PerformOperation(1, 9, this.commandController.GetAllAreasWithZones(), 0, null);
 		}
-		catch
+		catch (Exception exception)
 		{
+			if (FailureLog.LogOn)
+			{
+				this.FailureLog.Write(string.Format("IUdCommandAndControl.PerformArmWithZones {0}", exception));
+			}
+			this.Log.Log(UdLogSeverity.Error, 0x00b33100, exception.Message);
+			UpdateDeviceProgressState(GetDeviceIdentifier(), 100, exception.Message, UdLogSeverity.Error);
 		}
 	}
 
