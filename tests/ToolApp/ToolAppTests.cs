@@ -152,5 +152,21 @@ namespace Tests.ToolApp
             Run("/RemoveEndpoint");
             Assert.Equal(new[] { "endpoint2", "server" }, ConfigIds());
         }
+
+        /// <summary>
+        /// A tool config that keeps the machine-wide connection strings (no clear element) and no settings file:
+        /// the fallback takes the tool's own connection, not the first inherited one.
+        /// </summary>
+        [Fact]
+        public void MissingSettingsFileFallsBackToTheToolsOwnConnection()
+        {
+            File.Delete(Path.Combine(folder, "ATS8550CommServiceSettings.xml"));
+            File.WriteAllText(Path.Combine(folder, "ATS8550ToolApp.exe.config"), ToolConfig.Replace("<clear />", string.Empty));
+
+            var (output, error) = Run("/RemoveEndpoint");
+
+            Assert.Equal("", error);
+            Assert.Equal(new[] { "endpoint2", "server" }, ConfigIds());
+        }
     }
 }
