@@ -83,5 +83,24 @@ namespace BraleNix.Tests
             Assert.Equal(41, Assert.Single(pictures).Id);
             Assert.Null(finished);
         }
+
+        /// <summary>
+        /// Each directory entry counts towards the progress, against the number of entries the camera announced.
+        /// </summary>
+        [Fact]
+        public void DirectoryEntriesReportProgressAgainstTheAnnouncedCount()
+        {
+            var camera = new Camera();
+            var control = (IControlCamera)camera.GetTransparentProxy();
+            var progress = new List<int>();
+            var request = new DirectoryRequest(this, () => control, 3, progress.Add);
+
+            request.ExecuteCommand();
+            ((PebMemoryStatusDelegate)camera.Handlers["OnPebMemoryStatus"])(7, 3, 2, 0, 0);
+            ((DirectoryChunkDelegate)camera.Handlers["OnDirectoryChunk"])(7, 41, 2048, new DateTime(2024, 3, 5), 0, 1, 0);
+            ((DirectoryChunkDelegate)camera.Handlers["OnDirectoryChunk"])(7, 42, 2048, new DateTime(2024, 3, 5), 0, 1, 0);
+
+            Assert.Equal(new[] { 50, 100 }, progress);
+        }
     }
 }
