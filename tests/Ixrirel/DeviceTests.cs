@@ -11,6 +11,7 @@ using System.Text;
 using IXRIREL.Utilities;
 using UdPluginApi;
 using UdPluginApi.Data;
+using UdPluginApi.Events;
 using UdPluginApi.Framework;
 using UdPluginApi.Framework.Context;
 using UdPluginApi.Plugin;
@@ -167,6 +168,23 @@ namespace IXRIREL.Tests
         {
             Assert.Contains("#1258782949", Assert.Throws<MissingManifestResourceException>(() => device.ExecuteCommand(0)).Message);
             Assert.Equal(new[] { "Append()" }, RunCommand(0));
+        }
+
+        /// <summary>
+        /// Arming all areas (and arming them with zones) while no command-and-control session runs: the failure
+        /// reaches the host as the control's progress, an error at 100.
+        /// </summary>
+        [Fact]
+        public void ArmingAllWithoutASessionReportsTheFailure()
+        {
+            var progress = new List<EventUdDeviceControlProgressChangedParameters>();
+            ((IUdDeviceEvents)device).OnDeviceControlProgressChanged += (sender, e) => progress.Add(e);
+
+            ((IUdCommandAndControl)device).PerformArmAll();
+            ((IUdCommandAndControl)device).PerformArmWithZones();
+
+            Assert.Equal(2, progress.Count);
+            Assert.All(progress, e => Assert.Equal((100, UdLogSeverity.Error), (e.Progress, e.Severity)));
         }
 
         /// <summary>
