@@ -29,6 +29,7 @@ namespace BraleNix.Tests
     using ColumnSettings = BraleNixParts::ColumnSettings;
     using DeviceOperationDialog = BraleNixParts::DeviceOperationDialog;
     using CdcDeviceCommandHandler = BraleNixParts::CdcDeviceCommandHandler;
+    using PirCamCommand = BraleNixParts::PirCamCommand;
 
     /// <summary>
     /// BraleNix's command and control as the device class runs it: the controller's PerformOperation
@@ -310,6 +311,23 @@ namespace BraleNix.Tests
             Assert.Equal(new[] { "DebugMessageViewChangedDisplayedView", "MessageViewChangedHiddenView" }, routerLog);
             Assert.Equal(new[] { ControlViewAction.StartControl, ControlViewAction.EndControl }, views.Select(v => v.ViewAction).ToArray());
             Assert.Equal(viewDevice + " " + viewCommand + " Start", deviceLog.Last().Value);
+        }
+
+        /// <summary>
+        /// The PIR camera view's cancel before it asked for any picture list or picture: the camera's handler answers
+        /// that it cancelled.
+        /// </summary>
+        [Fact]
+        public void PirCameraCancelBeforeAnyRequestIsAnswered()
+        {
+            PanelConnection control = Started();
+            CommandControlController controller = Controller(control);
+            controller.PerformOperation(ATSDevices.PIRCamera, 1, new[] { 2 }, control, ServiceActions.None, null);
+
+            SendFromView(controller, control, (ServiceActions)PirCamCommand.CanacelOperation);
+
+            lock (views)
+                Assert.Contains(views, v => v.ViewAction == ControlViewAction.Line_IndicatorsData && v.OperationStep == (int)PirCamCommand.Cancelled);
         }
 
         /// <summary>
