@@ -17,10 +17,11 @@ internal static class LevelDisplay
     {
         // Throws if the resource is missing, because the stream is then null.
         using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("BraleNix.CommandControl.Resources.faster.jpg"))
+        using (Image image = Image.FromStream(stream))
         {
-            // Image.FromStream normally needs its stream kept open, yet this one is disposed on
-            // return.
-            return Image.FromStream(stream);
+            // Image.FromStream needs its stream kept open, so the image is copied into a Bitmap
+            // before the stream is disposed.
+            return new Bitmap(image);
         }
     }
 
