@@ -182,7 +182,7 @@ internal sealed class SensorPropertyEditor
 
         // An item that already shows a value has an existing link, so the user must confirm before
         // that row is deleted and the new one saved.
-        if (!selectedGridItem.Value.ToString().Equals(string.Empty, StringComparison.InvariantCulture))
+        if (!Convert.ToString(selectedGridItem.Value).Equals(string.Empty, StringComparison.InvariantCulture))
         {
             if (MessageBox.Show(null, CultureResources.GetString(StringTable.Get(-1942032476)), CultureResources.GetString(StringTable.Get(-1942055305)), MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
             {
