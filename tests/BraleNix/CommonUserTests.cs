@@ -108,6 +108,23 @@ namespace BraleNix.Tests
         }
 
         /// <summary>
+        /// User group 40 is privilege 3 of panel 5, which user 12 holds: taking it removes the user's user group there
+        /// and, with no group left, deletes the user's record on panel 5; panel 6 keeps its own.
+        /// </summary>
+        [Fact]
+        public void RemovingTheLastUserGroupDeletesTheUsersRecordOnThatPanel()
+        {
+            Execute("DELETE FROM [DevComPrivilegeReaderGroup] WHERE [ID_DEVCOMPRIVILEGE] = 100",
+                "INSERT INTO [DevComPrivilegeGroup] ([ID_DEVCOMPRIVILEGE], [ID_PRIV_USER], [ID_DEVICE_UD6]) VALUES (3, 40, 5), (100, 40, 5)");
+
+            new CommonUserRemoveUserGroup(5, this, 12, 3).Execute();
+
+            Assert.Equal("3:40:5", Rows("SELECT * FROM [DevComPrivilegeGroup]"));
+            Assert.Equal("101", Rows("SELECT [ID] FROM [DEF_CON]"));
+            Assert.Equal("5:12", Rows("SELECT [ID_DEVICE], [USER_INDEX] FROM [DevComUserUpdate]"));
+        }
+
+        /// <summary>
         /// Giving a door group starts with the panel's door group at the privilege index, whose query is a hidden string
         /// (StringTable.bdb(-1942077089)): the job stops there and writes nothing.
         /// </summary>
