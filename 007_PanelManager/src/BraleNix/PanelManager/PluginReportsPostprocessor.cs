@@ -127,9 +127,9 @@ namespace BraleNix.PanelManager
                 { ReportLabel.Inputs, "<xsl:when test=\"not(inputControl[controlTypeId != 33] and (inputControl[linkedTerminals/linkedTerminal/@terminalTypeId = 4 or linkedTerminals/linkedTerminal/@terminalTypeId = 5] or inputPurpose/@purposeId = 11))\"/>" },
                 { ReportLabel.Output_Groups, "<xsl:when test=\"(outputGroupAbility/@abilityId = 0 and format/formatId = 1)\"/>" },
                 { ReportLabel.Outputs_Groups, "<xsl:when test=\"@maintTime = 0 and ((format[@formatId != " + (int)PanelEntities.PanelOutputGroupDataFormat.Formula + "] or (format[@formatId = " + (int)PanelEntities.PanelOutputGroupDataFormat.Formula + "] and @lengthFormula = 'unused')) and (outputGroupAbility[@abilityId = 0 and ((@supportedParameter = null) or (@supportedParameter = ''))]))\" />" },
-                { ReportLabel.Reader_bezel_types, "<xsl:when test=\"(isUserDefault[@isDefault = 0] or (isUserDefault/@isDefault = null)) and types/type/@typeId = " + Convert.ToInt32(PanelEntities.PanelInputPurposeType.RestrictedAccessInputEmergencyFlag) + "\" />"},
-                { ReportLabel.Reader_orientation_options, "<xsl:when test=\"(isUserDefault[@isDefault = 0] or (isUserDefault/@isDefault = null)) and not(orientation[not(isReverse) or isReverse/@isReverse = 0 or isReverse/@isReverse = null])\" />" },
-                { ReportLabel.ReaderTemplates, "<xsl:when test=\"(isUserDefault[@isDefault = 0] or (isUserDefault/@isDefault = null)) and not(bezelType[isUserDefault[@isDefault = 0]])\" />" },
+                { ReportLabel.Reader_bezel_types, "<xsl:when test=\"(isUserDefault[@isDefault = 0] or (isUserDefault[not(@isDefault)])) and types/type/@typeId = " + Convert.ToInt32(PanelEntities.PanelInputPurposeType.RestrictedAccessInputEmergencyFlag) + "\" />"},
+                { ReportLabel.Reader_orientation_options, "<xsl:when test=\"(isUserDefault[@isDefault = 0] or (isUserDefault[not(@isDefault)])) and not(orientation[not(isReverse) or isReverse/@isReverse = 0 or isReverse/@isReverse = null])\" />" },
+                { ReportLabel.ReaderTemplates, "<xsl:when test=\"(isUserDefault[@isDefault = 0] or (isUserDefault[not(@isDefault)])) and not(bezelType[isUserDefault[@isDefault = 0]])\" />" },
                 { ReportLabel.Terminals, "<xsl:when test=\"not(inputs/input)\" />" }
             };
 
