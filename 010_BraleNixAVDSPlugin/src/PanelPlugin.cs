@@ -1403,7 +1403,7 @@ sealed partial class PanelPlugin : IUdCommandAndControl, IStatusSink, IUdDeviceE
             }
             finally
             {
-                ((IUdCommandAndControl)this).StopCommandAndControl();
+                ((IActiveSystemControl)panel).StopCommandAndControl();
                 ((ICommandController)commandController).Stop();
                 ((IUdProgressIndicator)this).Finish();
                 SetDeviceState(UdDeviceState.Idle);
