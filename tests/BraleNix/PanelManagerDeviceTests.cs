@@ -120,5 +120,27 @@ namespace BraleNix.Tests
                 Assert.Equal(5L, Convert.ToInt64(command.ExecuteScalar()));
             }
         }
+
+        /// <summary>
+        /// Restoring a backup that doesn't parse leaves the device's lookup rows as they were.
+        /// </summary>
+        [Fact]
+        public void RestoringATruncatedBackupKeepsTheDevicesLookupRows()
+        {
+            var device = new Context(database, 7);
+            foreach (string table in new[] { "U_ENTENT", "U_EXTENT", "U_CONENT", "U_CONEXT", "U_DTEMP", "U_DCHT_T", "U_PCDAT_T", "U_DT_T", "U_DES_T", "U_CENT_T", "U_F_T" })
+                Execute(device, "CREATE TABLE " + table + " (CFGRECID int)");
+            Execute(device, "INSERT INTO U_ENTENT (CFGRECID) VALUES (7)");
+
+            Exception stop = Record.Exception(() => new global::BraleNix.PanelManager.PanelManager(device).RestoreDevice(new MemoryStream(Encoding.UTF8.GetBytes("<panel><users>"))));
+
+            Assert.IsType<System.Xml.XmlException>(stop);
+            using (IDbConnection connection = device.CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT COUNT(*) FROM U_ENTENT WHERE CFGRECID = 7";
+                Assert.Equal(1L, Convert.ToInt64(command.ExecuteScalar()));
+            }
+        }
     }
 }
