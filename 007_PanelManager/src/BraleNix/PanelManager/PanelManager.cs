@@ -1667,7 +1667,7 @@ namespace BraleNix.PanelManager
 								XmlNode eventNodeType = tempNode.SelectSingleNode("eventNodeType");
 								if (eventNodeType != null)
 								{
-									if (eventNodeType.FirstChild != null && eventSrcType.FirstChild != null)
+									if (eventNodeType.FirstChild != null && eventSrcType != null && eventSrcType.FirstChild != null)
 									{
 										int nodeIdx;
 										if (int.TryParse(eventNodeType.FirstChild.Value, out nodeIdx))
@@ -1709,7 +1709,7 @@ namespace BraleNix.PanelManager
 						XmlNode isSystem = tempNode.SelectSingleNode("eventIsSystem");
 						if (isSystem != null)
 						{
-							if (isSystem.FirstChild != null && eventSrcType.FirstChild != null)
+							if (isSystem.FirstChild != null && eventSrcType != null && eventSrcType.FirstChild != null)
 							{
 								int v;
 								if (int.TryParse(isSystem.FirstChild.Value, out v))
