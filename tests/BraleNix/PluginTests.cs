@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using RalroLin.Api;
+using UdPluginApi;
 using UdPluginApi.Data;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
@@ -164,6 +165,44 @@ namespace BraleNix.Tests
                 domain.SetData("message", channels.FormatMessage(new Uri("http://127.0.0.1/firmware/"), "MR_4.1"));
                 domain.SetData("other", channels.FormatMessage(new Uri("http://127.0.0.1/other/"), "MR_4.1"));
             }
+        }
+
+        /// <summary>
+        /// An incoming panel whose hardware ID the database knows but no panel ID is found for: its
+        /// account-code check (the manager's validator, as the host gets it) ends in BadFirmwareVersion.
+        /// </summary>
+        [Fact]
+        public void IncomingPanelKnownByHardwareOnlyIsABadFirmwareVersion()
+        {
+            Type type = typeof(BraleNixAPlugin.BraleNixAPanelPlugin).Assembly.GetType("PanelPluginManager");
+            var manager = (IUdManager)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[3], null);
+            IUdAccountCodeValidation validator = manager.GetPluginAccountValidator(new KnownHardware());
+
+            Assert.Equal(UdAccVerificationStatus.BadFirmwareVersion, validator.VerifyInPhysicalConnection(Guid.NewGuid(), new KnownHardware(), out string message));
+            Assert.Equal(string.Empty, message);
+        }
+
+        private sealed class KnownHardware : IUdAccountValidatorHelper, IUdDeviceInfo, IUdCustomDeviceInfo
+        {
+            public string CustomIdentifier => "1234";
+            public string SystemIdentifier => "panel";
+            public string DisplayIdentifier => "panel";
+            public string Model => "ATS4500";
+            public string Version => "MR_4.1";
+            public void Dispose() { }
+            public bool IsGuidInDB(Guid uuid) => true;
+            public bool IsAccountCodeInDB(string panelCode) => false;
+            public bool TryReadPanelCodeAndHardwareID(int deviceIdentifier, out string panelCode, out Guid uuid) { panelCode = null; uuid = Guid.Empty; return false; }
+            public Guid? GetHardwareIDByPanelCode(string panelCode) => null;
+            public string GetPanelCodeByHardwareID(Guid uuid) => null;
+            public int? GetPanelId(Guid guid) => null;
+            public int? GetPanelId(string panelCode) => null;
+            public bool CheckPanelFirmware(int deviceIdentifier, IUdDeviceInfo info) => true;
+            public string GetPanelName(int deviceIdentifier) => "Lobby";
+            public void AdjustHwID(int deviceIdentifier, Guid uuid) { }
+            public void AdjustAccountCode(int deviceIdentifier, string panelCode) { }
+            public void HardwareIDToDatabase(Guid uuid, string panelCode) { }
+            public void Error(int deviceId, int code, string format, params object[] args) { }
         }
     }
 }
