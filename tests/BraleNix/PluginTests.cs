@@ -182,7 +182,7 @@ namespace BraleNix.Tests
             Assert.Equal(string.Empty, message);
         }
 
-        private sealed class KnownHardware : IUdAccountValidatorHelper, IUdDeviceInfo, IUdCustomDeviceInfo
+        internal sealed class KnownHardware : IUdAccountValidatorHelper, IUdDeviceInfo, IUdCustomDeviceInfo
         {
             public string CustomIdentifier => "1234";
             public string SystemIdentifier => "panel";

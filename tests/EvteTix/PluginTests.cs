@@ -80,6 +80,22 @@ namespace Tests.EvteTix
             }
         }
 
+        /// <summary>
+        /// An incoming panel whose hardware ID the database knows but no panel ID is found for: its
+        /// account-code check (the manager's validator, as the host gets it) ends in a firmware
+        /// collision without a panel name.
+        /// </summary>
+        [Fact]
+        public void IncomingPanelKnownByHardwareOnlyIsAFirmwareCollision()
+        {
+            Type type = typeof(global::BraleNixAVDSPlugin.BraleNixAVDSPanelPlugin).Assembly.GetType("PanelPluginManager");
+            var manager = (IUdManager)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[3], null);
+            IUdAccountCodeValidation validator = manager.GetPluginAccountValidator(new global::BraleNix.Tests.PluginTests.KnownHardware());
+
+            Assert.Equal(UdAccVerificationStatus.FirmwareVersionCollision, validator.VerifyInPhysicalConnection(Guid.NewGuid(), new global::BraleNix.Tests.PluginTests.KnownHardware(), out string panelName));
+            Assert.Equal(string.Empty, panelName);
+        }
+
         internal static IServiceProvider Host(ApplicationDatabase database, IUdDbConnectionFactory connections)
         {
             return IocBuilder.Create()
