@@ -653,6 +653,10 @@ namespace EvteTix.Panel.Connection
                     {
                         current = asyncEvent;
                     }
+                    else if (isCompleted)
+                    {
+                        current.Set();
+                    }
                 }
 
                 return current;
