@@ -65,6 +65,26 @@ namespace Tests.EvteTix
             Assert.Equal((int)ServiceActions.Activate, sent.ActionType);
         }
 
+        /// <summary>
+        /// The sensor list window is shown modelessly (the router's owner action); its cancel button
+        /// sends the host a Close operation.
+        /// </summary>
+        [Fact]
+        public void SensorListWindowCancelSendsTheHostAClose()
+        {
+            var sent = new List<int>();
+            using (var form = new DeviceListForm())
+            {
+                ICommandExecutor window = form;
+                window.Execute(new Context(), (int)ATSDevices.PIRCam, 2, (s, e) => sent.Add(e.ActionType));
+                window.Execute((System.Windows.Forms.IWin32Window)null);
+
+                ((System.Windows.Forms.Button)form.Controls["cancelButton"]).PerformClick();
+
+                Assert.Equal(new[] { (int)ServiceActions.Close }, sent);
+            }
+        }
+
         [Fact]
         public void ActionForADeviceWithoutWindowIsLoggedAndSendsNothing()
         {
