@@ -87,6 +87,68 @@ namespace Tests.EvteTix
             }
         }
 
+        private sealed class Device : IUdContext, global::UdPluginApi.Framework.Context.IUdContextInfo, IUdPocketCipher
+        {
+            private readonly ManagerTests database;
+
+            internal Device(ManagerTests database) => this.database = database;
+
+            public int DeviceIdentifier => 7;
+
+            public string GetDeviceDescription(bool full) => "device";
+
+            public byte[] EncryptData(string plaintext) => Encoding.ASCII.GetBytes(plaintext.PadRight(16, '\0'));
+
+            public string DecryptData(byte[] encryptedData) => Encoding.ASCII.GetString(encryptedData);
+
+            public object GetService(Type serviceType) => serviceType.IsInstanceOfType(this) ? this : serviceType.IsInstanceOfType(database) ? database : null;
+        }
+
+        /// <summary>
+        /// A device created from a probed connection has its stored codes cut or padded to the
+        /// connection code's length (the manager's AdjustPins on the device's app_data rows).
+        /// </summary>
+        [Fact]
+        public void PinLengthChangePadsAndCutsTheDevicesCodes()
+        {
+            var device = new Device(this);
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO app_data (accessID, manageCode, manager, deviceID, pinLength) VALUES (1, @p0, @p1, 7, 4), (2, @p2, NULL, 7, 4)";
+                foreach (byte[] code in new[] { device.EncryptData("1234"), device.EncryptData("123456"), device.EncryptData("12345") })
+                {
+                    IDbDataParameter parameter = command.CreateParameter();
+                    parameter.ParameterName = "@p" + command.Parameters.Count;
+                    parameter.Value = code;
+                    command.Parameters.Add(parameter);
+                }
+                command.ExecuteNonQuery();
+            }
+
+            new global::EvteTix.PanelManager.PanelManager(device).AdjustPins(5);
+
+            var codes = new StringBuilder();
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT manageCode, manager, pinLength FROM app_data ORDER BY accessID";
+                using (IDataReader reader = command.ExecuteReader())
+                    while (reader.Read())
+                        codes.Append(Code(device, reader, 0)).Append(' ').Append(Code(device, reader, 1)).Append(' ').Append(reader[2]).Append(';');
+            }
+            Assert.Equal("12340 12345 5;12345 - 5;", codes.ToString());
+        }
+
+        private static string Code(Device device, IDataReader reader, int column)
+        {
+            if (reader.IsDBNull(column))
+                return "-";
+            var code = new byte[16];
+            reader.GetBytes(column, 0L, code, 0, code.Length);
+            return device.DecryptData(code).TrimEnd('\0');
+        }
+
         public IDbConnection CreateConnection()
         {
             var connection = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
