@@ -89,9 +89,8 @@ internal sealed class DeviceCheckListEditor : DeviceListEditor
 				}
 				for (int i = 0; i < list.Count; i++)
 				{
-					// Only the first value in the list is compared on every pass, so at most the
-					// item matching it gets checked.
-					if (list[0] != DBNull.Value && (int)list[0] == uIDeviceData.Index)
+					// Each pass compares one stored value, so every stored device is checked.
+					if (list[i] != DBNull.Value && (int)list[i] == uIDeviceData.Index)
 					{
 						checkedListBox.SetItemCheckState(num, CheckState.Checked);
 					}
