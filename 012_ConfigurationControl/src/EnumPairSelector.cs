@@ -117,7 +117,7 @@ internal sealed class EnumPairSelector : UserControl
                 this.idComboBox.SelectedIndex = -1;
                 return;
             }
-            int index = this.IndexOfValue(this.monthTypes[num], record.Month);
+            int index = this.monthTypes[num] != null ? this.IndexOfValue(this.monthTypes[num], record.Month) : -1;
             if (index > -1)
             {
                 this.monthComboBox.SelectedIndex = index;
