@@ -445,11 +445,11 @@ namespace EvteTix.ConfigurationControl.Blocklock
                 {
                     // The same lookup runs on the inputs dictionary first, then the outputs
                     // dictionary, with key 0 as the "not found" marker.
-                    combo.Tag = first.SingleOrDefault(pair => string.Equals(pair.Value, (string)combo.SelectedItem)).Key;
+                    combo.Tag = first.SingleOrDefault(pair => string.Equals(string.Format("[{0}] {1}", pair.Key, pair.Value), (string)combo.SelectedItem)).Key;
 
                     if((int)combo.Tag== 0)
                     {
-                        combo.Tag = second.SingleOrDefault(pair => string.Equals(pair.Value, (string)combo.SelectedItem)).Key;
+                        combo.Tag = second.SingleOrDefault(pair => string.Equals(string.Format("[{0}] {1}", pair.Key, pair.Value), (string)combo.SelectedItem)).Key;
                     }
 
                     // The position is recorded so that remakeCboWithOut knows this combo has a
@@ -938,7 +938,8 @@ namespace EvteTix.ConfigurationControl.Blocklock
         private void cboConfOutput_DropDownClosed(object sender, EventArgs e)
         {
             SetTagFromSelection(sender, e,
-                outputsIn, outputsOut
+                outputsIn.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value)),
+                outputsOut.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value))
                 );
 
             // The output combos form their own group, so a chosen output is removed only from the
@@ -950,7 +951,8 @@ namespace EvteTix.ConfigurationControl.Blocklock
         {
 
             SetTagFromSelection(sender, e,
-                outputsIn, outputsOut
+                outputsIn.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value)),
+                outputsOut.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value))
                 );
 
             remakeCbo((ComboBox)sender, outputCombos,
