@@ -101,5 +101,58 @@ namespace Tests.EvteTix
             // The change was tried on a copy.
             Assert.Equal(12, schedule.GetTimeFrameById(2).StartTime);
         }
+
+        // Issue 60: faults of 012's mended files that a run shows.
+
+        private sealed class Database : UdPluginApi.Framework.IUdDbConnectionFactory
+        {
+            private readonly string file;
+
+            internal Database(string file) => this.file = file;
+
+            public IDbConnection CreateConnection()
+            {
+                DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+                connection.ConnectionString = "Data Source=" + file + ";Initial Catalog=EvteTix";
+                connection.Open();
+                return connection;
+            }
+        }
+
+        /// <summary>
+        /// Taking user group privilege 2 of panel 7 from shared user 12 marks the panel's device with that user
+        /// (BulkParameterUpdater.UpdateInBatches), not with user 1; the group stays, as privilege 41 still holds it.
+        /// </summary>
+        [Fact]
+        public void RemovingAUserGroupMarksThePanelWithThatUser()
+        {
+            var factory = new Database(database);
+            using (IDbConnection connection = factory.CreateConnection())
+                foreach (string sql in new[]
+                {
+                    "INSERT INTO [Device] ([Id], [AttachedID]) VALUES (7, 0), (8, 0)",
+                    "INSERT INTO [COMUSER_PRIVILEGE] ([ID_COMUSER_PRIVILEGE], [ID_DEVICE], [PRIVILEGEINDEX]) VALUES (40, 7, 2)",
+                    "INSERT INTO [och_ldap] ([id], [subscriber_id], [obj_type_idx]) VALUES (100, 7, 12)",
+                    "INSERT INTO [COMUSER_USER_USERGROUP] ([ID_USERGROUP], [ID_COMUSER_PRIVILEGE]) VALUES (100, 40), (100, 41)",
+                })
+                    using (IDbCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+
+            new global::EvteTix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveUserGroup(7, factory, 12, 2).Execute();
+
+            using (IDbConnection connection = factory.CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT [Id], [AttachedID] FROM [Device] ORDER BY [Id]";
+                var rows = new List<string>();
+                using (IDataReader reader = command.ExecuteReader())
+                    while (reader.Read())
+                        rows.Add(reader.GetValue(0) + ":" + reader.GetValue(1));
+                Assert.Equal("7:12 8:0", string.Join(" ", rows));
+            }
+        }
     }
 }
