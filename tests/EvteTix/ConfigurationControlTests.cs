@@ -154,5 +154,25 @@ namespace Tests.EvteTix
                 Assert.Equal("7:12 8:0", string.Join(" ", rows));
             }
         }
+
+        /// <summary>
+        /// Enabling time frame 2 of a schedule running over several days (property armScheduleEnable2), where the frame
+        /// has a weekday set, passes the time-frame validator's empty-frame check on frame 2.
+        /// </summary>
+        [Fact]
+        public void EnablingATimeFrameWithADayChecksThatFrame()
+        {
+            var schedule = new Schedule { StartDate = new DateTime(2026, 1, 5), EndDate = new DateTime(2026, 1, 9) };
+            schedule.SetTimeFrames(new List<TimeFrame>
+            {
+                new TimeFrame { TimeFrameId = 1, Active = true, StartTime = 8, EndTime = 12, Monday = true },
+                new TimeFrame { TimeFrameId = 2, Active = false, StartTime = 14, EndTime = 18, Tuesday = true },
+            }, false);
+            var property = new ZalvaRel.Configuration.PropertySpecDescriptor(
+                new ZalvaRel.Configuration.PropertySpec(new ZalvaRel.Configuration.TPropertyData { Id = "armScheduleEnable2" }, null), null, null, null, null);
+
+            using (var validator = new TimeFrameValidator(null, property, 1, schedule))
+                Assert.True(validator.ValidateEmptyTimeFrame(1));
+        }
     }
 }
