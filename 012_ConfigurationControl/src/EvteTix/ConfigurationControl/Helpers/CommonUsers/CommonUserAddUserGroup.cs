@@ -51,8 +51,8 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
         /// <exception cref="Exception">Pin cannot be applied.</exception>
         public void Execute()
         {
-            // Same transaction rules as the door group command: any exit without Commit discards
-            // the user record written below.
+            // Same transaction rules as the door group command: an exception discards the user
+            // record written below.
             using (var database = new DbTransactionScope(dbConnectionFactory))
             {
                 // The identifier of the user group table.
@@ -66,7 +66,10 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
 
                 // User group already activated.
                 if (activatedUserGroups.Contains(identifier))
+                {
+                    database.Commit();
                     return;
+                }
 
                 // User group exclusions.
                 if (userIndex == 1)
