@@ -46,7 +46,7 @@ internal sealed class ScheduleBuilder
 
         string selectQuery =
             /*0               1  */
-            "NAME, ID FROM SCHEDULE "
+            "SELECT NAME, ID FROM SCHEDULE "
         + "WHERE BRALENIXUNIT = {0} ORDER BY ID ASC";
 
         selectQuery = string.Format(selectQuery, this.panelUnitID);
@@ -92,7 +92,7 @@ internal sealed class ScheduleBuilder
 
             string selectQuery =
                     /*0 */
-                    "Id FROM SCHEDULE WHERE BRALENIXUNIT = {0}";
+                    "SELECT Id FROM SCHEDULE WHERE BRALENIXUNIT = {0}";
 
             selectQuery = string.Format(selectQuery, this.panelUnitID);
 
@@ -133,7 +133,7 @@ internal sealed class ScheduleBuilder
     public Dictionary<int, List<DayTimeEntry>> BuildScheduleForPeriod(DateTime dateInMonth, int scheduleId, ScheduleMode type)
     {
         string selectQuery =
-                    "ELEMENTGROUPS, MONTH, YEAR, ACCESSTIMEZONE, EXITTIMEZONE, DOORCTRL, MONDAY, TUESDAY, WEDNESDAY, "
+                    "SELECT ELEMENTGROUPS, MONTH, YEAR, ACCESSTIMEZONE, EXITTIMEZONE, DOORCTRL, MONDAY, TUESDAY, WEDNESDAY, "
                     +"THURSDAY, FRIDAY, SATURDAY, SUNDAY, NIGHTTIMEZONE, BLOCKONOFF FROM SCHEDULEPROP WHERE SCHEDULE = {0} AND BRALENIXUNIT = {1}";
 
         selectQuery = string.Format(selectQuery, scheduleId, this.panelUnitID);
@@ -367,7 +367,7 @@ internal sealed class ScheduleBuilder
         PropertySpec propertySpec = null;
 
         var wSQLQuery =
-        @"DAYFROM, MONTHFROM, YEARFROM, MONTHTO, YEARTO, SCHEDULEENABLE, MONDAY, TUESDAY, WEDNESDAY, "
+        @"SELECT DAYFROM, MONTHFROM, YEARFROM, MONTHTO, YEARTO, SCHEDULEENABLE, MONDAY, TUESDAY, WEDNESDAY, "
         + @"THURSDAY, FRIDAY, SATURDAY, SUNDAY, DAYTO FROM SCHEDULECALENDARDAY WHERE Id = {0}";
 
         wSQLQuery = string.Format(wSQLQuery, itemData.Id);
