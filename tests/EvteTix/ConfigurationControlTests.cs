@@ -174,5 +174,19 @@ namespace Tests.EvteTix
             using (var validator = new TimeFrameValidator(null, property, 1, schedule))
                 Assert.True(validator.ValidateEmptyTimeFrame(1));
         }
+
+        [Fact]
+        public void AMultiDayScheduleWhoseFramesHaveWeekdaysIsRecurrent()
+        {
+            var schedule = new Schedule { StartDate = new DateTime(2026, 3, 2), EndDate = new DateTime(2026, 12, 31) };
+            schedule.SetTimeFrames(new List<TimeFrame>
+            {
+                new TimeFrame { TimeFrameId = 1, Active = true, StartTime = 480, EndTime = 1020, Monday = true, Friday = true },
+            }, false);
+
+            // The check the HTTP command validator (RecurrenceValidator) accepts a command with.
+            Assert.True(schedule.IsRecurrent(null));
+            Assert.False(schedule.IsRecurrent(s => { s.GetTimeFrameById(1).Monday = false; s.GetTimeFrameById(1).Friday = false; return s; }));
+        }
     }
 }
