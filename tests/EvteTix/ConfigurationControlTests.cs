@@ -188,5 +188,15 @@ namespace Tests.EvteTix
             Assert.True(schedule.IsRecurrent(null));
             Assert.False(schedule.IsRecurrent(s => { s.GetTimeFrameById(1).Monday = false; s.GetTimeFrameById(1).Friday = false; return s; }));
         }
+
+        [Fact]
+        public void AMinutesAndSecondsFieldOfAnHourOrMoreKeepsItsValue()
+        {
+            // The property grid's converter of a minutes:seconds field, which Validate lets take up to 999 minutes.
+            var converter = new MinuteSecondsConverter();
+
+            Assert.Equal("62:05", converter.ConvertTo(null, null, 3725, typeof(string)));
+            Assert.Equal(4500, converter.ConvertFrom(null, null, "75:00"));
+        }
     }
 }
