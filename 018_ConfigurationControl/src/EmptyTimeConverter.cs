@@ -35,11 +35,10 @@ internal sealed class EmptyTimeConverter : SecondsTimeConverter
     {
         object result = base.ConvertFrom(context, culture, val);
 
-        // An int from the base always wins; only input equal to the placeholder text maps to
-        // InvalidTime, and anything else returns the base result unchanged.
-        return ((result is int)
-                || !(val is string stringVal
-                && StringComparer.Ordinal.Equals(stringVal, this.translator.EmptyTime)))
+        // Input equal to the placeholder text maps to InvalidTime, and anything else returns the
+        // base result unchanged.
+        return !(val is string stringVal
+                && StringComparer.Ordinal.Equals(stringVal, this.translator.EmptyTime))
                 ? result
                 : InvalidTime;
     }
