@@ -155,6 +155,23 @@ namespace Tests.Sytelor
         }
 
         /// <summary>
+        /// The event log view's HTML report (LogHtmlReport, as the view's report button runs it on the grid's rows)
+        /// writes a well-formed page with each row's cells (issue 60: its header cell once opened a stream at an
+        /// empty path).
+        /// </summary>
+        [Fact]
+        public void EventLogHtmlReportWritesTheRows()
+        {
+            var report = new global::SYTELOR.Log.LogHtmlReport();
+            report.Data = new global::SYTELOR.Log.LogReportData { FileName = Path.Combine(folder, "log.html"), PanelName = "P1", StartDate = "", EndDate = "", EventType = "", EventSrc = "", EventBufferType = "" };
+            report.Lst.Add(new global::SYTELOR.Log.LogReportItem { UploadDate = new DateTime(2024, 1, 2), LogType = "Alarm", EventType = "Zone", EventDate = new DateTime(2024, 1, 1), EventData = "Door 1" });
+
+            report.Generate();
+
+            Assert.Contains(System.Xml.Linq.XDocument.Load(report.Data.FileName).Descendants("td"), cell => cell.Value == "Door 1");
+        }
+
+        /// <summary>
         /// The configuration editor (command 0) builds the family's type maker, whose loader (070's XmlConfigLoader)
         /// selects its nodes by a hidden XPath (StringTable -649232767): the command reports failure, and the view
         /// stops there.
