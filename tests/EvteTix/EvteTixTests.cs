@@ -70,5 +70,15 @@ namespace Tests.EvteTix
             Assert.Null(CardDataConverter.ToString(0, new byte[15]));
             Assert.Throws<ArgumentException>(() => CardDataConverter.DetectFormat("12-34"));
         }
+
+        /// <summary>
+        /// A type 5 card (a fixed 40-bit number) in PS text: its leading "05" group and each byte are separated by
+        /// dots, most significant byte first (issue 60: the first byte was joined to "05").
+        /// </summary>
+        [Fact]
+        public void Type5CardPsTextSeparatesEveryGroup()
+        {
+            Assert.Equal("05.50.40.30.20.10", CardDataConverter.ToString(1, new byte[] { 5, 10, 20, 30, 40, 50, 0, 0, 0, 0, 0, 0, 0, 0, 0 }));
+        }
     }
 }
