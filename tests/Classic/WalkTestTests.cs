@@ -238,7 +238,7 @@ namespace Classic.Tests
                     Assert.Equal("FrmWta008 3 FrmWt012|FrmWta008 4 FrmWt012", zones);
                     Assert.False(form.Visible);
                     Assert.True(panel.Released);
-                    Assert.Equal(new[] { "GetZones 1 Setup 1", "GetZones 1 Setup 4", "StartUserWalkTest 1", "ResetWalkTestFailed", "CancelUserWalkTest", "ResetWalkTestFailed" }, panel.Calls);
+                    Assert.Equal(new[] { "GetZones 1 Setup 1", "GetZones 1 Setup 6", "StartUserWalkTest 1", "ResetWalkTestFailed", "CancelUserWalkTest", "ResetWalkTestFailed" }, panel.Calls);
                 }
             }
             finally
