@@ -252,6 +252,23 @@ namespace Tests.Sytelor
         }
 
         /// <summary>
+        /// The firmware image the device stages for its upgrade (PanelDevice: BlobStorage.SaveBlob, its first 200 bytes
+        /// in the Revision row and the rest in chunks at their offsets) is what the upgrade loads back (BlobStorage.LoadBlob).
+        /// </summary>
+        [Fact]
+        public void AStagedFirmwareImageLoadsBackWhole()
+        {
+            Type storage = typeof(global::CDC4Plugin.CDC4Plugin).Assembly.GetType("BlobStorage");
+            byte[] image = Enumerable.Range(0, 20000).Select(i => (byte)(i * 7)).ToArray();
+            using (System.Data.IDbConnection connection = database.CreateConnection())
+            {
+                object blob = storage.GetMethod("SaveBlob", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { connection, "fw", image });
+
+                Assert.Equal(image, storage.GetMethod("LoadBlob", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new[] { connection, blob }));
+            }
+        }
+
+        /// <summary>
         /// The panel link the command &amp; control controller sends the areas' commands to, recording each request (the
         /// connection's route table holds no area commands and refuses them, as any command it lacks).
         /// </summary>
