@@ -252,14 +252,14 @@ namespace BraleNix.ConfigurationControl.DGP
             }
             nameTextBox.Text = resultList[0][0].ToString();
             DeviceTypecomboBox.SelectedIndex = (int)resultList[0][1];
-            textBox8.Text = resultList[0][3].ToString();
-            textBox6.Text = resultList[0][4].ToString();
-            textBox5.Text = resultList[0][5].ToString();
-            textBox3.Text = resultList[0][6].ToString();
-            highMinimum.Text = resultList[0][7].ToString();
-            highMaximum.Text = resultList[0][8].ToString();
-            lowMinimum.Text = resultList[0][9].ToString();
-            textBox7.Text = resultList[0][10].ToString();
+            textBox8.Text = resultList[0][8].ToString();
+            textBox6.Text = resultList[0][7].ToString();
+            textBox5.Text = resultList[0][9].ToString();
+            textBox3.Text = resultList[0][10].ToString();
+            highMinimum.Text = resultList[0][3].ToString();
+            highMaximum.Text = resultList[0][4].ToString();
+            lowMinimum.Text = resultList[0][5].ToString();
+            textBox7.Text = resultList[0][6].ToString();
             lowMaximum.Text = resultList[0][11].ToString();
             returnDeviceTypecomboBox.SelectedIndex = (int)resultList[0][2];
             isNew = false;
@@ -268,7 +268,7 @@ namespace BraleNix.ConfigurationControl.DGP
         internal void RefreshControlState()
         {
             idTextBox.Text = FieldIndexes["Index"].ToString();
-            DeleteButton.Enabled = !Exists();
+            DeleteButton.Enabled = Exists();
             if (Exists() && isNew)
             {
                 OkBu.Enabled = false;
@@ -302,8 +302,8 @@ namespace BraleNix.ConfigurationControl.DGP
                                      { "LOW_PID_MINF", int.Parse(textBox6.Text) },
                                      { "LOW_RET_TIMEF",int.Parse(textBox5.Text )} ,
                                      { "LOW_VERIFY_TIMEF", int.Parse(textBox3.Text) },
-                                     { "High_pid_max_vF",int.Parse(highMinimum.Text )} ,
-                                     { "High_pid_min_vF",int.Parse(highMaximum.Text)},
+                                     { "High_pid_max_vF",int.Parse(highMaximum.Text )} ,
+                                     { "High_pid_min_vF",int.Parse(highMinimum.Text)},
                                      { "High_ret_timeF",int.Parse( lowMinimum.Text)} ,
                                      { "High_verify_timeF",int.Parse(textBox7.Text )} ,
                                      { "PID_MODEF",int.Parse(lowMaximum.Text )} ,
@@ -328,10 +328,11 @@ namespace BraleNix.ConfigurationControl.DGP
 
         internal void UpdateRecord()
         {
-            string query = string.Format(this.updateQuery, nameTextBox.Text.Replace("'", "''"), DeviceTypecomboBox.SelectedIndex,
+            string query = string.Format(this.updateQuery, TableName, "'" + nameTextBox.Text.Replace("'", "''") + "'", DeviceTypecomboBox.SelectedIndex,
                 returnDeviceTypecomboBox.SelectedIndex,
-                int.Parse(textBox8.Text), int.Parse(textBox6.Text), int.Parse(textBox5.Text), int.Parse(textBox3.Text), int.Parse(highMinimum.Text),
-                int.Parse(highMaximum.Text), int.Parse(lowMinimum.Text), int.Parse(textBox7.Text), int.Parse(lowMaximum.Text));
+                int.Parse(textBox8.Text), int.Parse(textBox6.Text), int.Parse(textBox5.Text), int.Parse(textBox3.Text), int.Parse(highMaximum.Text),
+                int.Parse(highMinimum.Text), int.Parse(lowMinimum.Text), int.Parse(textBox7.Text), int.Parse(lowMaximum.Text),
+                FieldIndexes["ID_PID_DEVICE"], FieldIndexes["Index"]);
             string whereClause = string.Format("{0} = {1} AND {2} = {3}", "ID_DGP", FieldIndexes["ID_PID_DEVICE"], "INDEX", FieldIndexes["Index"]);
             string cmdText = SqlCommandBuilder.BuildUpdateSQLCommand(TableName, query, whereClause);
             DbCommand.CommandText = cmdText;
@@ -372,21 +373,21 @@ namespace BraleNix.ConfigurationControl.DGP
                                             ", DATA.LOW_PID_MAXF" +
                                             ", DATA.LOW_RET_TIMEF" +
                                             ", DATA.LOW_VERIFY_TIMEF" +
-                                            ", DATA.HISTORYF" +
-                                            ", FROM {0}_Data AS DATA INNER JOIN {0}" +
+                                            ", DATA.PID_MODEF" +
+                                            " FROM {0}_Data AS DATA INNER JOIN {0}" +
                                             " ON DATA.ID_DGP = {0}.ID_DGP " +
-                                            "  ON DATA.INDEX = {0}.INDEX" +
-                                            " WHERE DATA.ID_DGP = {1} AND DATA.INDEX = {2}";
+                                            "  AND DATA.INDEX = {0}.INDEX" +
+                                            " WHERE DATA.ID_DGP = @{1} AND DATA.INDEX = @{2}";
 
 
         internal string selectConfigQuery =
-                                        "SELECT {0}_Data.INDEX" +
+                                        "SELECT DATA.INDEX" +
                                            ",INDEX_POINT_CONKOZOE, " +
                                         " {0}_Detail.ID_HD_PID_DGP" +
-                                            " FROM {0}_Data INNER JOIN {0}_Detail" +
+                                            " FROM {0}_Data AS DATA INNER JOIN {0}_Detail" +
                                         " ON DATA.ID_DGP = {0}_Detail.ID_HD_PID_DGP" +
                                         "  AND DATA.INDEX = {0}_Detail.INDEX" +
-                                        " WHERE DATA.ID_DGP = {1} AND DATA.INDEX = {2}";
+                                        " WHERE DATA.ID_DGP = @{1} AND DATA.INDEX = @{2}";
 
         #endregion
 
