@@ -89,13 +89,14 @@ internal sealed class ScheduleStore
     /// </summary>
     private void BuildMatrix(Dictionary<int, Schedule> schedules, List<ActionCodeMapper> functions)
     {
-        foreach (var command in from sched in schedules.Values
-                                from command in sched.Actions
-                                select command)
+        foreach (var pair in from sched in schedules.Values
+                             from command in sched.Actions
+                             select new { sched, command })
         {
-            // Throws if more than one function entry has this slot; actions with no matching entry keep their stored id
-            // and empty selections.
-            var function = functions.SingleOrDefault(func => func.GetSlot() == command.FunctionId);
+            var command = pair.command;
+            // The action's function is saved under the schedule's index and the action's slot code; actions with no
+            // matching entry keep their stored id and empty selections.
+            var function = functions.SingleOrDefault(func => func.GetPeriod().abe() == pair.sched.Index && func.GetSlot() == command.FunctionId);
 
             if (function == null) continue;
             var type = (FunctionType)function.GetFunctionData().Function;
@@ -289,7 +290,8 @@ internal sealed class ScheduleStore
         return new Components.Api.Models.Action
         {
             Index = action.ActionId,
-            Name = action.Name
+            Name = action.Name,
+            FunctionId = ActionCodeMapper.GetActionCode(action.ActionId)
         };
     }
 
