@@ -52,9 +52,9 @@ internal sealed class ScheduleOverlapValidator : IDisposable
             return true;
         }
         int commandIndex;
-        // Index comes from the property id text after its ninth character; on a failed parse it
+        // Index comes from the property id text after its twelfth character; on a failed parse it
         // stays 0.
-        int.TryParse(getPropId.Substring(9), out commandIndex);
+        int.TryParse(getPropId.Substring(12), out commandIndex);
         // Rejected when no ENABLED_COMMANDS row exists for this input and index.
         if (!ExistsInSchedule(command, inputId, commandIndex))
         {
