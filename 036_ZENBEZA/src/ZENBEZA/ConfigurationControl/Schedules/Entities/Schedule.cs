@@ -85,7 +85,7 @@ namespace ZENBEZA.ConfigurationControl.Schedules.Entities
         }
 
         /// <summary>
-        /// True only when the dates differ and no active frame has a weekday enabled.
+        /// True only when the dates differ and no active frame has all weekdays disabled.
         /// </summary>
         public bool IsRecurrent(Func<Schedule,Schedule> scheduleChanges)
         {
@@ -96,12 +96,12 @@ namespace ZENBEZA.ConfigurationControl.Schedules.Entities
         }
 
         /// <summary>
-        /// Returns the smallest TimeFrameId among active frames with at least one weekday set.
+        /// Returns the smallest TimeFrameId among active frames with no weekday set.
         /// Returns null when there are none or the list is empty.
         /// </summary>
         public int? FindFirstEmptyActiveTimeFrameIndex()
         {
-            return TimeFrames.Where( tf => tf.Active && !tf.AreAllDaysDisabledInTimeFrame(null) )
+            return TimeFrames.Where( tf => tf.Active && tf.AreAllDaysDisabledInTimeFrame(null) )
                              .Min( tf => (int?) tf.TimeFrameId );
         }
 
