@@ -1817,7 +1817,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
         }
 
         var filter = new StringBuilder();
-        string condition = SqlCommandBuilder.BuildINConditions(device.IndexField, first, last, second);
+        string condition = SqlCommandBuilder.BuildINConditions(node.IndexField, first, last, second);
         filter.Append(node.PanelField);
         filter.Append(StringTable.GetString2(908905569));
         filter.Append(_panelId);
