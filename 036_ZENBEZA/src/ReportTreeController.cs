@@ -110,6 +110,10 @@ internal sealed class ReportTreeController
     if (installedDevice.DBIndex == 0 && installedDevice.DeviceIndex == 0)
     {
       installedDevice = this.ResolveElement(installedDevice);
+      if (installedDevice == null)
+      {
+        return;
+      }
     }
 
     AddDeviceForm newDeviceWindow = new AddDeviceForm(this.mdeleteDevice)
@@ -174,6 +178,10 @@ internal sealed class ReportTreeController
     if (installedDevice.DBIndex == 0 && installedDevice.DeviceIndex == 0)
     {
       installedDevice = this.ResolveElement(installedDevice);
+      if (installedDevice == null)
+      {
+        return;
+      }
     }
 
     AddDeviceForm newDeviceWindow = new AddDeviceForm(this.mdeleteDevice)
