@@ -18,10 +18,12 @@ internal static class ImageResources
     internal static Image LoadImage(string resourceName)
     {
         using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
+        using (var source = new Bitmap(stream))
         {
             // Returns null input to Bitmap when no resource has the name, which throws instead of
-            // giving an empty image.
-            return new Bitmap(stream);
+            // giving an empty image. The bitmap is copied, so the copy does not read the disposed
+            // stream later.
+            return new Bitmap(source);
         }
     }
 
@@ -31,8 +33,9 @@ internal static class ImageResources
     internal static Bitmap LoadBitmap(string resourceName)
     {
         using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
+        using (var source = new Bitmap(stream))
         {
-            return new Bitmap(stream);
+            return new Bitmap(source);
         }
     }
 
