@@ -21,10 +21,12 @@ static class ImageResources
 		// name with which the resource is being identified. The "IXRIREL.ConfigurationControl." is pre-pended at the beginning of the resource
 		// string so you don't have to access resources by their complete name.
 		using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("IXRIREL.ConfigurationControl." + resourceName))
+		using (var source = new Bitmap(stream))
 		{
 			// Returns null input to Bitmap when no resource has the name, which throws instead of
-			// giving an empty image.
-			return new Bitmap(stream);
+			// giving an empty image. The bitmap is copied, so the copy does not read the disposed
+			// stream later.
+			return new Bitmap(source);
 		}
 	}
 
@@ -39,9 +41,10 @@ static class ImageResources
 		// name with which the resource is being identified. The "IXRIREL.ConfigurationControl." is pre-pended at the beginning of the resource
 		// string so you don't have to access resources by their complete name.
 		using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("IXRIREL.ConfigurationControl." + resourceName))
+		using (var source = new Bitmap(stream))
 		{
 			// Same lookup as LoadImage, returned typed as Bitmap.
-			return new Bitmap(stream);
+			return new Bitmap(source);
 		}
 	}
 
