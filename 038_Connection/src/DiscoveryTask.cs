@@ -214,11 +214,11 @@ internal abstract class DiscoveryTask : IDisposable
 		{
 			requests.Insert(0, new PendingRequest(isDgp: false, isRas: false, 0, CreatePanelMessage(StringResolver.Lookup(1061111062)), OnSyncTreeResponse));
 		}
-		// Index 1 puts the info sync after the tree sync. If no RAS request exists, it lands
-		// behind the first queued request instead of at the front.
+		// The index puts the info sync right after the tree sync, or first when no RAS request
+		// exists, still ahead of every DGP request.
 		if (requests.Any((PendingRequest request) => request.IsDgp()))
 		{
-			requests.Insert(1, new PendingRequest(isDgp: false, isRas: false, 0, CreatePanelMessage(StringResolver.Lookup(1061111042)), OnSyncInfoResponse));
+			requests.Insert(requests.Any((PendingRequest request) => request.IsRas()) ? 1 : 0, new PendingRequest(isDgp: false, isRas: false, 0, CreatePanelMessage(StringResolver.Lookup(1061111042)), OnSyncInfoResponse));
 		}
 		ProcessNext();
 	}
