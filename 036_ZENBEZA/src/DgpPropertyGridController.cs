@@ -99,10 +99,9 @@ internal sealed class DgpPropertyGridController
     internal void OnContextMenuPopup(object sender, EventArgs e)
     {
         ContextMenu cm = (ContextMenu)sender;
-        // Create is enabled only when the selected row already shows a value. The check uses
-        // ToString on the value, so a row whose value is null throws here instead of disabling the
-        // item.
-        if (!((PropertyGrid)(cm.MenuItems[0].Tag)).SelectedGridItem.Value.ToString().Equals(String.Empty, StringComparison.InvariantCulture))
+        // Create is enabled only when the selected row already shows a value; a row whose value is
+        // null counts as empty.
+        if (!Convert.ToString(((PropertyGrid)(cm.MenuItems[0].Tag)).SelectedGridItem.Value).Equals(String.Empty, StringComparison.InvariantCulture))
         {
             cm.MenuItems[0].Enabled = true;
         }
@@ -187,7 +186,7 @@ internal sealed class DgpPropertyGridController
 
         // A row that already has a reference asks before replacing it. The old row is deleted
         // before the save, so cancelling leaves the database as it was.
-        if (!item.Value.ToString().Equals(String.Empty, StringComparison.InvariantCulture))
+        if (!Convert.ToString(item.Value).Equals(String.Empty, StringComparison.InvariantCulture))
         {
             if (MessageBox.Show(null, CultureResources.GetString("cReplaceReferenceWarning"),
                 CultureResources.GetString("cReplaceReferenceTitle"),
