@@ -53,7 +53,7 @@ internal sealed class ScheduleConsistencyValidator : IDisposable
             return true;
 
         int pvalue;
-        int.TryParse(propId.Substring(6), out pvalue);
+        int.TryParse(propId.Substring(propId.Length-1), out pvalue);
         var findResult = GetSchedule().FindFirstEmptyActiveTimeFrameIndex();
         // If no empty active frame is found on a one-day schedule, the first active frame becomes
         // the only one allowed.
@@ -153,7 +153,7 @@ internal sealed class ScheduleConsistencyValidator : IDisposable
             return true;
 
         int idTimeFrame;
-        int.TryParse(propId.Substring(6), out idTimeFrame);
+        int.TryParse(propId.Substring(propId.Length-1), out idTimeFrame);
 
         // Enabling a frame that has every day switched off asks for confirmation. Yes sets
         // default_ and then disables the other frames. No rejects the change.
