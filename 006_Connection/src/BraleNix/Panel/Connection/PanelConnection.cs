@@ -1290,6 +1290,10 @@ namespace BraleNix.Panel.Connection
                     {
                         current = asyncEvent;
                     }
+                    else if (isCompleted)
+                    {
+                        current.Set();
+                    }
                 }
 
                 return current;
