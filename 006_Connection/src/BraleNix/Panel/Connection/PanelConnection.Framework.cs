@@ -521,6 +521,10 @@ namespace BraleNix.Panel.Connection
                     {
                         current = asyncEvent;
                     }
+                    else if (isCompleted)
+                    {
+                        current.Set();
+                    }
                 }
 
                 return current;
