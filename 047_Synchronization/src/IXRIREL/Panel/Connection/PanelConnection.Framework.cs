@@ -622,6 +622,10 @@ namespace IXRIREL.Panel.Connection
                     {
                         current = asyncEvent;
                     }
+                    else if (isCompleted)
+                    {
+                        current.Set();
+                    }
                 }
 
                 return current;
