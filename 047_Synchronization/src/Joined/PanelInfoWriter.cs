@@ -62,6 +62,7 @@ internal sealed class PanelInfoWriter : IJobStep
             var status = c.AddParameter("LogStatus", DbType.String, 12);
             object o = dd.GetCustomText();
             status.Value = o ?? DBNull.Value;
+            c.AddParameter("PanelId", DbType.Int32).Value = panel.GetPanelId();
             c.Prepare();
             c.ExecuteNonQuery();
         }
