@@ -608,7 +608,7 @@ namespace BraleNix.Log {
                         return;
                     }
 
-                    dt = new DateTime(dateDlg.SelectedDate.Year, dateDlg.SelectedDate.Month, dateDlg.SelectedDate.Day, 23, 59, 59);
+                    dt = new DateTime(dateDlg.SelectedDate.Year, dateDlg.SelectedDate.Month, dateDlg.SelectedDate.Day, 23, 59, 59).ToUniversalTime();
                 } finally {
                     // Disposed on every path, including Cancel.
                     dateDlg.Dispose();
