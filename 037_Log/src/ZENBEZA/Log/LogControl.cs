@@ -631,8 +631,9 @@ namespace ZENBEZA.Log
                         return;
                     }
 
-                    // Purging covers the whole chosen day, up to 23:59:59 of that date.
-                    purgeToTime = new DateTime(purgePrompt.GetSelectedDate().Year, purgePrompt.GetSelectedDate().Month, purgePrompt.GetSelectedDate().Day, 23, 59, 59);
+                    // Purging covers the whole chosen day, up to 23:59:59 of that date, converted
+                    // to UTC like the stored event times.
+                    purgeToTime = new DateTime(purgePrompt.GetSelectedDate().Year, purgePrompt.GetSelectedDate().Month, purgePrompt.GetSelectedDate().Day, 23, 59, 59).ToUniversalTime();
                 }
 
                 this.excludedList.Clear();
