@@ -650,8 +650,9 @@ namespace IXRIREL.Log
                 using(d){
                     d.StartPosition = FormStartPosition.CenterParent;
                     if (d.ShowDialog() != DialogResult.OK) return;
-                    // The chosen day is extended to 23:59:59 so the whole day is included.
-                    dateLimit = new DateTime(d.GetSelectedDate().Year, d.GetSelectedDate().Month, d.GetSelectedDate().Day, 23, 59, 59);
+                    // The chosen day is extended to 23:59:59 so the whole day is included, and
+                    // converted to UTC like the stored event times.
+                    dateLimit = new DateTime(d.GetSelectedDate().Year, d.GetSelectedDate().Month, d.GetSelectedDate().Day, 23, 59, 59).ToUniversalTime();
                 }
 
                 exportEventIds.Clear();
