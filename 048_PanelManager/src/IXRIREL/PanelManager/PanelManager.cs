@@ -738,12 +738,14 @@ namespace IXRIREL.PanelManager
 				}
 				// The delegate clears xmlDocument in finally, whether or not the load succeeded.
 				// The captured variable is then null after WaitForm.Run.
+				bool loaded = false;
 				StartDelegate startDelegate = delegate
 				{
 					try
 					{
 						using IDbConnection dbConnection2 = context.Resolve<IUdDbConnectionFactory>().CreateConnection();
 						LoadTemplateIntoDatabase(GetTemplateManager(), xmlDocument, dbConnection2, false, GetDeviceId());
+						loaded = true;
 					}
 					catch (Exception ex)
 					{
@@ -757,6 +759,8 @@ namespace IXRIREL.PanelManager
 					}
 				};
 				WaitForm.Run(failureLog, CultureResources.GetString("PanelManager_DataProcessing"), startDelegate);
+				if (loaded)
+					return true;
 				// Because the delegate always nulls xmlDocument, this second load runs only if the
 				// delegate never ran, and the method then returns true. After an error the method
 				// returns false, with the message left in form.Error.
@@ -1322,11 +1326,11 @@ namespace IXRIREL.PanelManager
 						}
 						string first = string.Empty;
 						string second = string.Empty;
-						// A type of 2, or a missing type (null), compares unequal to 2 and so
-						// still goes to Enum.GetName. Only an explicit 2 is left blank.
-						if (firstType != 2)
+						// A type of 2, or a missing type (null), is left blank. Any other type
+						// goes to Enum.GetName.
+						if (firstType.HasValue && firstType != 2)
 							first = Enum.GetName(fullTypeMaker.GetDefType(StringPool.Resolve(1068081418)), (object)firstType);
-						if (secondType != 2)
+						if (secondType.HasValue && secondType != 2)
 							second = Enum.GetName(fullTypeMaker.GetDefType(StringPool.Resolve(1068081418)), (object)secondType);
 						if (!string.IsNullOrEmpty(first) && !string.IsNullOrEmpty(second))
 							conditionText = string.Format(StringPool.Resolve(1068081471), addressText, first, firstValue, second, secondValue);
@@ -1497,9 +1501,9 @@ namespace IXRIREL.PanelManager
 							XmlNode deviceTypeNode = source.SelectSingleNode(StringPool.Resolve(1068083048));
 							if (deviceTypeNode != null)
 							{
-								// sourceTypeNode is dereferenced without a null check, so a source
-								// missing that element throws here.
-								if (deviceTypeNode.FirstChild != null && sourceTypeNode.FirstChild != null)
+								// A source missing the source type element has its device type
+								// node removed.
+								if (deviceTypeNode.FirstChild != null && sourceTypeNode?.FirstChild != null)
 								{
 									int deviceType;
 									if (int.TryParse(deviceTypeNode.FirstChild.Value, out deviceType))
@@ -1517,7 +1521,7 @@ namespace IXRIREL.PanelManager
 						XmlNode deviceNode = source.SelectSingleNode(StringPool.Resolve(1068082965));
 						if (deviceNode != null)
 						{
-							if (deviceNode.FirstChild != null && sourceTypeNode.FirstChild != null && eventDeviceLists != null && eventDeviceLists.Count > sourceType && eventDeviceLists[sourceType] != null)
+							if (deviceNode.FirstChild != null && sourceTypeNode?.FirstChild != null && eventDeviceLists != null && eventDeviceLists.Count > sourceType && eventDeviceLists[sourceType] != null)
 							{
 								int selectedValue;
 								if (int.TryParse(deviceNode.FirstChild.Value, out selectedValue))
@@ -1536,7 +1540,7 @@ namespace IXRIREL.PanelManager
 					XmlNode flagNode = source.SelectSingleNode(StringPool.Resolve(1068082998));
 					if (flagNode != null)
 					{
-						if (flagNode.FirstChild != null && sourceTypeNode.FirstChild != null)
+						if (flagNode.FirstChild != null && sourceTypeNode?.FirstChild != null)
 						{
 							int flag;
 							if (int.TryParse(flagNode.FirstChild.Value, out flag))
