@@ -62,7 +62,7 @@ namespace Classic.Log
                 WriteStartCellColored(wr, CultureResources.GetString("RPT_HEADER"));
                 wr.WriteStartElement("table");
                 wr.WriteElementString("caption", CultureResources.GetString("RPT_HEADER"));
-                wr.WriteElementString("span", string.Format("RPT_EXPORT_DATE", CultureResources.GetString("EXPORT_DATE"), DateTime.Now));
+                wr.WriteElementString("span", string.Format(CultureResources.GetString("RPT_EXPORT_DATE"), CultureResources.GetString("EXPORT_DATE"), DateTime.Now));
                 wr.WriteElementString("span", CultureResources.GetString("RPT_PANEL_NAME") + " : " + Data.PanelName);
 
                 wr.WriteElementString("span", CultureResources.GetString("RPT_FILTERS"));
@@ -117,10 +117,15 @@ namespace Classic.Log
 
                 wr.WriteStartElement("table");
 
-                // With no entries, the method leaves here after the column header. The finally
-                // block still disposes the file.
+                // With no entries, the method closes the document and leaves here after the column
+                // header. The finally block still disposes the file.
                 if (Lst.Count==0)
+                {
+                    wr.WriteEndDocument();
+                    wr.Flush();
+                    wr.Close();
                     return;
+                }
 
                 foreach (LogReportItem item in Lst)
                 {
@@ -176,7 +181,7 @@ namespace Classic.Log
             wr.WriteStartElement("tr");
             wr.WriteAttributeString("background-color", "#E0E0E0");
             wr.WriteAttributeString("bgcolor", "#E0E0E0");
-            ColorData("", wr);
+            ColorData(wr, "");
             wr.WriteEndElement();
             wr.WriteStartElement("tr");
             wr.WriteAttributeString("align", "left");
