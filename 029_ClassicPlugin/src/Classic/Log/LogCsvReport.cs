@@ -43,7 +43,7 @@ namespace Classic.Log
                 // Create text file headers
                 cw = new CsvWriter(wr);
                 cw.Write(CultureResources.GetString("RPT_HEADER"));
-                cw.Write(string.Format("RPT_EXPORT_DATE", CultureResources.GetString("EXPORT_DATE"), DateTime.Now));
+                cw.Write(string.Format(CultureResources.GetString("RPT_EXPORT_DATE"), CultureResources.GetString("EXPORT_DATE"), DateTime.Now));
                 cw.Write(CultureResources.GetString("RPT_PANEL_NAME") + " : " + Data.PanelName);
 
                 cw.Write(CultureResources.GetString("RPT_FILTERS"));
