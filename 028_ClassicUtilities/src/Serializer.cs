@@ -38,6 +38,7 @@ namespace Classic.Utilities
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
