@@ -67,6 +67,7 @@ namespace Classic.Utilities
             result.DeviceList = this.DeviceList;
             result.DeviceStatusList = new List<StatusData>();
             result.LocationList = this.LocationList;
+            result.CommandList = this.CommandList;
             foreach (StatusData data in this.DeviceStatusList)
             {
                 result.DeviceStatusList.Add(data.Clone() as StatusData);
