@@ -40,7 +40,7 @@ namespace Classic.Utilities
                 int count = 0;
                 foreach (int i in _selectedIndexes)
                 {
-                    data[count++] = _chkListSource[i - 1];
+                    data[count++] = _chkListSource.Find(loc => loc.Id == i);
                 }
                 return data;
             }
