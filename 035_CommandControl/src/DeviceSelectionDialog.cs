@@ -41,7 +41,6 @@ internal sealed partial class DeviceSelectionDialog : Form
             clonedDevices.Add(device.Clone() as StatusDeviceData);
         }
 
-        this.devices[0].Id = 100;
         LoadTabs(this.devices, selectedDevice);
     }
 
