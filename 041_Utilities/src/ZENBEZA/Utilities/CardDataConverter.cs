@@ -206,7 +206,7 @@ namespace ZENBEZA.Utilities
             {
                 StringBuilder wc = new StringBuilder("5.255");
                 return wc
-                    .Append(x[5]).Append('.')
+                    .Append('.').Append(x[5]).Append('.')
                     .Append(x[4]).Append('.')
                     .Append(x[3]).Append('.')
                     .Append(x[2]).Append('.')
