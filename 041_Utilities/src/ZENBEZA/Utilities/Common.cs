@@ -443,6 +443,7 @@ namespace ZENBEZA.Utilities
             sdd.Min = Min;
             sdd.TableName = TableName;
             sdd.NameField = NameField;
+            sdd.ReportId = ReportId;
             sdd.DeviceList = DeviceList;
             sdd.DeviceStatusList = new List<StatusData>();
             sdd.LocationList = LocationList;
@@ -502,7 +503,7 @@ namespace ZENBEZA.Utilities
                 int nIdx = 0;
                 foreach (int id in m_selectedItems)
                 {
-                    selItems[nIdx++] = m_items[id - 1];
+                    selItems[nIdx++] = m_items.Find(lid => lid.Id == id);
                 }
                 return selItems;
             }
@@ -1180,6 +1181,7 @@ namespace ZENBEZA.Utilities
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }
@@ -1231,6 +1233,8 @@ namespace ZENBEZA.Utilities
 
                             default:
                                 writer.WriteAttributes(reader, true);
+                                if (reader.IsEmptyElement)
+                                    writer.WriteEndElement();
                                 reader.Read();
                                 break;
                         }
