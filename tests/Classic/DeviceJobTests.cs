@@ -521,6 +521,23 @@ namespace Classic.Tests
         }
 
         /// <summary>
+        /// The event log view's HTML report (LogHtmlReport, as the view's report button runs it on the grid's rows)
+        /// writes a well-formed page with each row's cells (issue 60: its header cell once opened a stream at an
+        /// empty path).
+        /// </summary>
+        [Fact]
+        public void EventLogHtmlReportWritesTheRows()
+        {
+            var report = new Classic::Classic.Log.LogHtmlReport();
+            report.Data = new Classic::Classic.Log.LogReportData { FileName = Path.Combine(folder, "log.html"), PanelName = "P1", StartDate = "", EndDate = "", EventType = "", EventSrc = "", EventBufferType = "" };
+            report.Lst.Add(new Classic::Classic.Log.LogReportItem { UploadDate = new DateTime(2024, 1, 2), LogType = "Alarm", EventType = "Zone", EventDate = new DateTime(2024, 1, 1), EventData = "Door 1" });
+
+            report.Generate();
+
+            Assert.Contains(System.Xml.Linq.XDocument.Load(report.Data.FileName).Descendants("td"), cell => cell.Value == "Door 1");
+        }
+
+        /// <summary>
         /// The diagnostics view, as the device's command (0) opens it, stops at the plug-in's texts, whose resource is
         /// named by a hidden string (LocalizedStrings, StringLookup 2076193546): the command's caption is read from them
         /// before the view's own captions.
