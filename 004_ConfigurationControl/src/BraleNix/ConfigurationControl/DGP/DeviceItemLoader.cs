@@ -72,16 +72,16 @@ internal sealed class DeviceItemLoader
             if(locdata.Location.Equals(ELocation.InsideTransmitter))
             {
                 // The group's block starts ItemsCount times (nOnPanel - 1) past StartGlobalNo:
-                // with 16 items, start 1 and group 3, the range is 33 to 48, the end being
+                // with 16 items, start 1 and group 3, the range is 33 to 49, the end being
                 // exclusive.
                 startIndex = (nOnPanel - 1) * locdata.ItemsCount + locdata.StartGlobalNo;
-                endIndex = startIndex + 15;
+                endIndex = startIndex + locdata.ItemsCount;
                 // Only sensor configuration 2 reads a second range, taken from the group after
                 // nOnPanel.
                 if (nSensorConfig != 2)
                     break;
                 secondStartIndex = nOnPanel * locdata.ItemsCount + locdata.StartGlobalNo;
-                secondEndIndex = secondStartIndex + 15;
+                secondEndIndex = secondStartIndex + locdata.ItemsCount;
                 break;
             }
         }
@@ -112,8 +112,8 @@ internal sealed class DeviceItemLoader
             // Select all the possible leak sensors.
             var vResult3 = DBMgr.GetArray(command, templSensor2);
 
-            // This loop starts at row 1, so the first row of the second range is never added.
-            for (j = 1; j < vResult3.Count; j++)
+            // Add every row of the second range.
+            for (j = 0; j < vResult3.Count; j++)
             {
                 // Get two values, one for displaying, second for the global index.
                 deviceList.Add(new DeviceListItem(Convert.ToInt32(vResult3[j][0]), Convert.ToString(vResult3[j][0]) + " -  " + Convert.ToString(vResult3[j][1])));
