@@ -296,9 +296,9 @@ internal sealed class ScheduleGridControl : UserControl
             else
             {
                 dgvCalendar.Rows[e.RowIndex].HeaderCell.Value = ZENBEZA.Config.CultureResources.GetString("ConfClockChg_AllDay");
-                // Row 0 gets its day numbers rewritten from mDateInMonth on every format pass.
+                // Row 0 shows its day numbers from mDateInMonth on every format pass.
                 int d = mDateInMonth.AddDays(e.ColumnIndex).Day;
-                dgvCalendar.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = d.ToString();
+                e.Value = d.ToString();
             }
         }
     }
