@@ -293,9 +293,9 @@ internal sealed partial class ScheduleGridControl : UserControl
             else
             {
                 dgvCalendar.Rows[e.RowIndex].HeaderCell.Value = "ConfClockChg_AllDay";
-                // Row 0 gets its day numbers rewritten from mDateInMonth on every format pass.
+                // Row 0 shows its day numbers from mDateInMonth on every format pass.
                 int d = mDateInMonth.AddDays(e.ColumnIndex).Day;
-                dgvCalendar.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = d.ToString();
+                e.Value = d.ToString();
             }
         }
     }
