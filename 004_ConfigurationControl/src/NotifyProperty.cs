@@ -124,7 +124,7 @@ internal class DeviceCatalog
         //set value as Nullable<ATSDevices>
         var resale = display
             .Where(pair => pair.Value == value)
-            .Select(pair => pair.Key)
+            .Select(pair => (ATSDevices?)pair.Key)
             .SingleOrDefault();
         return resale;
     }
