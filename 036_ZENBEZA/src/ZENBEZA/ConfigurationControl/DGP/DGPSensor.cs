@@ -231,6 +231,7 @@ namespace ZENBEZA.ConfigurationControl.DGP
       SensorID_Text = string.Empty;
       this.sensorType.Text = string.Empty;
       OKBtn.Enabled = false;
+      Clear.Enabled = false;
 
       string command = String.Format(ALS_Types.SQL_DGP_ZONES, mKeyFields["DGP_ID"]);
       List<object[]> result = DBMgr.GetArray(mDbCommand, command);
@@ -290,9 +291,9 @@ namespace ZENBEZA.ConfigurationControl.DGP
       if (mSensorType > 0)
       {
           sensorType.Text = Enum.GetName(mAllSensorTypes, mSensorType);
-          // Builds the same 7-character form that TextChanged parses. The type uses decimal
-          // formatting (D2), while TextChanged reads those two digits as hex.
-          sensorLabel.Text = String.Format("{0:D2}{1}", mSensorType, SensorID_Text);
+          // Builds the same 7-character form that TextChanged parses. The type uses hex
+          // formatting (X2), matching how TextChanged reads those two digits.
+          sensorLabel.Text = String.Format("{0:X2}{1}", mSensorType, SensorID_Text);
       }
       m_InSetControl = false;
     }
@@ -395,9 +396,9 @@ namespace ZENBEZA.ConfigurationControl.DGP
         // Removes the panel's device entry before writing, in the same way as the clear path.
         DeviceSqlHelper.DeleteDeviceRow((int)result[0][0], ZENBEZADevices.DGP, (int)result[0][1], mDbCommand);
 
-        // Only the row at the starting zone is cleared here. Any extra zones written by the loop
-        // below are not cleared first.
-        DoClear(keyFields["SensZone"]);
+        // Clears the row at each zone that the loop below writes.
+        for (int j = 0; j < m_SetNumberOfSensors; j++)
+          DoClear(keyFields["SensZone"] + j);
 
         // Writes m_SetNumberOfSensors rows, one per consecutive zone. For example, with SensZone =
         // 4 and a count of 3, it writes zones 4, 5 and 6. The key fields are added before the
