@@ -187,6 +187,10 @@ internal sealed class ItemGrid : UserControl
     /// </summary>
     public List<RowData> dha()
     {
+        if (entries == null)
+        {
+            entries = new List<RowData>();
+        }
         entries.Clear();
         entryCount = 0;
         foreach (EnumPairSelector item in pnTopNames.Controls)
