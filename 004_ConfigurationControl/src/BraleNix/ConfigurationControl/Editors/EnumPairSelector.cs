@@ -129,7 +129,7 @@ internal sealed class EnumPairSelector : UserControl
             {
                 this.idComboBox.SelectedIndex = -1;
             }
-            int index = this.IndexOfValue(this.monthTypes[num], record.qs);
+            int index = this.monthTypes[num] != null ? this.IndexOfValue(this.monthTypes[num], record.qs) : -1;
             if (index > -1)
             {
                 this.monthComboBox.SelectedIndex = index;
@@ -155,7 +155,7 @@ internal sealed class EnumPairSelector : UserControl
                     this.dayComboBox.SelectedIndex = -1;
                 }
             }
-            index = this.IndexOfValue(this.kindType, record.qu);
+            index = this.kindType != null ? this.IndexOfValue(this.kindType, record.qu) : -1;
             if (index > -1)
             {
                 this.kindComboBox.Enabled = true;
@@ -233,7 +233,7 @@ internal sealed class EnumPairSelector : UserControl
         {
             this.selection.qr = (int)Enum.Parse(this.idType, this.idComboBox.SelectedItem.ToString().Trim());
         }
-        this.selection.qs = (int)Enum.Parse(this.monthTypes[this.idComboBox.SelectedIndex], this.monthComboBox.SelectedItem.ToString().Trim());
+        this.selection.qs = this.monthTypes[this.idComboBox.SelectedIndex] == null ? -1 : (int)Enum.Parse(this.monthTypes[this.idComboBox.SelectedIndex], this.monthComboBox.SelectedItem.ToString().Trim());
         if (this.dayLists[this.idComboBox.SelectedIndex] == null)
         {
             this.selection.qt = -1;
