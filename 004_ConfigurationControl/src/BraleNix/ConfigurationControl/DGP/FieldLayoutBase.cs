@@ -33,11 +33,13 @@ internal partial class FieldLayoutBase
         tableLayout.ColumnCount = columnCount;
         tableLayout.RowCount = rowCount;
         tableLayout.Dock = DockStyle.Fill;
-        // Rows are only iterated up to RowStyles as configured on the panel. If the panel has
-        // fewer row styles than rowCount, indexing RowStyles[i] throws.
+        // Every row gets an AutoSize style. Row styles missing from the panel are added.
         for (int i = 0; i < tableLayout.RowCount; i++)
         {
-            tableLayout.RowStyles[i].SizeType = SizeType.AutoSize;
+            if (i < tableLayout.RowStyles.Count)
+                tableLayout.RowStyles[i].SizeType = SizeType.AutoSize;
+            else
+                tableLayout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
         }
     }
 
