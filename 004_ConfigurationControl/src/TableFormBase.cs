@@ -29,8 +29,7 @@ internal class TableFormBase
     #region Infrastructure
 
     /// <summary>
-    /// Row styles are indexed up to RowCount, so RowStyles must already hold that many entries or
-    /// the indexer throws.
+    /// Every row gets an AutoSize style; row styles missing from the panel are added.
     /// </summary>
     private void init(TableLayoutPanel container
                       , int colsCount
@@ -46,7 +45,10 @@ internal class TableFormBase
 
         for (int i = 0; i < container.RowCount; i++)
         {
-            container.RowStyles[i].SizeType = SizeType.AutoSize;
+            if (i < container.RowStyles.Count)
+                container.RowStyles[i].SizeType = SizeType.AutoSize;
+            else
+                container.RowStyles.Add(new RowStyle(SizeType.AutoSize));
         }
     }
 
