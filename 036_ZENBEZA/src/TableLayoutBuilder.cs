@@ -37,7 +37,10 @@ internal partial class TableLayoutBuilder
       table.RowCount = rows;
       table.Dock = DockStyle.Fill;
       for (int i = 0; i < table.RowCount; i++)
-         table.RowStyles[i].SizeType = SizeType.AutoSize;
+         if (i < table.RowStyles.Count)
+            table.RowStyles[i].SizeType = SizeType.AutoSize;
+         else
+            table.RowStyles.Add(new RowStyle(SizeType.AutoSize));
    }
 
    /// <summary>
