@@ -299,9 +299,8 @@ namespace EvteTix.ConfigurationControl
 				{
 					return false;
 				}
-				// The linked setting is applied once the date and linked-slot checks pass. This
-				// happens before the time-frame and schedule checks run.
-				functionValidator.ApplyLinkedSetting(schedule.IdSchedule, newValue);
+				// The linked setting is applied only after the time-frame and schedule checks below
+				// have all passed.
 				bool flag = true;
 				using (TimeFrameValidator timeFrameValidator = new TimeFrameValidator(this.currentCommand, propertyDescryptor, this.panelId, schedule))
 				{
@@ -332,6 +331,7 @@ namespace EvteTix.ConfigurationControl
 				{
 					return false;
 				}
+				functionValidator.ApplyLinkedSetting(schedule.IdSchedule, newValue);
 			}
 			// Any timezone activation value outside the inactive list removes the time spell's
 			// schedules. The id in selected[0] is first mapped through ACCGRPSCHE_DEVICE.
