@@ -61,7 +61,7 @@ namespace EvteTix.ConfigurationControl.DGP
 
       // Menu items 0 and 1 are expected to be Copy and Paste, each with the property grid as Tag,
       // as set in CreateContextMenuForDGP1235.
-      if (!(cm.MenuItems[0].Tag as PropertyGrid).SelectedGridItem.Value.ToString().Equals(string.Empty, StringComparison.InvariantCulture))
+      if (!Convert.ToString((cm.MenuItems[0].Tag as PropertyGrid).SelectedGridItem.Value).Equals(string.Empty, StringComparison.InvariantCulture))
         cm.MenuItems[0].Enabled = true;
       else
         cm.MenuItems[0].Enabled = false;
@@ -134,7 +134,7 @@ namespace EvteTix.ConfigurationControl.DGP
 
       // An occupied target slot needs confirmation, and its old row is deleted before the copied
       // sensor is saved into it.
-      if (!item.Value.ToString().Equals(string.Empty, StringComparison.InvariantCulture))
+      if (!Convert.ToString(item.Value).Equals(string.Empty, StringComparison.InvariantCulture))
       {
         if (MessageBox.Show(CultureResources.GetString("ReplaceExistingSensorAndTimezone"), CultureResources.GetString("WarningCaption"),
                             MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
