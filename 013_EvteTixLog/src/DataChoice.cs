@@ -18,6 +18,7 @@ internal sealed partial class DataChoice : Form
         InitializeComponent();
         // This value is returned by GetDate unless OK replaces it.
         _timeValue = timeValue;
+        _dateTimePicker.Value = timeValue;
     }
 
     // Accessors:
