@@ -86,8 +86,8 @@ namespace Tests.Zenbeza
                         }
                         items = Field<ToolStripComboBox>(form, "itemsComboBox").Items.Cast<object>().Select(i => i.ToString()).ToArray();
                         DataGridView grid = Field<DataGridView>(Field<UserControl>(form, "mScheduleGrid"), "dgvCalendar");
-                        // The day row is written as the grid formats it (blanked, then filled from the week's Monday).
-                        week = grid.Rows[0].Cells.Cast<DataGridViewCell>().Select(c => c.FormattedValue == null ? null : Convert.ToString(c.Value)).ToArray();
+                        // The day row is shown as the grid formats it (the cells are blanked, the formatting shows the days from the week's Monday).
+                        week = grid.Rows[0].Cells.Cast<DataGridViewCell>().Select(c => Convert.ToString(c.FormattedValue)).ToArray();
                         Field<ToolStripComboBox>(form, "contextComboBox").SelectedIndex = 1;
                         monthRows = grid.Rows.Count;
                         firstOfMonth = grid.Rows[0].Cells[((int)DateTime.Today.AddDays(1 - DateTime.Today.Day).DayOfWeek + 6) % 7].Value;
