@@ -88,7 +88,8 @@ CREATE TABLE [MAX_ALARM_ZONE] (
 );
 
 CREATE TABLE [MAX_I] (
-    [MAX_SIDE] [nvarchar](255) NULL
+    [MAX_SIDE] [nvarchar](255) NULL,
+    [PANEL_ID] [int] NULL
 );
 
 -- Also the special-day calendars of the calendar editor (012 SpecialDayCalendarRepository): the
@@ -148,6 +149,7 @@ CREATE TABLE [VDS_DEV_CONFIG] (
 
 CREATE TABLE [TB_FUNCTIONSCHEDULER] (
     [RSchedulerColor] [nvarchar](255) NULL,
+    [RSchedulerStateName] [nvarchar](255) NULL,
     [FunctionDisplay] [nvarchar](255) NULL,
     [RSchedulerStateId] [int] NULL
 );
