@@ -29,8 +29,8 @@ internal sealed class ZenbezaDeviceNames
         // share a name, SingleOrDefault throws.
         return ZenbezaDeviceNames.deviceNames
             .Where(d => StringComparer.Ordinal.Equals(d.Value, name))
-            .Select(d => d.Key)
-            .SingleOrDefault() as ZENBEZADevices?;
+            .Select(d => (ZENBEZADevices?)d.Key)
+            .SingleOrDefault();
     }
 
     public static string GetDeviceName(ZENBEZADevices? device)
