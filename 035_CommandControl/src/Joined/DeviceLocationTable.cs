@@ -37,8 +37,9 @@ internal sealed class DeviceLocationTable
 
         var xmlnsManager = new XmlNamespaceManager(doc.NameTable);
         xmlnsManager.AddNamespace("xsi", xsiUrl);
-        // The query uses the m prefix, but only xsi is registered on the manager, so the m prefix
-        // must resolve for this XPath to work.
+        xmlnsManager.AddNamespace("m", docElement!.NamespaceURI);
+        // The query uses the m prefix, which is bound to the document element's namespace
+        // so that this XPath resolves.
         var itemNodes = docElement!.SelectNodes("//m:LineStatusTables/m:Device", xmlnsManager);
 
         _devices = ParseDevices(context, itemNodes!, xmlnsManager);
