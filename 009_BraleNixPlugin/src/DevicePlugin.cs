@@ -945,14 +945,18 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
 
   void IUdCommandAndControl.PerformArmAll()
   {
-    // Failures while arming or disarming are swallowed. Results reach the user only through the
-    // controller's own callbacks.
+    // Failures while arming are logged and reported as control progress; failures while disarming
+    // are swallowed.
     try
     {
       ((IUdCommandAndControl) this).PerformOperation(1, 9, this.commandController.GetAllAreas(), 0, (object[]) null);
     }
-    catch
+    catch (Exception ex)
     {
+      if (this.GetFailureLog().LogOn)
+        this.GetFailureLog().Write(string.Format("IUdCommandAndControl.PerformArmAll {0}", (object) ex));
+      this.GetContextLog().Log(UdLogSeverity.Error, 11743488, ex.Message);
+      this.RaiseControlProgress(this.GetDeviceIdentifier(), 100, ex.Message, UdLogSeverity.Error);
     }
   }
 
@@ -973,8 +977,12 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
     {
       ((IUdCommandAndControl) this).PerformOperation(1, 9, this.commandController.GetAllAreasWithZones(), 0, (object[]) null);
     }
-    catch
+    catch (Exception ex)
     {
+      if (this.GetFailureLog().LogOn)
+        this.GetFailureLog().Write(string.Format("IUdCommandAndControl.PerformArmWithZones {0}", (object) ex));
+      this.GetContextLog().Log(UdLogSeverity.Error, 11743488, ex.Message);
+      this.RaiseControlProgress(this.GetDeviceIdentifier(), 100, ex.Message, UdLogSeverity.Error);
     }
   }
 
