@@ -68,8 +68,8 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
         case PirCamCommand.GetPEPs:
             if (this.GetControl() != null)
             {
-                // Subscribes again on every GetPEPs request, so repeated requests add more
-                // handlers and each log event is sent once per subscription.
+                // Unsubscribes before subscribing, so repeated requests keep a single handler.
+                this.GetControl().OnLogEvent -= new LogEventDelegate(this.OnLogReceived);
                 this.GetControl().OnLogEvent += new LogEventDelegate(this.OnLogReceived);
             }
             PEBData[] pebList = null;
@@ -315,8 +315,11 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
 
     public void CancelCurrentOperation()
     {
-        // Throws NullReferenceException if no list or download has been started yet.
-        this.currentOperation.Cancel();
+        // Before any list or download has been started there is nothing to cancel.
+        if (this.currentOperation != null)
+        {
+            this.currentOperation.Cancel();
+        }
         this.SendViewUpdate(6, new object[]
         {
             0
