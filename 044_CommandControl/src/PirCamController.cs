@@ -57,10 +57,11 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
         switch (command)
         {
         case PirCamCommand.GetPEPs:
-            // The log handler is added again every time GetPEPs runs, so repeated requests add
-            // duplicate subscriptions.
+            // The log handler is removed before it is added, so repeated requests keep a single
+            // subscription.
             if (GetDevice() != null)
             {
+                GetDevice().OnLogEvent -= OnCameraLog;
                 GetDevice().OnLogEvent += OnCameraLog;
             }
 
@@ -298,7 +299,7 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
 
     public void CancelCurrentOperation()
     {
-        currentOperation.StartWatch();
+        currentOperation?.StartWatch();
         SendParameterView(6, 0);
     }
 
