@@ -71,10 +71,11 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
         switch (command)
         {
         case PirCamCommand.GetPEPs:
-            // The log handler is added again every time GetPEPs runs, so repeated requests add
-            // duplicate subscriptions.
+            // The log handler is removed before it is added, so repeated requests keep a single
+            // subscription.
             if (GetControl() != null)
             {
+                GetControl().OnLogEvent -= OnCameraLog;
                 GetControl().OnLogEvent += OnCameraLog;
             }
 
@@ -312,7 +313,7 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
 
     public void CancelCurrentOperation()
     {
-        currentOperation.RequestCancel();
+        currentOperation?.RequestCancel();
         RaiseCommandEvent(6, 0);
     }
 
