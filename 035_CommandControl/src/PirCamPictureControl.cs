@@ -74,7 +74,7 @@ internal sealed class PirCamPictureControl : GenericControlBase<IControlCamera, 
             }
             PEBData[] pebList = null;
             var dictionary = new Dictionary<int, CameraData[]>();
-            pebList = this.GetControl().GetPebs();
+            pebList = this.GetControl()?.GetPebs();
             // With no unit list the view gets no reply at all, not even an empty list.
             if (pebList == null)
             {
