@@ -67,7 +67,7 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
 
             array = null;
             Dictionary<int, CameraData[]> dictionary = new Dictionary<int, CameraData[]>();
-            array = GetDevice().GetPebs();
+            array = GetDevice()?.GetPebs();
             // If there is no unit list, nothing is sent to the view.
             if (array == null)
             {
