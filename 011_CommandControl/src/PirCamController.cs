@@ -81,7 +81,7 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
 
             array = null;
             Dictionary<int, CameraData[]> dictionary = new Dictionary<int, CameraData[]>();
-            array = GetControl().GetPebs();
+            array = GetControl()?.GetPebs();
             // If there is no unit list, nothing is sent to the view.
             if (array == null)
             {
