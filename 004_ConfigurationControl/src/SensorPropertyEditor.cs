@@ -94,7 +94,7 @@ internal sealed class SensorPropertyEditor
         var context = sender as ContextMenu;
         // The copy item is enabled only when the selected entry has a value, so an empty entry
         // cannot be copied.
-        if (!(context.MenuItems[0].Tag as PropertyGrid).SelectedGridItem.Value.ToString().Equals(string.Empty, StringComparison.InvariantCulture))
+        if (!Convert.ToString((context.MenuItems[0].Tag as PropertyGrid).SelectedGridItem.Value).Equals(string.Empty, StringComparison.InvariantCulture))
         {
             context.MenuItems[0].Enabled = true;
         }
@@ -182,7 +182,7 @@ internal sealed class SensorPropertyEditor
 
         // An item that already shows a value has an existing link, so the user must confirm before
         // that row is deleted and the new one saved.
-        if (!selectedGridItem.Value.ToString().Equals(string.Empty, StringComparison.InvariantCulture))
+        if (!Convert.ToString(selectedGridItem.Value).Equals(string.Empty, StringComparison.InvariantCulture))
         {
             if (MessageBox.Show(null, CultureResources.GetString(StringTable.Get(-1942032476)), CultureResources.GetString(StringTable.Get(-1942055305)), MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1) == DialogResult.Cancel)
             {

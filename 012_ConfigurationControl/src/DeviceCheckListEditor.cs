@@ -77,7 +77,7 @@ internal sealed class DeviceCheckListEditor : DeviceListEditor
 			ArrayList list = DBMgr.GetSingleValuesArray(propBag.DBCommand, commandText);
 			// A stored value picks the query that includes the current device; a null value picks
 			// the plain query.
-			string commandText2 = ((list[0] != DBNull.Value) ? string.Format(GetDeviceQuery(), propBag.PanelID, tableData.keyValuesList[0], propBag.PanelID, (int)list[0]) : string.Format(GetQueryFormat(), propBag.PanelID, tableData.keyValuesList[0]));
+			string commandText2 = ((list != null && list.Count > 0 && list[0] != DBNull.Value) ? string.Format(GetDeviceQuery(), propBag.PanelID, tableData.keyValuesList[0], propBag.PanelID, (int)list[0]) : string.Format(GetQueryFormat(), propBag.PanelID, tableData.keyValuesList[0]));
 			foreach (object[] item in DBMgr.GetArray(propBag.DBCommand, commandText2))
 			{
 				UIDeviceData uIDeviceData = new UIDeviceData((int)item[0], (int)item[1], item[2].ToString());
@@ -89,9 +89,8 @@ internal sealed class DeviceCheckListEditor : DeviceListEditor
 				}
 				for (int i = 0; i < list.Count; i++)
 				{
-					// Only the first value in the list is compared on every pass, so at most the
-					// item matching it gets checked.
-					if (list[0] != DBNull.Value && (int)list[0] == uIDeviceData.Index)
+					// Each pass compares one stored value, so every stored device is checked.
+					if (list[i] != DBNull.Value && (int)list[i] == uIDeviceData.Index)
 					{
 						checkedListBox.SetItemCheckState(num, CheckState.Checked);
 					}

@@ -57,16 +57,17 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
         switch (command)
         {
         case PirCamCommand.GetPEPs:
-            // The log handler is added again every time GetPEPs runs, so repeated requests add
-            // duplicate subscriptions.
+            // The log handler is removed before it is added, so repeated requests keep a single
+            // subscription.
             if (GetDevice() != null)
             {
+                GetDevice().OnLogEvent -= OnCameraLog;
                 GetDevice().OnLogEvent += OnCameraLog;
             }
 
             array = null;
             Dictionary<int, CameraData[]> dictionary = new Dictionary<int, CameraData[]>();
-            array = GetDevice().GetPebs();
+            array = GetDevice()?.GetPebs();
             // If there is no unit list, nothing is sent to the view.
             if (array == null)
             {
@@ -298,7 +299,7 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
 
     public void CancelCurrentOperation()
     {
-        currentOperation.StartWatch();
+        currentOperation?.StartWatch();
         SendParameterView(6, 0);
     }
 

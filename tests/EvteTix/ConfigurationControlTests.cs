@@ -101,5 +101,102 @@ namespace Tests.EvteTix
             // The change was tried on a copy.
             Assert.Equal(12, schedule.GetTimeFrameById(2).StartTime);
         }
+
+        // Issue 60: faults of 012's mended files that a run shows.
+
+        private sealed class Database : UdPluginApi.Framework.IUdDbConnectionFactory
+        {
+            private readonly string file;
+
+            internal Database(string file) => this.file = file;
+
+            public IDbConnection CreateConnection()
+            {
+                DbConnection connection = DbProviderFactories.GetFactory("SqlServerStub").CreateConnection();
+                connection.ConnectionString = "Data Source=" + file + ";Initial Catalog=EvteTix";
+                connection.Open();
+                return connection;
+            }
+        }
+
+        /// <summary>
+        /// Taking user group privilege 2 of panel 7 from shared user 12 marks the panel's device with that user
+        /// (BulkParameterUpdater.UpdateInBatches), not with user 1; the group stays, as privilege 41 still holds it.
+        /// </summary>
+        [Fact]
+        public void RemovingAUserGroupMarksThePanelWithThatUser()
+        {
+            var factory = new Database(database);
+            using (IDbConnection connection = factory.CreateConnection())
+                foreach (string sql in new[]
+                {
+                    "INSERT INTO [Device] ([Id], [AttachedID]) VALUES (7, 0), (8, 0)",
+                    "INSERT INTO [COMUSER_PRIVILEGE] ([ID_COMUSER_PRIVILEGE], [ID_DEVICE], [PRIVILEGEINDEX]) VALUES (40, 7, 2)",
+                    "INSERT INTO [och_ldap] ([id], [subscriber_id], [obj_type_idx]) VALUES (100, 7, 12)",
+                    "INSERT INTO [COMUSER_USER_USERGROUP] ([ID_USERGROUP], [ID_COMUSER_PRIVILEGE]) VALUES (100, 40), (100, 41)",
+                })
+                    using (IDbCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+
+            new global::EvteTix.ConfigurationControl.Helpers.CommonUsers.CommonUserRemoveUserGroup(7, factory, 12, 2).Execute();
+
+            using (IDbConnection connection = factory.CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT [Id], [AttachedID] FROM [Device] ORDER BY [Id]";
+                var rows = new List<string>();
+                using (IDataReader reader = command.ExecuteReader())
+                    while (reader.Read())
+                        rows.Add(reader.GetValue(0) + ":" + reader.GetValue(1));
+                Assert.Equal("7:12 8:0", string.Join(" ", rows));
+            }
+        }
+
+        /// <summary>
+        /// Enabling time frame 2 of a schedule running over several days (property armScheduleEnable2), where the frame
+        /// has a weekday set, passes the time-frame validator's empty-frame check on frame 2.
+        /// </summary>
+        [Fact]
+        public void EnablingATimeFrameWithADayChecksThatFrame()
+        {
+            var schedule = new Schedule { StartDate = new DateTime(2026, 1, 5), EndDate = new DateTime(2026, 1, 9) };
+            schedule.SetTimeFrames(new List<TimeFrame>
+            {
+                new TimeFrame { TimeFrameId = 1, Active = true, StartTime = 8, EndTime = 12, Monday = true },
+                new TimeFrame { TimeFrameId = 2, Active = false, StartTime = 14, EndTime = 18, Tuesday = true },
+            }, false);
+            var property = new ZalvaRel.Configuration.PropertySpecDescriptor(
+                new ZalvaRel.Configuration.PropertySpec(new ZalvaRel.Configuration.TPropertyData { Id = "armScheduleEnable2" }, null), null, null, null, null);
+
+            using (var validator = new TimeFrameValidator(null, property, 1, schedule))
+                Assert.True(validator.ValidateEmptyTimeFrame(1));
+        }
+
+        [Fact]
+        public void AMultiDayScheduleWhoseFramesHaveWeekdaysIsRecurrent()
+        {
+            var schedule = new Schedule { StartDate = new DateTime(2026, 3, 2), EndDate = new DateTime(2026, 12, 31) };
+            schedule.SetTimeFrames(new List<TimeFrame>
+            {
+                new TimeFrame { TimeFrameId = 1, Active = true, StartTime = 480, EndTime = 1020, Monday = true, Friday = true },
+            }, false);
+
+            // The check the HTTP command validator (RecurrenceValidator) accepts a command with.
+            Assert.True(schedule.IsRecurrent(null));
+            Assert.False(schedule.IsRecurrent(s => { s.GetTimeFrameById(1).Monday = false; s.GetTimeFrameById(1).Friday = false; return s; }));
+        }
+
+        [Fact]
+        public void AMinutesAndSecondsFieldOfAnHourOrMoreKeepsItsValue()
+        {
+            // The property grid's converter of a minutes:seconds field, which Validate lets take up to 999 minutes.
+            var converter = new MinuteSecondsConverter();
+
+            Assert.Equal("62:05", converter.ConvertTo(null, null, 3725, typeof(string)));
+            Assert.Equal(4500, converter.ConvertFrom(null, null, "75:00"));
+        }
     }
 }

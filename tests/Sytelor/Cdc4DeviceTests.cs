@@ -155,6 +155,23 @@ namespace Tests.Sytelor
         }
 
         /// <summary>
+        /// The event log view's HTML report (LogHtmlReport, as the view's report button runs it on the grid's rows)
+        /// writes a well-formed page with each row's cells (issue 60: its header cell once opened a stream at an
+        /// empty path).
+        /// </summary>
+        [Fact]
+        public void EventLogHtmlReportWritesTheRows()
+        {
+            var report = new global::SYTELOR.Log.LogHtmlReport();
+            report.Data = new global::SYTELOR.Log.LogReportData { FileName = Path.Combine(folder, "log.html"), PanelName = "P1", StartDate = "", EndDate = "", EventType = "", EventSrc = "", EventBufferType = "" };
+            report.Lst.Add(new global::SYTELOR.Log.LogReportItem { UploadDate = new DateTime(2024, 1, 2), LogType = "Alarm", EventType = "Zone", EventDate = new DateTime(2024, 1, 1), EventData = "Door 1" });
+
+            report.Generate();
+
+            Assert.Contains(System.Xml.Linq.XDocument.Load(report.Data.FileName).Descendants("td"), cell => cell.Value == "Door 1");
+        }
+
+        /// <summary>
         /// The configuration editor (command 0) builds the family's type maker, whose loader (070's XmlConfigLoader)
         /// selects its nodes by a hidden XPath (StringTable -649232767): the command reports failure, and the view
         /// stops there.
@@ -232,6 +249,23 @@ namespace Tests.Sytelor
             device.ExecuteCommand(9, new object[] { blob, 1, null });
 
             Assert.Equal(0, database.Count("Revision"));
+        }
+
+        /// <summary>
+        /// The firmware image the device stages for its upgrade (PanelDevice: BlobStorage.SaveBlob, its first 200 bytes
+        /// in the Revision row and the rest in chunks at their offsets) is what the upgrade loads back (BlobStorage.LoadBlob).
+        /// </summary>
+        [Fact]
+        public void AStagedFirmwareImageLoadsBackWhole()
+        {
+            Type storage = typeof(global::CDC4Plugin.CDC4Plugin).Assembly.GetType("BlobStorage");
+            byte[] image = Enumerable.Range(0, 20000).Select(i => (byte)(i * 7)).ToArray();
+            using (System.Data.IDbConnection connection = database.CreateConnection())
+            {
+                object blob = storage.GetMethod("SaveBlob", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { connection, "fw", image });
+
+                Assert.Equal(image, storage.GetMethod("LoadBlob", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new[] { connection, blob }));
+            }
         }
 
         /// <summary>

@@ -256,7 +256,7 @@ namespace EvteTix.ConfigurationControl.Blocklock
                         {
                             sb.AppendLine(string.Format(Config.CultureResources.GetString("I18nConfig.Blocklock.notThereAreASpaceFor") + Environment.NewLine +
                                     Config.CultureResources.GetString("I18nConfig.Blocklock.requiredBy") + cboBlocklock.SelectedItem?.ToString() + Environment.NewLine + Environment.NewLine + "Key",
-                                11));
+                                filtersDevice.Caption, 11));
                             sb.AppendLine();
                         }
                         else
@@ -275,10 +275,10 @@ namespace EvteTix.ConfigurationControl.Blocklock
                             }
                         }
 
-                        // With three or fewer entries in outputsOut, a warning is added whose
-                        // count is 3 minus the list size. For example, 1 entry gives 2 and 3
-                        // entries give 0.
-                        if (outputsOut.Count <= 3)
+                        // With fewer than three entries in outputsOut, a warning is added whose
+                        // count is 3 minus the list size. For example, 1 entry gives 2 and 2
+                        // entries give 1.
+                        if (outputsOut.Count < 3)
                         {
                             sb.AppendLine(string.Format(Config.CultureResources.GetString("I18nConfig.Blocklock.notThereAreASpaceFor") + Environment.NewLine +
                                     Config.CultureResources.GetString("I18nConfig.Blocklock.requiredBy") + cboBlocklock.SelectedItem?.ToString() + Environment.NewLine + Environment.NewLine + "Key",
@@ -404,7 +404,7 @@ namespace EvteTix.ConfigurationControl.Blocklock
             // The panel number tag is looked up in the panels dictionary from the latest
             // drop-down.
             SetTagFromSelection(sender, e,
-                panels,
+                panels.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value)),
                 new Dictionary<int, string>()
                 );
         }
@@ -445,11 +445,11 @@ namespace EvteTix.ConfigurationControl.Blocklock
                 {
                     // The same lookup runs on the inputs dictionary first, then the outputs
                     // dictionary, with key 0 as the "not found" marker.
-                    combo.Tag = first.SingleOrDefault(pair => string.Equals(pair.Value, (string)combo.SelectedItem)).Key;
+                    combo.Tag = first.SingleOrDefault(pair => string.Equals(string.Format("[{0}] {1}", pair.Key, pair.Value), (string)combo.SelectedItem)).Key;
 
                     if((int)combo.Tag== 0)
                     {
-                        combo.Tag = second.SingleOrDefault(pair => string.Equals(pair.Value, (string)combo.SelectedItem)).Key;
+                        combo.Tag = second.SingleOrDefault(pair => string.Equals(string.Format("[{0}] {1}", pair.Key, pair.Value), (string)combo.SelectedItem)).Key;
                     }
 
                     // The position is recorded so that remakeCboWithOut knows this combo has a
@@ -923,7 +923,7 @@ namespace EvteTix.ConfigurationControl.Blocklock
         private void cboOutConf_SelectedIndexChanged(object sender, EventArgs e)
         {
             SetTagFromSelection(sender, e,
-                panels,
+                panels.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value)),
                 new Dictionary<int, string>()
             );
         }
@@ -938,7 +938,8 @@ namespace EvteTix.ConfigurationControl.Blocklock
         private void cboConfOutput_DropDownClosed(object sender, EventArgs e)
         {
             SetTagFromSelection(sender, e,
-                outputsIn, outputsOut
+                outputsIn.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value)),
+                outputsOut.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value))
                 );
 
             // The output combos form their own group, so a chosen output is removed only from the
@@ -950,7 +951,8 @@ namespace EvteTix.ConfigurationControl.Blocklock
         {
 
             SetTagFromSelection(sender, e,
-                outputsIn, outputsOut
+                outputsIn.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value)),
+                outputsOut.ToDictionary(p => p.Key, p => string.Format("[{0}] {1}", p.Key, p.Value))
                 );
 
             remakeCbo((ComboBox)sender, outputCombos,

@@ -51,8 +51,8 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
         /// <exception cref="Exception">Pin cannot be applied.</exception>
         public void Execute()
         {
-            // Same transaction rules as the door group command: any exit without Commit discards
-            // the user record written below.
+            // Same transaction rules as the door group command: an exception discards the user
+            // record written below.
             using (var database = new DbTransactionScope(dbConnectionFactory))
             {
                 // The identifier of the user group table.
@@ -66,7 +66,10 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
 
                 // User group already activated.
                 if (activatedUserGroups.Contains(identifier))
+                {
+                    database.Commit();
                     return;
+                }
 
                 // User group exclusions.
                 if (userIndex == 1)
@@ -146,7 +149,8 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
                         USR_USERGROUP(DEVICE_DATABASE_ID, GRUSR_USR_ID, USR_PIN)
                     VALUES
                         (@DEVICE_DATABASE_ID, @GRUSR_USR_ID, @USR_PIN)";
-                // @DEVICE_DATABASE_ID is used in the SQL text but has no parameter bound here.
+                // @DEVICE_DATABASE_ID is bound to the device of the common user.
+                command.AddParameter("@DEVICE_DATABASE_ID", DbType.Int32).Value = deviceIdentifier;
                 command.AddParameter("@GRUSR_USR_ID", DbType.Int32).Value = identifier;
                 command.AddParameter("@USR_PIN", DbType.Int32).Value = pin;
                 command.ExecuteNonQuery();
