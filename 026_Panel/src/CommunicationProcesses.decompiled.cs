@@ -440,7 +440,7 @@ internal abstract partial class MessageBuffer
 		request.SetProperty(StringResolver.ResolveString(-296948008), 0, gap.Key);
 		request.SetProperty(StringResolver.ResolveString(-296948181), 0, gap.Value);
 		IMessage reply = connection.ExecuteMessage(request);
-		if (!reply.Valid)
+		if (reply == null || !reply.Valid)
 		{
 			return 0;
 		}
