@@ -49,8 +49,8 @@ internal sealed class UnitDeviceTransfer : ConfigEntry2, IUnitDevice
     public void Execute(IDbCommand command, ClassicConnection connection, Dictionary<string, object> parameters, string mode,
         Dictionary<string, object> clientParameters, IUdProgressIndicator progress, Func<string, string> nameConvertor, IntegerIterator indexes)
     {
-        // The loop variable is unused: each index triggers a full transfer with the whole index
-        // list, so n indexes run the transfer n times; a null list throws.
+        // The loop variable is unused: the first index triggers one full transfer with the whole
+        // index list, and an empty list runs nothing; a null list throws.
         foreach (var index in indexes)
         {
             if (mode == StringResolver.ResolveString(-296957922))
@@ -63,6 +63,8 @@ internal sealed class UnitDeviceTransfer : ConfigEntry2, IUnitDevice
                 this.deviceReadData.Execute(command, this.prepareData, connection, parameters, clientParameters, this.Index(), this.Start(),
                     progress, nameConvertor, indexes);
             }
+
+            break;
         }
     }
 
