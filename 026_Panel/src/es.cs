@@ -56,7 +56,7 @@ internal abstract class ConnectionWorker : ConnectionJob
     {
         WorkerState state = new WorkerState();
         state.Owner = this;
-        if (workerThread.IsAlive)
+        if ((workerThread.ThreadState & System.Threading.ThreadState.Unstarted) == 0)
         {
             lock (syncRoot)
             {
