@@ -23,9 +23,11 @@ internal sealed partial class C4CardLoader
             if (nameDesc == null)
                 nameDesc = string.Empty;
 
-            // With both parts empty this is just ":", which is not whitespace, so the disp_name
-            // and resource fallbacks below only run when one of the parts is null.
-            string fullDispName = (nameDesc + " : " + userDesc).Trim();
+            // With both parts empty the name is left empty, so the disp_name and resource
+            // fallbacks below run.
+            string fullDispName = string.IsNullOrWhiteSpace(nameDesc) && string.IsNullOrWhiteSpace(userDesc)
+                ? string.Empty
+                : (nameDesc + " : " + userDesc).Trim();
 
             if (string.IsNullOrWhiteSpace(fullDispName))
                 fullDispName = dispNav.SelectSingleNode("./structure/disp_name").Value;
