@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -22,9 +23,22 @@ namespace Classic.PanelManager
                 {
                     reader.XmlResolver = null;
                     var serializer = new XmlSerializer(typeof(PluginSettingsData));
-                    if (serializer.CanDeserialize(reader))
+                    PluginSettingsData settings = null;
+                    try
                     {
-                        var settings = (PluginSettingsData)serializer.Deserialize(reader);
+                        if (serializer.CanDeserialize(reader))
+                        {
+                            settings = (PluginSettingsData)serializer.Deserialize(reader);
+                        }
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
+                    catch (XmlException)
+                    {
+                    }
+                    if (settings != null)
+                    {
                         settings.Load(sysConfig);
                         return settings;
                     }
