@@ -194,7 +194,7 @@ namespace Classic.PanelManager
             if (!Directory.Exists(htmlReportsLocation))
                 throw new FormatException(ResourceStrings.GetResourceManager().GetString("reportLocationErr") + Environment.NewLine + "Directory '" + htmlReportsLocation + "' does not exist");
 
-            if (!PasswordValid(conectionPassword))
+            if (conectionPassword != ConectionPasswordDefault && !PasswordValid(conectionPassword))
                 throw new FormatException(ResourceStrings.GetResourceManager().GetString("conectionPasswordFormatErr"));
 
             return true;
