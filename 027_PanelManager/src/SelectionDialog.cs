@@ -83,9 +83,9 @@ internal sealed partial class SelectionDialog : Form
       okButton.Enabled = false;
       return;
     }
-    if (firmwareCombo.SelectedItem == null)
+    if (firmwareCombo.SelectedItem == null && firmwareCombo.Items.Count > 1)
     {
-      // Forces the second firmware entry; this throws if the list has fewer than two items.
+      // Forces the second firmware entry when the list has at least two items.
       firmwareCombo.SelectedIndex = 1;
     }
     okButton.Enabled = true;
