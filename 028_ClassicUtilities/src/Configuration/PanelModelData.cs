@@ -134,7 +134,7 @@ public partial class PanelModelData
                     string input = dataReader1.GetString(4).Trim();
                     if (!string.IsNullOrEmpty(input))
                     {
-                        string s = input.Substring(input.Length - 2);
+                        string s = input.Substring(Math.Max(0, input.Length - 2));
                         int result = 0;
                         if (int.TryParse(s, out result))
                             deviceItemData.Language = result;
