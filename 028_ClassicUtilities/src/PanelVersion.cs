@@ -78,7 +78,7 @@ namespace Classic.Utilities
         private int? GetNumField(string pattern)
         {
             string value = GetField(pattern);
-            return value[0] == '*' ? null : (int?)int.Parse(value, CultureInfo.InvariantCulture);
+            return string.IsNullOrEmpty(value) || value[0] == '*' ? null : (int?)int.Parse(value, CultureInfo.InvariantCulture);
         }
 
         private string GetField(string pattern)
