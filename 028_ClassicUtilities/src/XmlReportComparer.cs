@@ -54,6 +54,7 @@ namespace Classic.Utilities
                         break;
                     case XmlNodeType.Element:
                         writer.WriteStartElement(reader.Prefix, reader.Name, reader.NamespaceURI);
+                        bool isEmptyElement = reader.IsEmptyElement;
                         switch (reader.Name)
                         {
                             case "Columns":
@@ -62,16 +63,22 @@ namespace Classic.Utilities
                                 if (propertyName != null)
                                     label = valueTranslator(propertyName, label);
                                 writer.WriteString(label);
+                                if (isEmptyElement)
+                                    reader.Read();
                                 break;
                             case "Range":
                                 writer.WriteAttributes(reader, true);
                                 writer.WriteString(reader.ReadString());
+                                if (isEmptyElement)
+                                    reader.Read();
                                 break;
                             default:
                                 writer.WriteAttributes(reader, true);
                                 reader.Read();
                                 break;
                         }
+                        if (isEmptyElement)
+                            writer.WriteEndElement();
                         break;
                     case XmlNodeType.EndElement:
                         writer.WriteEndElement();
