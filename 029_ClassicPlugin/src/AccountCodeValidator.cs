@@ -142,15 +142,19 @@ internal sealed class AccountCodeValidator : IUdAccountCodeValidation
     /// <returns></returns>
     private bool IsSiteOfPanel(string siteFromScanner, int panelId)
     {
+        if (siteFromScanner == null)
+        {
+            return false;
+        }//if
         using (IDbConnection connection = m_database.CreateConnection())
         {
             using (IDbCommand command = connection.CreateCommand())
             {
                 command.CommandText = StringLookup.kt(2076192715);
                 command.AddParameter("PanelId", DbType.Int32).Value = panelId;
-                // Only the first four characters of the site are compared, so a site shorter than
-                // four characters makes Substring throw.
-                command.AddParameter("SiteFromScanner", DbType.String).Value = siteFromScanner.Substring(0, 4);
+                // Only the first four characters of the site are compared; a shorter site is
+                // passed whole.
+                command.AddParameter("SiteFromScanner", DbType.String).Value = siteFromScanner.Substring(0, Math.Min(4, siteFromScanner.Length));
 
                 // The query's scalar must be exactly 1 for a match; null converts to 0 and counts
                 // as no match.
