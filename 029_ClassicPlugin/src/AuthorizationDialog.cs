@@ -335,7 +335,7 @@ internal sealed class AuthorizationDialog : Form
     {
         // Passes when the box shows only the mask literals and blanks, or when all 63 mask
         // characters are filled with no blank or prompt character left.
-        return Regex.IsMatch(m_EncryptionKey.Text, @"^(\s*-\s*-?)|(\s*-\s*)$|(\s*)$", RegexOptions.IgnoreCase) ||
+        return Regex.IsMatch(m_EncryptionKey.Text, @"^[\s-]*$", RegexOptions.IgnoreCase) ||
             (m_EncryptionKey.Text.Length == 63 && //.Mask.Length == 63 or .MaskFull == true
             !Regex.IsMatch(m_EncryptionKey.Text, @"\s|_", RegexOptions.IgnoreCase));
     }
@@ -360,9 +360,9 @@ internal sealed class AuthorizationDialog : Form
             for (int i = 0; i < split.Length; ++i)
             {
                 string number = split[i];
-                // Each space-separated hex token is re-rendered by the custom format "xx" for the
+                // Each space-separated hex token is re-rendered as a three-digit decimal field for the
                 // masked box; a token that does not parse leads to the ArgumentException below.
-                split[i] = int.Parse(number, NumberStyles.HexNumber).ToString("xx");
+                split[i] = int.Parse(number, NumberStyles.HexNumber).ToString("D3");
             }//for
             return string.Join(StringLookup.kt(2076195194), split);
         }
@@ -382,7 +382,7 @@ internal sealed class AuthorizationDialog : Form
         try
         {
             // A null or blank mask means no key, stored as an empty string.
-            if (string.IsNullOrEmpty(scanner_encryption_key) || Regex.IsMatch(scanner_encryption_key, @"^(\s*-\s*-?)|(\s*-\s*)$|(\s*)$", RegexOptions.IgnoreCase))
+            if (string.IsNullOrEmpty(scanner_encryption_key) || Regex.IsMatch(scanner_encryption_key, @"^[\s-]*$", RegexOptions.IgnoreCase))
             {
                 return string.Empty;
             }//if
