@@ -376,9 +376,12 @@ namespace ClassicPlugin
                 return false;
             }
 
-            // Non-numeric or overflowing text throws FormatException or OverflowException instead
-            // of returning false; null input throws on Split.
-            int result = int.Parse(ncodes[1]);
+            // Non-numeric or overflowing text returns false; null input throws on Split.
+            int result;
+            if (!int.TryParse(ncodes[1], out result))
+            {
+                return false;
+            }
             return result >= 0 && result <= 65535;
         }
 
