@@ -15,6 +15,7 @@ namespace ClassicPlugin.GUI
     public class ProgressControl : UserControl
     {
         private Action doneAction;
+        private EventHandler okHandler;
         private bool taskCanceled;
 
         private IContainer components;
@@ -60,6 +61,8 @@ namespace ClassicPlugin.GUI
             this.taskCanceled = false;
             this.progressBar.Value = 0;
             this.buttonOkCancel.Text = "Cancel";
+            this.buttonOkCancel.Click -= this.okHandler;
+            this.okHandler = null;
             this.buttonOkCancel.Click += buttonCancel_Click;
             this.buttonOkCancel.Enabled = true;
         }
@@ -144,7 +147,8 @@ namespace ClassicPlugin.GUI
                 Action temp = this.doneAction;
                 this.doneAction = null;
                 this.buttonOkCancel.Text = "OK";
-                this.buttonOkCancel.Click += delegate { temp(); };
+                this.okHandler = delegate { temp(); };
+                this.buttonOkCancel.Click += this.okHandler;
                 this.buttonOkCancel.Enabled = true;
             };
 
