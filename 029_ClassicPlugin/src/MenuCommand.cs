@@ -965,7 +965,7 @@ internal abstract partial class MenuCommand
 
         internal override string GetCaption()
         {
-            return LocalizedStrings.GetStringResource74();
+            return LocalizedStrings.GetStringResource66();
         }
 
         internal override void Execute(CommandContext context, object[] args)
