@@ -36,6 +36,8 @@ internal class CallbackAsyncResult : IAsyncResult
 				// dropped undisposed.
 				if (Interlocked.CompareExchange(ref _waitHandle, waitHandle, null) != null)
 					waitHandle = _waitHandle;
+				else if (_completed)
+					waitHandle.Set();
 			}
 
 			return waitHandle;
