@@ -28,8 +28,8 @@ internal sealed class ClientShutdownJob : IJob {
     }
 
     void IJob.Refresh () {
-        // Any exception is logged rather than rethrown, so a failure part way leaves later clients
-        // unreleased and the session not ended.
+        // Any exception is logged rather than rethrown. A failure releasing one device is logged
+        // and the remaining devices and clients are still released.
         try {
             deviceCache.Start ();
             activityLog.LogEvent (LogCategory.Request, StringLookup.GetString (282920760));
@@ -55,13 +55,24 @@ internal sealed class ClientShutdownJob : IJob {
         // A client already gone from the registry is skipped.
         if ( clientRegistry.TryGetClient (clientId, out ClientSession2 session) ) {
             foreach ( int deviceId in session.GetAccess ().GetDeviceIds () ) {
-                ReleaseDevice (deviceId);
+                try {
+                    ReleaseDevice (deviceId);
+                } catch ( Exception e ) {
+                    LogReleaseFailure (e);
+                }
             }
             // The access list is cleared only after every listed device has been released, then
             // the emptied session is written back.
             session.GetAccess ().Clear ();
             clientRegistry.ReplaceClient (clientId, session);
         }
+    }
+
+    private void LogReleaseFailure (Exception e) {
+        if ( failureLog.LogOn ) {
+            failureLog.Write (string.Format (StringLookup.GetString (282920797), e));
+        }
+        activityLog.LogException (e, StringLookup.GetString (282920814));
     }
 
     private void ReleaseDevice (int deviceId) {
