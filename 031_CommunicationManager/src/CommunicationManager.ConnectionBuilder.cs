@@ -186,9 +186,8 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		var speedValue = responseTimeValue * 2;
 
 		var ep = new IPEndPoint( addr, data.Port );
-		// The socket is always created for InterNetwork, so an IPv6 address parsed above is passed
-		// to an IPv4 socket.
-		var s = new System.Net.Sockets.Socket( AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp );
+		// The socket is created for the address family of the address resolved or parsed above.
+		var s = new System.Net.Sockets.Socket( addr.AddressFamily, SocketType.Stream, ProtocolType.Tcp );
 		if ( StringComparer.Ordinal.Equals( ConfigurationManager.AppSettings[ "selisten" ], "true" ) )
 		{
 			s.LingerState = new LingerOption( true, Math.Max( speedValue / 1000, 5 ) );
@@ -421,7 +420,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		var ep = new IPEndPoint( addr, data.Port );
 
 		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408449, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCConnectingToRelayServer ) );
-		var s = new System.Net.Sockets.Socket( AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp )
+		var s = new System.Net.Sockets.Socket( addr.AddressFamily, SocketType.Stream, ProtocolType.Tcp )
 		{
 			LingerState = new LingerOption( true, 5 ),
 			NoDelay = true,
