@@ -793,7 +793,7 @@ internal sealed class Base64LineDecoder
                 plusCount++;
                 buffer[length++] = 43;
                 i++;
-                if (plusCount != 3)
+                if (plusCount != 3 && length != buffer.Length)
                 {
                     continue;
                 }

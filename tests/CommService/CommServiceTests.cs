@@ -342,6 +342,22 @@ namespace CommService.Tests
         }
 
         /// <summary>
+        /// A modem line that fills the 4096-byte buffer while a run of '+' is under way ends there,
+        /// like any other full buffer.
+        /// </summary>
+        [Fact]
+        public void ModemLineFillingTheBufferWithPlusesIsCompleted()
+        {
+            byte[] data = new byte[4097];
+            for (int i = 0; i < 4095; i++) data[i] = (byte)'A';
+            data[4095] = data[4096] = (byte)'+';
+            var decoder = new Base64LineDecoder();
+
+            Assert.Equal(4096, decoder.Decode(data, 0, data.Length));
+            Assert.Equal(4096, decoder.ToArray().Length);
+        }
+
+        /// <summary>
         /// A call that fails on the service, made on the service object: Mono's duplex client can't
         /// read the fault it would get.
         /// </summary>
