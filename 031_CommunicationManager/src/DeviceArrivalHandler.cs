@@ -122,7 +122,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                 {
                     connectionReleaser.ReportProgress(deviceId);
                     LogExtensions.LogInfoObjectFormat(log, 23400960, deviceId, CommunicationManager.Properties.Resources.PanelDisconnectedAutomaticallyInfo, new object[] {
-                                    knownDevice.Name()
+                                    knownDevice != null ? (object)knownDevice.Name() : null
                                 });
                 }
             }
