@@ -789,13 +789,28 @@ WHERE UsbPartitions.IdUsbPartition = :deviceIndex";
                 throw new InvalidOperationException("Unique systemIdentifier was not found on Controller.");
             }
 
-            // The database is written first. If the in-memory rekey throws, the stored id has
-            // already changed.
-            this.parent.RegisterUpdateIndex(
-                this.expectedDeviceIndex,
-                newUpdaterIdentifier,
-                oldUpdaterIdentifier,
-                probeInfo);
+            // The database is written first. If the in-memory rekey throws, the stored id is
+            // written back to the old one.
+            try
+            {
+                this.parent.RegisterUpdateIndex(
+                    this.expectedDeviceIndex,
+                    newUpdaterIdentifier,
+                    oldUpdaterIdentifier,
+                    probeInfo);
+            }
+            catch
+            {
+                cmd.Parameters.Clear();
+
+                cmd.AddParameter("deviceIndex", DbType.Int32).Value = this.expectedDeviceIndex;
+
+                cmd.AddParameter("idUsbDriveUnit", DbType.Guid).Value = oldUpdaterIdentifier;
+
+                cmd.ExecuteNonQuery();
+
+                throw;
+            }
 
             return true;
         }
