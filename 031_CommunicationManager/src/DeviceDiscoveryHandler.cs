@@ -174,6 +174,10 @@ internal sealed partial class DeviceDiscoveryHandler : DiscoveryListenerBase
 						LogExtensions.LogErrorFormat(_log, 11929603, e.Message, Array.Empty<object>());
 					}
 				}
+				else
+				{
+					((IDisposable)connection).Dispose();
+				}
 			}
 		}
 		catch (Exception e)
