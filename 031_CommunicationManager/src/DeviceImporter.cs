@@ -176,7 +176,9 @@ internal sealed class DeviceImporter : DeviceStateStore
 				PluginRepositoryExtensions.LogPluginEvent(connectionFactory, failureLog, desc.Uri, desc.TypeDescription, pluginId.Value);
 			}
 
-			// pluginId.Value throws if no plugin id was found; the finally block still runs.
+			// Without a plugin id the import stops here; the finally block still runs.
+			if (!pluginId.HasValue)
+				return ImportDeviceStatus.Error;
 			deviceRegistry.ContainsConnection(pluginId.Value, deviceIdentifier);
 			activationTracker.Activate(deviceIdentifier);
 			// ResolveHardwareID retries state tracking instead of updating the index mapping.
