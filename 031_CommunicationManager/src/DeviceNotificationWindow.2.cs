@@ -80,6 +80,7 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
     private async Task ProbeDeviceAsync(string deviceName, int timeoutMs)
     {
         Trace.Write(string.Format(StringLookup.GetString(282949181), deviceName, timeoutMs));
+        DeviceEntry connection = null;
         try
         {
             // No plug-in names a settle time, so the probe starts at once.
@@ -90,7 +91,7 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
             // Single throws unless exactly one plugin recognizes the device; that exception is caught
             // and logged below.
             var desc = runningPlugins.Single(p => RecognizeDevice(failureLog, log, p, deviceName));
-            var connection = new DeviceEntry(this, deviceName, desc);
+            connection = new DeviceEntry(this, deviceName, desc);
             // Notifications are registered before probing so a removal during the probe can be
             // matched to this entry.
             connection.RegisterNotifications();
@@ -121,6 +122,11 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
             if (failureLog.LogOn)
                 failureLog.Write(string.Format(@"Queued({0}, {1})\r\n{2}", deviceName, timeoutMs, e));
             Trace.Write(string.Format("UpdateService: Win32 Message DBT_DEVICEARRIVAL Queued Error {0}", e));
+            if (connection != null)
+            {
+                connection.UnregisterNotifications();
+                connection.CloseStreams();
+            }
         }
         Trace.Write(string.Format("UpdateService: Win32 Message DBT_DEVICEARRIVAL Queued Exit {0}", deviceName));
     }
