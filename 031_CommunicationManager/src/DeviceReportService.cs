@@ -236,11 +236,15 @@ internal sealed partial class DeviceReportService : IReportSender
 			var device = deviceFactory.CreateDevice(deviceId);
 			if (device == null)
 			{
+				((IDisposable)connection).Dispose();
+				connectionReleaser.ReportProgress(deviceId);
 				return false;
 			}
 
 			if (!device.Plugin().TryResolve<UdPluginApi.Plugin.IUdProbe>(out var probe) || probe == null)
 			{
+				((IDisposable)connection).Dispose();
+				connectionReleaser.ReportProgress(deviceId);
 				return false;
 			}
 
@@ -453,7 +457,6 @@ internal sealed partial class DeviceReportService : IReportSender
 			// WriteEndElement calls close the table, section and root.
 			xmlTextWriter.WriteEndElement();
 
-			xmlTextWriter.WriteEndElement();
 			xmlTextWriter.WriteEndElement();
 			xmlTextWriter.WriteEndElement();
 
