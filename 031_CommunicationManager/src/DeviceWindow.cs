@@ -89,7 +89,11 @@ internal sealed partial class DeviceWindow : NativeWindow
         Trace.Write(string.Format(ResourceStrings.GetString(423590066), eventType, handle.dbch_devicetype, handle.dbch_hdevnotify));
 
         // Notices for handles not in the list belong to no tracked device and are dropped.
-        var device = _devices.Find(item => item.NotificationHandle == handle.dbch_hdevnotify);
+        DeviceEntry device;
+        lock (_devices)
+        {
+            device = _devices.Find(item => item.NotificationHandle == handle.dbch_hdevnotify);
+        }
         if (device == null)
         {
             return;
@@ -107,13 +111,19 @@ internal sealed partial class DeviceWindow : NativeWindow
                 Trace.Write(string.Format(ResourceStrings.GetString(423590238), device.GetName()));
                 device.Unregister();
                 device.CloseHandle();
-                _devices.Remove(device);
+                lock (_devices)
+                {
+                    _devices.Remove(device);
+                }
                 RaiseDeviceEvent(DeviceRemoved, device);
                 return;
             case DbtDeviceRemovePending:
                 Trace.Write(string.Format(ResourceStrings.GetString(423589950), device.GetName()));
                 device.Unregister();
-                _devices.Remove(device);
+                lock (_devices)
+                {
+                    _devices.Remove(device);
+                }
                 RaiseDeviceEvent(DeviceRemoved, device);
                 return;
             // Removal was vetoed after the handle was closed, so the device is rebuilt and
@@ -122,13 +132,19 @@ internal sealed partial class DeviceWindow : NativeWindow
             {
                 Trace.Write(string.Format(ResourceStrings.GetString(423589907), device.GetName()));
                 device.Unregister();
-                _devices.Remove(device);
+                lock (_devices)
+                {
+                    _devices.Remove(device);
+                }
                 RaiseDeviceEvent(DeviceRemoved, device);
                 var probeInfo = device.ProbeInfo;
                 device = new DeviceEntry(this, device.GetName(), device.GetPlugin());
                 device.SetProbeInfo(probeInfo);
                 device.Open();
-                _devices.Add(device);
+                lock (_devices)
+                {
+                    _devices.Add(device);
+                }
                 RaiseDeviceEvent(DeviceAdded, device);
                 return;
             }
@@ -172,7 +188,10 @@ internal sealed partial class DeviceWindow : NativeWindow
 
             Trace.Write(string.Format(ResourceStrings.GetString(423590850), deviceName, info.DisplayIdentifier));
             device.SetProbeInfo(info);
-            _devices.Add(device);
+            lock (_devices)
+            {
+                _devices.Add(device);
+            }
             RaiseDeviceEvent(DeviceAdded, device);
         }
         catch (Exception ex)
