@@ -46,9 +46,12 @@ internal sealed class FallbackDeriveBytes : DeriveBytes
 		}
 		if (bytes == null)
 		{
-			// The fallback is recreated from the start, so bytes already drawn from the earlier
+			// The fallback is created from the start once, so bytes already drawn from the earlier
 			// source are not continued.
-			this.inner = new KeyStreamDeriveBytes(this.password, this.salt, this.iterations);
+			if (!(this.inner is KeyStreamDeriveBytes))
+			{
+				this.inner = new KeyStreamDeriveBytes(this.password, this.salt, this.iterations);
+			}
 			bytes = this.inner.GetBytes(count);
 		}
 		return bytes;
