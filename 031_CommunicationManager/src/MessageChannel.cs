@@ -278,6 +278,12 @@ internal sealed class MessageChannel
                OnDeserialized( message );
             }
          }
+         else
+         {
+            Close();
+            Emit( onError, new EndOfStreamException( "connection closed by remote side" ) );
+            return;
+         }
          BeginRead();
       }
       catch ( ObjectDisposedException ex )
