@@ -91,7 +91,7 @@ internal sealed class DoubleValue : ValueBase {
             this.Value((double)((UInt64Value)(obj)).GetValue());
             break;
         case 11:
-            this.Value((double)((ObjectCell)(obj)).GetValue());
+            this.Value(System.Convert.ToDouble(((ObjectCell)(obj)).GetValue()));
             break;
         default:
             throw new System.ArgumentOutOfRangeException();
