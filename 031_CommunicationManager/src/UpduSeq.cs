@@ -63,7 +63,7 @@ internal sealed class UnsignedNativeValue : ValueBase
         case 24: this.SetValue((converter as UIntValue).Value()); break;
         case 22: this.SetValue((nuint)(UInt64)(converter as LongValue).Value()); break;
         case 14: this.SetValue((nuint)(converter as UInt64Value).GetValue()); break;
-        case 11: this.SetValue((nuint)(converter as ObjectCell).GetValue()); break;
+        case 11: { var cell = (converter as ObjectCell).GetValue(); this.SetValue(cell is nuint n ? n : (nuint)Convert.ToUInt64(cell)); } break;
         case 16: this.SetValue((nuint)(UInt64)(converter as FloatValue).GetValue()); break;
         case 21: this.SetValue(new UIntPtr(Convert.ToUInt64((converter as EnumValueWrapper).GetValue()))); break;
         case 17: this.SetValue((nuint)(UInt64)(converter as DoubleValue).Value()); break;
