@@ -27,9 +27,10 @@ internal sealed class WebSocketClient : AbstractCommunicationChannel
     private bool m_disposed;
     private int m_lastOpcode;
     private EventHandler m_closed;
+    private readonly SemaphoreSlim m_writeLock = new SemaphoreSlim(1, 1);
 
     [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "Parameter is never null.")]
-    public override async void Write(byte[] buffer, int offset, int count)
+    public override void Write(byte[] buffer, int offset, int count)
     {
         if (m_disposed)
             throw new InvalidOperationException();
@@ -53,7 +54,17 @@ internal sealed class WebSocketClient : AbstractCommunicationChannel
                 var frameData = frame.GetBuffer();
                 var frameLength = (int)frame.Position;
                 if (!m_disposed)
-                    await m_stream.WriteAsync(frameData, 0, frameLength);
+                {
+                    m_writeLock.Wait();
+                    try
+                    {
+                        m_stream.Write(frameData, 0, frameLength);
+                    }
+                    finally
+                    {
+                        m_writeLock.Release();
+                    }
+                }
                 // Resetting the stream lets it be reused for the next chunk.
                 frame.Seek(0, SeekOrigin.Begin);
                 frame.SetLength(0);
@@ -349,7 +360,15 @@ internal sealed class WebSocketClient : AbstractCommunicationChannel
         {
             WriteWebSocketFrame(frame, opcode, maskBuffer, data, offset, count);
             int frameLength = (int)frame.Position;
-            await m_stream.WriteAsync(frame.GetBuffer(), 0, frameLength);
+            await m_writeLock.WaitAsync();
+            try
+            {
+                await m_stream.WriteAsync(frame.GetBuffer(), 0, frameLength);
+            }
+            finally
+            {
+                m_writeLock.Release();
+            }
         }
     }
 
