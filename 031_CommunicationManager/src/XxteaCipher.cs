@@ -24,7 +24,7 @@ internal static class XxteaCipher
 		uint[] uintArray = new uint[count / 4];
 		ToUInt32Array(array, offset, count, uintArray, 0);
 		uint[] uintKey = new uint[4];
-		ToUInt32Array(key, 0, key.Length, uintKey, 0);
+		ToUInt32Array(key, 0, key.Length - key.Length % 4, uintKey, 0);
 		Encrypt(uintArray, uintKey);
 		ToByteArray(uintArray, 0, uintArray.Length, array, offset);
 
