@@ -550,7 +550,6 @@ namespace CommunicationMonitor
                     item = new ListViewItem(string.Empty);
                     item.SubItems.Add(string.Empty);
                     item.SubItems.Add("");
-                    item.SubItems.Add("");
                     item.SubItems.Add(keyPair.Value.PanelName);
                     item.SubItems.Add("");
                     item.SubItems.Add("");

@@ -415,7 +415,7 @@ namespace Tests.Monitor
 
             Invoke(form, "logTimer_Tick");
             ListViewItem row = Row(1);
-            Assert.Equal("Panel 1", row.SubItems[4].Text);
+            Assert.Equal("Panel 1", row.SubItems[3].Text);
             Assert.Equal("other", row.SubItems[row.SubItems.Count - 1].Text);
             Assert.Empty(clientLocker.SelectDevicesToBeReleased(new[] { 1 }));
 
