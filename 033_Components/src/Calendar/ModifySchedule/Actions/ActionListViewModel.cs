@@ -128,7 +128,7 @@ namespace Components.Calendar.ModifySchedule.Actions
         {
             // Removes the action from the schedule model as well as the view list, so both stay
             // the same length.
-            schedulePackage.Schedule.Actions.Remove(action.Action);
+            schedulePackage.Schedule.Actions?.Remove(action.Action);
             Actions.Remove(action);
             ActionQuantityChanged();
             regionService.NotifyRegion(new ActionsModified());
