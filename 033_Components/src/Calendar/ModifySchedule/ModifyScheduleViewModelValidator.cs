@@ -70,26 +70,29 @@ namespace Components.Calendar.ModifySchedule
             // compare single SelectedParam1 ids.
             if (apiService.GetFunctionViewType(actionViewModel.Action.FunctionId) == KnownParameterTypes.Matrix)
             {
-                var countWithOverlaps = apiService.GetSchedules()
-                    .Where(x => x.Index != viewModel.ScheduleIndex)
-                    .Where(schedule => schedule.Actions.EmptyWhenNull()
-                        .Where(action => functionIdsFromTheSameGroup.Contains(action.FunctionId))
-                        .Any(action => action.Matrix.EmptyWhenNull()
-                            .Any(intPair => actionViewModel.Action.Matrix.Any(p => p.SelectedParam1 == intPair.SelectedParam1 && p.SelectedParam2 == intPair.SelectedParam2)))).ToList();
-                // A pair may appear in at most one other schedule; two or more is always an error,
-                // whatever the dates.
-                if (countWithOverlaps.Count > 1)
+                foreach (var p in actionViewModel.Action.Matrix.EmptyWhenNull())
                 {
-                    actionViewModel.Error = CalendarRes.ValidationMessage_ParameterUsedInSchedules;
-                    return false;
-                }
-                // Inclusive range test: another schedule overlaps when it starts on or before this
-                // end date and ends on or after this start date, so ranges touching on the same
-                // day conflict.
-                if (countWithOverlaps.Any(a => a.Start <= viewModel.GeneralInfoViewModel.EndDate && a.End >= viewModel.GeneralInfoViewModel.StartDate))
-                {
-                    actionViewModel.Error = CalendarRes.ValidatonMessage_ParameterOverlapsWithSchedule;
-                    return false;
+                    var countWithOverlaps = apiService.GetSchedules()
+                        .Where(x => x.Index != viewModel.ScheduleIndex)
+                        .Where(schedule => schedule.Actions.EmptyWhenNull()
+                            .Where(action => functionIdsFromTheSameGroup.Contains(action.FunctionId))
+                            .Any(action => action.Matrix.EmptyWhenNull()
+                                .Any(intPair => p.SelectedParam1 == intPair.SelectedParam1 && p.SelectedParam2 == intPair.SelectedParam2))).ToList();
+                    // A pair may appear in at most one other schedule; two or more is always an error,
+                    // whatever the dates.
+                    if (countWithOverlaps.Count > 1)
+                    {
+                        actionViewModel.Error = CalendarRes.ValidationMessage_ParameterUsedInSchedules;
+                        return false;
+                    }
+                    // Inclusive range test: another schedule overlaps when it starts on or before this
+                    // end date and ends on or after this start date, so ranges touching on the same
+                    // day conflict.
+                    if (countWithOverlaps.Any(a => a.Start <= viewModel.GeneralInfoViewModel.EndDate && a.End >= viewModel.GeneralInfoViewModel.StartDate))
+                    {
+                        actionViewModel.Error = CalendarRes.ValidatonMessage_ParameterOverlapsWithSchedule;
+                        return false;
+                    }
                 }
                 return true;
             }
