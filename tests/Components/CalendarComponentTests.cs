@@ -295,6 +295,37 @@ namespace Tests.Components
             }
         }
 
+        [Fact]
+        public void ANewSystemSpecialDayAskedForWhenAllSlotsAreTakenIsAnsweredAfterTheWarning()
+        {
+            using (var harness = new Harness(new FakeHost()))
+            {
+                var systemSpecialDays = harness.Open<ISystemSpecialDaysViewModel>();
+                new[] { "Easter", "May Day", "Boxing Day" }.ToList().ForEach(name => harness.Api.AddSpecialDay(name));
+
+                var interaction = new AddEditSpecialDayInteraction();
+                harness.Resolve<IInteractionService>().Interact(systemSpecialDays, interaction);
+                Assert.Contains(CalendarRes.Information_SystemSpecialDayLimitReached, harness.Messages.Last());
+                Assert.True(interaction.IsCompleted);
+            }
+        }
+
+        [Fact]
+        public void ANewScheduleSpecialDayAskedForWhenTheScheduleIsFullIsAnsweredAfterTheWarning()
+        {
+            using (var harness = new Harness(new FakeHost()))
+            {
+                var package = harness.Resolve<ISchedulePackageService>().FromInteraction(new ModifyScheduleInteraction(harness.Api.GetSchedule(2)));
+                var list = harness.Open<ISpecialDayListViewModel>(l => l.LoadFrom(package));
+                package.Schedule.SpecialDays = Enumerable.Range(1, 4).Select(i => new SpecialDay { Index = 1 }).ToList();
+
+                var interaction = new ModifySpecialDayInteraction(package.Schedule);
+                harness.Resolve<IInteractionService>().Interact(list, interaction);
+                Assert.Contains(CalendarRes.Information_SpecialDayLimitReached, harness.Messages.Last());
+                Assert.True(interaction.IsCompleted);
+            }
+        }
+
         /// <summary>
         /// The module's container with the host registered; windows are screen controllers
         /// without a window, and message boxes are answered with Answer and kept in Messages.

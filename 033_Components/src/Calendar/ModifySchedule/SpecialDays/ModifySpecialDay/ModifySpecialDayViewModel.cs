@@ -493,6 +493,7 @@ namespace Components.Calendar.ModifySchedule.SpecialDays.ModifySpecialDay
             var numberOfSpecialDaysSelected = interaction.RelatedSchedule.SpecialDays.EmptyWhenNull().Count();
             if (interaction.IsNew && numberOfSpecialDaysSelected == this.apiService.SpecialDaysMax)
             {
+                this.interaction = interaction;
                 this.DisplaySpecialDaysLimitReachedMessage();
 
                 return;
