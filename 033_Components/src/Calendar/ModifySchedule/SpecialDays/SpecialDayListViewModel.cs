@@ -197,7 +197,7 @@ namespace Components.Calendar.ModifySchedule.SpecialDays
         /// </summary>
         private void DeleteSpecialDay(SpecialDayViewModel specialDay)
         {
-            schedulePackage.Schedule.SpecialDays.Remove(specialDay.SpecialDay);
+            schedulePackage.Schedule.SpecialDays?.Remove(specialDay.SpecialDay);
             SpecialDays.Remove(specialDay);
             QuantityChanged();
         }
