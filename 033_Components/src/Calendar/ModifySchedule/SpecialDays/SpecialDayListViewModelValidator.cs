@@ -36,6 +36,12 @@ namespace Components.Calendar.ModifySchedule.SpecialDays
 
             var isValid = true;
 
+            foreach (var specialDay in specialDays.Where(sd => sd.Error == CalendarRes.ValidationMessage_DuplicatedSpecialDay))
+            {
+                specialDay.Error = null;
+                specialDay.IsValid = true;
+            }
+
             foreach (var wrongSpecialDay in wrongSpecialDaysGroup)
             {
                 wrongSpecialDay.Error = CalendarRes.ValidationMessage_DuplicatedSpecialDay;
