@@ -546,7 +546,7 @@ namespace Components.Calendar.Scheduler.Actions.Objects
 				}
 			}
 
-			return true;
+			return subParameters.Count == SubParameters.Count;
 		}
 
 	    private ParameterGroup BuildGroup(Models.Parameter selectedGroup)
