@@ -419,7 +419,7 @@ namespace Components.Calendar.Scheduler.CalendarScheduler.Modes.Month
 		{
 			var today = timeService.CurrentDay;
 			// Changes month only when today lies outside the one shown.
-			if (today < FirstDayOfSelectedMonth || today > LastDayOfSelectedMonth)
+			if (Days.Count == 0 || today < FirstDayOfSelectedMonth || today > LastDayOfSelectedMonth)
 			{
 				GoToMonth(new DateTime(today.Year, today.Month, 1));
 			}
