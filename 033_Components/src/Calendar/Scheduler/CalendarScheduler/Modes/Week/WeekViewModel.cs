@@ -57,6 +57,8 @@ namespace Components.Calendar.Scheduler.CalendarScheduler.Modes.Week
 
 		private DateTime? selectedDayMin;
 		private DateTime? selectedDayMax;
+		private DateTime? notifiedDayMin;
+		private DateTime? notifiedDayMax;
 
 		private ObservableCollection<DayOfTheWeekViewModel> days;
 
@@ -113,7 +115,7 @@ namespace Components.Calendar.Scheduler.CalendarScheduler.Modes.Week
 			this.SpecialDays = new ObservableCollection<SpecialDayViewModel>();
 			this.weekViewSchedules = new List<ScheduleViewModel>();
 
-			this.FirstDayOfSelectedWeek = DateTime.Now;
+			this.FirstDayOfSelectedWeek = this.timeService.CurrentDay.GetLastMonday();
 		}
 
 		public ICommand PreviousWeekCommand { get; private set; }
@@ -225,15 +227,18 @@ namespace Components.Calendar.Scheduler.CalendarScheduler.Modes.Week
 					DateTime? newMax = dates.Select(s => (DateTime?)s).Max();
 					DateTime? newMin = dates.Select(s => (DateTime?)s).Min();
 
+					selectedDayMax = newMax ?? LastDayOfSelectedWeek;
+					// An empty selection falls back to the whole shown week, so the special
+					// day and add schedule actions still have a range to work on. The message,
+					// however, carries the raw nulls.
+					selectedDayMin = newMin ?? FirstDayOfSelectedWeek;
+
 					// The notification goes out only when the date range changes. Reselecting the
 					// same span with other day objects stays silent.
-					if (newMin != selectedDayMin || newMax != selectedDayMax)
+					if (newMin != notifiedDayMin || newMax != notifiedDayMax)
 					{
-						selectedDayMax = newMax ?? LastDayOfSelectedWeek;
-						// An empty selection falls back to the whole shown week, so the special
-						// day and add schedule actions still have a range to work on. The message,
-						// however, carries the raw nulls.
-						selectedDayMin = newMin ?? FirstDayOfSelectedWeek;
+						notifiedDayMin = newMin;
+						notifiedDayMax = newMax;
 
 						this.regionService.NotifyRegion<CalendarSelectionChangedMassage>(new CalendarSelectionChangedMassage(newMin, newMax));
 					}
