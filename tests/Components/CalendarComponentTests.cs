@@ -326,6 +326,16 @@ namespace Tests.Components
             }
         }
 
+        [Fact]
+        public void TheDetailsPanelsActionsOpenBeforeAScheduleIsChosenShowNothing()
+        {
+            using (var harness = new Harness(new FakeHost()))
+            {
+                var actions = (ActionsViewModel)harness.Open<IActionsViewModel>();
+                Assert.Empty(actions.Actions);
+            }
+        }
+
         /// <summary>
         /// The module's container with the host registered; windows are screen controllers
         /// without a window, and message boxes are answered with Answer and kept in Messages.

@@ -198,13 +198,19 @@ namespace Components.Calendar.Scheduler.DetailPanels.Modes.Actions
                 return;
             }
 
-            // schedule must already be set by a region message, since its index is read here
+            // Nothing is loaded until a region message has set schedule; its index is read here
             // before it is replaced by the fresh copy.
-            schedule = apiService.GetSchedule(schedule.Index);
+            if (schedule == null)
+            {
+                return;
+            }
+
+            var scheduleIndex = schedule.Index;
+            schedule = apiService.GetSchedule(scheduleIndex);
 
             // The service returns null for a missing schedule or one with no actions; both end up
             // as an empty list.
-            var actions = actionsService.GetActionsList(schedule.Index).EmptyWhenNull();
+            var actions = actionsService.GetActionsList(scheduleIndex).EmptyWhenNull();
             Actions.ReplaceWith(actions);
 
             // Computed after ReplaceWith so it matches the collection the view is bound to.
