@@ -189,7 +189,7 @@ namespace Components.Calendar.Scheduler.DetailPanels.Modes.ScheduleList
             this.FilteredSchedules.ReplaceWith(scheduleFilteredItems);
             // True only when the filter actually hid at least one schedule in the range.
             this.FiltersApplied = scheduleFilteredItems.Any();
-            this.NoMatchingSchedules = scheduleListItems.Any();
+            this.NoMatchingSchedules = !scheduleListItems.Any();
             this.NoSchedulesFound = false;
         }
 
