@@ -96,8 +96,8 @@ namespace Components.Calendar.Scheduler.DetailPanels
 
         /// <summary>
         /// A newly added schedule closes an open details panel. A removed schedule keeps the last
-        /// loaded data. Any other change reloads name and colour by the event's id, not only the
-        /// shown schedule.
+        /// loaded data. Any other change reloads name and colour only when it concerns the shown
+        /// schedule.
         /// </summary>
         public void HandleEvent(ScheduleAddedOrModifiedEvent @event)
         {
@@ -107,7 +107,8 @@ namespace Components.Calendar.Scheduler.DetailPanels
                 this.Deactivate();
             }
 
-            if (@event.ModificationType == ScheduleAddedOrModifiedEvent.ScheduleModificationType.Removed)
+            if (@event.ModificationType == ScheduleAddedOrModifiedEvent.ScheduleModificationType.Removed
+                    || this.scheduleId != @event.ScheduleId)
             {
                 return;
             }
