@@ -458,8 +458,8 @@ namespace Components.Calendar.Scheduler.Wpf.Controls
         /// </summary>
         private void AttachNotificationHandlers()
         {
-            // This snapshot is the set that gets detached later; items added to the source
-            // afterwards get no handler until the source is replaced.
+            // This snapshot is the set that gets detached later; it is retaken whenever the
+            // source is replaced or its contents change.
             cachedParameters = ItemsSource.OfTypeOrEmptyWhenNull<Parameter>().ToList();
             foreach (var parameter in cachedParameters)
             {
@@ -546,7 +546,7 @@ namespace Components.Calendar.Scheduler.Wpf.Controls
                 return;
             }
 
-            var listCollectionView = listBox.ItemsSource as ListCollectionView;
+            var listCollectionView = listBox != null ? listBox.ItemsSource as ListCollectionView : null;
 
             if (listCollectionView != null)
             {
@@ -561,6 +561,8 @@ namespace Components.Calendar.Scheduler.Wpf.Controls
         /// <param name="e"></param>
         private void ParametersCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            DetatchNotificationHandlers();
+            AttachNotificationHandlers();
             RebuildTitle();
             SetAvailability();
         }
