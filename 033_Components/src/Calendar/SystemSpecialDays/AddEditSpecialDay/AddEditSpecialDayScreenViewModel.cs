@@ -76,11 +76,12 @@ namespace Components.Calendar.SystemSpecialDays.AddEditSpecialDay
 
         public void HandleInteraction(AddEditSpecialDayInteraction interaction)
         {
-            // An interaction that arrives while the screen is already open is cancelled, but the
-            // code below still goes on to handle it.
+            // An interaction that arrives while the screen is already open is cancelled and not
+            // handled any further.
             if (this.IsActive)
             {
                 interaction.Cancel();
+                return;
             }
 
             var nextIndex = this.apiService.GetEmptySpecialDayIndex();
@@ -91,6 +92,7 @@ namespace Components.Calendar.SystemSpecialDays.AddEditSpecialDay
             // are full.
             if (interaction.IsNew && !limitIsNotReached)
             {
+                this.interaction = interaction;
                 this.DisplaySpecialDaysLimitReachedMessage();
                 return;
             }
