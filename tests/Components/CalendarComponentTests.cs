@@ -336,6 +336,33 @@ namespace Tests.Components
             }
         }
 
+        [Fact]
+        public void ActionTypesAreReadAgainWhenTheDeviceAnswersAfterAFailedLoad()
+        {
+            using (var harness = new Harness(new FakeHost { ActionInfoFailures = 1 }))
+            {
+                Assert.Equal(string.Empty, harness.Api.ActionTypeDescription(KnownActionTypes.Area));
+                Assert.Equal("Area", harness.Api.ActionTypeDescription(KnownActionTypes.Area));
+            }
+        }
+
+        [Fact]
+        public void ADateTheHostRefusedToRemoveIsStillSentWithTheNextCalendarChange()
+        {
+            var host = new FakeHost();
+            using (var harness = new Harness(host))
+            {
+                var systemSpecialDays = (SystemSpecialDaysViewModel)harness.Open<ISystemSpecialDaysViewModel>();
+                var christmas = systemSpecialDays.SystemSpecialDays.Single(s => s.Index == 1).Dates.Single();
+
+                host.RefuseCalendars = true;
+                systemSpecialDays.RemoveDateCommand.Execute(christmas);
+                host.RefuseCalendars = false;
+                systemSpecialDays.ChangeSpecialDayRecurrencyCommand.Execute(christmas);
+                Assert.Equal(new[] { 360 }, host.ModifiedCalendars.Single().DaysRecurrent.Keys);
+            }
+        }
+
         /// <summary>
         /// The module's container with the host registered; windows are screen controllers
         /// without a window, and message boxes are answered with Answer and kept in Messages.
@@ -467,8 +494,14 @@ namespace Tests.Components
                 new SpecialDayCalendar { Index = 1, DaysRecurrent = new Dictionary<int, bool> { [360] = true } },
             };
 
+            public bool RefuseCalendars { get; set; }
+
             public bool ModifySpecialDayCalendar(SpecialDayCalendar specialDay)
             {
+                if (RefuseCalendars)
+                {
+                    return false;
+                }
                 ModifiedCalendars.Add(new SpecialDayCalendar { Index = specialDay.Index, DaysRecurrent = new Dictionary<int, bool>(specialDay.DaysRecurrent) });
                 return true;
             }

@@ -275,9 +275,9 @@ namespace Components.Calendar.SystemSpecialDays
 				return;
 			}
 
-			// The date is removed from the shared calendar object before the API call, so if the
-			// call fails the cached calendar keeps the removal while the screen still shows the
-			// date.
+			// The date is removed from the shared calendar object before the API call, and put
+			// back if the call fails so the cached calendar matches the screen.
+			var hadDate = recurenceOfSpecialDay.DaysRecurrent.TryGetValue(date.DayOfTheYear, out var wasRecurrent);
 			recurenceOfSpecialDay.DaysRecurrent.Remove(date.DayOfTheYear);
 
 			if (apiService.ModifySpecialDayCalendar(recurenceOfSpecialDay))
@@ -285,6 +285,10 @@ namespace Components.Calendar.SystemSpecialDays
 				var specialDay = SystemSpecialDays.First(sd => sd.Index == date.SpecialDayIndex);
 				specialDay.Dates.Remove(date);
 				RecalculateSpecialDayDatesCount(specialDay);
+			}
+			else if (hadDate)
+			{
+				recurenceOfSpecialDay.DaysRecurrent[date.DayOfTheYear] = wasRecurrent;
 			}
 		}
 
@@ -305,12 +309,17 @@ namespace Components.Calendar.SystemSpecialDays
 
 			// The new value is computed from the view model's flag, and the flag itself flips only
 			// after the API accepts the change.
+			var previousRecurrent = recurenceOfSpecialDay.DaysRecurrent[date.DayOfTheYear];
 			recurenceOfSpecialDay.DaysRecurrent[date.DayOfTheYear] = !date.IsRecurrent;
 
 			if (apiService.ModifySpecialDayCalendar(recurenceOfSpecialDay))
 			{
 				date.IsRecurrent = !date.IsRecurrent;
 				SetReccurencyTooltip(date);
+			}
+			else
+			{
+				recurenceOfSpecialDay.DaysRecurrent[date.DayOfTheYear] = previousRecurrent;
 			}
 		}
 
