@@ -445,7 +445,10 @@ namespace Tests.Components
             public List<int> DeletedSpecialDays { get; } = new List<int>();
             public List<SpecialDayCalendar> ModifiedCalendars { get; } = new List<SpecialDayCalendar>();
 
-            public Dictionary<int, ActionInfo> GetActionInfo() => new Dictionary<int, ActionInfo>
+            // Calls to GetActionInfo that throw first, as when the device is briefly unreachable.
+            public int ActionInfoFailures { get; set; }
+
+            public Dictionary<int, ActionInfo> GetActionInfo() => ActionInfoFailures-- > 0 ? throw new InvalidOperationException() : new Dictionary<int, ActionInfo>
             {
                 [1] = new ActionInfo { Id = 1, Description = "Set", ActionTypeId = 1, ActionTypeDescription = "Area", IsDefault = true, FunctionGroupId = 1, SelectedParam1Max = 2, Param1 = new Dictionary<int, string> { [1] = "Area 1", [2] = "Area 2" }, Param2 = new Dictionary<int, string>() },
                 [2] = new ActionInfo { Id = 2, Description = "Unlock", ActionTypeId = 6, ActionTypeDescription = "Door", IsDefault = true, FunctionGroupId = 12, SelectedParam1Max = 1, Param1 = new Dictionary<int, string> { [1] = "Front door" }, Param2 = new Dictionary<int, string>() },

@@ -165,12 +165,18 @@ namespace Components.Framework.AtsApiIntegration
 
 		public IEnumerable<Models.Filter> GetFilters()
 		{
-			// The filters are built once from scheduleInfo. If that failed to load, Filters may be
-			// null and Select would throw.
+			// The filters are built once from scheduleInfo. If that failed to load, an empty list
+			// is returned and building is tried again on the next call.
 			if (filters == null)
 			{
-				filters = EnsureScheduleInfoLoaded()
+				var loadedScheduleInfo = EnsureScheduleInfoLoaded();
+				if (loadedScheduleInfo == null)
+				{
+					return Enumerable.Empty<Models.Filter>();
+				}
+				filters = loadedScheduleInfo
 					.Filters
+					.EmptyWhenNull()
 					.Select(s => new Models.Filter
 					{
 						Id = s.Key,
@@ -264,6 +270,10 @@ namespace Components.Framework.AtsApiIntegration
 			//find empty index in schedule list
 
 			var schedules = EnsureSchedulesLoaded();
+			if (schedules == null)
+			{
+				return null;
+			}
 
 			// The range starts at 1, so 0 can serve as the "none free" marker from FirstOrDefault.
 			// If ScheduleMax is 0 because the info failed to load, the range is empty and the
@@ -320,9 +330,11 @@ namespace Components.Framework.AtsApiIntegration
 
 		public bool AddSchedule(Schedule schedule)
 		{
-			EnsureSchedulesLoaded();
-			// This reads the field directly. It is null when loading failed, so ContainsKey would
-			// throw here.
+			if (EnsureSchedulesLoaded() == null)
+			{
+				return false;
+			}
+			// This reads the field directly. It is not null here, as loading succeeded.
 			if (schedules.ContainsKey(schedule.Index))
 			{
 				return false;
@@ -598,8 +610,8 @@ namespace Components.Framework.AtsApiIntegration
 		public KnownActionTypes GetActionType(int functionId)
 		{
 			var cachedActionInfos = EnsureActionInfoLoaded();
-			// This throws if the action info failed to load, because the dictionary is then null.
-			if (cachedActionInfos.ContainsKey(functionId))
+			// If the action info failed to load, the dictionary is null and Unknown is returned.
+			if (cachedActionInfos != null && cachedActionInfos.ContainsKey(functionId))
 			{
 				return (KnownActionTypes) cachedActionInfos[functionId].ActionTypeId;
 			}
@@ -777,7 +789,12 @@ namespace Components.Framework.AtsApiIntegration
 				// Action types are grouped by ActionTypeId, and the first action of each group
 				// supplies the description. For example, three actions sharing type 2 give one
 				// entry keyed 2.
-				actionTypes = EnsureActionInfoLoaded()
+				var loadedActionInfo = EnsureActionInfoLoaded();
+				if (loadedActionInfo == null)
+				{
+					return new Dictionary<int, Models.ActionType>();
+				}
+				actionTypes = loadedActionInfo
 					.EmptyWhenNull()
 					.GroupBy(x => x.Value.ActionTypeId)
 					.Select(x => x.First())
