@@ -268,7 +268,7 @@ namespace Components.Framework.Wpf.Controls
 
         /// <summary>
         /// Replaces the selection with every source item from the first selected item to the last,
-        /// in source order. If head or tail is null, or is never matched by reference,
+        /// in source order. If head or tail is null, or is never matched,
         /// SelectedItems is left unchanged.
         /// </summary>
         private void MakeSolidSelection(IList selectedItems, IEnumerable source)
@@ -279,14 +279,14 @@ namespace Components.Framework.Wpf.Controls
             bool headFound = false;
             foreach (object o in source)
             {
-                if (!headFound && o == head)
+                if (!headFound && object.Equals(o, head))
                 {
                     headFound = true;
                 }
                 if (headFound)
                 {
                     selection.Add(o);
-                    if (o == tail)
+                    if (object.Equals(o, tail))
                     {
                         // Set while the selection is rebuilt, so the SelectionChanged events
                         // raised by Clear and Add don't re-enter SetSelectedDays.
