@@ -495,7 +495,7 @@ sealed partial class AuthorizationManager : IAuthorizationManager
         var user = _userService.GetByName(userName);
         if (user != null)
         {
-            var result = PasswordHash.ValidateHash(hash, user.Hash);
+            var result = PasswordHash.ValidateHash(hash, user.Hash) && new LoginAttemptTracker(_connectionFactory, user).LoginSuccessful();
             if (result) {
                 _cachedState = new UserSession(_environmentInfo, _userCustomerManager, user);
             }
