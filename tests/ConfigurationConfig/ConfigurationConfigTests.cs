@@ -292,6 +292,19 @@ namespace Tests.ConfigurationConfig
         }
 
         /// <summary>
+        /// A tag stored in the tag picker is listed, and can be removed again.
+        /// </summary>
+        [Fact]
+        public void StoredTagIsListedAndRemoved()
+        {
+            int id = TagData.StoreTag(database, new TagData("Gate"));
+
+            Assert.Equal(new[] { "Gate" }, TagData.GetAllTags(database).Select(t => t.Tag));
+            TagData.RemoveTag(database, id);
+            Assert.Empty(TagData.GetAllTags(database));
+        }
+
+        /// <summary>
         /// Categories form a nested-set tree: a child lies inside its parent, not the other way
         /// round, and the tree loads back with its names and shape.
         /// </summary>

@@ -97,7 +97,7 @@ namespace ConfigurationConfig.Customers
             try
             {
                 // look up the tag, if the tag already exists, return the id
-                c.CommandText = "SELECT id FROM dbo.CrossTableSitesTags WHERE tag=@tag";
+                c.CommandText = "SELECT id FROM dbo.Tags WHERE tag=@tag";
                 c.AddParameter("@tag", DbType.String).Value = tag.Tag;
                 using (var r = c.ExecuteReader())
                 {
@@ -110,7 +110,7 @@ namespace ConfigurationConfig.Customers
                 }
 
                 // insert tag, return id
-                c.CommandText = "INSERT INTO dbo.CrossTableSitesTags(tag) VALUES(@tag)";
+                c.CommandText = "INSERT INTO dbo.Tags(tag) VALUES(@tag)";
                 if (c.ExecuteNonQuery() == 1)
                 {
                     c.CommandText = "SELECT SCOPE_IDENTITY()";
