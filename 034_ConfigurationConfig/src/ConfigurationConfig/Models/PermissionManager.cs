@@ -87,6 +87,7 @@ namespace ConfigurationConfig.Models
                 UdPermissionType.PanelTakePicture,
                 UdPermissionType.AdminUserGroups,
                 // All Panel rights are dependent on editing operators
+                UdPermissionType.PanelCAndCOverview,
                 UdPermissionType.PanelCAndCActions,
                 UdPermissionType.PanelEditConfig,
                 UdPermissionType.PanelUploadEvents,
