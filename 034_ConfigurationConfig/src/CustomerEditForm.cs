@@ -50,9 +50,8 @@ internal sealed partial class CustomerEditForm : Form
 
   private void RefreshDisplay()
   {
-    // The panel is shown only for a new customer, and then only when it is editable or common
-    // users are already enabled. When editing, it is hidden no matter what the constructor set.
-    _pnCommonUsers.Visible = _isNew && (_pnCommonUsers.Enabled || GetCustomer().CommonUsers.Enabled);
+    // The panel is shown only when it is editable or common users are already enabled.
+    _pnCommonUsers.Visible = _pnCommonUsers.Enabled || GetCustomer().CommonUsers.Enabled;
     _txtNumber.Text = GetCustomer().Number;
     _txtName.Text = GetCustomer().FullName;
     _txtAddress.Text = GetCustomer().Address;
