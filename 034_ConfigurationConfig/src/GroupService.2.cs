@@ -55,7 +55,7 @@ internal sealed partial class GroupService : IGroupService
         {
             using (IDbCommand cmd = cnn.CreateCommand())
             {
-                cmd.CommandText = "SELECT * FROM `idcategory` WHERE `idOwner` = @ownerId";
+                cmd.CommandText = "SELECT * FROM `groups` WHERE `idOwner` = @ownerId AND `idCategory` = @groupId";
 
                 cmd.AddParameter("@ownerId", DbType.Int32).Value = divisionOf;
                 cmd.AddParameter("@groupId", DbType.Int32).Value = groupId;
