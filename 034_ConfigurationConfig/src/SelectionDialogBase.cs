@@ -34,13 +34,13 @@ internal class SelectionDialogBase : Form
         InitializeComponent();
         this.items = items;
         selectedId = current;
-        // In check-list mode a single selection skips the ItemCheck handler, so more than one box
+        // In check-list mode a single selection attaches the ItemCheck handler, so only one box
         // can be checked at once.
         if (displayMode == DisplayMode.CheckListBox)
         {
             itemList = new CheckedListBox();
             itemList.Sorted = true;
-            if (!isSingleSelection)
+            if (isSingleSelection)
             {
                 (itemList as CheckedListBox).ItemCheck += checkedListBox1_ItemCheck;
             }
@@ -66,7 +66,7 @@ internal class SelectionDialogBase : Form
             _deleteButton.Enabled = false;
             return;
         }
-        // In ListView mode itemList stays null, so PopulateItems and GetSelectedItems would throw
+        // In ListView mode itemList stays null, so GetSelectedItems would throw
         // a NullReferenceException in this mode.
         if (displayMode == DisplayMode.ListView)
         {
@@ -184,7 +184,8 @@ internal class SelectionDialogBase : Form
 
     private void SelectionDialogBase_Load(object sender, EventArgs e)
     {
-        PopulateItems();
+        if (itemList != null)
+            PopulateItems();
     }
 
     protected void PopulateItems()
@@ -195,9 +196,9 @@ internal class SelectionDialogBase : Form
             foreach (NameIdPair item in items)
             {
                 int idx = itemList.Items.Add(item);
-                // A null selectedId matches no item. The cast assumes check-list mode, so a match
-                // in plain ListBox mode would throw.
-                if (item.Id == selectedId)
+                // A null selectedId matches no item. Only check-list mode checks the matching
+                // item.
+                if (item.Id == selectedId && isCheckList)
                 {
                     (itemList as CheckedListBox).SetItemChecked(idx, true);
                 }
