@@ -24,6 +24,7 @@ internal sealed class SiteAssignmentForm : Form, ICustomerSiteView
 	private List<SiteParenCustomer> _allSitesList;
 	private List<NameIdPair> _allCustomersList;
 	private List<SiteParenCustomer> _lostSitesList;
+	private ListViewItem _lostSitesItem;
 
 	private readonly IDictionary<int, string> _devicesList = new Dictionary<int, string>();
 	private readonly IDictionary<int, int> _sitesToPanels = new Dictionary<int, int>();
@@ -180,9 +181,9 @@ internal sealed class SiteAssignmentForm : Form, ICustomerSiteView
 			{
 				return null;
 			}
-			// While lost sites exist, index 0 is the synthetic lost-sites entry. It is reported as
+			// While lost sites exist, the list holds the synthetic lost-sites entry. It is reported as
 			// id 0 with a null name, not as the entry's display text.
-			if (_customersListView.SelectedIndices[0] == 0 && HasLoosSites)
+			if (HasLoosSites && _customersListView.SelectedItems[0] == _lostSitesItem)
 			{
 				return new NameIdPair(null, 0);
 			}
@@ -230,6 +231,7 @@ internal sealed class SiteAssignmentForm : Form, ICustomerSiteView
 		try
 		{
 			_customersListView.Items.Clear();
+			_lostSitesItem = null;
 			// If there are sites that don't belong to any customer, a special entry with id 0 is added for them.
 			var hasLoosSites = HasLoosSites;
 			if (hasLoosSites)
@@ -238,6 +240,7 @@ internal sealed class SiteAssignmentForm : Form, ICustomerSiteView
 				// icon.
 				var items = WrapToListView(new List<NameIdPair> { new NameIdPair(Resources.MissingCustomerForLostSites, 0) }).ToArray();
 				items[0].ImageIndex = RedCustomerImageIndex;
+				_lostSitesItem = items[0];
 				_customersListView.Items.AddRange(items);
 			}
 
@@ -259,7 +262,7 @@ internal sealed class SiteAssignmentForm : Form, ICustomerSiteView
 				// Selecting the first item raises SelectedIndexChanged, which refills the sites
 				// list. NewSiteButton_SetAccess is then applied again afterwards.
 				_customersListView.Items[0].Selected = true;
-				NewSiteButton_SetAccess(!hasLoosSites);
+				NewSiteButton_SetAccess(!hasLoosSites || _customersListView.Items[0] != _lostSitesItem);
 			}
 			else
 			{
@@ -344,7 +347,7 @@ internal sealed class SiteAssignmentForm : Form, ICustomerSiteView
 
 		_sitesListView.Items.Clear();
 
-		if (HasLoosSites && _customersListView.SelectedIndices.Count == 1 && _customersListView.SelectedIndices[0] == 0)
+		if (HasLoosSites && _customersListView.SelectedIndices.Count == 1 && _customersListView.SelectedItems[0] == _lostSitesItem)
 		{
 			DeleteSite_SetAccess(false);
 			CustomerSite_SetAccess(false);
@@ -611,7 +614,7 @@ internal sealed class SiteAssignmentForm : Form, ICustomerSiteView
 		}
 
 		// Don't allow moving sites to the entry of lost sites
-		if (HasLoosSites && target.Index == 0)
+		if (HasLoosSites && target == _lostSitesItem)
 		{
 			return null;
 		}
