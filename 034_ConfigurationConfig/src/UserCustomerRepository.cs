@@ -43,6 +43,7 @@ using ZalvaRel.Extensions;
                     }
                     catch (SqlException ex)
                     {
+                        throw;
                     }
                 }
             }
@@ -58,7 +59,7 @@ using ZalvaRel.Extensions;
             {
                 using (IDbCommand command = connection.CreateCommand())
                 {
-                    command.CommandText = @"select UserCustomer.CustomerIdentifier, UserCustomer.AllSites, Customer.CustomerName
+                    command.CommandText = @"select UserCustomer.Id as UserCustomerId, UserCustomer.CustomerIdentifier, UserCustomer.AllSites, Customer.CustomerName
                         from UserCustomer
                         left outer join Customer on Customer.CustomerIdentifier = UserCustomer.CustomerIdentifier
                         where UserIdentifier = @UserIdentifier";
@@ -68,7 +69,7 @@ using ZalvaRel.Extensions;
                         if (dataReader.Read())
                             return new UserCustomer()
                             {
-                                Id = new int?((int) dataReader["CustomerIdentifier"]),
+                                Id = new int?((int) dataReader["UserCustomerId"]),
                                 AllSites = (bool) dataReader["AllSites"],
                                 Details = new NameIdPair((string) dataReader["CustomerName"], (int) dataReader["CustomerIdentifier"])
                             };
@@ -157,6 +158,7 @@ using ZalvaRel.Extensions;
                     }
                     catch (SqlException ex)
                     {
+                        throw;
                     }
                 }
             }

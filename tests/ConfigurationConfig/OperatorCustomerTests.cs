@@ -52,6 +52,25 @@ namespace Tests.ConfigurationConfig
         }
 
         /// <summary>
+        /// An operator edited to another customer is stored with that customer.
+        /// </summary>
+        [Fact]
+        public void OperatorEditedToAnotherCustomerKeepsIt()
+        {
+            IUserService users = services.Resolve<IUserService>();
+            int other = CustomerData.StoreCustomerData(database, database, new CustomerData { FullName = "Initech" });
+            user.Customer = new UserCustomer { Details = new NameIdPair("Initech", other) };
+            Assert.True(users.Add(user));
+
+            User edited = users.GetById(user.Id);
+            edited.Customer.Details = new NameIdPair("ACME", customerId);
+            Assert.True(users.Update(edited));
+
+            Assert.Equal("ACME", users.GetById(user.Id).Customer.Details.Name);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM UserCustomer"));
+        }
+
+        /// <summary>
         /// The permissions dialog shows a panel right stored for a site as checked, and its OK
         /// again updates the stored rows rather than adding a second set.
         /// </summary>
