@@ -93,6 +93,7 @@ using ZalvaRel.Extensions;
                     }
                     catch (Exception ex)
                     {
+                        throw;
                     }
                 }
             }
@@ -146,6 +147,7 @@ using ZalvaRel.Extensions;
                         }
                         catch (Exception ex)
                         {
+                            throw;
                         }
                     }
                 }
