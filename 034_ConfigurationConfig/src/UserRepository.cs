@@ -328,15 +328,15 @@ internal sealed class UserRepository : IUserService
     /// </summary>
     IEnumerable<User> IUserService.GetByGroupId(int? groupId)
     {
-        // Category 0 matches no rows in GetUserList because that list inner-joins on the category
-        // table, so this filter returns only users who have a category row of value 0.
+        // Category 0 matches users without a category row, because GetUserList maps a missing
+        // category to 0.
         UserFilter ufilter = new UserFilter();
         ufilter.Category = 0;
         ufilter.Enabled = false;
         ufilter.AllPanelAccess = true;
-        // Users without a group get a null UserGroup in LoadUserDetails, so this predicate assumes
-        // every listed user has a group.
-        return (this as IUserService).GetUserList(ufilter).Where(us => us.UserGroup.GroupId == groupId);
+        // Users without a group get a null UserGroup in LoadUserDetails, so this predicate skips
+        // them.
+        return (this as IUserService).GetUserList(ufilter).Where(us => us.UserGroup != null && us.UserGroup.GroupId == groupId);
     }
 
     /// <summary>
@@ -506,15 +506,15 @@ internal sealed class UserRepository : IUserService
         using (IDbConnection conn = connectionFactory.CreateConnection())
         using (IDbCommand command = conn.CreateCommand())
         {
-            // The inner JOIN keeps only users that have a category row, so category 0 users, which
-            // have no row, are never returned by this query.
+            // The LEFT JOIN maps a missing category row to 0, so category 0 users, which have no
+            // row, are returned by this query as well.
             command.CommandText = "SELECT [u].[id],"
                 + " [u].[name], [u].[hash], [u].[validUntil], [u].[notes], [u].[department],"
                 + " [u].[firstname], [u].[lastname], [u].[email], [u].[phone],"
                 + " [ucat].[categoryId]"
                 + " FROM [dbo].[cog_user] [u]"
-                + " JOIN [dbo].[cog_user_category] [ucat] ON [ucat].[userId]=[u].[id]"
-                + " WHERE [ucat].[categoryId]=@category";
+                + " LEFT JOIN [dbo].[cog_user_category] [ucat] ON [ucat].[userId]=[u].[id]"
+                + " WHERE ISNULL([ucat].[categoryId], 0)=@category";
 
             command.AddParameter("@category", DbType.Int32).Value = filter.Category;
 
@@ -688,7 +688,8 @@ internal sealed class UserRepository : IUserService
                     MessageBox.Show(string.Format(Resources.UserIsDeleted, user.Name), Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
-                else if (!SaveUserCategory(command, user.Id, user.Category))
+                command.Parameters.Clear();
+                if (!SaveUserCategory(command, user.Id, user.Category))
                 {
                     transaction.Rollback();
                     return false;

@@ -515,11 +515,11 @@ namespace Tests.TaskScheduler
                 bool refusalShown = false;
 
                 // A wrong hash falls back to the login dialog, which first looks for operators in
-                // category 0: an operator added there has no category row, which the listing's
-                // inner join needs, so the operator is told there are none and no dialog opens.
-                Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("MessageBoxForm", box => { told = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box); box.Close(); });
+                // category 0: an operator added there has no category row, which the listing reads
+                // as category 0, so the dialog opens; it is cancelled.
+                Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("LoginForm", dialog => { told = dialog.GetType().Name; dialog.DialogResult = DialogResult.Cancel; });
                 Assert.False(global::Scheduler.Program.LogIn(services, CommandLine("op", Tests.ConfigurationConfig.ApplicationDatabase.Hash("wrong"))));
-                Assert.Equal(global::ConfigurationConfig.Properties.Resources.UsersDoNotExist, told);
+                Assert.Equal("LoginForm", told);
                 Assert.Null(authorization.GetUserName());
 
                 Tests.ConfigurationConfig.ApplicationDatabase.OnDialog("MessageBoxForm", box => { refusalShown = true; box.Close(); });
