@@ -201,6 +201,10 @@ internal sealed class AlarmConfirmControl :
                     foreach (var r in remains)
                     {
                         ClearAlarm(r);
+                        lock (this._activeAlarms)
+                        {
+                            _ = this._activeAlarms.Remove(r);
+                        }
                     }
                 }
                 finally
