@@ -146,7 +146,7 @@ internal sealed partial class CdcDevicePanel : Form, IUserEditView
         {
             var e = (UdPluginApi.Events.EventUdDeviceControlViewChangedParameters) obj;
             // Only payloads whose third element is itself an object[] carry a version report.
-            if ((object[])e.ObjectValue != null && ((object[]) e.ObjectValue).Length >= 3 &&
+            if (e.ObjectValue is object[] && ((object[]) e.ObjectValue).Length >= 3 &&
                 ((object[]) e.ObjectValue)[2] is object[])
             {
                 var _msg = (object[]) ((object[]) e.ObjectValue)[2];
