@@ -120,6 +120,7 @@ internal abstract partial class ControlHost<TControl, TNotifier> : IErrorHolder 
 			// A status change raised by the action is not a fault: the host goes back to Idle and
 			// reports the new status.
 			status = exception.Status;
+			StartPolling();
 			ChangeState(HostState.Busy, HostState.Idle);
 			NotifyChanged();
 			return false;
