@@ -152,8 +152,8 @@ internal sealed partial class DeviceSearchForm : Form
                 var item = selectedColumns.Items[i] as ColumnDefinition;
                 // The checked columns are joined with OR, so a row matches when any checked column
                 // contains the text.
-                seg.Append(start ? " OR " : " WHERE ");
-                seg.Append('[').Append(item.DbName).Append("] LIKE ?");
+                seg.Append(start ? " OR " : " WHERE [LOGICALDEVICEID] = @LOGICALDEVICEID AND (");
+                seg.Append('[').Append(item.DbName).Append("] LIKE @KEYIN");
                 start = true;
             }
         }
@@ -241,7 +241,7 @@ internal sealed partial class DeviceSearchForm : Form
             var pattern = string.Format("%{0}%", keyInText.Text);
             // The query text, tick and pattern are captured on the UI thread. The worker then
             // never touches the controls.
-            ThreadPool.QueueUserWorkItem(x => GetResults(query, tick, pattern));
+            ThreadPool.QueueUserWorkItem(x => { try { GetResults(query, tick, pattern); } finally { canFinishTimer = true; } });
         }
     }
 
