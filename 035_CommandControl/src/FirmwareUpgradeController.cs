@@ -299,7 +299,7 @@ internal sealed class FirmwareUpgradeController : GenericControlBase<IControlFir
 	private void RefreshVersions(bool update)
 	{
 		// Versions are fetched when none are held or an update is requested. A failed fetch keeps
-		// the old array.
+		// the old array, or gives empty entries when none is held.
 		if ( versions == null | update )
 		{
 			try
@@ -308,6 +308,7 @@ internal sealed class FirmwareUpgradeController : GenericControlBase<IControlFir
 			}
 			catch ( Exception ) // Exception ignored - version status not captured
 			{
+				versions = versions ?? new string[MaxDeviceNumber + 1];
 			}
 		}
 	}
