@@ -47,7 +47,9 @@ internal sealed partial class ItemGridForm : Form, IUserEditView {
 
     // The indicator image is loaded once and used for every row drawn in the icon column.
     using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("ZENBEZA.CommandControl.ResetIndicator.png")) {
-      m_image = Image.FromStream(stream);
+      using (Image loaded = Image.FromStream(stream)) {
+        m_image = new Bitmap(loaded);
+      }
     }
 
     cancelButton.Click += ((IUserEditView)this).OnOperationClick;
