@@ -62,7 +62,8 @@ internal sealed class PictureCache
   /// </summary>
   internal void ClearPictures()
   {
-    this.imageMap.Clear();
+    lock (this.imageMap)
+      this.imageMap.Clear();
   }
 
   #endregion
