@@ -153,6 +153,7 @@ internal sealed class PictureDirectoryOperation : OperationBase
         {
             PictureData pictureData = new PictureData(camera, aExtension, aTimestamp, aWidth, aIndex, aHeight, 0);
             AddPictureDataEvent(pictureData);
+            AddPictureDataEvent();
         }
     }
 }
