@@ -9,8 +9,8 @@ using ZENBEZA.Utilities;
 using ZENBEZA.CommandControl;
 
 /// <summary>
-/// Radio range test. runState is 0 before preparation, 1 when prepared, and 2 while a run has been
-/// started.
+/// Radio range test. runState is 0 before preparation, 3 while preparing, 1 when prepared, and 2 while
+/// a run has been started.
 /// </summary>
 internal sealed class RangeTestControl : GenericControlBase<IControlRangeTest, ControlKind, TestMode, TestState>
 {
@@ -193,15 +193,21 @@ internal sealed class RangeTestControl : GenericControlBase<IControlRangeTest, C
 
     private void PrepareTestRun(object state)
     {
-        // Subscribes and sets up the cameras only on the first preparation.
-        if (Interlocked.CompareExchange(ref this.runState, 1, 0) == 0)
+        // Subscribes and sets up the cameras only until a preparation succeeds.
+        if (Interlocked.CompareExchange(ref this.runState, 3, 0) == 0)
         {
             this.GetControl().OnTested += new Action<IControlRangeTestStatus>(this.OnTested);
             // An empty id list means every camera the device provider reports.
             if (this.cameraIds.Length != 0 ? this.SetupCameras(this.cameraIds) : this.SetupAllCameras())
             {
+                Interlocked.Exchange(ref this.runState, 1);
                 this.SendViewCode(TestState.Ready);
                 this.SendViewAction(TestMode.On);
+            }
+            else
+            {
+                this.GetControl().OnTested -= new Action<IControlRangeTestStatus>(this.OnTested);
+                Interlocked.Exchange(ref this.runState, 0);
             }
         }
         // If a run was started, preparing again puts the state back to prepared so the test can be
