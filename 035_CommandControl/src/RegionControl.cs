@@ -12,8 +12,8 @@ internal sealed partial class RegionControl :
 {
     /// <summary>
     /// Interlock states: 0 new, 1 filling, 2 ready, 3 applying. CompareExchange only moves forward,
-    /// so Initialize fills at most once, and ReadParameters runs at most once and only after state
-    /// 2.
+    /// except that a failed apply returns 3 to 2, so Initialize fills at most once, and
+    /// ReadParameters completes at most once and only after state 2.
     /// </summary>
     private int interlock;
 
@@ -143,7 +143,7 @@ internal sealed partial class RegionControl :
     private void ReadParameters(object[] args)
     {
         // Runs only from state 2. A repeated Start, or one before initialization, does nothing,
-        // and state 3 is never left.
+        // and state 3 is left only when applying fails.
         if (Interlocked.CompareExchange(ref interlock, 3, 2) == 2)
         {
             SendViewAction(ControlMode2.Disabled);
@@ -155,8 +155,16 @@ internal sealed partial class RegionControl :
                 // Terminated, the end of the control and Execute.
                 SynchronizeInvoke(() => ApplyRegions(args));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (GetFailureLog().LogOn)
+                {
+                    GetFailureLog().Write(nameof(ReadParameters) + ": " + ex);
+                }
+
+                Interlocked.CompareExchange(ref interlock, 2, 3);
+                SendViewCode(ViewState.Ready);
+                SendViewAction(ControlMode2.Enabled);
                 return;
             }
 
