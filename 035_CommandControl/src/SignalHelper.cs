@@ -13,7 +13,8 @@ static partial class SignalHelper
     {
         using (Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(ResourceDecoder.GetString(1698608350)))
         {
-            return Image.FromStream(stream);
+            using (Image image = Image.FromStream(stream))
+                return new Bitmap(image);
         }
     }
 
