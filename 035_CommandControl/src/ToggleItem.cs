@@ -214,6 +214,8 @@ internal sealed class ToggleItem : UserControl
         this.images.TransparentColor = Color.Transparent;
         this.images.Images.SetKeyName(0, "UpArrow");
         this.images.Images.SetKeyName(1, "DownArrow");
+        if (this.images.Images.Count > 2)
+            this.images.Images.SetKeyName(2, "Cross");
 
         this.AutoScaleDimensions = new SizeF(8F, 16F);
         this.AutoScaleMode = AutoScaleMode.Font;
