@@ -103,16 +103,30 @@ internal sealed partial class ValueSelectDialog : Form
 
     private void RefreshDeviceName(int deviceId, int tickCount)
     {
-        // The lookup runs on a thread-pool thread and may be slow.
-        var name = _retrieveDeviceName(deviceId);
-
-        // A newer edit changed _tickCount while the lookup ran, so this stale result is dropped.
-        if (_tickCount != tickCount)
+        try
         {
-            return;
-        }
+            // The lookup runs on a thread-pool thread and may be slow.
+            var name = _retrieveDeviceName(deviceId);
 
-        UiExtensions.InvokeSafely(this, _failureLog, () => textBox1.Text = name);
+            // A newer edit changed _tickCount while the lookup ran, so this stale result is dropped.
+            if (_tickCount != tickCount)
+            {
+                return;
+            }
+
+            UiExtensions.InvokeSafely(this, _failureLog, () => textBox1.Text = name);
+        }
+        catch (Exception exception)
+        {
+            if (_failureLog.LogOn)
+            {
+                _failureLog.Write(@"frmConfigurationForm - RefreshDeviceName " + exception);
+            }
+        }
+        finally
+        {
+            _loaded = true;
+        }
     }
 
     private void _Timer1_Tick(object sender, EventArgs e)
@@ -127,8 +141,8 @@ internal sealed partial class ValueSelectDialog : Form
         }
 
         _changed = false;
-        // _loaded is cleared here and never set again, so only the first debounced change triggers
-        // a lookup.
+        // _loaded is cleared here while the lookup runs and set again when it finishes, so lookups
+        // do not overlap.
         _loaded = false;
         var ticks = _tickCount;
         var deviceId = GetValue();
