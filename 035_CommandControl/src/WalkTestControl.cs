@@ -117,6 +117,7 @@ sealed class WalkTestControl : GenericControlBase<IControlWalkTest, AreaCommand,
     private void PhysicalDetailedStart()
     {
         ReportViewChange(ControlViewAction.Clear);
+        alarms.Clear();
         bool leading = true;
         ControlAreaAlarm areasAlarms = null;
         Action function = () => areasAlarms = GetControl().GetWalkList(leading);

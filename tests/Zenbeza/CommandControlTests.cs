@@ -753,6 +753,27 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
+        /// A walk test the panel activates again after deactivating it (ready, active, ready) lists the
+        /// same zone again and is activated a second time, without ending.
+        /// </summary>
+        [Fact]
+        public void WalkTestActivatedAgainListsTheSameZoneAgain()
+        {
+            var zone = new ControlAreaAlarm(new ControlAreaAlarm.Kind(EventType.AlarmAction, ZENBEZA.Utilities.ClassID.Zone, 5), new ControlAreaAlarm.Details(12, new[] { 1 }, EventCategory.ActiveZones));
+            panel.Control.WalkList = new[] { zone };
+            panel.Control.State = () => ControlState.WC_Ready;
+
+            controller.PerformOperation((int)ZENBEZADevices.AreasDev, (int)AreaCommand.Walktest, new[] { 1 }, 0);
+            WaitFor(() => Views(ControlViewAction.SetOperationStep).Any(v => v.OperationStep == 1)); // activated
+            panel.Control.State = () => ControlState.WC_Active;
+            WaitFor(() => Views(ControlViewAction.SetOperationStep).Any(v => v.OperationStep == 3)); // stopped
+            panel.Control.State = () => ControlState.WC_Ready;
+
+            WaitFor(() => Views(ControlViewAction.SetOperationStep).Count(v => v.OperationStep == 1) == 2);
+            Assert.DoesNotContain(ControlViewAction.EndControl, ViewActions());
+        }
+
+        /// <summary>
         /// A walk test with reporting reports to its window under the walk test's command, and the
         /// window's Start, sent under that command, starts the walk with reporting.
         /// </summary>
