@@ -242,7 +242,10 @@ namespace ZENBEZA.CommandControl.CDC
                 }
 
                 CacheColumnsOrder(ref _deviceStatus);
-                CacheColumnsOrder(ref _voucherStatus);
+                if (_voucherStatus != null && _voucherStatus.GetColumnsOrder().Count > 0)
+                {
+                    _allColumnsOrder[ZENBEZADevices.Vouchers.ToString()] = _voucherStatus.GetColumnsOrder();
+                }
 
                 foreach (StatusDeviceData deviceData in _panelDeviceList)
                 {
@@ -453,8 +456,8 @@ namespace ZENBEZA.CommandControl.CDC
                 }
                 else
                 {
-                    // This passes the shared list itself, not a copy, to the queued work.
-                    elementsIndex = _checkedElementsIndex;
+                    // This passes a copy of the shared list to the queued work.
+                    elementsIndex = new List<int>(_checkedElementsIndex);
                 }
 
                 // The handler runs on a thread-pool thread, not the UI thread. Handlers must not
@@ -834,7 +837,7 @@ namespace ZENBEZA.CommandControl.CDC
 
                 // The records of all devices are reloaded before the vouchers of the first
                 // selected row are read.
-                if (_deviceStatus.GetSelectedRows() != null)
+                if (_deviceStatus.GetSelectedRows() != null && _deviceStatus.GetSelectedRows().Length > 0)
                 {
                     InitControl(_commandList.GetDevices(), _entities);
 
@@ -844,6 +847,9 @@ namespace ZENBEZA.CommandControl.CDC
                     GettingDeviceData(voucherData, _entities, _deviceStatus.GetSelectedRows()[0]);
 
                     _voucherStatus.CleanUp();
+
+                    List<Int32> deviceIndex = new List<int>(_checkedElementsIndex);
+                    _checkedElementsIndex.Clear();
 
                     foreach (RecordData record in voucherData.DeviceList)
                     {
@@ -858,6 +864,8 @@ namespace ZENBEZA.CommandControl.CDC
                     }
 
                     UpdateCommandControl(ZENBEZADevices.Vouchers);
+                    _checkedElementsIndex.Clear();
+                    _checkedElementsIndex.AddRange(deviceIndex);
                 }
             }
         }
