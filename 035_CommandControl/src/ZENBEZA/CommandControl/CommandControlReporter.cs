@@ -661,7 +661,7 @@ namespace ZENBEZA.CommandControl
                         div.AddTag<ZalvaRel.Html.Span>(
                             string.Empty,
                             "state_style_on",
-                            sDeviceData.Name + " " + keyValuePair.Key.ToString() + " " + sText);
+                            ((sDeviceData != null) ? sDeviceData.Name : string.Empty) + " " + keyValuePair.Key.ToString() + " " + sText);
                     }
                 }
             }
