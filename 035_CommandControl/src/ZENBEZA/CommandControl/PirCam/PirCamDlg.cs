@@ -40,6 +40,7 @@ namespace ZENBEZA.CommandControl.PirCam
         internal PirCamDlg(IUdFailureLog logger, Func<DateTime, DateTime> toLocalTime)
         {
             this.logger = logger;
+            this.toLocalTime = toLocalTime;
 
             InitializeComponent();
 
@@ -289,7 +290,7 @@ namespace ZENBEZA.CommandControl.PirCam
 
         private void OnPictureDataSelectionChanged(PirCamViewSelectionEventArgs eventArgs)
         {
-            // Selection is ignored until ReceiveObject has supplied the time converter.
+            // Selection is ignored while no time converter is set.
             if (null == toLocalTime || null == eventArgs.Picture)
             {
                 return;
@@ -488,7 +489,8 @@ namespace ZENBEZA.CommandControl.PirCam
             }
             try
             {
-                using (MemoryStream ms = new MemoryStream(data))
+                // The stream stays open for the lifetime of the image, as Image.FromStream requires.
+                MemoryStream ms = new MemoryStream(data);
                 {
                     Image img = Image.FromStream(ms);
                     // The received bytes are kept on the image so the encoder can hand back the
