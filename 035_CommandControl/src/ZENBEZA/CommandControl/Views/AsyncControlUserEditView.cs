@@ -228,6 +228,7 @@ namespace ZENBEZA.CommandControl.Views {
             textBoxRemotePhotoPerMin.UseSystemPasswordChar = true;
 
             resources.ApplyResources(btnOk, ResourceDecoder.GetString(1698604612));
+            btnOk.DialogResult = DialogResult.OK;
             btnOk.Name = ResourceDecoder.GetString(1698604612);
             btnOk.UseVisualStyleBackColor = true;
 
