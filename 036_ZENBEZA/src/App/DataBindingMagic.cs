@@ -268,14 +268,13 @@ namespace App
     internal sealed class DeviceTypeFilterConverter : IValueConverter
     {        
         /// <summary>
-        /// Value must be a TreeViewItem. The test uses the container's current item, not this
-        /// node's own DataContext.
+        /// Value must be a TreeViewItem. The test uses this node's own DataContext.
         /// </summary>
         public Object Convert(Object value, Type targetType, Object parameter, System.Globalization.CultureInfo culture)
         {            
-            // Returns null for a root node, so the next line would throw.
+            // Returns null for a root node.
             ItemsControl itemsControl = ItemsControl.ItemsControlFromItemContainer((TreeViewItem)value);
-            WPFGraphicalReportElement wpfReportElement = (WPFGraphicalReportElement)itemsControl.Items.CurrentItem;
+            WPFGraphicalReportElement wpfReportElement = (WPFGraphicalReportElement)(((TreeViewItem)value).DataContext);
             if ((wpfReportElement != null))
             {
                 // True for any Cluster node, or for a Panel node that is not a grouping node. A
