@@ -178,9 +178,8 @@ abstract partial class ChoiceConverter : StringConverterValidate
     KeyValuePair<int, int> ReadPair(IDbCommand command, int panelID)
     {
         command.Parameters.Clear();
-        // The '?' placeholder is positional, so the parameter name added below does not bind it by
-        // name.
-        command.CommandText = "SELECT Arcid, Status FROM dbo.SystemStatuses WHERE PanelID = ? AND Property = 'Status'";
+        // The placeholder is bound by name to the parameter added below.
+        command.CommandText = "SELECT Arcid, Status FROM dbo.SystemStatuses WHERE PanelID = @PANEL_ID AND Property = 'Status'";
         command.AddParameter("@PANEL_ID", DbType.Int32).Value = panelID;
         using (var reader = command.ExecuteReader())
         {
@@ -455,9 +454,8 @@ abstract partial class ChoiceConverter : StringConverterValidate
             {
                 return false;
             }
-            // The channel id is passed where CanPlace expects a group id, so the two must match
-            // for the lookup to find the group.
-            return this.CanPlace(channel, current.Number() + 1, ChoiceKind.Second);
+            // The channel's group id is passed, as CanPlace expects.
+            return this.CanPlace(current.GroupId(), current.Number() + 1, ChoiceKind.Second);
         }
     }
 
