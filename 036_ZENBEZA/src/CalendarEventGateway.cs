@@ -160,11 +160,11 @@ internal sealed class CalendarEventGateway : IMINETECCalendarEvent
       if (disable)
          return false;
 
-      // A modify is a delete followed by an insert, which records both the old and the new index.
-      // The results of both calls are ignored and true is always returned.
-      DeleteSchedule(index);
-      InsertSchedule(item);
-      return true;
+      // A modify is a delete followed by an insert, and each call records its own index.
+      // The insert is only attempted when the delete succeeded, and the outcome is returned.
+      if (!DeleteSchedule(index))
+         return false;
+      return InsertSchedule(item);
    }
 
    /// <inheritdoc/>
