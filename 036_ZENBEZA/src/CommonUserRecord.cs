@@ -121,6 +121,7 @@ internal sealed class CommonUserRecord : Dictionary<KeyValuePair<bool, int>, obj
                 }
                 if (!r.IsDBNull(iCDuress))
                 {
+                    Array.Clear(bRandom, 0, bRandom.Length);
                     r.GetBytes(iCDuress, 0, bRandom, 0, bRandom.Length);
                     // Duress codes are stored encrypted; only a non-blank decrypted result is
                     // kept.
