@@ -38,13 +38,13 @@ internal sealed partial class EventMappingForm : Form
     };
 
     /// <summary>
-    /// Both queries select the same key pair; the second omits the NOTLINKLOGPROC column, and
+    /// Both queries select the same key pair; the second omits the SBDEVID column, and
     /// LoadRows uses column count to tell them apart.
     /// </summary>
     private string[] rowQueries = new string[]
     {
         "SELECT EQPTYPE, MFCDEVID, MFCPNLID, SBDEVID, NOTLINKLOGPROC FROM VMUDevPanelDef where EQPTYPE = {0} and MFCDEVID = {1}",
-        "SELECT EQPTYPE, MFCDEVID, MFCPNLID, SBDEVID FROM VMUDevPanelDef where EQPTYPE = {0} and MFCDEVID = {1}"
+        "SELECT EQPTYPE, MFCDEVID, MFCPNLID, NOTLINKLOGPROC FROM VMUDevPanelDef where EQPTYPE = {0} and MFCDEVID = {1}"
     };
 
     /// <summary>
@@ -355,7 +355,7 @@ internal sealed partial class EventMappingForm : Form
                 }
                 // Every row but the last ends with a comma. Only rows 0 and 2 carry the fourth id,
                 // because their formats have five slots.
-                if (num2 < 3)
+                if (num2 % 2 == 0)
                 {
                     s2 += string.Format(this.rowValueFormats[num2], new object[]
                     {
@@ -376,6 +376,10 @@ internal sealed partial class EventMappingForm : Form
                             arg3,
                             Convert.ToInt16(row.IsActive)
                     });
+                    if (num2 < 3)
+                    {
+                        s2 += ",";
+                    }
                 }
                 num2++;
             }
