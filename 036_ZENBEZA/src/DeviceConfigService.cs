@@ -1915,8 +1915,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
 
     /// <summary>
     /// Single-record version of DeleteSelectedRecords for the report designer. It uses the report
-    /// node of the given type and removes connected records by the database key instead of the item
-    /// index.
+    /// node of the given type and removes connected records by the item index.
     /// </summary>
     private void DeleteDeviceRecord(int index, ZENBEZADevices deviceType, int key)
     {
@@ -1958,7 +1957,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                           tTreeDeviceData, null);
         if (tTreeDeviceData.DeleteConnectedRecordType != null)
         {
-            var keys = new List<int>(1) { key };
+            var keys = new List<int>(1) { index };
             var nodeByType =
                 deviceTreeDef.GetNodeByType(tTreeDeviceData.DeleteConnectedRecordType);
             if (nodeByType != null)
@@ -3320,7 +3319,9 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                 }
 
                 // Fallback path: the value is written to the table and key carried in the Tag
-                // array. When the Tag was a builder, array is null and this line throws.
+                // array. When the Tag was a builder there is no array, so the next entry is tried.
+                if (array == null)
+                    continue;
                 var keys = new List<long> { Convert.ToInt64(array[4]) };
                 if (string.IsNullOrEmpty(propertyDescriptor.pSpec.EditorTypeName))
                 {
@@ -3467,6 +3468,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                                                              (filter.locationFilter = filter.Matches)))
             {
                 var value = deviceNameRange.Value;
+                var start = list.Count;
                 var globalNo = value.StartGlobalNo;
                 for (var k = 1; k <= value.ItemsCount; k++)
                 {
@@ -3499,12 +3501,12 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                              ? value.SecondGlobalNo + value.StartGlobalNo -
                                value.ItemsCount - 1
                              : 0, tTreeDeviceData);
-                // List position m (zero-based) corresponds to slot m + 1, which GetOccupiedSlots
-                // stores in bit 1 << m. Positions past bit 31 are tested against a mask that has
-                // no such bit.
-                for (var m = 0; m < list.Count; m++)
+                // List position m, counted from this location's first entry, corresponds to slot
+                // m + 1, which GetOccupiedSlots stores in bit 1 << m. Positions past bit 31 are
+                // tested against a mask that has no such bit.
+                for (var m = start; m < list.Count; m++)
                 {
-                    if (bitVector[1 << m])
+                    if (bitVector[1 << (m - start)])
                     {
                         list2.Add(list[m]);
                     }
