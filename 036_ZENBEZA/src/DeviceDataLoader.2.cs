@@ -14,9 +14,10 @@ internal sealed class DeviceDataLoader : DeviceMappingEditor {
     /// </summary>
     /// <returns>The <see cref="IEnumerable{UIDeviceData}"/>.</returns>
     internal static IEnumerable<UIDeviceData> GetDevices(IDbTransaction transaction, int mode, int deviceId) {
-        // The command is created from the transaction's connection but is never given the
+        // The command is created from the transaction's connection and enlisted in the
         // transaction itself.
         using (IDbCommand command = transaction.Connection.CreateCommand()) {
+            command.Transaction = transaction;
 
             // Any mode other than 0 or 1 leaves CommandText unset, so ExecuteReader fails.
             if (mode == 0) {
@@ -44,6 +45,7 @@ internal sealed class DeviceDataLoader : DeviceMappingEditor {
     /// <returns>The <see cref="IEnumerable{AccessRecord}"/>.</returns>
     internal static IEnumerable<AccessRecord> GetAccessRecords(IDbTransaction transaction, int deviceId) {
         using (IDbCommand command = transaction.Connection.CreateCommand()) {
+            command.Transaction = transaction;
             command.CommandText = StringTable.GetString2(908970840);
 
             var parameter = command.AddParameter("@OID", DbType.Int32);
