@@ -108,7 +108,7 @@ internal abstract partial class DeviceMappingEditor : UITypeEditorDisplay
                 hasFirst = true;
             }
 
-            if (rows[i].Length > 4 && !(rows[i][4] is DBNull))
+            if (rows[i].Length > 5 && !(rows[i][4] is DBNull))
             {
                 if (hasFirst)
                     text.Append(" ");
