@@ -256,7 +256,7 @@ internal abstract class DevicePropertyDialog : System.Windows.Forms.Form
                 string.Format(@"delete from {0} where fk_{1} = @fRelayId", p_nodeData, _sTableName);
             Command.Parameters.Clear();
             Command.CommandText = strSpecCommand;
-            Command.AddParameter("@fRelayId" + _sTableName, DbType.Int32).Value = f_relaytableid;
+            Command.AddParameter("@fRelayId", DbType.Int32).Value = f_relaytableid;
             Command.ExecuteScalar();
             Command.Parameters.Clear();
         }
@@ -265,6 +265,9 @@ internal abstract class DevicePropertyDialog : System.Windows.Forms.Form
 
         string _commamd = string.Format(@"select f_RelayIdx from {0} where f_relayTbl = @fRelyTbl and f_panelId = @fPanelId", GetParentColumn(), StringTable.GetString2(908904460), StringTable.GetString2(908915972), PanelId);
 
+            Command.Parameters.Clear();
+            Command.AddParameter("@fRelyTbl", DbType.Int32).Value = f_relaytableid;
+            Command.AddParameter("@fPanelId", DbType.Int32).Value = PanelId;
             _itemsArray = DBMgr.GetSingleValuesArray(Command, _commamd);
             if (_itemsArray.Count > 0)
             {
@@ -306,8 +309,8 @@ internal abstract class DevicePropertyDialog : System.Windows.Forms.Form
         PropertyBuilders[p_nodeData].ApplyTypesModifiers( );
 
         _propGrid.SelectedObject = PropertyBuilders[p_nodeData].GetPropertyBag();
-        // A new handler is attached on every bind. If the same grid is bound again, one edit runs
-        // the handler once for each bind.
+        // The handler is detached before it is attached, so a grid bound again runs it once per edit.
+        _propGrid.PropertyValueChanged -= new System.Windows.Forms.PropertyValueChangedEventHandler(_propGrid_PropertyValueChanged);
         _propGrid.PropertyValueChanged += new System.Windows.Forms.PropertyValueChangedEventHandler(_propGrid_PropertyValueChanged);
 
         _propGrid.Invalidate();
@@ -346,7 +349,7 @@ internal abstract class DevicePropertyDialog : System.Windows.Forms.Form
 
     /// <summary>
     /// An id of zero counts as not found. The panel id goes to the id column and the config id to
-    /// the parent column. Parameter names end with the column name so they match the placeholders.
+    /// the parent column. Parameter names match the placeholders.
     /// </summary>
     protected virtual bool TryGetRecordId(string p_nodeData, out int p_dataRec)
     {
@@ -357,8 +360,8 @@ internal abstract class DevicePropertyDialog : System.Windows.Forms.Form
 
         Command.CommandText = strCommand;
 
-        Command.AddParameter("@sched_id" + GetIdColumn(), System.Data.DbType.Int32).Value = PanelId;
-        Command.AddParameter("@f_Panelid" + GetParentColumn(), System.Data.DbType.Int32).Value = ConfigId;
+        Command.AddParameter("@sched_id", System.Data.DbType.Int32).Value = PanelId;
+        Command.AddParameter("@f_Panelid", System.Data.DbType.Int32).Value = ConfigId;
 
         object reObj = Command.ExecuteScalar();
         Command.Parameters.Clear();
@@ -536,6 +539,9 @@ internal abstract class DevicePropertyDialog : System.Windows.Forms.Form
         {
             string m_strCommand = string.Format(@"SELECT ID FROM {0} WHERE {1}=@sched_id AND"
                                                 + " {2}=@f_Panelid ", GetParentColumn(), StringTable.GetString2(908904460), StringTable.GetString2(908915972), PanelId);
+            Command.Parameters.Clear();
+            Command.AddParameter("@sched_id", System.Data.DbType.Int32).Value = (int)_lItem;
+            Command.AddParameter("@f_Panelid", System.Data.DbType.Int32).Value = PanelId;
             ArrayList _itemsArray = DBMgr.GetSingleValuesArray(Command, m_strCommand);
             if (_itemsArray.Count > 0)
             {
@@ -545,7 +551,7 @@ internal abstract class DevicePropertyDialog : System.Windows.Forms.Form
 
                 if (bVersionChanged)
                 {
-                    WriteMLogData(PanelId, holder);
+                    WriteMLogData(holder.TableName == @"tblIO" ? ConfigId : PanelId, holder);
                 }
 
 
