@@ -105,7 +105,7 @@ internal sealed class DeviceSelectionEditor : DeviceSelectorEditor2
                 // An item is pre-checked only when the incoming value is non-empty and the stored
                 // value matches its index.
                 if (arrayValue != null)
-                    if (!value.ToString().Equals(String.Empty))
+                    if (value != null && !value.ToString().Equals(String.Empty))
                         for (int selectIndex = 0; selectIndex < arrayValue.Count; selectIndex++)
                         {
                             if (arrayValue[0] != DBNull.Value && (int)arrayValue[0] == ud.Index)
