@@ -55,6 +55,10 @@ internal sealed class DurationStringConverter : StringConverterValidate
                 text = value.ToString();
             }
 
+            // The day, hour, minute and second markers become the separators the parser expects,
+            // so "1d.2h 3m 4s" is read as "1.2:3:4".
+            text = text.Replace("d.", ".").Replace("h ", ":").Replace("m ", ":").TrimEnd('s');
+
             TimeSpan duration;
 
             if (TimeSpan.TryParse(text, out duration))

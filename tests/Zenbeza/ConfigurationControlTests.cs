@@ -64,6 +64,19 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
+        /// DurationStringConverter (EditorTypeProvider's 908968432) reads its own display text back
+        /// as the seconds it shows.
+        /// </summary>
+        [Fact]
+        public void DurationTextIsReadBackAsItsSeconds()
+        {
+            var converter = (System.ComponentModel.TypeConverter)Activator.CreateInstance(Control.GetType("DurationStringConverter", true));
+            object text = converter.ConvertTo(null, null, 93784, typeof(string));
+            Assert.Equal("1d.2h 3m 4s", text);
+            Assert.Equal(93784, converter.ConvertFrom(null, null, text));
+        }
+
+        /// <summary>
         /// CenteredDialogTypeEditor's sensor-id dialog, made as the editor makes it, reads its record
         /// from the table the editor names by a hidden string (StringTable 908889113), in a select
         /// whose keywords are 070 SqlCommandBuilder's hidden strings: the database refuses it.
