@@ -158,7 +158,7 @@ internal sealed class DuressCodeValidator : IDisposable
 
     private bool RunExistsQuery(byte[] encryptedCode, int codeType, List<string> parameterNames)
     {
-        _command.AddParameter(StringTable.GetString2(908857881), DbType.Binary, 16).Value = encryptedCode;
+        _command.AddParameter(StringTable.GetString2(908857881), DbType.Binary, 32).Value = encryptedCode;
         _command.AddParameter(StringTable.GetString2(908904167), DbType.Int32).Value = codeType;
         _command.CommandText = string.Format(StringTable.GetString2(908855571), string.Join(StringTable.GetString2(908858895), parameterNames));
         return Convert.ToInt32(_command.ExecuteScalar()) > 0;
