@@ -66,7 +66,7 @@ internal sealed class FlagsEditor : ZalvaRel.Configuration.UITypeEditorDisplay {
           int index = 0;
           int position;
           for (position = (binary.Length - 1); (position >= 0); position--) {
-            if ((binary[position] == '1')) {
+            if ((binary[position] == '1' && index < listBox.Items.Count)) {
               listBox.SetItemCheckState(index, System.Windows.Forms.CheckState.Checked);
             }
             index += 1;
