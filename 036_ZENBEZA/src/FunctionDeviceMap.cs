@@ -107,6 +107,7 @@ internal static class FunctionDeviceMap {
 
   public static System.Nullable<ZENBEZA.Utilities.FunctionType> GetFunction(System.Nullable<ZENBEZA.Utilities.ZENBEZADevices> device) {
     System.Nullable<ZENBEZA.Utilities.FunctionType> function;
+    if (!device.HasValue) return null;
     deviceFunctions.TryGetValue(device, out function);
     return function;
   }
