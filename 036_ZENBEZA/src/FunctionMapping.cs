@@ -395,6 +395,10 @@ internal static class FunctionMapping
 
             case ZENBEZA.Utilities.FunctionType.ActivationCardValidation:
 
+            case ZENBEZA.Utilities.FunctionType.AutoArmAreas:
+
+            case ZENBEZA.Utilities.FunctionType.AutoDisarmAreas:
+
             case ZENBEZA.Utilities.FunctionType.OpenDoorNotValidCard:
 
             case ZENBEZA.Utilities.FunctionType.ReleaseDoorNotValidCard:

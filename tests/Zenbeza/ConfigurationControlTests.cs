@@ -77,6 +77,20 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
+        /// The areas chosen for an automatic arm function (FunctionSettingsForm, a schedule's action)
+        /// are stored in its area mask and read back from it by FunctionMapping.
+        /// </summary>
+        [Fact]
+        public void AutoArmAreasAreStoredAndReadBack()
+        {
+            Type mapping = Control.GetType("FunctionMapping", true);
+            var data = new ZENBEZA.ConfigurationControl.Functions.FunctionData { Function = (int)ZENBEZA.Utilities.FunctionType.AutoArmAreas };
+            data = (ZENBEZA.ConfigurationControl.Functions.FunctionData)mapping.GetMethod("ApplyAreaIndexes").Invoke(null,
+                new object[] { data, ZENBEZA.Utilities.FunctionType.AutoArmAreas, new List<int> { 1, 3 } });
+            Assert.Equal(new List<int> { 1, 3 }, mapping.GetMethod("GetAreaIndexes").Invoke(null, new object[] { data }));
+        }
+
+        /// <summary>
         /// CenteredDialogTypeEditor's sensor-id dialog, made as the editor makes it, reads its record
         /// from the table the editor names by a hidden string (StringTable 908889113), in a select
         /// whose keywords are 070 SqlCommandBuilder's hidden strings: the database refuses it.
