@@ -112,6 +112,7 @@ internal sealed class FunctionSlot
                         funcNo=@funcNo AND uwSwitchingItemNo=@uwSwitchingItemNo  ";
 
         database.AddParameter("@Index", DbType.Int32).Value = identifiedPanelID;
+        database.AddParameter("@bEnable", DbType.Boolean).Value = true;
         IDbDataParameter funcNoParam = database.AddParameter("@funcNo", DbType.Int32);
         IDbDataParameter swNoParam = database.AddParameter("@uwSwitchingItemNo", DbType.Int32);
 
