@@ -107,7 +107,9 @@ internal class HexValueForm : DgpSensorFobPicker
     private string ValidateData()
     {
         // Shorter input is rejected rather than padded; the user must type all six digits.
-        if (this.hexTextBox.Text.Length != 6)
+        int value;
+        if (this.hexTextBox.Text.Length != 6
+            || !Int32.TryParse(this.hexTextBox.Text, NumberStyles.AllowHexSpecifier, CultureInfo.CurrentCulture, out value))
         {
             this.hexTextBox.Focus();
             return CultureResources.GetString("Invalid_input");
