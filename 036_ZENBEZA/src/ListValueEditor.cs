@@ -123,7 +123,7 @@ internal sealed class ListValueEditor : UITypeEditorDisplay
                 dbDataParameter = command.CreateParameter();
                 dbDataParameter.DbType = DbType.String;
                 dbDataParameter.ParameterName = "p0";
-                dbDataParameter.Value = Convert.ToString(keyLabelPair.Key, CultureInfo.CurrentCulture);
+                dbDataParameter.Value = keyLabelPair.Label;
                 command.Parameters.Add(dbDataParameter);
                 string commandText2 = string.Format(CultureInfo.CurrentCulture, "INSERT INTO VMUDeviceDef(device_id, ext_id) VALUES ({0}, @p0)", deviceId);
                 DBMgr.ModifyData(command, commandText2);
