@@ -201,7 +201,7 @@ internal sealed class ListValueEditor2 : UITypeEditorDisplay
 
             // Empty rows were skipped above; a null first cell is skipped here, and a non-int
             // value throws InvalidCastException.
-            int? iIndex = (int?)iCurrentObjects[0];
+            int? iIndex = iCurrentObjects[0] is DBNull ? null : (int?)iCurrentObjects[0];
 
             if (iIndex.HasValue)
 
