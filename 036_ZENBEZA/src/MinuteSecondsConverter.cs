@@ -44,8 +44,14 @@ internal class MinuteSecondsConverter : StringConverterValidate
         {
             TimeSpan duration;
 
-            // The "0d.0h " prefix is added before parsing; when parsing fails the result is -1.
-            if (TimeSpan.TryParse(string.Format("0d.0h {0}", value), out duration))
+            // A zero hours part (and a zero minutes part when none is given) is added before parsing; when parsing fails the result is -1.
+            string text = (string)value;
+            if (text.IndexOf(':') < 0)
+            {
+                text = "0:" + text;
+            }
+
+            if (TimeSpan.TryParse(string.Format("0:{0}", text), out duration))
             {
                 return (int)duration.TotalSeconds;
             }
