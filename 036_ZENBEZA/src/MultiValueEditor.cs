@@ -110,7 +110,7 @@ internal sealed class MultiValueEditor : UITypeEditorDisplay {
             localos = localCommand.CreateParameter();
             localos.ParameterName = "@unitInTierId";
             localos.DbType = DbType.Int32;
-            localos.Value = tierId;
+            localos.Value = id;
             localCommand.Parameters.Add(localos);
 
             var dbCount = Convert.ToInt32(localCommand.ExecuteScalar());
@@ -122,7 +122,7 @@ internal sealed class MultiValueEditor : UITypeEditorDisplay {
                 localos = localCommand.CreateParameter();
                 localos.ParameterName = "@unitInTierId";
                 localos.DbType = DbType.Int32;
-                localos.Value = tierId;
+                localos.Value = id;
                 localCommand.Parameters.Add(localos);
 
                 localos = localCommand.CreateParameter();
@@ -148,7 +148,7 @@ internal sealed class MultiValueEditor : UITypeEditorDisplay {
                 localos = localCommand.CreateParameter();
                 localos.ParameterName = "@unitInTierId";
                 localos.DbType = DbType.Int32;
-                localos.Value = tierId;
+                localos.Value = id;
                 localCommand.Parameters.Add(localos);
 
                 var localos1 = localCommand.CreateParameter();
