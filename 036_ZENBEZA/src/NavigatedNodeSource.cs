@@ -83,10 +83,9 @@ internal sealed partial class NavigatedNodeSource
             XPathNodeIterator iter2 = iter.Current.Select(levelNode);
             while (iter2.MoveNext())
             {
-                // This path is absolute, so every AlarmLevel walks all ApplyLists in the document,
-                // not just its own children. With 2 levels that each hold 1 list of 3 ids, that
-                // gives 2 × (2 × 3) = 12 entries.
-                XPathNodeIterator iter3 = iter2.Current.Select("/Bob/" + alarmNode + "/" + levelNode + "/" + applyListNode);
+                // This path is relative, so each AlarmLevel walks only its own ApplyLists.
+                // With 2 levels that each hold 1 list of 3 ids, that gives 2 × 3 = 6 entries.
+                XPathNodeIterator iter3 = iter2.Current.Select(applyListNode);
 
                 while (iter3.MoveNext())
                 {
