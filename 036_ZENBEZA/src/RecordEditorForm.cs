@@ -214,7 +214,7 @@ internal sealed partial class RecordEditorForm : Form
     {
         // Saves only when no other record uses the same link, or when the user answers Yes to the
         // warning.
-        if (!ConfirmSave())
+        if (modeComboBox.SelectedIndex == -1 || !ConfirmSave())
         {
             return;
         }
@@ -915,7 +915,7 @@ internal sealed partial class RecordEditorForm : Form
             tbxNotes.Text = note;
             // A valid code is 65535 or one from 0 up to the item count plus 8. Code 8 and invalid
             // codes select index 0, otherwise the index is code - 9, e.g. code 11 gives index 2.
-            // Code 65535 gives index 4.
+            // Code 65535 gives index 6.
             bool isValid = code == 65535 || (code >= 0 && code < detailComboBox.Items.Count + 9);
             if (!isValid || code == 8)
             {
@@ -923,7 +923,7 @@ internal sealed partial class RecordEditorForm : Form
             }
             else
             {
-                detailComboBox.SelectedIndex = code == 65535 ? 4 : code - 9;
+                detailComboBox.SelectedIndex = code == 65535 ? 6 : code - 9;
             }
         }
     }
