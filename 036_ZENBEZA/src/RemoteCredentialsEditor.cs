@@ -133,7 +133,7 @@ internal sealed class RemoteCredentialsEditor : UITypeEditorDisplay
         }
     }
     /// <summary>
-    /// Inserts the hashed credentials and adds the login for every camera whose MAIN_CAM_ID is this
+    /// Replaces the hashed credentials and adds the login for every camera whose MAIN_CAM_ID is this
     /// camera, all in one transaction; any throw before Commit leaves nothing written.
     /// </summary>
     private void SaveCredentials(IDbConnection connection, long itemKey, RemoteCredentials credentials)
@@ -143,6 +143,10 @@ internal sealed class RemoteCredentialsEditor : UITypeEditorDisplay
             using (IDbCommand insCmd = connection.CreateCommand())
             {
                 insCmd.Transaction = transaction;
+                insCmd.CommandText = "DELETE FROM Camera_credentials WHERE CAMERA_ID = @cameraId";
+                insCmd.AddParameter("@cameraId", DbType.Int32).Value = itemKey;
+                insCmd.ExecuteNonQuery();
+                insCmd.Parameters.Clear();
                 insCmd.CommandText =
                     "INSERT INTO Camera_credentials " +
                     "    ( " +
