@@ -152,9 +152,8 @@ internal sealed partial class ReportForm : Form
         }
         else
         {
-            // Takes the second column of the first row. Any further rows are ignored, and a
-            // single-column result would throw IndexOutOfRange.
-            return source[0][1];
+            // Takes the first column of the first row. Any further rows are ignored.
+            return source[0][0];
         }
     }
 
