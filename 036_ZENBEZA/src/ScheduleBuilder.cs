@@ -247,10 +247,10 @@ internal sealed class ScheduleBuilder
         {
             ScheduleItem[] readers = GetGroupOutItems(reader);
 
-            // A switched-off output group stops the scan of the remaining night entries, not only
-            // this one.
+            // A switched-off output group is skipped; the remaining night entries are still
+            // scanned.
             if (readers == null)
-                break;
+                continue;
             foreach (ScheduleItem reader1 in readers)
             {
                 if (reader1 != null)
@@ -348,8 +348,7 @@ internal sealed class ScheduleBuilder
         System.DateTime? intEndTime = GetValidDate(dt.Year, (int)interval_result[0][3], (int)interval_result[0][2]);
 
         bool[] dayIndex = new bool[7];
-        // dayIndex is filled Monday first but indexed below by DayOfWeek, which counts from Sunday
-        // as 0.
+        // dayIndex is filled Monday first and indexed below by the same Monday-first day index.
         dayIndex[0] = (bool)interval_result[0][5];
         dayIndex[1] = (bool)interval_result[0][6];
         dayIndex[2] = (bool)interval_result[0][7];
@@ -359,7 +358,7 @@ internal sealed class ScheduleBuilder
         dayIndex[6] = (bool)interval_result[0][11];
         // Comparing against a null bound is false, so a missing start or end date does not exclude
         // the day.
-        if (dt < intStartTime || dt > intEndTime || dt.Year != (int)interval_result[0][4] || !(dayIndex[(int)dt.DayOfWeek]))
+        if (dt < intStartTime || dt > intEndTime || dt.Year != (int)interval_result[0][4] || !(dayIndex[GetDayIndex(dt)]))
         {
             return null;
         }
@@ -387,7 +386,7 @@ internal sealed class ScheduleBuilder
         {
             ScheduleItem[] readers = GetGroupOutItems(reader);
             if (readers == null)
-                break;
+                continue;
             foreach (ScheduleItem reader1 in readers)
             {
                 if (reader1 != null)
