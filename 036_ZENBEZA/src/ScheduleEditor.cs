@@ -51,8 +51,8 @@ internal sealed class ScheduleEditor : UITypeEditorDisplay
 		doorId = (int)overview.keyValuesList[0];
 		var doorGroupId = (int)overview.keyValuesList[1];
 		deviceId = Convert.ToInt32(pSpec.GetPropId);
-		// This index is read from position 0 of the key list, the same place doorId comes from.
-		var doorGroupIndex = (int)overview.keyValuesList[0];
+		// This index is read from position 1 of the key list, the same place doorGroupId comes from.
+		var doorGroupIndex = (int)overview.keyValuesList[1];
 		var deviceIndex = pb.PanelID;
 
 		using (var formScheduder = new NewPanelDialog(mFailureLog, pb.PanelID, doorId, deviceId, doorGroupId,
