@@ -23,7 +23,13 @@ internal sealed class ScheduleForm : Form
 
     public ScheduleForm(List<ItemData> iItems, int iSelectedIndex, ScheduleSlotsDelegate iSlotsDelegate)
     {
-        iSelectedIndex = 0;
+        // The index is the id of the schedule to show (the items' index, as the combo's handler
+        // reads it); an id the list does not hold shows the first item.
+        int position = iItems.FindIndex(item => item.index == iSelectedIndex);
+        if (position < 0)
+        {
+            position = iSelectedIndex = 0;
+        }
         // Suppresses the change handlers while the combo boxes are filled and selected, so no
         // refresh runs before mScheduleGrid exists.
         mInitializing = true;
@@ -34,7 +40,7 @@ internal sealed class ScheduleForm : Form
         ComboBox.ObjectCollection comboItems = itemsComboBox.Items;
         object[] itemArray = iItems.ToArray();
         comboItems.AddRange(itemArray);
-        itemsComboBox.SelectedIndex = iSelectedIndex;
+        itemsComboBox.SelectedIndex = position;
         (toolStrip.Items[StringTable.GetString2(908973553)] as ToolStripComboBox).Items.Add(ZENBEZA.Config.CultureResources.GetString(StringTable.GetString2(908973443)));
         (toolStrip.Items[StringTable.GetString2(908973553)] as ToolStripComboBox).Items.Add(ZENBEZA.Config.CultureResources.GetString(StringTable.GetString2(908973459)));
         (toolStrip.Items[StringTable.GetString2(908973553)] as ToolStripComboBox).SelectedIndex = 0;
