@@ -142,13 +142,13 @@ internal partial class TableLayoutBuilder
          else if (this.rangeMode == 2)
          {
             // Example: rangeMode 2, blockIndex 3, stored 10 is at most (3-1)*16 = 32, so it
-            // becomes 10 + 48 = 58.
+            // becomes 10 + 32 = 42.
             if (propVal <= ((this.blockIndex * 16) - 224) && this.blockIndex > 15) // reminder, consider 0 as 1
                propVal = propVal + 224 + (this.blockIndex * 16);
             else if (propVal > ((this.blockIndex * 16) - 224) && this.blockIndex > 15)
                propVal = propVal + 224 + ((this.blockIndex + 1) * 16);
             else if (propVal <= ((this.blockIndex - 1) * 16))
-               propVal = propVal + (this.blockIndex * 16);
+               propVal = propVal + ((this.blockIndex - 1) * 16);
             else if (propVal > ((this.blockIndex + 1) * 16) && this.blockIndex > 1)
                propVal = propVal + (this.blockIndex * 16);
             else if (propVal > 32 && this.blockIndex == 1)
