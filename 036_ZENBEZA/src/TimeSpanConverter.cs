@@ -49,10 +49,15 @@ internal sealed class TimeSpanConverter : StringConverterValidate
          else
             timeSpanStr = valSource.ToString();
 
-         // TimeSpan.TryParse does not read the "x hours" form, so such text leads to -1. Any parse
+         // The "x hours y minutes z seconds" form is read part by part. Any parse
          // failure returns -1 rather than throwing.
-         if (TimeSpan.TryParse(timeSpanStr, out TimeSpan time))
-            return (int)time.TotalSeconds;
+         Match match = Regex.Match(timeSpanStr, "^(?:(?<h>\\d+) hours? )?(?:(?<m>\\d+) minutes? )?(?:(?<s>\\d+) seconds?)?$");
+         if (match.Success
+            && double.TryParse("0" + match.Groups["h"].Value, NumberStyles.None, CultureInfo.InvariantCulture, out double hours)
+            && double.TryParse("0" + match.Groups["m"].Value, NumberStyles.None, CultureInfo.InvariantCulture, out double minutes)
+            && double.TryParse("0" + match.Groups["s"].Value, NumberStyles.None, CultureInfo.InvariantCulture, out double seconds)
+            && hours * 3600 + minutes * 60 + seconds <= int.MaxValue)
+            return (int)(hours * 3600 + minutes * 60 + seconds);
          else
             return -1;
       }
