@@ -183,5 +183,51 @@ namespace Tests.Zenbeza
                 System.IO.Directory.Delete(folder, true);
             }
         }
+
+        /// <summary>
+        /// The device check list (DeviceSelectorEditor) saves the ticked devices of a KEYVALUES record with
+        /// their names, and reads the same ticks back.
+        /// </summary>
+        [Fact]
+        public void DeviceSelectorEditorReadsBackTheDevicesItSaved()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ZenbezaDevices" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                string database = System.IO.Path.Combine(folder, "Zenbeza.db");
+                string script = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
+                global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, script);
+                using (var connection = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStub").CreateConnection())
+                {
+                    connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
+                    connection.Open();
+                    IDbCommand command = connection.CreateCommand();
+                    foreach (string sql in new[] {
+                        "INSERT INTO KEYVALUES (AUTOID, ELAPSEDTIME2) VALUES (4, '30')",
+                        "INSERT INTO DRAGDEVICE (ID, NAME) VALUES (1, 'Door'), (2, 'Siren')" })
+                    {
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+                    Type type = Control.GetType("DeviceSelectorEditor", true);
+                    object editor = Activator.CreateInstance(type, true);
+                    BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+                    type.GetMethod("SaveSelectedIndexes", flags).Invoke(editor, new object[] { connection, new long[] { 4 }, new[] { 2 } });
+
+                    Assert.Equal(new[] { 2 }, (IEnumerable<int>)type.GetMethod("LoadSelectedIndexes", flags).Invoke(editor, new object[] { connection, new long[] { 4 } }));
+                    command.CommandText = "SELECT ELAPSEDTIME2, NAME2 FROM KEYVALUES";
+                    using (IDataReader reader = command.ExecuteReader())
+                    {
+                        Assert.True(reader.Read());
+                        Assert.Equal("30 Siren", reader.GetString(0) + " " + reader.GetString(1));
+                    }
+                }
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
     }
 }
