@@ -100,7 +100,8 @@ namespace ZENBEZA.ConfigurationControl.DGP.EUDC
 
 			// A null or DBNull scalar converts to 0, which is not 256, so the combo stays enabled
 			// and selects region 0 only if one exists.
-			currentNac = Convert.ToInt32(command.ExecuteScalar());
+			var scalar = command.ExecuteScalar();
+			currentNac = scalar is DBNull ? 0 : Convert.ToInt32(scalar);
 			LoadCurrentRegionValues();
 		}
 
