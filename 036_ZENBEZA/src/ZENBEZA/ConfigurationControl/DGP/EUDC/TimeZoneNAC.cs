@@ -79,7 +79,9 @@ namespace ZENBEZA.ConfigurationControl.DGP.EUDC
 
 			// The stored value is a timezone code and goes through TryConvertTimezoneToSchedule
 			// before lookup.
-			currentTimezone = Convert.ToInt32(command.ExecuteScalar());
+			var scalar = command.ExecuteScalar();
+			if (!(scalar is DBNull))
+				currentTimezone = Convert.ToInt32(scalar);
 			LoadCurrentRegionValues();
 		}
 
