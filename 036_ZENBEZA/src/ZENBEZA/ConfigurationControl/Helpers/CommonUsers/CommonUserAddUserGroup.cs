@@ -121,7 +121,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
             using (var command = connectionManager.CreateCommand())
             {
                 command.CommandText =
-@"INSERT INTO 'securitymodule_commonusergroup_user' (
+@"INSERT INTO `securitymodule_commonusergroup_user` (
     `user_id`, `privilege_id`
 ) VALUES (
     @user_id, @privilege_id
