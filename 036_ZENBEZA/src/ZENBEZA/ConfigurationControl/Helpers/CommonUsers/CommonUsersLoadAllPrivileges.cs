@@ -41,9 +41,13 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
             // Pairs are grouped by access level, so each privilege lists every device using it.
             foreach (var devices in this.GetAllDeviceIndexesByAccessLevel().GroupBy(_ => _.Item1, _ => _.Item2))
             {
-                // The indexer throws KeyNotFoundException for any access level with no
-                // description, unlike the selected-privileges loader, which skips it.
-                var description = privilegeIndexToDescription[devices.Key];
+                // Access levels with no description are skipped, as in the
+                // selected-privileges loader.
+                if (!privilegeIndexToDescription.TryGetValue(devices.Key, out var description))
+                {
+                    continue;
+                }
+
                 result.Add(new CommonUserPrivilege(description, devices.ToArray()));
             }
 
@@ -112,7 +116,10 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                 // devices even if only one reported it.
                 foreach (var deviceIndex in idDevices.OrderBy(_ => _))
                 {
-                    pairs.AddLast((CommonUserData.PUBLIC_FIELDINDEX, deviceIndex));
+                    if (!pairs.Contains((CommonUserData.PUBLIC_FIELDINDEX, deviceIndex)))
+                    {
+                        pairs.AddLast((CommonUserData.PUBLIC_FIELDINDEX, deviceIndex));
+                    }
                 }
             }
 
