@@ -230,6 +230,21 @@ namespace Tests.Zenbeza
 
             Assert.Equal(new[] { "7:5", "1:6" }, privileges.Select(privilege => privilege.PrivilegeIndexDescription + ":" + privilege.DeviceIdentifier));
         }
+
+        /// <summary>
+        /// Listing the privileges shared user 12 holds on panels 5 and 6 gives only its own access level 3 of panel 5,
+        /// not panel 6's level 4, which it doesn't hold.
+        /// </summary>
+        [Fact]
+        public void SelectedPrivilegesAreTheUsersOwn()
+        {
+            Execute("INSERT INTO [DEVICE] ([ID_DEVICE], [TACCESSLEVEL], [ID_CARDIDENTIFICATIONFORMAT]) VALUES (5, 3, 7), (6, 4, 1)",
+                "INSERT INTO [CDH_UCOM_PRIVILEGE] ([ID_USER_COMMON], [TACCESSLEVEL]) VALUES (12, 3)");
+
+            var privileges = commonUsers.LoadPrivileges(new Dictionary<int, IUdContext> { { 5, new Panel(database, 5, true) }, { 6, Device(6) } }, 12, false);
+
+            Assert.Equal(new[] { "7:5" }, privileges.Select(privilege => privilege.PrivilegeIndexDescription + ":" + privilege.DeviceIdentifier));
+        }
     }
 
     /// <summary>

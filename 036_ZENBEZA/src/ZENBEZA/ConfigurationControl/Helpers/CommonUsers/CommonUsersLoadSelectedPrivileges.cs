@@ -82,7 +82,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                     @"
                     select du.TACCESSLEVEL, du.ID_DEVICE
                     from device du
-                    left join CDH_UCOM_PRIVILEGE cup on cup.TACCESSLEVEL = du.TACCESSLEVEL and cup.ID_USER_COMMON = @ID_USER_COMMON
+                    inner join CDH_UCOM_PRIVILEGE cup on cup.TACCESSLEVEL = du.TACCESSLEVEL and cup.ID_USER_COMMON = @ID_USER_COMMON
                     where du.ID_DEVICE in ({0}) and du.TACCESSLEVEL <> @TACCESSLEVEL
                     order by du.ID_DEVICE asc",
                     string.Join(", ", deviceParameters));
