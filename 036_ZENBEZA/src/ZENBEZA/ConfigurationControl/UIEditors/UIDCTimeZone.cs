@@ -103,12 +103,12 @@ namespace ZENBEZA.ConfigurationControl.UIEditors
                 }
                 else
                 {
-                    return String.Format("lang_DCTimeZone_ScheduleDeleted", schedule);
+                    return String.Format(Config.CultureResources.GetString("lang_DCTimeZone_ScheduleDeleted"), schedule);
                 }
             }
             else
             {
-                return String.Format("lang_DCTimeZone_UnknownTZ", tz);
+                return String.Format(Config.CultureResources.GetString("lang_DCTimeZone_UnknownTZ"), tz);
             }
         }
 
