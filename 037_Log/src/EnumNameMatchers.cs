@@ -245,6 +245,15 @@ and			PANEL.Id in (").Append(transitFilter).Append(")");
 and			EVENT.EventTypeId not in (").Append(eventsFilter).Append(")");
 		}
 
+		if (!string.IsNullOrWhiteSpace(GetCategoryFilter()))
+		{
+			IEnumerable<int> eventTypeIds = classificationMap.GetEventsWithCategory(GetCategoryFilter());
+			if (!eventTypeIds.Any()) return false;
+			string eventTypeFilter = string.Join("," , eventTypeIds.Select(x => x.ToString()).ToArray());
+			queryBuilder.Append(@"
+and			EVENT.EventTypeId in (").Append(eventTypeFilter).Append(")");
+		}
+
 		if (!string.IsNullOrWhiteSpace(GetExtraFilter()))
 		{
 			IEnumerable<int> panelIds = TypeFieldIds(typeResolver.GetDefType("DBPanel"), GetExtraFilter());
@@ -301,7 +310,6 @@ limit		@Count");
 			{
 				!string.IsNullOrWhiteSpace(GetClassFilter()) ? TypeMemberIds(type.Value, GetClassFilter()) : null,
 				!string.IsNullOrWhiteSpace(GetMethodFilter()) ? TypeFieldIds(type.Value, GetMethodFilter()) : null,
-				!string.IsNullOrWhiteSpace(GetCategoryFilter()) ? classificationMap.GetEventsWithCategory(GetCategoryFilter()) : null,
 			});
 	}
 }
