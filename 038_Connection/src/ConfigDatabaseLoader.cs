@@ -98,7 +98,7 @@ internal sealed class ConfigDatabaseLoader
         try
         {
             var columnList = String.Join(@",", sqlParams.Select(p => p.Item1));
-            var paramList = String.Join(@",", sqlParams.Select(p => p.Item2));
+            var paramList = String.Join(@",", sqlParams.Select(p => @"@" + p.Item2));
             // OR IGNORE makes a repeat import for an existing key a no-op instead of an error.
             // Duplicate command class names would repeat a column.
             command.CommandText = @"INSERT OR IGNORE INTO PanelInfo (" + columnList +
@@ -142,8 +142,8 @@ internal sealed class ConfigDatabaseLoader
             var situationRoutines = xpn.InnerXml?.Trim();
             if (situationRoutines.StartsWith(@"INSERT", StringComparison.OrdinalIgnoreCase))
             {
-                // Rewrites the "@siteId" placeholder so it matches the parameter name added below.
-                var updatedSituationRoutines = situationRoutines.Replace(@"@siteId", @"siteId");
+                // Keeps the "@siteId" placeholder so it binds to the parameter added below.
+                var updatedSituationRoutines = situationRoutines;
                 using (var command = _connection.CreateCommand())
                 {
                     command.CommandText = updatedSituationRoutines;
