@@ -193,12 +193,20 @@ internal abstract class DeviceOperation
 
 	private void HandleError(IMessage response, Action<int, string> onError, Action<Exception> onException, int device)
 	{
-		// Only the one error reply id is recorded; other unexpected replies yield an empty result.
+		// Only the one error reply id is recorded; other unexpected replies are reported as exceptions.
 		if (!(response.Info.Id == StringResolver.Lookup(1061056152)))
 		{
+			if (onException != null)
+			{
+				onException(new InvalidOperationException(response.Info.Id));
+			}
 			return;
 		}
 		int num = (int)response.GetProperty(StringResolver.Lookup(1061072033), 0, typeof(int));
+		if (onError != null)
+		{
+			onError(num, response.Info.Id);
+		}
 		switch (num)
 		{
 		default:
