@@ -554,7 +554,8 @@ internal sealed class DgpCdcControlAdapter : IControlCDC, IPanelControl, IDispos
     /// <summary>
     /// Pattern shared by every command below. Reserve a session, send one request carrying the
     /// session id and the target, and wait for the reply. Then release the session in finally.
-    /// Every exception is absorbed, and the method returns true whether or not the panel acted.
+    /// Every exception is absorbed. Open and Lock return false when one occurs; the other commands
+    /// return true whether or not the panel acted.
     /// Only a failure to reach this code would show up to a caller.
     /// </summary>
     bool IControlCDC.Open(short address)
@@ -596,7 +597,7 @@ internal sealed class DgpCdcControlAdapter : IControlCDC, IPanelControl, IDispos
                 throw new Exception(StringResolver.Lookup(1061054693), ex);
             }
         }
-        catch (Exception) { }
+        catch (Exception) { return false; }
         finally
         {
             // The release runs on every path, and its own failure is ignored. An error while
@@ -685,7 +686,7 @@ internal sealed class DgpCdcControlAdapter : IControlCDC, IPanelControl, IDispos
                 throw new Exception(StringResolver.Lookup(1061054693), ex);
             }
         }
-        catch (Exception) { }
+        catch (Exception) { return false; }
         finally
         {
             try { ReleaseSession(oid); }
