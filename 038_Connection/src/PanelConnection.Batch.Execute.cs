@@ -246,6 +246,10 @@ internal sealed class MessageBatchResult : IAsyncResult
 
 					wait = temp;
 				}
+				else if (_status == 2)
+				{
+					wait.Set();
+				}
 			}
 
 			return wait;
