@@ -87,10 +87,16 @@ internal sealed class PendingMessageQueue
 			{
 				try
 				{
-					// A refused message starts the next batch. done.Count tells how many messages
-					// already have replies.
+					// A message refused by a non-empty batch starts the next batch. done.Count tells
+					// how many messages already have replies.
 					if (builder.Add(all[current].Value, 0) == false)
 					{
+						if (doneIndexes.Count == 0)
+						{
+							throw new InvalidOperationException(
+								"A queued message does not fit in an empty batch.");
+						}
+
 						break;
 					}
 
