@@ -104,6 +104,8 @@ internal sealed class PanelConnectionSession : PanelTaskBase, IEventListener, IL
                 if (Environment.TickCount - this.lastActivity > timeout)
                 {
                     this.connection.GetLogCallback()?.Invoke(StringResolver.Lookup(1061103756));
+                    this.sessionId = -1;
+                    this.connection.RemoveListener((IListener) this);
                     throw new TimeoutException();
                 }
             }
