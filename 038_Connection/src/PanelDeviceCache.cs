@@ -135,7 +135,7 @@ internal sealed partial class PanelDeviceCache
         // number is one-based: item 1 maps to bit 0.
         var n = number - 1; // number is not zero-based.
         // Out-of-range or inactive items return null without asking the panel.
-        if (n < 0 || n >= activeStateMap.Length)
+        if (activeStateMap == null || n < 0 || n >= activeStateMap.Length)
         {
             return null;
         }
