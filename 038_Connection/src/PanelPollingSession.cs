@@ -1126,9 +1126,9 @@ internal sealed partial class PanelPollingSession : DatabaseOperation
         {
             Log(StringResolver.Lookup(1061060633) + index.ToString());
             int recordId = base.SaveRecord(index);
-            if (_accessGroups.ContainsKey(index))
+            if (_accessGroups.ContainsKey(index + 1))
             {
-                SaveGroups(recordId, _accessGroups[index], index);
+                SaveGroups(recordId, _accessGroups[index + 1], index);
             }
             if (_records.ContainsKey(index))
             {
@@ -1515,9 +1515,9 @@ internal sealed partial class PanelPollingSession : DatabaseOperation
 
         protected override void PrepareSave(int operationId)
         {
-            // The stored value must be a boxed long for this unboxing cast; a different controller
+            // The stored value is converted to long before comparing; a different controller
             // id removes the linked records before the new id is saved.
-            if ((long)parameters[StringResolver.Lookup(1061063100)].GetValue(0) != GetControllerId())
+            if (Convert.ToInt64(parameters[StringResolver.Lookup(1061063100)].GetValue(0)) != GetControllerId())
             {
                 DeleteLinkedRecords(GetSequence(), ZENBEZADevices.Controller, operationId, owner.GetDbConnection().CreateCommand());
             }
@@ -2586,8 +2586,9 @@ internal sealed partial class PanelPollingSession : DatabaseOperation
                         Exception error = new AtsFaultException(StringResolver.Lookup(1061078932));
                         error.Data.Add(StringResolver.Lookup(1061030396), response.Info.Id);
                         error.Data.Add(StringResolver.Lookup(1061030381), status.ToString());
+                        throw error;
                     }
-                    // This response ends the scan whatever its status.
+                    // A status of 1 ends the scan.
                     index = lastIndex + 1;
                 }
                 else
@@ -3515,9 +3516,9 @@ internal sealed partial class PanelPollingSession : DatabaseOperation
                 bool changed = false;
                 for (int i = 0; i < size; i++)
                 {
-                    // Each stored value must be a boxed bool for this cast. Any value that differs
+                    // Empty slots are skipped; other values must be boxed bools. Any value that differs
                     // from the requested state triggers one delete of the linked records.
-                    if ((bool)active.GetValue(i) != IsActive())
+                    if (active.GetValue(i) != null && (bool)active.GetValue(i) != IsActive())
                     {
                         changed = true;
                     }
