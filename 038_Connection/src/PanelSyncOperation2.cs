@@ -172,9 +172,8 @@ internal abstract partial class PanelSyncOperation2(
                     message.SetProperty(StringResolver.Lookup(1061076880) + item.ToString(), 0, (object) false);
                     message.SetProperty(StringResolver.Lookup(1061076878) + item.ToString(), 0, (object) false);
                     optionalKey = StringResolver.Lookup(1061076985) + item.ToString();
-                    // The optional value is written only when the message already has that key in
-                    // a non-null state.
-                    if (message.GetPropertyStatus(optionalKey, 0) != PropertyStatus.Null)
+                    // The optional value is written only when its column is not DB null.
+                    if (!reader.IsDBNull(optionalOrdinal))
                         message.SetProperty(optionalKey, 0, (object) reader.GetInt32(optionalOrdinal));
                 }
             }
