@@ -220,7 +220,7 @@ internal sealed class ProtocolRuleSet : IMessageReader
 		foreach (var klk in luke)
 		{
 			var xr = this.AssertMessage(
-				message.Info.Id);
+				klk);
 			if (xr != null
 				&& !xr.Contains(version))
 			{
