@@ -963,7 +963,7 @@ internal sealed partial class RecordSynchronizer : System.IDisposable
 						case SyncStrategy.Merge:
 							return Merge;
 						case SyncStrategy.Push:
-							return PullChanged;
+							return PushChanged;
 						default:
 							return Resolve;
 					}
