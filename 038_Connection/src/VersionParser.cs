@@ -9,10 +9,10 @@ internal sealed class VersionParser
         {
             throw new System.ArgumentNullException("name");
         }
-        // The name must be lowercase letters, whitespace, then major.minor. With (\d)+ only the
-        // last digit is captured, so "abc 12.34" yields 2 and 4. Any text left over becomes group
+        // The name must be lowercase letters, whitespace, then major.minor. With (\d+) every
+        // digit is captured, so "abc 12.34" yields 12 and 34. Any text left over becomes group
         // 4.
-        nameMatch = Regex.Match(name, @"^([a-z]+)\s+(\d)+\.(\d)+(.*)$", RegexOptions.Singleline | RegexOptions.CultureInvariant);
+        nameMatch = Regex.Match(name, @"^([a-z]+)\s+(\d+)\.(\d+)(.*)$", RegexOptions.Singleline | RegexOptions.CultureInvariant);
         if (!nameMatch.Success)
         {
             throw new System.ArgumentOutOfRangeException("name", name, StringResolver.Lookup(1061118613));
