@@ -207,6 +207,10 @@ internal sealed class WrappedXmlReader : XmlReader
             {
                 reader.Skip();
             }
+            else
+            {
+                reader.Read();
+            }
         }
 
         reader.ReadEndElement();

@@ -185,6 +185,19 @@ namespace Tests.Zenbeza
             Assert.Null(ConfigDocument.ReadFrom(new MemoryStream(Encoding.UTF8.GetBytes(definition.Replace("1.00", "2.00")))));
         }
 
+        /// <summary>
+        /// A definition whose formats section is laid out on several lines, read with the reader's default
+        /// settings, is read to its end: the whitespace between the formats moves the reader on.
+        /// </summary>
+        [Fact]
+        public void FormatsSectionOnSeveralLinesIsReadToTheEnd()
+        {
+            const string definition = "<Synchronization UDIVersion=\"1.00\">\n<formats>\n<format name=\"f\"><item key=\"1\" value=\"a\"/></format>\n</formats>\n</Synchronization>";
+            var reader = new WrappedXmlReader(new MemoryStream(Encoding.UTF8.GetBytes(definition)), null);
+
+            Assert.True(System.Threading.Tasks.Task.Run(() => { while (reader.Read()) { } }).Wait(5000));
+        }
+
         private sealed class NoObserver : IPanelStatusObserver
         {
             public void UpdateDeviceFlags(int deviceType, int deviceIndex, IDictionary<string, bool> deviceFlags) { }
