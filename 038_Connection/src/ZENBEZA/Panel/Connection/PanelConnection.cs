@@ -885,7 +885,7 @@ namespace ZENBEZA.Panel.Connection
                     this.log.Write(string.Format(StringResolver.Lookup(1061125502), required, optional, resourceKey, ex));
                 }
 
-                this.activeOperation.ReportError(ex);
+                this.activeOperation?.ReportError(ex);
                 throw new NoAccessOnConnectException(CultureResources.GetString(resourceKey), ex);
             }
 
@@ -945,7 +945,7 @@ namespace ZENBEZA.Panel.Connection
                     this.log.Write(string.Format(StringResolver.Lookup(1061125723), required, optional, resourceKey, ex));
                 }
 
-                this.activeOperation.ReportError(ex);
+                this.activeOperation?.ReportError(ex);
                 throw new NoAccessOnConnectException(CultureResources.GetString(resourceKey), ex);
             }
 
@@ -978,7 +978,7 @@ namespace ZENBEZA.Panel.Connection
                     case 2:
                         foreach (Exception pending in exceptions)
                         {
-                            this.activeOperation.ReportError(pending);
+                            this.activeOperation?.ReportError(pending);
                         }
 
                         throw new NoAccessOnConnectException(CultureResources.GetString(resourceKey), ex);
@@ -1032,7 +1032,7 @@ namespace ZENBEZA.Panel.Connection
             {
                 this.ResetConnection();
                 var denial = new UnauthorizedAccessException();
-                this.activeOperation.ReportError(denial);
+                this.activeOperation?.ReportError(denial);
                 throw new NoAccessOnConnectException(CultureResources.GetString(resourceKey), denial);
             }
         }
