@@ -321,11 +321,16 @@ namespace ZENBEZA.Log
                     else
                     {
                         // The id at this index no longer returns a row, for example after a purge.
-                        // The whole list is emptied rather than showing a gap, and the cache is
-                        // dropped with it.
-                        this.logItems.Clear();
-                        this.listLogView.VirtualListSize = 0;
+                        // A blank row is returned now, and the whole list is emptied right after
+                        // this request rather than showing a gap; the cache is dropped with it.
+                        e.Item = new ListViewItem(Enumerable.Repeat(string.Empty, 8).ToArray());
                         this.item = null;
+                        this.BeginInvoke(new Action(() =>
+                        {
+                            this.logItems.Clear();
+                            this.listLogView.VirtualListSize = 0;
+                            this.item = null;
+                        }));
                     }
                 }
             }
