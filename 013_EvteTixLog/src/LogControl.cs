@@ -300,9 +300,14 @@ namespace EvteTix.Log
                         {
                             // When the id no longer returns a row, the whole list is emptied. It
                             // is rebuilt on the next FilterEvents.
-                            _idList.Clear();
-                            _eventsList.VirtualListSize = 0;
+                            arguments.Item = new ListViewItem(Enumerable.Repeat(string.Empty, 8).ToArray());
                             _cache = null;
+                            BeginInvoke(new Action(() =>
+                            {
+                                _idList.Clear();
+                                _eventsList.VirtualListSize = 0;
+                                _cache = null;
+                            }));
                         }
                     }
                 }
