@@ -292,9 +292,13 @@ namespace BraleNix.Log {
                         } else {
                             // The row for this id no longer exists, so the whole list is emptied
                             // rather than shown with a gap. A refresh reloads it.
-                            ids.Clear();
-                            evtListView.VirtualListSize = 0;
+                            e.Item = new ListViewItem(Enumerable.Repeat(string.Empty, 8).ToArray());
                             cachedItem = null;
+                            BeginInvoke(new Action(() => {
+                                ids.Clear();
+                                evtListView.VirtualListSize = 0;
+                                cachedItem = null;
+                            }));
                         }
                     }
                 }
