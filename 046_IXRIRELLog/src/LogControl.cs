@@ -314,9 +314,13 @@ namespace IXRIREL.Log
 					} else {
 						// When no row matches, the whole list is emptied, not just this entry, and
 						// buffItem is dropped with it.
-						eventIds.Clear();
-					    logView.VirtualListSize = 0;
+						e.Item = new ListViewItem(Enumerable.Repeat(string.Empty, 8).ToArray());
 						buffItem = null;
+						BeginInvoke(new Action(() => {
+							eventIds.Clear();
+							logView.VirtualListSize = 0;
+							buffItem = null;
+						}));
 					}
 				}
 			}
