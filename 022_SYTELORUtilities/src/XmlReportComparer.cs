@@ -68,6 +68,7 @@ namespace SYTELOR.Utilities
                         {
                             case "value":
                                 string valueFormat = reader.GetAttribute("format");
+                                bool emptyValue = reader.IsEmptyElement;
 
                                 string value = reader.ReadString();
                                 if (valueFormat != null)
@@ -76,11 +77,24 @@ namespace SYTELOR.Utilities
                                 }
 
                                 writer.WriteString(value);
+                                if (emptyValue)
+                                {
+                                    reader.Read();
+                                    writer.WriteEndElement();
+                                }
+
                                 continue;
 
                             case "format-key":
+                                bool emptyKey = reader.IsEmptyElement;
                                 writer.WriteAttributes(reader, true);
                                 writer.WriteString(reader.ReadString());
+                                if (emptyKey)
+                                {
+                                    reader.Read();
+                                    writer.WriteEndElement();
+                                }
+
                                 continue;
 
                             default:
