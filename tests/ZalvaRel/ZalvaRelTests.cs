@@ -249,6 +249,28 @@ namespace ZalvaRelTests
                 diff.Elements("current").Select(row => string.Concat(row.Elements())));
         }
 
+        /// <summary>
+        /// Empty elements of a report the manager translates to HTML are closed where they stand,
+        /// and the translation ends.
+        /// </summary>
+        [Fact]
+        public void Template_manager_translates_empty_elements_of_a_report()
+        {
+            var manager = new UdDeviceTemplateManager(new ListLog(), new TemplateProvider());
+            var output = new StringWriter();
+            System.Threading.Tasks.Task translation = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (XmlReader reader = XmlReader.Create(new StringReader("<html><span id='a' /><title /><td /></html>")))
+                using (XmlWriter writer = XmlWriter.Create(output))
+                {
+                    manager.TranslateHtml(reader, writer, false);
+                }
+            });
+
+            Assert.True(translation.Wait(10000));
+            Assert.Equal(new[] { "span", "title", "td" }, XElement.Parse(output.ToString()).Elements().Select(e => e.Name.LocalName));
+        }
+
         private static Stream Delta(UdDeviceTemplateManager manager, string template)
         {
             var buffer = new MemoryStream();

@@ -153,6 +153,7 @@ namespace ZalvaRel.Templates
                 {
                     case XmlNodeType.Element:
                         writer.WriteStartElement(reader.Prefix, reader.Name, reader.NamespaceURI);
+                        bool isEmptyElement = reader.IsEmptyElement;
                         switch (reader.Name)
                         {
                             case "span":
@@ -168,12 +169,24 @@ namespace ZalvaRel.Templates
                                     }
 
                                     writer.WriteString(text);
+                                    if (isEmptyElement)
+                                    {
+                                        reader.Read();
+                                        writer.WriteEndElement();
+                                    }
+
                                     continue;
                                 }
 
                             case "title":
                                 writer.WriteAttributes(reader, true);
                                 writer.WriteString(reader.ReadString());
+                                if (isEmptyElement)
+                                {
+                                    reader.Read();
+                                    writer.WriteEndElement();
+                                }
+
                                 continue;
 
                             default:
@@ -181,6 +194,11 @@ namespace ZalvaRel.Templates
                                 // Attributes are copied first because the element stays open until
                                 // its EndElement arrives.
                                 reader.Read();
+                                if (isEmptyElement)
+                                {
+                                    writer.WriteEndElement();
+                                }
+
                                 continue;
                         }
 
