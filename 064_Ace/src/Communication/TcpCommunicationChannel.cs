@@ -13,7 +13,7 @@ namespace Ace.Communication
         /// </summary>
         public TcpCommunicationChannel(IPAddress address, int port)
         {
-            m_socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            m_socket = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             m_socket.Connect(address, port);
             ExpectData();
         }
