@@ -84,7 +84,7 @@ sealed class FloatValue : ValueBase
 				SetValue(Convert.ToSingle(((EnumValueWrapper)other).GetValue()));
 				break;
 			case 11:
-				SetValue((float)((ObjectCell)other).GetValue());
+				SetValue(Convert.ToSingle(((ObjectCell)other).GetValue()));
 				break;
 			// Type codes not listed throw, and the value is left unchanged.
 			default:
