@@ -40,7 +40,7 @@ internal static class ByteTransform
         // The key is always four words. A key shorter than 16 bytes leaves its trailing words at
         // zero.
         uint[] keyValues = new uint[4];
-        ToUInt32Array(key, 0, key.Length, keyValues, 0);
+        ToUInt32Array(key, 0, key.Length - key.Length % 4, keyValues, 0);
         Encrypt(values, keyValues);
         ToByteArray(values, 0, values.Length, bytes, offset);
     }
