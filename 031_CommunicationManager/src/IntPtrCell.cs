@@ -81,7 +81,8 @@ internal sealed class IntPtrCell : ValueBase
                 this.SetValue((IntPtr)(long)((UInt64Value)source).GetValue());
                 break;
             case 11:
-                this.SetValue((IntPtr)((ObjectCell)source).GetValue());
+                var cell = ((ObjectCell)source).GetValue();
+                this.SetValue(cell is IntPtr p ? p : new IntPtr(System.Convert.ToInt64(cell)));
                 break;
             case 16:
                 // Floating values are truncated toward zero through long; for example 2.9 becomes
