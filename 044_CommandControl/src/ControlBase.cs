@@ -282,6 +282,7 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
         catch (ControlStatusChangedException ex)
         {
             this._consoleStatus = ex.Status;
+            this.Update();
             this.TryUpdateState(RunState2.Busy, RunState2.Ready);
             this.StartAsyncWork();
             return false;
