@@ -280,6 +280,7 @@ internal abstract partial class DeviceControlBase<ConfigurationType, CommandEnum
         catch (ControlStatusChangedException ex)
         {
             this._consoleStatus = ex.Status;
+            this.Update();
             this.TryUpdateState(RunState2.Busy, RunState2.Ready);
             this.StartAsyncWork();
             return false;
