@@ -146,6 +146,7 @@ internal abstract partial class ManagedControlBase<T0, T1> : IFailureCarrier
             // A status change reported by the action is not treated as a fault. The state is
             // recorded and processed asynchronously.
             controlState = statusChanged.Status;
+            StartPollTimer();
             TryTransition(StateBusy, StateIdle);
             ScheduleRefresh();
 
