@@ -307,6 +307,10 @@ internal sealed partial class AreaCommandControl : ControlViewBase<IControlUnset
         foreach (short remainder in alarms)
         {
             ReleaseId(remainder);
+            lock (this.pendingAlarms)
+            {
+                this.pendingAlarms.Remove(remainder);
+            }
         }
 
 
