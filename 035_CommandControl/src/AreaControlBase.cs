@@ -319,7 +319,11 @@ abstract partial class AreaControlBase<T> : GenericControlBase<T, AreaCommand, A
             ReportProgress(50, message, UdLogSeverity.Warning);
         } while (true);
         foreach (var fuchAlarm in fuchAlarms)
+        {
             ResolveEvent(fuchAlarm);
+            lock (alarms)
+                alarms.Remove(fuchAlarm);
+        }
 
         return true;
     }
