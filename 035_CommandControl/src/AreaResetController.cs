@@ -206,8 +206,11 @@ internal sealed partial class AreaResetController : GenericControlBase<IControlR
           RaiseAlarmEvent(controlId, currentAlarm.Key);
       }
 
-      foreach (short alarm in remainingAlarms)
+      foreach (short alarm in remainingAlarms) {
         ClearAlarm(alarm);
+        lock (resetAlarms)
+          resetAlarms.Remove(alarm);
+      }
     } finally {
       updatingAlarms.CompareAndSet(true, false);
     }
