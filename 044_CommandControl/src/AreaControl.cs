@@ -323,6 +323,10 @@ internal sealed partial class AreaControl : TypedControl<IControlUnsetArea, Area
         foreach (short item in left)
         {
             RaiseAlarmId(item);
+            lock (registered)
+            {
+                registered.Remove(item);
+            }
         }
 
         return true;
