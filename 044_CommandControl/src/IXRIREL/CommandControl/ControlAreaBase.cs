@@ -350,6 +350,10 @@ namespace IXRIREL.CommandControl
             foreach (var releasedId in remaining)
             {
                 this.ReleaseAlarm(releasedId);
+                lock (this.activeAlarms)
+                {
+                    this.activeAlarms.Remove(releasedId);
+                }
             }
             return true;
         }
