@@ -140,6 +140,7 @@ internal sealed class DirectoryListOperation : CameraOperation
         {
             PictureData p = new PictureData(pictureId, value4, date, value5, value2, value6, 0);
             RaiseChunk(p);
+            ReportChunkProgress();
         }
     }
 }
