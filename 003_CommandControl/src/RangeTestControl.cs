@@ -205,13 +205,19 @@ internal sealed class RangeTestControl : ControlViewBase<IControlRangeTest, Comm
 	{
 		// Only the first OnReady claims the flag (0 to 1), so the handler is attached and the
 		// tests are queued once.
-		if (Interlocked.CompareExchange(ref this.serviceStop, 1, 0) == 0)
+		if (Interlocked.CompareExchange(ref this.serviceStop, 3, 0) == 0)
 		{
 			Control().OnTested += OnRangeTest;
 			if (this.cameraIds.Length != 0 ? TestAll(this.cameraIds) : TestAll())
 			{
+				Interlocked.Exchange(ref this.serviceStop, 1);
 				RaiseStateChanged(ControlView.Ready);
 				RaiseCountChanged(ProcessState.ActionOk);
+			}
+			else
+			{
+				Control().OnTested -= OnRangeTest;
+				Interlocked.Exchange(ref this.serviceStop, 0);
 			}
 		}
 		// If Start ran meanwhile and set 2, the flag goes back to 1 so a later Start can run
