@@ -208,14 +208,20 @@ internal sealed class RangeTestController : TypedControl<IControlRangeTest, Came
     {
         // Only the first call runs the test pass and subscribes OnRangeTested. Later calls only
         // handle a pending restart.
-        if (Interlocked.CompareExchange(ref testState, 1, 0) == 0)
+        if (Interlocked.CompareExchange(ref testState, 3, 0) == 0)
         {
             GetDevice().OnTested += OnRangeTested;
 
             if (cameraIds.Length > 0 ? TestRanges(cameraIds) : TestDiscoveredDevices())
             {
+                Interlocked.Exchange(ref testState, 1);
                 SendResultView(ControlCommand.Tested);
                 SendModeView(TestAction.Ready);
+            }
+            else
+            {
+                GetDevice().OnTested -= OnRangeTested;
+                Interlocked.Exchange(ref testState, 0);
             }
         }
 
