@@ -133,6 +133,7 @@ internal sealed partial class WalkTestControl : ControlViewBase<IControlWalkTest
         var state = new AlarmLoopState();
         state.owner = this;
         NotifyView(ControlViewAction.Reset);
+        _notificationApplicationProcessingCache.Clear();
         state.firstPass = true;
         state.currentAlarm = null;
         Action action = state.ReadNext;
