@@ -117,6 +117,7 @@ namespace IXRIREL.CommandControl
         private void LoadUnconfirmedAlarms()
         {
             this.NotifyView(ControlViewAction.Update);
+            alarms.Clear();
             bool firstPass = true;
             IXRIREL.Utilities.ControlAreaAlarm alarm = null;
             System.Action fetch = () =>
