@@ -124,15 +124,29 @@ internal sealed class ValueSelectDialog : Form
 
     void Placed(Int32 value, Int32 tickcount)
     {
-        RemoteValueContext context = new RemoteValueContext();
-        context.owner = this;
-        context.requestId = tickcount;
-        context.label = m_format(value);
-
-        // Only the newest request updates the text, so stale worker results are dropped.
-        if (m_tickcount == context.requestId)
+        try
         {
-            ControlExtensions2.InvokeSafely(this, context.Placed);
+            RemoteValueContext context = new RemoteValueContext();
+            context.owner = this;
+            context.requestId = tickcount;
+            context.label = m_format(value);
+
+            // Only the newest request updates the text, so stale worker results are dropped.
+            if (m_tickcount == context.requestId)
+            {
+                ControlExtensions2.InvokeSafely(this, context.Placed);
+            }
+        }
+        catch (Exception exception)
+        {
+            if (FailureLog().LogOn == true)
+            {
+                FailureLog().Write(String.Format("{0}", exception));
+            }
+        }
+        finally
+        {
+            m_editing = true;
         }
     }
 
@@ -144,8 +158,8 @@ internal sealed class ValueSelectDialog : Form
         // TickCount subtraction stays correct across wrap-around.
         var milliseconds = Environment.TickCount - m_tickcount;
 
-        // Waits 800 ms after the last change before requesting. The request fires only once, since
-        // m_editing is never set back to true.
+        // Waits 800 ms after the last change before requesting. m_editing stays false while a
+        // request runs, so requests do not overlap.
         if (m_editing == true && m_isEventOn == true && milliseconds >= 800)
         {
             m_isEventOn = false;
