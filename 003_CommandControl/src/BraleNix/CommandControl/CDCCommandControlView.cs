@@ -573,7 +573,7 @@ namespace BraleNix.CommandControl
             if (this.currentDevice == BraleNix.Utilities.ATSDevices.AcceleratorHistoryDevice)
             {
                 ((DataGridView)this.historyGrid).Rows.Clear();
-                if (this.deviceGrid.GetSelectedRows() != null)
+                if (this.deviceGrid.GetSelectedRows() != null && this.deviceGrid.GetSelectedRows().Length > 0)
                 {
                     this.LoadDevicesData(this.controlDefinition.bsv(), this.deviceConfig);
                     BraleNix.Utilities.StatusDeviceData historyData = this.GetDeviceData(BraleNix.Utilities.ATSDevices.AcceleratorHistoryList);
