@@ -72,7 +72,7 @@ namespace BraleNix.CommandControl.CDC
             TextFormatFlags flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter;
 
             //DeviceName
-            TextRenderer.DrawText(e.Graphics, DeviceName, boldFont, new Point(this.Width+3, (this.Height/2)-5), ForeColor, flags);
+            TextRenderer.DrawText(e.Graphics, DeviceName, boldFont, new Point(3, (this.Height/2)-5), ForeColor, flags);
 
             // The version line appears only when a version is set, so a null or empty version
             // leaves just the name.
@@ -83,7 +83,7 @@ namespace BraleNix.CommandControl.CDC
                 flags = TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter;
                 // This line sits 15 pixels below the name, which is drawn 5 pixels above half the
                 // height; with a height of 40 that is y 15 for the name and y 30 for the version.
-                TextRenderer.DrawText(e.Graphics, DeviceVersion, smallFont, new Point(this.Width+3, (this.Height/2)+10), Color.DarkBlue, flags);
+                TextRenderer.DrawText(e.Graphics, DeviceVersion, smallFont, new Point(3, (this.Height/2)+10), Color.DarkBlue, flags);
             }
         }
     }
