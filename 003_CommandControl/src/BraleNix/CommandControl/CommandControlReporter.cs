@@ -512,7 +512,7 @@ namespace BraleNix.CommandControl
                         // Name is read.
                         miStatuses = m_controller.GetDeviceStatusData(device);
                         html.AddTag<Div>(string.Empty, CommandControlView.STYLES_CELL, string.Empty);
-                        html.AddTag<Span>(string.Empty, CommandControlView.STYLES_NAME, miStatuses.Name + CommandControlView.INSERTION_ZONE + zone.Key.ToString() + CommandControlView.SPACE + activeStates);
+                        html.AddTag<Span>(string.Empty, CommandControlView.STYLES_NAME, ((miStatuses != null) ? miStatuses.Name : string.Empty) + CommandControlView.INSERTION_ZONE + zone.Key.ToString() + CommandControlView.SPACE + activeStates);
                     }
                 }
             }
