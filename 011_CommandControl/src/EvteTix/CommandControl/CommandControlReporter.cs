@@ -565,7 +565,7 @@ namespace EvteTix.CommandControl
             StatusDeviceData problemId = controller.GetDevice(accessGateway);
 
             html.AddTag<Div>(String.Empty, "div", String.Empty);
-            html.AddTag<Span>(String.Empty, "DevicesOk", problemId.Name + "_Module" + item.Key.ToString() + "_Zone_" + messages);
+            html.AddTag<Span>(String.Empty, "DevicesOk", ((problemId != null) ? problemId.Name : String.Empty) + "_Module" + item.Key.ToString() + "_Zone_" + messages);
           }
         }
       }
