@@ -653,7 +653,7 @@ namespace IXRIREL.CommandControl
                         // Looked up per row, and its Name is read without a null check.
                         var status = controller.GetAtsDevice(deviceName);
                         var div = strHtml.AddTag<Div>(string.Empty, "report_line_row", string.Empty);
-                        div.AddTag<Span>(string.Empty, "report_line_item", status.Name + " " + snapshot.Key.ToString() + " - " + deviceTypeString);
+                        div.AddTag<Span>(string.Empty, "report_line_item", ((status != null) ? status.Name : string.Empty) + " " + snapshot.Key.ToString() + " - " + deviceTypeString);
                     }
                 }
             }
