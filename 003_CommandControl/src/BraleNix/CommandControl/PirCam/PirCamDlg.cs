@@ -386,7 +386,6 @@ namespace BraleNix.CommandControl.PirCam
                 }
                 finally
                 {
-                    stream?.Dispose();
                     this.activeDownloadProgressDlg?.CloseDialog();
                 }
             }
