@@ -386,7 +386,6 @@ namespace EvteTix.CommandControl.PirCam
                 }
                 finally
                 {
-                    stream?.Dispose();
                     this.activeDownloadProgressDlg?.Update();
                 }
             }
