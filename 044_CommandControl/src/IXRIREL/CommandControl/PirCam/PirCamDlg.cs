@@ -379,7 +379,6 @@ namespace IXRIREL.CommandControl.PirCam
                 }
                 finally
                 {
-                    stream?.Dispose();
                     this.activeDownloadProgressDlg?.CloseDialog();
                 }
             }
