@@ -297,7 +297,7 @@ namespace BraleNix.ConfigurationControl.Reports
             // 14:05 becomes "14.05". A null suffix leaves no extension.
             System.Text.StringBuilder fname = new System.Text.StringBuilder();
             fname.Append(name);
-            fname.Append(t.ToShortDateString().Replace(':', '.'));
+            fname.Append(t.ToShortDateString().Replace(':', '.').Replace('/', '.').Replace('\\', '.'));
             fname.Append('_');
             fname.Append(t.ToShortTimeString().Replace(':', '.'));
             if (suff != null)
