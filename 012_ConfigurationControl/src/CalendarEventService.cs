@@ -138,11 +138,13 @@ internal sealed class CalendarEventService : IMINETECCalendarEvent
         {
             return false;
         }
-        // Both the old and the new index are recorded. The results of the delete and insert are
-        // ignored, so this always returns true.
-        DeleteSchedule(originScheduleIdx);
-        InsertSchedule(newSchedule);
-        return true;
+        // Each call records its own index. The insert is only attempted when the delete
+        // succeeded, and the outcome is returned.
+        if (!DeleteSchedule(originScheduleIdx))
+        {
+            return false;
+        }
+        return InsertSchedule(newSchedule);
     }
 
     public bool DeleteSpecialDay(int day)
