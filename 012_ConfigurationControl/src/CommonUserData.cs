@@ -161,8 +161,9 @@ internal sealed class CommonUserData : Dictionary<KeyValuePair<bool, int>, objec
 
                 if (!reader.IsDBNull(extended_card_number))
                 {
-                    // GetBytes copies at most 16 bytes. A shorter value leaves bytes from the
-                    // previous column or row in the rest of the buffer.
+                    // GetBytes copies at most 16 bytes, so the buffer is cleared first: a shorter
+                    // value would otherwise keep bytes from the previous column or row.
+                    Array.Clear(hash, 0, hash.Length);
                     reader.GetBytes(extended_card_number, 0, hash, 0, hash.Length);
                     var extendedCardNumberValue = cipher.DecryptData(hash);
                     
@@ -181,6 +182,7 @@ internal sealed class CommonUserData : Dictionary<KeyValuePair<bool, int>, objec
 
                 if (!reader.IsDBNull(card_number))
                 {
+                    Array.Clear(hash, 0, hash.Length);
                     reader.GetBytes(card_number, 0, hash, 0, hash.Length);
                     var cardNumberValue = cipher.DecryptData(hash);
                     if (!string.IsNullOrWhiteSpace(cardNumberValue))
