@@ -100,7 +100,7 @@ internal class DeviceListEditor : UITypeEditorDisplay
             {
                 UIDeviceData deviceInfo = new UIDeviceData((int)dataSet[i][0], (int)dataSet[i][1], dataSet[i][2].ToString());
                 int index = multiSelectEle.Items.Add(deviceInfo);
-                if (selectedIds != null && !value.ToString().Equals(String.Empty))
+                if (selectedIds != null && value != null && !value.ToString().Equals(String.Empty))
                 {
                     for (int j = 0; j < selectedIds.Count; j++)
                     {
