@@ -160,8 +160,10 @@ internal class FobSensorPicker : FobSensorControl
     private string ValidateToolControls()
     {
        
-        // Only the length is checked, so every id needs all six digits, leading zeros included.
-        if (hexIdTextBox.Text.Length != 6)
+        // The id needs all six digits, leading zeros included, and must read as hexadecimal.
+        int hexValue;
+        if (hexIdTextBox.Text.Length != 6 ||
+            !int.TryParse(hexIdTextBox.Text, System.Globalization.NumberStyles.AllowHexSpecifier, System.Globalization.CultureInfo.InvariantCulture, out hexValue))
         {
             hexIdTextBox.Focus();
             return CultureResources.GetString("Label_RFIDInvalid");
