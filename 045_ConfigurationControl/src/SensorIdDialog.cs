@@ -105,7 +105,9 @@ internal class SensorIdDialog : SensorOutputForm
 
     String DataValidation()
     {
-        if (IdTextBox.Text.Length != 6)
+        int value;
+        if (IdTextBox.Text.Length != 6
+            || !Int32.TryParse(IdTextBox.Text, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value))
         {
             IdTextBox.Focus();
             return CultureResources.GetString("EPCVARVAL_EXPECT");
