@@ -97,7 +97,8 @@ namespace BraleNix.ConfigurationControl.DGP.EUDC
             command.Parameters.Add(param);
 
             // Execute
-            this.regionId = Convert.ToInt32(command.ExecuteScalar());
+            object scalar = command.ExecuteScalar();
+            this.regionId = scalar is DBNull ? 0 : Convert.ToInt32(scalar);
             this.UpdateUI();
         }
 
