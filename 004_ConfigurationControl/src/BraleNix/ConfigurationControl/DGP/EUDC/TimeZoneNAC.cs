@@ -86,7 +86,11 @@ namespace BraleNix.ConfigurationControl.DGP.EUDC
             command.Parameters.Add(param);
 
             // Execute
-            this.timeZoneId = Convert.ToInt32(command.ExecuteScalar());
+            object scalar = command.ExecuteScalar();
+            if (!(scalar is DBNull))
+            {
+                this.timeZoneId = Convert.ToInt32(scalar);
+            }
             this.UpdateUI();
         }
 
