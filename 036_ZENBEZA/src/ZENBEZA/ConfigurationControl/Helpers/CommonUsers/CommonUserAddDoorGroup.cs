@@ -114,7 +114,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
             using (var command = connectionManager.CreateCommand())
             {
                 command.CommandText =
-@"INSERT INTO 'securitymodule_commonuserdoorgroup_user' (
+@"INSERT INTO `securitymodule_commonuserdoorgroup_user` (
     `user_id`, `privilege_id`
 ) VALUES (
     ?, ?
