@@ -54,6 +54,8 @@ namespace Components.Calendar.Scheduler.CalendarScheduler.Modes.Month
 		private DateTime? selectedDayMin;
 
 		private DateTime? selectedDayMax;
+		private DateTime? notifiedDayMin;
+		private DateTime? notifiedDayMax;
 
 		#region select day logic
 		private int selectedScheduleId;
@@ -166,13 +168,16 @@ namespace Components.Calendar.Scheduler.CalendarScheduler.Modes.Month
 					DateTime? min = allDates.Select(s => (DateTime?)s).Min();
 					DateTime? max = allDates.Select(s => (DateTime?)s).Max();
 
+					//update time cache
+					selectedDayMax = max ?? LastDayOfSelectedMonth;
+					selectedDayMin = min ?? FirstDayOfSelectedMonth;
+
 					// Only a changed range is broadcast, so setting the same days again sends no
 					// message.
-					if ((min != this.selectedDayMin) || (max != this.selectedDayMax))
+					if ((min != this.notifiedDayMin) || (max != this.notifiedDayMax))
 					{
-						//update time cache
-						selectedDayMax = max ?? LastDayOfSelectedMonth;
-						selectedDayMin = min ?? FirstDayOfSelectedMonth;
+						notifiedDayMin = min;
+						notifiedDayMax = max;
 
 						regionService.NotifyRegion(new CalendarSelectionChangedMassage(min, max));
 					}
