@@ -112,7 +112,8 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
                 connection.SetProbeInfo(info);
                 // The entry is added to the list before listeners are told, so handle events that
                 // come in afterwards can find it.
-                connections.Add(connection);
+                lock (connections)
+                    connections.Add(connection);
                 QueueHandlerInvocation(deviceArrived, connection);
                 connection = null;
             }
@@ -140,7 +141,9 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
              _event, broadcastHandle.dbch_devicetype, broadcastHandle.dbch_hdevnotify));
 
         // Handles that belong to no tracked entry are ignored.
-        DeviceEntry removeDeviceMessageItem = connections.Find(d => d.EqualsDevicNotifyHandle(broadcastHandle.dbch_hdevnotify));
+        DeviceEntry removeDeviceMessageItem;
+        lock (connections)
+            removeDeviceMessageItem = connections.Find(d => d.EqualsDevicNotifyHandle(broadcastHandle.dbch_hdevnotify));
         if (removeDeviceMessageItem == null)
             return;
 
@@ -158,7 +161,8 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
                 // is removed, and listeners are told of the removal.
                 removeDeviceMessageItem.UnregisterNotifications();
                 removeDeviceMessageItem.CloseStreams();
-                connections.Remove(removeDeviceMessageItem);
+                lock (connections)
+                    connections.Remove(removeDeviceMessageItem);
                 QueueHandlerInvocation(deviceRemoved, removeDeviceMessageItem);
                 return;
             case 0x8003:
@@ -166,13 +170,15 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
                 // Here streams stay open and only the registration and list entry are removed
                 // before listeners are told.
                 removeDeviceMessageItem.UnregisterNotifications();
-                connections.Remove(removeDeviceMessageItem);
+                lock (connections)
+                    connections.Remove(removeDeviceMessageItem);
                 QueueHandlerInvocation(deviceRemoved, removeDeviceMessageItem);
                 return;
             case 0x8002:
                 Trace.Write(string.Format(StringLookup.GetString(282948323), removeDeviceMessageItem.GetDevicePath()));
                 removeDeviceMessageItem.UnregisterNotifications();
-                connections.Remove(removeDeviceMessageItem);
+                lock (connections)
+                    connections.Remove(removeDeviceMessageItem);
                 QueueHandlerInvocation(deviceRemoved, removeDeviceMessageItem);
                 var probeInfo = removeDeviceMessageItem.ProbeInfo;
                 // A fresh entry is created for the same path and plugin, keeping the earlier probe
@@ -180,7 +186,8 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
                 removeDeviceMessageItem = new DeviceEntry(this, removeDeviceMessageItem.GetDevicePath(), removeDeviceMessageItem.GetPluginData());
                 removeDeviceMessageItem.SetProbeInfo(probeInfo);
                 removeDeviceMessageItem.RegisterNotifications();
-                connections.Add(removeDeviceMessageItem);
+                lock (connections)
+                    connections.Add(removeDeviceMessageItem);
                 QueueHandlerInvocation(deviceArrived, removeDeviceMessageItem);
                 return;
             default:

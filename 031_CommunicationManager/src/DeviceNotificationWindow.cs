@@ -308,12 +308,15 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
         if (!this.isDisposed)
         {
             this.isDisposed = true;
-            foreach (DeviceEntry connection in this.connections)
+            lock (this.connections)
             {
-                connection.CloseStreams();
-                connection.UnregisterNotifications();
+                foreach (DeviceEntry connection in this.connections)
+                {
+                    connection.CloseStreams();
+                    connection.UnregisterNotifications();
+                }
+                this.connections.Clear();
             }
-            this.connections.Clear();
             UnregisterNotification(ref this.notificationHandle);
         }
     }
@@ -451,7 +454,10 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
                     this.UnregisterNotifications();
                     // The removed event is raised only when this entry was still in the owner's
                     // list, so a repeated dispose does not report the same removal twice.
-                    if (this.owner.connections.Remove(this))
+                    bool removed;
+                    lock (this.owner.connections)
+                        removed = this.owner.connections.Remove(this);
+                    if (removed)
                     {
                         this.owner.QueueHandlerInvocation(this.owner.deviceRemoved, this);
                     }
