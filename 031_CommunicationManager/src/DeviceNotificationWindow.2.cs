@@ -80,6 +80,7 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
     private async Task ProbeDeviceAsync(string deviceName, int timeoutMs)
     {
         Trace.Write(string.Format(StringLookup.GetString(282949181), deviceName, timeoutMs));
+        DeviceEntry connection = null;
         try
         {
             // No plug-in names a settle time, so the probe starts at once.
@@ -90,7 +91,7 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
             // Single throws unless exactly one plugin recognizes the device; that exception is caught
             // and logged below.
             var desc = runningPlugins.Single(p => RecognizeDevice(failureLog, log, p, deviceName));
-            var connection = new DeviceEntry(this, deviceName, desc);
+            connection = new DeviceEntry(this, deviceName, desc);
             // Notifications are registered before probing so a removal during the probe can be
             // matched to this entry.
             connection.RegisterNotifications();
@@ -111,7 +112,8 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
                 connection.SetProbeInfo(info);
                 // The entry is added to the list before listeners are told, so handle events that
                 // come in afterwards can find it.
-                connections.Add(connection);
+                lock (connections)
+                    connections.Add(connection);
                 QueueHandlerInvocation(deviceArrived, connection);
                 connection = null;
             }
@@ -121,6 +123,11 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
             if (failureLog.LogOn)
                 failureLog.Write(string.Format(@"Queued({0}, {1})\r\n{2}", deviceName, timeoutMs, e));
             Trace.Write(string.Format("UpdateService: Win32 Message DBT_DEVICEARRIVAL Queued Error {0}", e));
+            if (connection != null)
+            {
+                connection.UnregisterNotifications();
+                connection.CloseStreams();
+            }
         }
         Trace.Write(string.Format("UpdateService: Win32 Message DBT_DEVICEARRIVAL Queued Exit {0}", deviceName));
     }
@@ -134,7 +141,9 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
              _event, broadcastHandle.dbch_devicetype, broadcastHandle.dbch_hdevnotify));
 
         // Handles that belong to no tracked entry are ignored.
-        DeviceEntry removeDeviceMessageItem = connections.Find(d => d.EqualsDevicNotifyHandle(broadcastHandle.dbch_hdevnotify));
+        DeviceEntry removeDeviceMessageItem;
+        lock (connections)
+            removeDeviceMessageItem = connections.Find(d => d.EqualsDevicNotifyHandle(broadcastHandle.dbch_hdevnotify));
         if (removeDeviceMessageItem == null)
             return;
 
@@ -152,7 +161,8 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
                 // is removed, and listeners are told of the removal.
                 removeDeviceMessageItem.UnregisterNotifications();
                 removeDeviceMessageItem.CloseStreams();
-                connections.Remove(removeDeviceMessageItem);
+                lock (connections)
+                    connections.Remove(removeDeviceMessageItem);
                 QueueHandlerInvocation(deviceRemoved, removeDeviceMessageItem);
                 return;
             case 0x8003:
@@ -160,13 +170,15 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
                 // Here streams stay open and only the registration and list entry are removed
                 // before listeners are told.
                 removeDeviceMessageItem.UnregisterNotifications();
-                connections.Remove(removeDeviceMessageItem);
+                lock (connections)
+                    connections.Remove(removeDeviceMessageItem);
                 QueueHandlerInvocation(deviceRemoved, removeDeviceMessageItem);
                 return;
             case 0x8002:
                 Trace.Write(string.Format(StringLookup.GetString(282948323), removeDeviceMessageItem.GetDevicePath()));
                 removeDeviceMessageItem.UnregisterNotifications();
-                connections.Remove(removeDeviceMessageItem);
+                lock (connections)
+                    connections.Remove(removeDeviceMessageItem);
                 QueueHandlerInvocation(deviceRemoved, removeDeviceMessageItem);
                 var probeInfo = removeDeviceMessageItem.ProbeInfo;
                 // A fresh entry is created for the same path and plugin, keeping the earlier probe
@@ -174,7 +186,8 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
                 removeDeviceMessageItem = new DeviceEntry(this, removeDeviceMessageItem.GetDevicePath(), removeDeviceMessageItem.GetPluginData());
                 removeDeviceMessageItem.SetProbeInfo(probeInfo);
                 removeDeviceMessageItem.RegisterNotifications();
-                connections.Add(removeDeviceMessageItem);
+                lock (connections)
+                    connections.Add(removeDeviceMessageItem);
                 QueueHandlerInvocation(deviceArrived, removeDeviceMessageItem);
                 return;
             default:

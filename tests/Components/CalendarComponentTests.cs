@@ -295,6 +295,74 @@ namespace Tests.Components
             }
         }
 
+        [Fact]
+        public void ANewSystemSpecialDayAskedForWhenAllSlotsAreTakenIsAnsweredAfterTheWarning()
+        {
+            using (var harness = new Harness(new FakeHost()))
+            {
+                var systemSpecialDays = harness.Open<ISystemSpecialDaysViewModel>();
+                new[] { "Easter", "May Day", "Boxing Day" }.ToList().ForEach(name => harness.Api.AddSpecialDay(name));
+
+                var interaction = new AddEditSpecialDayInteraction();
+                harness.Resolve<IInteractionService>().Interact(systemSpecialDays, interaction);
+                Assert.Contains(CalendarRes.Information_SystemSpecialDayLimitReached, harness.Messages.Last());
+                Assert.True(interaction.IsCompleted);
+            }
+        }
+
+        [Fact]
+        public void ANewScheduleSpecialDayAskedForWhenTheScheduleIsFullIsAnsweredAfterTheWarning()
+        {
+            using (var harness = new Harness(new FakeHost()))
+            {
+                var package = harness.Resolve<ISchedulePackageService>().FromInteraction(new ModifyScheduleInteraction(harness.Api.GetSchedule(2)));
+                var list = harness.Open<ISpecialDayListViewModel>(l => l.LoadFrom(package));
+                package.Schedule.SpecialDays = Enumerable.Range(1, 4).Select(i => new SpecialDay { Index = 1 }).ToList();
+
+                var interaction = new ModifySpecialDayInteraction(package.Schedule);
+                harness.Resolve<IInteractionService>().Interact(list, interaction);
+                Assert.Contains(CalendarRes.Information_SpecialDayLimitReached, harness.Messages.Last());
+                Assert.True(interaction.IsCompleted);
+            }
+        }
+
+        [Fact]
+        public void TheDetailsPanelsActionsOpenBeforeAScheduleIsChosenShowNothing()
+        {
+            using (var harness = new Harness(new FakeHost()))
+            {
+                var actions = (ActionsViewModel)harness.Open<IActionsViewModel>();
+                Assert.Empty(actions.Actions);
+            }
+        }
+
+        [Fact]
+        public void ActionTypesAreReadAgainWhenTheDeviceAnswersAfterAFailedLoad()
+        {
+            using (var harness = new Harness(new FakeHost { ActionInfoFailures = 1 }))
+            {
+                Assert.Equal(string.Empty, harness.Api.ActionTypeDescription(KnownActionTypes.Area));
+                Assert.Equal("Area", harness.Api.ActionTypeDescription(KnownActionTypes.Area));
+            }
+        }
+
+        [Fact]
+        public void ADateTheHostRefusedToRemoveIsStillSentWithTheNextCalendarChange()
+        {
+            var host = new FakeHost();
+            using (var harness = new Harness(host))
+            {
+                var systemSpecialDays = (SystemSpecialDaysViewModel)harness.Open<ISystemSpecialDaysViewModel>();
+                var christmas = systemSpecialDays.SystemSpecialDays.Single(s => s.Index == 1).Dates.Single();
+
+                host.RefuseCalendars = true;
+                systemSpecialDays.RemoveDateCommand.Execute(christmas);
+                host.RefuseCalendars = false;
+                systemSpecialDays.ChangeSpecialDayRecurrencyCommand.Execute(christmas);
+                Assert.Equal(new[] { 360 }, host.ModifiedCalendars.Single().DaysRecurrent.Keys);
+            }
+        }
+
         /// <summary>
         /// The module's container with the host registered; windows are screen controllers
         /// without a window, and message boxes are answered with Answer and kept in Messages.
@@ -377,7 +445,10 @@ namespace Tests.Components
             public List<int> DeletedSpecialDays { get; } = new List<int>();
             public List<SpecialDayCalendar> ModifiedCalendars { get; } = new List<SpecialDayCalendar>();
 
-            public Dictionary<int, ActionInfo> GetActionInfo() => new Dictionary<int, ActionInfo>
+            // Calls to GetActionInfo that throw first, as when the device is briefly unreachable.
+            public int ActionInfoFailures { get; set; }
+
+            public Dictionary<int, ActionInfo> GetActionInfo() => ActionInfoFailures-- > 0 ? throw new InvalidOperationException() : new Dictionary<int, ActionInfo>
             {
                 [1] = new ActionInfo { Id = 1, Description = "Set", ActionTypeId = 1, ActionTypeDescription = "Area", IsDefault = true, FunctionGroupId = 1, SelectedParam1Max = 2, Param1 = new Dictionary<int, string> { [1] = "Area 1", [2] = "Area 2" }, Param2 = new Dictionary<int, string>() },
                 [2] = new ActionInfo { Id = 2, Description = "Unlock", ActionTypeId = 6, ActionTypeDescription = "Door", IsDefault = true, FunctionGroupId = 12, SelectedParam1Max = 1, Param1 = new Dictionary<int, string> { [1] = "Front door" }, Param2 = new Dictionary<int, string>() },
@@ -426,8 +497,14 @@ namespace Tests.Components
                 new SpecialDayCalendar { Index = 1, DaysRecurrent = new Dictionary<int, bool> { [360] = true } },
             };
 
+            public bool RefuseCalendars { get; set; }
+
             public bool ModifySpecialDayCalendar(SpecialDayCalendar specialDay)
             {
+                if (RefuseCalendars)
+                {
+                    return false;
+                }
                 ModifiedCalendars.Add(new SpecialDayCalendar { Index = specialDay.Index, DaysRecurrent = new Dictionary<int, bool>(specialDay.DaysRecurrent) });
                 return true;
             }

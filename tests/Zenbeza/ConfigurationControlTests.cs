@@ -64,6 +64,33 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
+        /// DurationStringConverter (EditorTypeProvider's 908968432) reads its own display text back
+        /// as the seconds it shows.
+        /// </summary>
+        [Fact]
+        public void DurationTextIsReadBackAsItsSeconds()
+        {
+            var converter = (System.ComponentModel.TypeConverter)Activator.CreateInstance(Control.GetType("DurationStringConverter", true));
+            object text = converter.ConvertTo(null, null, 93784, typeof(string));
+            Assert.Equal("1d.2h 3m 4s", text);
+            Assert.Equal(93784, converter.ConvertFrom(null, null, text));
+        }
+
+        /// <summary>
+        /// The areas chosen for an automatic arm function (FunctionSettingsForm, a schedule's action)
+        /// are stored in its area mask and read back from it by FunctionMapping.
+        /// </summary>
+        [Fact]
+        public void AutoArmAreasAreStoredAndReadBack()
+        {
+            Type mapping = Control.GetType("FunctionMapping", true);
+            var data = new ZENBEZA.ConfigurationControl.Functions.FunctionData { Function = (int)ZENBEZA.Utilities.FunctionType.AutoArmAreas };
+            data = (ZENBEZA.ConfigurationControl.Functions.FunctionData)mapping.GetMethod("ApplyAreaIndexes").Invoke(null,
+                new object[] { data, ZENBEZA.Utilities.FunctionType.AutoArmAreas, new List<int> { 1, 3 } });
+            Assert.Equal(new List<int> { 1, 3 }, mapping.GetMethod("GetAreaIndexes").Invoke(null, new object[] { data }));
+        }
+
+        /// <summary>
         /// CenteredDialogTypeEditor's sensor-id dialog, made as the editor makes it, reads its record
         /// from the table the editor names by a hidden string (StringTable 908889113), in a select
         /// whose keywords are 070 SqlCommandBuilder's hidden strings: the database refuses it.
@@ -149,6 +176,52 @@ namespace Tests.Zenbeza
                     var converter = (System.ComponentModel.TypeConverter)Activator.CreateInstance(Control.GetType("OptionListConverter+DoorOptionConverter", true));
                     var expected = new[] { "" }.Concat(Enumerable.Range(1, 16).Where(slot => slot != 5).Select(slot => slot == 2 ? "#2/2 - #50 Gate" : "#" + slot + "/2"));
                     Assert.Equal(expected, converter.GetStandardValues(new EditContext { Instance = bag }).Cast<string>());
+                }
+            }
+            finally
+            {
+                System.IO.Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// The device check list (DeviceSelectorEditor) saves the ticked devices of a KEYVALUES record with
+        /// their names, and reads the same ticks back.
+        /// </summary>
+        [Fact]
+        public void DeviceSelectorEditorReadsBackTheDevicesItSaved()
+        {
+            string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ZenbezaDevices" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            try
+            {
+                string database = System.IO.Path.Combine(folder, "Zenbeza.db");
+                string script = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "059_ZENBEZA", "Scripts", "1.0.sql");
+                global::Tests.ConfigurationConfig.ApplicationDatabase.CreateStandIn(database, script);
+                using (var connection = System.Data.Common.DbProviderFactories.GetFactory("SqlServerStub").CreateConnection())
+                {
+                    connection.ConnectionString = "Data Source=" + database + ";Initial Catalog=ZENBEZA";
+                    connection.Open();
+                    IDbCommand command = connection.CreateCommand();
+                    foreach (string sql in new[] {
+                        "INSERT INTO KEYVALUES (AUTOID, ELAPSEDTIME2) VALUES (4, '30')",
+                        "INSERT INTO DRAGDEVICE (ID, NAME) VALUES (1, 'Door'), (2, 'Siren')" })
+                    {
+                        command.CommandText = sql;
+                        command.ExecuteNonQuery();
+                    }
+                    Type type = Control.GetType("DeviceSelectorEditor", true);
+                    object editor = Activator.CreateInstance(type, true);
+                    BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+                    type.GetMethod("SaveSelectedIndexes", flags).Invoke(editor, new object[] { connection, new long[] { 4 }, new[] { 2 } });
+
+                    Assert.Equal(new[] { 2 }, (IEnumerable<int>)type.GetMethod("LoadSelectedIndexes", flags).Invoke(editor, new object[] { connection, new long[] { 4 } }));
+                    command.CommandText = "SELECT ELAPSEDTIME2, NAME2 FROM KEYVALUES";
+                    using (IDataReader reader = command.ExecuteReader())
+                    {
+                        Assert.True(reader.Read());
+                        Assert.Equal("30 Siren", reader.GetString(0) + " " + reader.GetString(1));
+                    }
                 }
             }
             finally
