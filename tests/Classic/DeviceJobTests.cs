@@ -26,6 +26,8 @@ namespace Classic.Tests
     /// The Classic plug-in's device jobs as the host calls them through the services of its plug-in class
     /// (029 ClassicPlugin), on the SQL Server stand-in with the tables of its setup script (058 Scripts).
     /// </summary>
+    // A modal dialog disables every open form under Mono, so the other class's clicks would be lost: not in parallel.
+    [Collection("Classic dialogs")]
     public sealed class DeviceJobTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "ClassicDevice" + Guid.NewGuid().ToString("N"));

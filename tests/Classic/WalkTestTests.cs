@@ -30,6 +30,8 @@ namespace Classic.Tests
     /// past its hidden resource name, with its router initialized as InitControl does at its end; the panel's
     /// walk-test control is scripted here (026's PanelControl names its panel messages by hidden strings).
     /// </summary>
+    // A modal dialog disables every open form under Mono, so the other class's clicks would be lost: not in parallel.
+    [Collection("Classic dialogs")]
     public sealed class WalkTestTests
     {
         private sealed class NoLog : IUdFailureLog

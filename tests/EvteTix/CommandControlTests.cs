@@ -19,6 +19,8 @@ namespace Tests.EvteTix
     /// EvteTix command and control (011): the per-device control windows the view's router opens.
     /// The view itself can't be built here: its layout resources (hidden names) are missing.
     /// </summary>
+    // A modal dialog disables every open form under Mono, so the other class's clicks would be lost: not in parallel.
+    [Collection("EvteTix dialogs")]
     public sealed class CommandControlTests
     {
         private sealed class NoLog : IUdFailureLog

@@ -21,6 +21,8 @@ namespace Tests.EvteTix
     /// IXRIREL 044), joined to the controller as the program joins them: the controller's view
     /// changes go to the router, the window's requests to the controller's PerformOperation.
     /// </summary>
+    // A modal dialog disables every open form under Mono, so the other class's clicks would be lost: not in parallel.
+    [Collection("EvteTix dialogs")]
     public sealed class PirCamTests : IUdFailureLog, IUdContext, IUdContextInfo
     {
         private readonly OutputTestTests.GrantingPanel panel = new OutputTestTests.GrantingPanel();

@@ -138,6 +138,8 @@ namespace Tests.TaskScheduler
         IEnumerator IEnumerable.GetEnumerator() => plugins.GetEnumerator();
     }
 
+    // A modal dialog disables every open form under Mono, so the other class's clicks would be lost: not in parallel.
+    [Collection("Scheduler dialogs")]
     public sealed class SchedulerTests : IDisposable
     {
         private readonly SchedulerDatabase database = new SchedulerDatabase();
@@ -458,6 +460,8 @@ namespace Tests.TaskScheduler
     /// <summary>
     /// Scheduler.exe's start (Program.Main), as GUIClient starts it with -user and /hash.
     /// </summary>
+    // A modal dialog disables every open form under Mono, so the other class's clicks would be lost: not in parallel.
+    [Collection("Scheduler dialogs")]
     public sealed class SchedulerStartTests
     {
         /// <summary>

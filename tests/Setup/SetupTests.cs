@@ -125,28 +125,40 @@ namespace Tests.Setup
         /// <summary>
         /// Runs InstallStandalone.exe in a scratch folder against a closed port on this machine, so each job
         /// fails at its first SQL Server call; returns the exit code and dberror.log (null when not written).
+        /// Mono's runtime can fault as the tool ends (its timer thread, aborted at shutdown, ends the process with
+        /// 1): the tool is then run again, up to three times, as tests/run does with a crashed test host.
         /// </summary>
         private static Tuple<int, string> Run(params string[] args)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "InstallStandaloneTest-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            try
+            for (int attempt = 1; ; attempt++)
             {
-                var start = new ProcessStartInfo("mono", "\"" + Path.Combine(BinDirectory, "InstallStandalone.exe") + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+                string folder = Path.Combine(Path.GetTempPath(), "InstallStandaloneTest-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                try
                 {
-                    WorkingDirectory = folder,
-                    UseShellExecute = false,
-                };
-                using (Process process = Process.Start(start))
-                {
-                    Assert.True(process.WaitForExit(60000), "InstallStandalone did not end");
-                    string log = Path.Combine(folder, "dberror.log");
-                    return Tuple.Create(process.ExitCode, File.Exists(log) ? File.ReadAllText(log) : null);
+                    var start = new ProcessStartInfo("mono", "\"" + Path.Combine(BinDirectory, "InstallStandalone.exe") + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+                    {
+                        WorkingDirectory = folder,
+                        UseShellExecute = false,
+                        RedirectStandardError = true,
+                    };
+                    var errors = new System.Text.StringBuilder();
+                    using (Process process = Process.Start(start))
+                    {
+                        process.ErrorDataReceived += (sender, e) => { lock (errors) errors.AppendLine(e.Data); };
+                        process.BeginErrorReadLine();
+                        Assert.True(process.WaitForExit(60000), "InstallStandalone did not end");
+                        process.WaitForExit();
+                        if (attempt < 3 && process.ExitCode == 1 && errors.ToString().Contains("System.Threading.Timer+Scheduler"))
+                            continue;
+                        string log = Path.Combine(folder, "dberror.log");
+                        return Tuple.Create(process.ExitCode, File.Exists(log) ? File.ReadAllText(log) : null);
+                    }
                 }
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
+                finally
+                {
+                    Directory.Delete(folder, true);
+                }
             }
         }
 
