@@ -132,7 +132,9 @@ namespace IXRIREL.Tests
                 Assert.Throws<TimeoutException>(job);
             }
 
-            // Download and Upload of each access request (the family driver's Ats:ChangeAccess, bytes 8 and 9).
+            // Download and Upload of each access request (the family driver's Ats:ChangeAccess, bytes 8 and 9). A job
+            // stops as its request is sent, so the last request may reach the panel a moment after its job has ended.
+            System.Threading.SpinWait.SpinUntil(() => panel.Requests.Count(request => request[0] == 0x51) == 3, 5000);
             Assert.Equal(new[] { "10", "10", "11" }, panel.Requests.Where(request => request[0] == 0x51).Select(request => request[8] + "" + request[9]));
         }
 
