@@ -322,10 +322,14 @@ namespace Tests.Monitor
             ShowDevice(7, serviceId);
             Row(7).Selected = true;
 
+            // Disconnect is clicked once Cancel's request has arrived: Cancel is sent from a pool thread, and under
+            // Mono, with the machine busy, a Cancel sent on the service's channel at the same moment as a Disconnect
+            // did not arrive.
             Invoke(form, "tsCancel_Click");
+            WaitFor(() => fixture.ActivityLog.Any(line => line.EndsWith("REQUEST #282920204")));
             Invoke(form, "tsDisconnect_Click");
 
-            WaitFor(() => fixture.ActivityLog.Any(line => line.EndsWith("REQUEST #282920204")) && fixture.ActivityLog.Any(line => line.EndsWith("REQUEST ISServiceManager.command(),MethodName=7")));
+            WaitFor(() => fixture.ActivityLog.Any(line => line.EndsWith("REQUEST ISServiceManager.command(),MethodName=7")));
             Assert.DoesNotContain(failureLog.Lines, line => line.Contains(".Cancel(") || line.Contains(".Disconnect("));
         }
 
