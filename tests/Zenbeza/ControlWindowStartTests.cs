@@ -106,7 +106,8 @@ namespace Tests.Zenbeza
 
         /// <summary>
         /// A panel control of the interface asked for: each call answers its type's plain value (true for
-        /// a command).
+        /// a command), and its state is Created: an Unknown one ends the started control from the pool thread,
+        /// whose error its start returns when that thread runs first.
         /// </summary>
         private sealed class PanelControl : System.Runtime.Remoting.Proxies.RealProxy
         {
@@ -118,7 +119,7 @@ namespace Tests.Zenbeza
             {
                 var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)message;
                 Type type = ((MethodInfo)call.MethodBase).ReturnType;
-                object value = type == typeof(bool) ? true : type == typeof(string) ? string.Empty : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+                object value = type == typeof(bool) ? true : type == typeof(ControlState) ? ControlState.Created : type == typeof(string) ? string.Empty : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
                 return new System.Runtime.Remoting.Messaging.ReturnMessage(value, null, 0, call.LogicalCallContext, call);
             }
         }
