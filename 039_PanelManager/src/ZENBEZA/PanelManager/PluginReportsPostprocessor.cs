@@ -105,9 +105,8 @@ namespace ZENBEZA.PanelManager
             public override void ApplyChanges(XDocument pDocument, ReportTypeShowFilters pShowFilter)
             {
                 // GetCaptionsInSectionToRemove is lazy and removal changes the tree during this
-                // loop; if only the first match disappears, materialize the matches with ToList
-                // before removing.
-                foreach (XElement el in GetCaptionsInSectionToRemove(pDocument, pShowFilter))
+                // loop, so the matches are materialized with ToList before removing.
+                foreach (XElement el in GetCaptionsInSectionToRemove(pDocument, pShowFilter).ToList())
                 {
                     el.Remove();
                 }
@@ -153,7 +152,7 @@ namespace ZENBEZA.PanelManager
                       from anc in element.Ancestors()
                       select anc);
 
-                foreach (XElement el in pDocument.Descendants("Report").Descendants())
+                foreach (XElement el in pDocument.Descendants("Report").Descendants().ToList())
                 {
                     if (el.Name == "Captions")
                     {
