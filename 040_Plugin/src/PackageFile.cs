@@ -246,11 +246,11 @@ internal sealed class PackageFile
 
     /// <summary>
     /// For streams that cannot seek: total size is the header's length plus the footer size.
-    /// Reading s.Length still requires a stream that supports it.
+    /// The stream length is checked only when the stream can seek.
     /// </summary>
     internal static PackageFile LoadSequential(Stream s)
     {
-        if (s.Length > int.MaxValue)
+        if (s.CanSeek && s.Length > int.MaxValue)
             throw new FileLoadException(ResourceStringDecoder.GetString(-523748394));
         byte[] headerZeroBytes = new byte[11];
         if (!ReadFully(s, headerZeroBytes, 0, 11))
