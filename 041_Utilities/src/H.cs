@@ -132,12 +132,12 @@ internal sealed class DigitPackedWriter : ICardValidator
         buffer[0] = 0;
         buffer[1] = (byte)header;
         // Example: code1 = 123456 gives bytes 0x12, 0x34, 0x56.
-        buffer[2] = (byte)((GetDigit(code1, 4) << 4) + GetDigit(code1, 5));
-        buffer[3] = (byte)((GetDigit(code1, 2) << 4) + GetDigit(code1, 3));
-        buffer[4] = (byte)((GetDigit(code1, 0) << 4) + GetDigit(code1, 1));
-        buffer[5] = (byte)((GetDigit(code2, 4) << 4) + GetDigit(code2, 5));
-        buffer[6] = (byte)((GetDigit(code2, 2) << 4) + GetDigit(code2, 3));
-        buffer[7] = (byte)((GetDigit(code2, 0) << 4) + GetDigit(code2, 1));
+        buffer[2] = (byte)((GetDigit(code1, 5) << 4) + GetDigit(code1, 4));
+        buffer[3] = (byte)((GetDigit(code1, 3) << 4) + GetDigit(code1, 2));
+        buffer[4] = (byte)((GetDigit(code1, 1) << 4) + GetDigit(code1, 0));
+        buffer[5] = (byte)((GetDigit(code2, 5) << 4) + GetDigit(code2, 4));
+        buffer[6] = (byte)((GetDigit(code2, 3) << 4) + GetDigit(code2, 2));
+        buffer[7] = (byte)((GetDigit(code2, 1) << 4) + GetDigit(code2, 0));
         return true;
     }
 
