@@ -47,6 +47,25 @@ namespace Tests.Zenbeza
         }
 
         [Fact]
+        public void EventTimeStoredAsIsoTextIsShownInTheDetails()
+        {
+            var entry = new EventLogUtils(null, 0, "{\"EvtTim\":\"2020-01-02T03:04:05Z\"}");
+
+            Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc).ToLocalTime().ToString("yyyy/MM/dd HH:mm:ss.fff"),
+                entry.GetDetails(null, null));
+        }
+
+        [Fact]
+        public void SouthernDaylightTimeSpansTheTurnOfTheYear()
+        {
+            // +10:00, daylight from the first Sunday of October to the first Sunday of April.
+            var zone = new AtsTimeZoneInfo(13, 9, 1, 3, 1);
+
+            Assert.Equal(new DateTime(2020, 1, 15, 11, 0, 0), zone.ConvertToLocal(new DateTime(2020, 1, 15, 0, 0, 0, DateTimeKind.Utc)));
+            Assert.Equal(new DateTime(2020, 7, 15, 10, 0, 0), zone.ConvertToLocal(new DateTime(2020, 7, 15, 0, 0, 0, DateTimeKind.Utc)));
+        }
+
+        [Fact]
         public void RegisterUtilsGivesTheCdc4PluginGuids()
         {
             IServiceProvider services = IocBuilder.Create().RegisterUtils().ToServiceProvider();

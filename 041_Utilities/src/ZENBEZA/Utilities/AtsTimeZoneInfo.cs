@@ -219,7 +219,7 @@ namespace ZENBEZA.Utilities {
                     return dtUtctime >= dtDaylightStart && dtUtctime < dtDaylightEnd;
                 }
                 else if (dtDaylightStart > dtDaylightEnd) {
-                    return dtUtctime < dtDaylightStart && dtUtctime >= dtDaylightEnd;
+                    return dtUtctime >= dtDaylightStart || dtUtctime < dtDaylightEnd;
                 }
             }
 
