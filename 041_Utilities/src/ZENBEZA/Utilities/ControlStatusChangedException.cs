@@ -46,5 +46,11 @@ namespace ZENBEZA.Utilities
         {
             get { return _status; }
         }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("status", (short)_status);
+        }
     }
 }
