@@ -360,11 +360,11 @@ namespace ZENBEZA.Utilities
                 list.Add(GetDeviceDetail(eUDCLiftAddr, ZENBEZADevices.EUDC_LiftDev, getDeviceDescription));
             }
 
-            // A sync entry needs the time; the transaction ID bytes are then read by index, so the
-            // ID must decode to at least six bytes or the indexing throws.
-            if (TryGetDetail(DetailKeys.ReqDatTime, out DateTime syncDateTime))
+            // A sync entry needs the time and a transaction ID of at least six bytes, which are
+            // read by index.
+            if (TryGetDetail(DetailKeys.ReqDatTime, out DateTime syncDateTime)
+                && TryGetDetail(DetailKeys.PnlReqSeqNum, out byte[] trnIds) && trnIds.Length >= 6)
             {
-                TryGetDetail(DetailKeys.PnlReqSeqNum, out byte[] trnIds);
                 TryGetDetail(DetailKeys.SrvrQueueFull, out bool serverQFull);
                 TryGetDetail(DetailKeys.LowPriorityQueueFull, out bool lowPriorityQFull);
                 // Six ID bytes and the time give e.g. "1-2-3-4-5-6-<time>", then ":S:QF" or
@@ -446,6 +446,14 @@ namespace ZENBEZA.Utilities
                 // "2020-01-02T03:04:05.0000000Z", is accepted; the result is in UTC.
                 return DateTime.TryParseExact(strVal, "yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffffffK",
                     null, System.Globalization.DateTimeStyles.AdjustToUniversal | System.Globalization.DateTimeStyles.AssumeUniversal, out detail);
+            }
+
+            if (TryGetDetail(key, out object dtObj) && dtObj is DateTime dtVal)
+            {
+                // The JSON reader may already have read an ISO date as a DateTime; an unspecified
+                // kind is taken as UTC, like the string form.
+                detail = dtVal.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(dtVal, DateTimeKind.Utc) : dtVal.ToUniversalTime();
+                return true;
             }
 
             detail = DateTime.MinValue;
