@@ -724,9 +724,8 @@ namespace ZENBEZA.Utilities
                         {
                             String fwVersion = reader.GetString(2);
                             PanelVersion pv = new PanelVersion(fwVersion);
-                            // Reads column 1 again even when that column is null; GetString on a
-                            // null column throws.
-                            Boolean mock = (reader.GetString(1) ?? String.Empty).StartsWith("ATS3");
+                            // Reads column 1 again; a null column counts as an empty model name.
+                            Boolean mock = (!reader.IsDBNull(1) ? reader.GetString(1) : String.Empty).StartsWith("ATS3");
                             // Columns 5 to 7 must be non-null whenever a firmware version is
                             // present, because GetInt32 throws on null.
                             ZoneScheme zoneScheme = (ZoneScheme)reader.GetInt32(5);
