@@ -65,10 +65,13 @@ static class DbExtensions
 
                 // A connection that failed to open is disposed so the next attempt starts fresh.
                 dbConnection?.Dispose();
+
+                if (i == repeatCount)
+                    throw;
             }
         }
 
-        // All four attempts failed; null is returned instead of rethrowing the last error.
+        // Not reached: when all four attempts fail, the last error is rethrown.
         return null;
     }
 

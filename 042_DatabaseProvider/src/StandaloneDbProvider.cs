@@ -67,8 +67,7 @@ sealed class StandaloneDbProvider : MarshalByRefObject, IProviderBackend
     string IProviderBackend.GetInformativeConnectionString(string connectionString) => new ConnectionStringFormatter(connectionString).ToString();
 
     /// <summary>
-    /// May return null once every retry has failed; callers receive that null rather than an
-    /// exception.
+    /// Throws the last error once every retry has failed.
     /// </summary>
     DbConnection ConnectDatabase() => DbExtensions.OpenWithRetry(m_connection);
 
