@@ -24,9 +24,9 @@ internal sealed class SessionRepository
 			using (IDbConnection sqlConnection = m_CreateSqlConnection())
 			using (IDbCommand sqlCommand = sqlConnection.CreateCommand())
 			{
-				// Reads the first row's status only. Any failure, including an empty table, gives
-				// -1; a value that does not parse as an int gives 0.
-				sqlCommand.CommandText = "SELECT status FROM " + m_TableName;
+				// Counts all rows of the table. Any failure gives -1; a value that does not parse
+				// as an int gives 0.
+				sqlCommand.CommandText = "SELECT COUNT(*) FROM " + m_TableName;
 
 				int status;
 				int.TryParse(sqlCommand.ExecuteScalar().ToString(), out status);

@@ -47,7 +47,7 @@ namespace DatabaseProviderTests
             Assert.Equal(new[] { "second", "first" }, all.Select(x => x.Item4));
             Assert.Equal(SessionType.Service, all[0].Item3);
             Assert.Single(_provider.GetLastLogs(1));
-            Assert.Equal(0, _provider.GetLastLogID());
+            Assert.Equal(2, _provider.GetLastLogID());
         }
 
         [Fact]
