@@ -124,13 +124,13 @@ namespace DbBackup
                 {
                     try
                     {
-                        // Execution errors are swallowed, so the caller is never told when a batch
+                        // Execution errors are passed on, so the caller is told when a batch
                         // fails to insert.
                         return command.ExecuteNonQuery();
                     }
                     catch (Exception)
                     {
-                        return 0;
+                        throw;
                     }
                 });
             }
