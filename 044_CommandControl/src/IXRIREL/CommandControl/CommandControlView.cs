@@ -122,8 +122,8 @@ namespace IXRIREL.CommandControl
         private ToolStripMenuItem _digitalSignageMessageMenuItem;
         private ICollection<KeyValuePair<short, string>> _digitalSignageMessageKeys;
         /// <summary>
-        /// Slots are filled in InitControl in reverse, so index 0 is Configured, 1 is Range and 2
-        /// is All. SetModeItems selects index 0 by default.
+        /// Slots are filled in InitControl so index 0 is All, 1 is Range and 2 is Configured.
+        /// SetModeItems selects index 0 by default.
         /// </summary>
         private ModeOption[] _locationMenuInfo = new ModeOption[3];
         /// <summary>
@@ -327,10 +327,10 @@ namespace IXRIREL.CommandControl
                 }
                 _deviceSelectBar.SetDeviceChoices(comboContent);
 
-                // These entries fill the slots in reverse; see _locationMenuInfo.
-                _locationMenuInfo[2] = new ModeOption(ControlMode.All, CultureResources.GetString("CCAU16"));
+                // Index 0 is All, matching the starting mode; see _locationMenuInfo.
+                _locationMenuInfo[0] = new ModeOption(ControlMode.All, CultureResources.GetString("CCAU16"));
                 _locationMenuInfo[1] = new ModeOption(ControlMode.Range, CultureResources.GetString("CCAU17"));
-                _locationMenuInfo[0] = new ModeOption(ControlMode.Configured, CultureResources.GetString("CCAU18"));
+                _locationMenuInfo[2] = new ModeOption(ControlMode.Configured, CultureResources.GetString("CCAU18"));
 
                 _deviceSelectBar.SetModeItems(_locationMenuInfo);
                 _controlMode = ControlMode.All;
