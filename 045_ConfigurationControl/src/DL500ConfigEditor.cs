@@ -416,8 +416,8 @@ internal sealed partial class DeviceScheduleBuilder
 
         // Period bounds are built in the year of the analysed date. A null bound makes its
         // comparison false, so it excludes nothing.
-        DateTime? date_from = GetNullableDateTimeByParameters(date.Year, (int)OneGlobalMode[0][1], (int)OneGlobalMode[0][0]);
-        DateTime? date_to = GetNullableDateTimeByParameters(date.Year, (int)OneGlobalMode[0][3], (int)OneGlobalMode[0][2]);
+        DateTime? date_from = GetNullableDateTimeByParameters(date.Year, (int)OneGlobalMode[0][0], (int)OneGlobalMode[0][1]);
+        DateTime? date_to = GetNullableDateTimeByParameters(date.Year, (int)OneGlobalMode[0][2], (int)OneGlobalMode[0][3]);
         bool[] isDayOfWeek = new bool[7];
         isDayOfWeek[0] = (bool)OneGlobalMode[0][5];
         isDayOfWeek[1] = (bool)OneGlobalMode[0][6];
@@ -429,7 +429,7 @@ internal sealed partial class DeviceScheduleBuilder
 
         // The date must fall within the bounds, be in the stored year and be on a weekday whose
         // flag is set. Otherwise null is returned and the caller moves on to the next period.
-        if ((date < date_from) || (date > date_to) || (date.Year != (int)OneGlobalMode[0][4]) || (!isDayOfWeek[(int)date.DayOfWeek]))
+        if ((date < date_from) || (date > date_to) || (date.Year != (int)OneGlobalMode[0][4]) || (!isDayOfWeek[GetDoW(date)]))
         {
             return null;
         }
@@ -1049,6 +1049,10 @@ internal sealed class ScheduleListPanel : System.Windows.Forms.UserControl
     {
         // Rebuilds the same list instance passed to the constructor, in on-screen order, so the
         // caller's reference sees the edited rows.
+        if (this._dataView == null)
+        {
+            this._dataView = new List<RangeSettings>();
+        }
         this._dataView.Clear();
         this._dataCnt = 0;
         foreach (ItemSelectorControl item in this.flowLayoutPanel1.Controls)
