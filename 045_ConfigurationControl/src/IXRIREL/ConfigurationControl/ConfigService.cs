@@ -478,6 +478,7 @@ namespace IXRIREL.ConfigurationControl {
 
             if (itemsCount >= maxCount) {
                 MessageBox.Show(CultureResources.GetString("maxRecordsReached") + ": " + maxCount.ToString(), CultureResources.GetString("error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
             }
 
             AddNewRecord addNewRecord = new AddNewRecord(ENewRec.Auto, CultureResources.GetString);
@@ -1222,6 +1223,10 @@ namespace IXRIREL.ConfigurationControl {
                         }
 
                         OnExtraGridEditorNeed("smallPropertyGrid", extraProperties, CultureResources.GetString("extraGridEditorTitle"));
+                    }
+
+                    if (extraProperties == null) {
+                        continue;
                     }
 
                     extraProperties.FillPropertiesWithData(currentNodeData.KeyField, selectedKeys);
