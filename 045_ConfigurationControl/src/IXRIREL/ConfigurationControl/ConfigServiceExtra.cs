@@ -715,13 +715,13 @@ namespace IXRIREL.ConfigurationControl
       string maxCode = new string('9', codeLen);
       string minCode = new string('0', codeLen);
       ulong rndNum = rand2();
-      // The first candidate is "1", then codeLen zeros, then the random number, cut to codeLen
-      // characters. With codeLen 4 the cut keeps "1000", and rndNum then holds 1000.
+      // The first candidate is "1", then codeLen zeros, then the random number, cut to its last
+      // codeLen characters, so the low random digits are kept and padded with zeros.
       string newCode = string.Format("1" + minCode + "{0}", rndNum);
       if (newCode.Length > codeLen)
       {
         char[] buf = new char[codeLen];
-        newCode.CopyTo(0, buf, 0, codeLen);
+        newCode.CopyTo(newCode.Length - codeLen, buf, 0, codeLen);
         newCode = new string(buf);
         // rndNum is reset to the value of the cut string so that later increments continue from
         // the code that was actually tested.
@@ -748,6 +748,7 @@ namespace IXRIREL.ConfigurationControl
             rndNum = 0;
           }
           newCode = string.Format("1" + minCode + "{0}", rndNum);
+          newCode = newCode.Substring(newCode.Length - codeLen);
         }
       }
 
