@@ -280,8 +280,8 @@ protected virtual string GetGUISensorID()
 private void DoRecordDelete()
     {
     int zoneValue = this.GetDBSensorID();
-    // In this WHERE clause the column name is the DGP id value itself, not the text DGP_ID.
-    string sqlCommand = string.Format(@"DELETE FROM {0} WHERE {1} = {2} AND SENSOR_TYPE_ID = {3}", mTableName, mKeyFields["DGP_ID"], zoneValue, mSensorType);
+    // The row is matched on its DGP id, sensor id and sensor type.
+    string sqlCommand = string.Format(@"DELETE FROM {0} WHERE DGP_ID = {1} AND SENSOR_ID = {2} AND SENSOR_TYPE_ID = {3}", mTableName, mKeyFields["DGP_ID"], zoneValue, mSensorType);
     DBMgr.ModifyData(mDbCommand, sqlCommand);
     this.SensorID_Text = string.Empty;
     sensorType.Text = string.Empty;
@@ -300,9 +300,9 @@ private void DoRecordDelete()
 /// </summary>
 private void DoRecordDelete(int sensorId)
     {
-    // Only the DGP id is placed in the query text. sensorId has no placeholder, so every row of
-    // this DGP in the table is deleted.
-    string sqlCommand = string.Format(@"DELETE FROM {0} WHERE DGP_ID = {1}", mTableName, mKeyFields["DGP_ID"], sensorId);
+    // Only the rows of this DGP with the consecutive sensor ids that SaveData writes, starting at
+    // sensorId, are deleted.
+    string sqlCommand = string.Format(@"DELETE FROM {0} WHERE DGP_ID = {1} AND SENSOR_ID >= {2} AND SENSOR_ID < {3}", mTableName, mKeyFields["DGP_ID"], sensorId, sensorId + o_numberOfSensors);
     DBMgr.ModifyData(mDbCommand, sqlCommand);
     this.SensorID_Text = string.Empty;
     sensorType.Text = string.Empty;
@@ -598,9 +598,9 @@ private string BuildSelectCommand()
 
     foreach (KeyValuePair<string, int> item in mKeyFields)
         {
-        // Each key field adds its own "WHERE" text, so only a single key field gives valid SQL.
+        // Only the first key field adds the "WHERE" text; later ones follow the " AND " joins.
         // The trailing " AND " (5 characters) is then cut off.
-        valuesBuilder.Append(string.Format(@"WHERE {0} = {1}", item.Key, item.Value));
+        valuesBuilder.Append(string.Format(@"{0}{1} = {2}", valuesBuilder.Length == 0 ? "WHERE " : string.Empty, item.Key, item.Value));
         valuesBuilder.Append(string.Format(@" AND "));
         }
 
