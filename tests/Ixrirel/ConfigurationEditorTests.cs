@@ -162,5 +162,41 @@ namespace IXRIREL.Tests
                 Directory.Delete(Path.GetDirectoryName(driver), true);
             }
         }
+
+        /// <summary>
+        /// A schedule row (045's ItemSelectorControl, one per stored range of the list panel) with
+        /// nothing chosen reads as -1 everywhere; those settings, stored and shown again, give the
+        /// empty row back.
+        /// </summary>
+        [Fact]
+        public void AnEmptyScheduleRowIsShownAgainAsEmpty()
+        {
+            Type rowType = typeof(ConfigService).Assembly.GetType("ItemSelectorControl", true);
+            var lists = new List<List<ZalvaRel.Configuration.ItemData>>(new List<ZalvaRel.Configuration.ItemData>[7]);
+            using (var row = (System.Windows.Forms.Control)Activator.CreateInstance(rowType, typeof(DayOfWeek), new Type[7], lists, typeof(DayOfWeek)))
+            {
+                object empty = rowType.GetMethod("GetSelection").Invoke(row, null);
+                rowType.GetMethod("SetSelection").Invoke(row, new[] { empty });
+                object shown = rowType.GetMethod("GetSelection").Invoke(row, null);
+                Assert.Equal(-1, (int)shown.GetType().GetField("StartHour").GetValue(shown));
+            }
+        }
+
+        /// <summary>
+        /// A holiday set's seasonal window (045's SeasonalWindow) from 1 December to 28 February
+        /// holds the January days in between.
+        /// </summary>
+        [Fact]
+        public void ASeasonalWindowOverTheNewYearHoldsJanuary()
+        {
+            Type windowType = typeof(ConfigService).Assembly.GetType("IXRIREL.ConfigurationControl.SeasonalWindow", true);
+            object window = Activator.CreateInstance(windowType);
+            foreach (var part in new[] { Tuple.Create("StartDay", (object)1), Tuple.Create("StartMonth", (object)12), Tuple.Create("EndDay", (object)28), Tuple.Create("EndMonth", (object)2), Tuple.Create("SetEnabled", (object)true) })
+            {
+                windowType.GetMethod(part.Item1, new[] { part.Item2.GetType() }).Invoke(window, new[] { part.Item2 });
+            }
+
+            Assert.True((bool)windowType.GetMethod("IsInWindow").Invoke(window, new object[] { new DateTime(2024, 1, 10) }));
+        }
     }
 }

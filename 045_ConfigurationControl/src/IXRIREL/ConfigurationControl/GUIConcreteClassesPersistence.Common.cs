@@ -84,13 +84,16 @@ namespace IXRIREL.ConfigurationControl
 		/// <remarks></remarks>
 		public bool IsInWindow(DateTime processTime)
 		{
-			// Both dates use the year of processTime, so a window that crosses the new year, such
-			// as December to February, never matches. An invalid day such as 30 February throws.
+			// Both dates use the year of processTime; an end before the start means the window
+			// crosses the new year, such as December to February. An invalid day such as 30 February throws.
 			var start = new DateTime(processTime.Year, StartMonth(), StartDay());
 			var end = new DateTime(processTime.Year, EndMonth(), EndDay());
-			// Both ends count as inside the window. The end is midnight of the end day, so later
-			// times on that day fall outside; a disabled window is never in range.
-			var ret = IsEnabled() && ((processTime.CompareTo(start) >= 0) && !(processTime.CompareTo(end) > 0));
+			var day = processTime.Date;
+			// Both ends count as inside the window, including any time on the end day; a disabled
+			// window is never in range.
+			var ret = IsEnabled() && (end.CompareTo(start) >= 0
+				? ((day.CompareTo(start) >= 0) && !(day.CompareTo(end) > 0))
+				: ((day.CompareTo(start) >= 0) || !(day.CompareTo(end) > 0)));
 			return ret;
 		}
 	}
