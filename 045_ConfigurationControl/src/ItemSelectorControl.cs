@@ -80,8 +80,7 @@ internal sealed class ItemSelectorControl : UserControl
 
     /// <summary>
     /// A null value leaves the row unchanged. The category index is used to index the subtype and
-    /// controller lists, so a category value absent from its enum gives index -1 and those lookups
-    /// throw.
+    /// controller lists, so a category value absent from its enum clears the row instead.
     /// </summary>
     private void ApplySelection(RangeSettings value)
     {
@@ -97,7 +96,8 @@ internal sealed class ItemSelectorControl : UserControl
         }
         else
         {
-            this.connectorDropDown.SelectedIndex = -1;
+            this.Reset();
+            return;
         }
         int index = this.FindEnumIndex(this.subTypes[categoryIndex], value.StartMinute);
         if (index > -1)
@@ -200,10 +200,16 @@ internal sealed class ItemSelectorControl : UserControl
         {
             this.settings.StartHour = (int)Enum.Parse(this.categoryType, this.connectorDropDown.SelectedItem.ToString().Trim());
         }
-        // Requires a type selection whenever a category is selected, because the selected item is
-        // parsed without a null check.
-        this.settings.StartMinute = (int)Enum.Parse(this.subTypes[this.connectorDropDown.SelectedIndex], this.typeDropDown.SelectedItem.ToString().Trim());
-        if (this.controllerLists[this.connectorDropDown.SelectedIndex] == null)
+        // A category without a subtype, or with no type selected, stores -1 for the type.
+        if (this.subTypes[this.connectorDropDown.SelectedIndex] == null || this.typeDropDown.SelectedItem == null)
+        {
+            this.settings.StartMinute = -1;
+        }
+        else
+        {
+            this.settings.StartMinute = (int)Enum.Parse(this.subTypes[this.connectorDropDown.SelectedIndex], this.typeDropDown.SelectedItem.ToString().Trim());
+        }
+        if (this.controllerLists[this.connectorDropDown.SelectedIndex] == null || this.controllerDropDown.SelectedIndex < 0)
         {
             this.settings.EndHour = -1;
         }
@@ -214,7 +220,7 @@ internal sealed class ItemSelectorControl : UserControl
             this.settings.EndHour = this.controllerLists[this.connectorDropDown.SelectedIndex][this.controllerDropDown.SelectedIndex].index;
         }
         // A disabled qualifier dropdown counts as no qualifier, even when it still shows a value.
-        if (this.qualifierType == null || !this.qualifierDropDown.Enabled)
+        if (this.qualifierType == null || !this.qualifierDropDown.Enabled || this.qualifierDropDown.SelectedItem == null)
         {
             this.settings.EndMinute = -1;
         }
