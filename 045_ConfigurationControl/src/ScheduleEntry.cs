@@ -131,7 +131,7 @@ sealed class ScheduleEntry : ICloneable
   }
 
   /// <summary>
-  /// Start minutes and day are not copied, so a clone has 0 and Sunday.
+  /// Start minutes and day are copied along with the other fields.
   /// </summary>
   public object Clone()
   {
@@ -142,6 +142,8 @@ sealed class ScheduleEntry : ICloneable
     copy.SetRecurrence(GetRecurrence());
     copy.SetRoom(GetRoom());
     copy.SetTitle(GetTitle());
+    copy.SetStartMinutes(GetStartMinutes());
+    copy.SetDay(GetDay());
     return copy;
   }
 }
