@@ -92,7 +92,6 @@ internal sealed class SchedulePickerForm : Form
 
 	public SchedulePickerForm(List<ZalvaRel.Configuration.ItemData> itemList, int index, EntryListResolver entryResolver)
 	{
-		index = 0;
 		// Setting the combo indexes below raises SelectedIndexChanged before scheduleGrid exists;
 		// the handlers return early while this is true.
 		initializing = true;
@@ -645,7 +644,7 @@ return;
 
 if (mode == ItemListMode.PanelUsers)
 {
-query = string.Format("SELECT mPointId FROM TStatus WHERE mPanelId = {0} AND mPanelAddress = {1} AND mDeviceType = 0", mode.ToString(), rows[0][0]);
+query = string.Format("SELECT mPointId FROM TStatus WHERE mPanelId = {0} AND mPanelAddress = {1} AND mDeviceType = 0", mKeyFields["mPanelId"], rows[0][0]);
 }
 
 rows = ZalvaRel.Configuration.DBMgr.GetArray(mDbCommand,query);
