@@ -102,7 +102,7 @@ internal sealed class DatabaseStateStore : PanelStateBase
             command.AddFlag((bool)message.GetProperty(ResourceLookup.GetString(42296854), 0, typeof(bool)));
             // ReadAddress joins the two named properties back into the single value that
             // WriteAddress split them from on load.
-            command.AddFlag(ReadAddress(message, ResourceLookup.GetString(42295800), ResourceLookup.GetString(42295745)));
+            command.AddAddress(ReadAddress(message, ResourceLookup.GetString(42295800), ResourceLookup.GetString(42295745)));
             command.AddAddress(ReadAddress(message, ResourceLookup.GetString(42295690), ResourceLookup.GetString(42296940)));
             command.AddLastAddress(ReadAddress(message, ResourceLookup.GetString(42296916), ResourceLookup.GetString(42296886)));
             command.Execute();
