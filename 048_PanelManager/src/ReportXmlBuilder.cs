@@ -369,7 +369,7 @@ internal sealed class ReportXmlBuilder
     private static object GetValue(PanelVersion panelVersion, XPathNavigator column, XPathNavigator section,
         XPathNavigator setting, int minimumVersion, Predicate<XPathNavigator> isAccessible, string defaultValue)
     {
-        int? panelVersionDatabase = panelVersion.Database;
+        int? panelVersionDatabase = panelVersion?.Database;
         // When the database version is unknown (null), this lifted comparison is false, so an
         // unknown version is treated as new enough and the value is processed.
         if (panelVersionDatabase < minimumVersion)
@@ -406,7 +406,7 @@ internal sealed class ReportXmlBuilder
     {
         // Each version check below compares a nullable int. When Database is null, every "<" test
         // is false, so the code falls through to the newest-version branch.
-        if (panelVersion.Database < 11)
+        if (panelVersion?.Database < 11)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -419,7 +419,7 @@ internal sealed class ReportXmlBuilder
         // Databases 11 to 13 substitute a fixed value for a missing or empty setting. From 14
         // onwards that same fixed value is turned back into an empty item, so the two ranges
         // encode "unset" in opposite ways.
-        if (panelVersion.Database < 14)
+        if (panelVersion?.Database < 14)
         {
             return (setting == null || setting.IsEmptyElement) ? StringPool.Resolve(1352072385) : setting.Value;
         }
@@ -441,7 +441,7 @@ internal sealed class ReportXmlBuilder
     private static object ProcessAlignIOType(
         PanelVersion panelVersion, XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
-        if (panelVersion.Database < 14)
+        if (panelVersion?.Database < 14)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -500,7 +500,7 @@ internal sealed class ReportXmlBuilder
         // Version 13 introduces the field. Before 14 the stored value passes through unchanged.
         // From 14 an empty value and two legacy codes are normalised to one constant.
         var minPanelVersionIXRIREL = 13;
-        if (panelVersion.Database < minPanelVersionIXRIREL)
+        if (panelVersion?.Database < minPanelVersionIXRIREL)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -516,7 +516,7 @@ internal sealed class ReportXmlBuilder
         }
 
         minPanelVersionIXRIREL = 14;
-        if (panelVersion.Database < minPanelVersionIXRIREL)
+        if (panelVersion?.Database < minPanelVersionIXRIREL)
         {
             return setting.Value;
         }
@@ -562,7 +562,7 @@ internal sealed class ReportXmlBuilder
         PanelVersion panelVersion, XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
         int minimumIXRIREL = 15;
-        if (panelVersion.Database < minimumIXRIREL)
+        if (panelVersion?.Database < minimumIXRIREL)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -578,7 +578,7 @@ internal sealed class ReportXmlBuilder
         }
 
         minimumIXRIREL = 19;
-        if (panelVersion.Database < minimumIXRIREL)
+        if (panelVersion?.Database < minimumIXRIREL)
         {
             return setting.Value;
         }
@@ -605,7 +605,7 @@ internal sealed class ReportXmlBuilder
         XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 12;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -623,7 +623,7 @@ internal sealed class ReportXmlBuilder
         PanelVersion panelVersion, XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 16;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -659,7 +659,7 @@ internal sealed class ReportXmlBuilder
         XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 26;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -696,7 +696,7 @@ internal sealed class ReportXmlBuilder
         XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 16;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -718,7 +718,7 @@ internal sealed class ReportXmlBuilder
         XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 16;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -740,7 +740,7 @@ internal sealed class ReportXmlBuilder
         PanelVersion panelVersion, XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 20;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -773,7 +773,7 @@ internal sealed class ReportXmlBuilder
         XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 20;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -803,7 +803,7 @@ internal sealed class ReportXmlBuilder
         XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 20;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -853,7 +853,7 @@ internal sealed class ReportXmlBuilder
         XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 23;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             // Returning null, rather than a default, means no item is written at all for older
             // databases.
@@ -882,7 +882,7 @@ internal sealed class ReportXmlBuilder
         XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 25;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             // No item is written below version 25.
             return null;
@@ -921,7 +921,7 @@ internal sealed class ReportXmlBuilder
         XPathNavigator column, XPathNavigator section, XPathNavigator setting)
     {
         int panelVersionMin = 26;
-        if (panelVersion.Database < panelVersionMin)
+        if (panelVersion?.Database < panelVersionMin)
         {
             return GetDefaultValue(column, setting, null);
         }
@@ -1315,7 +1315,7 @@ internal sealed class ReportXmlBuilder
 
         // The second link set exists only from database 28 onwards. A null panel version Database
         // skips it, because the lifted ">=" comparison is false.
-        if (_panelVersion.Database >= 28)
+        if (_panelVersion?.Database >= 28)
         {
             foreach (string id in templateOnlyIds)
             {
