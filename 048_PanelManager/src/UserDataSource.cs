@@ -28,7 +28,7 @@ internal sealed partial class UserDataSource
                 // ValueAsInt throws if CardCode is missing or not numeric; this ends the
                 // enumeration at that user.
                 int cardCode = ((XPathNavigator)user).SelectSingleNode("CardCode").ValueAsInt;
-                string cardCodeFormat = ((XPathNavigator)user).SelectSingleNode("CardCodeFormat").Value ?? "";
+                string cardCodeFormat = ((XPathNavigator)user).SelectSingleNode("CardCodeFormat")?.Value ?? "";
                 string name = ((XPathNavigator)user).SelectSingleNode("LocTxt").Value;
 
                 UdC4UserData userData = new UdC4UserData(MapFormat(cardCodeFormat), cardCode.ToString(), userNumber, name);
