@@ -118,6 +118,33 @@ namespace IXRIREL.Tests
         }
 
         [Fact]
+        public void C4CardNumberParses()
+        {
+            Assert.Equal("26.0.0.0.1.2.3", CardDataConverter.ToString(1, CardDataConverter.Parse("C4.26.0.0.0.1.2.3")));
+        }
+
+        [Fact]
+        public void SouthernZoneHasDaylightTimeOverNewYear()
+        {
+            // UTC+10, daylight time from the first week of October to the first week of April.
+            var zone = new AtsTimeZoneInfo(13, 9, 1, 3, 1);
+
+            Assert.Equal(11, zone.ConvertToLocal(new DateTime(2026, 1, 15, 0, 0, 0, DateTimeKind.Utc)).Hour);
+            Assert.Equal(10, zone.ConvertToLocal(new DateTime(2026, 7, 15, 0, 0, 0, DateTimeKind.Utc)).Hour);
+        }
+
+        [Fact]
+        public void TranslatorClosesSelfClosingElements()
+        {
+            byte[] html = Encoding.UTF8.GetBytes("<html><body><img src=\"a\"/><p>x</p></body></html>");
+            var settings = new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true, Encoding = new UTF8Encoding(false) };
+
+            string result = Encoding.UTF8.GetString(new XHtmlTranslator(null).Translate(html, settings));
+
+            Assert.Equal("<html><body><img src=\"a\" /><p>x</p></body></html>", result);
+        }
+
+        [Fact]
         public void TranslatorFormatsCodesAndKeepsUnreadableValues()
         {
             IValueTranslator translator = new ValueTranslator(null);
