@@ -328,7 +328,7 @@ namespace IXRIREL.Utilities
 			if (x.Length == 0)
 				return result;
 
-			var names = x.Split('.');
+			var names = Regex.Replace(x, @"^(F156|C4)\.", string.Empty).Split('.');
 			var length = byte.Parse(names[0], System.Globalization.CultureInfo.InvariantCulture);
 			if (length <= 56)
 			{
