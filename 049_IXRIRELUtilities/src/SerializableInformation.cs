@@ -220,6 +220,8 @@ namespace IXRIREL.Utilities
             stdClone.DeviceList = this.DeviceList;
             stdClone.DeviceStatusList = new List<StatusData>();
             stdClone.LocationList = this.LocationList;
+            stdClone.ReportId = this.ReportId;
+            stdClone.CommandList = this.CommandList;
             foreach (StatusData s in this.DeviceStatusList)
             {
                 stdClone.DeviceStatusList.Add((StatusData)s.Clone());
