@@ -20,6 +20,7 @@ namespace IXRIREL.Utilities
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
