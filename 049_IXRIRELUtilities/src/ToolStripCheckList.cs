@@ -17,6 +17,7 @@ namespace IXRIREL.Utilities
             this.CheckList = new CheckedListBox();
             this.selectedItems = new System.Collections.Generic.List<int>();
             this.CheckList.SelectedIndexChanged += new EventHandler(this.CheckList_SelectedIndexChanged);
+            this.CheckList.ItemCheck += new ItemCheckEventHandler(this.CheckList_ItemCheck);
             this.CheckList.CheckOnClick = true;
 
             System.Drawing.Point loc = this.SelectAll.Location;
@@ -103,6 +104,14 @@ namespace IXRIREL.Utilities
             this.CheckList_SelectedIndexChanged();
         }
 
+        void CheckList_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            LocationItemData record = this.checkItemList[e.Index];
+            this.SelectedItems.Remove(record.Id);
+            if (e.NewValue == CheckState.Checked)
+                this.SelectedItems.Add(record.Id);
+        }
+
         void SelectAll_Click(object sender, EventArgs e)
         {
             this.ChangeSelectedList(CheckState.Checked);
@@ -131,7 +140,7 @@ namespace IXRIREL.Utilities
                 int i = 0;
                 foreach (int id in this.SelectedItems)
                 {
-                    tmpIndexes[i++] = checkItemList[id-1];
+                    tmpIndexes[i++] = checkItemList.Find(item => item.Id == id);
                 }
                 return tmpIndexes;
             }
