@@ -70,19 +70,33 @@ namespace IXRIREL.Utilities
                                     // Script content is copied as it is, never translated.
                                     // ReadString leaves the reader on the closing tag, so the
                                     // EndElement case still closes the element.
+                                    if (reader.IsEmptyElement)
+                                    {
+                                        writer.WriteEndElement();
+                                        reader.Read();
+                                        continue;
+                                    }
                                     writer.WriteString(reader.ReadString());
                                     continue;
                                 }
                             case "br":
                                 {
                                     writer.WriteAttributes(reader, true);
+                                    if (reader.IsEmptyElement)
+                                    {
+                                        writer.WriteEndElement();
+                                        reader.Read();
+                                        continue;
+                                    }
                                     writer.WriteString(reader.ReadString());
                                     continue;
                                 }
                             default:
                                 writer.WriteAttributes(reader, true);
-                                // Moves to the element's first child. Its text is then handled by
-                                // the Text case.
+                                if (reader.IsEmptyElement)
+                                    writer.WriteEndElement();
+                                // Moves to the element's first child, or past an empty element.
+                                // Child text is then handled by the Text case.
                                 reader.Read();
                                 continue;
                         }
