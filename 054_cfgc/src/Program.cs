@@ -721,10 +721,10 @@ namespace cfgc {
 
 				Configuration conf = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = tempFile }, ConfigurationUserLevel.None);
 				UnProtectSection(conf);
-				// Only the first entry in connectionStrings is returned. With the machine-level
-				// config merged in, that entry may be an inherited one rather than the one written
-				// by this tool.
-				string cString = conf.ConnectionStrings.ConnectionStrings[0].ConnectionString;
+				// Only the last entry in connectionStrings is returned. Inherited machine-level
+				// entries come first, and this tool appends its entry at the end of the section.
+				ConnectionStringSettingsCollection csc = conf.ConnectionStrings.ConnectionStrings;
+				string cString = csc[csc.Count - 1].ConnectionString;
 				// Re-encrypting the temporary copy makes no difference to the result, because the
 				// copy is deleted anyway.
 				ProtectSection(conf);
