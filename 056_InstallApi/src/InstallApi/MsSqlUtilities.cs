@@ -266,10 +266,15 @@ namespace InstallApi
                 command.Parameters.Clear();
                 command.AddParameter("@CONTEXT", DbType.String, context);
 
-                // If no row matches the context, ExecuteScalar returns null and this call throws
-                // NullReferenceException before any USE runs.
-                string dbName = command.ExecuteScalar().ToString();
+                // If no row matches the context, ExecuteScalar returns null and no USE runs.
+                object dbNameValue = command.ExecuteScalar();
                 command.Parameters.Clear();
+                if (dbNameValue == null)
+                {
+                    return string.Empty;
+                }
+
+                string dbName = dbNameValue.ToString();
 
                 // switch context (does not support parameters)
                 command.CommandText = "USE " + dbName + ";";
@@ -566,7 +571,7 @@ namespace InstallApi
         }
 
         /// <summary>
-        /// Suffixing the file names with the current-culture short date keeps the new files apart
+        /// Suffixing the file names with the current date (yyyyMMdd) keeps the new files apart
         /// from the undeletable ones in the same directory. The logical names become
         /// &lt;database&gt;_data and &lt;database&gt;_log.
         /// </summary>
@@ -578,10 +583,10 @@ namespace InstallApi
                 + "CREATE DATABASE [" + database + "] \n"
                 + "ON \n"
                 + "( NAME = [" + database + "_data], \n"
-                + " FILENAME = '" + Path.Combine(dir, database + DateTime.Now.ToShortDateString() + ".mdf") + "' ) \n"
+                + " FILENAME = '" + Path.Combine(dir, database + DateTime.Now.ToString("yyyyMMdd") + ".mdf") + "' ) \n"
                 + "LOG ON \n"
                 + "( NAME = [" + database + "_log], \n"
-                + " FILENAME = '" + Path.Combine(dir, database + DateTime.Now.ToShortDateString() + ".ldf") + "' ) ;";
+                + " FILENAME = '" + Path.Combine(dir, database + DateTime.Now.ToString("yyyyMMdd") + ".ldf") + "' ) ;";
             command.ExecuteNonQuery();
             command.CommandText = "BEGIN TRY "
                 + "    ALTER DATABASE [" + database + "] SET AUTO_CLOSE OFF WITH NO_WAIT "
@@ -693,10 +698,10 @@ namespace InstallApi
                 // directory.
                 databasePath = Path.Combine(Path.GetDirectoryName(databasePath), backupFileName) + ".bak";
 
-                // NOINIT appends a backup set to an existing file of the same name instead of
-                // overwriting it.
+                // INIT overwrites the backup sets in an existing file of the same name, so the
+                // file holds only this backup.
                 command.CommandText = string.Format(
-                     "BACKUP DATABASE [{0}] TO  DISK = N'{1}' WITH NOFORMAT, NOINIT,  NAME = N'{2}-FullDatabaseBackup', SKIP, NOREWIND, NOUNLOAD,  STATS = 10",
+                     "BACKUP DATABASE [{0}] TO  DISK = N'{1}' WITH NOFORMAT, INIT,  NAME = N'{2}-FullDatabaseBackup', SKIP, NOREWIND, NOUNLOAD,  STATS = 10",
                      database, databasePath, backupFileName);
 
                 command.ExecuteNonQuery();
@@ -736,10 +741,10 @@ namespace InstallApi
                 command.ExecuteNonQuery();
 
                 // Both keys must exist, so the database must have a data and a log file or
-                // KeyNotFoundException is thrown. Replace substitutes the base name within the
-                // full path: "D:\Data\UD.mdf" with backup name "UDX" gives "D:\Data\UDX.mdf".
-                string bkMDFFile = files[0].Replace(Path.GetFileNameWithoutExtension(files[0]), backupname);
-                string bkLDFFile = files[1].Replace(Path.GetFileNameWithoutExtension(files[1]), backupname);
+                // KeyNotFoundException is thrown. Only the base name of the full path is
+                // substituted: "D:\Data\UD.mdf" with backup name "UDX" gives "D:\Data\UDX.mdf".
+                string bkMDFFile = Path.Combine(Path.GetDirectoryName(files[0]), backupname + Path.GetExtension(files[0]));
+                string bkLDFFile = Path.Combine(Path.GetDirectoryName(files[1]), backupname + Path.GetExtension(files[1]));
                 // The files can be renamed only while the database is detached.
                 File.Move(files[0], bkMDFFile);
                 File.Move(files[1], bkLDFFile);
