@@ -484,7 +484,7 @@ namespace InstallApi
         {
             foreach (string grant in grants)
             {
-                command.CommandText = string.Format("REVOKE GRANT OPTION FOR {0} TO [{1}]", grant, user);
+                command.CommandText = string.Format("REVOKE {0} FROM [{1}]", grant, user);
                 command.ExecuteNonQuery();
             }
         }
