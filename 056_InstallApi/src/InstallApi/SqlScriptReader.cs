@@ -79,10 +79,13 @@ namespace InstallApi
                 }
 
                 // the end of the statement
-                if (chunk.Length > 0 && currentStringDelimiter == 0 && current == ';')
+                if (currentStringDelimiter == 0 && current == ';')
                 {
                     // The ';' is not included. A ';' before any content is skipped, so ";;"
                     // produces no empty statements.
+                    if (chunk.Length == 0)
+                        continue;
+
                     return chunk.ToString();
                 }
 
