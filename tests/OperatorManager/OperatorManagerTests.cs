@@ -350,6 +350,24 @@ namespace Tests.OperatorManager
         }
 
         /// <summary>
+        /// A refresh keeps the selected customer, whose Id differs from its place in the list.
+        /// </summary>
+        [Fact]
+        public void RefreshKeepsTheSelectedCustomer()
+        {
+            database.Execute("INSERT INTO [dbo].[Customers] ([name]) VALUES (N'B')");
+            database.Execute("INSERT INTO [dbo].[Customers] ([name]) VALUES (N'A')");
+            MethodInfo refresh = typeof(OperatorForm).GetMethod("Refresh", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            refresh.Invoke(form, null);
+            ToolStripComboBox customers = Field<ToolStripComboBox>(form, "cCustomers");
+            customers.SelectedIndex = 1;
+
+            refresh.Invoke(form, null);
+
+            Assert.Equal("A", customers.Text);
+        }
+
+        /// <summary>
         /// A category added in the category editor is stored, beside the operators' category, when
         /// the editor is confirmed.
         /// </summary>

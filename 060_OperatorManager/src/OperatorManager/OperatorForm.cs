@@ -230,12 +230,13 @@ namespace OperatorManager
                 // Store current index
                 //
                 int index = 0;
-                // Index first holds the selected customer's Id and is then replaced by that
+                int? selectedId = null;
+                // selectedId holds the selected customer's Id and index is set to that
                 // customer's position in the combo. For example, Id 7 added at position 3 restores
                 // selection 3. Position 0 is the All customers text entry.
                 if ((cCustomers.SelectedItem != null) && (cCustomers.SelectedItem is NameIdPair tempCustomer))
                 {
-                    index = tempCustomer.Id;
+                    selectedId = tempCustomer.Id;
                 }
                 //
                 cCustomers.Items.Clear();
@@ -244,7 +245,7 @@ namespace OperatorManager
                 foreach (NameIdPair item in customers)
                 {
                     int id = cCustomers.Items.Add(item);
-                    if (item.Id == index)
+                    if (item.Id == selectedId)
                     {
                         index = id;
                     }
