@@ -108,7 +108,7 @@ namespace GUIClient
             // This is a sorted snapshot, newest first. Virtual rows, ShowLastError and
             // GetLastErrorMessage all index this copy.
             this.FilteredLogList = this.appLog.LogList.OrderByDescending(x => x.Timestamp).ToList();
-            this.listViewLog.VirtualListSize = this.appLog.LogList.Count();
+            this.listViewLog.VirtualListSize = this.FilteredLogList.Count;
             this.listViewLog.Invalidate();
             if (this.IsHandleCreated)
                this.AdjustMessageColumn();
@@ -235,7 +235,8 @@ namespace GUIClient
          if (sender == this.listViewLog)
          {
             length = this.FilteredLogList.Count;
-            logEvent = this.FilteredLogList[e.ItemIndex];
+            if (e.ItemIndex < length)
+               logEvent = this.FilteredLogList[e.ItemIndex];
          }
          if (e.ItemIndex < length && logEvent != null)
          {
