@@ -145,6 +145,7 @@ namespace GUIClient.CommonUsers
                             if (!reader.Read()) continue;
                             var ownerId = reader.GetInt32(0);
                             var oldLevel = reader.GetInt32(1);
+                            reader.Close();
                             // Only a row whose owner session is no longer alive may be taken over.
                             // A live holder is always waited for, except at the long-exclusive
                             // level.
@@ -168,8 +169,10 @@ namespace GUIClient.CommonUsers
                                     command.AddParameter("@PC_ID", DbType.String).Value = Environment.MachineName;
                                     command.AddParameter("@OLD_OWNER", DbType.Int32).Value = ownerId;
                                     command.AddParameter("@OLD_LEVEL", DbType.Int32).Value = oldLevel;
-                                    command.ExecuteNonQuery();
-                                    break;
+                                    if (command.ExecuteNonQuery() == 1)
+                                    {
+                                        break;
+                                    }
                                 }
                                 catch (Exception error2)
                                 {
