@@ -606,7 +606,6 @@ namespace GUIClient
 				{
 					case DialogResult.OK:
 						AssignDevice(systemIdentifier, dialog.SelectedDevice);
-						info.DeviceIdentifier = dialog.SelectedDevice;
 						break;
 
 					// Yes from the assign dialog means importing the device as a new record, which
@@ -731,6 +730,7 @@ namespace GUIClient
 				if (info != null)
 				{
 					assignDevice(info, selectedDevice, oldGuid);
+					info.DeviceIdentifier = selectedDevice;
 				}
 			}
 			catch (Exception exception)
