@@ -462,6 +462,37 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
+        /// A connection the list can't name can still be set as the panel's default: its row is
+        /// marked as the default.
+        /// </summary>
+        [Fact]
+        public void AnUnsupportedConnectionIsSetAsDefault()
+        {
+            PanelExplorer explorer = OpenPanel();
+            global::RalroLin.Connection.Data.TcpIpClientConnectionData.Register();
+            database.Execute("INSERT INTO [CONNECTIONS] ([DEVICE_ID], [DESCRIPTION], [URI], [DEF]) VALUES (" + panel + ", N'Office', '" + new global::RalroLin.Connection.Data.TcpIpClientConnectionData("127.0.0.1", 3001).Uri + "', 0)");
+            string marked = null;
+            ApplicationDatabase.OnDialog("ClientConnections", dialog =>
+            {
+                ListViewItem item = ((ListView)Field(dialog, "listView")).Items.Cast<ListViewItem>().Single();
+                try
+                {
+                    dialog.GetType().GetMethod("SetAsDefault", Private).Invoke(dialog, new object[] { item });
+                    marked = item.SubItems[3].Text;
+                }
+                catch (Exception exception)
+                {
+                    marked = exception.GetBaseException().GetType().Name;
+                }
+                dialog.Close();
+            });
+
+            Run(explorer, "ConnectSelectedDeviceAsyncEvent");
+
+            Assert.Equal(global::GUIClient.Properties.Resources.DefaultConnectionYes, marked);
+        }
+
+        /// <summary>
         /// Disconnect and the connection test ask the panel's communication service, which the
         /// client hasn't got: the disconnect's failure is logged; the connection test tells the
         /// operator of the null service.

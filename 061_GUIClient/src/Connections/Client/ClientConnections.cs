@@ -483,6 +483,7 @@ namespace GUIClient.Connections.Client
                             // Connect for it.
                             item.SubItems.Add("Not supported").Tag = null;
                             item.SubItems.Add(data);
+                            item.SubItems.Add(reader.GetBoolean(3).ToDefString());
                         }
                         this.listView.Items.Add(item);
                     }
