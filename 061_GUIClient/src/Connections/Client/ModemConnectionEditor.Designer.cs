@@ -237,6 +237,7 @@ namespace GUIClient.Connections.Client
             resources.ApplyResources(this.checkBoxAnswerMachineDefeat, "checkBoxAnswerMachineDefeat");
             this.checkBoxAnswerMachineDefeat.Name = "checkBoxAnswerMachineDefeat";
             this.checkBoxAnswerMachineDefeat.UseVisualStyleBackColor = true;
+            this.checkBoxAnswerMachineDefeat.CheckedChanged += new System.EventHandler(this.Changed);
             // 
             // labelNetworkId
             // 
@@ -249,6 +250,7 @@ namespace GUIClient.Connections.Client
             this.comboBoxNetworkId.FormattingEnabled = true;
             resources.ApplyResources(this.comboBoxNetworkId, "comboBoxNetworkId");
             this.comboBoxNetworkId.Name = "comboBoxNetworkId";
+            this.comboBoxNetworkId.SelectedIndexChanged += new System.EventHandler(this.Changed);
             // 
             // ModemClientConnectionEditor
             // 
