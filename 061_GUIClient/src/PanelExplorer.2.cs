@@ -234,9 +234,9 @@ namespace GUIClient
                     }
                 }
 
-                // ConfigureAwait(false) means the rest, including the catch blocks that call
-                // MessageBox.Show(this, ...), may run off the UI thread.
-                ICommunicationService cs = await GetCommunicationServiceAsync(args.DeviceIdentifier).ConfigureAwait(false);
+                // The rest, including the catch blocks that call
+                // MessageBox.Show(this, ...), resumes on the calling context.
+                ICommunicationService cs = await GetCommunicationServiceAsync(args.DeviceIdentifier);
 
                 // Same fire-and-forget pattern as the operation handler: report request failures
                 // are only written to the failure log.
