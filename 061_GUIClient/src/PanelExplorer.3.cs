@@ -519,7 +519,7 @@ namespace GUIClient
                                 }
                                 else if(info.NewDeviceArrived)
                                 {
-                                    ICommunicationService csserviceM = await GetCommunicationServiceAsync(info.DeviceIdentifier).ConfigureAwait(false);
+                                    ICommunicationService csserviceM = await GetCommunicationServiceAsync(info.DeviceIdentifier);
                                     ICommunicationService csserviceMulti = csserviceM;
                                     ThreadPool.QueueUserWorkItem(async _ =>
                                     {
