@@ -548,15 +548,21 @@ namespace GUIClient
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. When the session keep-alive fails, the form is closed. The
-        /// timer is re-armed afterwards anyway.
+        /// Runs on a thread-pool thread. When the session keep-alive fails, the form is closed on the
+        /// UI thread, and the timer is re-armed only while the form stays open (the close may be
+        /// cancelled).
         /// </summary>
         void KeepAliveTimerRefresh(Object? state)
         {
             if (!appSession.KeepAlive())
             {
-                MessageBox.Show(Resources.ErrorClientIsNotResponding, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Close();
+                this.InvokeIfRequired(() =>
+                {
+                    MessageBox.Show(Resources.ErrorClientIsNotResponding, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    Close();
+                });
+                if (IsDisposed)
+                    return;
             }
             keepAliveTimer!.Change(60000, -1);
         }
