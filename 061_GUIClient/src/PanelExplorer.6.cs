@@ -120,10 +120,10 @@ namespace GUIClient
                 for (int i = 0; i < tasks.Length; i++)
                 {
                     var id = needClosePanels[i];
-                    tasks[i] = Task.Run(() =>
+                    tasks[i] = Task.Run(async () =>
                     {
                         // unselect device for all services
-                        UnselectDeviceForAllServicesAsync(id);
+                        await UnselectDeviceForAllServicesAsync(id);
                     });
                 }
                 await Task.WhenAll(tasks);
@@ -191,8 +191,14 @@ namespace GUIClient
                         {
                             if (semaphore != null)
                                 await semaphore.WaitAsync();
-                            await SelectDeviceOnServiceAsync(id, AccessType.None, s);
-                            semaphore?.Release();
+                            try
+                            {
+                                await SelectDeviceOnServiceAsync(id, AccessType.None, s);
+                            }
+                            finally
+                            {
+                                semaphore?.Release();
+                            }
                         }
                     });
                 }
@@ -544,7 +550,7 @@ namespace GUIClient
         /// <summary>
         /// A device that is active cannot be deleted. The user is asked to confirm before deletion.
         /// </summary>
-        private void ConfirmAndDeleteDevice(int deviceIdentifier)
+        private async void ConfirmAndDeleteDevice(int deviceIdentifier)
         {
             if (!this.authorizationManager.IsAuthorized(UdPermissionType.UD_DevRemove, true, null))
                 return;
@@ -553,7 +559,18 @@ namespace GUIClient
             else if (this.panelList[deviceIdentifier].DeviceBinData.UdDevice.Active)
                 MessageBox.Show((IWin32Window)this, Resources.CannotRemove, Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             else if (MessageBox.Show((IWin32Window)this, Resources.DeletePanel, Resources.WarningTitle, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) == DialogResult.OK)
-                DeleteDevice(deviceIdentifier);
+            {
+                try
+                {
+                    await DeleteDevice(deviceIdentifier);
+                }
+                catch (Exception ex)
+                {
+                    if (this.failureLog.LogOn)
+                        this.failureLog.Write(string.Format("GUIClient.PanelExplorer.ConfirmAndDeleteDevice( {0} ) FAILED. Exception: {1}", (object)deviceIdentifier, (object)ex));
+                    MessageBox.Show(ex.Message);
+                }
+            }
         }
 
         /// <summary>
