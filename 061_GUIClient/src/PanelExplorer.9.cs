@@ -242,8 +242,8 @@ namespace GUIClient {
             // Fetch the selected panel(s).
             int[] newSelectedDevices = this.panelView.GetSelectedPanels();
 
-            // Panels from the database are added to a copy of the current map. Dictionary.Add
-            // throws if an id is already present in the copy.
+            // Panels from the database are added to a copy of the current map. An id already
+            // present in the copy is overwritten with the fresh data.
             Dictionary<int, SysPanelData> newPanels = this.panelList.CloneMap();
             List<int> needInitPanels = new List<int>();
 
@@ -255,7 +255,7 @@ namespace GUIClient {
                 var panel = SysPanelData.GetPanelData(this.appDbFactory, this.plugins, id);
                 if (panel != null) {
                     lock (panelsLock) {
-                        newPanels.Add(id, panel);
+                        newPanels[id] = panel;
                     }
                     DeviceSiteMapping.Include(id, panel.Site?.Id);
                     // Panels that were not previously selected are queued for map initialization.
@@ -277,7 +277,7 @@ namespace GUIClient {
             // icon for each panel.
             if (newSelectedDevices.Count() > 0) {
                 // Close the devices
-                foreach (var id in newSelectedDevices) {
+                foreach (var id in oldSelectedPanel) {
                     this.CloseDevice(id);
                 }
                 // Release the devices
@@ -332,12 +332,12 @@ namespace GUIClient {
             // Check if the panels are available (communicating)
             DateTime failIfEarlierThan = DateTime.UtcNow.AddSeconds(-2 * this.selectPanelTimer.Interval / 1000.0);
             bool fResult = false;
-            // The result of the wait is ignored, so after 90 seconds selection proceeds without
-            // the semaphore. Release is still called in finally. Cancellation throws here, before
+            // If the semaphore is not acquired within 90 seconds, selection is skipped and treated
+            // as failed. Release is called only when acquired. Cancellation throws here, before
             // the try.
-            _ = this.semaphore.Wait(TimeSpan.FromSeconds(90), this.cancellationTokenSource.Token);
+            bool acquired = this.semaphore.Wait(TimeSpan.FromSeconds(90), this.cancellationTokenSource.Token);
             try {
-                fResult = WaitFirstPanelToSelect(newSelectedDevices, failIfEarlierThan);
+                fResult = acquired && WaitFirstPanelToSelect(newSelectedDevices, failIfEarlierThan);
             }
             catch (OperationCanceledException) {
                 // On cancellation the refresh is abandoned before the panel list or view are
@@ -348,7 +348,9 @@ namespace GUIClient {
                 fResult = false;
             }
             finally {
-                this.semaphore.Release();
+                if (acquired) {
+                    this.semaphore.Release();
+                }
             }
             if (fResult) {
                 // this triggers scheduler events refresh
