@@ -839,15 +839,28 @@ namespace GUIClient
                     {
                         // An Idle report from a service that is not the panel's own makes that
                         // service disconnect the device. The disconnect is queued on the thread
-                        // pool and not awaited, so its result and any failure are not observed
-                        // here.
+                        // pool and not awaited, so its result is not observed here, and any
+                        // failure is only logged.
                         if ( panelData.CommServiceId != args.CommServiceId )
                         {
                             ContractCM.ICommunicationService service = serviceManager.GetCommunicationServiceById( args.CommServiceId );       
                             if ( service != null )
                             {
-                                ThreadPool.QueueUserWorkItem( async _ => await service.DisconnectAsync( appSession.SessionIdentifier,
-                                                                                                        args.DeviceIdentifier.Value ) );
+                                ThreadPool.QueueUserWorkItem( async _ =>
+                                {
+                                    try
+                                    {
+                                        await service.DisconnectAsync( appSession.SessionIdentifier,
+                                                                       args.DeviceIdentifier.Value );
+                                    }
+                                    catch ( Exception ex )
+                                    {
+                                        if ( failureLog.LogOn )
+                                        {
+                                            failureLog.Write( string.Format( "GUIClient.PanelExplorer.PhysicalConnectionChanged( {0}, {1} ) FAILED. Exception: {2}", sender, args, ex ) );
+                                        }
+                                    }
+                                } );
                             }
                         }
                     }
