@@ -63,7 +63,7 @@ namespace GUIClient
                                                 communicationException));
                                 }
 
-                                MessageBox.Show(this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                this.InvokeIfRequired(() => MessageBox.Show(this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error));
                             }
                             else
                             {
@@ -72,7 +72,7 @@ namespace GUIClient
                                     failureLog.Write(string.Format("GUIClient.PanelExplorer.DeviceConnectionsReport( {0} ) FAILED. Exception: {1}", deviceIdentifier, exception));
                                 }
 
-                                ExceptionMessageBox(exception);
+                                this.InvokeIfRequired(() => ExceptionMessageBox(exception));
                             }
                         }
                         catch (CommunicationException cex)
@@ -82,7 +82,7 @@ namespace GUIClient
                                 failureLog.Write(string.Format("GUIClient.PanelExplorer.CompleteDeviceConnectionsReport() FAILED. CommunicationException: {0}", cex));
                             }
 
-                            _ = MessageBox.Show(this, cex.Message, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            this.InvokeIfRequired(() => MessageBox.Show(this, cex.Message, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error));
                         }
                         catch (Exception uex)
                         {
@@ -91,7 +91,7 @@ namespace GUIClient
                                 failureLog.Write(string.Format("GUIClient.PanelExplorer.CompleteDeviceConnectionsReport() FAILED. Exception: {0}", uex));
                             }
 
-                            ExceptionMessageBox(uex);
+                            this.InvokeIfRequired(() => ExceptionMessageBox(uex));
                         }
                         finally
                         {
@@ -319,7 +319,7 @@ namespace GUIClient
                                 {
                                     try
                                     {
-                                        _ = await SetCommunicationService(deviceIdentifier, 0).ConfigureAwait(false);
+                                        _ = await SetCommunicationService(deviceIdentifier, 0);
                                         ShowCommand(deviceIdentifier, 0);
                                     }
                                     catch (CommunicationException cex)
@@ -477,6 +477,17 @@ namespace GUIClient
                         failureLog.Write(string.Format("GUIClient.PanelExplorer.CompleteClient() FAILED. Exception: {0}", exception));
                     }
                 }
+            }
+            catch (FaultException faultError)
+            {
+                if (failureLog.LogOn)
+                {
+                    failureLog.Write(string.Format("GUIClient.PanelExplorer.ClientRegister() FAILED. FaultException: {0}", faultError));
+                }
+
+                log.Add(new LogEvent(983146, Program.ApplicationPlugin, UdPluginApi.UdLogSeverity.Error, ServiceEndpointDisplayName(service.Address) + ": " + faultError.Message));
+
+                return faultError.Message;
             }
             catch (Exception uex)
             {
