@@ -99,8 +99,8 @@ namespace GUIClient.Services
 
                         bool loop = false;
                         // Polls every 300 ms with no time limit until a process of that exact name
-                        // appears.
-                        while (!loop)
+                        // appears or the started process exits.
+                        while (!loop && (proc == null || !proc.HasExited))
                         {
                             foreach (Process pr in Process.GetProcesses())
                             {
