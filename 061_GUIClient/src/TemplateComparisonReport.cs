@@ -215,10 +215,18 @@ namespace GUIClient
                 xmlFileName = SelectFileNameForReport(xmlLocation, ".xml");
             if (!string.IsNullOrEmpty(htmlFileName))
             {
-                // This opens the report with the shell's default HTML handler. Here, unlike in
-                // RunInteractive, an exception from the launch is not caught.
-                CreateComparisonReport(before, after, false, () => htmlFileName, UdReportType.Html);
-                System.Diagnostics.Process.Start(htmlFileName);
+                // This opens the report with the shell's default HTML handler, as in
+                // RunInteractive.
+                htmlFileName = CreateComparisonReport(before, after, false, () => htmlFileName, UdReportType.Html);
+                if (htmlFileName != null)
+                    try
+                    {
+                        System.Diagnostics.Process.Start(htmlFileName);
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message, Resources.WarningTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    }
             }
             if (!string.IsNullOrEmpty(xmlFileName))
             {
@@ -404,9 +412,9 @@ namespace GUIClient
                 var pluginData = loader.Probe();
                 // A template made for another plugin type is rejected outright, without being
                 // tried as a backup file.
-                if (pluginData == null || pluginData.PluginType != context.GetPluginType())
+                if (pluginData != null && pluginData.PluginType != context.GetPluginType())
                     throw new NotSupportedException(Resources.SelectedInvalidTemplate);
-                var deviceData = loader.LoadDeviceDataFromUniversalTemplate();
+                var deviceData = pluginData != null ? loader.LoadDeviceDataFromUniversalTemplate() : null;
                 // When the universal template has no device data, the code goes on to probe the
                 // same file as a native backup.
                 if (deviceData != null)
