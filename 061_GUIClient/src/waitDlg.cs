@@ -13,19 +13,26 @@ namespace GUIClient
     static public class waitDlg
     {
         static ConnectingToService m_WaitDialog;
+        static readonly object m_Lock = new object();
+        static bool m_Pending;
 
         static void _Start(object ParamObj)
         {
             object[] Params = (object[])ParamObj;
-            // Checked again because Start only tests the field before the thread runs, so two
-            // quick calls could both get here.
-            if (m_WaitDialog == null)
+            // Checked again because a Stop, or a Stop and a new Start, may come before the
+            // thread runs.
+            ConnectingToService dialog = null;
+            lock (m_Lock)
             {
-                m_WaitDialog = new ConnectingToService((SynchronizationContext)Params[0],
-                                                       (EventHandler)Params[1],
-                                                       (string)Params[2]);
-                m_WaitDialog.ShowWaitDialog();
+                if (m_WaitDialog == null && m_Pending)
+                {
+                    m_Pending = false;
+                    dialog = m_WaitDialog = new ConnectingToService((SynchronizationContext)Params[0],
+                                                                    (EventHandler)Params[1],
+                                                                    (string)Params[2]);
+                }
             }
+            if (dialog != null) dialog.ShowWaitDialog();
         }
 
         static public void Start()
@@ -42,7 +49,11 @@ namespace GUIClient
         }
         static public void Start(SynchronizationContext Context, EventHandler CancelHandler, string Message)
         {
-            if (m_WaitDialog != null) return;
+            lock (m_Lock)
+            {
+                if (m_WaitDialog != null || m_Pending) return;
+                m_Pending = true;
+            }
             Thread thread = new Thread(_Start);
             // A background thread does not keep the process alive if the notice is never closed.
             thread.IsBackground = true;
@@ -52,10 +63,16 @@ namespace GUIClient
         }
         static public void Stop()
         {
-            if (m_WaitDialog == null) return;
-            m_WaitDialog.CloseWaitDialog();
-            // Clearing the field lets a later Start show a new notice.
-            m_WaitDialog = null;
+            ConnectingToService dialog;
+            lock (m_Lock)
+            {
+                m_Pending = false;
+                dialog = m_WaitDialog;
+                // Clearing the field lets a later Start show a new notice.
+                m_WaitDialog = null;
+            }
+            if (dialog == null) return;
+            dialog.CloseWaitDialog();
         }
         static public void SetMessage(string Message)
         {

@@ -416,6 +416,24 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
+        /// A wait notice stopped right after it is started is not left open. (A main window that
+        /// isn't loaded, as other tests leave them, keeps its own notice; only this one is looked for.)
+        /// </summary>
+        [Fact]
+        public void WaitNoticeStoppedAtOnceIsNotLeftOpen()
+        {
+            waitDlg.Stop();
+            waitDlg.Start("Stopped at once");
+            waitDlg.Stop();
+            System.Threading.Thread.Sleep(1000);
+            var left = (Form)typeof(waitDlg).GetField("m_WaitDialog", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            bool open = left != null && ((Control)Field(left, "messageLabel")).Text == "Stopped at once";
+            if (open) waitDlg.Stop();
+
+            Assert.False(open);
+        }
+
+        /// <summary>
         /// The start connects the services its configuration names up to the licence's number of
         /// services: with the program's own configuration (GUIClient.exe.config names one; run in an
         /// application domain of its own, left loaded as tests/Monitor's are) and the licensing
