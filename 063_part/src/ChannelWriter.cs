@@ -29,7 +29,9 @@ internal sealed partial class ChannelWriter : SinkBase
     {
         try
         {
-            data = SecureUtil.Encode(_codec, _address, false, data);
+            var slice = new byte[count];
+            Buffer.BlockCopy(data, offset, slice, 0, count);
+            data = SecureUtil.Encode(_codec, _address, false, slice);
             var frame = _channel.Encrypt(_channel.CreateResponse(data));
             _channel.Write(frame, 0, frame.Length);
             callback(new byte[0], null);
