@@ -80,7 +80,7 @@ internal sealed class RetryTimer : IDisposable
 
         timer.Dispose();
         // Each timeout uses up one retry. With 2 retries there are at most 3 sends.
-        if (_retries > 0)
+        if (_retries > 0 && _result.Get() == null)
         {
             _retries--;
             Send();
@@ -117,6 +117,12 @@ internal sealed class RetryTimer : IDisposable
         var timer = new Timer(OnTimeout);
         // Timer(callback) starts unarmed, so nothing fires before OnSent.
         _timer.CompareAndSet(null, timer);
+        if (_result.Get() != null)
+        {
+            _timer.CompareAndSet(timer, null);
+            timer.Dispose();
+            return;
+        }
         try
         {
             _send(_state, OnSent, timer);
