@@ -108,7 +108,7 @@ internal sealed class FrameBuffer
             if (value == '"')
             {
                 // Quoted text is refused when _maxTextLength is 0.
-                _wrongCharSet |= _maxTextLength == 0;
+                _wrongCharSet = _maxTextLength == 0;
             }
             else if (value == TRIGGER)
             {

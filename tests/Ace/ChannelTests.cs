@@ -21,6 +21,17 @@ namespace Tests.Ace
     [Collection("Loopback")]
     public class ChannelTests
     {
+        [Fact]
+        public void QuotedTextAfterAStrayByteIsTaken()
+        {
+            var frame = new FrameBuffer(4, 64);
+
+            Assert.False(frame.Stuff((byte)'x'));
+            foreach (byte b in Encoding.ASCII.GetBytes("\"OK\""))
+                Assert.True(frame.Stuff(b));
+            Assert.Equal("OK", frame.GetQuotedText());
+        }
+
         private sealed class Collector : ICommunicationChannelListener
         {
             public readonly StringBuilder Text = new StringBuilder();
