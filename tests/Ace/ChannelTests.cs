@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Ace;
@@ -78,6 +79,17 @@ namespace Tests.Ace
             {
                 server.Stop();
             }
+        }
+
+        /// <summary>
+        /// A field of the relay server's reply is read as its plain text, without the quotes.
+        /// </summary>
+        [Fact]
+        public void RelayReplyFieldIsReadAsPlainText()
+        {
+            MethodInfo deserialize = typeof(DallatraCommunicationChannel).GetMethod("Deserialize", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(string), typeof(string) }, null);
+            string reply = "{\r\n\"newRelayServer\": \"relay1.example.com\",\r\n\"newWebKey\": \"K1\"\r\n}";
+            Assert.Equal("relay1.example.com", deserialize.Invoke(null, new object[] { reply, "newRelayServer" }));
         }
 
         [Fact]

@@ -148,7 +148,7 @@ namespace Ace.Communication
 				return value;
 
 			Regex r;
-			r = new Regex(@"(\\(?:[^u]|u[0-9a-fA-F]{4})|[\x20-\x21\x23-\x5B\x5D-\x7F])", RegexOptions.Singleline);
+			r = new Regex(@"(\\(?:[^u]|u[0-9a-fA-F]{4})|"")", RegexOptions.Singleline);
 
 			var matches = r.Matches(value);
 			// Matches are rewritten from last to first so that shortening the string never shifts
