@@ -70,7 +70,14 @@ namespace Ace.Communication
                     // Returns false if no non-AT line arrives within the timeout; the lock on
                     // m_awaitCommandEcho is released while waiting so the receive path can pulse
                     // it.
-                    return Monitor.Wait(m_awaitCommandEcho, timeout);
+                    try
+                    {
+                        return Monitor.Wait(m_awaitCommandEcho, timeout);
+                    }
+                    finally
+                    {
+                        m_awaitingCommandEcho = false;
+                    }
                 }
             }
         }
