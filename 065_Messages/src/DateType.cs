@@ -86,8 +86,9 @@ internal sealed class DateType : ValueCodec
       throw new InternalErrorException(9570830);
     }
     long num = ReadValue(bp, dlen);
+    long value = encoding.WithBits(bits, num);
     // The pad value is never reported as out of range.
-    return !IsDefaultValue(num) && (num < minimum.GetValueOrDefault() && minimum.HasValue || num > maximum.GetValueOrDefault() && maximum.HasValue) ? PropertyStatus.OutOfRange : PropertyStatus.Set;
+    return !IsDefaultValue(num) && (value < minimum.GetValueOrDefault() && minimum.HasValue || value > maximum.GetValueOrDefault() && maximum.HasValue) ? PropertyStatus.OutOfRange : PropertyStatus.Set;
   }
 
   /// <inheritdoc />
