@@ -15,27 +15,27 @@ internal static class NumericUtil
         if (num1 == 0)
             return 32;
         int num2 = 31;
-        int num3 = num1 << 16;
+        int num3 = (int)((uint)num1 >> 16);
         if (num3 != 0) {
             num2 -= 16;
             num1 = num3;
         }
-        int num4 = num1 << 8;
+        int num4 = (int)((uint)num1 >> 8);
         if (num4 != 0) {
             num2 -= 8;
             num1 = num4;
         }
-        int num5 = num1 << 4;
+        int num5 = (int)((uint)num1 >> 4);
         if (num5 != 0) {
             num2 -= 4;
             num1 = num5;
         }
-        int num6 = num1 << 2;
+        int num6 = (int)((uint)num1 >> 2);
         if (num6 != 0) {
             num2 -= 2;
             num1 = num6;
         }
-        return num2 - (int)((uint)(num1 << 1) >> 31);
+        return num2 - (int)((uint)num1 >> 1);
     }
 
     /// <summary>
