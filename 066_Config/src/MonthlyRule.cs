@@ -48,7 +48,9 @@ internal sealed class MonthlyRule : TriggerRuleBase
                     do
                     {
                         year++;
-                    } while(k > DateTime.DaysInMonth(year, month));
+                    } while(dm != 0 && k > DateTime.DaysInMonth(year, month));
+                    if(dm == 0)
+                        k = DateTime.DaysInMonth(year, month);
                     time = new DateTime(year, month, k, h, m, s, DateTimeKind.Local);
                 }
                 list.Add(time);

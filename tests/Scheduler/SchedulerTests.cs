@@ -407,6 +407,23 @@ namespace Tests.TaskScheduler
         }
 
         /// <summary>
+        /// A run on the last day of February, past in a leap year, comes the next year on the 28th.
+        /// </summary>
+        [Fact]
+        public void LastDayOfFebruaryRunsTheNextYear()
+        {
+            database.Now = new DateTime(2028, 3, 1, 10, 0, 0, DateTimeKind.Utc);
+            var task = new TaskData(database);
+            var trigger = new Trigger(new DateTime(2028, 1, 1, 8, 0, 0, DateTimeKind.Utc)) { Type = TriggerType.Monthly };
+            trigger.ScheduleByMonths.Add(2);
+            trigger.ScheduleByDaysOfMonth.Add(0);
+            task.TriggerList.Add(trigger);
+            DateTime local = trigger.StartDate.ToLocalTime();
+            Assert.Equal(new DateTime(2029, 2, 28, local.Hour, local.Minute, 0, DateTimeKind.Local).ToUniversalTime(),
+                new TaskExecutionHelper(database, database, database).GetNextRunTime(task));
+        }
+
+        /// <summary>
         /// A weekly run takes its weekday and its date from one local date: at 20:00 UTC on Monday it
         /// is Tuesday in Tokyo, and a Friday trigger (08:00 UTC, 17:00 in Tokyo) runs that Friday.
         /// </summary>
