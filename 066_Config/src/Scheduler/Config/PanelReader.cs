@@ -39,9 +39,9 @@ namespace Scheduler.Config
                         cmdString.Append(" WHERE Category=@CATEGORY");
                         cmd.AddParameter("@CATEGORY", DbType.Int32).Value = category;
                     }
-                    // The category clause has already opened WHERE yet this flag starts as false,
-                    // so both filters would emit WHERE.
-                    bool mustInsertAnd = false;
+                    // The category clause may have already opened WHERE, so this flag starts
+                    // from whether it did.
+                    bool mustInsertAnd = category > 0;
                     if (pluginType > 0)
                     {
                         cmdString.Append(mustInsertAnd ? " AND" : " WHERE");
