@@ -86,6 +86,7 @@ namespace Scheduler.Config
 					@"SELECT log_message_code, log_message FROM runnedTasksLog WHERE database_connection_id=" +
 					16 + @" AND connection_id=@connection_id";
 				command.AddParameter(StringResolver.Resolve(-3138040), DbType.Guid).Value = taskRunId;
+				connection.Open();
 				using (var reader = command.ExecuteReader())
 				{
 					while (reader.Read())
