@@ -203,7 +203,7 @@ namespace Scheduler.Config
 				{
 					// The insert happens only when no undated row with that status exists yet, so
 					// repeated incoming connections do not stack pending runs.
-					dbCommand.CommandText = " BEGIN IF NOT EXISTS (SELECT 0 FROM Tasks.Executions WHERE TaskId = @TaskId AND Date IS Null AND Status = @TaskType) BEGIN INSERT INTO Tasks.Executions (Date, TaskId, Status) OUTPUT INSERTED.TaskId VALUES (@Date, @TaskId, @Status) END ELSE BEGIN SELECT 0 END END ";
+					dbCommand.CommandText = " BEGIN IF NOT EXISTS (SELECT 0 FROM Tasks.Executions WHERE TaskId = @TaskId AND Date IS Null AND Status = @Status) BEGIN INSERT INTO Tasks.Executions (Date, TaskId, Status) OUTPUT INSERTED.TaskId VALUES (@Date, @TaskId, @Status) END ELSE BEGIN SELECT 0 END END ";
 					dbCommand.AddParameter("@Date", DbType.DateTime).Value = DBNull.Value;
 					dbCommand.AddParameter("@TaskId", DbType.Int64).Value = taskData.Identifier;
 					dbCommand.AddParameter("@Status", DbType.Int32).Value = 3;
