@@ -91,6 +91,7 @@ namespace Scheduler.Config
 			}
 			catch
 			{
+				throw;
 			}
 		}
 	}
