@@ -185,7 +185,10 @@ namespace Scheduler.Config
 							writer.UpdateTask(task);
 						} catch (SqlException ex)
 						{
-							transaction.Rollback();
+							if (transaction.Connection != null)
+							{
+								transaction.Rollback();
+							}
 							throw ex;
 						}
 					}
@@ -195,7 +198,10 @@ namespace Scheduler.Config
 					}
 				} catch (SqlException ex)
 				{
-					transaction.Rollback();
+					if (transaction.Connection != null)
+					{
+						transaction.Rollback();
+					}
 					// Error 1222 is shown with its own message and a hand icon. Any other SQL
 					// error gets a generic message, and neither one is rethrown.
 					if (ex.Number == 1222)
@@ -526,12 +532,12 @@ namespace Scheduler.Config
 					using (IDataReader reader = command.ExecuteReader())
 					{
 						// The name counts as valid only when the query returns no row at all. A
-						// query error also counts as invalid.
+						// query error is passed on to the caller.
 						return !reader.Read();
 					}
 				} catch (SqlException)
 				{
-					return false;
+					throw;
 				}
 			}
 		}
