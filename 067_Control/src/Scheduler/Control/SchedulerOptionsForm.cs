@@ -350,6 +350,7 @@ namespace Scheduler.Control
             0,
             0,
             0});
+            this.callbackDelayNumericUpDown.ValueChanged += new System.EventHandler(this.Modified_Event);
             // 
             // lblSeconds
             // 
@@ -383,6 +384,7 @@ namespace Scheduler.Control
             0,
             0,
             0});
+            this.maxModemsNumericUpDown.ValueChanged += new System.EventHandler(this.Modified_Event);
             // 
             // lblMaxConcurrentModems
             // 
@@ -441,6 +443,7 @@ namespace Scheduler.Control
             resources.ApplyResources(this.chkLogErrors, "chkLogErrors");
             this.chkLogErrors.Name = "chkLogErrors";
             this.chkLogErrors.UseVisualStyleBackColor = true;
+            this.chkLogErrors.CheckedChanged += new System.EventHandler(this.Modified_Event);
             // 
             // SchedulerOptionsForm
             // 
