@@ -197,9 +197,9 @@ namespace Scheduler.Control.Tabs
 				return false;
 			}
 
-			// MaxPanelQty is 100 and the test is >=, so at most 99 devices pass. The count comes
-			// from the task's DeviceList, not from the panel control.
-			if(this.GetTaskData().DeviceList.Count >= MaxPanelQty)
+			// MaxPanelQty is 100 and the test is >, so at most 100 panels pass. The count comes
+			// from the panel control, not from the task's DeviceList.
+			if(this.panelCodeControl.GetAllPanels().Length > MaxPanelQty)
 			{
 				MessageBox.Show(String.Format(LocalizedResources.GetText11(), MaxPanelQty),
 					LocalizedResources.GetText42(), MessageBoxButtons.OK, MessageBoxIcon.Warning);
