@@ -25,15 +25,22 @@ internal sealed class PanelCallbackRelay : IPanelConnectionCallback
 	#region Utility methods
 
 	/// <summary>
-	/// Takes an Action, so the async lambdas passed here compile to async void. The queued work
-	/// runs until its first await and then returns the thread. Nothing waits for or observes the
-	/// resulting client task.
+	/// Takes an Action; async lambdas bind to the Func&lt;Task&gt; overload below instead.
 	/// </summary>
 	private void CallAsync(Action action)
 	{
 		// Queuing makes the service-side callback return before the client call starts. The order
 		// of delivery between two callbacks raised close together is therefore not fixed.
 		System.Threading.ThreadPool.QueueUserWorkItem(_ => action());
+	}
+
+	/// <summary>
+	/// Runs the task-returning callback on a pool thread. A failed client task is logged rather
+	/// than rethrown.
+	/// </summary>
+	private void CallAsync(Func<Task> action)
+	{
+		System.Threading.ThreadPool.QueueUserWorkItem(_ => action().ContinueWith(t => { new Dbg(String.Format("Relayed callback failed. {0}", t.Exception), "PanelCallbackRelay.CallAsync"); }, TaskContinuationOptions.OnlyOnFaulted));
 	}
 
 	#endregion
