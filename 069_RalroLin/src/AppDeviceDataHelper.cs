@@ -121,7 +121,7 @@ internal sealed partial class AppDeviceDataHelper : IUdAppDeviceDataHelper
         {
             cNode = inReader;
             // fill in some basic device information
-            XPathNavigator aUri = inReader.SelectSingleNode("./EthernetIp/DeviceAddress[@Scheme='cip-enet']/::node()");
+            XPathNavigator aUri = inReader.SelectSingleNode("./EthernetIp/DeviceAddress[@Scheme='cip-enet']/child::node()");
             // A missing address node yields a null Uri; a present but malformed value throws
             // UriFormatException.
             cUri = (aUri != null) ? new Uri(aUri.Value) : null;
