@@ -34,12 +34,12 @@ sealed partial class ConfigStore : IUdSysConfig
     /// Only a stored value equal to the looked-up text counts as true; for a missing or unreadable
     /// key, only a default of exactly 1 gives true.
     /// </summary>
-    bool IUdSysConfig.GetBool(string key, int defaultValue) => TryReadSetting(key, out var value) ? (string)value == StringLookup.yq(-1350920347) : defaultValue == 1;
+    bool IUdSysConfig.GetBool(string key, int defaultValue) => TryReadSetting(key, out var value) ? value as string == StringLookup.yq(-1350920347) : defaultValue == 1;
 
     /// <summary>
     /// A stored null converts to 0 here rather than falling back to the default.
     /// </summary>
-    int IUdSysConfig.GetInt(string key, int defaultValue) => TryReadSetting(key, out var value) ? Convert.ToInt32(value) : defaultValue;
+    int IUdSysConfig.GetInt(string key, int defaultValue) => TryReadSetting(key, out var value) ? (value is DBNull ? 0 : Convert.ToInt32(value)) : defaultValue;
 
     /// <summary>
     /// A missing key, a failed read and a stored null all yield an empty string.
