@@ -162,10 +162,10 @@ internal sealed partial class DbLogEventStorage : ILogEventStorage
                         Guid nSourceGuid = new Guid(reader[StringLookup.yq(-1350914794)].ToString());
                         UdLogSeverity severity = (UdLogSeverity)Convert.ToInt32(reader[StringLookup.yq(-1350914585)]);
                         string nInformation = reader[StringLookup.yq(-1350914744)].ToString();
-                        // Major and minor codes are read as Int32 and then widened to long. A
-                        // stored value outside the Int32 range makes Convert throw.
-                        int nMajorCode = Convert.ToInt32(reader[StringLookup.yq(-1350914598)]);
-                        int nMinorCode = Convert.ToInt32(reader[StringLookup.yq(-1350914605)]);
+                        // Major and minor codes are read as Int64, matching the typed overload.
+                        // A stored value outside the Int64 range makes Convert throw.
+                        long nMajorCode = Convert.ToInt64(reader[StringLookup.yq(-1350914598)]);
+                        long nMinorCode = Convert.ToInt64(reader[StringLookup.yq(-1350914605)]);
                         int taskTypeValue;
                         if (reader[StringLookup.yq(-1350914731)] != DBNull.Value)
                         {
