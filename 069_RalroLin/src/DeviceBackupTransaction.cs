@@ -110,7 +110,7 @@ internal sealed class DeviceBackupTransaction
         using (var sqlTransaction = connection.CreateCommand())
         {
             // Konfiguration liegt in mehreren Chunks vor
-            sqlTransaction.CommandText = "SELECT COUNT(*) FROM Core.UDBackupDataChunks WHERE BackupId = @BackupId AND ( RestoreType = 0 OR RestoreType = 2";
+            sqlTransaction.CommandText = "SELECT COUNT(*) FROM Core.UDBackupDataChunks WHERE BackupId = @BackupId AND ( RestoreType = 0 OR RestoreType = 2)";
             sqlTransaction.AddParameter("@BackupId", DbType.Int32).Value = backupId;
 
             // The count decides how many reads follow; ExecuteScalar must return a 64-bit value
@@ -138,8 +138,7 @@ internal sealed class DeviceBackupTransaction
                     // NOTE: SQL server sequence numbers start with index = 1 !
                     seqNbrParameter.Value = seqNbr + 1;
 
-                    // Remaining work is measured in chunk count minus bytes read so far, mixing
-                    // the two units.
+                    // Remaining work is the number of chunks not read yet.
                     int remainingBytes = (Int32)countOfChunks - seqNbr;
 
                     int maximumNumberOfBytesToRead = Math.Min(remainingBytes, MaxNumberOfBytesPerRead);
@@ -148,9 +147,8 @@ internal sealed class DeviceBackupTransaction
 
                     byte[] zipDaten = (Byte[])sqlTransaction.ExecuteScalar();
 
-                    // Advances by the bytes returned, so a large chunk can skip several sequence
-                    // numbers.
-                    seqNbr += zipDaten.Length;
+                    // Advances to the next sequence number.
+                    seqNbr++;
 
                     memoryStream.Write(zipDaten, 0, zipDaten.Length);
                 }
@@ -240,6 +238,7 @@ internal sealed class DeviceBackupTransaction
                     command.Parameters.Clear();
                     command.CommandText = "UPDATE Core.UDManagedConfigurations SET GzData = GzData.WRITE(@Data, NULL, @Length) WHERE BackupId = @BackupId";
                     command.AddParameter("@BackupId", DbType.Int32).Value = newBackupId;
+                    command.AddParameter("@Length", DbType.Int32).Value = DBNull.Value;
 
                     IDbDataParameter dataParameter = command.AddParameter( @"Data", DbType.Binary, chunk.Length );
                     dataParameter.Value = chunk;

@@ -291,7 +291,7 @@ namespace Tests.GUIClient
 
         /// <summary>
         /// Restoring the restore point, once confirmed, reads its backup through 069's backup
-        /// transaction, whose chunk count query lacks its closing parenthesis
+        /// transaction, which casts the chunk count (COUNT(*), an int) to a 64-bit value
         /// (DeviceBackupTransaction.ReadBackupBytes): the restore fails before the plug-in is asked.
         /// </summary>
         [Fact]
