@@ -88,14 +88,14 @@ internal sealed partial class ExecutionEngine
 			}
 			else if (right.GetKind() == 21)
 			{
-				// If either side is a 64-bit enum, both sides go through Convert.ToInt64. A ulong
-				// enum above long.MaxValue makes that conversion throw OverflowException.
+				// If either side is a 64-bit enum, both sides are widened to 64 bits. A ulong enum
+				// keeps its bit pattern, so values above long.MaxValue are masked as usual.
 				leftEnumType = Enum.GetUnderlyingType(left.GetObject().GetType());
 				rightEnumType = Enum.GetUnderlyingType(right.GetObject().GetType());
 				if (leftEnumType == typeof(long) || leftEnumType == typeof(ulong) || rightEnumType == typeof(long) || rightEnumType == typeof(ulong))
 				{
-					long leftLong = Convert.ToInt64(left.GetObject());
-					long rightLong = Convert.ToInt64(right.GetObject());
+					long leftLong = leftEnumType == typeof(ulong) ? unchecked((long)Convert.ToUInt64(left.GetObject())) : Convert.ToInt64(left.GetObject());
+					long rightLong = rightEnumType == typeof(ulong) ? unchecked((long)Convert.ToUInt64(right.GetObject())) : Convert.ToInt64(right.GetObject());
 					return new Int64Value(leftLong & rightLong);
 				}
 				int leftValue = Convert.ToInt32(left.GetObject());
