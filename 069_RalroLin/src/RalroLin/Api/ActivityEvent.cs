@@ -140,5 +140,24 @@ namespace RalroLin.Api
                 return false;
             return true;
         }
+
+        public override bool Equals(object obj)
+        {
+            return obj is ActivityEvent other && Equals(other);
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (DeviceId != null ? DeviceId.GetHashCode() : 0);
+                hash = hash * 31 + (EntityId != null ? EntityId.GetHashCode() : 0);
+                hash = hash * 31 + EntityIndex.GetHashCode();
+                hash = hash * 31 + (OperatorName != null ? OperatorName.GetHashCode() : 0);
+                hash = hash * 31 + ActionType;
+                return hash;
+            }
+        }
     }
 }
