@@ -22,10 +22,12 @@ namespace RalroLin.Api
                 return image;
             else if ( value is Stream imageStream )
                 using ( imageStream )
-                    return new Bitmap( imageStream );
+                using ( Bitmap loadedImage = new Bitmap( imageStream ) )
+                    return new Bitmap( loadedImage );
             else if ( value is Byte[] imageByteArray )
                 using ( MemoryStream imageMemoryStream = new MemoryStream( imageByteArray ) )
-                    return new Bitmap( imageMemoryStream );
+                using ( Bitmap loadedImage = new Bitmap( imageMemoryStream ) )
+                    return new Bitmap( loadedImage );
             else
                 throw new NotImplementedException();
         }
