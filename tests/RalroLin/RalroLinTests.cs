@@ -68,6 +68,7 @@ namespace Tests.RalroLin
             SerialClientConnectionData.Register();
             ModemClientConnectionData.Register();
             UCClientConnectionData.Register();
+            SafetelClientConnectionData.Register();
         }
 
         public static TheoryData<ClientConnectionData> Connections => new TheoryData<ClientConnectionData>
@@ -104,6 +105,17 @@ namespace Tests.RalroLin
         public void UnknownSchemeIsRejected()
         {
             Assert.Throws<ArgumentException>(() => ClientConnectionData.ValueOf(new Uri("http://127.0.0.1/")));
+        }
+
+        /// <summary>
+        /// A Safetel connection without a preset type has a URI without a query; it parses back.
+        /// </summary>
+        [Fact]
+        public void ConnectionUriWithoutQueryParsesBack()
+        {
+            Uri uri = new SafetelClientConnectionData("0123456", null).Uri;
+
+            Assert.Equal(uri, ClientConnectionData.ValueOf(uri).Uri);
         }
     }
 }

@@ -96,7 +96,7 @@ namespace RalroLin.Connection.Data
         /// </summary>
         protected internal static void LoadParameters(Uri uri, IDictionary<string, string> expectedParameters, out UriFormatException uriFormatException)
         {
-            string[] parameters = uri.GetComponents(UriComponents.Query, UriFormat.SafeUnescaped).Split('&', ';');
+            string[] parameters = uri.GetComponents(UriComponents.Query, UriFormat.SafeUnescaped).Split(new[] { '&', ';' }, StringSplitOptions.RemoveEmptyEntries);
 
             foreach (var parameter in parameters)
             {
