@@ -117,6 +117,14 @@ namespace Tests.RalroLin
 
             Assert.Equal(uri, ClientConnectionData.ValueOf(uri).Uri);
         }
+
+        [Fact]
+        public void ConnectionUriWithAnUnknownParameterIsRejected()
+        {
+            Uri uri = new Uri(new SafetelClientConnectionData("0123456", "A").Uri + ";colour=red");
+
+            Assert.Throws<UriFormatException>(() => ClientConnectionData.ValueOf(uri));
+        }
     }
 }
 

@@ -53,6 +53,10 @@ namespace RalroLin.Connection.Data
 
             UriFormatException parsingError;
             LoadParameters(uri, queryDictionary, out parsingError);
+            if (parsingError != null)
+            {
+                throw parsingError;
+            }
 
             // Parse URI.
             string phoneNumber = uri.LocalPath.Substring(1);
