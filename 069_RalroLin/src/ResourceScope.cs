@@ -12,7 +12,6 @@ internal sealed partial class ResourceScope : IBlockTransform, System.IDisposabl
         this.specifyFilter = specifyFilter;
         this.endpointPair = endpointPair;
         this.useCache = useCache;
-        this.useCache = true;
         // Both hash sizes derive from the primary endpoint's block size and stay fixed for this
         // scope's lifetime.
         int broker = endpointPair.GetPrimary().GetBlockSize();
