@@ -967,7 +967,7 @@ internal sealed class ComparisonReportHelper : IUdComparisonReportHelper
 					{
 						using (MemoryStream memoryStream = new MemoryStream())
 						{
-							manager.GenerateCompareReport(context, UdReportType.HtmlCompareReport, "Working DB", stream, "RestorePoint DB", stream2, memoryStream, UdComparisonFlags.AlterProcedureAsBlock);
+							manager.GenerateCompareReport(context, UdReportType.HtmlCompareReport, "RestorePoint DB", stream, "Working DB", stream2, memoryStream, UdComparisonFlags.AlterProcedureAsBlock);
 							bool flag4 = memoryStream.Length > 0L;
 							if (flag4)
 							{
