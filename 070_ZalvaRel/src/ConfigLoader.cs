@@ -28,6 +28,7 @@ internal sealed class ConfigLoader
 		this.navigator = xml.CreateNavigator();
 		this.m_namespaceManager = new System.Xml.XmlNamespaceManager(navigator.NameTable);
 		this.m_namespaceManager.AddNamespace("aiy", "http://www.nec.co.jp/ud/Settings");
+		this.m_namespaceManager.AddNamespace("ud", "http://www.nec.co.jp/ud/Settings");
 		this.m_namespaceManager.AddNamespace("aix", "http://www.nec.co.jp/teltelor_manager/Settings");
 	}
 
