@@ -33,7 +33,6 @@ sealed class CustomReportProgram : IUdCustomReportProgram {
 		// The submenus are rebuilt on each opening, so newly stored or deleted queries show
 		// without a restart.
 		menu.DropDownOpening += (sender, e) => SetupMenu(transaction, command, menu.DropDown.Items);
-		menu.DropDownClosed += (sender, e) => EditQueries();
 	}
 
 	#region Utility methods.
