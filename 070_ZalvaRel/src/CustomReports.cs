@@ -179,6 +179,7 @@ internal sealed class ReportOptionsControl : Form
         {
             _deviceNamesListView.EndUpdate();
             _deviceNamesListView.ItemChecked += OnDeviceTemplateCheckedItemChanged;
+            AdjustButtonStates();
         }
     }
 
