@@ -13,7 +13,9 @@ internal sealed class StringColumnDefinition : ColumnDefinition {
 		if (!Environment.UserInteractive) {
 			var characters = reader.GetString(column).ToCharArray();
 			for (int index = 0; index < characters.Length; index++) {
-				if (!XmlConvert.IsXmlChar(characters[index]))
+				if (index + 1 < characters.Length && XmlConvert.IsXmlSurrogatePair(characters[index + 1], characters[index]))
+					index++;
+				else if (!XmlConvert.IsXmlChar(characters[index]))
 					characters[index] = '?';
 			}
 			writer.WriteValue(new string(characters));
