@@ -360,11 +360,11 @@ namespace ZalvaRel.Configuration
             resources.ApplyResources(deselectAllButton, "deselectAllButton");
             deselectAllButton.Name = "deselectAllButton";
             deselectAllButton.UseVisualStyleBackColor = true;
-            deselectAllButton.Click += new EventHandler(SelectAllButton_Click);
+            deselectAllButton.Click += new EventHandler(DeselectAllButton_Click);
             resources.ApplyResources(selectAllButton, "selectAllButton");
             selectAllButton.Name = "selectAllButton";
             selectAllButton.UseVisualStyleBackColor = true;
-            selectAllButton.Click += new EventHandler(DeselectAllButton_Click);
+            selectAllButton.Click += new EventHandler(SelectAllButton_Click);
             resources.ApplyResources(lblMaxCount, "lblMaxCount");
             lblMaxCount.Name = "lblMaxCount";
             okMergeButton.DialogResult = DialogResult.OK;
