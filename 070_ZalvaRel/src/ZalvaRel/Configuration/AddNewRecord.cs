@@ -77,6 +77,15 @@ namespace ZalvaRel.Configuration
         }
 
         /// <summary>
+        /// Parses a position box, returning -1 when the text is not a valid int.
+        /// </summary>
+        private static int ParsePos(string text)
+        {
+            int value;
+            return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : -1;
+        }
+
+        /// <summary>
         /// Handles the Click event of the btOK control.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
@@ -87,8 +96,8 @@ namespace ZalvaRel.Configuration
             // values in addRecordData.
             addRecordData.addType = recordType;
             // An empty box becomes -1, which the checks below treat as a missing position.
-            addRecordData.fromRange = (!string.IsNullOrEmpty(tbItemPos.Text)) ? Convert.ToInt32(tbItemPos.Text, CultureInfo.InvariantCulture) : -1;
-            addRecordData.toRange = (!string.IsNullOrEmpty(tbItemRangeTo.Text)) ? Convert.ToInt32(tbItemRangeTo.Text, CultureInfo.InvariantCulture) : -1;
+            addRecordData.fromRange = (!string.IsNullOrEmpty(tbItemPos.Text)) ? ParsePos(tbItemPos.Text) : -1;
+            addRecordData.toRange = (!string.IsNullOrEmpty(tbItemRangeTo.Text)) ? ParsePos(tbItemRangeTo.Text) : -1;
 
             // nrFirst needs no position, so it is accepted with whatever the boxes hold, usually
             // -1.
