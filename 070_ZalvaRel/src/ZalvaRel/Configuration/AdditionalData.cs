@@ -127,7 +127,7 @@ namespace ZalvaRel.Configuration
             foreach (AdditionalDeviceData devData in DeviceData)
             {
                 // int value always
-                if (Convert.ToInt16(devData.ParamValue, CultureInfo.InvariantCulture) == paramValue)
+                if (Convert.ToInt32(devData.ParamValue, CultureInfo.InvariantCulture) == paramValue)
                 {
                     result = devData;
                     return true;
