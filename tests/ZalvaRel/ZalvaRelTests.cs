@@ -192,6 +192,16 @@ namespace ZalvaRelTests
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }
         }
+
+        /// <summary>
+        /// A date converted to a type other than string goes to the base converter, which refuses it.
+        /// </summary>
+        [Fact]
+        public void Date_converter_refuses_a_non_string_destination()
+        {
+            var converter = new ZalvaRel.Configuration.DateConverter();
+            Assert.Throws<NotSupportedException>(() => converter.ConvertTo(null, null, new DateTime(2024, 1, 2), typeof(int)));
+        }
     
         /// <summary>
         /// Comparing two device reports lists what differs per device, and a device found on one

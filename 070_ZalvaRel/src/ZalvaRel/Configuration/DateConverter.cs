@@ -17,9 +17,9 @@ namespace ZalvaRel.Configuration
         {
             DateTime dt;
 
-            // AssumeUniversal treats input with no zone as UTC, and the result is converted to
-            // local time, so a midnight input can gain a time of day and be rejected.
-            if (false == DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces | DateTimeStyles.AssumeUniversal, out dt))
+            // AssumeUniversal treats input with no zone as UTC, and AdjustToUniversal keeps the
+            // result in UTC, so a midnight input keeps a time of day of zero.
+            if (false == DateTime.TryParse(value, CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces | DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out dt))
                 return false;
 
             if (0 != dt.TimeOfDay.Ticks)
@@ -43,7 +43,7 @@ namespace ZalvaRel.Configuration
             }
             else
             {
-                return base.ConvertTo(value, destinationType);
+                return base.ConvertTo(context, culture, value, destinationType);
             }
         }
 
