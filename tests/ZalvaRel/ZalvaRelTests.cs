@@ -202,6 +202,17 @@ namespace ZalvaRelTests
             var converter = new ZalvaRel.Configuration.DateConverter();
             Assert.Throws<NotSupportedException>(() => converter.ConvertTo(null, null, new DateTime(2024, 1, 2), typeof(int)));
         }
+
+        /// <summary>
+        /// Class names that mix upper and lower case are all found in the class list.
+        /// </summary>
+        [Fact]
+        public void Loader_context_finds_each_class_of_a_mixed_case_list()
+        {
+            ZalvaRel.Configuration.ILoaderContext context = new ZalvaRel.Configuration.DefaultLoaderContext("Zone alarm Beta", 0, false, null);
+            Assert.All(new[] { "alarm", "Beta", "Zone" }, name => Assert.True(context.IsClassDefined(name)));
+            Assert.False(context.IsClassDefined("gamma"));
+        }
     
         /// <summary>
         /// Comparing two device reports lists what differs per device, and a device found on one

@@ -34,8 +34,8 @@ namespace ZalvaRel.Configuration
                 // not depend on input order and BinarySearch can be used.
                 var s = classes.Split(new[] { ' ', '\t', '\r', '\n' }).Where(x => false == string.IsNullOrEmpty(x)).ToArray();
 
-                // Default string sorting is culture-aware while the search below is ordinal, so a
-                // lookup can fail for names whose order differs between the two.
+                // Default string sorting is culture-aware, so the search below uses the same
+                // default comparer.
                 Array.Sort(s);
                 _classes = s;
             }
@@ -94,7 +94,7 @@ namespace ZalvaRel.Configuration
             if (null == _classes || string.IsNullOrEmpty(name))
                 return true;
 
-            int result = Array.BinarySearch(_classes, name, StringComparer.Ordinal);
+            int result = Array.BinarySearch(_classes, name, Comparer<string>.Default);
             return 0 <= result;
         }
 
