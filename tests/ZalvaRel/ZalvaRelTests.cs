@@ -213,6 +213,21 @@ namespace ZalvaRelTests
             Assert.All(new[] { "alarm", "Beta", "Zone" }, name => Assert.True(context.IsClassDefined(name)));
             Assert.False(context.IsClassDefined("gamma"));
         }
+
+        /// <summary>
+        /// Selecting on a device list that holds no rows leaves it without a selection.
+        /// </summary>
+        [Fact]
+        public void Empty_device_list_selects_nothing()
+        {
+            using (var listBox = new System.Windows.Forms.ListBox())
+            {
+                var list = new ZalvaRel.Configuration.DevicesList(new ListLog(), listBox, null, null, null, null, null, false);
+                list.SelectItem(3);
+                list.SelectItems(new[] { 3 });
+                Assert.Equal(-1, listBox.SelectedIndex);
+            }
+        }
     
         /// <summary>
         /// Comparing two device reports lists what differs per device, and a device found on one

@@ -248,7 +248,10 @@ namespace ZalvaRel.Configuration
 			}
 			m_listControl.BeginUpdate();
 			m_listControl.ClearSelected();
-			m_listControl.SelectedIndex = selectedIndex;
+			if (m_listControl.Items.Count > 0)
+			{
+				m_listControl.SelectedIndex = selectedIndex;
+			}
 			m_listControl.Invalidate();
 			m_listControl.Refresh();
 			m_listControl.EndUpdate();
@@ -270,7 +273,7 @@ namespace ZalvaRel.Configuration
 				}
 			}
 			// If nothing matched, the first item is selected so the selection is never empty.
-			if (num == 0)
+			if (num == 0 && m_listControl.Items.Count > 0)
 			{
 				m_listControl.SelectedIndex = 0;
 			}
