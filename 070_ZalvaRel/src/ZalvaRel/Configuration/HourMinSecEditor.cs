@@ -84,13 +84,13 @@ namespace ZalvaRel.Configuration
                     this.textBoxModel.Text = ((string)typeConverter.ConvertTo((ITypeDescriptorContext)null, (System.Globalization.CultureInfo)null, value, typeof(string)));
                 else
                     this.textBoxModel.Text = this.trackBarHours.Value.ToString("00") + ":" + this.trackBarMinutes.Value.ToString("00") + ":" + this.trackBarSeconds.Value.ToString("00") + StringResources.mp(-649237194);
-                // The value is read as a count of seconds, e.g. 3725 gives 1 h 2 min 5 s. Only the
-                // Hours component is used, so whole days are dropped: 90000 s gives 1 h.
+                // The value is read as a count of seconds, e.g. 3725 gives 1 h 2 min 5 s. Whole
+                // days are counted as hours: 90000 s gives 25 h.
                 TimeSpan timeSpan = TimeSpan.FromSeconds((double)Convert.ToInt32(value));
                 // The TrackBar throws ArgumentOutOfRangeException when Value is outside
                 // Minimum..Maximum, so the ranges must be set before these assignments. Each
                 // change raises ValueChanged, which rewrites the text box.
-                this.trackBarHours.Value = timeSpan.Hours;
+                this.trackBarHours.Value = (int)timeSpan.TotalHours;
                 this.trackBarMinutes.Value = timeSpan.Minutes;
                 this.trackBarSeconds.Value = timeSpan.Seconds;
             }
