@@ -299,7 +299,7 @@ namespace ZalvaRel.Configuration
 		            Type defType = propBag.TypeMaker.GetDefType(spec.TypeName);
 		            // An empty or DBNull value yields an empty string. Otherwise the stored number
 		            // is shown as the enum member name.
-		            reportItem.value = defType == (Type) null || spec.Value is System.DBNull ||
+		            reportItem.value = defType == (Type) null || spec.Value == null || spec.Value is System.DBNull ||
 		                               spec.Value.ToString() == string.Empty
 		                ? string.Empty
 		                : Enum.GetName(defType, Convert.ToInt32(spec.Value));
