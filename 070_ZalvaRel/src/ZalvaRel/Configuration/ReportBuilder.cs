@@ -421,7 +421,7 @@ namespace ZalvaRel.Configuration
 
                    if (x.ToString().Length == 0)
                        {
-                           return;
+                           continue;
                        }
 
                    if (t.DevType == "UPS")
@@ -436,7 +436,7 @@ namespace ZalvaRel.Configuration
                     // -32768..32767.
                     if(additionalGridData.FindDeviceDataByParam(Convert.ToInt16(x, System.Globalization.CultureInfo.InvariantCulture), out a))
                     {
-                       reportItems.Clear();
+                       reportItems = new List<ReportItem>();
                        // A clone is used so the original builder keeps the properties of t's own
                        // type for the following rows.
                        PropertyBuilder newpb = pb.Clone() as PropertyBuilder;
