@@ -142,10 +142,8 @@ namespace ZalvaRel.Configuration {
 				if (iter.SubProperty == null) {
 					//Если настройки не имеют Subproperties - простое сравнение строк
 					if (_checkCase.Checked) {
-						// This overload builds a regex with IgnoreCase, so matching ignores case
-						// on this path too. The typed text is placed into the pattern unescaped,
-						// so regex metacharacters act as syntax, and a malformed pattern throws
-						// into the catch in _btnSearch_Click.
+						// This overload builds a case-sensitive regex. The typed text is escaped
+						// before it is placed into the pattern, so it is matched literally.
 						if (FindSettingsName(iter.GetValue(), text)) {
 							FindSettingsForShow(iter, entry.Key.Caption, found);
 						}
@@ -162,6 +160,9 @@ namespace ZalvaRel.Configuration {
 					if (_checkCase.Checked) {
 						if (FindSettingsName(iter.GetValue(), text)) {
 							FindSettingsForShow(iter, entry.Key.Caption, found);
+						}
+						else {
+							FindSettingsForShowInSubproperty(iter.SubProperty, text, entry.Key.Caption, found);
 						}
 					}
 					else {
@@ -209,11 +210,10 @@ namespace ZalvaRel.Configuration {
 		private bool FindSettingsName(string value, string pattern) {
 			string regexPattern = string.Format(
 				StringResources.mp(-649234991),
-				pattern);
+				Regex.Escape(pattern));
 			bool result = Regex.IsMatch(
 				value,
 				regexPattern,
-				RegexOptions.IgnoreCase |
 				RegexOptions.CultureInvariant);
 
 			return result;
