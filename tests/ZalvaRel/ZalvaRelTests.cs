@@ -307,6 +307,16 @@ namespace ZalvaRelTests
             Assert.Equal(new[] { "span", "title", "td" }, XElement.Parse(output.ToString()).Elements().Select(e => e.Name.LocalName));
         }
 
+        /// <summary>
+        /// A select without conditions ends at its table, and an IN list is built from a LINQ sequence.
+        /// </summary>
+        [Fact]
+        public void Sql_builder_takes_blank_conditions_and_a_linq_sequence()
+        {
+            Assert.EndsWith(" Zones", ZalvaRel.Configuration.SqlCommandBuilder.BuildSelectSQLCommand("Zones", "Name", string.Empty, null));
+            Assert.EndsWith("1,2)", ZalvaRel.Configuration.SqlCommandBuilder.BuildINConditions("Zones.Id", new[] { 1, 2 }.Select(i => i)));
+        }
+
         private static Stream Delta(UdDeviceTemplateManager manager, string template)
         {
             var buffer = new MemoryStream();

@@ -18,12 +18,15 @@ namespace ZalvaRel.Configuration {
 	    /// <param name="orderField">Поле (может быть пустым)</param>
 	    /// <returns>Select-запрос</returns>
 		public static string BuildSelectSQLCommand(string tblName, string fields, string conditions, string orderField) {
-	        // The parts are joined with single spaces. conditions is always appended, even when it
-	        // is empty.
+	        // The parts are joined with single spaces. The condition clause is added only when
+	        // conditions is not blank.
 	        var command = new StringBuilder(StringResources.mp(-649238452));
 		    var commandBuilder = command.Append(' ').Append(fields).Append(' ').Append(StringResources.mp(-649234848))
-		        .Append(' ').Append(tblName).Append(' ').Append(StringResources.mp(-649234819))
-		        .Append(' ').Append(conditions);
+		        .Append(' ').Append(tblName);
+		    if (!string.IsNullOrWhiteSpace(conditions)) {
+		        commandBuilder.Append(' ').Append(StringResources.mp(-649234819))
+		            .Append(' ').Append(conditions);
+		    }
 
 	        // The ordering clause is added only for a non-blank field name.
 	        if (!string.IsNullOrWhiteSpace(orderField)) {
@@ -126,7 +129,6 @@ namespace ZalvaRel.Configuration {
             var command = new StringBuilder(fullKeyField).Append(StringResources.mp(-649234626));
 		    var enumerator = itemsList.GetEnumerator();
 
-            enumerator.Reset();
 	        if (enumerator.MoveNext()) {
 	            command.Append(enumerator.Current.ToString());
 
