@@ -131,9 +131,9 @@ namespace ZalvaRel.Configuration
 		{
 			if (this.typeConverter != null)
 			{
-				// This path uses the converter's context-free ConvertFrom and casts the result
-				// directly to int.
-				this.trackBar.Value = (int) this.typeConverter.ConvertFrom(this.defaultValue);
+				// This path converts the default's string form through the converter, then to int,
+				// as the constructor does for the bounds.
+				this.trackBar.Value = Convert.ToInt32(this.typeConverter.ConvertFrom(null, null, this.defaultValue.ToString()));
 				return;
 			}
 			this.trackBar.Value = Convert.ToInt32(this.defaultValue);
