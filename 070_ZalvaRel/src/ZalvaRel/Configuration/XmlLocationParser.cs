@@ -48,7 +48,7 @@ public sealed class XmlLocationParser
                 
                 foreach (var childNode in node1.ChildNodes)
                 {
-                    if (childNode is not XmlNode childNode1)
+                    if (childNode is not XmlElement childNode1)
                     {
                         continue;
                     }
