@@ -317,6 +317,23 @@ namespace ZalvaRelTests
             Assert.EndsWith("1,2)", ZalvaRel.Configuration.SqlCommandBuilder.BuildINConditions("Zones.Id", new[] { 1, 2 }.Select(i => i)));
         }
 
+        /// <summary>
+        /// A configuration with a comment in a device's options block loads; a field without min and
+        /// max gives 0 and 0, and the custom delete commands in the configuration's namespace are read.
+        /// </summary>
+        [Fact]
+        public void Property_parser_reads_comments_missing_bounds_and_custom_commands()
+        {
+            var parser = new ZalvaRel.Configuration.XmlPropertyParser(new ListLog(), new MemoryStream(Encoding.UTF8.GetBytes(
+                "<entities xmlns='urn:t'><device name='Zone' table='Zones'><customDelete><storedProcedure>DeleteZone</storedProcedure></customDelete>" +
+                "<options><!-- delay --><name>Zones.Delay</name></options></device></entities>")),
+                new ZalvaRel.Configuration.DefaultLoaderContext(null, 0, false, null), null, "urn:t");
+
+            ZalvaRel.Configuration.TPair minMax = parser.GetMinMaxValue("Zone", "Zones.Delay", out _);
+            Assert.Equal(new[] { 0, 0 }, new[] { minMax.first, minMax.second });
+            Assert.Equal(new[] { "DeleteZone" }, parser.GetDeviceCustomDelete("Zone"));
+        }
+
         private static Stream Delta(UdDeviceTemplateManager manager, string template)
         {
             var buffer = new MemoryStream();

@@ -175,11 +175,11 @@ namespace ZalvaRel.Configuration
 			// ZALVAREL-798: Pokud Máme min a max jako číslo (nepodařilo se ho číslo převést) -> chyba
 			if (NodesWork(rootNode.Nodes, fieldName, ref propertyData))
 			{
-				// Min and Max default to an empty string and Convert.ToInt32 turns that into 0. So
+				// Min and Max default to an empty string, which is read as 0. So
 				// a field found without min/max yields 0/0, not -1/-1, and non-numeric text throws
 				// a FormatException.
-				minMax.first = Convert.ToInt32(propertyData.Min);
-				minMax.second = Convert.ToInt32(propertyData.Max);
+				minMax.first = string.IsNullOrEmpty(propertyData.Min) ? 0 : Convert.ToInt32(propertyData.Min);
+				minMax.second = string.IsNullOrEmpty(propertyData.Max) ? 0 : Convert.ToInt32(propertyData.Max);
 			}
 
 			return minMax;
@@ -514,7 +514,7 @@ namespace ZalvaRel.Configuration
 
 			foreach (XmlNode node in rootNode.ChildNodes)
 			{
-				if (!IsConditionalsTrue(node))
+				if (node.NodeType != XmlNodeType.Element || !IsConditionalsTrue(node))
 				{
 					continue;
 				}
@@ -658,6 +658,10 @@ namespace ZalvaRel.Configuration
 
 					    foreach (XmlNode nOptionItem in nlOptions)
 						{
+							if (nOptionItem.NodeType != XmlNodeType.Element)
+							{
+								continue;
+							}
 							// Option groups without a dependence attribute are skipped entirely.
 							// An empty dependence="" makes the options unconditional.
 							XmlNode nAttributeDependenceOnOptionItem = nOptionItem.Attributes.GetNamedItem("dependence");
@@ -673,7 +677,7 @@ namespace ZalvaRel.Configuration
 
 								foreach (XmlNode xOption in nlOptionList)
 								{
-									if (!IsConditionalsTrue(xOption))
+									if (xOption.NodeType != XmlNodeType.Element || !IsConditionalsTrue(xOption))
 									{
 										continue;
 									}
@@ -900,9 +904,8 @@ namespace ZalvaRel.Configuration
 
 		private string[] LoadCustomCommand(XmlNode rootNode, string customName)
 		{
-			// customName has no "ns:" prefix, so this matches only an element in no namespace,
-			// while storedProcedure below requires the ns namespace.
-			var xmlMain = rootNode.SelectSingleNode(customName, namespaceManager);
+			// customName is looked up in the ns namespace, as is storedProcedure below.
+			var xmlMain = rootNode.SelectSingleNode("ns:" + customName, namespaceManager);
 			if (xmlMain == null)
 			{
 				return null;
