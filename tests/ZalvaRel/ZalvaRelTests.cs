@@ -334,6 +334,31 @@ namespace ZalvaRelTests
             Assert.Equal(new[] { "DeleteZone" }, parser.GetDeviceCustomDelete("Zone"));
         }
 
+        /// <summary>
+        /// A custom report program is found by the Id of its map in the package the provider loads.
+        /// </summary>
+        [Fact]
+        public void Custom_reports_manager_finds_a_program_by_its_map_id()
+        {
+            var manager = new ZalvaRel.CustomReports.UdCustomReportsManager(new ListLog(), new ReportsProvider());
+
+            Assert.NotNull(manager.LoadProgram("zones"));
+            Assert.Null(manager.LoadProgram("doors"));
+        }
+
+        private sealed class ReportsProvider : ZalvaRel.CustomReports.IUdCustomReportsProvider
+        {
+            public System.Xml.XPath.XPathDocument LoadPrograms() => new System.Xml.XPath.XPathDocument(new StringReader(
+                "<uapc:uapc-package xmlns:uapc='urn:uapc'><uapc:technical-schemas><uapc:map Id='zones'/></uapc:technical-schemas></uapc:uapc-package>"));
+            public void Log(Exception exception) { }
+            public IUdConfiguration GetConfiguration() => throw new NotSupportedException();
+            public string FormatDescription(string textIdentifier) => textIdentifier;
+            public string FormatValue(string typeIdentifier, string value) => value;
+            public System.Data.IDbConnection CreateDatabaseConnection() => throw new NotSupportedException();
+            public void PrepareReportQuery(System.Data.IDbCommand command, string reportType) { }
+            public string GetDeviceInfo(ZalvaRel.CustomReports.UdCustomReportDeviceInfo info) => string.Empty;
+        }
+
         private static Stream Delta(UdDeviceTemplateManager manager, string template)
         {
             var buffer = new MemoryStream();

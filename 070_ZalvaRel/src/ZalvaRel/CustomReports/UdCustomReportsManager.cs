@@ -42,9 +42,8 @@ namespace ZalvaRel.CustomReports {
 			}
 
 			XPathNavigator xpathNavigator = cache.CreateNavigator();
-			// The uapc prefix has no namespace manager here, so this query depends on how
-			// XPathNavigator.Select handles an unbound prefix.
-			XPathNodeIterator iterator = xpathNavigator.Select("/uapc:uapc-package/uapc:technical-schemas/uapc:map/@Id");
+			// No namespace manager is available here, so the query matches elements by local name.
+			XPathNodeIterator iterator = xpathNavigator.Select("/*[local-name()='uapc-package']/*[local-name()='technical-schemas']/*[local-name()='map']/@Id");
 			while(iterator.MoveNext()) {
 				xpathNavigator = iterator.Current;
 				if(StringComparer.Ordinal.Equals(xpathNavigator.Value, id)) {
