@@ -359,6 +359,28 @@ namespace ZalvaRelTests
             public string GetDeviceInfo(ZalvaRel.CustomReports.UdCustomReportDeviceInfo info) => string.Empty;
         }
 
+        /// <summary>
+        /// A device on both sides is reported by its own timelines, one entry per one-sided timeline,
+        /// and the report keeps its stylesheet instruction.
+        /// </summary>
+        [Fact]
+        public void Report_comparer_reports_a_device_found_on_both_sides()
+        {
+            var left = new XmlDocument();
+            left.LoadXml("<Report><Device device='P'/><Device device='Z1'><Timeline name='a'><Value>1</Value></Timeline></Device></Report>");
+            var right = new XmlDocument();
+            right.LoadXml("<Report><Device device='P'/><Device device='Z1'><Timeline name='b'><Value>1</Value></Timeline></Device></Report>");
+            var output = new MemoryStream();
+
+            new XmlReportComparer(new ListLog(), "stored", "panel", left, right, output).Process(
+                new KeyValuePair<string, string>("Panel", "P"), new[] { new KeyValuePair<string, string>("Zone 1", "Z1") });
+
+            XDocument report = XDocument.Parse(Encoding.UTF8.GetString(output.ToArray()).TrimStart('\uFEFF'));
+            Assert.Contains(report.Nodes().OfType<XProcessingInstruction>(), pi => pi.Target == "xml-stylesheet");
+            XElement zone1 = report.Root.Elements("Device").Single(d => (string)d.Attribute("name") == "Zone 1");
+            Assert.Equal(new[] { "a", "b" }, zone1.Elements("Timeline").Select(t => (string)t.Attribute("name")));
+        }
+
         private static Stream Delta(UdDeviceTemplateManager manager, string template)
         {
             var buffer = new MemoryStream();

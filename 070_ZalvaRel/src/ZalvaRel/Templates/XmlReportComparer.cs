@@ -82,9 +82,9 @@ namespace ZalvaRel.Templates
                     AppendResult(ref compare, device.Key, device.Value);
                 }
 
-                // Clearing the document lets Process be called again without old Compare elements
-                // building up. It also removes any other top-level nodes.
-                _report.RemoveNodes();
+                // Removing the previous root lets Process be called again without old Compare elements
+                // building up. The stylesheet instruction stays in place.
+                _report.Elements().Remove();
                 _report.Add(compare);
 
                 // The report is first saved unformatted and then reloaded into an XmlDocument. The
@@ -254,10 +254,10 @@ namespace ZalvaRel.Templates
 
         List<XmlNodePair> Compare(XElement left, XElement right)
         {
-            // An XPath expression starting with // searches from the document root, not from the
-            // given element. Both sides therefore see every Timeline in their whole document.
-            var leftTimeline = left.XPathSelectElements("//Timeline");
-            var rightTimeline = right.XPathSelectElements("//Timeline");
+            // The leading dot makes the search start from the given element, so each side sees
+            // only the Timeline descendants of that element.
+            var leftTimeline = left.XPathSelectElements(".//Timeline");
+            var rightTimeline = right.XPathSelectElements(".//Timeline");
 
             // This pairs every left timeline with every right timeline whose name differs, so it
             // grows as n*m. For example, left {A,B} and right {A,C} yield (A,C), (B,A) and (B,C),
@@ -306,9 +306,9 @@ namespace ZalvaRel.Templates
         void AppendBranch(ref XElement compare, XElement left, XElement right)
         {
             // XML names are case-sensitive, so this matches only direct children spelled
-            // "TimeLine". The XPath queries elsewhere use "Timeline".
-            var timelineLeft = left.Elements("TimeLine");
-            var timelineRight = right.Elements("TimeLine");
+            // "Timeline", as the XPath queries elsewhere do.
+            var timelineLeft = left.Elements("Timeline");
+            var timelineRight = right.Elements("Timeline");
 
             var join1 = from l in timelineLeft
                         from r in timelineRight
