@@ -1327,6 +1327,7 @@ namespace ZENBEZA.Utilities.common
             Date = date;
             Size = size;
             AlarmType = alarmType;
+            PartNumber = partNumber;
             NextImageId = nextImageId;
         }
 
