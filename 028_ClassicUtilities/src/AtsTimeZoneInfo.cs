@@ -207,7 +207,7 @@ namespace Classic.Utilities
 			if (start < end)
 				return utc >= start && utc < end;
 			else
-				return start > end && (utc < start && utc >= end);
+				return start > end && (utc >= start || utc < end);
 		}
 		private DateTime StartTime(int year)
 		{
