@@ -48,5 +48,11 @@ namespace BraleNix.Utilities
         {
             get { return _status; }
         }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("status", (short)_status);
+        }
     }
 }
