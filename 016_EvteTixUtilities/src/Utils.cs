@@ -1452,6 +1452,13 @@ namespace EvteTix.Utilities {
                 return this.status;
             }
         }
+
+        public override void GetObjectData(SerializationInfo info,
+                StreamingContext context) {
+            base.GetObjectData(info, context);
+            info.AddValue("Control state when the exception is thrown",
+                (short)this.status);
+        }
     }
 
     /// <summary>
