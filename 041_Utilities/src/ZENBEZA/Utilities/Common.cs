@@ -478,6 +478,7 @@ namespace ZENBEZA.Utilities
             m_selectedItems = new List<int>();
 
             m_checkedList.SelectedIndexChanged += OnSelectedIndexChanged;
+            m_checkedList.ItemCheck += OnItemCheck;
             m_checkedList.CheckOnClick = true;
             Point loc = m_btnSelectAll.Location;
             m_checkedList.Location = new Point(loc.X, loc.Y + m_btnSelectAll.Height + 2);
@@ -575,6 +576,14 @@ namespace ZENBEZA.Utilities
         private void OnSelectedIndexChanged(object x, EventArgs y)
         {
             UpdateSelection();
+        }
+
+        private void OnItemCheck(object x, ItemCheckEventArgs y)
+        {
+            LocationItemData ld = m_items[y.Index];
+            m_selectedItems.Remove(ld.Id);
+            if (y.NewValue == CheckState.Checked)
+                m_selectedItems.Add(ld.Id);
         }
 
         private void OnSelectAllClick(object x, EventArgs y)
