@@ -50,7 +50,7 @@ internal class SensorIdDialog : SensorOutputForm
         if (mFieldsData["DGPN"] != null)
         {
             // Shows the stored number as uppercase hex without a prefix.
-            IdTextBox.Text = string.Format("{0:X}", mFieldsData["DGPN"]);
+            IdTextBox.Text = string.Format("{0:X6}", mFieldsData["DGPN"]);
         }
     }
 
