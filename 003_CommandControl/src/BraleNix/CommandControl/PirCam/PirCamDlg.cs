@@ -71,6 +71,7 @@ namespace BraleNix.CommandControl.PirCam
         internal PirCamDlg(UdPluginApi.Utilities.IUdFailureLog log, Func<DateTime, DateTime> convertToLocalTime)
         {
             this.log = log;
+            this.convertToLocalTime = convertToLocalTime;
             this.InitializeComponent();
             this.status = new ViewBinder(this.log, this);
             this.status.AddStateChangedHandler(this.OnPirCamStatusLoad);
@@ -82,6 +83,7 @@ namespace BraleNix.CommandControl.PirCam
         private static readonly object errorEvent = new object();
         private static readonly object completedEvent = new object();
         private static readonly object progressEvent = new object();
+        private static readonly object statusEvent = new object();
 
         void IEventSource.AddStateChangedHandler(EventHandler handler) => this.status.AddStateChangedHandler(handler);
 
@@ -172,26 +174,25 @@ namespace BraleNix.CommandControl.PirCam
         void IPirCamView.AddViewChangedHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.AddHandler(viewChangedEvent, action);
 
         /// <summary>
-        /// From here the Add/Remove pairs touch the keys unevenly; keep each call as it stands when
-        /// editing, since callers depend on the current pairing.
+        /// Each Add/Remove pair adds to or removes from its own event key.
         /// </summary>
-        void IPirCamView.AddPictureReadyHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.RemoveHandler(viewChangedEvent, action);
+        void IPirCamView.AddPictureReadyHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.AddHandler(pictureReadyEvent, action);
 
-        void IPirCamView.RemovePictureReadyHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.AddHandler(pictureReadyEvent, action);
+        void IPirCamView.RemovePictureReadyHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.RemoveHandler(pictureReadyEvent, action);
 
-        void IPirCamView.AddErrorHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.RemoveHandler(pictureReadyEvent, action);
+        void IPirCamView.AddErrorHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.AddHandler(errorEvent, action);
 
-        void IPirCamView.RemoveErrorHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.AddHandler(errorEvent, action);
+        void IPirCamView.RemoveErrorHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.RemoveHandler(errorEvent, action);
 
-        void IPirCamView.AddCompletedHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.RemoveHandler(errorEvent, action);
+        void IPirCamView.AddCompletedHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.AddHandler(completedEvent, action);
 
-        void IPirCamView.RemoveCompletedHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.AddHandler(completedEvent, action);
+        void IPirCamView.RemoveCompletedHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.RemoveHandler(completedEvent, action);
 
-        void IPirCamView.AddProgressHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.RemoveHandler(completedEvent, action);
+        void IPirCamView.AddProgressHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.AddHandler(progressEvent, action);
 
-        void IPirCamView.RemoveProgressHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.AddHandler(progressEvent, action);
+        void IPirCamView.RemoveProgressHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.RemoveHandler(progressEvent, action);
 
-        void IPirCamView.AddStatusHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.RemoveHandler(progressEvent, action);
+        void IPirCamView.AddStatusHandler(EventHandler<PirCamViewSelectionEventArgs> action) => this.Events.AddHandler(statusEvent, action);
 
         void IPirCamView.AddImageEncoder(Func<Image, byte[]> func) => this.getImageJpgBytes += func;
 
@@ -222,7 +223,7 @@ namespace BraleNix.CommandControl.PirCam
 
         private void ShowCachedPicture(PirCamViewSelectionEventArgs args)
         {
-            // Nothing is shown until HandleObject has supplied a time converter.
+            // Nothing is shown until a time converter has been supplied.
             if (this.convertToLocalTime == null) return;
             if (args.Picture == null) return;
             this.picture = args.Picture;
@@ -536,7 +537,7 @@ namespace BraleNix.CommandControl.PirCam
 
         private void OnLoad(object sender, EventArgs e)
         {
-            // Built on load, so convertToLocalTime must already be set by HandleObject or a null
+            // Built on load, so convertToLocalTime must already be set by the constructor or HandleObject or a null
             // converter is passed on.
             this.pirCameraView = new PirCamView(this.log, this.GetImageJpgBytes);
             this.pirCameraView.AddConvertToLocalHandler(this.convertToLocalTime);
