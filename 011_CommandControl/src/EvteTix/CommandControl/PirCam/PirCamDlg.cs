@@ -67,6 +67,7 @@ namespace EvteTix.CommandControl.PirCam
         internal PirCamDlg(UdPluginApi.Utilities.IUdFailureLog log, Func<DateTime, DateTime> convertToLocalTime)
         {
             this.log = log;
+            this.convertToLocalTime = convertToLocalTime;
             this.InitializeComponent();
             this.status = new ViewBinder(this.log, this);
             this.status.AddStateChangedHandler(this.OnPirCamStatusLoad);
@@ -218,7 +219,7 @@ namespace EvteTix.CommandControl.PirCam
 
         private void ShowCachedPicture(PirCamViewSelectionEventArgs args)
         {
-            // Nothing is shown until HandleObject has supplied a time converter.
+            // Nothing is shown until a time converter has been supplied.
             if (this.convertToLocalTime == null) return;
             if (args.Picture == null) return;
             this.picture = args.Picture;
@@ -535,7 +536,7 @@ namespace EvteTix.CommandControl.PirCam
 
         private void OnLoad(object sender, EventArgs e)
         {
-            // Built on load, so convertToLocalTime must already be set by HandleObject or a null
+            // Built on load, so convertToLocalTime must already be set by the constructor or HandleObject or a null
             // converter is passed on.
             this.pirCameraView = new PirCamView(this.log, this.GetImageJpgBytes);
             this.pirCameraView.AddConvertToLocalHandler(this.convertToLocalTime);
