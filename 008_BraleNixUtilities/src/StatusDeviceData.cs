@@ -60,13 +60,14 @@ namespace BraleNix.Utilities
             cloned.Min = this.Min;
             cloned.TableName = this.TableName;
             cloned.NameField = this.NameField;
+            cloned.ReportId = this.ReportId;
             cloned.DeviceList = this.DeviceList;
             cloned.DeviceStatusList = new List<StatusData>();
             cloned.LocationList = this.LocationList;
             cloned.CommandList = this.CommandList;
 
-            // Throws if DeviceStatusList is null. ReportId is not copied, so a clone always has
-            // ReportId 0.
+            // Throws if DeviceStatusList is null. ReportId is copied along with the other
+            // scalar fields.
             foreach (StatusData data in DeviceStatusList)
             {
                 cloned.DeviceStatusList.Add(data.Clone() as StatusData);
