@@ -46,7 +46,7 @@ namespace BraleNix.Utilities
             try
             {
                 // FileMode.Create truncates any existing file first. A failure part way through is
-                // swallowed and can leave a partial file behind.
+                // passed on to the caller and can leave a partial file behind.
                 using (var stream = File.Open(fileName, FileMode.Create))
                 {
                     BinaryFormatter bf = new BinaryFormatter();
@@ -54,8 +54,9 @@ namespace BraleNix.Utilities
                     bf.Serialize(stream, deviceDataList);
                 }
             }
-            catch (Exception /* Could be ignored due to retry capability. */)
+            catch (Exception /* Passed on to the caller, which may retry. */)
             {
+                throw;
             }
         }
 
