@@ -26,6 +26,7 @@ namespace EvteTix.Utilities
             ckList = new CheckedListBox();
             checkedList = new List<int>();
             ckList.SelectedIndexChanged += new EventHandler(ckList_SelectedIndexChanged);
+            ckList.ItemCheck += new ItemCheckEventHandler(ckList_ItemCheck);
             ckList.CheckOnClick = true;
             Point p = btnSelectAll.Location;
             ckList.Location = new Point(p.X, p.Y + btnSelectAll.Height + 2);
@@ -43,10 +44,6 @@ namespace EvteTix.Utilities
 
         }
 
-        /// <summary>
-        /// Reads items[Id - 1], so it is only correct when each item's Id equals its one-based
-        /// position in the list, e.g. Id 3 must sit at index 2.
-        /// </summary>
         public LocationItemData[] GetSelectedItems
         {
             get
@@ -55,7 +52,7 @@ namespace EvteTix.Utilities
                 int res = 0;
                 foreach (int item in checkedList )
                 {
-                    selected[res++] = items[item-1];
+                    selected[res++] = items.Find(data => data.Id == item);
                 }
 
                 return selected;
@@ -139,6 +136,14 @@ namespace EvteTix.Utilities
         private void ckList_SelectedIndexChanged(object sender, EventArgs e)
         {
             ckList_SelectedIndexChanged();
+        }
+
+        private void ckList_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            LocationItemData itemdata = items[e.Index];
+            checkedList.Remove(itemdata.Id);
+            if (e.NewValue == CheckState.Checked)
+                checkedList.Add(itemdata.Id);
         }
 
         private void BtnSelectAll_Click(object sender, EventArgs e)
