@@ -19,6 +19,7 @@ namespace SYTELOR.Utilities
 			this.currentSelectedDevices = new List<int>();
 
 			this.listBox.SelectedIndexChanged += new EventHandler(this.OnIndexChanged_Event);
+			this.listBox.ItemCheck += new ItemCheckEventHandler(this.OnItemCheck_Event);
 			this.listBox.CheckOnClick = true;
 
 			System.Drawing.Point containerLocation = this.btnSelectAll.Location;
@@ -122,6 +123,14 @@ namespace SYTELOR.Utilities
 		private void OnIndexChanged_Event(object sender, EventArgs e)
 		{
 			this.OnIndexChanged_Event();
+		}
+
+		private void OnItemCheck_Event(object sender, ItemCheckEventArgs e)
+		{
+			LocationItemData locData = this.locationList[e.Index];
+			this.currentSelectedDevices.Remove(locData.Id);
+			if (e.NewValue == CheckState.Checked)
+				this.currentSelectedDevices.Add(locData.Id);
 		}
 
 		private void OnSelectAll_Event(object sender, EventArgs e)
