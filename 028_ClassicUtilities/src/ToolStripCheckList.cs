@@ -23,6 +23,7 @@ namespace Classic.Utilities
             _chkList = new CheckedListBox();
             _selectedIndexes = new List<int>();
             _chkList.SelectedIndexChanged += _chkList_SelectedIndexChanged;
+            _chkList.ItemCheck += _chkList_ItemCheck;
             _chkList.CheckOnClick = true;
             Point pos = btSelect.Location;
             _chkList.Location = new Point(pos.X, pos.Y + btSelect.Height + 2);
@@ -106,6 +107,14 @@ namespace Classic.Utilities
         private void _chkList_SelectedIndexChanged(object sender, EventArgs e)
         {
             _chkList_SelectedIndexChanged();
+        }
+
+        private void _chkList_ItemCheck(object sender, ItemCheckEventArgs e)
+        {
+            LocationItemData val = _chkListSource[e.Index];
+            _selectedIndexes.Remove(val.Id);
+            if (e.NewValue == CheckState.Checked)
+                _selectedIndexes.Add(val.Id);
         }
 
         private void btSelect_Click(object sender, EventArgs e)
