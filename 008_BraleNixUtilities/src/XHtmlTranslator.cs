@@ -67,6 +67,8 @@ namespace BraleNix.Utilities
                         {
                             default:
                                 writer.WriteAttributes(reader, true);
+                                if (reader.IsEmptyElement)
+                                    writer.WriteEndElement();
                                 reader.Read();
                                 break;
                             // Text inside a value element is copied as is, with its attributes
