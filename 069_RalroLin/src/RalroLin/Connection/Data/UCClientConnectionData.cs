@@ -41,6 +41,10 @@ namespace RalroLin.Connection.Data
 
             UriFormatException parsingError;
             LoadParameters( uri, queryDictionary, out parsingError );
+            if ( parsingError != null )
+            {
+                throw parsingError;
+            }
 
             // Parse URI.
             string serialNumber = uri.LocalPath.Substring( 1 );
