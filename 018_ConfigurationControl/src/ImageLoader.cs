@@ -22,11 +22,15 @@ internal class ImageLoader
 		internal static Image LoadImage(string s)
 		{
 			// Resource names are the namespace prefix plus the bare name with no extension; an
-			// unknown name returns a null stream and Bitmap then throws.
+			// unknown name returns a null stream and loading then throws.
 			using (var s2 = Assembly.GetExecutingAssembly().GetManifestResourceStream("SYTELOR.ConfigurationControl.Resources."+s))
 			{
-				// The stream is closed once the Bitmap is built.
-				return new Bitmap(s2);
+				// The resource stream is copied into memory that stays open for the Bitmap's
+				// lifetime, so the resource stream can be closed.
+				var copy = new System.IO.MemoryStream();
+				s2.CopyTo(copy);
+				copy.Position = 0;
+				return new Bitmap(copy);
 			}
 		}
 
