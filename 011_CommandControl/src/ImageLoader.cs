@@ -13,7 +13,11 @@ internal static class ImageLoader
         {
             if (stream == null)
                 return new Bitmap(16, 16);
-            return new Bitmap(stream);
+            // The bitmap keeps reading its source, so it gets an in-memory copy that stays open.
+            MemoryStream copy = new MemoryStream();
+            stream.CopyTo(copy);
+            copy.Position = 0;
+            return new Bitmap(copy);
         }
     }
 }
