@@ -353,7 +353,11 @@ internal static class ImageLoader
 
         using (resultStream)
         {
-            resultImage = new Bitmap(resultStream);
+            // The bitmap keeps reading its source, so it gets an in-memory copy that stays open.
+            MemoryStream copy = new MemoryStream();
+            resultStream.CopyTo(copy);
+            copy.Position = 0;
+            resultImage = new Bitmap(copy);
         }
 
         return resultImage;
