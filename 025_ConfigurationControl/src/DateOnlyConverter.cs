@@ -28,7 +28,7 @@ internal sealed class DateOnlyConverter: ZalvaRel.Configuration.StringConverterV
         if(destinationType != typeof(string))
         {
             // Non-string targets go to the base converter.
-            return base.ConvertTo(value, destinationType);
+            return base.ConvertTo(context, culture, value, destinationType);
         }
 
         if(!(value is System.DateTime))
