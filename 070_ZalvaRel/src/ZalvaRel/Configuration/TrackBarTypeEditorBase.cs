@@ -50,8 +50,8 @@ namespace ZalvaRel.Configuration
 				if (descriptor.pSpec.DevTypeConverter != null)
 				{
 					var converter = typeEditor.GetEditor(descriptor.pSpec.DevTypeConverter) as StringConverter;
-					int iMin = (int) converter.ConvertFrom(descriptor.pSpec.GetMinIntValue());
-					int iMax = (int) converter.ConvertFrom(descriptor.pSpec.MaxValue);
+					int iMin = Convert.ToInt32(converter.ConvertFrom(null, null, descriptor.pSpec.GetMinIntValue().ToString()));
+					int iMax = Convert.ToInt32(converter.ConvertFrom(null, null, descriptor.pSpec.MaxValue));
 					// DBNull and in-between values share one bitmap; only the exact minimum and
 					// maximum get their own.
 					if (e.Value == DBNull.Value)
