@@ -160,7 +160,8 @@ namespace ZalvaRel.Templates
                                 {
                                     string id = reader.GetAttribute("id");
                                     // ReadString consumes the span text and leaves the reader on
-                                    // its end tag, which the EndElement case then closes.
+                                    // its end tag, which the EndElement case then closes. A
+                                    // self-closing span is closed below.
                                     string text = reader.ReadString();
                                     if (id != null)
                                     {
@@ -192,7 +193,7 @@ namespace ZalvaRel.Templates
                             default:
                                 writer.WriteAttributes(reader, true);
                                 // Attributes are copied first because the element stays open until
-                                // its EndElement arrives.
+                                // its EndElement arrives, or is closed at once when self-closing.
                                 reader.Read();
                                 if (isEmptyElement)
                                 {
