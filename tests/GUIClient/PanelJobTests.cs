@@ -291,7 +291,7 @@ namespace Tests.GUIClient
 
         /// <summary>
         /// Restoring the restore point, once confirmed, reads its backup through 069's backup
-        /// transaction, whose chunk count query lacks its closing parenthesis
+        /// transaction, which casts the chunk count (COUNT(*), an int) to a 64-bit value
         /// (DeviceBackupTransaction.ReadBackupBytes): the restore fails before the plug-in is asked.
         /// </summary>
         [Fact]
@@ -459,6 +459,37 @@ namespace Tests.GUIClient
 
             Assert.Equal("Not supported", listed);
             Assert.Contains(failures.Lines, line => line.StartsWith("GUIClient.Connections.Client.ClientConnections.InitializeContents() FAILED") && line.Contains("#-1350922246.resources"));
+        }
+
+        /// <summary>
+        /// A connection the list can't name can still be set as the panel's default: its row is
+        /// marked as the default.
+        /// </summary>
+        [Fact]
+        public void AnUnsupportedConnectionIsSetAsDefault()
+        {
+            PanelExplorer explorer = OpenPanel();
+            global::RalroLin.Connection.Data.TcpIpClientConnectionData.Register();
+            database.Execute("INSERT INTO [CONNECTIONS] ([DEVICE_ID], [DESCRIPTION], [URI], [DEF]) VALUES (" + panel + ", N'Office', '" + new global::RalroLin.Connection.Data.TcpIpClientConnectionData("127.0.0.1", 3001).Uri + "', 0)");
+            string marked = null;
+            ApplicationDatabase.OnDialog("ClientConnections", dialog =>
+            {
+                ListViewItem item = ((ListView)Field(dialog, "listView")).Items.Cast<ListViewItem>().Single();
+                try
+                {
+                    dialog.GetType().GetMethod("SetAsDefault", Private).Invoke(dialog, new object[] { item });
+                    marked = item.SubItems[3].Text;
+                }
+                catch (Exception exception)
+                {
+                    marked = exception.GetBaseException().GetType().Name;
+                }
+                dialog.Close();
+            });
+
+            Run(explorer, "ConnectSelectedDeviceAsyncEvent");
+
+            Assert.Equal(global::GUIClient.Properties.Resources.DefaultConnectionYes, marked);
         }
 
         /// <summary>

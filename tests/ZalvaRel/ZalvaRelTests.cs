@@ -192,6 +192,42 @@ namespace ZalvaRelTests
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
             }
         }
+
+        /// <summary>
+        /// A date converted to a type other than string goes to the base converter, which refuses it.
+        /// </summary>
+        [Fact]
+        public void Date_converter_refuses_a_non_string_destination()
+        {
+            var converter = new ZalvaRel.Configuration.DateConverter();
+            Assert.Throws<NotSupportedException>(() => converter.ConvertTo(null, null, new DateTime(2024, 1, 2), typeof(int)));
+        }
+
+        /// <summary>
+        /// Class names that mix upper and lower case are all found in the class list.
+        /// </summary>
+        [Fact]
+        public void Loader_context_finds_each_class_of_a_mixed_case_list()
+        {
+            ZalvaRel.Configuration.ILoaderContext context = new ZalvaRel.Configuration.DefaultLoaderContext("Zone alarm Beta", 0, false, null);
+            Assert.All(new[] { "alarm", "Beta", "Zone" }, name => Assert.True(context.IsClassDefined(name)));
+            Assert.False(context.IsClassDefined("gamma"));
+        }
+
+        /// <summary>
+        /// Selecting on a device list that holds no rows leaves it without a selection.
+        /// </summary>
+        [Fact]
+        public void Empty_device_list_selects_nothing()
+        {
+            using (var listBox = new System.Windows.Forms.ListBox())
+            {
+                var list = new ZalvaRel.Configuration.DevicesList(new ListLog(), listBox, null, null, null, null, null, false);
+                list.SelectItem(3);
+                list.SelectItems(new[] { 3 });
+                Assert.Equal(-1, listBox.SelectedIndex);
+            }
+        }
     
         /// <summary>
         /// Comparing two device reports lists what differs per device, and a device found on one
@@ -269,6 +305,80 @@ namespace ZalvaRelTests
 
             Assert.True(translation.Wait(10000));
             Assert.Equal(new[] { "span", "title", "td" }, XElement.Parse(output.ToString()).Elements().Select(e => e.Name.LocalName));
+        }
+
+        /// <summary>
+        /// A select without conditions ends at its table, and an IN list is built from a LINQ sequence.
+        /// </summary>
+        [Fact]
+        public void Sql_builder_takes_blank_conditions_and_a_linq_sequence()
+        {
+            Assert.EndsWith(" Zones", ZalvaRel.Configuration.SqlCommandBuilder.BuildSelectSQLCommand("Zones", "Name", string.Empty, null));
+            Assert.EndsWith("1,2)", ZalvaRel.Configuration.SqlCommandBuilder.BuildINConditions("Zones.Id", new[] { 1, 2 }.Select(i => i)));
+        }
+
+        /// <summary>
+        /// A configuration with a comment in a device's options block loads; a field without min and
+        /// max gives 0 and 0, and the custom delete commands in the configuration's namespace are read.
+        /// </summary>
+        [Fact]
+        public void Property_parser_reads_comments_missing_bounds_and_custom_commands()
+        {
+            var parser = new ZalvaRel.Configuration.XmlPropertyParser(new ListLog(), new MemoryStream(Encoding.UTF8.GetBytes(
+                "<entities xmlns='urn:t'><device name='Zone' table='Zones'><customDelete><storedProcedure>DeleteZone</storedProcedure></customDelete>" +
+                "<options><!-- delay --><name>Zones.Delay</name></options></device></entities>")),
+                new ZalvaRel.Configuration.DefaultLoaderContext(null, 0, false, null), null, "urn:t");
+
+            ZalvaRel.Configuration.TPair minMax = parser.GetMinMaxValue("Zone", "Zones.Delay", out _);
+            Assert.Equal(new[] { 0, 0 }, new[] { minMax.first, minMax.second });
+            Assert.Equal(new[] { "DeleteZone" }, parser.GetDeviceCustomDelete("Zone"));
+        }
+
+        /// <summary>
+        /// A custom report program is found by the Id of its map in the package the provider loads.
+        /// </summary>
+        [Fact]
+        public void Custom_reports_manager_finds_a_program_by_its_map_id()
+        {
+            var manager = new ZalvaRel.CustomReports.UdCustomReportsManager(new ListLog(), new ReportsProvider());
+
+            Assert.NotNull(manager.LoadProgram("zones"));
+            Assert.Null(manager.LoadProgram("doors"));
+        }
+
+        private sealed class ReportsProvider : ZalvaRel.CustomReports.IUdCustomReportsProvider
+        {
+            public System.Xml.XPath.XPathDocument LoadPrograms() => new System.Xml.XPath.XPathDocument(new StringReader(
+                "<uapc:uapc-package xmlns:uapc='urn:uapc'><uapc:technical-schemas><uapc:map Id='zones'/></uapc:technical-schemas></uapc:uapc-package>"));
+            public void Log(Exception exception) { }
+            public IUdConfiguration GetConfiguration() => throw new NotSupportedException();
+            public string FormatDescription(string textIdentifier) => textIdentifier;
+            public string FormatValue(string typeIdentifier, string value) => value;
+            public System.Data.IDbConnection CreateDatabaseConnection() => throw new NotSupportedException();
+            public void PrepareReportQuery(System.Data.IDbCommand command, string reportType) { }
+            public string GetDeviceInfo(ZalvaRel.CustomReports.UdCustomReportDeviceInfo info) => string.Empty;
+        }
+
+        /// <summary>
+        /// A device on both sides is reported by its own timelines, one entry per one-sided timeline,
+        /// and the report keeps its stylesheet instruction.
+        /// </summary>
+        [Fact]
+        public void Report_comparer_reports_a_device_found_on_both_sides()
+        {
+            var left = new XmlDocument();
+            left.LoadXml("<Report><Device device='P'/><Device device='Z1'><Timeline name='a'><Value>1</Value></Timeline></Device></Report>");
+            var right = new XmlDocument();
+            right.LoadXml("<Report><Device device='P'/><Device device='Z1'><Timeline name='b'><Value>1</Value></Timeline></Device></Report>");
+            var output = new MemoryStream();
+
+            new XmlReportComparer(new ListLog(), "stored", "panel", left, right, output).Process(
+                new KeyValuePair<string, string>("Panel", "P"), new[] { new KeyValuePair<string, string>("Zone 1", "Z1") });
+
+            XDocument report = XDocument.Parse(Encoding.UTF8.GetString(output.ToArray()).TrimStart('\uFEFF'));
+            Assert.Contains(report.Nodes().OfType<XProcessingInstruction>(), pi => pi.Target == "xml-stylesheet");
+            XElement zone1 = report.Root.Elements("Device").Single(d => (string)d.Attribute("name") == "Zone 1");
+            Assert.Equal(new[] { "a", "b" }, zone1.Elements("Timeline").Select(t => (string)t.Attribute("name")));
         }
 
         private static Stream Delta(UdDeviceTemplateManager manager, string template)
