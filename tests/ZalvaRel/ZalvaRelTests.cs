@@ -231,27 +231,32 @@ namespace ZalvaRelTests
     
         /// <summary>
         /// Comparing two device reports lists what differs per device, and a device found on one
-        /// side only with that side's data.
+        /// side only with that side's data; a device on both sides is reported by its own timelines,
+        /// and the report keeps its stylesheet instruction.
         /// </summary>
         [Fact]
         public void Report_comparer_lists_changed_and_one_sided_devices()
         {
             var left = new XmlDocument();
-            left.LoadXml("<Report><Device device='P'><Timeline name='a'><Value>1</Value></Timeline></Device><Device device='Z1'><Value>5</Value></Device><Device device='Z2'><Value>7</Value></Device></Report>");
+            left.LoadXml("<Report><Device device='P'><Timeline name='a'><Value>1</Value></Timeline></Device><Device device='Z1'><Value>5</Value></Device><Device device='Z2'><Value>7</Value></Device><Device device='Z3'><Timeline name='a'><Value>1</Value></Timeline></Device></Report>");
             var right = new XmlDocument();
-            right.LoadXml("<Report><Device device='P'></Device><Device device='Z2'><Value>7</Value></Device></Report>");
+            right.LoadXml("<Report><Device device='P'></Device><Device device='Z2'><Value>7</Value></Device><Device device='Z3'><Timeline name='b'><Value>1</Value></Timeline></Device></Report>");
             var output = new MemoryStream();
 
             new XmlReportComparer(new ListLog(), "stored", "panel", left, right, output).Process(
                 new KeyValuePair<string, string>("Panel", "P"),
-                new[] { new KeyValuePair<string, string>("Zone 1", "Z1"), new KeyValuePair<string, string>("Zone 2", "Z2") });
+                new[] { new KeyValuePair<string, string>("Zone 1", "Z1"), new KeyValuePair<string, string>("Zone 2", "Z2"), new KeyValuePair<string, string>("Zone 3", "Z3") });
 
-            XElement compare = XDocument.Parse(Encoding.UTF8.GetString(output.ToArray()).TrimStart('\uFEFF')).Root;
+            XDocument report = XDocument.Parse(Encoding.UTF8.GetString(output.ToArray()).TrimStart('\uFEFF'));
+            Assert.Contains(report.Nodes().OfType<XProcessingInstruction>(), pi => pi.Target == "xml-stylesheet");
+            XElement compare = report.Root;
             XElement panel = compare.Elements("Device").Single(d => (string)d.Attribute("name") == "Panel");
             Assert.Equal(new[] { "1", "" }, panel.Element("Timeline").Elements("Panel").Select(p => p.Value));
             XElement zone1 = compare.Elements("Device").Single(d => (string)d.Attribute("device") == "Z1");
             Assert.Equal(new[] { "5", "" }, zone1.Elements("Panel").Select(p => p.Value));
             Assert.DoesNotContain(compare.Elements("Device"), d => (string)d.Attribute("device") == "Z2" || (string)d.Attribute("name") == "Zone 2");
+            XElement zone3 = compare.Elements("Device").Single(d => (string)d.Attribute("name") == "Zone 3");
+            Assert.Equal(new[] { "a", "b" }, zone3.Elements("Timeline").Select(t => (string)t.Attribute("name")));
         }
             /// <summary>
         /// Template compare as 015's PanelManager runs it, with the manager registered in 015's form
@@ -357,28 +362,6 @@ namespace ZalvaRelTests
             public System.Data.IDbConnection CreateDatabaseConnection() => throw new NotSupportedException();
             public void PrepareReportQuery(System.Data.IDbCommand command, string reportType) { }
             public string GetDeviceInfo(ZalvaRel.CustomReports.UdCustomReportDeviceInfo info) => string.Empty;
-        }
-
-        /// <summary>
-        /// A device on both sides is reported by its own timelines, one entry per one-sided timeline,
-        /// and the report keeps its stylesheet instruction.
-        /// </summary>
-        [Fact]
-        public void Report_comparer_reports_a_device_found_on_both_sides()
-        {
-            var left = new XmlDocument();
-            left.LoadXml("<Report><Device device='P'/><Device device='Z1'><Timeline name='a'><Value>1</Value></Timeline></Device></Report>");
-            var right = new XmlDocument();
-            right.LoadXml("<Report><Device device='P'/><Device device='Z1'><Timeline name='b'><Value>1</Value></Timeline></Device></Report>");
-            var output = new MemoryStream();
-
-            new XmlReportComparer(new ListLog(), "stored", "panel", left, right, output).Process(
-                new KeyValuePair<string, string>("Panel", "P"), new[] { new KeyValuePair<string, string>("Zone 1", "Z1") });
-
-            XDocument report = XDocument.Parse(Encoding.UTF8.GetString(output.ToArray()).TrimStart('\uFEFF'));
-            Assert.Contains(report.Nodes().OfType<XProcessingInstruction>(), pi => pi.Target == "xml-stylesheet");
-            XElement zone1 = report.Root.Elements("Device").Single(d => (string)d.Attribute("name") == "Zone 1");
-            Assert.Equal(new[] { "a", "b" }, zone1.Elements("Timeline").Select(t => (string)t.Attribute("name")));
         }
 
         private static Stream Delta(UdDeviceTemplateManager manager, string template)
