@@ -1,6 +1,6 @@
 /// <summary>
 /// What a menu command runs on: the device session (ClassicDevice) the host asks to execute a
-/// command. The members are the ones MenuCommand's commands call; ClassicDevice.2.cs tells which of
+/// command. The members are the ones MenuCommand's commands call; ClassicDevice.CommandContext.cs tells which of
 /// the session's views and transfers each short name runs.
 /// </summary>
 internal interface CommandContext
