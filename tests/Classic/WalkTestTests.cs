@@ -25,7 +25,7 @@ namespace Classic.Tests
     /// command 10: the user walk test) reaches the command and control controller (024 CommandControlController, as
     /// the device hands on the view's operations), which starts the walk-test controller on the panel's walk-test
     /// control; the controller's view changes reach the view (024 CommandControl, as the host hands on the device's
-    /// view changes, on the view's thread), whose router opens the walk-test form (FrmWT) and hands it the replies.
+    /// view changes, on the view's thread), whose router opens the walk-test form (WalkTestForm) and hands it the replies.
     /// The controller is built past its own stop (the control definition's hidden XPath, DeviceJobTests), the view
     /// past its hidden resource name, with its router initialized as InitControl does at its end; the panel's
     /// walk-test control is scripted here (026's PanelControl names its panel messages by hidden strings).

@@ -50,7 +50,7 @@ namespace Classic.Utilities.Common
         /// </summary>
         CheckIfLiveLogIsOn = 10,
 
-        // The names the walk-test form (024 FrmWT) sends its actions by: the form sends an action's number and
+        // The names the walk-test form (024 WalkTestForm) sends its actions by: the form sends an action's number and
         // the walk-test controller (024 WalkTestController) reads it by its own names, so each is the action the
         // controller answers as the form expects (areas, an area's zones, the areas' status, start, cancel,
         // close).

@@ -1,7 +1,7 @@
 namespace Classic.Config
 {
     /// <summary>
-    /// The names of the family's texts in CultureResources, and the walk-test form's (024 FrmWT) format texts.
+    /// The names of the family's texts in CultureResources, and the walk-test form's (024 WalkTestForm) format texts.
     /// </summary>
     public static class Resources
     {
