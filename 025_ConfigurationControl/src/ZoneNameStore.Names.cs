@@ -1,4 +1,4 @@
-// The names the partial classes of WebAPI.ConfigurationControl.cs read: XML element and attribute names, definition
+// The names the partial classes of ZoneNameStore.cs read: XML element and attribute names, definition
 // file names, text names, and the zone table's SQL with its parameters. Their half of these classes is not in the tree;
 // the values follow the names and the callers (GETZONE's column order is the one ZoneNameStore.GetZoneConfig reads).
 
