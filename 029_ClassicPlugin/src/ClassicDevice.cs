@@ -1263,12 +1263,12 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         {
             return null;
         }
-        ATSDevices aTSDevices;
+        ATSDevices deviceType;
         try
         {
             // A missing or unknown device type name fails the parse, and the method returns null
             // instead of throwing.
-            aTSDevices = (ATSDevices)Enum.Parse(typeof(ATSDevices), parameters[0] as string);
+            deviceType = (ATSDevices)Enum.Parse(typeof(ATSDevices), parameters[0] as string);
         }
         catch
         {
@@ -1297,8 +1297,8 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         // A HashSet is used so that several selected items on the same node produce that node only
         // once.
         HashSet<int> nodeIds = new HashSet<int>();
-        List<KeyValuePair<string, IntegerIterator>> list2 = new List<KeyValuePair<string, IntegerIterator>>();
-        switch (aTSDevices)
+        List<KeyValuePair<string, IntegerIterator>> sections = new List<KeyValuePair<string, IntegerIterator>>();
+        switch (deviceType)
         {
             case ZoneDeviceA:
             case ZoneDeviceB:
@@ -1311,21 +1311,21 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
                         // Zone indexes from 17 up map to a node, four zones per node, starting at
                         // node 1. For example, zones 17 to 20 give node 1, zone 21 gives node 2
                         // and zone 33 gives node 5.
-                        int item2 = (item - 17) / 4 + 1;
-                        nodeIds.Add(item2);
+                        int zoneNode = (item - 17) / 4 + 1;
+                        nodeIds.Add(zoneNode);
                     }
                 }
                 break;
             case AddressableDeviceA:
             case AddressableDeviceB:
-                foreach (int item3 in (IEnumerable<int>)integerIterator)
+                foreach (int addressIndex in (IEnumerable<int>)integerIterator)
                 {
                     // Addressable indexes map to a node, sixteen per node, starting at node 12.
                     // For example, 1 to 16 give node 12, 17 gives node 13 and 33 gives node 14. An
                     // index of 0 or less gives (−1)/16 + 12, which is 12 under integer division
                     // toward zero.
-                    int item4 = (item3 - 1) / 16 + 12;
-                    nodeIds.Add(item4);
+                    int addressableNode = (addressIndex - 1) / 16 + 12;
+                    nodeIds.Add(addressableNode);
                 }
                 break;
             // These device types are never transferred or filtered. Returning null makes the
@@ -1339,11 +1339,11 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         // nodes ahead of the items that live on them.
         if (nodeIds.Count > 0)
         {
-            IntegerIterator value2 = new IntegerIterator(string.Join(StringLookup.kt(2076189435), nodeIds.OrderBy(nodeId => nodeId).Select(nodeId => nodeId.ToString()).ToArray()), ',', ':');
-            list2.Add(new KeyValuePair<string, IntegerIterator>(NodeDevice.ToString(), value2));
+            IntegerIterator nodeIterator = new IntegerIterator(string.Join(StringLookup.kt(2076189435), nodeIds.OrderBy(nodeId => nodeId).Select(nodeId => nodeId.ToString()).ToArray()), ',', ':');
+            sections.Add(new KeyValuePair<string, IntegerIterator>(NodeDevice.ToString(), nodeIterator));
         }
-        list2.Add(new KeyValuePair<string, IntegerIterator>(aTSDevices.ToString(), integerIterator));
-        return list2.ToArray();
+        sections.Add(new KeyValuePair<string, IntegerIterator>(deviceType.ToString(), integerIterator));
+        return sections.ToArray();
     }
 
     public void ShowLogView()
