@@ -10,42 +10,42 @@ public partial class PanelModelData
     /// </summary>
     internal sealed partial class FirmwareDefinition
     {
-        internal void ec(PanelVersion version)
+        internal void SetPanelVersion(PanelVersion version)
         {
             panelVersion = version;
         }
 
-        internal void ec(string enums)
+        internal void SetEnumsDefinition(string enums)
         {
             enumsDefinition = enums;
         }
 
-        internal void ed(string entities)
+        internal void SetEntitiesDefinition(string entities)
         {
             entitiesDefinition = entities;
         }
 
-        internal void ee(string controls)
+        internal void SetControlsDefinition(string controls)
         {
             controlsDefinition = controls;
         }
 
-        internal void ef(string zoneNames)
+        internal void SetZoneNamesDefinition(string zoneNames)
         {
             zoneNamesDefinition = zoneNames;
         }
 
-        internal PanelVersion ec()
+        internal PanelVersion GetPanelVersion()
         {
             return panelVersion;
         }
 
-        internal string ed()
+        internal string GetEntitiesDefinition()
         {
             return entitiesDefinition;
         }
 
-        internal string ee()
+        internal string GetEnumsDefinition()
         {
             return enumsDefinition;
         }
@@ -53,7 +53,7 @@ public partial class PanelModelData
         /// <summary>
         /// The loader context of this firmware: its enum classes, its version and its parser limits.
         /// </summary>
-        internal ILoaderContext ec(bool @explicit)
+        internal ILoaderContext CreateLoaderContext(bool @explicit)
         {
             return new DefaultLoaderContext(enumsDefinition, panelVersion.Version ?? 0, @explicit, parserLimits);
         }

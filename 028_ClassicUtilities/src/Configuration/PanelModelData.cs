@@ -175,9 +175,9 @@ public partial class PanelModelData
         get
         {
             List<string> stringList = new List<string>();
-            foreach (FirmwareDefinition panelVersionHash in firmwareDefinitions)
+            foreach (FirmwareDefinition firmwareDefinition in firmwareDefinitions)
             {
-                string str = panelVersionHash.ec().ToString();
+                string str = firmwareDefinition.GetPanelVersion().ToString();
                 stringList.Add(str);
             }
             string[] array = stringList.ToArray();
@@ -200,29 +200,29 @@ public partial class PanelModelData
             // Definitions are tried in file order and the first match wins. An entry with no upper
             // bound must equal the number exactly. An entry with an upper bound matches any number
             // from its lower bound to its upper bound, both ends included.
-            foreach (FirmwareDefinition panelVersionHash in firmwareDefinitions)
+            foreach (FirmwareDefinition firmwareDefinition in firmwareDefinitions)
             {
                 int? nullable;
-                if (!panelVersionHash.ec().Version1.HasValue)
+                if (!firmwareDefinition.GetPanelVersion().Version1.HasValue)
                 {
                     int num1 = result;
-                    nullable = panelVersionHash.ec().Version;
+                    nullable = firmwareDefinition.GetPanelVersion().Version;
                     int valueOrDefault = nullable.GetValueOrDefault();
                     if (num1 == valueOrDefault & nullable.HasValue)
-                        return panelVersionHash.ec().ToString();
+                        return firmwareDefinition.GetPanelVersion().ToString();
                 }
                 else
                 {
                     int num2 = result;
-                    nullable = panelVersionHash.ec().Version;
+                    nullable = firmwareDefinition.GetPanelVersion().Version;
                     int valueOrDefault1 = nullable.GetValueOrDefault();
                     if (num2 >= valueOrDefault1 & nullable.HasValue)
                     {
                         int num3 = result;
-                        nullable = panelVersionHash.ec().Version1;
+                        nullable = firmwareDefinition.GetPanelVersion().Version1;
                         int valueOrDefault2 = nullable.GetValueOrDefault();
                         if (num3 <= valueOrDefault2 & nullable.HasValue)
-                            return panelVersionHash.ec().ToString();
+                            return firmwareDefinition.GetPanelVersion().ToString();
                     }
                 }
             }
@@ -253,14 +253,14 @@ public partial class PanelModelData
     /// match, and the key is compared case-sensitively with no trimming. The first matching line
     /// wins, and null means no match.
     /// </summary>
-    private string FindHashValue(string x, string y)
+    private string FindHashValue(string hashFileText, string key)
     {
-        foreach (string str in x.Split('\n', '\r', '\t', '\v'))
+        foreach (string str in hashFileText.Split('\n', '\r', '\t', '\v'))
         {
             if (((IEnumerable<char>) str).Contains<char>('='))
             {
                 string[] strArray = str.Split('=');
-                if (strArray.Length == 2 && strArray[0] == y)
+                if (strArray.Length == 2 && strArray[0] == key)
                     return strArray[1];
             }
         }
@@ -272,34 +272,34 @@ public partial class PanelModelData
     /// becomes 123. Matching follows the same rules as FindFirmwareVersion. Returns null when the
     /// text is not numeric or no definition matches.
     /// </summary>
-    private FirmwareDefinition FindFirmwareDefinition(string x)
+    private FirmwareDefinition FindFirmwareDefinition(string firmwareVersion)
     {
         int result;
-        if (!int.TryParse(x.Replace(".", string.Empty).Split('-')[0], out result))
+        if (!int.TryParse(firmwareVersion.Replace(".", string.Empty).Split('-')[0], out result))
             return (FirmwareDefinition) null;
-        foreach (FirmwareDefinition panelVersionHash in firmwareDefinitions)
+        foreach (FirmwareDefinition firmwareDefinition in firmwareDefinitions)
         {
             int? nullable;
-            if (!panelVersionHash.ec().Version1.HasValue)
+            if (!firmwareDefinition.GetPanelVersion().Version1.HasValue)
             {
                 int num1 = result;
-                nullable = panelVersionHash.ec().Version;
+                nullable = firmwareDefinition.GetPanelVersion().Version;
                 int valueOrDefault = nullable.GetValueOrDefault();
                 if (num1 == valueOrDefault & nullable.HasValue)
-                    return panelVersionHash;
+                    return firmwareDefinition;
             }
             else
             {
                 int num2 = result;
-                nullable = panelVersionHash.ec().Version;
+                nullable = firmwareDefinition.GetPanelVersion().Version;
                 int valueOrDefault1 = nullable.GetValueOrDefault();
                 if (num2 >= valueOrDefault1 & nullable.HasValue)
                 {
                     int num3 = result;
-                    nullable = panelVersionHash.ec().Version1;
+                    nullable = firmwareDefinition.GetPanelVersion().Version1;
                     int valueOrDefault2 = nullable.GetValueOrDefault();
                     if (num3 <= valueOrDefault2 & nullable.HasValue)
-                        return panelVersionHash;
+                        return firmwareDefinition;
                 }
             }
         }
@@ -328,10 +328,10 @@ public partial class PanelModelData
     /// </summary>
     public string GetEnumsDefinition(string firmware)
     {
-        foreach (FirmwareDefinition panelVersionHash in firmwareDefinitions)
+        foreach (FirmwareDefinition firmwareDefinition in firmwareDefinitions)
         {
-            if (panelVersionHash.ec().ToString() == firmware)
-                return panelVersionHash.ee();
+            if (firmwareDefinition.GetPanelVersion().ToString() == firmware)
+                return firmwareDefinition.GetEnumsDefinition();
         }
         return string.Empty;
     }
@@ -341,10 +341,10 @@ public partial class PanelModelData
     /// </summary>
     public string GetEntitiesDefinition(string firmware)
     {
-        foreach (FirmwareDefinition panelVersionHash in firmwareDefinitions)
+        foreach (FirmwareDefinition firmwareDefinition in firmwareDefinitions)
         {
-            if (panelVersionHash.ec().ToString() == firmware)
-                return panelVersionHash.ed();
+            if (firmwareDefinition.GetPanelVersion().ToString() == firmware)
+                return firmwareDefinition.GetEntitiesDefinition();
         }
         return string.Empty;
     }
@@ -388,11 +388,11 @@ public partial class PanelModelData
             return (TypeMaker) null;
         // A firmware version that matches no definition still gives a type maker, built with
         // 100000 in place of the definition's version.
-        FirmwareDefinition panelVersionHash = PanelModelData.ValueOf((PanelModel) panelData.Model).FindFirmwareDefinition(panelData.FwVersion);
+        FirmwareDefinition firmwareDefinition = PanelModelData.ValueOf((PanelModel) panelData.Model).FindFirmwareDefinition(panelData.FwVersion);
         int num1;
-        if (panelVersionHash != null)
+        if (firmwareDefinition != null)
         {
-            int? nullable = panelVersionHash.ec().Version;
+            int? nullable = firmwareDefinition.GetPanelVersion().Version;
             // Value throws if a matched definition has no Version set.
             num1 = nullable.Value;
         }
@@ -417,12 +417,12 @@ public partial class PanelModelData
         PanelModelData panelModelData = PanelModelData.ValueOf((PanelModel) curentPanelData.Model);
         // Unlike GetTypeMaker, this has no fallback, so the firmware version must match a
         // definition.
-        FirmwareDefinition panelVersionHash = panelModelData.FindFirmwareDefinition(curentPanelData.FwVersion);
+        FirmwareDefinition firmwareDefinition = panelModelData.FindFirmwareDefinition(curentPanelData.FwVersion);
         using (LoaderStream loaderStream = new LoaderStream((string) null))
-            return new XmlPropertyParser(failureLog, (Stream) loaderStream, panelVersionHash.ec(true), new GetTextDelegate(CultureResources.GetString), PanelModelData.xmlEntityNameSpace);
+            return new XmlPropertyParser(failureLog, (Stream) loaderStream, firmwareDefinition.CreateLoaderContext(true), new GetTextDelegate(CultureResources.GetString), PanelModelData.xmlEntityNameSpace);
     }
 
-    internal static TypeMaker CreateTypeMaker(IUdFailureLog x)
+    internal static TypeMaker CreateTypeMaker(IUdFailureLog failureLog)
     {
         using (Stream stream = (Stream) new LoaderStream((string) null))
         {
@@ -432,7 +432,7 @@ public partial class PanelModelData
                 // int.MaxValue and false are passed where GetTypeMaker passes a matched version
                 // and true.
                 DefaultLoaderContext loaderContext = new DefaultLoaderContext((string) null, int.MaxValue, false, (IDictionary<string, int>) null);
-                return new TypeMaker(x, locationParser, (ILoaderContext) loaderContext, new GetTextDelegate(CultureResources.GetString), PanelModelData.xmlTypesNameSpace, (Stream) loaderStream);
+                return new TypeMaker(failureLog, locationParser, (ILoaderContext) loaderContext, new GetTextDelegate(CultureResources.GetString), PanelModelData.xmlTypesNameSpace, (Stream) loaderStream);
             }
         }
     }
@@ -458,10 +458,10 @@ public partial class PanelModelData
         return dictionary;
     }
 
-    private static ICollection<FirmwareDefinition> ParseFirmwareDefinitions(XmlNode x)
+    private static ICollection<FirmwareDefinition> ParseFirmwareDefinitions(XmlNode panelAssemblyNode)
     {
-        List<FirmwareDefinition> panelVersionHashList = new List<FirmwareDefinition>();
-        foreach (XmlNode childNode1 in x.ChildNodes)
+        List<FirmwareDefinition> firmwareDefinitionList = new List<FirmwareDefinition>();
+        foreach (XmlNode childNode1 in panelAssemblyNode.ChildNodes)
         {
             if (childNode1.Name.Equals("version"))
             {
@@ -496,8 +496,8 @@ public partial class PanelModelData
                     }
                 }
                 PanelVersion panelVersion = new PanelVersion(name, revision);
-                string empty1 = string.Empty;
-                string empty2 = string.Empty;
+                string enumsDefinition = string.Empty;
+                string entitiesDefinition = string.Empty;
                 Dictionary<string, int> dictionary = new Dictionary<string, int>();
                 foreach (XmlNode childNode2 in childNode1.ChildNodes)
                 {
@@ -506,10 +506,10 @@ public partial class PanelModelData
                         // If an element appears more than once, the last enum-definitions or
                         // entity-definitions wins.
                         case "enum-definitions":
-                            empty1 = childNode2.InnerText;
+                            enumsDefinition = childNode2.InnerText;
                             continue;
                         case "entity-definitions":
-                            empty2 = childNode2.InnerText;
+                            entitiesDefinition = childNode2.InnerText;
                             continue;
                         case "parser-limit":
                             // A parser-limit needs a version attribute and integer text. A
@@ -522,11 +522,11 @@ public partial class PanelModelData
                     }
                 }
                 // Controls and zone names are always left empty here.
-                FirmwareDefinition panelVersionHash = new FirmwareDefinition(panelVersion, empty1, empty2, string.Empty, string.Empty, (IDictionary<string, int>) dictionary);
-                panelVersionHashList.Add(panelVersionHash);
+                FirmwareDefinition firmwareDefinition = new FirmwareDefinition(panelVersion, enumsDefinition, entitiesDefinition, string.Empty, string.Empty, (IDictionary<string, int>) dictionary);
+                firmwareDefinitionList.Add(firmwareDefinition);
             }
         }
-        return (ICollection<FirmwareDefinition>) panelVersionHashList;
+        return (ICollection<FirmwareDefinition>) firmwareDefinitionList;
     }
 
     internal sealed partial class FirmwareDefinition
@@ -546,11 +546,11 @@ public partial class PanelModelData
             string zoneNames,
             IDictionary<string, int> limits)
         {
-            ec(version);
-            ec(enums);
-            ed(entities);
-            ee(controls);
-            ef(zoneNames);
+            SetPanelVersion(version);
+            SetEnumsDefinition(enums);
+            SetEntitiesDefinition(entities);
+            SetControlsDefinition(controls);
+            SetZoneNamesDefinition(zoneNames);
             // The limits are copied into a new ordinal dictionary, so later changes to the
             // caller's dictionary do not reach this one. Keys are matched case-sensitively. A null
             // limits argument throws.
