@@ -3,5 +3,5 @@ namespace Classic.Utilities
     /// <summary>
     /// Has the same signature as IValueTranslator.FormatValue, so either can wrap the other.
     /// </summary>
-    public delegate string ValueTranslator1(string format, string value);
+    public delegate string ValueTranslatorCallback(string format, string value);
 }

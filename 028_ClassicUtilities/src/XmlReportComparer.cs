@@ -37,11 +37,11 @@ namespace Classic.Utilities
             transform.Transform(reader, args, writer);
         }
 
-        public static void TranslateHtml(XmlReader reader, XmlWriter writer, ValueTranslator1 valueTranslator)
+        public static void TranslateHtml(XmlReader reader, XmlWriter writer, ValueTranslatorCallback valueTranslator)
         {
             if (valueTranslator == null)
             {
-                valueTranslator = new ValueTranslator1((propertyName, label) => TranslateHtmlLabel(label));
+                valueTranslator = new ValueTranslatorCallback((propertyName, label) => TranslateHtmlLabel(label));
             }
 
             while (true)
