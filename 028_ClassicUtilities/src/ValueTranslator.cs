@@ -1,7 +1,14 @@
 namespace Classic.Utilities
 {
     /// <summary>
-    /// Has the same signature as IValueTranslator.FormatValue, so either can wrap the other.
+    /// Value translator of the Classic family. The family defines no value formats of its own,
+    /// so a value is shown as it is stored.
     /// </summary>
-    public delegate string ValueTranslatorCallback(string format, string value);
+    public sealed class ValueTranslator : IValueTranslator
+    {
+        public string FormatValue(string format, string value)
+        {
+            return value;
+        }
+    }
 }
