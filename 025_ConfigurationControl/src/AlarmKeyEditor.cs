@@ -19,40 +19,40 @@ using ZalvaRel.Configuration;
 /// </summary>
 internal class AlarmKeyEditor : UITypeEditorDisplay
 {
-    protected int fe;       // how many items may be checked; 0 means no limit
-    protected int ff;       // first selectable item
-    protected int fg;       // last selectable item
-    protected string fh;    // caption of the selection
-    protected string fi;    // caption of what will be selected
-    protected bool fj;      // whether the list may be edited
-    protected int fk;       // item checked while the value holds none; 0 for none
+    protected int maxCheckedItems;       // how many items may be checked; 0 means no limit
+    protected int firstItem;       // first selectable item
+    protected int lastItem;       // last selectable item
+    protected string selectCaption;    // caption of the selection
+    protected string willBeSelectedCaption;    // caption of what will be selected
+    protected bool listEditable;      // whether the list may be edited
+    protected int defaultItem;       // item checked while the value holds none; 0 for none
 
-    protected int maxSelectableItem { get => fe; set => fe = value; }
-    protected int firstSelectableItem { get => ff; set => ff = value; }
-    protected int itemsInArow { get => fg; set => fg = value; }
-    protected string szLblSelect { get => fh; set => fh = value; }
-    protected string strLblWillBeSelected { get => fi; set => fi = value; }
-    protected bool editableBaseWords { get => fj; set => fj = value; }
+    protected int maxSelectableItem { get => maxCheckedItems; set => maxCheckedItems = value; }
+    protected int firstSelectableItem { get => firstItem; set => firstItem = value; }
+    protected int itemsInArow { get => lastItem; set => lastItem = value; }
+    protected string szLblSelect { get => selectCaption; set => selectCaption = value; }
+    protected string strLblWillBeSelected { get => willBeSelectedCaption; set => willBeSelectedCaption = value; }
+    protected bool editableBaseWords { get => listEditable; set => listEditable = value; }
 
-    protected int m_FieldMonBoundary { get => fe; set => fe = value; }
-    protected int m_MonBoundary { get => ff; set => ff = value; }
-    protected int m_FieldNumber { get => fg; set => fg = value; }
-    protected string m_BCategory { get => fh; set => fh = value; }
-    protected string m_BName { get => fi; set => fi = value; }
-    protected bool m_IsBankInfo { get => fj; set => fj = value; }
+    protected int m_FieldMonBoundary { get => maxCheckedItems; set => maxCheckedItems = value; }
+    protected int m_MonBoundary { get => firstItem; set => firstItem = value; }
+    protected int m_FieldNumber { get => lastItem; set => lastItem = value; }
+    protected string m_BCategory { get => selectCaption; set => selectCaption = value; }
+    protected string m_BName { get => willBeSelectedCaption; set => willBeSelectedCaption = value; }
+    protected bool m_IsBankInfo { get => listEditable; set => listEditable = value; }
 
-    protected int maxValue { get => fg; set => fg = value; }
-    protected int minValue { get => ff; set => ff = value; }
-    protected int defaultValue { get => fk; set => fk = value; }
-    protected string EN54_conf_sounder { get => fh; set => fh = value; }
-    protected string EN54_tstep_sounder { get => fi; set => fi = value; }
-    protected bool useDefaultSetting { get => !fj; set => fj = !value; }
+    protected int maxValue { get => lastItem; set => lastItem = value; }
+    protected int minValue { get => firstItem; set => firstItem = value; }
+    protected int defaultValue { get => defaultItem; set => defaultItem = value; }
+    protected string EN54_conf_sounder { get => selectCaption; set => selectCaption = value; }
+    protected string EN54_tstep_sounder { get => willBeSelectedCaption; set => willBeSelectedCaption = value; }
+    protected bool useDefaultSetting { get => !listEditable; set => listEditable = !value; }
 
     public AlarmKeyEditor()
     {
-        ff = 1;
-        fg = 16;
-        fj = true;
+        firstItem = 1;
+        lastItem = 16;
+        listEditable = true;
     }
 
     // The settings hook, by the names the subclasses override; each subclass overrides one.
@@ -100,19 +100,19 @@ internal class AlarmKeyEditor : UITypeEditorDisplay
 
         var selected = new HashSet<int>(Convert.ToString(value).Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries)
             .Select(text => int.TryParse(text, out int item) ? item : -1));
-        if (selected.Count == 0 && fk != 0)
-            selected.Add(fk);
+        if (selected.Count == 0 && defaultItem != 0)
+            selected.Add(defaultItem);
         var panel = new Panel { Height = 230 };
-        var list = new CheckedListBox { CheckOnClick = true, Dock = DockStyle.Fill, Enabled = fj };
+        var list = new CheckedListBox { CheckOnClick = true, Dock = DockStyle.Fill, Enabled = listEditable };
         panel.Controls.Add(list);
-        panel.Controls.Add(new Label { Text = fh + " " + fi, Dock = DockStyle.Top });
-        for (int item = ff; item <= fg; item++)
+        panel.Controls.Add(new Label { Text = selectCaption + " " + willBeSelectedCaption, Dock = DockStyle.Top });
+        for (int item = firstItem; item <= lastItem; item++)
             list.Items.Add(item, selected.Contains(item));
         bool picked = false;
         list.ItemCheck += (sender, e) =>
         {
             picked = true;
-            if (fe > 0 && e.NewValue == CheckState.Checked && list.CheckedItems.Count >= fe)
+            if (maxCheckedItems > 0 && e.NewValue == CheckState.Checked && list.CheckedItems.Count >= maxCheckedItems)
                 e.NewValue = CheckState.Unchecked;
         };
 

@@ -8,11 +8,11 @@ using ZalvaRel.Configuration;
 /// <summary>
 /// Check-list drop-down editor of a property's values (as 070's UIDropDownDeviceSelector) whose context menu a
 /// subclass extends: ConfigureContextMenu gets the list, its menu and the property's id. A subclass that changes the
-/// checks sets nn, so the new checks are taken as the value.
+/// checks sets checksChanged, so the new checks are taken as the value.
 /// </summary>
 internal class ContextMenuEditorBase : UITypeEditorDisplay
 {
-    protected bool nn;
+    protected bool checksChanged;
 
     protected virtual void ConfigureContextMenu(CheckedListBox listBox, ContextMenuStrip menu, string key)
     {
@@ -51,12 +51,12 @@ internal class ContextMenuEditorBase : UITypeEditorDisplay
             }
         }
 
-        list.ItemCheck += (sender, e) => nn = true;
+        list.ItemCheck += (sender, e) => checksChanged = true;
         ConfigureContextMenu(list, list.ContextMenuStrip, descriptor.pSpec.Id);
-        nn = false;
+        checksChanged = false;
         service.DropDownControl(list);
 
-        if (nn)
+        if (checksChanged)
         {
             var checkedData = new DeviceDataCollection();
             foreach (UIDeviceData data in list.CheckedItems)
@@ -64,7 +64,7 @@ internal class ContextMenuEditorBase : UITypeEditorDisplay
             value = checkedData;
         }
 
-        nn = false;
+        checksChanged = false;
         return value;
     }
 }

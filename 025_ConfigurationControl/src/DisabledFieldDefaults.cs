@@ -8,14 +8,14 @@ internal sealed class DisabledFieldDefaults: AlarmKeyEditor
     }
 
     /// <summary>
-    /// Unlike EnabledFieldDefaults, this sets fg to 255 and fj to false and leaves ff untouched.
+    /// Unlike EnabledFieldDefaults, this sets lastItem to 255 and listEditable to false and leaves firstItem untouched.
     /// </summary>
     protected override void ApplyDisabledDefaults(ZalvaRel.Configuration.TTableData tableData, System.Data.IDbCommand command)
     {
-        fe = 255;
-        fg = 255;
-        fh = Classic.Config.CultureResources.GetString(StringTable.ni(-593030497)) + StringTable.ni(-593027087);
-        fi = Classic.Config.CultureResources.GetString(StringTable.ni(-593031871));
-        fj = false;
+        maxCheckedItems = 255;
+        lastItem = 255;
+        selectCaption = Classic.Config.CultureResources.GetString(StringTable.ni(-593030497)) + StringTable.ni(-593027087);
+        willBeSelectedCaption = Classic.Config.CultureResources.GetString(StringTable.ni(-593031871));
+        listEditable = false;
     }
 }

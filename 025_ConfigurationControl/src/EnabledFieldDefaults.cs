@@ -7,15 +7,15 @@ internal sealed class EnabledFieldDefaults: StandardItemTemplate
     }
 
     /// <summary>
-    /// The enabled variant sets ff to 1 and fj to true.
+    /// The enabled variant sets firstItem to 1 and listEditable to true.
     /// </summary>
     protected override void ApplyDefaults(ZalvaRel.Configuration.TTableData tableData, System.Data.IDbCommand command)
     {
-        fe = 255;
-        ff = 1;
-        fg = 138;
-        fh = Classic.Config.CultureResources.GetString(StringTable.ni(-593027189)) + StringTable.ni(-593027087);
-        fi = Classic.Config.CultureResources.GetString(StringTable.ni(-593031871));
-        fj = true;
+        maxCheckedItems = 255;
+        firstItem = 1;
+        lastItem = 138;
+        selectCaption = Classic.Config.CultureResources.GetString(StringTable.ni(-593027189)) + StringTable.ni(-593027087);
+        willBeSelectedCaption = Classic.Config.CultureResources.GetString(StringTable.ni(-593031871));
+        listEditable = true;
     }
 }

@@ -52,7 +52,7 @@ internal sealed class FlagsCheckListEditor: ContextMenuEditorBase
 
     private void OnRestoreDefaultsClick(object sender, System.EventArgs e)
     {
-        // A format key with no entry clears every item. The flag nn is set in either case.
+        // A format key with no entry clears every item. The flag checksChanged is set in either case.
         if(this.defaultFlags.ContainsKey(this.formatKey))
         {
             int flags = this.defaultFlags[this.formatKey];
@@ -78,7 +78,7 @@ internal sealed class FlagsCheckListEditor: ContextMenuEditorBase
             }
         }
 
-        this.nn = true;
+        this.checksChanged = true;
     }
 
     /// <summary>

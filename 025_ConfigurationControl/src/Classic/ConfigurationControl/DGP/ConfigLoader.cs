@@ -154,7 +154,7 @@ internal class ConfigLoader
     /// <param name="node">XmlNode of the sensor XML.</param>
     private void InitSensorInfoData(string mainType, XmlNode node)
     {
-        this.mSensorInfoDictionary[mainType].hc(
+        this.mSensorInfoDictionary[mainType].AddSensorInfo(
             node);
     }
 

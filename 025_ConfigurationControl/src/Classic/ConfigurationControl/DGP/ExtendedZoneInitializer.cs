@@ -76,13 +76,13 @@ internal class ExtendedZoneInitializer : AlarmKeyEditor
 
             // Sixteen zones per panel, starting at 1: panel 0 gives 1 to 16, panel 3 gives 49 to
             // 64.
-            ff = panelId * 16 + 1;
-            fg = (panelId + 1) * 16;
+            firstItem = panelId * 16 + 1;
+            lastItem = (panelId + 1) * 16;
         }
 
-        fe = 0;
-        fh = CultureResources.GetString(StringTable.ni(-593031929)) + StringTable.ni(-593027087);
-        fi = CultureResources.GetString(StringTable.ni(-593031871));
-        fj = false;
+        maxCheckedItems = 0;
+        selectCaption = CultureResources.GetString(StringTable.ni(-593031929)) + StringTable.ni(-593027087);
+        willBeSelectedCaption = CultureResources.GetString(StringTable.ni(-593031871));
+        listEditable = false;
     }
 }

@@ -16,7 +16,7 @@ internal class ReadOnlyRuleSet
     /// <summary>
     /// Adds one SensorInfoT element; an unknown device type is skipped.
     /// </summary>
-    public void hc(XmlNode node)
+    public void AddSensorInfo(XmlNode node)
     {
         if (!Enum.TryParse(node.Attributes?["device"]?.Value, true, out ATSDevices device))
             return;

@@ -67,14 +67,14 @@ internal class SimpleZoneInitializer : AlarmKeyEditor
             }
 
             // Each panel owns a block of 16 zones numbered from 1, so panel 2 gives 33 to 48.
-            ff = panelId * 16 + 1;
-            fg = (panelId + 1) * 16;
+            firstItem = panelId * 16 + 1;
+            lastItem = (panelId + 1) * 16;
         }
 
         // These are reset on every call, whether or not a key list was given.
-        fe = 0;
-        fh = CultureResources.GetString(StringTable.ni(-593031926)) + StringTable.ni(-593027087);
-        fi = CultureResources.GetString(StringTable.ni(-593031871));
-        fj = false;
+        maxCheckedItems = 0;
+        selectCaption = CultureResources.GetString(StringTable.ni(-593031926)) + StringTable.ni(-593027087);
+        willBeSelectedCaption = CultureResources.GetString(StringTable.ni(-593031871));
+        listEditable = false;
     }
 }

@@ -14,10 +14,10 @@ namespace Classic.ConfigurationControl.Classic.Editor
     public partial class BaseWordZoneEditor
        : Form
     {
-        readonly BaseWords rw;
-        readonly IDbCommand rx;
-        readonly int ry;
-        readonly IndexPair rz;
+        readonly BaseWords baseWords;
+        readonly IDbCommand dbCommand;
+        readonly int panelId;
+        readonly IndexPair wordRange;
 
         /// <summary>
         /// Fills the four word slots from the mask the given zones share, and lets the user add
@@ -25,11 +25,11 @@ namespace Classic.ConfigurationControl.Classic.Editor
         /// </summary>
         public BaseWordZoneEditor(BaseWords words, IList<long> zones, int panelID, IDbCommand command, System.Windows.Forms.Design.IWindowsFormsEditorService edSvc)
         {
-            this.rw = words;
-            this.rx = command;
-            this.ry = panelID;
+            this.baseWords = words;
+            this.dbCommand = command;
+            this.panelId = panelID;
 
-            rz = new DGP.ConfigLoader(new LoaderStream(StringTable.ni(-593035072)))
+            wordRange = new DGP.ConfigLoader(new LoaderStream(StringTable.ni(-593035072)))
                 .GetRange(GetPanelFromZone(command, panelID));
 
             // Controls must exist before the masks are bound. Words are loaded and the lists bound
@@ -129,7 +129,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
         /// </summary>
         void InitializeMask(IDbCommand command)
         {
-            this.rw.LoadDataFromDatabase(command, this.ry);
+            this.baseWords.LoadDataFromDatabase(command, this.panelId);
             InitializeCommboBock(this.cmbMaskOne, this.btnAddToFavorite4);
             this.txtMaskOne.Tag = 1;
             InitializeCommboBock(this.cmbMaskTwo, this.btnAddToFavorite3);
@@ -144,7 +144,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
         /// </summary>
         bool IsInWordScope(BaseWord word)
         {
-            return word.IsModel || (rz != null && word.ID >= rz.GetFirst() && word.ID <= rz.GetSecond());
+            return word.IsModel || (wordRange != null && word.ID >= wordRange.GetFirst() && word.ID <= wordRange.GetSecond());
         }
 
         DataView BuildWordScope()
@@ -157,7 +157,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
                 table.Columns.Add(StringTable.ni(-593034788), typeof(String));
             }
             
-            foreach (BaseWord word in from bw in this.rw.GetAll() where IsInWordScope(bw) select bw)
+            foreach (BaseWord word in from bw in this.baseWords.GetAll() where IsInWordScope(bw) select bw)
             {
                 DataRow row = table.NewRow();
                 {
@@ -219,7 +219,7 @@ namespace Classic.ConfigurationControl.Classic.Editor
             if (id < 0 || id > 999)
                 return null;
 
-            BaseWord word = this.rw.GetBaseWord(id);
+            BaseWord word = this.baseWords.GetBaseWord(id);
             if (word == null || word.ID != id)
                 return null;
 
@@ -439,12 +439,12 @@ namespace Classic.ConfigurationControl.Classic.Editor
             var newID = GetNewID();
             if (!newID.HasValue)
                 return false;
-            DBMgr.ModifyData(this.rx, string.Format(
-                StringTable.ni(-593033706), this.ry, newID, content.Replace("'", "''")));
+            DBMgr.ModifyData(this.dbCommand, string.Format(
+                StringTable.ni(-593033706), this.panelId, newID, content.Replace("'", "''")));
 
             // All lists are rebound so the new word appears in every slot. Each list's selection
             // is kept by InitializeCommboBock.
-            InitializeMask(this.rx);
+            InitializeMask(this.dbCommand);
             BaseWord word = GetWordByID(newID.Value);
             cbi.ComboBox.Text = word.ToString();
             cbi.ComboBox.SelectedValue = word.ID;
@@ -452,23 +452,23 @@ namespace Classic.ConfigurationControl.Classic.Editor
         }
 
         /// <summary>
-        /// Returns the lowest ID in the range rz that is not used yet. An empty result gives the
+        /// Returns the lowest ID in the range wordRange that is not used yet. An empty result gives the
         /// first ID of the range. For example, with a range of 100 to 110 and 100 and 101 taken, it
         /// returns 102. It returns null when every ID in the range is taken.
         /// </summary>
         private int? GetNewID()
         {
-            List<object[]> record = DBMgr.GetArray(this.rx, string.Format(
-                StringTable.ni(-593033282), this.ry, rz.GetFirst(), rz.GetSecond()));
+            List<object[]> record = DBMgr.GetArray(this.dbCommand, string.Format(
+                StringTable.ni(-593033282), this.panelId, wordRange.GetFirst(), wordRange.GetSecond()));
       
             if (record.Count == 0)
-                return this.rz.GetFirst();
+                return this.wordRange.GetFirst();
 
             Dictionary<int, int> idsettle = new Dictionary<int, int>();
             foreach (object[] re in record)
                 idsettle.Add((int)re[0], (int)re[0]);
 
-            for (int i = rz.GetFirst(); i <= rz.GetSecond(); i++)
+            for (int i = wordRange.GetFirst(); i <= wordRange.GetSecond(); i++)
                 if (!idsettle.ContainsKey(i))
                     return i;
 
