@@ -10,15 +10,15 @@ internal sealed class DeviceConfigReader {
 	#region Constructor
 	public DeviceConfigReader( string fileName ) {
 		LoaderStream FileStream = new LoaderStream( fileName );
-		fn = fileName;
+		configFileName = fileName;
 		XmlDoc = new XmlDocument();
 		XmlDoc.Load( ( Stream ) FileStream );
 		xmlMemberList = XmlDoc.DocumentElement;
 		xmlNamespaceManager = new XmlNamespaceManager( XmlDoc.NameTable );
-		nm = StringResources.fs( 492847518 );
+		xmlNamespace = StringResources.fs( 492847518 );
 		// The prefix must be registered before the node query below, which uses it to select the
 		// device entries.
-		xmlNamespaceManager.AddNamespace( StringResources.fs( 492847475 ), nm );
+		xmlNamespaceManager.AddNamespace( StringResources.fs( 492847475 ), xmlNamespace );
 		xmlListNode = xmlMemberList.SelectNodes( StringResources.fs( 492847481 ), xmlNamespaceManager );
 		#region List of Classes
 		mCommandsClasses = Load();
@@ -127,10 +127,10 @@ internal sealed class DeviceConfigReader {
 	#endregion
 	#region Declarations
 	private XmlNamespaceManager xmlNamespaceManager;
-	private String nm;
+	private String xmlNamespace;
 	private XmlDocument XmlDoc;
 	private XmlElement xmlMemberList;
-	private string fn;
+	private string configFileName;
 	private XmlNodeList xmlListNode;
 	private List<StatusDeviceData> mCommandsClasses;
 	#endregion
