@@ -251,54 +251,54 @@ namespace Classic.ConfigurationControl.GUI
 		public string VerifyConfiguration(string devTypeToCheck)
 		{
 			string[] names = Enum.GetNames(typeof(ATSDevices));
-			foreach (string text in names)
+			foreach (string deviceType in names)
 			{
-				if (!string.IsNullOrEmpty(devTypeToCheck) && devTypeToCheck != text)
+				if (!string.IsNullOrEmpty(devTypeToCheck) && devTypeToCheck != deviceType)
 				{
 					continue;
 				}
-				string text2 = string.Empty;
-				text2 = _propParser.GetKeyName(text);
-				if (text2 == null || text2.Length == 0)
+				string keyName = string.Empty;
+				keyName = _propParser.GetKeyName(deviceType);
+				if (keyName == null || keyName.Length == 0)
 				{
 					continue;
 				}
 				string classOptions = string.Empty;
 				int devNo;
-				_propParser.GetDeviceData(text, out classOptions, out devNo);
-				List<ValidationRule> list = _propParser.GetDeviceValidationRules(text);
+				_propParser.GetDeviceData(deviceType, out classOptions, out devNo);
+				List<ValidationRule> rules = _propParser.GetDeviceValidationRules(deviceType);
 				// Types without validation rules or class options are skipped.
-				if (list == null || classOptions.Length == 0)
+				if (rules == null || classOptions.Length == 0)
 				{
 					continue;
 				}
-				List<object[]> list2 = new List<object[]>();
-				if (text.Equals(ATSDevices.PanelDev.ToString(), StringComparison.InvariantCultureIgnoreCase))
+				List<object[]> rows = new List<object[]>();
+				if (deviceType.Equals(ATSDevices.PanelDev.ToString(), StringComparison.InvariantCultureIgnoreCase))
 				{
 					// The panel is checked against its own id, without a query.
-					list2.Add(new object[1] { _panelId });
+					rows.Add(new object[1] { _panelId });
 				}
 				else
 				{
-					string sqlCommand = string.Format(StringTable.ni(-593018749), text2, classOptions, _panelId);
-					list2 = DBMgr.GetArray(_dbCommand, sqlCommand);
+					string sqlCommand = string.Format(StringTable.ni(-593018749), keyName, classOptions, _panelId);
+					rows = DBMgr.GetArray(_dbCommand, sqlCommand);
 				}
-				foreach (object[] item in list2)
+				foreach (object[] item in rows)
 				{
 					// Column 0 of each row is the id passed to the rules. Column 1 is the number
 					// shown in the message for non-panel items.
-					string text3 = ValidateRules(list, item[0]);
-					if (text3 == null)
+					string failure = ValidateRules(rules, item[0]);
+					if (failure == null)
 					{
 						continue;
 					}
-					if (text.Equals(ATSDevices.PanelDev.ToString(), StringComparison.InvariantCultureIgnoreCase))
+					if (deviceType.Equals(ATSDevices.PanelDev.ToString(), StringComparison.InvariantCultureIgnoreCase))
 					{
 						// A panel failure is returned without an item number, because the panel
 						// has no second column.
-						return text3;
+						return failure;
 					}
-					return string.Format(string.Format(StringTable.ni(-593018676), text3, CultureResources.GetString(StringTable.ni(-593018820))), Convert.ToInt32(item[1]));
+					return string.Format(string.Format(StringTable.ni(-593018676), failure, CultureResources.GetString(StringTable.ni(-593018820))), Convert.ToInt32(item[1]));
 				}
 			}
 			return null;
@@ -369,44 +369,44 @@ namespace Classic.ConfigurationControl.GUI
 			Dictionary<string, DeviceLocation> result = null;
 			if (slectedEntityNodeData.DevType.Equals(StringTable.ni(-593021893), StringComparison.InvariantCulture))
 			{
-				List<object[]> array = DBMgr.GetArray(_dbCommand, string.Format(StringTable.ni(-593018386), panelId));
+				List<object[]> rows = DBMgr.GetArray(_dbCommand, string.Format(StringTable.ni(-593018386), panelId));
 				result = new Dictionary<string, DeviceLocation>();
-				foreach (object[] item in array)
+				foreach (object[] row in rows)
 				{
-					int num = (int)item[0];
+					int controller = (int)row[0];
 					// Each controller row takes 4 consecutive global numbers starting at 17. For
 					// example, controller 1 starts at 17 and controller 3 starts at 17 + 2 * 4 =
 					// 25.
-					DeviceLocation value = new DeviceLocation(ELocation.Dgp, num, 4, 17 + (num - 1) * 4, 0);
-					string key = string.Format(CultureResources.GetString(StringTable.ni(-593018597)), num, string.Empty);
-					result.Add(key, value);
+					DeviceLocation location = new DeviceLocation(ELocation.Dgp, controller, 4, 17 + (controller - 1) * 4, 0);
+					string key = string.Format(CultureResources.GetString(StringTable.ni(-593018597)), controller, string.Empty);
+					result.Add(key, location);
 				}
 			}
 			else if (slectedEntityNodeData.DevType.Equals(StringTable.ni(-593021523), StringComparison.InvariantCulture))
 			{
-				List<object[]> array2 = DBMgr.GetArray(_dbCommand, string.Format(StringTable.ni(-593018601), panelId));
+				List<object[]> rows = DBMgr.GetArray(_dbCommand, string.Format(StringTable.ni(-593018601), panelId));
 				result = new Dictionary<string, DeviceLocation>();
-				foreach (object[] item2 in array2)
+				foreach (object[] row in rows)
 				{
-					int num2 = (int)item2[0];
-					DeviceLocation value2 = new DeviceLocation(ELocation.Dgp, num2, 4, 17 + (num2 - 1) * 4, 0);
-					string key2 = string.Format(CultureResources.GetString(StringTable.ni(-593018597)), num2, string.Empty);
-					result.Add(key2, value2);
+					int controller = (int)row[0];
+					DeviceLocation location = new DeviceLocation(ELocation.Dgp, controller, 4, 17 + (controller - 1) * 4, 0);
+					string key = string.Format(CultureResources.GetString(StringTable.ni(-593018597)), controller, string.Empty);
+					result.Add(key, location);
 				}
 			}
 			else if (slectedEntityNodeData.DevType.Equals(StringTable.ni(-593016157), StringComparison.InvariantCulture) || slectedEntityNodeData.DevType.Equals(StringTable.ni(-593021466), StringComparison.InvariantCulture))
 			{
-				List<object[]> array3 = DBMgr.GetArray(_dbCommand, string.Format(StringTable.ni(-593018558), panelId));
+				List<object[]> rows = DBMgr.GetArray(_dbCommand, string.Format(StringTable.ni(-593018558), panelId));
 				result = new Dictionary<string, DeviceLocation>();
-				foreach (object[] item3 in array3)
+				foreach (object[] row in rows)
 				{
-					int num3 = (int)item3[0];
+					int controller = (int)row[0];
 					// These controllers are numbered from 12, and each takes 15 global numbers
 					// starting at 1. For example, controller 12 starts at 1 and controller 13
 					// starts at 16.
-					DeviceLocation value3 = new DeviceLocation(ELocation.Dgp, num3, 15, 1 + (num3 - 12) * 15, 0);
-					string key3 = string.Format(CultureResources.GetString(StringTable.ni(-593018597)), num3, string.Empty);
-					result.Add(key3, value3);
+					DeviceLocation location = new DeviceLocation(ELocation.Dgp, controller, 15, 1 + (controller - 12) * 15, 0);
+					string key = string.Format(CultureResources.GetString(StringTable.ni(-593018597)), controller, string.Empty);
+					result.Add(key, location);
 				}
 			}
 			else
@@ -614,8 +614,8 @@ namespace Classic.ConfigurationControl.GUI
 					{
 						break;
 					}
-					string text2 = singleValuesArray[0].ToString();
-					if (text2.Equals(validationRules.result.ToString(), StringComparison.InvariantCultureIgnoreCase))
+					string firstValue = singleValuesArray[0].ToString();
+					if (firstValue.Equals(validationRules.result.ToString(), StringComparison.InvariantCultureIgnoreCase))
 					{
 						return CultureResources.GetString(validationRules.text);
 					}
@@ -629,14 +629,14 @@ namespace Classic.ConfigurationControl.GUI
 		private Dictionary<string, DeviceLocation> GetPanelDeviceLocations(TTreeDeviceData node, int panelId, bool getAll, TTreeDeviceData cards, TTreeDeviceData fobs)
 		{
 			Dictionary<string, DeviceLocation> dictionary = new Dictionary<string, DeviceLocation>();
-			DeviceLocation[] array = null;
+			DeviceLocation[] locationDefinitions = null;
 			if (node.DevType.Equals(StringTable.ni(-593016955), StringComparison.InvariantCultureIgnoreCase))
 			{
-				array = _locationParser.Get(StringTable.ni(-593023199));
+				locationDefinitions = _locationParser.Get(StringTable.ni(-593023199));
 			}
 			else if (node.DevType.Equals(StringTable.ni(-593016863), StringComparison.InvariantCultureIgnoreCase))
 			{
-				array = _locationParser.Get(StringTable.ni(-593019678));
+				locationDefinitions = _locationParser.Get(StringTable.ni(-593019678));
 			}
 			else
 			{
@@ -645,23 +645,23 @@ namespace Classic.ConfigurationControl.GUI
 					// For any other node type there are no locations to offer.
 					return null;
 				}
-				array = _locationParser.Get(StringTable.ni(-593017712));
+				locationDefinitions = _locationParser.Get(StringTable.ni(-593017712));
 			}
-			bool flag = false;
-			for (int i = 0; i < array.Length; i++)
+			bool rowFound = false;
+			for (int i = 0; i < locationDefinitions.Length; i++)
 			{
-				switch (array[i].Location)
+				switch (locationDefinitions[i].Location)
 				{
 				case ELocation.OnBoard:
 				{
-					DeviceLocation value3 = new DeviceLocation(ELocation.OnBoard, 0, array[i].ItemsCount, array[i].StartGlobalNo, 0);
-					dictionary.Add(CultureResources.GetString(StringTable.ni(-593017718)), value3);
+					DeviceLocation location = new DeviceLocation(ELocation.OnBoard, 0, locationDefinitions[i].ItemsCount, locationDefinitions[i].StartGlobalNo, 0);
+					dictionary.Add(CultureResources.GetString(StringTable.ni(-593017718)), location);
 					break;
 				}
 				case ELocation.Expander:
 				{
-					DeviceLocation value2 = new DeviceLocation(ELocation.Expander, 0, array[i].ItemsCount, array[i].StartGlobalNo, 0);
-					dictionary.Add(CultureResources.GetString(StringTable.ni(-593017605)), value2);
+					DeviceLocation location = new DeviceLocation(ELocation.Expander, 0, locationDefinitions[i].ItemsCount, locationDefinitions[i].StartGlobalNo, 0);
+					dictionary.Add(CultureResources.GetString(StringTable.ni(-593017605)), location);
 					break;
 				}
 				case ELocation.Dgp:
@@ -676,55 +676,55 @@ namespace Classic.ConfigurationControl.GUI
 						string sqlCommand5 = string.Format(StringTable.ni(-593017620), cards.IndexField, cards.DescrField, StringTable.ni(-593017648));
 						sqlCommand3 = SqlCommandBuilder.BuildSelectSQLCommand(cards.TableName, sqlCommand5, stringBuilder3.ToString(), cards.IndexField);
 					}
-					List<object[]> array2 = DBMgr.GetArray(_dbCommand, sqlCommand3);
-					for (int j = 1; j <= array[i].DeviceNo; j++)
+					List<object[]> cardRows = DBMgr.GetArray(_dbCommand, sqlCommand3);
+					for (int j = 1; j <= locationDefinitions[i].DeviceNo; j++)
 					{
-						string empty = string.Empty;
-						foreach (object[] item in array2)
+						string cardDescription = string.Empty;
+						foreach (object[] cardRow in cardRows)
 						{
-							int num = Convert.ToInt32(item[0], CultureInfo.InvariantCulture);
-							if (j == num)
+							int cardIndex = Convert.ToInt32(cardRow[0], CultureInfo.InvariantCulture);
+							if (j == cardIndex)
 							{
 								// A row with three columns counts only when its third column is 3.
 								// Any other value keeps the search going, so a later row with the
 								// same index can still match.
-								if (item.Length == 3)
+								if (cardRow.Length == 3)
 								{
-									if (Convert.ToInt32(item[2]) != 3)
+									if (Convert.ToInt32(cardRow[2]) != 3)
 									{
 										continue;
 									}
-									flag = true;
-									empty = item[1].ToString();
+									rowFound = true;
+									cardDescription = cardRow[1].ToString();
 									break;
 								}
-								flag = true;
-								empty = item[1].ToString();
+								rowFound = true;
+								cardDescription = cardRow[1].ToString();
 								break;
 							}
 						}
 						// Unless getAll is set, only device numbers that have a stored row are
 						// offered. In that case the description part of the key is left empty.
-						if (flag || getAll)
+						if (rowFound || getAll)
 						{
-							int num2 = 0;
+							int missingItems = 0;
 							if (node.DevType.Equals(StringTable.ni(-593016863), StringComparison.InvariantCultureIgnoreCase) && j == 15)
 							{
-								num2 = 1;
+								missingItems = 1;
 							}
 							// Start numbers are spaced by ItemsCount from StartGlobalNo. For
 							// example, ItemsCount 4 and StartGlobalNo 17 give device 3 a start of
 							// (3 - 1) * 4 + 17 = 25. Device 15 of this node type offers one item
 							// fewer.
-							DeviceLocation value4 = new DeviceLocation(ELocation.Dgp, j, array[i].ItemsCount - num2, (j - 1) * array[i].ItemsCount + array[i].StartGlobalNo, array[i].SecondGlobalNo);
-							string key4 = string.Format(CultureResources.GetString(StringTable.ni(-593018597)), j, empty);
+							DeviceLocation location = new DeviceLocation(ELocation.Dgp, j, locationDefinitions[i].ItemsCount - missingItems, (j - 1) * locationDefinitions[i].ItemsCount + locationDefinitions[i].StartGlobalNo, locationDefinitions[i].SecondGlobalNo);
+							string key = string.Format(CultureResources.GetString(StringTable.ni(-593018597)), j, cardDescription);
 							// The key is built from the device number and its description. A
 							// duplicate key makes Add throw.
-							dictionary.Add(key4, value4);
+							dictionary.Add(key, location);
 							// The flag is shared by every device number and both location kinds,
 							// so it must be cleared after each entry. Otherwise the next device
 							// would be listed even without a matching row.
-							flag = false;
+							rowFound = false;
 						}
 					}
 					break;
@@ -736,26 +736,26 @@ namespace Classic.ConfigurationControl.GUI
 					stringBuilder.Append(StringTable.ni(-593032662));
 					stringBuilder.Append(panelId.ToString());
 					string sqlCommand = SqlCommandBuilder.BuildSelectSQLCommand(fobs.TableName, fobs.IndexField + StringTable.ni(-593032563) + fobs.DescrField, stringBuilder.ToString(), fobs.IndexField);
-					List<object[]> array3 = DBMgr.GetArray(_dbCommand, sqlCommand);
-					for (int k = 1; k <= array[i].DeviceNo; k++)
+					List<object[]> fobRows = DBMgr.GetArray(_dbCommand, sqlCommand);
+					for (int k = 1; k <= locationDefinitions[i].DeviceNo; k++)
 					{
-						string empty2 = string.Empty;
-						foreach (object[] item2 in array3)
+						string fobDescription = string.Empty;
+						foreach (object[] fobRow in fobRows)
 						{
-							int num3 = Convert.ToInt32(item2[0], CultureInfo.InvariantCulture);
-							if (k == num3)
+							int fobIndex = Convert.ToInt32(fobRow[0], CultureInfo.InvariantCulture);
+							if (k == fobIndex)
 							{
-								flag = true;
-								empty2 = item2[1].ToString();
+								rowFound = true;
+								fobDescription = fobRow[1].ToString();
 								break;
 							}
 						}
-						if (flag || getAll)
+						if (rowFound || getAll)
 						{
-							DeviceLocation value = new DeviceLocation(ELocation.Ras, k, array[i].ItemsCount, array[i].StartGlobalNo + (k - 1) * array[i].ItemsCount, 0);
-							string key = string.Format(CultureResources.GetString(StringTable.ni(-593017649)), k, empty2);
-							dictionary.Add(key, value);
-							flag = false;
+							DeviceLocation location = new DeviceLocation(ELocation.Ras, k, locationDefinitions[i].ItemsCount, locationDefinitions[i].StartGlobalNo + (k - 1) * locationDefinitions[i].ItemsCount, 0);
+							string key = string.Format(CultureResources.GetString(StringTable.ni(-593017649)), k, fobDescription);
+							dictionary.Add(key, location);
+							rowFound = false;
 						}
 					}
 					break;
