@@ -88,22 +88,22 @@ internal sealed partial class UdDeviceExporter
 		string port = null;
 		if(!string.IsNullOrEmpty(connectionString))
 		{
-			string[] text = connectionString.Split(new char[]
+			string[] lines = connectionString.Split(new char[]
 			{
 				'\n'
 			});
 			// Line 6 is not trimmed, but line 1 is when it is used as the fallback.
-			if(text.Length >= 6)
+			if(lines.Length >= 6)
 			{
-				port = text[5];
+				port = lines[5];
 			}
-			if(string.IsNullOrEmpty(port) && text.Length >= 1)
+			if(string.IsNullOrEmpty(port) && lines.Length >= 1)
 			{
-				port = text[0].Trim();
+				port = lines[0].Trim();
 			}
-			if(text.Length >= 3)
+			if(lines.Length >= 3)
 			{
-				address = text[2].Trim();
+				address = lines[2].Trim();
 			}
 		}
 		if(string.IsNullOrEmpty(address))
@@ -139,10 +139,10 @@ internal sealed partial class UdDeviceExporter
 	/// </summary>
 	private bool IsUdpConnection(IUdAppDeviceConnectionInfo x4KConnectionInfo)
 	{
-		string iPAddress;
-		int num;
-		int num2;
-		return x4KConnectionInfo != null && x4KConnectionInfo.Uri != null && !x4KConnectionInfo.OHCallback && x4KConnectionInfo.Default && this.appDeviceDataHelper.TryGetUdpIpAddress(x4KConnectionInfo.Uri, out iPAddress, out num, out num2);
+		string address;
+		int txPort;
+		int rxPort;
+		return x4KConnectionInfo != null && x4KConnectionInfo.Uri != null && !x4KConnectionInfo.OHCallback && x4KConnectionInfo.Default && this.appDeviceDataHelper.TryGetUdpIpAddress(x4KConnectionInfo.Uri, out address, out txPort, out rxPort);
 	}
 
 	/// <summary>
@@ -167,13 +167,13 @@ internal sealed partial class UdDeviceExporter
 	/// </summary>
 	private void WriteUniversalDialer(string ip)
 	{
-		string text = this.appDeviceDataReader.Name;
+		string name = this.appDeviceDataReader.Name;
 		string descriptiveLocation = this.appDeviceDataReader.DescriptiveLocation;
-		if(string.IsNullOrEmpty(text))
+		if(string.IsNullOrEmpty(name))
 		{
-			text = StringResolver.DecodeString(-1111942098);
+			name = StringResolver.DecodeString(-1111942098);
 		}
-		C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111942081), 0), C4BWriter.DeviceManagerID, this.deviceTypeMap.GetGatewayTypeId(), C4BWriter.BusController, null, null, text);
+		C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111942081), 0), C4BWriter.DeviceManagerID, this.deviceTypeMap.GetGatewayTypeId(), C4BWriter.BusController, null, null, name);
 		if(this.deviceTypeMap.IncludesAddress())
 		{
 			C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), ip);
@@ -183,13 +183,13 @@ internal sealed partial class UdDeviceExporter
 		// checked again because IsUdpConnection already required it to succeed.
 		if((x4KConnectionInfo = this.appDeviceDataReader.EnumConnections().FirstOrDefault(IsUdpConnection)) != null)
 		{
-			string text2;
-			int num;
-			int num2;
-			this.appDeviceDataHelper.TryGetUdpIpAddress(x4KConnectionInfo.Uri, out text2, out num, out num2);
-			C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942126), text2);
-			C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942046), num.ToString());
-			C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942027), num2.ToString());
+			string address;
+			int txPort;
+			int rxPort;
+			this.appDeviceDataHelper.TryGetUdpIpAddress(x4KConnectionInfo.Uri, out address, out txPort, out rxPort);
+			C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942126), address);
+			C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942046), txPort.ToString());
+			C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942027), rxPort.ToString());
 		}
 		if(!string.IsNullOrEmpty(descriptiveLocation))
 		{
@@ -204,13 +204,13 @@ internal sealed partial class UdDeviceExporter
 	/// </summary>
 	private void GetHubRouterProjectEnterAndExitProjectDevice(string exitGroupString, string portNumbers)
 	{
-		string text = this.appDeviceDataReader.Name;
+		string name = this.appDeviceDataReader.Name;
 		string descriptiveLocation = this.appDeviceDataReader.DescriptiveLocation;
-		if(string.IsNullOrEmpty(text))
+		if(string.IsNullOrEmpty(name))
 		{
-			text = CultureResources.GetString(StringResolver.DecodeString(-1111942060));
+			name = CultureResources.GetString(StringResolver.DecodeString(-1111942060));
 		}
-		C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941213), 0), this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111942081), 0), this.deviceTypeMap.GetPanelTypeId(), this.deviceTypeMap.GetPanelTypeId(), exitGroupString, null, text);
+		C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941213), 0), this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111942081), 0), this.deviceTypeMap.GetPanelTypeId(), this.deviceTypeMap.GetPanelTypeId(), exitGroupString, null, name);
 		C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111941193), portNumbers);
 		C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), exitGroupString);
 		if(!string.IsNullOrEmpty(descriptiveLocation))
@@ -250,15 +250,15 @@ internal sealed partial class UdDeviceExporter
 					guid = this.deviceTypeMap.GetAlternateInputTypeId();
 				}
 			}
-			string text = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941321)).Value.Trim();
-			if(string.IsNullOrEmpty(text))
+			string name = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941321)).Value.Trim();
+			if(string.IsNullOrEmpty(name))
 			{
-				text = CultureResources.Format(StringResolver.DecodeString(-1111941360), new object[]
+				name = CultureResources.Format(StringResolver.DecodeString(-1111941360), new object[]
 				{
 					valueAsInt
 				});
 			}
-			C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941251), valueAsInt), this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941213), 0), guid, guid, valueAsInt.ToString(), null, text);
+			C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941251), valueAsInt), this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941213), 0), guid, guid, valueAsInt.ToString(), null, name);
 			C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), valueAsInt.ToString());
 			C4BWriter.WriteEndDevice(this.xmlWriter);
 		}
@@ -273,25 +273,25 @@ internal sealed partial class UdDeviceExporter
 		foreach(XPathNavigator xpathNavigator in this.dialXPathDocument.CreateNavigator().Select(StringResolver.DecodeString(-1111941257)))
 		{
 			int valueAsInt = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941132)).ValueAsInt;
-			string text = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941321)).Value.Trim();
-			string text2 = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941466)).Value.Trim();
+			string name = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941321)).Value.Trim();
+			string typeText = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941466)).Value.Trim();
 			// When the name is blank the two devices get separate localized defaults. Otherwise
 			// both carry the same name.
-			bool flag = string.IsNullOrEmpty(text);
-			string text3 = flag ? CultureResources.Format(StringResolver.DecodeString(-1111941499), new object[]
+			bool nameIsBlank = string.IsNullOrEmpty(name);
+			string keypadName = nameIsBlank ? CultureResources.Format(StringResolver.DecodeString(-1111941499), new object[]
 			{
 				valueAsInt
-			}) : text;
-			string text4 = flag ? CultureResources.Format(StringResolver.DecodeString(-1111941485), new object[]
+			}) : name;
+			string readerName = nameIsBlank ? CultureResources.Format(StringResolver.DecodeString(-1111941485), new object[]
 			{
 				valueAsInt
-			}) : text;
+			}) : name;
 			Guid hubRouterProjectEnterAndExitProjectDeviceGuid = this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941384), valueAsInt);
-			C4BWriter.WriteStartDevice(this.xmlWriter, hubRouterProjectEnterAndExitProjectDeviceGuid, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941213), 0), this.deviceTypeMap.GetKeypadTypeId(), this.deviceTypeMap.GetKeypadTypeId(), valueAsInt.ToString(), null, text3);
+			C4BWriter.WriteStartDevice(this.xmlWriter, hubRouterProjectEnterAndExitProjectDeviceGuid, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941213), 0), this.deviceTypeMap.GetKeypadTypeId(), this.deviceTypeMap.GetKeypadTypeId(), valueAsInt.ToString(), null, keypadName);
 			C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), valueAsInt.ToString());
 			C4BWriter.WriteEndDevice(this.xmlWriter);
-			bool flag2 = StringComparer.Ordinal.Equals(text2, StringResolver.DecodeString(-1111941389)) || StringComparer.Ordinal.Equals(text2, StringResolver.DecodeString(-1111941965));
-			C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941434), valueAsInt), hubRouterProjectEnterAndExitProjectDeviceGuid, flag2 ? this.deviceTypeMap.GetKeyboardTypeId() : this.deviceTypeMap.GetIdentityReaderTypeId(), flag2 ? C4BWriter.Keyboard : C4BWriter.IdentityReader, valueAsInt.ToString(), null, text4);
+			bool isKeyboard = StringComparer.Ordinal.Equals(typeText, StringResolver.DecodeString(-1111941389)) || StringComparer.Ordinal.Equals(typeText, StringResolver.DecodeString(-1111941965));
+			C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941434), valueAsInt), hubRouterProjectEnterAndExitProjectDeviceGuid, isKeyboard ? this.deviceTypeMap.GetKeyboardTypeId() : this.deviceTypeMap.GetIdentityReaderTypeId(), isKeyboard ? C4BWriter.Keyboard : C4BWriter.IdentityReader, valueAsInt.ToString(), null, readerName);
 			C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), valueAsInt.ToString());
 			C4BWriter.WriteEndDevice(this.xmlWriter);
 		}
@@ -310,13 +310,13 @@ internal sealed partial class UdDeviceExporter
 			itemNumber.Number = navigator.SelectSingleNode(StringResolver.DecodeString(-1111941132)).ValueAsInt;
 			// Looks for a name through a referenced button-name lookup first, then the item's own
 			// trimmed name, then a localized default.
-			string text = this.GetHubRouterProjectEnterAndExitProjectDeviceButtonName(navigator.SelectSingleNode(StringResolver.DecodeString(-1111941617)).Value);
-			if(string.IsNullOrEmpty(text))
+			string name = this.GetHubRouterProjectEnterAndExitProjectDeviceButtonName(navigator.SelectSingleNode(StringResolver.DecodeString(-1111941617)).Value);
+			if(string.IsNullOrEmpty(name))
 			{
-				text = navigator.SelectSingleNode(StringResolver.DecodeString(-1111941321)).Value.Trim();
-				if(string.IsNullOrEmpty(text))
+				name = navigator.SelectSingleNode(StringResolver.DecodeString(-1111941321)).Value.Trim();
+				if(string.IsNullOrEmpty(name))
 				{
-					text = CultureResources.Format(StringResolver.DecodeString(-1111941527), new object[]
+					name = CultureResources.Format(StringResolver.DecodeString(-1111941527), new object[]
 					{
 						itemNumber.Number
 					});
@@ -324,7 +324,7 @@ internal sealed partial class UdDeviceExporter
 			}
 			if(buttonMatrixInfoList.Any(itemNumber.Matches))
 			{
-				C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941513), itemNumber.Number), this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941213), 0), this.deviceTypeMap.GetZoneTypeId(), this.deviceTypeMap.GetZoneTypeId(), itemNumber.Number.ToString(), null, text);
+				C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941513), itemNumber.Number), this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941213), 0), this.deviceTypeMap.GetZoneTypeId(), this.deviceTypeMap.GetZoneTypeId(), itemNumber.Number.ToString(), null, name);
 				C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), itemNumber.Number.ToString());
 				C4BWriter.WriteEndDevice(this.xmlWriter);
 			}
@@ -460,33 +460,33 @@ internal sealed partial class UdDeviceExporter
 		foreach(XPathNavigator xpathNavigator in this.dialXPathDocument.CreateNavigator().Select(StringResolver.DecodeString(-1111944279)))
 		{
 			int valueAsInt = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941132)).ValueAsInt;
-			string text = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111944296)).Value.Trim();
-			if(string.IsNullOrEmpty(text))
+			string name = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111944296)).Value.Trim();
+			if(string.IsNullOrEmpty(name))
 			{
-				text = CultureResources.Format(StringResolver.DecodeString(-1111941499), new object[]
+				name = CultureResources.Format(StringResolver.DecodeString(-1111941499), new object[]
 				{
 					valueAsInt
 				});
 			}
-			int num = valueAsInt >= 17 ? (valueAsInt - 13) / 4 : 0;
+			int exitGroup = valueAsInt >= 17 ? (valueAsInt - 13) / 4 : 0;
 			string xpath = StringResolver.DecodeString(-1111944194);
 			// Items in a group with no matching node in the document are skipped.
-			if(num <= 0 || this.dialXPathDocument.CreateNavigator().SelectSingleNode(string.Format(xpath, num)) != null)
+			if(exitGroup <= 0 || this.dialXPathDocument.CreateNavigator().SelectSingleNode(string.Format(xpath, exitGroup)) != null)
 			{
 				Guid hubRouterProjectEnterAndExitProjectDeviceGuid = this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111941384), valueAsInt);
-				int num2 = valueAsInt >= 17 ? (valueAsInt - 17) % 4 + 1 : valueAsInt;
-				string text2 = (this.deviceTypeMap.ShouldUseSubNumbers() ? num2 : valueAsInt).ToString();
-				C4BWriter.WriteStartDevice(this.xmlWriter, hubRouterProjectEnterAndExitProjectDeviceGuid, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid((num > 0) ? StringResolver.DecodeString(-1111941251) : StringResolver.DecodeString(-1111941213), num), this.deviceTypeMap.GetSwitchTypeId(), this.deviceTypeMap.GetSwitchTypeId(), text2, null, text);
-				C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), text2);
+				int subNumber = valueAsInt >= 17 ? (valueAsInt - 17) % 4 + 1 : valueAsInt;
+				string itemNumber = (this.deviceTypeMap.ShouldUseSubNumbers() ? subNumber : valueAsInt).ToString();
+				C4BWriter.WriteStartDevice(this.xmlWriter, hubRouterProjectEnterAndExitProjectDeviceGuid, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid((exitGroup > 0) ? StringResolver.DecodeString(-1111941251) : StringResolver.DecodeString(-1111941213), exitGroup), this.deviceTypeMap.GetSwitchTypeId(), this.deviceTypeMap.GetSwitchTypeId(), itemNumber, null, name);
+				C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), itemNumber);
 				C4BWriter.WriteEndDevice(this.xmlWriter);
 				// Grouped switches also try four channels at sub-number +0, +4, +8 and +12. The
 				// first two use one default name and the last two another.
-				if(num > 0)
+				if(exitGroup > 0)
 				{
-					this.WriteChannelDevice(hubRouterProjectEnterAndExitProjectDeviceGuid, num, num2, StringResolver.DecodeString(-1111944343));
-					this.WriteChannelDevice(hubRouterProjectEnterAndExitProjectDeviceGuid, num, num2 + 4, StringResolver.DecodeString(-1111944343));
-					this.WriteChannelDevice(hubRouterProjectEnterAndExitProjectDeviceGuid, num, num2 + 8, StringResolver.DecodeString(-1111944322));
-					this.WriteChannelDevice(hubRouterProjectEnterAndExitProjectDeviceGuid, num, num2 + 12, StringResolver.DecodeString(-1111944322));
+					this.WriteChannelDevice(hubRouterProjectEnterAndExitProjectDeviceGuid, exitGroup, subNumber, StringResolver.DecodeString(-1111944343));
+					this.WriteChannelDevice(hubRouterProjectEnterAndExitProjectDeviceGuid, exitGroup, subNumber + 4, StringResolver.DecodeString(-1111944343));
+					this.WriteChannelDevice(hubRouterProjectEnterAndExitProjectDeviceGuid, exitGroup, subNumber + 8, StringResolver.DecodeString(-1111944322));
+					this.WriteChannelDevice(hubRouterProjectEnterAndExitProjectDeviceGuid, exitGroup, subNumber + 12, StringResolver.DecodeString(-1111944322));
 				}
 			}
 		}
@@ -531,47 +531,47 @@ internal sealed partial class UdDeviceExporter
 		foreach(XPathNavigator xpathNavigator in this.dialXPathDocument.CreateNavigator().Select(StringResolver.DecodeString(-1111944484)))
 		{
 			int valueAsInt = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941132)).ValueAsInt;
-			string text = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111944653)).Value.Trim();
-			if(string.IsNullOrEmpty(text))
+			string name = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111944653)).Value.Trim();
+			if(string.IsNullOrEmpty(name))
 			{
-				text = CultureResources.Format(StringResolver.DecodeString(-1111944687), new object[]
+				name = CultureResources.Format(StringResolver.DecodeString(-1111944687), new object[]
 				{
 					valueAsInt
 				});
 			}
-			int num = valueAsInt >= 17 ? (valueAsInt - 13) / 4 : 0;
+			int exitGroup = valueAsInt >= 17 ? (valueAsInt - 13) / 4 : 0;
 			string xpath = StringResolver.DecodeString(-1111944577);
-			if(num <= 0 || this.dialXPathDocument.CreateNavigator().SelectSingleNode(string.Format(xpath, num)) != null)
+			if(exitGroup <= 0 || this.dialXPathDocument.CreateNavigator().SelectSingleNode(string.Format(xpath, exitGroup)) != null)
 			{
 				Guid parentDeviceGuid = this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111943702), valueAsInt);
-				int num2 = valueAsInt >= 17 ? (valueAsInt - 17) % 4 + 1 : valueAsInt;
-				string text2 = (this.deviceTypeMap.ShouldUseSubNumbers() ? num2 : valueAsInt).ToString();
-				C4BWriter.WriteStartDevice(this.xmlWriter, parentDeviceGuid, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid((num > 0) ? StringResolver.DecodeString(-1111941251) : StringResolver.DecodeString(-1111941213), num), this.deviceTypeMap.GetLiftTypeId(), C4BWriter.Lift, text2, null, text);
-				C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), text2);
+				int subNumber = valueAsInt >= 17 ? (valueAsInt - 17) % 4 + 1 : valueAsInt;
+				string itemNumber = (this.deviceTypeMap.ShouldUseSubNumbers() ? subNumber : valueAsInt).ToString();
+				C4BWriter.WriteStartDevice(this.xmlWriter, parentDeviceGuid, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid((exitGroup > 0) ? StringResolver.DecodeString(-1111941251) : StringResolver.DecodeString(-1111941213), exitGroup), this.deviceTypeMap.GetLiftTypeId(), C4BWriter.Lift, itemNumber, null, name);
+				C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), itemNumber);
 				C4BWriter.WriteEndDevice(this.xmlWriter);
 				int minDoorSensorPort;
 				int maxDoorSensorPort;
 				if(UdDeviceExporter.TryParseXPathNavigator(xpathNavigator, StringResolver.DecodeString(-1111943683), out minDoorSensorPort) && UdDeviceExporter.TryParseXPathNavigator(xpathNavigator, StringResolver.DecodeString(-1111943715), out maxDoorSensorPort) && minDoorSensorPort > 0 && maxDoorSensorPort > minDoorSensorPort)
 				{
 					// Inclusive range, so ports 3 to 6 give 4 doors.
-					int num3 = maxDoorSensorPort - minDoorSensorPort + 1;
+					int doorCount = maxDoorSensorPort - minDoorSensorPort + 1;
 					string formatArg = string.Format(StringResolver.DecodeString(-1111943876), valueAsInt);
-					for(int i = 0; i < num3; i++)
+					for(int i = 0; i < doorCount; i++)
 					{
-						int num4 = minDoorSensorPort + i;
-						string xpath2 = string.Format(StringResolver.DecodeString(-1111943928), num4);
-						XPathNavigator xpathNavigator2 = this.dialXPathDocument.CreateNavigator().SelectSingleNode(xpath2);
-						string text3 = (xpathNavigator2 != null) ? xpathNavigator2.Value : null;
-						if(string.IsNullOrEmpty(text3))
+						int doorPort = minDoorSensorPort + i;
+						string doorXPath = string.Format(StringResolver.DecodeString(-1111943928), doorPort);
+						XPathNavigator doorNavigator = this.dialXPathDocument.CreateNavigator().SelectSingleNode(doorXPath);
+						string doorName = (doorNavigator != null) ? doorNavigator.Value : null;
+						if(string.IsNullOrEmpty(doorName))
 						{
-							text3 = CultureResources.Format(StringResolver.DecodeString(-1111941499), new object[]
+							doorName = CultureResources.Format(StringResolver.DecodeString(-1111941499), new object[]
 							{
-								num4
+								doorPort
 							});
 						}
-						string text4 = num4.ToString();
-						C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(formatArg, num4), parentDeviceGuid, this.deviceTypeMap.GetLiftDoorTypeId(), C4BWriter.LiftDoor, text4, null, text3);
-						C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), text4);
+						string doorNumber = doorPort.ToString();
+						C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(formatArg, doorPort), parentDeviceGuid, this.deviceTypeMap.GetLiftDoorTypeId(), C4BWriter.LiftDoor, doorNumber, null, doorName);
+						C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), doorNumber);
 						C4BWriter.WriteEndDevice(this.xmlWriter);
 					}
 				}
