@@ -372,11 +372,11 @@ internal abstract partial class MessageBuffer
 		{
 			if (nextIndex < lastIndex)
 			{
-				int num2 = 0;
-				while (num2 < nextIndex)
+				int slot = 0;
+				while (slot < nextIndex)
 				{
-					slotsFilled[num2] = true;
-					num2++;
+					slotsFilled[slot] = true;
+					slot++;
 				}
 				for (int i = lastIndex + 1; i < slotCount; i++)
 				{

@@ -28,20 +28,20 @@ namespace Classic.Panel
 			// Dictionary.Add throw and the constructor fails.
 			this.DeviceEntries = new Dictionary<string, XmlSection>();
 			this.UnitDevices = new Dictionary<string, IUnitDevice>();
-			XmlDocument xmlDocument = new XmlDocument();
-			xmlDocument.Load(new LoaderStream(StringResolver.ResolveString(-296965671)));
-			foreach (XmlNode unit in xmlDocument.SelectNodes(StringResolver.ResolveString(-296965874)))
+			XmlDocument sectionDocument = new XmlDocument();
+			sectionDocument.Load(new LoaderStream(StringResolver.ResolveString(-296965671)));
+			foreach (XmlNode unit in sectionDocument.SelectNodes(StringResolver.ResolveString(-296965874)))
 			{
-				XmlSection item = new XmlSection(unit);
-				this.DeviceEntries.Add(item.Name(), item);
+				XmlSection section = new XmlSection(unit);
+				this.DeviceEntries.Add(section.Name(), section);
 			}
 			// The second resource uses the same node query as the first but builds transfer
 			// devices, which every operation passes to the context through SetDevices.
-			XmlDocument xmlDocument2 = new XmlDocument();
-			xmlDocument2.Load(new LoaderStream(StringResolver.ResolveString(-296965887)));
-			foreach (XmlNode item2 in xmlDocument2.SelectNodes(StringResolver.ResolveString(-296965874)))
+			XmlDocument transferDocument = new XmlDocument();
+			transferDocument.Load(new LoaderStream(StringResolver.ResolveString(-296965887)));
+			foreach (XmlNode transferUnit in transferDocument.SelectNodes(StringResolver.ResolveString(-296965874)))
 			{
-				UnitDeviceTransfer device = new UnitDeviceTransfer(item2);
+				UnitDeviceTransfer device = new UnitDeviceTransfer(transferUnit);
 				this.UnitDevices.Add(device.Name(), device);
 			}
 		}

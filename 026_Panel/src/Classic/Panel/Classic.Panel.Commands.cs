@@ -241,11 +241,11 @@ namespace Classic.Panel
 				this.AddParameter(command, this.PanelIdName, connectionId);
 				for (int m = 0; m < names.Length; m++)
 				{
-					string text2 = names[m].ToString();
-					object obj2 = values[m];
-					if (command.CommandText.Contains(text2))
+					string parameterName = names[m].ToString();
+					object parameterValue = values[m];
+					if (command.CommandText.Contains(parameterName))
 					{
-						this.AddParameter(command, text2, obj2);
+						this.AddParameter(command, parameterName, parameterValue);
 					}
 				}
 				// A non-zero row count ends the loop, so later statements run only when earlier
@@ -362,21 +362,21 @@ namespace Classic.Panel
 			{
 				return null;
 			}
-			object[] array = new object[dataTable.Columns.Count];
+			object[] columnNames = new object[dataTable.Columns.Count];
 			for (int i = 0; i < dataTable.Columns.Count; i++)
 			{
-				array[i] = dataTable.Columns[i].ColumnName;
+				columnNames[i] = dataTable.Columns[i].ColumnName;
 			}
-			list.Add(array);
+			list.Add(columnNames);
 			DataRowCollection rows = dataTable.Rows;
 			foreach (DataRow dataRow in rows)
 			{
-				object[] array2 = new object[array.Length];
-				for (int k = 0; k < array.Length; k++)
+				object[] rowValues = new object[columnNames.Length];
+				for (int k = 0; k < columnNames.Length; k++)
 				{
-					array2[k] = dataRow[array[k].ToString()];
+					rowValues[k] = dataRow[columnNames[k].ToString()];
 				}
-				list.Add(array2);
+				list.Add(rowValues);
 			}
 			return list;
 		}
@@ -395,21 +395,21 @@ namespace Classic.Panel
 			{
 				return null;
 			}
-			object[] array = new object[dataTable.Columns.Count];
+			object[] columnNames = new object[dataTable.Columns.Count];
 			for (int i = 0; i < dataTable.Columns.Count; i++)
 			{
-				array[i] = dataTable.Columns[i].ColumnName;
+				columnNames[i] = dataTable.Columns[i].ColumnName;
 			}
-			list.Add(array);
+			list.Add(columnNames);
 			DataRowCollection rows = dataTable.Rows;
 			foreach (DataRow dataRow in rows)
 			{
-				object[] array2 = new object[array.Length];
-				for (int k = 0; k < array.Length; k++)
+				object[] rowValues = new object[columnNames.Length];
+				for (int k = 0; k < columnNames.Length; k++)
 				{
-					array2[k] = dataRow[array[k].ToString()];
+					rowValues[k] = dataRow[columnNames[k].ToString()];
 				}
-				list.Add(array2);
+				list.Add(rowValues);
 			}
 			return list;
 		}

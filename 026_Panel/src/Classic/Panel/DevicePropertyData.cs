@@ -358,12 +358,12 @@ namespace Classic.Panel
                         }
                         else if (!(value is bool))
                         {
-                            byte num2 = 0;
-                            if (byte.TryParse(value.ToString(), out num2))
+                            byte byteValue = 0;
+                            if (byte.TryParse(value.ToString(), out byteValue))
                             {
                                 // Non-bool values become true only when they parse as the byte 1;
                                 // anything else, including "true" as text, becomes false.
-                                value = num2 == 1;
+                                value = byteValue == 1;
                             }
                             else
                             {

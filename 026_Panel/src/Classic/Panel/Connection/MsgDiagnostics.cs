@@ -84,12 +84,12 @@ namespace Classic.Panel.Connection
                                 {
                                     propData = num.ToString();
                                 }
-                                string str1 = (string)message.GetProperty(propertyInfo.Id, i, typeof(string));
-                                if (str1 != propData)
+                                string textValue = (string)message.GetProperty(propertyInfo.Id, i, typeof(string));
+                                if (textValue != propData)
                                 {
                                     // A null from either read is printed with the shared null
                                     // marker, so the two sides still line up.
-                                    propData = string.Format(StringResolver.ResolveString(-296956577), (propData ?? StringResolver.ResolveString(-296956756)), (str1 ?? StringResolver.ResolveString(-296956756)));
+                                    propData = string.Format(StringResolver.ResolveString(-296956577), (propData ?? StringResolver.ResolveString(-296956756)), (textValue ?? StringResolver.ResolveString(-296956756)));
                                 }
                             }
                             else if (msgType == StringResolver.ResolveString(-296947971))
