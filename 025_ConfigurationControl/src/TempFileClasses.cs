@@ -223,11 +223,11 @@ internal sealed class DeviceNodeListControl : DGPBaseItemList
             // Rows from both tables go into one collection, so a key found in both tables appears
             // twice.
             string szSQLText = string.Format(szSQLSelectDevInfoEx, panelId2);
-            List<object[]> list2 = Common.DBMgr.GetArray(mDbComm, szSQLText);
+            List<object[]> extendedRows = Common.DBMgr.GetArray(mDbComm, szSQLText);
 
-            for (int i = 0; i < list2.Count; i++)
+            for (int i = 0; i < extendedRows.Count; i++)
             {
-                object[] item = list2[i];
+                object[] item = extendedRows[i];
                 TreeNode node_child = new TreeNode();
 
                 Classic.Utilities.Configuration.TDeviceNodeData sNodeData = new Classic.Utilities.Configuration.TDeviceNodeData();
