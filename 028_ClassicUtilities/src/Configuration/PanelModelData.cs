@@ -389,20 +389,20 @@ public partial class PanelModelData
         // A firmware version that matches no definition still gives a type maker, built with
         // 100000 in place of the definition's version.
         FirmwareDefinition firmwareDefinition = PanelModelData.ValueOf((PanelModel) panelData.Model).FindFirmwareDefinition(panelData.FwVersion);
-        int num1;
+        int typesVersion;
         if (firmwareDefinition != null)
         {
             int? nullable = firmwareDefinition.GetPanelVersion().Version;
             // Value throws if a matched definition has no Version set.
-            num1 = nullable.Value;
+            typesVersion = nullable.Value;
         }
         else
         {
-            num1 = 100000;
+            typesVersion = 100000;
         }
         using (LoaderStream loaderStream = new LoaderStream("Classic.Utils.Types.Qt.xml"))
         {
-            DefaultLoaderContext context = new DefaultLoaderContext("", num1, true, (IDictionary<string, int>) null);
+            DefaultLoaderContext context = new DefaultLoaderContext("", typesVersion, true, (IDictionary<string, int>) null);
             return new TypeMaker(failureLog, locationParser, (ILoaderContext) context, new GetTextDelegate(CultureResources.GetString), nameSpace, (Stream) loaderStream);
         }
     }
