@@ -274,11 +274,11 @@ internal abstract class MessageDispatcherBase : PanelRequestBase
     #endregion
 }
 
-internal sealed class SettingsDescriptor2 : PanelRequestBase
+internal sealed class SettingsRequest : PanelRequestBase
 {
     #region Constructors
 
-    public SettingsDescriptor2()
+    public SettingsRequest()
     {
     }
 
