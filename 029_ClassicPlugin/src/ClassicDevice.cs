@@ -896,8 +896,8 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
                 commandController.UpdateTimeCallback = deviceTimeChanged;
                 commandController.UpdateLiveLogCallback = deviceLiveLogChanged;
                 // Both delays in milliseconds come from app settings and default to 200 and 500.
-                commandController.DelayBetweenFlag = AppSettings2.GetAppSettingOrDefault(StringLookup.kt(2076189677), 200);
-                commandController.StatusRefreshDueTime = AppSettings2.GetAppSettingOrDefault(StringLookup.kt(2076189450), 500);
+                commandController.DelayBetweenFlag = AppSettings.GetAppSettingOrDefault(StringLookup.kt(2076189677), 200);
+                commandController.StatusRefreshDueTime = AppSettings.GetAppSettingOrDefault(StringLookup.kt(2076189450), 500);
                 commandController.DeviceLogCallback = new EventHandler<EventUdDeviceLog>(this.OnDeviceLog);
                 commandController.DeviceControlProgressChangedCallback = deviceControlProgressChanged;
                 commandController.DeviceReportCallback = fileReceived;

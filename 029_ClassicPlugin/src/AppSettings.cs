@@ -1,4 +1,4 @@
-internal static class AppSettings2
+internal static class AppSettings
 {
     internal static string GetAppSetting(string key)
     {
