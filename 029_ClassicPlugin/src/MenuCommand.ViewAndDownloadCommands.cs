@@ -52,7 +52,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1007;
+                return UdPermissionType.DiagnosticsAccess;
             }
         }
     }
@@ -88,7 +88,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)0;
+                return UdPermissionType.None;
             }
         }
     }
@@ -132,7 +132,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)0;
+                return UdPermissionType.None;
             }
         }
     }
@@ -176,7 +176,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)0;
+                return UdPermissionType.None;
             }
         }
     }
@@ -200,7 +200,7 @@ internal abstract partial class MenuCommand
 
         internal override bool IsAvailable(UdDeviceState state)
         {
-            return state == (UdDeviceState)2;
+            return state == UdDeviceState.Online;
         }
 
         internal override bool IsExecutable()
@@ -220,7 +220,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1005;
+                return UdPermissionType.ReadAndWriteToPanelAccess;
             }
         }
     }
@@ -244,7 +244,7 @@ internal abstract partial class MenuCommand
 
         internal override bool IsAvailable(UdDeviceState state)
         {
-            return state == (UdDeviceState)2;
+            return state == UdDeviceState.Online;
         }
 
         internal override bool IsExecutable()
@@ -264,7 +264,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1005;
+                return UdPermissionType.ReadAndWriteToPanelAccess;
             }
         }
     }

@@ -366,7 +366,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1001;
+                return UdPermissionType.CommandAndControlActionsAccess;
             }
         }
     }
@@ -424,7 +424,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)0;
+                return UdPermissionType.None;
             }
         }
 
@@ -492,7 +492,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdComplexPermission)4;
+                return UdComplexPermission.CommandAndControlViewAccess;
             }
         }
     }
@@ -576,7 +576,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1006;
+                return UdPermissionType.BrowsePanelDataAccess;
             }
         }
     }
@@ -687,7 +687,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1001;
+                return UdPermissionType.CommandAndControlActionsAccess;
             }
         }
     }
@@ -759,7 +759,7 @@ internal abstract partial class MenuCommand
         internal override bool IsAvailable(UdDeviceState state)
         {
             // Only state 2 is accepted here, not 3 as IsActiveState would allow.
-            return state == (UdDeviceState)2;
+            return state == UdDeviceState.Online;
         }
 
         internal override bool IsExecutable()
@@ -787,7 +787,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1004;
+                return UdPermissionType.ReadFromPanelAccess;
             }
         }
     }
@@ -910,7 +910,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)0;
+                return UdPermissionType.None;
             }
         }
     }
@@ -981,7 +981,7 @@ internal abstract partial class MenuCommand
         internal override bool IsAvailable(UdDeviceState state)
         {
             // Only state 2 is accepted here, not 3 as IsActiveState would allow.
-            return state == (UdDeviceState)2;
+            return state == UdDeviceState.Online;
         }
 
         internal override bool IsExecutable()
@@ -1009,7 +1009,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1003;
+                return UdPermissionType.UploadingEventLogAccess;
             }
         }
     }
@@ -1093,7 +1093,7 @@ internal abstract partial class MenuCommand
         /// </summary>
         internal override bool IsAvailable(UdDeviceState state)
         {
-            if (state == (UdDeviceState)2)
+            if (state == UdDeviceState.Online)
             {
                 this.SetSuppressed(true);
                 return true;
@@ -1127,7 +1127,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1004;
+                return UdPermissionType.ReadFromPanelAccess;
             }
         }
     }
