@@ -15,7 +15,7 @@ internal sealed partial class DeviceConfig {
 	/// default.
 	/// </summary>
 	public DeviceConfig(XmlNode node) {
-		SetMode((DisplayMode)0);
+		SetMode(DisplayMode.All);
 		SetLevel((AccessLevel)0);
 		SetEnabled(false);
 		SetVisible(false);
@@ -45,7 +45,7 @@ internal sealed partial class DeviceConfig {
 				} else if (value == StringResolver.ResolveString(-296957435)) {
 					SetMode((DisplayMode)2);
 				} else {
-					SetMode((DisplayMode)0);
+					SetMode(DisplayMode.All);
 				}
 			} else if (name == StringResolver.ResolveString(-296957400)) {
 				// Enabled and visible are only ever set to true here; any other value leaves them
@@ -111,7 +111,7 @@ internal sealed partial class DeviceConfig {
 	/// Mode 0 matches every display mode.
 	/// </summary>
 	public bool IsMatch(DisplayMode value) {
-		if (Mode() == (DisplayMode)0) {
+		if (Mode() == DisplayMode.All) {
 			return true;
 		}
 		if (Mode() == value) {

@@ -39,16 +39,16 @@ internal sealed partial class MessageRouter {
 		this.AddRoute(ATSDevices.SC106, new MessageCommand(1, (MessageKind)3, StringResolver.ResolveString(-296950659), StringResolver.ResolveString(-296950691)));
 		this.AddRoute(ATSDevices.SC106, new MessageCommand(2, (MessageKind)3, StringResolver.ResolveString(-296950701), StringResolver.ResolveString(-296950691)));
 		this.AddRoute(ATSDevices.SC106, new MessageCommand(3, (MessageKind)3, StringResolver.ResolveString(-296949839), StringResolver.ResolveString(-296949867)));
-		this.AddRoute(ATSDevices.DVUS, new MessageCommand(1, (MessageKind)4, StringResolver.ResolveString(-296949784), StringResolver.ResolveString(-296949816), true));
-		this.AddRoute(ATSDevices.DVUS, new MessageCommand(2, (MessageKind)4, StringResolver.ResolveString(-296949795), StringResolver.ResolveString(-296949816), true));
+		this.AddRoute(ATSDevices.DVUS, new MessageCommand(1, MessageKind.Test, StringResolver.ResolveString(-296949784), StringResolver.ResolveString(-296949816), true));
+		this.AddRoute(ATSDevices.DVUS, new MessageCommand(2, MessageKind.Test, StringResolver.ResolveString(-296949795), StringResolver.ResolveString(-296949816), true));
 		this.AddRoute(ATSDevices.DVUC, new MessageCommand(6, (MessageKind)5, StringResolver.ResolveString(-296949957), StringResolver.ResolveString(-296949867)));
 		this.AddRoute(ATSDevices.DVUC, new MessageCommand(5, (MessageKind)5, StringResolver.ResolveString(-296949990), StringResolver.ResolveString(-296949867)));
 		this.AddRoute(ATSDevices.DVUC, new MessageCommand(1, (MessageKind)5, StringResolver.ResolveString(-296949839), StringResolver.ResolveString(-296949867)));
 		this.AddRoute(ATSDevices.DVUC, new MessageCommand(2, (MessageKind)5, StringResolver.ResolveString(-296949892), StringResolver.ResolveString(-296949867)));
 		this.AddRoute(ATSDevices.DVUC, new MessageCommand(3, (MessageKind)5, StringResolver.ResolveString(-296949923), StringResolver.ResolveString(-296949867)));
 		this.AddRoute(ATSDevices.DVUC, new MessageCommand(4, (MessageKind)5, StringResolver.ResolveString(-296950111), StringResolver.ResolveString(-296949867)));
-		this.AddRoute(ATSDevices.DVUP, new MessageCommand(1, (MessageKind)6, StringResolver.ResolveString(-296950141), StringResolver.ResolveString(-296950048)));
-		this.AddRoute(ATSDevices.DVUP, new MessageCommand(2, (MessageKind)6, StringResolver.ResolveString(-296950025), StringResolver.ResolveString(-296950048)));
+		this.AddRoute(ATSDevices.DVUP, new MessageCommand(1, MessageKind.Return, StringResolver.ResolveString(-296950141), StringResolver.ResolveString(-296950048)));
+		this.AddRoute(ATSDevices.DVUP, new MessageCommand(2, MessageKind.Return, StringResolver.ResolveString(-296950025), StringResolver.ResolveString(-296950048)));
 	}
 	/// <summary>
 	/// A kind of 0 does nothing. A device or command without a route is refused through onError, as is any
