@@ -1439,8 +1439,8 @@ namespace Classic.Panel.Connection
                 request = messageFactory.CreateMessage(StringResolver.ResolveString(-296947984));
                 accountMessage = null;
                 response = null;
-                request.SetProperty(StringResolver.ResolveString(-296948008), 0, (int)1);
-                request.SetProperty(StringResolver.ResolveString(-296948181), 0, (int)1);
+                request.SetProperty(StringResolver.ResolveString(-296948008), 0, 1);
+                request.SetProperty(StringResolver.ResolveString(-296948181), 0, 1);
 
                 response = panel.EndSend(panel.BeginSend(request, probeData.Timeout, probeData.Retries, null, null));
 
@@ -2123,9 +2123,9 @@ namespace Classic.Panel.Connection
                 csAcc = null;
 
                 IMessage msg = factory.CreateMessage(StringResolver.ResolveString(-296947984));
-                msg.SetProperty(StringResolver.ResolveString(-296948008), 0, (int)1);
+                msg.SetProperty(StringResolver.ResolveString(-296948008), 0, 1);
 
-                msg.SetProperty(StringResolver.ResolveString(-296948181), 0, (int)1);
+                msg.SetProperty(StringResolver.ResolveString(-296948181), 0, 1);
                 IMessage res = Send(panel, msg, Timeout, Retries);
                 ConnectionOpenResult err = CheckResponse(res, new string[] { StringResolver.ResolveString(-296948164), StringResolver.ResolveString(-296948219) });
 
