@@ -1198,10 +1198,9 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         connection.SelectedNode = array;
         if (deviceState == DeviceStateConnected)
         {
-            KeyValuePair<string, IntegerIterator>[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            for (int i = 0; i < array.Length; i++)
             {
-                KeyValuePair<string, IntegerIterator> keyValuePair = array2[i];
+                KeyValuePair<string, IntegerIterator> keyValuePair = array[i];
                 // Every selected section must verify before the download starts. The first failure
                 // aborts the whole download.
                 if (!this.VerifyConfiguration(keyValuePair.Key))

@@ -84,10 +84,9 @@ namespace Classic.Panel
 			if (array.Length != 0)
 			{
 				info.GetClassicConnection().OpenConnectionSilently();
-				KeyValuePair<XmlSection, IntegerIterator>[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
+				for (int i = 0; i < array.Length; i++)
 				{
-					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = array2[i];
+					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = array[i];
 					XmlSection key = keyValuePair.Key;
 					info.SetIterator(keyValuePair.Value);
 					info.SetDevices(this.UnitDevices);
@@ -169,10 +168,9 @@ namespace Classic.Panel
 			// panel.
 			if (filterAlien)
 			{
-				KeyValuePair<XmlSection, IntegerIterator>[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
+				for (int i = 0; i < array.Length; i++)
 				{
-					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = array2[i];
+					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = array[i];
 					if (Program.IsProtectedUnit(keyValuePair.Key.Name()))
 					{
 						info.GetProgressIndicator().Warn(null, new Exception(ResourceStrings.GetLocalizedText05()));
@@ -181,10 +179,9 @@ namespace Classic.Panel
 				}
 			}
 			info.GetClassicConnection().OpenConnectionSilently();
-			KeyValuePair<XmlSection, IntegerIterator>[] array3 = array;
-			for (int i = 0; i < array3.Length; i++)
+			for (int i = 0; i < array.Length; i++)
 			{
-				KeyValuePair<XmlSection, IntegerIterator> keyValuePair2 = array3[i];
+				KeyValuePair<XmlSection, IntegerIterator> keyValuePair2 = array[i];
 				XmlSection key = keyValuePair2.Key;
 				info.SetIterator(keyValuePair2.Value);
 				info.SetDevices(this.UnitDevices);
@@ -271,10 +268,9 @@ namespace Classic.Panel
 		private KeyValuePair<XmlSection, IntegerIterator>[] SelectKnownUnits(KeyValuePair<string, IntegerIterator>[] source)
 		{
 			List<KeyValuePair<XmlSection, IntegerIterator>> list = new List<KeyValuePair<XmlSection, IntegerIterator>>();
-			KeyValuePair<string, IntegerIterator>[] array = source;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < source.Length; i++)
 			{
-				KeyValuePair<string, IntegerIterator> keyValuePair = array[i];
+				KeyValuePair<string, IntegerIterator> keyValuePair = source[i];
 				XmlSection value;
 				if (this.DeviceEntries.TryGetValue(keyValuePair.Key, out value))
 				{
@@ -287,10 +283,9 @@ namespace Classic.Panel
 		private KeyValuePair<string, IntegerIterator>[] ExcludeAlien(KeyValuePair<string, IntegerIterator>[] source)
 		{
 			List<KeyValuePair<string, IntegerIterator>> list = new List<KeyValuePair<string, IntegerIterator>>();
-			KeyValuePair<string, IntegerIterator>[] array = source;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < source.Length; i++)
 			{
-				KeyValuePair<string, IntegerIterator> keyValuePair = array[i];
+				KeyValuePair<string, IntegerIterator> keyValuePair = source[i];
 				XmlSection value;
 				if (!this.DeviceEntries.TryGetValue(keyValuePair.Key, out value))
 				{
