@@ -1187,20 +1187,20 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
             connection = null;
             return;
         }
-        KeyValuePair<string, IntegerIterator>[] array = ParseSelection(parameters);
-        if (array == null)
+        KeyValuePair<string, IntegerIterator>[] selection = ParseSelection(parameters);
+        if (selection == null)
         {
             return;
         }
         StopControl();
         // The selection is stored on the connection before the state is checked, so it stays set
         // even when no download starts.
-        connection.SelectedNode = array;
+        connection.SelectedNode = selection;
         if (deviceState == DeviceStateConnected)
         {
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < selection.Length; i++)
             {
-                KeyValuePair<string, IntegerIterator> keyValuePair = array[i];
+                KeyValuePair<string, IntegerIterator> keyValuePair = selection[i];
                 // Every selected section must verify before the download starts. The first failure
                 // aborts the whole download.
                 if (!this.VerifyConfiguration(keyValuePair.Key))
@@ -1380,14 +1380,14 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
             connection = null;
             return;
         }
-        KeyValuePair<string, IntegerIterator>[] array = ParseSelection(parameters);
-        if (array == null)
+        KeyValuePair<string, IntegerIterator>[] selection = ParseSelection(parameters);
+        if (selection == null)
         {
             return;
         }
         StopControl();
         // As for downloads, the selection is stored on the connection before the state check.
-        connection.SelectedNode = array;
+        connection.SelectedNode = selection;
         if (deviceState == DeviceStateConnected)
         {
             ((IUdProgressIndicator)this).Start(LocalizedStrings.GetStringResource72(), 0);

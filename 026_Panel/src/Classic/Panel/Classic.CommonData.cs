@@ -78,15 +78,15 @@ namespace Classic.Panel
 		/// </summary>
 		internal void UpdateSelectedDevices(ExecutionContext info)
 		{
-			KeyValuePair<XmlSection, IntegerIterator>[] array = this.SelectKnownUnits(info.GetPendingIterators());
+			KeyValuePair<XmlSection, IntegerIterator>[] knownUnits = this.SelectKnownUnits(info.GetPendingIterators());
 			info.SetCompletedIterators(this.ExcludeAlien(info.GetPendingIterators()));
 			// With no known units the connection is never opened and no progress is reported.
-			if (array.Length != 0)
+			if (knownUnits.Length != 0)
 			{
 				info.GetClassicConnection().OpenConnectionSilently();
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < knownUnits.Length; i++)
 				{
-					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = array[i];
+					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = knownUnits[i];
 					XmlSection key = keyValuePair.Key;
 					info.SetIterator(keyValuePair.Value);
 					info.SetDevices(this.UnitDevices);
@@ -158,9 +158,9 @@ namespace Classic.Panel
 		/// </summary>
 		internal void UpdateSelectedDevicesChecked(ExecutionContext info, bool filterAlien)
 		{
-			KeyValuePair<XmlSection, IntegerIterator>[] array = this.SelectKnownUnits(info.GetPendingIterators());
+			KeyValuePair<XmlSection, IntegerIterator>[] knownUnits = this.SelectKnownUnits(info.GetPendingIterators());
 			info.SetCompletedIterators(this.ExcludeAlien(info.GetPendingIterators()));
-			if (array.Length == 0)
+			if (knownUnits.Length == 0)
 			{
 				return;
 			}
@@ -168,9 +168,9 @@ namespace Classic.Panel
 			// panel.
 			if (filterAlien)
 			{
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < knownUnits.Length; i++)
 				{
-					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = array[i];
+					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = knownUnits[i];
 					if (Program.IsProtectedUnit(keyValuePair.Key.Name()))
 					{
 						info.GetProgressIndicator().Warn(null, new Exception(ResourceStrings.GetLocalizedText05()));
@@ -179,9 +179,9 @@ namespace Classic.Panel
 				}
 			}
 			info.GetClassicConnection().OpenConnectionSilently();
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < knownUnits.Length; i++)
 			{
-				KeyValuePair<XmlSection, IntegerIterator> keyValuePair2 = array[i];
+				KeyValuePair<XmlSection, IntegerIterator> keyValuePair2 = knownUnits[i];
 				XmlSection key = keyValuePair2.Key;
 				info.SetIterator(keyValuePair2.Value);
 				info.SetDevices(this.UnitDevices);
