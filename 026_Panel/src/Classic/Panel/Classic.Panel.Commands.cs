@@ -263,8 +263,7 @@ namespace Classic.Panel
 		private int GetValueCount(object[] values)
 		{
 			int result = 1;
-			object[] array = values;
-			foreach (object obj in array)
+			foreach (object obj in values)
 			{
 				if (obj is object[])
 				{
