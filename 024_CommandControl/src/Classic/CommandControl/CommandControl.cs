@@ -1697,8 +1697,7 @@ namespace Classic.CommandControl
 				{
 					this.lists.SetMax(this.lists.GetMin());
 				}
-				StatusDeviceData statusDeviceData = GetStatusDeviceData(this.lists.GetMin().Value, this.lists.GetMax().Value, itemList);
-				return statusDeviceData;
+				return GetStatusDeviceData(this.lists.GetMin().Value, this.lists.GetMax().Value, itemList);
 			}
 			return null;
 		}
