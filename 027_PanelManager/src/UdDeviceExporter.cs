@@ -368,10 +368,10 @@ internal sealed partial class UdDeviceExporter
 			buttonMatrixInfo.Number = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941132)).ValueAsInt;
 			for(int i = 1; i <= 16; i++)
 			{
-				XPathNavigator xpathNavigator2 = xpathNavigator.SelectSingleNode(string.Format(StringResolver.DecodeString(-1111944820), i));
-				if(xpathNavigator2 != null)
+				XPathNavigator buttonNode = xpathNavigator.SelectSingleNode(string.Format(StringResolver.DecodeString(-1111944820), i));
+				if(buttonNode != null)
 				{
-					if (xpathNavigator2.Value == StringResolver.DecodeString(-1111941965) || xpathNavigator2.Value == StringResolver.DecodeString(-1111941389))
+					if (buttonNode.Value == StringResolver.DecodeString(-1111941965) || buttonNode.Value == StringResolver.DecodeString(-1111941389))
 					{
 						string xpath = string.Format(StringResolver.DecodeString(-1111944723), i);
 						if (this.dialXPathDocument.CreateNavigator().SelectSingleNode(xpath) != null)
@@ -387,18 +387,18 @@ internal sealed partial class UdDeviceExporter
 				// (20-1)/16 = 1. If no node exists for that group, the guess becomes (20-17)/16 =
 				// 0. If that group is also above 0 and missing, the module is skipped altogether.
 				buttonMatrixInfo.GroupIndex = (buttonMatrixInfo.Number - 1) / 16;
-				string xpath2 = StringResolver.DecodeString(-1111944902);
-				if(buttonMatrixInfo.GroupIndex > 0 && this.dialXPathDocument.CreateNavigator().SelectSingleNode(string.Format(xpath2, buttonMatrixInfo.GroupIndex)) == null)
+				string groupXPath = StringResolver.DecodeString(-1111944902);
+				if(buttonMatrixInfo.GroupIndex > 0 && this.dialXPathDocument.CreateNavigator().SelectSingleNode(string.Format(groupXPath, buttonMatrixInfo.GroupIndex)) == null)
 				{
 					buttonMatrixInfo.GroupIndex = (buttonMatrixInfo.Number - 17) / 16;
-					if(buttonMatrixInfo.GroupIndex > 0 && this.dialXPathDocument.CreateNavigator().SelectSingleNode(string.Format(xpath2, buttonMatrixInfo.GroupIndex)) == null)
+					if(buttonMatrixInfo.GroupIndex > 0 && this.dialXPathDocument.CreateNavigator().SelectSingleNode(string.Format(groupXPath, buttonMatrixInfo.GroupIndex)) == null)
 					{
 						continue;
 					}
 				}
 				// These eight nodes are read as four (name reference, number) pairs. Each pair
 				// adds the resolved name and any positive number to the description.
-				XPathNavigator[] array = new XPathNavigator[]
+				XPathNavigator[] pairNodes = new XPathNavigator[]
 				{
 					xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111944890)),
 					xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111945049)),
@@ -410,26 +410,26 @@ internal sealed partial class UdDeviceExporter
 					xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111945116))
 				};
 				StringBuilder stringBuilder = new StringBuilder();
-				// Steps by 2, so the array length must stay even or array[i + 1] goes past the
+				// Steps by 2, so the array length must stay even or pairNodes[i + 1] goes past the
 				// end.
-				for(int i = 0; i < array.Length; i += 2)
+				for(int i = 0; i < pairNodes.Length; i += 2)
 				{
-					XPathNavigator xpathNavigator3 = array[i];
-					XPathNavigator xPathNavigator = array[i + 1];
-					if(xpathNavigator3 != null)
+					XPathNavigator nameNode = pairNodes[i];
+					XPathNavigator numberNode = pairNodes[i + 1];
+					if(nameNode != null)
 					{
-						string text = this.GetHubRouterProjectEnterAndExitProjectDeviceButtonName(xpathNavigator3.Value);
-						if(!string.IsNullOrEmpty(text))
+						string name = this.GetHubRouterProjectEnterAndExitProjectDeviceButtonName(nameNode.Value);
+						if(!string.IsNullOrEmpty(name))
 						{
 							stringBuilder.Append(' ');
-							stringBuilder.Append(text);
+							stringBuilder.Append(name);
 						}
 					}
-					int num;
-					if(xPathNavigator != null && int.TryParse(xPathNavigator.Value, out num) && num > 0)
+					int number;
+					if(numberNode != null && int.TryParse(numberNode.Value, out number) && number > 0)
 					{
 						stringBuilder.Append(' ');
-						stringBuilder.Append(num);
+						stringBuilder.Append(number);
 					}
 				}
 				buttonMatrixInfo.Description = stringBuilder.ToString().Trim();
