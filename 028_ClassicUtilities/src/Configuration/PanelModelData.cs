@@ -93,7 +93,7 @@ public partial class PanelModelData
 
     public static DeviceItemData GetPanelData(IDbCommand dbCommand, int panelId)
     {
-        IDataReader dataReader1;
+        IDataReader dataReader;
         try
         {
             // The value goes in as a parameter instead of being pasted into the SQL.
@@ -103,35 +103,35 @@ public partial class PanelModelData
             parameter.ParameterName = "@" + "PANEL_ID";
             parameter.Value = (object) panelId;
             dbCommand.Parameters.Add((object) parameter);
-            dataReader1 = dbCommand.ExecuteReader();
+            dataReader = dbCommand.ExecuteReader();
 
             try
             {
                 // No row for the id gives null, not an empty item.
-                if (!dataReader1.Read())
+                if (!dataReader.Read())
                     return (DeviceItemData) null;
                 DeviceItemData deviceItemData = new DeviceItemData();
                 deviceItemData.Id = panelId;
                 // Index is always 1 for a panel read here.
                 deviceItemData.Index = 1;
-                if (!dataReader1.IsDBNull(0))
-                    deviceItemData.Caption = dataReader1.GetString(0);
-                if (!dataReader1.IsDBNull(1))
+                if (!dataReader.IsDBNull(0))
+                    deviceItemData.Caption = dataReader.GetString(0);
+                if (!dataReader.IsDBNull(1))
                 {
-                    string str = dataReader1.GetString(1);
+                    string str = dataReader.GetString(1);
                     // A model name that is missing from the PanelModel enum is stored as 0 instead
                     // of throwing.
                     deviceItemData.Model = !Enum.IsDefined(typeof (PanelModel), (object) str) ? 0 : (int) Enum.Parse(typeof (PanelModel), str);
                 }
-                if (!dataReader1.IsDBNull(2))
-                    deviceItemData.FwVersion = dataReader1.GetString(2);
-                if (!dataReader1.IsDBNull(3))
-                    deviceItemData.SerialNo = dataReader1.GetString(3);
-                if (!dataReader1.IsDBNull(4))
+                if (!dataReader.IsDBNull(2))
+                    deviceItemData.FwVersion = dataReader.GetString(2);
+                if (!dataReader.IsDBNull(3))
+                    deviceItemData.SerialNo = dataReader.GetString(3);
+                if (!dataReader.IsDBNull(4))
                 {
                     // The language is taken from the last two characters of the trimmed OEM type.
                     // For example, "XYZ07" gives 7. Non-numeric endings leave Language unchanged.
-                    string input = dataReader1.GetString(4).Trim();
+                    string input = dataReader.GetString(4).Trim();
                     if (!string.IsNullOrEmpty(input))
                     {
                         string s = input.Substring(Math.Max(0, input.Length - 2));
@@ -144,7 +144,7 @@ public partial class PanelModelData
             }
             finally
             {
-                dataReader1?.Dispose();
+                dataReader?.Dispose();
             }
         }
         finally
@@ -461,17 +461,17 @@ public partial class PanelModelData
     private static ICollection<FirmwareDefinition> ParseFirmwareDefinitions(XmlNode panelAssemblyNode)
     {
         List<FirmwareDefinition> firmwareDefinitionList = new List<FirmwareDefinition>();
-        foreach (XmlNode childNode1 in panelAssemblyNode.ChildNodes)
+        foreach (XmlNode versionNode in panelAssemblyNode.ChildNodes)
         {
-            if (childNode1.Name.Equals("version"))
+            if (versionNode.Name.Equals("version"))
             {
                 string revision = string.Empty;
                 string name = string.Empty;
                 // Only "revision" and "value" are read. Other attributes are ignored, and a
                 // missing one stays string.Empty.
-                foreach (XmlAttribute attribute1 in childNode1.Attributes)
+                foreach (XmlAttribute attribute in versionNode.Attributes)
                 {
-                    string input = attribute1.Name;
+                    string input = attribute.Name;
                     if (input != null && input.Length > 0)
                     {
                         switch (input[0])
@@ -479,14 +479,14 @@ public partial class PanelModelData
                             case 'r':
                                 if (input == "revision")
                                 {
-                                    revision = attribute1.Value;
+                                    revision = attribute.Value;
                                     continue;
                                 }
                                 continue;
                             case 'v':
                                 if (input == "value")
                                 {
-                                    name = attribute1.Value;
+                                    name = attribute.Value;
                                     continue;
                                 }
                                 continue;
@@ -499,23 +499,23 @@ public partial class PanelModelData
                 string enumsDefinition = string.Empty;
                 string entitiesDefinition = string.Empty;
                 Dictionary<string, int> dictionary = new Dictionary<string, int>();
-                foreach (XmlNode childNode2 in childNode1.ChildNodes)
+                foreach (XmlNode definitionNode in versionNode.ChildNodes)
                 {
-                    switch (childNode2.Name)
+                    switch (definitionNode.Name)
                     {
                         // If an element appears more than once, the last enum-definitions or
                         // entity-definitions wins.
                         case "enum-definitions":
-                            enumsDefinition = childNode2.InnerText;
+                            enumsDefinition = definitionNode.InnerText;
                             continue;
                         case "entity-definitions":
-                            entitiesDefinition = childNode2.InnerText;
+                            entitiesDefinition = definitionNode.InnerText;
                             continue;
                         case "parser-limit":
                             // A parser-limit needs a version attribute and integer text. A
                             // repeated version throws on Add.
-                            string attrib = childNode2.Attributes["version"].Value;
-                            dictionary.Add(attrib, int.Parse(childNode2.InnerText));
+                            string attrib = definitionNode.Attributes["version"].Value;
+                            dictionary.Add(attrib, int.Parse(definitionNode.InnerText));
                             continue;
                         default:
                             continue;
