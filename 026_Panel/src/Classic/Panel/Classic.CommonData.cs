@@ -181,9 +181,9 @@ namespace Classic.Panel
 			info.GetClassicConnection().OpenConnectionSilently();
 			for (int i = 0; i < knownUnits.Length; i++)
 			{
-				KeyValuePair<XmlSection, IntegerIterator> keyValuePair2 = knownUnits[i];
-				XmlSection key = keyValuePair2.Key;
-				info.SetIterator(keyValuePair2.Value);
+				KeyValuePair<XmlSection, IntegerIterator> keyValuePair = knownUnits[i];
+				XmlSection key = keyValuePair.Key;
+				info.SetIterator(keyValuePair.Value);
 				info.SetDevices(this.UnitDevices);
 				info.GetProgressIndicator().Progress(0, ResourceStrings.GetLocalizedText24() + this.LocalizeUnitID(key.Name()));
 				key.SaveRows(info);
