@@ -91,7 +91,7 @@ namespace Classic.ConfigurationControl.DGP
             isNew = true;
             InitializeComponent();
         }
-        private void DGP_BatchCard_Load(object e, EventArgs i)
+        private void DGP_BatchCard_Load(object sender, EventArgs e)
         {
             indexTextBox.Text = index.ToString();
             // The strategy list comes from a type built at run time by name through TypeMaker.
@@ -101,7 +101,7 @@ namespace Classic.ConfigurationControl.DGP
             // the combo box keeps its default selection and isNew stays true.
             LoadValues();
         }
-        private void okButton_Click(object e, EventArgs i)
+        private void okButton_Click(object sender, EventArgs e)
         {
             // Check
             if (!ValidateInput())
@@ -127,7 +127,7 @@ namespace Classic.ConfigurationControl.DGP
 
             this.DialogResult = DialogResult.OK;
         }
-        private void deleteButton_Click(object e, EventArgs i)
+        private void deleteButton_Click(object sender, EventArgs e)
         {
             // Runs with no check and no confirmation, and also when no row exists for this key.
             string strSQL = string.Format(deleteSql, dgpId.ToString(), index.ToString());
