@@ -157,7 +157,7 @@ public partial class PanelModelData
 
     public PanelModel Model { get; private set; }
 
-    private void SetModel(PanelModel x) => Model = x;
+    private void SetModel(PanelModel model) => Model = model;
 
     /// <summary>
     /// Throws KeyNotFoundException when the model has no panel-assembly entry in the bundled file.
