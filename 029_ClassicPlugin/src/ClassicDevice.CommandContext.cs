@@ -6,7 +6,7 @@ using UdPluginApi.Utilities;
 using ZalvaRel.IoC;
 
 /// <summary>
-/// The rest of the device session: the commands' short names for its views and transfers (matched
+/// The rest of the device session: the command context's members for its views and transfers (matched
 /// by the command's id, permission and state rule), the command and control view ShowPluginControl
 /// shows, and the tree node the configuration view opens on.
 /// </summary>
@@ -31,50 +31,50 @@ internal sealed partial class ClassicDevice
         }
     }
 
-    // Open (1): the configuration view.
-    void CommandContext.Open()
+    // ConfigurationViewCommand (1): the configuration view.
+    void CommandContext.ShowConfigurationView()
     {
         this.ShowConfigurationView();
     }
 
-    // Retry (8, read from panel, connected): the background transfer.
-    void CommandContext.Open(object[] args)
+    // BackgroundTransferCommand (8, read from panel, connected): the background transfer.
+    void CommandContext.StartBackgroundTransfer(object[] args)
     {
         this.StartBackgroundTransfer(args);
     }
 
-    // Disconnect (6, read from panel, connected): the full upload.
-    void CommandContext.Clear()
+    // FullUploadCommand (6, read from panel, connected): the full upload.
+    void CommandContext.StartFullUpload()
     {
         this.StartFullUpload();
     }
 
-    // Clear (14, browse panel data, schedulable): a restore point.
-    void CommandContext.Clear(object[] args)
+    // RestorePointCommand (14, browse panel data, schedulable): a restore point.
+    void CommandContext.CreateRestorePoint(object[] args)
     {
         this.CreateRestorePoint(args);
     }
 
-    // Save (12, command and control actions): the disarm-all script.
-    void CommandContext.Save(object[] args)
+    // DisarmAllCommand (12, command and control actions): the disarm-all script.
+    void CommandContext.RunDisarmAllScript(object[] args)
     {
         this.RunDisarmAllScript(args);
     }
 
-    // Import (13): the restore point comparison.
-    void CommandContext.Import(object[] args)
+    // RestorePointComparisonCommand (13): the restore point comparison.
+    void CommandContext.ShowRestorePointComparison(object[] args)
     {
         this.ShowRestorePointComparison(args);
     }
 
-    // Reset (3, uploading event log, connected): the event log upload.
-    void CommandContext.Export()
+    // LogUploadCommand (3, uploading event log, connected): the event log upload.
+    void CommandContext.StartLogUpload()
     {
         this.StartLogUpload();
     }
 
-    // Export (11, command and control actions): the arm-all script.
-    void CommandContext.Export(object[] args)
+    // ArmAllCommand (11, command and control actions): the arm-all script.
+    void CommandContext.RunArmAllScript(object[] args)
     {
         this.RunArmAllScript(args);
     }

@@ -1,25 +1,25 @@
 /// <summary>
 /// What a menu command runs on: the device session (ClassicDevice) the host asks to execute a
-/// command. The members are the ones MenuCommand's commands call; ClassicDevice.CommandContext.cs tells which of
-/// the session's views and transfers each short name runs.
+/// command. The members are the ones MenuCommand's commands call; ClassicDevice.CommandContext.cs tells which
+/// command runs each of the session's views and transfers.
 /// </summary>
 internal interface CommandContext
 {
-    void Open();
+    void ShowConfigurationView();
 
-    void Open(object[] args);
+    void StartBackgroundTransfer(object[] args);
 
-    void Clear();
+    void StartFullUpload();
 
-    void Clear(object[] args);
+    void CreateRestorePoint(object[] args);
 
-    void Save(object[] args);
+    void RunDisarmAllScript(object[] args);
 
-    void Import(object[] args);
+    void ShowRestorePointComparison(object[] args);
 
-    void Export();
+    void StartLogUpload();
 
-    void Export(object[] args);
+    void RunArmAllScript(object[] args);
 
     void ShowDiagnostics();
 

@@ -3,7 +3,8 @@ using UdPluginApi.Data;
 using UdPluginApi.Plugin;
 
 /// <summary>
-/// The second half of the default, protected, close, refresh, connect and view commands: caption,
+/// The second half of the diagnostics, command and control view, log view, filtered log view, full download and
+/// partial download commands: caption,
 /// what they run on the device and when they are offered, in the form of their siblings. Each runs
 /// one of the device session's views or transfers no other command runs: diagnostics (0), the
 /// command and control view (2, whose complex permission is the C&amp;C view), the event log after
@@ -13,7 +14,7 @@ using UdPluginApi.Plugin;
 /// </summary>
 internal abstract partial class MenuCommand
 {
-    private sealed partial class DefaultCommand
+    private sealed partial class DiagnosticsCommand
     {
         internal override string GetCaption()
         {
@@ -57,7 +58,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed partial class ProtectedCommand
+    private sealed partial class CommandControlViewCommand
     {
         internal override string GetCaption()
         {
@@ -93,7 +94,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed partial class CloseCommand
+    private sealed partial class LogViewCommand
     {
         internal override string GetCaption()
         {
@@ -137,7 +138,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed partial class RefreshCommand
+    private sealed partial class FilteredLogViewCommand
     {
         internal override string GetCaption()
         {
@@ -181,7 +182,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed partial class ConnectCommand
+    private sealed partial class FullDownloadCommand
     {
         internal override string GetCaption()
         {
@@ -225,7 +226,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed partial class ViewCommand
+    private sealed partial class PartialDownloadCommand
     {
         internal override string GetCaption()
         {

@@ -20,14 +20,14 @@ internal abstract partial class MenuCommand
     private static MenuCommand[] commands;
 
     /// <summary>
-    /// Lookup by Identifier. It also holds the extra connect and view instances that the commands
+    /// Lookup by Identifier. It also holds the extra full and partial download instances that the commands
     /// array lacks.
     /// </summary>
     private static IDictionary<int, MenuCommand> commandsById;
 
     /// <summary>
-    /// Only commands that do not override Identifier read this field, namely ConnectCommand and
-    /// ViewCommand.
+    /// Only commands that do not override Identifier read this field, namely FullDownloadCommand and
+    /// PartialDownloadCommand.
     /// </summary>
     private int identifier;
 
@@ -92,11 +92,12 @@ internal abstract partial class MenuCommand
         get
         {
             // Process is read through the interface so that an explicit Process in a subclass
-            // counts; export, save, import, clear, disconnect, reset and retry return true. The
+            // counts; arm-all, disarm-all, restore point comparison, restore point, full upload, log upload and
+            // background transfer return true. The
             // base Process is always false. A subclass without the interface would leave val null
             // and throw here.
             IUdCommandInfo val = this as IUdCommandInfo;
-            // Ids 0 and 1 are the default and open commands, which need deactivation whatever
+            // Ids 0 and 1 are the diagnostics and configuration view commands, which need deactivation whatever
             // Process says.
             return val.Process || val.Identifier == 0 || val.Identifier == 1;
         }
@@ -111,7 +112,7 @@ internal abstract partial class MenuCommand
     }
 
     /// <summary>
-    /// Every command starts false and only RetryCommand changes it afterwards. For retry the value
+    /// Every command starts false and only BackgroundTransferCommand changes it afterwards. For the background transfer the value
     /// means something only after IsAvailable(UdDeviceState) has run.
     /// </summary>
     public bool IsSuppressed()
@@ -149,18 +150,18 @@ internal abstract partial class MenuCommand
             // objects GetAllCommands returns.
             list.AddRange(MenuCommand.GetAllCommands());
 
-            // These are second connect and view instances with ids that differ from 7 and 9, and
+            // These are second full and partial download instances with ids that differ from 7 and 9, and
             // both are synchronous. Overriding Identifier in either class would give its two
             // instances the same id, and ToDictionary would then throw on the duplicate key.
-            ConnectCommand connect = new ConnectCommand();
-            connect.SetIdentifier(65543);
-            connect.SetSync(true);
-            list.Add(connect);
+            FullDownloadCommand fullDownload = new FullDownloadCommand();
+            fullDownload.SetIdentifier(65543);
+            fullDownload.SetSync(true);
+            list.Add(fullDownload);
 
-            ViewCommand view = new ViewCommand();
-            view.SetIdentifier(65545);
-            view.SetSync(true);
-            list.Add(view);
+            PartialDownloadCommand partialDownload = new PartialDownloadCommand();
+            partialDownload.SetIdentifier(65545);
+            partialDownload.SetSync(true);
+            list.Add(partialDownload);
 
             // Every Identifier in the list must be unique, or ToDictionary throws
             // ArgumentException. A null return means this dictionary was stored, so the field is
@@ -185,84 +186,84 @@ internal abstract partial class MenuCommand
 
     /// <summary>
     /// The list order is the order GetAllCommands returns. Ids in use are 0, 1, 2, 4, 5, 7, 9, 6,
-    /// 8, 3, 11, 12, 13 and 14. Only connect, view, disconnect and retry are synchronous.
+    /// 8, 3, 11, 12, 13 and 14. Only the full and partial downloads, the full upload and the background transfer are synchronous.
     /// </summary>
     private static MenuCommand[] CreateCommands()
     {
         List<MenuCommand> list = new List<MenuCommand>();
 
-        DefaultCommand defaultCommand = new DefaultCommand();
-        defaultCommand.SetSync(false);
-        defaultCommand.SetSuppressed(false);
-        list.Add(defaultCommand);
+        DiagnosticsCommand diagnosticsCommand = new DiagnosticsCommand();
+        diagnosticsCommand.SetSync(false);
+        diagnosticsCommand.SetSuppressed(false);
+        list.Add(diagnosticsCommand);
 
-        OpenCommand openCommand = new OpenCommand();
-        openCommand.SetSync(false);
-        openCommand.SetSuppressed(false);
-        list.Add(openCommand);
+        ConfigurationViewCommand configurationViewCommand = new ConfigurationViewCommand();
+        configurationViewCommand.SetSync(false);
+        configurationViewCommand.SetSuppressed(false);
+        list.Add(configurationViewCommand);
 
-        ProtectedCommand protectedCommand = new ProtectedCommand();
-        protectedCommand.SetSync(false);
-        protectedCommand.SetSuppressed(false);
-        list.Add(protectedCommand);
+        CommandControlViewCommand commandControlViewCommand = new CommandControlViewCommand();
+        commandControlViewCommand.SetSync(false);
+        commandControlViewCommand.SetSuppressed(false);
+        list.Add(commandControlViewCommand);
 
-        CloseCommand closeCommand = new CloseCommand();
-        closeCommand.SetSync(false);
-        closeCommand.SetSuppressed(false);
-        list.Add(closeCommand);
+        LogViewCommand logViewCommand = new LogViewCommand();
+        logViewCommand.SetSync(false);
+        logViewCommand.SetSuppressed(false);
+        list.Add(logViewCommand);
 
-        RefreshCommand refreshCommand = new RefreshCommand();
-        refreshCommand.SetSync(false);
-        refreshCommand.SetSuppressed(false);
-        list.Add(refreshCommand);
+        FilteredLogViewCommand filteredLogViewCommand = new FilteredLogViewCommand();
+        filteredLogViewCommand.SetSync(false);
+        filteredLogViewCommand.SetSuppressed(false);
+        list.Add(filteredLogViewCommand);
 
-        ConnectCommand connectCommand = new ConnectCommand();
-        // Connect and view take their ids from here because they do not override Identifier.
-        connectCommand.SetIdentifier(7);
-        connectCommand.SetSync(true);
-        connectCommand.SetSuppressed(false);
-        list.Add(connectCommand);
+        FullDownloadCommand fullDownloadCommand = new FullDownloadCommand();
+        // The full and partial downloads take their ids from here because they do not override Identifier.
+        fullDownloadCommand.SetIdentifier(7);
+        fullDownloadCommand.SetSync(true);
+        fullDownloadCommand.SetSuppressed(false);
+        list.Add(fullDownloadCommand);
 
-        ViewCommand viewCommand = new ViewCommand();
-        viewCommand.SetIdentifier(9);
-        viewCommand.SetSync(true);
-        viewCommand.SetSuppressed(false);
-        list.Add(viewCommand);
+        PartialDownloadCommand partialDownloadCommand = new PartialDownloadCommand();
+        partialDownloadCommand.SetIdentifier(9);
+        partialDownloadCommand.SetSync(true);
+        partialDownloadCommand.SetSuppressed(false);
+        list.Add(partialDownloadCommand);
 
-        DisconnectCommand disconnectCommand = new DisconnectCommand();
-        disconnectCommand.SetSync(true);
-        disconnectCommand.SetSuppressed(false);
-        list.Add(disconnectCommand);
+        FullUploadCommand fullUploadCommand = new FullUploadCommand();
+        fullUploadCommand.SetSync(true);
+        fullUploadCommand.SetSuppressed(false);
+        list.Add(fullUploadCommand);
 
-        RetryCommand retryCommand = new RetryCommand();
-        retryCommand.SetSync(true);
-        retryCommand.SetSuppressed(false);
-        list.Add(retryCommand);
+        BackgroundTransferCommand backgroundTransferCommand = new BackgroundTransferCommand();
+        backgroundTransferCommand.SetSync(true);
+        backgroundTransferCommand.SetSuppressed(false);
+        list.Add(backgroundTransferCommand);
 
-        ResetCommand resetCommand = new ResetCommand();
-        resetCommand.SetSync(false);
-        resetCommand.SetSuppressed(false);
-        list.Add(resetCommand);
+        LogUploadCommand logUploadCommand = new LogUploadCommand();
+        logUploadCommand.SetSync(false);
+        logUploadCommand.SetSuppressed(false);
+        list.Add(logUploadCommand);
 
-        ExportCommand exportCommand = new ExportCommand();
-        exportCommand.SetSync(false);
-        exportCommand.SetSuppressed(false);
-        list.Add(exportCommand);
+        ArmAllCommand armAllCommand = new ArmAllCommand();
+        armAllCommand.SetSync(false);
+        armAllCommand.SetSuppressed(false);
+        list.Add(armAllCommand);
 
-        SaveCommand saveCommand = new SaveCommand();
-        saveCommand.SetSync(false);
-        saveCommand.SetSuppressed(false);
-        list.Add(saveCommand);
+        DisarmAllCommand disarmAllCommand = new DisarmAllCommand();
+        disarmAllCommand.SetSync(false);
+        disarmAllCommand.SetSuppressed(false);
+        list.Add(disarmAllCommand);
 
-        ImportCommand importCommand = new ImportCommand();
-        importCommand.SetSync(false);
-        importCommand.SetSuppressed(false);
-        list.Add(importCommand);
+        RestorePointComparisonCommand restorePointComparisonCommand = new RestorePointComparisonCommand();
+        restorePointComparisonCommand.SetSync(false);
+        restorePointComparisonCommand.SetSuppressed(false);
+        list.Add(restorePointComparisonCommand);
 
-        ClearCommand clearCommand = new ClearCommand();
-        clearCommand.SetIdentifier(20);
-        clearCommand.SetSync(false);
-        list.Add(clearCommand);
+        RestorePointCommand restorePointCommand = new RestorePointCommand();
+        restorePointCommand.SetIdentifier(20);
+        restorePointCommand.SetSync(false);
+        list.Add(restorePointCommand);
 
         return list.ToArray();
     }
@@ -277,17 +278,17 @@ internal abstract partial class MenuCommand
 
     private static bool IsActiveState(UdDeviceState state)
     {
-        // Only raw values 2 and 3 count as active. Disconnect, reset and retry accept 2 alone,
+        // Only raw values 2 and 3 count as active. The full upload, log upload and background transfer accept 2 alone,
         // which is a narrower check.
         int value = (int)state;
         return value == 2 || value == 3;
     }
 
     /// <summary>
-    /// Export is offered only when both the connection mode and the device state are active. Its
+    /// Arm-all is offered only when both the connection mode and the device state are active. Its
     /// explicit Process is true, so DeactivationRequired is true for it.
     /// </summary>
-    private sealed class ExportCommand : MenuCommand, IUdCommandInfo
+    private sealed class ArmAllCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -320,7 +321,7 @@ internal abstract partial class MenuCommand
 
         internal override void Execute(CommandContext context, object[] args)
         {
-            context.Export(args);
+            context.RunArmAllScript(args);
         }
 
         internal override bool IsAvailable(UdDeviceState state)
@@ -372,10 +373,10 @@ internal abstract partial class MenuCommand
     }
 
     /// <summary>
-    /// Open is available in every mode and state. Its id of 1 makes DeactivationRequired true even
+    /// The configuration view is available in every mode and state. Its id of 1 makes DeactivationRequired true even
     /// though its Process is false.
     /// </summary>
-    private sealed class OpenCommand : MenuCommand, IUdCommandInfo
+    private sealed class ConfigurationViewCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -435,7 +436,7 @@ internal abstract partial class MenuCommand
 
         internal override void Execute(CommandContext context, object[] args)
         {
-            context.Open();
+            context.ShowConfigurationView();
         }
 
         internal override bool IsAvailable(UdConnectionMode mode)
@@ -454,7 +455,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed partial class ProtectedCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class CommandControlViewCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -497,7 +498,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed class ClearCommand : MenuCommand, IUdCommandInfo
+    private sealed class RestorePointCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -530,7 +531,7 @@ internal abstract partial class MenuCommand
 
         internal override void Execute(CommandContext context, object[] args)
         {
-            context.Clear(args);
+            context.CreateRestorePoint(args);
         }
 
         internal override bool IsAvailable(UdDeviceState state)
@@ -581,7 +582,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed partial class CloseCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class LogViewCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -608,7 +609,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed class SaveCommand : MenuCommand, IUdCommandInfo
+    private sealed class DisarmAllCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -641,7 +642,7 @@ internal abstract partial class MenuCommand
 
         internal override void Execute(CommandContext context, object[] args)
         {
-            context.Save(args);
+            context.RunDisarmAllScript(args);
         }
 
         internal override bool IsAvailable(UdDeviceState state)
@@ -696,7 +697,7 @@ internal abstract partial class MenuCommand
     /// Its id comes from SetIdentifier in CreateCommands and GetCommand. Two instances of this
     /// class exist, with different ids.
     /// </summary>
-    private sealed partial class ConnectCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class FullDownloadCommand : MenuCommand, IUdCommandInfo
     {
         public string Text
         {
@@ -715,7 +716,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed class DisconnectCommand : MenuCommand, IUdCommandInfo
+    private sealed class FullUploadCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -748,7 +749,7 @@ internal abstract partial class MenuCommand
 
         internal override void Execute(CommandContext context, object[] args)
         {
-            context.Clear();
+            context.StartFullUpload();
         }
 
         internal override bool IsAvailable(UdConnectionMode mode)
@@ -792,7 +793,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed partial class RefreshCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class FilteredLogViewCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -831,7 +832,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed class ImportCommand : MenuCommand, IUdCommandInfo
+    private sealed class RestorePointComparisonCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -864,7 +865,7 @@ internal abstract partial class MenuCommand
 
         internal override void Execute(CommandContext context, object[] args)
         {
-            context.Import(args);
+            context.ShowRestorePointComparison(args);
         }
 
         internal override bool IsAvailable(UdDeviceState state)
@@ -916,9 +917,9 @@ internal abstract partial class MenuCommand
     }
 
     /// <summary>
-    /// Like ConnectCommand, its id is set from outside and two instances with different ids exist.
+    /// Like FullDownloadCommand, its id is set from outside and two instances with different ids exist.
     /// </summary>
-    private sealed partial class ViewCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class PartialDownloadCommand : MenuCommand, IUdCommandInfo
     {
         public string Text
         {
@@ -937,7 +938,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed class ResetCommand : MenuCommand, IUdCommandInfo
+    private sealed class LogUploadCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -970,7 +971,7 @@ internal abstract partial class MenuCommand
 
         internal override void Execute(CommandContext context, object[] args)
         {
-            context.Export();
+            context.StartLogUpload();
         }
 
         internal override bool IsAvailable(UdConnectionMode mode)
@@ -1017,7 +1018,7 @@ internal abstract partial class MenuCommand
     /// <summary>
     /// Id 0 makes DeactivationRequired true for this command whatever its Process returns.
     /// </summary>
-    private sealed partial class DefaultCommand : MenuCommand, IUdCommandInfo
+    private sealed partial class DiagnosticsCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -1044,7 +1045,7 @@ internal abstract partial class MenuCommand
         }
     }
 
-    private sealed class RetryCommand : MenuCommand, IUdCommandInfo
+    private sealed class BackgroundTransferCommand : MenuCommand, IUdCommandInfo
     {
         public override int Identifier
         {
@@ -1077,7 +1078,7 @@ internal abstract partial class MenuCommand
 
         internal override void Execute(CommandContext context, object[] args)
         {
-            context.Open(args);
+            context.StartBackgroundTransfer(args);
         }
 
         internal override bool IsAvailable(UdConnectionMode mode)
