@@ -205,10 +205,10 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         // so the host gets a complete initial set.
         foreach (MenuCommand command in MenuCommand.GetAllCommands())
         {
-            bool flag = command.IsAvailable(deviceState);
-            int num = command.Identifier;
-            commandStates[num] = flag;
-            this.RaiseCommandStateChanged(num, flag);
+            bool available = command.IsAvailable(deviceState);
+            int identifier = command.Identifier;
+            commandStates[identifier] = available;
+            this.RaiseCommandStateChanged(identifier, available);
         }
     }
 
@@ -457,14 +457,14 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         }
         foreach (MenuCommand command in MenuCommand.GetAllCommands())
         {
-            bool flag = command.IsAvailable(deviceState);
+            bool available = command.IsAvailable(deviceState);
             int identifier = command.Identifier;
-            if (commandStates[identifier] != flag)
+            if (commandStates[identifier] != available)
             {
-                commandStates[identifier] = flag;
+                commandStates[identifier] = available;
                 ThreadPool.QueueUserWorkItem((WaitCallback)delegate
                 {
-                    this.RaiseCommandStateChanged(identifier, flag);
+                    this.RaiseCommandStateChanged(identifier, available);
                 });
             }
         }
@@ -472,10 +472,10 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
 
     public bool RunCommand(MenuCommand command, object[] parameters)
     {
-        string text = command.GetCaption();
-        if (text != null)
+        string caption = command.GetCaption();
+        if (caption != null)
         {
-            GetLog().Log(SeverityInfo, 11797760, text);
+            GetLog().Log(SeverityInfo, 11797760, caption);
         }
         try
         {
@@ -586,19 +586,19 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         this.RaiseConnectionStateChanged(GetDeviceIdentifier(), state);
         foreach (MenuCommand command in MenuCommand.GetAllCommands())
         {
-            bool flag = command.IsAvailable(state);
+            bool available = command.IsAvailable(state);
             int identifier = command.Identifier;
             // Only commands whose enabled flag actually flips are reported. The stored dictionary
             // is updated first so that a later call compares against the new value.
-            if (commandStates[identifier] != flag)
+            if (commandStates[identifier] != available)
             {
-                commandStates[identifier] = flag;
+                commandStates[identifier] = available;
                 // Notifications are queued on the thread pool, so their order and timing relative
                 // to the caller are not guaranteed. Handlers must not assume they run on the UI
                 // thread.
                 ThreadPool.QueueUserWorkItem((WaitCallback)delegate
                 {
-                    this.RaiseCommandStateChanged(identifier, flag);
+                    this.RaiseCommandStateChanged(identifier, available);
                 });
             }
         }
@@ -1142,13 +1142,13 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         // not stored or disposed here.
         ConfigPresenter presenter = new ConfigPresenter(this.GetContext(), new ConfigurationControl(ServiceProviderExtensions.Resolve<IUdDeviceExists>((IServiceProvider)this.GetContext()), ServiceProviderExtensions.Resolve<IUdEnvironmentInfo>((IServiceProvider)this.GetContext()).IsMultiuser), new ConfigServiceExtra((IServiceProvider)this.GetContext()), readOnly);
         presenter.ConfigService.Initialize();
-        string text = ((ConfigService)presenter.ConfigService).VerifyConfiguration(path);
+        string failure = ((ConfigService)presenter.ConfigService).VerifyConfiguration(path);
         // A null result means the configuration is valid. Anything else is the error text to log.
-        if (text == null)
+        if (failure == null)
         {
             return true;
         }
-        GetLog().Log(SeverityError, 45491200, text);
+        GetLog().Log(SeverityError, 45491200, failure);
         return false;
     }
 
