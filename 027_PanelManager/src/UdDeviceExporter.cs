@@ -514,10 +514,10 @@ internal sealed partial class UdDeviceExporter
 		{
 			return;
 		}
-		string text = portNumber.ToString();
+		string portText = portNumber.ToString();
 		string formatArg = string.Format(StringResolver.DecodeString(-1111944462), exitNumber);
-		C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(formatArg, portNumber), hubRouterProjectVirtualDeviceGuid, this.deviceTypeMap.GetChannelTypeId(), this.deviceTypeMap.GetChannelTypeId(), text, null, defaultDoorName);
-		C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), text);
+		C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(formatArg, portNumber), hubRouterProjectVirtualDeviceGuid, this.deviceTypeMap.GetChannelTypeId(), this.deviceTypeMap.GetChannelTypeId(), portText, null, defaultDoorName);
+		C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), portText);
 		C4BWriter.WriteEndDevice(this.xmlWriter);
 	}
 
@@ -597,16 +597,16 @@ internal sealed partial class UdDeviceExporter
 		foreach(XPathNavigator xpathNavigator in this.dialXPathDocument.CreateNavigator().Select(StringResolver.DecodeString(-1111944001)))
 		{
 			int valueAsInt = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941132)).ValueAsInt;
-			string text = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941321)).Value.Trim();
-			if(string.IsNullOrEmpty(text))
+			string name = xpathNavigator.SelectSingleNode(StringResolver.DecodeString(-1111941321)).Value.Trim();
+			if(string.IsNullOrEmpty(name))
 			{
-				text = string.Format(StringResolver.DecodeString(-1111943960), valueAsInt);
+				name = string.Format(StringResolver.DecodeString(-1111943960), valueAsInt);
 			}
-			int num = (valueAsInt - 1) / 16;
+			int exitGroup = (valueAsInt - 1) / 16;
 			string xpath = StringResolver.DecodeString(-1111943943);
-			if(num <= 0 || this.dialXPathDocument.CreateNavigator().SelectSingleNode(string.Format(xpath, num)) != null)
+			if(exitGroup <= 0 || this.dialXPathDocument.CreateNavigator().SelectSingleNode(string.Format(xpath, exitGroup)) != null)
 			{
-				C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111944091), valueAsInt), this.GetHubRouterProjectEnterAndExitProjectDeviceGuid((num > 0) ? StringResolver.DecodeString(-1111941251) : StringResolver.DecodeString(-1111941213), num), this.deviceTypeMap.GetOutputRelayTypeId(), C4BWriter.Relay, valueAsInt.ToString(), null, text);
+				C4BWriter.WriteStartDevice(this.xmlWriter, this.GetHubRouterProjectEnterAndExitProjectDeviceGuid(StringResolver.DecodeString(-1111944091), valueAsInt), this.GetHubRouterProjectEnterAndExitProjectDeviceGuid((exitGroup > 0) ? StringResolver.DecodeString(-1111941251) : StringResolver.DecodeString(-1111941213), exitGroup), this.deviceTypeMap.GetOutputRelayTypeId(), C4BWriter.Relay, valueAsInt.ToString(), null, name);
 				C4BWriter.WriteProperty(this.xmlWriter, StringResolver.DecodeString(-1111942140), valueAsInt.ToString());
 				C4BWriter.WriteEndDevice(this.xmlWriter);
 			}
