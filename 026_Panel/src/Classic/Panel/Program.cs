@@ -53,20 +53,20 @@ namespace Classic.Panel
 		internal void UpdateAllDevices(ExecutionContext info)
 		{
 			float count = (float)this.DeviceEntries.Count;
-			int num = 1;
+			int unitNumber = 1;
 			info.GetClassicConnection().OpenConnectionSilently();
 			foreach (XmlSection item in this.DeviceEntries.Values)
 			{
 				// Reports the share done before this unit, so with 4 units the steps are 0, 25,
 				// 50, 75 and then 100 at the end.
-				this.ProgressReport(info.GetProgressIndicator(), (int)(((float)(num - 1) / count * 100f)), ResourceStrings.GetLocalizedText40() + this.LocalizeUnitID(item.Name()));
+				this.ProgressReport(info.GetProgressIndicator(), (int)(((float)(unitNumber - 1) / count * 100f)), ResourceStrings.GetLocalizedText40() + this.LocalizeUnitID(item.Name()));
 				info.SetDevices(this.UnitDevices);
 				// The iterators are cleared so SaveIdentifiers works on the whole unit, not on a
 				// leftover selection.
 				info.SetIterator(null);
 				info.SetCompletedIterators(null);
 				item.SaveIdentifiers(info);
-				num++;
+				unitNumber++;
 			}
 			this.ProgressReport(info.GetProgressIndicator(), 100, null);
 			info.GetClassicConnection().UpdateFirmwareVersion(info.GetConnection());
@@ -105,17 +105,17 @@ namespace Classic.Panel
 		internal void DownloadAllDevices(ExecutionContext info)
 		{
 			float count = (float)this.DeviceEntries.Count;
-			int num = 1;
+			int unitNumber = 1;
 			info.GetClassicConnection().OpenConnectionSilently();
 			foreach (XmlSection item in this.DeviceEntries.Values)
 			{
 				// Unlike the other loops, this reports the share including the current unit, so
 				// with 4 units the first step is already 25.
-				this.ProgressReport(info.GetProgressIndicator(), (int)((float)num / count * 100f), ResourceStrings.GetLocalizedText24() + this.LocalizeUnitID(item.Name()));
+				this.ProgressReport(info.GetProgressIndicator(), (int)((float)unitNumber / count * 100f), ResourceStrings.GetLocalizedText24() + this.LocalizeUnitID(item.Name()));
 				info.SetDevices(this.UnitDevices);
 				info.SetIterator(null);
 				item.SaveRows(info);
-				num++;
+				unitNumber++;
 			}
 			this.ProgressReport(info.GetProgressIndicator(), 100, null);
 		}
@@ -126,17 +126,17 @@ namespace Classic.Panel
 		internal void DownloadAllDevicesSafely(ExecutionContext info)
 		{
 			float count = (float)this.DeviceEntries.Count;
-			int num = 1;
+			int unitNumber = 1;
 			info.GetClassicConnection().OpenConnectionSilently();
 			foreach (XmlSection item in this.DeviceEntries.Values)
 			{
-				// Skipped units do not advance num, so the percentage counts only the units
+				// Skipped units do not advance unitNumber, so the percentage counts only the units
 				// actually processed.
 				if (!Program.IsProtectedUnit(item.Name()))
 				{
 					try
 					{
-						info.GetProgressIndicator().Progress((int)((float)(num - 1) / count * 100f), ResourceStrings.GetLocalizedText24() + this.LocalizeUnitID(item.Name()));
+						info.GetProgressIndicator().Progress((int)((float)(unitNumber - 1) / count * 100f), ResourceStrings.GetLocalizedText24() + this.LocalizeUnitID(item.Name()));
 					}
 					catch (OperationCanceledException)
 					{
@@ -147,7 +147,7 @@ namespace Classic.Panel
 					info.SetDevices(this.UnitDevices);
 					info.SetIterator(null);
 					item.SaveRows(info);
-					num++;
+					unitNumber++;
 				}
 			}
 		}
