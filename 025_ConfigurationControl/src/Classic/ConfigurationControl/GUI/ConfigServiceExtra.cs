@@ -181,10 +181,10 @@ namespace Classic.ConfigurationControl.GUI
 				// The order matters. The minimum length is tested first, then multi-selection is
 				// refused, and only then is the code looked up for clashes, so one code is never
 				// given to several users.
-				string text = newValue.ToString();
-				if (!string.IsNullOrEmpty(text))
+				string pocketCode = newValue.ToString();
+				if (!string.IsNullOrEmpty(pocketCode))
 				{
-					if (!PocketCodeValidator.IsCodeLongEnough(_panelId, text, _dbCommand, out var maxsize))
+					if (!PocketCodeValidator.IsCodeLongEnough(_panelId, pocketCode, _dbCommand, out var maxsize))
 					{
 						MessageBox.Show(null, string.Format(CultureResources.GetString(StringTable.ni(-593017991)), maxsize), CultureResources.GetString(StringTable.ni(-593024283)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, 0);
 						return false;
@@ -195,7 +195,7 @@ namespace Classic.ConfigurationControl.GUI
 						return false;
 					}
 					int dgpType = PocketCodeValidator.GetScalarInt(_dbCommand.Connection, _panelId);
-					if (!PocketCodeValidator.IsCodeAvailable(_pocketCipher, text, _panelId, dgpType, _dbCommand))
+					if (!PocketCodeValidator.IsCodeAvailable(_pocketCipher, pocketCode, _panelId, dgpType, _dbCommand))
 					{
 						MessageBox.Show(null, CultureResources.GetString(StringTable.ni(-593018040)), CultureResources.GetString(StringTable.ni(-593024283)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, 0);
 						return false;
@@ -505,7 +505,7 @@ namespace Classic.ConfigurationControl.GUI
 			string result = null;
 			// The offset is 240 only for zones whose item number is above 16; every other case
 			// uses 16. The comparison here ignores case, but the zone check below does not.
-			int num = ((ddevType.Equals(ATSDevices.ZonesDev.ToString(), StringComparison.CurrentCultureIgnoreCase) && devType > 16) ? 240 : 16);
+			int offset = ((ddevType.Equals(ATSDevices.ZonesDev.ToString(), StringComparison.CurrentCultureIgnoreCase) && devType > 16) ? 240 : 16);
 			if (ddevType.Equals(ATSDevices.ZonesDev.ToString()))
 			{
 				if (devLocation.Location == ELocation.OnBoard)
@@ -522,7 +522,7 @@ namespace Classic.ConfigurationControl.GUI
 				{
 					// Controller-hosted zones continue after the offset. For example, DeviceNo 2,
 					// ItemsCount 8, item 3 and offset 16 give (2 - 1) * 8 + 3 + 16 = 27.
-					result = string.Format(StringTable.ni(-593022785), (devLocation.DeviceNo - 1) * devLocation.ItemsCount + devType + num);
+					result = string.Format(StringTable.ni(-593022785), (devLocation.DeviceNo - 1) * devLocation.ItemsCount + devType + offset);
 				}
 			}
 			else
@@ -568,17 +568,17 @@ namespace Classic.ConfigurationControl.GUI
 			{
 				int count;
 				string paramSql = validationRules.sql;
-				int num = SqlCommandBuilder.IsStrOfParamType(paramSql);
-				if (num != 0)
+				int parameterCount = SqlCommandBuilder.IsStrOfParamType(paramSql);
+				if (parameterCount != 0)
 				{
 					// Every parameter slot in the rule's SQL receives the same value, so a rule
 					// may reference the item id any number of times.
-					object[] array = new object[num];
-					for (int i = 0; i < array.Length; i++)
+					object[] parameterValues = new object[parameterCount];
+					for (int i = 0; i < parameterValues.Length; i++)
 					{
-						array[i] = value;
+						parameterValues[i] = value;
 					}
-					SqlCommandBuilder.SetParams(ref paramSql, array);
+					SqlCommandBuilder.SetParams(ref paramSql, parameterValues);
 				}
 				ArrayList singleValuesArray = DBMgr.GetSingleValuesArray(_dbCommand, paramSql);
 				switch (validationRules.relation)
