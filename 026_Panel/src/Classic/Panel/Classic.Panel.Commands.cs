@@ -156,13 +156,13 @@ namespace Classic.Panel
 						command.CommandText = this.m_sqlStatement[j];
 						for (int k = 0; k < names.Length; k++)
 						{
-							string text = names[k].ToString();
+							string parameterName = names[k].ToString();
 							object value = values[k];
 							// A value is bound only when its name occurs in the statement text,
 							// found by plain substring match.
-							if (command.CommandText.Contains(text))
+							if (command.CommandText.Contains(parameterName))
 							{
-								this.AddParameter(command, text, value);
+								this.AddParameter(command, parameterName, value);
 							}
 						}
 						command.ExecuteNonQuery();
@@ -176,20 +176,20 @@ namespace Classic.Panel
 		/// </summary>
 		protected object FindValue(string name, object[] names, object[] values)
 		{
-			int num = -1;
+			int index = -1;
 			for (int i = 0; i < names.Length; i++)
 			{
 				if (names[i].ToString() == name)
 				{
-					num = i;
+					index = i;
 					break;
 				}
 			}
-			if (num == -1)
+			if (index == -1)
 			{
 				return null;
 			}
-			return values[num];
+			return values[index];
 		}
 
 		private void ExecuteStatements(IDbCommand command, object[] names, object[] values, int connectionId)
@@ -208,19 +208,19 @@ namespace Classic.Panel
 						this.AddParameter(command, this.PanelIdName, connectionId);
 						for (int k = 0; k < names.Length; k++)
 						{
-							string text = names[k].ToString();
-							object obj;
+							string parameterName = names[k].ToString();
+							object parameterValue;
 							if (values[k] is object[])
 							{
-								obj = ((object[])values[k])[i];
+								parameterValue = ((object[])values[k])[i];
 							}
 							else
 							{
-								obj = values[k];
+								parameterValue = values[k];
 							}
-							if (command.CommandText.Contains(text))
+							if (command.CommandText.Contains(parameterName))
 							{
-								this.AddParameter(command, text, obj);
+								this.AddParameter(command, parameterName, parameterValue);
 							}
 						}
 						command.ExecuteNonQuery();
