@@ -205,30 +205,30 @@ internal abstract partial class PanelRequestBase
 		{
 			return;
 		}
-		int num = (int)msg.GetProperty(StringResolver.ResolveString(-296950372), 0, typeof(int));
-		switch (num)
+		int status = (int)msg.GetProperty(StringResolver.ResolveString(-296950372), 0, typeof(int));
+		switch (status)
 		{
 		// Status 1 is silently ignored; other statuses are written once per subpanel.
 		case 1:
 			break;
 		case 3:
-			if (RememberError(nSubpanelID, num))
+			if (RememberError(nSubpanelID, status))
 			{
 				writer(0, string.Format(ResourceStrings.GetLocalizedText13(), GetDisplayName(), nSubpanelID));
 				break;
 			}
 			break;
 		case 7:
-			if (RememberError(nSubpanelID, num))
+			if (RememberError(nSubpanelID, status))
 			{
 				writer(0, string.Format(ResourceStrings.GetLocalizedText14(), GetDisplayName(), nSubpanelID));
 				break;
 			}
 			break;
 		default:
-			if (RememberError(nSubpanelID, num))
+			if (RememberError(nSubpanelID, status))
 			{
-				writer(0, string.Format(ResourceStrings.GetLocalizedText15(), GetDisplayName(), num.ToString(), nSubpanelID));
+				writer(0, string.Format(ResourceStrings.GetLocalizedText15(), GetDisplayName(), status.ToString(), nSubpanelID));
 			}
 			break;
 		}
@@ -245,14 +245,14 @@ internal abstract partial class PanelRequestBase
 			errorCodes.Add(nSubpanelID, iConvStatus.ToString());
 			return true;
 		}
-		string text = errorCodes[nSubpanelID];
+		string storedCodes = errorCodes[nSubpanelID];
 		string separator = StringResolver.ResolveString(-296945583);
-		if (Array.IndexOf(text.Split(new string[] { separator }, StringSplitOptions.None), iConvStatus.ToString()) >= 0)
+		if (Array.IndexOf(storedCodes.Split(new string[] { separator }, StringSplitOptions.None), iConvStatus.ToString()) >= 0)
 		{
 			return false;
 		}
-		text = text + separator + iConvStatus.ToString();
-		errorCodes[nSubpanelID] = text;
+		storedCodes = storedCodes + separator + iConvStatus.ToString();
+		errorCodes[nSubpanelID] = storedCodes;
 		return true;
 	}
 
@@ -348,10 +348,10 @@ internal abstract partial class MessageBuffer
 			IMessage request = connection.CreateMessage(GetSnapshotRequest());
 			IMessage reply = connection.ExecuteMessage(request);
 			slotCount = (int)reply.GetProperty(StringResolver.ResolveString(-296959609), 0, typeof(int));
-			int num = (int)reply.GetProperty(StringResolver.ResolveString(-296959590), 0, typeof(int));
+			int endIndex = (int)reply.GetProperty(StringResolver.ResolveString(-296959590), 0, typeof(int));
 			// A zero or negative value means no explicit end was reported, so the last slot of the
 			// ring is taken as the end; e.g. slotCount 100 and value 0 gives lastIndex 99.
-			lastIndex = ((num > 0) ? (num - 1) : (slotCount - 1));
+			lastIndex = ((endIndex > 0) ? (endIndex - 1) : (slotCount - 1));
 			failed = (bool)reply.GetProperty(StringResolver.ResolveString(-296959511), 0, typeof(bool));
 			// When the snapshot reports failure, starting at lastIndex makes the range below
 			// empty, and every slot is already marked filled by the BitArray default.

@@ -42,10 +42,10 @@ internal sealed class ControlBinder : ConnectionWorker {
 		int user = (int)message.GetProperty(StringResolver.ResolveString(-296947705), 0, typeof(int));
 		int source = (int)message.GetProperty(StringResolver.ResolveString(-296947694), 0, typeof(int));
 		// Uses the first text property when its status is Ok, otherwise the second one.
-		string text = (string)message.GetProperty((message.GetPropertyStatus(StringResolver.ResolveString(-296947614), 0) == PropertyStatus.Ok) ? (StringResolver.ResolveString(-296947614)) : (StringResolver.ResolveString(-296947633)), 0, typeof(string));
+		string eventText = (string)message.GetProperty((message.GetPropertyStatus(StringResolver.ResolveString(-296947614), 0) == PropertyStatus.Ok) ? (StringResolver.ResolveString(-296947614)) : (StringResolver.ResolveString(-296947633)), 0, typeof(string));
 		// The reference is read as a nullable int before logging.
 		int? reference = (int?)message.GetProperty(StringResolver.ResolveString(-296947620), 0, typeof(int));
-		return GetStatusObserver().LogEvent(eventTime, eventType, area, point, user, source, text, reference, (long?)null);
+		return GetStatusObserver().LogEvent(eventTime, eventType, area, point, user, source, eventText, reference, (long?)null);
 	}
 	private static IDictionary<Type, PanelControlFactory> CreateFactories() {
 		return new Dictionary<Type, PanelControlFactory>{

@@ -338,12 +338,12 @@ namespace Classic.Panel
 
                     if (propertyType == StringResolver.ResolveString(-296947629))
                     {
-                        int num = 0;
+                        int intValue = 0;
                         // A numeric text value that does not parse is stored as 0 rather than
                         // rejected.
-                        if (int.TryParse(value.ToString(), out num))
+                        if (int.TryParse(value.ToString(), out intValue))
                         {
-                            value = num;
+                            value = intValue;
                         }
                         else
                         {
