@@ -205,10 +205,10 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         // so the host gets a complete initial set.
         foreach (MenuCommand command in MenuCommand.GetAllCommands())
         {
-            bool flag = command.IsAvailable(deviceState);
-            int num = command.Identifier;
-            commandStates[num] = flag;
-            this.RaiseCommandStateChanged(num, flag);
+            bool available = command.IsAvailable(deviceState);
+            int identifier = command.Identifier;
+            commandStates[identifier] = available;
+            this.RaiseCommandStateChanged(identifier, available);
         }
     }
 
@@ -457,14 +457,14 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         }
         foreach (MenuCommand command in MenuCommand.GetAllCommands())
         {
-            bool flag = command.IsAvailable(deviceState);
+            bool available = command.IsAvailable(deviceState);
             int identifier = command.Identifier;
-            if (commandStates[identifier] != flag)
+            if (commandStates[identifier] != available)
             {
-                commandStates[identifier] = flag;
+                commandStates[identifier] = available;
                 ThreadPool.QueueUserWorkItem((WaitCallback)delegate
                 {
-                    this.RaiseCommandStateChanged(identifier, flag);
+                    this.RaiseCommandStateChanged(identifier, available);
                 });
             }
         }
@@ -472,10 +472,10 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
 
     public bool RunCommand(MenuCommand command, object[] parameters)
     {
-        string text = command.GetCaption();
-        if (text != null)
+        string caption = command.GetCaption();
+        if (caption != null)
         {
-            GetLog().Log(SeverityInfo, 11797760, text);
+            GetLog().Log(SeverityInfo, 11797760, caption);
         }
         try
         {
@@ -586,19 +586,19 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         this.RaiseConnectionStateChanged(GetDeviceIdentifier(), state);
         foreach (MenuCommand command in MenuCommand.GetAllCommands())
         {
-            bool flag = command.IsAvailable(state);
+            bool available = command.IsAvailable(state);
             int identifier = command.Identifier;
             // Only commands whose enabled flag actually flips are reported. The stored dictionary
             // is updated first so that a later call compares against the new value.
-            if (commandStates[identifier] != flag)
+            if (commandStates[identifier] != available)
             {
-                commandStates[identifier] = flag;
+                commandStates[identifier] = available;
                 // Notifications are queued on the thread pool, so their order and timing relative
                 // to the caller are not guaranteed. Handlers must not assume they run on the UI
                 // thread.
                 ThreadPool.QueueUserWorkItem((WaitCallback)delegate
                 {
-                    this.RaiseCommandStateChanged(identifier, flag);
+                    this.RaiseCommandStateChanged(identifier, available);
                 });
             }
         }
@@ -896,8 +896,8 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
                 commandController.UpdateTimeCallback = deviceTimeChanged;
                 commandController.UpdateLiveLogCallback = deviceLiveLogChanged;
                 // Both delays in milliseconds come from app settings and default to 200 and 500.
-                commandController.DelayBetweenFlag = AppSettings2.GetAppSettingOrDefault(StringLookup.kt(2076189677), 200);
-                commandController.StatusRefreshDueTime = AppSettings2.GetAppSettingOrDefault(StringLookup.kt(2076189450), 500);
+                commandController.DelayBetweenFlag = AppSettings.GetAppSettingOrDefault(StringLookup.kt(2076189677), 200);
+                commandController.StatusRefreshDueTime = AppSettings.GetAppSettingOrDefault(StringLookup.kt(2076189450), 500);
                 commandController.DeviceLogCallback = new EventHandler<EventUdDeviceLog>(this.OnDeviceLog);
                 commandController.DeviceControlProgressChangedCallback = deviceControlProgressChanged;
                 commandController.DeviceReportCallback = fileReceived;
@@ -1142,13 +1142,13 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         // not stored or disposed here.
         ConfigPresenter presenter = new ConfigPresenter(this.GetContext(), new ConfigurationControl(ServiceProviderExtensions.Resolve<IUdDeviceExists>((IServiceProvider)this.GetContext()), ServiceProviderExtensions.Resolve<IUdEnvironmentInfo>((IServiceProvider)this.GetContext()).IsMultiuser), new ConfigServiceExtra((IServiceProvider)this.GetContext()), readOnly);
         presenter.ConfigService.Initialize();
-        string text = ((ConfigService)presenter.ConfigService).VerifyConfiguration(path);
+        string failure = ((ConfigService)presenter.ConfigService).VerifyConfiguration(path);
         // A null result means the configuration is valid. Anything else is the error text to log.
-        if (text == null)
+        if (failure == null)
         {
             return true;
         }
-        GetLog().Log(SeverityError, 45491200, text);
+        GetLog().Log(SeverityError, 45491200, failure);
         return false;
     }
 
@@ -1187,21 +1187,20 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
             connection = null;
             return;
         }
-        KeyValuePair<string, IntegerIterator>[] array = ParseSelection(parameters);
-        if (array == null)
+        KeyValuePair<string, IntegerIterator>[] selection = ParseSelection(parameters);
+        if (selection == null)
         {
             return;
         }
         StopControl();
         // The selection is stored on the connection before the state is checked, so it stays set
         // even when no download starts.
-        connection.SelectedNode = array;
+        connection.SelectedNode = selection;
         if (deviceState == DeviceStateConnected)
         {
-            KeyValuePair<string, IntegerIterator>[] array2 = array;
-            for (int i = 0; i < array2.Length; i++)
+            for (int i = 0; i < selection.Length; i++)
             {
-                KeyValuePair<string, IntegerIterator> keyValuePair = array2[i];
+                KeyValuePair<string, IntegerIterator> keyValuePair = selection[i];
                 // Every selected section must verify before the download starts. The first failure
                 // aborts the whole download.
                 if (!this.VerifyConfiguration(keyValuePair.Key))
@@ -1263,12 +1262,12 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         {
             return null;
         }
-        ATSDevices aTSDevices;
+        ATSDevices deviceType;
         try
         {
             // A missing or unknown device type name fails the parse, and the method returns null
             // instead of throwing.
-            aTSDevices = (ATSDevices)Enum.Parse(typeof(ATSDevices), parameters[0] as string);
+            deviceType = (ATSDevices)Enum.Parse(typeof(ATSDevices), parameters[0] as string);
         }
         catch
         {
@@ -1297,8 +1296,8 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         // A HashSet is used so that several selected items on the same node produce that node only
         // once.
         HashSet<int> nodeIds = new HashSet<int>();
-        List<KeyValuePair<string, IntegerIterator>> list2 = new List<KeyValuePair<string, IntegerIterator>>();
-        switch (aTSDevices)
+        List<KeyValuePair<string, IntegerIterator>> sections = new List<KeyValuePair<string, IntegerIterator>>();
+        switch (deviceType)
         {
             case ZoneDeviceA:
             case ZoneDeviceB:
@@ -1311,21 +1310,21 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
                         // Zone indexes from 17 up map to a node, four zones per node, starting at
                         // node 1. For example, zones 17 to 20 give node 1, zone 21 gives node 2
                         // and zone 33 gives node 5.
-                        int item2 = (item - 17) / 4 + 1;
-                        nodeIds.Add(item2);
+                        int zoneNode = (item - 17) / 4 + 1;
+                        nodeIds.Add(zoneNode);
                     }
                 }
                 break;
             case AddressableDeviceA:
             case AddressableDeviceB:
-                foreach (int item3 in (IEnumerable<int>)integerIterator)
+                foreach (int addressIndex in (IEnumerable<int>)integerIterator)
                 {
                     // Addressable indexes map to a node, sixteen per node, starting at node 12.
                     // For example, 1 to 16 give node 12, 17 gives node 13 and 33 gives node 14. An
                     // index of 0 or less gives (−1)/16 + 12, which is 12 under integer division
                     // toward zero.
-                    int item4 = (item3 - 1) / 16 + 12;
-                    nodeIds.Add(item4);
+                    int addressableNode = (addressIndex - 1) / 16 + 12;
+                    nodeIds.Add(addressableNode);
                 }
                 break;
             // These device types are never transferred or filtered. Returning null makes the
@@ -1339,11 +1338,11 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
         // nodes ahead of the items that live on them.
         if (nodeIds.Count > 0)
         {
-            IntegerIterator value2 = new IntegerIterator(string.Join(StringLookup.kt(2076189435), nodeIds.OrderBy(nodeId => nodeId).Select(nodeId => nodeId.ToString()).ToArray()), ',', ':');
-            list2.Add(new KeyValuePair<string, IntegerIterator>(NodeDevice.ToString(), value2));
+            IntegerIterator nodeIterator = new IntegerIterator(string.Join(StringLookup.kt(2076189435), nodeIds.OrderBy(nodeId => nodeId).Select(nodeId => nodeId.ToString()).ToArray()), ',', ':');
+            sections.Add(new KeyValuePair<string, IntegerIterator>(NodeDevice.ToString(), nodeIterator));
         }
-        list2.Add(new KeyValuePair<string, IntegerIterator>(aTSDevices.ToString(), integerIterator));
-        return list2.ToArray();
+        sections.Add(new KeyValuePair<string, IntegerIterator>(deviceType.ToString(), integerIterator));
+        return sections.ToArray();
     }
 
     public void ShowLogView()
@@ -1381,14 +1380,14 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
             connection = null;
             return;
         }
-        KeyValuePair<string, IntegerIterator>[] array = ParseSelection(parameters);
-        if (array == null)
+        KeyValuePair<string, IntegerIterator>[] selection = ParseSelection(parameters);
+        if (selection == null)
         {
             return;
         }
         StopControl();
         // As for downloads, the selection is stored on the connection before the state check.
-        connection.SelectedNode = array;
+        connection.SelectedNode = selection;
         if (deviceState == DeviceStateConnected)
         {
             ((IUdProgressIndicator)this).Start(LocalizedStrings.GetStringResource72(), 0);

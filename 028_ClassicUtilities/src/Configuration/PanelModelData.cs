@@ -93,7 +93,7 @@ public partial class PanelModelData
 
     public static DeviceItemData GetPanelData(IDbCommand dbCommand, int panelId)
     {
-        IDataReader dataReader1;
+        IDataReader dataReader;
         try
         {
             // The value goes in as a parameter instead of being pasted into the SQL.
@@ -103,35 +103,35 @@ public partial class PanelModelData
             parameter.ParameterName = "@" + "PANEL_ID";
             parameter.Value = (object) panelId;
             dbCommand.Parameters.Add((object) parameter);
-            dataReader1 = dbCommand.ExecuteReader();
+            dataReader = dbCommand.ExecuteReader();
 
             try
             {
                 // No row for the id gives null, not an empty item.
-                if (!dataReader1.Read())
+                if (!dataReader.Read())
                     return (DeviceItemData) null;
                 DeviceItemData deviceItemData = new DeviceItemData();
                 deviceItemData.Id = panelId;
                 // Index is always 1 for a panel read here.
                 deviceItemData.Index = 1;
-                if (!dataReader1.IsDBNull(0))
-                    deviceItemData.Caption = dataReader1.GetString(0);
-                if (!dataReader1.IsDBNull(1))
+                if (!dataReader.IsDBNull(0))
+                    deviceItemData.Caption = dataReader.GetString(0);
+                if (!dataReader.IsDBNull(1))
                 {
-                    string str = dataReader1.GetString(1);
+                    string str = dataReader.GetString(1);
                     // A model name that is missing from the PanelModel enum is stored as 0 instead
                     // of throwing.
                     deviceItemData.Model = !Enum.IsDefined(typeof (PanelModel), (object) str) ? 0 : (int) Enum.Parse(typeof (PanelModel), str);
                 }
-                if (!dataReader1.IsDBNull(2))
-                    deviceItemData.FwVersion = dataReader1.GetString(2);
-                if (!dataReader1.IsDBNull(3))
-                    deviceItemData.SerialNo = dataReader1.GetString(3);
-                if (!dataReader1.IsDBNull(4))
+                if (!dataReader.IsDBNull(2))
+                    deviceItemData.FwVersion = dataReader.GetString(2);
+                if (!dataReader.IsDBNull(3))
+                    deviceItemData.SerialNo = dataReader.GetString(3);
+                if (!dataReader.IsDBNull(4))
                 {
                     // The language is taken from the last two characters of the trimmed OEM type.
                     // For example, "XYZ07" gives 7. Non-numeric endings leave Language unchanged.
-                    string input = dataReader1.GetString(4).Trim();
+                    string input = dataReader.GetString(4).Trim();
                     if (!string.IsNullOrEmpty(input))
                     {
                         string s = input.Substring(Math.Max(0, input.Length - 2));
@@ -144,7 +144,7 @@ public partial class PanelModelData
             }
             finally
             {
-                dataReader1?.Dispose();
+                dataReader?.Dispose();
             }
         }
         finally
@@ -157,7 +157,7 @@ public partial class PanelModelData
 
     public PanelModel Model { get; private set; }
 
-    private void SetModel(PanelModel x) => Model = x;
+    private void SetModel(PanelModel model) => Model = model;
 
     /// <summary>
     /// Throws KeyNotFoundException when the model has no panel-assembly entry in the bundled file.
@@ -175,9 +175,9 @@ public partial class PanelModelData
         get
         {
             List<string> stringList = new List<string>();
-            foreach (FirmwareDefinition panelVersionHash in firmwareDefinitions)
+            foreach (FirmwareDefinition firmwareDefinition in firmwareDefinitions)
             {
-                string str = panelVersionHash.ec().ToString();
+                string str = firmwareDefinition.GetPanelVersion().ToString();
                 stringList.Add(str);
             }
             string[] array = stringList.ToArray();
@@ -200,29 +200,29 @@ public partial class PanelModelData
             // Definitions are tried in file order and the first match wins. An entry with no upper
             // bound must equal the number exactly. An entry with an upper bound matches any number
             // from its lower bound to its upper bound, both ends included.
-            foreach (FirmwareDefinition panelVersionHash in firmwareDefinitions)
+            foreach (FirmwareDefinition firmwareDefinition in firmwareDefinitions)
             {
                 int? nullable;
-                if (!panelVersionHash.ec().Version1.HasValue)
+                if (!firmwareDefinition.GetPanelVersion().Version1.HasValue)
                 {
                     int num1 = result;
-                    nullable = panelVersionHash.ec().Version;
+                    nullable = firmwareDefinition.GetPanelVersion().Version;
                     int valueOrDefault = nullable.GetValueOrDefault();
                     if (num1 == valueOrDefault & nullable.HasValue)
-                        return panelVersionHash.ec().ToString();
+                        return firmwareDefinition.GetPanelVersion().ToString();
                 }
                 else
                 {
                     int num2 = result;
-                    nullable = panelVersionHash.ec().Version;
+                    nullable = firmwareDefinition.GetPanelVersion().Version;
                     int valueOrDefault1 = nullable.GetValueOrDefault();
                     if (num2 >= valueOrDefault1 & nullable.HasValue)
                     {
                         int num3 = result;
-                        nullable = panelVersionHash.ec().Version1;
+                        nullable = firmwareDefinition.GetPanelVersion().Version1;
                         int valueOrDefault2 = nullable.GetValueOrDefault();
                         if (num3 <= valueOrDefault2 & nullable.HasValue)
-                            return panelVersionHash.ec().ToString();
+                            return firmwareDefinition.GetPanelVersion().ToString();
                     }
                 }
             }
@@ -253,14 +253,14 @@ public partial class PanelModelData
     /// match, and the key is compared case-sensitively with no trimming. The first matching line
     /// wins, and null means no match.
     /// </summary>
-    private string FindHashValue(string x, string y)
+    private string FindHashValue(string hashFileText, string key)
     {
-        foreach (string str in x.Split('\n', '\r', '\t', '\v'))
+        foreach (string str in hashFileText.Split('\n', '\r', '\t', '\v'))
         {
             if (((IEnumerable<char>) str).Contains<char>('='))
             {
                 string[] strArray = str.Split('=');
-                if (strArray.Length == 2 && strArray[0] == y)
+                if (strArray.Length == 2 && strArray[0] == key)
                     return strArray[1];
             }
         }
@@ -272,34 +272,34 @@ public partial class PanelModelData
     /// becomes 123. Matching follows the same rules as FindFirmwareVersion. Returns null when the
     /// text is not numeric or no definition matches.
     /// </summary>
-    private FirmwareDefinition FindFirmwareDefinition(string x)
+    private FirmwareDefinition FindFirmwareDefinition(string firmwareVersion)
     {
         int result;
-        if (!int.TryParse(x.Replace(".", string.Empty).Split('-')[0], out result))
+        if (!int.TryParse(firmwareVersion.Replace(".", string.Empty).Split('-')[0], out result))
             return (FirmwareDefinition) null;
-        foreach (FirmwareDefinition panelVersionHash in firmwareDefinitions)
+        foreach (FirmwareDefinition firmwareDefinition in firmwareDefinitions)
         {
             int? nullable;
-            if (!panelVersionHash.ec().Version1.HasValue)
+            if (!firmwareDefinition.GetPanelVersion().Version1.HasValue)
             {
                 int num1 = result;
-                nullable = panelVersionHash.ec().Version;
+                nullable = firmwareDefinition.GetPanelVersion().Version;
                 int valueOrDefault = nullable.GetValueOrDefault();
                 if (num1 == valueOrDefault & nullable.HasValue)
-                    return panelVersionHash;
+                    return firmwareDefinition;
             }
             else
             {
                 int num2 = result;
-                nullable = panelVersionHash.ec().Version;
+                nullable = firmwareDefinition.GetPanelVersion().Version;
                 int valueOrDefault1 = nullable.GetValueOrDefault();
                 if (num2 >= valueOrDefault1 & nullable.HasValue)
                 {
                     int num3 = result;
-                    nullable = panelVersionHash.ec().Version1;
+                    nullable = firmwareDefinition.GetPanelVersion().Version1;
                     int valueOrDefault2 = nullable.GetValueOrDefault();
                     if (num3 <= valueOrDefault2 & nullable.HasValue)
-                        return panelVersionHash;
+                        return firmwareDefinition;
                 }
             }
         }
@@ -328,10 +328,10 @@ public partial class PanelModelData
     /// </summary>
     public string GetEnumsDefinition(string firmware)
     {
-        foreach (FirmwareDefinition panelVersionHash in firmwareDefinitions)
+        foreach (FirmwareDefinition firmwareDefinition in firmwareDefinitions)
         {
-            if (panelVersionHash.ec().ToString() == firmware)
-                return panelVersionHash.ee();
+            if (firmwareDefinition.GetPanelVersion().ToString() == firmware)
+                return firmwareDefinition.GetEnumsDefinition();
         }
         return string.Empty;
     }
@@ -341,10 +341,10 @@ public partial class PanelModelData
     /// </summary>
     public string GetEntitiesDefinition(string firmware)
     {
-        foreach (FirmwareDefinition panelVersionHash in firmwareDefinitions)
+        foreach (FirmwareDefinition firmwareDefinition in firmwareDefinitions)
         {
-            if (panelVersionHash.ec().ToString() == firmware)
-                return panelVersionHash.ed();
+            if (firmwareDefinition.GetPanelVersion().ToString() == firmware)
+                return firmwareDefinition.GetEntitiesDefinition();
         }
         return string.Empty;
     }
@@ -388,21 +388,21 @@ public partial class PanelModelData
             return (TypeMaker) null;
         // A firmware version that matches no definition still gives a type maker, built with
         // 100000 in place of the definition's version.
-        FirmwareDefinition panelVersionHash = PanelModelData.ValueOf((PanelModel) panelData.Model).FindFirmwareDefinition(panelData.FwVersion);
-        int num1;
-        if (panelVersionHash != null)
+        FirmwareDefinition firmwareDefinition = PanelModelData.ValueOf((PanelModel) panelData.Model).FindFirmwareDefinition(panelData.FwVersion);
+        int typesVersion;
+        if (firmwareDefinition != null)
         {
-            int? nullable = panelVersionHash.ec().Version;
+            int? nullable = firmwareDefinition.GetPanelVersion().Version;
             // Value throws if a matched definition has no Version set.
-            num1 = nullable.Value;
+            typesVersion = nullable.Value;
         }
         else
         {
-            num1 = 100000;
+            typesVersion = 100000;
         }
         using (LoaderStream loaderStream = new LoaderStream("Classic.Utils.Types.Qt.xml"))
         {
-            DefaultLoaderContext context = new DefaultLoaderContext("", num1, true, (IDictionary<string, int>) null);
+            DefaultLoaderContext context = new DefaultLoaderContext("", typesVersion, true, (IDictionary<string, int>) null);
             return new TypeMaker(failureLog, locationParser, (ILoaderContext) context, new GetTextDelegate(CultureResources.GetString), nameSpace, (Stream) loaderStream);
         }
     }
@@ -417,12 +417,12 @@ public partial class PanelModelData
         PanelModelData panelModelData = PanelModelData.ValueOf((PanelModel) curentPanelData.Model);
         // Unlike GetTypeMaker, this has no fallback, so the firmware version must match a
         // definition.
-        FirmwareDefinition panelVersionHash = panelModelData.FindFirmwareDefinition(curentPanelData.FwVersion);
+        FirmwareDefinition firmwareDefinition = panelModelData.FindFirmwareDefinition(curentPanelData.FwVersion);
         using (LoaderStream loaderStream = new LoaderStream((string) null))
-            return new XmlPropertyParser(failureLog, (Stream) loaderStream, panelVersionHash.ec(true), new GetTextDelegate(CultureResources.GetString), PanelModelData.xmlEntityNameSpace);
+            return new XmlPropertyParser(failureLog, (Stream) loaderStream, firmwareDefinition.CreateLoaderContext(true), new GetTextDelegate(CultureResources.GetString), PanelModelData.xmlEntityNameSpace);
     }
 
-    internal static TypeMaker CreateTypeMaker(IUdFailureLog x)
+    internal static TypeMaker CreateTypeMaker(IUdFailureLog failureLog)
     {
         using (Stream stream = (Stream) new LoaderStream((string) null))
         {
@@ -432,7 +432,7 @@ public partial class PanelModelData
                 // int.MaxValue and false are passed where GetTypeMaker passes a matched version
                 // and true.
                 DefaultLoaderContext loaderContext = new DefaultLoaderContext((string) null, int.MaxValue, false, (IDictionary<string, int>) null);
-                return new TypeMaker(x, locationParser, (ILoaderContext) loaderContext, new GetTextDelegate(CultureResources.GetString), PanelModelData.xmlTypesNameSpace, (Stream) loaderStream);
+                return new TypeMaker(failureLog, locationParser, (ILoaderContext) loaderContext, new GetTextDelegate(CultureResources.GetString), PanelModelData.xmlTypesNameSpace, (Stream) loaderStream);
             }
         }
     }
@@ -458,20 +458,20 @@ public partial class PanelModelData
         return dictionary;
     }
 
-    private static ICollection<FirmwareDefinition> ParseFirmwareDefinitions(XmlNode x)
+    private static ICollection<FirmwareDefinition> ParseFirmwareDefinitions(XmlNode panelAssemblyNode)
     {
-        List<FirmwareDefinition> panelVersionHashList = new List<FirmwareDefinition>();
-        foreach (XmlNode childNode1 in x.ChildNodes)
+        List<FirmwareDefinition> firmwareDefinitionList = new List<FirmwareDefinition>();
+        foreach (XmlNode versionNode in panelAssemblyNode.ChildNodes)
         {
-            if (childNode1.Name.Equals("version"))
+            if (versionNode.Name.Equals("version"))
             {
                 string revision = string.Empty;
                 string name = string.Empty;
                 // Only "revision" and "value" are read. Other attributes are ignored, and a
                 // missing one stays string.Empty.
-                foreach (XmlAttribute attribute1 in childNode1.Attributes)
+                foreach (XmlAttribute attribute in versionNode.Attributes)
                 {
-                    string input = attribute1.Name;
+                    string input = attribute.Name;
                     if (input != null && input.Length > 0)
                     {
                         switch (input[0])
@@ -479,14 +479,14 @@ public partial class PanelModelData
                             case 'r':
                                 if (input == "revision")
                                 {
-                                    revision = attribute1.Value;
+                                    revision = attribute.Value;
                                     continue;
                                 }
                                 continue;
                             case 'v':
                                 if (input == "value")
                                 {
-                                    name = attribute1.Value;
+                                    name = attribute.Value;
                                     continue;
                                 }
                                 continue;
@@ -496,37 +496,37 @@ public partial class PanelModelData
                     }
                 }
                 PanelVersion panelVersion = new PanelVersion(name, revision);
-                string empty1 = string.Empty;
-                string empty2 = string.Empty;
+                string enumsDefinition = string.Empty;
+                string entitiesDefinition = string.Empty;
                 Dictionary<string, int> dictionary = new Dictionary<string, int>();
-                foreach (XmlNode childNode2 in childNode1.ChildNodes)
+                foreach (XmlNode definitionNode in versionNode.ChildNodes)
                 {
-                    switch (childNode2.Name)
+                    switch (definitionNode.Name)
                     {
                         // If an element appears more than once, the last enum-definitions or
                         // entity-definitions wins.
                         case "enum-definitions":
-                            empty1 = childNode2.InnerText;
+                            enumsDefinition = definitionNode.InnerText;
                             continue;
                         case "entity-definitions":
-                            empty2 = childNode2.InnerText;
+                            entitiesDefinition = definitionNode.InnerText;
                             continue;
                         case "parser-limit":
                             // A parser-limit needs a version attribute and integer text. A
                             // repeated version throws on Add.
-                            string attrib = childNode2.Attributes["version"].Value;
-                            dictionary.Add(attrib, int.Parse(childNode2.InnerText));
+                            string attrib = definitionNode.Attributes["version"].Value;
+                            dictionary.Add(attrib, int.Parse(definitionNode.InnerText));
                             continue;
                         default:
                             continue;
                     }
                 }
                 // Controls and zone names are always left empty here.
-                FirmwareDefinition panelVersionHash = new FirmwareDefinition(panelVersion, empty1, empty2, string.Empty, string.Empty, (IDictionary<string, int>) dictionary);
-                panelVersionHashList.Add(panelVersionHash);
+                FirmwareDefinition firmwareDefinition = new FirmwareDefinition(panelVersion, enumsDefinition, entitiesDefinition, string.Empty, string.Empty, (IDictionary<string, int>) dictionary);
+                firmwareDefinitionList.Add(firmwareDefinition);
             }
         }
-        return (ICollection<FirmwareDefinition>) panelVersionHashList;
+        return (ICollection<FirmwareDefinition>) firmwareDefinitionList;
     }
 
     internal sealed partial class FirmwareDefinition
@@ -546,11 +546,11 @@ public partial class PanelModelData
             string zoneNames,
             IDictionary<string, int> limits)
         {
-            ec(version);
-            ec(enums);
-            ed(entities);
-            ee(controls);
-            ef(zoneNames);
+            SetPanelVersion(version);
+            SetEnumsDefinition(enums);
+            SetEntitiesDefinition(entities);
+            SetControlsDefinition(controls);
+            SetZoneNamesDefinition(zoneNames);
             // The limits are copied into a new ordinal dictionary, so later changes to the
             // caller's dictionary do not reach this one. Keys are matched case-sensitively. A null
             // limits argument throws.

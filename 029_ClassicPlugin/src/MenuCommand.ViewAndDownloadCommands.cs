@@ -3,7 +3,8 @@ using UdPluginApi.Data;
 using UdPluginApi.Plugin;
 
 /// <summary>
-/// The second half of the default, protected, close, refresh, connect and view commands: caption,
+/// The second half of the diagnostics, command and control view, log view, filtered log view, full download and
+/// partial download commands: caption,
 /// what they run on the device and when they are offered, in the form of their siblings. Each runs
 /// one of the device session's views or transfers no other command runs: diagnostics (0), the
 /// command and control view (2, whose complex permission is the C&amp;C view), the event log after
@@ -13,7 +14,7 @@ using UdPluginApi.Plugin;
 /// </summary>
 internal abstract partial class MenuCommand
 {
-    private sealed partial class DefaultCommand
+    private sealed partial class DiagnosticsCommand
     {
         internal override string GetCaption()
         {
@@ -52,12 +53,12 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1007;
+                return UdPermissionType.DiagnosticsAccess;
             }
         }
     }
 
-    private sealed partial class ProtectedCommand
+    private sealed partial class CommandControlViewCommand
     {
         internal override string GetCaption()
         {
@@ -88,12 +89,12 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)0;
+                return UdPermissionType.None;
             }
         }
     }
 
-    private sealed partial class CloseCommand
+    private sealed partial class LogViewCommand
     {
         internal override string GetCaption()
         {
@@ -132,12 +133,12 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)0;
+                return UdPermissionType.None;
             }
         }
     }
 
-    private sealed partial class RefreshCommand
+    private sealed partial class FilteredLogViewCommand
     {
         internal override string GetCaption()
         {
@@ -176,12 +177,12 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)0;
+                return UdPermissionType.None;
             }
         }
     }
 
-    private sealed partial class ConnectCommand
+    private sealed partial class FullDownloadCommand
     {
         internal override string GetCaption()
         {
@@ -200,7 +201,7 @@ internal abstract partial class MenuCommand
 
         internal override bool IsAvailable(UdDeviceState state)
         {
-            return state == (UdDeviceState)2;
+            return state == UdDeviceState.Online;
         }
 
         internal override bool IsExecutable()
@@ -220,12 +221,12 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1005;
+                return UdPermissionType.ReadAndWriteToPanelAccess;
             }
         }
     }
 
-    private sealed partial class ViewCommand
+    private sealed partial class PartialDownloadCommand
     {
         internal override string GetCaption()
         {
@@ -244,7 +245,7 @@ internal abstract partial class MenuCommand
 
         internal override bool IsAvailable(UdDeviceState state)
         {
-            return state == (UdDeviceState)2;
+            return state == UdDeviceState.Online;
         }
 
         internal override bool IsExecutable()
@@ -264,7 +265,7 @@ internal abstract partial class MenuCommand
         {
             get
             {
-                return (UdPermissionType)1005;
+                return UdPermissionType.ReadAndWriteToPanelAccess;
             }
         }
     }

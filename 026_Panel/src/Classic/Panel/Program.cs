@@ -28,20 +28,20 @@ namespace Classic.Panel
 			// Dictionary.Add throw and the constructor fails.
 			this.DeviceEntries = new Dictionary<string, XmlSection>();
 			this.UnitDevices = new Dictionary<string, IUnitDevice>();
-			XmlDocument xmlDocument = new XmlDocument();
-			xmlDocument.Load(new LoaderStream(StringResolver.ResolveString(-296965671)));
-			foreach (XmlNode unit in xmlDocument.SelectNodes(StringResolver.ResolveString(-296965874)))
+			XmlDocument sectionDocument = new XmlDocument();
+			sectionDocument.Load(new LoaderStream(StringResolver.ResolveString(-296965671)));
+			foreach (XmlNode unit in sectionDocument.SelectNodes(StringResolver.ResolveString(-296965874)))
 			{
-				XmlSection item = new XmlSection(unit);
-				this.DeviceEntries.Add(item.Name(), item);
+				XmlSection section = new XmlSection(unit);
+				this.DeviceEntries.Add(section.Name(), section);
 			}
 			// The second resource uses the same node query as the first but builds transfer
 			// devices, which every operation passes to the context through SetDevices.
-			XmlDocument xmlDocument2 = new XmlDocument();
-			xmlDocument2.Load(new LoaderStream(StringResolver.ResolveString(-296965887)));
-			foreach (XmlNode item2 in xmlDocument2.SelectNodes(StringResolver.ResolveString(-296965874)))
+			XmlDocument transferDocument = new XmlDocument();
+			transferDocument.Load(new LoaderStream(StringResolver.ResolveString(-296965887)));
+			foreach (XmlNode transferUnit in transferDocument.SelectNodes(StringResolver.ResolveString(-296965874)))
 			{
-				UnitDeviceTransfer device = new UnitDeviceTransfer(item2);
+				UnitDeviceTransfer device = new UnitDeviceTransfer(transferUnit);
 				this.UnitDevices.Add(device.Name(), device);
 			}
 		}
@@ -53,20 +53,20 @@ namespace Classic.Panel
 		internal void UpdateAllDevices(ExecutionContext info)
 		{
 			float count = (float)this.DeviceEntries.Count;
-			int num = 1;
+			int unitNumber = 1;
 			info.GetClassicConnection().OpenConnectionSilently();
 			foreach (XmlSection item in this.DeviceEntries.Values)
 			{
 				// Reports the share done before this unit, so with 4 units the steps are 0, 25,
 				// 50, 75 and then 100 at the end.
-				this.ProgressReport(info.GetProgressIndicator(), (int)(((float)(num - 1) / count * 100f)), ResourceStrings.GetLocalizedText40() + this.LocalizeUnitID(item.Name()));
+				this.ProgressReport(info.GetProgressIndicator(), (int)(((float)(unitNumber - 1) / count * 100f)), ResourceStrings.GetLocalizedText40() + this.LocalizeUnitID(item.Name()));
 				info.SetDevices(this.UnitDevices);
 				// The iterators are cleared so SaveIdentifiers works on the whole unit, not on a
 				// leftover selection.
 				info.SetIterator(null);
 				info.SetCompletedIterators(null);
 				item.SaveIdentifiers(info);
-				num++;
+				unitNumber++;
 			}
 			this.ProgressReport(info.GetProgressIndicator(), 100, null);
 			info.GetClassicConnection().UpdateFirmwareVersion(info.GetConnection());
@@ -78,16 +78,15 @@ namespace Classic.Panel
 		/// </summary>
 		internal void UpdateSelectedDevices(ExecutionContext info)
 		{
-			KeyValuePair<XmlSection, IntegerIterator>[] array = this.SelectKnownUnits(info.GetPendingIterators());
+			KeyValuePair<XmlSection, IntegerIterator>[] knownUnits = this.SelectKnownUnits(info.GetPendingIterators());
 			info.SetCompletedIterators(this.ExcludeAlien(info.GetPendingIterators()));
 			// With no known units the connection is never opened and no progress is reported.
-			if (array.Length != 0)
+			if (knownUnits.Length != 0)
 			{
 				info.GetClassicConnection().OpenConnectionSilently();
-				KeyValuePair<XmlSection, IntegerIterator>[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
+				for (int i = 0; i < knownUnits.Length; i++)
 				{
-					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = array2[i];
+					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = knownUnits[i];
 					XmlSection key = keyValuePair.Key;
 					info.SetIterator(keyValuePair.Value);
 					info.SetDevices(this.UnitDevices);
@@ -106,17 +105,17 @@ namespace Classic.Panel
 		internal void DownloadAllDevices(ExecutionContext info)
 		{
 			float count = (float)this.DeviceEntries.Count;
-			int num = 1;
+			int unitNumber = 1;
 			info.GetClassicConnection().OpenConnectionSilently();
 			foreach (XmlSection item in this.DeviceEntries.Values)
 			{
 				// Unlike the other loops, this reports the share including the current unit, so
 				// with 4 units the first step is already 25.
-				this.ProgressReport(info.GetProgressIndicator(), (int)((float)num / count * 100f), ResourceStrings.GetLocalizedText24() + this.LocalizeUnitID(item.Name()));
+				this.ProgressReport(info.GetProgressIndicator(), (int)((float)unitNumber / count * 100f), ResourceStrings.GetLocalizedText24() + this.LocalizeUnitID(item.Name()));
 				info.SetDevices(this.UnitDevices);
 				info.SetIterator(null);
 				item.SaveRows(info);
-				num++;
+				unitNumber++;
 			}
 			this.ProgressReport(info.GetProgressIndicator(), 100, null);
 		}
@@ -127,17 +126,17 @@ namespace Classic.Panel
 		internal void DownloadAllDevicesSafely(ExecutionContext info)
 		{
 			float count = (float)this.DeviceEntries.Count;
-			int num = 1;
+			int unitNumber = 1;
 			info.GetClassicConnection().OpenConnectionSilently();
 			foreach (XmlSection item in this.DeviceEntries.Values)
 			{
-				// Skipped units do not advance num, so the percentage counts only the units
+				// Skipped units do not advance unitNumber, so the percentage counts only the units
 				// actually processed.
 				if (!Program.IsProtectedUnit(item.Name()))
 				{
 					try
 					{
-						info.GetProgressIndicator().Progress((int)((float)(num - 1) / count * 100f), ResourceStrings.GetLocalizedText24() + this.LocalizeUnitID(item.Name()));
+						info.GetProgressIndicator().Progress((int)((float)(unitNumber - 1) / count * 100f), ResourceStrings.GetLocalizedText24() + this.LocalizeUnitID(item.Name()));
 					}
 					catch (OperationCanceledException)
 					{
@@ -148,7 +147,7 @@ namespace Classic.Panel
 					info.SetDevices(this.UnitDevices);
 					info.SetIterator(null);
 					item.SaveRows(info);
-					num++;
+					unitNumber++;
 				}
 			}
 		}
@@ -159,9 +158,9 @@ namespace Classic.Panel
 		/// </summary>
 		internal void UpdateSelectedDevicesChecked(ExecutionContext info, bool filterAlien)
 		{
-			KeyValuePair<XmlSection, IntegerIterator>[] array = this.SelectKnownUnits(info.GetPendingIterators());
+			KeyValuePair<XmlSection, IntegerIterator>[] knownUnits = this.SelectKnownUnits(info.GetPendingIterators());
 			info.SetCompletedIterators(this.ExcludeAlien(info.GetPendingIterators()));
-			if (array.Length == 0)
+			if (knownUnits.Length == 0)
 			{
 				return;
 			}
@@ -169,10 +168,9 @@ namespace Classic.Panel
 			// panel.
 			if (filterAlien)
 			{
-				KeyValuePair<XmlSection, IntegerIterator>[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
+				for (int i = 0; i < knownUnits.Length; i++)
 				{
-					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = array2[i];
+					KeyValuePair<XmlSection, IntegerIterator> keyValuePair = knownUnits[i];
 					if (Program.IsProtectedUnit(keyValuePair.Key.Name()))
 					{
 						info.GetProgressIndicator().Warn(null, new Exception(ResourceStrings.GetLocalizedText05()));
@@ -181,12 +179,11 @@ namespace Classic.Panel
 				}
 			}
 			info.GetClassicConnection().OpenConnectionSilently();
-			KeyValuePair<XmlSection, IntegerIterator>[] array3 = array;
-			for (int i = 0; i < array3.Length; i++)
+			for (int i = 0; i < knownUnits.Length; i++)
 			{
-				KeyValuePair<XmlSection, IntegerIterator> keyValuePair2 = array3[i];
-				XmlSection key = keyValuePair2.Key;
-				info.SetIterator(keyValuePair2.Value);
+				KeyValuePair<XmlSection, IntegerIterator> keyValuePair = knownUnits[i];
+				XmlSection key = keyValuePair.Key;
+				info.SetIterator(keyValuePair.Value);
 				info.SetDevices(this.UnitDevices);
 				info.GetProgressIndicator().Progress(0, ResourceStrings.GetLocalizedText24() + this.LocalizeUnitID(key.Name()));
 				key.SaveRows(info);
@@ -271,10 +268,9 @@ namespace Classic.Panel
 		private KeyValuePair<XmlSection, IntegerIterator>[] SelectKnownUnits(KeyValuePair<string, IntegerIterator>[] source)
 		{
 			List<KeyValuePair<XmlSection, IntegerIterator>> list = new List<KeyValuePair<XmlSection, IntegerIterator>>();
-			KeyValuePair<string, IntegerIterator>[] array = source;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < source.Length; i++)
 			{
-				KeyValuePair<string, IntegerIterator> keyValuePair = array[i];
+				KeyValuePair<string, IntegerIterator> keyValuePair = source[i];
 				XmlSection value;
 				if (this.DeviceEntries.TryGetValue(keyValuePair.Key, out value))
 				{
@@ -287,10 +283,9 @@ namespace Classic.Panel
 		private KeyValuePair<string, IntegerIterator>[] ExcludeAlien(KeyValuePair<string, IntegerIterator>[] source)
 		{
 			List<KeyValuePair<string, IntegerIterator>> list = new List<KeyValuePair<string, IntegerIterator>>();
-			KeyValuePair<string, IntegerIterator>[] array = source;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < source.Length; i++)
 			{
-				KeyValuePair<string, IntegerIterator> keyValuePair = array[i];
+				KeyValuePair<string, IntegerIterator> keyValuePair = source[i];
 				XmlSection value;
 				if (!this.DeviceEntries.TryGetValue(keyValuePair.Key, out value))
 				{
