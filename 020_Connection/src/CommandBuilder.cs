@@ -52,7 +52,7 @@ internal sealed partial class CommandBuilder
         state.steps = new List<IPanelSession>();
         var count = 0;
 
-        Action<RecordSequence> addSessions = state.ack;
+        Action<RecordSequence> addSessions = state.AddSessions;
         foreach (IPanelInfo panel in itemSource.GetEntries())
         {
             var stepName = panel.GetPanelName();
@@ -121,7 +121,7 @@ internal sealed partial class CommandBuilder
 
     internal static IEnumerable<int> ExpandPairs(IEnumerable<KeyValuePair<int, int>> ranges)
     {
-        return new IntRangeEnumerator(-2) { adj = ranges };
+        return new IntRangeEnumerator(-2) { ranges = ranges };
     }
 
     internal async Task LoadAsync()
@@ -225,17 +225,17 @@ internal sealed partial class CommandBuilder
 
     internal IEnumerable<ISessionFactory> BuildCheckSteps(IPanelInfo panel, string key)
     {
-        return new SettingCommandEnumerator(-2) { aej = panel, aeh = key };
+        return new SettingCommandEnumerator(-2) { panel = panel, direction = key };
     }
 
     internal IEnumerable<IPanelOperations> BuildAccessSteps(IPanelInfo panel, int first, int second)
     {
         return new ChannelCommandEnumerator(-2)
         {
-            afn = this,
-            afm = panel,
-            afp = first,
-            afr = second
+            builder = this,
+            panel = panel,
+            startRow = first,
+            slotCount = second
         };
     }
 

@@ -671,7 +671,7 @@ internal sealed partial class CommandBuilder
         /// from the database, put the panel offline, remove its rows the database lacks, send the rows, back
         /// online).
         /// </summary>
-        internal void ack(RecordSequence sequence)
+        internal void AddSessions(RecordSequence sequence)
         {
             foreach (ISessionFactory factory in owner.BuildCheckSteps(sequence.GetConfiguration(), loaderSource.ToString()))
             {
@@ -686,7 +686,7 @@ internal sealed partial class CommandBuilder
         internal sealed partial class ActionStepContext
         {
             /// <summary>The marker step: reports the progress reached before the table's sessions run.</summary>
-            internal void afv()
+            internal void ReportCompletion()
             {
                 request.GetContext().ReportCompletion();
             }
@@ -696,7 +696,7 @@ internal sealed partial class CommandBuilder
     /// <summary>The numbers of each (first, last) pair, both included.</summary>
     private sealed class IntRangeEnumerator : IEnumerable<int>
     {
-        internal IEnumerable<KeyValuePair<int, int>> adj;
+        internal IEnumerable<KeyValuePair<int, int>> ranges;
 
         internal IntRangeEnumerator(int state)
         {
@@ -704,7 +704,7 @@ internal sealed partial class CommandBuilder
 
         public IEnumerator<int> GetEnumerator()
         {
-            foreach (KeyValuePair<int, int> range in adj)
+            foreach (KeyValuePair<int, int> range in ranges)
             {
                 for (int value = range.Key; value <= range.Value; value++)
                 {
@@ -725,8 +725,8 @@ internal sealed partial class CommandBuilder
     /// </summary>
     private sealed class SettingCommandEnumerator : IEnumerable<ISessionFactory>
     {
-        internal IPanelInfo aej;
-        internal string aeh;
+        internal IPanelInfo panel;
+        internal string direction;
 
         internal SettingCommandEnumerator(int state)
         {
@@ -734,9 +734,9 @@ internal sealed partial class CommandBuilder
 
         public IEnumerator<ISessionFactory> GetEnumerator()
         {
-            foreach (KeyValuePair<string, string> pair in aej.GetLabelPairs())
+            foreach (KeyValuePair<string, string> pair in panel.GetLabelPairs())
             {
-                if (!StringComparer.Ordinal.Equals(pair.Key, aeh))
+                if (!StringComparer.Ordinal.Equals(pair.Key, direction))
                 {
                     continue;
                 }
@@ -761,10 +761,10 @@ internal sealed partial class CommandBuilder
     /// <summary>A period grid for each grid the table defines.</summary>
     private sealed class ChannelCommandEnumerator : IEnumerable<IPanelOperations>
     {
-        internal CommandBuilder afn;
-        internal IPanelInfo afm;
-        internal int afp;
-        internal int afr;
+        internal CommandBuilder builder;
+        internal IPanelInfo panel;
+        internal int startRow;
+        internal int slotCount;
 
         internal ChannelCommandEnumerator(int state)
         {
@@ -772,9 +772,9 @@ internal sealed partial class CommandBuilder
 
         public IEnumerator<IPanelOperations> GetEnumerator()
         {
-            foreach (IPanelDefinition definition in afm.GetDefinitions())
+            foreach (IPanelDefinition definition in panel.GetDefinitions())
             {
-                yield return new PeriodGrid(afn, definition, afp, afr);
+                yield return new PeriodGrid(builder, definition, startRow, slotCount);
             }
         }
 

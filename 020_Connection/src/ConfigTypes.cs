@@ -29,19 +29,19 @@ internal sealed class ConfigItem
     }
 
     /// <summary>The message property name.</summary>
-    internal string aak()
+    internal string GetPropertyName()
     {
         return property;
     }
 
     /// <summary>The kind of the value (0: not counted among the record's kinds).</summary>
-    internal int bbe()
+    internal int GetKind()
     {
         return kind;
     }
 
     /// <summary>The type the property is read as.</summary>
-    internal Type bbf()
+    internal Type GetValueType()
     {
         return valueType;
     }

@@ -39,10 +39,10 @@ internal sealed class DeviceRecord
          try {
             // Items still loading or faulted are skipped, as are items whose read throws, so the
             // event set can be partial.
-            switch (message.GetPropertyStatus ( item.aak (), 0 )) {
+            switch (message.GetPropertyStatus ( item.GetPropertyName (), 0 )) {
                case PropertyStatus.Loaded:
-                  value = message.GetProperty ( item.aak (), 0, item.bbf () );
-                  events.Add ( item.aak (), new EventPayload ( item.bbe (), value ) );
+                  value = message.GetProperty ( item.GetPropertyName (), 0, item.GetValueType () );
+                  events.Add ( item.GetPropertyName (), new EventPayload ( item.GetKind (), value ) );
                   break;
                case PropertyStatus.Loading: break;
                case PropertyStatus.Faulted: break;
