@@ -16,18 +16,18 @@ internal sealed partial class DeviceEditor
     private sealed partial class EditorState
     {
         /// <summary>A check or a selection in the list counts as the user's choice.</summary>
-        public void nb(object sender, ItemCheckEventArgs e)
+        public void MarkSelectionMade(object sender, ItemCheckEventArgs e)
         {
             selectionMade = true;
         }
 
-        public void nb(object sender, EventArgs e)
+        public void MarkSelectionMade(object sender, EventArgs e)
         {
             selectionMade = true;
         }
 
         /// <summary>True for the device of the stored index.</summary>
-        public bool nb(UIDeviceData device)
+        public bool IsSelectedDevice(UIDeviceData device)
         {
             return device.Index == selectedId;
         }

@@ -23,12 +23,12 @@ internal class ImageLoader
 		{
 			// Resource names are the namespace prefix plus the bare name with no extension; an
 			// unknown name returns a null stream and loading then throws.
-			using (var s2 = Assembly.GetExecutingAssembly().GetManifestResourceStream("SYTELOR.ConfigurationControl.Resources."+s))
+			using (var resourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("SYTELOR.ConfigurationControl.Resources."+s))
 			{
 				// The resource stream is copied into memory that stays open for the Bitmap's
 				// lifetime, so the resource stream can be closed.
 				var copy = new System.IO.MemoryStream();
-				s2.CopyTo(copy);
+				resourceStream.CopyTo(copy);
 				copy.Position = 0;
 				return new Bitmap(copy);
 			}
@@ -161,54 +161,54 @@ internal class ImageLoader
 
 			if (provider.GetService(typeof(IWindowsFormsEditorService)) is IWindowsFormsEditorService service)
 			{
-				var val_temp = new EditorState();
+				var editorState = new EditorState();
 				
 
 				var pdesc = (PropertySpecDescriptor)context.PropertyDescriptor;
-				val_temp.checkedList = new CheckedListBox();
-				val_temp.selectionMade = false;
-				val_temp.checkedList.CheckOnClick = true;
-				val_temp.checkedList.ItemCheck += val_temp.nb;
-				val_temp.checkedList.SelectedValueChanged += val_temp.nb;
+				editorState.checkedList = new CheckedListBox();
+				editorState.selectionMade = false;
+				editorState.checkedList.CheckOnClick = true;
+				editorState.checkedList.ItemCheck += editorState.MarkSelectionMade;
+				editorState.checkedList.SelectedValueChanged += editorState.MarkSelectionMade;
 
 
 				var pbag = (PropBag)context.Instance;
 				var additionlData = pbag.AdditionlData;
 				// Only the first key value names the row; the same row is read here and updated
 				// below.
-				val_temp.selectedId = Convert.ToInt32(DBMgr.GetSingleValuesArray(pbag.DBCommand, string.Format("SELECT {0} FROM {1} WHERE {2} = '{3}'", pdesc.pSpec.Id, additionlData.tableName, additionlData.keyFieldName, EscapeLiteral(additionlData.keyValuesList[0])))[0]);
+				editorState.selectedId = Convert.ToInt32(DBMgr.GetSingleValuesArray(pbag.DBCommand, string.Format("SELECT {0} FROM {1} WHERE {2} = '{3}'", pdesc.pSpec.Id, additionlData.tableName, additionlData.keyFieldName, EscapeLiteral(additionlData.keyValuesList[0])))[0]);
 
-				var array = EnumerateDevices(pbag.DBCommand.Connection, pbag.PanelID, val_temp.selectedId).ToArray();
+				var array = EnumerateDevices(pbag.DBCommand.Connection, pbag.PanelID, editorState.selectedId).ToArray();
 				// Sorting happens before AddRange and FindIndex, so list positions and array
 				// indices stay the same and CheckedIndices can index the array directly.
 				Array.Sort(array, default(DeviceComparer));
-				val_temp.checkedList.Items.AddRange(array);
-				var num = Array.FindIndex(array, val_temp.nb);
-				if (num >= 0)
+				editorState.checkedList.Items.AddRange(array);
+				var checkedIndex = Array.FindIndex(array, editorState.IsSelectedDevice);
+				if (checkedIndex >= 0)
 				{
-					val_temp.checkedList.SetItemChecked(num, true);
+					editorState.checkedList.SetItemChecked(checkedIndex, true);
 				}
 
 				// Scrolls so the checked entry sits about two rows below the top; when nothing is
-				// checked num is -1 and the list starts at the top.
-				val_temp.checkedList.TopIndex = Math.Max(0, num - 2);
-				service.DropDownControl(val_temp.checkedList);
+				// checked checkedIndex is -1 and the list starts at the top.
+				editorState.checkedList.TopIndex = Math.Max(0, checkedIndex - 2);
+				service.DropDownControl(editorState.checkedList);
 
 				// Nothing is written unless the drop-down handlers set selectionMade, so closing
 				// the list without a choice leaves the database as it was.
-				if (val_temp.selectionMade)
+				if (editorState.selectionMade)
 				{
 					// CheckOnClick lets more than one box be checked, but only the first checked
 					// index is saved.
-					var udData = val_temp.checkedList.CheckedIndices.Count > 0 ? array[val_temp.checkedList.CheckedIndices[0]] : null;
+					var udData = editorState.checkedList.CheckedIndices.Count > 0 ? array[editorState.checkedList.CheckedIndices[0]] : null;
 					value = udData != null ? udData.Name : CultureResources.GetString("nul_None");
 					// Unchecking everything saves the translator's disabled index rather than
 					// NULL.
-					int num2 = udData?.Index ?? valueTranslator.TimezoneIndexDisabled;
+					int timezoneIndex = udData?.Index ?? valueTranslator.TimezoneIndexDisabled;
 
-					// num2 is an int, so it is written unquoted; the key value is quoted and has
+					// timezoneIndex is an int, so it is written unquoted; the key value is quoted and has
 					// its quotes doubled by EscapeLiteral.
-					var sqlComand = string.Format("UPDATE {0} SET {1} = {2} WHERE {3} = '{4}'", additionlData.tableName, pdesc.pSpec.Id, num2, additionlData.keyFieldName, EscapeLiteral(additionlData.keyValuesList[0]));
+					var sqlComand = string.Format("UPDATE {0} SET {1} = {2} WHERE {3} = '{4}'", additionlData.tableName, pdesc.pSpec.Id, timezoneIndex, additionlData.keyFieldName, EscapeLiteral(additionlData.keyValuesList[0]));
 					DBMgr.ModifyData(pbag.DBCommand, sqlComand);
 				}
 			}
