@@ -7,7 +7,7 @@ internal sealed partial class DeviceConfigService
 	/// The report entry of a tree node's context menu: the custom reports of the selected device
 	/// type, shown as a menu at the cursor.
 	/// </summary>
-	private void localEventHandler(ContextMenuDescriptor menu)
+	private void ShowCustomReportsMenu(ContextMenuDescriptor menu)
 	{
 		var customReportProgram = mCustomReports?.LoadProgram(mSelectedEntityData.DevType);
 		if (customReportProgram == null)

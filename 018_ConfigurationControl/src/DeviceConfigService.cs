@@ -512,7 +512,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 
 	private Action GenerateReport(ContextMenuDescriptor menu)
 	{
-		return () => localEventHandler(menu);
+		return () => ShowCustomReportsMenu(menu);
 	}
 
 	/// <summary>
@@ -1021,8 +1021,8 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 		string queryIndexField = mSelectedEntityData.IndexField;
 		string queryKeyField = mSelectedEntityData.KeyField;
 		string querySQL = newExtra.GetTableName();
-		var str6 = "ReverseRelationQuery";
-		string str7 = "SELECT " + str6 + "." + queryIndexField + ", " + str6 + "." + queryKeyField;
+		var queryAlias = "ReverseRelationQuery";
+		string selectClause = "SELECT " + queryAlias + "." + queryIndexField + ", " + queryAlias + "." + queryKeyField;
 		var indices = new List<int>();
 
 		foreach (var selIndex in mSelectedDevices)
@@ -1035,7 +1035,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 			var deviceIndex = string.Join(",", indices.Select(x => x.ToString(CultureInfo.InvariantCulture)));
 			using (var command = mCachedConnection.Value.CreateCommand())
 			{
-				command.CommandText = str7 + " FROM " + querySQL + " INNER JOIN [ExtraDevice] ON [ExtraDevice].[DeviceKey] = " + querySQL + ".[DeviceKey]  WHERE [ExtraDevice].[DevType] = " + querySQL + ".[DevType] AND [ExtraDevice].[DeviceIndex] = " + querySQL + ".[DeviceIndex] AND [ExtraDevice].[DevType] = '" + queryKeyField + "' AND [ExtraDevice].[DeviceIndex] IN (" + deviceIndex + ")";
+				command.CommandText = selectClause + " FROM " + querySQL + " INNER JOIN [ExtraDevice] ON [ExtraDevice].[DeviceKey] = " + querySQL + ".[DeviceKey]  WHERE [ExtraDevice].[DevType] = " + querySQL + ".[DevType] AND [ExtraDevice].[DeviceIndex] = " + querySQL + ".[DeviceIndex] AND [ExtraDevice].[DevType] = '" + queryKeyField + "' AND [ExtraDevice].[DeviceIndex] IN (" + deviceIndex + ")";
 				using (var reader = command.ExecuteReader())
 				{
 					var indexOrdinal = reader.GetOrdinal("DeviceIndex");
