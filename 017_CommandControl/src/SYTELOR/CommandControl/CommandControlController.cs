@@ -225,7 +225,7 @@ namespace SYTELOR.CommandControl
 
             // Each row is read as index in column 0 and name in column 1; a name-less query is
             // assumed to still return a second column.
-            List<object[]> array2 = DBMgr.GetArray(this.dbConnection.CreateCommand(), s);
+            List<object[]> rows = DBMgr.GetArray(this.dbConnection.CreateCommand(), s);
             for (int i = 1; i <= statusDeviceDataItem.Max; i++)
             {
                 global::SYTELOR.Utilities.RecordData recordData = new global::SYTELOR.Utilities.RecordData
@@ -235,12 +235,12 @@ namespace SYTELOR.CommandControl
                     Enable = false,
                     Show = true
                 };
-                foreach (object[] array3 in array2)
+                foreach (object[] row in rows)
                 {
                     // The first row with a matching index wins; later duplicates are ignored.
-                    if (i == (int)array3[0])
+                    if (i == (int)row[0])
                     {
-                        recordData.Name = array3[1].ToString();
+                        recordData.Name = row[1].ToString();
                         recordData.Enable = true;
                         break;
                     }
@@ -357,8 +357,8 @@ namespace SYTELOR.CommandControl
             // Snapshot of the selected type so a concurrent RequestDeviceFlags can be detected
             // mid-loop.
             CDC4Devices gfsType = this.selectedDeviceType;
-            int[] array = this.GetDeviceIndexes(gfsType);
-            foreach (int num in array)
+            int[] deviceIndexes = this.GetDeviceIndexes(gfsType);
+            foreach (int deviceIndex in deviceIndexes)
             {
                 if (this.stopped)
                 {
@@ -371,7 +371,7 @@ namespace SYTELOR.CommandControl
                 }
                 // Only the device count is compared; a new list of the same length is not detected
                 // here.
-                if (this.IsDeviceListChanged(array))
+                if (this.IsDeviceListChanged(deviceIndexes))
                 {
                     this.ScheduleRefresh(200);
                     return;
@@ -386,32 +386,32 @@ namespace SYTELOR.CommandControl
                     }
                     this.pendingDeviceIndex = null;
                 }
-                if (!this.RefreshDeviceFlags(gfsType, num, 0))
+                if (!this.RefreshDeviceFlags(gfsType, deviceIndex, 0))
                 {
                     return;
                 }
             }
-            object[] array3 = this.requestedArgs;
+            object[] requestArgs = this.requestedArgs;
             // For this device type, requestedArgs holds a parameter in slot 0 followed by module
             // indexes. For example {7, 2, 5} reads modules 2 and 5 with parameter 7.
-            if ((int)gfsType == 1004 && array3 != null && array3.Length > 1)
+            if ((int)gfsType == 1004 && requestArgs != null && requestArgs.Length > 1)
             {
-                int num2 = (int)array3[0];
-                for (int j = 1; j < array3.Length; j++)
+                int parameter = (int)requestArgs[0];
+                for (int j = 1; j < requestArgs.Length; j++)
                 {
-                    int num3 = (int)array3[j];
+                    int moduleIndex = (int)requestArgs[j];
                     if (this.stopped)
                     {
                         return;
                     }
                     // A reference check on requestedArgs detects a new type-1 request, since each
                     // request stores a fresh copy.
-                    if (gfsType != this.selectedDeviceType || this.IsDeviceListChanged(array) || array3 != this.requestedArgs)
+                    if (gfsType != this.selectedDeviceType || this.IsDeviceListChanged(deviceIndexes) || requestArgs != this.requestedArgs)
                     {
                         this.ScheduleRefresh(200);
                         return;
                     }
-                    if (!this.RefreshDeviceFlags(CDC4Devices.SYTELOR_Scr_Module, num3, num2))
+                    if (!this.RefreshDeviceFlags(CDC4Devices.SYTELOR_Scr_Module, moduleIndex, parameter))
                     {
                         return;
                     }
@@ -444,13 +444,13 @@ namespace SYTELOR.CommandControl
                 this.Warn(ex);
                 return false;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                 if (this.failureLog.LogOn)
                 {
-                    this.failureLog.Write(string.Format("Get flags error: Type {0}, Untis {1} {2}", deviceType, deviceIndex, ex2));
+                    this.failureLog.Write(string.Format("Get flags error: Type {0}, Untis {1} {2}", deviceType, deviceIndex, ex));
                 }
-                this.Warn(ex2);
+                this.Warn(ex);
             }
             return true;
         }
