@@ -32,10 +32,10 @@ internal sealed class PluginActivator : IUdActivator
 	{
 		// The commands are copied into a new array of the interface type, so callers get their own
 		// array.
-		CommandBase[] array = CommandBase.GetAllCommands();
-		IUdCommandInfo[] array2 = new IUdCommandInfo[array.Length];
-		Array.Copy(array, array2, array.Length);
-		return array2;
+		CommandBase[] commands = CommandBase.GetAllCommands();
+		IUdCommandInfo[] commandInfos = new IUdCommandInfo[commands.Length];
+		Array.Copy(commands, commandInfos, commands.Length);
+		return commandInfos;
 	}
 
 	IUdDeviceEvents IUdActivator.CreateInstance(IUdContext eventContext)
