@@ -55,7 +55,7 @@ internal sealed class LocalizedTexts : PanelCommandBase
    internal override Dictionary<string, string> PropertyMap { get { return texts; } }
    internal override string MsgID { get { return StringTable.tg(-1149632037); } }
    internal override string GetCommandIdProperty { get { return StringTable.tg(-1149632219); } }
-   internal override string GetDisplayName { get { return Messages.km(); } }
+   internal override string GetDisplayName { get { return Messages.GetLocalizedTexts(); } }
    internal override string GetResultCodeProperty { get { return StringTable.tg(-1149626460); } }
    internal override string GetValueProperty () { return StringTable.tg(-1149626460); }
 

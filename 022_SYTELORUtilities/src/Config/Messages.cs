@@ -15,7 +15,7 @@ namespace SYTELOR.Config
         // The texts of 020's panel commands (PropertyUpdater, PanelCommandBase and its commands).
         public static string GetConnectionErrorFormat() { return CultureResources.GetString("ConnectionErrorFormat"); }
         public static string GetDefaultProfileDescription() { return CultureResources.GetString("DefaultProfileDescription"); }
-        public static string km() { return CultureResources.GetString("LocalizedTexts"); }
+        public static string GetLocalizedTexts() { return CultureResources.GetString("LocalizedTexts"); }
         public static string CRLSWLS { get { return CultureResources.GetString("CRLSWLS"); } }
         public static string AlreadyLoaded { get { return CultureResources.GetString("AlreadyLoaded"); } }
         public static string MaskZero { get { return CultureResources.GetString("MaskZero"); } }
