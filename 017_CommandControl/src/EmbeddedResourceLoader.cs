@@ -232,7 +232,6 @@ internal static class EmbeddedResourceLoader
 
     internal static string[] GetResourceNames(Assembly assembly)
     {
-        string[] resourceNames = assembly.GetManifestResourceNames();
-        return resourceNames;
+        return assembly.GetManifestResourceNames();
     }
 }
