@@ -167,8 +167,7 @@ internal sealed class MacroConditionForm : Form
 			List<object[]> rows = DBMgr.GetArray(command, command.CommandText);
 			// Exactly one row is expected for a parent and macro pair; any other count is treated
 			// as no condition.
-			string result = rows.Count != 1 ? string.Empty : FormatMacroRow(typeMaker, macroItemInfos, translator, rows[0]).Value;
-			return result;
+			return rows.Count != 1 ? string.Empty : FormatMacroRow(typeMaker, macroItemInfos, translator, rows[0]).Value;
 		}
 		catch (Exception)
 		{
