@@ -211,7 +211,7 @@ internal abstract class PropertyPanelForm : Form {
             foreach (NameDefValue item in grayOutData) {
                 if (item.DefValue != null) {
                     // Empty defaults are not written, but the property value is still read back.
-                    if (((object)item.DefValue).ToString().Length > 0) {
+                    if (item.DefValue.ToString().Length > 0) {
                         DbCommandExtensions.UpdateWithValue(Command, builder.GerPropertyMainTable(), key, ids, item.Name, item.DefValue);
                     }
                     builder.GetPropertyValue(item.Name, default(SpecType), out oldValue);
