@@ -180,8 +180,7 @@ namespace SYTELOR.Panel.Connection.Probe
             // The version string is parsed here; its major number decides the model.
             PanelVersion panelVersion = new PanelVersion(version);
 
-            DeviceDiscoveryData data = new DeviceDiscoveryData(deviceType, panelVersion, serialNumber, mode, password);
-            return data;
+            return new DeviceDiscoveryData(deviceType, panelVersion, serialNumber, mode, password);
         }
     }
 }
