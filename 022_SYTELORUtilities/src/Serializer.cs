@@ -56,8 +56,7 @@ namespace SYTELOR.Utilities
 				{
 					BinaryFormatter binaryFormatter = new BinaryFormatter();
 
-					object deviceDataList = binaryFormatter.Deserialize(stream);
-					return deviceDataList;
+					return binaryFormatter.Deserialize(stream);
 				}
 			}
 			catch (Exception)
