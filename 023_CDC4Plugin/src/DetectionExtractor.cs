@@ -149,8 +149,7 @@ internal sealed class AsyncDeviceProbe : IUdAsyncProbe
     /// </summary>
     async Task<object> IUdAsyncProbe.InitializeDetection(IUdConnection connection, string connectionInfo)
     {
-        var retval = await new ProbeSettings(enviro, sysConfig, connection, messageFactoryFactory(), connectionInfo).InitializeProbe();
-        return retval;
+        return await new ProbeSettings(enviro, sysConfig, connection, messageFactoryFactory(), connectionInfo).InitializeProbe();
     }
 
     async Task<IUdDeviceInfo> IUdAsyncProbe.FinalizeDetection(IUdConnection connection, string connectionInfo, object detectionState)
