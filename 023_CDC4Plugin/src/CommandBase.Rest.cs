@@ -55,7 +55,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource57();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.Cancel2();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.ShowCommandAndControl();
 
         internal override bool CanExecute(UdDeviceState state) => IsActiveState(state);
 
@@ -89,7 +89,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource45();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.ResumeWith(parameters);
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.RunDisarmAll(parameters);
 
         internal override bool CanExecute(UdDeviceState state) => IsActiveState(state);
 
@@ -123,7 +123,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource43();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.Close();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.SelectFirmwareFile();
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 
@@ -157,7 +157,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource24();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.AddDevice();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.AskPanelIdChange();
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 
@@ -165,8 +165,8 @@ internal abstract partial class CommandBase
     }
 
     /// <summary>
-    /// Identifier 9; upgrades the firmware from the stored file whose blob id the parameters carry (PanelDevice.Close requests it).
-    /// The device sends the parameters flat and StopWith reads them as the first argument.
+    /// Identifier 9; upgrades the firmware from the stored file whose blob id the parameters carry (PanelDevice.SelectFirmwareFile requests it).
+    /// The device sends the parameters flat and UpgradeFirmware reads them as the first argument.
     /// </summary>
     private sealed partial class PendingCommand
     {
@@ -192,7 +192,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource42();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.StopWith(new object[] { parameters });
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.UpgradeFirmware(new object[] { parameters });
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 
@@ -200,8 +200,8 @@ internal abstract partial class CommandBase
     }
 
     /// <summary>
-    /// Identifier 11; changes the panel identifier and path key from the parameters (PanelDevice.AddDevice requests it).
-    /// The device sends the parameters flat and CancelWith reads them as the first argument.
+    /// Identifier 11; changes the panel identifier and path key from the parameters (PanelDevice.AskPanelIdChange requests it).
+    /// The device sends the parameters flat and ChangePanelIdAndPathKey reads them as the first argument.
     /// </summary>
     private sealed partial class FallbackCommand
     {
@@ -227,7 +227,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource30();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.CancelWith(new object[] { parameters });
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.ChangePanelIdAndPathKey(new object[] { parameters });
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 

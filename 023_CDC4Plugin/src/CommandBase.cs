@@ -123,7 +123,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource53();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.RunWith(parameters);
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.RunArmAll(parameters);
 
         /// <summary>
         /// Unlike PermissionCommand and SyncPermissionCommand, which require Active alone.
@@ -160,7 +160,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource70();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.Run();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.ShowLog();
 
         internal override bool CanExecute(UdDeviceState state) => true;
 
@@ -173,7 +173,7 @@ internal abstract partial class CommandBase
 
     /// <summary>
     /// Identifier 3142; lookup-only command with no text, not enabled, forwarding parameters to
-    /// StartWith.
+    /// SelectConfigurationDevice.
     /// </summary>
     private sealed class EmptyTextArgCommand : CommandBase, IUdCommandInfo
     {
@@ -199,7 +199,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => null;
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.StartWith(parameters);
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.SelectConfigurationDevice(parameters);
 
         internal override bool CanExecute(UdDeviceState state) => true;
 
@@ -211,7 +211,7 @@ internal abstract partial class CommandBase
     }
 
     /// <summary>
-    /// Identifier 3141; lookup-only command with no text that stops via Stop2 in any state.
+    /// Identifier 3141; lookup-only command with no text that runs ShowConfigurationView in any state.
     /// </summary>
     private sealed class EmptyTextCommand : CommandBase, IUdCommandInfo
     {
@@ -237,7 +237,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => null;
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.Stop2();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.ShowConfigurationView();
 
         internal override bool CanExecute(UdDeviceState state) => true;
 
@@ -278,7 +278,7 @@ internal abstract partial class CommandBase
         /// </summary>
         internal override string DisplayText => LocalizedResources.GetTextResource70();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.Apply();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.UploadLog();
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 
@@ -317,7 +317,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource65();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.Flush();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.UploadConfiguration();
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 
@@ -329,7 +329,7 @@ internal abstract partial class CommandBase
     }
 
     /// <summary>
-    /// Identifier 0; starts via Start2 in any state without a permission.
+    /// Identifier 0; runs ShowNewConfigurationView in any state without a permission.
     /// </summary>
     private sealed class InitialCommand : CommandBase, IUdCommandInfo
     {
@@ -355,7 +355,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource55();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.Start2();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.ShowNewConfigurationView();
 
         internal override bool CanExecute(UdDeviceState state) => true;
 
@@ -397,7 +397,7 @@ internal abstract partial class CommandBase
         /// </summary>
         internal override string DisplayText => null;
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.Maintain();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.DownloadConfiguration();
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 

@@ -8,36 +8,36 @@ using UdPluginApi.Plugin;
 internal interface ICommandSink
 {
 
-    void Start2();
+    void ShowNewConfigurationView();
 
-    void Stop2();
+    void ShowConfigurationView();
 
-    void StartWith(
+    void SelectConfigurationDevice(
         object[] arguments);
 
-    void Run();
+    void ShowLog();
 
-    void Apply();
+    void UploadLog();
 
-    void Cancel2();
+    void ShowCommandAndControl();
 
-    void Flush();
+    void UploadConfiguration();
 
-    void Maintain();
+    void DownloadConfiguration();
 
-    void Close();
+    void SelectFirmwareFile();
 
-    void StopWith(
+    void UpgradeFirmware(
         object[] arguments);
 
-    void RunWith(
+    void RunArmAll(
         object[] arguments);
 
-    void ResumeWith(
+    void RunDisarmAll(
         object[] arguments);
 
-    void AddDevice();
+    void AskPanelIdChange();
 
-    void CancelWith(
+    void ChangePanelIdAndPathKey(
         object[] arguments);
 }

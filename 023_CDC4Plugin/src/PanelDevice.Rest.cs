@@ -6,32 +6,32 @@ using UdPluginApi.Plugin;
 using SYTELOR.Utilities;
 
 // The members of PanelDevice's interfaces that PanelDevice.cs has under other names or not at all: the command
-// sink's Run/Apply/Maintain/RunWith/ResumeWith (see CommandBase.Rest.cs) run the device's public jobs with the
+// sink's ShowLog/UploadLog/DownloadConfiguration/RunArmAll/RunDisarmAll (see CommandBase.Rest.cs) run the device's public jobs with the
 // permission each command asks (upload log, read and write to panel...); the command & control members the
 // host's interface has grown since.
 internal sealed partial class PanelDevice
 {
-	void ICommandSink.Run()
+	void ICommandSink.ShowLog()
 	{
 		ShowLog();
 	}
 
-	void ICommandSink.Apply()
+	void ICommandSink.UploadLog()
 	{
 		UploadLog();
 	}
 
-	void ICommandSink.Maintain()
+	void ICommandSink.DownloadConfiguration()
 	{
 		DownloadConfiguration();
 	}
 
-	void ICommandSink.RunWith(object[] arguments)
+	void ICommandSink.RunArmAll(object[] arguments)
 	{
 		RunArmAll(arguments);
 	}
 
-	void ICommandSink.ResumeWith(object[] arguments)
+	void ICommandSink.RunDisarmAll(object[] arguments)
 	{
 		RunDisarmAll(arguments);
 	}

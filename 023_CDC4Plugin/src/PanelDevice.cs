@@ -260,7 +260,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 
 	void IUdDevice.ExecuteFullUpload()
 	{
-		Flush();
+		UploadConfiguration();
 	}
 
 	int IUdDevice.AdjustCommandIdentifier(int commandIdentifier)
@@ -444,7 +444,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		}
 	}
 
-	void ICommandSink.AddDevice()
+	void ICommandSink.AskPanelIdChange()
 	{
 		try
 		{
@@ -470,7 +470,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		}
 	}
 
-	void ICommandSink.CancelWith(object[] menuPathAndName)
+	void ICommandSink.ChangePanelIdAndPathKey(object[] menuPathAndName)
 	{
 		string driverPath = null;
 		int deviceIdentifier = 0;
@@ -748,7 +748,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 
 	public void DownloadConfiguration()
 	{
-		// Download checks the host connection mode, whereas UploadLog and Flush check the device's
+		// Download checks the host connection mode, whereas UploadLog and UploadConfiguration check the device's
 		// own state for None.
 		if (GetContext().Resolve<IUdConnection>().Mode == UdConnectionMode.Disconnected)
 		{
@@ -770,7 +770,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		}
 	}
 
-	public void Close()
+	public void SelectFirmwareFile()
 	{
 		try
 		{
@@ -807,7 +807,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 					{
 						string fileName = dialog.FileName;
 						// The file contents are staged in blob storage and only the blob id is
-						// handed on through command 9, which StopWith later reads and deletes.
+						// handed on through command 9, which UpgradeFirmware later reads and deletes.
 						int blobIdentifier = BlobStorage.SaveBlob(connection, string.Concat(ResourceStrings.GetString(-549365438), fileName), fileData);
 						RequestOperation(9, new object[] { blobIdentifier, (int)ConnectionTarget.Firmware, null });
 					}
@@ -828,7 +828,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		}
 	}
 
-	public void StopWith(object[] parameters)
+	public void UpgradeFirmware(object[] parameters)
 	{
 		int blobIdentifier;
 		ConnectionTarget target;
@@ -850,7 +850,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		}
 		catch (Exception)
 		{
-			Start2();
+			ShowNewConfigurationView();
 			return;
 		}
 		DeviceDiscoveryData info = m_panelConnection?.Info;
@@ -867,7 +867,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 			{
 				BlobStorage.DeleteBlob(connection, blobIdentifier);
 			}
-			Start2();
+			ShowNewConfigurationView();
 			return;
 		}
 		(this as IUdCommandAndControl).StopCommandAndControl();
@@ -945,7 +945,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		}
 	}
 
-	public void Flush()
+	public void UploadConfiguration()
 	{
 		if (m_panelConnectionState == UdDeviceState.None)
 		{
@@ -1387,7 +1387,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 	/// <summary>
 	/// Shows a newly created configuration control view.
 	/// </summary>
-	public void Start2()
+	public void ShowNewConfigurationView()
 	{
 		PrepareForOperation();
 		// The old control and presenter are disposed before new ones are built so only one
@@ -1403,7 +1403,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		ShowControl(m_configurationControl);
 	}
 
-	void ICommandSink.Stop2()
+	void ICommandSink.ShowConfigurationView()
 	{
 		UdDeviceState panelConnectionState = m_panelConnectionState;
 		// Only acts when the device is idle, that is Connected or Disconnected; during Busy or
@@ -1413,7 +1413,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 			return;
 		}
 		// Reuses the existing configuration control and builds one only when none exists, unlike
-		// Start2, which always rebuilds.
+		// ShowNewConfigurationView, which always rebuilds.
 		if (m_configurationControl == null)
 		{
 			m_presenter?.Dispose();
@@ -1427,7 +1427,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		ShowControl(m_configurationControl);
 	}
 
-	void ICommandSink.StartWith(object[] parameters)
+	void ICommandSink.SelectConfigurationDevice(object[] parameters)
 	{
 		m_presenter?.SelectDevice(parameters);
 	}
@@ -1437,7 +1437,7 @@ internal sealed partial class PanelDevice : IUdDevice, IDisposable, IUdProcess, 
 		(this as IUdCommandAndControl).StopCommandAndControl();
 	}
 
-	public void Cancel2()
+	public void ShowCommandAndControl()
 	{
 		CreateCommandControlView(GetContext());
 		IPluginControl control = m_commandControlView;

@@ -182,7 +182,7 @@ namespace Tests.Sytelor
             var device = (IUdDevice)activator.CreateInstance(this);
 
             Assert.False(device.ExecuteCommand(0, new object[0]));
-            Assert.Throws<System.Xml.XPath.XPathException>(() => ((ICommandSink)device).Start2());
+            Assert.Throws<System.Xml.XPath.XPathException>(() => ((ICommandSink)device).ShowNewConfigurationView());
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace Tests.Sytelor
         /// <summary>
         /// The firmware upgrade (command 9, which command 7 requests with the staged image's blob id) on a device with no
         /// panel link has no firmware target: the staged image is deleted and the configuration view shown instead. The
-        /// arguments go as the device requests them (PanelDevice.Close), flat.
+        /// arguments go as the device requests them (PanelDevice.SelectFirmwareFile), flat.
         /// </summary>
         [Fact]
         public void FirmwareUpgradeWithoutAPanelLinkDeletesTheStagedImage()
