@@ -31,7 +31,7 @@ internal abstract partial class CommandBase
     /// <summary>
     /// Identifier 2; opens the command and control view of an Active or Operating device.
     /// </summary>
-    private sealed partial class PlaceholderCommand
+    private sealed partial class CommandAndControlCommand
     {
         int IUdCommandInfo.Identifier => 2;
 
@@ -65,7 +65,7 @@ internal abstract partial class CommandBase
     /// <summary>
     /// Identifier 5; disarms all, passing the caller's parameters on (the partner of identifier 6; the scheduler names 3 to 7).
     /// </summary>
-    private sealed partial class OptionalCommand
+    private sealed partial class DisarmAllCommand
     {
         int IUdCommandInfo.Identifier => 5;
 
@@ -99,7 +99,7 @@ internal abstract partial class CommandBase
     /// <summary>
     /// Identifier 7; picks a firmware file and hands it on as command 9.
     /// </summary>
-    private sealed partial class ReservedCommand
+    private sealed partial class SelectFirmwareFileCommand
     {
         int IUdCommandInfo.Identifier => 7;
 
@@ -133,7 +133,7 @@ internal abstract partial class CommandBase
     /// <summary>
     /// Identifier 8; asks for the panel's new connection data and hands it on as command 11.
     /// </summary>
-    private sealed partial class SpareCommand
+    private sealed partial class AskPanelIdChangeCommand
     {
         int IUdCommandInfo.Identifier => 8;
 
@@ -168,7 +168,7 @@ internal abstract partial class CommandBase
     /// Identifier 9; upgrades the firmware from the stored file whose blob id the parameters carry (PanelDevice.SelectFirmwareFile requests it).
     /// The device sends the parameters flat and UpgradeFirmware reads them as the first argument.
     /// </summary>
-    private sealed partial class PendingCommand
+    private sealed partial class UpgradeFirmwareCommand
     {
         int IUdCommandInfo.Identifier => 9;
 
@@ -203,7 +203,7 @@ internal abstract partial class CommandBase
     /// Identifier 11; changes the panel identifier and path key from the parameters (PanelDevice.AskPanelIdChange requests it).
     /// The device sends the parameters flat and ChangePanelIdAndPathKey reads them as the first argument.
     /// </summary>
-    private sealed partial class FallbackCommand
+    private sealed partial class ChangePanelIdCommand
     {
         int IUdCommandInfo.Identifier => 11;
 

@@ -49,8 +49,8 @@ internal abstract partial class CommandBase
             // GetAllCommands, so they can be found by identifier without being listed.
             List<CommandBase> commandss = new List<CommandBase>();
             commandss.AddRange(GetAllCommands());
-            commandss.Add(new EmptyTextCommand());
-            commandss.Add(new EmptyTextArgCommand());
+            commandss.Add(new ConfigurationViewCommand());
+            commandss.Add(new SelectConfigurationDeviceCommand());
             // ToDictionary throws ArgumentException if two commands share an identifier, so
             // identifiers must be unique across all commands here. If another thread won the race,
             // its map is used instead of this one.
@@ -71,18 +71,18 @@ internal abstract partial class CommandBase
     {
         return new CommandBase[]
         {
-            new InitialCommand(),
-            new StandardCommand(),
-            new PlaceholderCommand(),
-            new SyncPermissionCommand(),
-            new OptionalCommand(),
-            new PermissionCommand(),
-            new MaintenanceCommand(),
-            new SpareCommand(),
-            new FallbackCommand(),
-            new PendingCommand(),
-            new ArgumentCommand(),
-            new ReservedCommand(),
+            new NewConfigurationViewCommand(),
+            new ShowLogCommand(),
+            new CommandAndControlCommand(),
+            new UploadConfigurationCommand(),
+            new DisarmAllCommand(),
+            new UploadLogCommand(),
+            new DownloadConfigurationCommand(),
+            new AskPanelIdChangeCommand(),
+            new ChangePanelIdCommand(),
+            new UpgradeFirmwareCommand(),
+            new ArmAllCommand(),
+            new SelectFirmwareFileCommand(),
         };
     }
 
@@ -99,7 +99,7 @@ internal abstract partial class CommandBase
     /// Identifier 6; the only command shown that also runs in the Operating state, and it passes
     /// the caller's parameters on to the sink.
     /// </summary>
-    private sealed class ArgumentCommand : CommandBase, IUdCommandInfo
+    private sealed class ArmAllCommand : CommandBase, IUdCommandInfo
     {
         int IUdCommandInfo.Identifier => 6;
 
@@ -126,7 +126,7 @@ internal abstract partial class CommandBase
         internal override void Execute(ICommandSink sink, object[] parameters) => sink.RunArmAll(parameters);
 
         /// <summary>
-        /// Unlike PermissionCommand and SyncPermissionCommand, which require Active alone.
+        /// Unlike UploadLogCommand and UploadConfigurationCommand, which require Active alone.
         /// </summary>
         internal override bool CanExecute(UdDeviceState state) => IsActiveState(state);
 
@@ -136,7 +136,7 @@ internal abstract partial class CommandBase
     /// <summary>
     /// Identifier 1; runs in any device state and needs no permission.
     /// </summary>
-    private sealed class StandardCommand : CommandBase, IUdCommandInfo
+    private sealed class ShowLogCommand : CommandBase, IUdCommandInfo
     {
         int IUdCommandInfo.Identifier => 1;
 
@@ -167,7 +167,7 @@ internal abstract partial class CommandBase
         internal override bool IsEnabled => true;
     }
 
-    private sealed partial class PlaceholderCommand : CommandBase, IUdCommandInfo
+    private sealed partial class CommandAndControlCommand : CommandBase, IUdCommandInfo
     {
     }
 
@@ -175,7 +175,7 @@ internal abstract partial class CommandBase
     /// Identifier 3142; lookup-only command with no text, not enabled, forwarding parameters to
     /// SelectConfigurationDevice.
     /// </summary>
-    private sealed class EmptyTextArgCommand : CommandBase, IUdCommandInfo
+    private sealed class SelectConfigurationDeviceCommand : CommandBase, IUdCommandInfo
     {
         int IUdCommandInfo.Identifier => 3142;
 
@@ -206,14 +206,14 @@ internal abstract partial class CommandBase
         internal override bool IsEnabled => false;
     }
 
-    private sealed partial class OptionalCommand : CommandBase, IUdCommandInfo
+    private sealed partial class DisarmAllCommand : CommandBase, IUdCommandInfo
     {
     }
 
     /// <summary>
     /// Identifier 3141; lookup-only command with no text that runs ShowConfigurationView in any state.
     /// </summary>
-    private sealed class EmptyTextCommand : CommandBase, IUdCommandInfo
+    private sealed class ConfigurationViewCommand : CommandBase, IUdCommandInfo
     {
         int IUdCommandInfo.Identifier => 3141;
 
@@ -244,14 +244,14 @@ internal abstract partial class CommandBase
         internal override bool IsEnabled => true;
     }
 
-    private sealed partial class ReservedCommand : CommandBase, IUdCommandInfo
+    private sealed partial class SelectFirmwareFileCommand : CommandBase, IUdCommandInfo
     {
     }
 
     /// <summary>
     /// Identifier 3; requires PluginPermission3 and an Active device.
     /// </summary>
-    private sealed class PermissionCommand : CommandBase, IUdCommandInfo
+    private sealed class UploadLogCommand : CommandBase, IUdCommandInfo
     {
         int IUdCommandInfo.Identifier => 3;
 
@@ -274,7 +274,7 @@ internal abstract partial class CommandBase
         UdComplexPermission IUdCommandInfo.ComplexPermissions => UdComplexPermission.None;
 
         /// <summary>
-        /// Shows the same resource text as StandardCommand, not its own Text resource.
+        /// Shows the same resource text as ShowLogCommand, not its own Text resource.
         /// </summary>
         internal override string DisplayText => LocalizedResources.GetTextResource70();
 
@@ -285,7 +285,7 @@ internal abstract partial class CommandBase
         internal override bool IsEnabled => true;
     }
 
-    private sealed partial class SpareCommand : CommandBase, IUdCommandInfo
+    private sealed partial class AskPanelIdChangeCommand : CommandBase, IUdCommandInfo
     {
     }
 
@@ -293,7 +293,7 @@ internal abstract partial class CommandBase
     /// Identifier 4; the only command shown with IsSync true, requiring PluginPermission4 and an
     /// Active device.
     /// </summary>
-    private sealed class SyncPermissionCommand : CommandBase, IUdCommandInfo
+    private sealed class UploadConfigurationCommand : CommandBase, IUdCommandInfo
     {
         int IUdCommandInfo.Identifier => 4;
 
@@ -324,14 +324,14 @@ internal abstract partial class CommandBase
         internal override bool IsEnabled => true;
     }
 
-    private sealed partial class PendingCommand : CommandBase, IUdCommandInfo
+    private sealed partial class UpgradeFirmwareCommand : CommandBase, IUdCommandInfo
     {
     }
 
     /// <summary>
     /// Identifier 0; runs ShowNewConfigurationView in any state without a permission.
     /// </summary>
-    private sealed class InitialCommand : CommandBase, IUdCommandInfo
+    private sealed class NewConfigurationViewCommand : CommandBase, IUdCommandInfo
     {
         int IUdCommandInfo.Identifier => 0;
 
@@ -362,7 +362,7 @@ internal abstract partial class CommandBase
         internal override bool IsEnabled => true;
     }
 
-    private sealed partial class FallbackCommand : CommandBase, IUdCommandInfo
+    private sealed partial class ChangePanelIdCommand : CommandBase, IUdCommandInfo
     {
     }
 
@@ -370,7 +370,7 @@ internal abstract partial class CommandBase
     /// Identifier 10; requires PluginPermission5 and an Active device, and, unlike most commands,
     /// does not require deactivation.
     /// </summary>
-    private sealed class MaintenanceCommand : CommandBase, IUdCommandInfo
+    private sealed class DownloadConfigurationCommand : CommandBase, IUdCommandInfo
     {
         int IUdCommandInfo.Identifier => 10;
 
