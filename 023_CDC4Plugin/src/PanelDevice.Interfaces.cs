@@ -6,7 +6,7 @@ using UdPluginApi.Plugin;
 using SYTELOR.Utilities;
 
 // The members of PanelDevice's interfaces that PanelDevice.cs has under other names or not at all: the command
-// sink's ShowLog/UploadLog/DownloadConfiguration/RunArmAll/RunDisarmAll (see CommandBase.Rest.cs) run the device's public jobs with the
+// sink's ShowLog/UploadLog/DownloadConfiguration/RunArmAll/RunDisarmAll (see CommandBase.CommandInfos.cs) run the device's public jobs with the
 // permission each command asks (upload log, read and write to panel...); the command & control members the
 // host's interface has grown since.
 internal sealed partial class PanelDevice
