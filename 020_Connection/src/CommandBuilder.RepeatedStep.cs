@@ -14,7 +14,7 @@ internal sealed partial class CommandBuilder
         private static int ParseLimit(RecordSequence request)
         {
             // Throws when the stored value is missing or not an integer, which stops the step.
-            return int.Parse(request.GetContext().GetLoaderContext2().TryLoadIntegerValue(StringTable.tg(-1149617479)));
+            return int.Parse(request.GetContext().GetLoaderContext().TryLoadIntegerValue(StringTable.tg(-1149617479)));
         }
 
         private static int ComputeRepeatCount(RecordSequence request)

@@ -15,7 +15,7 @@ internal sealed partial class CommandBuilder
         private static int ParseCountValue(RecordSequence request)
         {
             // int.Parse throws on a missing or non-numeric value, which stops the reset.
-            return int.Parse(request.GetContext().GetLoaderContext2().TryLoadIntegerValue(StringTable.tg(-1149617607)));
+            return int.Parse(request.GetContext().GetLoaderContext().TryLoadIntegerValue(StringTable.tg(-1149617607)));
         }
 
         private static int GetAttemptCount(RecordSequence request)

@@ -48,7 +48,7 @@ internal sealed partial class CommandBuilder
         dbConnection = database;
         deviceConnection = connection;
         loaderContext = PanelModelData.ValueOf(connection.Info.Model).GetLoaderContext(connection.Info.ToDisplayString());
-        itemSource = new CacheEntryReader(connection.GetHexConverter(), connection.GetAsciiEncoder(), GetLoaderContext2());
+        itemSource = new CacheEntryReader(connection.GetHexConverter(), connection.GetAsciiEncoder(), GetLoaderContext());
         state.steps = new List<IPanelSession>();
         var count = 0;
 
@@ -89,7 +89,7 @@ internal sealed partial class CommandBuilder
         totalWeight = steps.Sum((Func<IPanelSession, long>)((IPanelSession _) => _.GetPort()));
     }
 
-    internal ILoaderContext GetLoaderContext2()
+    internal ILoaderContext GetLoaderContext()
     {
         return loaderContext;
     }

@@ -586,7 +586,7 @@ internal sealed partial class RecordSequence {
                 ParseRow(complete, slot, configuration.GetTimeZone() != null);
 
                 // When no handler exists, the message is kept.
-                if (GetContext().GetOrCreateHandler(configuration.GetPanelDescription())?.IsMatch(GetContext().GetLoaderContext2(), complete) ?? true) {
+                if (GetContext().GetOrCreateHandler(configuration.GetPanelDescription())?.IsMatch(GetContext().GetLoaderContext(), complete) ?? true) {
                     messages.Add(complete);
                 }
             }
