@@ -210,7 +210,7 @@ internal sealed partial class CommandBuilder
                 handler = new ProfileHandler();
                 break;
             case "Tec22":
-                handler = new ThresholdRule2();
+                handler = new AbortOutputThresholdRule();
                 break;
             case "Eriez VE1":
                 handler = new ThresholdRule();

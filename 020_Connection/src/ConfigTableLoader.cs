@@ -650,14 +650,14 @@ internal sealed class ProfileHandler : IMessageFilter
 }
 
 /// <summary>
-/// The message filter of model Eriez VE1: the counterpart of ThresholdRule2 (Tec22), keeping every message but an
+/// The message filter of model Eriez VE1: the counterpart of AbortOutputThresholdRule (Tec22), keeping every message but an
 /// abort-output one above the loader's signal index.
 /// </summary>
 internal struct ThresholdRule : IMessageFilter
 {
     bool IMessageFilter.IsMatch(ILoaderContext context, IMessage message)
     {
-        return !((IMessageFilter)default(ThresholdRule2)).IsMatch(context, message);
+        return !((IMessageFilter)default(AbortOutputThresholdRule)).IsMatch(context, message);
     }
 }
 

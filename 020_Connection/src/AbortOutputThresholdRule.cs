@@ -2,7 +2,7 @@ using System;
 using Ace;
 using ZalvaRel.Configuration;
 
-internal struct ThresholdRule2 : IMessageFilter
+internal struct AbortOutputThresholdRule : IMessageFilter
 {
 	bool IMessageFilter.IsMatch(ILoaderContext context, IMessage message)
 	{
