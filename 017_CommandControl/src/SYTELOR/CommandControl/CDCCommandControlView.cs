@@ -1460,13 +1460,13 @@ namespace SYTELOR.CommandControl
         /// </summary>
         public void AddObject(object[] obj)
         {
-            var p1 = obj[0];
+            var deviceType = obj[0];
             // These are unboxing casts, so the elements must be boxed int values. Any other
             // numeric type throws InvalidCastException.
-            var p2 = (int)obj[1];
-            var p3 = GetParameter((object[])obj[2]);
+            var deviceIndex = (int)obj[1];
+            var deviceFlags = GetParameter((object[])obj[2]);
 
-            this.UpdateDeviceFlags((int)p1, p2, p3);
+            this.UpdateDeviceFlags((int)deviceType, deviceIndex, deviceFlags);
         }
 
         private static Dictionary<string, bool> GetParameter(object[] obj)
