@@ -13,7 +13,7 @@ internal sealed partial class DeviceConfigService
 		if (customReportProgram == null)
 			return;
 		var root = new ToolStripMenuItem(menu.ActionName);
-		customReportProgram.SetupMenu(mPanelId, mStempl4Connection.Value, root);
+		customReportProgram.SetupMenu(mPanelId, mCachedCommand.Value, root);
 		var strip = new ContextMenuStrip();
 		strip.Items.Add(root);
 		strip.Show(Cursor.Position);

@@ -33,7 +33,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 {
 	private readonly IUdFailureLog mUdFailureLog;
 	private readonly LazyConnection mCachedConnection;
-	private readonly LazyCommandReference mStempl4Connection;
+	private readonly LazyCommandReference mCachedCommand;
 	private readonly int mPanelId;
 	private readonly UdCustomReportsManager mCustomReports;
 	private readonly IUdContext mContext;
@@ -72,14 +72,14 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 	{
 		mUdFailureLog = context.Resolve<IUdFailureLog>();
 		mCachedConnection = new LazyConnection(context);
-		mStempl4Connection = new LazyCommandReference(mCachedConnection);
+		mCachedCommand = new LazyCommandReference(mCachedConnection);
 		mPanelId = context.Resolve<IUdContextInfo>().DeviceIdentifier;
 		mCustomReports = new UdCustomReportsManager(mUdFailureLog, new CustomReportsProvider(context));
 		mContext = context;
 		mBulkEditPossible = bulkEditPossible;
 		mImageList = ImageLoader.CreateImageList();
 		mTypeEditorClass = new TypeEditorClass(loaderEditorTypes.Value, context);
-		var deviceItemData = PanelModelData.GetPanelData(mStempl4Connection.Value, mPanelId);
+		var deviceItemData = PanelModelData.GetPanelData(mCachedCommand.Value, mPanelId);
 		// If the panel record is missing, construction stops here and the parser, type maker, tree
 		// definition and extra tree nodes all stay null, so any later use of them on such an
 		// instance will throw.
@@ -288,7 +288,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 				DateTime.Now.ToShortDateString(),
 				mXmlPropertyParser,
 				mTypeMaker,
-				mStempl4Connection.Value,
+				mCachedCommand.Value,
 				mPanelId,
 				CultureResources.GetString,
 				loaderStream,
@@ -399,7 +399,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 			{
 				var query =
 					$"SELECT [{mSelectedEntityData.IndexField}] FROM [{mSelectedEntityData.TableName}] WHERE [{mSelectedEntityData.KeyField}] = {newItem}";
-				var arrayList = DBMgr.GetSingleValuesArray(mStempl4Connection.Value, query);
+				var arrayList = DBMgr.GetSingleValuesArray(mCachedCommand.Value, query);
 				devIndexes.Add(Convert.ToInt32(arrayList[0]));
 			}
 
@@ -409,7 +409,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 
 		// The list is rebuilt after the insert and newSelection is then selected, which moves the
 		// grid onto the record just added.
-		mDevicesList.Init(mSelectedEntityData, mStempl4Connection.Value, mPanelId,
+		mDevicesList.Init(mSelectedEntityData, mCachedCommand.Value, mPanelId,
 			mPropertyBuilder,
 			mCustomReports, out ToolStripItem[] resultToolStripItems, false);
 		mDevicesList.SelectItem(newSelection);
@@ -451,7 +451,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 		{
 			ToolTipText = ResourceStrings.GetFourthText()
 		};
-		customReportProgram.SetupMenu(mPanelId, mStempl4Connection.Value, mButtonCustomReport);
+		customReportProgram.SetupMenu(mPanelId, mCachedCommand.Value, mButtonCustomReport);
 		return mButtonCustomReport;
 	}
 
@@ -498,7 +498,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 		mPropertyBuilder.DeleteRecord(mDevicesList.GetSelectedItemsFullData(), mSelectedEntityData, null);
 		// After the list is rebuilt, the first remaining item is selected; when none remain, the
 		// grid is cleared.
-		if (mDevicesList.Init(mSelectedEntityData, mStempl4Connection.Value, mPanelId, mPropertyBuilder,
+		if (mDevicesList.Init(mSelectedEntityData, mCachedCommand.Value, mPanelId, mPropertyBuilder,
 				mCustomReports, out var toolStripItems, false) > 0)
 			mDevicesList.SelectItem(0);
 		else
@@ -571,7 +571,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 		else
 		{
 			DbCommandExtensions.UpdateWithValue(
-				mStempl4Connection.Value,
+				mCachedCommand.Value,
 				mSelectedEntityData.TableName,
 				mSelectedEntityData.KeyField,
 				mSelectedDevices,
@@ -591,7 +591,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 			{
 				var query =
 					$"SELECT [{mSelectedEntityData.IndexField}] FROM [{mSelectedEntityData.TableName}] WHERE [{mSelectedEntityData.KeyField}] = {num}";
-				resultIndex = DBMgr.GetSingleValuesArray(mStempl4Connection.Value, query);
+				resultIndex = DBMgr.GetSingleValuesArray(mCachedCommand.Value, query);
 				if (resultIndex.Count > 0)
 					devicsIndices.Add(Convert.ToInt32(resultIndex[0]));
 			}
@@ -639,7 +639,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 						var propertyBuilder = new PropertyBuilder(mUdFailureLog,
 							mXmlPropertyParser,
 							mTypeMaker,
-							mStempl4Connection.Value,
+							mCachedCommand.Value,
 							mPanelId,
 							CultureResources.GetString,
 							mTypeEditorClass,
@@ -697,7 +697,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 			// A null default is written as DBNull so the column is cleared rather than left
 			// unchanged.
 			var objValue = nameType.DefValue != null ? nameType.DefValue : DBNull.Value;
-			DbCommandExtensions.UpdateWithValue(mStempl4Connection.Value, mPropertyBuilder.GerPropertyMainTable(), mSelectedEntityData.KeyField, mSelectedDevices, nameType.Name, objValue);
+			DbCommandExtensions.UpdateWithValue(mCachedCommand.Value, mPropertyBuilder.GerPropertyMainTable(), mSelectedEntityData.KeyField, mSelectedDevices, nameType.Name, objValue);
 		}
 	}
 
@@ -743,7 +743,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 			// Only non-empty defaults are written; the read into isValue just overwrites a local
 			// and is not used afterwards.
 			if (nameDefValue.DefValue.ToString().Length > 0)
-				DbCommandExtensions.UpdateWithValue(mStempl4Connection.Value, mPropertyBuilder.GerPropertyMainTable(), mSelectedEntityData.KeyField, mSelectedDevices, nameDefValue.Name, nameDefValue.DefValue);
+				DbCommandExtensions.UpdateWithValue(mCachedCommand.Value, mPropertyBuilder.GerPropertyMainTable(), mSelectedEntityData.KeyField, mSelectedDevices, nameDefValue.Name, nameDefValue.DefValue);
 			mPropertyBuilder.GetPropertyValue(nameDefValue.Name, SpecType.value, out isValue);
 		}
 	}
@@ -779,7 +779,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 		mPropertyBuilder = new PropertyBuilder(mUdFailureLog,
 			mXmlPropertyParser,
 			mTypeMaker,
-			mStempl4Connection.Value,
+			mCachedCommand.Value,
 			mPanelId,
 			CultureResources.GetString,
 			mTypeEditorClass,
@@ -788,7 +788,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 
 		mSelectedEntityData = ((GUI.IConfigService)this).GetSelectedEntityData;
 
-		var initToolStripItems = mDevicesList.Init(mSelectedEntityData, mStempl4Connection.Value, mPanelId, mPropertyBuilder,
+		var initToolStripItems = mDevicesList.Init(mSelectedEntityData, mCachedCommand.Value, mPanelId, mPropertyBuilder,
 			mCustomReports, out ToolStripItem[] resultToolStripItems, false);
 
 		var btn1 = getButton(resultToolStripItems);
@@ -977,7 +977,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 				var propBuilder = new PropertyBuilder(mUdFailureLog,
 					mXmlPropertyParser,
 					mTypeMaker,
-					mStempl4Connection.Value,
+					mCachedCommand.Value,
 					mPanelId,
 					CultureResources.GetString,
 					mTypeEditorClass,
@@ -1140,7 +1140,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 
 		if (editor.pSpec.EditorTypeName == null)
 		{
-			DbCommandExtensions.UpdateWithValue(mStempl4Connection.Value,
+			DbCommandExtensions.UpdateWithValue(mCachedCommand.Value,
 				extraEditor.GetTableName(),
 				device.Key,
 				device.Value,
@@ -1431,7 +1431,7 @@ internal sealed partial class DeviceConfigService : GUI.IConfigService, IDisposa
 	/// </summary>
 	void IDisposable.Dispose()
 	{
-		mStempl4Connection.Release();
+		mCachedCommand.Release();
 		mCachedConnection.Release();
 	}
 	#endregion
