@@ -356,15 +356,15 @@ namespace SYTELOR.CommandControl
             }
             // Snapshot of the selected type so a concurrent RequestDeviceFlags can be detected
             // mid-loop.
-            CDC4Devices gfsType = this.selectedDeviceType;
-            int[] deviceIndexes = this.GetDeviceIndexes(gfsType);
+            CDC4Devices deviceType = this.selectedDeviceType;
+            int[] deviceIndexes = this.GetDeviceIndexes(deviceType);
             foreach (int deviceIndex in deviceIndexes)
             {
                 if (this.stopped)
                 {
                     return;
                 }
-                if (gfsType != this.selectedDeviceType)
+                if (deviceType != this.selectedDeviceType)
                 {
                     this.ScheduleRefresh(200);
                     return;
@@ -380,13 +380,13 @@ namespace SYTELOR.CommandControl
                 {
                     // The device just commanded is read before the regular one, and only once; it
                     // stays pending if the read times out.
-                    if (!this.RefreshDeviceFlags(gfsType, this.pendingDeviceIndex.Value, 0))
+                    if (!this.RefreshDeviceFlags(deviceType, this.pendingDeviceIndex.Value, 0))
                     {
                         return;
                     }
                     this.pendingDeviceIndex = null;
                 }
-                if (!this.RefreshDeviceFlags(gfsType, deviceIndex, 0))
+                if (!this.RefreshDeviceFlags(deviceType, deviceIndex, 0))
                 {
                     return;
                 }
@@ -394,7 +394,7 @@ namespace SYTELOR.CommandControl
             object[] requestArgs = this.requestedArgs;
             // For this device type, requestedArgs holds a parameter in slot 0 followed by module
             // indexes. For example {7, 2, 5} reads modules 2 and 5 with parameter 7.
-            if ((int)gfsType == 1004 && requestArgs != null && requestArgs.Length > 1)
+            if ((int)deviceType == 1004 && requestArgs != null && requestArgs.Length > 1)
             {
                 int parameter = (int)requestArgs[0];
                 for (int j = 1; j < requestArgs.Length; j++)
@@ -406,7 +406,7 @@ namespace SYTELOR.CommandControl
                     }
                     // A reference check on requestedArgs detects a new type-1 request, since each
                     // request stores a fresh copy.
-                    if (gfsType != this.selectedDeviceType || this.IsDeviceListChanged(deviceIndexes) || requestArgs != this.requestedArgs)
+                    if (deviceType != this.selectedDeviceType || this.IsDeviceListChanged(deviceIndexes) || requestArgs != this.requestedArgs)
                     {
                         this.ScheduleRefresh(200);
                         return;
@@ -468,7 +468,7 @@ namespace SYTELOR.CommandControl
             return true;
         }
 
-        private int[] GetDeviceIndexes(CDC4Devices gfsType)
+        private int[] GetDeviceIndexes(CDC4Devices deviceType)
         {
             // requestedDevices is never null, so the requested list is always returned, even when
             // empty; the configured list below is not reached.
@@ -480,21 +480,21 @@ namespace SYTELOR.CommandControl
                 }
             }
             List<global::SYTELOR.Utilities.StatusDeviceData> statusDeviceData = this.controlLoader.SelectDeviceList();
-            global::SYTELOR.Utilities.StatusDeviceData statusDeviceData2 = null;
-            foreach (global::SYTELOR.Utilities.StatusDeviceData statusDeviceData3 in statusDeviceData)
+            global::SYTELOR.Utilities.StatusDeviceData selectedDeviceData = null;
+            foreach (global::SYTELOR.Utilities.StatusDeviceData deviceData in statusDeviceData)
             {
-                if (statusDeviceData3.Id == (int)gfsType)
+                if (deviceData.Id == (int)deviceType)
                 {
-                    statusDeviceData2 = statusDeviceData3;
+                    selectedDeviceData = deviceData;
                     break;
                 }
             }
-            if (statusDeviceData2 == null)
+            if (selectedDeviceData == null)
             {
                 return new int[0];
             }
             List<int> list = new List<int>();
-            foreach (global::SYTELOR.Utilities.RecordData recordData in statusDeviceData2.DeviceList)
+            foreach (global::SYTELOR.Utilities.RecordData recordData in selectedDeviceData.DeviceList)
             {
                 list.Add(recordData.Index);
             }
