@@ -2,8 +2,8 @@ using UdPluginApi.Plugin;
 
 
 /// <summary>
-/// Each command has a no-argument form and, for several of them, a "With" form that takes an
-/// argument array.
+/// The device jobs the commands run, one member for each; several take the command's argument
+/// array.
 /// </summary>
 internal interface ICommandSink
 {
