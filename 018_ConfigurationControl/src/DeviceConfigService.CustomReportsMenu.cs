@@ -7,13 +7,13 @@ internal sealed partial class DeviceConfigService
 	/// The report entry of a tree node's context menu: the custom reports of the selected device
 	/// type, shown as a menu at the cursor.
 	/// </summary>
-	private void localEventHandler(ContextMenuDescriptor menu)
+	private void ShowCustomReportsMenu(ContextMenuDescriptor menu)
 	{
 		var customReportProgram = mCustomReports?.LoadProgram(mSelectedEntityData.DevType);
 		if (customReportProgram == null)
 			return;
 		var root = new ToolStripMenuItem(menu.ActionName);
-		customReportProgram.SetupMenu(mPanelId, mStempl4Connection.Value, root);
+		customReportProgram.SetupMenu(mPanelId, mCachedCommand.Value, root);
 		var strip = new ContextMenuStrip();
 		strip.Items.Add(root);
 		strip.Show(Cursor.Position);

@@ -31,7 +31,7 @@ internal abstract partial class CommandBase
     /// <summary>
     /// Identifier 2; opens the command and control view of an Active or Operating device.
     /// </summary>
-    private sealed partial class PlaceholderCommand
+    private sealed partial class CommandAndControlCommand
     {
         int IUdCommandInfo.Identifier => 2;
 
@@ -55,7 +55,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource57();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.Cancel2();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.ShowCommandAndControl();
 
         internal override bool CanExecute(UdDeviceState state) => IsActiveState(state);
 
@@ -65,7 +65,7 @@ internal abstract partial class CommandBase
     /// <summary>
     /// Identifier 5; disarms all, passing the caller's parameters on (the partner of identifier 6; the scheduler names 3 to 7).
     /// </summary>
-    private sealed partial class OptionalCommand
+    private sealed partial class DisarmAllCommand
     {
         int IUdCommandInfo.Identifier => 5;
 
@@ -89,7 +89,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource45();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.ResumeWith(parameters);
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.RunDisarmAll(parameters);
 
         internal override bool CanExecute(UdDeviceState state) => IsActiveState(state);
 
@@ -99,7 +99,7 @@ internal abstract partial class CommandBase
     /// <summary>
     /// Identifier 7; picks a firmware file and hands it on as command 9.
     /// </summary>
-    private sealed partial class ReservedCommand
+    private sealed partial class SelectFirmwareFileCommand
     {
         int IUdCommandInfo.Identifier => 7;
 
@@ -123,7 +123,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource43();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.Close();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.SelectFirmwareFile();
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 
@@ -133,7 +133,7 @@ internal abstract partial class CommandBase
     /// <summary>
     /// Identifier 8; asks for the panel's new connection data and hands it on as command 11.
     /// </summary>
-    private sealed partial class SpareCommand
+    private sealed partial class AskPanelIdChangeCommand
     {
         int IUdCommandInfo.Identifier => 8;
 
@@ -157,7 +157,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource24();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.AddDevice();
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.AskPanelIdChange();
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 
@@ -165,10 +165,10 @@ internal abstract partial class CommandBase
     }
 
     /// <summary>
-    /// Identifier 9; upgrades the firmware from the stored file whose blob id the parameters carry (PanelDevice.Close requests it).
-    /// The device sends the parameters flat and StopWith reads them as the first argument.
+    /// Identifier 9; upgrades the firmware from the stored file whose blob id the parameters carry (PanelDevice.SelectFirmwareFile requests it).
+    /// The device sends the parameters flat and UpgradeFirmware reads them as the first argument.
     /// </summary>
-    private sealed partial class PendingCommand
+    private sealed partial class UpgradeFirmwareCommand
     {
         int IUdCommandInfo.Identifier => 9;
 
@@ -192,7 +192,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource42();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.StopWith(new object[] { parameters });
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.UpgradeFirmware(new object[] { parameters });
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 
@@ -200,10 +200,10 @@ internal abstract partial class CommandBase
     }
 
     /// <summary>
-    /// Identifier 11; changes the panel identifier and path key from the parameters (PanelDevice.AddDevice requests it).
-    /// The device sends the parameters flat and CancelWith reads them as the first argument.
+    /// Identifier 11; changes the panel identifier and path key from the parameters (PanelDevice.AskPanelIdChange requests it).
+    /// The device sends the parameters flat and ChangePanelIdAndPathKey reads them as the first argument.
     /// </summary>
-    private sealed partial class FallbackCommand
+    private sealed partial class ChangePanelIdCommand
     {
         int IUdCommandInfo.Identifier => 11;
 
@@ -227,7 +227,7 @@ internal abstract partial class CommandBase
 
         internal override string DisplayText => LocalizedResources.GetTextResource30();
 
-        internal override void Execute(ICommandSink sink, object[] parameters) => sink.CancelWith(new object[] { parameters });
+        internal override void Execute(ICommandSink sink, object[] parameters) => sink.ChangePanelIdAndPathKey(new object[] { parameters });
 
         internal override bool CanExecute(UdDeviceState state) => state == UdDeviceState.Active;
 
