@@ -1,5 +1,5 @@
 // The rest of DeviceListDisplay, the gate-mapping editor (DeviceListDisplay.cs holds the editor,
-// DeviceListDisplay.2.cs its device and gate readers): the connection those readers use and the
+// DeviceListDisplay.Readers.cs its device and gate readers): the connection those readers use and the
 // panel's gate mappings the editor asks for, which no part holds: written from the editor's calls.
 using System.Collections.Generic;
 using System.Data;
