@@ -1,4 +1,4 @@
-// The base of the session's panel controls (PanelConnection.cs at src/: LearnCardControl,
+// The base of the session's panel controls (LearnCardControl.cs: LearnCardControl,
 // TestCallControl; MonitorPanelControl's fields), which no part holds: written from their calls,
 // on the command and control session (ControlRegistry) that creates them. The message and property
 // names they read from PropertyIds, ClasseIds and Identifiers are in no part either: written here,
@@ -191,7 +191,7 @@ internal abstract class ControlBase : IControlGeneric
 }
 
 /// <summary>
-/// The rest of the monitor control (PanelConnection.cs at src/ holds its commands): the connection
+/// The rest of the monitor control (LearnCardControl.cs holds its commands): the connection
 /// its commands go through.
 /// </summary>
 internal sealed partial class MonitorPanelControl
