@@ -70,7 +70,7 @@ internal sealed partial class ControlRegistry
             return;
         }
 
-        bdj().AttachOperation(this);
+        GetConnection().AttachOperation(this);
 
         try
         {
@@ -79,7 +79,7 @@ internal sealed partial class ControlRegistry
         }
         catch (Exception exception)
         {
-            bdj().DetachOperation(this);
+            GetConnection().DetachOperation(this);
             observer?.Cancelled(exception);
             throw;
         }
@@ -94,11 +94,6 @@ internal sealed partial class ControlRegistry
         {
             control.OnConnectionLost();
         }
-    }
-
-    internal PanelConnection GetConnection()
-    {
-        return bdj();
     }
 
     /// <summary>
@@ -186,7 +181,7 @@ internal sealed partial class ControlRegistry
             return null;
         }
 
-        IMessage reply = bdj().EndSendRequest(bdj().BeginSendRequest(bdj().CreateMessage(info.BulkReadRequest), null));
+        IMessage reply = GetConnection().EndSendRequest(GetConnection().BeginSendRequest(GetConnection().CreateMessage(info.BulkReadRequest), null));
         BitArray map = new BitArray((byte[])reply.GetProperty("Valid", 0, typeof(byte[])));
 
         lock (validObjects)
@@ -228,11 +223,11 @@ internal sealed partial class ControlRegistry
             }
         }
 
-        IMessage request = bdj().CreateMessage(info.NameRequest);
+        IMessage request = GetConnection().CreateMessage(info.NameRequest);
 
         request.SetProperty("Index", 0, number);
 
-        IMessage reply = bdj().EndSendRequest(bdj().BeginSendRequest(request, null));
+        IMessage reply = GetConnection().EndSendRequest(GetConnection().BeginSendRequest(request, null));
         int first = (int)reply.GetProperty("Index", 0, typeof(int));
         string result = null;
 
@@ -286,7 +281,7 @@ internal sealed partial class ControlRegistry
 
     internal DateTime QueryPanelTime()
     {
-        IMessage response = bdj().EndSendRequest(bdj().BeginSendRequest(bdj().CreateMessage("Ats:QueryDateTime"), null));
+        IMessage response = GetConnection().EndSendRequest(GetConnection().BeginSendRequest(GetConnection().CreateMessage("Ats:QueryDateTime"), null));
 
         return (DateTime)response.GetProperty("DateTime", 0, typeof(DateTime));
     }
@@ -298,14 +293,14 @@ internal sealed partial class ControlRegistry
     private IDictionary<string, bool> QueryDeviceStatus(int deviceType, int index)
     {
         DeviceInfo info = devices[(ATSDevices)deviceType];
-        IMessage request = bdj().CreateMessage(info.ReadRequest);
+        IMessage request = GetConnection().CreateMessage(info.ReadRequest);
 
         if (info.ItemPropertyName != null)
         {
             request.SetProperty("Index", 0, index);
         }
 
-        return new PropertyMap(bdj().EndSendRequest(bdj().BeginSendRequest(request, null)));
+        return new PropertyMap(GetConnection().EndSendRequest(GetConnection().BeginSendRequest(request, null)));
     }
 
     /// <summary>
@@ -330,7 +325,7 @@ internal sealed partial class ControlRegistry
 
     protected override void Prepare()
     {
-        bdj().ConnectWithOptions(ConnectOptions.Control, ConnectOptions.Monitor, "CommandAndControl");
+        GetConnection().ConnectWithOptions(ConnectOptions.Control, ConnectOptions.Monitor, "CommandAndControl");
     }
 
     protected override void Execute()

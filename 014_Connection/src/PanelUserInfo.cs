@@ -30,7 +30,7 @@ internal sealed class PanelUserInfo : IUserInfo, IPanelControl, IDisposable
     internal static IUserInfo Create(ControlRegistry registry, int[] ids)
     {
         // The ids argument is not used.
-        return new PanelUserInfo(registry.bdj());
+        return new PanelUserInfo(registry.GetConnection());
     }
 
     protected internal void ReleaseResources(bool disposing)

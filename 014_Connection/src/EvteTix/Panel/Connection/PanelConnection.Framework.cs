@@ -267,7 +267,7 @@ namespace EvteTix.Panel.Connection
         /// <summary>
         /// The connection the operation runs on (also read by the session's controls, PanelUserInfo).
         /// </summary>
-        internal PanelConnection bdj()
+        internal PanelConnection GetConnection()
         {
             return connection;
         }
@@ -355,7 +355,7 @@ namespace EvteTix.Panel.Connection
 
         internal virtual void Stop()
         {
-            bdj().DetachOperation(this);
+            GetConnection().DetachOperation(this);
         }
     }
 
@@ -409,7 +409,7 @@ namespace EvteTix.Panel.Connection
         /// </summary>
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions((options & DownloadOptions.Download) != 0 ? ConnectOptions.Download : ConnectOptions.Download | ConnectOptions.Upload, ConnectOptions.None, "Download");
+            GetConnection().ConnectWithOptions((options & DownloadOptions.Download) != 0 ? ConnectOptions.Download : ConnectOptions.Download | ConnectOptions.Upload, ConnectOptions.None, "Download");
         }
 
         /// <summary>
@@ -419,22 +419,22 @@ namespace EvteTix.Panel.Connection
         protected override void Execute()
         {
             // The definition names the panel's blocks and the tables they go to.
-            DefinitionLoaded(bdj().GetSynchronizationDefinition2());
+            DefinitionLoaded(GetConnection().GetSynchronizationDefinition2());
 
             if ((options & DownloadOptions.UseDownloadRecordHandler) != 0)
             {
-                DefinitionLoaded(bdj().GetUsersDefinition2());
+                DefinitionLoaded(GetConnection().GetUsersDefinition2());
             }
 
             if ((options & DownloadOptions.Simulator) == 0)
             {
-                bdj().VerifyConfigurationOptions(false, true);
+                GetConnection().VerifyConfigurationOptions(false, true);
             }
         }
 
         protected virtual void DefinitionLoaded(string definition)
         {
-            ReadBlocks(new PanelHost(bdj(), definition).Load());
+            ReadBlocks(new PanelHost(GetConnection(), definition).Load());
         }
 
         /// <summary>
@@ -448,15 +448,15 @@ namespace EvteTix.Panel.Connection
 
             for (int i = 0; i < blocks.Count; i++)
             {
-                IDictionary<int, object[]> panel = blocks[i].ReadPanel(bdj());
+                IDictionary<int, object[]> panel = blocks[i].ReadPanel(GetConnection());
 
                 if ((options & DownloadOptions.Download) != 0)
                 {
-                    blocks[i].Write(database, bdj().GetPanelId(), panel);
+                    blocks[i].Write(database, GetConnection().GetPanelId(), panel);
                 }
                 else
                 {
-                    blocks[i].WritePanel(bdj(), panel, blocks[i].ReadDatabase(database, bdj().GetPanelId()));
+                    blocks[i].WritePanel(GetConnection(), panel, blocks[i].ReadDatabase(database, GetConnection().GetPanelId()));
                 }
 
                 GetProgressIndicator()?.Progress((i + 1) * 100 / blocks.Count, null);
@@ -480,8 +480,8 @@ namespace EvteTix.Panel.Connection
 
         protected override void Execute()
         {
-            DefinitionLoaded(bdj().GetUsersDefinition2());
-            bdj().VerifyConfigurationOptions(false, true);
+            DefinitionLoaded(GetConnection().GetUsersDefinition2());
+            GetConnection().VerifyConfigurationOptions(false, true);
         }
     }
 
@@ -501,7 +501,7 @@ namespace EvteTix.Panel.Connection
         /// </summary>
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
+            GetConnection().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
         }
 
         /// <summary>
@@ -509,7 +509,7 @@ namespace EvteTix.Panel.Connection
         /// </summary>
         protected override void Execute()
         {
-            DefinitionLoaded(bdj().GetSynchronizationDefinition2());
+            DefinitionLoaded(GetConnection().GetSynchronizationDefinition2());
         }
 
         /// <summary>
@@ -522,7 +522,7 @@ namespace EvteTix.Panel.Connection
 
             foreach (PanelBlock block in PanelBlock.Read(definition))
             {
-                ChangeRange<RecordChangedStatus> states = block.Compare(block.ReadPanel(bdj()), block.ReadDatabase(GetDatabase(), bdj().GetPanelId()));
+                ChangeRange<RecordChangedStatus> states = block.Compare(block.ReadPanel(GetConnection()), block.ReadDatabase(GetDatabase(), GetConnection().GetPanelId()));
                 bool changed = false;
 
                 for (int index = block.First; index <= block.Last; index++)
@@ -560,7 +560,7 @@ namespace EvteTix.Panel.Connection
 
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions(ConnectOptions.Upload, ConnectOptions.None, "ChangeAccountCode");
+            GetConnection().ConnectWithOptions(ConnectOptions.Upload, ConnectOptions.None, "ChangeAccountCode");
         }
 
         internal static IMessage BuildRequest(PanelConnection connection, string accountCode)
@@ -574,7 +574,7 @@ namespace EvteTix.Panel.Connection
 
         protected override void Execute()
         {
-            bdj().EndSendRequest(bdj().BeginSendRequest(BuildRequest(bdj(), accountCode), null));
+            GetConnection().EndSendRequest(GetConnection().BeginSendRequest(BuildRequest(GetConnection(), accountCode), null));
         }
 
         protected override void OnFinished()
