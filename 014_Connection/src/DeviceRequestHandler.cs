@@ -22,7 +22,7 @@ internal sealed class DeviceRequestHandler : IPanelContext
     /// Only function code 6 has a step factory; a verified device for any other code fails with "No
     /// step is defined".
     /// </summary>
-    private static readonly IDictionary<int, StepFactory> stepFactories = new Dictionary<int, StepFactory> { { 6, new StepFactory(ag.ol) } };
+    private static readonly IDictionary<int, StepFactory> stepFactories = new Dictionary<int, StepFactory> { { 6, new StepFactory(DeviceStepChains.CreateChain) } };
 
     internal DeviceRequestHandler(Action<Exception> failureHandler, IDbConnection connection, PanelConnection panel, int functionCode)
     {

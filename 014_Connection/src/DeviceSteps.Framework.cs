@@ -52,9 +52,9 @@ internal enum ActionCode
 /// The step chains of the device kinds DeviceRequestHandler serves, by the device type the panel
 /// expects.
 /// </summary>
-internal static class ag
+internal static class DeviceStepChains
 {
-    internal static ChainBuilder ol(IPanelContext context, AtsDgpDevice device, string expectedType)
+    internal static ChainBuilder CreateChain(IPanelContext context, AtsDgpDevice device, string expectedType)
     {
         return new DeviceChainBuilder(context, device);
     }

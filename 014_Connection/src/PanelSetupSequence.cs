@@ -22,7 +22,7 @@ internal sealed class PanelSetupSequence : BlockSelector {
         steps.Add(connectionStep);
         filter = new ResultFilter();
         // This step and the later steps that take it share the same filter instance.
-        steps.Add(new PanelHost.hz(this.GetConnection(), filter));
+        steps.Add(new PanelHost.PrepareResultsStep(this.GetConnection(), filter));
         this.BuildFieldIdTable(steps);
         primaryHosts = this.GetControlHosts();
         firstHosts = this.GetPatientHosts();
