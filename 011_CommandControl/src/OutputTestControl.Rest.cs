@@ -1,6 +1,6 @@
 // The rest of OutputTestControl (OutputTestControl.cs holds its state and its test runner): the
 // tests the service actions start and stop, the work item that runs one, and the control's command
-// and code types (bw, ds), which no part holds: written from OutputTestControl's calls.
+// and code types (OutputTestCommand, OutputTestCode), which no part holds: written from OutputTestControl's calls.
 using System;
 using System.Threading;
 using EvteTix.CommandControl;
@@ -8,7 +8,7 @@ using EvteTix.CommandControl;
 /// <summary>
 /// The output test's command: the control is begun ready.
 /// </summary>
-internal enum bw
+internal enum OutputTestCommand
 {
     Ready = 0
 }
@@ -16,7 +16,7 @@ internal enum bw
 /// <summary>
 /// The output test's controller codes (none is raised).
 /// </summary>
-internal enum ds
+internal enum OutputTestCode
 {
     None = 0
 }

@@ -6,7 +6,7 @@ using UdPluginApi.Events;
 using UdPluginApi.Utilities;
 using Utilities = ZalvaRel.Utilities;
 
-internal sealed partial class OutputTestControl : ControlCommandBase<IControlOutputTest, bw, ActivationMode, ds>
+internal sealed partial class OutputTestControl : ControlCommandBase<IControlOutputTest, OutputTestCommand, ActivationMode, OutputTestCode>
 {
 	/// <summary>
 	/// 0 until the first activation, then 1 while idle. While a test runs it holds the requested
@@ -15,12 +15,12 @@ internal sealed partial class OutputTestControl : ControlCommandBase<IControlOut
 	private int activationState;
 
 	internal OutputTestControl(IUdFailureLog failureLog, IActiveSystemControl systemControl, int deviceId, int[] channels, EventHandler<EventUdDeviceLog> deviceLog, EventHandler<EventUdDeviceControlViewChangedParameters> viewChanged)
-		: base(failureLog, systemControl, deviceId, bw.Ready, new int[0], viewChanged, deviceLog, null, ControlMode.Standard)
+		: base(failureLog, systemControl, deviceId, OutputTestCommand.Ready, new int[0], viewChanged, deviceLog, null, ControlMode.Standard)
 	{
 		Device = ATSDevices.OutputTest;
 	}
 
-	protected internal override string[] GetArguments(bw state)
+	protected internal override string[] GetArguments(OutputTestCommand state)
 	{
 		return new string[1] { StringResolver.GetString(1527018491) };
 	}
