@@ -9,11 +9,11 @@ using UdPluginApi.Utilities;
 /// Base for controls that report state to the control view. Its state hooks do nothing. Subclasses
 /// handle service actions.
 /// </summary>
-internal abstract class ControlCommandBase<T0, T1, T2, T3> : ControlBase<T0, T1> where T0 : IControlGeneric where T1 : struct where T2 : struct where T3 : struct
+internal abstract class ControlCommandBase<ConfigurationType, CommandEnumType, ValueEnumType, CodeEnumType> : ControlBase<ConfigurationType, CommandEnumType> where ConfigurationType : IControlGeneric where CommandEnumType : struct where ValueEnumType : struct where CodeEnumType : struct
 {
 	protected int[] channelIndices;
 
-	internal ControlCommandBase(IUdFailureLog failureLog, IActiveSystemControl systemControl, int deviceId, T1 initialState, int[] channels, EventHandler<EventUdDeviceControlViewChangedParameters> viewChanged, EventHandler<EventUdDeviceLog> deviceLog, EventHandler<EventUdDeviceControlProgressChangedParameters> progressChanged, ControlMode mode)
+	internal ControlCommandBase(IUdFailureLog failureLog, IActiveSystemControl systemControl, int deviceId, CommandEnumType initialState, int[] channels, EventHandler<EventUdDeviceControlViewChangedParameters> viewChanged, EventHandler<EventUdDeviceLog> deviceLog, EventHandler<EventUdDeviceControlProgressChangedParameters> progressChanged, ControlMode mode)
 		: base(failureLog, systemControl, deviceId, initialState, channels, progressChanged, deviceLog, viewChanged, mode)
 	{
 		// Cloned so later changes to the caller's array do not reach this control. A null array
@@ -21,17 +21,17 @@ internal abstract class ControlCommandBase<T0, T1, T2, T3> : ControlBase<T0, T1>
 		channelIndices = (int[])channels.Clone();
 	}
 
-	protected internal override string GetDescription(T1 state)
+	protected internal override string GetDescription(CommandEnumType state)
 	{
 		return string.Empty;
 	}
 
-	protected internal override string[] GetArguments(T1 state)
+	protected internal override string[] GetArguments(CommandEnumType state)
 	{
 		return new string[0];
 	}
 
-	protected internal override void BindActions(T1 state)
+	protected internal override void BindActions(CommandEnumType state)
 	{
 	}
 
@@ -78,23 +78,23 @@ internal abstract class ControlCommandBase<T0, T1, T2, T3> : ControlBase<T0, T1>
 		}
 	}
 
-	protected void RaiseValueEvent(T2 value)
+	protected void RaiseValueEvent(ValueEnumType value)
 	{
 		LogInfoFormat(StringResolver.GetString(1527010269), new object[1] { value });
 		if (ViewChangedHandler != null)
 		{
-			// Convert.ToInt32 needs T2 to be IConvertible. An enum gives its underlying number,
+			// Convert.ToInt32 needs ValueEnumType to be IConvertible. An enum gives its underlying number,
 			// and other structs throw InvalidCastException.
 			ViewChangedHandler(this, new EventUdDeviceControlViewChangedParameters(DeviceId, (int)Device, (int)(object)GetParameter(), ControlViewAction.ShowInputState, 0, new object[1] { Convert.ToInt32(value) }));
 		}
 	}
 
-	protected void RaiseCodeEvent(T3 code)
+	protected void RaiseCodeEvent(CodeEnumType code)
 	{
 		LogInfoFormat(StringResolver.GetString(1527010301), new object[1] { code });
 		if (ViewChangedHandler != null)
 		{
-			// Same IConvertible requirement as RaiseValueEvent, here for T3.
+			// Same IConvertible requirement as RaiseValueEvent, here for CodeEnumType.
 			ViewChangedHandler(this, new EventUdDeviceControlViewChangedParameters(DeviceId, (int)Device, (int)(object)GetParameter(), ControlViewAction.ShowControllerState, Convert.ToInt32(code)));
 		}
 	}
