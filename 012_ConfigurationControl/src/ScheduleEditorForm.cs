@@ -126,8 +126,8 @@ internal sealed class ScheduleEditorForm : Form
         // The earlier error icon is cleared first so a stale message never stays after the choice
         // changes.
         errorProvider.Clear();
-        var fsu = new YearDate(combo_io.SelectedIndex + 1, combo_ch.SelectedIndex + 1);
-        var error = GetErrors(fsu);
+        var date = new YearDate(combo_io.SelectedIndex + 1, combo_ch.SelectedIndex + 1);
+        var error = GetErrors(date);
         if (string.IsNullOrEmpty(error))
         {
             add.Enabled = true;
@@ -158,14 +158,14 @@ internal sealed class ScheduleEditorForm : Form
     {
         // A duplicate in this dialog is checked before clashes with other configurations and takes
         // priority.
-        if (!sourceItems.IsNullOrEmpty() && sourceItems.Where((fsu) => fsu.IO == newItem.IO && fsu.CH == newItem.CH).Any())
+        if (!sourceItems.IsNullOrEmpty() && sourceItems.Where((other) => other.IO == newItem.IO && other.CH == newItem.CH).Any())
         {
             return CultureResources.GetString("frm_duplicate");
         }
         if (!targetItems.IsNullOrEmpty())
         {
             // SingleOrDefault throws if targetItems holds the same month/day twice.
-            var existing = targetItems.Where((fsu) => fsu.IO == newItem.IO && fsu.CH == newItem.CH).SingleOrDefault();
+            var existing = targetItems.Where((other) => other.IO == newItem.IO && other.CH == newItem.CH).SingleOrDefault();
             if (existing != null)
             {
                 var config = CultureResources.GetString("dc_another_config");

@@ -63,21 +63,21 @@ WHERE subscriber_id=:subscriber_id AND obj_type_idx=:obj_type_index";
             return existingId;
         }
         PanelConfiguration panel = new PanelConfiguration(scope, this.subscriberId);
-        string fs = CommonUserDataExtensions.GetText2001(this.userData);
-        string ds = CommonUserDataExtensions.GetTrimmedText1000(this.userData);
+        string pinCode = CommonUserDataExtensions.GetText2001(this.userData);
+        string secondPinCode = CommonUserDataExtensions.GetTrimmedText1000(this.userData);
         string ldapSrvAddr = CommonUserDataExtensions.GetCardData2002(this.userData);
 
         // The range holds only this subscriber's id, passed along to the lookup together with the
         // checked numbers.
         using (EncryptedLookup cpiTrigger = new EncryptedLookup(this.cipher, scope, Enumerable.Range(this.subscriberId, 1)))
         {
-            // fs is checked order-independently and ds order-sensitively; both failures throw the
+            // pinCode is checked order-independently and secondPinCode order-sensitively; both failures throw the
             // same message.
-            if (!cpiTrigger.IsNumberAvailableAnyOrder(fs, panel.GetDuress(), this.objTypeIdx))
+            if (!cpiTrigger.IsNumberAvailableAnyOrder(pinCode, panel.GetDuress(), this.objTypeIdx))
             {
                 throw new Exception("Subscriber FirstName should be unique.");
             }
-            if (!cpiTrigger.IsNumberAvailable(ds, panel.GetDuress(), this.objTypeIdx))
+            if (!cpiTrigger.IsNumberAvailable(secondPinCode, panel.GetDuress(), this.objTypeIdx))
             {
                 throw new Exception("Subscriber FirstName should be unique.");
             }
@@ -131,11 +131,11 @@ VALUES(
             cmd.AddParameter(@"ldap_bind_dn", DbType.String, 16).Value = (object)CommonUserDataExtensions.GetShortText1003(this.userData) ?? DBNull.Value;
             // Sensitive values are stored encrypted. A null stays NULL rather than being
             // encrypted.
-            cmd.AddParameter(@"ldap_bind_pswrd", DbType.Binary, 16).Value = fs == null ? DBNull.Value : (object)this.cipher.EncryptData(fs);
+            cmd.AddParameter(@"ldap_bind_pswrd", DbType.Binary, 16).Value = pinCode == null ? DBNull.Value : (object)this.cipher.EncryptData(pinCode);
             // The online column receives the service address, capped at 59 characters.
             cmd.AddParameter(@"online", DbType.String, 59).Value = (object)ldapSrvAddr ?? DBNull.Value;
             cmd.AddParameter(@"sip_login", DbType.Int32).Value = (object)CommonUserDataExtensions.GetNonZeroInt1001(this.userData) ?? DBNull.Value;
-            cmd.AddParameter(@"authentication", DbType.Binary, 16).Value = ds == null ? DBNull.Value : (object)this.cipher.EncryptData(ds);
+            cmd.AddParameter(@"authentication", DbType.Binary, 16).Value = secondPinCode == null ? DBNull.Value : (object)this.cipher.EncryptData(secondPinCode);
             cmd.AddParameter(@"is_encrypted_wip_pwd", DbType.Boolean).Value = (object)CommonUserDataExtensions.GetFlag2006(this.userData) ?? DBNull.Value;
             cmd.AddParameter(@"is_ldap_srv_secure", DbType.Boolean).Value = (object)CommonUserDataExtensions.GetFlag2005(this.userData) ?? DBNull.Value;
             cmd.AddParameter(@"is_ldap_rep_secure", DbType.Boolean).Value = (object)CommonUserDataExtensions.GetFlag2004(this.userData) ?? DBNull.Value;

@@ -23,7 +23,7 @@ namespace EvteTix.ConfigurationControl.Blocklock.Creators
 
         protected bool filterCreated;
         protected int panelId;
-        private PropertyBuilder bon;
+        private PropertyBuilder propertyBuilder;
         protected TTreeDeviceData zonesDev;
         protected TTreeDeviceData outputDev;
         protected TTreeDeviceData filtersDev;
@@ -51,7 +51,7 @@ namespace EvteTix.ConfigurationControl.Blocklock.Creators
             this.filtersDev = filtersDev;
             this.rasDev = rasDev;
             this.areasDev = areasDev;
-            this.bon = propBuilder;
+            this.propertyBuilder = propBuilder;
             this.panelId = panelId;
         }
 
@@ -103,7 +103,7 @@ namespace EvteTix.ConfigurationControl.Blocklock.Creators
             // Order of merging: property bag defaults first, then the fixed values for the zone
             // type, then the caller's parameters. A later source overrides an earlier one on the
             // same key, so caller values always win.
-            IDictionary<string, object> insertDefaults = bon.PropertyBagCreator(zonesDev.DevType).GetDefaultsForDB();
+            IDictionary<string, object> insertDefaults = propertyBuilder.PropertyBagCreator(zonesDev.DevType).GetDefaultsForDB();
             // Index and panel are set before the merges, so a parameters entry with the same
             // column name would override them.
             insertDefaults[zonesDev.IndexField] = zoneIndex;
@@ -773,7 +773,7 @@ namespace EvteTix.ConfigurationControl.Blocklock.Creators
             // index found there is then overwritten by the index CreateFilter returns. When the
             // check fails, 0 is returned and no filter is made, which CheckIfFilterCreated reports
             // as a failure.
-            if (bon.GetFirstFreePosition(filtersDev, panelId, out filterIndex) == ERangeChecking.EndOfItems)
+            if (propertyBuilder.GetFirstFreePosition(filtersDev, panelId, out filterIndex) == ERangeChecking.EndOfItems)
             {
                 filterIndex = CreateFilter(transaction, new Dictionary<string, object>
                                {
@@ -850,7 +850,7 @@ namespace EvteTix.ConfigurationControl.Blocklock.Creators
             int newFilterIndex;
             // Searches for a free filter slot above lastFilterIndex. Nothing is inserted unless
             // the result is EndOfItems, but lastFilterIndex is still moved to the index found.
-            if (bon.GetFirstFreePositionAbove(filtersDev, panelId, lastFilterIndex, out newFilterIndex) == ERangeChecking.EndOfItems)
+            if (propertyBuilder.GetFirstFreePositionAbove(filtersDev, panelId, lastFilterIndex, out newFilterIndex) == ERangeChecking.EndOfItems)
             {
                 using (IDbCommand command = transaction.Connection.CreateCommand())
                 {
@@ -897,7 +897,7 @@ namespace EvteTix.ConfigurationControl.Blocklock.Creators
         private IDictionary<string,object> GetFilterDefaults(int newFilterIndex,IDbCommand command)
         {
             IDictionary<string, object> insertDefaults;
-            insertDefaults = bon.PropertyBagCreator(filtersDev.DevType).GetDefaultsForDB();
+            insertDefaults = propertyBuilder.PropertyBagCreator(filtersDev.DevType).GetDefaultsForDB();
             insertDefaults[filtersDev.IndexField] = newFilterIndex;
             insertDefaults[filtersDev.PanelField] = panelId;
 
@@ -1018,7 +1018,7 @@ namespace EvteTix.ConfigurationControl.Blocklock.Creators
         /// <returns></returns>
         protected IDictionary<string,object> GetOutputsDefaults(int outputIndex, IDbCommand command)
         {
-            IDictionary<string, object> insertDefaults = bon.PropertyBagCreator(outputDev.DevType).GetDefaultsForDB();
+            IDictionary<string, object> insertDefaults = propertyBuilder.PropertyBagCreator(outputDev.DevType).GetDefaultsForDB();
             insertDefaults[outputDev.IndexField] = outputIndex;
             insertDefaults[outputDev.PanelField] = panelId;
 

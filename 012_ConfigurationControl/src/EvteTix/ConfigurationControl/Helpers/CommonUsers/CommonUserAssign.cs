@@ -512,7 +512,7 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
                             voc = command.AddParameter(StringLookup.Lookup(653577878), DbType.String, 16),
                             pinDbl = command.AddParameter(StringLookup.Lookup(653535222), DbType.Binary, 16),
                             caption = command.AddParameter(StringLookup.Lookup(653534081), DbType.String, 59),
-                            iuk = command.AddParameter(StringLookup.Lookup(653539868), DbType.Int32),
+                            language = command.AddParameter(StringLookup.Lookup(653539868), DbType.Int32),
                             pinAdn0 = command.AddParameter(StringLookup.Lookup(653539948), DbType.Binary, 16),
                             pinAdn0Op1 = command.AddParameter(StringLookup.Lookup(653539966), DbType.Boolean),
                             pinAdn0Op2 = command.AddParameter(StringLookup.Lookup(653539918), DbType.Boolean),
@@ -546,7 +546,7 @@ namespace EvteTix.ConfigurationControl.Helpers.CommonUsers
                             // PINs are stored encrypted. A null code is written as DB null.
                             pinDbl.Value = pinCode == null ? (object)DBNull.Value : this.pocketCipher.EncryptData(pinCode);
                             caption.Value = cardCode ?? (object)DBNull.Value;
-                            iuk.Value = CommonUserDataExtensions.GetNonZeroInt1001(userData) ?? (object)DBNull.Value;
+                            language.Value = CommonUserDataExtensions.GetNonZeroInt1001(userData) ?? (object)DBNull.Value;
                             pinAdn0.Value = secondPinCode == null ? (object)DBNull.Value : this.pocketCipher.EncryptData(secondPinCode);
                             pinAdn0Op1.Value = CommonUserDataExtensions.GetFlag2006(userData) ?? (object)DBNull.Value;
                             pinAdn0Op2.Value = CommonUserDataExtensions.GetFlag2005(userData) ?? (object)DBNull.Value;
