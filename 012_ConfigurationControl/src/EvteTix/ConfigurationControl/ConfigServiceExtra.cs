@@ -115,10 +115,10 @@ namespace EvteTix.ConfigurationControl
 			{
 				if (propertyDescryptor.GetPropId.Equals("RID", StringComparison.OrdinalIgnoreCase))
 				{
-					string text = ((newValue != null) ? newValue.ToString() : string.Empty);
+					string rid = ((newValue != null) ? newValue.ToString() : string.Empty);
 					// Clearing the RID is allowed only on non-legacy panels. On legacy panels an
 					// empty value falls through and is rejected by the length check.
-					if (string.IsNullOrEmpty(text) && !this.IsLegacyProtocol())
+					if (string.IsNullOrEmpty(rid) && !this.IsLegacyProtocol())
 					{
 						newValue = DBNull.Value;
 						propertyDescryptor.SetValue(null, DBNull.Value);
@@ -131,19 +131,19 @@ namespace EvteTix.ConfigurationControl
 						MessageBox.Show(null, CultureResources.GetString("mGDPActionsMultiselectMassge"), CultureResources.GetString("mWarningCaption"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
 						return false;
 					}
-					int num = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDType");
-					int num2 = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDLength");
+					int ridType = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDType");
+					int ridLength = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDLength");
 					// The entered RID must have exactly the panel's configured length. Leading
 					// zeros count toward it.
-					if (text.Length != num2)
+					if (rid.Length != ridLength)
 					{
-						string @string = string.Format(CultureResources.GetString("mGDPRIDIncorrectLength"), num2);
-						MessageBox.Show(@string, CultureResources.GetString("mWarningCaption"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+						string message = string.Format(CultureResources.GetString("mGDPRIDIncorrectLength"), ridLength);
+						MessageBox.Show(message, CultureResources.GetString("mWarningCaption"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
 						return false;
 					}
 					// This check ignores digit order when looking for a clash. The branch below
 					// uses the order-sensitive variant.
-					if (!EncryptedLookup.CanInsertEncryptedValueAnyOrder(this.cipher, text, this.panelId, num, selected[0], this.currentCommand.Connection, null))
+					if (!EncryptedLookup.CanInsertEncryptedValueAnyOrder(this.cipher, rid, this.panelId, ridType, selected[0], this.currentCommand.Connection, null))
 					{
 						MessageBox.Show(null, CultureResources.GetString("mError"), CultureResources.GetString("mWarningCaption"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
 						return false;
@@ -151,7 +151,7 @@ namespace EvteTix.ConfigurationControl
 					// The entry count is compared with >=, so the stored count may reach the limit
 					// but never pass it. With RIDLength 6, the 100000th entry is the last one
 					// accepted.
-					if (EncryptedLookup.CountEncryptedEntries(this.cipher, this.panelId, this.currentCommand.Connection) >= ConfigServiceExtra.GetRidLimit(num2))
+					if (EncryptedLookup.CountEncryptedEntries(this.cipher, this.panelId, this.currentCommand.Connection) >= ConfigServiceExtra.GetRidLimit(ridLength))
 					{
 						MessageBox.Show(null, ResourceStrings.GetText28(), CultureResources.GetString("mWarningCaption"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
 						return false;
@@ -164,15 +164,15 @@ namespace EvteTix.ConfigurationControl
 						MessageBox.Show(null, CultureResources.GetString("mGDPActionsMultiselectMassge"), CultureResources.GetString("mWarningCaption"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
 						return false;
 					}
-					int num3 = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDType");
-					int num4 = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDLength");
-					if (newValue.ToString().Length != num4)
+					int ridType = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDType");
+					int ridLength = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDLength");
+					if (newValue.ToString().Length != ridLength)
 					{
-						string string2 = string.Format(CultureResources.GetString("mGDPRIDIncorrectLength"), num4);
-						MessageBox.Show(string2, CultureResources.GetString("mWarningCaption"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+						string message = string.Format(CultureResources.GetString("mGDPRIDIncorrectLength"), ridLength);
+						MessageBox.Show(message, CultureResources.GetString("mWarningCaption"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
 						return false;
 					}
-					if (!EncryptedLookup.CanInsertEncryptedValue(this.cipher, newValue.ToString(), this.panelId, num3, selected[0], this.currentCommand.Connection, null))
+					if (!EncryptedLookup.CanInsertEncryptedValue(this.cipher, newValue.ToString(), this.panelId, ridType, selected[0], this.currentCommand.Connection, null))
 					{
 						MessageBox.Show(null, CultureResources.GetString("mError"), CultureResources.GetString("mWarningCaption"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
 						return false;
@@ -180,12 +180,12 @@ namespace EvteTix.ConfigurationControl
 				}
 				else if (propertyDescryptor.GetPropId.Equals("MasterCardNo", StringComparison.InvariantCultureIgnoreCase))
 				{
-					string obj2 = ((newValue != null) ? newValue.ToString() : string.Empty);
-					byte[] array2 = CardDataConverter.Parse(obj2);
+					string typed = ((newValue != null) ? newValue.ToString() : string.Empty);
+					byte[] cardData = CardDataConverter.Parse(typed);
 					// A card number that parses to all zero bytes is stored as an empty string,
 					// which clears it. The multiselect restriction below does not apply to
 					// clearing.
-					if (Array.TrueForAll<byte>(array2, (byte coordinate) => coordinate == 0))
+					if (Array.TrueForAll<byte>(cardData, (byte coordinate) => coordinate == 0))
 					{
 						newValue = string.Empty;
 						propertyDescryptor.SetValue(null, newValue);
@@ -198,25 +198,25 @@ namespace EvteTix.ConfigurationControl
 					}
 					// The stored form is format 0. The presentation form is only used to show the
 					// user how the entry was read.
-					string text2 = CardDataConverter.ToString(0, array2);
-					if (IdLookup.Exists(text2, this.panelId, this.currentCommand.Connection))
+					string stored = CardDataConverter.ToString(0, cardData);
+					if (IdLookup.Exists(stored, this.panelId, this.currentCommand.Connection))
 					{
 						MessageBox.Show(null, CultureResources.GetString("mMasterCardNoUsed"), CultureResources.GetString("mWarningCaption"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
 						return false;
 					}
-					string text3 = CardDataConverter.ToString(CardDataConverter.PresentationFormat, array2);
+					string presented = CardDataConverter.ToString(CardDataConverter.PresentationFormat, cardData);
 					// When the typed text differs from its normalized presentation, the user must
 					// confirm the reading. Cancel rejects the edit.
-					if (obj2 != text3)
+					if (typed != presented)
 					{
 						string name = Enum.GetName(this.serviceProvider.Resolve<TypeMaker>().GetDefType("CardNumberInputFoemat"), CardDataConverter.PresentationFormat);
-						if (MessageBox.Show(string.Format(ResourceStrings.GetText29(), obj2, text3, name), ResourceStrings.GetText25(), MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) == DialogResult.Cancel)
+						if (MessageBox.Show(string.Format(ResourceStrings.GetText29(), typed, presented, name), ResourceStrings.GetText25(), MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) == DialogResult.Cancel)
 						{
 							return false;
 						}
 					}
 					// The edit always stores the format-0 string, not the text the user typed.
-					newValue = text2;
+					newValue = stored;
 				}
 			}
 			else if (devType.Equals(ATSDevices.TriggerGroup.ToString(), StringComparison.InvariantCultureIgnoreCase))
@@ -368,21 +368,21 @@ namespace EvteTix.ConfigurationControl
 		/// </summary>
 		public string VerifyConfiguration()
 		{
-			string text = string.Empty;
-			foreach (string text2 in Enum.GetNames(typeof(ATSDevices)))
+			string query = string.Empty;
+			foreach (string deviceName in Enum.GetNames(typeof(ATSDevices)))
 			{
-				string text3 = string.Empty;
-				text3 = this.propertyParser.GetKeyName(text2);
-				if (text3 != null && text3.Length != 0)
+				string keyName = string.Empty;
+				keyName = this.propertyParser.GetKeyName(deviceName);
+				if (keyName != null && keyName.Length != 0)
 				{
-					string text4 = string.Empty;
-					int num;
-					this.propertyParser.GetDeviceData(text2, out text4, out num);
-					List<ValidationRule> deviceValidationRules = this.propertyParser.GetDeviceValidationRules(text2);
-					if (deviceValidationRules != null && text4.Length != 0)
+					string tableName = string.Empty;
+					int recordsLimit;
+					this.propertyParser.GetDeviceData(deviceName, out tableName, out recordsLimit);
+					List<ValidationRule> deviceValidationRules = this.propertyParser.GetDeviceValidationRules(deviceName);
+					if (deviceValidationRules != null && tableName.Length != 0)
 					{
 						List<object[]> list = new List<object[]>();
-						if (text2.Equals(ATSDevices.PanelConfiguration.ToString(), StringComparison.InvariantCultureIgnoreCase))
+						if (deviceName.Equals(ATSDevices.PanelConfiguration.ToString(), StringComparison.InvariantCultureIgnoreCase))
 						{
 							// Panel configuration has one record per panel, so the panel id itself
 							// is the only key checked.
@@ -390,27 +390,27 @@ namespace EvteTix.ConfigurationControl
 						}
 						else
 						{
-							text = string.Format(StringLookup.Lookup(653562047), text3, text4, this.panelId);
-							list = DBMgr.GetArray(this.currentCommand, text);
+							query = string.Format(StringLookup.Lookup(653562047), keyName, tableName, this.panelId);
+							list = DBMgr.GetArray(this.currentCommand, query);
 						}
-						foreach (object[] array2 in list)
+						foreach (object[] row in list)
 						{
-							string text5 = this.ValidateRules(deviceValidationRules, array2[0]);
-							if (text5 != null)
+							string failure = this.ValidateRules(deviceValidationRules, row[0]);
+							if (failure != null)
 							{
-								string text6;
-								if (text2.Equals(ATSDevices.PanelConfiguration.ToString(), StringComparison.InvariantCultureIgnoreCase))
+								string result;
+								if (deviceName.Equals(ATSDevices.PanelConfiguration.ToString(), StringComparison.InvariantCultureIgnoreCase))
 								{
-									text6 = text5;
+									result = failure;
 								}
 								else
 								{
 									// For other devices, the message is wrapped with the device
 									// caption and the record number taken from the second column
 									// of the row.
-									text6 = string.Format(string.Format(StringLookup.Lookup(653562080), text5, CultureResources.GetString("mDeviceCaption")), Convert.ToInt32(array2[1]));
+									result = string.Format(string.Format(StringLookup.Lookup(653562080), failure, CultureResources.GetString("mDeviceCaption")), Convert.ToInt32(row[1]));
 								}
-								return text6;
+								return result;
 							}
 						}
 					}
@@ -664,23 +664,23 @@ namespace EvteTix.ConfigurationControl
 		private void InitializeGdpDevices(TTreeDeviceData deviceData, IList<int> itemIds, int extraData, int maxExtra)
 		{
 			List<long> list = new List<long>();
-			foreach (int num in itemIds)
+			foreach (int itemId in itemIds)
 			{
 				list.Clear();
-				list.Add((long)num);
-				string text = this.GenerateRid();
-				if (!string.IsNullOrEmpty(text))
+				list.Add((long)itemId);
+				string rid = this.GenerateRid();
+				if (!string.IsNullOrEmpty(rid))
 				{
-					CommandUpdateExtensions.UpdateBinaryRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, "RID", this.serviceProvider.Resolve<IUdPocketCipher>().EncryptData(text));
+					CommandUpdateExtensions.UpdateBinaryRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, "RID", this.serviceProvider.Resolve<IUdPocketCipher>().EncryptData(rid));
 				}
 				this.currentCommand.CommandText = StringLookup.Lookup(653563636);
 				this.currentCommand.Parameters.Clear();
-				this.currentCommand.AddParameter("@NORRIVAN_GDP_ID", DbType.Int32).Value = num;
-				int num2 = Convert.ToInt32(this.currentCommand.ExecuteScalar());
+				this.currentCommand.AddParameter("@NORRIVAN_GDP_ID", DbType.Int32).Value = itemId;
+				int count = Convert.ToInt32(this.currentCommand.ExecuteScalar());
 				// The shared command's parameters are cleared after use, so later callers see no
 				// leftover parameters.
 				this.currentCommand.Parameters.Clear();
-				if (num2 <= maxExtra)
+				if (count <= maxExtra)
 				{
 					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, "Max User No.", extraData);
 				}
@@ -694,45 +694,45 @@ namespace EvteTix.ConfigurationControl
 		private void InitializeBarriers(TTreeDeviceData deviceData, IList<int> itemIds)
 		{
 			PanelVersion panelVersion = new PanelVersion((string)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "PanelVersionCode"));
-			foreach (int num in itemIds)
+			foreach (int itemId in itemIds)
 			{
 				this.currentCommand.CommandText = "SELECT [IOB_BoardAddress],[IOB_Inputs] FROM [IOBSRVD_DEVICE] WHERE [IOBSRVD_DEVICE].[IOB_DEVICEIndex] = @NORRIVAN_BARRIER_ID";
 				this.currentCommand.Parameters.Clear();
-				this.currentCommand.AddParameter("@NORRIVAN_BARRIER_ID", DbType.Int32).Value = num;
-				int num2;
-				int num3;
+				this.currentCommand.AddParameter("@NORRIVAN_BARRIER_ID", DbType.Int32).Value = itemId;
+				int boardAddress;
+				int inputs;
 				using (IDataReader dataReader = this.currentCommand.ExecuteReader())
 				{
 					// A missing board address becomes 0. Both derived lines are then 0.
 					dataReader.Read();
 					int ordinal = dataReader.GetOrdinal("IOB_BoardAddress");
 					int ordinal2 = dataReader.GetOrdinal("IOB_Inputs");
-					num2 = (dataReader.IsDBNull(ordinal) ? 0 : dataReader.GetInt32(ordinal));
-					num3 = dataReader.GetInt32(ordinal2);
+					boardAddress = (dataReader.IsDBNull(ordinal) ? 0 : dataReader.GetInt32(ordinal));
+					inputs = dataReader.GetInt32(ordinal2);
 				}
 				List<long> list = new List<long>();
-				list.Add((long)num);
-				int num4 = ConfigServiceExtra.GetExitRelayLine(num2, num3);
-				int num5 = ConfigServiceExtra.GetDoorRelayLine(num2, num3);
-				if (new ChoiceValueConverter.DoorThreeConverter().ExistsInDatabase(deviceData.PanelId, num, num4, this.currentCommand.Connection))
+				list.Add((long)itemId);
+				int exitRelayLine = ConfigServiceExtra.GetExitRelayLine(boardAddress, inputs);
+				int doorRelayLine = ConfigServiceExtra.GetDoorRelayLine(boardAddress, inputs);
+				if (new ChoiceValueConverter.DoorThreeConverter().ExistsInDatabase(deviceData.PanelId, itemId, exitRelayLine, this.currentCommand.Connection))
 				{
-					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, StringLookup.Lookup(653563370), num4);
+					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, StringLookup.Lookup(653563370), exitRelayLine);
 				}
-				if (new RangeChoiceConverter.DoorConverter().HasMatchingEntry(deviceData.PanelId, num, num5, this.currentCommand.Connection))
+				if (new RangeChoiceConverter.DoorConverter().HasMatchingEntry(deviceData.PanelId, itemId, doorRelayLine, this.currentCommand.Connection))
 				{
-					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, StringLookup.Lookup(653563387), num5);
-					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, StringLookup.Lookup(653563338), num5);
+					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, StringLookup.Lookup(653563387), doorRelayLine);
+					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, StringLookup.Lookup(653563338), doorRelayLine);
 					// The line number is formatted into the column name, so a different column is
 					// set to true for each door line.
-					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, string.Format(StringLookup.Lookup(653563353), num5), true);
+					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, string.Format(StringLookup.Lookup(653563353), doorRelayLine), true);
 				}
-				if (new RangeChoiceConverter.RouteConverter().HasMatchingEntry(deviceData.PanelId, num, num5 + 1, this.currentCommand.Connection))
+				if (new RangeChoiceConverter.RouteConverter().HasMatchingEntry(deviceData.PanelId, itemId, doorRelayLine + 1, this.currentCommand.Connection))
 				{
-					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, StringLookup.Lookup(653562916), num5 + 1);
+					CommandUpdateExtensions.UpdateRows(this.currentCommand, deviceData.TableName, deviceData.KeyField, list, StringLookup.Lookup(653562916), doorRelayLine + 1);
 				}
 				// The default first-function mapping is saved for every barrier, whether or not
 				// any line was written.
-				new EntryListDisplay.FirstFunctionEditor().SaveDefaultMapping(this.currentCommand.Connection, this.panelId, num);
+				new EntryListDisplay.FirstFunctionEditor().SaveDefaultMapping(this.currentCommand.Connection, this.panelId, itemId);
 			}
 		}
 
@@ -824,51 +824,51 @@ namespace EvteTix.ConfigurationControl
 			{
 				return null;
 			}
-			bool flag = false;
-			int num = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDLength");
-			int num2 = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDType");
-			string max = new string('9', num);
-			string text = new string('0', num);
-			ulong num3 = ConfigServiceExtra.NextUInt64();
+			bool found = false;
+			int ridLength = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDLength");
+			int ridType = (int)ConfigServiceExtra.GetPanelValue(this.currentCommand, this.panelId, "RIDType");
+			string max = new string('9', ridLength);
+			string zeros = new string('0', ridLength);
+			ulong candidate = ConfigServiceExtra.NextUInt64();
 			// The random number is formatted against a zero string of the configured length. The
 			// result is cut to that length when it is longer, and the cut string is parsed back so
 			// the counter below continues from the value actually used.
-			string text2 = string.Format(StringLookup.Lookup(653563015) + text + StringLookup.Lookup(653563033), num3);
-			if (text2.Length > num)
+			string rid = string.Format(StringLookup.Lookup(653563015) + zeros + StringLookup.Lookup(653563033), candidate);
+			if (rid.Length > ridLength)
 			{
-				char[] array = new char[num];
-				text2.CopyTo(0, array, 0, num);
-				text2 = new string(array);
-				num3 = Convert.ToUInt64(text2);
+				char[] array = new char[ridLength];
+				rid.CopyTo(0, array, 0, ridLength);
+				rid = new string(array);
+				candidate = Convert.ToUInt64(rid);
 			}
-			ulong num4 = num3;
+			ulong start = candidate;
 			do
 			{
 				// DBNull is passed as the record id because the device row does not own an ID yet.
-				if (EncryptedLookup.CanInsertEncryptedValueAnyOrder(this.cipher, text2, this.panelId, num2, DBNull.Value, this.currentCommand.Connection, null))
+				if (EncryptedLookup.CanInsertEncryptedValueAnyOrder(this.cipher, rid, this.panelId, ridType, DBNull.Value, this.currentCommand.Connection, null))
 				{
-					flag = true;
+					found = true;
 				}
 				else
 				{
 					// On a collision the candidate advances by one. After the all-nines value for
 					// the length, it wraps to 0.
-					num3 += 1UL;
-					if (num3 > Convert.ToUInt64(max))
+					candidate += 1UL;
+					if (candidate > Convert.ToUInt64(max))
 					{
-						num3 = 0UL;
+						candidate = 0UL;
 					}
-					if (num3 == num4)
+					if (candidate == start)
 					{
 						break;
 					}
-					text2 = string.Format(StringLookup.Lookup(653563015) + text + StringLookup.Lookup(653563033), num3);
+					rid = string.Format(StringLookup.Lookup(653563015) + zeros + StringLookup.Lookup(653563033), candidate);
 				}
 			}
-			while (!flag);
-			if (flag)
+			while (!found);
+			if (found)
 			{
-				return text2;
+				return rid;
 			}
 			return null;
 		}
@@ -986,12 +986,12 @@ namespace EvteTix.ConfigurationControl
 			// Each device owns a block of ItemsCount global numbers. StartGlobalNo 1, ItemsCount 8
 			// and deviceId 3 give numbers 17 to 24. A second block is added to the IN condition
 			// only when SecondGlobalNo is positive; otherwise 0 is passed.
-			int num = deviceLocation.StartGlobalNo + deviceLocation.ItemsCount * (deviceId - 1);
-			int num2 = num + deviceLocation.ItemsCount - 1;
-			int num3 = 0;
+			int firstNo = deviceLocation.StartGlobalNo + deviceLocation.ItemsCount * (deviceId - 1);
+			int lastNo = firstNo + deviceLocation.ItemsCount - 1;
+			int secondNo = 0;
 			if (deviceLocation.SecondGlobalNo > 0)
 			{
-				num3 = deviceLocation.SecondGlobalNo + deviceLocation.ItemsCount * (deviceId - 1);
+				secondNo = deviceLocation.SecondGlobalNo + deviceLocation.ItemsCount * (deviceId - 1);
 			}
 			TTreeDeviceData nodeByType = entityTree.GetNodeByType(relatedType.ToString());
 			if (nodeByType == null)
@@ -999,17 +999,17 @@ namespace EvteTix.ConfigurationControl
 				return RelatedItemService.notFound;
 			}
 			StringBuilder stringBuilder = new StringBuilder();
-			string text = SqlCommandBuilder.BuildINConditions(nodeData.IndexField, num, num2, num3);
+			string condition = SqlCommandBuilder.BuildINConditions(nodeData.IndexField, firstNo, lastNo, secondNo);
 			stringBuilder.Append(nodeByType.PanelField);
 			stringBuilder.Append("=");
 			stringBuilder.Append(this.panelId);
 			stringBuilder.Append(" AND ");
-			stringBuilder.Append(text);
-			string text2 = SqlCommandBuilder.BuildSelectSQLCommand(nodeByType.TableName, nodeByType.IndexField, stringBuilder.ToString(), nodeByType.IndexField);
-			List<object[]> array = DBMgr.GetArray(this.currentCommand, text2);
+			stringBuilder.Append(condition);
+			string query = SqlCommandBuilder.BuildSelectSQLCommand(nodeByType.TableName, nodeByType.IndexField, stringBuilder.ToString(), nodeByType.IndexField);
+			List<object[]> rows = DBMgr.GetArray(this.currentCommand, query);
 			// When the block has rows, the table rows are deleted first. Each found index is then
 			// passed to DeleteDevice so its own dependents go too.
-			if (array.Count > 0)
+			if (rows.Count > 0)
 			{
 				if (askUser)
 				{
@@ -1019,11 +1019,11 @@ namespace EvteTix.ConfigurationControl
 						return RelatedItemService.canceled;
 					}
 				}
-				text2 = SqlCommandBuilder.BuildDeleteSQLCommand(nodeByType.TableName, stringBuilder.ToString());
-				DBMgr.ModifyData(this.currentCommand, text2);
-				foreach (object[] array3 in array)
+				query = SqlCommandBuilder.BuildDeleteSQLCommand(nodeByType.TableName, stringBuilder.ToString());
+				DBMgr.ModifyData(this.currentCommand, query);
+				foreach (object[] row in rows)
 				{
-					DeviceDataAccess.DeleteDevice(this.panelId, relatedType, (int)array3[0], this.currentCommand);
+					DeviceDataAccess.DeleteDevice(this.panelId, relatedType, (int)row[0], this.currentCommand);
 				}
 				return RelatedItemService.deleted;
 			}
@@ -1343,32 +1343,32 @@ namespace EvteTix.ConfigurationControl
 			stringBuilder.Append(panel.ToString());
 			// The rect type column is selected only when a filter exists, because the filter reads
 			// it from the third column.
-			string text = ((rectTypeFilter != null) ? string.Format("{0},[{1}],[{2}]", nodeData.IndexField, nodeData.DescrField, "ZN_RectType") : string.Format("{0},[{1}]", nodeData.IndexField, nodeData.DescrField));
-			string text2 = SqlCommandBuilder.BuildSelectSQLCommand(nodeData.TableName, text, stringBuilder.ToString(), nodeData.IndexField);
-			List<object[]> array = DBMgr.GetArray(this.currentCommand, text2);
+			string columns = ((rectTypeFilter != null) ? string.Format("{0},[{1}],[{2}]", nodeData.IndexField, nodeData.DescrField, "ZN_RectType") : string.Format("{0},[{1}]", nodeData.IndexField, nodeData.DescrField));
+			string query = SqlCommandBuilder.BuildSelectSQLCommand(nodeData.TableName, columns, stringBuilder.ToString(), nodeData.IndexField);
+			List<object[]> rows = DBMgr.GetArray(this.currentCommand, query);
 			for (int i = 1; i <= deviceLocation.DeviceNo; i++)
 			{
-				bool flag = false;
-				string text3 = string.Empty;
-				foreach (object[] array2 in array)
+				bool found = false;
+				string description = string.Empty;
+				foreach (object[] row in rows)
 				{
-					int num = Convert.ToInt32(array2[0], CultureInfo.InvariantCulture);
-					if (i == num && (rectTypeFilter == null || rectTypeFilter(Convert.ToInt32(array2[2]))))
+					int index = Convert.ToInt32(row[0], CultureInfo.InvariantCulture);
+					if (i == index && (rectTypeFilter == null || rectTypeFilter(Convert.ToInt32(row[2]))))
 					{
-						flag = true;
-						text3 = array2[1].ToString();
+						found = true;
+						description = row[1].ToString();
 						break;
 					}
 				}
 				// With getAll set, every slot from 1 to DeviceNo is listed. Slots without a
 				// matching row get an empty description.
-				if (flag || getAll)
+				if (found || getAll)
 				{
 					// Each location's first global number follows the same block layout used by
 					// RemoveRelatedDevices. Device 3 with 8 items and start 1 begins at 17.
 					DeviceLocation newLocation = new DeviceLocation(ELocation.ELT_SubarrayOfDevices, i, deviceLocation.ItemsCount, deviceLocation.StartGlobalNo + (i - 1) * deviceLocation.ItemsCount, 0);
-					string text4 = CultureResources.Format("mZoneDeviceListItemFormat", new object[] { i, text3 });
-					locations.Add(text4, newLocation);
+					string caption = CultureResources.Format("mZoneDeviceListItemFormat", new object[] { i, description });
+					locations.Add(caption, newLocation);
 				}
 			}
 		}
@@ -1379,27 +1379,27 @@ namespace EvteTix.ConfigurationControl
 			stringBuilder.Append(nodeData.PanelField);
 			stringBuilder.Append("=");
 			stringBuilder.Append(panel.ToString());
-			string text = SqlCommandBuilder.BuildSelectSQLCommand(nodeData.TableName, nodeData.IndexField + StringLookup.Lookup(653567595) + nodeData.DescrField, stringBuilder.ToString(), nodeData.IndexField);
-			List<object[]> array = DBMgr.GetArray(this.currentCommand, text);
+			string query = SqlCommandBuilder.BuildSelectSQLCommand(nodeData.TableName, nodeData.IndexField + StringLookup.Lookup(653567595) + nodeData.DescrField, stringBuilder.ToString(), nodeData.IndexField);
+			List<object[]> rows = DBMgr.GetArray(this.currentCommand, query);
 			for (int i = 1; i <= deviceLocation.DeviceNo; i++)
 			{
-				string text2 = string.Empty;
-				bool flag = false;
-				foreach (object[] array2 in array)
+				string description = string.Empty;
+				bool found = false;
+				foreach (object[] row in rows)
 				{
-					int num = Convert.ToInt32(array2[0], CultureInfo.InvariantCulture);
-					if (i == num)
+					int index = Convert.ToInt32(row[0], CultureInfo.InvariantCulture);
+					if (i == index)
 					{
-						flag = true;
-						text2 = array2[1].ToString();
+						found = true;
+						description = row[1].ToString();
 						break;
 					}
 				}
-				if (flag || getAll)
+				if (found || getAll)
 				{
 					DeviceLocation newLocation = new DeviceLocation(ELocation.ELT_SubarrayOfKeypads, i, deviceLocation.ItemsCount, deviceLocation.StartGlobalNo + (i - 1) * deviceLocation.ItemsCount, 0);
-					string text3 = CultureResources.Format("PHONE_ENTRY_ITEM_FORMAT", new object[] { i, text2 });
-					locations.Add(text3, newLocation);
+					string caption = CultureResources.Format("PHONE_ENTRY_ITEM_FORMAT", new object[] { i, description });
+					locations.Add(caption, newLocation);
 				}
 			}
 		}
