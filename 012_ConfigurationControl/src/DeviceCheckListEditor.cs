@@ -102,8 +102,8 @@ internal sealed class DeviceCheckListEditor : DeviceListEditor
 			{
 				if (checkedListBox.GetItemCheckState(j) == CheckState.Checked)
 				{
-					UIDeviceData item2 = checkedListBox.Items[j] as UIDeviceData;
-					deviceDataCollection.Add(item2);
+					UIDeviceData deviceData = checkedListBox.Items[j] as UIDeviceData;
+					deviceDataCollection.Add(deviceData);
 				}
 			}
 			// Closing without the selection ever changing leaves the value and the database as
@@ -116,9 +116,9 @@ internal sealed class DeviceCheckListEditor : DeviceListEditor
 			selectionChanged = false;
 			foreach (long keyValues in propBag.AdditionlData.keyValuesList)
 			{
-				int num2 = (int)keyValues;
+				int key = (int)keyValues;
 				string text = ((deviceDataCollection.Count > 0) ? deviceDataCollection[0].Index.ToString() : defaultValue);
-				string strSQL = string.Format(StringLookup.Lookup(653555457), tableData.tableName, propertyDescriptor.pSpec.Id, text, tableData.keyFieldName, num2);
+				string strSQL = string.Format(StringLookup.Lookup(653555457), tableData.tableName, propertyDescriptor.pSpec.Id, text, tableData.keyFieldName, key);
 				DBMgr.ModifyData(propBag.DBCommand, strSQL);
 			}
 		}

@@ -219,81 +219,81 @@ internal abstract partial class EntryListDisplay : ZalvaRel.Configuration.UIType
 	private void SyncAssignments(IDbConnection connection, int panelId, int index, IDictionary<int, ValidityPeriod> entries, HashSet<int> previousIds, HashSet<int> selectedIds)
 	{
 		// Ids that were assigned before and are no longer selected, i.e. removals.
-		HashSet<int> hashSet = new HashSet<int>(previousIds);
-		hashSet.ExceptWith(selectedIds);
+		HashSet<int> removedIds = new HashSet<int>(previousIds);
+		removedIds.ExceptWith(selectedIds);
 		// Ids newly selected that were not assigned before, i.e. additions.
-		HashSet<int> hashSet2 = new HashSet<int>(selectedIds);
-		hashSet2.ExceptWith(previousIds);
+		HashSet<int> addedIds = new HashSet<int>(selectedIds);
+		addedIds.ExceptWith(previousIds);
 		// An unchanged selection writes nothing.
-		if (!hashSet.Any() && !hashSet2.Any())
+		if (!removedIds.Any() && !addedIds.Any())
 		{
 			return;
 		}
 		// The index is split into two 32-bit masks: 1..32 go to the first mask, 33..64 to the
 		// second. For example, index 5 gives 0x10 and 0; index 40 gives 0 and 0x80. Out-of-range
 		// indexes give both masks as 0.
-		int num = ((index >= 1 && index <= 32) ? (1 << index - 1) : 0);
-		int num2 = ((index >= 33 && index <= 64) ? (1 << index - 33) : 0);
+		int lowMask = ((index >= 1 && index <= 32) ? (1 << index - 1) : 0);
+		int highMask = ((index >= 33 && index <= 64) ? (1 << index - 33) : 0);
 		using (IDbCommand dbCommand = connection.CreateCommand())
 		{
 			dbCommand.CommandText = StringLookup.Lookup(653555843);
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
 			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = functionType;
 			// Inverted masks are passed so that the update can clear just this index's bit.
-			dbCommand.AddParameter(StringLookup.Lookup(653555836), DbType.Int32).Value = ~num;
-			dbCommand.AddParameter(StringLookup.Lookup(653555831), DbType.Int32).Value = ~num2;
+			dbCommand.AddParameter(StringLookup.Lookup(653555836), DbType.Int32).Value = ~lowMask;
+			dbCommand.AddParameter(StringLookup.Lookup(653555831), DbType.Int32).Value = ~highMask;
 			IDbDataParameter parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (int item in hashSet)
+			foreach (int id in removedIds)
 			{
-				parameter.Value = item;
+				parameter.Value = id;
 				dbCommand.ExecuteNonQuery();
 			}
 			// Removed ids map to the value the scalar query returns; ids whose result is null or
 			// not an int are skipped.
-			Dictionary<int, int> dictionary = new Dictionary<int, int>();
+			Dictionary<int, int> removedValues = new Dictionary<int, int>();
 			dbCommand.CommandText = StringLookup.Lookup(653557569);
 			dbCommand.Parameters.Clear();
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
 			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = functionType;
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (int item2 in hashSet)
+			foreach (int id in removedIds)
 			{
-				parameter.Value = item2;
+				parameter.Value = id;
 				object value = dbCommand.ExecuteScalar();
 				if (value != DBNull.Value && value != null && value is int)
 				{
-					dictionary.Add(item2, (int)value);
+					removedValues.Add(id, (int)value);
 				}
 			}
-			FunctionAssignment.WriteSlotValues(dbCommand, panelId, dictionary, false);
-			FunctionAssignment.WriteSlotIds(dbCommand, panelId, dictionary);
-			HashSet<int> hashSet3 = new HashSet<int>();
+			FunctionAssignment.WriteSlotValues(dbCommand, panelId, removedValues, false);
+			FunctionAssignment.WriteSlotIds(dbCommand, panelId, removedValues);
+			HashSet<int> newIds = new HashSet<int>();
 			dbCommand.Parameters.Clear();
 			dbCommand.CommandText = StringLookup.Lookup(653557297);
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
 			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = functionType;
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
 			// Only additions whose count query returns zero or less go on to get a new entry.
-			foreach (int item3 in hashSet2)
+			foreach (int id in addedIds)
 			{
-				parameter.Value = item3;
+				parameter.Value = id;
 				if (Convert.ToInt32(dbCommand.ExecuteScalar()) <= 0)
 				{
-					hashSet3.Add(item3);
+					newIds.Add(id);
 				}
 			}
-			Dictionary<int, int> dictionary2 = new Dictionary<int, int>(hashSet2.Count);
+			Dictionary<int, int> newValues = new Dictionary<int, int>(addedIds.Count);
 			dbCommand.Parameters.Clear();
 			dbCommand.CommandText = StringLookup.Lookup(653551382);
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (int item4 in hashSet3)
+			foreach (int id in newIds)
 			{
-				parameter.Value = item4;
+				parameter.Value = id;
 				// A new value is fetched for each id with no existing entry, and both are stored
-				// in dictionary2.
-				int value2 = Convert.ToInt32(dbCommand.ExecuteScalar());
-				dictionary2.Add(item4, value2);
+				// in newValues.
+				int newValue = Convert.ToInt32(dbCommand.ExecuteScalar());
+				newValues.Add(id, newValue);
 			}
 			dbCommand.Parameters.Clear();
 			dbCommand.CommandText = StringLookup.Lookup(653557405);
@@ -301,25 +301,25 @@ internal abstract partial class EntryListDisplay : ZalvaRel.Configuration.UIType
 			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = functionType;
 			IDbDataParameter parameter2 = dbCommand.AddParameter(StringLookup.Lookup(653551230), DbType.Int32);
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (KeyValuePair<int, int> item5 in dictionary2)
+			foreach (KeyValuePair<int, int> entry in newValues)
 			{
-				parameter.Value = item5.Key;
-				parameter2.Value = item5.Value;
+				parameter.Value = entry.Key;
+				parameter2.Value = entry.Value;
 				dbCommand.ExecuteNonQuery();
 			}
-			FunctionAssignment.WriteSlotValues(dbCommand, panelId, dictionary2, true);
+			FunctionAssignment.WriteSlotValues(dbCommand, panelId, newValues, true);
 			dbCommand.Parameters.Clear();
 			dbCommand.CommandText = StringLookup.Lookup(653557008);
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
 			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = functionType;
 			// The uninverted masks are used here, so this update sets this index's bit for each
 			// added id.
-			dbCommand.AddParameter(StringLookup.Lookup(653555836), DbType.Int32).Value = num;
-			dbCommand.AddParameter(StringLookup.Lookup(653555831), DbType.Int32).Value = num2;
+			dbCommand.AddParameter(StringLookup.Lookup(653555836), DbType.Int32).Value = lowMask;
+			dbCommand.AddParameter(StringLookup.Lookup(653555831), DbType.Int32).Value = highMask;
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (int item6 in hashSet2)
+			foreach (int id in addedIds)
 			{
-				parameter.Value = item6;
+				parameter.Value = id;
 				dbCommand.ExecuteNonQuery();
 			}
 			dbCommand.Parameters.Clear();
@@ -327,14 +327,14 @@ internal abstract partial class EntryListDisplay : ZalvaRel.Configuration.UIType
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
 			// The final command runs for both removed and added ids, using the same parameter.
-			foreach (int item7 in hashSet)
+			foreach (int id in removedIds)
 			{
-				parameter.Value = item7;
+				parameter.Value = id;
 				dbCommand.ExecuteNonQuery();
 			}
-			foreach (int item8 in hashSet2)
+			foreach (int id in addedIds)
 			{
-				parameter.Value = item8;
+				parameter.Value = id;
 				dbCommand.ExecuteNonQuery();
 			}
 		}

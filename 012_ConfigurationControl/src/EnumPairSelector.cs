@@ -166,14 +166,14 @@ internal sealed class EnumPairSelector : UserControl
     /// </summary>
     private int IndexOfValue(Type enumType, int value)
     {
-        int num = -1;
+        int index = -1;
         Array values = Enum.GetValues(enumType);
-        foreach (int num2 in values)
+        foreach (int enumValue in values)
         {
-            num++;
-            if (num2 == value)
+            index++;
+            if (enumValue == value)
             {
-                return num;
+                return index;
             }
         }
         return -1;
@@ -396,22 +396,22 @@ internal sealed class EnumPairSelector : UserControl
     {
         ComboBox comboBox;
         comboBox = (ComboBox)sender;
-        int num = 0;
-        int num2;
-        int num3 = comboBox.DropDownWidth;
+        int itemWidth = 0;
+        int i;
+        int width = comboBox.DropDownWidth;
         System.Drawing.Graphics graphics = comboBox.CreateGraphics();
         Font font = comboBox.Font;
-        int num4 = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
-        for (num2 = 0; num2 < comboBox.Items.Count; num2++)
+        int scrollBarWidth = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
+        for (i = 0; i < comboBox.Items.Count; i++)
         {
-            string text = comboBox.Items[num2].ToString();
-            num = (int)graphics.MeasureString(text, font).Width + num4;
-            if (num3 < num)
+            string text = comboBox.Items[i].ToString();
+            itemWidth = (int)graphics.MeasureString(text, font).Width + scrollBarWidth;
+            if (width < itemWidth)
             {
-                num3 = num;
+                width = itemWidth;
             }
         }
-        comboBox.DropDownWidth = num3;
+        comboBox.DropDownWidth = width;
     }
 
     /// <summary>

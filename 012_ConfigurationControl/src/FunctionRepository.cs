@@ -115,22 +115,22 @@ internal static class FunctionRepository
 	/// </summary>
 	private static FunctionData CreateFuncData(object[] funcDataSrc)
 	{
-		int num = 0;
+		int deviceIndex2 = 0;
 		if (funcDataSrc[5] != System.DBNull.Value)
 		{
-			num = (int)funcDataSrc[5];
+			deviceIndex2 = (int)funcDataSrc[5];
 		}
-		int num2 = 0;
+		int deviceIndex3 = 0;
 		if (funcDataSrc[6] != System.DBNull.Value)
 		{
-			num2 = (int)funcDataSrc[6];
+			deviceIndex3 = (int)funcDataSrc[6];
 		}
-		int num3 = 0;
+		int deviceIndex4 = 0;
 		if (funcDataSrc[7] != System.DBNull.Value)
 		{
-			num3 = (int)funcDataSrc[7];
+			deviceIndex4 = (int)funcDataSrc[7];
 		}
-		return new FunctionData((int)funcDataSrc[0], (int)funcDataSrc[1], (int)funcDataSrc[2], (int)funcDataSrc[3], num, num2, num3);
+		return new FunctionData((int)funcDataSrc[0], (int)funcDataSrc[1], (int)funcDataSrc[2], (int)funcDataSrc[3], deviceIndex2, deviceIndex3, deviceIndex4);
 	}
 
 	public static void SaveFunction(FunctionData fd, int id, int internalKey, int transitionCond, IDbCommand dbCmd)
