@@ -66,16 +66,16 @@ internal sealed class DeviceListEditor2 : UITypeEditorDisplay
 
     private List<int> GetPtzGroup(int ptzId, IDbCommand dbCommand)
     {
-        List<int> list = new List<int>();
+        List<int> group = new List<int>();
         string command = string.Format("Select * from ALTERNATIVE_PTZ where PTZ_ID={0}", ptzId);
-        List<object[]> list2 = DBMgr.GetArray(dbCommand, command);
+        List<object[]> rows = DBMgr.GetArray(dbCommand, command);
         // Rows are sorted by ORDER_NUM so the form shows the saved order.
-        list2.Sort(new Comparison<object[]>(Sorten));
-        foreach (object[] item in list2)
+        rows.Sort(new Comparison<object[]>(Sorten));
+        foreach (object[] row in rows)
         {
-            list.Add((int)item[0]);
+            group.Add((int)row[0]);
         }
-        return list;
+        return group;
     }
 
     private static int Sorten(object[] fv, object[] sv)

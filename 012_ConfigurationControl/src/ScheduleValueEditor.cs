@@ -41,20 +41,20 @@ internal sealed class ScheduleValueEditor : UITypeEditorDisplay
 		TTableData additionlData = propBag.AdditionlData;
 		ScheduleEditorForm val = new ScheduleEditorForm();
 		val.LoadTypeNames(propBag.TypeMaker);
-		System.Collections.Generic.List<RecurrenceRule> list = SpecialDayRepository.GetSpecialDays(dBCommand, (int)additionlData.keyValuesList[0]);
+		System.Collections.Generic.List<RecurrenceRule> storedDays = SpecialDayRepository.GetSpecialDays(dBCommand, (int)additionlData.keyValuesList[0]);
 		val.SetOriginalItems(SpecialDayRepository.GetSpecialDaysFiltered(dBCommand, (int)additionlData.keyValuesList[0], propBag.PanelID));
-		val.LoadItems(list);
+		val.LoadItems(storedDays);
 		val.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 		if (val.ShowDialog() != System.Windows.Forms.DialogResult.OK)
 		{
 			return @as;
 		}
-		System.Collections.Generic.List<RecurrenceRule> list2 = val.GetItems();
-		if (!SpecialDayRepository.SyncSpecialDays(dBCommand, propBag.PanelID, (int)additionlData.keyValuesList[0], list, list2))
+		System.Collections.Generic.List<RecurrenceRule> editedDays = val.GetItems();
+		if (!SpecialDayRepository.SyncSpecialDays(dBCommand, propBag.PanelID, (int)additionlData.keyValuesList[0], storedDays, editedDays))
 		{
 			return @as;
 		}
-		return FormatDates(list2);
+		return FormatDates(editedDays);
 	}
 
 	private static string FormatDates(System.Collections.Generic.IEnumerable<RecurrenceRule> e)
@@ -86,12 +86,12 @@ internal sealed class ScheduleValueEditor : UITypeEditorDisplay
 				}
 			}
 		}
-		foreach (YearDate item2 in from n in list.AsQueryable()
+		foreach (YearDate date in from n in list.AsQueryable()
 			orderby n
 			select n into e2
 			select new YearDate(e2))
 		{
-			stringBuilder.Append(item2.ToString() + StringLookup.Lookup(653558247));
+			stringBuilder.Append(date.ToString() + StringLookup.Lookup(653558247));
 		}
 		return stringBuilder.ToString();
 	}
