@@ -65,7 +65,7 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
             return;
         }
 
-        PEBData[] array = null;
+        PEBData[] pebs = null;
         PictureData p0 = null;
         PirCamCommand command = (PirCamCommand)action;
         switch (command)
@@ -79,24 +79,24 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
                 GetControl().OnLogEvent += OnCameraLog;
             }
 
-            array = null;
-            Dictionary<int, CameraData[]> dictionary = new Dictionary<int, CameraData[]>();
-            array = GetControl()?.GetPebs();
+            pebs = null;
+            Dictionary<int, CameraData[]> camerasByPeb = new Dictionary<int, CameraData[]>();
+            pebs = GetControl()?.GetPebs();
             // If there is no unit list, nothing is sent to the view.
-            if (array == null)
+            if (pebs == null)
             {
                 return;
             }
 
-            PEBData[] array2 = array;
-            foreach (PEBData pEBData in array2)
+            PEBData[] array2 = pebs;
+            foreach (PEBData peb in array2)
             {
-                CameraData[] cameras = GetControl().GetCameras(pEBData.Id);
-                dictionary.Add(pEBData.Id, cameras);
+                CameraData[] cameras = GetControl().GetCameras(peb.Id);
+                camerasByPeb.Add(peb.Id, cameras);
             }
 
-            object[] array3 = BuildPebList(array, dictionary);
-            RaiseCommandEvent(3, array3);
+            object[] pebList = BuildPebList(pebs, camerasByPeb);
+            RaiseCommandEvent(3, pebList);
             break;
         case PirCamCommand.GetPictureList:
         {
@@ -164,13 +164,13 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
     {
         List<object> list = new List<object>();
         PEBData[] array = pebs;
-        foreach (PEBData pEBData in array)
+        foreach (PEBData peb in array)
         {
             list.Add(StringResolver.GetString(-1378811322));
-            list.Add(pEBData.Id);
-            list.Add(pEBData.Name);
+            list.Add(peb.Id);
+            list.Add(peb.Name);
             // Every unit must have a dictionary entry, or the indexer throws.
-            CameraData[] array2 = camerasByPeb[pEBData.Id];
+            CameraData[] array2 = camerasByPeb[peb.Id];
             foreach (CameraData cameraData in array2)
             {
                 list.Add(cameraData.Id);

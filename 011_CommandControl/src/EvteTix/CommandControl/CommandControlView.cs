@@ -687,14 +687,14 @@ namespace EvteTix.CommandControl
             sDData.LocationList = new List<LocationData>();
             // Locations are copied from the current entity's data by id, and the copies keep their
             // full bounds.
-            StatusDeviceData sDData2 = GetStatusDeviceDataByDevice(currentEntity);
+            StatusDeviceData entityData = GetStatusDeviceDataByDevice(currentEntity);
             foreach (LocationItemData locItem in locs)
             {
-                foreach (var value2 in sDData2.LocationList)
+                foreach (var location in entityData.LocationList)
                 {
-                    if (locItem.Id == value2.Id)
+                    if (locItem.Id == location.Id)
                     {
-                        sDData.LocationList.Add(value2);
+                        sDData.LocationList.Add(location);
                     }
                 }
             }
