@@ -74,25 +74,25 @@ internal sealed class SliderMenuItem
 	/// </summary>
 	private static IEnumerable<T> GetLiveTargets<T>(IList<WeakReference> references) where T : class
 	{
-		List<WeakReference> list = new List<WeakReference>();
-		List<T> list2 = new List<T>();
-		foreach (WeakReference item in references)
+		List<WeakReference> deadReferences = new List<WeakReference>();
+		List<T> liveTargets = new List<T>();
+		foreach (WeakReference reference in references)
 		{
-			T target = item.Target as T;
+			T target = reference.Target as T;
 			if (target != null)
 			{
-				list2.Add(target);
+				liveTargets.Add(target);
 			}
 			else
 			{
-				list.Add(item);
+				deadReferences.Add(reference);
 			}
 		}
-		foreach (WeakReference item2 in list)
+		foreach (WeakReference deadReference in deadReferences)
 		{
-			references.Remove(item2);
+			references.Remove(deadReference);
 		}
-		return list2;
+		return liveTargets;
 	}
 
 	private static TrackBar CreateTrackBar(int minimum, int maximum)
