@@ -88,15 +88,13 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
                 return;
             }
 
-            PEBData[] array2 = pebs;
-            foreach (PEBData peb in array2)
+            foreach (PEBData peb in pebs)
             {
                 CameraData[] cameras = GetControl().GetCameras(peb.Id);
                 camerasByPeb.Add(peb.Id, cameras);
             }
 
-            object[] pebList = BuildPebList(pebs, camerasByPeb);
-            RaiseCommandEvent(3, pebList);
+            RaiseCommandEvent(3, BuildPebList(pebs, camerasByPeb));
             break;
         case PirCamCommand.GetPictureList:
         {
@@ -163,15 +161,13 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
     private object[] BuildPebList(PEBData[] pebs, Dictionary<int, CameraData[]> camerasByPeb)
     {
         List<object> list = new List<object>();
-        PEBData[] array = pebs;
-        foreach (PEBData peb in array)
+        foreach (PEBData peb in pebs)
         {
             list.Add(StringResolver.GetString(-1378811322));
             list.Add(peb.Id);
             list.Add(peb.Name);
             // Every unit must have a dictionary entry, or the indexer throws.
-            CameraData[] array2 = camerasByPeb[peb.Id];
-            foreach (CameraData cameraData in array2)
+            foreach (CameraData cameraData in camerasByPeb[peb.Id])
             {
                 list.Add(cameraData.Id);
                 list.Add(cameraData.Name);
