@@ -56,7 +56,7 @@ namespace EvteTix.CommandControl
             {
                 UiThreadHelper.Invoke(this, delegate
                 {
-                    if (deviceType == 8 || deviceType == 17 || deviceType == 20)
+                    if (deviceType == (int)ATSDevices.PanelDev || deviceType == (int)ATSDevices.SystemDev || deviceType == (int)ATSDevices.CalendarDev)
                     {
                         this.UpdateDeviceFlagsList(layoutPanel.Controls, deviceFlags);
                     }
