@@ -17,21 +17,21 @@ internal abstract partial class EntryListDisplay : ZalvaRel.Configuration.UIType
 {
 	internal sealed class FirstFunctionEditor : EntryListDisplay
 	{
-		public FirstFunctionEditor() : base((EvteTix.Utilities.FunctionType)34)
+		public FirstFunctionEditor() : base(EvteTix.Utilities.FunctionType.DoorRTE)
 		{
 		}
 	}
 
 	internal sealed class SecondFunctionEditor : EntryListDisplay
 	{
-		public SecondFunctionEditor() : base((EvteTix.Utilities.FunctionType)35)
+		public SecondFunctionEditor() : base(EvteTix.Utilities.FunctionType.DoorLS)
 		{
 		}
 	}
 
 	internal sealed class ThirdFunctionEditor : EntryListDisplay
 	{
-		public ThirdFunctionEditor() : base((EvteTix.Utilities.FunctionType)36)
+		public ThirdFunctionEditor() : base(EvteTix.Utilities.FunctionType.DoorUnlocked)
 		{
 		}
 	}
