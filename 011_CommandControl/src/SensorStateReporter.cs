@@ -75,7 +75,7 @@ internal sealed class SensorStateReporter
     /// Brackets the rows between None and Enabled flags, so the view is told before the first row
     /// and after the last.
     /// </summary>
-    private void ChackSensorState(StatusDeviceData replicator)
+    private void CheckSensorState(StatusDeviceData replicator)
     {
         SetCtrlValue(DeviceFlags.None);
         foreach (var kvpData in BuildSensorMap(replicator))
@@ -128,7 +128,7 @@ internal sealed class SensorStateReporter
         switch (aCommandType)
         {
             case DiagnosticTest.SensorTest:
-                ChackSensorState(replicator);
+                CheckSensorState(replicator);
                 break;
         }
     }
