@@ -489,67 +489,67 @@ namespace EvteTix.ConfigurationControl
 		/// </summary>
 		public RelatedItemService BeforeItemDelete(ICollection<int> selectedDevices, TTreeDeviceData slectedEntityNodeData, ATS1000DeviceTreeDef entityTree, params ATSDevices[] flexibleItems)
 		{
-			RelatedItemService relatedItemService = RelatedItemService.notFound;
-			bool flag = true;
-			foreach (int num in selectedDevices)
+			RelatedItemService result = RelatedItemService.notFound;
+			bool askUser = true;
+			foreach (int deviceId in selectedDevices)
 			{
 				string devType = slectedEntityNodeData.DevType;
 				ATSDevices atsdevices = ATSDevices.Alarm;
 				if (devType.Equals(atsdevices.ToString(), StringComparison.InvariantCultureIgnoreCase))
 				{
-					RelatedItemService relatedItemService2;
+					RelatedItemService removal;
 					// Alarms with alarm groups among the flexible items are taken out of those
 					// groups. Otherwise their Allow and AllowGroup blocks are removed.
 					if (Array.Exists<ATSDevices>(flexibleItems, (ATSDevices device) => device == ATSDevices.AlarmGroup))
 					{
-						relatedItemService2 = this.RemoveFromAlarmGroups(slectedEntityNodeData, num, ref flag, entityTree);
-						if (relatedItemService == RelatedItemService.notFound)
+						removal = this.RemoveFromAlarmGroups(slectedEntityNodeData, deviceId, ref askUser, entityTree);
+						if (result == RelatedItemService.notFound)
 						{
-							relatedItemService = relatedItemService2;
+							result = removal;
 						}
-						if (relatedItemService == RelatedItemService.canceled)
+						if (result == RelatedItemService.canceled)
 						{
-							return relatedItemService;
+							return result;
 						}
 					}
 					else
 					{
-						relatedItemService2 = this.RemoveRelatedDevices(slectedEntityNodeData, ATSDevices.Allow, ELocation.ELT_SubarrayOfDevices, num, ref flag, entityTree);
-						if (relatedItemService == RelatedItemService.notFound)
+						removal = this.RemoveRelatedDevices(slectedEntityNodeData, ATSDevices.Allow, ELocation.ELT_SubarrayOfDevices, deviceId, ref askUser, entityTree);
+						if (result == RelatedItemService.notFound)
 						{
-							relatedItemService = relatedItemService2;
+							result = removal;
 						}
-						if (relatedItemService == RelatedItemService.canceled)
+						if (result == RelatedItemService.canceled)
 						{
-							return relatedItemService;
+							return result;
 						}
-						relatedItemService2 = this.RemoveRelatedDevices(slectedEntityNodeData, ATSDevices.AllowGroup, ELocation.ELT_SubarrayOfDevices, num, ref flag, entityTree);
-						if (relatedItemService == RelatedItemService.notFound)
+						removal = this.RemoveRelatedDevices(slectedEntityNodeData, ATSDevices.AllowGroup, ELocation.ELT_SubarrayOfDevices, deviceId, ref askUser, entityTree);
+						if (result == RelatedItemService.notFound)
 						{
-							relatedItemService = relatedItemService2;
+							result = removal;
 						}
-						if (relatedItemService == RelatedItemService.canceled)
+						if (result == RelatedItemService.canceled)
 						{
-							return relatedItemService;
+							return result;
 						}
 					}
-					relatedItemService2 = this.RemoveRelatedDevices(slectedEntityNodeData, ATSDevices.ESToGate, ELocation.ELT_SubarrayOfDevices, num, ref flag, entityTree);
-					if (relatedItemService == RelatedItemService.notFound)
+					removal = this.RemoveRelatedDevices(slectedEntityNodeData, ATSDevices.ESToGate, ELocation.ELT_SubarrayOfDevices, deviceId, ref askUser, entityTree);
+					if (result == RelatedItemService.notFound)
 					{
-						relatedItemService = relatedItemService2;
+						result = removal;
 					}
-					if (relatedItemService == RelatedItemService.canceled)
+					if (result == RelatedItemService.canceled)
 					{
-						return relatedItemService;
+						return result;
 					}
-					relatedItemService2 = this.RemoveRelatedDevices(slectedEntityNodeData, ATSDevices.AlarmGroup, ELocation.ELT_SubarrayOfDevices, num, ref flag, entityTree);
-					if (relatedItemService == RelatedItemService.notFound)
+					removal = this.RemoveRelatedDevices(slectedEntityNodeData, ATSDevices.AlarmGroup, ELocation.ELT_SubarrayOfDevices, deviceId, ref askUser, entityTree);
+					if (result == RelatedItemService.notFound)
 					{
-						relatedItemService = relatedItemService2;
+						result = removal;
 					}
-					if (relatedItemService == RelatedItemService.canceled)
+					if (result == RelatedItemService.canceled)
 					{
-						return relatedItemService;
+						return result;
 					}
 				}
 				else
@@ -558,22 +558,22 @@ namespace EvteTix.ConfigurationControl
 					atsdevices = ATSDevices.TimeSpell;
 					if (devType2.Equals(atsdevices.ToString(), StringComparison.InvariantCultureIgnoreCase))
 					{
-						RelatedItemService relatedItemService2 = this.RemoveRelatedDevices(slectedEntityNodeData, ATSDevices.ESToGate, ELocation.ELT_SubarrayOfKeypads, num, ref flag, entityTree);
-						if (relatedItemService == RelatedItemService.notFound)
+						RelatedItemService removal = this.RemoveRelatedDevices(slectedEntityNodeData, ATSDevices.ESToGate, ELocation.ELT_SubarrayOfKeypads, deviceId, ref askUser, entityTree);
+						if (result == RelatedItemService.notFound)
 						{
-							relatedItemService = relatedItemService2;
+							result = removal;
 						}
-						if (relatedItemService == RelatedItemService.canceled)
+						if (result == RelatedItemService.canceled)
 						{
-							return relatedItemService;
+							return result;
 						}
 						// Time spell schedules are deleted without asking the user, after the
 						// related gate rows are handled.
-						this.DeleteTimespellSchedules(num, false);
+						this.DeleteTimespellSchedules(deviceId, false);
 					}
 				}
 			}
-			return relatedItemService;
+			return result;
 		}
 
 		public Dictionary<string, DeviceLocation> BeforeAddNewAtlocation(TTreeDeviceData slectedEntityNodeData, int panelId, bool getAll, ATS1000DeviceTreeDef entityTree, out GetNewItemNameDelegate getNameFun)
@@ -767,40 +767,40 @@ namespace EvteTix.ConfigurationControl
 			if (!predicate(oldMode) && predicate(newMode))
 			{
 				Regex regex = new Regex(StringLookup.Lookup(653568944), RegexOptions.Singleline);
-				using (IDbCommand dbCommand = this.currentCommand.Connection.CreateCommand())
+				using (IDbCommand readCommand = this.currentCommand.Connection.CreateCommand())
 				{
-					using (IDbCommand dbCommand2 = this.currentCommand.Connection.CreateCommand())
+					using (IDbCommand updateCommand = this.currentCommand.Connection.CreateCommand())
 					{
-						dbCommand.CommandText = "SELECT [GDPNLCL_GDPNLocal] FROM [GDPREGUSR_LOCAL] WHERE [GDPNLCL_PanelID] = @NORRIVAN_PANEL_ID";
-						IDbDataParameter dbDataParameter = dbCommand.AddParameter("@NORRIVAN_PANEL_ID", DbType.Int32);
-						dbCommand2.CommandText = StringLookup.Lookup(653562992);
-						IDbDataParameter dbDataParameter2 = dbCommand2.AddParameter("@NORRIVAN_PANEL_ID", DbType.Int32);
-						IDbDataParameter dbDataParameter3 = dbCommand2.AddParameter("@UPDATED_RID", DbType.String, 12);
-						foreach (long num in keyList)
+						readCommand.CommandText = "SELECT [GDPNLCL_GDPNLocal] FROM [GDPREGUSR_LOCAL] WHERE [GDPNLCL_PanelID] = @NORRIVAN_PANEL_ID";
+						IDbDataParameter readPanelId = readCommand.AddParameter("@NORRIVAN_PANEL_ID", DbType.Int32);
+						updateCommand.CommandText = StringLookup.Lookup(653562992);
+						IDbDataParameter updatePanelId = updateCommand.AddParameter("@NORRIVAN_PANEL_ID", DbType.Int32);
+						IDbDataParameter updatedRid = updateCommand.AddParameter("@UPDATED_RID", DbType.String, 12);
+						foreach (long key in keyList)
 						{
 							// All local RIDs for the key are read into a list before any update
 							// runs, so the reader is closed before the same connection executes
 							// the second command.
-							List<string> list = new List<string>(64);
-							dbDataParameter.Value = num;
-							using (IDataReader dataReader = dbCommand.ExecuteReader())
+							List<string> rids = new List<string>(64);
+							readPanelId.Value = key;
+							using (IDataReader dataReader = readCommand.ExecuteReader())
 							{
 								while (dataReader.Read())
 								{
-									list.Add(dataReader.GetString(0));
+									rids.Add(dataReader.GetString(0));
 								}
 							}
-							foreach (string text in list)
+							foreach (string rid in rids)
 							{
 								// Only RIDs that do not match the pattern are passed to the update
 								// statement.
-								if (!regex.IsMatch(text))
+								if (!regex.IsMatch(rid))
 								{
 									// Both commands are built once outside the loop. Only their
 									// parameter values change for each key and each RID.
-									dbDataParameter2.Value = num;
-									dbDataParameter3.Value = text;
-									dbCommand2.ExecuteNonQuery();
+									updatePanelId.Value = key;
+									updatedRid.Value = rid;
+									updateCommand.ExecuteNonQuery();
 								}
 							}
 						}
