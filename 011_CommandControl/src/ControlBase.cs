@@ -147,14 +147,14 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
                 this.GetFailureLog().Write(string.Format(StringResolver.GetString(1698626805), ex));
             }
         }
-        catch (Exception ex2)
+        catch (Exception exception)
         {
             if (this.GetFailureLog().LogOn)
             {
-                this.GetFailureLog().Write(string.Format(StringResolver.GetString(1698627428), ex2));
+                this.GetFailureLog().Write(string.Format(StringResolver.GetString(1698627428), exception));
             }
 
-            this.LogError(ex2, 0);
+            this.LogError(exception, 0);
             throw;
         }
 
@@ -388,17 +388,17 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
         {
             this.OnConsoleHasReturnedOnline(isOnline);
         }
-        catch (Exception ex2)
+        catch (Exception exception)
         {
             if (this.GetFailureLog().LogOn)
             {
-                this.GetFailureLog().Write(string.Format(StringResolver.GetString(1698627099), state, ex2));
+                this.GetFailureLog().Write(string.Format(StringResolver.GetString(1698627099), state, exception));
             }
 
             // Only the first error is kept; a later one never overwrites it.
-            Interlocked.CompareExchange(ref this._error, ex2, null);
+            Interlocked.CompareExchange(ref this._error, exception, null);
             this.ReportViewChange(ControlViewAction.EndControl);
-            this.ReportProgress(0, ex2.Message, UdLogSeverity.Error);
+            this.ReportProgress(0, exception.Message, UdLogSeverity.Error);
         }
     }
 

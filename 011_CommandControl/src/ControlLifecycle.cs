@@ -42,28 +42,28 @@ internal abstract class ControlLifecycle
 	internal void AddCompletedHandler(Action<ControlLifecycle, Exception> handler)
 	{
 		// Retries the compare-exchange until no other thread changed the handler list in between.
-		Action<ControlLifecycle, Exception> action = completed;
-		Action<ControlLifecycle, Exception> action2;
+		Action<ControlLifecycle, Exception> current = completed;
+		Action<ControlLifecycle, Exception> previous;
 		do
 		{
-			action2 = action;
-			Action<ControlLifecycle, Exception> action3 = (Action<ControlLifecycle, Exception>)Delegate.Combine(action2, handler);
-			action = Interlocked.CompareExchange(ref completed, action3, action2);
+			previous = current;
+			Action<ControlLifecycle, Exception> updated = (Action<ControlLifecycle, Exception>)Delegate.Combine(previous, handler);
+			current = Interlocked.CompareExchange(ref completed, updated, previous);
 		}
-		while (action != action2);
+		while (current != previous);
 	}
 
 	internal void RemoveCompletedHandler(Action<ControlLifecycle, Exception> handler)
 	{
-		Action<ControlLifecycle, Exception> action = completed;
-		Action<ControlLifecycle, Exception> action2;
+		Action<ControlLifecycle, Exception> current = completed;
+		Action<ControlLifecycle, Exception> previous;
 		do
 		{
-			action2 = action;
-			Action<ControlLifecycle, Exception> action3 = (Action<ControlLifecycle, Exception>)Delegate.Remove(action2, handler);
-			action = Interlocked.CompareExchange(ref completed, action3, action2);
+			previous = current;
+			Action<ControlLifecycle, Exception> updated = (Action<ControlLifecycle, Exception>)Delegate.Remove(previous, handler);
+			current = Interlocked.CompareExchange(ref completed, updated, previous);
 		}
-		while (action != action2);
+		while (current != previous);
 	}
 
 	protected IUdFailureLog GetLog()

@@ -35,15 +35,15 @@ internal sealed class PictureSession : SessionOperationBase
     /// </summary>
     internal void AddPictureHandler(Action<int, Image, PictureData> listener)
     {
-        Action<int, Image, PictureData> action = onLoaded;
-        Action<int, Image, PictureData> action2;
+        Action<int, Image, PictureData> current = onLoaded;
+        Action<int, Image, PictureData> previous;
         do
         {
-            action2 = action;
-            Action<int, Image, PictureData> value = (Action<int, Image, PictureData>)Delegate.Combine(action2, listener);
-            action = Interlocked.CompareExchange(ref onLoaded, value, action2);
+            previous = current;
+            Action<int, Image, PictureData> updated = (Action<int, Image, PictureData>)Delegate.Combine(previous, listener);
+            current = Interlocked.CompareExchange(ref onLoaded, updated, previous);
         }
-        while (action != action2);
+        while (current != previous);
     }
 
     /// <summary>
@@ -51,15 +51,15 @@ internal sealed class PictureSession : SessionOperationBase
     /// </summary>
     internal void RemovePictureHandler(Action<int, Image, PictureData> listener)
     {
-        Action<int, Image, PictureData> action = onLoaded;
-        Action<int, Image, PictureData> action2;
+        Action<int, Image, PictureData> current = onLoaded;
+        Action<int, Image, PictureData> previous;
         do
         {
-            action2 = action;
-            Action<int, Image, PictureData> value = (Action<int, Image, PictureData>)Delegate.Remove(action2, listener);
-            action = Interlocked.CompareExchange(ref onLoaded, value, action2);
+            previous = current;
+            Action<int, Image, PictureData> updated = (Action<int, Image, PictureData>)Delegate.Remove(previous, listener);
+            current = Interlocked.CompareExchange(ref onLoaded, updated, previous);
         }
-        while (action != action2);
+        while (current != previous);
     }
 
     protected override void Subscribe()

@@ -66,7 +66,7 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
         }
 
         PEBData[] pebs = null;
-        PictureData p0 = null;
+        PictureData picture = null;
         PirCamCommand command = (PirCamCommand)action;
         switch (command)
         {
@@ -101,9 +101,9 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
             // progressCommand is one shared field. Starting a new operation changes which code
             // later progress reports are sent under.
             progressCommand = PirCamCommand.GetPictureListProgress;
-            PirCamViewSelectionEventArgs p01 = new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], null);
-            ProgressInfo p2 = ReportProgress;
-            StartPictureListOperation(null, p01, p2);
+            PirCamViewSelectionEventArgs selection = new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], null);
+            ProgressInfo progress = ReportProgress;
+            StartPictureListOperation(null, selection, progress);
             break;
         }
         case PirCamCommand.GetPicture:
@@ -112,10 +112,10 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
             pictureData.Id = (int)args[2];
             pictureData.Size = (int)args[3];
             pictureData.Date = (DateTime)args[4];
-            p0 = pictureData;
+            picture = pictureData;
             progressCommand = PirCamCommand.GetPictureProgress;
-            ProgressInfo p3 = ReportProgress;
-            StartPictureOperation(null, new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], p0), p3);
+            ProgressInfo progress = ReportProgress;
+            StartPictureOperation(null, new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], picture), progress);
             break;
         }
         case PirCamCommand.CanacelOperation:
@@ -124,9 +124,9 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
         case PirCamCommand.TakeAndGetPicture:
         {
             progressCommand = PirCamCommand.TakeAndGetPictureProgress;
-            PirCamViewSelectionEventArgs p01 = new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], null);
-            ProgressInfo p4 = ReportProgress;
-            StartTakePictureOperation(null, p01, p4);
+            PirCamViewSelectionEventArgs selection = new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], null);
+            ProgressInfo progress = ReportProgress;
+            StartTakePictureOperation(null, selection, progress);
             break;
         }
         case PirCamCommand.GetPebStatus:
@@ -135,9 +135,9 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
         case PirCamCommand.ClearPebMemory:
         {
             progressCommand = PirCamCommand.ClearPebMemoryProgress;
-            PirCamViewSelectionEventArgs p01 = new PirCamViewSelectionEventArgs((int)args[0], 0, null);
-            ProgressInfo p5 = ReportProgress;
-            StartPebMemoryClear(null, p01, p5);
+            PirCamViewSelectionEventArgs selection = new PirCamViewSelectionEventArgs((int)args[0], 0, null);
+            ProgressInfo progress = ReportProgress;
+            StartPebMemoryClear(null, selection, progress);
             break;
         }
         // Progress and completion codes are outgoing only, so receiving them does nothing.
