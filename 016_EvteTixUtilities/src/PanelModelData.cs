@@ -269,13 +269,13 @@ namespace EvteTix.Utilities
                 firmwareFiles.ResolveType(typeMap);
 
             {
-                using (var stream1 = new Config.LoaderStream("DeviceConfiguration.xml"))
-                using (var stream2 = new Config.LoaderStream("log-events-classification.xml"))
+                using (var deviceConfiguration = new Config.LoaderStream("DeviceConfiguration.xml"))
+                using (var logClassification = new Config.LoaderStream("log-events-classification.xml"))
                 {
                     // Any type name that no record of any model has resolved throws
                     // KeyNotFoundException.
-                    var locations = new XmlLocationParser(stream1, "device", (i) => typeMap[i]);
-                    return new TypeMaker(failureLog, locations, new DefaultLoaderContext(null, int.MaxValue, false, null), Config.CultureResources.GetString, "urn:BridaFen:ATS:logclassification", stream2);
+                    var locations = new XmlLocationParser(deviceConfiguration, "device", (i) => typeMap[i]);
+                    return new TypeMaker(failureLog, locations, new DefaultLoaderContext(null, int.MaxValue, false, null), Config.CultureResources.GetString, "urn:BridaFen:ATS:logclassification", logClassification);
                 }
             }
         }
@@ -288,12 +288,12 @@ namespace EvteTix.Utilities
         {
             var variant = Lookup(firmwareVersion);
 
-            using (var stream1 = new Config.LoaderStream("log-events-classification.xml"))
+            using (var logClassification = new Config.LoaderStream("log-events-classification.xml"))
             {
-                using (var stream2 = new Config.LoaderStream("DeviceConfiguration.xml"))
+                using (var deviceConfiguration = new Config.LoaderStream("DeviceConfiguration.xml"))
                 {
-                    var locations = new XmlLocationParser(stream2, "device", variant.ResolveType);
-                    return new TypeMaker(failureLog, locations, variant.GetLoaderContext(false), Config.CultureResources.GetString, "urn:BridaFen:ATS:logclassification", stream1);
+                    var locations = new XmlLocationParser(deviceConfiguration, "device", variant.ResolveType);
+                    return new TypeMaker(failureLog, locations, variant.GetLoaderContext(false), Config.CultureResources.GetString, "urn:BridaFen:ATS:logclassification", logClassification);
                 }
             }
         }
