@@ -1,6 +1,6 @@
 // The rest of the control base joined from ZENBEZA 035 (ControlBase.cs): its half that starts and
 // releases the panel's control (RunControl, StartRetry) and the types it names (ControlMode,
-// RunState2 after 035's ControlHost.HostState, IErrorHolder from 035 IGenericEnumerator.cs), which
+// RunState after 035's ControlHost.HostState, IErrorHolder from 035 IGenericEnumerator.cs), which
 // no part holds: written from ControlBase's calls.
 using System;
 using System.Threading;
@@ -21,7 +21,7 @@ internal enum ControlMode
 /// <summary>
 /// The run state of a control: Failed (5) refuses all further work.
 /// </summary>
-internal enum RunState2
+internal enum RunState
 {
     Created,
     Started,
@@ -50,11 +50,11 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType>
     {
         ConfigurationType control = this._beginControl();
 
-        this.TryUpdateState(RunState2.Started, RunState2.Acquired);
+        this.TryUpdateState(RunState.Started, RunState.Acquired);
         this._control = control;
         control.ConnectionLost += this.OnConnectionLost;
         this.OnControlAttached(control);
-        this.TryUpdateState(RunState2.Acquired, RunState2.Ready);
+        this.TryUpdateState(RunState.Acquired, RunState.Ready);
         this.Update();
     }
 
@@ -64,7 +64,7 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType>
     private void StartRetry()
     {
         this.StopMonitoring();
-        Interlocked.Exchange(ref this._controlState, (int)RunState2.Failed);
+        Interlocked.Exchange(ref this._controlState, (int)RunState.Failed);
 
         ConfigurationType control = this._control;
 

@@ -1,7 +1,7 @@
 // Joined from ZENBEZA's command and control (035 ControlBase.cs) into the EvteTix family: the
 // base of 011's ControlCommandBase (its dj<,>). ZENBEZA's device enum is EvteTix's ATSDevices, its
 // offline console state EvteTix's Destroyed, its texts 011's (StringResolver, LocalizedResources).
-// Its other half (starting and releasing the panel's control), ControlMode, RunState2 and IErrorHolder
+// Its other half (starting and releasing the panel's control), ControlMode, RunState and IErrorHolder
 // are in ControlBase.Rest.cs.
 using EvteTix.Utilities;
 using System;
@@ -134,7 +134,7 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
     /// </summary>
     Exception IErrorHolder.LastException()
     {
-        this.TryUpdateState(RunState2.Created, RunState2.Started);
+        this.TryUpdateState(RunState.Created, RunState.Started);
         try
         {
             this.ReportViewChange(ControlViewAction.StartControl);
@@ -266,7 +266,7 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
             throw new OperationCanceledException();
         }
 
-        if (!this.TryUpdateState(RunState2.Ready, RunState2.Busy))
+        if (!this.TryUpdateState(RunState.Ready, RunState.Busy))
         {
             return false;
         }
@@ -278,13 +278,13 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
             this.StopMonitoring();
             action();
             this.Update();
-            return this.TryUpdateState(RunState2.Busy, RunState2.Ready);
+            return this.TryUpdateState(RunState.Busy, RunState.Ready);
         }
         catch (ControlStatusChangedException ex)
         {
             this._consoleStatus = ex.Status;
             this.Update();
-            this.TryUpdateState(RunState2.Busy, RunState2.Ready);
+            this.TryUpdateState(RunState.Busy, RunState.Ready);
             this.StartAsyncWork();
             return false;
         }
@@ -292,13 +292,13 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
         {
             // Any other exception leaves the control in Failed, so every later RunGuarded and
             // monitor tick is refused.
-            this.TryUpdateState(RunState2.Busy, RunState2.Failed);
+            this.TryUpdateState(RunState.Busy, RunState.Failed);
             this._error = error;
             return false;
         }
     }
 
-    private bool TryUpdateState(RunState2 fromState, RunState2 toState)
+    private bool TryUpdateState(RunState fromState, RunState toState)
     {
         // This is an atomic compare-and-set. It succeeds only if the current state equals
         // fromState, so racing threads cannot both make the same transition.
@@ -351,7 +351,7 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
             return;
         }
 
-        if (!this.TryUpdateState(RunState2.Ready, RunState2.Busy))
+        if (!this.TryUpdateState(RunState.Ready, RunState.Busy))
         {
             return;
         }
@@ -364,7 +364,7 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
             // Despite its name, isOnline is true when the polled status differs from the previous
             // one.
             isOnline = !(this._consoleStatus == consoleStatus);
-            if (!this.TryUpdateState(RunState2.Busy, RunState2.Ready))
+            if (!this.TryUpdateState(RunState.Busy, RunState.Ready))
             {
                 return;
             }
@@ -378,7 +378,7 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
                 this.GetFailureLog().Write(string.Format(StringResolver.GetString(1698627099), state, ex));
             }
 
-            this.TryUpdateState(RunState2.Busy, RunState2.Failed);
+            this.TryUpdateState(RunState.Busy, RunState.Failed);
             this.ReportViewChange(ControlViewAction.EndControl);
             this._error = ex;
             return;
