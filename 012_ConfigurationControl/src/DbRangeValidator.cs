@@ -12,12 +12,12 @@ using EvteTix.Config;
 internal sealed class DbRangeValidator<T0> : IDisposable where T0 : IComparable<T0>
 {
     /// <summary>Constructor</summary>
-    /// <param name="Param0">Parameters of compared fields</param>
-    public DbRangeValidator(QueryParameters Param0)
+    /// <param name="parameters">Parameters of compared fields</param>
+    public DbRangeValidator(QueryParameters parameters)
     {
         // Every later query reads from these parameters, so they must be stored before the field
         // patterns are built and the configured values read.
-        mProhibitedPedSensorData = Param0;
+        mProhibitedPedSensorData = parameters;
 
         InitRegexpStrings(SourceFieldName(), TargetFieldName(), IsLimitRequired());
 
@@ -140,9 +140,9 @@ internal sealed class DbRangeValidator<T0> : IDisposable where T0 : IComparable<
     }
 
     /// <summary>compares field value</summary>
-    /// <param name="Param0">Field value check to be compared</param>
-    /// <param name="Param1">String resource name of message to be shown in case of limit value conflict</param>
-    public bool Validate(object Param0, string Param1)
+    /// <param name="value">Field value check to be compared</param>
+    /// <param name="messageName">String resource name of message to be shown in case of limit value conflict</param>
+    public bool Validate(object value, string messageName)
     {
         // A field outside the pair, or a pair whose values could not both be read as T0, is
         // accepted without any comparison.
@@ -158,13 +158,13 @@ internal sealed class DbRangeValidator<T0> : IDisposable where T0 : IComparable<
         // in for the partner side.
         if (SourceFieldMatch())
         {
-            SourceValue = (T0) Param0;
+            SourceValue = (T0) value;
             TargetValue = mConfiguredTargetValue;
         }
         else
         {                
             SourceValue = mConfiguredSourceValue;
-            TargetValue = (T0) Param0;
+            TargetValue = (T0) value;
         }
 
         // Each operator describes TargetValue relative to SourceValue, which is why the CompareTo
@@ -211,15 +211,15 @@ internal sealed class DbRangeValidator<T0> : IDisposable where T0 : IComparable<
 
         // The message box has no owner window, and the caller receives false so that it can reject
         // the edit.
-        MessageBox.Show(null, CultureResources.GetString(Param1), CultureResources.GetString(StringLookup.Lookup(653570549)), MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, 0);
+        MessageBox.Show(null, CultureResources.GetString(messageName), CultureResources.GetString(StringLookup.Lookup(653570549)), MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, 0);
         return false;            
     }
 
     /// <summary>Change compared fields</summary>
-    /// <param name="Param0">Field value check to be compared</param>
-    /// <param name="Param1">source field setter function that behaves accordingly</param>
-    /// <param name="Param2">target field setter function that behaves accordingly</param>
-    public bool TryStore(object Param0, Func<Triple<T0>,T0> Param1, Func<Triple<T0>,T0> Param2)
+    /// <param name="value">Field value check to be compared</param>
+    /// <param name="sourceSetter">source field setter function that behaves accordingly</param>
+    /// <param name="targetSetter">target field setter function that behaves accordingly</param>
+    public bool TryStore(object value, Func<Triple<T0>,T0> sourceSetter, Func<Triple<T0>,T0> targetSetter)
     {
         // False means nothing was stored, either because this field is not part of the pair or
         // because its values were not read.
@@ -231,13 +231,13 @@ internal sealed class DbRangeValidator<T0> : IDisposable where T0 : IComparable<
         if (SourceFieldMatch())
         {
             // If no setter is given for the edited side, that side never changes its partner.
-            if (Param1 == null)
+            if (sourceSetter == null)
             {
                 return false;
             };
             // The setter receives the configured source value, the configured target value and the
             // new edited value, and it returns the value wanted for the partner field.
-            T0 NewValue = Param1(new Triple<T0>(mConfiguredSourceValue, mConfiguredTargetValue, (T0) Param0));
+            T0 NewValue = sourceSetter(new Triple<T0>(mConfiguredSourceValue, mConfiguredTargetValue, (T0) value));
 
             // The partner is written only when the returned value differs from its stored value,
             // so an unchanged result performs no database write.
@@ -249,11 +249,11 @@ internal sealed class DbRangeValidator<T0> : IDisposable where T0 : IComparable<
         } 
         else if (TargetFieldMatch())
         {
-            if (Param2 == null)
+            if (targetSetter == null)
             {
                 return false;
             };
-            T0 NewValue = Param2(new Triple<T0>(mConfiguredSourceValue, mConfiguredTargetValue, (T0)Param0));
+            T0 NewValue = targetSetter(new Triple<T0>(mConfiguredSourceValue, mConfiguredTargetValue, (T0)value));
             
             if (!NewValue.Equals(mConfiguredSourceValue))
             {
@@ -282,23 +282,23 @@ internal sealed class DbRangeValidator<T0> : IDisposable where T0 : IComparable<
     }
 
     /// <summary>Save configured value according to field name</summary>
-    /// <param name="Param0">Filed name of field to have new value</param>
-    /// <param name="Param1">New configured value of field</param>
-    private void SaveConfigValue(string Param0, T0 Param1)
+    /// <param name="fieldName">Filed name of field to have new value</param>
+    /// <param name="value">New configured value of field</param>
+    private void SaveConfigValue(string fieldName, T0 value)
     {            
-        ZalvaRel.Configuration.DBMgr.SetSingleValueInTable<T0>(DBCmd(), SensorTableName(), KeyFieldName(), PropertyKeyValue(), Param0, Param1);
+        ZalvaRel.Configuration.DBMgr.SetSingleValueInTable<T0>(DBCmd(), SensorTableName(), KeyFieldName(), PropertyKeyValue(), fieldName, value);
     }
 
     /// <summary>Initializes field match checking</summary>
-    /// <param name="Param0">Source field name left side</param>
-    /// <param name="Param1">Target field name right side</param>
-    /// <param name="Param2">if true limit required </param>
-    private void InitRegexpStrings(string Param0, string Param1, bool Param2)
+    /// <param name="sourceField">Source field name left side</param>
+    /// <param name="targetField">Target field name right side</param>
+    /// <param name="limitRequired">if true limit required </param>
+    private void InitRegexpStrings(string sourceField, string targetField, bool limitRequired)
     {
         // Both patterns come from the same format with the field prefix inserted, plus an extra
         // suffix only when a limit is required. Matching ignores case.
-        mSourceExpression = new Regex(string.Format(StringLookup.Lookup(653553196), Param0, Param2 ? StringLookup.Lookup(653553187) : string.Empty), RegexOptions.IgnoreCase);
-        mTargetExpression = new Regex(string.Format(StringLookup.Lookup(653553196), Param1, Param2 ? StringLookup.Lookup(653553187) : string.Empty), RegexOptions.IgnoreCase);
+        mSourceExpression = new Regex(string.Format(StringLookup.Lookup(653553196), sourceField, limitRequired ? StringLookup.Lookup(653553187) : string.Empty), RegexOptions.IgnoreCase);
+        mTargetExpression = new Regex(string.Format(StringLookup.Lookup(653553196), targetField, limitRequired ? StringLookup.Lookup(653553187) : string.Empty), RegexOptions.IgnoreCase);
     }
 
     /// <summary> Gets if values are filled</summary>

@@ -52,18 +52,18 @@ internal class DgpSensorControl : DGPSensor
     protected ComboBox secondValueCombo;
 
     /// <summary>Creates form to edit sensor connections</summary>
-    /// <param name="Param0">Project failure log</param>
-    /// <param name="Param1">Initial project configuration data</param>
-    /// <param name="Param2">Type to be edited properly</param>
-    /// <param name="Param3">Project database command</param>
-    /// <param name="Param4">Project type maker</param>
-    /// <param name="Param5">Configured reresh fun</param>
-    public DgpSensorControl(IUdFailureLog Param0, Dictionary<string, int> Param1, string Param2, IDbCommand Param3, TypeMaker Param4, System.Action Param5)
-        : base(Param0, Param3, Param4, Param1, Param2)
+    /// <param name="failureLog">Project failure log</param>
+    /// <param name="configuration">Initial project configuration data</param>
+    /// <param name="typeName">Type to be edited properly</param>
+    /// <param name="command">Project database command</param>
+    /// <param name="typeMaker">Project type maker</param>
+    /// <param name="refreshItemGrid">Configured reresh fun</param>
+    public DgpSensorControl(IUdFailureLog failureLog, Dictionary<string, int> configuration, string typeName, IDbCommand command, TypeMaker typeMaker, System.Action refreshItemGrid)
+        : base(failureLog, command, typeMaker, configuration, typeName)
     {   
         InitializeComponent();
         // The refresh callback is stored after InitializeComponent has created the controls.
-        mRefreshItemGrid = Param5;
+        mRefreshItemGrid = refreshItemGrid;
     }
 
     /// <summary>Initialize controls of form</summary>
@@ -107,32 +107,32 @@ internal class DgpSensorControl : DGPSensor
     }
 
     /// <summary>Initializes combobox list of ids with perfectly defined values</summary>
-    private void PrepareItems(SourceKind Param0, ref ArrayList Param1)
+    private void PrepareItems(SourceKind kind, ref ArrayList items)
     {
-        Param1.Clear();
+        items.Clear();
         // The first query uses the value of one key field, and its first cell feeds the panel
         // query below. Res must have at least one row.
         string Command = string.Format(StringLookup.Lookup(653589694), mKeyFields[StringLookup.Lookup(653590308)]);
         List<object[]> Res = DBMgr.GetArray(mDbCommand, Command);
         int i;
 
-        if (Param0 == SourceKind.Outputs)
+        if (kind == SourceKind.Outputs)
         {
             // The output IDs are the fixed range 1 to 255, labelled with their own numbers, and no
             // database lookup is made for them.
             for (i = 1; i <= 255; ++i)
             {
                 LabeledId Entry = new LabeledId(i, i.ToString());
-                Param1.Add(Entry);
+                items.Add(Entry);
             }
             return;
         }
 
-        if (Param0 == SourceKind.PanelUsers)
+        if (kind == SourceKind.PanelUsers)
         {
             // For panel users the query is rebuilt from the kind name and the first query's
             // result. For any other kind the first query is run a second time.
-            Command = string.Format(StringLookup.Lookup(653589737), Param0.ToString(), Res[0][0]);
+            Command = string.Format(StringLookup.Lookup(653589737), kind.ToString(), Res[0][0]);
         }
         Res = DBMgr.GetArray(mDbCommand, Command);
 
@@ -141,24 +141,24 @@ internal class DgpSensorControl : DGPSensor
             // Each entry's label is the ID followed by a separator and the second column. The
             // first column must be an int.
             LabeledId Entry = new LabeledId((int)item[0], item[0].ToString() + StringLookup.Lookup(653587240) + item[1].ToString());
-            Param1.Add(Entry);
+            items.Add(Entry);
         }           
     }
 
     /// <summary>Local Panel Type</summary>
-    private void FirstTypeCombo_SelectedIndexChanged(object Param0, EventArgs Param1)
+    private void FirstTypeCombo_SelectedIndexChanged(object sender, EventArgs e)
     {
         // Until FillControls turns on event catching, any selection made during data binding is
         // forced back to Unused and the value combo is disabled.
         if(!mIsCmbEventsCatching)
         {
-            ((ComboBox)Param0).SelectedIndex = (int)SourceKind.Unused;
+            ((ComboBox)sender).SelectedIndex = (int)SourceKind.Unused;
             firstValueCombo.SelectedIndex = -1;
             firstValueCombo.Enabled = false;
             return;
         }
 
-        int Member = ((ComboBox)Param0).SelectedIndex;
+        int Member = ((ComboBox)sender).SelectedIndex;
         // Panel users and outputs load a fresh ID list. Reassigning DataSource through null makes
         // the combo rebind to the refilled list.
         if(Member < (int)SourceKind.Unused)
@@ -180,17 +180,17 @@ internal class DgpSensorControl : DGPSensor
     }
 
     /// <summary>Local Output Type</summary>
-    private void SecondTypeCombo_SelectedIndexChanged(object Param0, EventArgs Param1)
+    private void SecondTypeCombo_SelectedIndexChanged(object sender, EventArgs e)
     {
         if (!mIsCmbEventsCatching)
         {
-            ((ComboBox)Param0).SelectedIndex = (int)SourceKind.Unused;
+            ((ComboBox)sender).SelectedIndex = (int)SourceKind.Unused;
             secondValueCombo.SelectedIndex = -1;
             secondValueCombo.Enabled = false;
             return;
         }
 
-        int Member = ((ComboBox)Param0).SelectedIndex;
+        int Member = ((ComboBox)sender).SelectedIndex;
         if (Member < (int)SourceKind.Unused)
         {
             secondValueCombo.Enabled = true;
@@ -251,13 +251,13 @@ internal class DgpSensorControl : DGPSensor
     }
 
     /// <summary>Finds index of given combobox element for specified value, otherwise -1 if not found</summary>
-    private int FindComboItem(int Param0, ArrayList Param1)
+    private int FindComboItem(int id, ArrayList items)
     {
         int Index = 0;
 
-        foreach (LabeledId Item in Param1)
+        foreach (LabeledId Item in items)
         {
-            if (Item.GetId() == Param0)
+            if (Item.GetId() == id)
             {
                 return Index;
             }
@@ -426,14 +426,14 @@ internal class DgpSensorControl : DGPSensor
     }
 
     /// <summary>Restrictive key press for numbers</summary>
-    private void CmbNumberText_KeyPress(object sender, KeyPressEventArgs Param1)
+    private void CmbNumberText_KeyPress(object sender, KeyPressEventArgs e)
     {
         string CombIn = ((ComboBox)sender).Text;
         // Only digits and backspace are accepted, and a 0 cannot be the first character, so a
         // leading zero cannot be typed.
-        if ((!Char.IsDigit(Param1.KeyChar) && Param1.KeyChar != '\b') || (Param1.KeyChar == '0' && CombIn.Length == 0))
+        if ((!Char.IsDigit(e.KeyChar) && e.KeyChar != '\b') || (e.KeyChar == '0' && CombIn.Length == 0))
         {
-            Param1.Handled = true;
+            e.Handled = true;
         }
     }
 

@@ -13,10 +13,10 @@ internal sealed class SensorTableEditor : UITypeEditorDisplay
     private readonly IUdFailureLog FailureLog;
 
     /// <summary>Default constructor</summary>
-    /// <param name="Param0">Configured failure log</param> 
-    internal SensorTableEditor(IUdFailureLog Param0)
+    /// <param name="failureLog">Configured failure log</param> 
+    internal SensorTableEditor(IUdFailureLog failureLog)
     {
-        FailureLog = Param0;
+        FailureLog = failureLog;
     }
 
     /// <summary>Default value is supported</summary>
@@ -26,11 +26,11 @@ internal sealed class SensorTableEditor : UITypeEditorDisplay
     }
 
     /// <summary>Gets edit stype</summary>
-    /// <param name="Param0">Context object READ ARGS keys from it</param>
-    public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext Param0)
+    /// <param name="context">Context object READ ARGS keys from it</param>
+    public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
     {
         // Without a context there is no property to edit, so the grid offers no editor button.
-        if (Param0 == null)
+        if (context == null)
         {
             return UITypeEditorEditStyle.None;
         }
@@ -38,22 +38,22 @@ internal sealed class SensorTableEditor : UITypeEditorDisplay
     }
 
     /// <summary>Default edit value</summary>
-    /// <param name="Param0">Context object READ ARGS keys from it</param>
-    /// <param name="Param1">Service provider</param>
-    /// <param name="Param2">value which is editing</param>
+    /// <param name="context">Context object READ ARGS keys from it</param>
+    /// <param name="provider">Service provider</param>
+    /// <param name="value">value which is editing</param>
     [RefreshProperties(RefreshProperties.All)]
-    public override object EditValue(ITypeDescriptorContext Param0, IServiceProvider Param1, object Param2)
+    public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
     {
         // When the context, the service provider or the instance is missing, the base editor
         // handles the edit.
-        if (Param0 == null || Param1 == null || Param0.Instance == null)
+        if (context == null || provider == null || context.Instance == null)
         {
-            return base.EditValue(Param1, Param2);
+            return base.EditValue(provider, value);
         }
         // The casts assume that the grid is showing a PropBag with PropertySpecDescriptor entries;
         // any other type throws InvalidCastException.
-        PropBag CBag = (PropBag)Param0.Instance;
-        PropertySpecDescriptor Desc = (PropertySpecDescriptor)Param0.PropertyDescriptor;
+        PropBag CBag = (PropBag)context.Instance;
+        PropertySpecDescriptor Desc = (PropertySpecDescriptor)context.PropertyDescriptor;
 
         Dictionary<string, int> Pars = new Dictionary<string, int>();
         TTableData TableData = CBag.AdditionlData;
@@ -70,6 +70,6 @@ internal sealed class SensorTableEditor : UITypeEditorDisplay
         // unchanged.
         EntryForm.ShowDialog();
 
-        return Param2;
+        return value;
     }        
 }
