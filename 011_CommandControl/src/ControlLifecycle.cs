@@ -134,8 +134,8 @@ internal abstract class ControlLifecycle
 	private int Shutdown()
 	{
 		// The exchange makes cleanup run at most once across threads.
-		int num = Interlocked.Exchange(ref state, 3);
-		if (num != 3)
+		int previousState = Interlocked.Exchange(ref state, 3);
+		if (previousState != 3)
 		{
 			try
 			{
@@ -162,7 +162,7 @@ internal abstract class ControlLifecycle
 				}
 			}
 		}
-		return num;
+		return previousState;
 	}
 
 	internal void RequestCancel()

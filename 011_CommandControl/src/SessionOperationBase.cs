@@ -102,11 +102,11 @@ internal abstract class SessionOperationBase : ControlLifecycle
     {
         // GetAndSet swaps in null, so only the first detach closes and unsubscribes. Later calls
         // see null and do nothing.
-        var obj = this.displayState.GetAndSet(null);
-        if (obj != null)
+        var display = this.displayState.GetAndSet(null);
+        if (display != null)
         {
-            obj.Close();
-            obj.RemoveEnabledChanged(this.DeviceChanged);
+            display.Close();
+            display.RemoveEnabledChanged(this.DeviceChanged);
         }
     }
 

@@ -1095,30 +1095,30 @@ namespace EvteTix.CommandControl
                 return;
             }
 
-            // Entry/exit records are built as two ranges: 1..num, then 1001..devices. The numbers
+            // Entry/exit records are built as two ranges: 1..lowerEnd, then 1001..devices. The numbers
             // between those two ranges get no record at all.
             if (dev == ATSDevices.EntryExit)
             {
-                int num;
+                int lowerEnd;
                 switch (devices)
                 {
                     // Only these three device counts produce a non-empty lower range. For any
-                    // other count, num is 0 and the first AddRecords call adds nothing.
+                    // other count, lowerEnd is 0 and the first AddRecords call adds nothing.
                     case 0x4E8:
-                        num = 0x3d0;
+                        lowerEnd = 0x3d0;
                         break;
                     case 0x468:
-                        num = 0x1f0;
+                        lowerEnd = 0x1f0;
                         break;
                     case 0x428:
-                        num = 0xf0;
+                        lowerEnd = 0xf0;
                         break;
                     default:
-                        num = 0;
+                        lowerEnd = 0;
                         break;
                 }
 
-                AddRecords(statusDeviceData, 1, num, DBParams);
+                AddRecords(statusDeviceData, 1, lowerEnd, DBParams);
                 // 0x3E9 is 1001. If devices is below 1001, this loop adds nothing.
                 AddRecords(statusDeviceData, 0x3E9, devices, DBParams);
                 return;
