@@ -65,14 +65,14 @@ internal sealed class EntryListPanel : UserControl
             AddSelector(null, true);
             return;
         }
-        for (int num = 0; num < entries.Count; num++)
+        for (int i = 0; i < entries.Count; i++)
         {
-            bool flag = false;
-            if (num == entries.Count - 1)
+            bool isLast = false;
+            if (i == entries.Count - 1)
             {
-                flag = true;
+                isLast = true;
             }
-            AddSelector(entries[num], flag);
+            AddSelector(entries[i], isLast);
         }
     }
 
@@ -115,11 +115,11 @@ internal sealed class EntryListPanel : UserControl
         selector.firstActionRequested = RemoveSelector;
         selector.selectionChanging = OnSelectionChanging;
         ((EnumPairSelector)control).SetControlEnabled(5, false);
-        int num = pnTopNames.Controls.GetChildIndex(control);
-        num++;
+        int index = pnTopNames.Controls.GetChildIndex(control);
+        index++;
         // The new selector keeps control 5 only when it lands at the end. Example: with 3
         // selectors, inserting after index 2 gives index 3, the last of 4.
-        if (num == pnTopNames.Controls.Count - 1)
+        if (index == pnTopNames.Controls.Count - 1)
         {
             selector.SetControlEnabled(5, true);
         }
@@ -127,7 +127,7 @@ internal sealed class EntryListPanel : UserControl
         {
             selector.SetControlEnabled(5, false);
         }
-        pnTopNames.Controls.SetChildIndex(selector, num);
+        pnTopNames.Controls.SetChildIndex(selector, index);
         if (countChanged != null)
         {
             countChanged(false);
