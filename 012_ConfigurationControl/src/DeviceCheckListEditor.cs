@@ -74,25 +74,25 @@ internal sealed class DeviceCheckListEditor : DeviceListEditor
 			checkedListBox.SelectedValueChanged += OnSelectedValueChanged;
 			tableData = propBag.AdditionlData;
 			string commandText = string.Format(StringLookup.Lookup(653559526), propertyDescriptor.pSpec.Id, tableData.tableName, tableData.keyFieldName, tableData.keyValuesList[0]);
-			ArrayList list = DBMgr.GetSingleValuesArray(propBag.DBCommand, commandText);
+			ArrayList storedValues = DBMgr.GetSingleValuesArray(propBag.DBCommand, commandText);
 			// A stored value picks the query that includes the current device; a null value picks
 			// the plain query.
-			string commandText2 = ((list != null && list.Count > 0 && list[0] != DBNull.Value) ? string.Format(GetDeviceQuery(), propBag.PanelID, tableData.keyValuesList[0], propBag.PanelID, (int)list[0]) : string.Format(GetQueryFormat(), propBag.PanelID, tableData.keyValuesList[0]));
-			foreach (object[] item in DBMgr.GetArray(propBag.DBCommand, commandText2))
+			string deviceQuery = ((storedValues != null && storedValues.Count > 0 && storedValues[0] != DBNull.Value) ? string.Format(GetDeviceQuery(), propBag.PanelID, tableData.keyValuesList[0], propBag.PanelID, (int)storedValues[0]) : string.Format(GetQueryFormat(), propBag.PanelID, tableData.keyValuesList[0]));
+			foreach (object[] item in DBMgr.GetArray(propBag.DBCommand, deviceQuery))
 			{
 				UIDeviceData uIDeviceData = new UIDeviceData((int)item[0], (int)item[1], item[2].ToString());
-				int num = checkedListBox.Items.Add(uIDeviceData);
+				int itemIndex = checkedListBox.Items.Add(uIDeviceData);
 				// With an empty current value no item is pre-checked.
-				if (list == null || value.ToString().Equals(string.Empty))
+				if (storedValues == null || value.ToString().Equals(string.Empty))
 				{
 					continue;
 				}
-				for (int i = 0; i < list.Count; i++)
+				for (int i = 0; i < storedValues.Count; i++)
 				{
 					// Each pass compares one stored value, so every stored device is checked.
-					if (list[i] != DBNull.Value && (int)list[i] == uIDeviceData.Index)
+					if (storedValues[i] != DBNull.Value && (int)storedValues[i] == uIDeviceData.Index)
 					{
-						checkedListBox.SetItemCheckState(num, CheckState.Checked);
+						checkedListBox.SetItemCheckState(itemIndex, CheckState.Checked);
 					}
 				}
 			}

@@ -97,12 +97,12 @@ internal sealed class DeviceListEditor2 : UITypeEditorDisplay
         // ORDER_NUM counting from 1.
         string command = string.Format("DELETE FROM ALTERNATIVE_PTZ WHERE PTZ_ID={0}", ptzId);
         DBMgr.ModifyData(dbCommand, command);
-        int num = 1;
-        foreach (int item in selected)
+        int order = 1;
+        foreach (int deviceId in selected)
         {
-            command = string.Format("INSERT INTO ALTERNATIVE_PTZ (PTZ_ID,ORDER_NUM,DEVICE_ID) VALUES ({0}, {1}, {2})", ptzId, num, item);
+            command = string.Format("INSERT INTO ALTERNATIVE_PTZ (PTZ_ID,ORDER_NUM,DEVICE_ID) VALUES ({0}, {1}, {2})", ptzId, order, deviceId);
             DBMgr.ModifyData(dbCommand, command);
-            num++;
+            order++;
         }
     }
 

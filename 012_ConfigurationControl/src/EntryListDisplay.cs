@@ -144,17 +144,17 @@ internal abstract partial class EntryListDisplay : ZalvaRel.Configuration.UIType
 
 	internal void SaveDefaultMapping(IDbConnection connection, int panelId, int itemId)
 	{
-		int num = LookupIndex(connection, panelId, itemId);
-		Dictionary<int, ValidityPeriod> dictionary = QueryEntries(connection, panelId).ToDictionary(entry => entry.GetId());
+		int index = LookupIndex(connection, panelId, itemId);
+		Dictionary<int, ValidityPeriod> entries = QueryEntries(connection, panelId).ToDictionary(entry => entry.GetId());
 		// The default mapping applies only when a period with id 1 exists; otherwise nothing is
 		// written.
-		if (dictionary.ContainsKey(1))
+		if (entries.ContainsKey(1))
 		{
-			HashSet<int> hashSet = new HashSet<int>();
-			HashSet<int> hashSet2 = new HashSet<int>();
+			HashSet<int> previousIds = new HashSet<int>();
+			HashSet<int> selectedIds = new HashSet<int>();
 			// Starting from an empty previous set makes id 1 a pure addition.
-			hashSet2.Add(1);
-			SyncAssignments(connection, panelId, num, dictionary, hashSet, hashSet2);
+			selectedIds.Add(1);
+			SyncAssignments(connection, panelId, index, entries, previousIds, selectedIds);
 		}
 	}
 

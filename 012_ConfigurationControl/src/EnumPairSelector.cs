@@ -104,20 +104,20 @@ internal sealed class EnumPairSelector : UserControl
     {
         if (record != null)
         {
-            int num = -1;
-            // If the id is not found, num stays -1, the id box is cleared and the rest of the
+            int idIndex = -1;
+            // If the id is not found, idIndex stays -1, the id box is cleared and the rest of the
             // record is not applied.
-            num = this.IndexOfValue(this.idType, record.Id);
-            if (num > -1)
+            idIndex = this.IndexOfValue(this.idType, record.Id);
+            if (idIndex > -1)
             {
-                this.idComboBox.SelectedIndex = num;
+                this.idComboBox.SelectedIndex = idIndex;
             }
             else
             {
                 this.idComboBox.SelectedIndex = -1;
                 return;
             }
-            int index = this.monthTypes[num] != null ? this.IndexOfValue(this.monthTypes[num], record.Month) : -1;
+            int index = this.monthTypes[idIndex] != null ? this.IndexOfValue(this.monthTypes[idIndex], record.Month) : -1;
             if (index > -1)
             {
                 this.monthComboBox.SelectedIndex = index;
@@ -126,14 +126,14 @@ internal sealed class EnumPairSelector : UserControl
             {
                 this.monthComboBox.SelectedIndex = -1;
             }
-            if (this.dayLists[num] == null)
+            if (this.dayLists[idIndex] == null)
             {
                 this.dayComboBox.SelectedIndex = -1;
                 this.dayComboBox.Enabled = false;
             }
             else
             {
-                index = this.IndexOfItem(this.dayLists[num], record.Day);
+                index = this.IndexOfItem(this.dayLists[idIndex], record.Day);
                 if (index > -1)
                 {
                     this.dayComboBox.SelectedIndex = index;
@@ -181,13 +181,13 @@ internal sealed class EnumPairSelector : UserControl
 
     private int IndexOfItem(System.Collections.Generic.List<ItemData> items, int value)
     {
-        int num = -1;
+        int index = -1;
         foreach (ItemData itemData in items)
         {
-            num++;
+            index++;
             if (itemData.index == value)
             {
-                return num;
+                return index;
             }
         }
         return -1;
