@@ -301,7 +301,7 @@ namespace EvteTix.ConfigurationControl
 				}
 				// The linked setting is applied only after the time-frame and schedule checks below
 				// have all passed.
-				bool flag = true;
+				bool valid = true;
 				using (TimeFrameValidator timeFrameValidator = new TimeFrameValidator(this.currentCommand, propertyDescryptor, this.panelId, schedule))
 				{
 					if (!timeFrameValidator.ValidateTimeFrameChange(newValue))
@@ -316,18 +316,18 @@ namespace EvteTix.ConfigurationControl
 					{
 						return false;
 					}
-					// Once flag is false, the && short-circuit skips the remaining validators.
+					// Once valid is false, the && short-circuit skips the remaining validators.
 					// Only the first failing one among these reports.
-					flag = flag && timeFrameValidator.ValidateEmptyTimeFrame(newValue);
-					flag = flag && timeFrameValidator.ValidateDayDisable(newValue);
+					valid = valid && timeFrameValidator.ValidateEmptyTimeFrame(newValue);
+					valid = valid && timeFrameValidator.ValidateDayDisable(newValue);
 				}
 				using (ScheduleValidator scheduleValidator = new ScheduleValidator(this.currentCommand, propertyDescryptor, selected, schedule))
 				{
-					flag = flag && scheduleValidator.ValidateChange(newValue);
+					valid = valid && scheduleValidator.ValidateChange(newValue);
 				}
-				// The empty-time-frame, day-disable and schedule checks are collected into flag
+				// The empty-time-frame, day-disable and schedule checks are collected into valid
 				// and rejected together here, after all the validator objects are disposed.
-				if (!flag)
+				if (!valid)
 				{
 					return false;
 				}
@@ -879,12 +879,12 @@ namespace EvteTix.ConfigurationControl
 		/// </summary>
 		private static ulong NextUInt64()
 		{
-			byte[] array = new byte[8];
+			byte[] bytes = new byte[8];
 			using (RandomNumberGenerator generator = RandomNumberGenerator.Create())
 			{
-				generator.GetBytes(array);
+				generator.GetBytes(bytes);
 			}
-			return BitConverter.ToUInt64(array, 0);
+			return BitConverter.ToUInt64(bytes, 0);
 		}
 
 		private static string GetNewItemName(DeviceLocation deviceLocation, int itemNo, string deviceType)
@@ -1165,15 +1165,15 @@ namespace EvteTix.ConfigurationControl
 			foreach (ValidationRule validationRule in rules)
 			{
 				string sql = validationRule.sql;
-				int num = SqlCommandBuilder.IsStrOfParamType(sql);
-				if (num != 0)
+				int parameterCount = SqlCommandBuilder.IsStrOfParamType(sql);
+				if (parameterCount != 0)
 				{
-					object[] array = new object[num];
-					for (int i = 0; i < array.Length; i++)
+					object[] parameters = new object[parameterCount];
+					for (int i = 0; i < parameters.Length; i++)
 					{
-						array[i] = key;
+						parameters[i] = key;
 					}
-					SqlCommandBuilder.SetParams(ref sql, array);
+					SqlCommandBuilder.SetParams(ref sql, parameters);
 				}
 				ArrayList singleValuesArray = DBMgr.GetSingleValuesArray(this.currentCommand, sql);
 				switch (validationRule.relation)
@@ -1181,10 +1181,10 @@ namespace EvteTix.ConfigurationControl
 					case CompSign.Less:
 					{
 						int? result = validationRule.result;
-						int num2 = singleValuesArray.Count;
+						int count = singleValuesArray.Count;
 						// A null rule result makes the lifted comparison false, so the rule never
 						// fires.
-						if (num2 < result)
+						if (count < result)
 						{
 							return CultureResources.GetString(validationRule.text);
 						}
@@ -1193,8 +1193,8 @@ namespace EvteTix.ConfigurationControl
 					case CompSign.Equal:
 					{
 						int? result = validationRule.result;
-						int num3 = singleValuesArray.Count;
-						if (num3 == result)
+						int count = singleValuesArray.Count;
+						if (count == result)
 						{
 							return CultureResources.GetString(validationRule.text);
 						}
@@ -1203,8 +1203,8 @@ namespace EvteTix.ConfigurationControl
 					case CompSign.Greater:
 					{
 						int? result = validationRule.result;
-						int num4 = singleValuesArray.Count;
-						if (num4 > result)
+						int count = singleValuesArray.Count;
+						if (count > result)
 						{
 							return CultureResources.GetString(validationRule.text);
 						}
