@@ -58,12 +58,12 @@ internal sealed class SliderMenuItem
 		{
 			item.Text = trackBarValueText;
 		}
-		foreach (TrackBar item2 in GetLiveTargets<TrackBar>(trackBars))
+		foreach (TrackBar trackBar in GetLiveTargets<TrackBar>(trackBars))
 		{
 			// The dragged bar already has this value, so setting it again is skipped.
-			if ((object)item2 != sender)
+			if ((object)trackBar != sender)
 			{
-				item2.Value = trackBarValue;
+				trackBar.Value = trackBarValue;
 			}
 		}
 	}

@@ -1453,9 +1453,9 @@ namespace EvteTix.CommandControl
             // returns before the grid is touched.
             currentEntity = dev;
 
-            var sDData2 = this.GetStatusDeviceDataByDevice(dev);
+            var entityData = this.GetStatusDeviceDataByDevice(dev);
 
-            if (sDData2 == null)
+            if (entityData == null)
             {
                 return;
             }
@@ -1464,7 +1464,7 @@ namespace EvteTix.CommandControl
             // each status shown.
             currentDataGrid.InitControl(true);
             currentDataGrid.AddTextColumn(CultureResources.GetString(StringResolver.GetString(1527006456)), StringResolver.GetString(1527006343));
-            foreach (StatusData statusData in sDData2.DeviceStatusList)
+            foreach (StatusData statusData in entityData.DeviceStatusList)
             {
                 if (statusData.Show)
                 {
@@ -1473,13 +1473,13 @@ namespace EvteTix.CommandControl
             }
 
             var statusS = new List<int>();
-            if (sDData2.DeviceList == null)
+            if (entityData.DeviceList == null)
             {
                 return;
             }
 
             var values = new List<int>();
-            foreach (var deviceData in sDData2.DeviceList)
+            foreach (var deviceData in entityData.DeviceList)
             {
                 // In ByEntity mode a record is shown only when it lies inside the min..max range
                 // and, if locations are selected, inside one of them.
@@ -1510,7 +1510,7 @@ namespace EvteTix.CommandControl
 
                     if (deviceData.Show)
                     {
-                        currentDataGrid.AddImageRow(this.FormatRecord(deviceData, sDData2.LocationList), deviceData.Index);
+                        currentDataGrid.AddImageRow(this.FormatRecord(deviceData, entityData.LocationList), deviceData.Index);
                     }
                 }
                 else if (resetEntity == ViewMode.ByList)
@@ -1518,7 +1518,7 @@ namespace EvteTix.CommandControl
                     if (deviceData.Enable)
                     {
                         deviceData.Show = true;
-                        currentDataGrid.AddImageRow(this.FormatRecord(deviceData, sDData2.LocationList), deviceData.Index);
+                        currentDataGrid.AddImageRow(this.FormatRecord(deviceData, entityData.LocationList), deviceData.Index);
                     }
                     else
                     {
@@ -1528,7 +1528,7 @@ namespace EvteTix.CommandControl
                 else if (resetEntity == ViewMode.ByListAndEntity)
                 {
                     deviceData.Show = true;
-                    currentDataGrid.AddImageRow(this.FormatRecord(deviceData, sDData2.LocationList), deviceData.Index);
+                    currentDataGrid.AddImageRow(this.FormatRecord(deviceData, entityData.LocationList), deviceData.Index);
                 }
 
                 // Only the indexes of shown rows are reported to the handler, so commands and
