@@ -84,25 +84,25 @@ internal sealed partial class DataEditDialog : Form
         this.ctrlId = id;
         this.armType = type;
 
-        TypeMapping e1 = new TypeMapping();
-        e1.elementType = TM.GetDefType("_s1");
+        TypeMapping mapping = new TypeMapping();
+        mapping.elementType = TM.GetDefType("_s1");
 
-        var srcTypes = (int[])Enum.GetValues(e1.elementType);
+        var srcTypes = (int[])Enum.GetValues(mapping.elementType);
 
-        e1.parameterTypes = new Type[srcTypes.Length];
+        mapping.parameterTypes = new Type[srcTypes.Length];
         // Each enum value is turned into a type through its EventSrcType name, so both enums must
         // share the same numeric values.
         for (int i = 0; i < srcTypes.Length; i++)
         {
-            e1.parameterTypes[i] = TM.GetDefType(Enum.GetName(typeof(EventSrcType), srcTypes[i]));
+            mapping.parameterTypes[i] = TM.GetDefType(Enum.GetName(typeof(EventSrcType), srcTypes[i]));
         }
-        e1.returnType = TM.GetDefType("s7");
+        mapping.returnType = TM.GetDefType("s7");
 
-        e1.itemLists = this.GetParams(e1.parameterTypes);
+        mapping.itemLists = this.GetParams(mapping.parameterTypes);
 
         // The panel reports count changes back, so the OK button is enabled only while the panel
         // allows it.
-        Arm = new EntryListPanel(objCmd, e1, this.ReadParams()) { countChanged = new EntryListPanel.CountChangedHandler(this.SetOkButtonEnabled) };
+        Arm = new EntryListPanel(objCmd, mapping, this.ReadParams()) { countChanged = new EntryListPanel.CountChangedHandler(this.SetOkButtonEnabled) };
 
         this.panel2.Controls.Add(Arm);
         Arm.Dock = System.Windows.Forms.DockStyle.Fill;

@@ -78,9 +78,9 @@ internal sealed class IdLookup : IDisposable
 		}
 		this.AddFilterParameters(name, value);
 		this.command.CommandText = string.Format(StringLookup.Lookup(653533979), string.Join(StringLookup.Lookup(653534089), list));
-		using (IDataReader dataReader2 = this.command.ExecuteReader())
+		using (IDataReader dataReader = this.command.ExecuteReader())
 		{
-			return dataReader2.Read();
+			return dataReader.Read();
 		}
 	}
 

@@ -101,7 +101,7 @@ internal sealed class ScheduleBuilder2
 			actionInfos.Add(CreateActionInfo(FunctionType.Function36));
 			actionInfos.Add(CreateDoorActionInfo(command, panelId));
 		}
-		return actionInfos.ToDictionary((ActionInfo e1) => e1.Id);
+		return actionInfos.ToDictionary((ActionInfo item) => item.Id);
 	}
 
 	private ActionInfo CreateActionInfo(FunctionType functionType)
@@ -118,13 +118,13 @@ internal sealed class ScheduleBuilder2
 		List<ItemData> e;
 		if ((e = FunctionAreaMapper.GetItemsForFunction(deviceList, functionType, true)) != null)
 		{
-			actionInfo.Param1 = e.ToDictionary((ItemData e1) => e1.ItemValue, (ItemData e1) => e1.ItemName);
+			actionInfo.Param1 = e.ToDictionary((ItemData item) => item.ItemValue, (ItemData item) => item.ItemName);
 			actionInfo.SelectedParam1Max = (FunctionAreaMapper.IsSupported(functionType) ? actionInfo.Param1.Count : 1);
 		}
 		Dictionary<int, object> modes;
 		if ((modes = GetFunctionModes2().GetFunctionModes(functionType)) != null)
 		{
-			actionInfo.Param2 = modes.ToDictionary((KeyValuePair<int, object> e1) => e1.Key, (KeyValuePair<int, object> e1) => e1.Value.ToString());
+			actionInfo.Param2 = modes.ToDictionary((KeyValuePair<int, object> item) => item.Key, (KeyValuePair<int, object> item) => item.Value.ToString());
 			actionInfo.SelectedParam2Max = ((modes.Count > 0) ? 1 : 0);
 		}
 		if (DeviceFunctionMap.IsSecondaryDevice(functionType))

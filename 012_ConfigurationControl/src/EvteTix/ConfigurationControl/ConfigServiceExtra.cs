@@ -705,10 +705,10 @@ namespace EvteTix.ConfigurationControl
 				{
 					// A missing board address becomes 0. Both derived lines are then 0.
 					dataReader.Read();
-					int ordinal = dataReader.GetOrdinal("IOB_BoardAddress");
-					int ordinal2 = dataReader.GetOrdinal("IOB_Inputs");
-					boardAddress = (dataReader.IsDBNull(ordinal) ? 0 : dataReader.GetInt32(ordinal));
-					inputs = dataReader.GetInt32(ordinal2);
+					int boardAddressOrdinal = dataReader.GetOrdinal("IOB_BoardAddress");
+					int inputsOrdinal = dataReader.GetOrdinal("IOB_Inputs");
+					boardAddress = (dataReader.IsDBNull(boardAddressOrdinal) ? 0 : dataReader.GetInt32(boardAddressOrdinal));
+					inputs = dataReader.GetInt32(inputsOrdinal);
 				}
 				List<long> list = new List<long>();
 				list.Add((long)itemId);
