@@ -154,11 +154,11 @@ internal abstract class ControlLifecycle
 			{
 				OnDispose();
 			}
-			catch (ObjectDisposedException ex2)
+			catch (ObjectDisposedException disposedException)
 			{
 				if (GetLog().LogOn)
 				{
-					GetLog().Write(string.Format(StringResolver.GetString(1527020472), ex2));
+					GetLog().Write(string.Format(StringResolver.GetString(1527020472), disposedException));
 				}
 			}
 		}
@@ -187,18 +187,18 @@ internal abstract class ControlLifecycle
 				ex = new OperationCanceledException(LocalizedResources.GetText009());
 			}
 		}
-		catch (ObjectDisposedException ex2)
+		catch (ObjectDisposedException disposedException)
 		{
 			if (GetLog().LogOn)
 			{
-				GetLog().Write(string.Format(StringResolver.GetString(1527020334), ex2));
+				GetLog().Write(string.Format(StringResolver.GetString(1527020334), disposedException));
 			}
 		}
-		catch (Exception ex3)
+		catch (Exception exception)
 		{
 			if (GetLog().LogOn)
 			{
-				GetLog().Write(string.Format(StringResolver.GetString(1527019678), ex3));
+				GetLog().Write(string.Format(StringResolver.GetString(1527019678), exception));
 			}
 		}
 		Fail(ex);
