@@ -42,28 +42,28 @@ internal abstract class ControlLifecycle
 	internal void AddCompletedHandler(Action<ControlLifecycle, Exception> handler)
 	{
 		// Retries the compare-exchange until no other thread changed the handler list in between.
-		Action<ControlLifecycle, Exception> action = completed;
-		Action<ControlLifecycle, Exception> action2;
+		Action<ControlLifecycle, Exception> current = completed;
+		Action<ControlLifecycle, Exception> previous;
 		do
 		{
-			action2 = action;
-			Action<ControlLifecycle, Exception> action3 = (Action<ControlLifecycle, Exception>)Delegate.Combine(action2, handler);
-			action = Interlocked.CompareExchange(ref completed, action3, action2);
+			previous = current;
+			Action<ControlLifecycle, Exception> updated = (Action<ControlLifecycle, Exception>)Delegate.Combine(previous, handler);
+			current = Interlocked.CompareExchange(ref completed, updated, previous);
 		}
-		while (action != action2);
+		while (current != previous);
 	}
 
 	internal void RemoveCompletedHandler(Action<ControlLifecycle, Exception> handler)
 	{
-		Action<ControlLifecycle, Exception> action = completed;
-		Action<ControlLifecycle, Exception> action2;
+		Action<ControlLifecycle, Exception> current = completed;
+		Action<ControlLifecycle, Exception> previous;
 		do
 		{
-			action2 = action;
-			Action<ControlLifecycle, Exception> action3 = (Action<ControlLifecycle, Exception>)Delegate.Remove(action2, handler);
-			action = Interlocked.CompareExchange(ref completed, action3, action2);
+			previous = current;
+			Action<ControlLifecycle, Exception> updated = (Action<ControlLifecycle, Exception>)Delegate.Remove(previous, handler);
+			current = Interlocked.CompareExchange(ref completed, updated, previous);
 		}
-		while (action != action2);
+		while (current != previous);
 	}
 
 	protected IUdFailureLog GetLog()
@@ -134,8 +134,8 @@ internal abstract class ControlLifecycle
 	private int Shutdown()
 	{
 		// The exchange makes cleanup run at most once across threads.
-		int num = Interlocked.Exchange(ref state, 3);
-		if (num != 3)
+		int previousState = Interlocked.Exchange(ref state, 3);
+		if (previousState != 3)
 		{
 			try
 			{
@@ -154,15 +154,15 @@ internal abstract class ControlLifecycle
 			{
 				OnDispose();
 			}
-			catch (ObjectDisposedException ex2)
+			catch (ObjectDisposedException disposedException)
 			{
 				if (GetLog().LogOn)
 				{
-					GetLog().Write(string.Format(StringResolver.GetString(1527020472), ex2));
+					GetLog().Write(string.Format(StringResolver.GetString(1527020472), disposedException));
 				}
 			}
 		}
-		return num;
+		return previousState;
 	}
 
 	internal void RequestCancel()
@@ -187,18 +187,18 @@ internal abstract class ControlLifecycle
 				ex = new OperationCanceledException(LocalizedResources.GetText009());
 			}
 		}
-		catch (ObjectDisposedException ex2)
+		catch (ObjectDisposedException disposedException)
 		{
 			if (GetLog().LogOn)
 			{
-				GetLog().Write(string.Format(StringResolver.GetString(1527020334), ex2));
+				GetLog().Write(string.Format(StringResolver.GetString(1527020334), disposedException));
 			}
 		}
-		catch (Exception ex3)
+		catch (Exception exception)
 		{
 			if (GetLog().LogOn)
 			{
-				GetLog().Write(string.Format(StringResolver.GetString(1527019678), ex3));
+				GetLog().Write(string.Format(StringResolver.GetString(1527019678), exception));
 			}
 		}
 		Fail(ex);

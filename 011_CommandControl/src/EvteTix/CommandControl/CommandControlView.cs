@@ -687,14 +687,14 @@ namespace EvteTix.CommandControl
             sDData.LocationList = new List<LocationData>();
             // Locations are copied from the current entity's data by id, and the copies keep their
             // full bounds.
-            StatusDeviceData sDData2 = GetStatusDeviceDataByDevice(currentEntity);
+            StatusDeviceData entityData = GetStatusDeviceDataByDevice(currentEntity);
             foreach (LocationItemData locItem in locs)
             {
-                foreach (var value2 in sDData2.LocationList)
+                foreach (var location in entityData.LocationList)
                 {
-                    if (locItem.Id == value2.Id)
+                    if (locItem.Id == location.Id)
                     {
-                        sDData.LocationList.Add(value2);
+                        sDData.LocationList.Add(location);
                     }
                 }
             }
@@ -1095,30 +1095,30 @@ namespace EvteTix.CommandControl
                 return;
             }
 
-            // Entry/exit records are built as two ranges: 1..num, then 1001..devices. The numbers
+            // Entry/exit records are built as two ranges: 1..lowerEnd, then 1001..devices. The numbers
             // between those two ranges get no record at all.
             if (dev == ATSDevices.EntryExit)
             {
-                int num;
+                int lowerEnd;
                 switch (devices)
                 {
                     // Only these three device counts produce a non-empty lower range. For any
-                    // other count, num is 0 and the first AddRecords call adds nothing.
+                    // other count, lowerEnd is 0 and the first AddRecords call adds nothing.
                     case 0x4E8:
-                        num = 0x3d0;
+                        lowerEnd = 0x3d0;
                         break;
                     case 0x468:
-                        num = 0x1f0;
+                        lowerEnd = 0x1f0;
                         break;
                     case 0x428:
-                        num = 0xf0;
+                        lowerEnd = 0xf0;
                         break;
                     default:
-                        num = 0;
+                        lowerEnd = 0;
                         break;
                 }
 
-                AddRecords(statusDeviceData, 1, num, DBParams);
+                AddRecords(statusDeviceData, 1, lowerEnd, DBParams);
                 // 0x3E9 is 1001. If devices is below 1001, this loop adds nothing.
                 AddRecords(statusDeviceData, 0x3E9, devices, DBParams);
                 return;
@@ -1453,9 +1453,9 @@ namespace EvteTix.CommandControl
             // returns before the grid is touched.
             currentEntity = dev;
 
-            var sDData2 = this.GetStatusDeviceDataByDevice(dev);
+            var entityData = this.GetStatusDeviceDataByDevice(dev);
 
-            if (sDData2 == null)
+            if (entityData == null)
             {
                 return;
             }
@@ -1464,7 +1464,7 @@ namespace EvteTix.CommandControl
             // each status shown.
             currentDataGrid.InitControl(true);
             currentDataGrid.AddTextColumn(CultureResources.GetString(StringResolver.GetString(1527006456)), StringResolver.GetString(1527006343));
-            foreach (StatusData statusData in sDData2.DeviceStatusList)
+            foreach (StatusData statusData in entityData.DeviceStatusList)
             {
                 if (statusData.Show)
                 {
@@ -1473,13 +1473,13 @@ namespace EvteTix.CommandControl
             }
 
             var statusS = new List<int>();
-            if (sDData2.DeviceList == null)
+            if (entityData.DeviceList == null)
             {
                 return;
             }
 
             var values = new List<int>();
-            foreach (var deviceData in sDData2.DeviceList)
+            foreach (var deviceData in entityData.DeviceList)
             {
                 // In ByEntity mode a record is shown only when it lies inside the min..max range
                 // and, if locations are selected, inside one of them.
@@ -1510,7 +1510,7 @@ namespace EvteTix.CommandControl
 
                     if (deviceData.Show)
                     {
-                        currentDataGrid.AddImageRow(this.FormatRecord(deviceData, sDData2.LocationList), deviceData.Index);
+                        currentDataGrid.AddImageRow(this.FormatRecord(deviceData, entityData.LocationList), deviceData.Index);
                     }
                 }
                 else if (resetEntity == ViewMode.ByList)
@@ -1518,7 +1518,7 @@ namespace EvteTix.CommandControl
                     if (deviceData.Enable)
                     {
                         deviceData.Show = true;
-                        currentDataGrid.AddImageRow(this.FormatRecord(deviceData, sDData2.LocationList), deviceData.Index);
+                        currentDataGrid.AddImageRow(this.FormatRecord(deviceData, entityData.LocationList), deviceData.Index);
                     }
                     else
                     {
@@ -1528,7 +1528,7 @@ namespace EvteTix.CommandControl
                 else if (resetEntity == ViewMode.ByListAndEntity)
                 {
                     deviceData.Show = true;
-                    currentDataGrid.AddImageRow(this.FormatRecord(deviceData, sDData2.LocationList), deviceData.Index);
+                    currentDataGrid.AddImageRow(this.FormatRecord(deviceData, entityData.LocationList), deviceData.Index);
                 }
 
                 // Only the indexes of shown rows are reported to the handler, so commands and
