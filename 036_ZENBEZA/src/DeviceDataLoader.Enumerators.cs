@@ -1,4 +1,4 @@
-// Joined from DeviceDataLoader.2.cs (its GetDevices/GetAccessRecords): the two readers DeviceDataLoader.cs's
+// Joined from DeviceDataLoader.TransactionQueries.cs (its GetDevices/GetAccessRecords): the two readers DeviceDataLoader.cs's
 // GetDevices and GetAccessRecords hand out, on the editor's command's connection.
 using System.Collections;
 using System.Collections.Generic;

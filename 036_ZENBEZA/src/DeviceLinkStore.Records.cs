@@ -1,4 +1,4 @@
-// Joined from DeviceLinkStore.2.cs (its GetDevices/GetLinkedRecords): the devices and records DeviceMappingEditor's
+// Joined from DeviceLinkStore.TransactionQueries.cs (its GetDevices/GetLinkedRecords): the devices and records DeviceMappingEditor's
 // EditValue asks DeviceLinkStore for, on the editor's command's connection.
 using System;
 using System.Collections.Generic;

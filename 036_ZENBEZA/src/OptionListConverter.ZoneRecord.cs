@@ -5,7 +5,7 @@ using ZalvaRel.Extensions;
 /// <summary>
 /// OptionListConverter's halves its own files call but don't hold, written from their calls: ZoneRecord's
 /// accessors (the names ConflictChecker calls them by) and Load (the panel's loop points from TBL_LPDC_LP_LINK),
-/// and OptionQueryState, the state QueryOptions (OptionListConverter.2.cs) matches records and devices with.
+/// and OptionQueryState, the state QueryOptions (OptionListConverter.QueryOptions.cs) matches records and devices with.
 /// </summary>
 internal abstract partial class OptionListConverter
 {
