@@ -104,13 +104,13 @@ internal abstract class CommandContext
 
     internal abstract void ReceiveEventData();
 
-    internal abstract void __n6d4cfab0e0eb17776866eec4();
+    internal abstract void ShowCommandAndControl();
 
-    internal abstract void __n5ef121ab259d35be04124944();
+    internal abstract void ShowEventLog();
 
-    internal abstract void __n9dba3171684f5e96d8057773();
+    internal abstract void RunDiagnosticReport();
 
-    internal abstract void __n3d189637fd694a20bb46f54b(params object[] args);
+    internal abstract void PassThroughOperation(params object[] args);
 
     /// <summary>
     /// The diagnostics view, with the failure log and database the report is written with.

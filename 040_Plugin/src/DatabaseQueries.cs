@@ -398,18 +398,18 @@ internal sealed partial class DatabaseQueries : CommandContext, IUdDeviceEvents,
 
     // The icon command's job (IconCommand2, id 13: read and write rights, a connection): the command and
     // control view.
-    internal override void __n6d4cfab0e0eb17776866eec4() => ShowCommandControlView();
+    internal override void ShowCommandAndControl() => ShowCommandControlView();
 
     // The view command's job (ViewCommand, id 1: the event log upload right): the event log.
-    internal override void __n5ef121ab259d35be04124944() => ShowLogControl();
+    internal override void ShowEventLog() => ShowLogControl();
 
     // The scheduler's synchronous command (SyncCommand, id 100): the diagnostic report, of every report
     // section (the scheduler's report devices are chosen in its own diagnostics view).
-    internal override void __n9dba3171684f5e96d8057773() => ((IUdCommandAndControl)this).PerformCommandReport(DocumentType.Report);
+    internal override void RunDiagnosticReport() => ((IUdCommandAndControl)this).PerformCommandReport(DocumentType.Report);
 
     // The pass-through command (id 3141): a command and control operation as the host passes it on
     // (device type, command, devices, action, then its arguments).
-    internal override void __n3d189637fd694a20bb46f54b(params object[] args) =>
+    internal override void PassThroughOperation(params object[] args) =>
         ((IUdCommandAndControl)this).PerformOperation((int)args[0], (int)args[1], (int[])args[2], (int)args[3], args.Skip(4).ToArray());
 
     #endregion

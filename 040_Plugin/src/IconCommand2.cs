@@ -30,7 +30,7 @@ internal sealed class IconCommand2 : CommandBase, IUdCommandInfo
 
     internal override void Execute(CommandContext context, params object[] external)
     {
-        context.__n6d4cfab0e0eb17776866eec4();
+        context.ShowCommandAndControl();
     }
 
     protected override CommandCategory GetCategory()

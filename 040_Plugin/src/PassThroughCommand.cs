@@ -11,7 +11,7 @@ internal sealed class PassThroughCommand : CommandBase
 
     internal override void Execute(CommandContext context, params object[] external)
     {
-        context.__n3d189637fd694a20bb46f54b(external);
+        context.PassThroughOperation(external);
     }
 
     protected override CommandCategory GetCategory()

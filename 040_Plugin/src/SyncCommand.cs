@@ -39,7 +39,7 @@ internal sealed class SyncCommand : CommandBase, IUdCommandInfo
 
     internal override void Execute(CommandContext context, params object[] external)
     {
-        context.__n9dba3171684f5e96d8057773();
+        context.RunDiagnosticReport();
     }
 
     protected override CommandCategory GetCategory()

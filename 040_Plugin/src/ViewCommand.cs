@@ -30,7 +30,7 @@ internal sealed class ViewCommand : CommandBase, IUdCommandInfo
 
     internal override void Execute(CommandContext context, params object[] external)
     {
-        context.__n5ef121ab259d35be04124944();
+        context.ShowEventLog();
     }
 
     protected override CommandCategory GetCategory()
