@@ -240,7 +240,7 @@ internal abstract class CommandBase : DbCommandHolder
 	{
 	}
 
-	internal IDbCommand bdv()
+	internal IDbCommand GetDbCommand()
 	{
 		return GetCommand();
 	}
@@ -248,7 +248,7 @@ internal abstract class CommandBase : DbCommandHolder
 	/// <summary>
 	/// Sets the controller's record the command runs for (the parameter is added on first use).
 	/// </summary>
-	internal void aae(int panelId)
+	internal void SetPanelId(int panelId)
 	{
 		if (panelParameter == null)
 		{

@@ -10,7 +10,7 @@ internal abstract partial class PanelSyncOperation2
 		/// <summary>
 		/// The row's item or slot number.
 		/// </summary>
-		internal void aps(int index)
+		internal void SetIndex(int index)
 		{
 			this.indexParameter.Value = index;
 		}
@@ -18,54 +18,54 @@ internal abstract partial class PanelSyncOperation2
 
 	private sealed partial class ResetStatement
 	{
-		internal void apt()
+		internal void Execute()
 		{
-			this.bdv().ExecuteNonQuery();
+			this.GetDbCommand().ExecuteNonQuery();
 		}
 	}
 
 	private sealed partial class SlotUpdateCommand
 	{
-		internal void apz(int item) { this.itemParameter.Value = item; }
-		internal void aqa(int mode) { this.firstModeParameter.Value = mode; }
-		internal void aqb(int mode) { this.secondModeParameter.Value = mode; }
-		internal void apz(int? limit) { this.firstLimitParameter.Value = (object)limit ?? System.DBNull.Value; }
-		internal void aqa(int? limit) { this.secondLimitParameter.Value = (object)limit ?? System.DBNull.Value; }
+		internal void SetItem(int item) { this.itemParameter.Value = item; }
+		internal void SetFirstMode(int mode) { this.firstModeParameter.Value = mode; }
+		internal void SetSecondMode(int mode) { this.secondModeParameter.Value = mode; }
+		internal void SetFirstLimit(int? limit) { this.firstLimitParameter.Value = (object)limit ?? System.DBNull.Value; }
+		internal void SetSecondLimit(int? limit) { this.secondLimitParameter.Value = (object)limit ?? System.DBNull.Value; }
 
-		internal void aps()
+		internal void Execute()
 		{
-			this.bdv().ExecuteNonQuery();
+			this.GetDbCommand().ExecuteNonQuery();
 		}
 	}
 
 	private sealed partial class ItemStatusQuery
 	{
-		internal IDataReader aqc()
+		internal IDataReader ExecuteReader()
 		{
-			return this.bdv().ExecuteReader();
+			return this.GetDbCommand().ExecuteReader();
 		}
 	}
 
 	private sealed partial class ItemStoreCommand
 	{
-		internal void aqj(int type) { this.itemParameter.Value = type; }
-		internal void aqk(int value) { this.ownerParameter.Value = value; }
-		internal void aqk(bool groupStart) { this.groupStartParameter.Value = groupStart; }
-		internal void aqj(bool groupContinued) { this.groupContinuedParameter.Value = groupContinued; }
-		internal void aql(int area) { this.areaParameter.Value = area; }
-		internal void aqm(int optional) { this.optionalParameter.Value = optional; }
+		internal void SetItemType(int type) { this.itemParameter.Value = type; }
+		internal void SetOwner(int value) { this.ownerParameter.Value = value; }
+		internal void SetGroupStart(bool groupStart) { this.groupStartParameter.Value = groupStart; }
+		internal void SetGroupContinued(bool groupContinued) { this.groupContinuedParameter.Value = groupContinued; }
+		internal void SetArea(int area) { this.areaParameter.Value = area; }
+		internal void SetOptional(int optional) { this.optionalParameter.Value = optional; }
 
-		internal void aps()
+		internal void Execute()
 		{
-			this.bdv().ExecuteNonQuery();
+			this.GetDbCommand().ExecuteNonQuery();
 		}
 	}
 
 	private sealed partial class ItemPropertyQuery
 	{
-		internal IDataReader aqn()
+		internal IDataReader ExecuteReader()
 		{
-			return this.bdv().ExecuteReader();
+			return this.GetDbCommand().ExecuteReader();
 		}
 	}
 }

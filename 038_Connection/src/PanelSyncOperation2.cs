@@ -86,8 +86,8 @@ internal abstract partial class PanelSyncOperation2(
         // rejected reply leaves stored rows as they were.
         using (PanelSyncOperation2.ResetStatement reset = new(GetDbConnection()))
         {
-            reset.aae(GetPanelId());
-            reset.apt();
+            reset.SetPanelId(GetPanelId());
+            reset.Execute();
         }
         HandleResponse(response);
         StoreItems(response);
@@ -150,8 +150,8 @@ internal abstract partial class PanelSyncOperation2(
     {
         using (PanelSyncOperation2.ItemPropertyQuery query = new(GetDbConnection()))
         {
-            query.aae(GetPanelId());
-            using (IDataReader reader = query.aqn())
+            query.SetPanelId(GetPanelId());
+            using (IDataReader reader = query.ExecuteReader())
             {
                 string optionalKey;
                 int indexOrdinal = reader.GetOrdinal(StringResolver.Lookup(1061030441));
@@ -237,8 +237,8 @@ internal abstract partial class PanelSyncOperation2(
     {
         using (PanelSyncOperation2.ItemStatusQuery query = new(GetDbConnection()))
         {
-            query.aae(GetPanelId());
-            using (IDataReader reader = query.aqc())
+            query.SetPanelId(GetPanelId());
+            using (IDataReader reader = query.ExecuteReader())
             {
                 int item;
                 int indexOrdinal = reader.GetOrdinal(StringResolver.Lookup(1061030441));
@@ -266,14 +266,14 @@ internal abstract partial class PanelSyncOperation2(
     {
         using (PanelSyncOperation2.ItemStoreCommand command = new PanelSyncOperation2.ItemStoreCommand(GetDbConnection()))
         {
-            command.aae(GetPanelId());
+            command.SetPanelId(GetPanelId());
             for (int item = 1; item <= 32; ++item)
             {
                 int? type;
                 if ((type = (int?)message.GetProperty(StringResolver.Lookup(1061076824) + item.ToString(), 0, typeof(int))).HasValue)
                 {
-                    command.aps(item);
-                    command.aqj(type.Value);
+                    command.SetIndex(item);
+                    command.SetItemType(type.Value);
                     string valueKey = StringResolver.Lookup(1061076809) + item.ToString();
                     // An item that has a type but no value is reported through the error callback
                     // and skipped, and the loop moves on to the next item.
@@ -286,22 +286,22 @@ internal abstract partial class PanelSyncOperation2(
                     }
                     else
                     {
-                        command.aqk((int)message.GetProperty(valueKey, 0, typeof(int)));
-                        command.aqk((bool)message.GetProperty(StringResolver.Lookup(1061076880) + item.ToString(), 0, typeof(bool)));
-                        command.aqj((bool)message.GetProperty(StringResolver.Lookup(1061076878) + item.ToString(), 0, typeof(bool)));
-                        command.aql((int)message.GetProperty(StringResolver.Lookup(1061076920) + item.ToString(), 0, typeof(int)));
+                        command.SetOwner((int)message.GetProperty(valueKey, 0, typeof(int)));
+                        command.SetGroupStart((bool)message.GetProperty(StringResolver.Lookup(1061076880) + item.ToString(), 0, typeof(bool)));
+                        command.SetGroupContinued((bool)message.GetProperty(StringResolver.Lookup(1061076878) + item.ToString(), 0, typeof(bool)));
+                        command.SetArea((int)message.GetProperty(StringResolver.Lookup(1061076920) + item.ToString(), 0, typeof(int)));
                         // Reset to 0 before each row so an optional value from an earlier item is
                         // not carried into this one.
-                        command.aqm(0);
+                        command.SetOptional(0);
                         string optionalKey = StringResolver.Lookup(1061076985) + item.ToString();
                         if (message.GetPropertyStatus(optionalKey, 0) == PropertyStatus.Valid)
-                            command.aqm((int)message.GetProperty(optionalKey, 0, typeof(int)));
+                            command.SetOptional((int)message.GetProperty(optionalKey, 0, typeof(int)));
                         try
                         {
                             // A failed row is logged and reported with its item number, and the
                             // loop goes on, so one bad item does not stop the others from being
                             // stored.
-                            command.aps();
+                            command.Execute();
                         }
                         catch (Exception ex)
                         {
@@ -320,7 +320,7 @@ internal abstract partial class PanelSyncOperation2(
     {
         using (PanelSyncOperation2.SlotUpdateCommand command = new PanelSyncOperation2.SlotUpdateCommand(GetDbConnection(), targetId))
         {
-            command.aae(GetPanelId());
+            command.SetPanelId(GetPanelId());
             for (int slot = 1; slot <= 16; ++slot)
             {
                 int? item;
@@ -334,19 +334,19 @@ internal abstract partial class PanelSyncOperation2(
                     int? firstLimit = (int?)message.GetProperty(firstKey + slot.ToString(), 0, typeof(int));
                     string secondKey = secondMode == 0 ? StringResolver.Lookup(1061030159) : StringResolver.Lookup(1061109916);
                     int? secondLimit = (int?)message.GetProperty(secondKey + slot.ToString(), 0, typeof(int));
-                    command.aps(slot);
-                    command.apz(item.Value);
+                    command.SetIndex(slot);
+                    command.SetItem(item.Value);
                     // A missing limit is stored as mode 2, which ApplyLimit reads back as "no
                     // value".
-                    command.aqa(firstLimit.HasValue ? firstMode : 2);
-                    command.aqb(secondLimit.HasValue ? secondMode : 2);
-                    command.apz(firstLimit);
-                    command.aqa(secondLimit);
+                    command.SetFirstMode(firstLimit.HasValue ? firstMode : 2);
+                    command.SetSecondMode(secondLimit.HasValue ? secondMode : 2);
+                    command.SetFirstLimit(firstLimit);
+                    command.SetSecondLimit(secondLimit);
                     try
                     {
                         // A failed slot is logged and reported with its slot number, and the
                         // remaining slots are still written.
-                        command.aps();
+                        command.Execute();
                     }
                     catch (Exception ex)
                     {
@@ -370,10 +370,10 @@ internal abstract partial class PanelSyncOperation2(
         internal IndexedCommandBase(IDbConnection dbConnection)
             : base(dbConnection)
         {
-            this.indexParameter = this.bdv().CreateParameter();
+            this.indexParameter = this.GetDbCommand().CreateParameter();
             this.indexParameter.ParameterName = StringResolver.Lookup(1061051366);
             this.indexParameter.DbType = DbType.Int32;
-            this.bdv().Parameters.Add((object) this.indexParameter);
+            this.GetDbCommand().Parameters.Add((object) this.indexParameter);
         }
     }
 
@@ -382,8 +382,8 @@ internal abstract partial class PanelSyncOperation2(
         internal ResetStatement(IDbConnection dbConnection)
             : base(dbConnection)
         {
-            this.bdv().CommandText = StringResolver.Lookup(1061075904);
-            this.bdv().Prepare();
+            this.GetDbCommand().CommandText = StringResolver.Lookup(1061075904);
+            this.GetDbCommand().Prepare();
         }
     }
 
@@ -400,16 +400,16 @@ internal abstract partial class PanelSyncOperation2(
         {
             // The target parameter gets its value once here; it stays fixed for every row this
             // command writes.
-            IDbDataParameter targetParameter = this.bdv().CreateParameter();
+            IDbDataParameter targetParameter = this.GetDbCommand().CreateParameter();
             targetParameter.ParameterName = StringResolver.Lookup(1061051233);
             targetParameter.DbType = DbType.Int32;
             targetParameter.Value = (object) targetId;
-            this.bdv().Parameters.Add((object) targetParameter);
-            this.itemParameter = this.bdv().CreateParameter();
-            this.firstModeParameter = this.bdv().CreateParameter();
-            this.secondModeParameter = this.bdv().CreateParameter();
-            this.firstLimitParameter = this.bdv().CreateParameter();
-            this.secondLimitParameter = this.bdv().CreateParameter();
+            this.GetDbCommand().Parameters.Add((object) targetParameter);
+            this.itemParameter = this.GetDbCommand().CreateParameter();
+            this.firstModeParameter = this.GetDbCommand().CreateParameter();
+            this.secondModeParameter = this.GetDbCommand().CreateParameter();
+            this.firstLimitParameter = this.GetDbCommand().CreateParameter();
+            this.secondLimitParameter = this.GetDbCommand().CreateParameter();
             this.itemParameter.ParameterName = StringResolver.Lookup(1061031448);
             this.firstModeParameter.ParameterName = StringResolver.Lookup(1061034679);
             this.secondModeParameter.ParameterName = StringResolver.Lookup(1061034682);
@@ -420,13 +420,13 @@ internal abstract partial class PanelSyncOperation2(
             this.secondModeParameter.DbType = DbType.Int32;
             this.firstLimitParameter.DbType = DbType.Int32;
             this.secondLimitParameter.DbType = DbType.Int32;
-            this.bdv().Parameters.Add((object) this.itemParameter);
-            this.bdv().Parameters.Add((object) this.firstModeParameter);
-            this.bdv().Parameters.Add((object) this.secondModeParameter);
-            this.bdv().Parameters.Add((object) this.firstLimitParameter);
-            this.bdv().Parameters.Add((object) this.secondLimitParameter);
-            this.bdv().CommandText = StringResolver.Lookup(1061075995);
-            this.bdv().Prepare();
+            this.GetDbCommand().Parameters.Add((object) this.itemParameter);
+            this.GetDbCommand().Parameters.Add((object) this.firstModeParameter);
+            this.GetDbCommand().Parameters.Add((object) this.secondModeParameter);
+            this.GetDbCommand().Parameters.Add((object) this.firstLimitParameter);
+            this.GetDbCommand().Parameters.Add((object) this.secondLimitParameter);
+            this.GetDbCommand().CommandText = StringResolver.Lookup(1061075995);
+            this.GetDbCommand().Prepare();
         }
     }
 
@@ -435,8 +435,8 @@ internal abstract partial class PanelSyncOperation2(
         internal ItemStatusQuery(IDbConnection dbConnection)
             : base(dbConnection)
         {
-            this.bdv().CommandText = StringResolver.Lookup(1061076358);
-            this.bdv().Prepare();
+            this.GetDbCommand().CommandText = StringResolver.Lookup(1061076358);
+            this.GetDbCommand().Prepare();
         }
     }
 
@@ -452,12 +452,12 @@ internal abstract partial class PanelSyncOperation2(
         internal ItemStoreCommand(IDbConnection dbConnection)
             : base(dbConnection)
         {
-            this.itemParameter = this.bdv().CreateParameter();
-            this.ownerParameter = this.bdv().CreateParameter();
-            this.groupStartParameter = this.bdv().CreateParameter();
-            this.groupContinuedParameter = this.bdv().CreateParameter();
-            this.areaParameter = this.bdv().CreateParameter();
-            this.optionalParameter = this.bdv().CreateParameter();
+            this.itemParameter = this.GetDbCommand().CreateParameter();
+            this.ownerParameter = this.GetDbCommand().CreateParameter();
+            this.groupStartParameter = this.GetDbCommand().CreateParameter();
+            this.groupContinuedParameter = this.GetDbCommand().CreateParameter();
+            this.areaParameter = this.GetDbCommand().CreateParameter();
+            this.optionalParameter = this.GetDbCommand().CreateParameter();
             this.itemParameter.ParameterName = StringResolver.Lookup(1061031448);
             this.ownerParameter.ParameterName = StringResolver.Lookup(1061051233);
             this.groupStartParameter.ParameterName = StringResolver.Lookup(1061031534);
@@ -470,14 +470,14 @@ internal abstract partial class PanelSyncOperation2(
             this.groupContinuedParameter.DbType = DbType.Boolean;
             this.areaParameter.DbType = DbType.Int32;
             this.optionalParameter.DbType = DbType.Int32;
-            this.bdv().Parameters.Add((object) this.itemParameter);
-            this.bdv().Parameters.Add((object) this.ownerParameter);
-            this.bdv().Parameters.Add((object) this.groupStartParameter);
-            this.bdv().Parameters.Add((object) this.groupContinuedParameter);
-            this.bdv().Parameters.Add((object) this.areaParameter);
-            this.bdv().Parameters.Add((object) this.optionalParameter);
-            this.bdv().CommandText = StringResolver.Lookup(1061076179);
-            this.bdv().Prepare();
+            this.GetDbCommand().Parameters.Add((object) this.itemParameter);
+            this.GetDbCommand().Parameters.Add((object) this.ownerParameter);
+            this.GetDbCommand().Parameters.Add((object) this.groupStartParameter);
+            this.GetDbCommand().Parameters.Add((object) this.groupContinuedParameter);
+            this.GetDbCommand().Parameters.Add((object) this.areaParameter);
+            this.GetDbCommand().Parameters.Add((object) this.optionalParameter);
+            this.GetDbCommand().CommandText = StringResolver.Lookup(1061076179);
+            this.GetDbCommand().Prepare();
         }
     }
 
@@ -486,8 +486,8 @@ internal abstract partial class PanelSyncOperation2(
         internal ItemPropertyQuery(IDbConnection dbConnection)
             : base(dbConnection)
         {
-            this.bdv().CommandText = StringResolver.Lookup(1061076486);
-            this.bdv().Prepare();
+            this.GetDbCommand().CommandText = StringResolver.Lookup(1061076486);
+            this.GetDbCommand().Prepare();
         }
     }
 }
