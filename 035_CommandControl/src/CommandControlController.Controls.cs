@@ -369,7 +369,7 @@ namespace ZENBEZA.CommandControl
 
             public IDeviceInfo GetDeviceInfo(int index)
             {
-                return new DeviceViewModel(ZENBEZADevices.CameraDev, owner.cci(ZENBEZADevices.CameraDev)).GetDeviceInfo(index);
+                return new DeviceViewModel(ZENBEZADevices.CameraDev, owner.GetStatusDevice(ZENBEZADevices.CameraDev)).GetDeviceInfo(index);
             }
         }
 

@@ -54,7 +54,7 @@ internal static partial class DeviceTestReporter
     /// Adds the control's report to a diagnostic report: one line per tested input, with its
     /// number, whether it passed, the seconds it took and its caption.
     /// </summary>
-    internal static void bfy(InvertedWalkTestControl control, ZalvaRel.Html.Html html)
+    internal static void AddToReport(InvertedWalkTestControl control, ZalvaRel.Html.Html html)
     {
         var document = new XmlDocument();
         using (var stream = new MemoryStream(CreateReport(control)))

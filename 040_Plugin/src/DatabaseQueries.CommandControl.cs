@@ -213,7 +213,7 @@ internal sealed partial class DatabaseQueries : IUdCommandAndControl, IUdProgres
     {
         if (commandController == null)
             return;
-        StatusDeviceData areas = commandController.cci(ZENBEZADevices.AreasDev);
+        StatusDeviceData areas = commandController.GetStatusDevice(ZENBEZADevices.AreasDev);
         int[] indexes = areas == null || areas.DeviceList == null ? new int[0] : areas.DeviceList.Where(r => r.Enable).Select(r => r.Index).ToArray();
         ((IUdCommandAndControl)this).PerformOperation((int)ZENBEZADevices.AreasDev, (int)command, indexes, 0);
     }

@@ -884,7 +884,7 @@ namespace Tests.Zenbeza
         [Fact]
         public void ReportsPanelDateIsReadFromTheSession()
         {
-            Assert.Equal(panel.Time, controller.cch());
+            Assert.Equal(panel.Time, controller.GetPanelDateTime());
         }
 
         /// <summary>

@@ -155,7 +155,7 @@ namespace ZENBEZA.CommandControl
         /// <summary>
         /// The status device of this entity, or null when the panel has none.
         /// </summary>
-        public StatusDeviceData cci(ZENBEZADevices device)
+        public StatusDeviceData GetStatusDevice(ZENBEZADevices device)
         {
             return StatusDevices.FirstOrDefault(d => d.Id == (int)device);
         }
@@ -164,9 +164,9 @@ namespace ZENBEZA.CommandControl
         /// The flags of every configured record of the entity, read from the panel and keyed by the
         /// record's index; null when the entity has no records.
         /// </summary>
-        internal FilterByKeysDictionary ccg(ZENBEZADevices device)
+        internal FilterByKeysDictionary ReadRecordFlags(ZENBEZADevices device)
         {
-            StatusDeviceData data = cci(device);
+            StatusDeviceData data = GetStatusDevice(device);
             if (data == null || data.DeviceList == null)
             {
                 return null;
@@ -186,7 +186,7 @@ namespace ZENBEZA.CommandControl
         /// <summary>
         /// The status devices whose report element is among the requested ones.
         /// </summary>
-        internal StatusDeviceData[] ccg(DiagnosticReportElement reportElements)
+        internal StatusDeviceData[] GetReportDevices(DiagnosticReportElement reportElements)
         {
             return StatusDevices.Where(d => d.ReportId != 0 && ((long)reportElements & d.ReportId) == d.ReportId).ToArray();
         }
@@ -194,7 +194,7 @@ namespace ZENBEZA.CommandControl
         /// <summary>
         /// The panel's date and time, read from the command and control session (the report's panel date).
         /// </summary>
-        public DateTime cch()
+        public DateTime GetPanelDateTime()
         {
             return panelConnection.GetPanelDateTime();
         }
@@ -241,7 +241,7 @@ namespace ZENBEZA.CommandControl
 
             try
             {
-                FilterByKeysDictionary map = ccg(selectedDevice);
+                FilterByKeysDictionary map = ReadRecordFlags(selectedDevice);
                 if (map != null)
                 {
                     foreach (KeyValuePair<int, IDictionary<string, bool>> item in map)

@@ -120,7 +120,7 @@ namespace ZENBEZA.CommandControl
         {
             Dictionary<DiagnosticReportElement, string> rsult = new Dictionary<DiagnosticReportElement, string>();
 
-            foreach (var statusItem in CommandControlView.chm(deviceIdentifier, dbConnectionFactory, failureLog))
+            foreach (var statusItem in CommandControlView.LoadStatusDevices(deviceIdentifier, dbConnectionFactory, failureLog))
             {
                 // Dictionary.Add throws if two entries share a ReportId.
                 rsult.Add((DiagnosticReportElement)statusItem.ReportId, statusItem.Name);
@@ -144,7 +144,7 @@ namespace ZENBEZA.CommandControl
             // at or below 90.
             progress.Progress(90, CultureResources.GetString("Saving_reports_Progress_Message"));
 
-            foreach (var deviceItem in controller.ccg(reportElements))
+            foreach (var deviceItem in controller.GetReportDevices(reportElements))
             {
                 AddDeviceStatus(html, (ZENBEZA.Utilities.ZENBEZADevices)deviceItem.Id);
             }
@@ -223,7 +223,7 @@ namespace ZENBEZA.CommandControl
             // second Panel key.
             if(!deviceStates.ContainsKey(ZENBEZADevices.Panel))
             {
-                var zones = controller.ccg(ZENBEZADevices.Panel);
+                var zones = controller.ReadRecordFlags(ZENBEZADevices.Panel);
                 if (zones != null)
                 {
                     deviceStates.Add(ZENBEZADevices.Panel, zones);
@@ -239,7 +239,7 @@ namespace ZENBEZA.CommandControl
         private void ReadDeviceStates()
         {
             float num2 = 0.9f;
-            ZENBEZA.Utilities.StatusDeviceData[] array = controller.ccg(reportElements);
+            ZENBEZA.Utilities.StatusDeviceData[] array = controller.GetReportDevices(reportElements);
             var num3 = 1;
             // The divisor is one more than the device count, so the last device reports less than
             // the full share. With 3 devices the steps are 1/4, 2/4 and 3/4 of 90, giving 22, 45
@@ -252,10 +252,10 @@ namespace ZENBEZA.CommandControl
                     ZENBEZA.Utilities.ZENBEZADevices cppdevices = (ZENBEZA.Utilities.ZENBEZADevices)statusDeviceData.Id;
                     progress.Progress((int)((float)num3 / (float)num4 * 100f * num2), string.Format(CultureResources.GetString("Reading_the_status_for_Device_Progress_Message_0"), statusDeviceData.Name));
 
-                    FilterByKeysDictionary dictionary = controller.ccg(cppdevices);
+                    FilterByKeysDictionary dictionary = controller.ReadRecordFlags(cppdevices);
                     if (dictionary != null)
                     {
-                        // Add throws if ccg returns the same device Id twice.
+                        // Add throws if ReadRecordFlags returns the same device Id twice.
                         deviceStates.Add((ZENBEZA.Utilities.ZENBEZADevices)statusDeviceData.Id, dictionary);
                     }
                 }
@@ -266,13 +266,13 @@ namespace ZENBEZA.CommandControl
 
             if ((reportElements & DiagnosticReportElement.IsolatedZonesReport) == DiagnosticReportElement.IsolatedZonesReport)
             {
-                var sDeviceData = controller.cci(ZENBEZA.Utilities.ZENBEZADevices.Panel);
+                var sDeviceData = controller.GetStatusDevice(ZENBEZA.Utilities.ZENBEZADevices.Panel);
 
                 // Panel may already be cached from the loop above. Add would throw on a duplicate
                 // key, so it is read only when missing.
                 if(!deviceStates.ContainsKey(ZENBEZADevices.Panel))
                 {
-                    var zones = controller.ccg(ZENBEZADevices.Panel);
+                    var zones = controller.ReadRecordFlags(ZENBEZADevices.Panel);
                     if (zones != null)
                     {
                         deviceStates.Add(ZENBEZADevices.Panel, zones);
@@ -292,12 +292,12 @@ namespace ZENBEZA.CommandControl
                 };
                 foreach (ZENBEZA.Utilities.ZENBEZADevices intDevice in arrayDevice)
                 {
-                    var sDeviceData = controller.cci(intDevice);
+                    var sDeviceData = controller.GetStatusDevice(intDevice);
                     // Devices already read earlier are skipped and report no progress, but the
                     // counter still advances.
                     if(!deviceStates.ContainsKey(intDevice))
                     {
-                        var zones = controller.ccg(intDevice);
+                        var zones = controller.ReadRecordFlags(intDevice);
                         if (zones != null)
                         {
                             deviceStates.Add(intDevice, zones);
@@ -310,13 +310,13 @@ namespace ZENBEZA.CommandControl
             }
 
             // The panel date is read after the device states, and it is only shown in the header.
-            panelDate = controller.cch();
+            panelDate = controller.GetPanelDateTime();
 
 
             // Mod 20201030 - RSSI Report
             if ((reportElements & DiagnosticReportElement.RSSIReport) == DiagnosticReportElement.RSSIReport)
             {
-                var sDeviceData = controller.cci(ZENBEZA.Utilities.ZENBEZADevices.SignalReceiver);
+                var sDeviceData = controller.GetStatusDevice(ZENBEZA.Utilities.ZENBEZADevices.SignalReceiver);
 
                 // Mod 20201030 - Create RSSI Answer, Use the SignalReceiver RSSI construction.
                 WirelessSensorMonitor rfctrlMsg = new WirelessSensorMonitor(this.panelConnection, this.deviceIdentifier, new int[0], DeviceTestKind.SensorTest, null, null, sDeviceData);
@@ -414,7 +414,7 @@ namespace ZENBEZA.CommandControl
             {
                 return;
             }
-            ZENBEZA.Utilities.StatusDeviceData sDeviceData = controller.cci(deviceEnum);
+            ZENBEZA.Utilities.StatusDeviceData sDeviceData = controller.GetStatusDevice(deviceEnum);
             if (sDeviceData == null)
             {
                 return;
@@ -517,7 +517,7 @@ namespace ZENBEZA.CommandControl
                 return;
             }
 
-            ZENBEZA.Utilities.StatusDeviceData sDeviceData = controller.cci(ZENBEZA.Utilities.ZENBEZADevices.Panel);
+            ZENBEZA.Utilities.StatusDeviceData sDeviceData = controller.GetStatusDevice(ZENBEZA.Utilities.ZENBEZADevices.Panel);
             if (sDeviceData == null)
             {
                 return;
@@ -578,7 +578,7 @@ namespace ZENBEZA.CommandControl
             }
             while (!vTestMessage.IsReportReady());
 
-            DeviceTestReporter.bfy(vTestMessage, e);
+            DeviceTestReporter.AddToReport(vTestMessage, e);
         }
 
 
@@ -653,7 +653,7 @@ namespace ZENBEZA.CommandControl
                             {
                                 ' ', ','
                             });
-                        var sDeviceData = controller.cci(anEnum);
+                        var sDeviceData = controller.GetStatusDevice(anEnum);
                         ZalvaRel.Html.Div div = ev.AddTag<ZalvaRel.Html.Div>(
                             string.Empty,
                             "box",

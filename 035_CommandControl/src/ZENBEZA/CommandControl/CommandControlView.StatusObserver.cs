@@ -119,7 +119,7 @@ namespace ZENBEZA.CommandControl
         /// The status devices of the panel's model and firmware, read from its control definition
         /// (CommandControlReporter's report devices).
         /// </summary>
-        public static List<StatusDeviceData> chm(int deviceIdentifier, IUdDbConnectionFactory dbConnectionFactory, IUdFailureLog failureLog)
+        public static List<StatusDeviceData> LoadStatusDevices(int deviceIdentifier, IUdDbConnectionFactory dbConnectionFactory, IUdFailureLog failureLog)
         {
             return LoadStatusConfig(failureLog, deviceIdentifier, dbConnectionFactory).GetDevices();
         }

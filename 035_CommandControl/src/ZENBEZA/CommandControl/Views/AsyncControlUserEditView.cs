@@ -142,14 +142,14 @@ namespace ZENBEZA.CommandControl.Views {
         void ApplyOperationKind(PhotoSettings kind) {
             UiExtensions.InvokeSafely(this, failureLog,
                    () => {
-                       checkBoxTakePhoto.Enabled = kind.pt.Enabled;
-                       textBoxTakePhotoPeriodPerSec.Enabled = kind.pt.Enabled;
-                       checkBoxTakePhoto.Checked = kind.pt.Use;
-                       checkBoxTakePhoto.Checked = kind.pt.Period;
-                       checkBoxRemotePhoto.Enabled = kind.po.Enabled;
-                       textBoxRemotePhotoPerMin.Enabled = kind.po.Enabled;
-                       checkBoxRemotePhoto.Checked = kind.po.Use;
-                       checkBoxRemotePhoto.Checked = kind.po.Period;
+                       checkBoxTakePhoto.Enabled = kind.TakePhoto.Enabled;
+                       textBoxTakePhotoPeriodPerSec.Enabled = kind.TakePhoto.Enabled;
+                       checkBoxTakePhoto.Checked = kind.TakePhoto.Use;
+                       checkBoxTakePhoto.Checked = kind.TakePhoto.Period;
+                       checkBoxRemotePhoto.Enabled = kind.RemotePhoto.Enabled;
+                       textBoxRemotePhotoPerMin.Enabled = kind.RemotePhoto.Enabled;
+                       checkBoxRemotePhoto.Checked = kind.RemotePhoto.Use;
+                       checkBoxRemotePhoto.Checked = kind.RemotePhoto.Period;
                    });
         }
         void IUserEditView.SetOperation(FormActionRequest request) {

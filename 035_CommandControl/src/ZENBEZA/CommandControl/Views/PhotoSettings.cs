@@ -2,19 +2,19 @@ namespace ZENBEZA.CommandControl.Views
 {
     /// <summary>
     /// What AsyncControlUserEditView lets the operator set for the photos of an asynchronous
-    /// command: taking a photo every period (pt) and a remote photo every period (po), each enabled or
+    /// command: taking a photo every period (TakePhoto) and a remote photo every period (RemotePhoto), each enabled or
     /// not, used or not, with or without its period. Written from the view's calls; the control sends
     /// it as one number, three bits for each (take photo in bits 0 to 2, remote photo in bits 3 to 5).
     /// The view's file named it ColumnState, the name of the phone dialog's columns.
     /// </summary>
     internal struct PhotoSettings
     {
-        internal PhotoOption pt;
-        internal PhotoOption po;
+        internal PhotoOption TakePhoto;
+        internal PhotoOption RemotePhoto;
 
         public static explicit operator PhotoSettings(int kind)
         {
-            return new PhotoSettings { pt = new PhotoOption(kind), po = new PhotoOption(kind >> 3) };
+            return new PhotoSettings { TakePhoto = new PhotoOption(kind), RemotePhoto = new PhotoOption(kind >> 3) };
         }
     }
 
