@@ -12,37 +12,37 @@ internal abstract partial class OptionListConverter
     private sealed partial class ZoneRecord
     {
         /// <summary>The loop point's id (LPDC_LP_ID).</summary>
-        internal int djn()
+        internal int GetId()
         {
             return id;
         }
 
         /// <summary>The zone the loop point is on (LPDC_DPE_ID).</summary>
-        internal int avb()
+        internal int GetZone()
         {
             return zone;
         }
 
         /// <summary>The slot after it.</summary>
-        internal int avd()
+        internal int GetNextSlot()
         {
             return nextSlot;
         }
 
         /// <summary>The child device's id.</summary>
-        internal int ave()
+        internal int GetChildId()
         {
             return childId;
         }
 
         /// <summary>The slot before it.</summary>
-        internal int avf()
+        internal int GetPreviousSlot()
         {
             return previousSlot;
         }
 
         /// <summary>Whether it also holds the slot after its next one.</summary>
-        internal bool djq()
+        internal bool IsLocked()
         {
             return isLocked;
         }
@@ -105,7 +105,7 @@ internal abstract partial class OptionListConverter
         /// <summary>The record of the range's loop point.</summary>
         public bool Matches(ZoneRecord record)
         {
-            return record.djn() == Range.Key;
+            return record.GetId() == Range.Key;
         }
 
         /// <summary>The devices on the range's zone.</summary>

@@ -238,57 +238,57 @@ internal abstract partial class OptionListConverter : StringConverterValidate
 
         /// <summary>
         /// Returns false as soon as one rule rejects the target; Door and Dotl modes may reuse
-        /// avd/ave, and only Rte may reuse avf.
+        /// GetNextSlot/GetChildId, and only Rte may reuse GetPreviousSlot.
         /// </summary>
         internal bool CanAssignKind(int slot, int target, ScheduleMode kind)
         {
             // Single throws unless exactly one record has this slot.
-            var record = records.Single(ae => ae.djn() == slot);
+            var record = records.Single(ae => ae.GetId() == slot);
 
-            if ((record.avd() == target) && (kind != ScheduleMode.Door) && (kind != ScheduleMode.Dotl))
+            if ((record.GetNextSlot() == target) && (kind != ScheduleMode.Door) && (kind != ScheduleMode.Dotl))
             {
                 return false;
             }
 
-            if (record.avb() > 0)
+            if (record.GetZone() > 0)
             {
-                if ((record.ave() == target) && (kind != ScheduleMode.Door) && (kind != ScheduleMode.Dotl))
+                if ((record.GetChildId() == target) && (kind != ScheduleMode.Door) && (kind != ScheduleMode.Dotl))
                 {
                     return false;
                 }
 
-                if ((record.avf() == target) && (kind != ScheduleMode.Rte))
+                if ((record.GetPreviousSlot() == target) && (kind != ScheduleMode.Rte))
                 {
                     return false;
                 }
 
-                // A locked record (djq) also takes the position right after its avd, so avd+1 is
+                // A locked record (IsLocked) also takes the position right after its GetNextSlot, so GetNextSlot+1 is
                 // blocked as well.
-                if ((record.avd() > 0) && (record.avd() + 1 == target) && (record.djq()))
+                if ((record.GetNextSlot() > 0) && (record.GetNextSlot() + 1 == target) && (record.IsLocked()))
                 {
                     return false;
                 }
             }
 
-            if (record.avb() > 0)
+            if (record.GetZone() > 0)
             {
-                if (this.HasEntry(record.avb(), target))
+                if (this.HasEntry(record.GetZone(), target))
                 {
                     return false;
                 }
             }
             else
             {
-                foreach (var other in records.Where(candidate => candidate.ave() == slot))
+                foreach (var other in records.Where(candidate => candidate.GetChildId() == slot))
                 {
-                    if (other.avd() == target)
+                    if (other.GetNextSlot() == target)
                     {
                         return false;
                     }
                 }
             }
 
-            if ((record.avb() > 0) && (this.HasConflict(slot, record.avb(), target)))
+            if ((record.GetZone() > 0) && (this.HasConflict(slot, record.GetZone(), target)))
             {
                 return false;
             }
@@ -298,21 +298,21 @@ internal abstract partial class OptionListConverter : StringConverterValidate
 
         internal bool CanPlaceAfter(int zone)
         {
-            // This looks the record up by avb, not by djn, and Single throws unless exactly one
+            // This looks the record up by GetZone, not by GetId, and Single throws unless exactly one
             // record matches.
-            var record = records.Single(ae => ae.avb() == zone);
+            var record = records.Single(ae => ae.GetZone() == zone);
 
-            if (record.avb() == 0)
+            if (record.GetZone() == 0)
             {
                 return false;
             }
 
-            if (record.avd() == 0)
+            if (record.GetNextSlot() == 0)
             {
                 return false;
             }
 
-            int next = record.avd() + 1;
+            int next = record.GetNextSlot() + 1;
 
             // The next position may not go past 16.
             if (next > 16)
@@ -320,22 +320,22 @@ internal abstract partial class OptionListConverter : StringConverterValidate
                 return false;
             }
 
-            if (record.ave() == next)
+            if (record.GetChildId() == next)
             {
                 return false;
             }
 
-            if (record.avf() == next)
+            if (record.GetPreviousSlot() == next)
             {
                 return false;
             }
 
-            if (this.HasEntry(record.avb(), next))
+            if (this.HasEntry(record.GetZone(), next))
             {
                 return false;
             }
 
-            if (this.HasConflict(zone, record.avb(), next))
+            if (this.HasConflict(zone, record.GetZone(), next))
             {
                 return false;
             }
@@ -345,9 +345,9 @@ internal abstract partial class OptionListConverter : StringConverterValidate
 
         private bool HasEntry(int zone, int slot)
         {
-            foreach (var record in records.Where(al => al.ave() > 0))
+            foreach (var record in records.Where(al => al.GetChildId() > 0))
             {
-                var entry = entries.SingleOrDefault(ae => ae.GetId() == record.ave());
+                var entry = entries.SingleOrDefault(ae => ae.GetId() == record.GetChildId());
 
                 if (entry != null && entry.GetZone() == zone && entry.GetSlot() == slot)
                 {
@@ -360,23 +360,23 @@ internal abstract partial class OptionListConverter : StringConverterValidate
 
         private bool HasConflict(int zone, int slot, int target)
         {
-            // Any record that shares the zone through avd, or the slot through ave, can block the
+            // Any record that shares the zone through GetNextSlot, or the slot through GetChildId, can block the
             // target.
-            foreach (var record in records.Where(al => al.avd() == zone || al.ave() == slot))
+            foreach (var record in records.Where(al => al.GetNextSlot() == zone || al.GetChildId() == slot))
             {
-                if (record.avd() == target)
+                if (record.GetNextSlot() == target)
                 {
                     return true;
                 }
-                else if ((record.avd() > 0) && (record.avd() + 1 == target) && (record.djq()))
+                else if ((record.GetNextSlot() > 0) && (record.GetNextSlot() + 1 == target) && (record.IsLocked()))
                 {
                     return true;
                 }
-                else if (record.ave() == target)
+                else if (record.GetChildId() == target)
                 {
                     return true;
                 }
-                else if (record.avf() == target)
+                else if (record.GetPreviousSlot() == target)
                 {
                     return true;
                 }
