@@ -15,14 +15,14 @@ internal sealed class DeviceDetectionProbe : IUdAsyncProbe
 
     Task<object> IUdAsyncProbe.InitializeDetection(IUdConnection pdc, string responseData)
     {
-        // Both delegates are the same aeh overload pair, so detection starts through the APM
+        // Both delegates are the first stage's pair (BeginInitialize, EndInitialize), so detection starts through the APM
         // begin/end pattern.
-        return Task.Factory.FromAsync<IUdConnection, IServiceProvider, object>(DeviceDiscovery.aeh, DeviceDiscovery.aeh, pdc, serviceProvider, null);
+        return Task.Factory.FromAsync<IUdConnection, IServiceProvider, object>(DeviceDiscovery.BeginInitialize, DeviceDiscovery.EndInitialize, pdc, serviceProvider, null);
     }
 
     async Task<IUdDeviceInfo> IUdAsyncProbe.FinalizeDetection(IUdConnection pdc, string responseData, object context)
     {
-        DeviceDiscoveryData data = await Task.Factory.FromAsync<IUdConnection, IServiceProvider, object, DeviceDiscoveryData>(DeviceDiscovery.aeh, DeviceDiscovery.aei, pdc, serviceProvider, context, null);
+        DeviceDiscoveryData data = await Task.Factory.FromAsync<IUdConnection, IServiceProvider, object, DeviceDiscoveryData>(DeviceDiscovery.BeginFinalize, DeviceDiscovery.EndFinalize, pdc, serviceProvider, context, null);
         // When discovery returns no data, the device is not detected and null is reported to the
         // host.
         return data != null ? new DeviceInfoAdapter(data) : null;

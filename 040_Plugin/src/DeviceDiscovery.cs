@@ -27,26 +27,26 @@ internal static class DeviceDiscovery
     {
         if (!(connection.Channel is ICommunicationChannel))
             return null;
-        object probeData = aeh(aeh(connection, serviceProvider, null, null));
-        return aei(aeh(connection, serviceProvider, probeData, null, null));
+        object probeData = EndInitialize(BeginInitialize(connection, serviceProvider, null, null));
+        return EndFinalize(BeginFinalize(connection, serviceProvider, probeData, null, null));
     }
 
     /// <summary>
     /// The probe's first stage (begin, end): the panel's answer to the probe request.
     /// </summary>
-    internal static IAsyncResult aeh(IUdConnection connection, IServiceProvider serviceProvider, AsyncCallback callback, object state) =>
+    internal static IAsyncResult BeginInitialize(IUdConnection connection, IServiceProvider serviceProvider, AsyncCallback callback, object state) =>
         ProbePanel.InitializeBegin((ICommunicationChannel)connection.Channel, serviceProvider, GetTimeout(connection), GetRetries(connection), callback, state);
 
-    internal static object aeh(IAsyncResult result) =>
+    internal static object EndInitialize(IAsyncResult result) =>
         ProbePanel.InitializeEnd(result);
 
     /// <summary>
     /// The probe's second stage (begin, end): the discovery data from the first stage's answer.
     /// </summary>
-    internal static IAsyncResult aeh(IUdConnection connection, IServiceProvider serviceProvider, object probeData, AsyncCallback callback, object state) =>
+    internal static IAsyncResult BeginFinalize(IUdConnection connection, IServiceProvider serviceProvider, object probeData, AsyncCallback callback, object state) =>
         ProbePanel.FinalizeBegin((byte[])probeData, (ICommunicationChannel)connection.Channel, serviceProvider, GetTimeout(connection), GetRetries(connection), callback, state);
 
-    internal static DeviceDiscoveryData aei(IAsyncResult result) =>
+    internal static DeviceDiscoveryData EndFinalize(IAsyncResult result) =>
         ProbePanel.FinalizeEnd(result);
 
     /// <summary>
