@@ -58,7 +58,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                 // instead of replacing the current one.
                 if (existingPrivilegeIds.Count >= 1)
                 {
-                    throw new Exception(P._72);
+                    throw new Exception(CommonUserMessages.DoorGroupPinNotApplicable);
                 }
 
                 InsertDoorGroupMember(connectionManager, userId, privilegeId);
@@ -84,7 +84,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                     var idOrdinal = reader.GetOrdinal("id");
                     if (!reader.Read())
                     {
-                        throw new InvalidOperationException(P._73);
+                        throw new InvalidOperationException(CommonUserMessages.DoorGroupPrivilegeNotFound);
                     }
 
                     return reader.GetInt32(idOrdinal);

@@ -60,17 +60,17 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                 if (userIndex == 1)
                 {
                     if (privilegeIndex != 1)
-                        throw new NotSupportedException(P._74);
+                        throw new NotSupportedException(CommonUserMessages.MasterUserOnlyAtMasterLevel);
                 }
                 else
                 {
                     if (privilegeIndex == 1)
-                        throw new NotSupportedException(P._75);
+                        throw new NotSupportedException(CommonUserMessages.MasterLevelOnlyForMasterUser);
                 }
 
                 // At most eight group memberships per user. A ninth different group throws.
                 if (existingPrivilegeIds.Count >= 8)
-                    throw new Exception(P._76);
+                    throw new Exception(CommonUserMessages.UserGroupPinNotApplicable);
 
                 InsertUserGroupMember(connectionManager, userId, privilegeId);
 
@@ -94,7 +94,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                 {
                     var idOrdinal = reader.GetOrdinal("id");
                     if (!reader.Read())
-                        throw new InvalidOperationException(P._77);
+                        throw new InvalidOperationException(CommonUserMessages.UserGroupPrivilegeNotFound);
 
                     return reader.GetInt32(idOrdinal);
                 }
