@@ -1,9 +1,9 @@
 using System.Collections;
 
 /// <summary>
-/// Outcome of FunctionValidator's duplicate and conflict checks (GK.cs): whether the function may be saved and,
+/// Outcome of FunctionValidator's duplicate and conflict checks: whether the function may be saved and,
 /// where not, which kind of conflict, the conflicting record, its device id and flags, and the door group and door
-/// names its messages show. Written from its callers in GK.cs, in the form of the calendar's ValidationResult.
+/// names its messages show. Written from its callers in FunctionValidator.cs, in the form of the calendar's ValidationResult.
 /// </summary>
 internal sealed class RecordOverride
 {

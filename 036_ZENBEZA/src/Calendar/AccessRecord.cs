@@ -101,14 +101,14 @@ internal sealed class AccessRecord
     }
 
     /// <summary>
-    /// The schedule with the given id, or null (FunctionValidator's name for GetMatrix, GK.cs).
+    /// The schedule with the given id, or null (FunctionValidator's name for GetMatrix).
     /// </summary>
     public static AccessRecord Load(IUdFailureLog log, IDbCommand cmd, int scheduleId)
     {
         return GetMatrix(log, cmd, scheduleId);
     }
 
-    // FunctionValidator's (GK.cs) names for the id, the index and the span.
+    // FunctionValidator's names for the id, the index and the span.
     public int GetId()
     {
         return Id;

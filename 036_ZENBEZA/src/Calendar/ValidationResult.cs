@@ -1,5 +1,5 @@
 /// <summary>
-/// Outcome of checking a door-group matrix (DoorScheduleMatrix.ValidateCells), read by GK's messages.
+/// Outcome of checking a door-group matrix (DoorScheduleMatrix.ValidateCells), read by FunctionValidator's messages.
 /// Written from its callers, in the form of EvteTix's TextRecordPair (012): the first value is the
 /// door group, the second the door.
 /// </summary>

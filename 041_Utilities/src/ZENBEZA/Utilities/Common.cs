@@ -133,7 +133,7 @@ namespace ZENBEZA.Utilities
         ZENBEZAExactTimeinterval = 72,
         ZENBEZAGroups = 73,
         ZENBEZAGroupsOut = 74,
-        // Named by 036's LookupTables (GK.LookupTables.cs), the kinds with their own config names;
+        // Named by 036's LookupTables, the kinds with their own config names;
         // no tree gives them a number, so they are written after the others.
         Spirix = 123,
         SyncSwitcher = 124,

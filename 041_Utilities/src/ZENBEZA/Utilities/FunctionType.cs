@@ -247,7 +247,7 @@ namespace ZENBEZA.Utilities
 		ZENBEZA_PRM_INTERFACE_DELOUSE_SETTING_REGISTER = 157,
 		ZENBEZA_PRM_RELAY_MASK_CONDITION_FOR_NON_FIRE = 158,
 		ZENBEZA_PRM_EMERGENCY_BROADCAST_TONE_MELODY_SPECIFICATION = 159,
-		// Named by 036's FunctionValidator (GK.cs); in no part and no sibling family.
+		// Named by 036's FunctionValidator; in no part and no sibling family.
 		FT_SyncINSelect = 160,
 		FT_SyncOUTSelect = 161,
 		FT_SyncPAct = 162,

@@ -1,4 +1,4 @@
-// LookupTables, moved out of GK.cs (whose FunctionValidator stays out) so IocExtensions' IDeviceResolver builds.
+// LookupTables, moved out of FunctionValidator.cs (whose FunctionValidator stays out) so IocExtensions' IDeviceResolver builds.
 using System;
 using System.Collections.Generic;
 using ZENBEZA.Utilities;

@@ -1,4 +1,4 @@
-// The filters FunctionValidator's checks (GK.cs) select with; joined from EvteTix's FunctionValidator.Filters.cs (012).
+// The filters FunctionValidator's checks select with; joined from EvteTix's FunctionValidator.Filters.cs (012).
 using System.Collections.Generic;
 using ZENBEZA.ConfigurationControl.Functions;
 using ZENBEZA.Utilities;
