@@ -4,7 +4,7 @@ using ZENBEZA.Utilities;
 /// <summary>
 /// The kind of object a function controls (FunctionData.IsContainsTheSameObject compares functions
 /// of one kind; the calendar's actions take it as their group). Written from its callers: which
-/// function controls which kind is read from the functions' names. (At.FunctionTypes.cs holds
+/// function controls which kind is read from the functions' names. (FunctionStates.CardAccessKinds.cs holds
 /// another class of this name, for another product's function list; it stays out.)
 /// </summary>
 internal static class FunctionStates
