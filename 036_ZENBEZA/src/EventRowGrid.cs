@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using ZalvaRel.Configuration;
 
 /// <summary>
-/// The grid of EventMappingForm (DevPanelEditorForm.Generated.cs), written from its calls: one row per EventRow
+/// The grid of EventMappingForm, written from its calls: one row per EventRow
 /// (source type, source item, panel id, sub-device id, active flag; at most four, as the form saves four), the
 /// item checked against the source's group of ItemGroups. RowStateCallback says whether every row has a type.
 /// </summary>

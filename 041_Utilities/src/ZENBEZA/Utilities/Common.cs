@@ -861,7 +861,7 @@ namespace ZENBEZA.Utilities
         CDD36 = SpecialDayEventType,
         CDD39 = ReaderEventType,
         CDU_EX_BASE = 49,
-        // The sources 036's EventMappingForm (DevPanelEditorForm.Generated.cs) keys its item queries by; no tree
+        // The sources 036's EventMappingForm keys its item queries by; no tree
         // numbers them (written here, after the others).
         BCS = 50,
         BIS = 51,
