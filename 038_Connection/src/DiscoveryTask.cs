@@ -500,12 +500,12 @@ internal abstract class DiscoveryTask : IDisposable
 		{
 			// Percent done equals completed divided by completed plus queued. For example 3 done
 			// and 1 queued gives 300/4, which is 75. Integer division rounds down.
-			int num = completedCount;
-			int num2 = num + requests.Count;
-			int num3 = ((num2 > 0) ? (num * 100 / num2) : 0);
+			int completed = completedCount;
+			int total = completed + requests.Count;
+			int percent = ((total > 0) ? (completed * 100 / total) : 0);
 			try
 			{
-				handler(num3);
+				handler(percent);
 			}
 			catch (Exception ex)
 			{

@@ -251,11 +251,11 @@ internal abstract partial class PanelSyncOperation2(
                 {
                     item = reader.GetInt32(indexOrdinal);
                     message.SetProperty(StringResolver.Lookup(1061109804) + item.ToString(), 0, (object) reader.GetInt32(typeOrdinal));
-                    bool flag1 = ApplyLimit(message, reader, StringResolver.Lookup(1061109790), item, firstModeOrdinal, firstValueOrdinal);
-                    bool flag2 = ApplyLimit(message, reader, StringResolver.Lookup(1061109764), item, secondModeOrdinal, secondValueOrdinal);
+                    bool noFirstLimit = ApplyLimit(message, reader, StringResolver.Lookup(1061109790), item, firstModeOrdinal, firstValueOrdinal);
+                    bool noSecondLimit = ApplyLimit(message, reader, StringResolver.Lookup(1061109764), item, secondModeOrdinal, secondValueOrdinal);
                     // Both calls run before the check, because each one writes its own limit
                     // properties into the message.
-                    if (flag1 & flag2)
+                    if (noFirstLimit & noSecondLimit)
                         this.FillItem(message, item);
                 }
             }
