@@ -398,18 +398,18 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
 
             using (var reader = cmd.ExecuteReader())
             {
-                var ordinal = reader.GetOrdinal(StringTable.GetString2(908904359));
-                var ordinal2 = reader.GetOrdinal(StringTable.GetString2(908904360));
+                var indexOrdinal = reader.GetOrdinal(StringTable.GetString2(908904359));
+                var serialOrdinal = reader.GetOrdinal(StringTable.GetString2(908904360));
                 while (reader.Read())
                 {
-                    var int32 = reader.GetInt32(ordinal);
-                    var serial = reader.GetString(ordinal2);
+                    var loopIndex = reader.GetInt32(indexOrdinal);
+                    var serial = reader.GetString(serialOrdinal);
 
                     if (!string.IsNullOrWhiteSpace(serial))
                     {
                         // Dictionary.Add throws on a repeated index; the query is expected to
                         // return each loop index once.
-                        dialExpressionDictionary.Add(int32, serial);
+                        dialExpressionDictionary.Add(loopIndex, serial);
                     }
                 }
             }

@@ -76,8 +76,8 @@ internal abstract partial class DeviceFilterEditorBase
 		// The index is split into two 32-bit masks: 1..32 go to the first mask, 33..64 to the
 		// second. For example, index 5 gives 0x10 and 0; index 40 gives 0 and 0x80. Out-of-range
 		// indexes give both masks as 0.
-		int num = ((index >= 1 && index <= 32) ? (1 << index - 1) : 0);
-		int num2 = ((index >= 33 && index <= 64) ? (1 << index - 33) : 0);
+		int firstMask = ((index >= 1 && index <= 32) ? (1 << index - 1) : 0);
+		int secondMask = ((index >= 33 && index <= 64) ? (1 << index - 33) : 0);
 		using (IDbCommand dbCommand = connection.CreateCommand())
 		{
 			IDbDataParameter parameter;
@@ -128,8 +128,8 @@ internal abstract partial class DeviceFilterEditorBase
 			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = (int)GetFunctionType();
 			// The uninverted masks are used here, so this update sets this index's bit for each
 			// added id.
-			dbCommand.AddParameter(StringLookup.Lookup(653555836), DbType.Int32).Value = num;
-			dbCommand.AddParameter(StringLookup.Lookup(653555831), DbType.Int32).Value = num2;
+			dbCommand.AddParameter(StringLookup.Lookup(653555836), DbType.Int32).Value = firstMask;
+			dbCommand.AddParameter(StringLookup.Lookup(653555831), DbType.Int32).Value = secondMask;
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
 			foreach (int item6 in hashSet2)
 			{

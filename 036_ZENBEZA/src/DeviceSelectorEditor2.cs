@@ -111,9 +111,9 @@ class DeviceSelectorEditor2 : UITypeEditorDisplay
             this.selectionChanged = false;
             // Only the first checked device is stored; with none checked, defaultValue is written
             // instead.
-            foreach (long num in propBag.AdditionlData.keyValuesList)
+            foreach (long keyValue in propBag.AdditionlData.keyValuesList)
             {
-                int num2 = (int)num;
+                int key = (int)keyValue;
                 string arg;
                 if (deviceData.Count > 0)
                 {
@@ -129,7 +129,7 @@ class DeviceSelectorEditor2 : UITypeEditorDisplay
                     propertySpecDescriptor.pSpec.Id,
                     arg,
                     additionlData.keyFieldName,
-                    num2
+                    key
                 });
                 DBMgr.ModifyData(propBag.DBCommand, cmdStr);
             }

@@ -283,23 +283,23 @@ sealed class FunctionSettingsForm : System.Windows.Forms.Form
     void AdjustDropDownWidth(object sender)
     {
         var comboBox = (ComboBox)sender;
-        var num = comboBox.DropDownWidth;
+        var width = comboBox.DropDownWidth;
         Graphics graphics = comboBox.CreateGraphics();
         Font font = comboBox.Font;
         // The scrollbar width is added only when the list shows one, that is when there are more
         // items than MaxDropDownItems.
-        int num2 = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
+        int scrollBarWidth = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
         for (int i = 0; i < comboBox.Items.Count; i++)
         {
             string text = comboBox.Items[i].ToString();
-            int val2 = (int)graphics.MeasureString(text, font).Width + num2;
+            int itemWidth = (int)graphics.MeasureString(text, font).Width + scrollBarWidth;
             // The width only grows, never below the width set in the designer.
-            if (num < val2)
+            if (width < itemWidth)
             {
-                num = val2;
+                width = itemWidth;
             }
         }
-        comboBox.DropDownWidth = num;
+        comboBox.DropDownWidth = width;
     }
 
     void LoadItems(FunctionType functionType)
