@@ -311,11 +311,11 @@ internal sealed class DeviceSelectionForm : Form
             if (Items.Count > 1)
             {
                 UIDeviceData uidd;
-                bool flag1;
+                bool swapped;
                 do
                 {
                     int i = Items.Count - 1;
-                    flag1 = false;
+                    swapped = false;
 
                     for (; i > 0; i--)
                     {
@@ -323,13 +323,13 @@ internal sealed class DeviceSelectionForm : Form
                         uidd = (UIDeviceData)Items[i - 1];
                         if (uidd2.Index < uidd.Index)
                         {
-                            object obj2 = Items[i];
+                            object item = Items[i];
                             Items[i] = Items[i - 1];
-                            Items[i - 1] = obj2;
-                            flag1 = true;
+                            Items[i - 1] = item;
+                            swapped = true;
                         }
                     }
-                } while (flag1);
+                } while (swapped);
             }
 
             // Sorted is reset so that setting it to true again later triggers another sort.

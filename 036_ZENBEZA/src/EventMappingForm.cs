@@ -301,94 +301,94 @@ internal sealed partial class EventMappingForm : Form
     /// </summary>
     private void btnOK_Click(object sender, EventArgs e)
     {
-        string s2;
+        string sql;
         EventRow row;
-        int num2;
-        int num3;
+        int rowIndex;
+        int fillIndex;
         List<EventRow> list = null;
         try
         {
             list = this.grid.GetRows();
-            s2 = string.Empty;
-            num2 = 0;
-            num2 = 0;
-            while (num2 < list.Count)
+            sql = string.Empty;
+            rowIndex = 0;
+            rowIndex = 0;
+            while (rowIndex < list.Count)
             {
-                row = list[num2];
-                string arg;
+                row = list[rowIndex];
+                string primaryId;
                 // PrimaryId and SecondaryId map -1 to SQL null; TertiaryId and QuaternaryId map -1
                 // to 0.
                 if (row.PrimaryId == -1)
                 {
-                    arg = "null";
+                    primaryId = "null";
                 }
                 else
                 {
-                    arg = row.PrimaryId.ToString();
+                    primaryId = row.PrimaryId.ToString();
                 }
-                string arg2;
+                string secondaryId;
                 if (row.SecondaryId == -1)
                 {
-                    arg2 = "null";
+                    secondaryId = "null";
                 }
                 else
                 {
-                    arg2 = row.SecondaryId.ToString();
+                    secondaryId = row.SecondaryId.ToString();
                 }
-                string arg3;
+                string tertiaryId;
                 if (row.TertiaryId == -1)
                 {
-                    arg3 = "0";
+                    tertiaryId = "0";
                 }
                 else
                 {
-                    arg3 = row.TertiaryId.ToString();
+                    tertiaryId = row.TertiaryId.ToString();
                 }
-                string text2;
+                string quaternaryId;
                 if (row.QuaternaryId == -1)
                 {
-                    text2 = "0";
+                    quaternaryId = "0";
                 }
                 else
                 {
-                    text2 = row.QuaternaryId.ToString();
+                    quaternaryId = row.QuaternaryId.ToString();
                 }
                 // Every row but the last ends with a comma. Only rows 0 and 2 carry the fourth id,
                 // because their formats have five slots.
-                if (num2 % 2 == 0)
+                if (rowIndex % 2 == 0)
                 {
-                    s2 += string.Format(this.rowValueFormats[num2], new object[]
+                    sql += string.Format(this.rowValueFormats[rowIndex], new object[]
                     {
-                            arg,
-                            arg2,
-                            arg3,
-                            text2,
+                            primaryId,
+                            secondaryId,
+                            tertiaryId,
+                            quaternaryId,
                             Convert.ToInt16(row.IsActive)
                     });
-                    s2 += ",";
+                    sql += ",";
                 }
                 else
                 {
-                    s2 += string.Format(this.rowValueFormats[num2], new object[]
+                    sql += string.Format(this.rowValueFormats[rowIndex], new object[]
                     {
-                            arg,
-                            arg2,
-                            arg3,
+                            primaryId,
+                            secondaryId,
+                            tertiaryId,
                             Convert.ToInt16(row.IsActive)
                     });
-                    if (num2 < 3)
+                    if (rowIndex < 3)
                     {
-                        s2 += ",";
+                        sql += ",";
                     }
                 }
-                num2++;
+                rowIndex++;
             }
-            num3 = num2;
-            while (num3 < 4)
+            fillIndex = rowIndex;
+            while (fillIndex < 4)
             {
-                if (num3 < 3)
+                if (fillIndex < 3)
                 {
-                    s2 += string.Format(this.rowValueFormats[num3], new object[]
+                    sql += string.Format(this.rowValueFormats[fillIndex], new object[]
                     {
                             "null",
                             "null",
@@ -396,11 +396,11 @@ internal sealed partial class EventMappingForm : Form
                             "0",
                             0
                     });
-                    s2 += ",";
+                    sql += ",";
                 }
                 else
                 {
-                    s2 += string.Format(this.rowValueFormats[num3], new object[]
+                    sql += string.Format(this.rowValueFormats[fillIndex], new object[]
                     {
                             "null",
                             "null",
@@ -408,15 +408,15 @@ internal sealed partial class EventMappingForm : Form
                             0
                     });
                 }
-                num3++;
+                fillIndex++;
             }
-            s2 = string.Format(this.setCommandFormat, s2, this.panelId, this.deviceId);
-            DBMgr.ModifyData(this.command, s2);
+            sql = string.Format(this.setCommandFormat, sql, this.panelId, this.deviceId);
+            DBMgr.ModifyData(this.command, sql);
         }
         catch (Exception)
         {
-            string text2 = string.Format(CultureResources.GetString("DevPanelEditor_SetData_Invalid"), this.grid.GetCurrentRowIndex() + 1);
-            MessageBox.Show(this, text2, CultureResources.GetString("WIP_001"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0);
+            string message = string.Format(CultureResources.GetString("DevPanelEditor_SetData_Invalid"), this.grid.GetCurrentRowIndex() + 1);
+            MessageBox.Show(this, message, CultureResources.GetString("WIP_001"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, (MessageBoxOptions)0);
             this.btnOK.DialogResult = DialogResult.None;
         }
     }
