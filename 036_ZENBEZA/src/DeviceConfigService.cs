@@ -1217,9 +1217,9 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             {
                 foreach (object[] row in rows)
                 {
-                    var num2 = Convert.ToInt32(row[0],
+                    var recordNo = Convert.ToInt32(row[0],
                                                 CultureInfo.InvariantCulture);
-                    if (globalNo == num2)
+                    if (globalNo == recordNo)
                     {
                         // The subtraction binds tighter than the shift, so this is 1 << (slot -
                         // 1). With firstGlobalNo 101, an existing record 103 falls in slot 3 and
@@ -1227,7 +1227,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                         slots[1 << slot - 1] = true;
                         break;
                     }
-                    if (num2 > globalNo)
+                    if (recordNo > globalNo)
                     {
                         break;
                     }
@@ -1243,17 +1243,17 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                 // The bound is inclusive, so this loop covers 17 global numbers.
                 for (var globalNo = secondGlobalNo; globalNo <= secondGlobalNo + 16; globalNo++)
                 {
-                    foreach (object[] array in rows)
+                    foreach (object[] row in rows)
                     {
-                        var num3 = Convert.ToInt32(array[0],
+                        var recordNo = Convert.ToInt32(row[0],
                                                     CultureInfo.InvariantCulture);
-                        if (globalNo == num3)
+                        if (globalNo == recordNo)
                         {
                             slots[1 << slot - 1] = true;
                             break;
                         }
 
-                        if (num3 > globalNo)
+                        if (recordNo > globalNo)
                         {
                             break;
                         }
@@ -1313,11 +1313,11 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             var slot = 1;
             for (var globalNo = firstGlobalNo; globalNo <= lastGlobalNo; globalNo++)
             {
-                foreach (var array in rows)
+                foreach (var row in rows)
                 {
-                    var num2 = Convert.ToInt32(array[0],
+                    var recordNo = Convert.ToInt32(row[0],
                                                 CultureInfo.InvariantCulture);
-                    if (globalNo == num2)
+                    if (globalNo == recordNo)
                     {
                         // Sets bit 1 << (slot - 1), which is what callers test with bitVector[1 <<
                         // m] for zero-based list position m.
@@ -1325,7 +1325,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                         break;
                     }
 
-                    if (num2 > globalNo)
+                    if (recordNo > globalNo)
                     {
                         break;
                     }
@@ -1338,17 +1338,17 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             {
                 for (var globalNo = secondGlobalNo; globalNo <= secondGlobalNo + 16; globalNo++)
                 {
-                    foreach (var array2 in rows)
+                    foreach (var row in rows)
                     {
-                        var num3 = Convert.ToInt32(array2[0],
+                        var recordNo = Convert.ToInt32(row[0],
                                                     CultureInfo.InvariantCulture);
-                        if (globalNo == num3)
+                        if (globalNo == recordNo)
                         {
                             slots[1 << slot - 1] = true;
                             break;
                         }
 
-                        if (num3 > globalNo)
+                        if (recordNo > globalNo)
                         {
                             break;
                         }
@@ -2472,10 +2472,10 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
         {
             var found = false;
             var suffix = string.Empty;
-            foreach (var array in rows)
+            foreach (var row in rows)
             {
-                var num3 = Convert.ToInt32(array[0], CultureInfo.InvariantCulture);
-                if (deviceNo == num3)
+                var recordNo = Convert.ToInt32(row[0], CultureInfo.InvariantCulture);
+                if (deviceNo == recordNo)
                 {
                     found = true;
                     break;
@@ -2486,15 +2486,15 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             {
                 // Module start is (deviceNo - 1) * ItemsCount + StartGlobalNo. With ItemsCount 32
                 // and StartGlobalNo 1, module 3 starts at 65.
-                var num4 = (deviceNo - 1) * source.ItemsCount + source.StartGlobalNo;
+                var moduleStart = (deviceNo - 1) * source.ItemsCount + source.StartGlobalNo;
                 // The second block is shifted per module in the same way, but only when it lies
                 // above the first block. Otherwise it is 0, meaning the module has no second
                 // block.
-                var num5 = source.SecondGlobalNo > source.StartGlobalNo
+                var moduleSecondStart = source.SecondGlobalNo > source.StartGlobalNo
                                ? (deviceNo - 1) * source.ItemsCount + source.SecondGlobalNo
                                : 0;
                 var deviceLocation = new DeviceLocation(source.Location, deviceNo,
-                                                         source.ItemsCount, num4, num5);
+                                                         source.ItemsCount, moduleStart, moduleSecondStart);
                 // suffix stays empty here, so it only fills the second placeholder of the caption
                 // format with nothing.
                 var value = string.Format(captionFormat, deviceNo, suffix);
@@ -2517,7 +2517,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             return false;
         }
 
-        int num;
+        int modifierIndex;
         if (spec.EditorTypeName != null)
         {
             var obj = spec.Value as DeviceDataCollection;
@@ -2532,18 +2532,18 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             }
 
             // For editor-backed properties the first entry's index selects the modifier set.
-            num = obj[0].Index;
+            modifierIndex = obj[0].Index;
         }
         else if (spec.Value is int || spec.Value is Enum)
         {
-            num = Convert.ToInt32(spec.Value, CultureInfo.InvariantCulture);
+            modifierIndex = Convert.ToInt32(spec.Value, CultureInfo.InvariantCulture);
         }
         else
         {
             return false;
         }
 
-        var typeModifierData = spec.GetTypeModifierData(num);
+        var typeModifierData = spec.GetTypeModifierData(modifierIndex);
         if (typeModifierData == null)
         {
             return false;
