@@ -238,21 +238,21 @@ namespace ZENBEZA.CommandControl
 
         private void ReadDeviceStates()
         {
-            float num2 = 0.9f;
-            ZENBEZA.Utilities.StatusDeviceData[] array = controller.GetReportDevices(reportElements);
-            var num3 = 1;
+            float progressScale = 0.9f;
+            ZENBEZA.Utilities.StatusDeviceData[] reportDevices = controller.GetReportDevices(reportElements);
+            var position = 1;
             // The divisor is one more than the device count, so the last device reports less than
             // the full share. With 3 devices the steps are 1/4, 2/4 and 3/4 of 90, giving 22, 45
             // and 67.
-            var num4 = array.Length + 1;
-            foreach (var statusDeviceData in array)
+            var divisor = reportDevices.Length + 1;
+            foreach (var statusDeviceData in reportDevices)
             {
                 if (statusDeviceData != null)
                 {
-                    ZENBEZA.Utilities.ZENBEZADevices cppdevices = (ZENBEZA.Utilities.ZENBEZADevices)statusDeviceData.Id;
-                    progress.Progress((int)((float)num3 / (float)num4 * 100f * num2), string.Format(CultureResources.GetString("Reading_the_status_for_Device_Progress_Message_0"), statusDeviceData.Name));
+                    ZENBEZA.Utilities.ZENBEZADevices device = (ZENBEZA.Utilities.ZENBEZADevices)statusDeviceData.Id;
+                    progress.Progress((int)((float)position / (float)divisor * 100f * progressScale), string.Format(CultureResources.GetString("Reading_the_status_for_Device_Progress_Message_0"), statusDeviceData.Name));
 
-                    FilterByKeysDictionary dictionary = controller.ReadRecordFlags(cppdevices);
+                    FilterByKeysDictionary dictionary = controller.ReadRecordFlags(device);
                     if (dictionary != null)
                     {
                         // Add throws if ReadRecordFlags returns the same device Id twice.
@@ -261,7 +261,7 @@ namespace ZENBEZA.CommandControl
                 }
                 // The counter advances for null entries too, so progress follows the position in
                 // the array.
-                num3++;
+                position++;
             }
 
             if ((reportElements & DiagnosticReportElement.IsolatedZonesReport) == DiagnosticReportElement.IsolatedZonesReport)
@@ -285,7 +285,7 @@ namespace ZENBEZA.CommandControl
             {
                 // Progress restarts for this fixed four-device pass and is scaled by 0.9 again.
                 // Device 4 gives 4/4 * 100 * 0.9 = 90.
-                num3= 1;
+                position= 1;
                 ZENBEZADevices[] arrayDevice = new ZENBEZADevices[]
                 {
                     ZENBEZADevices.Panel, ZENBEZADevices.MKeypad, ZENBEZADevices.KKeypad, ZENBEZADevices.SignalReceiver
@@ -303,9 +303,9 @@ namespace ZENBEZA.CommandControl
                             deviceStates.Add(intDevice, zones);
                         }
 
-                        progress.Progress((int)((float)num3 / 4f * 100f * num2), string.Format(CultureResources.GetString("Reading_the_status_for_Device_Progress_Message_0"), ((sDeviceData != null) ? sDeviceData.Name : string.Empty)));
+                        progress.Progress((int)((float)position / 4f * 100f * progressScale), string.Format(CultureResources.GetString("Reading_the_status_for_Device_Progress_Message_0"), ((sDeviceData != null) ? sDeviceData.Name : string.Empty)));
                     }
-                    num3++;
+                    position++;
                 }
             }
 
