@@ -23,20 +23,20 @@ namespace ZENBEZA.Utilities
             // panelId is an int, so formatting it straight into the SQL yields only digits. Rows
             // with id 0 or below are always left out.
             string query = String.Format("SELECT id, name FROM radio_controler WHERE id > 0 AND panelID = {0} ORDER BY id ASC", (object)panelId);
-            List<object[]> array = DBMgr.GetArray(dbCommand, query);
+            List<object[]> controllerRows = DBMgr.GetArray(dbCommand, query);
 
             
 
             List<ItemData> list = new List<ItemData>();
-            foreach (object[] objArray in array) {
+            foreach (object[] objArray in controllerRows) {
                 ItemData itemData = new ItemData((string) objArray[1], (int) objArray[0], false);
                 list.Add(itemData);
             }
             lstDev.Add("radioControllers", list);
             query = String.Format("SELECT id, name FROM radio_repeater WHERE id > 0 AND panelID = {0} ORDER BY id ASC", (object) panelId);
-            List<object[]> array1 = DBMgr.GetArray(dbCommand, query);
+            List<object[]> repeaterRows = DBMgr.GetArray(dbCommand, query);
             list = new List<ItemData>();
-            foreach (object[] objArray in array1) {
+            foreach (object[] objArray in repeaterRows) {
                 ItemData itemData = new ItemData((string) objArray[1], (int) objArray[0], false);
                 list.Add(itemData);
             }
@@ -44,17 +44,17 @@ namespace ZENBEZA.Utilities
             // Points, sirens, LEDs, sounders, schedules, calendars and day letters are ordered by
             // itemAddress, not id, so list order follows the panel address.
             query = String.Format("SELECT id, name FROM radio_point WHERE id > 0 AND panelID = {0} ORDER BY itemAddress ASC", (object) panelId);
-            List<object[]> array2 = DBMgr.GetArray(dbCommand, query);
+            List<object[]> pointRows = DBMgr.GetArray(dbCommand, query);
             list = new List<ItemData>();
-            foreach (object[] objArray in array2) {
+            foreach (object[] objArray in pointRows) {
                 ItemData itemData = new ItemData((string) objArray[1], (int) objArray[0], false);
                 list.Add(itemData);
             }
             lstDev.Add("radioPoints", list);
             query = String.Format("SELECT id, name FROM radio_point_siren WHERE id > 0 AND panelID = {0} ORDER BY itemAddress ASC", (object) panelId);
-            List<object[]> array3 = DBMgr.GetArray(dbCommand, query);
+            List<object[]> sirenRows = DBMgr.GetArray(dbCommand, query);
             list = new List<ItemData>();
-            foreach (object[] objArray in array3) {
+            foreach (object[] objArray in sirenRows) {
                 ItemData itemData = new ItemData((string) objArray[1], (int) objArray[0], false);
                 list.Add(itemData);
             }
@@ -106,41 +106,41 @@ namespace ZENBEZA.Utilities
                 dbCommand.Parameters.Clear();
             }
             query = String.Format("SELECT id, name FROM ras_led WHERE id > 0 AND panelID = {0} ORDER BY itemAddress ASC", (object) panelId);
-            List<object[]> array4 = DBMgr.GetArray(dbCommand, query);
+            List<object[]> ledRows = DBMgr.GetArray(dbCommand, query);
             list = new List<ItemData>();
-            foreach (object[] objArray in array4) {
+            foreach (object[] objArray in ledRows) {
                 ItemData itemData = new ItemData((string) objArray[1], (int) objArray[0], false);
                 list.Add(itemData);
             }
             lstDev.Add("rasLeds", list);
             query = String.Format("SELECT id, name FROM ras_sounder WHERE id > 0 AND panelID = {0} ORDER BY itemAddress ASC", (object) panelId);
-            List<object[]> array5 = DBMgr.GetArray(dbCommand, query);
+            List<object[]> sounderRows = DBMgr.GetArray(dbCommand, query);
             list = new List<ItemData>();
-            foreach (object[] objArray in array5) {
+            foreach (object[] objArray in sounderRows) {
                 ItemData itemData = new ItemData((string) objArray[1], (int) objArray[0], false);
                 list.Add(itemData);
             }
             lstDev.Add("rasSounders", list);
             query = String.Format("SELECT id, name FROM timeSchedule WHERE id > 0 AND panelID = {0} ORDER BY itemAddress ASC", (object) panelId);
-            List<object[]> array6 = DBMgr.GetArray(dbCommand, query);
+            List<object[]> scheduleRows = DBMgr.GetArray(dbCommand, query);
             list = new List<ItemData>();
-            foreach (object[] objArray in array6) {
+            foreach (object[] objArray in scheduleRows) {
                 ItemData itemData = new ItemData((string) objArray[1], (int) objArray[0], false);
                 list.Add(itemData);
             }
             lstDev.Add("schedules", list);
             query = String.Format("SELECT id, name FROM calendar WHERE id > 0 AND panelID = {0} ORDER BY itemAddress ASC", (object) panelId);
-            List<object[]> array7 = DBMgr.GetArray(dbCommand, query);
+            List<object[]> calendarRows = DBMgr.GetArray(dbCommand, query);
             list = new List<ItemData>();
-            foreach (object[] objArray in array7) {
+            foreach (object[] objArray in calendarRows) {
                 ItemData itemData = new ItemData((string) objArray[1], (int) objArray[0], false);
                 list.Add(itemData);
             }
             lstDev.Add("calendars", list);
             query = String.Format("SELECT id, name FROM dayLetter WHERE id > 0 AND panelID = {0} ORDER BY itemAddress ASC", (object) panelId);
-            List<object[]> array8 = DBMgr.GetArray(dbCommand, query);
+            List<object[]> dayLetterRows = DBMgr.GetArray(dbCommand, query);
             list = new List<ItemData>();
-            foreach (object[] objArray in array8) {
+            foreach (object[] objArray in dayLetterRows) {
                 ItemData itemData = new ItemData((string) objArray[1], (int) objArray[0], false);
                 list.Add(itemData);
             }
