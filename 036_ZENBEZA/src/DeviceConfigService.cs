@@ -1577,8 +1577,8 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                     {
                         var sql = string.Format(StringTable.GetString2(908905659),
                                                 selectedEntity.IndexField, selectedEntity.TableName, selectedEntity.KeyField, id);
-                        var list2 = DBMgr.GetSingleValuesArray(GetCommand(), sql);
-                        list.Add(Convert.ToInt32(list2[0]));
+                        var indexValues = DBMgr.GetSingleValuesArray(GetCommand(), sql);
+                        list.Add(Convert.ToInt32(indexValues[0]));
                         // Point devices also need their location definition row. A SqlException
                         // there is swallowed, so a row that already exists does not stop the loop.
                         if (selectedEntity.DevType == StringTable.GetString2(908902741))
@@ -1677,9 +1677,9 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                 {
                     var sql = string.Format(StringTable.GetString2(908905659),
                                             tTreeDeviceData.IndexField, tTreeDeviceData.TableName, tTreeDeviceData.KeyField, key);
-                    var list2 =
+                    var indexValues =
                         DBMgr.GetSingleValuesArray(GetCommand(), sql);
-                    list.Add(Convert.ToInt32(list2[0]));
+                    list.Add(Convert.ToInt32(indexValues[0]));
                     if (deviceType == ZENBEZADevices.PointDevice)
                     {
                         var loaderContext = PanelModelData.ValueOf((PanelModel)panelData.Model)
@@ -3407,11 +3407,11 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             var keyId = (int)key;
             var sql = string.Format(StringTable.GetString2(908905659),
                                     selectedEntity.IndexField, selectedEntity.TableName, selectedEntity.KeyField, keyId);
-            var list2 = DBMgr.GetSingleValuesArray(GetCommand(), sql);
-            if (list2.Count <= 0)
+            var indexValues = DBMgr.GetSingleValuesArray(GetCommand(), sql);
+            if (indexValues.Count <= 0)
                 continue;
-            list.Add(Convert.ToInt32(list2[0]));
-            HandleRowChanged(Convert.ToInt32(list2[0]));
+            list.Add(Convert.ToInt32(indexValues[0]));
+            HandleRowChanged(Convert.ToInt32(indexValues[0]));
         }
 
         e.ChangedItem.Tag = list;
@@ -3462,17 +3462,17 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
         {
             var dictionary = configurationProcessor.Process(
                                   tTreeDeviceData, panelId, false, deviceTreeDef, out nameFunction);
-            var list = new List<string>();
-            var list2 = new List<string>();
+            var freeEntries = new List<string>();
+            var occupiedEntries = new List<string>();
             foreach (var deviceNameRange in dictionary.Where(filter.locationFilter ??
                                                              (filter.locationFilter = filter.Matches)))
             {
                 var value = deviceNameRange.Value;
-                var start = list.Count;
+                var start = freeEntries.Count;
                 var globalNo = value.StartGlobalNo;
                 for (var k = 1; k <= value.ItemsCount; k++)
                 {
-                    list.Add(k.ToString() + StringTable.GetString2(908916123) + globalNo.ToString() + StringTable.GetString2(908903759));
+                    freeEntries.Add(k.ToString() + StringTable.GetString2(908916123) + globalNo.ToString() + StringTable.GetString2(908903759));
                     globalNo++;
                 }
 
@@ -3487,7 +3487,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                         // Second-block items are numbered after the first block, so with
                         // ItemsCount 8 they are labelled 9 to 16.
                         var item = string.Format(StringTable.GetString2(908916130), value.ItemsCount + l, globalIndex);
-                        list.Add(item);
+                        freeEntries.Add(item);
                         globalIndex++;
                     }
                 }
@@ -3504,30 +3504,30 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                 // List position m, counted from this location's first entry, corresponds to slot
                 // m + 1, which GetOccupiedSlots stores in bit 1 << m. Positions past bit 31 are
                 // tested against a mask that has no such bit.
-                for (var m = start; m < list.Count; m++)
+                for (var m = start; m < freeEntries.Count; m++)
                 {
                     if (bitVector[1 << (m - start)])
                     {
-                        list2.Add(list[m]);
+                        occupiedEntries.Add(freeEntries[m]);
                     }
                 }
 
-                // Occupied entries are removed after the scan, so positions in list still match
+                // Occupied entries are removed after the scan, so positions in freeEntries still match
                 // bit positions during the scan.
-                foreach (var item in list2)
+                foreach (var item in occupiedEntries)
                 {
-                    list.Remove(item);
+                    freeEntries.Remove(item);
                 }
 
-                if (list.Count > 0)
+                if (freeEntries.Count > 0)
                 {
                     // PropertyCreator rebuilds the shared builder for another device type. The
                     // previous type is restored right after, so the main property grid keeps its
                     // own layout.
                     var devType = propertyBuilder.DevType;
                     propertyBuilder.PropertyCreator(deviceType.ToString());
-                    reportEditor.Configure(list, propertyBuilder.GetDefaultName(tTreeDeviceData) + StringTable.GetString2(908902844) +
-                                   nameFunction(value, list.Count > 0 ? int.Parse(list[0].Split('(')[0]) : 0,
+                    reportEditor.Configure(freeEntries, propertyBuilder.GetDefaultName(tTreeDeviceData) + StringTable.GetString2(908902844) +
+                                   nameFunction(value, freeEntries.Count > 0 ? int.Parse(freeEntries[0].Split('(')[0]) : 0,
                                           deviceType.ToString()),
                              ZENBEZA.Config.CultureResources.GetString(StringTable.GetString2(908916145)) + StringTable.GetString2(908902844) +
                              deviceType.ToString().Replace(StringTable.GetString2(908916035), string.Empty));
@@ -3535,11 +3535,11 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                 }
             }
 
-            // list and list2 accumulate across all matched locations, so these checks judge the
+            // freeEntries and occupiedEntries accumulate across all matched locations, so these checks judge the
             // combined result.
-            if (list.Count == 0)
+            if (freeEntries.Count == 0)
             {
-                if (list2.Count > 0)
+                if (occupiedEntries.Count > 0)
                 {
                     throw new IndexOutOfRangeException();
                 }
@@ -3549,12 +3549,12 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
         }
         else if (deviceType == ZENBEZADevices.LoopDevice)
         {
-            var list3 = new List<string>();
+            var freeNumbers = new List<string>();
             // Loop devices have a fixed range of 30 numbers. The global number equals the item
             // number for each of them.
             for (var n = 1; n <= 30; n++)
             {
-                list3.Add(n.ToString() + StringTable.GetString2(908916123) + n.ToString() + StringTable.GetString2(908903759));
+                freeNumbers.Add(n.ToString() + StringTable.GetString2(908916123) + n.ToString() + StringTable.GetString2(908903759));
             }
 
             // Every number already present in the database is removed, leaving only free numbers
@@ -3562,15 +3562,15 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             foreach (object[] row in DBMgr.GetArray(GetCommand(),
                                                     string.Format(StringTable.GetString2(908916041), panelId)))
             {
-                list3.Remove(row[0].ToString() + StringTable.GetString2(908916123) + row[0].ToString() +
+                freeNumbers.Remove(row[0].ToString() + StringTable.GetString2(908916123) + row[0].ToString() +
                              StringTable.GetString2(908903759));
             }
 
-            if (list3.Count > 0)
+            if (freeNumbers.Count > 0)
             {
-                reportEditor.Configure(list3, list3.Count > 0
+                reportEditor.Configure(freeNumbers, freeNumbers.Count > 0
                                    ? tTreeDeviceData.Caption.Split(' ')[0] + StringTable.GetString2(908902844) +
-                                     list3[0].Split('(')[0]
+                                     freeNumbers[0].Split('(')[0]
                                    : string.Empty,
                          ZENBEZA.Config.CultureResources.GetString(StringTable.GetString2(908916145)) + StringTable.GetString2(908902844) +
                          deviceType.ToString().Replace(StringTable.GetString2(908916035), string.Empty));
@@ -3609,8 +3609,8 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
         var tTreeDeviceData = reportNodes.FirstOrDefault(filter.Matches);
         propertyParser.GetMinMaxValue(element.DeviceType.ToString(), tTreeDeviceData.IndexField, out int _);
         var dictionary = configurationProcessor.Process(tTreeDeviceData, panelId, false, deviceTreeDef, out GetNewItemNameDelegate _);
-        var list = new List<string>();
-        var list2 = new List<string>();
+        var freeEntries = new List<string>();
+        var occupiedEntries = new List<string>();
         foreach (var deviceNameRange in dictionary.Where(filter.firstLocationFilter ??
                                                          (filter.firstLocationFilter = filter.Matches)))
         {
@@ -3626,7 +3626,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             var globalNo = value.StartGlobalNo;
             for (var k = 1; k <= value.ItemsCount; k++)
             {
-                list.Add(k.ToString() + StringTable.GetString2(908916123) + globalNo.ToString() + StringTable.GetString2(908903759));
+                freeEntries.Add(k.ToString() + StringTable.GetString2(908916123) + globalNo.ToString() + StringTable.GetString2(908903759));
                 globalNo++;
             }
 
@@ -3638,7 +3638,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                 for (var l = 1; l <= value.ItemsCount; l++)
                 {
                     var item = string.Format(StringTable.GetString2(908916130), value.ItemsCount + l, globalIndex);
-                    list.Add(item);
+                    freeEntries.Add(item);
                     globalIndex++;
                 }
             }
@@ -3652,33 +3652,33 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
                          : 0, tTreeDeviceData);
             // Zero-based list position m is tested against bit 1 << m, matching slot m + 1 in
             // GetOccupiedSlots.
-            for (var m = 0; m < list.Count; m++)
+            for (var m = 0; m < freeEntries.Count; m++)
             {
                 if (bitVector[1 << m])
                 {
-                    list2.Add(list[m]);
+                    occupiedEntries.Add(freeEntries[m]);
                 }
             }
 
-            foreach (var item in list2)
+            foreach (var item in occupiedEntries)
             {
-                list.Remove(item);
+                freeEntries.Remove(item);
             }
 
-            if (list.Count > 0)
+            if (freeEntries.Count > 0)
             {
                 var devType = propertyBuilder.DevType;
                 propertyBuilder.PropertyCreator(element.DeviceType.ToString());
-                reportEditor.Configure(list, element.DeviceName,
+                reportEditor.Configure(freeEntries, element.DeviceName,
                          ZENBEZA.Config.CultureResources.GetString(StringTable.GetString2(908916145)) + StringTable.GetString2(908902844) +
                          element.DeviceType.ToString().Replace(StringTable.GetString2(908916035), string.Empty));
                 propertyBuilder.PropertyCreator(devType.ToString());
             }
         }
 
-        if (list.Count == 0)
+        if (freeEntries.Count == 0)
         {
-            if (list2.Count > 0)
+            if (occupiedEntries.Count > 0)
             {
                 throw new IndexOutOfRangeException();
             }
@@ -3692,21 +3692,21 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
         {
             for (var n = 1; n <= 30; n++)
             {
-                list.Add(n.ToString() + StringTable.GetString2(908916123) + n.ToString() + StringTable.GetString2(908903759));
+                freeEntries.Add(n.ToString() + StringTable.GetString2(908916123) + n.ToString() + StringTable.GetString2(908903759));
             }
 
             foreach (object[] row in DBMgr.GetArray(GetCommand(),
                                                     string.Format(StringTable.GetString2(908916041), panelId)))
             {
-                list.Remove(row[0].ToString() + StringTable.GetString2(908916123) + row[0].ToString() +
+                freeEntries.Remove(row[0].ToString() + StringTable.GetString2(908916123) + row[0].ToString() +
                             StringTable.GetString2(908903759));
             }
 
-            if (list.Count > 0)
+            if (freeEntries.Count > 0)
             {
-                reportEditor.Configure(list, list.Count > 0
+                reportEditor.Configure(freeEntries, freeEntries.Count > 0
                                    ? tTreeDeviceData.Caption.Split(' ')[0] + StringTable.GetString2(908902844) +
-                                     list[0].Split('(')[0]
+                                     freeEntries[0].Split('(')[0]
                                    : string.Empty,
                          ZENBEZA.Config.CultureResources.GetString(StringTable.GetString2(908916145)) + StringTable.GetString2(908902844) +
                          element.DeviceType.ToString().Replace(StringTable.GetString2(908916035), string.Empty));
