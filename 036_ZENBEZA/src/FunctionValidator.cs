@@ -137,12 +137,12 @@ internal sealed partial class FunctionValidator
 
         var variableEvent = AccessRecord.Load(log, command, objId);
         List<FunctionData> list = FunctionDataQueries.LoadFunctionDataList(command, ownerId, variableEvent.GetId(), 0);
-        List<FunctionSlot> list2 = FunctionDataQueries.LoadFunctionEntries(command, ownerId);
-        if (list2.Count > 0 && list.Count > 0)
+        List<FunctionSlot> functionEntries = FunctionDataQueries.LoadFunctionEntries(command, ownerId);
+        if (functionEntries.Count > 0 && list.Count > 0)
         {
             foreach (FunctionData item in list)
             {
-                RecordOverride proceed = FindConflictingEntries(list2, variableEvent, item, (FunctionType)item.Function);
+                RecordOverride proceed = FindConflictingEntries(functionEntries, variableEvent, item, (FunctionType)item.Function);
                 if (!proceed.CanProceed())
                 {
                     string message = BuildConflictMessage(proceed, (FunctionType)item.Function);
@@ -189,12 +189,12 @@ internal sealed partial class FunctionValidator
         var newVariableEvent = new AccessRecord(variableEvent.GetId(), variableEvent.GetTypeId(), variableEvent.GetName(), startTime, endTime);
 
         List<FunctionData> list = FunctionDataQueries.LoadFunctionDataList(command, ownerId, newVariableEvent.GetId(), 0);
-        List<FunctionSlot> list2 = FunctionDataQueries.LoadFunctionEntries(command, ownerId);
-        if (list2.Count > 0 && list.Count > 0)
+        List<FunctionSlot> functionEntries = FunctionDataQueries.LoadFunctionEntries(command, ownerId);
+        if (functionEntries.Count > 0 && list.Count > 0)
         {
             foreach (FunctionData item in list)
             {
-                RecordOverride proceed = FindConflictingEntries(list2, newVariableEvent, item, (FunctionType)item.Function);
+                RecordOverride proceed = FindConflictingEntries(functionEntries, newVariableEvent, item, (FunctionType)item.Function);
                 if (!proceed.CanProceed())
                 {
                     string message = BuildConflictMessage(proceed, (FunctionType)item.Function);
@@ -237,7 +237,7 @@ internal sealed partial class FunctionValidator
         if (functionData != null)
         {
             List<FunctionData> list = FunctionDataQueries.LoadFunctionDataList(command, ownerId, variableEvent.GetId(), 0);
-            List<FunctionSlot> list2 = FunctionDataQueries.LoadFunctionEntries(command, ownerId);
+            List<FunctionSlot> functionEntries = FunctionDataQueries.LoadFunctionEntries(command, ownerId);
             if (list != null && list.Count > 0)
             {
                 var proceed = FindDuplicateFunction(list, functionData, (FunctionType)functionData.Function);
@@ -249,9 +249,9 @@ internal sealed partial class FunctionValidator
                 }
             }
 
-            if (list2 != null && list2.Count > 0)
+            if (functionEntries != null && functionEntries.Count > 0)
             {
-                RecordOverride proceed2 = FindConflictingEntries(list2, variableEvent, functionData, (FunctionType)functionData.Function);
+                RecordOverride proceed2 = FindConflictingEntries(functionEntries, variableEvent, functionData, (FunctionType)functionData.Function);
                 if (!proceed2.CanProceed())
                 {
                     string message2 = BuildFunctionMessage(proceed2, (FunctionType)functionData.Function);

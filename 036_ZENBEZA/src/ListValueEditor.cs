@@ -53,11 +53,11 @@ internal sealed class ListValueEditor : UITypeEditorDisplay
             {
                 PropBag propBag = (PropBag)context.Instance;
                 PropertySpecDescriptor propertySpecDescriptor = (PropertySpecDescriptor)context.PropertyDescriptor;
-                List<PortLabel> list = new List<PortLabel>();
-                List<KeyLabelPair> list2 = new List<KeyLabelPair>();
+                List<PortLabel> portLabels = new List<PortLabel>();
+                List<KeyLabelPair> keyLabels = new List<KeyLabelPair>();
                 int tableId = this.GetTableId(propBag);
-                this.LoadLabels(list, list2, propBag.AdditionlData.keyValuesList, propBag.DBCommand, value, propBag.PanelID);
-                ConfigPropertyForm form = new ConfigPropertyForm(list, list2, tableId, propBag.DBCommand, propBag.TypeEditor);
+                this.LoadLabels(portLabels, keyLabels, propBag.AdditionlData.keyValuesList, propBag.DBCommand, value, propBag.PanelID);
+                ConfigPropertyForm form = new ConfigPropertyForm(portLabels, keyLabels, tableId, propBag.DBCommand, propBag.TypeEditor);
                 form.StartPosition = FormStartPosition.CenterParent;
                 if (form.ShowDialog() == DialogResult.OK)
                 {
