@@ -194,10 +194,8 @@ internal static class CommonUserDataExtensions
 
         int? num = GetPropertyInt(iUser, true, 1001);
 
-        int? num2 = num;
-
         // A PIN of 0 is treated as no PIN, so callers see null for both zero and missing.
-        if ((num2.GetValueOrDefault() == 0) && num2.HasValue)
+        if ((num.GetValueOrDefault() == 0) && num.HasValue)
         {
 
             num = null;

@@ -42,8 +42,7 @@ internal sealed class DoorScheduleMatrix
 	public string[] GetDoorNames()
 	{
 		var orderedDoors = mDoors.OrderBy(x => x.IdIndex);
-		var doors = orderedDoors.Select(x => x.Name).ToArray();
-		return doors;
+		return orderedDoors.Select(x => x.Name).ToArray();
 	}
 
 	/// <summary>
@@ -53,8 +52,7 @@ internal sealed class DoorScheduleMatrix
 	public string[] GetDoorGroupNames()
 	{
 		var orderedDoorGroups = mDoorgroups.OrderBy(x => x.IdIndex);
-		var doorgroups = orderedDoorGroups.Select(x => x.Name).ToArray();
-		return doorgroups;
+		return orderedDoorGroups.Select(x => x.Name).ToArray();
 	}
 
 	/// <summary>

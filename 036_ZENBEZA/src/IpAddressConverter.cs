@@ -26,7 +26,6 @@ internal sealed class IpAddressConverter : StringConverterValidate
                                        System.Globalization.CultureInfo _culture, object _value)
     {
         // convert ip address to int32
-        int _ret = BitConverter.ToInt32(IPAddress.Parse(_value.ToString()).GetAddressBytes(), 0);
-        return _ret;
+        return BitConverter.ToInt32(IPAddress.Parse(_value.ToString()).GetAddressBytes(), 0);
     }
 }

@@ -55,8 +55,7 @@ sealed class TimeSpanConverter2 : StringConverterValidate
 
             if (TimeSpan.TryParse(strTmp, out TimeSpan ts))
             {
-                int ref_time = (int)ts.TotalMinutes;
-                return ref_time;
+                return (int)ts.TotalMinutes;
             }
             else
             {
