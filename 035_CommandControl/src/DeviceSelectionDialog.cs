@@ -266,7 +266,7 @@ internal sealed partial class DeviceSelectionDialog : Form
             if (loadedDevices != null)
             {
                 MergeStatus(loadedDevices, devices);
-                LoadTabs(devices, (ZENBEZADevices) 1);
+                LoadTabs(devices, ZENBEZADevices.AreasDev);
             }
         }
     }

@@ -32,7 +32,7 @@ internal sealed class DoorControlOperation : IndexedProgressControl<IControlDoor
     /// <param name="deviceLog">Device log event handler.</param>
     /// <param name="args">Arguments.</param>
     internal DoorControlOperation(IUdFailureLog log, IActiveSystemControl activeSystemControl, int deviceIdentifier, DoorCommand command, int[] identifiers, EventHandler<EventUdDeviceControlProgressChangedParameters> controlChanged, EventHandler<EventUdDeviceLog> deviceLog, object[] args)
-        : base(log, activeSystemControl, deviceIdentifier, command, identifiers, controlChanged, deviceLog, ControlMode.Door, (ControlState)5376)
+        : base(log, activeSystemControl, deviceIdentifier, command, identifiers, controlChanged, deviceLog, ControlMode.Door, ControlState.DOORC_Active)
     {
         // Arguments are stored as given. Only TimeOpen reads them, so the other commands work with
         // null.
