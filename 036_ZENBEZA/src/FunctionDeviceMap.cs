@@ -10,54 +10,54 @@ internal static class FunctionDeviceMap {
   private static System.Collections.Generic.Dictionary<ZENBEZA.Utilities.FunctionType, System.Nullable<ZENBEZA.Utilities.ZENBEZADevices>> functionDevices
     = new System.Collections.Generic.Dictionary<ZENBEZA.Utilities.FunctionType, ZENBEZA.Utilities.ZENBEZADevices ? > {
       {
-        (ZENBEZA.Utilities.FunctionType)0, 
+        ZENBEZA.Utilities.FunctionType.None, 
         default
       }
       , {
-        (ZENBEZA.Utilities.FunctionType)1, 
-        (ZENBEZA.Utilities.ZENBEZADevices)1
+        ZENBEZA.Utilities.FunctionType.Set, 
+        ZENBEZA.Utilities.ZENBEZADevices.AreasDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)2, 
-        (ZENBEZA.Utilities.ZENBEZADevices)1
+        ZENBEZA.Utilities.FunctionType.Unset, 
+        ZENBEZA.Utilities.ZENBEZADevices.AreasDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)30, 
-        (ZENBEZA.Utilities.ZENBEZADevices)1
+        ZENBEZA.Utilities.FunctionType.Shunt, 
+        ZENBEZA.Utilities.ZENBEZADevices.AreasDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)29, 
-        (ZENBEZA.Utilities.ZENBEZADevices)1
+        ZENBEZA.Utilities.FunctionType.ProhibitUnset, 
+        ZENBEZA.Utilities.ZENBEZADevices.AreasDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)13, 
-        (ZENBEZA.Utilities.ZENBEZADevices)1
+        ZENBEZA.Utilities.FunctionType.Partset, 
+        ZENBEZA.Utilities.ZENBEZADevices.AreasDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)14, 
-        (ZENBEZA.Utilities.ZENBEZADevices)1
+        ZENBEZA.Utilities.FunctionType.SecondPartset, 
+        ZENBEZA.Utilities.ZENBEZADevices.AreasDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)4, 
-        (ZENBEZA.Utilities.ZENBEZADevices)1
+        ZENBEZA.Utilities.FunctionType.DoorBell, 
+        ZENBEZA.Utilities.ZENBEZADevices.AreasDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)6, 
-        (ZENBEZA.Utilities.ZENBEZADevices)9
+        ZENBEZA.Utilities.FunctionType.RasControl, 
+        ZENBEZA.Utilities.ZENBEZADevices.RasDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)5, 
-        (ZENBEZA.Utilities.ZENBEZADevices)2
+        ZENBEZA.Utilities.FunctionType.UserGroupControl, 
+        ZENBEZA.Utilities.ZENBEZADevices.UserGrpDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)31, 
-        (ZENBEZA.Utilities.ZENBEZADevices)2
+        ZENBEZA.Utilities.FunctionType.UGAreaAccess, 
+        ZENBEZA.Utilities.ZENBEZADevices.UserGrpDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)3, 
-        (ZENBEZA.Utilities.ZENBEZADevices)19
+        ZENBEZA.Utilities.FunctionType.Trigger, 
+        ZENBEZA.Utilities.ZENBEZADevices.TriggerDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)34, 
-        (ZENBEZA.Utilities.ZENBEZADevices)36
+        ZENBEZA.Utilities.FunctionType.DoorRTE, 
+        ZENBEZA.Utilities.ZENBEZADevices.DoorDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)35, 
-        (ZENBEZA.Utilities.ZENBEZADevices)36
+        ZENBEZA.Utilities.FunctionType.DoorLS, 
+        ZENBEZA.Utilities.ZENBEZADevices.DoorDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)36, 
-        (ZENBEZA.Utilities.ZENBEZADevices)36
+        ZENBEZA.Utilities.FunctionType.DoorUnlocked, 
+        ZENBEZA.Utilities.ZENBEZADevices.DoorDev
       }, {
-        (ZENBEZA.Utilities.FunctionType)33, 
-        (ZENBEZA.Utilities.ZENBEZADevices)37
+        ZENBEZA.Utilities.FunctionType.DGAccess, 
+        ZENBEZA.Utilities.ZENBEZADevices.DoorGroupDev
       }
     };
 
@@ -68,23 +68,23 @@ internal static class FunctionDeviceMap {
   private static System.Collections.Generic.Dictionary<System.Nullable<ZENBEZA.Utilities.ZENBEZADevices>, System.Nullable<ZENBEZA.Utilities.FunctionType>> deviceFunctions
     = new System.Collections.Generic.Dictionary<ZENBEZA.Utilities.ZENBEZADevices ? , ZENBEZA.Utilities.FunctionType ? > {
       {
-        (ZENBEZA.Utilities.ZENBEZADevices)1, 
-        (ZENBEZA.Utilities.FunctionType)1
+        ZENBEZA.Utilities.ZENBEZADevices.AreasDev, 
+        ZENBEZA.Utilities.FunctionType.Set
       }, {
-        (ZENBEZA.Utilities.ZENBEZADevices)9, 
-        (ZENBEZA.Utilities.FunctionType)6
+        ZENBEZA.Utilities.ZENBEZADevices.RasDev, 
+        ZENBEZA.Utilities.FunctionType.RasControl
       }, {
-        (ZENBEZA.Utilities.ZENBEZADevices)2, 
-        (ZENBEZA.Utilities.FunctionType)5
+        ZENBEZA.Utilities.ZENBEZADevices.UserGrpDev, 
+        ZENBEZA.Utilities.FunctionType.UserGroupControl
       }, {
-        (ZENBEZA.Utilities.ZENBEZADevices)19, 
-        (ZENBEZA.Utilities.FunctionType)3
+        ZENBEZA.Utilities.ZENBEZADevices.TriggerDev, 
+        ZENBEZA.Utilities.FunctionType.Trigger
       }, {
-        (ZENBEZA.Utilities.ZENBEZADevices)36, 
-        (ZENBEZA.Utilities.FunctionType)36
+        ZENBEZA.Utilities.ZENBEZADevices.DoorDev, 
+        ZENBEZA.Utilities.FunctionType.DoorUnlocked
       }, {
-        (ZENBEZA.Utilities.ZENBEZADevices)37, 
-        (ZENBEZA.Utilities.FunctionType)33
+        ZENBEZA.Utilities.ZENBEZADevices.DoorGroupDev, 
+        ZENBEZA.Utilities.FunctionType.DGAccess
       }
     };
 
@@ -118,6 +118,6 @@ internal static class FunctionDeviceMap {
   /// </summary>
   public static bool UsesSecondaryDevice(ZENBEZA.Utilities.FunctionType function) {
     var device = GetDevice(function);
-    return device.GetValueOrDefault() == (ZENBEZA.Utilities.ZENBEZADevices)2 & device.HasValue;
+    return device.GetValueOrDefault() == ZENBEZA.Utilities.ZENBEZADevices.UserGrpDev & device.HasValue;
   }
 }

@@ -175,12 +175,12 @@ internal sealed class FunctionTypeEditor : UITypeEditorDisplay
             case ZENBEZA.Utilities.FunctionType.ZENBEZA_PRM_LOUDSPEAKER_ALARM_CONTROLLED_OUTPUT_SWITCHING_CAUSE:
                 IsRange = true;
                 break;
-            case (ZENBEZA.Utilities.FunctionType)22:
+            case ZENBEZA.Utilities.FunctionType.WalkTest:
             case ZENBEZA.Utilities.FunctionType.ZENBEZA_ENH_DELOUSE_WITH_LAMP_ALL_4_LEVEL:
             case ZENBEZA.Utilities.FunctionType.ZENBEZA_PRM_Logic_Group:
             case ZENBEZA.Utilities.FunctionType.ZENBEZA_PRM_RELAY_OPERATION_CAUSE_SETTING:
             case ZENBEZA.Utilities.FunctionType.ZENBEZA_PRM_OPERATION_ATTRIBUTE:
-            case (ZENBEZA.Utilities.FunctionType)36:
+            case ZENBEZA.Utilities.FunctionType.DoorUnlocked:
                 displayRange = true;
                 break;
             case ZENBEZA.Utilities.FunctionType.ZENBEZA_PRM_R_OUTPUT_FUNCTION_SETTING:
