@@ -18,7 +18,7 @@ internal sealed class DeviceFieldBinder : TableLayoutBuilder, ILayoutBinder {
     // X and Y use the same "_defacprx" type, so both offer the same choices.
     this.AddEnumComboBox(panel, "CtrlRennoria2X", 2, typeMaker.GetDefType("_defacprx"), textBoxes[0]);
     this.AddEnumComboBox(panel, "CtrlRennoria2Y", 3, typeMaker.GetDefType("_defacprx"), textBoxes[1]);
-    this.AddBitComboBox(panel, "CtrlRennoria3", 5, (TableLayoutBuilder.ValueScaleKind)0, textBoxes[5]);
-    this.AddBitComboBox(panel, "FwszMZS3", 6, (TableLayoutBuilder.ValueScaleKind)0, textBoxes[6]);
+    this.AddBitComboBox(panel, "CtrlRennoria3", 5, TableLayoutBuilder.ValueScaleKind.None, textBoxes[5]);
+    this.AddBitComboBox(panel, "FwszMZS3", 6, TableLayoutBuilder.ValueScaleKind.None, textBoxes[6]);
   }
 }
