@@ -17,7 +17,7 @@ internal sealed class IconCommand2 : CommandBase, IUdCommandInfo
 
     bool IUdCommandInfo.SchedulerEnabled { get; }
 
-    UdPermissionType IUdCommandInfo.Permission => (UdPermissionType)1005u;
+    UdPermissionType IUdCommandInfo.Permission => UdPermissionType.ReadAndWriteToPanelAccess;
 
     /// <summary>
     /// Needs the tags permission at level 1005 and is shown with an icon.

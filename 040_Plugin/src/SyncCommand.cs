@@ -23,7 +23,7 @@ internal sealed class SyncCommand : CommandBase, IUdCommandInfo
 
     bool IUdCommandInfo.SchedulerEnabled { get; } = true;
 
-    UdPermissionType IUdCommandInfo.Permission => (UdPermissionType)1005u;
+    UdPermissionType IUdCommandInfo.Permission => UdPermissionType.ReadAndWriteToPanelAccess;
 
     /// <summary>
     /// Needs the settings permission with level 1005.

@@ -20,7 +20,7 @@ internal sealed class ViewCommand : CommandBase, IUdCommandInfo
     /// <summary>
     /// This read-only command uses permission level 1003 rather than 1005, and readings rights.
     /// </summary>
-    UdPermissionType IUdCommandInfo.Permission => (UdPermissionType)1003u;
+    UdPermissionType IUdCommandInfo.Permission => UdPermissionType.UploadingEventLogAccess;
 
     UdComplexPermission IUdCommandInfo.ComplexPermissions => UdComplexPermission.UcpReadings;
 
