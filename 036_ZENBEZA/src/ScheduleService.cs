@@ -9,8 +9,8 @@ using ZENBEZA.Utilities;
 using UdPluginApi.Utilities;
 using ZalvaRel.Configuration;
 using ZalvaRel.Extensions;
-using A = ZENBEZA.ConfigurationControl.Schedules.Entities.Action;
-using TF = ZENBEZA.ConfigurationControl.Schedules.Entities.TimeFrame;
+using EntityAction = ZENBEZA.ConfigurationControl.Schedules.Entities.Action;
+using EntityTimeFrame = ZENBEZA.ConfigurationControl.Schedules.Entities.TimeFrame;
 using Entities = ZENBEZA.ConfigurationControl.Schedules.Entities;
 using System.Data;
 
@@ -207,7 +207,7 @@ internal sealed class ScheduleService
         return sched;
     }
 
-    private TimeFrame Map(TF e)
+    private TimeFrame Map(EntityTimeFrame e)
     {
         var x = new TimeFrame()
         {
@@ -235,9 +235,9 @@ internal sealed class ScheduleService
         return x;
     }
 
-    private TF Map(TimeFrame e)
+    private EntityTimeFrame Map(TimeFrame e)
     {
-        var t = new TF();
+        var t = new EntityTimeFrame();
         t.Active = true;
         t.TimeFrameId = e.Index;
         t.StartTime = e.StartTime;
@@ -274,7 +274,7 @@ internal sealed class ScheduleService
         return t;
     }
 
-    private Components.Api.Models.Action Map(A e)
+    private Components.Api.Models.Action Map(EntityAction e)
     {
         // Only index and name are copied here; function data and the door matrix are filled later
         // by the Associate passes.
@@ -286,9 +286,9 @@ internal sealed class ScheduleService
 
     }
 
-    private A Map(Components.Api.Models.Action e)
+    private EntityAction Map(Components.Api.Models.Action e)
     {
-        var a = new A();
+        var a = new EntityAction();
         a.Active = true;
         a.ActionId = e.Index;
         a.Name = e.Name;
