@@ -1804,7 +1804,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             if (program != null)
             {
                 var button = new ToolStripDropDownButton(null, Resources2.GetBitmap3());
-                button.ToolTipText = Resources2.GetLocalizedText18();
+                button.ToolTipText = Resources2.GetBatteryLow();
                 program.SetupMenu(panelId, GetCommand(), button);
                 return button;
             }
@@ -2014,7 +2014,7 @@ internal sealed partial class DeviceConfigService : IConfigService, IDisposable
             if (newCode == 8 || newCode == 10)
             {
                 switch (MessageBox.Show(null,
-                                         Resources2.GetLocalizedText14(),
+                                         Resources2.GetBatteryDisconn(),
                                          ZENBEZA.Config.CultureResources.GetString(StringTable.GetString2(908906405)), MessageBoxButtons.YesNoCancel,
                                          MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, 0))
                 {

@@ -230,7 +230,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
 
                 if (DuressCodeValidator.InsertEncryptedRecord(_cipher, _panelId, _command.Connection) >= GetCodeLimit(codeLength))
                 {
-                    MessageBox.Show(null, Resources2.GetLocalizedText73(), CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(null, Resources2.GetPower_icon(), CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
                 }
             }
@@ -263,7 +263,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
                 if (cardText != displayedCard)
                 {
                     string formatName = Enum.GetName(_cardFormatType, _settings.CardPresentationFormat);
-                    if (MessageBox.Show(string.Format(Resources2.GetLocalizedText75(), cardText, displayedCard, formatName), Resources2.GetLocalizedText68(),
+                    if (MessageBox.Show(string.Format(Resources2.GetPower_icon_ImgSize(), cardText, displayedCard, formatName), Resources2.GetDravofen_logo_black_noBg(),
                         MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) == DialogResult.Cancel)
                     {
                         return false;
@@ -284,13 +284,13 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
 
                 if (ids.Count > 1)
                 {
-                    MessageBox.Show(null, Resources2.GetLocalizedText41(), CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(null, Resources2.GetCBit_SwTh3_ImgLocation(), CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
                 }
 
                 if (ExistenceChecker.Exists(text, _panelId, _command.Connection))
                 {
-                    MessageBox.Show(null, Resources2.GetLocalizedText42(), CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(null, Resources2.GetCBit_SwTh3_ImgSize(), CultureResources.GetString(StringTable.GetString2(908906671)), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
                 }
             }
@@ -430,7 +430,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             {
                 if ((int)oldValue == 1 || (int)newValue == 1)
                 {
-                    MessageBox.Show(Resources2.GetLocalizedText69(), Resources2.GetLocalizedText68(), MessageBoxButtons.OK);
+                    MessageBox.Show(Resources2.GetGnFld(), Resources2.GetDravofen_logo_black_noBg(), MessageBoxButtons.OK);
                     return false;
                 }
 
@@ -697,19 +697,19 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             || page.Equals(StringTable.GetString2(908918735), StringComparison.InvariantCultureIgnoreCase))
         {
             PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Standard, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908918744), builder, Resources2.GetLocalizedText27());
+            addEditor.Invoke(StringTable.GetString2(908918744), builder, Resources2.GetBatteryVolt_ImgLocation());
 
             builder = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Standard, DgpFeature.DGPFob, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908918771), builder, Resources2.GetLocalizedText25());
+            addEditor.Invoke(StringTable.GetString2(908918771), builder, Resources2.GetBatteryUndercharged_ImgLocation());
         }
 
         if (page.Equals(StringTable.GetString2(908918671), StringComparison.InvariantCultureIgnoreCase))
         {
             DgpPropertyGridController controller = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Wireless, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
-            addEditor.Invoke(StringTable.GetString2(908918744), controller.GetPropertyBuilder(), Resources2.GetLocalizedText27());
+            addEditor.Invoke(StringTable.GetString2(908918744), controller.GetPropertyBuilder(), Resources2.GetBatteryVolt_ImgLocation());
 
             controller = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Wireless, DgpFeature.DGPFob, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types);
-            PropertyGrid grid = addEditor.Invoke(StringTable.GetString2(908918771), controller.GetPropertyBuilder(), Resources2.GetLocalizedText25());
+            PropertyGrid grid = addEditor.Invoke(StringTable.GetString2(908918771), controller.GetPropertyBuilder(), Resources2.GetBatteryUndercharged_ImgLocation());
             controller.BuildContextMenu(grid);
         }
 
@@ -736,7 +736,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
         if (page.Equals(StringTable.GetString2(908918633), StringComparison.InvariantCultureIgnoreCase))
         {
             PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.DoorController, DgpFeature.DGPMacroLogic, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908918650), builder, Resources2.GetLocalizedText28());
+            addEditor.Invoke(StringTable.GetString2(908918650), builder, Resources2.GetBuzzer());
         }
 
         if (page.Equals(StringTable.GetString2(908918544), StringComparison.InvariantCultureIgnoreCase))
@@ -745,34 +745,34 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             TypeMaker typeMaker = DeviceDataAccess.GetTypeMaker2(_command.Connection, _failureLog, _panelId, kind) ?? _typeMaker;
 
             PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPAssignedRAS, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908916099), builder, Resources2.GetLocalizedText37());
+            addEditor.Invoke(StringTable.GetString2(908916099), builder, Resources2.GetCBit_SwTh2());
 
             builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPAssignedDGP, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908916203), builder, Resources2.GetLocalizedText36());
+            addEditor.Invoke(StringTable.GetString2(908916203), builder, Resources2.GetCBit_SwTh1_ImgSize());
 
             builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPAssignedInputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908918561), builder, Resources2.GetLocalizedText39());
+            addEditor.Invoke(StringTable.GetString2(908918561), builder, Resources2.GetCBit_SwTh2_ImgSize());
 
             builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPAssignedOutputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, _formatter).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908918590), builder, Resources2.GetLocalizedText40());
+            addEditor.Invoke(StringTable.GetString2(908918590), builder, Resources2.GetCbit_SwTh3());
 
             builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPCommPaths, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908916938), builder, Resources2.GetLocalizedText21());
+            addEditor.Invoke(StringTable.GetString2(908916938), builder, Resources2.GetBatteryOvercharged_ImgLocation());
 
             builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPDoorControllerMacroLogic, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908916967), builder, Resources2.GetLocalizedText28());
+            addEditor.Invoke(StringTable.GetString2(908916967), builder, Resources2.GetBuzzer());
 
             builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPScheduledAction, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908916985), builder, Resources2.GetLocalizedText35());
+            addEditor.Invoke(StringTable.GetString2(908916985), builder, Resources2.GetCBit_SwTh1_ImgLocation());
 
             builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPRegionConfiguration, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, _formatter).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908916895), builder, Resources2.GetLocalizedText31());
+            addEditor.Invoke(StringTable.GetString2(908916895), builder, Resources2.GetBzDisOut_ImgSize());
 
             builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPAlarmControlLevel, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908916914), builder, Resources2.GetLocalizedText52());
+            addEditor.Invoke(StringTable.GetString2(908916914), builder, Resources2.GetDirectSocketIPAddress_Label_ImgLocation());
 
             builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPLiftsControlLevel, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
-            addEditor.Invoke(StringTable.GetString2(908916821), builder, Resources2.GetLocalizedText62());
+            addEditor.Invoke(StringTable.GetString2(908916821), builder, Resources2.GetDisConnOutFailure());
         }
 
         if (page.Equals(StringTable.GetString2(908916841), StringComparison.InvariantCultureIgnoreCase))
@@ -785,28 +785,28 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             if (DeviceDataAccess.GetCountByPanelId(_command, deviceId) == 3)
             {
                 PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPFloorOutputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, doorNumber).GetPropertyBuilder();
-                addEditor.Invoke(StringTable.GetString2(908916737), builder, Resources2.GetLocalizedText61());
+                addEditor.Invoke(StringTable.GetString2(908916737), builder, Resources2.GetDisconnOut_Orientation());
 
                 builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPFloorInputs, deviceId, _command, _propertyParser, typeMaker, _panelId, _types, doorNumber).GetPropertyBuilder();
-                addEditor.Invoke(StringTable.GetString2(908916761), builder, Resources2.GetLocalizedText60());
+                addEditor.Invoke(StringTable.GetString2(908916761), builder, Resources2.GetDisconnOut_Offset());
 
-                AddDoorEditor(StringTable.GetString2(908916786), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917184), StringTable.GetString2(908917216), Resources2.GetLocalizedText50());
+                AddDoorEditor(StringTable.GetString2(908916786), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917184), StringTable.GetString2(908917216), Resources2.GetCurrent_Offset());
 
                 builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPDoorReades, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
-                addEditor.Invoke(StringTable.GetString2(908917123), builder, Resources2.GetLocalizedText57());
+                addEditor.Invoke(StringTable.GetString2(908917123), builder, Resources2.GetDisconnOut());
 
-                AddDoorEditor(StringTable.GetString2(908917136), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917167), StringTable.GetString2(908917060), Resources2.GetLocalizedText63());
+                AddDoorEditor(StringTable.GetString2(908917136), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917167), StringTable.GetString2(908917060), Resources2.GetDisConnOutFailure_ImgLocation());
             }
             else
             {
-                AddDoorEditor(StringTable.GetString2(908917075), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917088), StringTable.GetString2(908916841), Resources2.GetLocalizedText54());
-                AddDoorEditor(StringTable.GetString2(908916786), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917184), StringTable.GetString2(908917006), Resources2.GetLocalizedText50());
-                AddDoorEditor(StringTable.GetString2(908917030), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917045), StringTable.GetString2(908917450), Resources2.GetLocalizedText58());
+                AddDoorEditor(StringTable.GetString2(908917075), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917088), StringTable.GetString2(908916841), Resources2.GetDisconnectedOutput_ImgSize());
+                AddDoorEditor(StringTable.GetString2(908916786), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917184), StringTable.GetString2(908917006), Resources2.GetCurrent_Offset());
+                AddDoorEditor(StringTable.GetString2(908917030), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917045), StringTable.GetString2(908917450), Resources2.GetDisconnOut_ImgLocation());
 
                 PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, kind, DgpFeature.DGPDoorReades, deviceId, _command, _propertyParser, typeMaker, _panelId, _types).GetPropertyBuilder();
-                addEditor.Invoke(StringTable.GetString2(908917123), builder, Resources2.GetLocalizedText57());
+                addEditor.Invoke(StringTable.GetString2(908917123), builder, Resources2.GetDisconnOut());
 
-                AddDoorEditor(StringTable.GetString2(908917477), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917501), StringTable.GetString2(908917403), Resources2.GetLocalizedText51());
+                AddDoorEditor(StringTable.GetString2(908917477), typeMaker, addEditor, dgpId, doorNumber, StringTable.GetString2(908917501), StringTable.GetString2(908917403), Resources2.GetDevices());
             }
         }
 
@@ -816,7 +816,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             if (DBMgr.GetArray(_command, sql).Count > 0)
             {
                 PropertyBuilder builder = DgpPropertyGridFactory.Create(_failureLog, DgpPageKind.Network, DgpFeature.DGPZone, deviceId, _command, _propertyParser, _typeMaker, _panelId, _types).GetPropertyBuilder();
-                addEditor.Invoke(StringTable.GetString2(908918744), builder, Resources2.GetLocalizedText27());
+                addEditor.Invoke(StringTable.GetString2(908918744), builder, Resources2.GetBatteryVolt_ImgLocation());
             }
         }
     }
@@ -2155,7 +2155,7 @@ internal sealed partial class DeviceConfigurator : IConfigurationProcessor
             case ELocation.Virtual:
                 if (location.ItemsCount > 0)
                 {
-                    result.Add(Resources2.GetLocalizedText72(), new DeviceLocation(ELocation.Virtual, 0, location.ItemsCount, location.StartGlobalNo, 0));
+                    result.Add(Resources2.GetGroundFault(), new DeviceLocation(ELocation.Virtual, 0, location.ItemsCount, location.StartGlobalNo, 0));
                 }
 
                 break;

@@ -58,9 +58,9 @@ internal static class DeviceDataAccess
         switch (kind)
         {
             // Kind 1 only uses the second argument, kind 3 only the first.
-            case 1: return string.Format(Resources2.GetLocalizedText3(), second);
-            case 2: return string.Format(Resources2.GetLocalizedText2(), first, second);
-            case 3: return string.Format(Resources2.GetLocalizedText4(), first);
+            case 1: return string.Format(Resources2.GetACFeld_ImgSize(), second);
+            case 2: return string.Format(Resources2.GetACFeld_ImgLocation(), first, second);
+            case 3: return string.Format(Resources2.GetACFieldText(), first);
             default: return string.Empty;
         }
     }

@@ -12,7 +12,7 @@ internal sealed partial class DeviceDataLoader : DeviceMappingEditor {
 
   protected override string Subtitle {
     get {
-      return Resources2.GetLocalizedText67();
+      return Resources2.GetDsiChannelsConfiguration_Subtitle();
     }
   }
 

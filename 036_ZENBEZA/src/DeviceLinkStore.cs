@@ -10,7 +10,7 @@ using ZalvaRel.Extensions;
 /// </summary>
 internal sealed partial class DeviceLinkStore : DeviceMappingEditor
 {
-    protected override string Title => Resources2.GetLocalizedText65();
+    protected override string Title => Resources2.GetDoorOpen_ImgLocation();
 
     protected override bool IsEditable => false;
 

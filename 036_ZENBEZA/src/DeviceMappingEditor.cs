@@ -65,7 +65,7 @@ internal abstract partial class DeviceMappingEditor : UITypeEditorDisplay
         // message and changes nothing.
         if (!devices.Any() || !records.Any())
         {
-            MessageBox.Show(GetMissingDataMessage(), Resources2.GetLocalizedText68(),
+            MessageBox.Show(GetMissingDataMessage(), Resources2.GetDravofen_logo_black_noBg(),
                 MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             return value;
         }

@@ -399,43 +399,43 @@ internal sealed class DgpPropertyGridController
         switch (feature)
         {
             case DgpFeature.DGPZone:
-                return String.Format(Resources2.GetLocalizedText26(), offSet);
+                return String.Format(Resources2.GetBatteryVolt(), offSet);
             case DgpFeature.DGPFob:
-                return String.Format(Resources2.GetLocalizedText24(), offSet);
+                return String.Format(Resources2.GetBatteryUndercharged(), offSet);
             case DgpFeature.DGPMacroLogic:
-                return String.Format(Resources2.GetLocalizedText29(), offSet);
+                return String.Format(Resources2.GetBzDisOut(), offSet);
             case DgpFeature.DGPDoorControllerMacroLogic:
-                return String.Format(Resources2.GetLocalizedText29(), offSet);
+                return String.Format(Resources2.GetBzDisOut(), offSet);
             case DgpFeature.DGPScheduledAction:
-                return String.Format(Resources2.GetLocalizedText33(), offSet);
+                return String.Format(Resources2.GetBuzzer_ImgLocation(), offSet);
             case DgpFeature.DGPRegionConfiguration:
-                return String.Format(Resources2.GetLocalizedText30(), offSet);
+                return String.Format(Resources2.GetBzDisOut_ImgLocation(), offSet);
             case DgpFeature.DGPDoors:
-                return String.Format(Resources2.GetLocalizedText53(), offSet);
+                return String.Format(Resources2.GetDisconnectedOutput_ImgLocation(), offSet);
             case DgpFeature.DGPAssignedInputs:
-                return String.Format(Resources2.GetLocalizedText55(), offSet);
+                return String.Format(Resources2.GetDisconnectedOutput_Offset(), offSet);
             case DgpFeature.DGPAssignedOutputs:
-                return String.Format(Resources2.GetLocalizedText56(), offSet);
+                return String.Format(Resources2.GetDisconnectedOutput_Orientation(), offSet);
             case DgpFeature.DGPAssignedDGP:
                 // Splits the entry number into a group of 16 and a position from 1 to 16. For
                 // example, offSet 16 gives group 1, position 16; offSet 17 gives group 2, position
                 // 1; offSet 33 gives group 3, position 1.
-                return String.Format(Resources2.GetLocalizedText46(), offSet, (offSet - 1) / 16 + 1, offSet % 16 == 0 ? 16 : offSet % 16);
+                return String.Format(Resources2.GetCtrlName(), offSet, (offSet - 1) / 16 + 1, offSet % 16 == 0 ? 16 : offSet % 16);
             case DgpFeature.DGPAssignedRAS:
-                return String.Format(Resources2.GetLocalizedText47(), offSet, (offSet - 1) / 16 + 1, offSet % 16 == 0 ? 16 : offSet % 16);
+                return String.Format(Resources2.GetCurrent(), offSet, (offSet - 1) / 16 + 1, offSet % 16 == 0 ? 16 : offSet % 16);
             case DgpFeature.DGPDoorReades:
-                return String.Format(Resources2.GetLocalizedText48(), offSet);
+                return String.Format(Resources2.GetCurrent_ImageLocation(), offSet);
             case DgpFeature.DGPCommPaths:
-                return String.Format(Resources2.GetLocalizedText49(), offSet);
+                return String.Format(Resources2.GetCurrent_ImageSize(), offSet);
             case DgpFeature.DGPAlarmControlLevel:
-                return String.Format(Resources2.GetLocalizedText45(), offSet);
+                return String.Format(Resources2.GetCBit_SwTh4_ImgSize(), offSet);
             case DgpFeature.DGPLifts:
-                return String.Format(Resources2.GetLocalizedText63(), offSet);
+                return String.Format(Resources2.GetDisConnOutFailure_ImgLocation(), offSet);
             case DgpFeature.DGPLiftsControlLevel:
-                return String.Format(Resources2.GetLocalizedText64(), offSet);
+                return String.Format(Resources2.GetDoorOpen(), offSet);
             case DgpFeature.DGPFloorOutputs:
             case DgpFeature.DGPFloorInputs:
-                return String.Format(Resources2.GetLocalizedText59(), offSet);
+                return String.Format(Resources2.GetDisconnOut_ImgSize(), offSet);
             default:
                 // This fallback text is not localized, and it names the raw enum value, so a
                 // missing case shows up clearly in the grid.

@@ -370,19 +370,19 @@ internal sealed partial class RecordEditorForm : Form
             return GetChannelValue(y);
 
         if (output == StringTable.GetString2(908873403))
-            return string.Format(Resources2.GetLocalizedText59(), y);
+            return string.Format(Resources2.GetDisconnOut_ImgSize(), y);
 
         if (output == StringTable.GetString2(908873295))
-            return string.Format(Resources2.GetLocalizedText30(), y);
+            return string.Format(Resources2.GetBzDisOut_ImgLocation(), y);
 
         if (output == StringTable.GetString2(908873310))
-            return string.Format(Resources2.GetLocalizedText48(), y);
+            return string.Format(Resources2.GetCurrent_ImageLocation(), y);
 
         if (output == StringTable.GetString2(908873324))
-            return string.Format(Resources2.GetLocalizedText55(), y);
+            return string.Format(Resources2.GetDisconnectedOutput_Offset(), y);
 
         if (output == StringTable.GetString2(908873337))
-            return string.Format(Resources2.GetLocalizedText56(), y);
+            return string.Format(Resources2.GetDisconnectedOutput_Orientation(), y);
 
         return CultureResources.Format(output, y);
     }
@@ -546,12 +546,12 @@ internal sealed partial class RecordEditorForm : Form
             // Duplicate descriptions are removed. The count decides between the singular and
             // plural message, but only the first description is shown.
             HashSet<string> dupDesc = new HashSet<string>(descriptions);
-            string channelLabel = string.Format(Resources2.GetLocalizedText6(),
+            string channelLabel = string.Format(Resources2.GetAutoLoss(),
                                                 DeviceDataAccess.FormatMessage(GetSelectedDeviceType(),
                                                     itemComboBox.SelectedIndex != -1 ? GetSelectedManufacturer() : 0,
                                                     GetSelectedDeviceName()));
 
-            string message = string.Format(dupDesc.Count == 1 ? Resources2.GetLocalizedText70() : Resources2.GetLocalizedText71(), dupDesc.First());
+            string message = string.Format(dupDesc.Count == 1 ? Resources2.GetGnFld_ImgLocation() : Resources2.GetG总显示板(), dupDesc.First());
             // Any answer other than Yes cancels the save.
             if (MessageBox.Show(message, channelLabel, MessageBoxButtons.YesNo, MessageBoxIcon.Error) != DialogResult.Yes)
             {
@@ -835,7 +835,7 @@ internal sealed partial class RecordEditorForm : Form
                 {
                     // Rows without a link get a generated label built from their id, slot and slot
                     // name. Linked rows without a name keep null.
-                    linkedName = !isLinked ? string.Format(Resources2.GetLocalizedText74(), id, slot, slotName) : null;
+                    linkedName = !isLinked ? string.Format(Resources2.GetPower_icon_ImgLocation(), id, slot, slotName) : null;
                 }
 
                 string description;
@@ -1085,7 +1085,7 @@ internal sealed partial class RecordEditorForm : Form
         string name;
         if (!channelvisiblepropList.TryGetValue(value, out name) || string.IsNullOrWhiteSpace(name))
         {
-            return string.Format(Resources2.GetLocalizedText63(), value);
+            return string.Format(Resources2.GetDisConnOutFailure_ImgLocation(), value);
         }
         return name;
     }
@@ -1095,7 +1095,7 @@ internal sealed partial class RecordEditorForm : Form
         string name;
         if (!channelvisiblepropList.TryGetValue(value, out name) || string.IsNullOrWhiteSpace(name))
         {
-            return string.Format(Resources2.GetLocalizedText53(), value);
+            return string.Format(Resources2.GetDisconnectedOutput_ImgLocation(), value);
         }
         return name;
     }
@@ -1105,7 +1105,7 @@ internal sealed partial class RecordEditorForm : Form
         var propertyTuple = pair.Key;
         string firstDescription = GetUsedOutputDescription(propertyTuple.Item1, propertyTuple.Item2);
         string secondDescription = GetUsedOutputDescription(propertyTuple.Item3, propertyTuple.Item4);
-        return string.Format(Resources2.GetLocalizedText5(), firstDescription, secondDescription);
+        return string.Format(Resources2.GetArduinoPinout(), firstDescription, secondDescription);
     }
 
     protected override void Dispose(bool disposing)

@@ -223,7 +223,7 @@ internal sealed class RemoteCredentialsEditor : UITypeEditorDisplay
                 object dependentInclude = insCmd.ExecuteScalar();
                 if (dependentInclude != null && !(dependentInclude is DBNull))
                 {
-                    throw new InvalidOperationException(Resources2.GetLocalizedText43());
+                    throw new InvalidOperationException(Resources2.GetCBit_SwTh4());
                 }
                 transaction.Commit();
             }

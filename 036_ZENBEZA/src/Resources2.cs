@@ -27,19 +27,19 @@ internal sealed class Resources2 {
     return ((System.Drawing.Bitmap)(obj));
   }
 
-  internal static string GetLocalizedText1() {
+  internal static string GetACFeld() {
     return Resources2.GetResourceManager().GetString("ACFeld", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText2() {
+  internal static string GetACFeld_ImgLocation() {
     return Resources2.GetResourceManager().GetString("ACFeld_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText3() {
+  internal static string GetACFeld_ImgSize() {
     return Resources2.GetResourceManager().GetString("ACFeld_ImgSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText4() {
+  internal static string GetACFieldText() {
     return Resources2.GetResourceManager().GetString("ACFieldText", Resources2.resourceCulture);
   }
 
@@ -48,59 +48,59 @@ internal sealed class Resources2 {
     return ((System.Drawing.Bitmap)(obj));
   }
 
-  internal static string GetLocalizedText5() {
+  internal static string GetArduinoPinout() {
     return Resources2.GetResourceManager().GetString("ArduinoPinout", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText6() {
+  internal static string GetAutoLoss() {
     return Resources2.GetResourceManager().GetString("AutoLoss", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText7() {
+  internal static string GetAutoLoss_ImgLocation() {
     return Resources2.GetResourceManager().GetString("AutoLoss_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText8() {
+  internal static string GetAutoRestore() {
     return Resources2.GetResourceManager().GetString("AutoRestore", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText9() {
+  internal static string GetAutoRestore_ImgLocation() {
     return Resources2.GetResourceManager().GetString("AutoRestore_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText10() {
+  internal static string GetAutoRestore_ImgSize() {
     return Resources2.GetResourceManager().GetString("AutoRestore_ImgSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText11() {
+  internal static string GetAuxFld() {
     return Resources2.GetResourceManager().GetString("AuxFld", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText12() {
+  internal static string GetBatteryCapacity() {
     return Resources2.GetResourceManager().GetString("BatteryCapacity", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText13() {
+  internal static string GetBatteryCapacity_ImgLocation() {
     return Resources2.GetResourceManager().GetString("BatteryCapacity_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText14() {
+  internal static string GetBatteryDisconn() {
     return Resources2.GetResourceManager().GetString("BatteryDisconn", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText15() {
+  internal static string GetBatteryDisconn_ImgLocation() {
     return Resources2.GetResourceManager().GetString("BatteryDisconn_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText16() {
+  internal static string GetBatteryLoss() {
     return Resources2.GetResourceManager().GetString("BatteryLoss", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText17() {
+  internal static string GetBatteryLoss_ImgLocation() {
     return Resources2.GetResourceManager().GetString("BatteryLoss_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText18() {
+  internal static string GetBatteryLow() {
     return Resources2.GetResourceManager().GetString("BatteryLow", Resources2.resourceCulture);
   }
 
@@ -109,215 +109,215 @@ internal sealed class Resources2 {
     return ((System.Drawing.Bitmap)(obj));
   }
 
-  internal static string GetLocalizedText19() {
+  internal static string GetBatteryLow_ImgSize() {
     return Resources2.GetResourceManager().GetString("BatteryLow_ImgSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText20() {
+  internal static string GetBatteryOvercharged() {
     return Resources2.GetResourceManager().GetString("BatteryOvercharged", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText21() {
+  internal static string GetBatteryOvercharged_ImgLocation() {
     return Resources2.GetResourceManager().GetString("BatteryOvercharged_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText22() {
+  internal static string GetBatteryTestRes() {
     return Resources2.GetResourceManager().GetString("BatteryTestRes", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText23() {
+  internal static string GetBatteryTestRes_ImgLocation() {
     return Resources2.GetResourceManager().GetString("BatteryTestRes_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText24() {
+  internal static string GetBatteryUndercharged() {
     return Resources2.GetResourceManager().GetString("BatteryUndercharged", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText25() {
+  internal static string GetBatteryUndercharged_ImgLocation() {
     return Resources2.GetResourceManager().GetString("BatteryUndercharged_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText26() {
+  internal static string GetBatteryVolt() {
     return Resources2.GetResourceManager().GetString("BatteryVolt", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText27() {
+  internal static string GetBatteryVolt_ImgLocation() {
     return Resources2.GetResourceManager().GetString("BatteryVolt_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText28() {
+  internal static string GetBuzzer() {
     return Resources2.GetResourceManager().GetString("Buzzer", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText29() {
+  internal static string GetBzDisOut() {
     return Resources2.GetResourceManager().GetString("BzDisOut", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText30() {
+  internal static string GetBzDisOut_ImgLocation() {
     return Resources2.GetResourceManager().GetString("BzDisOut_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText31() {
+  internal static string GetBzDisOut_ImgSize() {
     return Resources2.GetResourceManager().GetString("BzDisOut_ImgSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText32() {
+  internal static string GetBzDisOut_Offset() {
     return Resources2.GetResourceManager().GetString("BzDisOut_Offset", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText33() {
+  internal static string GetBuzzer_ImgLocation() {
     return Resources2.GetResourceManager().GetString("Buzzer_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText34() {
+  internal static string GetCBit_SwTh1() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh1", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText35() {
+  internal static string GetCBit_SwTh1_ImgLocation() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh1_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText36() {
+  internal static string GetCBit_SwTh1_ImgSize() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh1_ImgSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText37() {
+  internal static string GetCBit_SwTh2() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh2", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText38() {
+  internal static string GetCBit_SwTh2_ImgLocation() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh2_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText39() {
+  internal static string GetCBit_SwTh2_ImgSize() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh2_ImgSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText40() {
+  internal static string GetCbit_SwTh3() {
     return Resources2.GetResourceManager().GetString("Cbit_SwTh3", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText41() {
+  internal static string GetCBit_SwTh3_ImgLocation() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh3_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText42() {
+  internal static string GetCBit_SwTh3_ImgSize() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh3_ImgSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText43() {
+  internal static string GetCBit_SwTh4() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh4", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText44() {
+  internal static string GetCBit_SwTh4_ImgLocation() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh4_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText45() {
+  internal static string GetCBit_SwTh4_ImgSize() {
     return Resources2.GetResourceManager().GetString("CBit_SwTh4_ImgSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText46() {
+  internal static string GetCtrlName() {
     return Resources2.GetResourceManager().GetString("CtrlName", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText47() {
+  internal static string GetCurrent() {
     return Resources2.GetResourceManager().GetString("Current", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText48() {
+  internal static string GetCurrent_ImageLocation() {
     return Resources2.GetResourceManager().GetString("Current_ImageLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText49() {
+  internal static string GetCurrent_ImageSize() {
     return Resources2.GetResourceManager().GetString("Current_ImageSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText50() {
+  internal static string GetCurrent_Offset() {
     return Resources2.GetResourceManager().GetString("Current_Offset", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText51() {
+  internal static string GetDevices() {
     return Resources2.GetResourceManager().GetString("Devices", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText52() {
+  internal static string GetDirectSocketIPAddress_Label_ImgLocation() {
     return Resources2.GetResourceManager().GetString("DirectSocketIPAddress_Label_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText53() {
+  internal static string GetDisconnectedOutput_ImgLocation() {
     return Resources2.GetResourceManager().GetString("DisconnectedOutput_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText54() {
+  internal static string GetDisconnectedOutput_ImgSize() {
     return Resources2.GetResourceManager().GetString("DisconnectedOutput_ImgSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText55() {
+  internal static string GetDisconnectedOutput_Offset() {
     return Resources2.GetResourceManager().GetString("DisconnectedOutput_Offset", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText56() {
+  internal static string GetDisconnectedOutput_Orientation() {
     return Resources2.GetResourceManager().GetString("DisconnectedOutput_Orientation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText57() {
+  internal static string GetDisconnOut() {
     return Resources2.GetResourceManager().GetString("DisconnOut", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText58() {
+  internal static string GetDisconnOut_ImgLocation() {
     return Resources2.GetResourceManager().GetString("DisconnOut_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText59() {
+  internal static string GetDisconnOut_ImgSize() {
     return Resources2.GetResourceManager().GetString("DisconnOut_ImgSize", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText60() {
+  internal static string GetDisconnOut_Offset() {
     return Resources2.GetResourceManager().GetString("DisconnOut_Offset", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText61() {
+  internal static string GetDisconnOut_Orientation() {
     return Resources2.GetResourceManager().GetString("DisconnOut_Orientation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText62() {
+  internal static string GetDisConnOutFailure() {
     return Resources2.GetResourceManager().GetString("DisConnOutFailure", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText63() {
+  internal static string GetDisConnOutFailure_ImgLocation() {
     return Resources2.GetResourceManager().GetString("DisConnOutFailure_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText64() {
+  internal static string GetDoorOpen() {
     return Resources2.GetResourceManager().GetString("DoorOpen", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText65() {
+  internal static string GetDoorOpen_ImgLocation() {
     return Resources2.GetResourceManager().GetString("DoorOpen_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText66() {
+  internal static string GetDrains() {
     return Resources2.GetResourceManager().GetString("Drains", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText67() {
+  internal static string GetDsiChannelsConfiguration_Subtitle() {
     return Resources2.GetResourceManager().GetString("DsiChannelsConfiguration_Subtitle", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText68() {
+  internal static string GetDravofen_logo_black_noBg() {
     return Resources2.GetResourceManager().GetString("dravofen_logo_black_noBg", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText69() {
+  internal static string GetGnFld() {
     return Resources2.GetResourceManager().GetString("GnFld", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText70() {
+  internal static string GetGnFld_ImgLocation() {
     return Resources2.GetResourceManager().GetString("GnFld_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText71() {
+  internal static string GetG总显示板() {
     return Resources2.GetResourceManager().GetString("g总显示板", Resources2.resourceCulture);
   }
 
@@ -326,7 +326,7 @@ internal sealed class Resources2 {
     return ((System.Drawing.Bitmap)(obj));
   }
 
-  internal static string GetLocalizedText72() {
+  internal static string GetGroundFault() {
     return Resources2.GetResourceManager().GetString("GroundFault", Resources2.resourceCulture);
   }
 
@@ -340,15 +340,15 @@ internal sealed class Resources2 {
     return ((System.Drawing.Bitmap)(obj));
   }
 
-  internal static string GetLocalizedText73() {
+  internal static string GetPower_icon() {
     return Resources2.GetResourceManager().GetString("power-icon", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText74() {
+  internal static string GetPower_icon_ImgLocation() {
     return Resources2.GetResourceManager().GetString("power-icon_ImgLocation", Resources2.resourceCulture);
   }
 
-  internal static string GetLocalizedText75() {
+  internal static string GetPower_icon_ImgSize() {
     return Resources2.GetResourceManager().GetString("power-icon_ImgSize", Resources2.resourceCulture);
   }
 }

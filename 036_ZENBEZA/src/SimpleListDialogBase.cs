@@ -62,7 +62,7 @@ internal sealed partial class SimpleListDialogBase : DevicePropertyDialog
                 {
                     var fieldId = Convert.ToInt32(item[0]);
                     var sf = new StringBuilder();
-                    sf.Append(string.Format(Resources2.GetLocalizedText32(), fieldId));
+                    sf.Append(string.Format(Resources2.GetBzDisOut_Offset(), fieldId));
                     // Add throws on a duplicate id; the catch stops the loop there, so later rows
                     // are missing from the map.
                     map.Add(fieldId, sf.ToString());

@@ -89,7 +89,7 @@ namespace ZENBEZA.ConfigurationControl.UIEditors
             }
             else if (tz == 0)
             {
-                return Resources2.GetLocalizedText44();
+                return Resources2.GetCBit_SwTh4_ImgLocation();
             }
             else if (TimeZoneNAC.TryConvertTimezoneToSchedule(tz, out int schedule))
             {

@@ -33,7 +33,7 @@ namespace ZENBEZA.ConfigurationControl.DGP.EUDC
 		{
 			// Entry 0 always exists, so setting SelectedIndex to 0 later cannot fail even when the
 			// query returns no rows.
-			schedules.Add(0, new TimeZoneItem(0, 0, Resources2.GetLocalizedText44()));
+			schedules.Add(0, new TimeZoneItem(0, 0, Resources2.GetCBit_SwTh4_ImgLocation()));
 
 			entryId = idValue;
 			propertyId = EscapeIdentifier(propID);

@@ -52,7 +52,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                 // write.
                 if (m_Settings.MinimumUserNumber > device.GetIntegerValue())
                 {
-                    throw new NotSupportedException(Resources2.GetLocalizedText12());
+                    throw new NotSupportedException(Resources2.GetBatteryCapacity());
                 }
 
                 // With force, the panel is adapted to the shared settings, which may lengthen
@@ -129,13 +129,13 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
             var duress = device.GetDuress();
             if (m_Settings.Duress == UdCommonUsers.Duress.Undefined || duress != ConvertToDuress(m_Settings.Duress))
             {
-                throw new NotSupportedException(Resources2.GetLocalizedText9());
+                throw new NotSupportedException(Resources2.GetAutoRestore_ImgLocation());
             }
 
             var pinLength = device.GetCodeLength();
             if (pinLength < 4 || pinLength != m_Settings.PinLength)
             {
-                throw new NotSupportedException(Resources2.GetLocalizedText11());
+                throw new NotSupportedException(Resources2.GetAuxFld());
             }
         }
 
@@ -164,18 +164,18 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
             var duress = ConvertToDuress(m_Settings.Duress);
             if (duress == Duress.None || !Enum.IsDefined(typeof(Duress), duress))
             {
-                throw new NotSupportedException(Resources2.GetLocalizedText8());
+                throw new NotSupportedException(Resources2.GetAutoRestore());
             }
 
             if (m_Settings.PinLength < 4 || m_Settings.PinLength > 10)
             {
-                throw new NotSupportedException(Resources2.GetLocalizedText13());
+                throw new NotSupportedException(Resources2.GetBatteryCapacity_ImgLocation());
             }
 
             var currentPinLength = device.GetCodeLength();
             if (m_Settings.PinLength < currentPinLength)
             {
-                throw new NotSupportedException(Resources2.GetLocalizedText11());
+                throw new NotSupportedException(Resources2.GetAuxFld());
             }
 
             // PIN widening runs only when the length increases and the minimum user number is
@@ -364,7 +364,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
 
             if (pinValue.Length != device.GetCodeLength() || !validator.CanUseCode(pinValue, device.GetDuress(), userIndex))
             {
-                throw new NotSupportedException(string.Format(Resources2.GetLocalizedText10(), userIndex));
+                throw new NotSupportedException(string.Format(Resources2.GetAutoRestore_ImgSize(), userIndex));
             }
         }
 
@@ -381,7 +381,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
 
             if (checker.ExistsInSet(userGroup, userIndex))
             {
-                throw new NotSupportedException(string.Format(Resources2.GetLocalizedText7(), userGroup, userIndex));
+                throw new NotSupportedException(string.Format(Resources2.GetAutoLoss_ImgLocation(), userGroup, userIndex));
             }
         }
 
@@ -394,7 +394,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
 
             if (checker.Exists(doorGroup, userIndex))
             {
-                throw new NotSupportedException(string.Format(Resources2.GetLocalizedText7(), doorGroup, userIndex));
+                throw new NotSupportedException(string.Format(Resources2.GetAutoLoss_ImgLocation(), doorGroup, userIndex));
             }
         }
 
