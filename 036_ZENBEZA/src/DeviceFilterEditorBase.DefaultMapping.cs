@@ -69,9 +69,9 @@ internal abstract partial class DeviceFilterEditorBase
 	}
 
 	/// <summary>
-	/// 012's SyncAssignments for a selection that only adds ids (<paramref name="hashSet2"/>) to the index.
+	/// 012's SyncAssignments for a selection that only adds ids (<paramref name="addedIds"/>) to the index.
 	/// </summary>
-	private void AddAssignments(IDbConnection connection, int panelId, int index, HashSet<int> hashSet2)
+	private void AddAssignments(IDbConnection connection, int panelId, int index, HashSet<int> addedIds)
 	{
 		// The index is split into two 32-bit masks: 1..32 go to the first mask, 33..64 to the
 		// second. For example, index 5 gives 0x10 and 0; index 40 gives 0 and 0x80. Out-of-range
@@ -81,33 +81,33 @@ internal abstract partial class DeviceFilterEditorBase
 		using (IDbCommand dbCommand = connection.CreateCommand())
 		{
 			IDbDataParameter parameter;
-			HashSet<int> hashSet3 = new HashSet<int>();
+			HashSet<int> newIds = new HashSet<int>();
 			dbCommand.Parameters.Clear();
 			dbCommand.CommandText = StringLookup.Lookup(653557297);
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
 			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = (int)GetFunctionType();
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
 			// Only additions whose count query returns zero or less go on to get a new entry.
-			foreach (int item3 in hashSet2)
+			foreach (int id in addedIds)
 			{
-				parameter.Value = item3;
+				parameter.Value = id;
 				if (Convert.ToInt32(dbCommand.ExecuteScalar()) <= 0)
 				{
-					hashSet3.Add(item3);
+					newIds.Add(id);
 				}
 			}
-			Dictionary<int, int> dictionary2 = new Dictionary<int, int>(hashSet2.Count);
+			Dictionary<int, int> newEntries = new Dictionary<int, int>(addedIds.Count);
 			dbCommand.Parameters.Clear();
 			dbCommand.CommandText = StringLookup.Lookup(653551382);
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (int item4 in hashSet3)
+			foreach (int id in newIds)
 			{
-				parameter.Value = item4;
+				parameter.Value = id;
 				// A new value is fetched for each id with no existing entry, and both are stored
-				// in dictionary2.
-				int value2 = Convert.ToInt32(dbCommand.ExecuteScalar());
-				dictionary2.Add(item4, value2);
+				// in newEntries.
+				int newValue = Convert.ToInt32(dbCommand.ExecuteScalar());
+				newEntries.Add(id, newValue);
 			}
 			dbCommand.Parameters.Clear();
 			dbCommand.CommandText = StringLookup.Lookup(653557405);
@@ -115,13 +115,13 @@ internal abstract partial class DeviceFilterEditorBase
 			dbCommand.AddParameter(StringLookup.Lookup(653556086), DbType.Int32).Value = (int)GetFunctionType();
 			IDbDataParameter parameter2 = dbCommand.AddParameter(StringLookup.Lookup(653551230), DbType.Int32);
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (KeyValuePair<int, int> item5 in dictionary2)
+			foreach (KeyValuePair<int, int> entry in newEntries)
 			{
-				parameter.Value = item5.Key;
-				parameter2.Value = item5.Value;
+				parameter.Value = entry.Key;
+				parameter2.Value = entry.Value;
 				dbCommand.ExecuteNonQuery();
 			}
-			FunctionSlot.WriteSettings(dbCommand, panelId, dictionary2, true);
+			FunctionSlot.WriteSettings(dbCommand, panelId, newEntries, true);
 			dbCommand.Parameters.Clear();
 			dbCommand.CommandText = StringLookup.Lookup(653557008);
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
@@ -131,18 +131,18 @@ internal abstract partial class DeviceFilterEditorBase
 			dbCommand.AddParameter(StringLookup.Lookup(653555836), DbType.Int32).Value = firstMask;
 			dbCommand.AddParameter(StringLookup.Lookup(653555831), DbType.Int32).Value = secondMask;
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (int item6 in hashSet2)
+			foreach (int id in addedIds)
 			{
-				parameter.Value = item6;
+				parameter.Value = id;
 				dbCommand.ExecuteNonQuery();
 			}
 			dbCommand.Parameters.Clear();
 			dbCommand.CommandText = StringLookup.Lookup(653551182);
 			dbCommand.AddParameter(StringLookup.Lookup(653557873), DbType.Int32).Value = panelId;
 			parameter = dbCommand.AddParameter(StringLookup.Lookup(653582478), DbType.Int32);
-			foreach (int item8 in hashSet2)
+			foreach (int id in addedIds)
 			{
-				parameter.Value = item8;
+				parameter.Value = id;
 				dbCommand.ExecuteNonQuery();
 			}
 		}
