@@ -337,7 +337,7 @@ namespace ZENBEZA.CommandControl
 
         private void AddDeviceStatesReport(Html e)
         {
-            Dictionary<string, string> dictionary = new Dictionary<string, string>
+            Dictionary<string, string> panelStates = new Dictionary<string, string>
             {
                 {
                     "KPLCDActivatedStates",
@@ -360,7 +360,7 @@ namespace ZENBEZA.CommandControl
                     "ZENBEZA_beep_OFF"
                 }
             };
-            Dictionary<string, string> dictionary2 = new Dictionary<string, string>
+            Dictionary<string, string> mKeypadStates = new Dictionary<string, string>
             {
                 {
                     "BLEDActivatedStates",
@@ -371,7 +371,7 @@ namespace ZENBEZA.CommandControl
                     "Little_Brightness"
                 }
             };
-            Dictionary<string, string> dictionary3 = new Dictionary<string, string>
+            Dictionary<string, string> kKeypadStates = new Dictionary<string, string>
             {
                 {
                     "SLEDActivatedStates",
@@ -382,7 +382,7 @@ namespace ZENBEZA.CommandControl
                     "LEDs_Off"
                 }
             };
-            Dictionary<string, string> dictionary4 = new Dictionary<string, string>
+            Dictionary<string, string> signalReceiverStates = new Dictionary<string, string>
             {
                 {
                     "RLEDActivatedStates",
@@ -399,10 +399,10 @@ namespace ZENBEZA.CommandControl
                 CultureResources.GetString("Reports_Activations_Title"));
             // Each device is paired with its own map from state key to resource name.
             // AddActivatedStates only shows keys present in that map.
-            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.Panel, dictionary);
-            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.MKeypad, dictionary2);
-            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.KKeypad, dictionary3);
-            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.SignalReceiver, dictionary4);
+            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.Panel, panelStates);
+            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.MKeypad, mKeypadStates);
+            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.KKeypad, kKeypadStates);
+            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.SignalReceiver, signalReceiverStates);
         }
 
         private void AddDeviceStatus(Html e, ZENBEZA.Utilities.ZENBEZADevices deviceEnum)
