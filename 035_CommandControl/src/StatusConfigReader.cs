@@ -194,29 +194,29 @@ internal sealed class StatusConfigReader
                             // A second deviceStatus element replaces the list built from an
                             // earlier one.
                             data.DeviceStatusList = new List<StatusData>();
-                            foreach (XmlNode node0 in childNode.ChildNodes)
+                            foreach (XmlNode statusNode in childNode.ChildNodes)
                             {
-                                if (Validate(context, node0))
+                                if (Validate(context, statusNode))
                                 {
                                     StatusData tmp = new StatusData();
-                                    foreach (XmlNode node1 in node0.Attributes)
+                                    foreach (XmlNode attribute in statusNode.Attributes)
                                     {
-                                        if (node1.Name.Equals("id", comp))
+                                        if (attribute.Name.Equals("id", comp))
                                         {
-                                            tmp.Id = node1.InnerText;
+                                            tmp.Id = attribute.InnerText;
                                         }
-                                        else if (node1.Name.Equals("name", comp))
+                                        else if (attribute.Name.Equals("name", comp))
                                         {
                                             ++index;
                                             // Produces a numbered label. For example, the third
                                             // name becomes "3.- " followed by the localized text.
-                                            tmp.Name = string.Format(CultureInfo.CurrentCulture, "{0}.-\x0020{1}", index, CultureResources.GetString(node1.InnerText));
+                                            tmp.Name = string.Format(CultureInfo.CurrentCulture, "{0}.-\x0020{1}", index, CultureResources.GetString(attribute.InnerText));
                                         }
-                                        else if (node1.Name.Equals("default", comp))
+                                        else if (attribute.Name.Equals("default", comp))
                                         {
                                             // Only "true", in any case, turns the default on. Any
                                             // other value sets both Default and Show to false.
-                                            if (node1.InnerText.Equals("true", comp))
+                                            if (attribute.InnerText.Equals("true", comp))
                                             {
                                                 tmp.Default = true;
                                                 tmp.Show = true;
@@ -237,22 +237,22 @@ internal sealed class StatusConfigReader
                             // A second deviceCommands element replaces the list built from an
                             // earlier one.
                             data.CommandList = new List<IdName>();
-                            foreach (XmlNode node0 in childNode.ChildNodes)
+                            foreach (XmlNode commandNode in childNode.ChildNodes)
                             {
-                                if (Validate(context, node0))
+                                if (Validate(context, commandNode))
                                 {
                                     IdName tmp = new IdName();
-                                    foreach (XmlNode node1 in node0.Attributes)
+                                    foreach (XmlNode attribute in commandNode.Attributes)
                                     {
-                                        if (node1.Name.Equals("id", comp))
+                                        if (attribute.Name.Equals("id", comp))
                                         {
                                             // Convert.ToInt32 throws on text that is not a number,
                                             // which aborts the whole load.
-                                            tmp.Id = Convert.ToInt32(node1.InnerText);
+                                            tmp.Id = Convert.ToInt32(attribute.InnerText);
                                         }
-                                        else if (node1.Name.Equals("name", comp))
+                                        else if (attribute.Name.Equals("name", comp))
                                         {
-                                            tmp.Name = CultureResources.GetString(node1.InnerText);
+                                            tmp.Name = CultureResources.GetString(attribute.InnerText);
                                         }
                                     }
                                     data.CommandList.Add(tmp);
