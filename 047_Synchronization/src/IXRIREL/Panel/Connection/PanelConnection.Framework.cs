@@ -50,7 +50,7 @@ namespace IXRIREL.Panel.Connection
         FirmwareUpgrade = 0x40,
         SkipChangeEncryption = 0x80,
 
-        // The access of the job framework's two diagnostic jobs (Joined/PanelJob.Framework.cs, from EvteTix 014): the
+        // The access of the job framework's two diagnostic jobs (src/PanelJob.Framework.cs, from EvteTix 014): the
         // upload (light) writes the panel, the panel-master synchronization (full) reads and writes it.
         Light = Upload,
         Full = Download | Upload

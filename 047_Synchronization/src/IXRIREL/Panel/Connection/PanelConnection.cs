@@ -1,7 +1,7 @@
 // Joined from EvteTix 014 (PanelConnection.cs) into the IXRIREL family, with the members IXRIREL's plug-in (001) calls: the
 // constructor takes the panel id and the events (which give the failure log, translator and cipher), BeginAcceptConnection a
 // fast flag; the upload, panel-master synchronization and log upload run on the job-step framework joined from 014
-// (Joined/PanelJob.Framework.cs and its steps).
+// (src/PanelJob.Framework.cs and its steps).
 using System;
 using System.Collections;
 using System.Collections.Generic;
