@@ -98,7 +98,7 @@ internal abstract class ControlBase : IControlGeneric
     /// <summary>
     /// A request of the given name.
     /// </summary>
-    protected IMessage aqn(string name)
+    protected IMessage CreateRequest(string name)
     {
         return port.CreateMessage(name);
     }
@@ -106,7 +106,7 @@ internal abstract class ControlBase : IControlGeneric
     /// <summary>
     /// Sends the request; the panel's reply when it is wanted, else null.
     /// </summary>
-    protected IMessage aqn(IMessage request, bool reply)
+    protected IMessage Send(IMessage request, bool reply)
     {
         IMessage response = port.Send(request);
         return reply ? response : null;
@@ -115,25 +115,25 @@ internal abstract class ControlBase : IControlGeneric
     /// <summary>
     /// The control's request with one value set, sent; the panel's reply.
     /// </summary>
-    protected IMessage aqn(string property, int value)
+    protected IMessage SendValue(string property, int value)
     {
-        IMessage request = aqn(controlName);
+        IMessage request = CreateRequest(controlName);
         request.SetProperty(property, 0, value);
-        return aqn(request, true);
+        return Send(request, true);
     }
 
     /// <summary>
     /// One value of the panel's answer to the control's request.
     /// </summary>
-    protected object aqo(string property)
+    protected object ReadValue(string property)
     {
-        return aqn(aqn(controlName), true).GetProperty(property, 0, typeof(int));
+        return Send(CreateRequest(controlName), true).GetProperty(property, 0, typeof(int));
     }
 
     /// <summary>
     /// Whether the panel answered the request.
     /// </summary>
-    internal static bool aqo(IMessage response)
+    internal static bool IsAnswered(IMessage response)
     {
         return response != null;
     }
@@ -141,7 +141,7 @@ internal abstract class ControlBase : IControlGeneric
     /// <summary>
     /// A state the panel gave, as a number.
     /// </summary>
-    internal static short aqp(object value)
+    internal static short ToStateNumber(object value)
     {
         return Convert.ToInt16(value);
     }
@@ -152,13 +152,13 @@ internal abstract class ControlBase : IControlGeneric
     /// </summary>
     ControlState IControlGeneric.Status()
     {
-        IMessage request = aqn(controlName);
+        IMessage request = CreateRequest(controlName);
         for (int index = 0; index < indices.Length; index++)
         {
             request.SetProperty("Index", index, indices[index]);
         }
 
-        return (ControlState)aqp(aqn(request, true).GetProperty("State", 0, typeof(int)));
+        return (ControlState)ToStateNumber(Send(request, true).GetProperty("State", 0, typeof(int)));
     }
 
     /// <summary>

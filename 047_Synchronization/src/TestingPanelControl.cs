@@ -8,12 +8,12 @@ internal sealed class TestingPanelControl : ControlBase, IXRIREL.Utilities.ICont
 
     bool IXRIREL.Utilities.IControlTestCall.StartTest(int testNumber)
     {
-        return ControlBase.aqo(base.aqn(ResourceLookup.GetString(42298100), testNumber));
+        return ControlBase.IsAnswered(base.SendValue(ResourceLookup.GetString(42298100), testNumber));
     }
 
     short IXRIREL.Utilities.IControlTestCall.GetTestState()
     {
-        return ControlBase.aqp(base.aqo(ResourceLookup.GetString(42298073)));
+        return ControlBase.ToStateNumber(base.ReadValue(ResourceLookup.GetString(42298073)));
     }
 
     /// <summary>
