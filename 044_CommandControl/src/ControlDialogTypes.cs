@@ -63,22 +63,22 @@ internal enum AlarmWalkState
 /// </summary>
 internal sealed class AlarmWalkEntry
 {
-    internal readonly short tg;
-    internal readonly EventType th;
+    internal readonly short Identifier;
+    internal readonly EventType EventType;
     private readonly string text;
     private AlarmWalkState state;
 
     internal AlarmWalkEntry(short identifier, EventType eventType, string text)
     {
-        tg = identifier;
-        th = eventType;
+        Identifier = identifier;
+        EventType = eventType;
         this.text = text;
     }
 
     /// <summary>
     /// Sets the row's state.
     /// </summary>
-    internal void tj(AlarmWalkState value)
+    internal void SetState(AlarmWalkState value)
     {
         state = value;
     }
@@ -86,7 +86,7 @@ internal sealed class AlarmWalkEntry
     /// <summary>
     /// The row's state.
     /// </summary>
-    internal AlarmWalkState tj()
+    internal AlarmWalkState GetState()
     {
         return state;
     }
@@ -94,7 +94,7 @@ internal sealed class AlarmWalkEntry
     /// <summary>
     /// Whether the row has passed.
     /// </summary>
-    internal bool tk => state == AlarmWalkState.pass;
+    internal bool Passed => state == AlarmWalkState.pass;
 
     public override string ToString() => text;
 }

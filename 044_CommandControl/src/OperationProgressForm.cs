@@ -174,13 +174,13 @@ internal sealed partial class OperationProgressForm : Form, IAsyncControlView
         {
             // The row's text is not rebuilt here. An existing row keeps the text it got when it
             // was created, and only its state and image change.
-            entry.tj(state);
+            entry.SetState(state);
             item.ImageIndex = imageIndex;
         }
         else
         {
             var newEntry = new AlarmWalkEntry(identifier, eventType, text);
-            newEntry.tj(state);
+            newEntry.SetState(state);
             entry = newEntry;
             item = new ListViewItem(entry.ToString(), imageIndex)
             {
@@ -196,7 +196,7 @@ internal sealed partial class OperationProgressForm : Form, IAsyncControlView
         {
             // The value is recounted over all rows instead of being incremented, so a second pass
             // report for the same row does not count twice.
-            pbProgress.Value = EnumerateItems().Count(static kvp => kvp.Key.tk);
+            pbProgress.Value = EnumerateItems().Count(static kvp => kvp.Key.Passed);
         }
     }
 
@@ -219,7 +219,7 @@ internal sealed partial class OperationProgressForm : Form, IAsyncControlView
     {
         foreach (KeyValuePair<AlarmWalkEntry, ListViewItem> pair in EnumerateItems())
         {
-            if (pair.Key.tg == identifier && pair.Key.th == eventType)
+            if (pair.Key.Identifier == identifier && pair.Key.EventType == eventType)
             {
                 item = pair.Value;
                 entry = pair.Key;

@@ -145,13 +145,13 @@ namespace IXRIREL.CommandControl
                 firstPass = false;
                 AlarmWalkEntry entry = new AlarmWalkEntry(alarm.Key.ObjectNumber, alarm.Key.EventType, alarm.Key.ToString(GetDevice()));
                 alarms.Add(alarm.Key, entry);
-                this.SendAlarm(entry.tg, alarm.Key.EventType, entry);
+                this.SendAlarm(entry.Identifier, alarm.Key.EventType, entry);
             }
         }
 
         private void SendAlarm(short objectNumber, IXRIREL.Utilities.EventType eventType, AlarmWalkEntry entry)
         {
-            this.SendView(new object[] { objectNumber, (int)(eventType), entry.ToString(), (int)(entry.tj()) });
+            this.SendView(new object[] { objectNumber, (int)(eventType), entry.ToString(), (int)(entry.GetState()) });
         }
 
         /// <summary>
@@ -199,7 +199,7 @@ namespace IXRIREL.CommandControl
         {
             foreach (var entry in alarms)
             {
-                if (entry.Value.tj() == AlarmWalkState.Failed)
+                if (entry.Value.GetState() == AlarmWalkState.Failed)
                 {
                     this.SendAlarm(entry.Key.ObjectNumber, entry.Key.EventType, entry.Value);
                 }
@@ -241,15 +241,15 @@ namespace IXRIREL.CommandControl
                 firstPass = false;
                 if (this.alarms.TryGetValue(alarm.Key, out found))
                 {
-                    found.tj(AlarmWalkState.Failed);
+                    found.SetState(AlarmWalkState.Failed);
                 }
             }
             foreach (var entry in alarms)
             {
-                if (entry.Value.tj() == AlarmWalkState.Pending)
+                if (entry.Value.GetState() == AlarmWalkState.Pending)
                 {
-                    entry.Value.tj(AlarmWalkState.Tested);
-                    this.SendAlarm(entry.Value.tg, entry.Key.EventType, entry.Value);
+                    entry.Value.SetState(AlarmWalkState.Tested);
+                    this.SendAlarm(entry.Value.Identifier, entry.Key.EventType, entry.Value);
                 }
             }
         }
@@ -288,11 +288,11 @@ namespace IXRIREL.CommandControl
                 firstPass = false;
                 if (this.alarms.TryGetValue(alarm.Key, out found))
                 {
-                    switch (found.tj())
+                    switch (found.GetState())
                     {
                         case AlarmWalkState.Pending:
-                            found.tj(AlarmWalkState.Tested);
-                            this.SendAlarm(found.tg, alarm.Key.EventType, found);
+                            found.SetState(AlarmWalkState.Tested);
+                            this.SendAlarm(found.Identifier, alarm.Key.EventType, found);
                             break;
                         default:
                             break;
