@@ -85,29 +85,29 @@ internal sealed partial class OperationProgressForm : Form, IAsyncControlView
     {
         // Expects arguments in this order: identifier as short, event type, display text, state. A
         // wrong count or boxed type throws inside the dispatched delegate, not here.
-        UiDispatcher.adj(this, failureLog, () => UpdateItem((short)arguments[0], (EventType)arguments[1], (string)arguments[2], (AlarmWalkState)arguments[3]));
+        UiDispatcher.Run(this, failureLog, () => UpdateItem((short)arguments[0], (EventType)arguments[1], (string)arguments[2], (AlarmWalkState)arguments[3]));
     }
 
     void IAsyncControlView.ResetFields()
     {
-        UiDispatcher.adj(this, failureLog, ClearItems);
+        UiDispatcher.Run(this, failureLog, ClearItems);
     }
 
     void IAsyncControlView.CloseView()
     {
-        UiDispatcher.adj(this, failureLog, CloseForm);
+        UiDispatcher.Run(this, failureLog, CloseForm);
     }
 
     void IAsyncControlView.SetOperationState(int progress)
     {
         // The progress value must stay within the bar's Minimum and Maximum. Maximum only grows as
         // rows are added, so a larger value throws.
-        UiDispatcher.adj(this, failureLog, () => pbProgress.Value = progress);
+        UiDispatcher.Run(this, failureLog, () => pbProgress.Value = progress);
     }
 
     void IAsyncControlView.ClearState()
     {
-        UiDispatcher.adj(this, failureLog, ShowCompletedMessage);
+        UiDispatcher.Run(this, failureLog, ShowCompletedMessage);
     }
 
     void IAsyncControlView.HandleShortValue(short value)
@@ -117,7 +117,7 @@ internal sealed partial class OperationProgressForm : Form, IAsyncControlView
 
     void IAsyncControlView.ResetForm()
     {
-        UiDispatcher.adj(this, failureLog, ResetView);
+        UiDispatcher.Run(this, failureLog, ResetView);
     }
 
     #endregion
@@ -160,7 +160,7 @@ internal sealed partial class OperationProgressForm : Form, IAsyncControlView
 
     void IAsyncControlView.ShowOwnerDialog(IWin32Window? owner)
     {
-        UiDispatcher.adj(this, failureLog, () => Show(owner));
+        UiDispatcher.Run(this, failureLog, () => Show(owner));
     }
 
     #endregion
@@ -246,7 +246,7 @@ internal sealed partial class OperationProgressForm : Form, IAsyncControlView
 
     private void CloseForm()
     {
-        UiDispatcher.adj(this, failureLog);
+        UiDispatcher.Close(this, failureLog);
     }
 
     private void ShowCompletedMessage()

@@ -107,7 +107,7 @@ namespace IXRIREL.CommandControl.Views
             ViewUpdateContext context = new ViewUpdateContext();
             context.view = this;
             context.operationState = state;
-            UiDispatcher.adj(this, this.log, new Action(context.UpdateView));
+            UiDispatcher.Run(this, this.log, new Action(context.UpdateView));
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace IXRIREL.CommandControl.Views
             Action showAction = new Action(new ButtonClickContext { owner = this, window = owner }.Show);
             // Showing goes through the dispatcher so the dialog is opened on the form's own thread
             // whatever thread asks for it.
-            UiDispatcher.adj(this, this.log, showAction);
+            UiDispatcher.Run(this, this.log, showAction);
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace IXRIREL.CommandControl.Views
             Action closeAction = this.Close;
             // Closing is marshalled the same way, since a form must only be closed from its UI
             // thread.
-            UiDispatcher.adj(this, this.log, closeAction);
+            UiDispatcher.Run(this, this.log, closeAction);
         }
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace IXRIREL.CommandControl.Views
             // Unticking raises CheckedChanged, which already updates the UI; the dispatched call
             // also covers boxes that were already unticked.
             Action invoke = this.UpdateUI;
-            UiDispatcher.adj(this, this.log, invoke);
+            UiDispatcher.Run(this, this.log, invoke);
         }
 
         /// <summary>
