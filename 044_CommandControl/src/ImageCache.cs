@@ -14,16 +14,16 @@ internal sealed class ImageCache
         d = new Dictionary<int, KeyValuePair<DateTime, Image>>();
     }
 
-    private static int CalculateVarent(int dg, PictureData sp)
+    private static int CalculateVarent(int cameraId, PictureData sp)
     {
-        // This multiplies dg by 65536 and adds the picture Id, so dg 2 and Id 5 give 131077. Keys
+        // This multiplies cameraId by 65536 and adds the picture Id, so cameraId 2 and Id 5 give 131077. Keys
         // stay distinct only while Id is within 0..65535.
-        return dg * 256 * 256 + sp.Id;
+        return cameraId * 256 * 256 + sp.Id;
     }
 
-    internal Image TryGetCached(int dg, PictureData sp)
+    internal Image TryGetCached(int cameraId, PictureData sp)
     {
-        int varent = CalculateVarent(dg, sp);
+        int varent = CalculateVarent(cameraId, sp);
 
         lock (d)
         {
@@ -41,9 +41,9 @@ internal sealed class ImageCache
         }
     }
 
-    internal void StoreImage(int dg, Image image, PictureData sp)
+    internal void StoreImage(int cameraId, Image image, PictureData sp)
     {
-        int varent = CalculateVarent(dg, sp);
+        int varent = CalculateVarent(cameraId, sp);
 
         lock (d)
         {

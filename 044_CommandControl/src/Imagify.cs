@@ -10,7 +10,7 @@ using IXRIREL.Config;
 
 internal sealed class PictureDownload : CameraOperation
 {
-    private readonly int dg;
+    private readonly int cameraId;
 
     /// <summary>
     /// Step of the download: 1 taking the picture, 2 ready to request it, 3 receiving its bytes.
@@ -29,9 +29,9 @@ internal sealed class PictureDownload : CameraOperation
 
     private Action<int, Image, PictureData> _OnPicture;
 
-    internal PictureDownload(IUdFailureLog failureLog, Func<IControlCamera> cap, int _dg, IXRIREL.CommandControl.PirCam.ProgressInfo _progress) : base(failureLog,cap,null)
+    internal PictureDownload(IUdFailureLog failureLog, Func<IControlCamera> cap, int cameraId, IXRIREL.CommandControl.PirCam.ProgressInfo _progress) : base(failureLog,cap,null)
     {
-        this.dg = _dg;
+        this.cameraId = cameraId;
         this.recomber = new Atomic<ImageBuffer>(null);
         // Starting at int.MinValue keeps camera events from matching before an operation id is
         // assigned.
@@ -115,7 +115,7 @@ internal sealed class PictureDownload : CameraOperation
     {
         // The id is stored before OperationStart, so completion and chunk events for it pass the
         // id filters.
-        this.id = GetCamera().TakePictureBegin(this.dg);
+        this.id = GetCamera().TakePictureBegin(this.cameraId);
         this.method = 1;
         this.GetCamera().OperationStart(id);
     }
@@ -164,7 +164,7 @@ internal sealed class PictureDownload : CameraOperation
         {
             // The new id replaces the previous one, so only events of the picture request match
             // from here on.
-            this.id = GetCamera().RequestPictureBegin(this.dg, this.picture.Id, this.picture.Date);
+            this.id = GetCamera().RequestPictureBegin(this.cameraId, this.picture.Id, this.picture.Date);
             this.GetCamera().OperationStart(id);
         }
         catch (Exception clone)
@@ -203,10 +203,10 @@ internal sealed class PictureDownload : CameraOperation
     {
         // The handler is read once into a local so a concurrent remove cannot null it between
         // check and call.
-        Action<int, Image, PictureData> variable = _OnPicture;
-        if (variable != null)
+        Action<int, Image, PictureData> handler = _OnPicture;
+        if (handler != null)
         {
-            variable(this.dg, g, this.picture);
+            handler(this.cameraId, g, this.picture);
         }
     }
 
@@ -232,10 +232,10 @@ internal sealed class PictureDownload : CameraOperation
 
     private void SetPicture()
     {
-        Action<int, PictureData> variable = _OnPictureDescriptor;
-        if (variable != null)
+        Action<int, PictureData> handler = _OnPictureDescriptor;
+        if (handler != null)
         {
-            variable(this.dg, this.picture);
+            handler(this.cameraId, this.picture);
         }
     }
 
