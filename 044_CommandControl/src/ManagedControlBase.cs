@@ -65,7 +65,7 @@ internal abstract partial class ManagedControlBase<T0, T1> : IFailureCarrier
         return current;
     }
 
-    Exception? IFailureCarrier.__n481f0f63048aece0d45ef9d1()
+    Exception? IFailureCarrier.GetException()
     {
         // Moves from Initial to Closed only if still Initial. In any other state the close goes
         // ahead anyway.
@@ -112,7 +112,7 @@ internal abstract partial class ManagedControlBase<T0, T1> : IFailureCarrier
         return failure;
     }
 
-    void IFailureCarrier.__na45cbec28e1792f09db71949()
+    void IFailureCarrier.ClearException()
     {
         // ignore
     }
