@@ -97,8 +97,8 @@ namespace IXRIREL.PanelManager
 								// shortens: "12" to 4 gives "1200", "123456" to 4 gives "1234".
 								// Codes already at the target length are left out of the
 								// dictionary and are not rewritten.
-								string text2 = (code + text).Substring(0, pinLength);
-								byte[] value = cipher.EncryptData(text2);
+								string paddedCode = (code + text).Substring(0, pinLength);
+								byte[] value = cipher.EncryptData(paddedCode);
 								dictionary.Add(@int, value);
 							}
 						}
@@ -108,9 +108,9 @@ namespace IXRIREL.PanelManager
 							string code2 = cipher.DecryptData(array).TrimEnd('\0');
 							if (code2.Length != pinLength)
 							{
-								string text3 = (code2 + text).Substring(0, pinLength);
-								byte[] value2 = cipher.EncryptData(text3);
-								dictionary2.Add(@int, value2);
+								string paddedManagerCode = (code2 + text).Substring(0, pinLength);
+								byte[] encryptedManagerCode = cipher.EncryptData(paddedManagerCode);
+								dictionary2.Add(@int, encryptedManagerCode);
 							}
 						}
 					}
@@ -139,10 +139,10 @@ namespace IXRIREL.PanelManager
 				}
 				dbCommand.CommandText = "UPDATE app_data SET manager = @Data WHERE deviceID = @DeviceID AND accessID = @AccessID";
 				dbCommand.Prepare();
-				foreach (KeyValuePair<int, byte[]> item2 in dictionary2)
+				foreach (KeyValuePair<int, byte[]> managerEntry in dictionary2)
 				{
-					dbParam2.Value = item2.Key;
-					dbParam.Value = item2.Value;
+					dbParam2.Value = managerEntry.Key;
+					dbParam.Value = managerEntry.Value;
 					dbCommand.ExecuteNonQuery();
 				}
 			}
@@ -309,15 +309,15 @@ namespace IXRIREL.PanelManager
 				using (MemoryStream comparedStream = new MemoryStream())
 				{
 					using (Stream stream = ConvertToReportStream(provider, left))
-					using (Stream stream2 = ConvertToReportStream(provider, right))
+					using (Stream rightStream = ConvertToReportStream(provider, right))
 					using (XmlReader leftReader = XmlReader.Create(stream))
-					using (XmlReader rightReader = XmlReader.Create(stream2))
+					using (XmlReader rightReader = XmlReader.Create(rightStream))
 					using (XmlWriter writer = XmlWriter.Create(comparedStream))
 					{
 						UdDeviceTemplateManager.CompareReports(leftReader, rightReader, writer);
 					}
-					using (MemoryStream stream3 = new MemoryStream(comparedStream.ToArray()))
-					using (XmlReader reader = XmlReader.Create(stream3))
+					using (MemoryStream comparedCopy = new MemoryStream(comparedStream.ToArray()))
+					using (XmlReader reader = XmlReader.Create(comparedCopy))
 					using (XmlWriter xmlWriter = XmlWriter.Create(htmlStream))
 					{
 						provider.ConvertToHtml(reader, xmlWriter, deviceDiff, leftInfo, rightInfo);
@@ -330,8 +330,8 @@ namespace IXRIREL.PanelManager
 					if (saveFileDialog.ShowDialog() == DialogResult.OK)
 					{
 						using (Stream output = saveFileDialog.OpenFile())
-						using (MemoryStream stream4 = new MemoryStream(htmlStream.ToArray()))
-						using (XmlReader reader2 = XmlReader.Create(stream4))
+						using (MemoryStream htmlCopy = new MemoryStream(htmlStream.ToArray()))
+						using (XmlReader htmlReader = XmlReader.Create(htmlCopy))
 						{
 							XmlWriterSettings settings = new XmlWriterSettings();
 							settings.Encoding = Encoding.UTF8;
@@ -341,7 +341,7 @@ namespace IXRIREL.PanelManager
 							{
 								// The translate flag is the inverse of deviceDiff, the same rule
 								// used in CompareHtmlReport.
-								provider.TranslateHtml(reader2, xmlWriter, !deviceDiff);
+								provider.TranslateHtml(htmlReader, xmlWriter, !deviceDiff);
 							}
 						}
 						Process.Start(saveFileDialog.FileName);
@@ -436,36 +436,36 @@ namespace IXRIREL.PanelManager
 				writer.WriteStartElement("ul", htmlNamespace);
 				// Right-to-left cultures swap the order of the value and the label. Pattern {0} is
 				// the formatted message, {1} the resource text and {2} the optional area detail.
-				string text2 = (CultureInfo.CurrentCulture.TextInfo.IsRightToLeft ? "<font color=\"DarkOrange\">{0}</font><b>:</b> <u>{1}</u>; {2}" : "<u>{1}</u> <b>:</b> <font color=\"DarkOrange\">{0}</font>; {2}");
-				string text3 = (CultureInfo.CurrentCulture.TextInfo.IsRightToLeft ? "<font color=\"DarkOrange\">{0}</font><b>:</b> <u>{1}</u>" : "<u>{1}</u> <b>:</b> <font color=\"DarkOrange\">{0}</font>");
+				string detailPattern = (CultureInfo.CurrentCulture.TextInfo.IsRightToLeft ? "<font color=\"DarkOrange\">{0}</font><b>:</b> <u>{1}</u>; {2}" : "<u>{1}</u> <b>:</b> <font color=\"DarkOrange\">{0}</font>; {2}");
+				string plainPattern = (CultureInfo.CurrentCulture.TextInfo.IsRightToLeft ? "<font color=\"DarkOrange\">{0}</font><b>:</b> <u>{1}</u>" : "<u>{1}</u> <b>:</b> <font color=\"DarkOrange\">{0}</font>");
 				foreach (string @string in strings)
 				{
-					string text4 = string.Empty;
-					string text5 = string.Empty;
+					string anchor = string.Empty;
+					string line = string.Empty;
 					// Entries starting with "#LK" are '|'-separated and need at least six fields,
 					// indexes 0 to 5. Fewer fields throws IndexOutOfRangeException. Any other
 					// entry is written verbatim.
 					if (@string.StartsWith("#LK", StringComparison.Ordinal))
 					{
 						string[] array = @string.Split('|');
-						text4 = array[1];
-						string text6 = CultureResources.Format(array[2], array[3]);
-						string text7 = CultureResources.GetString(array[4]);
-						string text8 = string.Empty;
+						anchor = array[1];
+						string message = CultureResources.Format(array[2], array[3]);
+						string resourceText = CultureResources.GetString(array[4]);
+						string areaDetail = string.Empty;
 						if (!string.IsNullOrWhiteSpace(array[5]))
 						{
-							text8 = ((text4 == "tc_lkpg") ? string.Format(LocalizedStrings.GetMessage04(), CultureResources.Format("PanelReport_FireArea", array[5])) : string.Format(LocalizedStrings.GetMessage05(), CultureResources.GetString(array[5])));
+							areaDetail = ((anchor == "tc_lkpg") ? string.Format(LocalizedStrings.GetMessage04(), CultureResources.Format("PanelReport_FireArea", array[5])) : string.Format(LocalizedStrings.GetMessage05(), CultureResources.GetString(array[5])));
 						}
-						text5 = (string.IsNullOrWhiteSpace(text8) ? string.Format(text3, text6, text7) : string.Format(text2, text6, text7, text8));
+						line = (string.IsNullOrWhiteSpace(areaDetail) ? string.Format(plainPattern, message, resourceText) : string.Format(detailPattern, message, resourceText, areaDetail));
 					}
 					writer.WriteStartElement("li", htmlNamespace);
-					if (!string.IsNullOrWhiteSpace(text4))
+					if (!string.IsNullOrWhiteSpace(anchor))
 					{
-						writer.WriteAttributeString(StringPool.Resolve(1068083235), $"#{text4}");
+						writer.WriteAttributeString(StringPool.Resolve(1068083235), $"#{anchor}");
 					}
 					// WriteString escapes markup, so the font, u and b tags built above end up as
 					// literal text in the page, not as elements.
-					writer.WriteString((!string.IsNullOrEmpty(text5)) ? text5 : @string);
+					writer.WriteString((!string.IsNullOrEmpty(line)) ? line : @string);
 					writer.WriteEndElement();
 				}
 				writer.WriteEndElement();
@@ -490,10 +490,10 @@ namespace IXRIREL.PanelManager
 				using (MemoryStream memoryStream = new MemoryStream())
 				{
 					byte[] array = new byte[8192];
-					int num2;
-					while ((num2 = gZipStream.Read(array, 0, array.Length)) > 0)
+					int bytesRead;
+					while ((bytesRead = gZipStream.Read(array, 0, array.Length)) > 0)
 					{
-						memoryStream.Write(array, 0, num2);
+						memoryStream.Write(array, 0, bytesRead);
 						if (memoryStream.Length > 10485760L)
 							throw new System.IO.FileLoadException(LocalizedStrings.GetMessage12());
 					}
