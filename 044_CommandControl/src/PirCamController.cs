@@ -74,15 +74,13 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
                 return;
             }
 
-            PEBData[] array2 = array;
-            foreach (PEBData pEBData in array2)
+            foreach (PEBData pEBData in array)
             {
                 CameraData[] cameras = GetDevice().GetCameras(pEBData.Id);
                 dictionary.Add(pEBData.Id, cameras);
             }
 
-            object[] array3 = BuildPebList(array, dictionary);
-            SendParameterView(3, array3);
+            SendParameterView(3, BuildPebList(array, dictionary));
             break;
         case PirCamCommand.GetPictureList:
         {
@@ -149,15 +147,13 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
     private object[] BuildPebList(PEBData[] pebs, Dictionary<int, CameraData[]> camerasByPeb)
     {
         List<object> list = new List<object>();
-        PEBData[] array = pebs;
-        foreach (PEBData pEBData in array)
+        foreach (PEBData pEBData in pebs)
         {
             list.Add(ManifestStringTable.ResolveString(-1378811322));
             list.Add(pEBData.Id);
             list.Add(pEBData.Name);
             // Every unit must have a dictionary entry, or the indexer throws.
-            CameraData[] array2 = camerasByPeb[pEBData.Id];
-            foreach (CameraData cameraData in array2)
+            foreach (CameraData cameraData in camerasByPeb[pEBData.Id])
             {
                 list.Add(cameraData.Id);
                 list.Add(cameraData.Name);
