@@ -51,7 +51,7 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
     /// </summary>
     protected internal override void HandleServiceAction(ServiceActions action, params object[] args)
     {
-        PEBData[] array = null;
+        PEBData[] pebs = null;
         PictureData p0 = null;
         PirCamCommand command = (PirCamCommand)action;
         switch (command)
@@ -65,22 +65,22 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
                 GetDevice().OnLogEvent += OnCameraLog;
             }
 
-            array = null;
-            Dictionary<int, CameraData[]> dictionary = new Dictionary<int, CameraData[]>();
-            array = GetDevice()?.GetPebs();
+            pebs = null;
+            Dictionary<int, CameraData[]> camerasByPeb = new Dictionary<int, CameraData[]>();
+            pebs = GetDevice()?.GetPebs();
             // If there is no unit list, nothing is sent to the view.
-            if (array == null)
+            if (pebs == null)
             {
                 return;
             }
 
-            foreach (PEBData pEBData in array)
+            foreach (PEBData pEBData in pebs)
             {
                 CameraData[] cameras = GetDevice().GetCameras(pEBData.Id);
-                dictionary.Add(pEBData.Id, cameras);
+                camerasByPeb.Add(pEBData.Id, cameras);
             }
 
-            SendParameterView(3, BuildPebList(array, dictionary));
+            SendParameterView(3, BuildPebList(pebs, camerasByPeb));
             break;
         case PirCamCommand.GetPictureList:
         {
