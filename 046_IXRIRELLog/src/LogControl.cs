@@ -505,13 +505,12 @@ namespace IXRIREL.Log
 
         private void ComboBox1_DrawItem(object sender, DrawItemEventArgs e)
         {
-            DrawItemEventArgs e2 = e;
-            object item = filterUserCombo.Items[e2.Index];
+            object item = filterUserCombo.Items[e.Index];
             var label1 = item.ToString();
 
-            var drawBounds = e2.Bounds;
-            e2.DrawBackground();
-            e2.DrawFocusRectangle();
+            var drawBounds = e.Bounds;
+            e.DrawBackground();
+            e.DrawFocusRectangle();
 
             int imageWidth = -4;
             var imageResourceName = item as LabelResource;
@@ -523,9 +522,9 @@ namespace IXRIREL.Log
                 // gives a 14 px image with text starting at Left+18. Without an image, imageWidth
                 // of -4 cancels the +4 gap, so text starts at Left.
                 imageWidth = drawBounds.Height - 2;
-                e2.Graphics.DrawImage(image, new Rectangle(drawBounds.Left + 2, drawBounds.Top + 1, imageWidth, imageWidth), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
+                e.Graphics.DrawImage(image, new Rectangle(drawBounds.Left + 2, drawBounds.Top + 1, imageWidth, imageWidth), new Rectangle(0, 0, image.Width, image.Height), GraphicsUnit.Pixel);
             }
-            TextRenderer.DrawText(e2.Graphics, label1.Trim(), e2.Font, new Rectangle(drawBounds.Left + imageWidth + 4, drawBounds.Top, drawBounds.Width - imageWidth - 4, drawBounds.Height), ((e2.State & DrawItemState.Selected) != DrawItemState.Selected) ? SystemColors.WindowText : SystemColors.HighlightText, TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+            TextRenderer.DrawText(e.Graphics, label1.Trim(), e.Font, new Rectangle(drawBounds.Left + imageWidth + 4, drawBounds.Top, drawBounds.Width - imageWidth - 4, drawBounds.Height), ((e.State & DrawItemState.Selected) != DrawItemState.Selected) ? SystemColors.WindowText : SystemColors.HighlightText, TextFormatFlags.SingleLine | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
         }
 
 	    private string  GetTextCardNumber(int panel, int key, int presInfo)
