@@ -167,15 +167,15 @@ internal sealed partial class AreaControl : TypedControl<IControlUnsetArea, Area
                 continue;
             }
 
-            bool flag = false;
+            bool removed = false;
             lock (registered)
             {
-                flag = registered.Remove(loop.Enumerator.Current);
+                removed = registered.Remove(loop.Enumerator.Current);
             }
 
             // Only an id actually removed is withdrawn from the view, so each id is withdrawn at
             // most once.
-            if (flag)
+            if (removed)
             {
                 RaiseAlarmId(loop.Enumerator.Current);
             }
@@ -251,17 +251,17 @@ internal sealed partial class AreaControl : TypedControl<IControlUnsetArea, Area
         AlarmSource source = new AlarmSource();
         source.Factory = evocator;
         HashSet<short> left = null;
-        bool flag = false;
+        bool lockTaken = false;
         try
         {
-            Monitor.Enter(registered, ref flag);
+            Monitor.Enter(registered, ref lockTaken);
             // Snapshot of shown ids; any still in it after the fetch no longer exist and are
             // withdrawn at the end.
             left = new HashSet<short>(registered);
         }
         finally
         {
-            if (flag)
+            if (lockTaken)
             {
                 Monitor.Exit(registered);
             }
@@ -302,7 +302,7 @@ internal sealed partial class AreaControl : TypedControl<IControlUnsetArea, Area
             // Only the first fetch of a pass is flagged as first.
             alarm.Source.IsFirstPass = false;
             short eventId = alarm.Current.Value.EventId;
-            bool flag2 = false;
+            bool added = false;
             lock (registered)
             {
                 left.Remove(eventId);
@@ -310,11 +310,11 @@ internal sealed partial class AreaControl : TypedControl<IControlUnsetArea, Area
                 if (!registered.Contains(eventId))
                 {
                     registered.Add(eventId);
-                    flag2 = true;
+                    added = true;
                 }
             }
 
-            if (flag2)
+            if (added)
             {
                 RaiseAlarmEvent(eventId, alarm.Current.Key);
             }

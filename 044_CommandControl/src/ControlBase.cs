@@ -146,14 +146,14 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
                 this.GetFailureLog().Write(string.Format(ManifestStringTable.ResolveString(-1378803207), ex));
             }
         }
-        catch (Exception ex2)
+        catch (Exception exception)
         {
             if (this.GetFailureLog().LogOn)
             {
-                this.GetFailureLog().Write(string.Format(ManifestStringTable.ResolveString(-1378803315), ex2));
+                this.GetFailureLog().Write(string.Format(ManifestStringTable.ResolveString(-1378803315), exception));
             }
 
-            this.LogError(ex2, 0);
+            this.LogError(exception, 0);
             throw;
         }
 
@@ -387,17 +387,17 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
         {
             this.OnConsoleHasReturnedOnline(isOnline);
         }
-        catch (Exception ex2)
+        catch (Exception exception)
         {
             if (this.GetFailureLog().LogOn)
             {
-                this.GetFailureLog().Write(string.Format(ManifestStringTable.ResolveString(-1378802803), state, ex2));
+                this.GetFailureLog().Write(string.Format(ManifestStringTable.ResolveString(-1378802803), state, exception));
             }
 
             // Only the first error is kept; a later one never overwrites it.
-            Interlocked.CompareExchange(ref this._error, ex2, null);
+            Interlocked.CompareExchange(ref this._error, exception, null);
             this.NotifyView(ControlViewAction.UserFinished);
-            this.ReportProgress(0, ex2.Message, UdLogSeverity.Error);
+            this.ReportProgress(0, exception.Message, UdLogSeverity.Error);
         }
     }
 
