@@ -143,11 +143,11 @@ internal abstract class ControlSessionBase
             {
                 Detach();
             }
-            catch (ObjectDisposedException value2)
+            catch (ObjectDisposedException disposedException)
             {
                 if (GetLog().LogOn)
                 {
-                    GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809228), value2));
+                    GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809228), disposedException));
                 }
             }
         }
@@ -177,18 +177,18 @@ internal abstract class ControlSessionBase
                 value = new OperationCanceledException(UiResources.ResourceText08());
             }
         }
-        catch (ObjectDisposedException value2)
+        catch (ObjectDisposedException disposedException)
         {
             if (GetLog().LogOn)
             {
-                GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809094), value2));
+                GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809094), disposedException));
             }
         }
-        catch (Exception value3)
+        catch (Exception exception)
         {
             if (GetLog().LogOn)
             {
-                GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809201), value3));
+                GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809201), exception));
             }
         }
 

@@ -134,11 +134,11 @@ internal sealed class DirectoryListOperation : CameraOperation
         }
     }
 
-    private void HandleDirectoryChunk(int operationId, int pictureId, int value2, DateTime date, int value4, int value5, int value6)
+    private void HandleDirectoryChunk(int operationId, int pictureId, int size, DateTime date, int cameraId, int alarmType, int partNumber)
     {
         if (requestId == operationId)
         {
-            PictureData p = new PictureData(pictureId, value4, date, value5, value2, value6, 0);
+            PictureData p = new PictureData(pictureId, cameraId, date, alarmType, size, partNumber, 0);
             RaiseChunk(p);
             ReportChunkProgress();
         }
