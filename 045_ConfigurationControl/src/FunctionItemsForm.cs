@@ -53,15 +53,15 @@ internal sealed partial class FunctionItemsForm : Form
         // Subscribed after InitializeComponent so the designer setup never raises the handler.
         this.itemsListBox.ItemCheck += this.ItemsListBox_ItemCheck;
         this.functionEnumType = tm.GetDefType(FldParse(StringTable.qj(-877430489)));
-        string text = FldParse(StringTable.qj(-877430473));
-        string text2 = FldParse(StringTable.qj(-877430562));
-        if (text != null)
+        string parameterTypeName = FldParse(StringTable.qj(-877430473));
+        string secondaryParameterTypeName = FldParse(StringTable.qj(-877430562));
+        if (parameterTypeName != null)
         {
-            this.parameterEnumType = tm.GetDefType(text);
+            this.parameterEnumType = tm.GetDefType(parameterTypeName);
         }
-        if (text2 != null)
+        if (secondaryParameterTypeName != null)
         {
-            this.secondaryParameterEnumType = tm.GetDefType(text2);
+            this.secondaryParameterEnumType = tm.GetDefType(secondaryParameterTypeName);
         }
         this.LoadSettings();
     }
@@ -189,20 +189,20 @@ internal sealed partial class FunctionItemsForm : Form
     private void AdjustDropDownWidth(object sender)
     {
         ComboBox comboBox = (ComboBox)sender;
-        int num = comboBox.DropDownWidth;
+        int dropDownWidth = comboBox.DropDownWidth;
         Graphics graphics = comboBox.CreateGraphics();
         Font font = comboBox.Font;
-        int num2 = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
+        int scrollBarWidth = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
         for (int i = 0; i < comboBox.Items.Count; i++)
         {
             string s = comboBox.Items[i].ToString();
-            int num3 = (int)graphics.MeasureString(s, font).Width + num2;
-            if (num < num3)
+            int itemWidth = (int)graphics.MeasureString(s, font).Width + scrollBarWidth;
+            if (dropDownWidth < itemWidth)
             {
-                num = num3;
+                dropDownWidth = itemWidth;
             }
         }
-        comboBox.DropDownWidth = num;
+        comboBox.DropDownWidth = dropDownWidth;
     }
 
     private void FunctionCombo_DropDown(object sender, EventArgs e)

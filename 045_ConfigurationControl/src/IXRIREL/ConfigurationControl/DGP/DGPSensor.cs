@@ -610,15 +610,15 @@ private string BuildSelectCommand()
         }
 
     whereParams = valuesBuilder.ToString();
-    string item2 = string.Empty;
+    string lastFieldName = string.Empty;
     StringBuilder fieldsForQueryBuilder = new StringBuilder();
     foreach (KeyValuePair<string, object> keyValue in mFieldsData)
         {
         fieldsForQueryBuilder.Append(keyValue.Key.ToString());
         fieldsForQueryBuilder.Append(", ");
-        // Once the loop ends, item2 holds the last field name, and it is passed as the final
+        // Once the loop ends, lastFieldName holds the last field name, and it is passed as the final
         // argument.
-        item2 = keyValue.Key;
+        lastFieldName = keyValue.Key;
         }
 
     if (fieldsForQueryBuilder.Length > 0)
@@ -626,7 +626,7 @@ private string BuildSelectCommand()
         fieldsForQueryBuilder.Remove(fieldsForQueryBuilder.Length - 2, 2);
         }
 
-    return SqlCommandBuilder.BuildSelectSQLCommand(this.mTableName, fieldsForQueryBuilder.ToString(), whereParams, item2);
+    return SqlCommandBuilder.BuildSelectSQLCommand(this.mTableName, fieldsForQueryBuilder.ToString(), whereParams, lastFieldName);
     }
 
 /// <summary>
