@@ -40,7 +40,7 @@ internal sealed class ConfigSource
         }
     }
 
-    internal static ConfigSource[] mc()
+    internal static ConfigSource[] GetAll()
     {
         return GetAllDeviceFileList().ToArray();
     }

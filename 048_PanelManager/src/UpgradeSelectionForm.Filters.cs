@@ -14,7 +14,7 @@ internal sealed partial class UpgradeSelectionForm
         /// <summary>
         /// True when the firmware of the model is an upgrade the form allows.
         /// </summary>
-        internal bool gi(string firmware)
+        internal bool AllowsUpgradeTo(string firmware)
         {
             return owner.CanUpgradeTo(model, firmware);
         }
@@ -22,7 +22,7 @@ internal sealed partial class UpgradeSelectionForm
 
     private sealed partial class FirmwareListContext
     {
-        internal bool gm(string firmware)
+        internal bool AllowsUpgradeTo(string firmware)
         {
             return owner.CanUpgradeTo(model, firmware);
         }
@@ -30,7 +30,7 @@ internal sealed partial class UpgradeSelectionForm
         /// <summary>
         /// True for the templates of the context's model.
         /// </summary>
-        internal bool gm(ConfigSource source)
+        internal bool IsOfModel(ConfigSource source)
         {
             return string.Equals(source.GetModel(), modelName, StringComparison.Ordinal);
         }

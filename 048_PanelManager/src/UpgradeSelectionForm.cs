@@ -157,11 +157,11 @@ internal sealed partial class UpgradeSelectionForm : Form
         context.owner = this;
         context.modelName = element;
         context.model = (PanelModel)Enum.Parse(typeof(PanelModel), context.modelName);
-        PanelFirmwareList.DataSource = PanelModelData.ValueOf(context.model).FirmwareList.Where<string>(context.gm).ToArray();
+        PanelFirmwareList.DataSource = PanelModelData.ValueOf(context.model).FirmwareList.Where<string>(context.AllowsUpgradeTo).ToArray();
         // Index 0 throws if the filtered firmware list is empty, which CanUpgrade is meant to rule
         // out for listed models.
         PanelFirmwareList.SelectedIndex = 0;
-        PanelTypeMultiCombo.DataSource = Array.FindAll<ConfigSource>(ConfigSource.mc(), context.gm);
+        PanelTypeMultiCombo.DataSource = Array.FindAll<ConfigSource>(ConfigSource.GetAll(), context.IsOfModel);
         PanelTypeMultiCombo.SelectedIndex = 0;
     }
 
@@ -219,7 +219,7 @@ internal sealed partial class UpgradeSelectionForm : Form
         ModelFirmwareFilter filter = new ModelFirmwareFilter();
         filter.owner = this;
         filter.model = panelModel;
-        return PanelModelData.ValueOf(filter.model).FirmwareList.Any(filter.gi);
+        return PanelModelData.ValueOf(filter.model).FirmwareList.Any(filter.AllowsUpgradeTo);
     }
 
     #region Windows Form Designer generated code
