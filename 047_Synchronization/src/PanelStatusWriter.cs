@@ -5,7 +5,7 @@ using System.Data;
 
 internal sealed class PanelStatusWriter : DeviceDataTask
 {
-    private const PropertyStatus UnavailableStatus = (PropertyStatus)1;
+    private const PropertyStatus UnavailableStatus = PropertyStatus.Disabled;
 
     internal PanelStatusWriter(DeviceContext context, AtsDgpDevice device, Action onCompleted, Action onFailed) : base(context, device, ResourceLookup.String(42281849), onCompleted, onFailed)
     {
