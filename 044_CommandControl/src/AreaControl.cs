@@ -36,7 +36,7 @@ internal sealed partial class AreaControl : TypedControl<IControlUnsetArea, Area
 
     internal AreaControl(IUdFailureLog _failureLog, IActiveSystemControl device, int _cookie, int[] _items, EventHandler<EventUdDeviceLog> _deviceLog, EventHandler<EventUdDeviceControlViewChangedParameters> _viewChanged, EventHandler<EventUdDeviceControlProgressChangedParameters> _controlProgressChanged) : base(_failureLog, device, _cookie, AreaCommand.Unset, _items, _viewChanged, _deviceLog, _controlProgressChanged, ControlMode2.Monitor)
     {
-        ATSDevice = (ATSDevices)1;
+        ATSDevice = ATSDevices.AreasDev;
     }
 
     /// <summary>
@@ -81,15 +81,15 @@ internal sealed partial class AreaControl : TypedControl<IControlUnsetArea, Area
                 break;
             case 770:
                 BeginImpulseAlarmWaiting(false);
-                ReportProgress(100, UiResources.ResourceText48(), (UdLogSeverity)3);
+                ReportProgress(100, UiResources.ResourceText48(), UdLogSeverity.Error);
                 break;
             case 771:
                 BeginAlarmWaiting(false);
-                ReportProgress(100, UiResources.ResourceText48(), (UdLogSeverity)3);
+                ReportProgress(100, UiResources.ResourceText48(), UdLogSeverity.Error);
                 break;
             case 772:
                 BreakWaitLoop();
-                ReportProgress(100, string.Empty, (UdLogSeverity)0);
+                ReportProgress(100, string.Empty, UdLogSeverity.Clear);
                 break;
         }
     }

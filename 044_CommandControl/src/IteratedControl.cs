@@ -54,11 +54,11 @@ internal abstract class IteratedControl<T0, T1> : ControlBase<T0, T1> where T0 :
 
                 // Progress is the share done before this channel, e.g. channel 2 of 4 gives 50;
                 // the final 100 is sent after the loop.
-                ReportProgress(i * 100 / Channels.Length, string.Empty, (UdLogSeverity)0);
+                ReportProgress(i * 100 / Channels.Length, string.Empty, UdLogSeverity.None);
             }
         }
 
-        ReportProgress(100, string.Empty, (UdLogSeverity)0);
+        ReportProgress(100, string.Empty, UdLogSeverity.None);
         UnsafeClose();
     }
 

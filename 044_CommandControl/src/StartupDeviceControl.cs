@@ -13,7 +13,7 @@ internal sealed partial class StartupDeviceControl : TypedControl<IControlOutput
 
     internal StartupDeviceControl(IUdFailureLog _failureLog, IActiveSystemControl device, int _cookie, int[] _items, EventHandler<EventUdDeviceLog> _deviceLog, EventHandler<EventUdDeviceControlViewChangedParameters> _viewChanged) : base(_failureLog, device, _cookie, ControlMode.Start, new int[0], _viewChanged, _deviceLog, null, ControlMode2.Service)
     {
-        ATSDevice = (ATSDevices)14;
+        ATSDevice = ATSDevices.OutputDev;
     }
 
     protected internal override string[] GetStatusKeys(ControlMode serviceCommand)

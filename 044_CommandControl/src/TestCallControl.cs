@@ -12,7 +12,7 @@ internal sealed class TestCallControl : TypedControl<IControlTestCall, TestKind,
 
     internal TestCallControl(IUdFailureLog _failureLog, IActiveSystemControl device, int _cookie, int[] _items, EventHandler<EventUdDeviceLog> _deviceLog, EventHandler<EventUdDeviceControlViewChangedParameters> _viewChanged) : base(_failureLog, device, _cookie, TestKind.Call, _items, _viewChanged, _deviceLog, null, ControlMode2.Command)
     {
-        ATSDevice = (ATSDevices)10;
+        ATSDevice = ATSDevices.ECCSAPPLICATION;
         // Only the first item is used; an empty list throws here.
         enactor = _items[0];
     }

@@ -900,7 +900,7 @@ namespace IXRIREL.CommandControl
             locations = null;
 
             // Types 0 and 26 use a fixed 128 rows and also list the extra SN700Zone blocks below.
-            if (pentry.Equals(((ATSDevices)0).ToString(), StringComparison.InvariantCultureIgnoreCase) || pentry.Equals(((ATSDevices)26).ToString(), StringComparison.InvariantCultureIgnoreCase))
+            if (pentry.Equals(ATSDevices.ZonesDev.ToString(), StringComparison.InvariantCultureIgnoreCase) || pentry.Equals(ATSDevices.CameraDev.ToString(), StringComparison.InvariantCultureIgnoreCase))
             {
                 data.Max = 128;
                 locations = _locationsDevice.Get("SN700Zone");
@@ -909,7 +909,7 @@ namespace IXRIREL.CommandControl
             {
                 // Type 14 uses a fixed 200 rows. All other types take the maximum from the
                 // entities definition.
-                if (pentry.Equals(((ATSDevices)14).ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (pentry.Equals(ATSDevices.OutputDev.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     data.Max = 200;
                 }
@@ -1162,7 +1162,7 @@ namespace IXRIREL.CommandControl
                     ReconnectCommandAndControlHandler(null, new EventUdReconnectCommandParameters(_deviceId, _userLogin));
                 }
                 // After reconnecting, the view returns to device type 1 in All mode.
-                ChangedDevices((ATSDevices)1, _controlMode, null);
+                ChangedDevices(ATSDevices.AreasDev, _controlMode, null);
             }
             catch (Exception exception) {
                 if (_failureLog.LogOn) _failureLog.Write(string.Format(ManifestStringTable.ResolveString(-1378795938), exception));
@@ -1242,7 +1242,7 @@ namespace IXRIREL.CommandControl
                     }
                 }
                 // Type 18 always runs in Locked mode.
-                if (_currentDevice == (ATSDevices)18) {
+                if (_currentDevice == ATSDevices.LogDev) {
                     ChangeControlMode(ControlMode.Locked);
                 }
                 else {
@@ -1365,7 +1365,7 @@ namespace IXRIREL.CommandControl
         }
 
         void commandsMenuItem_Click(object sender, EventArgs e) {
-            ShowDeviceStatusDialog((ATSDevices)1);
+            ShowDeviceStatusDialog(ATSDevices.AreasDev);
         }
 
         void globalReset_CommandClick(object sender, EventArgs e) {
@@ -1385,7 +1385,7 @@ namespace IXRIREL.CommandControl
         void RequestReport(DocumentType documentType) {
             try {
                 if (DevicesReportHandler != null) {
-                    DevicesReportHandler(this, new EventUdDeviceReportParameters(_deviceId, documentType, (ContentType)1, new object[0]));
+                    DevicesReportHandler(this, new EventUdDeviceReportParameters(_deviceId, documentType, ContentType.HTML, new object[0]));
                 }
             }
             catch (Exception exception) {
@@ -1395,7 +1395,7 @@ namespace IXRIREL.CommandControl
         }
 
         void digitalSignageMessageListMenuItem_Click(object sender, EventArgs e) {
-            RequestReport((DocumentType)2);
+            RequestReport(DocumentType.DevicesReport);
         }
 
         /// <summary>
@@ -1439,7 +1439,7 @@ namespace IXRIREL.CommandControl
         }
 
         void controlCommandMenuItem_Click(object sender, EventArgs e) {
-            PerformOperation((ATSDevices)14, 1);
+            PerformOperation(ATSDevices.OutputDev, 1);
         }
 
         /// <summary>
@@ -1517,7 +1517,7 @@ namespace IXRIREL.CommandControl
         }
 
         void panelCommandMenuItem_Click(object sender, EventArgs e) {
-            PerformOperation((ATSDevices)5, 1);
+            PerformOperation(ATSDevices.DGPZoneSensor, 1);
         }
 
         #region IPluginControl Members
@@ -1564,11 +1564,11 @@ namespace IXRIREL.CommandControl
         #endregion
 
         void reportMenuItem_Click(object sender, EventArgs e) {
-            RequestReport((DocumentType)5);
+            RequestReport(DocumentType.IsolatedZonesReport);
         }
 
         void displayPtpPortMenuItem_Click(object sender, EventArgs e) {
-            RequestReport((DocumentType)6);
+            RequestReport(DocumentType.DiagnosticsDataReport);
         }
 
         public void Start() {
@@ -1630,7 +1630,7 @@ namespace IXRIREL.CommandControl
 
         void digitalSignageMessageMenuItem_Click(object sender, EventArgs e) {
             try {
-                PerformOperation((ATSDevices)26, 1);
+                PerformOperation(ATSDevices.CameraDev, 1);
             }
             catch (Exception exception) {
                 if (_failureLog.LogOn) _failureLog.Write(string.Format("Command Control - DigitalSignageMessage MenuItemClick Exception {0}.", exception));
