@@ -188,8 +188,8 @@ internal sealed partial class FunctionItemsForm
     /// <summary>The item whose index the selection holds (the two lists' Find predicates).</summary>
     private sealed partial class SelectionContext
     {
-        internal bool rs(ZalvaRel.Configuration.ItemData item) { return item.index == Index; }
-        internal bool rt(ZalvaRel.Configuration.ItemData item) { return item.index == Index; }
+        internal bool MatchesMirroringItem(ZalvaRel.Configuration.ItemData item) { return item.index == Index; }
+        internal bool MatchesSensorItem(ZalvaRel.Configuration.ItemData item) { return item.index == Index; }
     }
 }
 

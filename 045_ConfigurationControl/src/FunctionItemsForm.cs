@@ -370,7 +370,7 @@ internal sealed partial class FunctionItemsForm : Form
                 // relabel both the parameter and item labels.
                 this.parameterCombo.DataSource = this.itemLists[StringTable.qj(-877430659)].ToArray();
                 this.parameterCombo.Enabled = true;
-                ItemData selectedItem = this.itemLists[StringTable.qj(-877430659)].Find(new Predicate<ItemData>(selection.rs));
+                ItemData selectedItem = this.itemLists[StringTable.qj(-877430659)].Find(new Predicate<ItemData>(selection.MatchesMirroringItem));
                 this.parameterCombo.SelectedItem = selectedItem;
                 this.parameterLabel.Text = CultureResources.GetString(StringTable.qj(-877430776));
                 this.itemsLabel.Text = CultureResources.GetString(StringTable.qj(-877430768));
@@ -380,7 +380,7 @@ internal sealed partial class FunctionItemsForm : Form
             {
                 this.parameterCombo.DataSource = this.itemLists[StringTable.qj(-877430721)].ToArray();
                 this.parameterCombo.Enabled = true;
-                ItemData selectedItem2 = this.itemLists[StringTable.qj(-877430721)].Find(new Predicate<ItemData>(selection.rt));
+                ItemData selectedItem2 = this.itemLists[StringTable.qj(-877430721)].Find(new Predicate<ItemData>(selection.MatchesSensorItem));
                 this.parameterCombo.SelectedItem = selectedItem2;
                 this.parameterLabel.Text = CultureResources.GetString(StringTable.qj(-877430733));
                 this.itemsLabel.Text = CultureResources.GetString(StringTable.qj(-877429794));
