@@ -624,7 +624,7 @@ namespace IXRIREL.Log
 			// The drop-down widens to the widest item, adding the scrollbar width when items
 			// exceed MaxDropDownItems. It never narrows below the current DropDownWidth. A widest
 			// text of 140 px with a 17 px scrollbar gives 157.
-			if (((int)cbo.Items.Count) > cbo.MaxDropDownItems)
+			if (cbo.Items.Count > cbo.MaxDropDownItems)
 				scrollWidth = SystemInformation.VerticalScrollBarWidth;
 			else
 				scrollWidth = 0;
