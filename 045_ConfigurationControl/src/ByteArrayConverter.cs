@@ -65,11 +65,11 @@ internal sealed class ByteArrayConverter : StringConverterValidate
 		{
 			if (i != (phaseArray.Length - 1))
 			{
-				phaseArrayBuilder.Append(string.Format(QuasiClass.SQLStrings.if9, phaseArray[i]));
+				phaseArrayBuilder.Append(string.Format(QuasiClass.SQLStrings.ItemFormat, phaseArray[i]));
 			}
 			else
 			{
-				phaseArrayBuilder.Append(string.Format(QuasiClass.SQLStrings.if8, phaseArray[i]));
+				phaseArrayBuilder.Append(string.Format(QuasiClass.SQLStrings.LastItemFormat, phaseArray[i]));
 			}
 		}
 		return phaseArrayBuilder.ToString();

@@ -120,8 +120,8 @@ internal static class QuasiClass
 {
     internal static class SQLStrings
     {
-        internal const string if8 = "{0}";
-        internal const string if9 = "{0},";
+        internal const string LastItemFormat = "{0}";
+        internal const string ItemFormat = "{0},";
     }
 }
 
