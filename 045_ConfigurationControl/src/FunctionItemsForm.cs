@@ -219,14 +219,14 @@ internal sealed partial class FunctionItemsForm : Form
             return;
         }
         this.selectedFunction = (FunctionType)Enum.Parse(this.functionEnumType, ((ComboBox)sender).Text);
-        int num;
-        if (!this.defaultParameters.TryGetValue(this.selectedFunction, out num))
+        int defaultParameter;
+        if (!this.defaultParameters.TryGetValue(this.selectedFunction, out defaultParameter))
         {
-            num = 1;
+            defaultParameter = 1;
         }
         // A new function choice always resets the parameter to its default and the secondary index
         // to 1, and rebuilds the item list, so earlier checks are lost.
-        this.FillParameters(this.selectedFunction, num, 1);
+        this.FillParameters(this.selectedFunction, defaultParameter, 1);
         this.FillItems(this.selectedFunction);
         // These two functions need exactly one input, so the first item is checked by default.
         if (this.selectedFunction == FunctionType.MomentaryMax || this.selectedFunction == FunctionType.MomentaryMin)
@@ -598,7 +598,7 @@ internal sealed partial class FunctionItemsForm : Form
             case FunctionType.CustomSensorValue:
             case FunctionType.FileTrendArchive:
             {
-                int num = 0;
+                int checkedMask = 0;
                 for (int i = 0; i < this.itemsListBox.Items.Count; i++)
                 {
                     if (this.itemsListBox.GetItemChecked(i))
@@ -606,10 +606,10 @@ internal sealed partial class FunctionItemsForm : Form
                         ItemData itemData2 = (ItemData)this.itemsListBox.Items[i];
                         // Example: checked indices 1 and 3 give a mask of 5. An index above 32
                         // wraps because the shift count is taken modulo 32.
-                        num = (1 << itemData2.index - 1 | num);
+                        checkedMask = (1 << itemData2.index - 1 | checkedMask);
                     }
                 }
-                this.GetSettings().ot(num);
+                this.GetSettings().ot(checkedMask);
                 return;
             }
             case FunctionType.Custom:
