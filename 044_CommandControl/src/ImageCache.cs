@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using IXRIREL.Utilities.common;
 
-// Moved here from Imagify.cs (left out: its camera operations need the missing CameraOperation
+// Moved here from PictureDownload.cs (left out: its camera operations need the missing CameraOperation
 // framework), since PirCamDlg keeps its pictures in it.
 internal sealed class ImageCache
 {
