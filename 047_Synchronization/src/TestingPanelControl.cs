@@ -1,4 +1,4 @@
-// Moved here from Connection.cs (whose CommandBuilder stays out of the build): the panel control of a
+// Moved here from CommandBuilder.cs (which stays out of the build): the panel control of a
 // test call, which ControlRegistry.BeginControl creates.
 internal sealed class TestingPanelControl : ControlBase, IXRIREL.Utilities.IControlTestCall, IXRIREL.Utilities.IControlGeneric, IXRIREL.Utilities.IPanelControl, System.IDisposable
 {
