@@ -21,7 +21,7 @@ internal sealed class PictureDownload : CameraOperation
 
     private PictureData picture;
 
-    private readonly Atomic<ImageBuffer> recomber;
+    private readonly Atomic<ImageBuffer> imageBuffer;
 
     private IXRIREL.CommandControl.PirCam.ProgressInfo progress;
 
@@ -32,7 +32,7 @@ internal sealed class PictureDownload : CameraOperation
     internal PictureDownload(IUdFailureLog failureLog, Func<IControlCamera> cap, int cameraId, IXRIREL.CommandControl.PirCam.ProgressInfo _progress) : base(failureLog,cap,null)
     {
         this.cameraId = cameraId;
-        this.recomber = new Atomic<ImageBuffer>(null);
+        this.imageBuffer = new Atomic<ImageBuffer>(null);
         // Starting at int.MinValue keeps camera events from matching before an operation id is
         // assigned.
         this.id = int.MinValue;
@@ -181,11 +181,11 @@ internal sealed class PictureDownload : CameraOperation
     {
         try
         {
-            ImageBuffer v2 = recomber.Value;
+            ImageBuffer pictureBuffer = imageBuffer.Value;
             
             // The wait is bounded at 300 before the buffer is turned into an image.
-            v2.WaitUntilFull(300);
-            this.SetImage(v2.ToImage());
+            pictureBuffer.WaitUntilFull(300);
+            this.SetImage(pictureBuffer.ToImage());
             // A null exception reports a successful finish.
             RaiseFailure((Exception)null);
         }
@@ -214,11 +214,11 @@ internal sealed class PictureDownload : CameraOperation
     {
         try
         {
-            ImageBuffer v1 = recomber.Value;
-            v1.WriteBytes(indexInBody, buffer, length);
+            ImageBuffer pictureBuffer = imageBuffer.Value;
+            pictureBuffer.WriteBytes(indexInBody, buffer, length);
             // Progress is written bytes times 100 over the picture size, so 5000 of 20000 gives
             // 25. A zero size throws and is reported through RaiseFailure.
-            this.progress.Invoke(v1.GetWrittenCount() * 100 / this.picture.Size);
+            this.progress.Invoke(pictureBuffer.GetWrittenCount() * 100 / this.picture.Size);
         }
         catch (Exception clone)
         {
@@ -243,7 +243,7 @@ internal sealed class PictureDownload : CameraOperation
     {
         // Only the first directory chunk creates the buffer. Later ones fail the compare-and-set
         // and are ignored.
-        if (recomber.CompareAndSet((ImageBuffer)null, new ImageBuffer(sp.Size)))
+        if (imageBuffer.CompareAndSet((ImageBuffer)null, new ImageBuffer(sp.Size)))
         {
             this.picture = sp;
             this.SetPicture();
