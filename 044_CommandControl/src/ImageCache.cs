@@ -7,14 +7,14 @@ using IXRIREL.Utilities.common;
 // framework), since PirCamDlg keeps its pictures in it.
 internal sealed class ImageCache
 {
-    private readonly IDictionary<int, KeyValuePair<DateTime, Image>> d;
+    private readonly IDictionary<int, KeyValuePair<DateTime, Image>> images;
 
     public ImageCache()
     {
-        d = new Dictionary<int, KeyValuePair<DateTime, Image>>();
+        images = new Dictionary<int, KeyValuePair<DateTime, Image>>();
     }
 
-    private static int CalculateVarent(int cameraId, PictureData sp)
+    private static int CalculateKey(int cameraId, PictureData sp)
     {
         // This multiplies cameraId by 65536 and adds the picture Id, so cameraId 2 and Id 5 give 131077. Keys
         // stay distinct only while Id is within 0..65535.
@@ -23,18 +23,18 @@ internal sealed class ImageCache
 
     internal Image TryGetCached(int cameraId, PictureData sp)
     {
-        int varent = CalculateVarent(cameraId, sp);
+        int key = CalculateKey(cameraId, sp);
 
-        lock (d)
+        lock (images)
         {
-            KeyValuePair<DateTime, Image> v;
-            if (d.TryGetValue(varent, out v))
+            KeyValuePair<DateTime, Image> entry;
+            if (images.TryGetValue(key, out entry))
             {
                 // An entry counts only if its stored date equals the picture's date. A mismatch
                 // returns null and leaves the old entry in place.
-                if (v.Key.Equals(sp.Date))
+                if (entry.Key.Equals(sp.Date))
                 {
-                    return v.Value;
+                    return entry.Value;
                 }
             }
             return null;
@@ -43,21 +43,21 @@ internal sealed class ImageCache
 
     internal void StoreImage(int cameraId, Image image, PictureData sp)
     {
-        int varent = CalculateVarent(cameraId, sp);
+        int key = CalculateKey(cameraId, sp);
 
-        lock (d)
+        lock (images)
         {
             // This overwrites any earlier image for the same key, so a newer date replaces the
             // stale one.
-            d[varent] = new KeyValuePair<DateTime, Image>(sp.Date, image);
+            images[key] = new KeyValuePair<DateTime, Image>(sp.Date, image);
         }
     }
 
     internal void Clear()
     {
-        lock (d)
+        lock (images)
         {
-            d.Clear();
+            images.Clear();
         }
     }
 }
