@@ -223,7 +223,7 @@ internal sealed partial class AreaControl : TypedControl<IControlUnsetArea, Area
         ShowWaiting(false);
         UnsafeClose();
         SendResultView(AreaEvent.Closed);
-        NotifyView((ControlViewAction)4);
+        NotifyView(ControlViewAction.Update);
     }
 
     private void Accept()
@@ -341,7 +341,7 @@ internal sealed partial class AreaControl : TypedControl<IControlUnsetArea, Area
             Thread.VolatileWrite(ref areUnsetting, 1);
             ShowWaiting(false);
             SendResultView(myProgress);
-            NotifyView((ControlViewAction)4);
+            NotifyView(ControlViewAction.Update);
             lock (registered)
             {
                 registered.Clear();
@@ -395,7 +395,7 @@ internal sealed partial class AreaControl : TypedControl<IControlUnsetArea, Area
     {
         if (closeListener.CompareAndSet(false, true))
         {
-            NotifyView((ControlViewAction)5);
+            NotifyView(ControlViewAction.UserFinished);
         }
     }
 

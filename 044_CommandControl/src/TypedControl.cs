@@ -48,7 +48,7 @@ internal abstract class TypedControl<T0, T1, T2, T3> : ControlBase<T0, T1> where
         {
             ViewLog(ManifestStringTable.ResolveString(-1378802501), Array.Empty<object>());
             // View action 11 carries a raw byte payload; the index is passed in two places.
-            ViewChanged(this, new EventUdDeviceControlViewChangedParameters(chId, (int)ATSDevice, (int)(object)GetCurrentAction(), (ControlViewAction)11, _index, null, _index, _data));
+            ViewChanged(this, new EventUdDeviceControlViewChangedParameters(chId, (int)ATSDevice, (int)(object)GetCurrentAction(), ControlViewAction.TestComplete, _index, null, _index, _data));
         }
     }
 
@@ -58,7 +58,7 @@ internal abstract class TypedControl<T0, T1, T2, T3> : ControlBase<T0, T1> where
         {
             ViewLog(ManifestStringTable.ResolveString(-1378802529), _args);
             // View action 10 carries parameters for one index.
-            ViewChanged(this, new EventUdDeviceControlViewChangedParameters(chId, (int)ATSDevice, (int)(object)GetCurrentAction(), (ControlViewAction)10, _index, _args, _index));
+            ViewChanged(this, new EventUdDeviceControlViewChangedParameters(chId, (int)ATSDevice, (int)(object)GetCurrentAction(), ControlViewAction.OperationComplete, _index, _args, _index));
         }
     }
 
@@ -68,7 +68,7 @@ internal abstract class TypedControl<T0, T1, T2, T3> : ControlBase<T0, T1> where
         {
             ViewLog(ManifestStringTable.ResolveString(-1378802529), _args);
             // View action 7 carries a general argument list, with index 0.
-            ViewChanged(this, new EventUdDeviceControlViewChangedParameters(chId, (int)ATSDevice, (int)(object)GetCurrentAction(), (ControlViewAction)7, 0, _args));
+            ViewChanged(this, new EventUdDeviceControlViewChangedParameters(chId, (int)ATSDevice, (int)(object)GetCurrentAction(), ControlViewAction.SecondsValueArray, 0, _args));
         }
     }
 
@@ -80,7 +80,7 @@ internal abstract class TypedControl<T0, T1, T2, T3> : ControlBase<T0, T1> where
         {
             // The enum state is boxed and unboxed to int, which needs the enum's underlying type
             // to be int.
-            ViewChanged(this, new EventUdDeviceControlViewChangedParameters(chId, (int)ATSDevice, (int)(object)GetCurrentAction(), (ControlViewAction)6, 0, new object[1]
+            ViewChanged(this, new EventUdDeviceControlViewChangedParameters(chId, (int)ATSDevice, (int)(object)GetCurrentAction(), ControlViewAction.DelayValue, 0, new object[1]
             {
                 (int)(object)state
             }));
