@@ -8,7 +8,7 @@ using UdPluginApi.Utilities;
 /// </summary>
 internal sealed class OutputTriggerControl : IteratedControl<IControlOutputTrigger, OutputTrigger>
 {
-    internal OutputTriggerControl(IUdFailureLog _failureLog, IActiveSystemControl device, int _cookie, OutputTrigger _item, int[] _items, EventHandler<EventUdDeviceControlProgressChangedParameters> _controlProgressChanged, EventHandler<EventUdDeviceLog> _deviceLog) : base(_failureLog, device, _cookie, _item, _items, _controlProgressChanged, _deviceLog, ControlMode2.Command, (ControlState)2560)
+    internal OutputTriggerControl(IUdFailureLog _failureLog, IActiveSystemControl device, int _cookie, OutputTrigger _item, int[] _items, EventHandler<EventUdDeviceControlProgressChangedParameters> _controlProgressChanged, EventHandler<EventUdDeviceLog> _deviceLog) : base(_failureLog, device, _cookie, _item, _items, _controlProgressChanged, _deviceLog, ControlMode2.Command, ControlState.OC_Active)
     {
     }
 
