@@ -260,7 +260,7 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
     /// </summary>
     protected internal bool TryExecute(Action action)
     {
-        if (Thread.VolatileRead(ref this._controlState) == 5)
+        if (Thread.VolatileRead(ref this._controlState) == (int)RunState2.Failed)
         {
             throw new OperationCanceledException();
         }
@@ -316,7 +316,7 @@ internal abstract partial class ControlBase<ConfigurationType, CommandEnumType> 
         // was cancelled or already holds one.
         if (consoleStatus == ControlState.Unknown || consoleStatus == ControlState.Destroyed)
         {
-            if (Thread.VolatileRead(ref this._controlState) != 5 && this._error == null)
+            if (Thread.VolatileRead(ref this._controlState) != (int)RunState2.Failed && this._error == null)
             {
                 this._error = new Exception(UiResources.ResourceText09());
             }
