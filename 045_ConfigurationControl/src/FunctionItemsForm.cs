@@ -135,11 +135,11 @@ internal sealed partial class FunctionItemsForm : Form
             {
                 for (int j = 0; j < this.itemsListBox.Items.Count; j++)
                 {
-                    ItemData itemData2 = (ItemData)this.itemsListBox.Items[j];
+                    ItemData itemData = (ItemData)this.itemsListBox.Items[j];
                     // Mask test: index n is checked when bit n - 1 is set. Example: a mask of 5
                     // (binary 101) checks the items with index 1 and 3. Only indices 1 to 32 fit
                     // in the int mask.
-                    if ((1 << itemData2.index - 1 & this.GetSettings().ot()) != 0)
+                    if ((1 << itemData.index - 1 & this.GetSettings().ot()) != 0)
                     {
                         this.itemsListBox.SetItemChecked(j, true);
                     }
@@ -150,10 +150,10 @@ internal sealed partial class FunctionItemsForm : Form
             {
                 for (int k = 0; k < this.itemsListBox.Items.Count; k++)
                 {
-                    ItemData itemData3 = (ItemData)this.itemsListBox.Items[k];
+                    ItemData itemData = (ItemData)this.itemsListBox.Items[k];
                     // Custom stores up to four chosen items in four separate fields, so an item is
                     // checked if it matches any of them.
-                    if (itemData3.index == this.GetSettings().os() || itemData3.index == this.GetSettings().ou() || itemData3.index == this.GetSettings().ov() || itemData3.index == this.GetSettings().ow())
+                    if (itemData.index == this.GetSettings().os() || itemData.index == this.GetSettings().ou() || itemData.index == this.GetSettings().ov() || itemData.index == this.GetSettings().ow())
                     {
                         this.itemsListBox.SetItemChecked(k, true);
                     }
@@ -271,17 +271,17 @@ internal sealed partial class FunctionItemsForm : Form
             }
             case FunctionType.MomentaryMax:
             {
-                foreach (ItemData itemData2 in this.itemLists[StringTable.qj(-877430529)])
+                foreach (ItemData itemData in this.itemLists[StringTable.qj(-877430529)])
                 {
-                    this.itemsListBox.Items.Add(itemData2);
+                    this.itemsListBox.Items.Add(itemData);
                 }
                 return;
             }
             case FunctionType.FileMirroring:
             {
-                foreach (ItemData itemData3 in this.itemLists[StringTable.qj(-877430644)])
+                foreach (ItemData itemData in this.itemLists[StringTable.qj(-877430644)])
                 {
-                    this.itemsListBox.Items.Add(itemData3);
+                    this.itemsListBox.Items.Add(itemData);
                 }
                 this.itemsListBox.ContextMenuStrip = this.itemsContextMenu;
                 return;
@@ -289,25 +289,25 @@ internal sealed partial class FunctionItemsForm : Form
             case FunctionType.MomentaryMin:
             case FunctionType.ServerConnectionStatus:
             {
-                foreach (ItemData itemData4 in this.itemLists[StringTable.qj(-877430632)])
+                foreach (ItemData itemData in this.itemLists[StringTable.qj(-877430632)])
                 {
-                    this.itemsListBox.Items.Add(itemData4);
+                    this.itemsListBox.Items.Add(itemData);
                 }
                 return;
             }
             case FunctionType.Custom:
             {
-                foreach (ItemData itemData5 in this.itemLists[StringTable.qj(-877430611)])
+                foreach (ItemData itemData in this.itemLists[StringTable.qj(-877430611)])
                 {
-                    this.itemsListBox.Items.Add(itemData5);
+                    this.itemsListBox.Items.Add(itemData);
                 }
                 return;
             }
             case FunctionType.CustomSensorValue:
             {
-                foreach (ItemData itemData6 in this.itemLists[StringTable.qj(-877430595)])
+                foreach (ItemData itemData in this.itemLists[StringTable.qj(-877430595)])
                 {
-                    this.itemsListBox.Items.Add(itemData6);
+                    this.itemsListBox.Items.Add(itemData);
                 }
                 return;
             }
@@ -579,8 +579,8 @@ internal sealed partial class FunctionItemsForm : Form
                 {
                     if (this.itemsListBox.GetItemChecked(j))
                     {
-                        ItemData itemData3 = (ItemData)this.itemsListBox.Items[j];
-                        bitArray[itemData3.index - 1] = true;
+                        ItemData itemData = (ItemData)this.itemsListBox.Items[j];
+                        bitArray[itemData.index - 1] = true;
                     }
                 }
                 this.GetSettings().op(bitArray);
@@ -603,10 +603,10 @@ internal sealed partial class FunctionItemsForm : Form
                 {
                     if (this.itemsListBox.GetItemChecked(i))
                     {
-                        ItemData itemData2 = (ItemData)this.itemsListBox.Items[i];
+                        ItemData itemData = (ItemData)this.itemsListBox.Items[i];
                         // Example: checked indices 1 and 3 give a mask of 5. An index above 32
                         // wraps because the shift count is taken modulo 32.
-                        checkedMask = (1 << itemData2.index - 1 | checkedMask);
+                        checkedMask = (1 << itemData.index - 1 | checkedMask);
                     }
                 }
                 this.GetSettings().ot(checkedMask);
