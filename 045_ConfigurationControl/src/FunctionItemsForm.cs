@@ -358,10 +358,10 @@ internal sealed partial class FunctionItemsForm : Form
             case FunctionType.ServerConnectionStatus:
             {
                 this.parameterCombo.Enabled = true;
-                Type defType2 = this.typeMaker.GetDefType(StringTable.qj(-877430702));
-                this.parameterCombo.DataSource = Enum.GetValues(defType2);
-                string name2 = Enum.GetName(defType2, value);
-                this.parameterCombo.SelectedItem = Enum.Parse(defType2, name2);
+                Type defType = this.typeMaker.GetDefType(StringTable.qj(-877430702));
+                this.parameterCombo.DataSource = Enum.GetValues(defType);
+                string name = Enum.GetName(defType, value);
+                this.parameterCombo.SelectedItem = Enum.Parse(defType, name);
                 break;
             }
             case FunctionType.FileMirroring:
@@ -380,8 +380,8 @@ internal sealed partial class FunctionItemsForm : Form
             {
                 this.parameterCombo.DataSource = this.itemLists[StringTable.qj(-877430721)].ToArray();
                 this.parameterCombo.Enabled = true;
-                ItemData selectedItem2 = this.itemLists[StringTable.qj(-877430721)].Find(new Predicate<ItemData>(selection.MatchesSensorItem));
-                this.parameterCombo.SelectedItem = selectedItem2;
+                ItemData selectedItem = this.itemLists[StringTable.qj(-877430721)].Find(new Predicate<ItemData>(selection.MatchesSensorItem));
+                this.parameterCombo.SelectedItem = selectedItem;
                 this.parameterLabel.Text = CultureResources.GetString(StringTable.qj(-877430733));
                 this.itemsLabel.Text = CultureResources.GetString(StringTable.qj(-877429794));
                 break;
