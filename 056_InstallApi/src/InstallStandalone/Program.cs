@@ -58,52 +58,52 @@ namespace InstallStandalone
 
 		private static void CreateDatabase(InstallApi.CommandLineParameters param, InstallApi.ISqlUtilities3 databaseConnection)
 		{
-			string param2 = param.GetParam("database");
+			string databaseName = param.GetParam("database");
 			bool dropIfExists = param.GetParam("drop") == "on";
 			databaseConnection.CheckConnection();
 			databaseConnection.Open();
-			if (databaseConnection.DatabaseExists(param2))
+			if (databaseConnection.DatabaseExists(databaseName))
 			{
-				databaseConnection.SwitchDatabase(param2);
+				databaseConnection.SwitchDatabase(databaseName);
 			}
 			// A database that already exists is backed up before anything else, and it is dropped
 			// only when "/drop=on".
-			CreateSystemDatabase(databaseConnection, param2, dropIfExists);
+			CreateSystemDatabase(databaseConnection, databaseName, dropIfExists);
 
 			// The finally block brings the database back online even when a table install throws,
 			// so a failure never leaves it offline.
 			try
 			{
-				databaseConnection.OfflineDatabase(param2);
+				databaseConnection.OfflineDatabase(databaseName);
 				databaseConnection.InstallUdPluginsTable("UD");
 				databaseConnection.InstallUdDevicesTable("UD");
 				databaseConnection.InstallUdLogTable("UD");
 			}
 			finally
 			{
-				databaseConnection.OnlineDatabase(param2);
+				databaseConnection.OnlineDatabase(databaseName);
 			}
 		}
 
 		private static void CreatePlugin(InstallApi.CommandLineParameters param, InstallApi.ISqlUtilities3 databaseConnection)
 		{
-			string param2 = param.GetParam("database");
+			string databaseName = param.GetParam("database");
 			string param3 = param.GetParam("assembly");
 			string param4 = param.GetParam("class");
 			databaseConnection.Open();
-			databaseConnection.SwitchDatabase(param2);
+			databaseConnection.SwitchDatabase(databaseName);
 			try
 			{
-				databaseConnection.OfflineDatabase(param2);
+				databaseConnection.OfflineDatabase(databaseName);
 				IUdDatabaseSetup setup;
 				// The result is ignored, so a plugin that fails to load passes a null setup, and
 				// InstallPlugin then fails and reports it as a setup error.
 				TryLoadPlugin(param3, param4, out setup);
-				InstallPlugin(databaseConnection, setup, param2);
+				InstallPlugin(databaseConnection, setup, databaseName);
 			}
 			finally
 			{
-				databaseConnection.OnlineDatabase(param2);
+				databaseConnection.OnlineDatabase(databaseName);
 			}
 		}
 
@@ -118,67 +118,67 @@ namespace InstallStandalone
 
 		private static void CreateAdvanced(InstallApi.CommandLineParameters param, InstallApi.ISqlUtilities3 databaseConnection)
 		{
-			string param2 = param.GetParam("database");
+			string databaseName = param.GetParam("database");
 			bool dropIfExists = param.GetParam("drop") == "on";
 			databaseConnection.CheckConnection();
 			databaseConnection.Open();
-			if (databaseConnection.DatabaseExists(param2))
+			if (databaseConnection.DatabaseExists(databaseName))
 			{
-				databaseConnection.SwitchDatabase(param2);
+				databaseConnection.SwitchDatabase(databaseName);
 			}
 
 			// Unlike CreateDatabase, the system database creation sits inside the try, so the
 			// database is brought online again even if the backup or creation step fails.
 			try
 			{
-				CreateSystemDatabase(databaseConnection, param2, dropIfExists);
-				databaseConnection.OfflineDatabase(param2);
+				CreateSystemDatabase(databaseConnection, databaseName, dropIfExists);
+				databaseConnection.OfflineDatabase(databaseName);
 				databaseConnection.InstallUdPluginsTable("UD");
 				databaseConnection.InstallUdLogTable("UD");
 				databaseConnection.InstallUdDevicesTable("UD");
 				// The base schema goes in first; the add-on modules are installed after it, each
 				// one only if its assembly is found beside the executable.
-				InstallPlugin(databaseConnection, new StandaloneSetup(), param2);
+				InstallPlugin(databaseConnection, new StandaloneSetup(), databaseName);
 
 				IUdDatabaseSetup setup;
 				if (TryLoadPlugin("AtsAdvancedSetup.dll", "AtsAdvancedSetup.DatabaseSetup", out setup))
 				{
-					InstallPlugin(databaseConnection, setup, param2);
+					InstallPlugin(databaseConnection, setup, databaseName);
 				}
 				IUdDatabaseSetup x500ASetup;
 				if (TryLoadPlugin("BraleNixASetup.dll", "BraleNixASetup.DatabaseSetup", out x500ASetup))
 				{
-					InstallPlugin(databaseConnection, x500ASetup, param2);
+					InstallPlugin(databaseConnection, x500ASetup, databaseName);
 				}
 				IUdDatabaseSetup x500AVDSSetup;
 				if (TryLoadPlugin("BraleNixAVDSSetup.dll", "BraleNixAVDSSetup.DatabaseSetup", out x500AVDSSetup))
 				{
-					InstallPlugin(databaseConnection, x500AVDSSetup, param2);
+					InstallPlugin(databaseConnection, x500AVDSSetup, databaseName);
 				}
 				IUdDatabaseSetup classicSetup;
 				if (TryLoadPlugin("AtsClassicSetup.dll", "AtsClassicSetup.DatabaseSetup", out classicSetup))
 				{
-					InstallPlugin(databaseConnection, classicSetup, param2);
+					InstallPlugin(databaseConnection, classicSetup, databaseName);
 				}
 				IUdDatabaseSetup cdc4Setup;
 				if (TryLoadPlugin("CDC4Setup.dll", "CDC4Setup.DatabaseSetup", out cdc4Setup))
 				{
-					InstallPlugin(databaseConnection, cdc4Setup, param2);
+					InstallPlugin(databaseConnection, cdc4Setup, databaseName);
 				}
 				IUdDatabaseSetup zenbezaSetup;
 				if (TryLoadPlugin("ZENBEZA.Setup.dll", "ZENBEZA.Setup.DatabaseSetup", out zenbezaSetup))
 				{
-					InstallPlugin(databaseConnection, zenbezaSetup, param2);
+					InstallPlugin(databaseConnection, zenbezaSetup, databaseName);
 				}
 				IUdDatabaseSetup axonSetup;
 				if (TryLoadPlugin("AXON.Setup.dll", "AXON.Setup.DatabaseSetup", out axonSetup))
 				{
-					InstallPlugin(databaseConnection, axonSetup, param2);
+					InstallPlugin(databaseConnection, axonSetup, databaseName);
 				}
 			}
 			finally
 			{
-				databaseConnection.OnlineDatabase(param2);
+				databaseConnection.OnlineDatabase(databaseName);
 			}
 		}
 
@@ -227,16 +227,16 @@ namespace InstallStandalone
 
 		private static InstallApi.ISqlUtilities3 CreateDatabaseTool(InstallApi.CommandLineParameters param)
 		{
-			string param2 = param.GetParam("dbtype");
+			string dbType = param.GetParam("dbtype");
 			// An empty or missing dbtype defaults to SQL Server; GetParam never returns null, but
 			// the null check costs nothing.
-			if (param2 == null || (param2.Length == 0 || param2 == "mssql"))
+			if (dbType == null || (dbType.Length == 0 || dbType == "mssql"))
 			{
 				// With "/wa=on" login and password are passed as null, so they are ignored even
 				// when given.
 				return new InstallApi.MsSqlUtilities(new SqlConnection((param.GetParam("wa") == "on") ? InstallApi.MsSqlUtilities.BuildSqlConnectionString(param.GetParam("server"), null, null) : InstallApi.MsSqlUtilities.BuildSqlConnectionString(param.GetParam("server"), param.GetParam("login"), param.GetParam("password"))));
 			}
-			throw new ArgumentOutOfRangeException("dbtype", param2, "Unrecognized database type");
+			throw new ArgumentOutOfRangeException("dbtype", dbType, "Unrecognized database type");
 		}
 
 		/// <summary>
