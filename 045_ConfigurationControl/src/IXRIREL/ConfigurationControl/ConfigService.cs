@@ -90,7 +90,7 @@ namespace IXRIREL.ConfigurationControl {
         /// factory gives it; Open is only called on a later call that finds it Closed. Every query
         /// in this class goes through this connection.
         /// </summary>
-        private IDbConnection dbConnection2() {
+        private IDbConnection GetSharedConnection() {
             if ((dbConnection == null)) {
                 dbConnection = this.udContext.Resolve<IUdDbConnectionFactory>().CreateConnection();
                 return dbConnection;
@@ -108,9 +108,9 @@ namespace IXRIREL.ConfigurationControl {
         /// One command object is created once and reused for every query and update, so its
         /// CommandText is replaced by each caller.
         /// </summary>
-        private IDbCommand dbCommand2() {
+        private IDbCommand GetSharedCommand() {
             if ((dbCommand == null)) {
-                dbCommand = dbConnection2().CreateCommand();
+                dbCommand = GetSharedConnection().CreateCommand();
                 return dbCommand;
             }
 
@@ -123,7 +123,7 @@ namespace IXRIREL.ConfigurationControl {
         /// and firmware version read here, so this must run before any other member is used.
         /// </summary>
         private void LoadPanelData() {
-            panelMainData = PanelModelData.GetPanelData(dbCommand2(), currentPanelId);
+            panelMainData = PanelModelData.GetPanelData(GetSharedCommand(), currentPanelId);
             if (panelMainData == null) {
                 return;
             }
@@ -142,7 +142,7 @@ namespace IXRIREL.ConfigurationControl {
             // Every menu node with custom context items gets its actions bound below.
             allMenus = new List<TTreeDeviceData>(menuLoader.SelectCustomNodes(null));
             deviceList = new DevicesList(failureLog, lbDevices, OnDevicesSelected, typeMaker, imgList, CultureResources.GetString, PanelDeviceSql.DeviceEntryExists, readOnlyAccess);
-            editors = communicationService.Initialize(dbCommand2(), typeMaker, currentPanelId, propParser, propLocationDevice);
+            editors = communicationService.Initialize(GetSharedCommand(), typeMaker, currentPanelId, propParser, propLocationDevice);
             Event_ManipulateTreeNodeData(allMenus);
         }
 
@@ -158,10 +158,10 @@ namespace IXRIREL.ConfigurationControl {
                         string actionName = treeNodeDataCollection[i].ContextMenuList[j].ActionName;
                         switch (actionName) {
                             case "defaultValues":
-                                treeNodeDataCollection[i].ContextMenuList[j].SetAction(new ConfigurationEditorHost(failureLog, dbCommand2(), typeMaker, currentPanelId, propParser, editors, ConfigurationChanged).DeleteItems);
+                                treeNodeDataCollection[i].ContextMenuList[j].SetAction(new ConfigurationEditorHost(failureLog, GetSharedCommand(), typeMaker, currentPanelId, propParser, editors, ConfigurationChanged).DeleteItems);
                                 break;
                             case "defaultValueOfSelectedProperty":
-                                treeNodeDataCollection[i].ContextMenuList[j].SetAction(new ConfigurationEditorHost(failureLog, dbCommand2(), typeMaker, currentPanelId, propParser, editors, ConfigurationChanged).ShowEditor);
+                                treeNodeDataCollection[i].ContextMenuList[j].SetAction(new ConfigurationEditorHost(failureLog, GetSharedCommand(), typeMaker, currentPanelId, propParser, editors, ConfigurationChanged).ShowEditor);
                                 break;
                             case "addDevice":
                                 treeNodeDataCollection[i].ContextMenuList[j].SetAction(AddNewDevice);
@@ -239,12 +239,12 @@ namespace IXRIREL.ConfigurationControl {
                                                           DateTime.Now.ToShortDateString(),
                                                           propParser,
                                                           typeMaker,
-                                                          dbCommand2(),
+                                                          GetSharedCommand(),
                                                           currentPanelId,
                                                           CultureResources.GetString,
                                                           stream,
                                                           editors);
-                    var processRepors = new PluginReportsPostprocessor(dbCommand2(), currentPanelId);
+                    var processRepors = new PluginReportsPostprocessor(GetSharedCommand(), currentPanelId);
                     reportBuilder.ExtraReportDelegateList = new List<ExtraReportDelegate>();
                     reportBuilder.ExtraReportDelegateList.AddRange(communicationService.GetExtraReportsData().ToArray());
 
@@ -368,7 +368,7 @@ namespace IXRIREL.ConfigurationControl {
                 sb.Append(" AND ");
                 sb.Append(range);
                 var indexQuery = SqlCommandBuilder.BuildSelectSQLCommand(currentNodeData.TableName, currentNodeData.IndexField, sb.ToString(), currentNodeData.IndexField);
-                var indexes = DBMgr.GetArray(dbCommand2(), indexQuery);
+                var indexes = DBMgr.GetArray(GetSharedCommand(), indexQuery);
 
                 // Bit position counter, 1-based. It advances once per slot whether or not the slot
                 // is taken, so bit positions always match slot order.
@@ -464,7 +464,7 @@ namespace IXRIREL.ConfigurationControl {
 
             ToolStripItem[] items = null;
             // Reloads the list and selects the first entry when any records exist.
-            if (deviceList.Init(currentNodeData, dbCommand2(), currentPanelId, currentProperties, customReportsManager, out items, false) > 0) {
+            if (deviceList.Init(currentNodeData, GetSharedCommand(), currentPanelId, currentProperties, customReportsManager, out items, false) > 0) {
                 deviceList.SelectItem(0);
             }
         }
@@ -530,7 +530,7 @@ namespace IXRIREL.ConfigurationControl {
                     var indexes = new List<int>();
                     foreach (int key in addedKeys) {
                         var query = string.Format("SELECT {0} FROM {1} WHERE {2}={3}", currentNodeData.IndexField, currentNodeData.TableName, currentNodeData.KeyField, key);
-                        ArrayList values = DBMgr.GetSingleValuesArray(dbCommand2(), query);
+                        ArrayList values = DBMgr.GetSingleValuesArray(GetSharedCommand(), query);
                         indexes.Add(Convert.ToInt32(values[0]));
                     }
 
@@ -541,7 +541,7 @@ namespace IXRIREL.ConfigurationControl {
                 // The extra service runs after the rows exist and before the list reloads, so the
                 // reload shows anything it adds.
                 communicationService.AfterDeviceAdded(currentNodeData, addedKeys, panelMainData.Language);
-                deviceList.Init(currentNodeData, dbCommand2(), currentPanelId, currentProperties, customReportsManager, out items, false);
+                deviceList.Init(currentNodeData, GetSharedCommand(), currentPanelId, currentProperties, customReportsManager, out items, false);
                 deviceList.SelectItem(selectedIndex);
                 return;
             }
@@ -581,7 +581,7 @@ namespace IXRIREL.ConfigurationControl {
                 if (program != null) {
                     ToolStripDropDownButton button = new ToolStripDropDownButton(null, LocalizedStrings.GetBitmapResource3());
                     button.ToolTipText = LocalizedStrings.GetStringResource6();
-                    program.SetupMenu(currentPanelId, dbCommand2(), button);
+                    program.SetupMenu(currentPanelId, GetSharedCommand(), button);
                     return button;
                 }
             }
@@ -649,7 +649,7 @@ namespace IXRIREL.ConfigurationControl {
                 var indexes = deviceList.GetSelectedItemsIndexes();
                 var dependentDevice = menuLoader.GetNodeByType(currentNodeData.DeleteConnectedRecordType);
                 if ((dependentDevice != null)) {
-                    DeleteDevice(indexes, dependentDevice.TableName, currentPanelId, dbCommand2());
+                    DeleteDevice(indexes, dependentDevice.TableName, currentPanelId, GetSharedCommand());
                 }
 
                 menuLoader.GetNodeByType(devType);
@@ -658,7 +658,7 @@ namespace IXRIREL.ConfigurationControl {
             ToolStripItem[] allToolStripitems = null;
             // The list is refreshed first so listeners see the state after the delete. An empty
             // list clears the property grid.
-            if (deviceList.Init(currentNodeData, dbCommand2(), currentPanelId, currentProperties, customReportsManager, out allToolStripitems, false) > 0) {
+            if (deviceList.Init(currentNodeData, GetSharedCommand(), currentPanelId, currentProperties, customReportsManager, out allToolStripitems, false) > 0) {
                 deviceList.SelectItem(0);
             } else if ((PropertyDataSet != null)) {
                 PropertyDataSet(null, false);
@@ -685,11 +685,11 @@ namespace IXRIREL.ConfigurationControl {
 
                 if (contextmenu.NeedWriteAccess) {
                     if (auxEditSettings || auxEdit) {
-                        communicationService.AdvancedModeSetter(dbCommand2(), currentNodeData, currentPanelId);
+                        communicationService.AdvancedModeSetter(GetSharedCommand(), currentNodeData, currentPanelId);
                     }
                 } else {
                     if (auxView || auxEdit) {
-                        communicationService.AdvancedModeSetter(dbCommand2(), currentNodeData, currentPanelId);
+                        communicationService.AdvancedModeSetter(GetSharedCommand(), currentNodeData, currentPanelId);
                     }
                 }
             };
@@ -747,9 +747,9 @@ namespace IXRIREL.ConfigurationControl {
                     // Null, DBNull and empty text are stored as DBNull. Any other value is
                     // encrypted before it is written as binary.
                     var data = (currValue == null || currValue == DBNull.Value || (string.IsNullOrEmpty(currValue.ToString())) ? (object)DBNull.Value : this.udContext.Resolve<IUdPocketCipher>().EncryptData(currValue.ToString()));
-                    DbCommandExtensions.SetBinaryAndUpdate(dbCommand2(), currentNodeData.TableName, currentNodeData.KeyField, selectedKeys, propSpec.GetPropId, data);
+                    DbCommandExtensions.SetBinaryAndUpdate(GetSharedCommand(), currentNodeData.TableName, currentNodeData.KeyField, selectedKeys, propSpec.GetPropId, data);
                 } else {
-                    DbCommandExtensions.UpdateWithValue(dbCommand2(), currentNodeData.TableName, currentNodeData.KeyField, selectedKeys, propSpec.GetPropId, currValue);
+                    DbCommandExtensions.UpdateWithValue(GetSharedCommand(), currentNodeData.TableName, currentNodeData.KeyField, selectedKeys, propSpec.GetPropId, currValue);
                 }
             }
 
@@ -762,15 +762,15 @@ namespace IXRIREL.ConfigurationControl {
                 // Entities without an index field have a single device entry, number 1, which is
                 // removed on any change.
                 if (currentNodeData.IndexField == null) {
-                    PanelDeviceSql.DeleteDeviceEntry(currentPanelId, currentNodeData.DevType, 1, dbCommand2());
+                    PanelDeviceSql.DeleteDeviceEntry(currentPanelId, currentNodeData.DevType, 1, GetSharedCommand());
                 } else {
                     var query = string.Format("SELECT {0} FROM {1} WHERE {2}={3}", currentNodeData.IndexField, currentNodeData.TableName, currentNodeData.KeyField, value);
-                    deviceIndex = DBMgr.GetSingleValuesArray(dbCommand2(), query);
+                    deviceIndex = DBMgr.GetSingleValuesArray(GetSharedCommand(), query);
                     if (deviceIndex.Count > 0) {
                         // A change of the index property itself keeps the device entry, but the
                         // index still goes into the reported list.
                         if (!propSpec.GetPropId.Equals("index", StringComparison.CurrentCultureIgnoreCase)) {
-                            PanelDeviceSql.DeleteDeviceEntry(currentPanelId, currentNodeData.DevType, Convert.ToInt32(deviceIndex[0]), dbCommand2());
+                            PanelDeviceSql.DeleteDeviceEntry(currentPanelId, currentNodeData.DevType, Convert.ToInt32(deviceIndex[0]), GetSharedCommand());
                         }
 
                         indexes.Add(Convert.ToInt32(deviceIndex[0]));
@@ -803,7 +803,7 @@ namespace IXRIREL.ConfigurationControl {
 
                         nodeData.FindDeviceDataByParam(currentValue.Value, out AdditionalDeviceData newDeviceData);
                         if (newDeviceData.DeviceType != null && (OnExtraGridEditorNeed != null)) {
-                            PropertyBuilder extraProperties = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
+                            PropertyBuilder extraProperties = new PropertyBuilder(failureLog, propParser, typeMaker, GetSharedCommand(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
                             extraProperties.PropertyCreator(newDeviceData.DeviceType);
 
                             try {
@@ -902,7 +902,7 @@ namespace IXRIREL.ConfigurationControl {
                     val = DBNull.Value;
                 }
 
-                DbCommandExtensions.UpdateWithValue(dbCommand2(), pBuilder.GerPropertyMainTable(), keyField, selectedKeys, data.Name, val);
+                DbCommandExtensions.UpdateWithValue(GetSharedCommand(), pBuilder.GerPropertyMainTable(), keyField, selectedKeys, data.Name, val);
             }
 
             return true;
@@ -940,7 +940,7 @@ namespace IXRIREL.ConfigurationControl {
                 foreach (NameDefValue data in grayoutData) {
                     if (data.DefValue != null) {
                         if (data.DefValue.ToString().Length > 0) {
-                            DbCommandExtensions.UpdateWithValue(dbCommand2(), pBuilder.GerPropertyMainTable(), keyField, selectedKeys, data.Name, data.DefValue);
+                            DbCommandExtensions.UpdateWithValue(GetSharedCommand(), pBuilder.GerPropertyMainTable(), keyField, selectedKeys, data.Name, data.DefValue);
                         }
 
                         pBuilder.GetPropertyValue(data.Name, SpecType.Property, out value);
@@ -954,11 +954,11 @@ namespace IXRIREL.ConfigurationControl {
         /// created each time, so nothing from the previous entity carries over.
         /// </summary>
         private void DataEntityElementSelected() {
-            currentProperties = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
+            currentProperties = new PropertyBuilder(failureLog, propParser, typeMaker, GetSharedCommand(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
             currentNodeData = GetSelectedEntityData;
 
             ToolStripItem[] allToolStripitems = null;
-            int records = deviceList.Init(currentNodeData, dbCommand2(), currentPanelId, currentProperties, customReportsManager, out allToolStripitems, false);
+            int records = deviceList.Init(currentNodeData, GetSharedCommand(), currentPanelId, currentProperties, customReportsManager, out allToolStripitems, false);
 
             if ((AddToolStripItems != null)) {
                 AddToolStripItems(null);
@@ -1114,10 +1114,10 @@ namespace IXRIREL.ConfigurationControl {
 
         /// <summary>
         /// Uses its own command, disposed after use, and a bound parameter, so the shared command
-        /// from dbCommand2 keeps its state.
+        /// from GetSharedCommand keeps its state.
         /// </summary>
         private int ReadOwnDeviceIndex() {
-            using (IDbCommand command = dbConnection2().CreateCommand()) {
+            using (IDbCommand command = GetSharedConnection().CreateCommand()) {
                 command.CommandText = "SELECT ownDeviceIndex FROM panels WHERE panelId=@panelId";
                 command.AddParameter("@panelId", DbType.Int32).Value = currentPanelId;
                 return Convert.ToInt32(command.ExecuteScalar());
@@ -1216,7 +1216,7 @@ namespace IXRIREL.ConfigurationControl {
                 if (gridData.FindDeviceDataByParam(Convert.ToInt16(value, CultureInfo.InvariantCulture), out deviceData)) {
                     extraProperties = null;
                     if (OnExtraGridEditorNeed != null) {
-                        extraProperties = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
+                        extraProperties = new PropertyBuilder(failureLog, propParser, typeMaker, GetSharedCommand(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
                         extraProperties.PropertyCreator(deviceData.DeviceType);
                         if (!auxEdit) {
                             SetReadOnly(extraProperties.GetPropertyBag());
@@ -1328,13 +1328,13 @@ namespace IXRIREL.ConfigurationControl {
             if (currentNodeData.ExtraGridData != null) {
                 foreach (var nodeData in currentNodeData.ExtraGridData) {
                     if (nodeData.FindDeviceDataByDevType(devType, out AdditionalDeviceData deviceData)) {
-                        DbCommandExtensions.UpdateWithValue(dbCommand2(), deviceData.TableName, currentNodeData.KeyField, selectedKeys, propSpec.pSpec.Id, value);
+                        DbCommandExtensions.UpdateWithValue(GetSharedCommand(), deviceData.TableName, currentNodeData.KeyField, selectedKeys, propSpec.pSpec.Id, value);
 
                         if (OnExtraGridEditorNeed == null) {
                             break;
                         }
 
-                        propertyBuilder = new PropertyBuilder(failureLog, propParser, typeMaker, dbCommand2(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
+                        propertyBuilder = new PropertyBuilder(failureLog, propParser, typeMaker, GetSharedCommand(), currentPanelId, CultureResources.GetString, editors, PanelDeviceSql.DeleteDeviceEntries);
                         propertyBuilder.PropertyCreator(deviceData.DeviceType);
                         propertyBuilder.FillPropertiesWithData(currentNodeData.KeyField, selectedKeys);
                         propertyBuilder.ApplyAccessLimits(deviceData.DeviceType, currentPanelId, false);
@@ -1355,9 +1355,9 @@ namespace IXRIREL.ConfigurationControl {
                 int value_1 = (int)key;
                 var query = string.Format("SELECT {0} FROM {1} WHERE {2}={3}", currentNodeData.IndexField, currentNodeData.TableName, currentNodeData.KeyField, value_1);
 
-                var deviceIndex = DBMgr.GetSingleValuesArray(dbCommand2(), query);
+                var deviceIndex = DBMgr.GetSingleValuesArray(GetSharedCommand(), query);
                 if (deviceIndex.Count > 0) {
-                    PanelDeviceSql.DeleteDeviceEntry(currentPanelId, currentNodeData.DevType, Convert.ToInt32(deviceIndex[0]), dbCommand2());
+                    PanelDeviceSql.DeleteDeviceEntry(currentPanelId, currentNodeData.DevType, Convert.ToInt32(deviceIndex[0]), GetSharedCommand());
                     indexes.Add(Convert.ToInt32(deviceIndex[0]));
                 }
             }
