@@ -36,28 +36,28 @@ internal abstract class ControlSessionBase
 
     internal void AddFailureHandler(Action<ControlSessionBase, Exception> listener)
     {
-        Action<ControlSessionBase, Exception> action = onCompleted;
-        Action<ControlSessionBase, Exception> action2;
+        Action<ControlSessionBase, Exception> current = onCompleted;
+        Action<ControlSessionBase, Exception> expected;
         do
         {
-            action2 = action;
-            Action<ControlSessionBase, Exception> value = (Action<ControlSessionBase, Exception>)Delegate.Combine(action2, listener);
-            action = Interlocked.CompareExchange(ref onCompleted, value, action2);
+            expected = current;
+            Action<ControlSessionBase, Exception> updated = (Action<ControlSessionBase, Exception>)Delegate.Combine(expected, listener);
+            current = Interlocked.CompareExchange(ref onCompleted, updated, expected);
         }
-        while (action != action2);
+        while (current != expected);
     }
 
     internal void RemoveFailureHandler(Action<ControlSessionBase, Exception> listener)
     {
-        Action<ControlSessionBase, Exception> action = onCompleted;
-        Action<ControlSessionBase, Exception> action2;
+        Action<ControlSessionBase, Exception> current = onCompleted;
+        Action<ControlSessionBase, Exception> expected;
         do
         {
-            action2 = action;
-            Action<ControlSessionBase, Exception> value = (Action<ControlSessionBase, Exception>)Delegate.Remove(action2, listener);
-            action = Interlocked.CompareExchange(ref onCompleted, value, action2);
+            expected = current;
+            Action<ControlSessionBase, Exception> updated = (Action<ControlSessionBase, Exception>)Delegate.Remove(expected, listener);
+            current = Interlocked.CompareExchange(ref onCompleted, updated, expected);
         }
-        while (action != action2);
+        while (current != expected);
     }
 
     protected IUdFailureLog GetLog()

@@ -38,15 +38,15 @@ internal sealed class DirectoryListOperation : CameraOperation
 
     internal void AddChunkHandler(Action<int, PictureData> handler)
     {
-        Action<int, PictureData> action = chunkHandlers;
+        Action<int, PictureData> current = chunkHandlers;
         // Compare-and-swap loop: it retries until no other thread changed the list between the
         // read and the swap, so no handler is lost.
         while (true)
         {
-            Action<int, PictureData> action2 = action;
-            Action<int, PictureData> action3 = (Action<int, PictureData>)Delegate.Combine(action2, handler);
-            action = Interlocked.CompareExchange(ref chunkHandlers, action3, action2);
-            if ((object)action == action2)
+            Action<int, PictureData> expected = current;
+            Action<int, PictureData> updated = (Action<int, PictureData>)Delegate.Combine(expected, handler);
+            current = Interlocked.CompareExchange(ref chunkHandlers, updated, expected);
+            if ((object)current == expected)
             {
                 break;
             }
@@ -55,14 +55,14 @@ internal sealed class DirectoryListOperation : CameraOperation
 
     internal void RemoveChunkHandler(Action<int, PictureData> handler)
     {
-        Action<int, PictureData> action = chunkHandlers;
-        Action<int, PictureData> action2 = null;
+        Action<int, PictureData> current = chunkHandlers;
+        Action<int, PictureData> expected = null;
         while (true)
         {
-            action2 = action;
-            Action<int, PictureData> action3 = (Action<int, PictureData>)Delegate.Remove(action2, handler);
-            action = Interlocked.CompareExchange(ref chunkHandlers, action3, action2);
-            if ((object)action == action2)
+            expected = current;
+            Action<int, PictureData> updated = (Action<int, PictureData>)Delegate.Remove(expected, handler);
+            current = Interlocked.CompareExchange(ref chunkHandlers, updated, expected);
+            if ((object)current == expected)
             {
                 break;
             }

@@ -33,15 +33,15 @@ internal sealed class PictureSession : CameraOperation
     /// </summary>
     internal void AddPictureHandler(Action<int, Image, PictureData> listener)
     {
-        Action<int, Image, PictureData> action = onLoaded;
-        Action<int, Image, PictureData> action2;
+        Action<int, Image, PictureData> current = onLoaded;
+        Action<int, Image, PictureData> expected;
         do
         {
-            action2 = action;
-            Action<int, Image, PictureData> value = (Action<int, Image, PictureData>)Delegate.Combine(action2, listener);
-            action = Interlocked.CompareExchange(ref onLoaded, value, action2);
+            expected = current;
+            Action<int, Image, PictureData> updated = (Action<int, Image, PictureData>)Delegate.Combine(expected, listener);
+            current = Interlocked.CompareExchange(ref onLoaded, updated, expected);
         }
-        while (action != action2);
+        while (current != expected);
     }
 
     /// <summary>
@@ -49,15 +49,15 @@ internal sealed class PictureSession : CameraOperation
     /// </summary>
     internal void RemovePictureHandler(Action<int, Image, PictureData> listener)
     {
-        Action<int, Image, PictureData> action = onLoaded;
-        Action<int, Image, PictureData> action2;
+        Action<int, Image, PictureData> current = onLoaded;
+        Action<int, Image, PictureData> expected;
         do
         {
-            action2 = action;
-            Action<int, Image, PictureData> value = (Action<int, Image, PictureData>)Delegate.Remove(action2, listener);
-            action = Interlocked.CompareExchange(ref onLoaded, value, action2);
+            expected = current;
+            Action<int, Image, PictureData> updated = (Action<int, Image, PictureData>)Delegate.Remove(expected, listener);
+            current = Interlocked.CompareExchange(ref onLoaded, updated, expected);
         }
-        while (action != action2);
+        while (current != expected);
     }
 
     protected override void Subscribe()
