@@ -68,9 +68,9 @@ namespace IXRIREL.PanelManager
 		/// </summary>
 		public void AdjustPins(int pinLength)
 		{
-			string text = new string('0', pinLength);
-			Dictionary<int, byte[]> dictionary = new Dictionary<int, byte[]>();
-			Dictionary<int, byte[]> dictionary2 = new Dictionary<int, byte[]>();
+			string padding = new string('0', pinLength);
+			Dictionary<int, byte[]> manageCodes = new Dictionary<int, byte[]>();
+			Dictionary<int, byte[]> managerCodes = new Dictionary<int, byte[]>();
 			IUdPocketCipher cipher = context.Resolve<IUdPocketCipher>();
 			using (IDbConnection dbConnection = context.Resolve<IUdDbConnectionFactory>().CreateConnection())
 			using (IDbCommand dbCommand = dbConnection.CreateCommand())
@@ -86,7 +86,7 @@ namespace IXRIREL.PanelManager
 					{
 						// Column 0 is the key for the later UPDATEs on accessID. The key must be
 						// unique per row, because Dictionary.Add throws on a duplicate.
-						int @int = reader.GetInt32(0);
+						int accessId = reader.GetInt32(0);
 						if (!reader.IsDBNull(1))
 						{
 							reader.GetBytes(1, 0L, array, 0, array.Length);
@@ -97,9 +97,9 @@ namespace IXRIREL.PanelManager
 								// shortens: "12" to 4 gives "1200", "123456" to 4 gives "1234".
 								// Codes already at the target length are left out of the
 								// dictionary and are not rewritten.
-								string paddedCode = (code + text).Substring(0, pinLength);
+								string paddedCode = (code + padding).Substring(0, pinLength);
 								byte[] value = cipher.EncryptData(paddedCode);
-								dictionary.Add(@int, value);
+								manageCodes.Add(accessId, value);
 							}
 						}
 						if (!reader.IsDBNull(2))
@@ -108,9 +108,9 @@ namespace IXRIREL.PanelManager
 							string code2 = cipher.DecryptData(array).TrimEnd('\0');
 							if (code2.Length != pinLength)
 							{
-								string paddedManagerCode = (code2 + text).Substring(0, pinLength);
+								string paddedManagerCode = (code2 + padding).Substring(0, pinLength);
 								byte[] encryptedManagerCode = cipher.EncryptData(paddedManagerCode);
-								dictionary2.Add(@int, encryptedManagerCode);
+								managerCodes.Add(accessId, encryptedManagerCode);
 							}
 						}
 					}
@@ -131,7 +131,7 @@ namespace IXRIREL.PanelManager
 				IDbDataParameter dbParam2 = dbCommand.AddParameter("@AccessID", DbType.Int32);
 				dbCommand.AddParameter("@DeviceID", DbType.Int32).Value = GetDeviceId();
 				dbCommand.Prepare();
-				foreach (KeyValuePair<int, byte[]> item in dictionary)
+				foreach (KeyValuePair<int, byte[]> item in manageCodes)
 				{
 					dbParam2.Value = item.Key;
 					dbParam.Value = item.Value;
@@ -139,7 +139,7 @@ namespace IXRIREL.PanelManager
 				}
 				dbCommand.CommandText = "UPDATE app_data SET manager = @Data WHERE deviceID = @DeviceID AND accessID = @AccessID";
 				dbCommand.Prepare();
-				foreach (KeyValuePair<int, byte[]> managerEntry in dictionary2)
+				foreach (KeyValuePair<int, byte[]> managerEntry in managerCodes)
 				{
 					dbParam2.Value = managerEntry.Key;
 					dbParam.Value = managerEntry.Value;
