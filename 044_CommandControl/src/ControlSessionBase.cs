@@ -36,28 +36,28 @@ internal abstract class ControlSessionBase
 
     internal void AddFailureHandler(Action<ControlSessionBase, Exception> listener)
     {
-        Action<ControlSessionBase, Exception> action = onCompleted;
-        Action<ControlSessionBase, Exception> action2;
+        Action<ControlSessionBase, Exception> current = onCompleted;
+        Action<ControlSessionBase, Exception> expected;
         do
         {
-            action2 = action;
-            Action<ControlSessionBase, Exception> value = (Action<ControlSessionBase, Exception>)Delegate.Combine(action2, listener);
-            action = Interlocked.CompareExchange(ref onCompleted, value, action2);
+            expected = current;
+            Action<ControlSessionBase, Exception> updated = (Action<ControlSessionBase, Exception>)Delegate.Combine(expected, listener);
+            current = Interlocked.CompareExchange(ref onCompleted, updated, expected);
         }
-        while (action != action2);
+        while (current != expected);
     }
 
     internal void RemoveFailureHandler(Action<ControlSessionBase, Exception> listener)
     {
-        Action<ControlSessionBase, Exception> action = onCompleted;
-        Action<ControlSessionBase, Exception> action2;
+        Action<ControlSessionBase, Exception> current = onCompleted;
+        Action<ControlSessionBase, Exception> expected;
         do
         {
-            action2 = action;
-            Action<ControlSessionBase, Exception> value = (Action<ControlSessionBase, Exception>)Delegate.Remove(action2, listener);
-            action = Interlocked.CompareExchange(ref onCompleted, value, action2);
+            expected = current;
+            Action<ControlSessionBase, Exception> updated = (Action<ControlSessionBase, Exception>)Delegate.Remove(expected, listener);
+            current = Interlocked.CompareExchange(ref onCompleted, updated, expected);
         }
-        while (action != action2);
+        while (current != expected);
     }
 
     protected IUdFailureLog GetLog()
@@ -143,11 +143,11 @@ internal abstract class ControlSessionBase
             {
                 Detach();
             }
-            catch (ObjectDisposedException value2)
+            catch (ObjectDisposedException disposedException)
             {
                 if (GetLog().LogOn)
                 {
-                    GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809228), value2));
+                    GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809228), disposedException));
                 }
             }
         }
@@ -177,18 +177,18 @@ internal abstract class ControlSessionBase
                 value = new OperationCanceledException(UiResources.ResourceText08());
             }
         }
-        catch (ObjectDisposedException value2)
+        catch (ObjectDisposedException disposedException)
         {
             if (GetLog().LogOn)
             {
-                GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809094), value2));
+                GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809094), disposedException));
             }
         }
-        catch (Exception value3)
+        catch (Exception exception)
         {
             if (GetLog().LogOn)
             {
-                GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809201), value3));
+                GetLog().Write(string.Format(ManifestStringTable.ResolveString(-1378809201), exception));
             }
         }
 

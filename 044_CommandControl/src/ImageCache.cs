@@ -3,61 +3,61 @@ using System.Collections.Generic;
 using System.Drawing;
 using IXRIREL.Utilities.common;
 
-// Moved here from Imagify.cs (left out: its camera operations need the missing CameraOperation
+// Moved here from PictureDownload.cs (left out: its camera operations need the missing CameraOperation
 // framework), since PirCamDlg keeps its pictures in it.
 internal sealed class ImageCache
 {
-    private readonly IDictionary<int, KeyValuePair<DateTime, Image>> d;
+    private readonly IDictionary<int, KeyValuePair<DateTime, Image>> images;
 
     public ImageCache()
     {
-        d = new Dictionary<int, KeyValuePair<DateTime, Image>>();
+        images = new Dictionary<int, KeyValuePair<DateTime, Image>>();
     }
 
-    private static int CalculateVarent(int dg, PictureData sp)
+    private static int CalculateKey(int cameraId, PictureData sp)
     {
-        // This multiplies dg by 65536 and adds the picture Id, so dg 2 and Id 5 give 131077. Keys
+        // This multiplies cameraId by 65536 and adds the picture Id, so cameraId 2 and Id 5 give 131077. Keys
         // stay distinct only while Id is within 0..65535.
-        return dg * 256 * 256 + sp.Id;
+        return cameraId * 256 * 256 + sp.Id;
     }
 
-    internal Image TryGetCached(int dg, PictureData sp)
+    internal Image TryGetCached(int cameraId, PictureData sp)
     {
-        int varent = CalculateVarent(dg, sp);
+        int key = CalculateKey(cameraId, sp);
 
-        lock (d)
+        lock (images)
         {
-            KeyValuePair<DateTime, Image> v;
-            if (d.TryGetValue(varent, out v))
+            KeyValuePair<DateTime, Image> entry;
+            if (images.TryGetValue(key, out entry))
             {
                 // An entry counts only if its stored date equals the picture's date. A mismatch
                 // returns null and leaves the old entry in place.
-                if (v.Key.Equals(sp.Date))
+                if (entry.Key.Equals(sp.Date))
                 {
-                    return v.Value;
+                    return entry.Value;
                 }
             }
             return null;
         }
     }
 
-    internal void StoreImage(int dg, Image image, PictureData sp)
+    internal void StoreImage(int cameraId, Image image, PictureData sp)
     {
-        int varent = CalculateVarent(dg, sp);
+        int key = CalculateKey(cameraId, sp);
 
-        lock (d)
+        lock (images)
         {
             // This overwrites any earlier image for the same key, so a newer date replaces the
             // stale one.
-            d[varent] = new KeyValuePair<DateTime, Image>(sp.Date, image);
+            images[key] = new KeyValuePair<DateTime, Image>(sp.Date, image);
         }
     }
 
     internal void Clear()
     {
-        lock (d)
+        lock (images)
         {
-            d.Clear();
+            images.Clear();
         }
     }
 }

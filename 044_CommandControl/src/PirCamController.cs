@@ -51,7 +51,7 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
     /// </summary>
     protected internal override void HandleServiceAction(ServiceActions action, params object[] args)
     {
-        PEBData[] array = null;
+        PEBData[] pebs = null;
         PictureData p0 = null;
         PirCamCommand command = (PirCamCommand)action;
         switch (command)
@@ -65,24 +65,22 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
                 GetDevice().OnLogEvent += OnCameraLog;
             }
 
-            array = null;
-            Dictionary<int, CameraData[]> dictionary = new Dictionary<int, CameraData[]>();
-            array = GetDevice()?.GetPebs();
+            pebs = null;
+            Dictionary<int, CameraData[]> camerasByPeb = new Dictionary<int, CameraData[]>();
+            pebs = GetDevice()?.GetPebs();
             // If there is no unit list, nothing is sent to the view.
-            if (array == null)
+            if (pebs == null)
             {
                 return;
             }
 
-            PEBData[] array2 = array;
-            foreach (PEBData pEBData in array2)
+            foreach (PEBData pEBData in pebs)
             {
                 CameraData[] cameras = GetDevice().GetCameras(pEBData.Id);
-                dictionary.Add(pEBData.Id, cameras);
+                camerasByPeb.Add(pEBData.Id, cameras);
             }
 
-            object[] array3 = BuildPebList(array, dictionary);
-            SendParameterView(3, array3);
+            SendParameterView(3, BuildPebList(pebs, camerasByPeb));
             break;
         case PirCamCommand.GetPictureList:
         {
@@ -149,15 +147,13 @@ internal sealed class PirCamController : TypedControl<IControlCamera, CameraOper
     private object[] BuildPebList(PEBData[] pebs, Dictionary<int, CameraData[]> camerasByPeb)
     {
         List<object> list = new List<object>();
-        PEBData[] array = pebs;
-        foreach (PEBData pEBData in array)
+        foreach (PEBData pEBData in pebs)
         {
             list.Add(ManifestStringTable.ResolveString(-1378811322));
             list.Add(pEBData.Id);
             list.Add(pEBData.Name);
             // Every unit must have a dictionary entry, or the indexer throws.
-            CameraData[] array2 = camerasByPeb[pEBData.Id];
-            foreach (CameraData cameraData in array2)
+            foreach (CameraData cameraData in camerasByPeb[pEBData.Id])
             {
                 list.Add(cameraData.Id);
                 list.Add(cameraData.Name);

@@ -53,15 +53,15 @@ internal sealed partial class FunctionItemsForm : Form
         // Subscribed after InitializeComponent so the designer setup never raises the handler.
         this.itemsListBox.ItemCheck += this.ItemsListBox_ItemCheck;
         this.functionEnumType = tm.GetDefType(FldParse(StringTable.qj(-877430489)));
-        string text = FldParse(StringTable.qj(-877430473));
-        string text2 = FldParse(StringTable.qj(-877430562));
-        if (text != null)
+        string parameterTypeName = FldParse(StringTable.qj(-877430473));
+        string secondaryParameterTypeName = FldParse(StringTable.qj(-877430562));
+        if (parameterTypeName != null)
         {
-            this.parameterEnumType = tm.GetDefType(text);
+            this.parameterEnumType = tm.GetDefType(parameterTypeName);
         }
-        if (text2 != null)
+        if (secondaryParameterTypeName != null)
         {
-            this.secondaryParameterEnumType = tm.GetDefType(text2);
+            this.secondaryParameterEnumType = tm.GetDefType(secondaryParameterTypeName);
         }
         this.LoadSettings();
     }
@@ -135,11 +135,11 @@ internal sealed partial class FunctionItemsForm : Form
             {
                 for (int j = 0; j < this.itemsListBox.Items.Count; j++)
                 {
-                    ItemData itemData2 = (ItemData)this.itemsListBox.Items[j];
+                    ItemData itemData = (ItemData)this.itemsListBox.Items[j];
                     // Mask test: index n is checked when bit n - 1 is set. Example: a mask of 5
                     // (binary 101) checks the items with index 1 and 3. Only indices 1 to 32 fit
                     // in the int mask.
-                    if ((1 << itemData2.index - 1 & this.GetSettings().ot()) != 0)
+                    if ((1 << itemData.index - 1 & this.GetSettings().ot()) != 0)
                     {
                         this.itemsListBox.SetItemChecked(j, true);
                     }
@@ -150,10 +150,10 @@ internal sealed partial class FunctionItemsForm : Form
             {
                 for (int k = 0; k < this.itemsListBox.Items.Count; k++)
                 {
-                    ItemData itemData3 = (ItemData)this.itemsListBox.Items[k];
+                    ItemData itemData = (ItemData)this.itemsListBox.Items[k];
                     // Custom stores up to four chosen items in four separate fields, so an item is
                     // checked if it matches any of them.
-                    if (itemData3.index == this.GetSettings().os() || itemData3.index == this.GetSettings().ou() || itemData3.index == this.GetSettings().ov() || itemData3.index == this.GetSettings().ow())
+                    if (itemData.index == this.GetSettings().os() || itemData.index == this.GetSettings().ou() || itemData.index == this.GetSettings().ov() || itemData.index == this.GetSettings().ow())
                     {
                         this.itemsListBox.SetItemChecked(k, true);
                     }
@@ -189,20 +189,20 @@ internal sealed partial class FunctionItemsForm : Form
     private void AdjustDropDownWidth(object sender)
     {
         ComboBox comboBox = (ComboBox)sender;
-        int num = comboBox.DropDownWidth;
+        int dropDownWidth = comboBox.DropDownWidth;
         Graphics graphics = comboBox.CreateGraphics();
         Font font = comboBox.Font;
-        int num2 = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
+        int scrollBarWidth = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
         for (int i = 0; i < comboBox.Items.Count; i++)
         {
             string s = comboBox.Items[i].ToString();
-            int num3 = (int)graphics.MeasureString(s, font).Width + num2;
-            if (num < num3)
+            int itemWidth = (int)graphics.MeasureString(s, font).Width + scrollBarWidth;
+            if (dropDownWidth < itemWidth)
             {
-                num = num3;
+                dropDownWidth = itemWidth;
             }
         }
-        comboBox.DropDownWidth = num;
+        comboBox.DropDownWidth = dropDownWidth;
     }
 
     private void FunctionCombo_DropDown(object sender, EventArgs e)
@@ -219,14 +219,14 @@ internal sealed partial class FunctionItemsForm : Form
             return;
         }
         this.selectedFunction = (FunctionType)Enum.Parse(this.functionEnumType, ((ComboBox)sender).Text);
-        int num;
-        if (!this.defaultParameters.TryGetValue(this.selectedFunction, out num))
+        int defaultParameter;
+        if (!this.defaultParameters.TryGetValue(this.selectedFunction, out defaultParameter))
         {
-            num = 1;
+            defaultParameter = 1;
         }
         // A new function choice always resets the parameter to its default and the secondary index
         // to 1, and rebuilds the item list, so earlier checks are lost.
-        this.FillParameters(this.selectedFunction, num, 1);
+        this.FillParameters(this.selectedFunction, defaultParameter, 1);
         this.FillItems(this.selectedFunction);
         // These two functions need exactly one input, so the first item is checked by default.
         if (this.selectedFunction == FunctionType.MomentaryMax || this.selectedFunction == FunctionType.MomentaryMin)
@@ -271,17 +271,17 @@ internal sealed partial class FunctionItemsForm : Form
             }
             case FunctionType.MomentaryMax:
             {
-                foreach (ItemData itemData2 in this.itemLists[StringTable.qj(-877430529)])
+                foreach (ItemData itemData in this.itemLists[StringTable.qj(-877430529)])
                 {
-                    this.itemsListBox.Items.Add(itemData2);
+                    this.itemsListBox.Items.Add(itemData);
                 }
                 return;
             }
             case FunctionType.FileMirroring:
             {
-                foreach (ItemData itemData3 in this.itemLists[StringTable.qj(-877430644)])
+                foreach (ItemData itemData in this.itemLists[StringTable.qj(-877430644)])
                 {
-                    this.itemsListBox.Items.Add(itemData3);
+                    this.itemsListBox.Items.Add(itemData);
                 }
                 this.itemsListBox.ContextMenuStrip = this.itemsContextMenu;
                 return;
@@ -289,25 +289,25 @@ internal sealed partial class FunctionItemsForm : Form
             case FunctionType.MomentaryMin:
             case FunctionType.ServerConnectionStatus:
             {
-                foreach (ItemData itemData4 in this.itemLists[StringTable.qj(-877430632)])
+                foreach (ItemData itemData in this.itemLists[StringTable.qj(-877430632)])
                 {
-                    this.itemsListBox.Items.Add(itemData4);
+                    this.itemsListBox.Items.Add(itemData);
                 }
                 return;
             }
             case FunctionType.Custom:
             {
-                foreach (ItemData itemData5 in this.itemLists[StringTable.qj(-877430611)])
+                foreach (ItemData itemData in this.itemLists[StringTable.qj(-877430611)])
                 {
-                    this.itemsListBox.Items.Add(itemData5);
+                    this.itemsListBox.Items.Add(itemData);
                 }
                 return;
             }
             case FunctionType.CustomSensorValue:
             {
-                foreach (ItemData itemData6 in this.itemLists[StringTable.qj(-877430595)])
+                foreach (ItemData itemData in this.itemLists[StringTable.qj(-877430595)])
                 {
-                    this.itemsListBox.Items.Add(itemData6);
+                    this.itemsListBox.Items.Add(itemData);
                 }
                 return;
             }
@@ -358,10 +358,10 @@ internal sealed partial class FunctionItemsForm : Form
             case FunctionType.ServerConnectionStatus:
             {
                 this.parameterCombo.Enabled = true;
-                Type defType2 = this.typeMaker.GetDefType(StringTable.qj(-877430702));
-                this.parameterCombo.DataSource = Enum.GetValues(defType2);
-                string name2 = Enum.GetName(defType2, value);
-                this.parameterCombo.SelectedItem = Enum.Parse(defType2, name2);
+                Type defType = this.typeMaker.GetDefType(StringTable.qj(-877430702));
+                this.parameterCombo.DataSource = Enum.GetValues(defType);
+                string name = Enum.GetName(defType, value);
+                this.parameterCombo.SelectedItem = Enum.Parse(defType, name);
                 break;
             }
             case FunctionType.FileMirroring:
@@ -370,7 +370,7 @@ internal sealed partial class FunctionItemsForm : Form
                 // relabel both the parameter and item labels.
                 this.parameterCombo.DataSource = this.itemLists[StringTable.qj(-877430659)].ToArray();
                 this.parameterCombo.Enabled = true;
-                ItemData selectedItem = this.itemLists[StringTable.qj(-877430659)].Find(new Predicate<ItemData>(selection.rs));
+                ItemData selectedItem = this.itemLists[StringTable.qj(-877430659)].Find(new Predicate<ItemData>(selection.MatchesMirroringItem));
                 this.parameterCombo.SelectedItem = selectedItem;
                 this.parameterLabel.Text = CultureResources.GetString(StringTable.qj(-877430776));
                 this.itemsLabel.Text = CultureResources.GetString(StringTable.qj(-877430768));
@@ -380,8 +380,8 @@ internal sealed partial class FunctionItemsForm : Form
             {
                 this.parameterCombo.DataSource = this.itemLists[StringTable.qj(-877430721)].ToArray();
                 this.parameterCombo.Enabled = true;
-                ItemData selectedItem2 = this.itemLists[StringTable.qj(-877430721)].Find(new Predicate<ItemData>(selection.rt));
-                this.parameterCombo.SelectedItem = selectedItem2;
+                ItemData selectedItem = this.itemLists[StringTable.qj(-877430721)].Find(new Predicate<ItemData>(selection.MatchesSensorItem));
+                this.parameterCombo.SelectedItem = selectedItem;
                 this.parameterLabel.Text = CultureResources.GetString(StringTable.qj(-877430733));
                 this.itemsLabel.Text = CultureResources.GetString(StringTable.qj(-877429794));
                 break;
@@ -579,8 +579,8 @@ internal sealed partial class FunctionItemsForm : Form
                 {
                     if (this.itemsListBox.GetItemChecked(j))
                     {
-                        ItemData itemData3 = (ItemData)this.itemsListBox.Items[j];
-                        bitArray[itemData3.index - 1] = true;
+                        ItemData itemData = (ItemData)this.itemsListBox.Items[j];
+                        bitArray[itemData.index - 1] = true;
                     }
                 }
                 this.GetSettings().op(bitArray);
@@ -598,18 +598,18 @@ internal sealed partial class FunctionItemsForm : Form
             case FunctionType.CustomSensorValue:
             case FunctionType.FileTrendArchive:
             {
-                int num = 0;
+                int checkedMask = 0;
                 for (int i = 0; i < this.itemsListBox.Items.Count; i++)
                 {
                     if (this.itemsListBox.GetItemChecked(i))
                     {
-                        ItemData itemData2 = (ItemData)this.itemsListBox.Items[i];
+                        ItemData itemData = (ItemData)this.itemsListBox.Items[i];
                         // Example: checked indices 1 and 3 give a mask of 5. An index above 32
                         // wraps because the shift count is taken modulo 32.
-                        num = (1 << itemData2.index - 1 | num);
+                        checkedMask = (1 << itemData.index - 1 | checkedMask);
                     }
                 }
-                this.GetSettings().ot(num);
+                this.GetSettings().ot(checkedMask);
                 return;
             }
             case FunctionType.Custom:

@@ -10,7 +10,7 @@ using IXRIREL.Config;
 
 internal sealed class PictureDownload : CameraOperation
 {
-    private readonly int dg;
+    private readonly int cameraId;
 
     /// <summary>
     /// Step of the download: 1 taking the picture, 2 ready to request it, 3 receiving its bytes.
@@ -21,7 +21,7 @@ internal sealed class PictureDownload : CameraOperation
 
     private PictureData picture;
 
-    private readonly Atomic<ImageBuffer> recomber;
+    private readonly Atomic<ImageBuffer> imageBuffer;
 
     private IXRIREL.CommandControl.PirCam.ProgressInfo progress;
 
@@ -29,10 +29,10 @@ internal sealed class PictureDownload : CameraOperation
 
     private Action<int, Image, PictureData> _OnPicture;
 
-    internal PictureDownload(IUdFailureLog failureLog, Func<IControlCamera> cap, int _dg, IXRIREL.CommandControl.PirCam.ProgressInfo _progress) : base(failureLog,cap,null)
+    internal PictureDownload(IUdFailureLog failureLog, Func<IControlCamera> cap, int cameraId, IXRIREL.CommandControl.PirCam.ProgressInfo _progress) : base(failureLog,cap,null)
     {
-        this.dg = _dg;
-        this.recomber = new Atomic<ImageBuffer>(null);
+        this.cameraId = cameraId;
+        this.imageBuffer = new Atomic<ImageBuffer>(null);
         // Starting at int.MinValue keeps camera events from matching before an operation id is
         // assigned.
         this.id = int.MinValue;
@@ -115,7 +115,7 @@ internal sealed class PictureDownload : CameraOperation
     {
         // The id is stored before OperationStart, so completion and chunk events for it pass the
         // id filters.
-        this.id = GetCamera().TakePictureBegin(this.dg);
+        this.id = GetCamera().TakePictureBegin(this.cameraId);
         this.method = 1;
         this.GetCamera().OperationStart(id);
     }
@@ -164,7 +164,7 @@ internal sealed class PictureDownload : CameraOperation
         {
             // The new id replaces the previous one, so only events of the picture request match
             // from here on.
-            this.id = GetCamera().RequestPictureBegin(this.dg, this.picture.Id, this.picture.Date);
+            this.id = GetCamera().RequestPictureBegin(this.cameraId, this.picture.Id, this.picture.Date);
             this.GetCamera().OperationStart(id);
         }
         catch (Exception clone)
@@ -181,11 +181,11 @@ internal sealed class PictureDownload : CameraOperation
     {
         try
         {
-            ImageBuffer v2 = recomber.Value;
+            ImageBuffer pictureBuffer = imageBuffer.Value;
             
             // The wait is bounded at 300 before the buffer is turned into an image.
-            v2.WaitUntilFull(300);
-            this.SetImage(v2.ToImage());
+            pictureBuffer.WaitUntilFull(300);
+            this.SetImage(pictureBuffer.ToImage());
             // A null exception reports a successful finish.
             RaiseFailure((Exception)null);
         }
@@ -203,10 +203,10 @@ internal sealed class PictureDownload : CameraOperation
     {
         // The handler is read once into a local so a concurrent remove cannot null it between
         // check and call.
-        Action<int, Image, PictureData> variable = _OnPicture;
-        if (variable != null)
+        Action<int, Image, PictureData> handler = _OnPicture;
+        if (handler != null)
         {
-            variable(this.dg, g, this.picture);
+            handler(this.cameraId, g, this.picture);
         }
     }
 
@@ -214,11 +214,11 @@ internal sealed class PictureDownload : CameraOperation
     {
         try
         {
-            ImageBuffer v1 = recomber.Value;
-            v1.WriteBytes(indexInBody, buffer, length);
+            ImageBuffer pictureBuffer = imageBuffer.Value;
+            pictureBuffer.WriteBytes(indexInBody, buffer, length);
             // Progress is written bytes times 100 over the picture size, so 5000 of 20000 gives
             // 25. A zero size throws and is reported through RaiseFailure.
-            this.progress.Invoke(v1.GetWrittenCount() * 100 / this.picture.Size);
+            this.progress.Invoke(pictureBuffer.GetWrittenCount() * 100 / this.picture.Size);
         }
         catch (Exception clone)
         {
@@ -232,10 +232,10 @@ internal sealed class PictureDownload : CameraOperation
 
     private void SetPicture()
     {
-        Action<int, PictureData> variable = _OnPictureDescriptor;
-        if (variable != null)
+        Action<int, PictureData> handler = _OnPictureDescriptor;
+        if (handler != null)
         {
-            variable(this.dg, this.picture);
+            handler(this.cameraId, this.picture);
         }
     }
 
@@ -243,7 +243,7 @@ internal sealed class PictureDownload : CameraOperation
     {
         // Only the first directory chunk creates the buffer. Later ones fail the compare-and-set
         // and are ignored.
-        if (recomber.CompareAndSet((ImageBuffer)null, new ImageBuffer(sp.Size)))
+        if (imageBuffer.CompareAndSet((ImageBuffer)null, new ImageBuffer(sp.Size)))
         {
             this.picture = sp;
             this.SetPicture();
