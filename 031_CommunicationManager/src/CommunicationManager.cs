@@ -512,22 +512,22 @@ internal sealed class NativeKeyedHash : IBlockTransform, System.IDisposable
     }
 }
 #endif
-internal sealed class DeviceInfoResolver : hj
+internal sealed class DeviceInfoResolver : IDeviceInfoResolver
 {
     private readonly ActivityLog activityLog;
     
     private readonly UdPluginApi.Utilities.IUdFailureLog failureLog;
     
-    private readonly ck deviceStore;
+    private readonly IDeviceInfoStore deviceStore;
     
-    internal DeviceInfoResolver(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, ck deviceStore)
+    internal DeviceInfoResolver(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, IDeviceInfoStore deviceStore)
     {
         this.activityLog = activityLog;
         this.failureLog = failureLog;
         this.deviceStore = deviceStore;
     }
 
-    RalroLin.Contract.CommunicationManager.ServiceDeviceInfo hj.FetchServiceDevice(int clientIdentifier, int deviceIdentifier)
+    RalroLin.Contract.CommunicationManager.ServiceDeviceInfo IDeviceInfoResolver.FetchServiceDevice(int clientIdentifier, int deviceIdentifier)
     {
         try
         {
@@ -641,7 +641,7 @@ internal sealed class BooleanVariant : ValueBase
     }
 }
 #endif
-internal sealed class DeviceConnectionHandler : hm
+internal sealed class DeviceConnectionHandler : IDeviceInfoRequestHandler
 {
     private readonly UdPluginApi.Utilities.IUdFailureLog failureLog;
     
@@ -649,9 +649,9 @@ internal sealed class DeviceConnectionHandler : hm
     
     private readonly DeviceRegistry2 deviceRegistry;
     
-    private readonly ck deviceStore;
+    private readonly IDeviceInfoStore deviceStore;
         
-    internal DeviceConnectionHandler(UdPluginApi.Utilities.IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceRegistry2 deviceRegistry, ck deviceStore)
+    internal DeviceConnectionHandler(UdPluginApi.Utilities.IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceRegistry2 deviceRegistry, IDeviceInfoStore deviceStore)
     {
         this.failureLog = failureLog;
         this.clientRegistry = clientRegistry;
@@ -659,7 +659,7 @@ internal sealed class DeviceConnectionHandler : hm
         this.deviceStore = deviceStore;
     }
 
-    void hm.ResetTo(int clientIdentifier)
+    void IDeviceInfoRequestHandler.RequestDeviceInfo(int clientIdentifier)
     {
         try
         {
@@ -818,7 +818,7 @@ internal sealed class Base64LineDecoder
         return -1;
     }
 }
-internal sealed partial class AccountCodeVerifier : fn
+internal sealed partial class AccountCodeVerifier : IAccountCodeVerifier
 {
     private readonly ActivityLog activityLog;
     
@@ -858,7 +858,7 @@ internal sealed partial class AccountCodeVerifier : fn
         this.deviceFactory = deviceFactory;
     }
 
-    RalroLin.Contract.CommunicationManager.ServiceDeviceInfo fn.FindDevice(int requestingClientIdentifier, int deviceIdentifier, System.Uri connectionString)
+    RalroLin.Contract.CommunicationManager.ServiceDeviceInfo IAccountCodeVerifier.FindDevice(int requestingClientIdentifier, int deviceIdentifier, System.Uri connectionString)
     {
         System.Exception @throw;
         try

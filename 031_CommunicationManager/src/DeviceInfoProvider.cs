@@ -6,7 +6,7 @@ using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
 using RalroLin.Contract.CommunicationManager;
 
-internal sealed class DeviceInfoProvider : ck {
+internal sealed class DeviceInfoProvider : IDeviceInfoStore {
 
 	private readonly IApplicationSession session;
 	private readonly IRunningPlugins runningPlugins;
@@ -24,7 +24,7 @@ internal sealed class DeviceInfoProvider : ck {
 	/// <summary>
 	/// Returns null when the device is not registered or its handle holds no device.
 	/// </summary>
-	ServiceDeviceInfo ck.GetDeviceInfo( int deviceId ) {
+	ServiceDeviceInfo IDeviceInfoStore.GetDeviceInfo( int deviceId ) {
 		ConnectionHandle handle;
 		if( !this.devices.TryGetDevice( deviceId , out handle ) || ( handle !=
 		 null ? handle.Device() : null ) == null )

@@ -11,7 +11,7 @@ internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
 	private readonly UdPluginApi.Utilities.IUdFailureLog failureLog;
 
 	/// <summary>Источник сведений об устройствах.</summary>
-	private readonly ck deviceInfoProvider;
+	private readonly IDeviceInfoStore deviceInfoProvider;
 
 	/// <summary>Реестр клиентов.</summary>
 	private readonly ClientRegistry clientRegistry;
@@ -21,7 +21,7 @@ internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
 	/// <param name="failureLog">Ведение логов ошибок.</param>
 	/// <param name="deviceInfoProvider">Источник сведений об устройствах.</param>
 	/// <param name="clientRegistry">Реестр клиентов.</param>
-	internal DeviceNotificationSender(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, ck deviceInfoProvider, ClientRegistry clientRegistry)
+	internal DeviceNotificationSender(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, IDeviceInfoStore deviceInfoProvider, ClientRegistry clientRegistry)
 	{
 		this.activityLog = activityLog;
 		this.failureLog = failureLog;

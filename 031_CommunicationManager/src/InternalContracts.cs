@@ -34,7 +34,7 @@ internal interface IConnectionReadyHandler
     void MoveTo(int x, int y);
 }
 
-internal interface fn
+internal interface IAccountCodeVerifier
 {
     ServiceDeviceInfo FindDevice(int clientIdentifier, int deviceIdentifier, Uri connectionString);
 }
@@ -674,7 +674,7 @@ internal interface IJob
     void Refresh();
 }
 
-internal interface ck
+internal interface IDeviceInfoStore
 {
     ServiceDeviceInfo GetDeviceInfo(int deviceIdentifier);
 }
@@ -718,7 +718,7 @@ internal interface IPanelService
     void RegisterClient(int clientIdentifier, ClientType clientType, string connectionString, string databaseUid);
 }
 
-internal interface fc
+internal interface IDisconnectHandler
 {
     void CloseDevice(int deviceIdentifier);
 }
@@ -738,7 +738,7 @@ internal interface IPanelSelector
     void NotifyAccess(int clientIdentifier, int deviceIdentifier, AccessType accessType, object[] args);
 }
 
-internal interface ns
+internal interface IDeviceCloser
 {
     void SendId(int clientIdentifier, int deviceIdentifier);
 }
@@ -758,7 +758,7 @@ internal interface IFullUploadHandler
     bool IsPairValid(int clientIdentifier, int deviceIdentifier);
 }
 
-internal interface hj
+internal interface IDeviceInfoResolver
 {
     ServiceDeviceInfo FetchServiceDevice(int clientIdentifier, int deviceIdentifier);
 }
@@ -772,12 +772,12 @@ internal interface IDeviceDiscovery
     ImportDeviceStatus ImportWithParams(int clientIdentifier, int deviceIdentifier, Guid pluginIdentifier, string authorizationParameters, Uri connectionString);
 }
 
-internal interface lu
+internal interface IServiceParamsProvider
 {
     ServiceParams GetServiceParams(int deviceIdentifier);
 }
 
-internal interface nx
+internal interface IOhRequestSender
 {
     OHRequestResult SendOHRequest(int clientIdentifier, int deviceIdentifier, string request);
 }
@@ -801,9 +801,9 @@ internal interface IStateChangeHandler
     void SendInts(int clientIdentifier, int deviceIdentifier, int value);
 }
 
-internal interface hm
+internal interface IDeviceInfoRequestHandler
 {
-    void ResetTo(int value);
+    void RequestDeviceInfo(int clientIdentifier);
 }
 
 internal interface IRequestHandler

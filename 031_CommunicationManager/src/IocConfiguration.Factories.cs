@@ -46,13 +46,13 @@ internal static partial class IocConfiguration
 
         internal DeviceRegistry2 CreateDeviceRegistry2(IServiceProvider sp) => new DeviceTable();
 
-        internal mw CreateMw(IServiceProvider sp) => new mw();
+        internal NullArrivalSource CreateNullArrivalSource(IServiceProvider sp) => new NullArrivalSource();
 
         internal ModemService CreateModemService(IServiceProvider sp) => new ModemService(FailureLog(sp), sp.Resolve<IActionNotifier>());
 
         internal PluginHostWorker CreatePluginHostWorker(IServiceProvider sp) => new PluginHostWorker(sp.Resolve<IUdEnvironmentInfo>(), sp.Resolve<IRunningPlugins>(), FailureLog(sp), Log(sp));
 
-        internal DeviceCache CreateDeviceCache(IServiceProvider sp) => new DeviceArrivalHandler2(FailureLog(sp), Log(sp), sp.Resolve<IUdEnvironmentInfo>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<EventPublisher>(), sp.Resolve<PluginHostWorker>(), sp.Resolve<mw>(), sp.Resolve<mw>());
+        internal DeviceCache CreateDeviceCache(IServiceProvider sp) => new DeviceArrivalHandler2(FailureLog(sp), Log(sp), sp.Resolve<IUdEnvironmentInfo>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<EventPublisher>(), sp.Resolve<PluginHostWorker>(), sp.Resolve<NullArrivalSource>(), sp.Resolve<NullArrivalSource>());
 
         internal DeviceEventDispatcher CreateDeviceEventDispatcher(IServiceProvider sp) => new DeviceEventRouter(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<ClientRegistry>());
 
@@ -68,11 +68,11 @@ internal static partial class IocConfiguration
 
         internal ApplicationSettings CreateApplicationSettings(IServiceProvider sp) => new CultureSettings(sp.Resolve<IUiLanguageSettings>());
 
-        internal ck CreateCk(IServiceProvider sp) => new DeviceInfoProvider(sp.Resolve<IApplicationSession>(), sp.Resolve<IRunningPlugins>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceRegistry2>());
+        internal IDeviceInfoStore CreateDeviceInfoStore(IServiceProvider sp) => new DeviceInfoProvider(sp.Resolve<IApplicationSession>(), sp.Resolve<IRunningPlugins>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceRegistry2>());
 
         internal DeviceStateStore CreateDeviceStateStore(IServiceProvider sp) => new DeviceImporter(sp.Resolve<IRunningPlugins>(), Log(sp), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceStateTracker>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<EventPublisher>());
 
-        internal ClientDeviceRemover CreateClientDeviceRemover(IServiceProvider sp) => new DeviceNotificationSender(Activity(sp), FailureLog(sp), sp.Resolve<ck>(), sp.Resolve<ClientRegistry>());
+        internal ClientDeviceRemover CreateClientDeviceRemover(IServiceProvider sp) => new DeviceNotificationSender(Activity(sp), FailureLog(sp), sp.Resolve<IDeviceInfoStore>(), sp.Resolve<ClientRegistry>());
 
         internal DeviceSelector CreateDeviceSelector(IServiceProvider sp) => new ClientDeviceSelector(sp.Resolve<ClientRegistry>(), sp.Resolve<ConnectionReleaser>());
 
@@ -94,7 +94,7 @@ internal static partial class IocConfiguration
 
         internal DeviceFactory CreateDeviceFactory(IServiceProvider sp) => new DeviceProvider(sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IRunningPlugins>(), sp.Resolve<IContextFactory>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<DeviceRegistry>());
 
-        internal hm CreateHm(IServiceProvider sp) => new DeviceConnectionHandler(FailureLog(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<ck>());
+        internal IDeviceInfoRequestHandler CreateDeviceInfoRequestHandler(IServiceProvider sp) => new DeviceConnectionHandler(FailureLog(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<IDeviceInfoStore>());
 
         internal DiscoveryListenerBase CreateDiscoveryListener(IServiceProvider sp) => new DeviceDiscoveryHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IRunningPlugins>(), sp.Resolve<IDeviceLocker>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceFinder>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<EventPublisher>(), sp.Resolve<DeviceFactory>());
 
@@ -104,11 +104,11 @@ internal static partial class IocConfiguration
 
         internal IDeviceImporter CreateDeviceImporter(IServiceProvider sp) => new DeviceImporter2(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<IContextFactory>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceStateTracker>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<EventPublisher>());
 
-        internal fn CreateFn(IServiceProvider sp) => new AccountCodeVerifier(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IRunningPlugins>(), sp.Resolve<IApplicationSession>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<DeviceFinder>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<DeviceFactory>());
+        internal IAccountCodeVerifier CreateAccountCodeVerifier(IServiceProvider sp) => new AccountCodeVerifier(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IRunningPlugins>(), sp.Resolve<IApplicationSession>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<DeviceFinder>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<DeviceFactory>());
 
         internal IClientRegistry CreateClientRegistryApi(IServiceProvider sp) => new ClientRegistrationCheck(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<ClientRegistry>());
 
-        internal lu CreateLu(IServiceProvider sp) => new ServiceParamsProvider(Activity(sp), FailureLog(sp), sp.Resolve<IModemService>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<IApplicationSession>(), sp.Resolve<OhServerCollectionBase>(), sp.Resolve<DeviceFinder>());
+        internal IServiceParamsProvider CreateServiceParamsProvider(IServiceProvider sp) => new ServiceParamsProvider(Activity(sp), FailureLog(sp), sp.Resolve<IModemService>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<IApplicationSession>(), sp.Resolve<OhServerCollectionBase>(), sp.Resolve<DeviceFinder>());
 
         internal IDeviceImporter2 CreateDeviceImporter2(IServiceProvider sp) => new ImportDeviceHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceRegistry2>(), sp.Resolve<DeviceStateStore>());
 
@@ -134,15 +134,15 @@ internal static partial class IocConfiguration
 
         internal IDeviceUnselectHandler CreateDeviceUnselectHandler(IServiceProvider sp) => new DeviceUnselectHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceSelector>());
 
-        internal fc CreateFc(IServiceProvider sp) => new RequestHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceSelector>());
+        internal IDisconnectHandler CreateDisconnectHandler(IServiceProvider sp) => new RequestHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceSelector>());
 
         internal IRequestHandler CreateRequestHandler(IServiceProvider sp) => new RequestForwarder(Activity(sp), FailureLog(sp), Log(sp), () => sp.Resolve<IReportSender>(), () => sp.Resolve<IDeviceReporter>());
 
-        internal nx CreateNx(IServiceProvider sp) => new OhRequestSender(sp.Resolve<OhServerCollectionBase>());
+        internal IOhRequestSender CreateOhRequestSender(IServiceProvider sp) => new OhRequestSender(sp.Resolve<OhServerCollectionBase>());
 
-        internal hj CreateHj(IServiceProvider sp) => new DeviceInfoResolver(Activity(sp), FailureLog(sp), sp.Resolve<ck>());
+        internal IDeviceInfoResolver CreateDeviceInfoResolver(IServiceProvider sp) => new DeviceInfoResolver(Activity(sp), FailureLog(sp), sp.Resolve<IDeviceInfoStore>());
 
-        internal ns CreateNs(IServiceProvider sp) => new DeviceCloser(sp.Resolve<DeviceSelector>());
+        internal IDeviceCloser CreateDeviceCloser(IServiceProvider sp) => new DeviceCloser(sp.Resolve<DeviceSelector>());
 
         internal IPanelSelector CreatePanelSelector(IServiceProvider sp) => new PanelSelector(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IApplicationSession>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceSelector>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<IDeviceStateNotifier>(), sp.Resolve<ClientDeviceRemover>(), sp.Resolve<DeviceFactory>());
 

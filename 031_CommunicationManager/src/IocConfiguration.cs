@@ -50,7 +50,7 @@ IocConfiguration
             .RegisterSingle<DeviceRegistry>(DelegateCache.DxFactory ?? (DelegateCache.DxFactory = new Func<IServiceProvider, DeviceRegistry>(DelegateCache.Instance.CreateDeviceRegistry)))
             .RegisterSingle<ClientRegistry>(DelegateCache.EoFactory ?? (DelegateCache.EoFactory = new Func<IServiceProvider, ClientRegistry>(DelegateCache.Instance.CreateClientRegistry)))
             .RegisterSingle<DeviceRegistry2>(DelegateCache.IqFactory ?? (DelegateCache.IqFactory = new Func<IServiceProvider, DeviceRegistry2>(DelegateCache.Instance.CreateDeviceRegistry2)))
-            .RegisterSingle<mw>(DelegateCache.MwFactory ?? (DelegateCache.MwFactory = new Func<IServiceProvider, mw>(DelegateCache.Instance.CreateMw)))
+            .RegisterSingle<NullArrivalSource>(DelegateCache.MwFactory ?? (DelegateCache.MwFactory = new Func<IServiceProvider, NullArrivalSource>(DelegateCache.Instance.CreateNullArrivalSource)))
             .RegisterSingle<ModemService>(DelegateCache.IrFactory ?? (DelegateCache.IrFactory = new Func<IServiceProvider, ModemService>(DelegateCache.Instance.CreateModemService)))
             .RegisterSingle<PluginHostWorker>(DelegateCache.AxFactory ?? (DelegateCache.AxFactory = new Func<IServiceProvider, PluginHostWorker>(DelegateCache.Instance.CreatePluginHostWorker)))
             .RegisterCast<IModemService, ModemService>()
@@ -68,7 +68,7 @@ IocConfiguration
             .RegisterWeak<DeviceActivationTracker>(DelegateCache.AwFactory ?? (DelegateCache.AwFactory = new Func<IServiceProvider, DeviceActivationTracker>(DelegateCache.Instance.CreateDeviceActivationTracker)))
             .RegisterWeak<DeviceStateTracker>(DelegateCache.NgFactory ?? (DelegateCache.NgFactory = new Func<IServiceProvider, DeviceStateTracker>(DelegateCache.Instance.CreateDeviceStateTracker)))
             .Register<ApplicationSettings>(DelegateCache.OsFactory ?? (DelegateCache.OsFactory = new Func<IServiceProvider, ApplicationSettings>(DelegateCache.Instance.CreateApplicationSettings)))
-            .Register<ck>(DelegateCache.CkFactory ?? (DelegateCache.CkFactory = new Func<IServiceProvider, ck>(DelegateCache.Instance.CreateCk)))
+            .Register<IDeviceInfoStore>(DelegateCache.CkFactory ?? (DelegateCache.CkFactory = new Func<IServiceProvider, IDeviceInfoStore>(DelegateCache.Instance.CreateDeviceInfoStore)))
             .Register<DeviceStateStore>(DelegateCache.GxFactory ?? (DelegateCache.GxFactory = new Func<IServiceProvider, DeviceStateStore>(DelegateCache.Instance.CreateDeviceStateStore)))
             .Register<ClientDeviceRemover>(DelegateCache.KyFactory ?? (DelegateCache.KyFactory = new Func<IServiceProvider, ClientDeviceRemover>(DelegateCache.Instance.CreateClientDeviceRemover)))
             .Register<DeviceSelector>(DelegateCache.MvFactory ?? (DelegateCache.MvFactory = new Func<IServiceProvider, DeviceSelector>(DelegateCache.Instance.CreateDeviceSelector)))
@@ -81,18 +81,18 @@ IocConfiguration
             .Register<IJob>(DelegateCache.PqFactory ?? (DelegateCache.PqFactory = new Func<IServiceProvider, IJob>(DelegateCache.Instance.CreateJob)))
             .Register<IClientFactory>(DelegateCache.AkFactory ?? (DelegateCache.AkFactory = new Func<IServiceProvider, IClientFactory>(DelegateCache.Instance.CreateClientFactory)))
             .RegisterWeak<DeviceFactory>(DelegateCache.KuFactory ?? (DelegateCache.KuFactory = new Func<IServiceProvider, DeviceFactory>(DelegateCache.Instance.CreateDeviceFactory)))
-            .Register<hm>(DelegateCache.HmFactory ?? (DelegateCache.HmFactory = new Func<IServiceProvider, hm>(DelegateCache.Instance.CreateHm)))
+            .Register<IDeviceInfoRequestHandler>(DelegateCache.HmFactory ?? (DelegateCache.HmFactory = new Func<IServiceProvider, IDeviceInfoRequestHandler>(DelegateCache.Instance.CreateDeviceInfoRequestHandler)))
             .Register<DiscoveryListenerBase>(DelegateCache.QfFactory ?? (DelegateCache.QfFactory = new Func<IServiceProvider, DiscoveryListenerBase>(DelegateCache.Instance.CreateDiscoveryListener)))
             .Register<IDiscoveryCallback>(DelegateCache.NoFactory ?? (DelegateCache.NoFactory = new Func<IServiceProvider, IDiscoveryCallback>(DelegateCache.Instance.CreateDiscoveryCallback)))
             .Register<IDeviceDiscovery>(DelegateCache.JqFactory ?? (DelegateCache.JqFactory = new Func<IServiceProvider, IDeviceDiscovery>(DelegateCache.Instance.CreateDeviceDiscovery)))
             .Register<IDeviceImporter>(DelegateCache.LfFactory ?? (DelegateCache.LfFactory = new Func<IServiceProvider, IDeviceImporter>(DelegateCache.Instance.CreateDeviceImporter)))
-            .Register<fn>(DelegateCache.FnFactory ?? (DelegateCache.FnFactory = new Func<IServiceProvider, fn>(DelegateCache.Instance.CreateFn)));
+            .Register<IAccountCodeVerifier>(DelegateCache.FnFactory ?? (DelegateCache.FnFactory = new Func<IServiceProvider, IAccountCodeVerifier>(DelegateCache.Instance.CreateAccountCodeVerifier)));
 
         // The final stage adds the request, command and panel handling entries and turns the whole
         // chain into the provider the caller receives.
         return deviceBuilder
             .Register<IClientRegistry>(DelegateCache.QaFactory ?? (DelegateCache.QaFactory = new Func<IServiceProvider, IClientRegistry>(DelegateCache.Instance.CreateClientRegistryApi)))
-            .Register<lu>(DelegateCache.LuFactory ?? (DelegateCache.LuFactory = new Func<IServiceProvider, lu>(DelegateCache.Instance.CreateLu)))
+            .Register<IServiceParamsProvider>(DelegateCache.LuFactory ?? (DelegateCache.LuFactory = new Func<IServiceProvider, IServiceParamsProvider>(DelegateCache.Instance.CreateServiceParamsProvider)))
             .Register<IDeviceImporter2>(DelegateCache.OaFactory ?? (DelegateCache.OaFactory = new Func<IServiceProvider, IDeviceImporter2>(DelegateCache.Instance.CreateDeviceImporter2)))
             .Register<IPanelService>(DelegateCache.CnFactory ?? (DelegateCache.CnFactory = new Func<IServiceProvider, IPanelService>(DelegateCache.Instance.CreatePanelService)))
             .Register<IReconnectHandler>(DelegateCache.CtFactory ?? (DelegateCache.CtFactory = new Func<IServiceProvider, IReconnectHandler>(DelegateCache.Instance.CreateReconnectHandler)))
@@ -105,11 +105,11 @@ IocConfiguration
             .Register<ICommandRunner>(DelegateCache.CqFactory ?? (DelegateCache.CqFactory = new Func<IServiceProvider, ICommandRunner>(DelegateCache.Instance.CreateCommandRunner)))
             .Register<ICommandControlStarter>(DelegateCache.GFactory ?? (DelegateCache.GFactory = new Func<IServiceProvider, ICommandControlStarter>(DelegateCache.Instance.CreateCommandControlStarter)))
             .Register<IDeviceUnselectHandler>(DelegateCache.JnFactory ?? (DelegateCache.JnFactory = new Func<IServiceProvider, IDeviceUnselectHandler>(DelegateCache.Instance.CreateDeviceUnselectHandler)))
-            .Register<fc>(DelegateCache.FcFactory ?? (DelegateCache.FcFactory = new Func<IServiceProvider, fc>(DelegateCache.Instance.CreateFc)))
+            .Register<IDisconnectHandler>(DelegateCache.FcFactory ?? (DelegateCache.FcFactory = new Func<IServiceProvider, IDisconnectHandler>(DelegateCache.Instance.CreateDisconnectHandler)))
             .Register<IRequestHandler>(DelegateCache.JtFactory ?? (DelegateCache.JtFactory = new Func<IServiceProvider, IRequestHandler>(DelegateCache.Instance.CreateRequestHandler)))
-            .Register<nx>(DelegateCache.NxFactory ?? (DelegateCache.NxFactory = new Func<IServiceProvider, nx>(DelegateCache.Instance.CreateNx)))
-            .Register<hj>(DelegateCache.HjFactory ?? (DelegateCache.HjFactory = new Func<IServiceProvider, hj>(DelegateCache.Instance.CreateHj)))
-            .Register<ns>(DelegateCache.NsFactory ?? (DelegateCache.NsFactory = new Func<IServiceProvider, ns>(DelegateCache.Instance.CreateNs)))
+            .Register<IOhRequestSender>(DelegateCache.NxFactory ?? (DelegateCache.NxFactory = new Func<IServiceProvider, IOhRequestSender>(DelegateCache.Instance.CreateOhRequestSender)))
+            .Register<IDeviceInfoResolver>(DelegateCache.HjFactory ?? (DelegateCache.HjFactory = new Func<IServiceProvider, IDeviceInfoResolver>(DelegateCache.Instance.CreateDeviceInfoResolver)))
+            .Register<IDeviceCloser>(DelegateCache.NsFactory ?? (DelegateCache.NsFactory = new Func<IServiceProvider, IDeviceCloser>(DelegateCache.Instance.CreateDeviceCloser)))
             .Register<IPanelSelector>(DelegateCache.LjFactory ?? (DelegateCache.LjFactory = new Func<IServiceProvider, IPanelSelector>(DelegateCache.Instance.CreatePanelSelector)))
             .Register<IDeviceAccessVerifier>(DelegateCache.HgFactory ?? (DelegateCache.HgFactory = new Func<IServiceProvider, IDeviceAccessVerifier>(DelegateCache.Instance.CreateDeviceAccessVerifier)))
             .Register<IServiceControl>(DelegateCache.QlFactory ?? (DelegateCache.QlFactory = new Func<IServiceProvider, IServiceControl>(DelegateCache.Instance.CreateServiceControl)))
@@ -209,11 +209,11 @@ IocConfiguration
             IqFactory;
 
         /// <summary>
-        /// Holds the delegate for the type mw, used by the RegisterSingle&lt;mw&gt; entry.
+        /// Holds the delegate for the type NullArrivalSource, used by the RegisterSingle&lt;NullArrivalSource&gt; entry.
         /// </summary>
         public
             static
-            Func<IServiceProvider, mw>
+            Func<IServiceProvider, NullArrivalSource>
             MwFactory;
 
         public
@@ -268,7 +268,7 @@ IocConfiguration
 
         public
             static
-            Func<IServiceProvider, ck>
+            Func<IServiceProvider, IDeviceInfoStore>
             CkFactory;
 
         public
@@ -333,7 +333,7 @@ IocConfiguration
 
         public
             static
-            Func<IServiceProvider, hm>
+            Func<IServiceProvider, IDeviceInfoRequestHandler>
             HmFactory;
 
         public
@@ -358,7 +358,7 @@ IocConfiguration
 
         public
             static
-            Func<IServiceProvider, fn>
+            Func<IServiceProvider, IAccountCodeVerifier>
             FnFactory;
 
         public
@@ -368,7 +368,7 @@ IocConfiguration
 
         public
             static
-            Func<IServiceProvider, lu>
+            Func<IServiceProvider, IServiceParamsProvider>
             LuFactory;
 
         public
@@ -437,7 +437,7 @@ IocConfiguration
 
         public
             static
-            Func<IServiceProvider, fc>
+            Func<IServiceProvider, IDisconnectHandler>
             FcFactory;
 
         public
@@ -447,17 +447,17 @@ IocConfiguration
 
         public
             static
-            Func<IServiceProvider, nx>
+            Func<IServiceProvider, IOhRequestSender>
             NxFactory;
 
         public
             static
-            Func<IServiceProvider, hj>
+            Func<IServiceProvider, IDeviceInfoResolver>
             HjFactory;
 
         public
             static
-            Func<IServiceProvider, ns>
+            Func<IServiceProvider, IDeviceCloser>
             NsFactory;
 
         public

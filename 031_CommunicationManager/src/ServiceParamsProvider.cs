@@ -4,7 +4,7 @@ using RalroLin.Api;
 using UdPluginApi.Utilities;
 using RalroLin.Contract.CommunicationManager;
 
-internal sealed class ServiceParamsProvider : lu {
+internal sealed class ServiceParamsProvider : IServiceParamsProvider {
 	private readonly ActivityLog activityLog;
 	private readonly IUdFailureLog failureLog;
 	private readonly IModemService modems;
@@ -29,7 +29,7 @@ internal sealed class ServiceParamsProvider : lu {
 	/// Builds a status snapshot of client, device, channel and modem counts. On any exception it
 	/// logs and returns null instead of throwing.
 	/// </summary>
-	ServiceParams lu.GetServiceParams( int keyHandler ) {
+	ServiceParams IServiceParamsProvider.GetServiceParams( int keyHandler ) {
 		try {
 			this.activityLog.LogEvent( LogCategory.Request ,
 			 string.Format( "\u0067\u0065\u0074\u0037\u0032\u0030\u0053\u0065\u0072\u0076\u0069\u0063\u0065\u0050\u0061\u0072\u0061\u006d\u0073\u0028\u0029\u003a\u006b\u0065\u0079\u0048\u0061\u006e\u0064\u006c\u0065\u0072\u003d\u007b\u0030\u007d" , ( object )keyHandler ) , Array.Empty<object>() );

@@ -223,7 +223,7 @@ internal sealed class DiscoveryCanceller : IDiscoveryCallback
 /// Requests to an OH server. The service knows the OH servers of its settings but the protocol
 /// to them is not in the sources, so a request is answered by whether any server is defined.
 /// </summary>
-internal sealed class OhRequestSender : nx
+internal sealed class OhRequestSender : IOhRequestSender
 {
     private readonly OhServerCollectionBase ohServers;
 
@@ -232,7 +232,7 @@ internal sealed class OhRequestSender : nx
         this.ohServers = ohServers;
     }
 
-    OHRequestResult nx.SendOHRequest(int clientIdentifier, int deviceIdentifier, string request)
+    OHRequestResult IOhRequestSender.SendOHRequest(int clientIdentifier, int deviceIdentifier, string request)
     {
         return new OHRequestResult
         {
@@ -244,7 +244,7 @@ internal sealed class OhRequestSender : nx
 /// <summary>
 /// A client is done with a device: it gives it up, and the device's connection is closed.
 /// </summary>
-internal sealed class DeviceCloser : ns
+internal sealed class DeviceCloser : IDeviceCloser
 {
     private readonly DeviceSelector selector;
 
@@ -253,7 +253,7 @@ internal sealed class DeviceCloser : ns
         this.selector = selector;
     }
 
-    void ns.SendId(int clientIdentifier, int deviceIdentifier)
+    void IDeviceCloser.SendId(int clientIdentifier, int deviceIdentifier)
     {
         selector.SetPowerLevel(clientIdentifier, deviceIdentifier);
     }

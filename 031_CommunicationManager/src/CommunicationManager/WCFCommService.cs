@@ -146,7 +146,7 @@ namespace CommunicationManager
 
         public ServiceDeviceInfo VerifyAccountCode(int clientIdentifier, int deviceIdentifier, Uri connectionString)
         {
-            return Call(() => services.Resolve<fn>().FindDevice(clientIdentifier, deviceIdentifier, connectionString));
+            return Call(() => services.Resolve<IAccountCodeVerifier>().FindDevice(clientIdentifier, deviceIdentifier, connectionString));
         }
 
         public bool ConnectToDevice(int clientIdentifier, ServiceDeviceInfo info, UdAccVerificationAction action)
@@ -156,7 +156,7 @@ namespace CommunicationManager
 
         public void Disconnect(int clientIdentifier, int deviceIdentifier)
         {
-            Call(() => services.Resolve<fc>().CloseDevice(deviceIdentifier));
+            Call(() => services.Resolve<IDisconnectHandler>().CloseDevice(deviceIdentifier));
         }
 
         public void Cancel(int clientIdentifier, int deviceIdentifier)
@@ -201,12 +201,12 @@ namespace CommunicationManager
 
         public ServiceDeviceInfo GetPhysicalDeviceInfo(int clientIdentifier, int deviceIdentifier)
         {
-            return Call(() => services.Resolve<hj>().FetchServiceDevice(clientIdentifier, deviceIdentifier));
+            return Call(() => services.Resolve<IDeviceInfoResolver>().FetchServiceDevice(clientIdentifier, deviceIdentifier));
         }
 
         public OHRequestResult OHRequest(int clientIdentifier, int deviceIdentifier, string OHRequest)
         {
-            return Call(() => services.Resolve<nx>().SendOHRequest(clientIdentifier, deviceIdentifier, OHRequest));
+            return Call(() => services.Resolve<IOhRequestSender>().SendOHRequest(clientIdentifier, deviceIdentifier, OHRequest));
         }
 
         public void DiscoverDevice(int clientIdentifier, Uri connectionString, Guid pluginIdentifier)
@@ -261,12 +261,12 @@ namespace CommunicationManager
 
         public ServiceParams GetServiceParams(int clientIdentifier)
         {
-            return Call(() => services.Resolve<lu>().GetServiceParams(clientIdentifier));
+            return Call(() => services.Resolve<IServiceParamsProvider>().GetServiceParams(clientIdentifier));
         }
 
         public void RequestDeviceInfo(int clientIdentifier)
         {
-            Call(() => services.Resolve<hm>().ResetTo(clientIdentifier));
+            Call(() => services.Resolve<IDeviceInfoRequestHandler>().RequestDeviceInfo(clientIdentifier));
         }
 
         public bool ChangeClientType(int clientIdentifier, ClientType clientType)

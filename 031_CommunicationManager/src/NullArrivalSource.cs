@@ -5,7 +5,7 @@ using System;
 /// arrivals come through PluginHostWorker), so this worker keeps the handlers it is given and never
 /// raises an arrival or a removal.
 /// </summary>
-internal sealed class mw : IBackgroundWorker
+internal sealed class NullArrivalSource : IBackgroundWorker
 {
     private EventHandler<ConnectionEventArgs> deviceArrived;
     private EventHandler<ConnectionEventArgs> deviceRemoved;
