@@ -949,7 +949,7 @@ internal sealed partial class AccountCodeVerifier : IAccountCodeVerifier
             UdPluginApi.Plugin.IUdDeviceInfo deviceInfo = await source.DiscoverAsync(false);
             // The device info goes to the connection before the null check below, so a null value
             // is passed to it as well.
-            connection.__ne8da0addf4ea9c6808d89c68(deviceInfo);
+            connection.SetProbeInfo(deviceInfo);
             if (deviceInfo == null)
             {
                 throw new System.ArgumentException(CommunicationManager.Properties.Resources.AccountCodeWrongPanelError);
@@ -1013,7 +1013,7 @@ internal sealed partial class AccountCodeVerifier : IAccountCodeVerifier
                 result.PanelCodeStatus = UdPluginApi.UdAccVerificationStatus.Error;
                 throw ex;
             }
-            connection.__ne8da0addf4ea9c6808d89c68(new System.EventHandler(context.bod));
+            connection.SubscribeStateChanged(new System.EventHandler(context.bod));
             // A NotAvailable status is raised only after the device has been registered. The catch
             // below disposes the connection, but result keeps its value and is returned.
             if (status == UdPluginApi.UdAccVerificationStatus.DeviceNotFound)

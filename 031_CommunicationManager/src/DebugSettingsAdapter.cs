@@ -12,32 +12,32 @@ internal sealed class DebugSettingsAdapter : IDebugSettings
 		settings = serviceSettings;
 	}
 
-	bool IDebugSettings.IsConnected()
+	bool IDebugSettings.CleanupLogOnRestart()
 	{
 		return settings.Debug?.CleanupLogOnServiceRestart ?? false;
 	}
 
-	string IDebugSettings.Label()
+	string IDebugSettings.LogFolder()
 	{
 		return settings.Debug?.FilePath;
 	}
 
-	bool IDebugSettings.IsLocked()
+	bool IDebugSettings.LogCallbacks()
 	{
 		return settings.Debug?.LogCallbacks ?? false;
 	}
 
-	bool IDebugSettings.IsVisible()
+	bool IDebugSettings.LogExceptions()
 	{
 		return settings.Debug?.LogExceptions ?? false;
 	}
 
-	bool IDebugSettings.__n48bade1a1f38a43a87dcb0ef()
+	bool IDebugSettings.IsLoggingEnabled()
 	{
 		return settings.Debug?.Logging ?? false;
 	}
 
-	bool IDebugSettings.IsReady()
+	bool IDebugSettings.LogRequests()
 	{
 		return settings.Debug?.LogRequests ?? false;
 	}

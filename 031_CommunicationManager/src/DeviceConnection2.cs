@@ -77,7 +77,7 @@ internal sealed class DeviceConnection2 : DeviceConnection, IUdConnection, IUdDe
 		Dispose(isDisposing: false);
 	}
 
-	void DeviceConnection.__ne8da0addf4ea9c6808d89c68(EventHandler handler)
+	void DeviceConnection.SubscribeStateChanged(EventHandler handler)
 	{
 		stateChanged += handler;
 	}
@@ -95,7 +95,7 @@ internal sealed class DeviceConnection2 : DeviceConnection, IUdConnection, IUdDe
 		stateChanged?.Invoke(this, EventArgs.Empty);
 	}
 
-	void DeviceConnection.__ne8da0addf4ea9c6808d89c68(IUdDeviceInfo info)
+	void DeviceConnection.SetProbeInfo(IUdDeviceInfo info)
 	{
 		probeInfo = info;
 	}

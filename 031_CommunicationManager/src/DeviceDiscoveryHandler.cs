@@ -113,7 +113,7 @@ internal sealed partial class DeviceDiscoveryHandler : DiscoveryListenerBase
 						var deviceInfo = await deviceSource.DiscoverAsync(true);
 						// The backing file is set before the null check, so it may receive a null
 						// device info.
-						connection.__ne8da0addf4ea9c6808d89c68(deviceInfo);
+						connection.SetProbeInfo(deviceInfo);
 						if (deviceInfo == null)
 						{
 							((IDisposable)connection).Dispose();
@@ -146,7 +146,7 @@ internal sealed partial class DeviceDiscoveryHandler : DiscoveryListenerBase
 
 						// The close handler is attached before registration so a close during
 						// registration still reaches the state object.
-						connection.__ne8da0addf4ea9c6808d89c68(state.OnConnectionClosed);
+						connection.SubscribeStateChanged(state.OnConnectionClosed);
 						_activationTracker.Track(state.DeviceGuid);
 						((ConnectionService)_deviceRegistry).RegisterDevice(state.DeviceGuid, connection, deviceSource.GetDiscovererPlugin(), deviceInfo, verificationResult == UdAccVerificationStatus.OK || verificationResult == UdAccVerificationStatus.OK);
 						_eventPublisher.Dispatch(null, new DeviceChangedEventArgs(deviceInfo, state.DeviceGuid, deviceSource.GetDiscovererPlugin().PluginType, connectionUri, discovererId, DeviceEventKind.DeviceDiscovered, verificationResult));

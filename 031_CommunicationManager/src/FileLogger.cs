@@ -11,13 +11,13 @@ sealed class FileLogger : ActivityLog
 
 	internal FileLogger(IDebugSettings debugSettings)
 	{
-		string dataFolderPath = debugSettings.Label();
+		string dataFolderPath = debugSettings.LogFolder();
 		string dataSafeFolderPath = !String.IsNullOrWhiteSpace(dataFolderPath)
 			? dataFolderPath
 			: Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 		settings = debugSettings;
 		logFilePath = Path.Combine(dataSafeFolderPath, "CommunicationManager.slog");
-		// The log is deleted only when IsConnected is set, and made again at once when logging is
+		// The log is deleted only when CleanupLogOnRestart is set, and made again at once when logging is
 		// on.
 		DeleteLogFile();
 		EnsureLogFile();
@@ -62,25 +62,25 @@ sealed class FileLogger : ActivityLog
 
 	private void WriteEvent(LogCategory category, string format, object[] args)
 	{
-		if (settings.__n48bade1a1f38a43a87dcb0ef())
+		if (settings.IsLoggingEnabled())
 		{
 			// Each category has its own switch; other categories are always written.
 			switch (category)
 			{
 				case LogCategory.Callback:
-					if (!settings.IsLocked())
+					if (!settings.LogCallbacks())
 					{
 						return;
 					}
 					break;
 				case LogCategory.Request:
-					if (!settings.IsReady())
+					if (!settings.LogRequests())
 					{
 						return;
 					}
 					break;
 				case LogCategory.Exception:
-					if (!settings.IsVisible())
+					if (!settings.LogExceptions())
 					{
 						return;
 					}
@@ -92,7 +92,7 @@ sealed class FileLogger : ActivityLog
 
 	private void DeleteLogFile()
 	{
-		if (settings.IsConnected())
+		if (settings.CleanupLogOnRestart())
 		{
 			try
 			{
@@ -109,7 +109,7 @@ sealed class FileLogger : ActivityLog
 
 	private void AppendLine(LogCategory category, string text)
 	{
-		if (settings.__n48bade1a1f38a43a87dcb0ef())
+		if (settings.IsLoggingEnabled())
 		{
 			EnsureLogFile();
 			try
@@ -125,7 +125,7 @@ sealed class FileLogger : ActivityLog
 
 	private void EnsureLogFile()
 	{
-		if (settings.__n48bade1a1f38a43a87dcb0ef())
+		if (settings.IsLoggingEnabled())
 		{
 			try
 			{

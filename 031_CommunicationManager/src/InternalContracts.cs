@@ -41,17 +41,17 @@ internal interface IAccountCodeVerifier
 
 internal interface IDebugSettings
 {
-    string Label();
+    string LogFolder();
 
-    bool IsConnected();
+    bool CleanupLogOnRestart();
 
-    bool __n48bade1a1f38a43a87dcb0ef();
+    bool IsLoggingEnabled();
 
-    bool IsLocked();
+    bool LogCallbacks();
 
-    bool IsVisible();
+    bool LogExceptions();
 
-    bool IsReady();
+    bool LogRequests();
 }
 
 /// <summary>
@@ -203,11 +203,11 @@ internal interface DeviceConnection : IUdConnection, IUdDefaultParameters, IDisp
     /// Every handler passed here should be passed back to UnsubscribeStateChanged, or the
     /// connection keeps a reference to its subscriber.
     /// </summary>
-    void __ne8da0addf4ea9c6808d89c68(EventHandler handler);
+    void SubscribeStateChanged(EventHandler handler);
 
     void UnsubscribeStateChanged(EventHandler handler);
 
-    void __ne8da0addf4ea9c6808d89c68(IUdDeviceInfo deviceInfo);
+    void SetProbeInfo(IUdDeviceInfo deviceInfo);
 }
 
 internal interface IConnectionProvider
