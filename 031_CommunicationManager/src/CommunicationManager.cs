@@ -1013,7 +1013,7 @@ internal sealed partial class AccountCodeVerifier : IAccountCodeVerifier
                 result.PanelCodeStatus = UdPluginApi.UdAccVerificationStatus.Error;
                 throw ex;
             }
-            connection.SubscribeStateChanged(new System.EventHandler(context.bod));
+            connection.SubscribeStateChanged(new System.EventHandler(context.OnConnectionClosed));
             // A NotAvailable status is raised only after the device has been registered. The catch
             // below disposes the connection, but result keeps its value and is returned.
             if (status == UdPluginApi.UdAccVerificationStatus.DeviceNotFound)

@@ -309,7 +309,7 @@ internal sealed partial class AccountCodeVerifier
         /// <summary>
         /// When the verified connection closes, the device it was registered for is released.
         /// </summary>
-        internal void bod(object sender, EventArgs e)
+        internal void OnConnectionClosed(object sender, EventArgs e)
         {
             service.connectionReleaser.ReportProgressFor(deviceIdentifier, deviceSystemIdentifier);
         }
