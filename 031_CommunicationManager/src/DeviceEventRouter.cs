@@ -148,13 +148,13 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 			}
 			// This runs only when every viewing client finished and none accepted, for example 3
 			// queued, 3 completed, 0 accepted.
-			foreach( ClientSession2 item1 in list ) {
-				if (item1.ClientKind() == ClientType.Scheduler) {
+			foreach( ClientSession2 client in list ) {
+				if (client.ClientKind() == ClientType.Scheduler) {
 					if( work.Context.ClientCallback == null ) {
 						work.Context.ClientCallback = callback = new WaitCallback( work.Context.ForwardToClient );
 					}
 					callback = work.Context.ClientCallback;
-					ThreadPool.QueueUserWorkItem( callback , item1 );
+					ThreadPool.QueueUserWorkItem( callback , client );
 				}
 			}
 			
