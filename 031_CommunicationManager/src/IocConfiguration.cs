@@ -36,83 +36,83 @@ IocConfiguration
         // locked, so two threads building at once may each create a delegate; whichever store
         // lands last wins and both are equivalent.
         IIocBuilder coreBuilder = IocBuilder.Create(serviceProvider)
-            .RegisterSingle<ServiceComponentFactory>(DelegateCache.KpFactory ?? (DelegateCache.KpFactory = new Func<IServiceProvider, ServiceComponentFactory>(DelegateCache.Instance.CreateServiceComponentFactory)))
-            .Register<IUiLanguageSettings>(DelegateCache.MgFactory ?? (DelegateCache.MgFactory = new Func<IServiceProvider, IUiLanguageSettings>(DelegateCache.Instance.CreateUiLanguageSettings)))
-            .Register<ConfigSource>(DelegateCache.FsFactory ?? (DelegateCache.FsFactory = new Func<IServiceProvider, ConfigSource>(DelegateCache.Instance.CreateConfigSource)))
-            .Register<IDebugSettings>(DelegateCache.HrFactory ?? (DelegateCache.HrFactory = new Func<IServiceProvider, IDebugSettings>(DelegateCache.Instance.CreateDebugSettings)))
-            .Register<IActionNotifier>(DelegateCache.OfFactory ?? (DelegateCache.OfFactory = new Func<IServiceProvider, IActionNotifier>(DelegateCache.Instance.CreateActionNotifier)))
-            .Register<TcpServerCollectionBase>(DelegateCache.HvFactory ?? (DelegateCache.HvFactory = new Func<IServiceProvider, TcpServerCollectionBase>(DelegateCache.Instance.CreateTcpServerCollection)))
-            .Register<OhServerCollectionBase>(DelegateCache.DjFactory ?? (DelegateCache.DjFactory = new Func<IServiceProvider, OhServerCollectionBase>(DelegateCache.Instance.CreateOhServerCollection)))
-            .RegisterSingle<ActivityLog>(DelegateCache.AgFactory ?? (DelegateCache.AgFactory = new Func<IServiceProvider, ActivityLog>(DelegateCache.Instance.CreateActivityLog)))
-            .RegisterSingle<DeviceFinder>(DelegateCache.HyFactory ?? (DelegateCache.HyFactory = new Func<IServiceProvider, DeviceFinder>(DelegateCache.Instance.CreateDeviceFinder)))
-            .RegisterSingle<ServiceSession>(DelegateCache.EcFactory ?? (DelegateCache.EcFactory = new Func<IServiceProvider, ServiceSession>(DelegateCache.Instance.CreateServiceSession)))
-            .RegisterSingle<CommServiceLimits>(DelegateCache.GhFactory ?? (DelegateCache.GhFactory = new Func<IServiceProvider, CommServiceLimits>(DelegateCache.Instance.CreateCommServiceLimits)))
-            .RegisterSingle<DeviceRegistry>(DelegateCache.DxFactory ?? (DelegateCache.DxFactory = new Func<IServiceProvider, DeviceRegistry>(DelegateCache.Instance.CreateDeviceRegistry)))
-            .RegisterSingle<ClientRegistry>(DelegateCache.EoFactory ?? (DelegateCache.EoFactory = new Func<IServiceProvider, ClientRegistry>(DelegateCache.Instance.CreateClientRegistry)))
-            .RegisterSingle<DeviceRegistry2>(DelegateCache.IqFactory ?? (DelegateCache.IqFactory = new Func<IServiceProvider, DeviceRegistry2>(DelegateCache.Instance.CreateDeviceRegistry2)))
-            .RegisterSingle<NullArrivalSource>(DelegateCache.MwFactory ?? (DelegateCache.MwFactory = new Func<IServiceProvider, NullArrivalSource>(DelegateCache.Instance.CreateNullArrivalSource)))
-            .RegisterSingle<ModemService>(DelegateCache.IrFactory ?? (DelegateCache.IrFactory = new Func<IServiceProvider, ModemService>(DelegateCache.Instance.CreateModemService)))
-            .RegisterSingle<PluginHostWorker>(DelegateCache.AxFactory ?? (DelegateCache.AxFactory = new Func<IServiceProvider, PluginHostWorker>(DelegateCache.Instance.CreatePluginHostWorker)))
+            .RegisterSingle<ServiceComponentFactory>(DelegateCache.ServiceComponentFactoryFactory ?? (DelegateCache.ServiceComponentFactoryFactory = new Func<IServiceProvider, ServiceComponentFactory>(DelegateCache.Instance.CreateServiceComponentFactory)))
+            .Register<IUiLanguageSettings>(DelegateCache.UiLanguageSettingsFactory ?? (DelegateCache.UiLanguageSettingsFactory = new Func<IServiceProvider, IUiLanguageSettings>(DelegateCache.Instance.CreateUiLanguageSettings)))
+            .Register<ConfigSource>(DelegateCache.ConfigSourceFactory ?? (DelegateCache.ConfigSourceFactory = new Func<IServiceProvider, ConfigSource>(DelegateCache.Instance.CreateConfigSource)))
+            .Register<IDebugSettings>(DelegateCache.DebugSettingsFactory ?? (DelegateCache.DebugSettingsFactory = new Func<IServiceProvider, IDebugSettings>(DelegateCache.Instance.CreateDebugSettings)))
+            .Register<IActionNotifier>(DelegateCache.ActionNotifierFactory ?? (DelegateCache.ActionNotifierFactory = new Func<IServiceProvider, IActionNotifier>(DelegateCache.Instance.CreateActionNotifier)))
+            .Register<TcpServerCollectionBase>(DelegateCache.TcpServerCollectionBaseFactory ?? (DelegateCache.TcpServerCollectionBaseFactory = new Func<IServiceProvider, TcpServerCollectionBase>(DelegateCache.Instance.CreateTcpServerCollection)))
+            .Register<OhServerCollectionBase>(DelegateCache.OhServerCollectionBaseFactory ?? (DelegateCache.OhServerCollectionBaseFactory = new Func<IServiceProvider, OhServerCollectionBase>(DelegateCache.Instance.CreateOhServerCollection)))
+            .RegisterSingle<ActivityLog>(DelegateCache.ActivityLogFactory ?? (DelegateCache.ActivityLogFactory = new Func<IServiceProvider, ActivityLog>(DelegateCache.Instance.CreateActivityLog)))
+            .RegisterSingle<DeviceFinder>(DelegateCache.DeviceFinderFactory ?? (DelegateCache.DeviceFinderFactory = new Func<IServiceProvider, DeviceFinder>(DelegateCache.Instance.CreateDeviceFinder)))
+            .RegisterSingle<ServiceSession>(DelegateCache.ServiceSessionFactory ?? (DelegateCache.ServiceSessionFactory = new Func<IServiceProvider, ServiceSession>(DelegateCache.Instance.CreateServiceSession)))
+            .RegisterSingle<CommServiceLimits>(DelegateCache.CommServiceLimitsFactory ?? (DelegateCache.CommServiceLimitsFactory = new Func<IServiceProvider, CommServiceLimits>(DelegateCache.Instance.CreateCommServiceLimits)))
+            .RegisterSingle<DeviceRegistry>(DelegateCache.DeviceRegistryFactory ?? (DelegateCache.DeviceRegistryFactory = new Func<IServiceProvider, DeviceRegistry>(DelegateCache.Instance.CreateDeviceRegistry)))
+            .RegisterSingle<ClientRegistry>(DelegateCache.ClientRegistryFactory ?? (DelegateCache.ClientRegistryFactory = new Func<IServiceProvider, ClientRegistry>(DelegateCache.Instance.CreateClientRegistry)))
+            .RegisterSingle<DeviceRegistry2>(DelegateCache.DeviceRegistry2Factory ?? (DelegateCache.DeviceRegistry2Factory = new Func<IServiceProvider, DeviceRegistry2>(DelegateCache.Instance.CreateDeviceRegistry2)))
+            .RegisterSingle<NullArrivalSource>(DelegateCache.NullArrivalSourceFactory ?? (DelegateCache.NullArrivalSourceFactory = new Func<IServiceProvider, NullArrivalSource>(DelegateCache.Instance.CreateNullArrivalSource)))
+            .RegisterSingle<ModemService>(DelegateCache.ModemServiceFactory ?? (DelegateCache.ModemServiceFactory = new Func<IServiceProvider, ModemService>(DelegateCache.Instance.CreateModemService)))
+            .RegisterSingle<PluginHostWorker>(DelegateCache.PluginHostWorkerFactory ?? (DelegateCache.PluginHostWorkerFactory = new Func<IServiceProvider, PluginHostWorker>(DelegateCache.Instance.CreatePluginHostWorker)))
             .RegisterCast<IModemService, ModemService>()
             .RegisterCast<IConnectionControl, ModemService>()
-            .RegisterSingle<DeviceCache>(DelegateCache.NjFactory ?? (DelegateCache.NjFactory = new Func<IServiceProvider, DeviceCache>(DelegateCache.Instance.CreateDeviceCache)))
-            .RegisterWeak<DeviceEventDispatcher>(DelegateCache.ChFactory ?? (DelegateCache.ChFactory = new Func<IServiceProvider, DeviceEventDispatcher>(DelegateCache.Instance.CreateDeviceEventDispatcher)))
-            .RegisterWeak<PhysicalDeviceEvents>(DelegateCache.HaFactory ?? (DelegateCache.HaFactory = new Func<IServiceProvider, PhysicalDeviceEvents>(DelegateCache.Instance.CreatePhysicalDeviceEvents)))
-            .RegisterWeak<EventPublisher>(DelegateCache.ErFactory ?? (DelegateCache.ErFactory = new Func<IServiceProvider, EventPublisher>(DelegateCache.Instance.CreateEventPublisher)))
-            .RegisterWeak<ConnectionReleaser>(DelegateCache.PnFactory ?? (DelegateCache.PnFactory = new Func<IServiceProvider, ConnectionReleaser>(DelegateCache.Instance.CreateConnectionReleaser)));
+            .RegisterSingle<DeviceCache>(DelegateCache.DeviceCacheFactory ?? (DelegateCache.DeviceCacheFactory = new Func<IServiceProvider, DeviceCache>(DelegateCache.Instance.CreateDeviceCache)))
+            .RegisterWeak<DeviceEventDispatcher>(DelegateCache.DeviceEventDispatcherFactory ?? (DelegateCache.DeviceEventDispatcherFactory = new Func<IServiceProvider, DeviceEventDispatcher>(DelegateCache.Instance.CreateDeviceEventDispatcher)))
+            .RegisterWeak<PhysicalDeviceEvents>(DelegateCache.PhysicalDeviceEventsFactory ?? (DelegateCache.PhysicalDeviceEventsFactory = new Func<IServiceProvider, PhysicalDeviceEvents>(DelegateCache.Instance.CreatePhysicalDeviceEvents)))
+            .RegisterWeak<EventPublisher>(DelegateCache.EventPublisherFactory ?? (DelegateCache.EventPublisherFactory = new Func<IServiceProvider, EventPublisher>(DelegateCache.Instance.CreateEventPublisher)))
+            .RegisterWeak<ConnectionReleaser>(DelegateCache.ConnectionReleaserFactory ?? (DelegateCache.ConnectionReleaserFactory = new Func<IServiceProvider, ConnectionReleaser>(DelegateCache.Instance.CreateConnectionReleaser)));
 
         // The second stage continues the same builder instance returned by the first stage;
         // splitting into variables only groups the registrations and does not create a separate
         // scope.
         IIocBuilder deviceBuilder = coreBuilder
-            .RegisterWeak<DeviceActivationTracker>(DelegateCache.AwFactory ?? (DelegateCache.AwFactory = new Func<IServiceProvider, DeviceActivationTracker>(DelegateCache.Instance.CreateDeviceActivationTracker)))
-            .RegisterWeak<DeviceStateTracker>(DelegateCache.NgFactory ?? (DelegateCache.NgFactory = new Func<IServiceProvider, DeviceStateTracker>(DelegateCache.Instance.CreateDeviceStateTracker)))
-            .Register<ApplicationSettings>(DelegateCache.OsFactory ?? (DelegateCache.OsFactory = new Func<IServiceProvider, ApplicationSettings>(DelegateCache.Instance.CreateApplicationSettings)))
-            .Register<IDeviceInfoStore>(DelegateCache.CkFactory ?? (DelegateCache.CkFactory = new Func<IServiceProvider, IDeviceInfoStore>(DelegateCache.Instance.CreateDeviceInfoStore)))
-            .Register<DeviceStateStore>(DelegateCache.GxFactory ?? (DelegateCache.GxFactory = new Func<IServiceProvider, DeviceStateStore>(DelegateCache.Instance.CreateDeviceStateStore)))
-            .Register<ClientDeviceRemover>(DelegateCache.KyFactory ?? (DelegateCache.KyFactory = new Func<IServiceProvider, ClientDeviceRemover>(DelegateCache.Instance.CreateClientDeviceRemover)))
-            .Register<DeviceSelector>(DelegateCache.MvFactory ?? (DelegateCache.MvFactory = new Func<IServiceProvider, DeviceSelector>(DelegateCache.Instance.CreateDeviceSelector)))
-            .Register<IReportSender>(DelegateCache.PbFactory ?? (DelegateCache.PbFactory = new Func<IServiceProvider, IReportSender>(DelegateCache.Instance.CreateReportSender)))
-            .Register<IDeviceReporter>(DelegateCache.EuFactory ?? (DelegateCache.EuFactory = new Func<IServiceProvider, IDeviceReporter>(DelegateCache.Instance.CreateDeviceReporter)))
-            .RegisterWeak<ClientMonitor>(DelegateCache.JhFactory ?? (DelegateCache.JhFactory = new Func<IServiceProvider, ClientMonitor>(DelegateCache.Instance.CreateClientMonitor)))
-            .RegisterWeak<IDeviceVerificationHandler>(DelegateCache.LcFactory ?? (DelegateCache.LcFactory = new Func<IServiceProvider, IDeviceVerificationHandler>(DelegateCache.Instance.CreateDeviceVerificationHandler)))
-            .RegisterWeak<IDeviceStateNotifier>(DelegateCache.JeFactory ?? (DelegateCache.JeFactory = new Func<IServiceProvider, IDeviceStateNotifier>(DelegateCache.Instance.CreateDeviceStateNotifier)))
-            .Register<IServiceStarter>(DelegateCache.ExFactory ?? (DelegateCache.ExFactory = new Func<IServiceProvider, IServiceStarter>(DelegateCache.Instance.CreateServiceStarter)))
-            .Register<IJob>(DelegateCache.PqFactory ?? (DelegateCache.PqFactory = new Func<IServiceProvider, IJob>(DelegateCache.Instance.CreateJob)))
-            .Register<IClientFactory>(DelegateCache.AkFactory ?? (DelegateCache.AkFactory = new Func<IServiceProvider, IClientFactory>(DelegateCache.Instance.CreateClientFactory)))
-            .RegisterWeak<DeviceFactory>(DelegateCache.KuFactory ?? (DelegateCache.KuFactory = new Func<IServiceProvider, DeviceFactory>(DelegateCache.Instance.CreateDeviceFactory)))
-            .Register<IDeviceInfoRequestHandler>(DelegateCache.HmFactory ?? (DelegateCache.HmFactory = new Func<IServiceProvider, IDeviceInfoRequestHandler>(DelegateCache.Instance.CreateDeviceInfoRequestHandler)))
-            .Register<DiscoveryListenerBase>(DelegateCache.QfFactory ?? (DelegateCache.QfFactory = new Func<IServiceProvider, DiscoveryListenerBase>(DelegateCache.Instance.CreateDiscoveryListener)))
-            .Register<IDiscoveryCallback>(DelegateCache.NoFactory ?? (DelegateCache.NoFactory = new Func<IServiceProvider, IDiscoveryCallback>(DelegateCache.Instance.CreateDiscoveryCallback)))
-            .Register<IDeviceDiscovery>(DelegateCache.JqFactory ?? (DelegateCache.JqFactory = new Func<IServiceProvider, IDeviceDiscovery>(DelegateCache.Instance.CreateDeviceDiscovery)))
-            .Register<IDeviceImporter>(DelegateCache.LfFactory ?? (DelegateCache.LfFactory = new Func<IServiceProvider, IDeviceImporter>(DelegateCache.Instance.CreateDeviceImporter)))
-            .Register<IAccountCodeVerifier>(DelegateCache.FnFactory ?? (DelegateCache.FnFactory = new Func<IServiceProvider, IAccountCodeVerifier>(DelegateCache.Instance.CreateAccountCodeVerifier)));
+            .RegisterWeak<DeviceActivationTracker>(DelegateCache.DeviceActivationTrackerFactory ?? (DelegateCache.DeviceActivationTrackerFactory = new Func<IServiceProvider, DeviceActivationTracker>(DelegateCache.Instance.CreateDeviceActivationTracker)))
+            .RegisterWeak<DeviceStateTracker>(DelegateCache.DeviceStateTrackerFactory ?? (DelegateCache.DeviceStateTrackerFactory = new Func<IServiceProvider, DeviceStateTracker>(DelegateCache.Instance.CreateDeviceStateTracker)))
+            .Register<ApplicationSettings>(DelegateCache.ApplicationSettingsFactory ?? (DelegateCache.ApplicationSettingsFactory = new Func<IServiceProvider, ApplicationSettings>(DelegateCache.Instance.CreateApplicationSettings)))
+            .Register<IDeviceInfoStore>(DelegateCache.DeviceInfoStoreFactory ?? (DelegateCache.DeviceInfoStoreFactory = new Func<IServiceProvider, IDeviceInfoStore>(DelegateCache.Instance.CreateDeviceInfoStore)))
+            .Register<DeviceStateStore>(DelegateCache.DeviceStateStoreFactory ?? (DelegateCache.DeviceStateStoreFactory = new Func<IServiceProvider, DeviceStateStore>(DelegateCache.Instance.CreateDeviceStateStore)))
+            .Register<ClientDeviceRemover>(DelegateCache.ClientDeviceRemoverFactory ?? (DelegateCache.ClientDeviceRemoverFactory = new Func<IServiceProvider, ClientDeviceRemover>(DelegateCache.Instance.CreateClientDeviceRemover)))
+            .Register<DeviceSelector>(DelegateCache.DeviceSelectorFactory ?? (DelegateCache.DeviceSelectorFactory = new Func<IServiceProvider, DeviceSelector>(DelegateCache.Instance.CreateDeviceSelector)))
+            .Register<IReportSender>(DelegateCache.ReportSenderFactory ?? (DelegateCache.ReportSenderFactory = new Func<IServiceProvider, IReportSender>(DelegateCache.Instance.CreateReportSender)))
+            .Register<IDeviceReporter>(DelegateCache.DeviceReporterFactory ?? (DelegateCache.DeviceReporterFactory = new Func<IServiceProvider, IDeviceReporter>(DelegateCache.Instance.CreateDeviceReporter)))
+            .RegisterWeak<ClientMonitor>(DelegateCache.ClientMonitorFactory ?? (DelegateCache.ClientMonitorFactory = new Func<IServiceProvider, ClientMonitor>(DelegateCache.Instance.CreateClientMonitor)))
+            .RegisterWeak<IDeviceVerificationHandler>(DelegateCache.DeviceVerificationHandlerFactory ?? (DelegateCache.DeviceVerificationHandlerFactory = new Func<IServiceProvider, IDeviceVerificationHandler>(DelegateCache.Instance.CreateDeviceVerificationHandler)))
+            .RegisterWeak<IDeviceStateNotifier>(DelegateCache.DeviceStateNotifierFactory ?? (DelegateCache.DeviceStateNotifierFactory = new Func<IServiceProvider, IDeviceStateNotifier>(DelegateCache.Instance.CreateDeviceStateNotifier)))
+            .Register<IServiceStarter>(DelegateCache.ServiceStarterFactory ?? (DelegateCache.ServiceStarterFactory = new Func<IServiceProvider, IServiceStarter>(DelegateCache.Instance.CreateServiceStarter)))
+            .Register<IJob>(DelegateCache.JobFactory ?? (DelegateCache.JobFactory = new Func<IServiceProvider, IJob>(DelegateCache.Instance.CreateJob)))
+            .Register<IClientFactory>(DelegateCache.ClientFactoryFactory ?? (DelegateCache.ClientFactoryFactory = new Func<IServiceProvider, IClientFactory>(DelegateCache.Instance.CreateClientFactory)))
+            .RegisterWeak<DeviceFactory>(DelegateCache.DeviceFactoryFactory ?? (DelegateCache.DeviceFactoryFactory = new Func<IServiceProvider, DeviceFactory>(DelegateCache.Instance.CreateDeviceFactory)))
+            .Register<IDeviceInfoRequestHandler>(DelegateCache.DeviceInfoRequestHandlerFactory ?? (DelegateCache.DeviceInfoRequestHandlerFactory = new Func<IServiceProvider, IDeviceInfoRequestHandler>(DelegateCache.Instance.CreateDeviceInfoRequestHandler)))
+            .Register<DiscoveryListenerBase>(DelegateCache.DiscoveryListenerBaseFactory ?? (DelegateCache.DiscoveryListenerBaseFactory = new Func<IServiceProvider, DiscoveryListenerBase>(DelegateCache.Instance.CreateDiscoveryListener)))
+            .Register<IDiscoveryCallback>(DelegateCache.DiscoveryCallbackFactory ?? (DelegateCache.DiscoveryCallbackFactory = new Func<IServiceProvider, IDiscoveryCallback>(DelegateCache.Instance.CreateDiscoveryCallback)))
+            .Register<IDeviceDiscovery>(DelegateCache.DeviceDiscoveryFactory ?? (DelegateCache.DeviceDiscoveryFactory = new Func<IServiceProvider, IDeviceDiscovery>(DelegateCache.Instance.CreateDeviceDiscovery)))
+            .Register<IDeviceImporter>(DelegateCache.DeviceImporterFactory ?? (DelegateCache.DeviceImporterFactory = new Func<IServiceProvider, IDeviceImporter>(DelegateCache.Instance.CreateDeviceImporter)))
+            .Register<IAccountCodeVerifier>(DelegateCache.AccountCodeVerifierFactory ?? (DelegateCache.AccountCodeVerifierFactory = new Func<IServiceProvider, IAccountCodeVerifier>(DelegateCache.Instance.CreateAccountCodeVerifier)));
 
         // The final stage adds the request, command and panel handling entries and turns the whole
         // chain into the provider the caller receives.
         return deviceBuilder
-            .Register<IClientRegistry>(DelegateCache.QaFactory ?? (DelegateCache.QaFactory = new Func<IServiceProvider, IClientRegistry>(DelegateCache.Instance.CreateClientRegistryApi)))
-            .Register<IServiceParamsProvider>(DelegateCache.LuFactory ?? (DelegateCache.LuFactory = new Func<IServiceProvider, IServiceParamsProvider>(DelegateCache.Instance.CreateServiceParamsProvider)))
-            .Register<IDeviceImporter2>(DelegateCache.OaFactory ?? (DelegateCache.OaFactory = new Func<IServiceProvider, IDeviceImporter2>(DelegateCache.Instance.CreateDeviceImporter2)))
-            .Register<IPanelService>(DelegateCache.CnFactory ?? (DelegateCache.CnFactory = new Func<IServiceProvider, IPanelService>(DelegateCache.Instance.CreatePanelService)))
-            .Register<IReconnectHandler>(DelegateCache.CtFactory ?? (DelegateCache.CtFactory = new Func<IServiceProvider, IReconnectHandler>(DelegateCache.Instance.CreateReconnectHandler)))
-            .Register<IStateChangeHandler>(DelegateCache.FiFactory ?? (DelegateCache.FiFactory = new Func<IServiceProvider, IStateChangeHandler>(DelegateCache.Instance.CreateStateChangeHandler)))
-            .Register<IConnectionReadyHandler>(DelegateCache.CyFactory ?? (DelegateCache.CyFactory = new Func<IServiceProvider, IConnectionReadyHandler>(DelegateCache.Instance.CreateConnectionReadyHandler)))
-            .Register<IFullUploadHandler>(DelegateCache.FfFactory ?? (DelegateCache.FfFactory = new Func<IServiceProvider, IFullUploadHandler>(DelegateCache.Instance.CreateFullUploadHandler)))
-            .Register<ICcOperationReceiver>(DelegateCache.QiFactory ?? (DelegateCache.QiFactory = new Func<IServiceProvider, ICcOperationReceiver>(DelegateCache.Instance.CreateCcOperationReceiver)))
-            .Register<IProcessEventHandler>(DelegateCache.JkFactory ?? (DelegateCache.JkFactory = new Func<IServiceProvider, IProcessEventHandler>(DelegateCache.Instance.CreateProcessEventHandler)))
-            .Register<IResetCodeProvider>(DelegateCache.LxFactory ?? (DelegateCache.LxFactory = new Func<IServiceProvider, IResetCodeProvider>(DelegateCache.Instance.CreateResetCodeProvider)))
-            .Register<ICommandRunner>(DelegateCache.CqFactory ?? (DelegateCache.CqFactory = new Func<IServiceProvider, ICommandRunner>(DelegateCache.Instance.CreateCommandRunner)))
-            .Register<ICommandControlStarter>(DelegateCache.GFactory ?? (DelegateCache.GFactory = new Func<IServiceProvider, ICommandControlStarter>(DelegateCache.Instance.CreateCommandControlStarter)))
-            .Register<IDeviceUnselectHandler>(DelegateCache.JnFactory ?? (DelegateCache.JnFactory = new Func<IServiceProvider, IDeviceUnselectHandler>(DelegateCache.Instance.CreateDeviceUnselectHandler)))
-            .Register<IDisconnectHandler>(DelegateCache.FcFactory ?? (DelegateCache.FcFactory = new Func<IServiceProvider, IDisconnectHandler>(DelegateCache.Instance.CreateDisconnectHandler)))
-            .Register<IRequestHandler>(DelegateCache.JtFactory ?? (DelegateCache.JtFactory = new Func<IServiceProvider, IRequestHandler>(DelegateCache.Instance.CreateRequestHandler)))
-            .Register<IOhRequestSender>(DelegateCache.NxFactory ?? (DelegateCache.NxFactory = new Func<IServiceProvider, IOhRequestSender>(DelegateCache.Instance.CreateOhRequestSender)))
-            .Register<IDeviceInfoResolver>(DelegateCache.HjFactory ?? (DelegateCache.HjFactory = new Func<IServiceProvider, IDeviceInfoResolver>(DelegateCache.Instance.CreateDeviceInfoResolver)))
-            .Register<IDeviceCloser>(DelegateCache.NsFactory ?? (DelegateCache.NsFactory = new Func<IServiceProvider, IDeviceCloser>(DelegateCache.Instance.CreateDeviceCloser)))
-            .Register<IPanelSelector>(DelegateCache.LjFactory ?? (DelegateCache.LjFactory = new Func<IServiceProvider, IPanelSelector>(DelegateCache.Instance.CreatePanelSelector)))
-            .Register<IDeviceAccessVerifier>(DelegateCache.HgFactory ?? (DelegateCache.HgFactory = new Func<IServiceProvider, IDeviceAccessVerifier>(DelegateCache.Instance.CreateDeviceAccessVerifier)))
-            .Register<IServiceControl>(DelegateCache.QlFactory ?? (DelegateCache.QlFactory = new Func<IServiceProvider, IServiceControl>(DelegateCache.Instance.CreateServiceControl)))
+            .Register<IClientRegistry>(DelegateCache.IClientRegistryFactory ?? (DelegateCache.IClientRegistryFactory = new Func<IServiceProvider, IClientRegistry>(DelegateCache.Instance.CreateClientRegistryApi)))
+            .Register<IServiceParamsProvider>(DelegateCache.ServiceParamsProviderFactory ?? (DelegateCache.ServiceParamsProviderFactory = new Func<IServiceProvider, IServiceParamsProvider>(DelegateCache.Instance.CreateServiceParamsProvider)))
+            .Register<IDeviceImporter2>(DelegateCache.DeviceImporter2Factory ?? (DelegateCache.DeviceImporter2Factory = new Func<IServiceProvider, IDeviceImporter2>(DelegateCache.Instance.CreateDeviceImporter2)))
+            .Register<IPanelService>(DelegateCache.PanelServiceFactory ?? (DelegateCache.PanelServiceFactory = new Func<IServiceProvider, IPanelService>(DelegateCache.Instance.CreatePanelService)))
+            .Register<IReconnectHandler>(DelegateCache.ReconnectHandlerFactory ?? (DelegateCache.ReconnectHandlerFactory = new Func<IServiceProvider, IReconnectHandler>(DelegateCache.Instance.CreateReconnectHandler)))
+            .Register<IStateChangeHandler>(DelegateCache.StateChangeHandlerFactory ?? (DelegateCache.StateChangeHandlerFactory = new Func<IServiceProvider, IStateChangeHandler>(DelegateCache.Instance.CreateStateChangeHandler)))
+            .Register<IConnectionReadyHandler>(DelegateCache.ConnectionReadyHandlerFactory ?? (DelegateCache.ConnectionReadyHandlerFactory = new Func<IServiceProvider, IConnectionReadyHandler>(DelegateCache.Instance.CreateConnectionReadyHandler)))
+            .Register<IFullUploadHandler>(DelegateCache.FullUploadHandlerFactory ?? (DelegateCache.FullUploadHandlerFactory = new Func<IServiceProvider, IFullUploadHandler>(DelegateCache.Instance.CreateFullUploadHandler)))
+            .Register<ICcOperationReceiver>(DelegateCache.CcOperationReceiverFactory ?? (DelegateCache.CcOperationReceiverFactory = new Func<IServiceProvider, ICcOperationReceiver>(DelegateCache.Instance.CreateCcOperationReceiver)))
+            .Register<IProcessEventHandler>(DelegateCache.ProcessEventHandlerFactory ?? (DelegateCache.ProcessEventHandlerFactory = new Func<IServiceProvider, IProcessEventHandler>(DelegateCache.Instance.CreateProcessEventHandler)))
+            .Register<IResetCodeProvider>(DelegateCache.ResetCodeProviderFactory ?? (DelegateCache.ResetCodeProviderFactory = new Func<IServiceProvider, IResetCodeProvider>(DelegateCache.Instance.CreateResetCodeProvider)))
+            .Register<ICommandRunner>(DelegateCache.CommandRunnerFactory ?? (DelegateCache.CommandRunnerFactory = new Func<IServiceProvider, ICommandRunner>(DelegateCache.Instance.CreateCommandRunner)))
+            .Register<ICommandControlStarter>(DelegateCache.CommandControlStarterFactory ?? (DelegateCache.CommandControlStarterFactory = new Func<IServiceProvider, ICommandControlStarter>(DelegateCache.Instance.CreateCommandControlStarter)))
+            .Register<IDeviceUnselectHandler>(DelegateCache.DeviceUnselectHandlerFactory ?? (DelegateCache.DeviceUnselectHandlerFactory = new Func<IServiceProvider, IDeviceUnselectHandler>(DelegateCache.Instance.CreateDeviceUnselectHandler)))
+            .Register<IDisconnectHandler>(DelegateCache.DisconnectHandlerFactory ?? (DelegateCache.DisconnectHandlerFactory = new Func<IServiceProvider, IDisconnectHandler>(DelegateCache.Instance.CreateDisconnectHandler)))
+            .Register<IRequestHandler>(DelegateCache.RequestHandlerFactory ?? (DelegateCache.RequestHandlerFactory = new Func<IServiceProvider, IRequestHandler>(DelegateCache.Instance.CreateRequestHandler)))
+            .Register<IOhRequestSender>(DelegateCache.OhRequestSenderFactory ?? (DelegateCache.OhRequestSenderFactory = new Func<IServiceProvider, IOhRequestSender>(DelegateCache.Instance.CreateOhRequestSender)))
+            .Register<IDeviceInfoResolver>(DelegateCache.DeviceInfoResolverFactory ?? (DelegateCache.DeviceInfoResolverFactory = new Func<IServiceProvider, IDeviceInfoResolver>(DelegateCache.Instance.CreateDeviceInfoResolver)))
+            .Register<IDeviceCloser>(DelegateCache.DeviceCloserFactory ?? (DelegateCache.DeviceCloserFactory = new Func<IServiceProvider, IDeviceCloser>(DelegateCache.Instance.CreateDeviceCloser)))
+            .Register<IPanelSelector>(DelegateCache.PanelSelectorFactory ?? (DelegateCache.PanelSelectorFactory = new Func<IServiceProvider, IPanelSelector>(DelegateCache.Instance.CreatePanelSelector)))
+            .Register<IDeviceAccessVerifier>(DelegateCache.DeviceAccessVerifierFactory ?? (DelegateCache.DeviceAccessVerifierFactory = new Func<IServiceProvider, IDeviceAccessVerifier>(DelegateCache.Instance.CreateDeviceAccessVerifier)))
+            .Register<IServiceControl>(DelegateCache.ServiceControlFactory ?? (DelegateCache.ServiceControlFactory = new Func<IServiceProvider, IServiceControl>(DelegateCache.Instance.CreateServiceControl)))
             .ToServiceProvider();
     }
 
@@ -141,72 +141,72 @@ IocConfiguration
         public
             static
             Func<IServiceProvider, ServiceComponentFactory>
-            KpFactory;
+            ServiceComponentFactoryFactory;
 
         public
             static
             Func<IServiceProvider, IUiLanguageSettings>
-            MgFactory;
+            UiLanguageSettingsFactory;
 
         public
             static
             Func<IServiceProvider, ConfigSource>
-            FsFactory;
+            ConfigSourceFactory;
 
         public
             static
             Func<IServiceProvider, IDebugSettings>
-            HrFactory;
+            DebugSettingsFactory;
 
         public
             static
             Func<IServiceProvider, IActionNotifier>
-            OfFactory;
+            ActionNotifierFactory;
 
         public
             static
             Func<IServiceProvider, TcpServerCollectionBase>
-            HvFactory;
+            TcpServerCollectionBaseFactory;
 
         public
             static
             Func<IServiceProvider, OhServerCollectionBase>
-            DjFactory;
+            OhServerCollectionBaseFactory;
 
         public
             static
             Func<IServiceProvider, ActivityLog>
-            AgFactory;
+            ActivityLogFactory;
 
         public
             static
             Func<IServiceProvider, DeviceFinder>
-            HyFactory;
+            DeviceFinderFactory;
 
         public
             static
             Func<IServiceProvider, ServiceSession>
-            EcFactory;
+            ServiceSessionFactory;
 
         public
             static
             Func<IServiceProvider, CommServiceLimits>
-            GhFactory;
+            CommServiceLimitsFactory;
 
         public
             static
             Func<IServiceProvider, DeviceRegistry>
-            DxFactory;
+            DeviceRegistryFactory;
 
         public
             static
             Func<IServiceProvider, ClientRegistry>
-            EoFactory;
+            ClientRegistryFactory;
 
         public
             static
             Func<IServiceProvider, DeviceRegistry2>
-            IqFactory;
+            DeviceRegistry2Factory;
 
         /// <summary>
         /// Holds the delegate for the type NullArrivalSource, used by the RegisterSingle&lt;NullArrivalSource&gt; entry.
@@ -214,265 +214,265 @@ IocConfiguration
         public
             static
             Func<IServiceProvider, NullArrivalSource>
-            MwFactory;
+            NullArrivalSourceFactory;
 
         public
             static
             Func<IServiceProvider, ModemService>
-            IrFactory;
+            ModemServiceFactory;
 
         public
             static
             Func<IServiceProvider, PluginHostWorker>
-            AxFactory;
+            PluginHostWorkerFactory;
 
         public
             static
             Func<IServiceProvider, DeviceCache>
-            NjFactory;
+            DeviceCacheFactory;
 
         public
             static
             Func<IServiceProvider, DeviceEventDispatcher>
-            ChFactory;
+            DeviceEventDispatcherFactory;
 
         public
             static
             Func<IServiceProvider, PhysicalDeviceEvents>
-            HaFactory;
+            PhysicalDeviceEventsFactory;
 
         public
             static
             Func<IServiceProvider, EventPublisher>
-            ErFactory;
+            EventPublisherFactory;
 
         public
             static
             Func<IServiceProvider, ConnectionReleaser>
-            PnFactory;
+            ConnectionReleaserFactory;
 
         public
             static
             Func<IServiceProvider, DeviceActivationTracker>
-            AwFactory;
+            DeviceActivationTrackerFactory;
 
         public
             static
             Func<IServiceProvider, DeviceStateTracker>
-            NgFactory;
+            DeviceStateTrackerFactory;
 
         public
             static
             Func<IServiceProvider, ApplicationSettings>
-            OsFactory;
+            ApplicationSettingsFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceInfoStore>
-            CkFactory;
+            DeviceInfoStoreFactory;
 
         public
             static
             Func<IServiceProvider, DeviceStateStore>
-            GxFactory;
+            DeviceStateStoreFactory;
 
         public
             static
             Func<IServiceProvider, ClientDeviceRemover>
-            KyFactory;
+            ClientDeviceRemoverFactory;
 
         public
             static
             Func<IServiceProvider, DeviceSelector>
-            MvFactory;
+            DeviceSelectorFactory;
 
         public
             static
             Func<IServiceProvider, IReportSender>
-            PbFactory;
+            ReportSenderFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceReporter>
-            EuFactory;
+            DeviceReporterFactory;
 
         public
             static
             Func<IServiceProvider, ClientMonitor>
-            JhFactory;
+            ClientMonitorFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceVerificationHandler>
-            LcFactory;
+            DeviceVerificationHandlerFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceStateNotifier>
-            JeFactory;
+            DeviceStateNotifierFactory;
 
         public
             static
             Func<IServiceProvider, IServiceStarter>
-            ExFactory;
+            ServiceStarterFactory;
 
         public
             static
             Func<IServiceProvider, IJob>
-            PqFactory;
+            JobFactory;
 
         public
             static
             Func<IServiceProvider, IClientFactory>
-            AkFactory;
+            ClientFactoryFactory;
 
         public
             static
             Func<IServiceProvider, DeviceFactory>
-            KuFactory;
+            DeviceFactoryFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceInfoRequestHandler>
-            HmFactory;
+            DeviceInfoRequestHandlerFactory;
 
         public
             static
             Func<IServiceProvider, DiscoveryListenerBase>
-            QfFactory;
+            DiscoveryListenerBaseFactory;
 
         public
             static
             Func<IServiceProvider, IDiscoveryCallback>
-            NoFactory;
+            DiscoveryCallbackFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceDiscovery>
-            JqFactory;
+            DeviceDiscoveryFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceImporter>
-            LfFactory;
+            DeviceImporterFactory;
 
         public
             static
             Func<IServiceProvider, IAccountCodeVerifier>
-            FnFactory;
+            AccountCodeVerifierFactory;
 
         public
             static
             Func<IServiceProvider, IClientRegistry>
-            QaFactory;
+            IClientRegistryFactory;
 
         public
             static
             Func<IServiceProvider, IServiceParamsProvider>
-            LuFactory;
+            ServiceParamsProviderFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceImporter2>
-            OaFactory;
+            DeviceImporter2Factory;
 
         public
             static
             Func<IServiceProvider, IPanelService>
-            CnFactory;
+            PanelServiceFactory;
 
         public
             static
             Func<IServiceProvider, IReconnectHandler>
-            CtFactory;
+            ReconnectHandlerFactory;
 
         public
             static
             Func<IServiceProvider, IStateChangeHandler>
-            FiFactory;
+            StateChangeHandlerFactory;
 
         public
             static
             Func<IServiceProvider, IConnectionReadyHandler>
-            CyFactory;
+            ConnectionReadyHandlerFactory;
 
         public
             static
             Func<IServiceProvider, IFullUploadHandler>
-            FfFactory;
+            FullUploadHandlerFactory;
 
         public
             static
             Func<IServiceProvider, ICcOperationReceiver>
-            QiFactory;
+            CcOperationReceiverFactory;
 
         public
             static
             Func<IServiceProvider, IProcessEventHandler>
-            JkFactory;
+            ProcessEventHandlerFactory;
 
         public
             static
             Func<IServiceProvider, IResetCodeProvider>
-            LxFactory;
+            ResetCodeProviderFactory;
 
         public
             static
             Func<IServiceProvider, ICommandRunner>
-            CqFactory;
+            CommandRunnerFactory;
 
         /// <summary>
-        /// Holds the delegate for ICommandControlStarter, read and filled by the GFactory entry in
+        /// Holds the delegate for ICommandControlStarter, read and filled by the CommandControlStarterFactory entry in
         /// the final stage.
         /// </summary>
         public
             static
             Func<IServiceProvider, ICommandControlStarter>
-            GFactory;
+            CommandControlStarterFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceUnselectHandler>
-            JnFactory;
+            DeviceUnselectHandlerFactory;
 
         public
             static
             Func<IServiceProvider, IDisconnectHandler>
-            FcFactory;
+            DisconnectHandlerFactory;
 
         public
             static
             Func<IServiceProvider, IRequestHandler>
-            JtFactory;
+            RequestHandlerFactory;
 
         public
             static
             Func<IServiceProvider, IOhRequestSender>
-            NxFactory;
+            OhRequestSenderFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceInfoResolver>
-            HjFactory;
+            DeviceInfoResolverFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceCloser>
-            NsFactory;
+            DeviceCloserFactory;
 
         public
             static
             Func<IServiceProvider, IPanelSelector>
-            LjFactory;
+            PanelSelectorFactory;
 
         public
             static
             Func<IServiceProvider, IDeviceAccessVerifier>
-            HgFactory;
+            DeviceAccessVerifierFactory;
 
         public
             static
             Func<IServiceProvider, IServiceControl>
-            QlFactory;
+            ServiceControlFactory;
     }
 }
