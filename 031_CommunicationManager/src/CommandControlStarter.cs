@@ -20,7 +20,7 @@ internal sealed partial class CommandControlStarter : ICommandControlStarter
 	/// The client must be registered. An unknown command-control id does nothing, and every failure
 	/// is logged instead of thrown.
 	/// </summary>
-	void ICommandControlStarter.OnResize(int clientId, int commandControlId)
+	void ICommandControlStarter.StartCommandAndControl(int clientId, int commandControlId)
 	{
 		CommandControlStarter.StartState state = new CommandControlStarter.StartState();
 		state.owner = this;

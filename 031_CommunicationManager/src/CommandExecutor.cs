@@ -19,7 +19,7 @@ internal sealed partial class CommandExecutor : ICommandRunner
 	/// Runs the command on the thread pool and waits at most the timeout, which is 5 seconds. A
 	/// timeout, a fault or a queueing error each yields false rather than an exception.
 	/// </summary>
-	bool ICommandRunner.CheckStatus(int commandId, int arg1, int arg2, object[] args)
+	bool ICommandRunner.ExecuteCommand(int commandId, int arg1, int arg2, object[] args)
 	{
 		CommandExecutor.WorkItemState state = new CommandExecutor.WorkItemState();
 		state.owner = this;

@@ -858,7 +858,7 @@ internal sealed partial class AccountCodeVerifier : IAccountCodeVerifier
         this.deviceFactory = deviceFactory;
     }
 
-    RalroLin.Contract.CommunicationManager.ServiceDeviceInfo IAccountCodeVerifier.FindDevice(int requestingClientIdentifier, int deviceIdentifier, System.Uri connectionString)
+    RalroLin.Contract.CommunicationManager.ServiceDeviceInfo IAccountCodeVerifier.VerifyAccountCode(int requestingClientIdentifier, int deviceIdentifier, System.Uri connectionString)
     {
         System.Exception @throw;
         try

@@ -48,7 +48,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
     /// <summary>
     /// Never throws; failures are logged and returned as ImportFailure.
     /// </summary>
-    ImportDeviceStatus IDeviceDiscovery.ImportWithParams(int tenantId, int deviceNetworkId, Guid unitId, string parameters, Uri remoteConnection)
+    ImportDeviceStatus IDeviceDiscovery.ImportNewDevice(int tenantId, int deviceNetworkId, Guid unitId, string parameters, Uri remoteConnection)
     {
         try
         {

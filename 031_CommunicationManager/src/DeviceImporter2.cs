@@ -46,7 +46,7 @@ internal sealed class DeviceImporter2 : IDeviceImporter
     /// <summary>
     /// Never throws; every failure is logged and returned as ImportFailure.
     /// </summary>
-    ImportDeviceStatus IDeviceImporter.ImportFromUri(int tenantId, int deviceNetworkId, Guid pluginType, Guid unitId, string parameters, Uri remoteConnection)
+    ImportDeviceStatus IDeviceImporter.AssignDevice(int tenantId, int deviceNetworkId, Guid pluginType, Guid unitId, string parameters, Uri remoteConnection)
     {
         try
         {

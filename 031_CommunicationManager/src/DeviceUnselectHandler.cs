@@ -22,7 +22,7 @@ sealed class DeviceUnselectHandler : IDeviceUnselectHandler
 		_selections = selections;
 	}
 
-	void IDeviceUnselectHandler.SetPair(int userId, int deviceId)
+	void IDeviceUnselectHandler.DeviceUnselected(int userId, int deviceId)
 	{
 		try
 		{

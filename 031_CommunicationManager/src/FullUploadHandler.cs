@@ -9,7 +9,7 @@ internal sealed partial class FullUploadHandler : IFullUploadHandler {
         ServiceLog = serviceLog;
         Channel = channel;
     }
-    bool IFullUploadHandler.IsPairValid(int clientId, int crit8DeviceId) {
+    bool IFullUploadHandler.ExecuteFullUpload(int clientId, int crit8DeviceId) {
         FullUploadContext context = new FullUploadContext();
         context.owner = this;
         try {

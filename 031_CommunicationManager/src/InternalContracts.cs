@@ -26,17 +26,17 @@ internal interface IBlockTransform
 
 internal interface ICommandControlStarter
 {
-    void OnResize(int width, int height);
+    void StartCommandAndControl(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IConnectionReadyHandler
 {
-    void MoveTo(int x, int y);
+    void StopCommandAndControl(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IAccountCodeVerifier
 {
-    ServiceDeviceInfo FindDevice(int clientIdentifier, int deviceIdentifier, Uri connectionString);
+    ServiceDeviceInfo VerifyAccountCode(int clientIdentifier, int deviceIdentifier, Uri connectionString);
 }
 
 internal interface IDebugSettings
@@ -686,17 +686,17 @@ internal interface IServiceStarter
 
 internal interface IProcessEventHandler
 {
-    void SetRange(int clientIdentifier, int deviceIdentifier);
+    void Cancel(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IDeviceImporter
 {
-    ImportDeviceStatus ImportFromUri(int clientIdentifier, int deviceIdentifier, Guid currentPhysicalIdentifier, Guid oldPhysicalIdentifier, string authorizationParameters, Uri connectionString);
+    ImportDeviceStatus AssignDevice(int clientIdentifier, int deviceIdentifier, Guid currentPhysicalIdentifier, Guid oldPhysicalIdentifier, string authorizationParameters, Uri connectionString);
 }
 
 internal interface IDiscoveryCallback
 {
-    void AssignUri(int clientIdentifier, Guid physicalIdentifier, Uri connectionString);
+    void CancelDiscoverDevice(int clientIdentifier, Guid physicalIdentifier, Uri connectionString);
 }
 
 internal interface IClientRegistry
@@ -730,7 +730,7 @@ internal interface IDeviceAccessVerifier
 
 internal interface IDeviceUnselectHandler
 {
-    void SetPair(int clientIdentifier, int deviceIdentifier);
+    void DeviceUnselected(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IPanelSelector
@@ -750,12 +750,12 @@ internal interface DiscoveryListenerBase
 
 internal interface ICommandRunner
 {
-    bool CheckStatus(int clientIdentifier, int deviceIdentifier, int commandId, object[] args);
+    bool ExecuteCommand(int clientIdentifier, int deviceIdentifier, int commandId, object[] args);
 }
 
 internal interface IFullUploadHandler
 {
-    bool IsPairValid(int clientIdentifier, int deviceIdentifier);
+    bool ExecuteFullUpload(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IDeviceInfoResolver
@@ -769,7 +769,7 @@ internal interface IDeviceDiscovery
     /// Mirrors IPanelConnection.ImportNewDevice, where a device identifier of 0 asks for a new
     /// assignment.
     /// </summary>
-    ImportDeviceStatus ImportWithParams(int clientIdentifier, int deviceIdentifier, Guid pluginIdentifier, string authorizationParameters, Uri connectionString);
+    ImportDeviceStatus ImportNewDevice(int clientIdentifier, int deviceIdentifier, Guid pluginIdentifier, string authorizationParameters, Uri connectionString);
 }
 
 internal interface IServiceParamsProvider
@@ -793,12 +793,12 @@ internal interface ICcOperationReceiver
 
 internal interface IReconnectHandler
 {
-    void SendString(int clientIdentifier, int deviceIdentifier, string text);
+    void ReconnectCommandAndControl(int clientIdentifier, int deviceIdentifier, string text);
 }
 
 internal interface IStateChangeHandler
 {
-    void SendInts(int clientIdentifier, int deviceIdentifier, int value);
+    void RequestDeviceFlags(int clientIdentifier, int deviceIdentifier, int value);
 }
 
 internal interface IDeviceInfoRequestHandler
@@ -808,12 +808,12 @@ internal interface IDeviceInfoRequestHandler
 
 internal interface IRequestHandler
 {
-    void SendContent(int clientIdentifier, int deviceIdentifier, DocumentType documentType, ContentType contentType, object[] args);
+    void RequestReport(int clientIdentifier, int deviceIdentifier, DocumentType documentType, ContentType contentType, object[] args);
 }
 
 internal interface IResetCodeProvider
 {
-    int ComputePair(int first, int second);
+    int RequestEngineerResetCode(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IDeviceImporter2

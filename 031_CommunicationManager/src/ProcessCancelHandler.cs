@@ -21,7 +21,7 @@ sealed class ProcessCancelHandler : IProcessEventHandler
 		_db = db;
 	}
 
-	void IProcessEventHandler.SetRange(int userId, int deviceId)
+	void IProcessEventHandler.Cancel(int userId, int deviceId)
 	{
 		try
 		{

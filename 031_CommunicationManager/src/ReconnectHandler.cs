@@ -19,7 +19,7 @@ internal sealed partial class ReconnectHandler : IReconnectHandler
 	/// Logs the request, then queues the reconnect only when the command-control id maps to a
 	/// device. An unknown id is silently ignored.
 	/// </summary>
-	void IReconnectHandler.SendString(int clientId, int commandControlId, string clientName)
+	void IReconnectHandler.ReconnectCommandAndControl(int clientId, int commandControlId, string clientName)
 	{
 		ReconnectHandler.ReconnectState state = new ReconnectHandler.ReconnectState();
 		state.clientName = clientName;

@@ -30,7 +30,7 @@ internal sealed class RequestForwarder : IRequestHandler
 	/// The request is logged before dispatch. Document types not listed are logged but never
 	/// forwarded. The processor getters run per request, so the current instance is always used.
 	/// </summary>
-	void IRequestHandler.SendContent(int channelId, int requestId, DocumentType documentType, ContentType contentType, object[] args)
+	void IRequestHandler.RequestReport(int channelId, int requestId, DocumentType documentType, ContentType contentType, object[] args)
 	{
 		try
 		{

@@ -21,7 +21,7 @@ sealed class ResetCodeRequest : IResetCodeProvider
 	/// Returns 0 when the device is unknown or the request fails, so 0 cannot be told apart from a
 	/// real code.
 	/// </summary>
-	int IResetCodeProvider.ComputePair(int flagsLoUshort, int deviceId)
+	int IResetCodeProvider.RequestEngineerResetCode(int flagsLoUshort, int deviceId)
 	{
 		try
 		{

@@ -213,7 +213,7 @@ internal sealed class DiscoveryCanceller : IDiscoveryCallback
         this.connections = connections;
     }
 
-    void IDiscoveryCallback.AssignUri(int clientIdentifier, Guid physicalIdentifier, Uri connectionString)
+    void IDiscoveryCallback.CancelDiscoverDevice(int clientIdentifier, Guid physicalIdentifier, Uri connectionString)
     {
         ((ConnectionService)connections).IsDeviceRegistered(physicalIdentifier, null);
     }

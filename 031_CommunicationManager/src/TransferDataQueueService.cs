@@ -9,7 +9,7 @@ internal sealed partial class StateChangeHandler : IStateChangeHandler {
         ServiceLog = serviceLog;
         Channel = channel;
     }
-    void IStateChangeHandler.SendInts(int clientId, int deviceId, int queueIndex) {
+    void IStateChangeHandler.RequestDeviceFlags(int clientId, int deviceId, int queueIndex) {
         StateChangeContext context = new StateChangeContext();
         context.state = queueIndex;
         context.owner = this;
@@ -125,7 +125,7 @@ internal sealed partial class ConnectionReadyHandler : IConnectionReadyHandler {
         ServiceLog = serviceLog;
         Channel = channel;
     }
-    void IConnectionReadyHandler.MoveTo(int clientId, int crit8DeviceId) {
+    void IConnectionReadyHandler.StopCommandAndControl(int clientId, int crit8DeviceId) {
         ConnectionReadyContext context = new ConnectionReadyContext();
         context.owner = this;
         try {

@@ -121,32 +121,32 @@ namespace CommunicationManager
 
         public bool ExecuteFullUpload(int clientIdentifier, int deviceIdentifier)
         {
-            return Call(() => services.Resolve<IFullUploadHandler>().IsPairValid(clientIdentifier, deviceIdentifier));
+            return Call(() => services.Resolve<IFullUploadHandler>().ExecuteFullUpload(clientIdentifier, deviceIdentifier));
         }
 
         public bool ExecuteCommand(int clientIdentifier, int deviceIdentifier, int commandId, params object[] args)
         {
-            return Call(() => services.Resolve<ICommandRunner>().CheckStatus(clientIdentifier, deviceIdentifier, commandId, args));
+            return Call(() => services.Resolve<ICommandRunner>().ExecuteCommand(clientIdentifier, deviceIdentifier, commandId, args));
         }
 
         public void StartCommandAndControl(int clientIdentifier, int deviceIdentifier)
         {
-            Call(() => services.Resolve<ICommandControlStarter>().OnResize(clientIdentifier, deviceIdentifier));
+            Call(() => services.Resolve<ICommandControlStarter>().StartCommandAndControl(clientIdentifier, deviceIdentifier));
         }
 
         public void StopCommandAndControl(int clientIdentifier, int deviceIdentifier)
         {
-            Call(() => services.Resolve<IConnectionReadyHandler>().MoveTo(clientIdentifier, deviceIdentifier));
+            Call(() => services.Resolve<IConnectionReadyHandler>().StopCommandAndControl(clientIdentifier, deviceIdentifier));
         }
 
         public void ReconnectCommandAndControl(int clientIdentifier, int deviceIdentifier, string login)
         {
-            Call(() => services.Resolve<IReconnectHandler>().SendString(clientIdentifier, deviceIdentifier, login));
+            Call(() => services.Resolve<IReconnectHandler>().ReconnectCommandAndControl(clientIdentifier, deviceIdentifier, login));
         }
 
         public ServiceDeviceInfo VerifyAccountCode(int clientIdentifier, int deviceIdentifier, Uri connectionString)
         {
-            return Call(() => services.Resolve<IAccountCodeVerifier>().FindDevice(clientIdentifier, deviceIdentifier, connectionString));
+            return Call(() => services.Resolve<IAccountCodeVerifier>().VerifyAccountCode(clientIdentifier, deviceIdentifier, connectionString));
         }
 
         public bool ConnectToDevice(int clientIdentifier, ServiceDeviceInfo info, UdAccVerificationAction action)
@@ -161,7 +161,7 @@ namespace CommunicationManager
 
         public void Cancel(int clientIdentifier, int deviceIdentifier)
         {
-            Call(() => services.Resolve<IProcessEventHandler>().SetRange(clientIdentifier, deviceIdentifier));
+            Call(() => services.Resolve<IProcessEventHandler>().Cancel(clientIdentifier, deviceIdentifier));
         }
 
         public void DeviceSelected(int clientIdentifier, int deviceIdentifier, AccessType accessType, params object[] args)
@@ -171,7 +171,7 @@ namespace CommunicationManager
 
         public void DeviceUnselected(int clientIdentifier, int deviceIdentifier)
         {
-            Call(() => services.Resolve<IDeviceUnselectHandler>().SetPair(clientIdentifier, deviceIdentifier));
+            Call(() => services.Resolve<IDeviceUnselectHandler>().DeviceUnselected(clientIdentifier, deviceIdentifier));
         }
 
         public void ClientRegister(int clientIdentifier, ClientType clientType, string connectionString, string databaseUid)
@@ -216,17 +216,17 @@ namespace CommunicationManager
 
         public void CancelDiscoverDevice(int clientIdentifier, Guid deviceIdentifier, Uri connectionString)
         {
-            Call(() => services.Resolve<IDiscoveryCallback>().AssignUri(clientIdentifier, deviceIdentifier, connectionString));
+            Call(() => services.Resolve<IDiscoveryCallback>().CancelDiscoverDevice(clientIdentifier, deviceIdentifier, connectionString));
         }
 
         public ImportDeviceStatus ImportNewDevice(int clientIdentifier, int deviceIdentifier, Guid pluginIdentifier, string authorizationParameters, Uri connectionString)
         {
-            return Call(() => services.Resolve<IDeviceDiscovery>().ImportWithParams(clientIdentifier, deviceIdentifier, pluginIdentifier, authorizationParameters, connectionString));
+            return Call(() => services.Resolve<IDeviceDiscovery>().ImportNewDevice(clientIdentifier, deviceIdentifier, pluginIdentifier, authorizationParameters, connectionString));
         }
 
         public ImportDeviceStatus AssignDevice(int clientIdentifier, int deviceIdentifier, Guid currentPhysicalIdentifier, Guid oldPhysicalIdentifier, string authorizationParameters, Uri connectionString)
         {
-            return Call(() => services.Resolve<IDeviceImporter>().ImportFromUri(clientIdentifier, deviceIdentifier, currentPhysicalIdentifier, oldPhysicalIdentifier, authorizationParameters, connectionString));
+            return Call(() => services.Resolve<IDeviceImporter>().AssignDevice(clientIdentifier, deviceIdentifier, currentPhysicalIdentifier, oldPhysicalIdentifier, authorizationParameters, connectionString));
         }
 
         public ImportDeviceStatus ResolveDevice(int clientIdentifier, ServiceDeviceInfo deviceInfo, UdAccVerificationAction action)
@@ -241,17 +241,17 @@ namespace CommunicationManager
 
         public void RequestDeviceFlags(int clientIdentifier, int deviceIdentifier, int deviceType)
         {
-            Call(() => services.Resolve<IStateChangeHandler>().SendInts(clientIdentifier, deviceIdentifier, deviceType));
+            Call(() => services.Resolve<IStateChangeHandler>().RequestDeviceFlags(clientIdentifier, deviceIdentifier, deviceType));
         }
 
         public int RequestEngineerResetCode(int clientIdentifier, int deviceIdentifier)
         {
-            return Call(() => services.Resolve<IResetCodeProvider>().ComputePair(clientIdentifier, deviceIdentifier));
+            return Call(() => services.Resolve<IResetCodeProvider>().RequestEngineerResetCode(clientIdentifier, deviceIdentifier));
         }
 
         public void RequestReport(int clientIdentifier, int deviceIdentifier, DocumentType documentType, ContentType contentType, params object[] args)
         {
-            Call(() => services.Resolve<IRequestHandler>().SendContent(clientIdentifier, deviceIdentifier, documentType, contentType, args));
+            Call(() => services.Resolve<IRequestHandler>().RequestReport(clientIdentifier, deviceIdentifier, documentType, contentType, args));
         }
 
         public ModemStatus[] GetModemStatus()
