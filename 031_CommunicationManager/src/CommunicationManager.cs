@@ -24,7 +24,7 @@ internal sealed class Sha1Hasher
     {
         // The staging buffer holds a single 32-bit word, not a 64-byte block. Bytes are packed
         // four at a time into words[], and ProcessWords compresses once 16 words are gathered.
-        buffer = new byte[(int)0x4];
+        buffer = new byte[0x4];
         Reset();
     }
     
@@ -130,7 +130,7 @@ internal sealed class Sha1Hasher
     public void ProcessBlock(byte[] input, int offset)
     {
         words[wordOffset] = ReadUInt32(input, offset);
-        if (++wordOffset == (int)0x10)
+        if (++wordOffset == 0x10)
             ProcessWords();
 
     }
