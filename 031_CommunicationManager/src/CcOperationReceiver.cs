@@ -10,9 +10,9 @@ internal sealed partial class CcOperationReceiver : ICcOperationReceiver
 	private readonly ActivityLog _activityLog;
 	private readonly IUdFailureLog _failureLog;
 	private readonly ILog _log;
-	private readonly DeviceRegistry2 _devices;
+	private readonly DeviceHandleRegistry _devices;
 
-	internal CcOperationReceiver(ActivityLog activityLog, IUdFailureLog failureLog, ILog log, DeviceRegistry2 devices)
+	internal CcOperationReceiver(ActivityLog activityLog, IUdFailureLog failureLog, ILog log, DeviceHandleRegistry devices)
 	{
 		_activityLog = activityLog;
 		_failureLog = failureLog;

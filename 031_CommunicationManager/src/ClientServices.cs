@@ -11,9 +11,9 @@ using UdPluginApi.Utilities;
 /// </summary>
 internal sealed class ClientTable : ClientRegistry
 {
-    private readonly ConcurrentDictionary<int, ClientSession2> clients = new ConcurrentDictionary<int, ClientSession2>();
+    private readonly ConcurrentDictionary<int, IClientSession> clients = new ConcurrentDictionary<int, IClientSession>();
 
-    IEnumerable<ClientSession2> ClientRegistry.GetClients()
+    IEnumerable<IClientSession> ClientRegistry.GetClients()
     {
         return clients.Values.ToList();
     }
@@ -28,17 +28,17 @@ internal sealed class ClientTable : ClientRegistry
         return clients.ContainsKey(clientIdentifier);
     }
 
-    bool ClientRegistry.TryGetClient(int clientIdentifier, out ClientSession2 client)
+    bool ClientRegistry.TryGetClient(int clientIdentifier, out IClientSession client)
     {
         return clients.TryGetValue(clientIdentifier, out client);
     }
 
-    void ClientRegistry.AddClient(int clientIdentifier, ClientSession2 client)
+    void ClientRegistry.AddClient(int clientIdentifier, IClientSession client)
     {
         clients.TryAdd(clientIdentifier, client);
     }
 
-    void ClientRegistry.ReplaceClient(int clientIdentifier, ClientSession2 client)
+    void ClientRegistry.ReplaceClient(int clientIdentifier, IClientSession client)
     {
         clients[clientIdentifier] = client;
     }
@@ -55,7 +55,7 @@ internal sealed class ClientTable : ClientRegistry
 
     bool ClientRegistry.IsRegistered(int clientIdentifier, ClientType clientType)
     {
-        if (!clients.TryGetValue(clientIdentifier, out ClientSession2 client))
+        if (!clients.TryGetValue(clientIdentifier, out IClientSession client))
         {
             return false;
         }
@@ -88,7 +88,7 @@ internal sealed class ClientFactory : IClientFactory
         this.applicationSession = applicationSession;
     }
 
-    ClientSession2 IClientFactory.RegisterClient(int clientIdentifier, IPanelConnectionCallback callback, ClientType clientType)
+    IClientSession IClientFactory.RegisterClient(int clientIdentifier, IPanelConnectionCallback callback, ClientType clientType)
     {
         return new ClientSession(clientIdentifier, new DeviceEventForwarder(failureLog, applicationSession.SessionIdentifier, clientIdentifier, callback), clientType);
     }

@@ -5,10 +5,10 @@ using UdPluginApi.Utilities;
 using RalroLin.Contract.CommunicationManager;
 
 /// <summary>
-/// Per-client session state exposed only through explicit ClientSession2 members; id and callbacks
+/// Per-client session state exposed only through explicit IClientSession members; id and callbacks
 /// are fixed, while kind and name can change.
 /// </summary>
-internal sealed class ClientSession : ClientSession2
+internal sealed class ClientSession : IClientSession
 {
     private readonly int clientId;
     private readonly IDeviceEventSink callbacks;
@@ -27,28 +27,28 @@ internal sealed class ClientSession : ClientSession2
         this.clientKind = clientKind;
     }
 
-    int ClientSession2.ClientId() =>
+    int IClientSession.ClientId() =>
             clientId;
 
-    ClientType ClientSession2.ClientKind() =>
+    ClientType IClientSession.ClientKind() =>
             clientKind;
 
     /// <summary>
     /// Returns the value given to SetClientName, or null before it is called.
     /// </summary>
-    string ClientSession2.ConnectionString() =>
+    string IClientSession.ConnectionString() =>
             clientName;
 
-    void ClientSession2.SetClientName(string value) =>
+    void IClientSession.SetClientName(string value) =>
             clientName = value;
 
-    IDeviceEventSink ClientSession2.GetCallbacks() =>
+    IDeviceEventSink IClientSession.GetCallbacks() =>
             callbacks;
 
-    IDeviceAccessList ClientSession2.GetAccess() =>
+    IDeviceAccessList IClientSession.GetAccess() =>
             access;
 
-    void ClientSession2.SetClientKind(ClientType value) =>
+    void IClientSession.SetClientKind(ClientType value) =>
             clientKind = value;
 }
 

@@ -10,13 +10,13 @@ internal sealed class ClientShutdownJob : IJob {
     private readonly IApplicationSession applicationSession;
     private readonly IUdFailureLog failureLog;
     private readonly ClientRegistry clientRegistry;
-    private readonly DeviceRegistry2 deviceRegistry;
+    private readonly DeviceHandleRegistry deviceRegistry;
     private readonly ConnectionReleaser connectionReleaser;
     private readonly ClientDeviceRemover deviceRemover;
     private readonly DeviceCache deviceCache;
     private readonly ActivityLog activityLog;
 
-    internal ClientShutdownJob (DeviceCache deviceCache, ActivityLog activityLog, IApplicationSession applicationSession, IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceRegistry2 deviceRegistry, ConnectionReleaser connectionReleaser, ClientDeviceRemover deviceRemover) {
+    internal ClientShutdownJob (DeviceCache deviceCache, ActivityLog activityLog, IApplicationSession applicationSession, IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceHandleRegistry deviceRegistry, ConnectionReleaser connectionReleaser, ClientDeviceRemover deviceRemover) {
         this.deviceCache = deviceCache;
         this.activityLog = activityLog;
         this.applicationSession = applicationSession;
@@ -46,14 +46,14 @@ internal sealed class ClientShutdownJob : IJob {
     }
 
     private void ReleaseAllClients () {
-        foreach ( ClientSession2 client in clientRegistry.GetClients () ) {
+        foreach ( IClientSession client in clientRegistry.GetClients () ) {
             ReleaseClient (client.ClientId ());
         }
     }
 
     private void ReleaseClient (int clientId) {
         // A client already gone from the registry is skipped.
-        if ( clientRegistry.TryGetClient (clientId, out ClientSession2 session) ) {
+        if ( clientRegistry.TryGetClient (clientId, out IClientSession session) ) {
             foreach ( int deviceId in session.GetAccess ().GetDeviceIds () ) {
                 try {
                     ReleaseDevice (deviceId);

@@ -7,7 +7,7 @@ using UdPluginApi.Utilities;
 
 internal sealed partial class CommandControlStarter : ICommandControlStarter
 {
-	internal CommandControlStarter(ActivityLog activityLog, IUdFailureLog failureLog, ILog log, ClientRegistry clientRegistry, DeviceRegistry2 devices)
+	internal CommandControlStarter(ActivityLog activityLog, IUdFailureLog failureLog, ILog log, ClientRegistry clientRegistry, DeviceHandleRegistry devices)
 	{
 		this.activityLog = activityLog;
 		this.failureLog = failureLog;
@@ -58,7 +58,7 @@ internal sealed partial class CommandControlStarter : ICommandControlStarter
 
 	private readonly ClientRegistry clientRegistry;
 
-	private readonly DeviceRegistry2 devices;
+	private readonly DeviceHandleRegistry devices;
 
 	private sealed partial class StartState
 	{

@@ -7,7 +7,7 @@ using UdPluginApi.Utilities;
 
 internal sealed partial class CommandExecutor : ICommandRunner
 {
-	internal CommandExecutor(ActivityLog activityLog, IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceRegistry2 devices)
+	internal CommandExecutor(ActivityLog activityLog, IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceHandleRegistry devices)
 	{
 		this.activityLog = activityLog;
 		this.failureLog = failureLog;
@@ -82,7 +82,7 @@ internal sealed partial class CommandExecutor : ICommandRunner
 
 	private readonly ClientRegistry clientRegistry;
 
-	private readonly DeviceRegistry2 devices;
+	private readonly DeviceHandleRegistry devices;
 
 	private sealed partial class WorkItemState
 	{

@@ -611,10 +611,10 @@ internal sealed class ImportDeviceHandler : IDeviceImporter2
 	
 	private readonly ILog logs;
 	
-	private readonly DeviceRegistry2 service;
+	private readonly DeviceHandleRegistry service;
 	private readonly DeviceStateStore repository;
 
-	internal ImportDeviceHandler( ActivityLog a, IUdFailureLog l, ILog profileLog, DeviceRegistry2 s, DeviceStateStore r )
+	internal ImportDeviceHandler( ActivityLog a, IUdFailureLog l, ILog profileLog, DeviceHandleRegistry s, DeviceStateStore r )
 	{
 		this.activity = a;
 		this.log = l;

@@ -647,11 +647,11 @@ internal sealed class DeviceConnectionHandler : IDeviceInfoRequestHandler
     
     private readonly ClientRegistry clientRegistry;
     
-    private readonly DeviceRegistry2 deviceRegistry;
+    private readonly DeviceHandleRegistry deviceRegistry;
     
     private readonly IDeviceInfoStore deviceStore;
         
-    internal DeviceConnectionHandler(UdPluginApi.Utilities.IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceRegistry2 deviceRegistry, IDeviceInfoStore deviceStore)
+    internal DeviceConnectionHandler(UdPluginApi.Utilities.IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceHandleRegistry deviceRegistry, IDeviceInfoStore deviceStore)
     {
         this.failureLog = failureLog;
         this.clientRegistry = clientRegistry;
@@ -663,7 +663,7 @@ internal sealed class DeviceConnectionHandler : IDeviceInfoRequestHandler
     {
         try
         {
-            ClientSession2 session;
+            IClientSession session;
             if (!clientRegistry.TryGetClient(clientIdentifier, out session))
             {
                 return;

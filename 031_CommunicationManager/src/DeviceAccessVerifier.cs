@@ -4,12 +4,12 @@ internal sealed partial class DeviceAccessVerifier : IDeviceAccessVerifier {
     private readonly RalroLin.Api.ILog ServiceLog;
     private readonly ClientRegistry ConfigService;
     private readonly ConnectionReleaser DC;
-    private readonly DeviceRegistry2 Channel;
+    private readonly DeviceHandleRegistry Channel;
     private readonly DeviceEventDispatcher Logger;
     private readonly IDeviceVerificationHandler UtmProtocol;
     private readonly IDeviceStateNotifier PingClient;
     private readonly DeviceFactory TransactionService;
-    internal DeviceAccessVerifier(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, ClientRegistry configService, ConnectionReleaser dc, DeviceRegistry2 channel, DeviceEventDispatcher logger, IDeviceVerificationHandler utmProtocol, IDeviceStateNotifier pingClient, DeviceFactory transactionService) {
+    internal DeviceAccessVerifier(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, ClientRegistry configService, ConnectionReleaser dc, DeviceHandleRegistry channel, DeviceEventDispatcher logger, IDeviceVerificationHandler utmProtocol, IDeviceStateNotifier pingClient, DeviceFactory transactionService) {
         ErrorLog = errorLog;
         this.ufLog = ufLog;
         ServiceLog = serviceLog;

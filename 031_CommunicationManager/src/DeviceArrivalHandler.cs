@@ -26,7 +26,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
     
     private readonly System.Func<System.Data.IDbConnection> createConnection;
     
-    private readonly DeviceRegistry2 deviceRegistry;
+    private readonly DeviceHandleRegistry deviceRegistry;
     
     private readonly ClientRegistry clientRegistry;
     
@@ -37,7 +37,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
     private readonly DeviceFactory deviceFactory;
     
     
-    internal DeviceArrivalHandler(ActivityLog activityLog, ILog log, IUdEnvironmentInfo environmentInfo, IApplicationSession applicationSession, IUdDbConnectionFactory connectionFactory, DeviceRegistry2 deviceRegistry, ClientRegistry clientRegistry, ConnectionReleaser connectionReleaser, ClientMonitor clientMonitor, DeviceFactory deviceFactory)
+    internal DeviceArrivalHandler(ActivityLog activityLog, ILog log, IUdEnvironmentInfo environmentInfo, IApplicationSession applicationSession, IUdDbConnectionFactory connectionFactory, DeviceHandleRegistry deviceRegistry, ClientRegistry clientRegistry, ConnectionReleaser connectionReleaser, ClientMonitor clientMonitor, DeviceFactory deviceFactory)
     {
         this.activityLog = activityLog;
         this.log = log;
@@ -103,7 +103,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
         {
             ConnectionHandle knownDevice = deviceFactory.FindDevice(deviceId);
             bool assigned = false;
-            foreach (ClientSession2 client in clientRegistry.GetClients())
+            foreach (IClientSession client in clientRegistry.GetClients())
             {
                 // No early exit, so every client is checked; the result only depends on whether
                 // any client holds the device.
@@ -210,7 +210,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                 if (context.Request.SourceNumber == 0)
                 {
                     bool delivered = false;
-                    foreach (ClientSession2 client in clientRegistry.GetClients())
+                    foreach (IClientSession client in clientRegistry.GetClients())
                     {
                         // Case-insensitive match through ToUpper. Every matching client is called
                         // back, not just the first one.
@@ -239,7 +239,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                     {
                         return;
                     }
-                    foreach (ClientSession2 client in clientRegistry.GetClients())
+                    foreach (IClientSession client in clientRegistry.GetClients())
                     {
                         // Only the first client with Full access is notified.
                         if (client.GetAccess().HasAccess(deviceId, AccessType.FullAccess))
@@ -258,7 +258,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                         {
                             // The predicate delegate is created on first use and cached in a
                             // static field for later calls.
-                            ClientSession2 fallbackClient = System.Linq.Enumerable.FirstOrDefault<ClientSession2>(clientRegistry.GetClients(), ClientPredicateCache.CachedPredicate ?? (ClientPredicateCache.CachedPredicate = new System.Func<ClientSession2, bool>(ClientPredicateCache.Instance.IsFallbackClient)));
+                            IClientSession fallbackClient = System.Linq.Enumerable.FirstOrDefault<IClientSession>(clientRegistry.GetClients(), ClientPredicateCache.CachedPredicate ?? (ClientPredicateCache.CachedPredicate = new System.Func<IClientSession, bool>(ClientPredicateCache.Instance.IsFallbackClient)));
                             if (fallbackClient != null)
                             {
                                 activityLog.LogEvent(LogCategory.Callback, StringLookup.GetString(282923274), new object[] {
@@ -273,7 +273,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
                             }
                         }
                     }
-                    foreach (ClientSession2 client in clientRegistry.GetClients())
+                    foreach (IClientSession client in clientRegistry.GetClients())
                     {
                         if (client.ClientKind() == ClientType.Scheduler)
                         {
@@ -336,7 +336,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
         ConnectionHandle handle;
         if (deviceRegistry.TryGetDevice(deviceId, out handle))
         {
-            foreach (ClientSession2 client in clientRegistry.GetClients())
+            foreach (IClientSession client in clientRegistry.GetClients())
             {
                 if (client.GetAccess().HasAccess(deviceId, AccessType.FullAccess))
                 {
@@ -358,7 +358,7 @@ internal sealed partial class DeviceArrivalHandler : EventPublisher
         /// <summary>
         /// Lazily filled by HandleDevice and shared across all handler instances.
         /// </summary>
-        public static System.Func<ClientSession2, bool> CachedPredicate;
+        public static System.Func<IClientSession, bool> CachedPredicate;
         
         public static readonly ClientPredicateCache Instance = new ClientPredicateCache();
         

@@ -72,7 +72,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		var context = new ConnectionStateContext();
 		context.Args = e;
 		bool handled = false;
-		foreach( ClientSession2 client in this.clients.GetClients() ) {
+		foreach( IClientSession client in this.clients.GetClients() ) {
 			if( client.ClientKind() == ClientType.Monitor ) {
 				this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0043\u006f\u006e\u006e\u0065\u0063\u0074\u0069\u006f\u006e\u0053\u0074\u0061\u0074\u0065\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u0043\u006c\u0069\u0065\u006e\u0074\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { client.ClientId( ) , context.Args } );
 				client.GetCallbacks().Notify( context.Args );
@@ -88,7 +88,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		// through to custom applications.
 		if( handled )
 			return;
-		foreach( ClientSession2 other in this.clients.GetClients() )
+		foreach( IClientSession other in this.clients.GetClients() )
 			if( other.ClientKind() == ClientType.Scheduler ) {
 				this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0043\u006f\u006e\u006e\u0065\u0063\u0074\u0069\u006f\u006e\u0053\u0074\u0061\u0074\u0065\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u0043\u006c\u0069\u0065\u006e\u0074\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , context.Args } );
 				// The forwarding delegate is built once on the first custom application and then
@@ -116,14 +116,14 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 			WaitCallback callback;
 			// The client list is copied once so both passes see the same clients even if the
 			// registry changes in between.
-			var list = new List<ClientSession2>( this.clients.GetClients() );
+			var list = new List<IClientSession>( this.clients.GetClients() );
 			// The gate is taken before any work is queued, so a worker cannot pulse before this
 			// thread is waiting on it.
 			lock( work.Gate ) {
 				// This counts the viewing clients queued. The loop below waits until that many
 				// workers have finished.
 				int maxThreadedClientsToCompleteBeforeStarting = 0;
-				foreach( ClientSession2 item in list ) {
+				foreach( IClientSession item in list ) {
 					if( item.ClientKind() == ClientType.Monitor ) {
 						if( work.Context.DeviceCallback == null ) {
 							work.Context.DeviceCallback = callback = new WaitCallback( work.Context.ForwardToDevice );
@@ -148,7 +148,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 			}
 			// This runs only when every viewing client finished and none accepted, for example 3
 			// queued, 3 completed, 0 accepted.
-			foreach( ClientSession2 client in list ) {
+			foreach( IClientSession client in list ) {
 				if (client.ClientKind() == ClientType.Scheduler) {
 					if( work.Context.ClientCallback == null ) {
 						work.Context.ClientCallback = callback = new WaitCallback( work.Context.ForwardToClient );
@@ -171,7 +171,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 	/// </summary>
 	private void OnFile( object sender , EventUdFileParameters e ) {
 		bool logged = false;
-		foreach( ClientSession2 client in this.clients.GetClients() ) {
+		foreach( IClientSession client in this.clients.GetClients() ) {
 			if( client.GetAccess().HasAccess( e.DeviceIdentifier , AccessType.ReadAccess ) ) {
 				this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0046\u0069\u006c\u0065\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { client.ClientId( ) , e } );
 				try {
@@ -193,7 +193,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 				}
 			}
 		}
-		foreach( ClientSession2 other in this.clients.GetClients() )
+		foreach( IClientSession other in this.clients.GetClients() )
 			if( other.ClientKind() == ClientType.Scheduler ) {
 				this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0046\u0069\u006c\u0065\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , e } );
 				try {
@@ -222,14 +222,14 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		context.Args = e;
 		context.Owner = this;
 		try {
-			foreach( ClientSession2 client in this.clients.GetClients() ) {
+			foreach( IClientSession client in this.clients.GetClients() ) {
 				if( client.GetAccess().HasAccess( context.Args.DeviceIdentifier , AccessType.ReadAccess ) ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0046\u006c\u0061\u0067\u0073\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { client.ClientId( ) , context.Args } );
 					if( client.GetCallbacks().Notify( context.Args ) )
 						return;
 				}
 			}
-			foreach( ClientSession2 other in this.clients.GetClients() )
+			foreach( IClientSession other in this.clients.GetClients() )
 				if( other.ClientKind() == ClientType.Scheduler ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0046\u006c\u0061\u0067\u0073\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , context.Args } );
 					ThreadPool.QueueUserWorkItem( context.ForwardCallback ?? (
@@ -251,14 +251,14 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		context.Args = e;
 		context.Owner = this;
 		try {
-			foreach( ClientSession2 client in this.clients.GetClients() ) {
+			foreach( IClientSession client in this.clients.GetClients() ) {
 				if( client.GetAccess().HasDevice( context.Args.DeviceIdentifier ) ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0054\u0069\u006d\u0065\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { client.ClientId( ) , context.Args } );
 					if( client.GetCallbacks().Notify( context.Args ) )
 						return;
 				}
 			}
-			foreach( ClientSession2 other in this.clients.GetClients() )
+			foreach( IClientSession other in this.clients.GetClients() )
 				if( other.ClientKind() == ClientType.Scheduler ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0054\u0069\u006d\u0065\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , context.Args } );
 					ThreadPool.QueueUserWorkItem( context.ForwardCallback ?? (
@@ -280,14 +280,14 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		context.Args = e;
 		context.Owner = this;
 		try {
-			foreach( ClientSession2 client in this.clients.GetClients() ) {
+			foreach( IClientSession client in this.clients.GetClients() ) {
 				if( client.GetAccess().HasDevice( context.Args.DeviceIdentifier ) ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u004c\u0069\u0076\u0065\u004c\u006f\u0067\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { client.ClientId( ) , context.Args } );
 					if( client.GetCallbacks().Notify( context.Args ) )
 						return;
 				}
 			}
-			foreach( ClientSession2 other in this.clients.GetClients() )
+			foreach( IClientSession other in this.clients.GetClients() )
 				if( other.ClientKind() == ClientType.Scheduler ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u004c\u0069\u0076\u0065\u004c\u006f\u0067\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , context.Args } );
 					ThreadPool.QueueUserWorkItem( context.ForwardCallback ?? (
@@ -309,11 +309,11 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		context.Args = e;
 		context.Owner = this;
 		try {
-			foreach( ClientSession2 client in this.clients.GetClients() )
+			foreach( IClientSession client in this.clients.GetClients() )
 				if( client.GetAccess().HasDevice( context.Args.DeviceIdentifier ) && client.GetCallbacks().Notify( context.Args ) )
 					return;
 
-			foreach( ClientSession2 other in this.clients.GetClients() )
+			foreach( IClientSession other in this.clients.GetClients() )
 				if( other.ClientKind() == ClientType.Scheduler )
 					ThreadPool.QueueUserWorkItem( context.ForwardCallback ?? (
 					context.ForwardCallback = new WaitCallback( context.Forward ) ) , other );
@@ -332,14 +332,14 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		context.Args = e;
 		context.Owner = this;
 		try {
-			foreach( ClientSession2 client in this.clients.GetClients() ) {
+			foreach( IClientSession client in this.clients.GetClients() ) {
 				if( client.GetAccess().HasDevice( context.Args.DeviceIdentifier ) ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0055\u0073\u0065\u0072\u0049\u0043\u006f\u006e\u0072\u006f\u006c\u0056\u0069\u0065\u0077\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { client.ClientId( ) , context.Args } );
 					if( client.GetCallbacks().Notify( context.Args ) )
 						return;
 				}
 			}
-			foreach( ClientSession2 other in this.clients.GetClients() )
+			foreach( IClientSession other in this.clients.GetClients() )
 				if( other.ClientKind() == ClientType.Scheduler ) {
 					this.activityLog.LogEvent( LogCategory.Callback , "\u004f\u006e\u0043\u006f\u006e\u006e\u0065\u0063\u0074\u0069\u006f\u006e\u0053\u0074\u0061\u0074\u0065\u0043\u0068\u0061\u006e\u0067\u0065\u0064\u0043\u006c\u0069\u0065\u006e\u0074\u003d\u007b\u0030\u007d\u002c\u0050\u0061\u0072\u0061\u006d\u0065\u0074\u0065\u0072\u0044\u0061\u0074\u0061\u003d\u007b\u0031\u007d" , new object[] { other.ClientId( ) , context.Args } );
 					ThreadPool.QueueUserWorkItem( context.ForwardCallback ?? (
@@ -377,7 +377,7 @@ internal sealed partial class DeviceEventRouter : DeviceEventDispatcher {
 		/// </summary>
 		internal void ProcessClient( object state ) {
 			try {
-				if( ( ( ClientSession2 )state ).GetCallbacks().Notify( Context.Args ) )
+				if( ( ( IClientSession )state ).GetCallbacks().Notify( Context.Args ) )
 					Interlocked.Increment( ref AcceptedCount );
 			}
 			catch( Exception exception ) {

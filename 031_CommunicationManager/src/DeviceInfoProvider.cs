@@ -12,9 +12,9 @@ internal sealed class DeviceInfoProvider : IDeviceInfoStore {
 	private readonly IRunningPlugins runningPlugins;
 	private readonly Func<IDbConnection> connectionFactory;
 
-	private readonly DeviceRegistry2 devices;
+	private readonly DeviceHandleRegistry devices;
 	internal DeviceInfoProvider( IApplicationSession session , IRunningPlugins runningPlugins ,
-	 IUdDbConnectionFactory factory , DeviceRegistry2 devices ) {
+	 IUdDbConnectionFactory factory , DeviceHandleRegistry devices ) {
 		this.session = session;
 		this.runningPlugins = runningPlugins;
 		this.connectionFactory = new Func<IDbConnection>( factory.CreateConnection );

@@ -36,7 +36,7 @@ internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
 		// The filter delegate is created once and kept in a static field, so later calls reuse it;
 		// the client list is copied before the loop, so changes to the registry during
 		// notification do not affect it.
-		foreach (var client in clientRegistry.GetClients().Where(FilterCache.cachedFilter ?? (FilterCache.cachedFilter = new Func<ClientSession2, bool>(FilterCache.Instance.Matches))).ToList())
+		foreach (var client in clientRegistry.GetClients().Where(FilterCache.cachedFilter ?? (FilterCache.cachedFilter = new Func<IClientSession, bool>(FilterCache.Instance.Matches))).ToList())
 		{
 			// Device info is looked up again for every client; if it is null, that client is
 			// skipped and no event is logged for it.
@@ -65,7 +65,7 @@ internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
 	[Serializable]
 	private sealed partial class FilterCache
 	{
-		public static Func<ClientSession2, bool> cachedFilter;
+		public static Func<IClientSession, bool> cachedFilter;
 
 		public static readonly FilterCache Instance = new FilterCache();
 	}

@@ -25,7 +25,7 @@ internal sealed partial class DeviceNotificationWindow
         }
     }
 
-    private sealed partial class DeviceEntry2
+    private sealed partial class PresentDeviceProbe
     {
         /// <summary>
         /// A device found when the window enumerates the present ones is probed like an arrival.

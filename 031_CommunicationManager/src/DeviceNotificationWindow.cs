@@ -121,7 +121,7 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
             int index = 0;
             while (true)
             {
-                DeviceEntry2 entry = new DeviceEntry2();
+                PresentDeviceProbe entry = new PresentDeviceProbe();
                 entry.watcher = this;
                 entry.createdTick = Environment.TickCount;
                 NativeMethods.SP_DEVICE_INTERFACE_DATA interfaceData = default(NativeMethods.SP_DEVICE_INTERFACE_DATA);
@@ -549,7 +549,7 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
             private IOException writeError;
         }
     }
-    private sealed partial class DeviceEntry2
+    private sealed partial class PresentDeviceProbe
     {
         public int createdTick;
         public string instanceId;

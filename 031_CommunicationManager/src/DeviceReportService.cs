@@ -22,7 +22,7 @@ internal sealed partial class DeviceReportService : IReportSender
 	private readonly RalroLin.Api.ILog log;
 
 	/// <summary>Реестр устройств.</summary>
-	private readonly DeviceRegistry2 deviceRegistry;
+	private readonly DeviceHandleRegistry deviceRegistry;
 
 	/// <summary>Реестр клиентов.</summary>
 	private readonly ClientRegistry clientRegistry;
@@ -65,7 +65,7 @@ internal sealed partial class DeviceReportService : IReportSender
 	/// <param name="eventDispatcher">Диспетчер событий устройств.</param>
 	/// <param name="connectionReleaser">Освобождение подключений.</param>
 	/// <param name="deviceFactory">Фабрика устройств.</param>
-	internal DeviceReportService(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, RalroLin.Api.ILog log, DeviceRegistry2 deviceRegistry, ClientRegistry clientRegistry, UdPluginApi.Framework.IUdDbConnectionFactory connectionFactory, RalroLin.Api.IRunningPlugins runningPlugins, UdPluginApi.Framework.IUdAuthorizationParametersHelper authorizationParameters, RalroLin.Api.IContextFactory contextFactory, DeviceFinder deviceFinder, DeviceEventDispatcher eventDispatcher, ConnectionReleaser connectionReleaser, DeviceFactory deviceFactory)
+	internal DeviceReportService(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, RalroLin.Api.ILog log, DeviceHandleRegistry deviceRegistry, ClientRegistry clientRegistry, UdPluginApi.Framework.IUdDbConnectionFactory connectionFactory, RalroLin.Api.IRunningPlugins runningPlugins, UdPluginApi.Framework.IUdAuthorizationParametersHelper authorizationParameters, RalroLin.Api.IContextFactory contextFactory, DeviceFinder deviceFinder, DeviceEventDispatcher eventDispatcher, ConnectionReleaser connectionReleaser, DeviceFactory deviceFactory)
 	{
 		this.activityLog = activityLog;
 		this.failureLog = failureLog;
@@ -327,7 +327,7 @@ internal sealed partial class DeviceReportService : IReportSender
 		{
 			var connectionDataList = await GetConnectionDataAsync(clientId, deviceId).ConfigureAwait(false);
 			// If the client has disconnected while the checks ran, no report is built or sent.
-			if (clientRegistry.TryGetClient(clientId, out ClientSession2 client))
+			if (clientRegistry.TryGetClient(clientId, out IClientSession client))
 			{
 				byte[] arr;
 				using (var ms = new MemoryStream())

@@ -14,36 +14,36 @@ using ZalvaRel.IoC;
 /// <summary>
 /// The devices the service currently holds, by device identifier.
 /// </summary>
-internal sealed class DeviceTable : DeviceRegistry2
+internal sealed class DeviceTable : DeviceHandleRegistry
 {
     private readonly ConcurrentDictionary<int, ConnectionHandle> devices = new ConcurrentDictionary<int, ConnectionHandle>();
 
-    IEnumerable<ConnectionHandle> DeviceRegistry2.GetDevices()
+    IEnumerable<ConnectionHandle> DeviceHandleRegistry.GetDevices()
     {
         return devices.Values.ToList();
     }
 
-    int DeviceRegistry2.Count()
+    int DeviceHandleRegistry.Count()
     {
         return devices.Count;
     }
 
-    bool DeviceRegistry2.TryGetDevice(int deviceIdentifier, out ConnectionHandle device)
+    bool DeviceHandleRegistry.TryGetDevice(int deviceIdentifier, out ConnectionHandle device)
     {
         return devices.TryGetValue(deviceIdentifier, out device);
     }
 
-    void DeviceRegistry2.SetDevice(int deviceIdentifier, ConnectionHandle device)
+    void DeviceHandleRegistry.SetDevice(int deviceIdentifier, ConnectionHandle device)
     {
         devices[deviceIdentifier] = device;
     }
 
-    void DeviceRegistry2.AddDevice(int deviceIdentifier, ConnectionHandle device)
+    void DeviceHandleRegistry.AddDevice(int deviceIdentifier, ConnectionHandle device)
     {
         devices.TryAdd(deviceIdentifier, device);
     }
 
-    bool DeviceRegistry2.RemoveDevice(int deviceIdentifier, ConnectionHandle device)
+    bool DeviceHandleRegistry.RemoveDevice(int deviceIdentifier, ConnectionHandle device)
     {
         return ((ICollection<KeyValuePair<int, ConnectionHandle>>)devices).Remove(new KeyValuePair<int, ConnectionHandle>(deviceIdentifier, device));
     }
@@ -124,10 +124,10 @@ internal sealed class DeviceProvider : DeviceFactory
     private readonly Func<IDbConnection> connectionFactory;
     private readonly IRunningPlugins runningPlugins;
     private readonly IContextFactory contextFactory;
-    private readonly DeviceRegistry2 devices;
+    private readonly DeviceHandleRegistry devices;
     private readonly IConnectionProvider connections;
 
-    internal DeviceProvider(IUdDbConnectionFactory connectionFactory, IRunningPlugins runningPlugins, IContextFactory contextFactory, DeviceRegistry2 devices, IConnectionProvider connections)
+    internal DeviceProvider(IUdDbConnectionFactory connectionFactory, IRunningPlugins runningPlugins, IContextFactory contextFactory, DeviceHandleRegistry devices, IConnectionProvider connections)
     {
         this.connectionFactory = new Func<IDbConnection>(connectionFactory.CreateConnection);
         this.runningPlugins = runningPlugins;

@@ -1,9 +1,9 @@
 internal sealed class DeviceStateNotifier2 : DeviceStateTracker
 {
     
-    private readonly DeviceRegistry2 deviceRegistry;
+    private readonly DeviceHandleRegistry deviceRegistry;
     
-    internal DeviceStateNotifier2(DeviceRegistry2 deviceRegistry)
+    internal DeviceStateNotifier2(DeviceHandleRegistry deviceRegistry)
     {
         this.deviceRegistry = deviceRegistry;
     }

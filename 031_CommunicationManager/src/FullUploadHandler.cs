@@ -2,8 +2,8 @@ internal sealed partial class FullUploadHandler : IFullUploadHandler {
     private readonly ActivityLog ErrorLog;
     private readonly UdPluginApi.Utilities.IUdFailureLog ufLog;
     private readonly RalroLin.Api.ILog ServiceLog;
-    private readonly DeviceRegistry2 Channel;
-    internal FullUploadHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceRegistry2 channel) {
+    private readonly DeviceHandleRegistry Channel;
+    internal FullUploadHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceHandleRegistry channel) {
         ErrorLog = errorLog;
         this.ufLog = ufLog;
         ServiceLog = serviceLog;

@@ -160,7 +160,7 @@ internal sealed partial class DeviceEventRouter
     {
         internal void Forward(object state)
         {
-            ((ClientSession2)state).GetCallbacks().Notify(Args);
+            ((IClientSession)state).GetCallbacks().Notify(Args);
         }
     }
 
@@ -168,7 +168,7 @@ internal sealed partial class DeviceEventRouter
     {
         internal void Forward(object state)
         {
-            ((ClientSession2)state).GetCallbacks().Notify(Args);
+            ((IClientSession)state).GetCallbacks().Notify(Args);
         }
     }
 
@@ -176,7 +176,7 @@ internal sealed partial class DeviceEventRouter
     {
         internal void Forward(object state)
         {
-            ((ClientSession2)state).GetCallbacks().Notify(Args);
+            ((IClientSession)state).GetCallbacks().Notify(Args);
         }
     }
 
@@ -184,7 +184,7 @@ internal sealed partial class DeviceEventRouter
     {
         internal void Forward(object state)
         {
-            ((ClientSession2)state).GetCallbacks().Notify(Args);
+            ((IClientSession)state).GetCallbacks().Notify(Args);
         }
     }
 
@@ -192,7 +192,7 @@ internal sealed partial class DeviceEventRouter
     {
         internal void Forward(object state)
         {
-            ((ClientSession2)state).GetCallbacks().Notify(Args);
+            ((IClientSession)state).GetCallbacks().Notify(Args);
         }
     }
 
@@ -200,7 +200,7 @@ internal sealed partial class DeviceEventRouter
     {
         internal void Forward(object state)
         {
-            ((ClientSession2)state).GetCallbacks().Notify(Args);
+            ((IClientSession)state).GetCallbacks().Notify(Args);
         }
     }
 
@@ -208,12 +208,12 @@ internal sealed partial class DeviceEventRouter
     {
         internal void ForwardToDevice(object state)
         {
-            ((ClientSession2)state).GetCallbacks().Notify(Args);
+            ((IClientSession)state).GetCallbacks().Notify(Args);
         }
 
         internal void ForwardToClient(object state)
         {
-            ((ClientSession2)state).GetCallbacks().Notify(Args);
+            ((IClientSession)state).GetCallbacks().Notify(Args);
         }
     }
 }
@@ -225,7 +225,7 @@ internal sealed partial class DeviceNotificationSender
         /// <summary>
         /// Device information goes to the clients that show panels: configurators and monitors.
         /// </summary>
-        internal bool Matches(ClientSession2 client)
+        internal bool Matches(IClientSession client)
         {
             return client.ClientKind() != ClientType.Scheduler;
         }
@@ -239,7 +239,7 @@ internal sealed partial class DeviceArrivalHandler
         /// <summary>
         /// The fallback is the first active configurator.
         /// </summary>
-        internal bool IsFallbackClient(ClientSession2 client)
+        internal bool IsFallbackClient(IClientSession client)
         {
             return client.ClientKind() == ClientType.ConfiguratorActive;
         }
@@ -252,12 +252,12 @@ internal sealed partial class DeviceArrivalHandler
         /// </summary>
         internal void NotifyArrival()
         {
-            if (Owner.clientRegistry.TryGetClient(DeviceInfo.RequestingClientIdentifier, out ClientSession2 requester))
+            if (Owner.clientRegistry.TryGetClient(DeviceInfo.RequestingClientIdentifier, out IClientSession requester))
             {
                 requester.GetCallbacks().OnDeviceArrived(DeviceInfo);
                 return;
             }
-            foreach (ClientSession2 client in Owner.clientRegistry.GetClients())
+            foreach (IClientSession client in Owner.clientRegistry.GetClients())
             {
                 client.GetCallbacks().OnDeviceArrived(DeviceInfo);
             }
@@ -268,7 +268,7 @@ internal sealed partial class DeviceArrivalHandler
         /// </summary>
         internal void NotifyDiscovery()
         {
-            if (Owner.clientRegistry.TryGetClient(DeviceInfo.RequestingClientIdentifier, out ClientSession2 requester))
+            if (Owner.clientRegistry.TryGetClient(DeviceInfo.RequestingClientIdentifier, out IClientSession requester))
             {
                 requester.GetCallbacks().OnDeviceArrived(DeviceInfo);
             }

@@ -351,7 +351,7 @@ internal interface CommServiceLimits
 /// <summary>
 /// A client's kind can change after registration through SetClientKind, so do not cache ClientKind.
 /// </summary>
-internal interface ClientSession2
+internal interface IClientSession
 {
     int ClientId();
 
@@ -429,25 +429,25 @@ internal interface IClientFactory
     /// <summary>
     /// The callback passed here is the duplex channel back to the client that registered.
     /// </summary>
-    ClientSession2 RegisterClient(int clientIdentifier, IPanelConnectionCallback callback, ClientType clientType);
+    IClientSession RegisterClient(int clientIdentifier, IPanelConnectionCallback callback, ClientType clientType);
 }
 
 internal interface ClientRegistry
 {
-    IEnumerable<ClientSession2> GetClients();
+    IEnumerable<IClientSession> GetClients();
 
     int Count();
 
     bool ContainsClient(int clientIdentifier);
 
-    bool TryGetClient(int clientIdentifier, out ClientSession2 client);
+    bool TryGetClient(int clientIdentifier, out IClientSession client);
 
-    void AddClient(int clientIdentifier, ClientSession2 client);
+    void AddClient(int clientIdentifier, IClientSession client);
 
     /// <summary>
     /// Use this instead of AddClient when the identifier is already present.
     /// </summary>
-    void ReplaceClient(int clientIdentifier, ClientSession2 client);
+    void ReplaceClient(int clientIdentifier, IClientSession client);
 
     bool RemoveClient(int clientIdentifier);
 
@@ -507,7 +507,7 @@ internal interface ConnectionHandle
     bool IsRunning();
 }
 
-internal interface DeviceRegistry2
+internal interface DeviceHandleRegistry
 {
     IEnumerable<ConnectionHandle> GetDevices();
 

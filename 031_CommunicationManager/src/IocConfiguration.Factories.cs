@@ -44,7 +44,7 @@ internal static partial class IocConfiguration
 
         internal ClientRegistry CreateClientRegistry(IServiceProvider sp) => new ClientTable();
 
-        internal DeviceRegistry2 CreateDeviceRegistry2(IServiceProvider sp) => new DeviceTable();
+        internal DeviceHandleRegistry CreateDeviceHandleRegistry(IServiceProvider sp) => new DeviceTable();
 
         internal NullArrivalSource CreateNullArrivalSource(IServiceProvider sp) => new NullArrivalSource();
 
@@ -58,17 +58,17 @@ internal static partial class IocConfiguration
 
         internal PhysicalDeviceEvents CreatePhysicalDeviceEvents(IServiceProvider sp) => new PhysicalDeviceNotifier(sp.Resolve<ClientDeviceRemover>());
 
-        internal EventPublisher CreateEventPublisher(IServiceProvider sp) => new DeviceArrivalHandler(Activity(sp), Log(sp), sp.Resolve<IUdEnvironmentInfo>(), sp.Resolve<IApplicationSession>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<ClientRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<ClientMonitor>(), sp.Resolve<DeviceFactory>());
+        internal EventPublisher CreateEventPublisher(IServiceProvider sp) => new DeviceArrivalHandler(Activity(sp), Log(sp), sp.Resolve<IUdEnvironmentInfo>(), sp.Resolve<IApplicationSession>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<ClientRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<ClientMonitor>(), sp.Resolve<DeviceFactory>());
 
-        internal ConnectionReleaser CreateConnectionReleaser(IServiceProvider sp) => new ItemNotifier(sp.Resolve<ClientMonitor>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<DeviceFactory>());
+        internal ConnectionReleaser CreateConnectionReleaser(IServiceProvider sp) => new ItemNotifier(sp.Resolve<ClientMonitor>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<DeviceFactory>());
 
         internal DeviceActivationTracker CreateDeviceActivationTracker(IServiceProvider sp) => new ActivationTracker();
 
-        internal DeviceStateTracker CreateDeviceStateTracker(IServiceProvider sp) => new DeviceStateNotifier2(sp.Resolve<DeviceRegistry2>());
+        internal DeviceStateTracker CreateDeviceStateTracker(IServiceProvider sp) => new DeviceStateNotifier2(sp.Resolve<DeviceHandleRegistry>());
 
         internal ApplicationSettings CreateApplicationSettings(IServiceProvider sp) => new CultureSettings(sp.Resolve<IUiLanguageSettings>());
 
-        internal IDeviceInfoStore CreateDeviceInfoStore(IServiceProvider sp) => new DeviceInfoProvider(sp.Resolve<IApplicationSession>(), sp.Resolve<IRunningPlugins>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceRegistry2>());
+        internal IDeviceInfoStore CreateDeviceInfoStore(IServiceProvider sp) => new DeviceInfoProvider(sp.Resolve<IApplicationSession>(), sp.Resolve<IRunningPlugins>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceHandleRegistry>());
 
         internal DeviceStateStore CreateDeviceStateStore(IServiceProvider sp) => new DeviceImporter(sp.Resolve<IRunningPlugins>(), Log(sp), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceStateTracker>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<EventPublisher>());
 
@@ -76,11 +76,11 @@ internal static partial class IocConfiguration
 
         internal DeviceSelector CreateDeviceSelector(IServiceProvider sp) => new ClientDeviceSelector(sp.Resolve<ClientRegistry>(), sp.Resolve<ConnectionReleaser>());
 
-        internal IReportSender CreateReportSender(IServiceProvider sp) => new DeviceReportService(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceRegistry2>(), sp.Resolve<ClientRegistry>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IRunningPlugins>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<IContextFactory>(), sp.Resolve<DeviceFinder>(), sp.Resolve<DeviceEventDispatcher>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<DeviceFactory>());
+        internal IReportSender CreateReportSender(IServiceProvider sp) => new DeviceReportService(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<ClientRegistry>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IRunningPlugins>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<IContextFactory>(), sp.Resolve<DeviceFinder>(), sp.Resolve<DeviceEventDispatcher>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<DeviceFactory>());
 
-        internal IDeviceReporter CreateDeviceReporter(IServiceProvider sp) => new DeviceDocumentReporter(sp.Resolve<DeviceRegistry2>());
+        internal IDeviceReporter CreateDeviceReporter(IServiceProvider sp) => new DeviceDocumentReporter(sp.Resolve<DeviceHandleRegistry>());
 
-        internal ClientMonitor CreateClientMonitor(IServiceProvider sp) => new DeviceOnlineMonitor(sp.Resolve<DeviceRegistry2>(), sp.Resolve<DeviceRegistry>());
+        internal ClientMonitor CreateClientMonitor(IServiceProvider sp) => new DeviceOnlineMonitor(sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<DeviceRegistry>());
 
         internal IDeviceVerificationHandler CreateDeviceVerificationHandler(IServiceProvider sp) => new DeviceVerificationHandler(sp.Resolve<DeviceRegistry>(), sp.Resolve<IRunningPlugins>(), Log(sp), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceStateStore>(), sp.Resolve<DeviceFactory>());
 
@@ -88,13 +88,13 @@ internal static partial class IocConfiguration
 
         internal IServiceStarter CreateServiceStarter(IServiceProvider sp) => new ApplicationStarter(Activity(sp), FailureLog(sp), Log(sp));
 
-        internal IJob CreateJob(IServiceProvider sp) => new ClientShutdownJob(sp.Resolve<DeviceCache>(), Activity(sp), sp.Resolve<IApplicationSession>(), FailureLog(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<ClientDeviceRemover>());
+        internal IJob CreateJob(IServiceProvider sp) => new ClientShutdownJob(sp.Resolve<DeviceCache>(), Activity(sp), sp.Resolve<IApplicationSession>(), FailureLog(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<ClientDeviceRemover>());
 
         internal IClientFactory CreateClientFactory(IServiceProvider sp) => new ClientFactory(FailureLog(sp), sp.Resolve<IApplicationSession>());
 
-        internal DeviceFactory CreateDeviceFactory(IServiceProvider sp) => new DeviceProvider(sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IRunningPlugins>(), sp.Resolve<IContextFactory>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<DeviceRegistry>());
+        internal DeviceFactory CreateDeviceFactory(IServiceProvider sp) => new DeviceProvider(sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IRunningPlugins>(), sp.Resolve<IContextFactory>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<DeviceRegistry>());
 
-        internal IDeviceInfoRequestHandler CreateDeviceInfoRequestHandler(IServiceProvider sp) => new DeviceConnectionHandler(FailureLog(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<IDeviceInfoStore>());
+        internal IDeviceInfoRequestHandler CreateDeviceInfoRequestHandler(IServiceProvider sp) => new DeviceConnectionHandler(FailureLog(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<IDeviceInfoStore>());
 
         internal DiscoveryListenerBase CreateDiscoveryListener(IServiceProvider sp) => new DeviceDiscoveryHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IRunningPlugins>(), sp.Resolve<IDeviceLocker>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceFinder>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<EventPublisher>(), sp.Resolve<DeviceFactory>());
 
@@ -108,29 +108,29 @@ internal static partial class IocConfiguration
 
         internal IClientRegistry CreateClientRegistryApi(IServiceProvider sp) => new ClientRegistrationCheck(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<ClientRegistry>());
 
-        internal IServiceParamsProvider CreateServiceParamsProvider(IServiceProvider sp) => new ServiceParamsProvider(Activity(sp), FailureLog(sp), sp.Resolve<IModemService>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<IApplicationSession>(), sp.Resolve<OhServerCollectionBase>(), sp.Resolve<DeviceFinder>());
+        internal IServiceParamsProvider CreateServiceParamsProvider(IServiceProvider sp) => new ServiceParamsProvider(Activity(sp), FailureLog(sp), sp.Resolve<IModemService>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<IApplicationSession>(), sp.Resolve<OhServerCollectionBase>(), sp.Resolve<DeviceFinder>());
 
-        internal IDeviceImporter2 CreateDeviceImporter2(IServiceProvider sp) => new ImportDeviceHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceRegistry2>(), sp.Resolve<DeviceStateStore>());
+        internal IDeviceImporter2 CreateDeviceImporter2(IServiceProvider sp) => new ImportDeviceHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<DeviceStateStore>());
 
-        internal IPanelService CreatePanelService(IServiceProvider sp) => new PanelConnectionService(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IApplicationEnvironmentInfo>(), sp.Resolve<CommServiceLimits>(), sp.Resolve<DeviceCache>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<ClientDeviceRemover>(), sp.Resolve<IClientFactory>());
+        internal IPanelService CreatePanelService(IServiceProvider sp) => new PanelConnectionService(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IApplicationEnvironmentInfo>(), sp.Resolve<CommServiceLimits>(), sp.Resolve<DeviceCache>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<ClientDeviceRemover>(), sp.Resolve<IClientFactory>());
 
-        internal IReconnectHandler CreateReconnectHandler(IServiceProvider sp) => new ReconnectHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceRegistry2>());
+        internal IReconnectHandler CreateReconnectHandler(IServiceProvider sp) => new ReconnectHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>());
 
-        internal IStateChangeHandler CreateStateChangeHandler(IServiceProvider sp) => new StateChangeHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceRegistry2>());
+        internal IStateChangeHandler CreateStateChangeHandler(IServiceProvider sp) => new StateChangeHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>());
 
-        internal IConnectionReadyHandler CreateConnectionReadyHandler(IServiceProvider sp) => new ConnectionReadyHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceRegistry2>());
+        internal IConnectionReadyHandler CreateConnectionReadyHandler(IServiceProvider sp) => new ConnectionReadyHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>());
 
-        internal IFullUploadHandler CreateFullUploadHandler(IServiceProvider sp) => new FullUploadHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceRegistry2>());
+        internal IFullUploadHandler CreateFullUploadHandler(IServiceProvider sp) => new FullUploadHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>());
 
-        internal ICcOperationReceiver CreateCcOperationReceiver(IServiceProvider sp) => new CcOperationReceiver(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceRegistry2>());
+        internal ICcOperationReceiver CreateCcOperationReceiver(IServiceProvider sp) => new CcOperationReceiver(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>());
 
-        internal IProcessEventHandler CreateProcessEventHandler(IServiceProvider sp) => new ProcessCancelHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceRegistry2>());
+        internal IProcessEventHandler CreateProcessEventHandler(IServiceProvider sp) => new ProcessCancelHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>());
 
-        internal IResetCodeProvider CreateResetCodeProvider(IServiceProvider sp) => new ResetCodeRequest(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceRegistry2>());
+        internal IResetCodeProvider CreateResetCodeProvider(IServiceProvider sp) => new ResetCodeRequest(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>());
 
-        internal ICommandRunner CreateCommandRunner(IServiceProvider sp) => new CommandExecutor(Activity(sp), FailureLog(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceRegistry2>());
+        internal ICommandRunner CreateCommandRunner(IServiceProvider sp) => new CommandExecutor(Activity(sp), FailureLog(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>());
 
-        internal ICommandControlStarter CreateCommandControlStarter(IServiceProvider sp) => new CommandControlStarter(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceRegistry2>());
+        internal ICommandControlStarter CreateCommandControlStarter(IServiceProvider sp) => new CommandControlStarter(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>());
 
         internal IDeviceUnselectHandler CreateDeviceUnselectHandler(IServiceProvider sp) => new DeviceUnselectHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceSelector>());
 
@@ -144,9 +144,9 @@ internal static partial class IocConfiguration
 
         internal IDeviceCloser CreateDeviceCloser(IServiceProvider sp) => new DeviceCloser(sp.Resolve<DeviceSelector>());
 
-        internal IPanelSelector CreatePanelSelector(IServiceProvider sp) => new PanelSelector(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IApplicationSession>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceSelector>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<IDeviceStateNotifier>(), sp.Resolve<ClientDeviceRemover>(), sp.Resolve<DeviceFactory>());
+        internal IPanelSelector CreatePanelSelector(IServiceProvider sp) => new PanelSelector(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IApplicationSession>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceSelector>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<IDeviceStateNotifier>(), sp.Resolve<ClientDeviceRemover>(), sp.Resolve<DeviceFactory>());
 
-        internal IDeviceAccessVerifier CreateDeviceAccessVerifier(IServiceProvider sp) => new DeviceAccessVerifier(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<DeviceRegistry2>(), sp.Resolve<DeviceEventDispatcher>(), sp.Resolve<IDeviceVerificationHandler>(), sp.Resolve<IDeviceStateNotifier>(), sp.Resolve<DeviceFactory>());
+        internal IDeviceAccessVerifier CreateDeviceAccessVerifier(IServiceProvider sp) => new DeviceAccessVerifier(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<DeviceEventDispatcher>(), sp.Resolve<IDeviceVerificationHandler>(), sp.Resolve<IDeviceStateNotifier>(), sp.Resolve<DeviceFactory>());
 
         internal IServiceControl CreateServiceControl(IServiceProvider sp) => new ServiceControlReceiver(Activity(sp), FailureLog(sp), sp.Resolve<IActionNotifier>(), sp.Resolve<IModemService>());
     }

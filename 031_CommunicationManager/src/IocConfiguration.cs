@@ -49,7 +49,7 @@ IocConfiguration
             .RegisterSingle<CommServiceLimits>(DelegateCache.CommServiceLimitsFactory ?? (DelegateCache.CommServiceLimitsFactory = new Func<IServiceProvider, CommServiceLimits>(DelegateCache.Instance.CreateCommServiceLimits)))
             .RegisterSingle<DeviceRegistry>(DelegateCache.DeviceRegistryFactory ?? (DelegateCache.DeviceRegistryFactory = new Func<IServiceProvider, DeviceRegistry>(DelegateCache.Instance.CreateDeviceRegistry)))
             .RegisterSingle<ClientRegistry>(DelegateCache.ClientRegistryFactory ?? (DelegateCache.ClientRegistryFactory = new Func<IServiceProvider, ClientRegistry>(DelegateCache.Instance.CreateClientRegistry)))
-            .RegisterSingle<DeviceRegistry2>(DelegateCache.DeviceRegistry2Factory ?? (DelegateCache.DeviceRegistry2Factory = new Func<IServiceProvider, DeviceRegistry2>(DelegateCache.Instance.CreateDeviceRegistry2)))
+            .RegisterSingle<DeviceHandleRegistry>(DelegateCache.DeviceHandleRegistryFactory ?? (DelegateCache.DeviceHandleRegistryFactory = new Func<IServiceProvider, DeviceHandleRegistry>(DelegateCache.Instance.CreateDeviceHandleRegistry)))
             .RegisterSingle<NullArrivalSource>(DelegateCache.NullArrivalSourceFactory ?? (DelegateCache.NullArrivalSourceFactory = new Func<IServiceProvider, NullArrivalSource>(DelegateCache.Instance.CreateNullArrivalSource)))
             .RegisterSingle<ModemService>(DelegateCache.ModemServiceFactory ?? (DelegateCache.ModemServiceFactory = new Func<IServiceProvider, ModemService>(DelegateCache.Instance.CreateModemService)))
             .RegisterSingle<PluginHostWorker>(DelegateCache.PluginHostWorkerFactory ?? (DelegateCache.PluginHostWorkerFactory = new Func<IServiceProvider, PluginHostWorker>(DelegateCache.Instance.CreatePluginHostWorker)))
@@ -205,8 +205,8 @@ IocConfiguration
 
         public
             static
-            Func<IServiceProvider, DeviceRegistry2>
-            DeviceRegistry2Factory;
+            Func<IServiceProvider, DeviceHandleRegistry>
+            DeviceHandleRegistryFactory;
 
         /// <summary>
         /// Holds the delegate for the type NullArrivalSource, used by the RegisterSingle&lt;NullArrivalSource&gt; entry.

@@ -6,10 +6,10 @@ using System;
 internal sealed class ItemNotifier : ConnectionReleaser
 {
     private readonly ClientMonitor clientMonitor;
-    private readonly DeviceRegistry2 deviceRegistry;
+    private readonly DeviceHandleRegistry deviceRegistry;
     private readonly DeviceFactory deviceFactory;
 
-    internal ItemNotifier(ClientMonitor clientMonitor, DeviceRegistry2 deviceRegistry, DeviceFactory deviceFactory)
+    internal ItemNotifier(ClientMonitor clientMonitor, DeviceHandleRegistry deviceRegistry, DeviceFactory deviceFactory)
     {
         this.clientMonitor = clientMonitor;
         this.deviceRegistry = deviceRegistry;

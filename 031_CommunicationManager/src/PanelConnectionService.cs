@@ -9,7 +9,7 @@ using UdPluginApi.Utilities;
 internal sealed class PanelConnectionService : IPanelService {
     private readonly DeviceCache deviceCache;
     private readonly ClientRegistry clientRegistry;
-    private readonly DeviceRegistry2 deviceRegistry;
+    private readonly DeviceHandleRegistry deviceRegistry;
     private readonly ClientDeviceRemover deviceRemover;
     private readonly CommServiceLimits limits;
     private readonly ActivityLog activityLog;
@@ -18,7 +18,7 @@ internal sealed class PanelConnectionService : IPanelService {
     private readonly IApplicationEnvironmentInfo environmentInfo;
     private readonly IClientFactory clientFactory;
 
-    internal PanelConnectionService (ActivityLog activityLog, IUdFailureLog failureLog, ILog log, IApplicationEnvironmentInfo environmentInfo, CommServiceLimits limits, DeviceCache deviceCache, ClientRegistry clientRegistry, DeviceRegistry2 deviceRegistry, ClientDeviceRemover deviceRemover, IClientFactory clientFactory) {
+    internal PanelConnectionService (ActivityLog activityLog, IUdFailureLog failureLog, ILog log, IApplicationEnvironmentInfo environmentInfo, CommServiceLimits limits, DeviceCache deviceCache, ClientRegistry clientRegistry, DeviceHandleRegistry deviceRegistry, ClientDeviceRemover deviceRemover, IClientFactory clientFactory) {
         this.activityLog = activityLog;
         this.failureLog = failureLog;
         this.log = log;

@@ -15,12 +15,12 @@ internal sealed class PanelSelector : IPanelSelector
     private readonly IApplicationSession applicationSession;
     private readonly ClientRegistry clientRegistry;
     private readonly DeviceSelector deviceSelector;
-    private readonly DeviceRegistry2 deviceRegistry;
+    private readonly DeviceHandleRegistry deviceRegistry;
     private readonly IDeviceStateNotifier stateNotifier;
     private readonly ClientDeviceRemover deviceRemover;
     private readonly DeviceFactory deviceFactory;
 
-    internal PanelSelector(ActivityLog logger, IUdFailureLog logFailure, ILog log, IApplicationSession applicationSession, ClientRegistry clientRegistry, DeviceSelector deviceSelector, DeviceRegistry2 deviceRegistry, IDeviceStateNotifier stateNotifier, ClientDeviceRemover deviceRemover, DeviceFactory deviceFactory)
+    internal PanelSelector(ActivityLog logger, IUdFailureLog logFailure, ILog log, IApplicationSession applicationSession, ClientRegistry clientRegistry, DeviceSelector deviceSelector, DeviceHandleRegistry deviceRegistry, IDeviceStateNotifier stateNotifier, ClientDeviceRemover deviceRemover, DeviceFactory deviceFactory)
     {
         this.logger = logger;
         this.logFailure = logFailure;
@@ -59,7 +59,7 @@ internal sealed class PanelSelector : IPanelSelector
     {
         // get a reference to the client which contacted the service
         // if client = null, return exception
-        ClientSession2 client;
+        IClientSession client;
         // Unknown sessions are rejected before any access is changed.
         if (!clientRegistry.TryGetClient(sessionId, out client))
         {
@@ -91,7 +91,7 @@ internal sealed class PanelSelector : IPanelSelector
                 existingSessionId = null;
                 // Only the first other session holding read-only access is checked; a live one
                 // blocks the request.
-                foreach (ClientSession2 client2Enum in clientRegistry.GetClients())
+                foreach (IClientSession client2Enum in clientRegistry.GetClients())
                 {
                     if (client2Enum.GetAccess().HasAccess(tenantId, AccessType.ReadAccess))
                     {

@@ -7,13 +7,13 @@ sealed class ProcessCancelHandler : IProcessEventHandler
 	readonly ActivityLog _security;
 	readonly IUdFailureLog _failureLog;
 	readonly ILog _log;
-	readonly DeviceRegistry2 _db;
+	readonly DeviceHandleRegistry _db;
 	
 	internal ProcessCancelHandler(
 		ActivityLog security,
 		IUdFailureLog failureLog,
 		ILog log,
-		DeviceRegistry2 db)
+		DeviceHandleRegistry db)
 	{
 		_security = security;
 		_failureLog = failureLog;

@@ -7,7 +7,7 @@ using UdPluginApi.Utilities;
 
 internal sealed partial class ReconnectHandler : IReconnectHandler
 {
-	internal ReconnectHandler(ActivityLog activityLog, IUdFailureLog failureLog, ILog log, DeviceRegistry2 devices)
+	internal ReconnectHandler(ActivityLog activityLog, IUdFailureLog failureLog, ILog log, DeviceHandleRegistry devices)
 	{
 		this.activityLog = activityLog;
 		this.failureLog = failureLog;
@@ -60,7 +60,7 @@ internal sealed partial class ReconnectHandler : IReconnectHandler
 
 	private readonly ILog log;
 
-	private readonly DeviceRegistry2 devices;
+	private readonly DeviceHandleRegistry devices;
 
 	private sealed partial class ReconnectState
 	{

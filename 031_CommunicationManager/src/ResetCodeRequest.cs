@@ -7,9 +7,9 @@ sealed class ResetCodeRequest : IResetCodeProvider
 	private readonly ActivityLog activityLog;
 	private readonly UdPluginApi.Utilities.IUdFailureLog failureLog;
 	private readonly ILog log;
-	private readonly DeviceRegistry2 deviceRegistry;
+	private readonly DeviceHandleRegistry deviceRegistry;
 
-	internal ResetCodeRequest(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, ILog log, DeviceRegistry2 deviceRegistry)
+	internal ResetCodeRequest(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, ILog log, DeviceHandleRegistry deviceRegistry)
 	{
 		this.activityLog = activityLog;
 		this.failureLog = failureLog;

@@ -9,11 +9,11 @@ internal sealed class ServiceParamsProvider : IServiceParamsProvider {
 	private readonly IUdFailureLog failureLog;
 	private readonly IModemService modems;
 	private readonly ClientRegistry clients;
-	private readonly DeviceRegistry2 devices;
+	private readonly DeviceHandleRegistry devices;
 	private readonly IApplicationSession session;
 	private readonly OhServerCollectionBase ohServers;
 	private readonly DeviceFinder deviceFinder;
-	internal ServiceParamsProvider( ActivityLog activityLog , IUdFailureLog failureLog , IModemService modems , ClientRegistry clients , DeviceRegistry2 devices ,
+	internal ServiceParamsProvider( ActivityLog activityLog , IUdFailureLog failureLog , IModemService modems , ClientRegistry clients , DeviceHandleRegistry devices ,
 	 IApplicationSession session , OhServerCollectionBase ohServers , DeviceFinder deviceFinder ) {
 		this.activityLog = activityLog;
 		this.failureLog = failureLog;

@@ -123,7 +123,7 @@ internal sealed class ClientDeviceSelector : DeviceSelector
     /// </summary>
     void DeviceSelector.SetPowerLevel(int clientIdentifier, int deviceIdentifier)
     {
-        if (clientRegistry.TryGetClient(clientIdentifier, out ClientSession2 client))
+        if (clientRegistry.TryGetClient(clientIdentifier, out IClientSession client))
         {
             client.GetAccess().Revoke(deviceIdentifier);
         }
@@ -139,9 +139,9 @@ internal sealed class ClientDeviceSelector : DeviceSelector
 /// </summary>
 internal sealed class DeviceDocumentReporter : IDeviceReporter
 {
-    private readonly DeviceRegistry2 devices;
+    private readonly DeviceHandleRegistry devices;
 
-    internal DeviceDocumentReporter(DeviceRegistry2 devices)
+    internal DeviceDocumentReporter(DeviceHandleRegistry devices)
     {
         this.devices = devices;
     }
@@ -160,10 +160,10 @@ internal sealed class DeviceDocumentReporter : IDeviceReporter
 /// </summary>
 internal sealed class DeviceOnlineMonitor : ClientMonitor
 {
-    private readonly DeviceRegistry2 devices;
+    private readonly DeviceHandleRegistry devices;
     private readonly DeviceRegistry connections;
 
-    internal DeviceOnlineMonitor(DeviceRegistry2 devices, DeviceRegistry connections)
+    internal DeviceOnlineMonitor(DeviceHandleRegistry devices, DeviceRegistry connections)
     {
         this.devices = devices;
         this.connections = connections;

@@ -2,8 +2,8 @@ internal sealed partial class StateChangeHandler : IStateChangeHandler {
     private readonly ActivityLog ErrorLog;
     private readonly UdPluginApi.Utilities.IUdFailureLog ufLog;
     private readonly RalroLin.Api.ILog ServiceLog;
-    private readonly DeviceRegistry2 Channel;
-    internal StateChangeHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceRegistry2 channel) {
+    private readonly DeviceHandleRegistry Channel;
+    internal StateChangeHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceHandleRegistry channel) {
         ErrorLog = errorLog;
         this.ufLog = ufLog;
         ServiceLog = serviceLog;
@@ -118,8 +118,8 @@ internal sealed partial class ConnectionReadyHandler : IConnectionReadyHandler {
     private readonly ActivityLog ErrorLog;
     private readonly UdPluginApi.Utilities.IUdFailureLog ufLog;
     private readonly RalroLin.Api.ILog ServiceLog;
-    private readonly DeviceRegistry2 Channel;
-    internal ConnectionReadyHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceRegistry2 channel) {
+    private readonly DeviceHandleRegistry Channel;
+    internal ConnectionReadyHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceHandleRegistry channel) {
         ErrorLog = errorLog;
         this.ufLog = ufLog;
         ServiceLog = serviceLog;

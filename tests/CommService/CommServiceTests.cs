@@ -109,7 +109,7 @@ namespace CommService.Tests
             var plugin = new PluginData(new global::Tests.RalroLin.CompletePlugin(), Guid.NewGuid(), UdCommunicationType.Direct, Guid.Empty, 1, "AlarmSuite");
             var device = new DeviceHandle(1, plugin, null, "Panel 1");
             device.SetDeviceEvents((IUdDeviceEvents)global::Tests.RalroLin.ServiceProxy.Create(typeof(IUdDeviceEvents)));
-            Services().Resolve<DeviceRegistry2>().SetDevice(1, device);
+            Services().Resolve<DeviceHandleRegistry>().SetDevice(1, device);
 
             client.RequestDeviceInfo(13);
 
@@ -332,7 +332,7 @@ namespace CommService.Tests
             }, calls, typeof(IUdDeviceEvents), typeof(IUdCommandAndControl));
             var held = new DeviceHandle(1, new PluginData(new global::Tests.RalroLin.CompletePlugin(), Guid.NewGuid(), UdCommunicationType.Direct, Guid.Empty, 1, "AlarmSuite"), null, "Panel 1");
             held.SetDeviceEvents((IUdDeviceEvents)device);
-            Services().Resolve<DeviceRegistry2>().SetDevice(1, held);
+            Services().Resolve<DeviceHandleRegistry>().SetDevice(1, held);
 
             Assert.True(client.ExecuteFullUpload(11, 1));
             Assert.Equal(4711, client.RequestEngineerResetCode(11, 1));

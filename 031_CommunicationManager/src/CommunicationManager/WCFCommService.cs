@@ -187,7 +187,7 @@ namespace CommunicationManager
             Call(() =>
             {
                 ClientRegistry clients = services.Resolve<ClientRegistry>();
-                if (clients.TryGetClient(clientIdentifier, out ClientSession2 client))
+                if (clients.TryGetClient(clientIdentifier, out IClientSession client))
                 {
                     DeviceSelector selector = services.Resolve<DeviceSelector>();
                     foreach (int deviceIdentifier in client.GetAccess().GetDeviceIds())
