@@ -85,7 +85,7 @@ internal sealed partial class DeviceReportService : IReportSender
 	/// <summary>Create report for device.</summary>
 	/// <param name="clientId">Идентификатор клиента.</param>
 	/// <param name="deviceId">Идентификатор устройства.</param>
-	void IReportSender.SetMeterValue(int clientId, int deviceId)
+	void IReportSender.CreateReport(int clientId, int deviceId)
 	{
 		try
 		{

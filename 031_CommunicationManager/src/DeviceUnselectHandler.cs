@@ -32,7 +32,7 @@ sealed class DeviceUnselectHandler : IDeviceUnselectHandler
 				LogCategory.Request,
 				StringLookup.GetString(282934948),
 				new object[] { userId, deviceId });
-			_selections.SetPowerLevel(userId, deviceId);
+			_selections.GiveUpDevice(userId, deviceId);
 		}
 		catch (Exception ex)
 		{

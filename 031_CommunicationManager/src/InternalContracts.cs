@@ -562,14 +562,14 @@ internal interface DeviceFactory
 
 internal interface DeviceSelector
 {
-    void SetPowerState(int deviceIdentifier);
+    void ReleaseConnection(int deviceIdentifier);
 
-    void SetPowerLevel(int deviceIdentifier, int level);
+    void GiveUpDevice(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IReportSender
 {
-    void SetMeterValue(int deviceIdentifier, int value);
+    void CreateReport(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface DeviceActivationTracker
@@ -740,7 +740,7 @@ internal interface IPanelSelector
 
 internal interface IDeviceCloser
 {
-    void SendId(int clientIdentifier, int deviceIdentifier);
+    void GiveUpDevice(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface DiscoveryListenerBase

@@ -109,7 +109,7 @@ internal sealed class PanelSelector : IPanelSelector
 
                 if (existingSessionId != null)
                 {
-                    deviceSelector.SetPowerLevel(existingSessionId.Value, tenantId);
+                    deviceSelector.GiveUpDevice(existingSessionId.Value, tenantId);
                 }
             }
 

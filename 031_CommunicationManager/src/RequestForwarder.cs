@@ -38,7 +38,7 @@ internal sealed class RequestForwarder : IRequestHandler
 			switch (documentType)
 			{
 			case DocumentType.ConnectionsTestReport:
-				getReportSender().SetMeterValue(channelId, requestId);
+				getReportSender().CreateReport(channelId, requestId);
 				break;
 			case DocumentType.DevicesReport:
 			case DocumentType.DiagnosticReport:

@@ -25,7 +25,7 @@ internal sealed class RequestHandler : IDisconnectHandler {
 			this.activityLog.LogEvent( LogCategory.Request , "\u0049\u0053\u0053\u0065\u0072\u0076\u0069\u0063\u0065\u004d\u0061\u006e\u0061\u0067\u0065\u0072\u002e\u0063\u006f\u006d\u006d\u0061\u006e\u0064\u0028\u0029\u002c\u004d\u0065\u0074\u0068\u006f\u0064\u004e\u0061\u006d\u0065\u003d\u007b\u0030\u007d" , new object[] {
 				deviceId
 			} );
-			this.selector.SetPowerState( deviceId );
+			this.selector.ReleaseConnection( deviceId );
 		}
 		catch( Exception exception ) {
 			if( this.failureLog.LogOn )

@@ -113,7 +113,7 @@ internal sealed class ClientDeviceSelector : DeviceSelector
     /// <summary>
     /// Releases the device's connection.
     /// </summary>
-    void DeviceSelector.SetPowerState(int deviceIdentifier)
+    void DeviceSelector.ReleaseConnection(int deviceIdentifier)
     {
         connectionReleaser.ReportProgress(deviceIdentifier);
     }
@@ -121,7 +121,7 @@ internal sealed class ClientDeviceSelector : DeviceSelector
     /// <summary>
     /// The client gives the device up; once no client holds it, its connection is released.
     /// </summary>
-    void DeviceSelector.SetPowerLevel(int clientIdentifier, int deviceIdentifier)
+    void DeviceSelector.GiveUpDevice(int clientIdentifier, int deviceIdentifier)
     {
         if (clientRegistry.TryGetClient(clientIdentifier, out IClientSession client))
         {
@@ -253,8 +253,8 @@ internal sealed class DeviceCloser : IDeviceCloser
         this.selector = selector;
     }
 
-    void IDeviceCloser.SendId(int clientIdentifier, int deviceIdentifier)
+    void IDeviceCloser.GiveUpDevice(int clientIdentifier, int deviceIdentifier)
     {
-        selector.SetPowerLevel(clientIdentifier, deviceIdentifier);
+        selector.GiveUpDevice(clientIdentifier, deviceIdentifier);
     }
 }

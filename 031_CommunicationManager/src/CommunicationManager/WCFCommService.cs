@@ -192,7 +192,7 @@ namespace CommunicationManager
                     DeviceSelector selector = services.Resolve<DeviceSelector>();
                     foreach (int deviceIdentifier in client.GetAccess().GetDeviceIds())
                     {
-                        selector.SetPowerLevel(clientIdentifier, deviceIdentifier);
+                        selector.GiveUpDevice(clientIdentifier, deviceIdentifier);
                     }
                     clients.RemoveClient(clientIdentifier);
                 }
