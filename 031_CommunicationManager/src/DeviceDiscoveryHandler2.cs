@@ -48,20 +48,20 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
     /// <summary>
     /// Never throws; failures are logged and returned as ImportFailure.
     /// </summary>
-    ImportDeviceStatus IDeviceDiscovery.ImportNewDevice(int tenantId, int deviceNetworkId, Guid unitId, string parameters, Uri remoteConnection)
+    ImportDeviceStatus IDeviceDiscovery.ImportNewDevice(int clientIdentifier, int deviceIdentifier, Guid physicalIdentifier, string parameters, Uri remoteConnection)
     {
         try
         {
-            logger.LogEvent(LogCategory.Request, StringLookup.GetString(282934206), new object[] { tenantId, deviceNetworkId, unitId, parameters, remoteConnection });
+            logger.LogEvent(LogCategory.Request, StringLookup.GetString(282934206), new object[] { clientIdentifier, deviceIdentifier, physicalIdentifier, parameters, remoteConnection });
 
-            return ImportDiscoveredDevice(tenantId, unitId, parameters, remoteConnection);
+            return ImportDiscoveredDevice(clientIdentifier, physicalIdentifier, parameters, remoteConnection);
         }
         catch (Exception ex)
         {
             if (logFailure.LogOn)
             {
                 logFailure.Write(string.Format(StringLookup.GetString(282934076),
-                    new object[] { tenantId, deviceNetworkId, unitId, parameters, remoteConnection, ex }));
+                    new object[] { clientIdentifier, deviceIdentifier, physicalIdentifier, parameters, remoteConnection, ex }));
             }
 
             logger.LogException(ex, Resources.CommServiceReturnAddNewDeviceDiscovery + StringLookup.GetString(282950750) + ex.Message);
@@ -70,9 +70,9 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
         }
     }
 
-    private ImportDeviceStatus ImportDiscoveredDevice(int tenantId, Guid unitId, string parameters, Uri remoteConnection)
+    private ImportDeviceStatus ImportDiscoveredDevice(int clientIdentifier, Guid physicalIdentifier, string parameters, Uri remoteConnection)
     {
-        new ZalvaRel.Dbg(string.Format(StringLookup.GetString(282934909), tenantId, unitId, remoteConnection),
+        new ZalvaRel.Dbg(string.Format(StringLookup.GetString(282934909), clientIdentifier, physicalIdentifier, remoteConnection),
             StringLookup.GetString(282933397), StringLookup.GetString(282933387), 86);
 
         int devNetId;
@@ -90,13 +90,13 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
         devNetId = 0;
         try
         {
-            deviceIndexed = deviceRegistry.HasDeviceIndex(unitId, tenantId);
+            deviceIndexed = deviceRegistry.HasDeviceIndex(physicalIdentifier, clientIdentifier);
             if (!deviceIndexed)
             {
                 return ImportDeviceStatus.Error;
             }
 
-            session = deviceRegistry.GetDeviceSink(unitId);
+            session = deviceRegistry.GetDeviceSink(physicalIdentifier);
             pluginData = session.GetPluginData();
             // devNetId stays 0 when no device loads; later steps run with 0.
             devNetId = deviceFactory.LoadDevice(session.GetDeviceInfo().DisplayIdentifier, pluginData)?.DeviceId() ?? 0;
@@ -107,7 +107,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             parametersHelper.Write(configuration, devNetId);
 
             IUdConnection remoteOperations = deviceRegistry.GetConnection(devNetId);
-            deviceRegistry.ContainsConnection(devNetId, unitId);
+            deviceRegistry.ContainsConnection(devNetId, physicalIdentifier);
             ctx = contextFactory.Communication(devNetId, remoteOperations);
 
             // Create device instance
@@ -123,7 +123,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             // Test device connection
             string verifyMessage;
             accVerificationStatus = new AccountValidatorHelper(logFailure, log, pluginData)
-                .VerifyInPhysicalConnection2(unitId,
+                .VerifyInPhysicalConnection2(physicalIdentifier,
                     session.GetDeviceInfo(), out verifyMessage);
             if (accVerificationStatus == UdAccVerificationStatus.Invalid)
             {
@@ -143,7 +143,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             else
             {
                 accVerificationStatus = new AccountValidatorHelper(logFailure, log, pluginData)
-                    .VerifyInPhysicalConnection2(unitId,
+                    .VerifyInPhysicalConnection2(physicalIdentifier,
                         session.GetDeviceInfo(), out verifyMessage);
             }
 
@@ -158,7 +158,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             if (logFailure.LogOn)
             {
                 logFailure.Write(string.Format(StringLookup.GetString(282933311),
-                    new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, ex }));
+                    new object[] { clientIdentifier, devNetId, physicalIdentifier, parameters, remoteConnection, ex }));
             }
 
             LogExtensions.LogErrorFormat(log, 12125972, Resources.ErrorEncryptionKey);
@@ -170,7 +170,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             if (logFailure.LogOn)
             {
                 logFailure.Write(string.Format(StringLookup.GetString(282933632),
-                    new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, ex }));
+                    new object[] { clientIdentifier, devNetId, physicalIdentifier, parameters, remoteConnection, ex }));
             }
 
             LogExtensions.LogErrorFormat(log, 12125972, ex.Message);
@@ -182,7 +182,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
             if (logFailure.LogOn)
             {
                 logFailure.Write(string.Format(StringLookup.GetString(282933523),
-                    new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, ex }));
+                    new object[] { clientIdentifier, devNetId, physicalIdentifier, parameters, remoteConnection, ex }));
             }
 
             LogExtensions.LogErrorFormat(log, 15347712, ex.Message);
@@ -198,14 +198,14 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
                 // rollback the IUdConnection if service initialization fails
                 try
                 {
-                    deviceRegistry.IsDeviceRegistered(unitId, null);
+                    deviceRegistry.IsDeviceRegistered(physicalIdentifier, null);
                 }
                 catch (Exception rollbackEx)
                 {
                     if (logFailure.LogOn)
                     {
                         logFailure.Write(string.Format(StringLookup.GetString(282933630),
-                            new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, rollbackEx }));
+                            new object[] { clientIdentifier, devNetId, physicalIdentifier, parameters, remoteConnection, rollbackEx }));
                     }
                 }
 
@@ -218,14 +218,14 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
                     if (logFailure.LogOn)
                     {
                         logFailure.Write(string.Format(StringLookup.GetString(282933523),
-                            new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, rollbackEx }));
+                            new object[] { clientIdentifier, devNetId, physicalIdentifier, parameters, remoteConnection, rollbackEx }));
                     }
                 }
             }
 
             if (deviceIndexed)
             {
-                deviceRegistry.IsDeviceAvailable(unitId);
+                deviceRegistry.IsDeviceAvailable(physicalIdentifier);
             }
 
             // Device and context are removed only if both were created.
@@ -242,7 +242,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
                     if (logFailure.LogOn)
                     {
                         logFailure.Write(string.Format(StringLookup.GetString(282933523),
-                            new object[] { tenantId, devNetId, unitId, parameters, remoteConnection, rollbackEx }));
+                            new object[] { clientIdentifier, devNetId, physicalIdentifier, parameters, remoteConnection, rollbackEx }));
                     }
                 }
             }
@@ -253,7 +253,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
                 eventPublisher.Dispatch(null, new DeviceChangedEventArgs(
                     session.GetDeviceInfo(),
                     operationAllowed == true ? uniqueId : session.GetUniqueId(),
-                    session.GetPluginData().PluginType, remoteConnection, tenantId, DeviceEventKind.DeviceImported,
+                    session.GetPluginData().PluginType, remoteConnection, clientIdentifier, DeviceEventKind.DeviceImported,
                     (operationAllowed) ? accVerificationStatus : UdAccVerificationStatus.Error));
             }
         }

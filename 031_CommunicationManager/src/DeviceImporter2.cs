@@ -46,20 +46,20 @@ internal sealed class DeviceImporter2 : IDeviceImporter
     /// <summary>
     /// Never throws; every failure is logged and returned as ImportFailure.
     /// </summary>
-    ImportDeviceStatus IDeviceImporter.AssignDevice(int tenantId, int deviceNetworkId, Guid pluginType, Guid unitId, string parameters, Uri remoteConnection)
+    ImportDeviceStatus IDeviceImporter.AssignDevice(int clientIdentifier, int deviceIdentifier, Guid currentPhysicalIdentifier, Guid oldPhysicalIdentifier, string parameters, Uri remoteConnection)
     {
         try
         {
-            logger.LogEvent(LogCategory.Request, StringLookup.GetString(282919948), new object[] { tenantId, deviceNetworkId, pluginType, unitId, remoteConnection });
+            logger.LogEvent(LogCategory.Request, StringLookup.GetString(282919948), new object[] { clientIdentifier, deviceIdentifier, currentPhysicalIdentifier, oldPhysicalIdentifier, remoteConnection });
 
-            return ImportDevice(tenantId, deviceNetworkId, pluginType, unitId, parameters, remoteConnection);
+            return ImportDevice(clientIdentifier, deviceIdentifier, currentPhysicalIdentifier, oldPhysicalIdentifier, parameters, remoteConnection);
         }
         catch (Exception ex)
         {
             if (logFailure.LogOn)
             {
                 logFailure.Write(string.Format(StringLookup.GetString(282920370),
-                    new object[] { tenantId, deviceNetworkId, pluginType, unitId, parameters, remoteConnection, ex }));
+                    new object[] { clientIdentifier, deviceIdentifier, currentPhysicalIdentifier, oldPhysicalIdentifier, parameters, remoteConnection, ex }));
             }
 
             logger.LogException(ex, Resources.CommServiceReturnAssignDeviceFailed + StringLookup.GetString(282950750) + ex.Message);
@@ -68,7 +68,7 @@ internal sealed class DeviceImporter2 : IDeviceImporter
         }
     }
 
-    private ImportDeviceStatus ImportDevice(int tenantId, int deviceNetworkId, Guid pluginType, Guid unitId, string parameters, Uri remoteConnection)
+    private ImportDeviceStatus ImportDevice(int clientIdentifier, int deviceIdentifier, Guid currentPhysicalIdentifier, Guid oldPhysicalIdentifier, string parameters, Uri remoteConnection)
     {
         DeviceSession session;
         UdAccVerificationStatus accVerificationStatus;
@@ -80,12 +80,12 @@ internal sealed class DeviceImporter2 : IDeviceImporter
         try
         {
             // Plugin types not indexed for this tenant are refused before any state changes.
-            if (!deviceRegistry.HasDeviceIndex(pluginType, tenantId))
+            if (!deviceRegistry.HasDeviceIndex(currentPhysicalIdentifier, clientIdentifier))
             {
                 return ImportDeviceStatus.Error;
             }
 
-            session = deviceRegistry.GetDeviceSink(pluginType);
+            session = deviceRegistry.GetDeviceSink(currentPhysicalIdentifier);
             if (session == null)
                 throw new ArgumentNullException(StringLookup.GetString(282920213));
 
@@ -93,29 +93,29 @@ internal sealed class DeviceImporter2 : IDeviceImporter
 
             string customIdentifier = (session.GetDeviceInfo() as IUdCustomDeviceInfo).CustomIdentifier;
             // An account code already present for this network blocks the import.
-            if (PluginRepositoryExtensions.MatchesPluginCode(createConnection, deviceNetworkId, customIdentifier))
+            if (PluginRepositoryExtensions.MatchesPluginCode(createConnection, deviceIdentifier, customIdentifier))
             {
                 throw new Exception(string.Format(Resources.AccountCodeExistError, customIdentifier));
             }
 
             // Save remote connection data
-            if ((remoteConnection != null) && (deviceNetworkId != 0))
+            if ((remoteConnection != null) && (deviceIdentifier != 0))
             {
                 ClientConnectionData connectionData = ClientConnectionData.ValueOf(remoteConnection);
-                PluginRepositoryExtensions.LogPluginEvent(createConnection, log, connectionData.Uri, connectionData.TypeDescription, deviceNetworkId);
+                PluginRepositoryExtensions.LogPluginEvent(createConnection, log, connectionData.Uri, connectionData.TypeDescription, deviceIdentifier);
             }
 
             // The connection state is set before activation; the catch block sets it back on
             // failure.
-            deviceRegistry.UpdateConnectionState(deviceNetworkId, unitId, false);
+            deviceRegistry.UpdateConnectionState(deviceIdentifier, oldPhysicalIdentifier, false);
 
-            IUdConnection remoteOperations = deviceRegistry.GetConnection(deviceNetworkId);
-            ctx = contextFactory.Communication(deviceNetworkId, remoteOperations);
-            deviceRegistry.ContainsConnection(deviceNetworkId, pluginType);
+            IUdConnection remoteOperations = deviceRegistry.GetConnection(deviceIdentifier);
+            ctx = contextFactory.Communication(deviceIdentifier, remoteOperations);
+            deviceRegistry.ContainsConnection(deviceIdentifier, currentPhysicalIdentifier);
 
             try
             {
-                activationTracker.Activate(deviceNetworkId);
+                activationTracker.Activate(deviceIdentifier);
             }
             catch (Exception exception)
             {
@@ -125,12 +125,12 @@ internal sealed class DeviceImporter2 : IDeviceImporter
                 throw exception;
             }
 
-            deviceStateTracker.Retry(deviceNetworkId);
+            deviceStateTracker.Retry(deviceIdentifier);
 
             string verificationMessage = string.Empty;
             // A RejectConnect result aborts the import before the configuration is written.
             accVerificationStatus = new AccountValidatorHelper(logFailure, log, session.GetPluginData())
-                .VerifyInPhysicalConnection2(pluginType, session.GetDeviceInfo(), out verificationMessage);
+                .VerifyInPhysicalConnection2(currentPhysicalIdentifier, session.GetDeviceInfo(), out verificationMessage);
 
             if (accVerificationStatus == UdAccVerificationStatus.Invalid)
             {
@@ -144,7 +144,7 @@ internal sealed class DeviceImporter2 : IDeviceImporter
             // Save configuration
             try
             {
-                parametersHelper.Write(configuration, deviceNetworkId);
+                parametersHelper.Write(configuration, deviceIdentifier);
             }
             catch (Exception ex)
             {
@@ -159,33 +159,33 @@ internal sealed class DeviceImporter2 : IDeviceImporter
             if (accVerificationStatus == UdAccVerificationStatus.AccountCodeMismatch)
             {
                 // Get default account code if original account code is changed
-                uniqueId = PluginRepositoryExtensions.GetPluginGuid(createConnection, deviceNetworkId);
+                uniqueId = PluginRepositoryExtensions.GetPluginGuid(createConnection, deviceIdentifier);
                 accVerificationStatus = UdAccVerificationStatus.AccountCodeToPanelSync;
             }
             else
             {
                 accVerificationStatus = new AccountValidatorHelper(logFailure, log, session.GetPluginData())
-                    .VerifyInPhysicalConnection2(pluginType, session.GetDeviceInfo(), out verificationMessage);
+                    .VerifyInPhysicalConnection2(currentPhysicalIdentifier, session.GetDeviceInfo(), out verificationMessage);
             }
 
-            PluginRepositoryExtensions.UpdatePluginGuid(createConnection, deviceNetworkId, uniqueId);
+            PluginRepositoryExtensions.UpdatePluginGuid(createConnection, deviceIdentifier, uniqueId);
 
             // Carries both the session's own id and the possibly replaced id.
             eventPublisher.Dispatch(null, new DeviceChangedEventArgs(session.GetDeviceInfo(), uniqueId,
-                session.GetPluginData().PluginType, remoteConnection, tenantId, DeviceEventKind.DeviceImported, accVerificationStatus));
-            deviceRegistry.IsDeviceAvailable(pluginType);
+                session.GetPluginData().PluginType, remoteConnection, clientIdentifier, DeviceEventKind.DeviceImported, accVerificationStatus));
+            deviceRegistry.IsDeviceAvailable(currentPhysicalIdentifier);
 
             return ImportDeviceStatus.Success;
         }
         catch (Exception ex)
         {
             // Runs on both the success and failure paths.
-            deviceRegistry.IsDeviceAvailable(pluginType);
+            deviceRegistry.IsDeviceAvailable(currentPhysicalIdentifier);
 
             // rollback the connection state and context if service initialization fails
             try
             {
-                deviceRegistry.UpdateConnectionState(deviceNetworkId, pluginType, true);
+                deviceRegistry.UpdateConnectionState(deviceIdentifier, currentPhysicalIdentifier, true);
                 // The context is closed only when one was created.
                 if (pluginData != null && ctx != null)
                 {

@@ -36,38 +36,38 @@ internal sealed class PanelSelector : IPanelSelector
     /// <summary>
     /// Never throws; failures are only logged.
     /// </summary>
-    void IPanelSelector.NotifyAccess(int sessionId, int tenantId, AccessType accessType, object[] arguments)
+    void IPanelSelector.NotifyAccess(int clientIdentifier, int deviceIdentifier, AccessType accessType, object[] arguments)
     {
         try
         {
-            logger.LogEvent(LogCategory.Request, StringLookup.GetString(282919171), new object[] { sessionId, tenantId, accessType.ToString() });
+            logger.LogEvent(LogCategory.Request, StringLookup.GetString(282919171), new object[] { clientIdentifier, deviceIdentifier, accessType.ToString() });
 
-            ApplyPanelAccess(sessionId, tenantId, accessType, arguments);
+            ApplyPanelAccess(clientIdentifier, deviceIdentifier, accessType, arguments);
         }
         catch (Exception ex)
         {
             if (logFailure.LogOn)
             {
-                logFailure.Write(string.Format(StringLookup.GetString(282919285), new object[] { sessionId, tenantId, accessType, arguments, ex }));
+                logFailure.Write(string.Format(StringLookup.GetString(282919285), new object[] { clientIdentifier, deviceIdentifier, accessType, arguments, ex }));
             }
 
             logger.LogException(ex, Resources.FailedSelectDevice + StringLookup.GetString(282950750) + ex.Message);
         }
     }
 
-    public void ApplyPanelAccess(int sessionId, int tenantId, AccessType accessType, object[] arguments)
+    public void ApplyPanelAccess(int clientIdentifier, int deviceIdentifier, AccessType accessType, object[] arguments)
     {
         // get a reference to the client which contacted the service
         // if client = null, return exception
         IClientSession client;
         // Unknown sessions are rejected before any access is changed.
-        if (!clientRegistry.TryGetClient(sessionId, out client))
+        if (!clientRegistry.TryGetClient(clientIdentifier, out client))
         {
             throw new Exception(Resources.ExceptionClientDoesNotExists);
         }
 
         // Tenant 0 means no panel: arguments[0] becomes the client name instead.
-        if (tenantId == 0)
+        if (deviceIdentifier == 0)
         {
             string serverModeConfiguration = Convert.ToString(arguments[0]);
             if (serverModeConfiguration == null)
@@ -78,7 +78,7 @@ internal sealed class PanelSelector : IPanelSelector
         else
         {
             // check if connection already exists
-            if (client.GetAccess().HasDevice(tenantId))
+            if (client.GetAccess().HasDevice(deviceIdentifier))
             {
                 throw new Exception(Resources.ExceptionPanelAlreadyExists);
             }
@@ -93,7 +93,7 @@ internal sealed class PanelSelector : IPanelSelector
                 // blocks the request.
                 foreach (IClientSession client2Enum in clientRegistry.GetClients())
                 {
-                    if (client2Enum.GetAccess().HasAccess(tenantId, AccessType.ReadAccess))
+                    if (client2Enum.GetAccess().HasAccess(deviceIdentifier, AccessType.ReadAccess))
                     {
                         // check if session is alive
                         if (applicationSession.IsSessionAlive(client2Enum.ClientId()))
@@ -109,31 +109,31 @@ internal sealed class PanelSelector : IPanelSelector
 
                 if (existingSessionId != null)
                 {
-                    deviceSelector.GiveUpDevice(existingSessionId.Value, tenantId);
+                    deviceSelector.GiveUpDevice(existingSessionId.Value, deviceIdentifier);
                 }
             }
 
             //add this panel to current session
-            client.GetAccess().AddCurrentTenantAccess(tenantId, accessType);
+            client.GetAccess().AddCurrentTenantAccess(deviceIdentifier, accessType);
 
             ConnectionHandle panel;
             // A cached panel is only notified; otherwise it is loaded, cached and its removal is
             // stopped.
-            if (deviceRegistry.TryGetDevice(tenantId, out panel))
+            if (deviceRegistry.TryGetDevice(deviceIdentifier, out panel))
             {
-                stateNotifier.ApplySelection(tenantId);
+                stateNotifier.ApplySelection(deviceIdentifier);
             }
             else
             {
-                panel = deviceFactory.LoadDevice(tenantId);
+                panel = deviceFactory.LoadDevice(deviceIdentifier);
 
                 if (panel == null)
                 {
                     throw new Exception(Resources.ExceptionPanelDoesNotExistInDatabase);
                 }
 
-                deviceRegistry.SetDevice(tenantId, panel);
-                deviceRemover.Stop(tenantId);
+                deviceRegistry.SetDevice(deviceIdentifier, panel);
+                deviceRemover.Stop(deviceIdentifier);
             }
         }
     }
