@@ -20,7 +20,7 @@ internal sealed partial class CommandControlStarter : ICommandControlStarter
 	/// The client must be registered. An unknown command-control id does nothing, and every failure
 	/// is logged instead of thrown.
 	/// </summary>
-	void ICommandControlStarter.StartCommandAndControl(int clientId, int commandControlId)
+	void ICommandControlStarter.StartCommandAndControl(int clientId, int deviceId)
 	{
 		CommandControlStarter.StartState state = new CommandControlStarter.StartState();
 		state.owner = this;
@@ -29,13 +29,13 @@ internal sealed partial class CommandControlStarter : ICommandControlStarter
 			this.activityLog.LogEvent(LogCategory.Request, Resources.ExecuteStartCreatingCommandControl, new object[]
 			{
 				clientId,
-				commandControlId
+				deviceId
 			});
 			if (!this.clientRegistry.IsRegistered(clientId))
 			{
 				throw new Exception(Resources.ExceptionClientIsNotRegistered);
 			}
-			if (this.devices.TryGetDevice(commandControlId, out state.handle))
+			if (this.devices.TryGetDevice(deviceId, out state.handle))
 			{
 				ThreadPool.QueueUserWorkItem(new WaitCallback(state.Start), null);
 			}
@@ -44,7 +44,7 @@ internal sealed partial class CommandControlStarter : ICommandControlStarter
 		{
 			if (this.failureLog.LogOn)
 			{
-				this.failureLog.Write(string.Format("Failed to start the command control {0},{1} because of {2}", clientId, commandControlId, ex));
+				this.failureLog.Write(string.Format("Failed to start the command control {0},{1} because of {2}", clientId, deviceId, ex));
 			}
 			this.activityLog.LogException(ex, Resources.FailedStartCommandControl + Resources.Colon + ex.Message);
 		}

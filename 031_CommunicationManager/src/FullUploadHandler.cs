@@ -9,18 +9,18 @@ internal sealed partial class FullUploadHandler : IFullUploadHandler {
         ServiceLog = serviceLog;
         Channel = channel;
     }
-    bool IFullUploadHandler.ExecuteFullUpload(int clientId, int crit8DeviceId) {
+    bool IFullUploadHandler.ExecuteFullUpload(int clientId, int deviceId) {
         FullUploadContext context = new FullUploadContext();
         context.owner = this;
         try {
-            ErrorLog.LogEvent(LogCategory.Request, StringLookup.GetString(282934588), new object[] { clientId, crit8DeviceId });
-            if (!Channel.TryGetDevice(crit8DeviceId, out context.device))
+            ErrorLog.LogEvent(LogCategory.Request, StringLookup.GetString(282934588), new object[] { clientId, deviceId });
+            if (!Channel.TryGetDevice(deviceId, out context.device))
                 return false;
             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(context.Run));
             return true;
         } catch (System.Exception e) {
             if (ufLog.LogOn)
-                ufLog.Write(string.Format(StringLookup.GetString(282934640), clientId, crit8DeviceId, e));
+                ufLog.Write(string.Format(StringLookup.GetString(282934640), clientId, deviceId, e));
             ErrorLog.LogException(e, CommunicationManager.Properties.Resources.FailedFullUploadCommand + " Message: " + e.Message);
         }
         return false;

@@ -19,7 +19,7 @@ internal sealed partial class ReconnectHandler : IReconnectHandler
 	/// Logs the request, then queues the reconnect only when the command-control id maps to a
 	/// device. An unknown id is silently ignored.
 	/// </summary>
-	void IReconnectHandler.ReconnectCommandAndControl(int clientId, int commandControlId, string clientName)
+	void IReconnectHandler.ReconnectCommandAndControl(int clientId, int deviceId, string clientName)
 	{
 		ReconnectHandler.ReconnectState state = new ReconnectHandler.ReconnectState();
 		state.clientName = clientName;
@@ -29,11 +29,11 @@ internal sealed partial class ReconnectHandler : IReconnectHandler
 			this.activityLog.LogEvent(LogCategory.Request, Resources.CommandRequest, new object[]
 			{
 				clientId,
-				commandControlId,
+				deviceId,
 				state.clientName
 			});
 			// The handle is written straight into the state object that the queued callback reads.
-			if (this.devices.TryGetDevice(commandControlId, out state.handle))
+			if (this.devices.TryGetDevice(deviceId, out state.handle))
 			{
 				ThreadPool.QueueUserWorkItem(new WaitCallback(state.Reconnect), null);
 			}
@@ -45,7 +45,7 @@ internal sealed partial class ReconnectHandler : IReconnectHandler
 				this.failureLog.Write(string.Format("Failed to start the command control {0},{1}, {2} because of {3}", new object[]
 				{
 					clientId,
-					commandControlId,
+					deviceId,
 					state.clientName,
 					ex
 				}));

@@ -30,21 +30,21 @@ internal sealed class RequestForwarder : IRequestHandler
 	/// The request is logged before dispatch. Document types not listed are logged but never
 	/// forwarded. The processor getters run per request, so the current instance is always used.
 	/// </summary>
-	void IRequestHandler.RequestReport(int channelId, int requestId, DocumentType documentType, ContentType contentType, object[] args)
+	void IRequestHandler.RequestReport(int clientId, int deviceId, DocumentType documentType, ContentType contentType, object[] args)
 	{
 		try
 		{
-			activityLog.LogEvent(LogCategory.Request, StringLookup.GetString(282931790), new object[] { channelId, requestId, documentType.ToString(), contentType.ToString(), args.ToDelimitedString() });
+			activityLog.LogEvent(LogCategory.Request, StringLookup.GetString(282931790), new object[] { clientId, deviceId, documentType.ToString(), contentType.ToString(), args.ToDelimitedString() });
 			switch (documentType)
 			{
 			case DocumentType.ConnectionsTestReport:
-				getReportSender().CreateReport(channelId, requestId);
+				getReportSender().CreateReport(clientId, deviceId);
 				break;
 			case DocumentType.DevicesReport:
 			case DocumentType.DiagnosticReport:
 			case DocumentType.DiagnosticsDataReport:
 			case DocumentType.SynchronizationReport:
-				getDeviceReporter().SendDocument(requestId, documentType, args);
+				getDeviceReporter().SendDocument(deviceId, documentType, args);
 				break;
 			}
 		}
@@ -54,7 +54,7 @@ internal sealed class RequestForwarder : IRequestHandler
 			// the exception, and nothing is rethrown to the caller.
 			if (failureLog.LogOn)
 			{
-				failureLog.Write(string.Format(StringLookup.GetString(282932178), channelId, requestId, documentType, contentType, args, ex));
+				failureLog.Write(string.Format(StringLookup.GetString(282932178), clientId, deviceId, documentType, contentType, args, ex));
 			}
 			activityLog.LogException(ex, Resources.FailedRequestDeviceReport + StringLookup.GetString(282950750) + ex.Message);
 		}

@@ -125,17 +125,17 @@ internal sealed partial class ConnectionReadyHandler : IConnectionReadyHandler {
         ServiceLog = serviceLog;
         Channel = channel;
     }
-    void IConnectionReadyHandler.StopCommandAndControl(int clientId, int crit8DeviceId) {
+    void IConnectionReadyHandler.StopCommandAndControl(int clientId, int deviceId) {
         ConnectionReadyContext context = new ConnectionReadyContext();
         context.owner = this;
         try {
-            ErrorLog.LogEvent(LogCategory.Request, StringLookup.GetString(282931541), new object[] { clientId, crit8DeviceId });
-            if (Channel.TryGetDevice(crit8DeviceId, out context.device) && (context.device.GetDeviceEvents() != null)) {
+            ErrorLog.LogEvent(LogCategory.Request, StringLookup.GetString(282931541), new object[] { clientId, deviceId });
+            if (Channel.TryGetDevice(deviceId, out context.device) && (context.device.GetDeviceEvents() != null)) {
                 System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(context.Run));
             }
         } catch (System.Exception e) {
             if (ufLog.LogOn)
-                ufLog.Write(string.Format(StringLookup.GetString(282930836), clientId, crit8DeviceId, e));
+                ufLog.Write(string.Format(StringLookup.GetString(282930836), clientId, deviceId, e));
             ErrorLog.LogException(e, StringLookup.GetString(282930906));
         }
     }
