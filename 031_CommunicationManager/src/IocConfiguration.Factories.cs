@@ -100,9 +100,9 @@ internal static partial class IocConfiguration
 
         internal IDiscoveryCallback CreateDiscoveryCallback(IServiceProvider sp) => new DiscoveryCanceller(sp.Resolve<DeviceRegistry>());
 
-        internal IDeviceDiscovery CreateDeviceDiscovery(IServiceProvider sp) => new DeviceDiscoveryHandler2(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<IContextFactory>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<EventPublisher>(), sp.Resolve<DeviceFactory>());
+        internal IDeviceDiscovery CreateDeviceDiscovery(IServiceProvider sp) => new NewDeviceImporter(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<IContextFactory>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<EventPublisher>(), sp.Resolve<DeviceFactory>());
 
-        internal IDeviceImporter CreateDeviceImporter(IServiceProvider sp) => new DeviceImporter2(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<IContextFactory>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceStateTracker>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<EventPublisher>());
+        internal IDeviceImporter CreateDeviceImporter(IServiceProvider sp) => new DeviceAssigner(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<IContextFactory>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceStateTracker>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<EventPublisher>());
 
         internal IAccountCodeVerifier CreateAccountCodeVerifier(IServiceProvider sp) => new AccountCodeVerifier(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IRunningPlugins>(), sp.Resolve<IApplicationSession>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<DeviceFinder>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<DeviceFactory>());
 

@@ -15,9 +15,10 @@ using UdPluginApi.Utilities;
 using ZalvaRel.IoC;
 
 /// <summary>
-/// Imports a device by plugin type, rolling back connection state and context on failure.
+/// Assigns a device to its current physical identifier in place of the old one (AssignDevice),
+/// rolling back connection state and context on failure.
 /// </summary>
-internal sealed class DeviceImporter2 : IDeviceImporter
+internal sealed class DeviceAssigner : IDeviceImporter
 {
     private readonly ActivityLog logger;
     private readonly IUdFailureLog logFailure;
@@ -30,7 +31,7 @@ internal sealed class DeviceImporter2 : IDeviceImporter
     private readonly DeviceActivationTracker activationTracker;
     private readonly EventPublisher eventPublisher;
 
-    internal DeviceImporter2(ActivityLog logger, IUdFailureLog logFailure, ILog log, IUdDbConnectionFactory createConnection, IUdAuthorizationParametersHelper parametersHelper, IContextFactory contextFactory, DeviceRegistry deviceRegistry, DeviceStateTracker deviceStateTracker, DeviceActivationTracker activationTracker, EventPublisher eventPublisher)
+    internal DeviceAssigner(ActivityLog logger, IUdFailureLog logFailure, ILog log, IUdDbConnectionFactory createConnection, IUdAuthorizationParametersHelper parametersHelper, IContextFactory contextFactory, DeviceRegistry deviceRegistry, DeviceStateTracker deviceStateTracker, DeviceActivationTracker activationTracker, EventPublisher eventPublisher)
     {
         this.logger = logger;
         this.logFailure = logFailure;

@@ -18,7 +18,7 @@ using ZalvaRel.IoC;
 /// Imports a discovered device, creating its record and rolling everything back unless the import
 /// completes.
 /// </summary>
-internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
+internal sealed class NewDeviceImporter : IDeviceDiscovery
 {
     private readonly ActivityLog logger;
     private readonly IUdFailureLog logFailure;
@@ -31,7 +31,7 @@ internal sealed class DeviceDiscoveryHandler2 : IDeviceDiscovery
     private readonly EventPublisher eventPublisher;
     private readonly DeviceFactory deviceFactory;
 
-    internal DeviceDiscoveryHandler2(ActivityLog logger, IUdFailureLog logFailure, ILog log, IUdDbConnectionFactory createConnection, IUdAuthorizationParametersHelper parametersHelper, IContextFactory contextFactory, DeviceRegistry deviceRegistry, DeviceActivationTracker activationTracker, EventPublisher eventPublisher, DeviceFactory deviceFactory)
+    internal NewDeviceImporter(ActivityLog logger, IUdFailureLog logFailure, ILog log, IUdDbConnectionFactory createConnection, IUdAuthorizationParametersHelper parametersHelper, IContextFactory contextFactory, DeviceRegistry deviceRegistry, DeviceActivationTracker activationTracker, EventPublisher eventPublisher, DeviceFactory deviceFactory)
     {
         this.logger = logger;
         this.logFailure = logFailure;
