@@ -136,7 +136,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		}.Uri;
 		var socket = await WebSocketClient.OpenAsync( uri, data.Secure, false );
 
-		var ci = new DeviceConnection2( socket, ( (RalroLin.Connection.Data.ClientConnectionData) data ).TypeDescription, UdConnectionMode.Stream, true, 10000000, 2000 );
+		var ci = new ChannelDeviceConnection( socket, ( (RalroLin.Connection.Data.ClientConnectionData) data ).TypeDescription, UdConnectionMode.Stream, true, 10000000, 2000 );
 		socket.AddClosedHandler( new EventHandler( ci.OnDisconnected ) );
 		return ci;
 	}
@@ -159,7 +159,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		// in a long, so high baud rates cannot overflow before the division.
 		var speed = (int) ( Math.BigMul( data.BaudRate, data.DataBits ) / bits );
 
-		return new DeviceConnection2( cm, Resources.Serial, UdConnectionMode.Stream, false, speed, 0 );
+		return new ChannelDeviceConnection( cm, Resources.Serial, UdConnectionMode.Stream, false, speed, 0 );
 	}
 
 	private static DeviceConnection Build( RalroLin.Connection.Data.TcpIpClientConnectionData data )
@@ -201,7 +201,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		s.Connect( ep );
 
 		var channel = new SocketChannel( s );
-		var ci = new DeviceConnection2( channel, Resources.Tcp, UdConnectionMode.Stream, true, 10000000, responseTimeValue );
+		var ci = new ChannelDeviceConnection( channel, Resources.Tcp, UdConnectionMode.Stream, true, 10000000, responseTimeValue );
 
 		channel.AddClosed( new EventHandler( ci.OnDisconnected ) );
 		return ci;
@@ -228,7 +228,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 
 		var channel = new UdpChannel();
 		channel.Open( addr.ToString(), data.TransmitPort, data.ListenPort );
-		var ci = new DeviceConnection2( channel, Resources.Udp, UdConnectionMode.Datagrams, false, 10000000, responseTimeValue );
+		var ci = new ChannelDeviceConnection( channel, Resources.Udp, UdConnectionMode.Datagrams, false, 10000000, responseTimeValue );
 
 		channel.AddClosed( new EventHandler( ci.OnDisconnected ) );
 		return ci;
@@ -243,7 +243,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 			case ModemClientMode.Dial:
 				{
 					var c = this.modem.CreateConnection( data.NetworkId, data.PhoneNumber, deadtime, data.NumberOfCalls, data.AnswerMachineDefeat );
-					return new DeviceConnection2( (ICommunicationChannel) c.Channel, null, c.Mode, c.IsReliable, c.Speed, c.Delay );
+					return new ChannelDeviceConnection( (ICommunicationChannel) c.Channel, null, c.Mode, c.IsReliable, c.Speed, c.Delay );
 				}
 
 			case ModemClientMode.Callback:
@@ -262,7 +262,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		var rc = new SafetelDialer( this.log, this.dallatra );
 		await Task.Factory.FromAsync<string, string>( rc.BeginConnect, rc.EndConnect, data.PhoneNumber, data.RemoteEquipmentPresetType, null );
 
-		var ci = new DeviceConnection2( rc, null, UdConnectionMode.Stream, true, 10000000, 2000 );
+		var ci = new ChannelDeviceConnection( rc, null, UdConnectionMode.Stream, true, 10000000, 2000 );
 		rc.AddClosed( new EventHandler( ci.OnDisconnected ) );
 		return ci;
 	}
@@ -394,7 +394,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 			#endregion
 		}
 
-		var ci2 = new DeviceConnection2( cm, Resources.Relay, UdConnectionMode.Stream, true, 10000000, 2000 );
+		var ci2 = new ChannelDeviceConnection( cm, Resources.Relay, UdConnectionMode.Stream, true, 10000000, 2000 );
 		cm.AddClosed( new EventHandler( ci2.OnDisconnected ) );
 
 		return ci2;
@@ -496,7 +496,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 		IUdConnection connection = nwc;
 
 		if ( this.uhssettings.IsIgnoreCaseEnabled() ) this.logs.Add( new LogEvent( 38408463, this.logs.DefaultComponent, UdLogSeverity.Info, Resources.UCRegisteringSocketHandlers ) );
-		var ci = new DeviceConnection2( nwc, Resources.Stack, connection.Mode, connection.IsReliable, connection.Speed, connection.Delay );
+		var ci = new ChannelDeviceConnection( nwc, Resources.Stack, connection.Mode, connection.IsReliable, connection.Speed, connection.Delay );
 		channel.AddClosed( new EventHandler( ci.OnDisconnected ) );
 		cm.AddEchoHandler( new EventHandler<ModemLineEventArgs>( this.OnModemEvent ) );
 

@@ -52,7 +52,7 @@ internal static partial class IocConfiguration
 
         internal PluginHostWorker CreatePluginHostWorker(IServiceProvider sp) => new PluginHostWorker(sp.Resolve<IUdEnvironmentInfo>(), sp.Resolve<IRunningPlugins>(), FailureLog(sp), Log(sp));
 
-        internal DeviceCache CreateDeviceCache(IServiceProvider sp) => new DeviceArrivalHandler2(FailureLog(sp), Log(sp), sp.Resolve<IUdEnvironmentInfo>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<EventPublisher>(), sp.Resolve<PluginHostWorker>(), sp.Resolve<NullArrivalSource>(), sp.Resolve<NullArrivalSource>());
+        internal DeviceCache CreateDeviceCache(IServiceProvider sp) => new DeviceArrivalRouter(FailureLog(sp), Log(sp), sp.Resolve<IUdEnvironmentInfo>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<EventPublisher>(), sp.Resolve<PluginHostWorker>(), sp.Resolve<NullArrivalSource>(), sp.Resolve<NullArrivalSource>());
 
         internal DeviceEventDispatcher CreateDeviceEventDispatcher(IServiceProvider sp) => new DeviceEventRouter(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<ClientRegistry>());
 
@@ -64,7 +64,7 @@ internal static partial class IocConfiguration
 
         internal DeviceActivationTracker CreateDeviceActivationTracker(IServiceProvider sp) => new ActivationTracker();
 
-        internal DeviceStateTracker CreateDeviceStateTracker(IServiceProvider sp) => new DeviceStateNotifier2(sp.Resolve<DeviceHandleRegistry>());
+        internal DeviceStateTracker CreateDeviceStateTracker(IServiceProvider sp) => new DeviceStateNotifier(sp.Resolve<DeviceHandleRegistry>());
 
         internal ApplicationSettings CreateApplicationSettings(IServiceProvider sp) => new CultureSettings(sp.Resolve<IUiLanguageSettings>());
 

@@ -133,7 +133,7 @@ internal sealed class ModemService : IModemService, IConnectionControl
             channel.DetachChannel(true);
             throw;
         }
-        return new DeviceConnection2(channel, modem.PortName(), UdConnectionMode.Stream, false, modem.Index(), 0);
+        return new ChannelDeviceConnection(channel, modem.PortName(), UdConnectionMode.Stream, false, modem.Index(), 0);
     }
 
     void IConnectionControl.OpenConnection(string networkId, string phoneNumber, byte ringingTime, int numberOfCalls, bool answerMachineDefeat)

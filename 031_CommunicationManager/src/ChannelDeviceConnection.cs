@@ -4,7 +4,7 @@ using UdPluginApi.Data;
 using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
 
-internal sealed class DeviceConnection2 : DeviceConnection, IUdConnection, IUdDefaultParameters, IDisposable
+internal sealed class ChannelDeviceConnection : DeviceConnection, IUdConnection, IUdDefaultParameters, IDisposable
 {
 	private readonly ICommunicationChannel communicationChannel;
 
@@ -59,7 +59,7 @@ internal sealed class DeviceConnection2 : DeviceConnection, IUdConnection, IUdDe
 		}
 	}
 
-	internal DeviceConnection2(ICommunicationChannel channel, string host, UdConnectionMode mode, bool reliable, int speed, int delay)
+	internal ChannelDeviceConnection(ICommunicationChannel channel, string host, UdConnectionMode mode, bool reliable, int speed, int delay)
 	{
 		communicationChannel = channel;
 		hostName = host;
@@ -72,7 +72,7 @@ internal sealed class DeviceConnection2 : DeviceConnection, IUdConnection, IUdDe
 	/// <summary>
 	/// Passes false so the finalizer never touches the channel, which may already be finalized.
 	/// </summary>
-	~DeviceConnection2()
+	~ChannelDeviceConnection()
 	{
 		Dispose(isDisposing: false);
 	}

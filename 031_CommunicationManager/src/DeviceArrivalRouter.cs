@@ -15,9 +15,9 @@ using ZalvaRel;
 /// of handlers. Each arrival is verified, registered and published, and removals are logged or
 /// reported to the connection releaser.
 /// </summary>
-internal sealed class DeviceArrivalHandler2 : DeviceCache
+internal sealed class DeviceArrivalRouter : DeviceCache
 {
-	internal DeviceArrivalHandler2(IUdFailureLog failureLog, ILog log, IUdEnvironmentInfo environmentInfo, IUdDbConnectionFactory connectionFactory, DeviceRegistry deviceRegistry, DeviceActivationTracker activationTracker, ConnectionReleaser connectionReleaser, EventPublisher eventPublisher, IBackgroundWorker primaryWorker, IBackgroundWorker secondaryWorker, IBackgroundWorker additionalWorker)
+	internal DeviceArrivalRouter(IUdFailureLog failureLog, ILog log, IUdEnvironmentInfo environmentInfo, IUdDbConnectionFactory connectionFactory, DeviceRegistry deviceRegistry, DeviceActivationTracker activationTracker, ConnectionReleaser connectionReleaser, EventPublisher eventPublisher, IBackgroundWorker primaryWorker, IBackgroundWorker secondaryWorker, IBackgroundWorker additionalWorker)
 	{
 		this.failureLog = failureLog;
 		this.log = log;

@@ -1,9 +1,9 @@
-internal sealed class DeviceStateNotifier2 : DeviceStateTracker
+internal sealed class DeviceStateNotifier : DeviceStateTracker
 {
     
     private readonly DeviceHandleRegistry deviceRegistry;
     
-    internal DeviceStateNotifier2(DeviceHandleRegistry deviceRegistry)
+    internal DeviceStateNotifier(DeviceHandleRegistry deviceRegistry)
     {
         this.deviceRegistry = deviceRegistry;
     }
