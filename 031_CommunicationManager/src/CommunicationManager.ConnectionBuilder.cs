@@ -604,7 +604,7 @@ internal sealed partial class ConnectionFactory : DeviceFinder
 	#endregion
 }
 
-internal sealed class ImportDeviceHandler : IDeviceImporter2
+internal sealed class ImportDeviceHandler : IImportDeviceHandler
 {
 	private readonly ActivityLog activity;
 	private readonly IUdFailureLog log;
@@ -625,7 +625,7 @@ internal sealed class ImportDeviceHandler : IDeviceImporter2
 		this.repository = r;
 	}
 
-	ImportDeviceStatus IDeviceImporter2.ImportDevice( int identity, ServiceDeviceInfo info, UdAccVerificationAction action )
+	ImportDeviceStatus IImportDeviceHandler.ImportDevice( int identity, ServiceDeviceInfo info, UdAccVerificationAction action )
 	{
 		try
 		{

@@ -816,7 +816,7 @@ internal interface IResetCodeProvider
     int RequestEngineerResetCode(int clientIdentifier, int deviceIdentifier);
 }
 
-internal interface IDeviceImporter2
+internal interface IImportDeviceHandler
 {
     ImportDeviceStatus ImportDevice(int clientIdentifier, ServiceDeviceInfo deviceInfo, UdAccVerificationAction verificationAction);
 }

@@ -110,7 +110,7 @@ internal static partial class IocConfiguration
 
         internal IServiceParamsProvider CreateServiceParamsProvider(IServiceProvider sp) => new ServiceParamsProvider(Activity(sp), FailureLog(sp), sp.Resolve<IModemService>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<IApplicationSession>(), sp.Resolve<OhServerCollectionBase>(), sp.Resolve<DeviceFinder>());
 
-        internal IDeviceImporter2 CreateDeviceImporter2(IServiceProvider sp) => new ImportDeviceHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<DeviceStateStore>());
+        internal IImportDeviceHandler CreateImportDeviceHandler(IServiceProvider sp) => new ImportDeviceHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<DeviceStateStore>());
 
         internal IPanelService CreatePanelService(IServiceProvider sp) => new PanelConnectionService(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IApplicationEnvironmentInfo>(), sp.Resolve<CommServiceLimits>(), sp.Resolve<DeviceCache>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<ClientDeviceRemover>(), sp.Resolve<IClientFactory>());
 

@@ -93,7 +93,7 @@ IocConfiguration
         return deviceBuilder
             .Register<IClientRegistry>(DelegateCache.IClientRegistryFactory ?? (DelegateCache.IClientRegistryFactory = new Func<IServiceProvider, IClientRegistry>(DelegateCache.Instance.CreateClientRegistryApi)))
             .Register<IServiceParamsProvider>(DelegateCache.ServiceParamsProviderFactory ?? (DelegateCache.ServiceParamsProviderFactory = new Func<IServiceProvider, IServiceParamsProvider>(DelegateCache.Instance.CreateServiceParamsProvider)))
-            .Register<IDeviceImporter2>(DelegateCache.DeviceImporter2Factory ?? (DelegateCache.DeviceImporter2Factory = new Func<IServiceProvider, IDeviceImporter2>(DelegateCache.Instance.CreateDeviceImporter2)))
+            .Register<IImportDeviceHandler>(DelegateCache.ImportDeviceHandlerFactory ?? (DelegateCache.ImportDeviceHandlerFactory = new Func<IServiceProvider, IImportDeviceHandler>(DelegateCache.Instance.CreateImportDeviceHandler)))
             .Register<IPanelService>(DelegateCache.PanelServiceFactory ?? (DelegateCache.PanelServiceFactory = new Func<IServiceProvider, IPanelService>(DelegateCache.Instance.CreatePanelService)))
             .Register<IReconnectHandler>(DelegateCache.ReconnectHandlerFactory ?? (DelegateCache.ReconnectHandlerFactory = new Func<IServiceProvider, IReconnectHandler>(DelegateCache.Instance.CreateReconnectHandler)))
             .Register<IStateChangeHandler>(DelegateCache.StateChangeHandlerFactory ?? (DelegateCache.StateChangeHandlerFactory = new Func<IServiceProvider, IStateChangeHandler>(DelegateCache.Instance.CreateStateChangeHandler)))
@@ -373,8 +373,8 @@ IocConfiguration
 
         public
             static
-            Func<IServiceProvider, IDeviceImporter2>
-            DeviceImporter2Factory;
+            Func<IServiceProvider, IImportDeviceHandler>
+            ImportDeviceHandlerFactory;
 
         public
             static

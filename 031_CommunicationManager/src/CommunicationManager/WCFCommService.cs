@@ -231,7 +231,7 @@ namespace CommunicationManager
 
         public ImportDeviceStatus ResolveDevice(int clientIdentifier, ServiceDeviceInfo deviceInfo, UdAccVerificationAction action)
         {
-            return Call(() => services.Resolve<IDeviceImporter2>().ImportDevice(clientIdentifier, deviceInfo, action));
+            return Call(() => services.Resolve<IImportDeviceHandler>().ImportDevice(clientIdentifier, deviceInfo, action));
         }
 
         public void PerformOperation(int clientIdentifier, int deviceIdentifier, int deviceType, int commandId, int[] deviceList, int actionType, params object[] args)
