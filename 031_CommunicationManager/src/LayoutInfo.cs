@@ -22,10 +22,10 @@ LayoutInfo
 
     public
     void
-    SetWidth(int @as)
+    SetWidth(int value)
     {
         width =
-            @as;
+            value;
     }
 
     private
@@ -41,10 +41,10 @@ LayoutInfo
 
     public
     void
-    SetHeight(int @as)
+    SetHeight(int value)
     {
         height =
-            @as;
+            value;
     }
 
     /// <summary>
@@ -64,10 +64,10 @@ LayoutInfo
 
     public
     void
-    SetLeft(uint @as)
+    SetLeft(uint value)
     {
         left =
-            @as;
+            value;
     }
 
     private
@@ -84,10 +84,10 @@ LayoutInfo
 
     public
     void
-    SetTop(uint @as)
+    SetTop(uint value)
     {
         top =
-            @as;
+            value;
     }
 
     private
@@ -104,10 +104,10 @@ LayoutInfo
 
     public
     void
-    SetRight(uint @as)
+    SetRight(uint value)
     {
         right =
-            @as;
+            value;
     }
 
     private
@@ -124,9 +124,9 @@ LayoutInfo
 
     public
     void
-    SetBottom(uint @as)
+    SetBottom(uint value)
     {
         bottom =
-            @as;
+            value;
     }
 }

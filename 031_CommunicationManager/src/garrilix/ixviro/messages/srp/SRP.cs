@@ -32,8 +32,8 @@ namespace garrilix.ixviro.messages.srp
 		/// GetExtensionObject creates the store only when the argument is true. Otherwise it may
 		/// return null when no unknown fields were read.
 		/// </summary>
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -131,8 +131,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _elevate_prio = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -194,8 +194,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _port = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -224,8 +224,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _credentials = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -351,8 +351,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _quit = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -368,8 +368,8 @@ namespace garrilix.ixviro.messages.srp
 
 		public MiBusParams() {}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -434,8 +434,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _double_call = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -471,8 +471,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _payload = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -497,8 +497,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _payload_echo = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -530,8 +530,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _minor = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -552,8 +552,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _reason = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -645,8 +645,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _mi_bus_params = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
@@ -692,8 +692,8 @@ namespace garrilix.ixviro.messages.srp
 			set { _remote_equipment_params = value; }
 		}
 
-		IExtension IExtensible.GetExtensionObject(bool @as) {
-			return Extensible.GetExtensionObject(ref extensionObject, @as);
+		IExtension IExtensible.GetExtensionObject(bool createIfMissing) {
+			return Extensible.GetExtensionObject(ref extensionObject, createIfMissing);
 		}
 
 	}
