@@ -6,7 +6,7 @@ internal sealed partial class DeviceNotificationWindow
 {
     private sealed partial class DeviceEntry
     {
-        internal bool EqualsDevicNotifyHandle(IntPtr handle)
+        internal bool EqualsDeviceNotifyHandle(IntPtr handle)
         {
             return this.GetHandleValue() == handle;
         }

@@ -143,7 +143,7 @@ internal sealed partial class DeviceNotificationWindow : NativeWindow
         // Handles that belong to no tracked entry are ignored.
         DeviceEntry removeDeviceMessageItem;
         lock (connections)
-            removeDeviceMessageItem = connections.Find(d => d.EqualsDevicNotifyHandle(broadcastHandle.dbch_hdevnotify));
+            removeDeviceMessageItem = connections.Find(d => d.EqualsDeviceNotifyHandle(broadcastHandle.dbch_hdevnotify));
         if (removeDeviceMessageItem == null)
             return;
 
