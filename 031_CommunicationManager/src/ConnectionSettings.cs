@@ -38,18 +38,18 @@ internal sealed class ConnectionSettings
 			// The certificate path is resolved relative to the folder of the executing assembly,
 			// not the working directory.
 			_certificate = LoadCertificate(log, source.Certificate());
-			_host = ValidateHost(source.Name());
+			_host = ValidateHost(source.Host());
 			// An invalid port becomes -1, which fails the _port > 0 check in IsValid.
-			_port = ValidatePort(source.Version());
-			_clientId = source.Model();
-			_clientSecret = source.SerialNumber();
+			_port = ValidatePort(source.Port());
+			_clientId = source.Login();
+			_clientSecret = source.Password();
 			// Zero or negative values fall back to the default, in milliseconds: 5000 means 5 s
 			// and 90000 means 90 s.
-			_connectTimeout = OrDefault(source.Width(), 5000);
-			_responseTimeout = OrDefault(source.Height(), 90000);
-			_sendTimeout = OrDefault(source.Depth(), 5000);
-			_idleTimeout = OrDefault(source.Channels(), 30000);
-			_retryDelay = OrDefault(source.Capacity(), 5000);
+			_connectTimeout = OrDefault(source.LoginTimeout(), 5000);
+			_responseTimeout = OrDefault(source.ConnectTimeout(), 90000);
+			_sendTimeout = OrDefault(source.QuitTimeout(), 5000);
+			_idleTimeout = OrDefault(source.Ping(), 30000);
+			_retryDelay = OrDefault(source.Pong(), 5000);
 		}
 		else
 		{

@@ -133,25 +133,25 @@ internal interface OhServerItemBase
 
 internal interface ConfigSource
 {
-    string Name();
+    string Host();
 
-    int Version();
+    int Port();
 
     string Certificate();
 
-    string Model();
+    string Login();
 
-    string SerialNumber();
+    string Password();
 
-    int Width();
+    int LoginTimeout();
 
-    int Height();
+    int ConnectTimeout();
 
-    int Depth();
+    int QuitTimeout();
 
-    int Channels();
+    int Ping();
 
-    int Capacity();
+    int Pong();
 }
 
 internal interface TcpServerCollectionBase : IEnumerable<TcpServerItemBase>

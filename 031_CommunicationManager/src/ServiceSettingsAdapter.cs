@@ -13,12 +13,12 @@ internal sealed class ServiceSettingsAdapter : ConfigSource
       this.service_settings = settings;
    }
 
-   string ConfigSource.Name()
+   string ConfigSource.Host()
    {
       return service_settings.TDA75xx.Host;
    }
 
-   int ConfigSource.Version()
+   int ConfigSource.Port()
    {
       return service_settings.TDA75xx.Port;
    }
@@ -28,37 +28,37 @@ internal sealed class ServiceSettingsAdapter : ConfigSource
       return service_settings.TDA75xx.Certificate;
    }
 
-   string ConfigSource.Model()
+   string ConfigSource.Login()
    {
       return service_settings.TDA75xx.Login;
    }
 
-   string ConfigSource.SerialNumber()
+   string ConfigSource.Password()
    {
       return service_settings.TDA75xx.Password;
    }
 
-   int ConfigSource.Width()
+   int ConfigSource.LoginTimeout()
    {
       return service_settings.TDA75xx.LoginTimeout;
    }
 
-   int ConfigSource.Height()
+   int ConfigSource.ConnectTimeout()
    {
       return service_settings.TDA75xx.ConnectTimeout;
    }
 
-   int ConfigSource.Depth()
+   int ConfigSource.QuitTimeout()
    {
       return service_settings.TDA75xx.QuitTimeout;
    }
 
-   int ConfigSource.Channels()
+   int ConfigSource.Ping()
    {
       return service_settings.TDA75xx.Ping;
    }
 
-   int ConfigSource.Capacity()
+   int ConfigSource.Pong()
    {
       return service_settings.TDA75xx.Pong;
    }
