@@ -20,17 +20,17 @@ internal static partial class IocConfiguration
 
         internal ServiceComponentFactory CreateServiceComponentFactory(IServiceProvider sp) => new ServiceComponentFactory(FailureLog(sp), sp.Resolve<ISettingsLocations>());
 
-        internal IUiLanguageSettings CreateUiLanguageSettings(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateStorage();
+        internal IUiLanguageSettings CreateUiLanguageSettings(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateUiLanguageSettings();
 
-        internal ConfigSource CreateConfigSource(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateGateway();
+        internal ConfigSource CreateConfigSource(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateConfigSource();
 
-        internal IDebugSettings CreateDebugSettings(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateOperations();
+        internal IDebugSettings CreateDebugSettings(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateDebugSettings();
 
-        internal IActionNotifier CreateActionNotifier(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateConnectionManager();
+        internal IActionNotifier CreateActionNotifier(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateModemServers();
 
-        internal TcpServerCollectionBase CreateTcpServerCollection(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateEventQueue();
+        internal TcpServerCollectionBase CreateTcpServerCollection(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateTcpServers();
 
-        internal OhServerCollectionBase CreateOhServerCollection(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateDispatcher();
+        internal OhServerCollectionBase CreateOhServerCollection(IServiceProvider sp) => sp.Resolve<ServiceComponentFactory>().CreateOhServers();
 
         internal ActivityLog CreateActivityLog(IServiceProvider sp) => new FileLogger(sp.Resolve<IDebugSettings>());
 

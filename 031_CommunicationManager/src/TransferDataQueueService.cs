@@ -244,25 +244,25 @@ internal sealed class ServiceComponentFactory {
         ApplicationSettingsLocations = applicationSettingsLocations;
         ServiceSettings = LoadSettings();
     }
-    internal IUiLanguageSettings CreateStorage() {
+    internal IUiLanguageSettings CreateUiLanguageSettings() {
         return new UiLanguageSettingsAdapter(ServiceSettings);
     }
-    internal IDebugSettings CreateOperations() {
+    internal IDebugSettings CreateDebugSettings() {
         return new DebugSettingsAdapter(ServiceSettings);
     }
-    internal ConfigSource CreateGateway() {
+    internal ConfigSource CreateConfigSource() {
         return (ServiceSettings.TDA75xx == null) ? null : new ServiceSettingsAdapter(ServiceSettings);
     }
-    internal IActionNotifier CreateConnectionManager() {
-        return new ModemServerEnumerable(ServiceSettings, new System.Action(UploadSettings));
+    internal IActionNotifier CreateModemServers() {
+        return new ModemServerEnumerable(ServiceSettings, new System.Action(ReloadModemServers));
     }
-    internal TcpServerCollectionBase CreateEventQueue() {
+    internal TcpServerCollectionBase CreateTcpServers() {
         return new TcpServerEnumerable(ServiceSettings);
     }
-    internal OhServerCollectionBase CreateDispatcher() {
+    internal OhServerCollectionBase CreateOhServers() {
         return new OhServerEnumerable(ServiceSettings);
     }
-    void UploadSettings() {
+    void ReloadModemServers() {
         ServiceSettings.ModemServers = LoadSettings().ModemServers;
     }
     ZalvaRel.Settings.ServiceSettings LoadSettings() {
