@@ -180,7 +180,7 @@ internal interface TcpServerItemBase
 
 internal interface IUiLanguageSettings
 {
-    string Title();
+    string UserCulture();
 }
 
 internal interface DeviceFinder

@@ -39,7 +39,7 @@ internal sealed class CultureSettings : ApplicationSettings
 
     void ApplicationSettings.LogMessage(string culture)
     {
-        string name = string.IsNullOrEmpty(culture) ? languageSettings.Title() : culture;
+        string name = string.IsNullOrEmpty(culture) ? languageSettings.UserCulture() : culture;
         if (string.IsNullOrEmpty(name))
         {
             return;

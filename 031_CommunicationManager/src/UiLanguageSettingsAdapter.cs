@@ -12,7 +12,7 @@ internal sealed class UiLanguageSettingsAdapter : IUiLanguageSettings
         this.settings = settings;
     }
 
-    string IUiLanguageSettings.Title()
+    string IUiLanguageSettings.UserCulture()
     {
         return settings.UserCulture;
     }
