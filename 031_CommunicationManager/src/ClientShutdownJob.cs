@@ -86,7 +86,7 @@ internal sealed class ClientShutdownJob : IJob {
             if ( deviceRegistry.TryGetDevice (deviceId, out ConnectionHandle current) ) {
                 deviceRegistry.RemoveDevice (deviceId, current);
             }
-            deviceRemover.Stop (deviceId);
+            deviceRemover.SendDeviceInfo (deviceId);
         }
     }
 }

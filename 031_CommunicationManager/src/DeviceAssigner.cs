@@ -126,7 +126,7 @@ internal sealed class DeviceAssigner : IDeviceImporter
                 throw exception;
             }
 
-            deviceStateTracker.Retry(deviceIdentifier);
+            deviceStateTracker.ResendConnectionState(deviceIdentifier);
 
             string verificationMessage = string.Empty;
             // A RejectConnect result aborts the import before the configuration is written.

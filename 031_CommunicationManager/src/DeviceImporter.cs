@@ -184,7 +184,7 @@ internal sealed class DeviceImporter : DeviceStateStore
 			// ResolveHardwareID retries state tracking instead of updating the index mapping.
 			if (verificationAction == UdAccVerificationAction.HardwareIdToDatabase)
 			{
-				stateTracker.Retry(pluginId.Value);
+				stateTracker.ResendConnectionState(pluginId.Value);
 			}
 			else
 			{

@@ -31,7 +31,7 @@ internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
 
 	/// <summary>Передаёт сведения об устройстве отобранным клиентам.</summary>
 	/// <param name="deviceId">Device id.</param>
-	void ClientDeviceRemover.Stop(int deviceId)
+	void ClientDeviceRemover.SendDeviceInfo(int deviceId)
 	{
 		// The filter delegate is created once and kept in a static field, so later calls reuse it;
 		// the client list is copied before the loop, so changes to the registry during

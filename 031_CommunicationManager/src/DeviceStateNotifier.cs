@@ -12,7 +12,7 @@ internal sealed class DeviceStateNotifier : DeviceStateTracker
     /// Id 0 marks a panel with no stored number and is ignored. An unregistered id or a handle with
     /// no device does nothing.
     /// </summary>
-    void DeviceStateTracker.Retry(int deviceId)
+    void DeviceStateTracker.ResendConnectionState(int deviceId)
     {
         if (deviceId == 0)
         {

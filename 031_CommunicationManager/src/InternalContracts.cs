@@ -98,7 +98,7 @@ internal interface ModemInfo
 /// </summary>
 internal interface IActionNotifier : IEnumerable<ModemInfo>
 {
-    void Notify();
+    void ReloadServers();
 }
 
 internal interface IAwaitableSource
@@ -602,12 +602,12 @@ internal interface IDeviceStateNotifier
 
 internal interface ClientDeviceRemover
 {
-    void Stop(int clientIdentifier);
+    void SendDeviceInfo(int deviceIdentifier);
 }
 
 internal interface DeviceStateTracker
 {
-    void Retry(int deviceIdentifier);
+    void ResendConnectionState(int deviceIdentifier);
 }
 
 internal interface ConnectionReleaser

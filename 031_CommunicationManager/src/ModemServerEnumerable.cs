@@ -38,7 +38,7 @@ internal sealed class ModemServerEnumerable : IActionNotifier, IEnumerable<Modem
     /// <summary>
     /// Notify only forwards to the handler given at construction; it does not re-read the settings.
     /// </summary>
-    void IActionNotifier.Notify()
+    void IActionNotifier.ReloadServers()
     {
         m_handler();
     }

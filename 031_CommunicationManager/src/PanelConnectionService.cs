@@ -77,7 +77,7 @@ internal sealed class PanelConnectionService : IPanelService {
         // A WinService client stops every registered device after it has been added.
         if ( clientType == ClientType.Scheduler ) {
             foreach ( ConnectionHandle device in deviceRegistry.GetDevices () ) {
-                deviceRemover.Stop (device.DeviceId ());
+                deviceRemover.SendDeviceInfo (device.DeviceId ());
             }
         }
 

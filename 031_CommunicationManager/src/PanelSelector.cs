@@ -133,7 +133,7 @@ internal sealed class PanelSelector : IPanelSelector
                 }
 
                 deviceRegistry.SetDevice(deviceIdentifier, panel);
-                deviceRemover.Stop(deviceIdentifier);
+                deviceRemover.SendDeviceInfo(deviceIdentifier);
             }
         }
     }

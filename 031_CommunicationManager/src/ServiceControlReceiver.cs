@@ -28,7 +28,7 @@ internal sealed class ServiceControlReceiver : IServiceControl
 			case ServiceControlAction.RestartModems:
 				// The notifier is reset before the modem service; a throw from the first skips the
 				// second.
-				_actionNotifier.Notify();
+				_actionNotifier.ReloadServers();
 				_modemService.Reset();
 				return;
 			case ServiceControlAction.RestartService:

@@ -67,7 +67,7 @@ internal sealed class PhysicalDeviceNotifier : PhysicalDeviceEvents
     {
         if (args.DeviceIdentifier.HasValue)
         {
-            deviceNotifier.Stop(args.DeviceIdentifier.Value);
+            deviceNotifier.SendDeviceInfo(args.DeviceIdentifier.Value);
         }
     }
 }
@@ -197,7 +197,7 @@ internal sealed class DeviceSelectionNotifier : IDeviceStateNotifier
 
     void IDeviceStateNotifier.ApplySelection(int deviceIdentifier)
     {
-        stateTracker.Retry(deviceIdentifier);
+        stateTracker.ResendConnectionState(deviceIdentifier);
     }
 }
 
