@@ -12,11 +12,11 @@ internal sealed class ClientShutdownJob : IJob {
     private readonly ClientRegistry clientRegistry;
     private readonly DeviceHandleRegistry deviceRegistry;
     private readonly ConnectionReleaser connectionReleaser;
-    private readonly ClientDeviceRemover deviceRemover;
+    private readonly DeviceInfoSender deviceRemover;
     private readonly DeviceCache deviceCache;
     private readonly ActivityLog activityLog;
 
-    internal ClientShutdownJob (DeviceCache deviceCache, ActivityLog activityLog, IApplicationSession applicationSession, IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceHandleRegistry deviceRegistry, ConnectionReleaser connectionReleaser, ClientDeviceRemover deviceRemover) {
+    internal ClientShutdownJob (DeviceCache deviceCache, ActivityLog activityLog, IApplicationSession applicationSession, IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceHandleRegistry deviceRegistry, ConnectionReleaser connectionReleaser, DeviceInfoSender deviceRemover) {
         this.deviceCache = deviceCache;
         this.activityLog = activityLog;
         this.applicationSession = applicationSession;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 
 /// <summary>Передаёт клиентам сведения об устройстве.</summary>
-internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
+internal sealed partial class DeviceNotificationSender : DeviceInfoSender
 {
 	/// <summary>Логи службы.</summary>
 	private readonly ActivityLog activityLog;
@@ -31,7 +31,7 @@ internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
 
 	/// <summary>Передаёт сведения об устройстве отобранным клиентам.</summary>
 	/// <param name="deviceId">Device id.</param>
-	void ClientDeviceRemover.SendDeviceInfo(int deviceId)
+	void DeviceInfoSender.SendDeviceInfo(int deviceId)
 	{
 		// The filter delegate is created once and kept in a static field, so later calls reuse it;
 		// the client list is copied before the loop, so changes to the registry during

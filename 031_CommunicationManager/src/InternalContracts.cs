@@ -600,7 +600,7 @@ internal interface IDeviceStateNotifier
     void ApplySelection(int deviceIdentifier);
 }
 
-internal interface ClientDeviceRemover
+internal interface DeviceInfoSender
 {
     void SendDeviceInfo(int deviceIdentifier);
 }

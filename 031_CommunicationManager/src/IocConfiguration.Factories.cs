@@ -56,7 +56,7 @@ internal static partial class IocConfiguration
 
         internal DeviceEventDispatcher CreateDeviceEventDispatcher(IServiceProvider sp) => new DeviceEventRouter(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<ClientRegistry>());
 
-        internal PhysicalDeviceEvents CreatePhysicalDeviceEvents(IServiceProvider sp) => new PhysicalDeviceNotifier(sp.Resolve<ClientDeviceRemover>());
+        internal PhysicalDeviceEvents CreatePhysicalDeviceEvents(IServiceProvider sp) => new PhysicalDeviceNotifier(sp.Resolve<DeviceInfoSender>());
 
         internal EventPublisher CreateEventPublisher(IServiceProvider sp) => new DeviceArrivalHandler(Activity(sp), Log(sp), sp.Resolve<IUdEnvironmentInfo>(), sp.Resolve<IApplicationSession>(), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<ClientRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<ClientMonitor>(), sp.Resolve<DeviceFactory>());
 
@@ -72,7 +72,7 @@ internal static partial class IocConfiguration
 
         internal DeviceStateStore CreateDeviceStateStore(IServiceProvider sp) => new DeviceImporter(sp.Resolve<IRunningPlugins>(), Log(sp), sp.Resolve<IUdDbConnectionFactory>(), sp.Resolve<IUdAuthorizationParametersHelper>(), sp.Resolve<DeviceRegistry>(), sp.Resolve<DeviceStateTracker>(), sp.Resolve<DeviceActivationTracker>(), sp.Resolve<EventPublisher>());
 
-        internal ClientDeviceRemover CreateClientDeviceRemover(IServiceProvider sp) => new DeviceNotificationSender(Activity(sp), FailureLog(sp), sp.Resolve<IDeviceInfoStore>(), sp.Resolve<ClientRegistry>());
+        internal DeviceInfoSender CreateDeviceInfoSender(IServiceProvider sp) => new DeviceNotificationSender(Activity(sp), FailureLog(sp), sp.Resolve<IDeviceInfoStore>(), sp.Resolve<ClientRegistry>());
 
         internal DeviceSelector CreateDeviceSelector(IServiceProvider sp) => new ClientDeviceSelector(sp.Resolve<ClientRegistry>(), sp.Resolve<ConnectionReleaser>());
 
@@ -88,7 +88,7 @@ internal static partial class IocConfiguration
 
         internal IServiceStarter CreateServiceStarter(IServiceProvider sp) => new ApplicationStarter(Activity(sp), FailureLog(sp), Log(sp));
 
-        internal IJob CreateJob(IServiceProvider sp) => new ClientShutdownJob(sp.Resolve<DeviceCache>(), Activity(sp), sp.Resolve<IApplicationSession>(), FailureLog(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<ClientDeviceRemover>());
+        internal IJob CreateJob(IServiceProvider sp) => new ClientShutdownJob(sp.Resolve<DeviceCache>(), Activity(sp), sp.Resolve<IApplicationSession>(), FailureLog(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<DeviceInfoSender>());
 
         internal IClientFactory CreateClientFactory(IServiceProvider sp) => new ClientFactory(FailureLog(sp), sp.Resolve<IApplicationSession>());
 
@@ -112,7 +112,7 @@ internal static partial class IocConfiguration
 
         internal IImportDeviceHandler CreateImportDeviceHandler(IServiceProvider sp) => new ImportDeviceHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<DeviceStateStore>());
 
-        internal IPanelService CreatePanelService(IServiceProvider sp) => new PanelConnectionService(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IApplicationEnvironmentInfo>(), sp.Resolve<CommServiceLimits>(), sp.Resolve<DeviceCache>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<ClientDeviceRemover>(), sp.Resolve<IClientFactory>());
+        internal IPanelService CreatePanelService(IServiceProvider sp) => new PanelConnectionService(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IApplicationEnvironmentInfo>(), sp.Resolve<CommServiceLimits>(), sp.Resolve<DeviceCache>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<DeviceInfoSender>(), sp.Resolve<IClientFactory>());
 
         internal IReconnectHandler CreateReconnectHandler(IServiceProvider sp) => new ReconnectHandler(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<DeviceHandleRegistry>());
 
@@ -144,7 +144,7 @@ internal static partial class IocConfiguration
 
         internal IDeviceCloser CreateDeviceCloser(IServiceProvider sp) => new DeviceCloser(sp.Resolve<DeviceSelector>());
 
-        internal IPanelSelector CreatePanelSelector(IServiceProvider sp) => new PanelSelector(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IApplicationSession>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceSelector>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<IDeviceStateNotifier>(), sp.Resolve<ClientDeviceRemover>(), sp.Resolve<DeviceFactory>());
+        internal IPanelSelector CreatePanelSelector(IServiceProvider sp) => new PanelSelector(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<IApplicationSession>(), sp.Resolve<ClientRegistry>(), sp.Resolve<DeviceSelector>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<IDeviceStateNotifier>(), sp.Resolve<DeviceInfoSender>(), sp.Resolve<DeviceFactory>());
 
         internal IDeviceAccessVerifier CreateDeviceAccessVerifier(IServiceProvider sp) => new DeviceAccessVerifier(Activity(sp), FailureLog(sp), Log(sp), sp.Resolve<ClientRegistry>(), sp.Resolve<ConnectionReleaser>(), sp.Resolve<DeviceHandleRegistry>(), sp.Resolve<DeviceEventDispatcher>(), sp.Resolve<IDeviceVerificationHandler>(), sp.Resolve<IDeviceStateNotifier>(), sp.Resolve<DeviceFactory>());
 

@@ -70,7 +70,7 @@ IocConfiguration
             .Register<ApplicationSettings>(DelegateCache.ApplicationSettingsFactory ?? (DelegateCache.ApplicationSettingsFactory = new Func<IServiceProvider, ApplicationSettings>(DelegateCache.Instance.CreateApplicationSettings)))
             .Register<IDeviceInfoStore>(DelegateCache.DeviceInfoStoreFactory ?? (DelegateCache.DeviceInfoStoreFactory = new Func<IServiceProvider, IDeviceInfoStore>(DelegateCache.Instance.CreateDeviceInfoStore)))
             .Register<DeviceStateStore>(DelegateCache.DeviceStateStoreFactory ?? (DelegateCache.DeviceStateStoreFactory = new Func<IServiceProvider, DeviceStateStore>(DelegateCache.Instance.CreateDeviceStateStore)))
-            .Register<ClientDeviceRemover>(DelegateCache.ClientDeviceRemoverFactory ?? (DelegateCache.ClientDeviceRemoverFactory = new Func<IServiceProvider, ClientDeviceRemover>(DelegateCache.Instance.CreateClientDeviceRemover)))
+            .Register<DeviceInfoSender>(DelegateCache.DeviceInfoSenderFactory ?? (DelegateCache.DeviceInfoSenderFactory = new Func<IServiceProvider, DeviceInfoSender>(DelegateCache.Instance.CreateDeviceInfoSender)))
             .Register<DeviceSelector>(DelegateCache.DeviceSelectorFactory ?? (DelegateCache.DeviceSelectorFactory = new Func<IServiceProvider, DeviceSelector>(DelegateCache.Instance.CreateDeviceSelector)))
             .Register<IReportSender>(DelegateCache.ReportSenderFactory ?? (DelegateCache.ReportSenderFactory = new Func<IServiceProvider, IReportSender>(DelegateCache.Instance.CreateReportSender)))
             .Register<IDeviceReporter>(DelegateCache.DeviceReporterFactory ?? (DelegateCache.DeviceReporterFactory = new Func<IServiceProvider, IDeviceReporter>(DelegateCache.Instance.CreateDeviceReporter)))
@@ -278,8 +278,8 @@ IocConfiguration
 
         public
             static
-            Func<IServiceProvider, ClientDeviceRemover>
-            ClientDeviceRemoverFactory;
+            Func<IServiceProvider, DeviceInfoSender>
+            DeviceInfoSenderFactory;
 
         public
             static

@@ -10,7 +10,7 @@ internal sealed class PanelConnectionService : IPanelService {
     private readonly DeviceCache deviceCache;
     private readonly ClientRegistry clientRegistry;
     private readonly DeviceHandleRegistry deviceRegistry;
-    private readonly ClientDeviceRemover deviceRemover;
+    private readonly DeviceInfoSender deviceRemover;
     private readonly CommServiceLimits limits;
     private readonly ActivityLog activityLog;
     private readonly IUdFailureLog failureLog;
@@ -18,7 +18,7 @@ internal sealed class PanelConnectionService : IPanelService {
     private readonly IApplicationEnvironmentInfo environmentInfo;
     private readonly IClientFactory clientFactory;
 
-    internal PanelConnectionService (ActivityLog activityLog, IUdFailureLog failureLog, ILog log, IApplicationEnvironmentInfo environmentInfo, CommServiceLimits limits, DeviceCache deviceCache, ClientRegistry clientRegistry, DeviceHandleRegistry deviceRegistry, ClientDeviceRemover deviceRemover, IClientFactory clientFactory) {
+    internal PanelConnectionService (ActivityLog activityLog, IUdFailureLog failureLog, ILog log, IApplicationEnvironmentInfo environmentInfo, CommServiceLimits limits, DeviceCache deviceCache, ClientRegistry clientRegistry, DeviceHandleRegistry deviceRegistry, DeviceInfoSender deviceRemover, IClientFactory clientFactory) {
         this.activityLog = activityLog;
         this.failureLog = failureLog;
         this.log = log;

@@ -17,10 +17,10 @@ internal sealed class PanelSelector : IPanelSelector
     private readonly DeviceSelector deviceSelector;
     private readonly DeviceHandleRegistry deviceRegistry;
     private readonly IDeviceStateNotifier stateNotifier;
-    private readonly ClientDeviceRemover deviceRemover;
+    private readonly DeviceInfoSender deviceRemover;
     private readonly DeviceFactory deviceFactory;
 
-    internal PanelSelector(ActivityLog logger, IUdFailureLog logFailure, ILog log, IApplicationSession applicationSession, ClientRegistry clientRegistry, DeviceSelector deviceSelector, DeviceHandleRegistry deviceRegistry, IDeviceStateNotifier stateNotifier, ClientDeviceRemover deviceRemover, DeviceFactory deviceFactory)
+    internal PanelSelector(ActivityLog logger, IUdFailureLog logFailure, ILog log, IApplicationSession applicationSession, ClientRegistry clientRegistry, DeviceSelector deviceSelector, DeviceHandleRegistry deviceRegistry, IDeviceStateNotifier stateNotifier, DeviceInfoSender deviceRemover, DeviceFactory deviceFactory)
     {
         this.logger = logger;
         this.logFailure = logFailure;

@@ -56,9 +56,9 @@ internal sealed class CultureSettings : ApplicationSettings
 /// </summary>
 internal sealed class PhysicalDeviceNotifier : PhysicalDeviceEvents
 {
-    private readonly ClientDeviceRemover deviceNotifier;
+    private readonly DeviceInfoSender deviceNotifier;
 
-    internal PhysicalDeviceNotifier(ClientDeviceRemover deviceNotifier)
+    internal PhysicalDeviceNotifier(DeviceInfoSender deviceNotifier)
     {
         this.deviceNotifier = deviceNotifier;
     }
