@@ -7,7 +7,7 @@ using UdPluginApi.Utilities;
 
 internal sealed partial class CommandExecutor : ICommandRunner
 {
-	internal CommandExecutor(ActivityLog activityLog, IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceRegistry2 devices)
+	internal CommandExecutor(ActivityLog activityLog, IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceHandleRegistry devices)
 	{
 		this.activityLog = activityLog;
 		this.failureLog = failureLog;
@@ -19,7 +19,7 @@ internal sealed partial class CommandExecutor : ICommandRunner
 	/// Runs the command on the thread pool and waits at most the timeout, which is 5 seconds. A
 	/// timeout, a fault or a queueing error each yields false rather than an exception.
 	/// </summary>
-	bool ICommandRunner.CheckStatus(int commandId, int arg1, int arg2, object[] args)
+	bool ICommandRunner.ExecuteCommand(int commandId, int arg1, int arg2, object[] args)
 	{
 		CommandExecutor.WorkItemState state = new CommandExecutor.WorkItemState();
 		state.owner = this;
@@ -82,7 +82,7 @@ internal sealed partial class CommandExecutor : ICommandRunner
 
 	private readonly ClientRegistry clientRegistry;
 
-	private readonly DeviceRegistry2 devices;
+	private readonly DeviceHandleRegistry devices;
 
 	private sealed partial class WorkItemState
 	{

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 
 /// <summary>Передаёт клиентам сведения об устройстве.</summary>
-internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
+internal sealed partial class DeviceNotificationSender : DeviceInfoSender
 {
 	/// <summary>Логи службы.</summary>
 	private readonly ActivityLog activityLog;
@@ -11,7 +11,7 @@ internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
 	private readonly UdPluginApi.Utilities.IUdFailureLog failureLog;
 
 	/// <summary>Источник сведений об устройствах.</summary>
-	private readonly ck deviceInfoProvider;
+	private readonly IDeviceInfoStore deviceInfoProvider;
 
 	/// <summary>Реестр клиентов.</summary>
 	private readonly ClientRegistry clientRegistry;
@@ -21,7 +21,7 @@ internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
 	/// <param name="failureLog">Ведение логов ошибок.</param>
 	/// <param name="deviceInfoProvider">Источник сведений об устройствах.</param>
 	/// <param name="clientRegistry">Реестр клиентов.</param>
-	internal DeviceNotificationSender(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, ck deviceInfoProvider, ClientRegistry clientRegistry)
+	internal DeviceNotificationSender(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, IDeviceInfoStore deviceInfoProvider, ClientRegistry clientRegistry)
 	{
 		this.activityLog = activityLog;
 		this.failureLog = failureLog;
@@ -31,12 +31,12 @@ internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
 
 	/// <summary>Передаёт сведения об устройстве отобранным клиентам.</summary>
 	/// <param name="deviceId">Device id.</param>
-	void ClientDeviceRemover.Stop(int deviceId)
+	void DeviceInfoSender.SendDeviceInfo(int deviceId)
 	{
 		// The filter delegate is created once and kept in a static field, so later calls reuse it;
 		// the client list is copied before the loop, so changes to the registry during
 		// notification do not affect it.
-		foreach (var client in clientRegistry.GetClients().Where(FilterCache.cachedFilter ?? (FilterCache.cachedFilter = new Func<ClientSession2, bool>(FilterCache.Instance.Matches))).ToList())
+		foreach (var client in clientRegistry.GetClients().Where(FilterCache.cachedFilter ?? (FilterCache.cachedFilter = new Func<IClientSession, bool>(FilterCache.Instance.Matches))).ToList())
 		{
 			// Device info is looked up again for every client; if it is null, that client is
 			// skipped and no event is logged for it.
@@ -65,7 +65,7 @@ internal sealed partial class DeviceNotificationSender : ClientDeviceRemover
 	[Serializable]
 	private sealed partial class FilterCache
 	{
-		public static Func<ClientSession2, bool> cachedFilter;
+		public static Func<IClientSession, bool> cachedFilter;
 
 		public static readonly FilterCache Instance = new FilterCache();
 	}

@@ -26,32 +26,32 @@ internal interface IBlockTransform
 
 internal interface ICommandControlStarter
 {
-    void OnResize(int width, int height);
+    void StartCommandAndControl(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IConnectionReadyHandler
 {
-    void MoveTo(int x, int y);
+    void StopCommandAndControl(int clientIdentifier, int deviceIdentifier);
 }
 
-internal interface fn
+internal interface IAccountCodeVerifier
 {
-    ServiceDeviceInfo FindDevice(int clientIdentifier, int deviceIdentifier, Uri connectionString);
+    ServiceDeviceInfo VerifyAccountCode(int clientIdentifier, int deviceIdentifier, Uri connectionString);
 }
 
 internal interface IDebugSettings
 {
-    string Label();
+    string LogFolder();
 
-    bool IsConnected();
+    bool CleanupLogOnRestart();
 
-    bool __n48bade1a1f38a43a87dcb0ef();
+    bool IsLoggingEnabled();
 
-    bool IsLocked();
+    bool LogCallbacks();
 
-    bool IsVisible();
+    bool LogExceptions();
 
-    bool IsReady();
+    bool LogRequests();
 }
 
 /// <summary>
@@ -98,7 +98,7 @@ internal interface ModemInfo
 /// </summary>
 internal interface IActionNotifier : IEnumerable<ModemInfo>
 {
-    void Notify();
+    void ReloadServers();
 }
 
 internal interface IAwaitableSource
@@ -133,25 +133,25 @@ internal interface OhServerItemBase
 
 internal interface ConfigSource
 {
-    string Name();
+    string Host();
 
-    int Version();
+    int Port();
 
     string Certificate();
 
-    string Model();
+    string Login();
 
-    string SerialNumber();
+    string Password();
 
-    int Width();
+    int LoginTimeout();
 
-    int Height();
+    int ConnectTimeout();
 
-    int Depth();
+    int QuitTimeout();
 
-    int Channels();
+    int Ping();
 
-    int Capacity();
+    int Pong();
 }
 
 internal interface TcpServerCollectionBase : IEnumerable<TcpServerItemBase>
@@ -180,7 +180,7 @@ internal interface TcpServerItemBase
 
 internal interface IUiLanguageSettings
 {
-    string Title();
+    string UserCulture();
 }
 
 internal interface DeviceFinder
@@ -203,11 +203,11 @@ internal interface DeviceConnection : IUdConnection, IUdDefaultParameters, IDisp
     /// Every handler passed here should be passed back to UnsubscribeStateChanged, or the
     /// connection keeps a reference to its subscriber.
     /// </summary>
-    void __ne8da0addf4ea9c6808d89c68(EventHandler handler);
+    void SubscribeStateChanged(EventHandler handler);
 
     void UnsubscribeStateChanged(EventHandler handler);
 
-    void __ne8da0addf4ea9c6808d89c68(IUdDeviceInfo deviceInfo);
+    void SetProbeInfo(IUdDeviceInfo deviceInfo);
 }
 
 internal interface IConnectionProvider
@@ -351,7 +351,7 @@ internal interface CommServiceLimits
 /// <summary>
 /// A client's kind can change after registration through SetClientKind, so do not cache ClientKind.
 /// </summary>
-internal interface ClientSession2
+internal interface IClientSession
 {
     int ClientId();
 
@@ -429,25 +429,25 @@ internal interface IClientFactory
     /// <summary>
     /// The callback passed here is the duplex channel back to the client that registered.
     /// </summary>
-    ClientSession2 RegisterClient(int clientIdentifier, IPanelConnectionCallback callback, ClientType clientType);
+    IClientSession RegisterClient(int clientIdentifier, IPanelConnectionCallback callback, ClientType clientType);
 }
 
 internal interface ClientRegistry
 {
-    IEnumerable<ClientSession2> GetClients();
+    IEnumerable<IClientSession> GetClients();
 
     int Count();
 
     bool ContainsClient(int clientIdentifier);
 
-    bool TryGetClient(int clientIdentifier, out ClientSession2 client);
+    bool TryGetClient(int clientIdentifier, out IClientSession client);
 
-    void AddClient(int clientIdentifier, ClientSession2 client);
+    void AddClient(int clientIdentifier, IClientSession client);
 
     /// <summary>
     /// Use this instead of AddClient when the identifier is already present.
     /// </summary>
-    void ReplaceClient(int clientIdentifier, ClientSession2 client);
+    void ReplaceClient(int clientIdentifier, IClientSession client);
 
     bool RemoveClient(int clientIdentifier);
 
@@ -507,7 +507,7 @@ internal interface ConnectionHandle
     bool IsRunning();
 }
 
-internal interface DeviceRegistry2
+internal interface DeviceHandleRegistry
 {
     IEnumerable<ConnectionHandle> GetDevices();
 
@@ -562,14 +562,14 @@ internal interface DeviceFactory
 
 internal interface DeviceSelector
 {
-    void SetPowerState(int deviceIdentifier);
+    void ReleaseConnection(int deviceIdentifier);
 
-    void SetPowerLevel(int deviceIdentifier, int level);
+    void GiveUpDevice(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IReportSender
 {
-    void SetMeterValue(int deviceIdentifier, int value);
+    void CreateReport(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface DeviceActivationTracker
@@ -600,14 +600,14 @@ internal interface IDeviceStateNotifier
     void ApplySelection(int deviceIdentifier);
 }
 
-internal interface ClientDeviceRemover
+internal interface DeviceInfoSender
 {
-    void Stop(int clientIdentifier);
+    void SendDeviceInfo(int deviceIdentifier);
 }
 
 internal interface DeviceStateTracker
 {
-    void Retry(int deviceIdentifier);
+    void ResendConnectionState(int deviceIdentifier);
 }
 
 internal interface ConnectionReleaser
@@ -674,7 +674,7 @@ internal interface IJob
     void Refresh();
 }
 
-internal interface ck
+internal interface IDeviceInfoStore
 {
     ServiceDeviceInfo GetDeviceInfo(int deviceIdentifier);
 }
@@ -686,17 +686,17 @@ internal interface IServiceStarter
 
 internal interface IProcessEventHandler
 {
-    void SetRange(int clientIdentifier, int deviceIdentifier);
+    void Cancel(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IDeviceImporter
 {
-    ImportDeviceStatus ImportFromUri(int clientIdentifier, int deviceIdentifier, Guid currentPhysicalIdentifier, Guid oldPhysicalIdentifier, string authorizationParameters, Uri connectionString);
+    ImportDeviceStatus AssignDevice(int clientIdentifier, int deviceIdentifier, Guid currentPhysicalIdentifier, Guid oldPhysicalIdentifier, string authorizationParameters, Uri connectionString);
 }
 
 internal interface IDiscoveryCallback
 {
-    void AssignUri(int clientIdentifier, Guid physicalIdentifier, Uri connectionString);
+    void CancelDiscoverDevice(int clientIdentifier, Guid physicalIdentifier, Uri connectionString);
 }
 
 internal interface IClientRegistry
@@ -718,7 +718,7 @@ internal interface IPanelService
     void RegisterClient(int clientIdentifier, ClientType clientType, string connectionString, string databaseUid);
 }
 
-internal interface fc
+internal interface IDisconnectHandler
 {
     void CloseDevice(int deviceIdentifier);
 }
@@ -730,7 +730,7 @@ internal interface IDeviceAccessVerifier
 
 internal interface IDeviceUnselectHandler
 {
-    void SetPair(int clientIdentifier, int deviceIdentifier);
+    void DeviceUnselected(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface IPanelSelector
@@ -738,9 +738,9 @@ internal interface IPanelSelector
     void NotifyAccess(int clientIdentifier, int deviceIdentifier, AccessType accessType, object[] args);
 }
 
-internal interface ns
+internal interface IDeviceCloser
 {
-    void SendId(int clientIdentifier, int deviceIdentifier);
+    void GiveUpDevice(int clientIdentifier, int deviceIdentifier);
 }
 
 internal interface DiscoveryListenerBase
@@ -750,15 +750,15 @@ internal interface DiscoveryListenerBase
 
 internal interface ICommandRunner
 {
-    bool CheckStatus(int clientIdentifier, int deviceIdentifier, int commandId, object[] args);
+    bool ExecuteCommand(int clientIdentifier, int deviceIdentifier, int commandId, object[] args);
 }
 
 internal interface IFullUploadHandler
 {
-    bool IsPairValid(int clientIdentifier, int deviceIdentifier);
+    bool ExecuteFullUpload(int clientIdentifier, int deviceIdentifier);
 }
 
-internal interface hj
+internal interface IDeviceInfoResolver
 {
     ServiceDeviceInfo FetchServiceDevice(int clientIdentifier, int deviceIdentifier);
 }
@@ -769,15 +769,15 @@ internal interface IDeviceDiscovery
     /// Mirrors IPanelConnection.ImportNewDevice, where a device identifier of 0 asks for a new
     /// assignment.
     /// </summary>
-    ImportDeviceStatus ImportWithParams(int clientIdentifier, int deviceIdentifier, Guid pluginIdentifier, string authorizationParameters, Uri connectionString);
+    ImportDeviceStatus ImportNewDevice(int clientIdentifier, int deviceIdentifier, Guid pluginIdentifier, string authorizationParameters, Uri connectionString);
 }
 
-internal interface lu
+internal interface IServiceParamsProvider
 {
     ServiceParams GetServiceParams(int deviceIdentifier);
 }
 
-internal interface nx
+internal interface IOhRequestSender
 {
     OHRequestResult SendOHRequest(int clientIdentifier, int deviceIdentifier, string request);
 }
@@ -793,30 +793,30 @@ internal interface ICcOperationReceiver
 
 internal interface IReconnectHandler
 {
-    void SendString(int clientIdentifier, int deviceIdentifier, string text);
+    void ReconnectCommandAndControl(int clientIdentifier, int deviceIdentifier, string text);
 }
 
 internal interface IStateChangeHandler
 {
-    void SendInts(int clientIdentifier, int deviceIdentifier, int value);
+    void RequestDeviceFlags(int clientIdentifier, int deviceIdentifier, int value);
 }
 
-internal interface hm
+internal interface IDeviceInfoRequestHandler
 {
-    void ResetTo(int value);
+    void RequestDeviceInfo(int clientIdentifier);
 }
 
 internal interface IRequestHandler
 {
-    void SendContent(int clientIdentifier, int deviceIdentifier, DocumentType documentType, ContentType contentType, object[] args);
+    void RequestReport(int clientIdentifier, int deviceIdentifier, DocumentType documentType, ContentType contentType, object[] args);
 }
 
 internal interface IResetCodeProvider
 {
-    int ComputePair(int first, int second);
+    int RequestEngineerResetCode(int clientIdentifier, int deviceIdentifier);
 }
 
-internal interface IDeviceImporter2
+internal interface IImportDeviceHandler
 {
     ImportDeviceStatus ImportDevice(int clientIdentifier, ServiceDeviceInfo deviceInfo, UdAccVerificationAction verificationAction);
 }

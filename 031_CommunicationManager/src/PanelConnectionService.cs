@@ -9,8 +9,8 @@ using UdPluginApi.Utilities;
 internal sealed class PanelConnectionService : IPanelService {
     private readonly DeviceCache deviceCache;
     private readonly ClientRegistry clientRegistry;
-    private readonly DeviceRegistry2 deviceRegistry;
-    private readonly ClientDeviceRemover deviceRemover;
+    private readonly DeviceHandleRegistry deviceRegistry;
+    private readonly DeviceInfoSender deviceRemover;
     private readonly CommServiceLimits limits;
     private readonly ActivityLog activityLog;
     private readonly IUdFailureLog failureLog;
@@ -18,7 +18,7 @@ internal sealed class PanelConnectionService : IPanelService {
     private readonly IApplicationEnvironmentInfo environmentInfo;
     private readonly IClientFactory clientFactory;
 
-    internal PanelConnectionService (ActivityLog activityLog, IUdFailureLog failureLog, ILog log, IApplicationEnvironmentInfo environmentInfo, CommServiceLimits limits, DeviceCache deviceCache, ClientRegistry clientRegistry, DeviceRegistry2 deviceRegistry, ClientDeviceRemover deviceRemover, IClientFactory clientFactory) {
+    internal PanelConnectionService (ActivityLog activityLog, IUdFailureLog failureLog, ILog log, IApplicationEnvironmentInfo environmentInfo, CommServiceLimits limits, DeviceCache deviceCache, ClientRegistry clientRegistry, DeviceHandleRegistry deviceRegistry, DeviceInfoSender deviceRemover, IClientFactory clientFactory) {
         this.activityLog = activityLog;
         this.failureLog = failureLog;
         this.log = log;
@@ -77,7 +77,7 @@ internal sealed class PanelConnectionService : IPanelService {
         // A WinService client stops every registered device after it has been added.
         if ( clientType == ClientType.Scheduler ) {
             foreach ( ConnectionHandle device in deviceRegistry.GetDevices () ) {
-                deviceRemover.Stop (device.DeviceId ());
+                deviceRemover.SendDeviceInfo (device.DeviceId ());
             }
         }
 

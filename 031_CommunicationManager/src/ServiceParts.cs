@@ -39,7 +39,7 @@ internal sealed class CultureSettings : ApplicationSettings
 
     void ApplicationSettings.LogMessage(string culture)
     {
-        string name = string.IsNullOrEmpty(culture) ? languageSettings.Title() : culture;
+        string name = string.IsNullOrEmpty(culture) ? languageSettings.UserCulture() : culture;
         if (string.IsNullOrEmpty(name))
         {
             return;
@@ -56,9 +56,9 @@ internal sealed class CultureSettings : ApplicationSettings
 /// </summary>
 internal sealed class PhysicalDeviceNotifier : PhysicalDeviceEvents
 {
-    private readonly ClientDeviceRemover deviceNotifier;
+    private readonly DeviceInfoSender deviceNotifier;
 
-    internal PhysicalDeviceNotifier(ClientDeviceRemover deviceNotifier)
+    internal PhysicalDeviceNotifier(DeviceInfoSender deviceNotifier)
     {
         this.deviceNotifier = deviceNotifier;
     }
@@ -67,7 +67,7 @@ internal sealed class PhysicalDeviceNotifier : PhysicalDeviceEvents
     {
         if (args.DeviceIdentifier.HasValue)
         {
-            deviceNotifier.Stop(args.DeviceIdentifier.Value);
+            deviceNotifier.SendDeviceInfo(args.DeviceIdentifier.Value);
         }
     }
 }
@@ -113,7 +113,7 @@ internal sealed class ClientDeviceSelector : DeviceSelector
     /// <summary>
     /// Releases the device's connection.
     /// </summary>
-    void DeviceSelector.SetPowerState(int deviceIdentifier)
+    void DeviceSelector.ReleaseConnection(int deviceIdentifier)
     {
         connectionReleaser.ReportProgress(deviceIdentifier);
     }
@@ -121,9 +121,9 @@ internal sealed class ClientDeviceSelector : DeviceSelector
     /// <summary>
     /// The client gives the device up; once no client holds it, its connection is released.
     /// </summary>
-    void DeviceSelector.SetPowerLevel(int clientIdentifier, int deviceIdentifier)
+    void DeviceSelector.GiveUpDevice(int clientIdentifier, int deviceIdentifier)
     {
-        if (clientRegistry.TryGetClient(clientIdentifier, out ClientSession2 client))
+        if (clientRegistry.TryGetClient(clientIdentifier, out IClientSession client))
         {
             client.GetAccess().Revoke(deviceIdentifier);
         }
@@ -139,9 +139,9 @@ internal sealed class ClientDeviceSelector : DeviceSelector
 /// </summary>
 internal sealed class DeviceDocumentReporter : IDeviceReporter
 {
-    private readonly DeviceRegistry2 devices;
+    private readonly DeviceHandleRegistry devices;
 
-    internal DeviceDocumentReporter(DeviceRegistry2 devices)
+    internal DeviceDocumentReporter(DeviceHandleRegistry devices)
     {
         this.devices = devices;
     }
@@ -160,10 +160,10 @@ internal sealed class DeviceDocumentReporter : IDeviceReporter
 /// </summary>
 internal sealed class DeviceOnlineMonitor : ClientMonitor
 {
-    private readonly DeviceRegistry2 devices;
+    private readonly DeviceHandleRegistry devices;
     private readonly DeviceRegistry connections;
 
-    internal DeviceOnlineMonitor(DeviceRegistry2 devices, DeviceRegistry connections)
+    internal DeviceOnlineMonitor(DeviceHandleRegistry devices, DeviceRegistry connections)
     {
         this.devices = devices;
         this.connections = connections;
@@ -197,7 +197,7 @@ internal sealed class DeviceSelectionNotifier : IDeviceStateNotifier
 
     void IDeviceStateNotifier.ApplySelection(int deviceIdentifier)
     {
-        stateTracker.Retry(deviceIdentifier);
+        stateTracker.ResendConnectionState(deviceIdentifier);
     }
 }
 
@@ -213,7 +213,7 @@ internal sealed class DiscoveryCanceller : IDiscoveryCallback
         this.connections = connections;
     }
 
-    void IDiscoveryCallback.AssignUri(int clientIdentifier, Guid physicalIdentifier, Uri connectionString)
+    void IDiscoveryCallback.CancelDiscoverDevice(int clientIdentifier, Guid physicalIdentifier, Uri connectionString)
     {
         ((ConnectionService)connections).IsDeviceRegistered(physicalIdentifier, null);
     }
@@ -223,7 +223,7 @@ internal sealed class DiscoveryCanceller : IDiscoveryCallback
 /// Requests to an OH server. The service knows the OH servers of its settings but the protocol
 /// to them is not in the sources, so a request is answered by whether any server is defined.
 /// </summary>
-internal sealed class OhRequestSender : nx
+internal sealed class OhRequestSender : IOhRequestSender
 {
     private readonly OhServerCollectionBase ohServers;
 
@@ -232,7 +232,7 @@ internal sealed class OhRequestSender : nx
         this.ohServers = ohServers;
     }
 
-    OHRequestResult nx.SendOHRequest(int clientIdentifier, int deviceIdentifier, string request)
+    OHRequestResult IOhRequestSender.SendOHRequest(int clientIdentifier, int deviceIdentifier, string request)
     {
         return new OHRequestResult
         {
@@ -244,7 +244,7 @@ internal sealed class OhRequestSender : nx
 /// <summary>
 /// A client is done with a device: it gives it up, and the device's connection is closed.
 /// </summary>
-internal sealed class DeviceCloser : ns
+internal sealed class DeviceCloser : IDeviceCloser
 {
     private readonly DeviceSelector selector;
 
@@ -253,8 +253,8 @@ internal sealed class DeviceCloser : ns
         this.selector = selector;
     }
 
-    void ns.SendId(int clientIdentifier, int deviceIdentifier)
+    void IDeviceCloser.GiveUpDevice(int clientIdentifier, int deviceIdentifier)
     {
-        selector.SetPowerLevel(clientIdentifier, deviceIdentifier);
+        selector.GiveUpDevice(clientIdentifier, deviceIdentifier);
     }
 }

@@ -2,14 +2,14 @@ internal sealed partial class StateChangeHandler : IStateChangeHandler {
     private readonly ActivityLog ErrorLog;
     private readonly UdPluginApi.Utilities.IUdFailureLog ufLog;
     private readonly RalroLin.Api.ILog ServiceLog;
-    private readonly DeviceRegistry2 Channel;
-    internal StateChangeHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceRegistry2 channel) {
+    private readonly DeviceHandleRegistry Channel;
+    internal StateChangeHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceHandleRegistry channel) {
         ErrorLog = errorLog;
         this.ufLog = ufLog;
         ServiceLog = serviceLog;
         Channel = channel;
     }
-    void IStateChangeHandler.SendInts(int clientId, int deviceId, int queueIndex) {
+    void IStateChangeHandler.RequestDeviceFlags(int clientId, int deviceId, int queueIndex) {
         StateChangeContext context = new StateChangeContext();
         context.state = queueIndex;
         context.owner = this;
@@ -118,24 +118,24 @@ internal sealed partial class ConnectionReadyHandler : IConnectionReadyHandler {
     private readonly ActivityLog ErrorLog;
     private readonly UdPluginApi.Utilities.IUdFailureLog ufLog;
     private readonly RalroLin.Api.ILog ServiceLog;
-    private readonly DeviceRegistry2 Channel;
-    internal ConnectionReadyHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceRegistry2 channel) {
+    private readonly DeviceHandleRegistry Channel;
+    internal ConnectionReadyHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceHandleRegistry channel) {
         ErrorLog = errorLog;
         this.ufLog = ufLog;
         ServiceLog = serviceLog;
         Channel = channel;
     }
-    void IConnectionReadyHandler.MoveTo(int clientId, int crit8DeviceId) {
+    void IConnectionReadyHandler.StopCommandAndControl(int clientId, int deviceId) {
         ConnectionReadyContext context = new ConnectionReadyContext();
         context.owner = this;
         try {
-            ErrorLog.LogEvent(LogCategory.Request, StringLookup.GetString(282931541), new object[] { clientId, crit8DeviceId });
-            if (Channel.TryGetDevice(crit8DeviceId, out context.device) && (context.device.GetDeviceEvents() != null)) {
+            ErrorLog.LogEvent(LogCategory.Request, StringLookup.GetString(282931541), new object[] { clientId, deviceId });
+            if (Channel.TryGetDevice(deviceId, out context.device) && (context.device.GetDeviceEvents() != null)) {
                 System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(context.Run));
             }
         } catch (System.Exception e) {
             if (ufLog.LogOn)
-                ufLog.Write(string.Format(StringLookup.GetString(282930836), clientId, crit8DeviceId, e));
+                ufLog.Write(string.Format(StringLookup.GetString(282930836), clientId, deviceId, e));
             ErrorLog.LogException(e, StringLookup.GetString(282930906));
         }
     }
@@ -244,25 +244,25 @@ internal sealed class ServiceComponentFactory {
         ApplicationSettingsLocations = applicationSettingsLocations;
         ServiceSettings = LoadSettings();
     }
-    internal IUiLanguageSettings CreateStorage() {
+    internal IUiLanguageSettings CreateUiLanguageSettings() {
         return new UiLanguageSettingsAdapter(ServiceSettings);
     }
-    internal IDebugSettings CreateOperations() {
+    internal IDebugSettings CreateDebugSettings() {
         return new DebugSettingsAdapter(ServiceSettings);
     }
-    internal ConfigSource CreateGateway() {
+    internal ConfigSource CreateConfigSource() {
         return (ServiceSettings.TDA75xx == null) ? null : new ServiceSettingsAdapter(ServiceSettings);
     }
-    internal IActionNotifier CreateConnectionManager() {
-        return new ModemServerEnumerable(ServiceSettings, new System.Action(UploadSettings));
+    internal IActionNotifier CreateModemServers() {
+        return new ModemServerEnumerable(ServiceSettings, new System.Action(ReloadModemServers));
     }
-    internal TcpServerCollectionBase CreateEventQueue() {
+    internal TcpServerCollectionBase CreateTcpServers() {
         return new TcpServerEnumerable(ServiceSettings);
     }
-    internal OhServerCollectionBase CreateDispatcher() {
+    internal OhServerCollectionBase CreateOhServers() {
         return new OhServerEnumerable(ServiceSettings);
     }
-    void UploadSettings() {
+    void ReloadModemServers() {
         ServiceSettings.ModemServers = LoadSettings().ModemServers;
     }
     ZalvaRel.Settings.ServiceSettings LoadSettings() {

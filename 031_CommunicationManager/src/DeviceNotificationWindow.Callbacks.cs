@@ -6,7 +6,7 @@ internal sealed partial class DeviceNotificationWindow
 {
     private sealed partial class DeviceEntry
     {
-        internal bool EqualsDevicNotifyHandle(IntPtr handle)
+        internal bool EqualsDeviceNotifyHandle(IntPtr handle)
         {
             return this.GetHandleValue() == handle;
         }
@@ -25,7 +25,7 @@ internal sealed partial class DeviceNotificationWindow
         }
     }
 
-    private sealed partial class DeviceEntry2
+    private sealed partial class PresentDeviceProbe
     {
         /// <summary>
         /// A device found when the window enumerates the present ones is probed like an arrival.

@@ -2,25 +2,25 @@ internal sealed partial class FullUploadHandler : IFullUploadHandler {
     private readonly ActivityLog ErrorLog;
     private readonly UdPluginApi.Utilities.IUdFailureLog ufLog;
     private readonly RalroLin.Api.ILog ServiceLog;
-    private readonly DeviceRegistry2 Channel;
-    internal FullUploadHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceRegistry2 channel) {
+    private readonly DeviceHandleRegistry Channel;
+    internal FullUploadHandler(ActivityLog errorLog, UdPluginApi.Utilities.IUdFailureLog ufLog, RalroLin.Api.ILog serviceLog, DeviceHandleRegistry channel) {
         ErrorLog = errorLog;
         this.ufLog = ufLog;
         ServiceLog = serviceLog;
         Channel = channel;
     }
-    bool IFullUploadHandler.IsPairValid(int clientId, int crit8DeviceId) {
+    bool IFullUploadHandler.ExecuteFullUpload(int clientId, int deviceId) {
         FullUploadContext context = new FullUploadContext();
         context.owner = this;
         try {
-            ErrorLog.LogEvent(LogCategory.Request, StringLookup.GetString(282934588), new object[] { clientId, crit8DeviceId });
-            if (!Channel.TryGetDevice(crit8DeviceId, out context.device))
+            ErrorLog.LogEvent(LogCategory.Request, StringLookup.GetString(282934588), new object[] { clientId, deviceId });
+            if (!Channel.TryGetDevice(deviceId, out context.device))
                 return false;
             System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(context.Run));
             return true;
         } catch (System.Exception e) {
             if (ufLog.LogOn)
-                ufLog.Write(string.Format(StringLookup.GetString(282934640), clientId, crit8DeviceId, e));
+                ufLog.Write(string.Format(StringLookup.GetString(282934640), clientId, deviceId, e));
             ErrorLog.LogException(e, CommunicationManager.Properties.Resources.FailedFullUploadCommand + " Message: " + e.Message);
         }
         return false;

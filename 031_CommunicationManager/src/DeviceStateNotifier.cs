@@ -1,9 +1,9 @@
-internal sealed class DeviceStateNotifier2 : DeviceStateTracker
+internal sealed class DeviceStateNotifier : DeviceStateTracker
 {
     
-    private readonly DeviceRegistry2 deviceRegistry;
+    private readonly DeviceHandleRegistry deviceRegistry;
     
-    internal DeviceStateNotifier2(DeviceRegistry2 deviceRegistry)
+    internal DeviceStateNotifier(DeviceHandleRegistry deviceRegistry)
     {
         this.deviceRegistry = deviceRegistry;
     }
@@ -12,7 +12,7 @@ internal sealed class DeviceStateNotifier2 : DeviceStateTracker
     /// Id 0 marks a panel with no stored number and is ignored. An unregistered id or a handle with
     /// no device does nothing.
     /// </summary>
-    void DeviceStateTracker.Retry(int deviceId)
+    void DeviceStateTracker.ResendConnectionState(int deviceId)
     {
         if (deviceId == 0)
         {
