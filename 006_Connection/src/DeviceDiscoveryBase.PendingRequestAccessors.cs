@@ -1,4 +1,4 @@
-// The accessors of DeviceDiscoveryBase's pending request (DeviceDiscovery.DeviceDiscoveryCommand.cs
+// The accessors of DeviceDiscoveryBase's pending request (DeviceDiscoveryBase.PendingRequest.cs
 // holds its fields and constructor), written from their calls.
 using System;
 using Ace;
