@@ -201,14 +201,14 @@ internal sealed class FailureLogForm : Form, ColumnSettings
 	}
 
 	// The view interface's Data (ColumnSettings), over the two methods below.
-	DeviceOperation ColumnSettings.Data { get { return __nc9e52ebd903e0406b1adf25e(); } set { __nc9e52ebd903e0406b1adf25e(value); } }
+	DeviceOperation ColumnSettings.Data { get { return GetData(); } set { SetData(value); } }
 
-	private DeviceOperation __nc9e52ebd903e0406b1adf25e()
+	private DeviceOperation GetData()
 	{
 		return operation;
 	}
 
-	private void __nc9e52ebd903e0406b1adf25e(DeviceOperation value)
+	private void SetData(DeviceOperation value)
 	{
 		operation = value;
 	}
@@ -323,7 +323,7 @@ internal sealed class FailureLogForm : Form, ColumnSettings
 		int commandIdentifier,
 		EventHandler<EventUdDevicePerformOperationParameters> action)
 	{
-		__nc9e52ebd903e0406b1adf25e(
+		SetData(
 			new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceType, commandIdentifier, action));
 	}
 

@@ -63,14 +63,14 @@ internal sealed partial class SensorTestForm : Form, ColumnSettings
 	}
 
 	// The view interface's Data (ColumnSettings), over the two methods below.
-	DeviceOperation ColumnSettings.Data { get { return __nc9e52ebd903e0406b1adf25e(); } set { __nc9e52ebd903e0406b1adf25e(value); } }
+	DeviceOperation ColumnSettings.Data { get { return GetData(); } set { SetData(value); } }
 
-	private DeviceOperation __nc9e52ebd903e0406b1adf25e()
+	private DeviceOperation GetData()
 	{
 		return operation;
 	}
 
-	private void __nc9e52ebd903e0406b1adf25e(DeviceOperation value)
+	private void SetData(DeviceOperation value)
 	{
 		operation = value;
 	}
@@ -184,7 +184,7 @@ internal sealed partial class SensorTestForm : Form, ColumnSettings
 
 	void ColumnSettings.UpdateViewSetting(IUdContext context, int deviceType, int commandIdentifier, System.EventHandler<EventUdDevicePerformOperationParameters> action)
 	{
-		__nc9e52ebd903e0406b1adf25e(
+		SetData(
 			new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceType, commandIdentifier, action));
 	}
 

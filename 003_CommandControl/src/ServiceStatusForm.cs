@@ -52,9 +52,9 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
     private static object m_LockObject = new object();
 
     // The view interface's Data (ColumnSettings), over the two methods below.
-    DeviceOperation ColumnSettings.Data { get { return __nc9e52ebd903e0406b1adf25e(); } set { __nc9e52ebd903e0406b1adf25e(value); } }
+    DeviceOperation ColumnSettings.Data { get { return GetData(); } set { SetData(value); } }
 
-    private DeviceOperation __nc9e52ebd903e0406b1adf25e()
+    private DeviceOperation GetData()
     {
         return m_Parameters;
     }
@@ -63,7 +63,7 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
     /// Capture a copy of the host's parameters for the operation shown by this dialog.
     /// </summary>
     /// <param name="parameters">The device and command identifiers, and the handler that performs operations.</param>
-    private void __nc9e52ebd903e0406b1adf25e(
+    private void SetData(
         DeviceOperation parameters)
     {
         m_Parameters = parameters;
@@ -118,7 +118,7 @@ internal sealed partial class ServiceStatusForm : Form, ColumnSettings
         int commandIdentifier,
         EventHandler<EventUdDevicePerformOperationParameters> action)
     {
-        __nc9e52ebd903e0406b1adf25e(
+        SetData(
             new DeviceOperation(ControlExtensions2.GetDeviceIdentifier(context), deviceType, commandIdentifier, action));
     }
 

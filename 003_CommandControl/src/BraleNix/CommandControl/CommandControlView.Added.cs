@@ -69,8 +69,8 @@ namespace BraleNix.CommandControl
     /// </summary>
     internal interface IDeviceViewHost
     {
-        DeviceModel __n19f4f2cda399f6d2cf85e827(ATSDevices device);
-        ColumnFilter __n19f4f2cda399f6d2cf85e827();
+        DeviceModel GetDeviceModel(ATSDevices device);
+        ColumnFilter GetColumnFilter();
     }
 }
 

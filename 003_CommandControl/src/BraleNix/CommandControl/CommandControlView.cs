@@ -656,12 +656,12 @@ namespace BraleNix.CommandControl
             return this;
         }
 
-        DeviceModel IDeviceViewHost.__n19f4f2cda399f6d2cf85e827(ATSDevices device)
+        DeviceModel IDeviceViewHost.GetDeviceModel(ATSDevices device)
         {
             return new DeviceStatusModel(device, this.FindStatusDevice(device));
         }
 
-        ColumnFilter IDeviceViewHost.__n19f4f2cda399f6d2cf85e827()
+        ColumnFilter IDeviceViewHost.GetColumnFilter()
         {
             return this.columnFilter;
         }
