@@ -17,7 +17,7 @@ internal sealed class PanelDataSync : DeviceSessionBase
 	{
 	}
 
-	internal override int __ncea24dcd0cbb6741fba52326()
+	internal override int GetDgpType()
 	{
 		return 4;
 	}

@@ -54,7 +54,7 @@ internal abstract class DeviceSessionBase
     /// <summary>
     /// The kind of DGP the session is for (the DGP's type number).
     /// </summary>
-    internal abstract int __ncea24dcd0cbb6741fba52326();
+    internal abstract int GetDgpType();
 
     protected internal abstract void SaveAllRecords(IPanelCapabilities capabilities);
 
