@@ -119,12 +119,12 @@ internal sealed class PanelHost
     /// <summary>
     /// The partial download's first data step (PanelSetupSequence): the shared filter starts empty.
     /// </summary>
-    internal sealed class hz : IJobStep
+    internal sealed class PrepareResultsStep : IJobStep
     {
         private readonly PanelConnection connection;
         private readonly ResultFilter filter;
 
-        internal hz(PanelConnection connection, ResultFilter filter) : base(1, CultureResources.GetString("PrepareResultsText"))
+        internal PrepareResultsStep(PanelConnection connection, ResultFilter filter) : base(1, CultureResources.GetString("PrepareResultsText"))
         {
             this.connection = connection;
             this.filter = filter;

@@ -23,7 +23,7 @@ internal sealed class PanelSetupSequence : BlockSelector {
         steps.Add(connectionStep);
         filter = new ResultFilter();
         // This step and the later steps that take it share the same filter instance.
-        steps.Add(new PanelHost.hz(this.bdj(), filter));
+        steps.Add(new PanelHost.PrepareResultsStep(this.bdj(), filter));
         this.ph(steps);
         primaryHosts = this.bdm();
         firstHosts = this.pj();
