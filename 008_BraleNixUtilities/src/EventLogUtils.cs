@@ -50,9 +50,9 @@ namespace BraleNix.Utilities
     /// </summary>
     public static long MakeShockSensorDetails(int gross, int pulse)
     {
-      long num1 = (long) gross;
-      long num2 = (long) pulse;
-      return ((num1 << 32) | num2);
+      long gross64 = (long) gross;
+      long pulse64 = (long) pulse;
+      return ((gross64 << 32) | pulse64);
     }
     /// <summary>
     /// Same layout as the shock sensor details: sessionType in the high 32 bits and deviceIndex in
@@ -60,9 +60,9 @@ namespace BraleNix.Utilities
     /// </summary>
     public static long MakeSessionDetails(int sessionType, int deviceIndex)
     {
-      long num1 = (long) sessionType;
-      long num2 = (long) deviceIndex;
-      return ((num1 << 32) | num2);
+      long sessionType64 = (long) sessionType;
+      long deviceIndex64 = (long) deviceIndex;
+      return ((sessionType64 << 32) | deviceIndex64);
     }
     /// <summary>
     /// Layout is pictureId in bits 48-63, src in bits 40-47 and srcId in bits 24-39, with bits 0-23
@@ -70,10 +70,10 @@ namespace BraleNix.Utilities
     /// </summary>
     public static long MakePictureDetails(int pictureId, int src, int srcId)
     {
-      long num1 = (long) pictureId;
-      long num2 = (long) src;
-      long num3 = (long) srcId;
-      return ((num1 << 48) | (num2 << 40) | (num3 << 24));
+      long pictureId64 = (long) pictureId;
+      long src64 = (long) src;
+      long srcId64 = (long) srcId;
+      return ((pictureId64 << 48) | (src64 << 40) | (srcId64 << 24));
     }
     // Joined from EvteTix 016 (the log upload joined into 006 calls them).
         /// <summary>
@@ -129,11 +129,11 @@ namespace BraleNix.Utilities
     /// </summary>
     public static long MakeAccessReaderDetails(int readerId, int userId, int regionId, int liftId)
     {
-      long num1 = (long) (readerId & 0xffff);
-      long num2 = (long) (userId & 0xffff);
-      long num3 = (long) (regionId & 0xffff);
-      long num4 = (long) (liftId & 0xffff);
-      return ((num1 << 48) | (num2 << 32) | (num3 << 16) | num4);
+      long readerId64 = (long) (readerId & 0xffff);
+      long userId64 = (long) (userId & 0xffff);
+      long regionId64 = (long) (regionId & 0xffff);
+      long liftId64 = (long) (liftId & 0xffff);
+      return ((readerId64 << 48) | (userId64 << 32) | (regionId64 << 16) | liftId64);
     }
     /// <summary>
     /// The decoder keeps only the low 16 bits of each half, so dl and source values above 0xFFFF
@@ -141,9 +141,9 @@ namespace BraleNix.Utilities
     /// </summary>
     public static long MakeDialerLogDetails(int dl, int source)
     {
-      long num1 = (long) dl;
-      long num2 = (long) source;
-      return ((num1 << 32) | num2);
+      long dl64 = (long) dl;
+      long source64 = (long) source;
+      return ((dl64 << 32) | source64);
     }
 
     /// <summary>
