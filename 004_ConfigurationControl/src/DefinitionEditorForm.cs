@@ -420,9 +420,9 @@ internal sealed partial class DefinitionEditorForm : Form
     void
     UpdateLun(ComboBox comboBox, NumericUpDown lun) 
     {
-        var num = GetValue(comboBox);
+        var letter = GetValue(comboBox);
         // Letters 0, 1 and 10 have no LUN, so the field is disabled. Its value is still saved.
-        if (num == 0 || num == 1 || num == 10) {
+        if (letter == 0 || letter == 1 || letter == 10) {
             lun.Enabled = false;
         }
         else {
@@ -458,9 +458,9 @@ internal sealed partial class DefinitionEditorForm : Form
     void
     UpdatePathTargetId(ComboBox pathType, ComboBox target, NumericUpDown targetId)
     {
-        var num = GetValue(pathType);
-        var num2 = GetValue(target);
-        targetId.Maximum = GetMaximum(0, num, num2);
+        var pathTypeValue = GetValue(pathType);
+        var targetValue = GetValue(target);
+        targetId.Maximum = GetMaximum(0, pathTypeValue, targetValue);
         // When the maximum equals the minimum of 1 there is only one valid ID, so the field is
         // locked.
         targetId.Enabled = targetId.Minimum < targetId.Maximum;
@@ -491,9 +491,9 @@ internal sealed partial class DefinitionEditorForm : Form
     void
     UpdateIuidLun(ComboBox stid, ComboBox iuid, NumericUpDown iuidLun)
     {
-        var num = GetValue(stid);
-        var num2 = GetValue(iuid);
-        iuidLun.Maximum = GetMaximum(1, num, num2);
+        var stidValue = GetValue(stid);
+        var iuidValue = GetValue(iuid);
+        iuidLun.Maximum = GetMaximum(1, stidValue, iuidValue);
         iuidLun.Enabled = iuidLun.Minimum < iuidLun.Maximum;
     }
 

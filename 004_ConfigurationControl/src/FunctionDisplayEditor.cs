@@ -69,12 +69,12 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 			// Assumes the first key of the edited row is an int record index.
 			int index = (int)propBag.AdditionlData.keyValuesList[0];
 			AdditionalRecord additionalRecord = AdditionalRecord.abe(failureLog, propBag.DBCommand, index);
-			List<FunctionData> obj2 = ActionWriter.byd(propBag.DBCommand, propBag.PanelID, num, listIndex);
-			List<ActionCodeMapper> obj3 = ActionWriter.byd(propBag.DBCommand, propBag.PanelID);
+			List<FunctionData> functionList = ActionWriter.byd(propBag.DBCommand, propBag.PanelID, num, listIndex);
+			List<ActionCodeMapper> actionCodes = ActionWriter.byd(propBag.DBCommand, propBag.PanelID);
 			parameters.bce(true);
 			parameters.bce(additionalRecord);
-			parameters.bce(obj2);
-			parameters.bce(obj3);
+			parameters.bce(functionList);
+			parameters.bce(actionCodes);
 		}
 		ConfigEditorForm editorForm = new ConfigEditorForm(failureLog, parameters);
 		editorForm.StartPosition = FormStartPosition.CenterParent;
@@ -110,27 +110,27 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 		Type type = null;
 		System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(Enum.GetName(typeMaker.GetDefType("AbnormalEventType"), settingValue[0]));
 		int num = (int)settingValue[2];
-		int num2 = 0;
+		int column5 = 0;
 		if (settingValue[5] != DBNull.Value)
 		{
-			num2 = (int)settingValue[5];
+			column5 = (int)settingValue[5];
 		}
-		int num3 = 0;
+		int column6 = 0;
 		if (settingValue[6] != DBNull.Value)
 		{
-			num3 = (int)settingValue[6];
+			column6 = (int)settingValue[6];
 		}
-		int num4 = 0;
+		int column7 = 0;
 		if (settingValue[7] != DBNull.Value)
 		{
-			num4 = (int)settingValue[7];
+			column7 = (int)settingValue[7];
 		}
-		bool flag2 = false;
-		bool flag3 = false;
-		bool flag4 = false;
-		// flag2 lists channels from column 3 and num4, flag3 appends channels from num2 and num3,
-		// and flag4 appends channels from all three. Types in the first group print only the event
-		// name.
+		bool listMaskChannels = false;
+		bool appendExtraChannels = false;
+		bool appendAllChannels = false;
+		// listMaskChannels lists channels from column 3 and column7, appendExtraChannels appends
+		// channels from column5 and column6, and appendAllChannels appends channels from all three.
+		// Types in the first group print only the event name.
 		switch ((FunctionType)settingValue[0])
 		{
 		case FunctionType.AlmMask:
@@ -157,11 +157,11 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 			break;
 		case FunctionType.OrMask:
 		case FunctionType.ACPowerFailure:
-			flag3 = true;
-			flag2 = true;
+			appendExtraChannels = true;
+			listMaskChannels = true;
 			break;
 		case FunctionType.EarthLeakage:
-			flag4 = true;
+			appendAllChannels = true;
 			break;
 		case FunctionType.Drill:
 		case FunctionType.Bucket:
@@ -169,34 +169,34 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 		case FunctionType.InnerError2:
 		case FunctionType.MatingOrganization:
 		case FunctionType.FireFightingRecovery:
-			flag2 = true;
+			listMaskChannels = true;
 			break;
 		case FunctionType.ViewerOnOffline:
 			type = typeMaker.GetDefType("AbnormalEventHostPowerTypeCode");
-			flag2 = true;
+			listMaskChannels = true;
 			break;
 		case FunctionType.AndMask:
 		case FunctionType.LoopFaultRecovery:
-			flag3 = true;
+			appendExtraChannels = true;
 			type = typeMaker.GetDefType("AbnormalEventHostTypeCode");
-			flag2 = true;
+			listMaskChannels = true;
 			break;
 		case FunctionType.AlmRestore:
 		case FunctionType.MskRestore:
 			type = typeMaker.GetDefType("AbnormalEventHostTypeCode");
-			flag2 = true;
+			listMaskChannels = true;
 			break;
 		case FunctionType.CANStatus:
 		case FunctionType.PointFaultRecovery:
 			type = typeMaker.GetDefType("AbnormalEventDetectionTypeCode");
-			flag2 = true;
+			listMaskChannels = true;
 			break;
 		case FunctionType.External:
 			type = typeMaker.GetDefType("AbnormalEventHostPowerTypeCode");
 			break;
 		case FunctionType.IPLinkStatus:
 			type = typeMaker.GetDefType("AbnormalEventPowerTypeCode");
-			flag2 = true;
+			listMaskChannels = true;
 			break;
 		case FunctionType.InnerError:
 			type = typeMaker.GetDefType("AbnormalEventPowerTypeCode");
@@ -210,41 +210,41 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 		{
 			stringBuilder.AppendFormat("-{0}", num);
 		}
-		if (num2 > 0 && !flag3 && !flag4)
+		if (column5 > 0 && !appendExtraChannels && !appendAllChannels)
 		{
-			stringBuilder.AppendFormat("-{0}", num2);
+			stringBuilder.AppendFormat("-{0}", column5);
 		}
-		if (num3 > 0 && !flag3 && !flag4)
+		if (column6 > 0 && !appendExtraChannels && !appendAllChannels)
 		{
-			stringBuilder.AppendFormat("-{0}", num3);
+			stringBuilder.AppendFormat("-{0}", column6);
 		}
-		if (num4 > 0 && !flag2 && !flag4)
+		if (column7 > 0 && !listMaskChannels && !appendAllChannels)
 		{
-			stringBuilder.AppendFormat("-{0}", num4);
+			stringBuilder.AppendFormat("-{0}", column7);
 		}
-		if (flag2)
+		if (listMaskChannels)
 		{
-			// Two 32-bit words give 64 channels numbered from 1, e.g. column 3 = 5 and num4 = 0
+			// Two 32-bit words give 64 channels numbered from 1, e.g. column 3 = 5 and column7 = 0
 			// shows "(1,3)".
-			BitArray bitArray = new BitArray(new int[2]
+			BitArray maskBits = new BitArray(new int[2]
 			{
 				(int)settingValue[3],
-				num4
+				column7
 			});
-			stringBuilder.AppendFormat("({0})", FormatChannels(bitArray, 1));
+			stringBuilder.AppendFormat("({0})", FormatChannels(maskBits, 1));
 		}
-		if (flag3)
+		if (appendExtraChannels)
 		{
-			if (num2 != 0 || num3 != 0)
+			if (column5 != 0 || column6 != 0)
 			{
-				BitArray bitArray2 = new BitArray(new int[2] { num2, num3 });
-				stringBuilder.AppendFormat(":{0}", FormatChannels(bitArray2, 1));
+				BitArray extraBits = new BitArray(new int[2] { column5, column6 });
+				stringBuilder.AppendFormat(":{0}", FormatChannels(extraBits, 1));
 			}
 		}
-		else if (flag4 && (num2 != 0 || num3 != 0 || num4 != 0))
+		else if (appendAllChannels && (column5 != 0 || column6 != 0 || column7 != 0))
 		{
-			BitArray bitArray3 = new BitArray(new int[3] { num2, num3, num4 });
-			stringBuilder.AppendFormat(":{0}", FormatChannels(bitArray3, 1));
+			BitArray allExtraBits = new BitArray(new int[3] { column5, column6, column7 });
+			stringBuilder.AppendFormat(":{0}", FormatChannels(allExtraBits, 1));
 		}
 		return stringBuilder.ToString();
 	}

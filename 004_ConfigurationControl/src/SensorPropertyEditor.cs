@@ -175,8 +175,8 @@ internal sealed class SensorPropertyEditor
         // the message shows the sensor id in its display form.
         if (selectedSensor.SensorAlreadyExists(selectedSensor.SensorId.Value, selectedSensor.SensorType.Value, lastItemId))
         {
-            string text2 = string.Format(CultureResources.GetString(StringTable.Get(-1942032463)), DGPSensor.GetInvertedToGUI(selectedSensor.SensorId.Value));
-            MessageBox.Show(null, text2, CultureResources.GetString(StringTable.Get(-1942058599)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+            string message = string.Format(CultureResources.GetString(StringTable.Get(-1942032463)), DGPSensor.GetInvertedToGUI(selectedSensor.SensorId.Value));
+            MessageBox.Show(null, message, CultureResources.GetString(StringTable.Get(-1942058599)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
             return;
         }
 

@@ -117,19 +117,19 @@ internal sealed class EnumPairSelector : UserControl
     {
         if (record != null)
         {
-            int num = -1;
-            // If the id is not found, num stays -1, and indexing monthTypes and dayLists with it
+            int idIndex = -1;
+            // If the id is not found, idIndex stays -1, and indexing monthTypes and dayLists with it
             // throws.
-            num = this.IndexOfValue(this.idType, record.qr);
-            if (num > -1)
+            idIndex = this.IndexOfValue(this.idType, record.qr);
+            if (idIndex > -1)
             {
-                this.idComboBox.SelectedIndex = num;
+                this.idComboBox.SelectedIndex = idIndex;
             }
             else
             {
                 this.idComboBox.SelectedIndex = -1;
             }
-            int index = this.monthTypes[num] != null ? this.IndexOfValue(this.monthTypes[num], record.qs) : -1;
+            int index = this.monthTypes[idIndex] != null ? this.IndexOfValue(this.monthTypes[idIndex], record.qs) : -1;
             if (index > -1)
             {
                 this.monthComboBox.SelectedIndex = index;
@@ -138,14 +138,14 @@ internal sealed class EnumPairSelector : UserControl
             {
                 this.monthComboBox.SelectedIndex = -1;
             }
-            if (this.dayLists[num] == null)
+            if (this.dayLists[idIndex] == null)
             {
                 this.dayComboBox.SelectedIndex = -1;
                 this.dayComboBox.Enabled = false;
             }
             else
             {
-                index = this.IndexOfItem(this.dayLists[num], record.qt);
+                index = this.IndexOfItem(this.dayLists[idIndex], record.qt);
                 if (index > -1)
                 {
                     this.dayComboBox.SelectedIndex = index;
@@ -178,14 +178,14 @@ internal sealed class EnumPairSelector : UserControl
     /// </summary>
     private int IndexOfValue(Type enumType, int value)
     {
-        int num = -1;
+        int position = -1;
         Array values = Enum.GetValues(enumType);
-        foreach (int num2 in values)
+        foreach (int enumValue in values)
         {
-            num++;
-            if (num2 == value)
+            position++;
+            if (enumValue == value)
             {
-                return num;
+                return position;
             }
         }
         return -1;
@@ -193,13 +193,13 @@ internal sealed class EnumPairSelector : UserControl
 
     private int IndexOfItem(System.Collections.Generic.IList<ItemData> items, int value)
     {
-        int num = -1;
+        int position = -1;
         foreach (ItemData itemData in items)
         {
-            num++;
+            position++;
             if (itemData.index == value)
             {
-                return num;
+                return position;
             }
         }
         return -1;
@@ -408,22 +408,22 @@ internal sealed class EnumPairSelector : UserControl
     {
         ComboBox comboBox;
         comboBox = (ComboBox)sender;
-        int num = 0;
-        int num2;
-        int num3 = comboBox.DropDownWidth;
+        int itemWidth = 0;
+        int itemIndex;
+        int dropDownWidth = comboBox.DropDownWidth;
         System.Drawing.Graphics graphics = comboBox.CreateGraphics();
         Font font = comboBox.Font;
-        int num4 = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
-        for (num2 = 0; num2 < comboBox.Items.Count; num2++)
+        int scrollBarWidth = (comboBox.Items.Count > comboBox.MaxDropDownItems) ? SystemInformation.VerticalScrollBarWidth : 0;
+        for (itemIndex = 0; itemIndex < comboBox.Items.Count; itemIndex++)
         {
-            string text = comboBox.Items[num2].ToString();
-            num = (int)graphics.MeasureString(text, font).Width + num4;
-            if (num3 < num)
+            string text = comboBox.Items[itemIndex].ToString();
+            itemWidth = (int)graphics.MeasureString(text, font).Width + scrollBarWidth;
+            if (dropDownWidth < itemWidth)
             {
-                num3 = num;
+                dropDownWidth = itemWidth;
             }
         }
-        comboBox.DropDownWidth = num3;
+        comboBox.DropDownWidth = dropDownWidth;
     }
 
     /// <summary>
