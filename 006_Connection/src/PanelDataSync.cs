@@ -132,21 +132,21 @@ internal sealed class PanelDataSync : DeviceSessionBase
 			IMessage message = base.aiw(imessage);
 			// Parameters are cleared on every pass, whether or not the group was present, so each
 			// insert binds exactly one set of parameters.
-			for (int num = 1; num <= 32; num++)
+			for (int group = 1; group <= 32; group++)
 			{
-				int? num2 = (int?)message.GetProperty(StringTable.aeq(-305071101), num, typeof(int));
+				int? groupValue = (int?)message.GetProperty(StringTable.aeq(-305071101), group, typeof(int));
 				// A group whose value is null is skipped and gets no row. Its range flags are then
 				// rebuilt as absent on load.
-				if (num2 != null)
+				if (groupValue != null)
 				{
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), num);
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), num2.GetValueOrDefault());
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305070874), (int)message.GetProperty(StringTable.aeq(-305084685), num, typeof(int)));
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305098952), (int)message.GetProperty(StringTable.aeq(-305098855), num, typeof(int)));
-					this.AddBoolParameter(dbCommand, StringTable.aeq(-305098937), (bool)message.GetProperty(StringTable.aeq(-305099653), num, typeof(bool)));
-					this.AddBoolParameter(dbCommand, StringTable.aeq(-305098920), (bool)message.GetProperty(StringTable.aeq(-305099639), num, typeof(bool)));
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305098904), (int)message.GetProperty(StringTable.aeq(-305098841), num, typeof(int)));
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), group);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), groupValue.GetValueOrDefault());
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305070874), (int)message.GetProperty(StringTable.aeq(-305084685), group, typeof(int)));
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098952), (int)message.GetProperty(StringTable.aeq(-305098855), group, typeof(int)));
+					this.AddBoolParameter(dbCommand, StringTable.aeq(-305098937), (bool)message.GetProperty(StringTable.aeq(-305099653), group, typeof(bool)));
+					this.AddBoolParameter(dbCommand, StringTable.aeq(-305098920), (bool)message.GetProperty(StringTable.aeq(-305099639), group, typeof(bool)));
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098904), (int)message.GetProperty(StringTable.aeq(-305098841), group, typeof(int)));
 					dbCommand.ExecuteNonQuery();
 				}
 				dbCommand.Parameters.Clear();
@@ -161,25 +161,25 @@ internal sealed class PanelDataSync : DeviceSessionBase
 			dbCommand.CommandText = StringTable.aeq(-305102203);
 			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305101972));
 			IMessage message = base.aiw(imessage);
-			for (int num = 1; num <= 16; num++)
+			for (int entry = 1; entry <= 16; entry++)
 			{
-				int? num2 = (int?)message.GetProperty(StringTable.aeq(-305071101), num, typeof(int));
+				int? entryValue = (int?)message.GetProperty(StringTable.aeq(-305071101), entry, typeof(int));
 				// Only entries with a positive value are saved, so a value of zero or less is not
 				// stored and reads back as missing.
-				if (num2.GetValueOrDefault() > 0 & num2 != null)
+				if (entryValue.GetValueOrDefault() > 0 & entryValue != null)
 				{
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), num);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), entry);
 					// Entry rows reuse the group insert columns. The fields entries do not carry
 					// are filled with the fixed values 1 and 0.
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305070874), 1);
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), num2.Value);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), entryValue.Value);
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305101965), 0);
 					// Passes the integer 0 through a Boolean parameter.
 					this.AddBoolParameter(dbCommand, StringTable.aeq(-305101948), 0);
 					this.AddBoolParameter(dbCommand, StringTable.aeq(-305101927), 0);
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305101909), 0);
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305101891), (int)message.GetProperty(StringTable.aeq(-305101877), num, typeof(int)));
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305101891), (int)message.GetProperty(StringTable.aeq(-305101877), entry, typeof(int)));
 					dbCommand.ExecuteNonQuery();
 					dbCommand.Parameters.Clear();
 				}
@@ -253,7 +253,7 @@ internal sealed class PanelDataSync : DeviceSessionBase
 	private void LoadGroups()
 	{
 		IMessage imessage;
-		int num;
+		int group;
 		using (IDbCommand dbCommand = base.aiz().CreateCommand())
 		{
 			dbCommand.CommandText = string.Format(StringTable.aeq(-305086675), this.aiy());
@@ -274,15 +274,15 @@ internal sealed class PanelDataSync : DeviceSessionBase
 				int ordinal5 = dataReader.GetOrdinal(StringTable.aeq(-305100129));
 				while (dataReader.Read())
 				{
-					num = dataReader.GetInt32(ordinal);
-					imessage.SetProperty(StringTable.aeq(-305071101), num, dataReader.GetInt32(ordinal2));
-					imessage.SetProperty(StringTable.aeq(-305084685), num, dataReader.GetInt32(ordinal3));
-					imessage.SetProperty(StringTable.aeq(-305098855), num, dataReader.GetInt32(ordinal4));
+					group = dataReader.GetInt32(ordinal);
+					imessage.SetProperty(StringTable.aeq(-305071101), group, dataReader.GetInt32(ordinal2));
+					imessage.SetProperty(StringTable.aeq(-305084685), group, dataReader.GetInt32(ordinal3));
+					imessage.SetProperty(StringTable.aeq(-305098855), group, dataReader.GetInt32(ordinal4));
 					// Both range flags are cleared here and recomputed by MarkRanges, so whatever
 					// flags were stored in the database are never used on load.
-					imessage.SetProperty(StringTable.aeq(-305099653), num, false);
-					imessage.SetProperty(StringTable.aeq(-305099639), num, false);
-					imessage.SetProperty(StringTable.aeq(-305098841), num, dataReader.GetInt32(ordinal5));
+					imessage.SetProperty(StringTable.aeq(-305099653), group, false);
+					imessage.SetProperty(StringTable.aeq(-305099639), group, false);
+					imessage.SetProperty(StringTable.aeq(-305098841), group, dataReader.GetInt32(ordinal5));
 				}
 			}
 			// Must run after all rows are read, because a run can only be found once every group's
@@ -300,43 +300,43 @@ internal sealed class PanelDataSync : DeviceSessionBase
 	/// </summary>
 	private void MarkRanges(IMessage message)
 	{
-		int num = -1;
-		int num2 = -1;
-		bool flag = false;
-		for (int num3 = 1; num3 <= 32; num3++)
+		int previousSecond = -1;
+		int previousFirst = -1;
+		bool startMarked = false;
+		for (int group = 1; group <= 32; group++)
 		{
-			int? num4 = (int?)message.GetProperty(StringTable.aeq(-305071101), num3, typeof(int));
+			int? firstValue = (int?)message.GetProperty(StringTable.aeq(-305071101), group, typeof(int));
 			// A group with no value breaks any run, so the next present group starts fresh even if
 			// it matches the one before the gap.
-			if (num4 == null)
+			if (firstValue == null)
 			{
-				num = -1;
-				num2 = -1;
-				flag = false;
+				previousSecond = -1;
+				previousFirst = -1;
+				startMarked = false;
 			}
 			else
 			{
-				int num5 = (int)message.GetProperty(StringTable.aeq(-305084685), num3, typeof(int));
-				int? num6 = num4;
+				int secondValue = (int)message.GetProperty(StringTable.aeq(-305084685), group, typeof(int));
+				int? first = firstValue;
 				// Either value differing from the previous present group starts a new candidate
-				// run. The nullable comparison is false when num4 is null, but that case is
+				// run. The nullable comparison is false when firstValue is null, but that case is
 				// already handled above.
-				if (!(num2 == num6.GetValueOrDefault() & num6 != null) || num != num5)
+				if (!(previousFirst == first.GetValueOrDefault() & first != null) || previousSecond != secondValue)
 				{
-					num = num5;
-					num2 = num4.Value;
-					flag = false;
+					previousSecond = secondValue;
+					previousFirst = firstValue.Value;
+					startMarked = false;
 				}
 				else
 				{
 					// The start flag is written only once per run, on the group before the first
-					// match, which is num3 - 1 and so never below 1.
-					if (!flag)
+					// match, which is group - 1 and so never below 1.
+					if (!startMarked)
 					{
-						message.SetProperty(StringTable.aeq(-305099653), num3 - 1, true);
-						flag = true;
+						message.SetProperty(StringTable.aeq(-305099653), group - 1, true);
+						startMarked = true;
 					}
-					message.SetProperty(StringTable.aeq(-305099639), num3, true);
+					message.SetProperty(StringTable.aeq(-305099639), group, true);
 				}
 			}
 		}
@@ -360,11 +360,11 @@ internal sealed class PanelDataSync : DeviceSessionBase
 				int ordinal3 = dataReader.GetOrdinal(StringTable.aeq(-305097923));
 				while (dataReader.Read())
 				{
-					int num = dataReader.GetInt32(ordinal);
-					imessage.SetProperty(StringTable.aeq(-305071101), num, dataReader.GetInt32(ordinal2));
+					int entry = dataReader.GetInt32(ordinal);
+					imessage.SetProperty(StringTable.aeq(-305071101), entry, dataReader.GetInt32(ordinal2));
 					// Read as a 64-bit value, while SaveEntries writes the matching property
 					// through an Int32 parameter.
-					imessage.SetProperty(StringTable.aeq(-305101877), num, dataReader.GetInt64(ordinal3));
+					imessage.SetProperty(StringTable.aeq(-305101877), entry, dataReader.GetInt64(ordinal3));
 				}
 			}
 			base.aiw(imessage);
