@@ -55,11 +55,11 @@ internal sealed class DeviceNameResolver
 
                 // A missing row or a database null both become an empty string, so callers never
                 // receive null.
-                string text2 = (obj == null || obj == DBNull.Value) ? string.Empty : obj.ToString();
+                string name = (obj == null || obj == DBNull.Value) ? string.Empty : obj.ToString();
 
-                cache.Add(key, text2);
+                cache.Add(key, name);
 
-                string result = text2;
+                string result = name;
 
                 return result;
             }
