@@ -221,13 +221,13 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
     private Dictionary<string, bool> ToStateMap(Ace.IMessage reply, IDictionary<string, string> properties)
     {
         Dictionary<string, bool> dictionary = new Dictionary<string, bool>();
-        foreach (string text in properties.Keys)
+        foreach (string key in properties.Keys)
         {
-            string text2 = properties[text];
+            string propertyName = properties[key];
             // The same reply property name can appear under different caller keys across the maps,
             // for example in the door and lift maps.
-            bool value = (bool)reply.GetProperty(text2, 0, typeof(bool));
-            dictionary.Add(text, value);
+            bool value = (bool)reply.GetProperty(propertyName, 0, typeof(bool));
+            dictionary.Add(key, value);
         }
         return dictionary;
     }
