@@ -575,9 +575,9 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
         connectionFlags |= connection.IsReliable ? PanelConnection.ConnectionFlags.Reliable : PanelConnection.ConnectionFlags.Unreliable;
       // Reliable links get a longer default timeout (20000) and no retry count (0). Unreliable
       // links get 3000 with 3 retries. Both can be overridden through ConfigSettings.
-      int num1 = !connection.IsReliable ? ConfigSettings.Read(StringDecoder.Decode(-721633495), 3000) : ConfigSettings.Read(StringDecoder.Decode(-721633471), 20000);
-      int num2 = connection.IsReliable ? ConfigSettings.Read(StringDecoder.Decode(-721633357), 0) : ConfigSettings.Read(StringDecoder.Decode(-721633381), 3);
-      this.panelConnection.BeginAcceptConnection(num1, num2, connectionFlags, new Action<DeviceDiscoveryData>(this.ValidateDiscoveredDevice), new AsyncCallback(this.OnConnectionAccepted), connectionEvents);
+      int timeout = !connection.IsReliable ? ConfigSettings.Read(StringDecoder.Decode(-721633495), 3000) : ConfigSettings.Read(StringDecoder.Decode(-721633471), 20000);
+      int retries = connection.IsReliable ? ConfigSettings.Read(StringDecoder.Decode(-721633357), 0) : ConfigSettings.Read(StringDecoder.Decode(-721633381), 3);
+      this.panelConnection.BeginAcceptConnection(timeout, retries, connectionFlags, new Action<DeviceDiscoveryData>(this.ValidateDiscoveredDevice), new AsyncCallback(this.OnConnectionAccepted), connectionEvents);
     }
   }
 

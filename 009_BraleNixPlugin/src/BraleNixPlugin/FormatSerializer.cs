@@ -304,13 +304,13 @@ namespace BraleNixPlugin
 			try
 			{
 				char[]  array = new char[count];
-				var     num    = 0;
-				var     num2   = 0;
-				bool    flag;
+				var     bytesUsed    = 0;
+				var     charsUsed   = 0;
+				bool    completed;
 				
-				decoder.Convert(data, offset, count, array, 0, count, true, out num, out num2, out flag);
+				decoder.Convert(data, offset, count, array, 0, count, true, out bytesUsed, out charsUsed, out completed);
 				// Null unless every input byte became one char and the decoder finished.
-				if (num != num2 || !flag)
+				if (bytesUsed != charsUsed || !completed)
 					return null;
 
 				return new string(array);
