@@ -84,7 +84,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
     {
         // The device is looked up before any request is sent, and this lookup sits outside the
         // try, so its exceptions reach the caller.
-        AtsDgpDevice device = this.panelStatus.adz().bwk(deviceNumber);
+        AtsDgpDevice device = this.panelStatus.PanelConnection.AcquireDgpDevice(deviceNumber);
         Ace.IMessage request = this.messageFactory.CreateMessage(requestId);
         // The item number always goes into numberProperty at index 0.
         request.SetProperty(numberProperty, 0, number);
@@ -127,7 +127,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
     /// </summary>
     private Dictionary<string, bool> ReadState(string requestId, string replyId, string numberProperty, int deviceNumber, byte number, int subNumber, IDictionary<string, string> properties)
     {
-        AtsDgpDevice device = this.panelStatus.adz().bwk(deviceNumber);
+        AtsDgpDevice device = this.panelStatus.PanelConnection.AcquireDgpDevice(deviceNumber);
         Ace.IMessage request = this.messageFactory.CreateMessage(requestId);
         request.SetProperty(numberProperty, 0, number);
         // With this number property, the number fills both properties and subNumber is never sent.
@@ -182,7 +182,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
     /// </summary>
     private string ReadVersion(string requestId, string replyId, int deviceNumber)
     {
-        AtsDgpDevice device = this.panelStatus.adz().bwk(deviceNumber);
+        AtsDgpDevice device = this.panelStatus.PanelConnection.AcquireDgpDevice(deviceNumber);
         Ace.IMessage request = this.messageFactory.CreateMessage(requestId);
         string result;
         try
@@ -249,7 +249,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         {
             try
             {
-                message = this.panelStatus.adz().ExecuteDgpMessage(device, request);
+                message = this.panelStatus.PanelConnection.ExecuteDgpMessage(device, request);
             }
             catch (AtsFaultException ex)
             {
@@ -546,7 +546,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         {
             text = StringTable.aeq(-305073724);
         }
-        Ace.IMessage request = this.panelStatus.adz().bwp(text);
+        Ace.IMessage request = this.panelStatus.PanelConnection.CreateMessage(text);
         // All eight slots are cleared first so that only the configured doorNumbers end up
         // selected. The format string takes the slot number, 1 to 8.
         for (int i = 1; i <= 8; i++)
@@ -559,10 +559,10 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         {
             request.SetProperty(string.Format(StringTable.aeq(-305073682), num), 0, true);
         }
-        PanelConnection connection = this.panelStatus.adz();
+        PanelConnection connection = this.panelStatus.PanelConnection;
         // The inner call starts the send and the outer call waits for its reply, so the call
         // blocks until the panel answers.
-        Ace.IMessage reply = connection.bwj(connection.bwj(request, null));
+        Ace.IMessage reply = connection.EndSendRequest(connection.BeginSendRequest(request, null));
         // Any reply id other than the expected one aborts the session open with a localized error.
         // The command methods catch this and report false.
         if (!StringTable.aeq(-305083525).Equals(reply.Info.Id))
@@ -579,12 +579,12 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
     /// </summary>
     internal void ReleaseSession(int controllerID)
     {
-        Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073678));
+        Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073678));
         message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
         IAsyncResult asyncResult = null;
         try
         {
-            asyncResult = this.panelStatus.adz().bwj(message, null);
+            asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
         }
         catch (Exception innerException)
         {
@@ -592,7 +592,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         }
         try
         {
-            this.panelStatus.adz().bwj(asyncResult);
+            this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
         }
         catch (Exception innerException2)
         {
@@ -615,7 +615,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073536));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073536));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, door);
             // The non-extended form sends the door in the main door property and 0 in the writeTo
@@ -624,7 +624,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -632,7 +632,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -666,7 +666,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073503));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073503));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, door);
             // The open time is sent as a byte, so 0 to 255.
@@ -674,7 +674,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -682,7 +682,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -714,14 +714,14 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073450));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073450));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, door);
             message.SetProperty(StringTable.aeq(-305073491), 0, 0);
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -729,7 +729,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -761,14 +761,14 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073437));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073437));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, door);
             message.SetProperty(StringTable.aeq(-305073491), 0, 0);
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -776,7 +776,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -812,7 +812,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073536));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073536));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, 0);
             message.SetProperty(StringTable.aeq(-305073491), 0, writeTo);
@@ -820,7 +820,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -828,7 +828,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -860,7 +860,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073503));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073503));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, 0);
             message.SetProperty(StringTable.aeq(-305073491), 0, writeTo);
@@ -869,7 +869,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -877,7 +877,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -909,7 +909,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073450));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073450));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, 0);
             message.SetProperty(StringTable.aeq(-305073491), 0, writeTo);
@@ -917,7 +917,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -925,7 +925,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -957,7 +957,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073437));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073437));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, 0);
             message.SetProperty(StringTable.aeq(-305073491), 0, writeTo);
@@ -965,7 +965,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -973,7 +973,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1005,7 +1005,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073377));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073377));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, 0);
             message.SetProperty(StringTable.aeq(-305073491), 0, writeTo);
@@ -1013,7 +1013,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1021,7 +1021,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1053,7 +1053,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073369));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073369));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, 0);
             message.SetProperty(StringTable.aeq(-305073491), 0, writeTo);
@@ -1061,7 +1061,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1069,7 +1069,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1106,7 +1106,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.SMART_READER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073330));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073330));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305073324), 0, ClassID.ADAPTER_RAS);
             message.SetProperty(StringTable.aeq(-305073306), 0, adapter);
@@ -1115,7 +1115,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1123,7 +1123,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1155,7 +1155,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.SMART_READER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073260));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073260));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305073324), 0, ClassID.ADAPTER_RAS);
             message.SetProperty(StringTable.aeq(-305073306), 0, adapter);
@@ -1164,7 +1164,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1172,7 +1172,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1204,7 +1204,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.SMART_READER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073224));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073224));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305073324), 0, ClassID.ADAPTER_RAS);
             message.SetProperty(StringTable.aeq(-305073306), 0, adapter);
@@ -1213,7 +1213,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1221,7 +1221,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1257,7 +1257,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.SMART_TERMINAL);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073330));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073330));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305073324), 0, ClassID.ADAPTER_RAS);
             message.SetProperty(StringTable.aeq(-305073306), 0, adapter);
@@ -1266,7 +1266,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1274,7 +1274,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1306,7 +1306,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.SMART_TERMINAL);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073260));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073260));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305073324), 0, ClassID.ADAPTER_RAS);
             message.SetProperty(StringTable.aeq(-305073306), 0, adapter);
@@ -1315,7 +1315,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1323,7 +1323,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1355,7 +1355,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.SMART_TERMINAL);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073224));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073224));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305073324), 0, ClassID.ADAPTER_RAS);
             message.SetProperty(StringTable.aeq(-305073306), 0, adapter);
@@ -1364,7 +1364,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1372,7 +1372,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1404,14 +1404,14 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073377));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073377));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, door);
             message.SetProperty(StringTable.aeq(-305073491), 0, 0);
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1419,7 +1419,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1451,14 +1451,14 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073369));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073369));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, door);
             message.SetProperty(StringTable.aeq(-305073491), 0, 0);
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1466,7 +1466,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1502,7 +1502,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073377));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073377));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, 0);
             message.SetProperty(StringTable.aeq(-305073491), 0, writeTo);
@@ -1510,7 +1510,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1518,7 +1518,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1550,7 +1550,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073369));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073369));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, 0);
             message.SetProperty(StringTable.aeq(-305073491), 0, writeTo);
@@ -1558,7 +1558,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1566,7 +1566,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1598,14 +1598,14 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073377));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073377));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, lift);
             message.SetProperty(StringTable.aeq(-305073491), 0, 0);
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1613,7 +1613,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1645,14 +1645,14 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073369));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073369));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, lift);
             message.SetProperty(StringTable.aeq(-305073491), 0, 0);
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1660,7 +1660,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1695,7 +1695,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073189));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073189));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, door);
             message.SetProperty(StringTable.aeq(-305073181), 0, pcsc);
@@ -1703,7 +1703,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1711,7 +1711,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1746,7 +1746,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305073189));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305073189));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, door);
             message.SetProperty(StringTable.aeq(-305073181), 0, pcsc);
@@ -1754,7 +1754,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1762,7 +1762,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1794,7 +1794,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305075194));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305075194));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, door);
             message.SetProperty(StringTable.aeq(-305073181), 0, pcsc);
@@ -1802,7 +1802,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1810,7 +1810,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {
@@ -1845,7 +1845,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         try
         {
             controllerID = this.SelectFloors(ClassID.E3SA_SD_DRIVER);
-            Ace.IMessage message = this.panelStatus.adz().bwp(StringTable.aeq(-305075194));
+            Ace.IMessage message = this.panelStatus.PanelConnection.CreateMessage(StringTable.aeq(-305075194));
             message.SetProperty(StringTable.aeq(-305073638), 0, controllerID);
             message.SetProperty(StringTable.aeq(-305080295), 0, door);
             message.SetProperty(StringTable.aeq(-305073181), 0, pcsc);
@@ -1853,7 +1853,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             IAsyncResult asyncResult = null;
             try
             {
-                asyncResult = this.panelStatus.adz().bwj(message, null);
+                asyncResult = this.panelStatus.PanelConnection.BeginSendRequest(message, null);
             }
             catch (Exception innerException)
             {
@@ -1861,7 +1861,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             try
             {
-                this.panelStatus.adz().bwj(asyncResult);
+                this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
             catch (Exception innerException2)
             {

@@ -14,8 +14,6 @@ internal sealed partial class PanelStatusSync
     /// <summary>
     /// The connection the session runs on (the names its controls and reports call it by).
     /// </summary>
-    internal PanelConnection adz() => this.PanelConnection;
-
     internal PanelConnection GetEnvironment() => this.PanelConnection;
 
     /// <summary>

@@ -19,15 +19,9 @@ namespace BraleNix.Panel.Connection
         /// </summary>
         internal IMessage PanelDefinition(string id) => CreateMessage(id);
 
-        internal IMessage bwp(string id) => CreateMessage(id);
-
         internal IAsyncResult BeginExecuteCommand(IMessage message, AsyncCallback callback) => BeginSendRequest(message, callback);
 
         internal IMessage ExecuteCommand(IAsyncResult asyncResult) => EndSendRequest(asyncResult);
-
-        internal IAsyncResult bwj(IMessage message, AsyncCallback callback) => BeginSendRequest(message, callback);
-
-        internal IMessage bwj(IAsyncResult asyncResult) => EndSendRequest(asyncResult);
 
         internal IAsyncResult BeginSend(IMessage message, AsyncCallback callback) => BeginSendRequest(message, callback);
 
@@ -84,8 +78,6 @@ namespace BraleNix.Panel.Connection
                 return device;
             }
         }
-
-        internal AtsDgpDevice bwk(int address) => AcquireDgpDevice(address);
 
         internal AtsRasDevice AcquireRasDevice(int address)
         {
