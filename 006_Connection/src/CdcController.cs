@@ -245,7 +245,7 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
     private Ace.IMessage ExecuteWithRetry(AtsDgpDevice device, Ace.IMessage request)
     {
         Ace.IMessage message;
-        for (int num = 1; ; num++)
+        for (int attempt = 1; ; attempt++)
         {
             try
             {
@@ -253,9 +253,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             }
             catch (AtsFaultException ex)
             {
-                // The check runs before num is incremented, so num = 1..5 retry and num = 6
-                // rethrows.
-                if (ex.Code == 21 && num <= 5)
+                // The check runs before attempt is incremented, so attempt = 1..5 retry and
+                // attempt = 6 rethrows.
+                if (ex.Code == 21 && attempt <= 5)
                 {
                     Thread.Sleep(1000);
                     continue;
@@ -537,16 +537,16 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
     internal int SelectFloors(ClassID classId)
     {
         // Any class other than the three listed leaves the message name empty.
-        string text = string.Empty;
+        string messageName = string.Empty;
         if (classId == ClassID.E3SA_SD_DRIVER)
         {
-            text = StringTable.aeq(-305073736);
+            messageName = StringTable.aeq(-305073736);
         }
         else if (classId == ClassID.SMART_TERMINAL || classId == ClassID.SMART_READER)
         {
-            text = StringTable.aeq(-305073724);
+            messageName = StringTable.aeq(-305073724);
         }
-        Ace.IMessage request = this.panelStatus.PanelConnection.CreateMessage(text);
+        Ace.IMessage request = this.panelStatus.PanelConnection.CreateMessage(messageName);
         // All eight slots are cleared first so that only the configured doorNumbers end up
         // selected. The format string takes the slot number, 1 to 8.
         for (int i = 1; i <= 8; i++)
@@ -555,9 +555,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         }
         // Entries are not range-checked. A number outside 1 to 8 produces a property name beyond
         // the eight cleared above.
-        foreach (int num in this.doorNumbers)
+        foreach (int doorNumber in this.doorNumbers)
         {
-            request.SetProperty(string.Format(StringTable.aeq(-305073682), num), 0, true);
+            request.SetProperty(string.Format(StringTable.aeq(-305073682), doorNumber), 0, true);
         }
         PanelConnection connection = this.panelStatus.PanelConnection;
         // The inner call starts the send and the outer call waits for its reply, so the call
@@ -594,9 +594,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
         {
             this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
         }
-        catch (Exception innerException2)
+        catch (Exception innerException)
         {
-            throw new Exception(StringTable.aeq(-305073577), innerException2);
+            throw new Exception(StringTable.aeq(-305073577), innerException);
         }
     }
 
@@ -634,9 +634,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -684,9 +684,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -731,9 +731,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -778,9 +778,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -830,9 +830,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -879,9 +879,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -927,9 +927,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -975,9 +975,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1023,9 +1023,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1071,9 +1071,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1125,9 +1125,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1174,9 +1174,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1223,9 +1223,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1276,9 +1276,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1325,9 +1325,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1374,9 +1374,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1421,9 +1421,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1468,9 +1468,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1520,9 +1520,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1568,9 +1568,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1615,9 +1615,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1662,9 +1662,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1713,9 +1713,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1764,9 +1764,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1812,9 +1812,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
@@ -1863,9 +1863,9 @@ internal sealed partial class CdcController : IControlCDC, IPanelControl
             {
                 this.panelStatus.PanelConnection.EndSendRequest(asyncResult);
             }
-            catch (Exception innerException2)
+            catch (Exception innerException)
             {
-                throw new Exception(StringTable.aeq(-305073577), innerException2);
+                throw new Exception(StringTable.aeq(-305073577), innerException);
             }
             result = true;
         }
