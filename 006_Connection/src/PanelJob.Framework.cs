@@ -404,44 +404,15 @@ internal abstract class BlockSelector : ConnectionOperation
         AddSteps(steps, hosts, "FinishText", null);
     }
 
-    // The same members under the names PanelSetupSequence (the partial download) calls.
-    protected IDbConnection le() { return GetDatabase(); }
-
-    protected PanelMode ph() { return GetMode(); }
-
-    protected void bdq() { OnConnected(); }
-
-    protected IList<PanelHost> bdm() { return GetControlHosts(); }
-
-    protected IList<PanelHost> pj() { return GetPatientHosts(); }
-
-    protected IList<PanelHost> pi() { return GetResultHosts(); }
-
-    protected IList<PanelHost> pk() { return GetOtherHosts(); }
-
-    protected FieldIdTable ph(List<IJobStep> steps) { return BuildFieldIdTable(steps); }
-
-    protected void ph(List<IJobStep> steps, IList<PanelHost> hosts, MessageCache cache) { AddCacheSteps(steps, hosts, cache); }
-
-    protected void ph(List<IJobStep> steps, IList<PanelHost> hosts, MessageCache cache, PanelHost.ResultKind kind) { AddResultSteps(steps, hosts, cache, kind); }
-
-    protected void ph(List<IJobStep> steps, IList<PanelHost> hosts, bool users) { AddDownloadSteps(steps, hosts, users); }
-
-    protected void ph(List<IJobStep> steps, IList<PanelHost> hosts, ResultFilter filter) { AddFilteredSteps(steps, hosts, filter); }
-
-    protected void ph(List<IJobStep> steps, IList<PanelHost> hosts) { AddRunStep(steps, hosts); }
-
-    protected void pi(List<IJobStep> steps, IList<PanelHost> hosts) { AddFinishStep(steps, hosts); }
-
     /// <summary>
     /// The run step of the second group (users when the flag is set).
     /// </summary>
-    protected void ph(List<IJobStep> steps, bool users, IList<PanelHost> hosts) { AddSteps(steps, hosts, users ? "RunUsersText" : "RunText", null); }
+    protected void AddUsersRunStep(List<IJobStep> steps, bool users, IList<PanelHost> hosts) { AddSteps(steps, hosts, users ? "RunUsersText" : "RunText", null); }
 
     /// <summary>
     /// The finish step of the second group.
     /// </summary>
-    protected void pj(List<IJobStep> steps, IList<PanelHost> hosts) { AddSteps(steps, hosts, "FinishUsersText", null); }
+    protected void AddUsersFinishStep(List<IJobStep> steps, IList<PanelHost> hosts) { AddSteps(steps, hosts, "FinishUsersText", null); }
 
     internal override bool IsRelevant(Ace.IMessage message)
     {

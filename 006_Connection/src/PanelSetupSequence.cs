@@ -17,50 +17,50 @@ internal sealed class PanelSetupSequence : BlockSelector {
         IList<PanelHost> secondHosts;
         ResultFilter filter;
         IList<PanelHost> thirdHosts, primaryHosts;
-        PanelConnectionStep connectionStep = new PanelConnectionStep(this.le(), this.bdj(), this.ph(), false);
-        // bdq is hooked to run once the connection checks have passed.
-        connectionStep.AddCompleted(this.bdq);
+        PanelConnectionStep connectionStep = new PanelConnectionStep(this.GetDatabase(), this.bdj(), this.GetMode(), false);
+        // OnConnected is hooked to run once the connection checks have passed.
+        connectionStep.AddCompleted(this.OnConnected);
         steps.Add(connectionStep);
         filter = new ResultFilter();
         // This step and the later steps that take it share the same filter instance.
         steps.Add(new PanelHost.PrepareResultsStep(this.bdj(), filter));
-        this.ph(steps);
-        primaryHosts = this.bdm();
-        firstHosts = this.pj();
-        secondHosts = this.pi();
-        thirdHosts = this.pk();
-        base.ph(steps, primaryHosts, (MessageCache) null);
-        base.ph(steps, firstHosts, (MessageCache) null);
-        base.ph(steps, secondHosts, (MessageCache) null);
-        base.ph(steps, thirdHosts, (MessageCache) null);
-        this.ph(steps, primaryHosts, null, PanelHost.ResultKind.Primary);
-        this.ph(steps, firstHosts, null, PanelHost.ResultKind.Secondary);
-        this.ph(steps, secondHosts, null, PanelHost.ResultKind.Secondary);
-        this.ph(steps, thirdHosts, null, PanelHost.ResultKind.Tertiary);
-        this.ph(steps, primaryHosts, false);
-        this.ph(steps, primaryHosts, filter);
+        this.BuildFieldIdTable(steps);
+        primaryHosts = this.GetControlHosts();
+        firstHosts = this.GetPatientHosts();
+        secondHosts = this.GetResultHosts();
+        thirdHosts = this.GetOtherHosts();
+        base.AddCacheSteps(steps, primaryHosts, (MessageCache) null);
+        base.AddCacheSteps(steps, firstHosts, (MessageCache) null);
+        base.AddCacheSteps(steps, secondHosts, (MessageCache) null);
+        base.AddCacheSteps(steps, thirdHosts, (MessageCache) null);
+        this.AddResultSteps(steps, primaryHosts, null, PanelHost.ResultKind.Primary);
+        this.AddResultSteps(steps, firstHosts, null, PanelHost.ResultKind.Secondary);
+        this.AddResultSteps(steps, secondHosts, null, PanelHost.ResultKind.Secondary);
+        this.AddResultSteps(steps, thirdHosts, null, PanelHost.ResultKind.Tertiary);
+        this.AddDownloadSteps(steps, primaryHosts, false);
+        this.AddFilteredSteps(steps, primaryHosts, filter);
         // Each host group adds its extra steps only when the group has members.
         if (firstHosts.Count > 0) {
-            this.ph(steps, firstHosts);
-            this.ph(steps, firstHosts, false);
-            this.ph(steps, firstHosts, filter);
-            this.pi(steps, firstHosts);
+            this.AddRunStep(steps, firstHosts);
+            this.AddDownloadSteps(steps, firstHosts, false);
+            this.AddFilteredSteps(steps, firstHosts, filter);
+            this.AddFinishStep(steps, firstHosts);
         }
 
         if (secondHosts.Count > 0) {
-            this.ph(steps, true, secondHosts);
-            this.ph(steps, secondHosts, true);
-            this.ph(steps, secondHosts, filter);
-            this.pj(steps, secondHosts);
+            this.AddUsersRunStep(steps, true, secondHosts);
+            this.AddDownloadSteps(steps, secondHosts, true);
+            this.AddFilteredSteps(steps, secondHosts, filter);
+            this.AddUsersFinishStep(steps, secondHosts);
         }
 
         if (thirdHosts.Count > 0) {
-            this.ph(steps, thirdHosts, false);
-            this.ph(steps, thirdHosts, filter);
+            this.AddDownloadSteps(steps, thirdHosts, false);
+            this.AddFilteredSteps(steps, thirdHosts, filter);
         }
 
         // The panel info writer goes last, after every data step was added.
-        steps.Add(new PanelInfoWriter(this.le(), this.bdj()));
+        steps.Add(new PanelInfoWriter(this.GetDatabase(), this.bdj()));
         return steps.ToArray();
     }
 }
