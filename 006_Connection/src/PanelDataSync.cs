@@ -28,14 +28,14 @@ internal sealed class PanelDataSync : DeviceSessionBase
 	/// </summary>
 	private void DeleteExisting()
 	{
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
 			dbCommand.CommandText = StringTable.aeq(-305099626);
 			IDbDataParameter dbDataParameter = dbCommand.CreateParameter();
 			dbDataParameter.ParameterName = StringTable.aeq(-305082461);
 			dbDataParameter.DbType = DbType.Int32;
 			dbCommand.Parameters.Add(dbDataParameter);
-			dbDataParameter.Value = this.aiy();
+			dbDataParameter.Value = this.GetPanelId();
 			dbCommand.ExecuteNonQuery();
 		}
 	}
@@ -54,12 +54,12 @@ internal sealed class PanelDataSync : DeviceSessionBase
 
 	private void SaveSettings()
 	{
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
 			dbCommand.CommandText = StringTable.aeq(-305099928);
-			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305101478));
-			IMessage message = base.aiw(imessage);
-			this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
+			IMessage imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305101478));
+			IMessage message = base.SendToDevice(imessage);
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.GetPanelId());
 			this.AddIntParameter(dbCommand, StringTable.aeq(-305095700), (int)message.GetProperty(StringTable.aeq(-305101441), 0, typeof(int)));
 			// Passes false through an Int32 parameter. Its conversion to a number is left to the
 			// provider.
@@ -125,11 +125,11 @@ internal sealed class PanelDataSync : DeviceSessionBase
 
 	private void SaveGroups()
 	{
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
 			dbCommand.CommandText = StringTable.aeq(-305102461);
-			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305102239));
-			IMessage message = base.aiw(imessage);
+			IMessage imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305102239));
+			IMessage message = base.SendToDevice(imessage);
 			// Parameters are cleared on every pass, whether or not the group was present, so each
 			// insert binds exactly one set of parameters.
 			for (int group = 1; group <= 32; group++)
@@ -139,7 +139,7 @@ internal sealed class PanelDataSync : DeviceSessionBase
 				// rebuilt as absent on load.
 				if (groupValue != null)
 				{
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.GetPanelId());
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), group);
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), groupValue.GetValueOrDefault());
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305070874), (int)message.GetProperty(StringTable.aeq(-305084685), group, typeof(int)));
@@ -156,11 +156,11 @@ internal sealed class PanelDataSync : DeviceSessionBase
 
 	private void SaveEntries()
 	{
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
 			dbCommand.CommandText = StringTable.aeq(-305102203);
-			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305101972));
-			IMessage message = base.aiw(imessage);
+			IMessage imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305101972));
+			IMessage message = base.SendToDevice(imessage);
 			for (int entry = 1; entry <= 16; entry++)
 			{
 				int? entryValue = (int?)message.GetProperty(StringTable.aeq(-305071101), entry, typeof(int));
@@ -168,7 +168,7 @@ internal sealed class PanelDataSync : DeviceSessionBase
 				// stored and reads back as missing.
 				if (entryValue.GetValueOrDefault() > 0 & entryValue != null)
 				{
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.GetPanelId());
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), entry);
 					// Entry rows reuse the group insert columns. The fields entries do not carry
 					// are filled with the fixed values 1 and 0.
@@ -196,13 +196,13 @@ internal sealed class PanelDataSync : DeviceSessionBase
 
 	private void LoadSettings()
 	{
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
 			// The panel id is formatted into the SQL text rather than bound as a parameter. The
 			// same holds for the other load queries.
-			dbCommand.CommandText = string.Format(StringTable.aeq(-305101888), this.aiy());
+			dbCommand.CommandText = string.Format(StringTable.aeq(-305101888), this.GetPanelId());
 			dbCommand.Prepare();
-			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305087229));
+			IMessage imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305087229));
 			using (IDataReader dataReader = dbCommand.ExecuteReader())
 			{
 				// If the panel has no settings row there is nothing to load.
@@ -244,9 +244,9 @@ internal sealed class PanelDataSync : DeviceSessionBase
 				imessage.SetProperty(StringTable.aeq(-305102576), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086730))));
 				imessage.SetProperty(StringTable.aeq(-305102524), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086717))));
 			}
-			// The filled message is handed to aiw to be applied. Its return value is ignored here,
+			// The filled message is handed to SendToDevice to be applied. Its return value is ignored here,
 			// unlike in the save methods.
-			base.aiw(imessage);
+			base.SendToDevice(imessage);
 		}
 	}
 
@@ -254,10 +254,10 @@ internal sealed class PanelDataSync : DeviceSessionBase
 	{
 		IMessage imessage;
 		int group;
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
-			dbCommand.CommandText = string.Format(StringTable.aeq(-305086675), this.aiy());
-			imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305086541));
+			dbCommand.CommandText = string.Format(StringTable.aeq(-305086675), this.GetPanelId());
+			imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305086541));
 			// Sized to the 32 groups that SaveGroups and MarkRanges iterate. A row whose group
 			// number falls outside that count depends on how SetProperty treats the index.
 			imessage.Count = 32;
@@ -289,7 +289,7 @@ internal sealed class PanelDataSync : DeviceSessionBase
 			// values are present in the message.
 			this.MarkRanges(imessage);
 		}
-		base.aiw(imessage);
+		base.SendToDevice(imessage);
 	}
 
 	/// <summary>
@@ -346,11 +346,11 @@ internal sealed class PanelDataSync : DeviceSessionBase
 	{
 		// The command is disposed in the finally block rather than a using block, and it is
 		// released the same way on an error.
-		IDbCommand dbCommand = base.aiz().CreateCommand();
+		IDbCommand dbCommand = base.GetConnection().CreateCommand();
 		try
 		{
-			dbCommand.CommandText = string.Format(StringTable.aeq(-305086506), this.aiy());
-			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305088443));
+			dbCommand.CommandText = string.Format(StringTable.aeq(-305086506), this.GetPanelId());
+			IMessage imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305088443));
 			// Sized to the 16 entries that SaveEntries iterates.
 			imessage.Count = 16;
 			using (IDataReader dataReader = dbCommand.ExecuteReader())
@@ -367,7 +367,7 @@ internal sealed class PanelDataSync : DeviceSessionBase
 					imessage.SetProperty(StringTable.aeq(-305101877), entry, dataReader.GetInt64(ordinal3));
 				}
 			}
-			base.aiw(imessage);
+			base.SendToDevice(imessage);
 		}
 		finally
 		{

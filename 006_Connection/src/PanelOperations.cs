@@ -63,11 +63,11 @@ internal abstract class DeviceSessionBase
     /// <summary>
     /// The messages of the link's driver.
     /// </summary>
-    protected static IMessageFactory aix() => MessageFactories.Create();
+    protected static IMessageFactory CreateMessageFactory() => MessageFactories.Create();
 
-    protected IDbConnection aiz() => connection;
+    protected IDbConnection GetConnection() => connection;
 
-    protected int aiy() => panelId;
+    protected int GetPanelId() => panelId;
 
     /// <summary>
     /// The message the session was opened with (the DGP's identification).
@@ -77,7 +77,7 @@ internal abstract class DeviceSessionBase
     /// <summary>
     /// Sends the request to the DGP and returns its reply.
     /// </summary>
-    protected IMessage aiw(IMessage request) => panelConnection.ExecuteDgpMessage(device, request);
+    protected IMessage SendToDevice(IMessage request) => panelConnection.ExecuteDgpMessage(device, request);
 
     /// <summary>
     /// Reads the DGP's records into the database; false when it failed (the error handler got it).
