@@ -52,7 +52,8 @@ internal sealed partial class StatusFilter
         return ((_toolStrip.Items[ResourceStrings.Get(366774897)] as ToolStripComboBox).SelectedItem as ModeMenuItem).GetMode();
     }
 
-    public int? GetPhoneNumber()
+    /// <summary>The first index of the range (the filter's first number box).</summary>
+    public int? GetRangeStart()
     {
         var txt = _toolStrip.Items[ResourceStrings.Get(366774816)] as ToolStripTextBox;
         // Empty text gives null. Otherwise Convert.ToInt32 throws on non-digits or values beyond
@@ -64,14 +65,15 @@ internal sealed partial class StatusFilter
         return Convert.ToInt32(txt.Text);
     }
 
-    public void SetPhoneNumber(int? value)
+    public void SetRangeStart(int? value)
     {
         (_toolStrip.Items[ResourceStrings.Get(366774816)] as ToolStripTextBox).Text = value.HasValue ? value.ToString() : string.Empty;
     }
 
-    public int? GetPin()
+    /// <summary>The last index of the range (the filter's second number box).</summary>
+    public int? GetRangeEnd()
     {
-        // Same parsing rules as GetPhoneNumber.
+        // Same parsing rules as GetRangeStart.
         var txt = _toolStrip.Items[ResourceStrings.Get(366774856)] as ToolStripTextBox;
         if (txt.Text.Equals(string.Empty))
         {
@@ -80,7 +82,7 @@ internal sealed partial class StatusFilter
         return Convert.ToInt32(txt.Text);
     }
 
-    public void SetPin(int? value)
+    public void SetRangeEnd(int? value)
     {
         (_toolStrip.Items[ResourceStrings.Get(366774856)] as ToolStripTextBox).Text = value.HasValue ? value.ToString() : string.Empty;
     }
@@ -110,7 +112,7 @@ internal sealed partial class StatusFilter
     }
 
     /// <summary>
-    /// Disabling also clears the PIN and phone text. The PIN and phone items must exist, but the
+    /// Disabling also clears the range end and start text. Those two items must exist, but the
     /// last two are optional.
     /// </summary>
     public void SetInputsEnabled(bool value)

@@ -207,7 +207,7 @@ namespace BraleNix.CommandControl
         private void OnDeviceSelectedIndexChanged(object sender, System.EventArgs e)
         {
             DeviceMenuItem item = (sender as System.Windows.Forms.ToolStripComboBox).SelectedItem as DeviceMenuItem;
-            this.currentDevice = (BraleNix.Utilities.ATSDevices)item.bss();
+            this.currentDevice = (BraleNix.Utilities.ATSDevices)item.GetNumber();
             this.RefreshCurrentDevice();
         }
 
@@ -262,7 +262,7 @@ namespace BraleNix.CommandControl
                 }
                 else
                 {
-                    this.ApplyViewMode(this.statusFilter.ro());
+                    this.ApplyViewMode(this.statusFilter.GetSelectedItem());
                 }
                 this.deviceGrid.SetContextMenu(this.contextMenus[this.currentDevice]);
                 if (this.deviceGrid == null)
@@ -314,31 +314,31 @@ namespace BraleNix.CommandControl
         {
             BraleNix.Utilities.StatusDeviceData filterData = null;
             this.viewMode = mode;
-            this.statusFilter.rm(true);
+            this.statusFilter.SetComboEnabled(true);
             if (this.viewMode == ViewMode2.None)
             {
-                this.statusFilter.rm(false);
+                this.statusFilter.SetComboEnabled(false);
             }
             else if (this.viewMode == ViewMode2.All || this.viewMode == ViewMode2.Enabled)
             {
-                this.statusFilter.rn(false);
+                this.statusFilter.SetInputsEnabled(false);
             }
             else if (this.viewMode == ViewMode2.RangeMask)
             {
-                this.statusFilter.rn(true);
+                this.statusFilter.SetInputsEnabled(true);
                 // Range mask mode starts from the device's full Min to Max range with all
                 // locations checked.
-                this.statusFilter.rm().ChangeSelectedList(CheckState.Checked);
+                this.statusFilter.GetCheckList().ChangeSelectedList(CheckState.Checked);
                 for (int index = 0; index < this.devicesStatusList.Count; index++)
                 {
                     if (this.devicesStatusList[index].Id == (int)this.currentDevice)
                     {
-                        this.statusFilter.rm(this.devicesStatusList[index].Min);
-                        this.statusFilter.rl(this.devicesStatusList[index].Max);
+                        this.statusFilter.SetRangeStart(this.devicesStatusList[index].Min);
+                        this.statusFilter.SetRangeEnd(this.devicesStatusList[index].Max);
                         break;
                     }
                 }
-                filterData = this.CreateStatusDeviceData(this.statusFilter.rq().Value, this.statusFilter.rp().Value, this.statusFilter.rn());
+                filterData = this.CreateStatusDeviceData(this.statusFilter.GetRangeStart().Value, this.statusFilter.GetRangeEnd().Value, this.statusFilter.GetSelectedLocations());
             }
             this.ReloadDevice(this.currentDevice, this.viewMode, filterData);
         }
@@ -513,17 +513,17 @@ namespace BraleNix.CommandControl
                         }
                     }
                 }
-                this.statusFilter.rl(deviceItems);
+                this.statusFilter.SetComboListItems(deviceItems);
                 this.modeItems[2] = new ModeMenuItem(ViewMode2.All, CultureResources.GetString("CommandControl_Device_Status_All"));
                 this.modeItems[1] = new ModeMenuItem(ViewMode2.RangeMask, CultureResources.GetString("CommandControl_Device_Status_Enabled"));
                 this.modeItems[0] = new ModeMenuItem(ViewMode2.Enabled, CultureResources.GetString("CommandControl_Device_Status_None"));
-                this.statusFilter.rl(this.modeItems);
+                this.statusFilter.SetComboItems(this.modeItems);
                 this.viewMode = ViewMode2.Enabled;
-                this.statusFilter.rm((int?)null);
-                this.statusFilter.rl((int?)null);
+                this.statusFilter.SetRangeStart((int?)null);
+                this.statusFilter.SetRangeEnd((int?)null);
                 // Locations come from the first status entry, so the list must not be empty.
                 this.UpdateLocationList(statusList[0]);
-                this.statusFilter.rn(false);
+                this.statusFilter.SetInputsEnabled(false);
                 // The first device is loaded before saved column orders are read. The saved layout
                 // is applied afterwards.
                 this.ReloadDevice((BraleNix.Utilities.ATSDevices)this.firstDeviceId, this.viewMode, null);
@@ -962,18 +962,18 @@ namespace BraleNix.CommandControl
             // From and To therefore shows index 1 only.
             if (this.viewMode == ViewMode2.RangeMask)
             {
-                BraleNix.Utilities.LocationItemData[] locations = this.statusFilter.rn();
-                if (this.statusFilter.rq().HasValue == false)
+                BraleNix.Utilities.LocationItemData[] locations = this.statusFilter.GetSelectedLocations();
+                if (this.statusFilter.GetRangeStart().HasValue == false)
                 {
-                    this.statusFilter.rm(1);
+                    this.statusFilter.SetRangeStart(1);
                 }
-                if (this.statusFilter.rp().HasValue == false)
+                if (this.statusFilter.GetRangeEnd().HasValue == false)
                 {
-                    this.statusFilter.rl(this.statusFilter.rq());
+                    this.statusFilter.SetRangeEnd(this.statusFilter.GetRangeStart());
                 }
                 // The Min and Max set above are read back here, so the defaults take effect before
                 // the filter is built.
-                return this.CreateStatusDeviceData(this.statusFilter.rq().Value, this.statusFilter.rp().Value, locations);
+                return this.CreateStatusDeviceData(this.statusFilter.GetRangeStart().Value, this.statusFilter.GetRangeEnd().Value, locations);
             }
             else if (this.viewMode == ViewMode2.Enabled)
             {
@@ -1308,15 +1308,15 @@ namespace BraleNix.CommandControl
                 {
                     locationItems.Add(new BraleNix.Utilities.LocationItemData(location.Id, 0, location.Name));
                 }
-                this.statusFilter.rl(true);
+                this.statusFilter.SetLocationVisible(true);
             }
             else
             {
-                this.statusFilter.rl(false);
+                this.statusFilter.SetLocationVisible(false);
             }
             // The location list is always replaced, and becomes empty when the device has no
             // locations.
-            this.statusFilter.rm().UpdateList(locationItems);
+            this.statusFilter.GetCheckList().UpdateList(locationItems);
         }
 
         /// <summary>
