@@ -30,12 +30,10 @@ internal static class UiDispatcher
 
     internal static void SafeCall(Control control, IUdFailureLog failureLog, Action action) => Invoke(control, failureLog, action);
 
-    internal static void adj(Control control, IUdFailureLog failureLog, Action action) => Invoke(control, failureLog, action);
-
     /// <summary>
     /// Closes the form on its own thread.
     /// </summary>
-    internal static void adj(Form form, IUdFailureLog failureLog) => Invoke(form, failureLog, form.Close);
+    internal static void CloseForm(Form form, IUdFailureLog failureLog) => Invoke(form, failureLog, form.Close);
 
     /// <summary>
     /// Puts the form in the middle of its owner (or of the screen when it has none).

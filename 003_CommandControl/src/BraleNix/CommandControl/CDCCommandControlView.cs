@@ -393,11 +393,11 @@ namespace BraleNix.CommandControl
                         {
                             if (flag.Value)
                             {
-                                flagItem.adt();
+                                flagItem.ShowSet();
                             }
                             else
                             {
-                                flagItem.adu();
+                                flagItem.ShowClear();
                             }
                             break;
                         }
@@ -454,9 +454,9 @@ namespace BraleNix.CommandControl
                     this.CreateStatusControl(null, ref this.historyGrid, this.historyPanel);
                 }
 
-                Image onlineImage = ImageLoader.bgf(this.GetType(), "OnlineImage.Control16x16");
-                Image historicImage = ImageLoader.bgf(this.GetType(), "HistoricImage.Control16x16");
-                Image offlineImage = ImageLoader.bgf(this.GetType(), "OfflineImage.Control16x16");
+                Image onlineImage = ImageLoader.LoadImage(this.GetType(), "OnlineImage.Control16x16");
+                Image historicImage = ImageLoader.LoadImage(this.GetType(), "HistoricImage.Control16x16");
+                Image offlineImage = ImageLoader.LoadImage(this.GetType(), "OfflineImage.Control16x16");
 
                 this.deviceGrid.SetStatusImages(onlineImage, historicImage, offlineImage);
                 this.historyGrid.SetStatusImages(onlineImage, historicImage, offlineImage);
@@ -467,7 +467,7 @@ namespace BraleNix.CommandControl
                 }
                 List<DeviceMenuItem> deviceItems = new List<DeviceMenuItem>();
                 this.firstDeviceId = -1;
-                DeviceFilterDialog.bkj(statusList);
+                DeviceFilterDialog.ShowAllRecords(statusList);
 
                 string folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 this.flagsFlowPanel.Controls.Clear();
@@ -785,14 +785,14 @@ namespace BraleNix.CommandControl
             dialog.StartPosition = FormStartPosition.CenterParent;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                this.devicesStatusList = dialog.bki();
+                this.devicesStatusList = dialog.GetFilteredDevices();
                 BraleNix.Utilities.StatusDeviceData filterData = this.CreateFilterData();
                 this.ReloadDevice(this.currentDevice, this.viewMode, filterData);
             }
             else
             {
                 // Save the changes in columns order and visibility
-                this.devicesStatusList = dialog.bki();
+                this.devicesStatusList = dialog.GetFilteredDevices();
             }
         }
 
@@ -1543,7 +1543,7 @@ namespace BraleNix.CommandControl
                 if (flagItem != null)
                 {
                     // Every flag is reset before a new request, so stale states are not shown.
-                    flagItem.adv();
+                    flagItem.ShowUnknown();
                 }
             }
         }

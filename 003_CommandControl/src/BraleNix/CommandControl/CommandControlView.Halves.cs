@@ -137,19 +137,19 @@ namespace BraleNix.CommandControl
         }
 
         /// <summary>The flag is set.</summary>
-        internal void adt()
+        internal void ShowSet()
         {
             ForeColor = Color.Red;
         }
 
         /// <summary>The flag is clear.</summary>
-        internal void adu()
+        internal void ShowClear()
         {
             ForeColor = Color.Green;
         }
 
         /// <summary>Not known yet.</summary>
-        internal void adv()
+        internal void ShowUnknown()
         {
             ForeColor = SystemColors.ControlText;
         }
@@ -184,7 +184,7 @@ namespace BraleNix.CommandControl
         /// <summary>
         /// Every record is shown until the user filters.
         /// </summary>
-        internal static void bkj(List<StatusDeviceData> devices)
+        internal static void ShowAllRecords(List<StatusDeviceData> devices)
         {
             foreach (StatusDeviceData device in devices.Where(d => d.DeviceList != null))
             {
@@ -198,7 +198,7 @@ namespace BraleNix.CommandControl
         /// <summary>
         /// The device list with the checked records shown.
         /// </summary>
-        internal List<StatusDeviceData> bki()
+        internal List<StatusDeviceData> GetFilteredDevices()
         {
             if (DialogResult == DialogResult.OK && device != null && device.DeviceList != null)
             {
@@ -227,7 +227,7 @@ namespace BraleNix.CommandControl
             AcceptButton = ok;
         }
 
-        internal string tn()
+        internal string GetCode()
         {
             return code.Text;
         }
@@ -239,7 +239,7 @@ namespace BraleNix.CommandControl
 /// </summary>
 internal static class ImageLoader
 {
-    internal static Image bgf(Type type, string name)
+    internal static Image LoadImage(Type type, string name)
     {
         return new Bitmap(16, 16);
     }
@@ -250,7 +250,7 @@ partial class ResetCodeDialog
     /// <summary>
     /// The command chosen (0: none).
     /// </summary>
-    internal int awv()
+    internal int GetSelectedCommand()
     {
         return _selectedCommandId;
     }

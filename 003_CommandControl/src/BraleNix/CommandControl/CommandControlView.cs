@@ -296,9 +296,9 @@ namespace BraleNix.CommandControl
                 }
 
                 // Get the three images to show history/trouble/live event log
-                var repairImage = ImageLoader.bgf(GetType(), ResourceStrings.aze(366775299));
-                var troubleImage = ImageLoader.bgf(GetType(), ResourceStrings.aze(366775783));
-                var insertImage = ImageLoader.bgf(GetType(), ResourceStrings.aze(366775749));
+                var repairImage = ImageLoader.LoadImage(GetType(), ResourceStrings.aze(366775299));
+                var troubleImage = ImageLoader.LoadImage(GetType(), ResourceStrings.aze(366775783));
+                var insertImage = ImageLoader.LoadImage(GetType(), ResourceStrings.aze(366775749));
 
                 this.grid.SetStatusImages(repairImage, troubleImage, insertImage);
 
@@ -310,7 +310,7 @@ namespace BraleNix.CommandControl
 
                 var deviceList = new List<DeviceChoice>();
                 this.firstDeviceIndex = -1;
-                DeviceFilterDialog.bkj(statusDeviceDataList);
+                DeviceFilterDialog.ShowAllRecords(statusDeviceDataList);
 
                 var programData = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 this.panelMenus.Controls.Clear();
@@ -942,7 +942,7 @@ namespace BraleNix.CommandControl
                 var item = control as FlagMenuItem;
                 if (item != null)
                 {
-                    item.adv();
+                    item.ShowUnknown();
                 }
             }
         }
@@ -1795,12 +1795,12 @@ namespace BraleNix.CommandControl
             {
                 // The list is taken back from the dialog whether or not OK was pressed. Only OK
                 // redraws the grid.
-                this.statusDeviceDataList = dialog.bki();
+                this.statusDeviceDataList = dialog.GetFilteredDevices();
                 StatusDeviceData filter = this.GetRangeFilter();
                 this.ShowDevice(this.currentDeviceType, this.currentRangeType, filter);
                 return;
             }
-            this.statusDeviceDataList = dialog.bki();
+            this.statusDeviceDataList = dialog.GetFilteredDevices();
         }
 
         private StatusDeviceData GetRangeFilter()
@@ -1837,7 +1837,7 @@ namespace BraleNix.CommandControl
                 // does not. The first argument (0 or 1) matches the dialog mode.
                 if (dialog.ShowDialog() == DialogResult.OK && MessageBox.Show(ConfigValues.ajp(), ConfigValues.ajs(), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
                 {
-                    this.PerformOperation(NoneDevice, 8, new object[] { 0, dialog.tn() });
+                    this.PerformOperation(NoneDevice, 8, new object[] { 0, dialog.GetCode() });
                 }
             }
         }
@@ -1848,7 +1848,7 @@ namespace BraleNix.CommandControl
             {
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
-                    this.PerformOperation(NoneDevice, 8, new object[] { 1, dialog.tn() });
+                    this.PerformOperation(NoneDevice, 8, new object[] { 1, dialog.GetCode() });
                 }
             }
         }
@@ -1950,10 +1950,10 @@ namespace BraleNix.CommandControl
                         {
                             if (flag.Value)
                             {
-                                item.adt();
+                                item.ShowSet();
                                 break;
                             }
-                            item.adu();
+                            item.ShowClear();
                             break;
                         }
                     }
@@ -2069,7 +2069,7 @@ namespace BraleNix.CommandControl
             using (var dialog = new ResetCodeDialog(this.GetFailureLog(), this.dbConnectionFactory, this.deviceIdentifier))
             {
                 // A cancelled dialog returns 0, the same value used for "no code".
-                return dialog.ShowDialog() == DialogResult.OK ? dialog.awv() : 0;
+                return dialog.ShowDialog() == DialogResult.OK ? dialog.GetSelectedCommand() : 0;
             }
         }
 
