@@ -89,7 +89,7 @@ internal enum DeviceRequest { Diagnostics = 1, States = 2, DeviceAction = 3, Ver
 
 /// <summary>
 /// An entry of the CDC view's list-mode selector: the mode and its text (Classic's ModeMenuItem,
-/// 024, on ViewMode2; akq is the CDC view's name for GetMode).
+/// 024, on ViewMode2).
 /// </summary>
 internal sealed class ModeMenuItem
 {
@@ -103,11 +103,6 @@ internal sealed class ModeMenuItem
     }
 
     internal ViewMode2 GetMode()
-    {
-        return mode;
-    }
-
-    internal ViewMode2 akq()
     {
         return mode;
     }

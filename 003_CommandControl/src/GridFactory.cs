@@ -1,5 +1,5 @@
 // Joined from EvteTix's StatusGrid (011) under the name BraleNix's views use (GridFactory, created by
-// its static bfy; the CDC view casts its grid to it).
+// its static Create; the CDC view casts its grid to it).
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
@@ -142,10 +142,5 @@ internal sealed class GridFactory : DataGridView, IStatusControl
     public void SetEnabled(bool enable)
     {
         Enabled = enable;
-    }
-
-    internal static IStatusControl bfy(IUdFailureLog failureLog, ContextMenuStrip menu)
-    {
-        return Create(failureLog, menu);
     }
 }

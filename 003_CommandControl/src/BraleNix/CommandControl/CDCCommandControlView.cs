@@ -182,7 +182,7 @@ namespace BraleNix.CommandControl
 
             this.hasActionClass = loaderContext.IsClassDefined("Action");
             this.locationParser = panelModelData.GetLocationDevice(panelData.FwVersion);
-            this.LoadDevicesData(this.controlDefinition.bsv(), this.deviceConfig);
+            this.LoadDevicesData(this.controlDefinition.GetStatusDevices(), this.deviceConfig);
             ZalvaRel.Configuration.TypeMaker typeMaker = panelModelData.GetTypeMaker(this.GetFailureLog(), panelData.FwVersion, extraClass);
             BraleNix.Utilities.Types loadedTypes = new BraleNix.Utilities.Types();
             loadedTypes.AtsTimeZone = new BraleNix.Utilities.AtsTimeZoneInfo(1, 3, 4, 9, 4);
@@ -191,7 +191,7 @@ namespace BraleNix.CommandControl
             loadedTypes.EventCategoryEnum = typeMaker.GetDefType("EventCategoryEnumV2");
             loadedTypes.EventDetailEnum = typeMaker.GetDefType("EventDetailEnumV2");
             loadedTypes.EventDetailTypes = new BraleNix.Utilities.EventDetailsEnumTypes(typeMaker);
-            this.UpdateStatusControl(this.controlDefinition.bsv(), loadedTypes, this.controlDefinition.bsw());
+            this.UpdateStatusControl(this.controlDefinition.GetStatusDevices(), loadedTypes, this.controlDefinition.GetDiagnosticsItems());
             return this;
         }
 
@@ -439,7 +439,7 @@ namespace BraleNix.CommandControl
         {
             try
             {
-                this.columnFilter = ColumnFilterFactory.akv(timeZoneLines);
+                this.columnFilter = ColumnFilterFactory.Create(timeZoneLines);
                 this.types = typesData;
                 // Orders from a previous load are discarded before the saved file is read.
                 this.columnOrders.Clear();
@@ -575,7 +575,7 @@ namespace BraleNix.CommandControl
                 ((DataGridView)this.historyGrid).Rows.Clear();
                 if (this.deviceGrid.GetSelectedRows() != null && this.deviceGrid.GetSelectedRows().Length > 0)
                 {
-                    this.LoadDevicesData(this.controlDefinition.bsv(), this.deviceConfig);
+                    this.LoadDevicesData(this.controlDefinition.GetStatusDevices(), this.deviceConfig);
                     BraleNix.Utilities.StatusDeviceData historyData = this.GetDeviceData(BraleNix.Utilities.ATSDevices.AcceleratorHistoryList);
                     this.LoadHistoryData(historyData, this.deviceConfig, this.deviceGrid.GetSelectedRows()[0]);
 
@@ -627,7 +627,7 @@ namespace BraleNix.CommandControl
         {
             // The new grid is placed in the given panel, and the reference is returned through
             // ref.
-            statusControl = GridFactory.bfy(this.GetFailureLog(), contextMenu);
+            statusControl = GridFactory.Create(this.GetFailureLog(), contextMenu);
             container.Controls.Add(statusControl as Control);
         }
 
@@ -696,7 +696,7 @@ namespace BraleNix.CommandControl
                 return;
             }
             ModeMenuItem modeItem = (sender as System.Windows.Forms.ToolStripComboBox).SelectedItem as ModeMenuItem;
-            this.ApplyViewMode(modeItem.akq());
+            this.ApplyViewMode(modeItem.GetMode());
         }
 
         /// <summary>

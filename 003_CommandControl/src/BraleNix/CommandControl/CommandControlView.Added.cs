@@ -58,7 +58,7 @@ namespace BraleNix.CommandControl
 
     internal static class ColumnFilterFactory
     {
-        internal static ColumnFilter akv(ICollection<string> diagnosticsItems)
+        internal static ColumnFilter Create(ICollection<string> diagnosticsItems)
         {
             return new ColumnFilter(diagnosticsItems);
         }

@@ -281,7 +281,7 @@ namespace BraleNix.CommandControl
                 // database check decides.
                 this.mnuCopyLocalDB.Visible = this.LocalDBAvailable(this.deviceIdentifier);
 
-                this.columnFilter = ColumnFilterFactory.akv(diagnosticsItems);
+                this.columnFilter = ColumnFilterFactory.Create(diagnosticsItems);
 
                 this.types = types;
                 this.columnOrders.Clear();
@@ -446,9 +446,9 @@ namespace BraleNix.CommandControl
                 view.locationParser = panelModelData.GetLocationDevice(deviceItemData.FwVersion);
                 // This fills DeviceList, LocationList, Min and Max for every device that has a
                 // table name. The returned list is the same object.
-                view.LoadTypeNames(view.controlDefinition.bsv(), connector);
+                view.LoadTypeNames(view.controlDefinition.GetStatusDevices(), connector);
 
-                return view.controlDefinition.bsv();
+                return view.controlDefinition.GetStatusDevices();
             }
         }
 
@@ -641,7 +641,7 @@ namespace BraleNix.CommandControl
             var loader = new DeviceConfigLoader(panelModelData.GetEntitiesDefinition(deviceItemData.FwVersion), loaderContext, ResourceStrings.aze(366773066));
             this.hasControllerClass = loaderContext.IsClassDefined(ResourceStrings.aze(366773032));
             this.locationParser = panelModelData.GetLocationDevice(deviceItemData.FwVersion);
-            this.LoadTypeNames(this.controlDefinition.bsv(), loader);
+            this.LoadTypeNames(this.controlDefinition.GetStatusDevices(), loader);
 
             var typeMaker = panelModelData.GetTypeMaker(this.GetFailureLog(), deviceItemData.FwVersion, null);
             var panelTypes = new Types();
@@ -652,7 +652,7 @@ namespace BraleNix.CommandControl
             panelTypes.EventCategoryEnum = typeMaker.GetDefType(ResourceStrings.aze(366775548));
             panelTypes.EventDetailEnum = typeMaker.GetDefType(ResourceStrings.aze(366775527));
             panelTypes.EventDetailTypes = new EventDetailsEnumTypes(typeMaker);
-            this.InitControl(this.controlDefinition.bsv(), panelTypes, this.controlDefinition.bsw());
+            this.InitControl(this.controlDefinition.GetStatusDevices(), panelTypes, this.controlDefinition.GetDiagnosticsItems());
             return this;
         }
 
@@ -1025,7 +1025,7 @@ namespace BraleNix.CommandControl
 
         private void CreateGrid(ContextMenuStrip contextMenu)
         {
-            this.grid = GridFactory.bfy(this.GetFailureLog(), contextMenu);
+            this.grid = GridFactory.Create(this.GetFailureLog(), contextMenu);
             this.splitContainer2.Panel1.Controls.Add(this.grid as Control);
         }
 

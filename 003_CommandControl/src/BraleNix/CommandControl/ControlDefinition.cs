@@ -60,22 +60,6 @@ internal sealed class ControlDefinition
     }
 
     /// <summary>
-    /// The status devices (the view's name for GetStatusDevices).
-    /// </summary>
-    internal List<StatusDeviceData> bsv()
-    {
-        return GetStatusDevices();
-    }
-
-    /// <summary>
-    /// The diagnostics items (the view's name for GetDiagnosticsItems).
-    /// </summary>
-    internal ICollection<string> bsw()
-    {
-        return GetDiagnosticsItems();
-    }
-
-    /// <summary>
     /// The status devices that are a section of the diagnostics report (a report id).
     /// </summary>
     internal IEnumerable<StatusDeviceData> GetDeviceReportTypes()
