@@ -39,7 +39,7 @@ internal sealed class ConfigSource
         }
     }
 
-    internal static ConfigSource[] mc()
+    internal static ConfigSource[] GetAllDeviceFiles()
     {
         return GetAllDeviceFileList().ToArray();
     }

@@ -43,7 +43,7 @@ internal class DeviceTemplate
         }
     }
 
-    internal static DeviceTemplate[] xm() { return All.ToArray(); }
+    internal static DeviceTemplate[] GetAllTemplates() { return All.ToArray(); }
 
     /// <summary> The panel model the template is for (a PanelModel name). </summary>
     internal string Model { get; private set; }
@@ -51,9 +51,9 @@ internal class DeviceTemplate
     /// <summary> The resource name for LoaderStream. </summary>
     internal string Content { get { return content; } }
 
-    internal string sg() { return name; }
+    internal string GetName() { return name; }
 
-    internal string si() { return content; }
+    internal string GetContent() { return content; }
 
     /// <summary> Opens the template for the given firmware version. </summary>
     internal Stream OpenTemplate(string firmwareVersion)
@@ -61,10 +61,8 @@ internal class DeviceTemplate
         return new LoaderStream(content);
     }
 
-    internal Stream sg(string firmwareVersion) { return OpenTemplate(firmwareVersion); }
-
     /// <summary> The text shortened with an ellipsis to fit the given size in the given font. </summary>
-    internal static string pt(string text, Size size, Font font)
+    internal static string ShortenToFit(string text, Size size, Font font)
     {
         string fitted = string.Copy(text ?? string.Empty);
         TextRenderer.MeasureText(fitted, font, size, TextFormatFlags.PathEllipsis | TextFormatFlags.ModifyString);
@@ -120,7 +118,7 @@ internal sealed class LoadedPanel
         get { return BraleNix.Utilities.PanelModelData.ValueOf(model).GetSynchronizationDefinition(SynchronizationData); }
     }
 
-    internal string lb() { return model; }
+    internal string GetModel() { return model; }
 
-    internal string lc() { return firmwareVersion; }
+    internal string GetFirmwareVersion() { return firmwareVersion; }
 }

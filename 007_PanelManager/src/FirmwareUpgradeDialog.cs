@@ -134,9 +134,9 @@ internal sealed partial class FirmwareUpgradeDialog : Form
 		{
 			// A loaded external file already carries its parsed document. A built-in template is
 			// read for the selected firmware, and that stream is closed once parsed.
-			case ComboTemplateItem item: return item.pt();
+			case ComboTemplateItem item: return item.GetDocument();
 			case DeviceTemplate template:
-				using (var xml = template.sg(SelectedFirmware))
+				using (var xml = template.OpenTemplate(SelectedFirmware))
 				{
 					return new XPathDocument(xml);
 				}
@@ -176,7 +176,7 @@ internal sealed partial class FirmwareUpgradeDialog : Form
 		context.Model = model;
 		// A model qualifies as soon as one firmware in its list passes the filter. A model with an
 		// empty firmware list never qualifies.
-		return PanelModelData.ValueOf(context.Model).FirmwareList.Any(context.pj);
+		return PanelModelData.ValueOf(context.Model).FirmwareList.Any(context.CanUpgradeTo);
 	}
 
 	/// <summary> Gets a list of current upgrades of the requested model. </summary>
@@ -234,12 +234,12 @@ internal sealed partial class FirmwareUpgradeDialog : Form
 		context.Owner = this;
 		context.ModelText = selected;
 		context.Model = (PanelModel)Enum.Parse(typeof(PanelModel), context.ModelText);
-		this.newRevisionText.DataSource = PanelModelData.ValueOf(context.Model).FirmwareList.Where(context.pn).ToArray();
+		this.newRevisionText.DataSource = PanelModelData.ValueOf(context.Model).FirmwareList.Where(context.CanUpgradeTo).ToArray();
 		// Index 0 requires at least one firmware to pass the filter. An empty array makes this
 		// assignment throw.
 		this.newRevisionText.SelectedIndex = 0;
 
-		DeviceTemplate[] list = Array.FindAll(DeviceTemplate.xm(), context.pn);
+		DeviceTemplate[] list = Array.FindAll(DeviceTemplate.GetAllTemplates(), context.IsModelTemplate);
 		this.newXmlText.DataSource = list;
 		// GetXmlDefault falls back to 0, so with no templates this assignment fails the same way.
 		this.newXmlText.SelectedIndex = this.GetXmlDefault(list);
@@ -259,7 +259,7 @@ internal sealed partial class FirmwareUpgradeDialog : Form
 				DeviceTemplate item = list[i];
 				// This comparison is ordinal and case-sensitive, so the mapped name must match the
 				// template name exactly.
-				if (string.Equals(targetName, item.sg()))
+				if (string.Equals(targetName, item.GetName()))
 				{
 					return i;
 				}
@@ -344,7 +344,7 @@ internal sealed partial class FirmwareUpgradeDialog : Form
 		{
 			context.FileDialog.Filter = StringTable.ki(-700313522);
 			context.FileDialog.FilterIndex = 1;
-			context.FileDialog.FileOk += context.pq;
+			context.FileDialog.FileOk += context.CheckFirmwareFile;
 
 			if (context.FileDialog.ShowDialog() == DialogResult.OK)
 			{
@@ -412,18 +412,18 @@ internal sealed partial class FirmwareUpgradeDialog : Form
 		}
 		// The loaded model must already be one of the listed upgrade targets. A model list without
 		// the IList set in UpdateUpgradeModels has no targets.
-		if (!Enum.TryParse(context.Panel.lb(), out context.Model) || !(this.newModelText.DataSource is IList<PanelModel> upgradeModels) || !upgradeModels.Contains(context.Model))
+		if (!Enum.TryParse(context.Panel.GetModel(), out context.Model) || !(this.newModelText.DataSource is IList<PanelModel> upgradeModels) || !upgradeModels.Contains(context.Model))
 		{
-			MessageBox.Show(string.Format(FormatHelper.dr(), context.Panel.lb()));
+			MessageBox.Show(string.Format(FormatHelper.dr(), context.Panel.GetModel()));
 			return;
 		}
-		if (!this.IsUpgrade(context.Model, context.Panel.lc()))
+		if (!this.IsUpgrade(context.Model, context.Panel.GetFirmwareVersion()))
 		{
-			MessageBox.Show(string.Format(FormatHelper.dq(), context.Panel.lc()));
+			MessageBox.Show(string.Format(FormatHelper.dq(), context.Panel.GetFirmwareVersion()));
 			return;
 		}
-		context.Version = new PanelVersion(context.Panel.lc());
-		string upgradeVersion = PanelModelData.ValueOf(context.Model).FirmwareList.Where(context.py).FirstOrDefault(context.pz);
+		context.Version = new PanelVersion(context.Panel.GetFirmwareVersion());
+		string upgradeVersion = PanelModelData.ValueOf(context.Model).FirmwareList.Where(context.CanUpgradeTo).FirstOrDefault(context.IsLoadedVersion);
 		// Selecting the model fires the selection handler, which rebuilds the revision and
 		// template lists. The revision and template choices below must therefore be set after this
 		// line or they are overwritten.
@@ -434,7 +434,7 @@ internal sealed partial class FirmwareUpgradeDialog : Form
 		DeviceTemplate externalDevice = new ComboTemplateItem(this.newXmlText, filename, doc);
 		// The external file is appended after the filtered built-in templates and selected as the
 		// last entry, so it becomes the default template.
-		DeviceTemplate[] source = Array.FindAll(DeviceTemplate.xm(), context.py).Concat(Enumerable.Repeat(externalDevice, 1)).ToArray();
+		DeviceTemplate[] source = Array.FindAll(DeviceTemplate.GetAllTemplates(), context.IsModelTemplate).Concat(Enumerable.Repeat(externalDevice, 1)).ToArray();
 		this.newXmlText.DataSource = source;
 		this.newXmlText.SelectedIndex = source.Length - 1;
 	}
@@ -671,7 +671,7 @@ internal sealed partial class FirmwareUpgradeDialog : Form
 		/// The display text is computed from the combo's current client size and font. A resize or
 		/// font change can therefore change what the item shows.
 		/// </summary>
-		public override string ToString() => pt(si(), this.comboBox.ClientRectangle.Size, this.comboBox.Font);
+		public override string ToString() => ShortenToFit(GetContent(), this.comboBox.ClientRectangle.Size, this.comboBox.Font);
 	}
 
 	/// <summary> State for applying a loaded device file. </summary>
