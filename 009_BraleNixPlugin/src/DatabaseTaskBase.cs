@@ -39,7 +39,7 @@ internal abstract class DatabaseTaskBase : IUdQueryRunner
     /// <summary>
     /// The connection opened for the run.
     /// </summary>
-    protected IDbConnection rx()
+    protected IDbConnection GetConnection()
     {
         return this.connection;
     }
@@ -47,7 +47,7 @@ internal abstract class DatabaseTaskBase : IUdQueryRunner
     /// <summary>
     /// Runs query <paramref name="id"/> of plug-in <paramref name="plugin"/> through the host.
     /// </summary>
-    protected string rx(Guid plugin, Guid id, string args)
+    protected string RunQuery(Guid plugin, Guid id, string args)
     {
         return this.query(plugin, id, args);
     }

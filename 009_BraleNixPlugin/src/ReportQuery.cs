@@ -48,7 +48,7 @@ internal sealed class ReportQuery : DatabaseTaskBase
     /// <returns>A JSON formatted representation of the numeric identifiers and names if any; otherwise, <c>null</c>.</returns>
     internal override string BuildReport()
     {
-        using (var command = this.rx().CreateCommand())
+        using (var command = this.GetConnection().CreateCommand())
         {
             command.CommandText = StringDecoder.Decode(-721622948);
             var nameParameter = command.AddParameter(StringDecoder.Decode(-721621467), DbType.String, 30);

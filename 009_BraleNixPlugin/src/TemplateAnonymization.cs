@@ -22,7 +22,7 @@ internal abstract class TemplateAnonymization : DatabaseTaskBase
 
     internal override string Execute()
     {
-        using (var command = this.rx().CreateCommand())
+        using (var command = this.GetConnection().CreateCommand())
         {
             command.CommandText = "UPDATE [" + this.table + "] SET [CREATED_BY] = NULL WHERE [PLUGIN_NAME] = @pluginName AND [CREATED_BY] IS NOT NULL";
             command.AddParameter("@pluginName", DbType.String).Value = this.pluginName;

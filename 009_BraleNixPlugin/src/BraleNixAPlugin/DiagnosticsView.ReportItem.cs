@@ -8,13 +8,13 @@ namespace BraleNixAPlugin
     {
         internal sealed partial class ReportItem
         {
-            private void apj(DiagnosticReportElement element) => this.reportElement = element;
+            private void SetReportElement(DiagnosticReportElement element) => this.reportElement = element;
 
-            private void apj(string text) => this.displayText = text;
+            private void SetDisplayText(string text) => this.displayText = text;
 
-            internal DiagnosticReportElement apj() => this.reportElement;
+            internal DiagnosticReportElement GetReportElement() => this.reportElement;
 
-            private string apk() => this.displayText;
+            private string GetDisplayText() => this.displayText;
         }
     }
 }

@@ -68,12 +68,12 @@ namespace BraleNixAPlugin
             foreach (ReportItem item in DeviceReportList.CheckedItems)
             {
                 // Both lists contribute to one combined flag set.
-                selectedReports |= item.apj();
+                selectedReports |= item.GetReportElement();
             }
 
             foreach (ReportItem option in OptionList.CheckedItems)
             {
-                selectedReports |= option.apj();
+                selectedReports |= option.GetReportElement();
             }
 
             return selectedReports;
@@ -237,8 +237,8 @@ namespace BraleNixAPlugin
 
             internal ReportItem(DiagnosticReportElement element, string text)
             {
-                apj(element);
-                apj(text);
+                SetReportElement(element);
+                SetDisplayText(text);
             }
 
             /// <summary>
@@ -246,7 +246,7 @@ namespace BraleNixAPlugin
             /// </summary>
             public override string ToString()
             {
-                return apk();
+                return GetDisplayText();
             }
         }
     }

@@ -44,7 +44,7 @@ namespace BraleNixPlugin
 				return null;
 			}
 			string request = JsonConvert.SerializeObject(paths);
-			string response = this.rx(PanelFilesTask.CommandGroupId, PanelFilesTask.CommandId, request);
+			string response = this.RunQuery(PanelFilesTask.CommandGroupId, PanelFilesTask.CommandId, request);
 			if (response == null)
 			{
 				return null;
@@ -59,7 +59,7 @@ namespace BraleNixPlugin
 
 		private string[] GetFilePaths()
 		{
-			using (IDbCommand command = this.rx().CreateCommand())
+			using (IDbCommand command = this.GetConnection().CreateCommand())
 			{
 				command.CommandText = "SELECT Path FROM [LunaFilesDb].[dbo].[Files]\r\nWHERE [PanelId] IN\r\n  (SELECT [Id] FROM [LunaFilesDb].[dbo].[Panels] WHERE [Number] = @cn);";
 
