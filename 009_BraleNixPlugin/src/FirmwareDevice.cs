@@ -44,8 +44,8 @@ internal interface IFrameTransport
 /// </summary>
 internal static class LunaProtocolManagerConfig
 {
-    internal const string ans = "LUNA";
-    internal const string ang = "LUNA_V2";
+    internal const string Luna = "LUNA";
+    internal const string LunaV2 = "LUNA_V2";
 }
 
 /// <summary>
@@ -122,11 +122,11 @@ internal sealed class Device
     /// <summary>
     /// Loads the image of a file.
     /// </summary>
-    internal static Device ahq(string path, bool strict)
+    internal static Device Load(string path, bool strict)
     {
         using (FileStream stream = File.OpenRead(path))
         {
-            return ahr(stream, strict);
+            return Load(stream, strict);
         }
     }
 
@@ -134,7 +134,7 @@ internal sealed class Device
     /// Loads the image of a stream: every record's checksum is checked; the image ends at the
     /// end-of-file record.
     /// </summary>
-    internal static Device ahr(Stream source, bool strict)
+    internal static Device Load(Stream source, bool strict)
     {
         var device = new Device();
         uint upper = 0;
@@ -182,7 +182,7 @@ internal sealed class Device
     /// True when the image holds data at an address inside [first, last]; the code names the check
     /// (for the log).
     /// </summary>
-    internal bool ho(int code, int first, int last)
+    internal bool HasDataInRange(int code, int first, int last)
     {
         foreach (KeyValuePair<uint, byte[]> segment in segments)
         {

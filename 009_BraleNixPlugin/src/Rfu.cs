@@ -77,7 +77,7 @@ namespace BraleNixAPlugin.Rfu
             }
             using (FileStream stream = File.OpenRead(imageFile))
             {
-                foreach (var segment in Device.ahr(stream, false).Segments)
+                foreach (var segment in Device.Load(stream, false).Segments)
                 {
                     onData((int)segment.Key, segment.Value.Length, segment.Value);
                 }

@@ -100,7 +100,7 @@ namespace BraleNixPlugin
 			return ValidateDevice(log, delegate
 			{
 				
-				return Device.ahq(Path, false);
+				return Device.Load(Path, false);
 			});
 		}
 
@@ -113,7 +113,7 @@ namespace BraleNixPlugin
 			
 			return ValidateDevice(log, delegate
 			{
-				return Device.ahr(Source, false);
+				return Device.Load(Source, false);
 			});
 		}
 
@@ -127,9 +127,9 @@ namespace BraleNixPlugin
 
 
 			string text = name;
-			if (!(text == LunaProtocolManagerConfig.ans))
+			if (!(text == LunaProtocolManagerConfig.Luna))
 			{
-				if (!(text == LunaProtocolManagerConfig.ang))
+				if (!(text == LunaProtocolManagerConfig.LunaV2))
 				{
 					return HardwareClass.Normal;
 				}
@@ -195,7 +195,7 @@ namespace BraleNixPlugin
 			}
 			// 失败检测代码固定为 5472
 			// 偏移范围固定为 0x8200 ~ 0xffff
-			if (!device.ho(5472, 0x_8200, 0x_ffff))
+			if (!device.HasDataInRange(5472, 0x_8200, 0x_ffff))
 			{
 				throw new FileLoadException(ResourceStrings.LocalizedText68());
 			}
