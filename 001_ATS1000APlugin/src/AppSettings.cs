@@ -7,7 +7,7 @@ using System.Configuration;
 /// </summary>
 internal static class AppSettings
 {
-    internal static int lx(string key, int defaultValue)
+    internal static int ReadInt(string key, int defaultValue)
     {
         int value;
         return int.TryParse(ConfigurationManager.AppSettings[key], out value) ? value : defaultValue;

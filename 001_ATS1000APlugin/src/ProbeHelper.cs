@@ -23,8 +23,8 @@ internal sealed class ProbeHelper
         {
             // Reliable connections default to 0 retries and a 20000 ms timeout, others to 3
             // retries and 10000 ms; settings can override each value.
-            _attempts = connection.IsReliable ? AppSettings.lx(ResourceKeys.rb(1258791369), 0) : AppSettings.lx(ResourceKeys.rb(1258791398), 3);
-            _timeout = connection.IsReliable ? AppSettings.lx(ResourceKeys.rb(1258794613), 20000) : AppSettings.lx(ResourceKeys.rb(1258791314), 10000);
+            _attempts = connection.IsReliable ? AppSettings.ReadInt(ResourceKeys.rb(1258791369), 0) : AppSettings.ReadInt(ResourceKeys.rb(1258791398), 3);
+            _timeout = connection.IsReliable ? AppSettings.ReadInt(ResourceKeys.rb(1258794613), 20000) : AppSettings.ReadInt(ResourceKeys.rb(1258791314), 10000);
         }
     }
 
