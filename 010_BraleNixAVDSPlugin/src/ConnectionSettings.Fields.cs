@@ -26,7 +26,7 @@ internal sealed partial class ConnectionSettings {
         /// <summary>
         /// True for a character outside the allowed set.
         /// </summary>
-        public bool nm(char c) {
+        public bool IsDisallowed(char c) {
             return characters.IndexOf(c) < 0;
         }
     }

@@ -125,7 +125,7 @@ internal sealed partial class ConnectionSettings : global::UdPluginApi.Data.IUdC
 
     /// <summary>
     /// Null fails, and so does any length outside the inclusive range. Otherwise the value passes
-    /// unless filter.nm flags one of its characters.
+    /// unless filter.IsDisallowed flags one of its characters.
     /// </summary>
     private static bool IsValid(string value, int minLength, int maxLength, string characters) {
         CharacterFilter filter = new CharacterFilter {
@@ -133,7 +133,7 @@ internal sealed partial class ConnectionSettings : global::UdPluginApi.Data.IUdC
         };
         if (value == null) return false;
         if (value.Length < minLength || value.Length > maxLength) return false;
-        return !global::System.Array.Exists(value.ToCharArray(), filter.nm);
+        return !global::System.Array.Exists(value.ToCharArray(), filter.IsDisallowed);
     }
 
     string global::UdPluginApi.Data.IUdConfigurationParameters.ConnectionString => ToString();
