@@ -28,14 +28,6 @@ internal sealed class DbSession : IUdTransaction, IDisposable
 		return dbCommand;
 	}
 
-	/// <summary>
-	/// The name 004's common-user helpers (PanelRecordWriter, CommonUserAdd*Group) create commands by.
-	/// </summary>
-	internal IDbCommand bcm()
-	{
-		return this.CreateCommand();
-	}
-
 	public void Rollback()
 	{
 		this.transaction.Rollback();

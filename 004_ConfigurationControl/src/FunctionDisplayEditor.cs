@@ -59,11 +59,11 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 		// Values are added in a fixed order that the dialog reads by position, so this order and
 		// the extra items added for FAULT_EVT must not be reordered.
 		ParameterBag parameters = new ParameterBag();
-		parameters.bce(propBag);
-		parameters.bce(dictionary);
-		parameters.bce(obj);
-		parameters.bce(param);
-		parameters.bce(false);
+		parameters.Add(propBag);
+		parameters.Add(dictionary);
+		parameters.Add(obj);
+		parameters.Add(param);
+		parameters.Add(false);
 		if (editState.TableName == "FAULT_EVT")
 		{
 			// Assumes the first key of the edited row is an int record index.
@@ -71,10 +71,10 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 			AdditionalRecord additionalRecord = AdditionalRecord.abe(failureLog, propBag.DBCommand, index);
 			List<FunctionData> functionList = ActionWriter.byd(propBag.DBCommand, propBag.PanelID, num, listIndex);
 			List<ActionCodeMapper> actionCodes = ActionWriter.byd(propBag.DBCommand, propBag.PanelID);
-			parameters.bce(true);
-			parameters.bce(additionalRecord);
-			parameters.bce(functionList);
-			parameters.bce(actionCodes);
+			parameters.Add(true);
+			parameters.Add(additionalRecord);
+			parameters.Add(functionList);
+			parameters.Add(actionCodes);
 		}
 		ConfigEditorForm editorForm = new ConfigEditorForm(failureLog, parameters);
 		editorForm.StartPosition = FormStartPosition.CenterParent;

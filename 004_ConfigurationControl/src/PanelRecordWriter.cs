@@ -31,7 +31,7 @@ internal sealed class PanelRecordWriter
 	/// </summary>
 	internal static bool TryFindRecord(DbSession session, int nPanelId, int nDeviceNo, out int nID)
 	{
-		using IDbCommand dbCommand = session.bcm();
+		using IDbCommand dbCommand = session.CreateCommand();
 		dbCommand.CommandText = "SELECT [ID] FROM [DEF_CON] WHERE [PANEL_ID]=@PANEL_ID AND [DEVICE_NO]=@DEVICE_NO;";
 		dbCommand.AddParameter("@PANEL_ID", DbType.Int32).Value = nPanelId;
 		dbCommand.AddParameter("@DEVICE_NO", DbType.Int32).Value = nDeviceNo;
@@ -81,7 +81,7 @@ internal sealed class PanelRecordWriter
 				throw new Exception("经度重复");
 			}
 		}
-		using IDbCommand dbCommand = session.bcm();
+		using IDbCommand dbCommand = session.CreateCommand();
 		// Each null accessor result becomes DBNull so the column stores NULL rather than failing.
 		// The sizes passed to AddParameter bound each string parameter.
 		dbCommand.Parameters.Clear();

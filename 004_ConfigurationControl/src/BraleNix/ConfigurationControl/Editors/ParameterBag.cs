@@ -11,7 +11,7 @@ internal sealed class ParameterBag
 	/// <summary>
 	/// Adds a value after the ones already added.
 	/// </summary>
-	internal void bce(object value)
+	internal void Add(object value)
 	{
 		values.Add(value);
 	}

@@ -74,7 +74,7 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
 
         private int QueryDoorGroupMax(DbSession db)
         {
-            using (var cmd = db.bcm())
+            using (var cmd = db.CreateCommand())
             {
                 cmd.CommandText = StringTable.bdb(-1942077089);
                 cmd.AddParameter(StringTable.bdb(-1942052938), DbType.Int32).Value = deviceIdentifier;
@@ -100,7 +100,7 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
         /// </summary>
         private IEnumerable<int> QueryInstalledDoorGroups(DbSession db, int doorGroupIndex)
         {
-            using (var cmd = db.bcm())
+            using (var cmd = db.CreateCommand())
             {
                 cmd.CommandText = StringTable.bdb(-1942077206);
                 cmd.AddParameter(StringTable.bdb(-1942077286), DbType.Int32).Value = doorGroupIndex;
@@ -120,7 +120,7 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
 
         private void SaveUserPrivilege(DbSession db, int doorGroupIndex, int doorGroupMax)
         {
-            using (var cmd = db.bcm())
+            using (var cmd = db.CreateCommand())
             {
                 cmd.CommandText = StringTable.bdb(-1942077206);
                 // Uses the same command text and parameter names as QueryInstalledDoorGroups, with

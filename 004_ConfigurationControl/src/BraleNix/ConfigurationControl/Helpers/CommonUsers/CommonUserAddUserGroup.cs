@@ -87,7 +87,7 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
 
         private int QueryUserGroupMax(DbSession db)
         {
-            using (var cmd = db.bcm())
+            using (var cmd = db.CreateCommand())
             {
                 cmd.CommandText = StringTable.bdb(-1942076538);
                 cmd.AddParameter(StringTable.bdb(-1942052938), DbType.Int32).Value = deviceIdentifier;
@@ -112,7 +112,7 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
         /// </summary>
         private IEnumerable<int> QueryInstalledUserGroups(DbSession db, int doorGroupIndex)
         {
-            using (var cmd = db.bcm())
+            using (var cmd = db.CreateCommand())
             {
                 cmd.CommandText = StringTable.bdb(-1942076644);
                 cmd.AddParameter(StringTable.bdb(-1942077049), DbType.Int32).Value = deviceIdentifier;
@@ -132,7 +132,7 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
 
         private void SaveUserPrivilege(DbSession db, int doorGroupIndex, int doorGroupMax)
         {
-            using (var cmd = db.bcm())
+            using (var cmd = db.CreateCommand())
             {
                 cmd.CommandText = StringTable.bdb(-1942076644);
                 // Parameter order differs from QueryInstalledUserGroups, but each name still gets
