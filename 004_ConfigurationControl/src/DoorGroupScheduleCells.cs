@@ -56,7 +56,7 @@ internal sealed class DoorGroupScheduleCells
     {
         // With no period given, the period is loaded by companyId, which then also serves as the
         // schedule id in every query below.
-        this.schedule = schedule == null ? AdditionalRecord.abe(logger, command, companyId) : schedule;
+        this.schedule = schedule == null ? AdditionalRecord.Load(logger, command, companyId) : schedule;
 
         doorGroupsSchedules = LoadDoorGroupSchedules(command, idCommand, companyId);
 
@@ -92,7 +92,7 @@ internal sealed class DoorGroupScheduleCells
                 if (innerListOfSchedules.Count == 1)
                 {
                     validation.SetSchedule(AccessState.ValidDLS);
-                    validation.SetOwner(AdditionalRecord.abe(logger, command, innerListOfSchedules[0].ScheduleId));
+                    validation.SetOwner(AdditionalRecord.Load(logger, command, innerListOfSchedules[0].ScheduleId));
                 }
                 else if (innerListOfSchedules.Count > 1)
                 {

@@ -68,7 +68,7 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 		{
 			// Assumes the first key of the edited row is an int record index.
 			int index = (int)propBag.AdditionlData.keyValuesList[0];
-			AdditionalRecord additionalRecord = AdditionalRecord.abe(failureLog, propBag.DBCommand, index);
+			AdditionalRecord additionalRecord = AdditionalRecord.Load(failureLog, propBag.DBCommand, index);
 			List<FunctionData> functionList = ActionWriter.byd(propBag.DBCommand, propBag.PanelID, num, listIndex);
 			List<ActionCodeMapper> actionCodes = ActionWriter.byd(propBag.DBCommand, propBag.PanelID);
 			parameters.Add(true);

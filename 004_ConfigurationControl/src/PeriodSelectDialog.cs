@@ -70,9 +70,9 @@ internal sealed partial class PeriodSelectDialog : Form
     private int? GetSelectedId(ComboBox comboBox)
     {
         AdditionalRecord record = comboBox.SelectedItem as AdditionalRecord;
-        if (record == null || (object)record == AdditionalRecord.aay)
+        if (record == null || (object)record == AdditionalRecord.None)
             return null;
-        return record.abe();
+        return record.GetId();
     }
 
     /// <summary>
@@ -83,7 +83,7 @@ internal sealed partial class PeriodSelectDialog : Form
     {
         AdditionalRecord record;
         if (!id.HasValue || !records.TryGetValue(id.Value, out record))
-            record = AdditionalRecord.aay;
+            record = AdditionalRecord.None;
         comboBox.SelectedItem = record;
         FillComboBox(otherComboBox, record);
     }
@@ -98,7 +98,7 @@ internal sealed partial class PeriodSelectDialog : Form
         context.Target = target;
         object selected = comboBox.SelectedItem;
         comboBox.Items.Clear();
-        comboBox.Items.Add(AdditionalRecord.aay);
+        comboBox.Items.Add(AdditionalRecord.None);
         AdditionalRecord[] available = records.Values.Where(context.apb).ToArray();
         comboBox.Items.AddRange(available);
         comboBox.SelectedItem = selected;
@@ -131,15 +131,15 @@ internal sealed partial class PeriodSelectDialog : Form
     private static void ShowPeriod(AdditionalRecord record, TextBox startTextBox, TextBox endTextBox)
     {
         // Placeholder or ids of zero or less clear both date boxes.
-        if (record == null || record.abe() <= 0)
+        if (record == null || record.GetId() <= 0)
         {
             startTextBox.Text = null;
             endTextBox.Text = null;
             return;
         }
         // Dates are converted to local time before display.
-        startTextBox.Text = record.dhc().ToLocalTime().ToLongDateString();
-        endTextBox.Text = record.dhd().ToLocalTime().ToLongDateString();
+        startTextBox.Text = record.GetFirstDay().ToLocalTime().ToLongDateString();
+        endTextBox.Text = record.GetLastDay().ToLocalTime().ToLongDateString();
     }
 
     protected override void Dispose(bool disposing)

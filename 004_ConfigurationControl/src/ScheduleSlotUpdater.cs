@@ -51,9 +51,9 @@ internal sealed class ScheduleSlotUpdater
         {
             return true;
         }
-        var period = AdditionalRecord.abe(failureLog, cmd, propId);
-        DateTime startDate = period.dhc();
-        DateTime endDate = period.dhd();
+        var period = AdditionalRecord.Load(failureLog, cmd, propId);
+        DateTime startDate = period.GetFirstDay();
+        DateTime endDate = period.GetLastDay();
         if (startRegex.IsMatch(propName))
         {
             startDate = (DateTime) propValue;
@@ -64,8 +64,8 @@ internal sealed class ScheduleSlotUpdater
         }
         // A copy of the period holding the proposed date is built, so the conflict checks see the
         // new range before anything is saved.
-        var newPeriod = new AdditionalRecord(period.abe(), period.GetStdPointPropLine(), period.GetStdCardName(), startDate, endDate);
-        var sourceList = ActionWriter.byd(cmd, id, newPeriod.abe(), 0);
+        var newPeriod = new AdditionalRecord(period.GetId(), period.GetStdPointPropLine(), period.GetStdCardName(), startDate, endDate);
+        var sourceList = ActionWriter.byd(cmd, id, newPeriod.GetId(), 0);
         var destList = ActionWriter.byd(cmd, id);
         if (destList.Count > 0 && sourceList.Count > 0)
         {
@@ -119,15 +119,15 @@ internal sealed class ScheduleSlotUpdater
         // TryParse leaves outputNo at 0.
         int.TryParse(propName.Substring(12), out outputNo);
 
-        var period = AdditionalRecord.abe(failureLog, cmd, propId);
-        var selectedFunction = ActionWriter.FindFunction(cmd, id, period.abe(),
+        var period = AdditionalRecord.Load(failureLog, cmd, propId);
+        var selectedFunction = ActionWriter.FindFunction(cmd, id, period.GetId(),
             ActionCodeMapper.GetActionCode(outputNo));
 
         // If no function is stored at this slot, there is nothing to check and the edit is
         // accepted.
         if (selectedFunction != null)
         {
-            var destList = ActionWriter.byd(cmd, id, period.abe(), 0);
+            var destList = ActionWriter.byd(cmd, id, period.GetId(), 0);
             var destPrevList = ActionWriter.byd(cmd, id);
             if (destList != null && destList.Count > 0)
             {
@@ -302,8 +302,8 @@ internal sealed class ScheduleSlotUpdater
         }
         if ((int) propValue == 0)
         {
-            var period = AdditionalRecord.abe(failureLog, cmd, propId);
-            ActionWriter.byd(new FunctionData() {Function = 0}, id, period.abe(),
+            var period = AdditionalRecord.Load(failureLog, cmd, propId);
+            ActionWriter.byd(new FunctionData() {Function = 0}, id, period.GetId(),
                 ActionCodeMapper.GetActionCode(outputNo), cmd);
             DBMgr.SetSingleValueInTable<string>(cmd, StringLookup.Lookup(653562219), StringLookup.Lookup(653562235), propId,
                 string.Format(StringLookup.Lookup(653532366), outputNo), string.Empty);

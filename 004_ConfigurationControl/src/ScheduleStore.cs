@@ -96,7 +96,7 @@ internal sealed class ScheduleStore
             var command = pair.command;
             // The action's function is saved under the schedule's index and the action's slot code; actions with no
             // matching entry keep their stored id and empty selections.
-            var function = functions.SingleOrDefault(func => func.GetPeriod().abe() == pair.sched.Index && func.GetSlot() == command.FunctionId);
+            var function = functions.SingleOrDefault(func => func.GetPeriod().GetId() == pair.sched.Index && func.GetSlot() == command.FunctionId);
 
             if (function == null) continue;
             var type = (FunctionType)function.GetFunctionData().Function;
@@ -168,7 +168,7 @@ internal sealed class ScheduleStore
 
                 // The ordinal of the period loaded for this schedule index is used both to load cells and to filter them
                 // by door group.
-                var id = AdditionalRecord.abe(mLog, command, sched.Index).GetStdPointPropLine();
+                var id = AdditionalRecord.Load(mLog, command, sched.Index).GetStdPointPropLine();
                 var doorGplDoorScheduleList = new DoorGroupScheduleCells(mLog, command, id, mPanelId);
 
                 action.Matrix = doorGplDoorScheduleList.LoadDoorGroupSchedules(command, mPanelId, id)

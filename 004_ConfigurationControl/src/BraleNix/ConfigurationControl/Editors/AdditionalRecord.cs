@@ -1,6 +1,6 @@
 // Joined from EvteTix 012_ConfigurationControl/src/ExternalCalendar.cs (ValidityPeriod) under BraleNix's member names: the
 // records PeriodSelectDialog offers and DevicePairEditor/DeviceDataEditor store (id, ordinal, name, first and last day);
-// abe(log, command, id) after its LoadById, for FunctionDisplayEditor, on the PERIODS table DeviceQueryIterator reads.
+// Load(log, command, id) after its LoadById, for FunctionDisplayEditor, on the PERIODS table DeviceQueryIterator reads.
 using System;
 using System.Data;
 using UdPluginApi.Utilities;
@@ -34,12 +34,12 @@ internal sealed class AdditionalRecord
     /// Shared instance with id 0 and null name (the dialogs' "none" entry); ToString renders it as
     /// an empty string.
     /// </summary>
-    internal static readonly AdditionalRecord aay = new AdditionalRecord();
+    internal static readonly AdditionalRecord None = new AdditionalRecord();
 
     /// <summary>
     /// The record's id.
     /// </summary>
-    public int abe()
+    public int GetId()
     {
         return this.id;
     }
@@ -47,7 +47,7 @@ internal sealed class AdditionalRecord
     /// <summary>
     /// The period record of an id, or null when there is none.
     /// </summary>
-    internal static AdditionalRecord abe(IUdFailureLog failureLog, IDbCommand command, int id)
+    internal static AdditionalRecord Load(IUdFailureLog failureLog, IDbCommand command, int id)
     {
         // The command may be reused by the caller, so parameters from an earlier query are dropped first.
         command.Parameters.Clear();
@@ -102,7 +102,7 @@ internal sealed class AdditionalRecord
     /// <summary>
     /// First day of the period.
     /// </summary>
-    public DateTime dhc()
+    public DateTime GetFirstDay()
     {
         return this.firstDayBegin;
     }
@@ -110,7 +110,7 @@ internal sealed class AdditionalRecord
     /// <summary>
     /// Last day of the period.
     /// </summary>
-    public DateTime dhd()
+    public DateTime GetLastDay()
     {
         return this.lastDayEnd;
     }
@@ -122,11 +122,11 @@ internal sealed class AdditionalRecord
     internal bool Overlaps(AdditionalRecord dst)
     {
         if (dst != null &&
-                this.abe() > 0 &&
-                dst.abe() > 0)
+                this.GetId() > 0 &&
+                dst.GetId() > 0)
         {
-            DateTime d1 = this.dhc() > dst.dhc() ? this.dhc() : dst.dhc();
-            DateTime d2 = this.dhd() < dst.dhd() ? this.dhd() : dst.dhd();
+            DateTime d1 = this.GetFirstDay() > dst.GetFirstDay() ? this.GetFirstDay() : dst.GetFirstDay();
+            DateTime d2 = this.GetLastDay() < dst.GetLastDay() ? this.GetLastDay() : dst.GetLastDay();
             return d1 <= d2;
         } else {
             return false;
@@ -139,9 +139,9 @@ internal sealed class AdditionalRecord
     /// </summary>
     public override string ToString()
     {
-        if (this.abe() == 0 && this.GetStdCardName() == null) {
+        if (this.GetId() == 0 && this.GetStdCardName() == null) {
             return string.Empty;
         }
-        return string.Format(@"№{0}, {1}", this.abe(), this.GetStdCardName());
+        return string.Format(@"№{0}, {1}", this.GetId(), this.GetStdCardName());
     }
 }

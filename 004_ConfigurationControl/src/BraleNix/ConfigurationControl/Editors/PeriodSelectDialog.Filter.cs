@@ -10,7 +10,7 @@ internal sealed partial class PeriodSelectDialog
         /// </summary>
         internal bool apb(AdditionalRecord record)
         {
-            return record != Target && record.abe() > 0;
+            return record != Target && record.GetId() > 0;
         }
     }
 }
