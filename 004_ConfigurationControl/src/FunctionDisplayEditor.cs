@@ -51,7 +51,7 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 		PropertySpecDescriptor propertySpecDescriptor = (PropertySpecDescriptor)context.PropertyDescriptor;
 		int num = 0;
 		// Also fills num and listIndex, which the FAULT_EVT branch and the save after OK reuse.
-		FunctionData obj = ActionWriter.byd(failureLog, propertySpecDescriptor.pSpec.ReadSQL, propBag.PanelID, propBag.AdditionlData, propBag.DBCommand, out num, out listIndex);
+		FunctionData obj = ActionWriter.LoadFunction(failureLog, propertySpecDescriptor.pSpec.ReadSQL, propBag.PanelID, propBag.AdditionlData, propBag.DBCommand, out num, out listIndex);
 		EditState editState = new EditState();
 		editState.TableName = propBag.AdditionlData.tableName;
 		editState.AttributeLookup = propertySpecDescriptor.pSpec.GetAttribute;
@@ -69,8 +69,8 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 			// Assumes the first key of the edited row is an int record index.
 			int index = (int)propBag.AdditionlData.keyValuesList[0];
 			AdditionalRecord additionalRecord = AdditionalRecord.Load(failureLog, propBag.DBCommand, index);
-			List<FunctionData> functionList = ActionWriter.byd(propBag.DBCommand, propBag.PanelID, num, listIndex);
-			List<ActionCodeMapper> actionCodes = ActionWriter.byd(propBag.DBCommand, propBag.PanelID);
+			List<FunctionData> functionList = ActionWriter.LoadListFunctions(propBag.DBCommand, propBag.PanelID, num, listIndex);
+			List<ActionCodeMapper> actionCodes = ActionWriter.LoadAssignments(propBag.DBCommand, propBag.PanelID);
 			parameters.Add(true);
 			parameters.Add(additionalRecord);
 			parameters.Add(functionList);
@@ -80,8 +80,8 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 		editorForm.StartPosition = FormStartPosition.CenterParent;
 		if (editorForm.ShowDialog() == DialogResult.OK)
 		{
-			ActionWriter.byd(editorForm.bqe(), propBag.PanelID, num, listIndex, propBag.DBCommand);
-			editorForm.bqf();
+			ActionWriter.SaveFunction(editorForm.GetFunction(), propBag.PanelID, num, listIndex, propBag.DBCommand);
+			editorForm.SaveExtras();
 			// Returning a new value after OK signals the grid to refresh. The function data itself
 			// was already written by the line above.
 			value = 5;

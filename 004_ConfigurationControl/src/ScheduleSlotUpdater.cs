@@ -65,8 +65,8 @@ internal sealed class ScheduleSlotUpdater
         // A copy of the period holding the proposed date is built, so the conflict checks see the
         // new range before anything is saved.
         var newPeriod = new AdditionalRecord(period.GetId(), period.GetStdPointPropLine(), period.GetStdCardName(), startDate, endDate);
-        var sourceList = ActionWriter.byd(cmd, id, newPeriod.GetId(), 0);
-        var destList = ActionWriter.byd(cmd, id);
+        var sourceList = ActionWriter.LoadListFunctions(cmd, id, newPeriod.GetId(), 0);
+        var destList = ActionWriter.LoadAssignments(cmd, id);
         if (destList.Count > 0 && sourceList.Count > 0)
         {
             foreach (var sourceData in sourceList)
@@ -127,8 +127,8 @@ internal sealed class ScheduleSlotUpdater
         // accepted.
         if (selectedFunction != null)
         {
-            var destList = ActionWriter.byd(cmd, id, period.GetId(), 0);
-            var destPrevList = ActionWriter.byd(cmd, id);
+            var destList = ActionWriter.LoadListFunctions(cmd, id, period.GetId(), 0);
+            var destPrevList = ActionWriter.LoadAssignments(cmd, id);
             if (destList != null && destList.Count > 0)
             {
                 // First check: the same object must not be taken twice by functions of the same
@@ -303,7 +303,7 @@ internal sealed class ScheduleSlotUpdater
         if ((int) propValue == 0)
         {
             var period = AdditionalRecord.Load(failureLog, cmd, propId);
-            ActionWriter.byd(new FunctionData() {Function = 0}, id, period.GetId(),
+            ActionWriter.SaveFunction(new FunctionData() {Function = 0}, id, period.GetId(),
                 ActionCodeMapper.GetActionCode(outputNo), cmd);
             DBMgr.SetSingleValueInTable<string>(cmd, StringLookup.Lookup(653562219), StringLookup.Lookup(653562235), propId,
                 string.Format(StringLookup.Lookup(653532366), outputNo), string.Empty);

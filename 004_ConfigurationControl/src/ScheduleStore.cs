@@ -44,7 +44,7 @@ internal sealed class ScheduleStore
             var schedulesEntities = ScheduleRepository.LoadSchedules(mLog, command, mPanelId);
             // Throws if two loaded schedules share the same Index, since the dictionary is keyed by it.
             var ret = schedulesEntities.Select(ConvertEntityToClass).ToDictionary(ci => ci.Index);
-            var functions = ActionWriter.byd(command, mPanelId);
+            var functions = ActionWriter.LoadAssignments(command, mPanelId);
 
             // Order matters: this pass rewrites each action's FunctionId into the calendar id space, which the support
             // filter and the door-group pass both read back.

@@ -32,7 +32,7 @@ internal static class ActionWriter
 	/// Loads the function of the edited row through the property's ReadSQL. Gives null, with listIndex -1, on any
 	/// failure, after logging and showing the message; num then holds 0 or the number read before the failure.
 	/// </summary>
-	public static FunctionData byd(IUdFailureLog log, string query, int panelId, TTableData tableData, IDbCommand dbCmd, out int num, out int listIndex)
+	public static FunctionData LoadFunction(IUdFailureLog log, string query, int panelId, TTableData tableData, IDbCommand dbCmd, out int num, out int listIndex)
 	{
 		num = 0;
 		FunctionData result;
@@ -67,7 +67,7 @@ internal static class ActionWriter
 	/// <summary>
 	/// The other functions of the row's function number and list.
 	/// </summary>
-	public static List<FunctionData> byd(IDbCommand dbCmd, int panelId, int num, int listIndex)
+	public static List<FunctionData> LoadListFunctions(IDbCommand dbCmd, int panelId, int num, int listIndex)
 	{
 		List<FunctionData> list = new List<FunctionData>();
 		dbCmd.Parameters.Clear();
@@ -84,7 +84,7 @@ internal static class ActionWriter
 	/// <summary>
 	/// The panel's function assignments: the function (columns 0 to 7), its slot (column 4) and its period (columns 9 to 13).
 	/// </summary>
-	public static List<ActionCodeMapper> byd(IDbCommand dbCmd, int panelId)
+	public static List<ActionCodeMapper> LoadAssignments(IDbCommand dbCmd, int panelId)
 	{
 		List<ActionCodeMapper> list = new List<ActionCodeMapper>();
 		dbCmd.Parameters.Clear();
@@ -100,7 +100,7 @@ internal static class ActionWriter
 	/// <summary>
 	/// Replaces the stored function of the row: the old one is deleted before the new one is inserted.
 	/// </summary>
-	public static void byd(FunctionData fd, int panelId, int num, int listIndex, IDbCommand dbCmd)
+	public static void SaveFunction(FunctionData fd, int panelId, int num, int listIndex, IDbCommand dbCmd)
 	{
 		dbCmd.Parameters.Clear();
 		dbCmd.AddParameter("@panelId", DbType.Int32).Value = panelId;
@@ -141,7 +141,7 @@ internal static class ActionWriter
 	/// </summary>
 	public static void InsertFunctionData(FunctionData fd, int panelId, int idIndex, int actionCode, IDbCommand dbCmd)
 	{
-		byd(fd, panelId, idIndex, actionCode, dbCmd);
+		SaveFunction(fd, panelId, idIndex, actionCode, dbCmd);
 	}
 
 	/// <summary>

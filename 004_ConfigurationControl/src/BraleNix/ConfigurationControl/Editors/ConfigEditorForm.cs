@@ -89,7 +89,7 @@ internal sealed class ConfigEditorForm : Form
 	/// <summary>
 	/// The edited function.
 	/// </summary>
-	internal FunctionData bqe()
+	internal FunctionData GetFunction()
 	{
 		return data;
 	}
@@ -98,7 +98,7 @@ internal sealed class ConfigEditorForm : Form
 	/// Writes what the dialog keeps besides the function. EvteTix's door-group schedule grid belongs to a function type
 	/// BraleNix's FunctionType does not have, so this dialog keeps none and writes nothing more.
 	/// </summary>
-	internal void bqf()
+	internal void SaveExtras()
 	{
 	}
 
