@@ -97,21 +97,21 @@ internal sealed class ItemEditDialog : Form
         this.itemId = itemId;
 
         // Resolves the source enum type, then one item type per source value, in enum order, so
-        // the list in typeSet.ccn lines up with typeSet.ccl.
+        // the list in typeSet.SourceItems lines up with typeSet.EventTypes.
         TypeSet typeSet = default(TypeSet);
-        typeSet.cck = typeMaker.GetDefType(StringTable.bdb(-1942053456));
-        int[] sourceValues = (int[])Enum.GetValues(typeSet.cck);
-        typeSet.ccl = new Type[sourceValues.Length];
+        typeSet.SourceType = typeMaker.GetDefType(StringTable.bdb(-1942053456));
+        int[] sourceValues = (int[])Enum.GetValues(typeSet.SourceType);
+        typeSet.EventTypes = new Type[sourceValues.Length];
         for (int i = 0; i < sourceValues.Length; i++)
         {
-            typeSet.ccl[i] = typeMaker.GetDefType(Enum.GetName(typeof(EventSrcType), sourceValues[i]));
+            typeSet.EventTypes[i] = typeMaker.GetDefType(Enum.GetName(typeof(EventSrcType), sourceValues[i]));
         }
-        typeSet.ccm = typeMaker.GetDefType(StringTable.bdb(-1942053461));
-        typeSet.ccn = LoadItems(typeSet.ccl);
+        typeSet.EndCodeType = typeMaker.GetDefType(StringTable.bdb(-1942053461));
+        typeSet.SourceItems = LoadItems(typeSet.EventTypes);
 
         grid = new ItemGrid(command, typeSet, LoadRows());
         // The grid calls LoadRows again through this delegate to reload rows from the database.
-        grid.aai = new ItemGrid.RowsProvider(LoadRows);
+        grid.ReloadRows = new ItemGrid.RowsProvider(LoadRows);
         gridPanel.Controls.Add(grid);
         grid.Dock = DockStyle.Fill;
     }
@@ -220,7 +220,7 @@ internal sealed class ItemEditDialog : Form
     {
         try
         {
-            List<RowData> rows = grid.dha();
+            List<RowData> rows = grid.CollectRows();
             string statements = string.Empty;
             int index = 0;
             // index keeps counting past the loop so the clearing loop starts at the first unused
@@ -265,7 +265,7 @@ internal sealed class ItemEditDialog : Form
         catch (Exception)
         {
             // The shown row number is the grid's index plus one.
-            string message = string.Format(CultureResources.GetString(StringTable.bdb(-1942053647)), grid.dgz() + 1);
+            string message = string.Format(CultureResources.GetString(StringTable.bdb(-1942053647)), grid.GetEntryCount() + 1);
             MessageBox.Show(this, message, CultureResources.GetString(StringTable.bdb(-1942058599)), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
             // Marks the failure so FormClosing can stop the dialog from closing.
             okButton.DialogResult = DialogResult.None;

@@ -21,7 +21,7 @@ internal sealed class ItemGrid : UserControl
     /// <summary>
     /// Reads the rows again from the database (set by ItemEditDialog).
     /// </summary>
-    public RowsProvider aai;
+    public RowsProvider ReloadRows;
 
     private TypeSet typeMapping;
 
@@ -85,14 +85,14 @@ internal sealed class ItemGrid : UserControl
         }
     }
 
-    public int dgz()
+    public int GetEntryCount()
     {
         return entryCount;
     }
 
     private void AddSelector(RowData record, bool isLast)
     {
-        EnumPairSelector selector = new EnumPairSelector(typeMapping.cck, typeMapping.ccl, typeMapping.ccn, typeMapping.ccm);
+        EnumPairSelector selector = new EnumPairSelector(typeMapping.SourceType, typeMapping.EventTypes, typeMapping.SourceItems, typeMapping.EndCodeType);
         selector.SetSelection(record);
         if (record == null)
         {
@@ -117,7 +117,7 @@ internal sealed class ItemGrid : UserControl
             MessageBox.Show(this, CultureResources.GetString("ArrayLimit"), CultureResources.GetString("Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
             return;
         }
-        EnumPairSelector selector = new EnumPairSelector(typeMapping.cck, typeMapping.ccl, typeMapping.ccn, typeMapping.ccm);
+        EnumPairSelector selector = new EnumPairSelector(typeMapping.SourceType, typeMapping.EventTypes, typeMapping.SourceItems, typeMapping.EndCodeType);
         newSelectors.Add(selector);
         pnTopNames.Controls.Add(selector);
         selector.secondActionRequested = InsertSelectorAfter;
@@ -185,7 +185,7 @@ internal sealed class ItemGrid : UserControl
     /// Rebuilds the caller's list in place from the selectors in display order; entryCount is only
     /// current after this call.
     /// </summary>
-    public List<RowData> dha()
+    public List<RowData> CollectRows()
     {
         if (entries == null)
         {
@@ -276,13 +276,13 @@ internal sealed class RowData
 }
 
 /// <summary>
-/// The types an event row offers: the source enum (cck), the event enum of each source (ccl), the
-/// end-code enum (ccm) and the items of each source (ccn, null where a source has none).
+/// The types an event row offers: the source enum (SourceType), the event enum of each source (EventTypes), the
+/// end-code enum (EndCodeType) and the items of each source (SourceItems, null where a source has none).
 /// </summary>
 internal struct TypeSet
 {
-    public System.Type cck;
-    public System.Type[] ccl;
-    public System.Type ccm;
-    public IList<IList<ItemData>> ccn;
+    public System.Type SourceType;
+    public System.Type[] EventTypes;
+    public System.Type EndCodeType;
+    public IList<IList<ItemData>> SourceItems;
 }
