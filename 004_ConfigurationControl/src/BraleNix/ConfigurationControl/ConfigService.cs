@@ -1100,8 +1100,7 @@ ORDER BY InUSR_NO";
                     {
                         var typeDescriptor = new TemporaryTypeDescriptor(propertyDescriptor.pBag, propertyDescriptor);
                         var culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
-                        var rValue = converter.ConvertFrom(typeDescriptor, culture, value);
-                        return rValue;
+                        return converter.ConvertFrom(typeDescriptor, culture, value);
 
                     }
                 }
