@@ -59,9 +59,7 @@ internal sealed class DeviceNameResolver
 
                 cache.Add(key, name);
 
-                string result = name;
-
-                return result;
+                return name;
             }
         }
     }

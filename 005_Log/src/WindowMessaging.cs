@@ -14,16 +14,12 @@ internal static partial class WindowMessaging
     {
         // Each handler captures its own state object, so the text is fixed when the handler is
         // created.
-        EventHandler result = new SendMessageState { Message = text }.OnEvent;
-
-        return result;
+        return new SendMessageState { Message = text }.OnEvent;
     }
 
     internal static EventHandler CreatePostHandler(string text)
     {
-        EventHandler result = new PostMessageState { Message = text }.OnEvent;
-
-        return result;
+        return new PostMessageState { Message = text }.OnEvent;
     }
 
     private sealed partial class SendMessageState
