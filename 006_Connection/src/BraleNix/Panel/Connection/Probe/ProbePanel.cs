@@ -240,8 +240,7 @@ namespace BraleNix.Panel.Connection.Probe
             int dayLightDate = (int)panelConfiguration.GetProperty(ProbePropname.DaylightDate, 0, typeof(int));
             int timeZone = (int)panelConfiguration.GetProperty(ProbePropname.TimeZone, 0, typeof(int));
 
-            AtsTimeZoneInfo info = new AtsTimeZoneInfo(bias, dayLightBias, standardDate, dayLightDate, timeZone);
-            return info;
+            return new AtsTimeZoneInfo(bias, dayLightBias, standardDate, dayLightDate, timeZone);
         }
 
         internal static string ReadOptionalText(IMessage masterProbe)
