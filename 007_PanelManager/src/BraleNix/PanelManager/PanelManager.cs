@@ -1918,9 +1918,7 @@ namespace BraleNix.PanelManager
 				int.TryParse(backupNavigator.SelectSingleNode("/panel/Metadata/ExtendInterpForV")?.Value, out extendedMode)
 				) ? (int?)extendedMode : (int?)null;
 
-			LoadedPanel backupCultureIndicator = new LoadedPanel(panelType, firmwareVersion, language, flexibleVersionValue, extendedModeValue);
-
-			return backupCultureIndicator;
+			return new LoadedPanel(panelType, firmwareVersion, language, flexibleVersionValue, extendedModeValue);
 		}
 
 		private static int GetModelOfBackup(IUdFailureLog failureLog, byte[] backupBuffer)
