@@ -66,8 +66,7 @@ internal sealed class ProbeConnection
         if (!(obj is byte[] ddq))
             return null;
 
-        var asyncProbe = PanelProbe.FinalizeBegin(failureLog, ddq, me._channel, me._timeoutMs, me._maxTries, asyncCallback, asyncState);
-        return asyncProbe;
+        return PanelProbe.FinalizeBegin(failureLog, ddq, me._channel, me._timeoutMs, me._maxTries, asyncCallback, asyncState);
     }
 
     internal static DeviceDiscoveryData EndFinalize(IAsyncResult asyncResult)
