@@ -55,7 +55,7 @@ internal sealed partial class FunctionDisplayEditor : UITypeEditorDisplay
 		EditState editState = new EditState();
 		editState.TableName = propBag.AdditionlData.tableName;
 		editState.AttributeLookup = propertySpecDescriptor.pSpec.GetAttribute;
-		Func<string, string> param = editState.tj;
+		Func<string, string> param = editState.GetAttribute;
 		// Values are added in a fixed order that the dialog reads by position, so this order and
 		// the extra items added for FAULT_EVT must not be reordered.
 		ParameterBag parameters = new ParameterBag();

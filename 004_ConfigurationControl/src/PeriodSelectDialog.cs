@@ -99,7 +99,7 @@ internal sealed partial class PeriodSelectDialog : Form
         object selected = comboBox.SelectedItem;
         comboBox.Items.Clear();
         comboBox.Items.Add(AdditionalRecord.None);
-        AdditionalRecord[] available = records.Values.Where(context.apb).ToArray();
+        AdditionalRecord[] available = records.Values.Where(context.IsOffered).ToArray();
         comboBox.Items.AddRange(available);
         comboBox.SelectedItem = selected;
     }

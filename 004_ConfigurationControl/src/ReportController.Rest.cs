@@ -9,7 +9,7 @@ internal sealed partial class ReportController
         /// <summary>
         /// The same device: index, type and database row.
         /// </summary>
-        internal bool ahb(WPFGraphicalReportElement x)
+        internal bool IsSameDevice(WPFGraphicalReportElement x)
         {
             return x.DeviceIndex.Equals(Element.DeviceIndex) && x.DeviceType.Equals(Element.DeviceType) && x.DBIndex.Equals(Element.DBIndex);
         }
@@ -20,7 +20,7 @@ internal sealed partial class ReportController
         /// <summary>
         /// The target's parent: matched on index and type only, so the first node with both values wins.
         /// </summary>
-        internal bool ahd(WPFGraphicalReportElement x)
+        internal bool IsParent(WPFGraphicalReportElement x)
         {
             return x.DeviceIndex.Equals(Target.ParentDeviceIndex) && x.DeviceType.Equals(Target.ParentDeviceType);
         }

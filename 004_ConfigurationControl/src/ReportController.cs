@@ -48,7 +48,7 @@ internal sealed partial class ReportController
             _availableDeviceTypes.Add(deviceType.ToString());
         } // конец foreach
         _vm = tree.DataContext as ReportViewModel;
-        _vm.cmy(this);
+        _vm.SetController(this);
         _vm.Title = title;
         _vm.InstalledDevicesItemsSource = new List<WPFGraphicalReportElement> { deviceElement };
         _vm.DevicesTypesItemsSource = toolBoxElements;
@@ -78,12 +78,12 @@ internal sealed partial class ReportController
     { // Метод разворачивает или сворачивает всё дерево устройств.
         // Flips the tree-wide flag and applies it to every node. Reassigning the source gives the
         // view a fresh list holding the same root.
-        tree.dcd = !tree.dcd;
-        List<WPFGraphicalReportElement> installedDiviceList = GetAllDevices((List<WPFGraphicalReportElement>)((ReportViewModel)tree.dcg.DataContext).InstalledDevicesItemsSource);
-        _vm.InstalledDevicesItemsSource = new List<WPFGraphicalReportElement> { ((List<WPFGraphicalReportElement>)((ReportViewModel)tree.dcg.DataContext).InstalledDevicesItemsSource)[0] };
+        tree.AllExpanded = !tree.AllExpanded;
+        List<WPFGraphicalReportElement> installedDiviceList = GetAllDevices((List<WPFGraphicalReportElement>)((ReportViewModel)tree.DeviceTree.DataContext).InstalledDevicesItemsSource);
+        _vm.InstalledDevicesItemsSource = new List<WPFGraphicalReportElement> { ((List<WPFGraphicalReportElement>)((ReportViewModel)tree.DeviceTree.DataContext).InstalledDevicesItemsSource)[0] };
         foreach(WPFGraphicalReportElement device in installedDiviceList)
         {
-            device.IsExpanded = tree.dcd;
+            device.IsExpanded = tree.AllExpanded;
         } // конец foreach
     }
     internal void AddDeviceFromToolBox(ToolBoxElement toolBoxElementType, string description, WPFGraphicalReportElement reportGraphicalElementLink)
@@ -215,7 +215,7 @@ internal sealed partial class ReportController
         foreach(WPFGraphicalReportElement device in newDevices)
         {
             ExpansionMatcher matcher = new ExpansionMatcher { Element = device };
-            WPFGraphicalReportElement oldDevice = oldDevices.Find(matcher.ahb);
+            WPFGraphicalReportElement oldDevice = oldDevices.Find(matcher.IsSameDevice);
             if(oldDevice != null)
             {
                 matcher.Element.IsExpanded = oldDevice.IsExpanded;
@@ -245,7 +245,7 @@ internal sealed partial class ReportController
     private WPFGraphicalReportElement FindElement(List<WPFGraphicalReportElement> devices, WPFGraphicalReportElement device)
     { // Метод ищет в списке узел, соответствующий устройству.
         TargetFinder finder = new TargetFinder { Target = device };
-        return devices.Find(finder.ahd);
+        return devices.Find(finder.IsParent);
     }
     /// <summary>
     /// Depth-first, parents before children. The child collection is copied first so the walk does

@@ -7,7 +7,7 @@ internal sealed partial class FunctionDisplayEditor
 		/// <summary>
 		/// The edited property's attribute of that name (the type names of its lists), or null when the property has none.
 		/// </summary>
-		internal string tj(string name)
+		internal string GetAttribute(string name)
 		{
 			return AttributeLookup == null ? null : AttributeLookup(name);
 		}

@@ -8,7 +8,7 @@ internal sealed partial class PeriodSelectDialog
         /// Keeps the records other than the one chosen in the other box; ids of zero or less (the
         /// "none" entry) are never offered.
         /// </summary>
-        internal bool apb(AdditionalRecord record)
+        internal bool IsOffered(AdditionalRecord record)
         {
             return record != Target && record.GetId() > 0;
         }

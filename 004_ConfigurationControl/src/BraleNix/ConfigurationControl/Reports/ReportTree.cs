@@ -1,7 +1,7 @@
 // The report device tree's WPF view and its items (ReportController, ReportViewModel), which no family holds in any
 // version (036's ReportTreeController names the same ReportTree, WPFGraphicalReportElement and ToolBoxElement, and they are
 // in no part either): written in their plainest form from their callers. The view shows the view model's title, its panel
-// and list texts and the installed devices as a tree, whose expansion the controller toggles (dcd) through the tree (dcg);
+// and list texts and the installed devices as a tree, whose expansion the controller toggles (AllExpanded) through the tree (DeviceTree);
 // it is the view model's bitmap source. IBitmapSource is joined from ZENBEZA (036 InternalContracts.cs).
 using System.Collections.Generic;
 using System.Windows;
@@ -29,12 +29,12 @@ namespace BraleNix.ConfigurationControl.Reports
         /// <summary>
         /// Whether the whole tree is expanded (ReportController.ToggleExpansion flips it).
         /// </summary>
-        internal bool dcd;
+        internal bool AllExpanded;
 
         /// <summary>
         /// The tree of installed devices; it shares the view's data context.
         /// </summary>
-        internal readonly TreeView dcg = new TreeView();
+        internal readonly TreeView DeviceTree = new TreeView();
 
         internal ReportTree()
         {
@@ -46,8 +46,8 @@ namespace BraleNix.ConfigurationControl.Reports
             var name = new FrameworkElementFactory(typeof(TextBlock));
             name.SetBinding(TextBlock.TextProperty, new Binding("DeviceName"));
             template.VisualTree = name;
-            dcg.ItemTemplate = template;
-            dcg.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("InstalledDevicesItemsSource"));
+            DeviceTree.ItemTemplate = template;
+            DeviceTree.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("InstalledDevicesItemsSource"));
 
             var title = new TextBlock();
             title.SetBinding(TextBlock.TextProperty, new Binding("Title"));
@@ -62,7 +62,7 @@ namespace BraleNix.ConfigurationControl.Reports
             layout.Children.Add(title);
             layout.Children.Add(panelInfo);
             layout.Children.Add(listInfo);
-            layout.Children.Add(dcg);
+            layout.Children.Add(DeviceTree);
             Content = layout;
         }
 

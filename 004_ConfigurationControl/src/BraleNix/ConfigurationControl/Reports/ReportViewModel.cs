@@ -1,6 +1,6 @@
 // Joined from ZENBEZA's report tree view model (036 App/ViewModel.cs, ReportToolboxViewModel) as BraleNix's ReportViewModel,
-// the report device tree's data context (ReportController): its controller calls are ReportController's (SetController is the
-// cmy it calls), its hidden texts go through 004's string table, and the node it keeps from deletion is the panel.
+// the report device tree's data context (ReportController): its controller calls are ReportController's (SetController among
+// them), its hidden texts go through 004's string table, and the node it keeps from deletion is the panel.
 using System;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -341,7 +341,7 @@ namespace BraleNix.ConfigurationControl.Reports
 
         /// <summary>Задание контроллера дерева</summary>
         /// <param name="treeController">Контроллер дерева</param>
-        internal void cmy(ReportController treeController)
+        internal void SetController(ReportController treeController)
         {
             // Must be called before any expand, add or move call. Those all use the controller
             // without a null check.
