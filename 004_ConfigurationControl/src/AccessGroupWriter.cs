@@ -1,4 +1,4 @@
-// Marks a shared user's accounts on panels for writing again (MarkPocketRecordsForUpdate; the group helpers call it apt too):
+// Marks a shared user's accounts on panels for writing again (MarkPocketRecordsForUpdate):
 // joined from EvteTix 012's BulkParameterUpdater.UpdateInBatches, onto a plain table of BraleNix's (051 DevComUserUpdate:
 // one row per panel and shared user to write). Called by 004's CommonUserAdd*Group/Remove*Group.
 using System.Collections.Generic;
@@ -37,11 +37,6 @@ static class AccessGroupWriter
                 Mark(cmd, inArray);
             }
         }
-    }
-
-    internal static void apt(DbSession session, int userIndex, IEnumerable<int> deviceIds)
-    {
-        MarkPocketRecordsForUpdate(session, userIndex, deviceIds);
     }
 
     private static void Mark(IDbCommand cmd, List<string> inArray)

@@ -76,7 +76,7 @@ internal sealed class PanelRecordWriter
 		if (!string.IsNullOrEmpty(s))
 		{
 			using SlotChecker slotChecker = new SlotChecker(session, Enumerable.Range(panelId, 1));
-			if (slotChecker.bch(s, deviceNo))
+			if (slotChecker.IsUsedByOtherUser(s, deviceNo))
 			{
 				throw new Exception("经度重复");
 			}

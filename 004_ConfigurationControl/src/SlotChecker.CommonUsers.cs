@@ -1,4 +1,4 @@
-// The shared-user address check PanelRecordWriter makes before it inserts a shared user's record (bch), joined from EvteTix
+// The shared-user address check PanelRecordWriter makes before it inserts a shared user's record (IsUsedByOtherUser), joined from EvteTix
 // 012's IdLookup (ExistsInSet; its SQL is hidden; CommonUserUpdate calls it IsUsedByOtherUser) onto BraleNix's DEF_CON: a record (PANEL_ID, user DEVICE_NO) keeps the
 // address in ADDRESS.
 using System;
@@ -21,7 +21,7 @@ internal sealed partial class SlotChecker : IDisposable
     /// True when a user of the panels other than <paramref name="userIndex"/> has <paramref name="address"/>; the
     /// panels go in batches of at most 998 parameters.
     /// </summary>
-    internal bool bch(string address, int userIndex)
+    internal bool IsUsedByOtherUser(string address, int userIndex)
     {
         var names = new List<string>();
         foreach (int panelId in panelIds)
@@ -33,11 +33,6 @@ internal sealed partial class SlotChecker : IDisposable
                 return true;
         }
         return names.Count > 0 && RunBatch(address, userIndex, names);
-    }
-
-    internal bool IsUsedByOtherUser(string address, int userIndex)
-    {
-        return bch(address, userIndex);
     }
 
     private bool RunBatch(string address, int userIndex, List<string> names)

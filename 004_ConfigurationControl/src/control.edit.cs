@@ -61,7 +61,7 @@ internal sealed partial class DeviceSettingsForm : Form
 
 		// Raises the maximum width to at least the width of the narrowest screen, and leaves it
 		// unchanged when no screen is reported.
-		MaximumSize = new Size(Math.Max(MaximumSize.Width, CollectionHelper.bfk(Screen.AllScreens) ? Screen.AllScreens.Select(screen => screen.Bounds.Width).Min() : 0), MaximumSize.Height);
+		MaximumSize = new Size(Math.Max(MaximumSize.Width, CollectionHelper.HasItems(Screen.AllScreens) ? Screen.AllScreens.Select(screen => screen.Bounds.Width).Min() : 0), MaximumSize.Height);
 
 		this.interfaceId = interfaceId;
 		this.entranceIndex = entranceIndex;

@@ -1,5 +1,5 @@
 // Written: the accessors of DeviceSettingsForm's EnumRangeItem (control.edit.cs declares its fields and constructor) and
-// CollectionHelper.bfk, the has-items check its constructor makes on the screens.
+// CollectionHelper.HasItems, the has-items check its constructor makes on the screens.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,13 +45,8 @@ internal sealed partial class DeviceSettingsForm
 /// </summary>
 internal static class CollectionHelper
 {
-	internal static bool bfk<T>(IEnumerable<T> items)
-	{
-		return items != null && items.Any();
-	}
-
 	internal static bool HasItems<T>(IEnumerable<T> items)
 	{
-		return bfk(items);
+		return items != null && items.Any();
 	}
 }

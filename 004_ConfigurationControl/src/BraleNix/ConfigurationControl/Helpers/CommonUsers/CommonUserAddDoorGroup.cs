@@ -67,7 +67,7 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
                 this.SaveUserPrivilege(udDb, doorGroupIndex, doorGroupMax);
                 // Syncs the change to this one device, a range of length one starting at
                 // deviceIdentifier.
-                AccessGroupWriter.apt(udDb, userIndex, Enumerable.Range(deviceIdentifier, 1));
+                AccessGroupWriter.MarkPocketRecordsForUpdate(udDb, userIndex, Enumerable.Range(deviceIdentifier, 1));
                 udDb.Commit();
             }
         }

@@ -80,7 +80,7 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
                 // Named arguments map the user-group values onto SaveUserPrivilege's door-group
                 // parameter names.
                 this.SaveUserPrivilege(udDb, doorGroupIndex: userGroupIndex, doorGroupMax: userGroupMax);
-                AccessGroupWriter.apt(udDb, userIndex, Enumerable.Range(deviceIdentifier, 1));
+                AccessGroupWriter.MarkPocketRecordsForUpdate(udDb, userIndex, Enumerable.Range(deviceIdentifier, 1));
                 udDb.Commit();
             }
         }

@@ -340,7 +340,7 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
                         throw new NotSupportedException(string.Format("The PIN of common user {0} can't be used on the panel.", userWithPin.Key));
                     }
 
-                    if (!string.IsNullOrEmpty(card) && cardChecker.bch(card, userWithPin.Value))
+                    if (!string.IsNullOrEmpty(card) && cardChecker.IsUsedByOtherUser(card, userWithPin.Value))
                     {
                         throw new NotSupportedException(string.Format("The card {0} of common user {1} is used on the panel.", card, userWithPin.Key));
                     }
