@@ -212,7 +212,7 @@ internal static class Defaults
     /// <summary>
     /// UIDCTimeZone's text for time-zone offset 0: the panel's default time zone.
     /// </summary>
-    public static string adt()
+    public static string DefaultTimeZoneText()
     {
         return "Default";
     }

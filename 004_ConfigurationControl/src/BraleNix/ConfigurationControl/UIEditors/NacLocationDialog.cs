@@ -50,7 +50,7 @@ namespace BraleNix.ConfigurationControl.UIEditors
         /// The class code and position of the device a row's property points at; a row with no location gives class 0 at
         /// position 0.
         /// </summary>
-        internal static KeyValuePair<DgpClassCode, int> axp(IDbConnection connection, TTableData tableData, string propertyId)
+        internal static KeyValuePair<DgpClassCode, int> ReadLocation(IDbConnection connection, TTableData tableData, string propertyId)
         {
             using (IDbCommand command = connection.CreateCommand())
             {
@@ -63,7 +63,7 @@ namespace BraleNix.ConfigurationControl.UIEditors
         /// <summary>
         /// The picked position, or the row's value when none was picked.
         /// </summary>
-        internal object axp()
+        internal object GetSelection()
         {
             return selection;
         }

@@ -54,7 +54,7 @@ namespace BraleNix.ConfigurationControl.UIEditors
             TypeMaker typeMaker;
             // Works out the device class and number behind this property, and uses them to build
             // the TypeMaker the dialog needs.
-            KeyValuePair<DgpClassCode, int> config = NacLocationDialog.axp(pb.DBCommand.Connection, tableData, psd.GetPropId);
+            KeyValuePair<DgpClassCode, int> config = NacLocationDialog.ReadLocation(pb.DBCommand.Connection, tableData, psd.GetPropId);
             typeMaker = DeviceDataAccess.amf(pb.DBCommand.Connection, mFailureLog, config.Value, config.Key);
             
 
@@ -72,7 +72,7 @@ namespace BraleNix.ConfigurationControl.UIEditors
                 mWindowsService.DropDownControl(nacDialog);
                 // The chosen location replaces the value only when the dialog was shown. Otherwise
                 // the original value is returned unchanged.
-                value = nacDialog.axp();
+                value = nacDialog.GetSelection();
             }
             return value;
         }

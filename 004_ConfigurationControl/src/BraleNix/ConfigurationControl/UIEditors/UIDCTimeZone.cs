@@ -86,7 +86,7 @@ namespace BraleNix.ConfigurationControl.UIEditors
                 case 65535:
                     return CultureResources.GetString("Custom");
                 case 0:
-                    return Defaults.adt();
+                    return Defaults.DefaultTimeZoneText();
                 default:
                     return $"{data[1][1]} ({data[1][2]})";
             }
