@@ -88,11 +88,11 @@ internal abstract class BasePropertyForm : Form
         // The door reader form first resolves an intermediate value from both ids and then looks
         // up the class with it. Every other form looks it up from the panel id alone.
         if (GetType() == typeof(DoorReaderValueReader))
-            DgpKind = DeviceDataAccess.amf(
-                theConnection.Connection, DeviceDataAccess.amf(theConnection, theNodeToEdit, panelData));
+            DgpKind = DeviceDataAccess.GetClassCode(
+                theConnection.Connection, DeviceDataAccess.GetControllerId(theConnection, theNodeToEdit, panelData));
         else
             DgpKind =
-                DeviceDataAccess.amf(theConnection.Connection, theNodeToEdit);
+                DeviceDataAccess.GetClassCode(theConnection.Connection, theNodeToEdit);
 
         var extraClassForDgp = PanelModelData.GetExtraClassForDgp((int) DgpKind);
         Types = PanelModel.GetTypeMaker(failureLog, DeviceData.FwVersion, extraClassForDgp);
@@ -347,7 +347,7 @@ internal abstract class BasePropertyForm : Form
 
     protected virtual void UpdateDeviceState(int panelId, CDC4Devices deviceType, int sequence)
     {
-        DeviceDataAccess.amf(DbCommand, deviceType, panelId, sequence);
+        DeviceDataAccess.InsertCdc4Entry(DbCommand, deviceType, panelId, sequence);
     }
 
     /// <summary>
@@ -493,7 +493,7 @@ internal abstract class BasePropertyForm : Form
          noDiscard = GetPropertyBuilder(tag.Key);
          noDiscard.FillPropertiesWithData(tag.ValueKey, hardwareSpecCentersToUpdate);
          // For the door reader form, access limits are skipped when the panel lookup returns 3.
-         if(!(this is DoorReaderValueReader) || (this is DoorReaderValueReader && DeviceDataAccess.amg(this.DbCommand, PanelId) != 3) )
+         if(!(this is DoorReaderValueReader) || (this is DoorReaderValueReader && DeviceDataAccess.GetDeviceKind(this.DbCommand, PanelId) != 3) )
          {
              noDiscard.ApplyAccessLimits(tag.Key, this.DeviceId, false);
          }
@@ -501,7 +501,7 @@ internal abstract class BasePropertyForm : Form
          ModifyPropertyGrayOutData(propertySpecDescriptor.pSpec, oldValue, noDiscard, tag.ValueKey, otherValue, hardwareSpecCentersToUpdate);
 
         noDiscard.FillPropertiesWithData(tag.ValueKey, hardwareSpecCentersToUpdate);
-        if (!(this is DoorReaderValueReader) || (this is DoorReaderValueReader && DeviceDataAccess.amg(this.DbCommand, PanelId) != 3))
+        if (!(this is DoorReaderValueReader) || (this is DoorReaderValueReader && DeviceDataAccess.GetDeviceKind(this.DbCommand, PanelId) != 3))
         {
             noDiscard.ApplyAccessLimits(tag.Key, this.DeviceId, false);
         }

@@ -93,7 +93,7 @@ internal sealed class ConfigDialog2 : BasePropertyForm
                                     (int)code[1]));
                             }
                             sb.Append(StringTable.bdb(-1942054852)
-                                + DeviceDataAccess.amf(code[2],
+                                + DeviceDataAccess.FormatLocation(code[2],
                                     code[3],
                                     code[4]));
 

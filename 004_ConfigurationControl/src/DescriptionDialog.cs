@@ -43,7 +43,7 @@ internal sealed class DescriptionDialog : BasePropertyForm
 							// and ends the loading.
 							int id = Convert.ToInt32(array[4]);
 							stringBuilder.Append(Enum.GetName(defType, array[0]));
-							stringBuilder.Append(StringTable.bdb(-1942054852) + DeviceDataAccess.amf(array[1], array[2], array[3]));
+							stringBuilder.Append(StringTable.bdb(-1942054852) + DeviceDataAccess.FormatLocation(array[1], array[2], array[3]));
 							cache.Add(id, stringBuilder.ToString());
 							// The builder is reused, so it must be cleared before the next row is
 							// appended.

@@ -140,7 +140,7 @@ internal sealed class SubPanelForm : BasePropertyForm
                     // Each entry is the number and nickname followed by a bracketed description of
                     // the type.
                     text.Append(string.Format("{0} {1}", row[0], row[1]));
-                    text.Append(string.Format(" ({0})", DeviceDataAccess.amf(row[2], row[3], row[4])));
+                    text.Append(string.Format(" ({0})", DeviceDataAccess.FormatLocation(row[2], row[3], row[4])));
                     if (!lookup.ContainsKey(id))
                     {
                         lookup.Add(id, text.ToString());

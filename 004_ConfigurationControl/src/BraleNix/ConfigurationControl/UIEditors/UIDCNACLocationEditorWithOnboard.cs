@@ -55,7 +55,7 @@ namespace BraleNix.ConfigurationControl.UIEditors
             // Works out the device class and number behind this property, and uses them to build
             // the TypeMaker the dialog needs.
             KeyValuePair<DgpClassCode, int> config = NacLocationDialog.ReadLocation(pb.DBCommand.Connection, tableData, psd.GetPropId);
-            typeMaker = DeviceDataAccess.amf(pb.DBCommand.Connection, mFailureLog, config.Value, config.Key);
+            typeMaker = DeviceDataAccess.GetTypeMaker(pb.DBCommand.Connection, mFailureLog, config.Value, config.Key);
             
 
             if (mWindowsService != null)
@@ -80,7 +80,7 @@ namespace BraleNix.ConfigurationControl.UIEditors
         public override object ToDisplayValue(List<object[]> data, TypeMaker typeMaker)
         {
             // The display text is built from the first row's first three cells.
-            return DeviceDataAccess.amf(data[0][0], data[0][1], data[0][2]);
+            return DeviceDataAccess.FormatLocation(data[0][0], data[0][1], data[0][2]);
         }
 
     }
