@@ -57,11 +57,11 @@ internal sealed class MessageCache
                     MessageKeyCache keys = panel.GetResponseHandler();
                     var id = m.Info.Id;
 
-                    // After a message that names a follow-up id, later parts that keys.aec accepts
+                    // After a message that names a follow-up id, later parts that keys.IsFollowUp accepts
                     // are stored under that id until one does not match.
                     if (lastId != null)
                     {
-                        if (keys.aec(lastId, m))
+                        if (keys.IsFollowUp(lastId, m))
                         {
                             id = lastId;
                         }
@@ -78,14 +78,14 @@ internal sealed class MessageCache
                         cache.Add(id, d);
                     }
 
-                    string q = keys.aed(m);
+                    string q = keys.GetFunctionKey(m);
                     if (q != null)
                     {
                         // Dictionary.Add throws on a duplicate key; the catch below reports it and
                         // the loop goes on with the next part.
                         d.Add(q, m);
 
-                        string n = keys.aec(m);
+                        string n = keys.GetFollowUpId(m);
                         if (n != null)
                         {
                             lastId = n;
@@ -125,7 +125,7 @@ internal sealed class MessageCache
         {
             IDictionary<string, IMessage> dict;
             IMessage s;
-            if (cache.TryGetValue(m, out dict) && dict.TryGetValue(keys.aed(message), out s))
+            if (cache.TryGetValue(m, out dict) && dict.TryGetValue(keys.GetFunctionKey(message), out s))
             {
                 return s;
             }
@@ -146,7 +146,7 @@ internal sealed class MessageCache
         for (c = q; c >= 0; c--)
         {
             IMessage m;
-            if (messages.TryGetValue(MessageKeyCache.aec(c), out m))
+            if (messages.TryGetValue(MessageKeyCache.FunctionKey(c), out m))
             {
                 int i = (int)m.GetProperty("FunctionQ", 0, typeof(int));
                 int n = i + m.Count - 1;

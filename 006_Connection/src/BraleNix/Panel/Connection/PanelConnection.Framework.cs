@@ -116,22 +116,22 @@ namespace BraleNix.Panel.Connection
         // The keys MessageCache (014) files replies under, written from its calls: a message is kept
         // under its function number ("FunctionQ"), one without it under the empty key; a request with
         // registered replies is followed by them.
-        internal static string aec(int functionQ)
+        internal static string FunctionKey(int functionQ)
         {
             return functionQ.ToString(CultureInfo.InvariantCulture);
         }
 
-        internal string aed(IMessage message)
+        internal string GetFunctionKey(IMessage message)
         {
-            return message.GetPropertyStatus("FunctionQ", 0) == PropertyStatus.Ok ? aec((int)message.GetProperty("FunctionQ", 0, typeof(int))) : string.Empty;
+            return message.GetPropertyStatus("FunctionQ", 0) == PropertyStatus.Ok ? FunctionKey((int)message.GetProperty("FunctionQ", 0, typeof(int))) : string.Empty;
         }
 
-        internal string aec(IMessage message)
+        internal string GetFollowUpId(IMessage message)
         {
             return replies.ContainsKey(message.Info.Id) ? message.Info.Id : null;
         }
 
-        internal bool aec(string requestId, IMessage message)
+        internal bool IsFollowUp(string requestId, IMessage message)
         {
             string[] keys;
 
