@@ -32,7 +32,7 @@ internal sealed class ControlRegistry : ContextBase
             return;
         }
 
-        bdj().AttachOperation(this);
+        GetConnection().AttachOperation(this);
 
         try
         {
@@ -41,7 +41,7 @@ internal sealed class ControlRegistry : ContextBase
         }
         catch (Exception exception)
         {
-            bdj().DetachOperation(this);
+            GetConnection().DetachOperation(this);
             observer?.Cancelled(exception);
             throw;
         }
@@ -90,7 +90,7 @@ internal sealed class ControlRegistry : ContextBase
 
             if (statusSync == null)
             {
-                var sync = new PanelStatusSync(bdj(), observer, null);
+                var sync = new PanelStatusSync(GetConnection(), observer, null);
                 sync.Open();
                 statusSync = sync;
             }
@@ -124,19 +124,19 @@ internal sealed class ControlRegistry : ContextBase
 
     internal DateTime QueryPanelTime()
     {
-        IMessage response = bdj().EndSendRequest(bdj().BeginSendRequest(bdj().CreateMessage("Ats:QueryDateTime"), null));
+        IMessage response = GetConnection().EndSendRequest(GetConnection().BeginSendRequest(GetConnection().CreateMessage("Ats:QueryDateTime"), null));
 
         return (DateTime)response.GetProperty("DateTime", 0, typeof(DateTime));
     }
 
     private IDictionary<string, bool> QueryDeviceStatus(int deviceType, int index)
     {
-        IMessage request = bdj().CreateMessage("Ats:QueryDeviceStatus");
+        IMessage request = GetConnection().CreateMessage("Ats:QueryDeviceStatus");
 
         request.SetProperty("DeviceType", 0, deviceType);
         request.SetProperty("Index", 0, index);
 
-        IMessage response = bdj().EndSendRequest(bdj().BeginSendRequest(request, null));
+        IMessage response = GetConnection().EndSendRequest(GetConnection().BeginSendRequest(request, null));
         Dictionary<string, bool> flags = new Dictionary<string, bool>();
 
         foreach (string flag in new[] { "Active", "Alarm", "Tamper", "Fault", "Isolated" })
@@ -164,7 +164,7 @@ internal sealed class ControlRegistry : ContextBase
 
     protected override void Prepare()
     {
-        bdj().ConnectWithOptions(ConnectOptions.Control, ConnectOptions.Monitor, "CommandAndControl");
+        GetConnection().ConnectWithOptions(ConnectOptions.Control, ConnectOptions.Monitor, "CommandAndControl");
     }
 
     protected override void Execute()

@@ -128,7 +128,7 @@ internal abstract class PanelOperation : ConnectionOperation
 
     protected abstract void RunUpload();
 
-    protected PanelConnection GetPanelProxy() => bdj();
+    protected PanelConnection GetPanelProxy() => GetConnection();
 
     /// <summary>
     /// Ends the upload with the error: it is reported and thrown when the upload returns.

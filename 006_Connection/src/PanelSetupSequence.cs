@@ -17,13 +17,13 @@ internal sealed class PanelSetupSequence : BlockSelector {
         IList<PanelHost> secondHosts;
         ResultFilter filter;
         IList<PanelHost> thirdHosts, primaryHosts;
-        PanelConnectionStep connectionStep = new PanelConnectionStep(this.GetDatabase(), this.bdj(), this.GetMode(), false);
+        PanelConnectionStep connectionStep = new PanelConnectionStep(this.GetDatabase(), this.GetConnection(), this.GetMode(), false);
         // OnConnected is hooked to run once the connection checks have passed.
         connectionStep.AddCompleted(this.OnConnected);
         steps.Add(connectionStep);
         filter = new ResultFilter();
         // This step and the later steps that take it share the same filter instance.
-        steps.Add(new PanelHost.PrepareResultsStep(this.bdj(), filter));
+        steps.Add(new PanelHost.PrepareResultsStep(this.GetConnection(), filter));
         this.BuildFieldIdTable(steps);
         primaryHosts = this.GetControlHosts();
         firstHosts = this.GetPatientHosts();
@@ -60,7 +60,7 @@ internal sealed class PanelSetupSequence : BlockSelector {
         }
 
         // The panel info writer goes last, after every data step was added.
-        steps.Add(new PanelInfoWriter(this.GetDatabase(), this.bdj()));
+        steps.Add(new PanelInfoWriter(this.GetDatabase(), this.GetConnection()));
         return steps.ToArray();
     }
 }

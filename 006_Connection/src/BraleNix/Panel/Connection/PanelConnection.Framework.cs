@@ -158,7 +158,7 @@ namespace BraleNix.Panel.Connection
         /// <summary>
         /// The connection the operation runs on.
         /// </summary>
-        protected PanelConnection bdj()
+        protected PanelConnection GetConnection()
         {
             return connection;
         }
@@ -246,7 +246,7 @@ namespace BraleNix.Panel.Connection
 
         internal virtual void Stop()
         {
-            bdj().DetachOperation(this);
+            GetConnection().DetachOperation(this);
         }
     }
 
@@ -296,13 +296,13 @@ namespace BraleNix.Panel.Connection
 
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
+            GetConnection().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
         }
 
         protected override void Execute()
         {
             // The definition names the panel's blocks and the tables they go to.
-            DefinitionLoaded(bdj().GetSynchronizationDefinition2());
+            DefinitionLoaded(GetConnection().GetSynchronizationDefinition2());
         }
 
         /// <summary>
@@ -310,8 +310,8 @@ namespace BraleNix.Panel.Connection
         /// </summary>
         protected virtual void DefinitionLoaded(string definition)
         {
-            bdj().VerifyConfigurationOptions(false, true);
-            Download(new PanelHost(bdj(), definition).Load());
+            GetConnection().VerifyConfigurationOptions(false, true);
+            Download(new PanelHost(GetConnection(), definition).Load());
         }
 
         /// <summary>
@@ -325,18 +325,18 @@ namespace BraleNix.Panel.Connection
             for (int i = 0; i < blocks.Count; i++)
             {
                 int done = i;
-                IDictionary<int, string> records = blocks[i].ReadPanel(bdj(), percent => GetProgressIndicator()?.Progress((done * 100 + percent) / blocks.Count, null));
+                IDictionary<int, string> records = blocks[i].ReadPanel(GetConnection(), percent => GetProgressIndicator()?.Progress((done * 100 + percent) / blocks.Count, null));
                 if ((options & DownloadOptions.Download) != 0)
                 {
-                    blocks[i].Store(database, bdj().GetPanelId(), records);
+                    blocks[i].Store(database, GetConnection().GetPanelId(), records);
                     continue;
                 }
 
-                foreach (KeyValuePair<int, string> stored in blocks[i].ReadDatabase(database, bdj().GetPanelId()))
+                foreach (KeyValuePair<int, string> stored in blocks[i].ReadDatabase(database, GetConnection().GetPanelId()))
                 {
                     if (!records.TryGetValue(stored.Key, out string panelRecord) || !StringComparer.Ordinal.Equals(panelRecord, stored.Value))
                     {
-                        blocks[i].WritePanel(bdj(), stored.Value);
+                        blocks[i].WritePanel(GetConnection(), stored.Value);
                     }
                 }
             }
@@ -361,7 +361,7 @@ namespace BraleNix.Panel.Connection
 
         protected override void DefinitionLoaded(string definition)
         {
-            Result = Compare(new PanelHost(bdj(), definition).Load());
+            Result = Compare(new PanelHost(GetConnection(), definition).Load());
         }
 
         /// <summary>
@@ -374,8 +374,8 @@ namespace BraleNix.Panel.Connection
             var result = new List<SynchronizeReport>();
             foreach (PanelBlock block in PanelBlock.Read(definition))
             {
-                IDictionary<int, string> panel = block.ReadPanel(bdj(), null);
-                IDictionary<int, string> stored = block.ReadDatabase(GetDatabase(), bdj().GetPanelId());
+                IDictionary<int, string> panel = block.ReadPanel(GetConnection(), null);
+                IDictionary<int, string> stored = block.ReadDatabase(GetDatabase(), GetConnection().GetPanelId());
                 ChangeRange<RecordChangedStatus> changes = null;
                 for (int index = 1; index <= block.Count; index++)
                 {
@@ -428,7 +428,7 @@ namespace BraleNix.Panel.Connection
 
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions(ConnectOptions.Upload, ConnectOptions.None, "ChangeAccountCode");
+            GetConnection().ConnectWithOptions(ConnectOptions.Upload, ConnectOptions.None, "ChangeAccountCode");
         }
 
         internal static IMessage BuildRequest(PanelConnection connection, string accountCode)
@@ -442,7 +442,7 @@ namespace BraleNix.Panel.Connection
 
         protected override void Execute()
         {
-            bdj().EndSendRequest(bdj().BeginSendRequest(BuildRequest(bdj(), accountCode), null));
+            GetConnection().EndSendRequest(GetConnection().BeginSendRequest(BuildRequest(GetConnection(), accountCode), null));
         }
 
         protected override void OnFinished()

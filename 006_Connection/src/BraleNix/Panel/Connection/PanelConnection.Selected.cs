@@ -85,12 +85,12 @@ namespace BraleNix.Panel.Connection
 
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions(ConnectOptions.Upload, ConnectOptions.None, "Upload");
+            GetConnection().ConnectWithOptions(ConnectOptions.Upload, ConnectOptions.None, "Upload");
         }
 
         protected override void DefinitionLoaded(string definition)
         {
-            Write(new PanelHost(bdj(), definition).Load());
+            Write(new PanelHost(GetConnection(), definition).Load());
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace BraleNix.Panel.Connection
         /// </summary>
         internal void Write(XmlDocument definition)
         {
-            bdj().VerifyConfigurationOptions(verifyPanelCode, false);
+            GetConnection().VerifyConfigurationOptions(verifyPanelCode, false);
             Download(definition);
         }
     }

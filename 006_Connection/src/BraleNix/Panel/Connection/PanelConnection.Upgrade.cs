@@ -91,12 +91,12 @@ namespace BraleNix.Panel.Connection
 
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions(ConnectOptions.Upload, ConnectOptions.None, "FirmwareUpgrade");
+            GetConnection().ConnectWithOptions(ConnectOptions.Upload, ConnectOptions.None, "FirmwareUpgrade");
         }
 
         protected override void Execute()
         {
-            PanelConnection panel = bdj();
+            PanelConnection panel = GetConnection();
             IMessage start = panel.CreateMessage("FirmwareUpgradeStart");
             start.SetProperty("Target", 0, target);
             if (!string.IsNullOrEmpty(pcb)) start.SetProperty("Pcb", 0, pcb);
@@ -118,7 +118,7 @@ namespace BraleNix.Panel.Connection
         /// </summary>
         private void Send(int offset, int length, byte[] data)
         {
-            PanelConnection panel = bdj();
+            PanelConnection panel = GetConnection();
             for (int done = 0; done < length; done += BlockSize)
             {
                 int count = Math.Min(BlockSize, length - done);
