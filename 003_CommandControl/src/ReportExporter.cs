@@ -101,7 +101,7 @@ internal static class ReportExporter
 		};
 
 		// The XHTML step runs after the transform and produces indented output.
-		data = new XHtmlTranslator(ConfigValues.aeh())
+		data = new XHtmlTranslator(ConfigValues.GetResourceManager())
 				.Translate(data, settings);
 
 		return data;
@@ -151,7 +151,7 @@ internal static class ReportExporter
 			IndentChars = ResourceStrings.aze(366784422)
 		};
 
-		data = new XHtmlTranslator(ConfigValues.aeh())
+		data = new XHtmlTranslator(ConfigValues.GetResourceManager())
 				.Translate(data, settings);
 
 		SaveAndOpen(data);
@@ -173,7 +173,7 @@ internal static class ReportExporter
 			IndentChars = ResourceStrings.aze(366784422)
 		};
 
-		data = new XHtmlTranslator(ConfigValues.aeh())
+		data = new XHtmlTranslator(ConfigValues.GetResourceManager())
 				.Translate(data, settings);
 
 		return data;

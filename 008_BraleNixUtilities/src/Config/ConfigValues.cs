@@ -37,7 +37,7 @@ namespace BraleNix.Config
         public static string StartBatteryTest() { return CultureResources.GetString("StartBatteryTest"); }
         public static string StatusMissingMessage() { return CultureResources.GetString("StatusMissingMessage"); }
         public static string UnIsolate() { return CultureResources.GetString("UnIsolate"); }
-        public static System.Resources.ResourceManager aeh() { return CultureResources.ResourceManager; }
+        public static System.Resources.ResourceManager GetResourceManager() { return CultureResources.ResourceManager; }
         public static string aeq() { return CultureResources.GetString("aeq"); }
         public static string agv() { return CultureResources.GetString("agv"); }
         public static string aho() { return CultureResources.GetString("aho"); }

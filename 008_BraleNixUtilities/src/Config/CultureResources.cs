@@ -15,7 +15,7 @@ namespace BraleNix.Config
             new ResourceManager("BraleNix.Config.Strings", typeof(CultureResources).Assembly);
 
         /// <summary>
-        /// The resources themselves (ConfigValues.aeh: the report exporter's XHTML translator).
+        /// The resources themselves (ConfigValues.GetResourceManager: the report exporter's XHTML translator).
         /// </summary>
         public static ResourceManager ResourceManager => resources;
 
