@@ -32,27 +32,27 @@ internal sealed class LearnCardControl : PanelControlBase, IControlLearnCard, IC
         // subscribers do not lose each other's updates.
         add
         {
-            ControlLearnCard_NewCardDelegate controlLearnCard_NewCardDelegate = newCardHandler;
-            ControlLearnCard_NewCardDelegate controlLearnCard_NewCardDelegate2;
+            ControlLearnCard_NewCardDelegate current = newCardHandler;
+            ControlLearnCard_NewCardDelegate expected;
             do
             {
-                controlLearnCard_NewCardDelegate2 = controlLearnCard_NewCardDelegate;
-                ControlLearnCard_NewCardDelegate value2 = (ControlLearnCard_NewCardDelegate)Delegate.Combine(controlLearnCard_NewCardDelegate2, value);
-                controlLearnCard_NewCardDelegate = Interlocked.CompareExchange(ref newCardHandler, value2, controlLearnCard_NewCardDelegate2);
+                expected = current;
+                ControlLearnCard_NewCardDelegate updated = (ControlLearnCard_NewCardDelegate)Delegate.Combine(expected, value);
+                current = Interlocked.CompareExchange(ref newCardHandler, updated, expected);
             }
-            while (controlLearnCard_NewCardDelegate != controlLearnCard_NewCardDelegate2);
+            while (current != expected);
         }
         remove
         {
-            ControlLearnCard_NewCardDelegate controlLearnCard_NewCardDelegate = newCardHandler;
-            ControlLearnCard_NewCardDelegate controlLearnCard_NewCardDelegate2;
+            ControlLearnCard_NewCardDelegate current = newCardHandler;
+            ControlLearnCard_NewCardDelegate expected;
             do
             {
-                controlLearnCard_NewCardDelegate2 = controlLearnCard_NewCardDelegate;
-                ControlLearnCard_NewCardDelegate value2 = (ControlLearnCard_NewCardDelegate)Delegate.Remove(controlLearnCard_NewCardDelegate2, value);
-                controlLearnCard_NewCardDelegate = Interlocked.CompareExchange(ref newCardHandler, value2, controlLearnCard_NewCardDelegate2);
+                expected = current;
+                ControlLearnCard_NewCardDelegate updated = (ControlLearnCard_NewCardDelegate)Delegate.Remove(expected, value);
+                current = Interlocked.CompareExchange(ref newCardHandler, updated, expected);
             }
-            while (controlLearnCard_NewCardDelegate != controlLearnCard_NewCardDelegate2);
+            while (current != expected);
         }
     }
 
@@ -60,27 +60,27 @@ internal sealed class LearnCardControl : PanelControlBase, IControlLearnCard, IC
     {
         add
         {
-            ControlLearnCard_LearnCardDelegate controlLearnCard_LearnCardDelegate = learnCardHandler;
-            ControlLearnCard_LearnCardDelegate controlLearnCard_LearnCardDelegate2;
+            ControlLearnCard_LearnCardDelegate current = learnCardHandler;
+            ControlLearnCard_LearnCardDelegate expected;
             do
             {
-                controlLearnCard_LearnCardDelegate2 = controlLearnCard_LearnCardDelegate;
-                ControlLearnCard_LearnCardDelegate value2 = (ControlLearnCard_LearnCardDelegate)Delegate.Combine(controlLearnCard_LearnCardDelegate2, value);
-                controlLearnCard_LearnCardDelegate = Interlocked.CompareExchange(ref learnCardHandler, value2, controlLearnCard_LearnCardDelegate2);
+                expected = current;
+                ControlLearnCard_LearnCardDelegate updated = (ControlLearnCard_LearnCardDelegate)Delegate.Combine(expected, value);
+                current = Interlocked.CompareExchange(ref learnCardHandler, updated, expected);
             }
-            while (controlLearnCard_LearnCardDelegate != controlLearnCard_LearnCardDelegate2);
+            while (current != expected);
         }
         remove
         {
-            ControlLearnCard_LearnCardDelegate controlLearnCard_LearnCardDelegate = learnCardHandler;
-            ControlLearnCard_LearnCardDelegate controlLearnCard_LearnCardDelegate2;
+            ControlLearnCard_LearnCardDelegate current = learnCardHandler;
+            ControlLearnCard_LearnCardDelegate expected;
             do
             {
-                controlLearnCard_LearnCardDelegate2 = controlLearnCard_LearnCardDelegate;
-                ControlLearnCard_LearnCardDelegate value2 = (ControlLearnCard_LearnCardDelegate)Delegate.Remove(controlLearnCard_LearnCardDelegate2, value);
-                controlLearnCard_LearnCardDelegate = Interlocked.CompareExchange(ref learnCardHandler, value2, controlLearnCard_LearnCardDelegate2);
+                expected = current;
+                ControlLearnCard_LearnCardDelegate updated = (ControlLearnCard_LearnCardDelegate)Delegate.Remove(expected, value);
+                current = Interlocked.CompareExchange(ref learnCardHandler, updated, expected);
             }
-            while (controlLearnCard_LearnCardDelegate != controlLearnCard_LearnCardDelegate2);
+            while (current != expected);
         }
     }
 
@@ -88,27 +88,27 @@ internal sealed class LearnCardControl : PanelControlBase, IControlLearnCard, IC
     {
         add
         {
-            Action<Exception> action = learnErrorHandler;
-            Action<Exception> action2;
+            Action<Exception> current = learnErrorHandler;
+            Action<Exception> expected;
             do
             {
-                action2 = action;
-                Action<Exception> value2 = (Action<Exception>)Delegate.Combine(action2, value);
-                action = Interlocked.CompareExchange(ref learnErrorHandler, value2, action2);
+                expected = current;
+                Action<Exception> updated = (Action<Exception>)Delegate.Combine(expected, value);
+                current = Interlocked.CompareExchange(ref learnErrorHandler, updated, expected);
             }
-            while (action != action2);
+            while (current != expected);
         }
         remove
         {
-            Action<Exception> action = learnErrorHandler;
-            Action<Exception> action2;
+            Action<Exception> current = learnErrorHandler;
+            Action<Exception> expected;
             do
             {
-                action2 = action;
-                Action<Exception> value2 = (Action<Exception>)Delegate.Remove(action2, value);
-                action = Interlocked.CompareExchange(ref learnErrorHandler, value2, action2);
+                expected = current;
+                Action<Exception> updated = (Action<Exception>)Delegate.Remove(expected, value);
+                current = Interlocked.CompareExchange(ref learnErrorHandler, updated, expected);
             }
-            while (action != action2);
+            while (current != expected);
         }
     }
 
