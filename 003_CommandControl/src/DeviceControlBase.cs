@@ -146,14 +146,14 @@ internal abstract partial class DeviceControlBase<ConfigurationType, CommandEnum
                 this.GetFailureLog().Write(string.Format(ResourceStrings.GetString(1698626805), ex));
             }
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
             if (this.GetFailureLog().LogOn)
             {
-                this.GetFailureLog().Write(string.Format(ResourceStrings.GetString(1698627428), ex2));
+                this.GetFailureLog().Write(string.Format(ResourceStrings.GetString(1698627428), ex));
             }
 
-            this.LogError(ex2, 0);
+            this.LogError(ex, 0);
             throw;
         }
 
@@ -385,17 +385,17 @@ internal abstract partial class DeviceControlBase<ConfigurationType, CommandEnum
         {
             this.OnConsoleHasReturnedOnline(isOnline);
         }
-        catch (Exception ex2)
+        catch (Exception ex)
         {
             if (this.GetFailureLog().LogOn)
             {
-                this.GetFailureLog().Write(string.Format(ResourceStrings.GetString(1698627099), state, ex2));
+                this.GetFailureLog().Write(string.Format(ResourceStrings.GetString(1698627099), state, ex));
             }
 
             // Only the first error is kept; a later one never overwrites it.
-            Interlocked.CompareExchange(ref this._error, ex2, null);
+            Interlocked.CompareExchange(ref this._error, ex, null);
             this.ReportViewChange(ControlViewAction.EndControl);
-            this.ReportProgress(0, ex2.Message, UdLogSeverity.Error);
+            this.ReportProgress(0, ex.Message, UdLogSeverity.Error);
         }
     }
 
