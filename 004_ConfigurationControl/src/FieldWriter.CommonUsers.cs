@@ -1,4 +1,4 @@
-// The shared-user code checks PanelRecordWriter makes before it inserts a shared user's record (to, tn), joined from EvteTix
+// The shared-user code checks PanelRecordWriter makes before it inserts a shared user's record (IsCodeAvailable, IsSecondCodeAvailable), joined from EvteTix
 // 012's EncryptedLookup (IsNumberAvailableAnyOrder, IsNumberAvailable; its SQL is hidden; CommonUserUpdate calls them by longer names) onto BraleNix's DEF_CON: a record
 // (PANEL_ID, user DEVICE_NO) holds its two codes encrypted in AREA and AREA_NO.
 using System;
@@ -26,7 +26,7 @@ internal sealed partial class FieldWriter : IDisposable
     /// <paramref name="code"/> in either code column; with duress by the last digit, the codes one away are taken by
     /// anyone. A missing code is refused for user 1 only.
     /// </summary>
-    internal bool to(string code, Duress duress, int userIndex)
+    internal bool IsCodeAvailable(string code, Duress duress, int userIndex)
     {
         if (code == null)
             return userIndex != 1;
@@ -47,11 +47,11 @@ internal sealed partial class FieldWriter : IDisposable
     }
 
     /// <summary>
-    /// As <see cref="to"/>, for the second code: the same code in the first column of another user, a code one away
+    /// As <see cref="IsCodeAvailable"/>, for the second code: the same code in the first column of another user, a code one away
     /// (duress by the last digit) in the second column of anyone, or the same code in the second column of another user
     /// refuses it.
     /// </summary>
-    internal bool tn(string code, Duress duress, int userIndex)
+    internal bool IsSecondCodeAvailable(string code, Duress duress, int userIndex)
     {
         if (code == null)
             return userIndex != 1;
@@ -71,12 +71,12 @@ internal sealed partial class FieldWriter : IDisposable
 
     internal bool CheckDifferentUserForBothIrisSamples(string code, Duress duress, int userIndex)
     {
-        return to(code, duress, userIndex);
+        return IsCodeAvailable(code, duress, userIndex);
     }
 
     internal bool CheckDifferentUserForBothFingerprintTemplates(string code, Duress duress, int userIndex)
     {
-        return tn(code, duress, userIndex);
+        return IsSecondCodeAvailable(code, duress, userIndex);
     }
 
     /// <summary>

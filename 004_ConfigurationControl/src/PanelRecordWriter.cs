@@ -62,11 +62,11 @@ internal sealed class PanelRecordWriter
 		// untouched.
 		using (FieldWriter fieldWriter = new FieldWriter(cipher, session, Enumerable.Range(panelId, 1)))
 		{
-			if (!fieldWriter.to(defName, configReader.GetDuress(), deviceNo))
+			if (!fieldWriter.IsCodeAvailable(defName, configReader.GetDuress(), deviceNo))
 			{
 				throw new Exception("定义名称重复");
 			}
-			if (!fieldWriter.tn(remark, configReader.GetDuress(), deviceNo))
+			if (!fieldWriter.IsSecondCodeAvailable(remark, configReader.GetDuress(), deviceNo))
 			{
 				throw new Exception("定义名称重复");
 			}

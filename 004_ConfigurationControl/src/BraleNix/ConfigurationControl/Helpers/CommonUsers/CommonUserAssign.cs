@@ -335,7 +335,7 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
                     var pinValue = UserDataAccessor.chh(user);
                     var secondCode = UserDataAccessor.chj(user);
                     var card = UserDataAccessor.chi(user);
-                    if (!codeChecker.to(pinValue, device.GetDuress(), userWithPin.Value) || !codeChecker.tn(secondCode, device.GetDuress(), userWithPin.Value))
+                    if (!codeChecker.IsCodeAvailable(pinValue, device.GetDuress(), userWithPin.Value) || !codeChecker.IsSecondCodeAvailable(secondCode, device.GetDuress(), userWithPin.Value))
                     {
                         throw new NotSupportedException(string.Format("The PIN of common user {0} can't be used on the panel.", userWithPin.Key));
                     }
