@@ -220,7 +220,7 @@ internal sealed class MessageBatch
                 }
                 catch (AtsFaultException fault) when (toleratedFaults.Contains(fault.Code))
                 {
-                    reply = connection.PanelDefinition(MessageDefinitions.PanelReply);
+                    reply = connection.CreateMessage(MessageDefinitions.PanelReply);
                 }
 
                 replies.Add(reply);
@@ -322,7 +322,7 @@ internal abstract class PanelControlBase : IControlGeneric, IPanelControl, IDisp
 
     protected IMessage CreateMessage(string id)
     {
-        return panel.PanelConnection.PanelDefinition(id);
+        return panel.PanelConnection.CreateMessage(id);
     }
 
     /// <summary>
@@ -331,7 +331,7 @@ internal abstract class PanelControlBase : IControlGeneric, IPanelControl, IDisp
     /// </summary>
     protected IMessage CreateMessage(string id, bool extended)
     {
-        return panel.PanelConnection.PanelDefinition(id);
+        return panel.PanelConnection.CreateMessage(id);
     }
 
     /// <summary>

@@ -152,7 +152,7 @@ internal sealed class PanelConfig
 
     internal object GetProperty(string name, Type type)
     {
-        return connection.PanelDefinition(MessageDefinitions.GetMessageDefinitions).Factory.GetProperty(name, 0, type);
+        return connection.CreateMessage(MessageDefinitions.GetMessageDefinitions).Factory.GetProperty(name, 0, type);
     }
 
     internal AtsTimeZoneInfo GetServerTimeZoneInfo() => connection.ObtainTimeZoneInfo();

@@ -23,7 +23,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
    internal PanelStatusSync(PanelConnection connection, IPanelStatusObserver observer, IDisposable connectionLogger)
       : base(connection, observer, connectionLogger)
    {
-      var numMessages = (int)connection.PanelDefinition(MessageDefinitions.GetMessageDefinitions).
+      var numMessages = (int)connection.CreateMessage(MessageDefinitions.GetMessageDefinitions).
          Factory.GetProperty(MessageDefinitions.GetMessageDefinitions_NumHardwareMessages, 0, typeof(int));
       // Slot 0 is kept so message ids index the array directly; with N hardware messages the array
       // has N+1 entries, ids 1..N landing at stuff[1]..stuff[N].
@@ -50,7 +50,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
             break;
       }
 
-      var response = this.PanelConnection.PanelDefinition(requestName);
+      var response = this.PanelConnection.CreateMessage(requestName);
       response.SetProperty(MessageDefinitions.Get_X_DeviceName_DeviceNumber, 0, 1);
       var request = this.PanelConnection.ExecuteCommand(this.PanelConnection.BeginExecuteCommand(response, null));
 
@@ -113,7 +113,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
 
       if (!deviceNames.TryGetValue(index, out var name))
       {
-         var request = this.PanelConnection.PanelDefinition(mapping.ReadMessage);
+         var request = this.PanelConnection.CreateMessage(mapping.ReadMessage);
          request.SetProperty(MessageDefinitions.Get_X_AreaNames_StartingAreaNumber, 0, index);
          var operation = this.PanelConnection.BeginExecuteCommand(request, null);
          var response = this.PanelConnection.ExecuteCommand(operation);
@@ -184,7 +184,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
       var command = new MessageBatch(this.PanelConnection, this.stuff.Length, null);
       for (int i = 0; i < this.stuff.Length; ++i)
       {
-         IMessage message = this.PanelConnection.PanelDefinition(MessageDefinitions.GetMessage);
+         IMessage message = this.PanelConnection.CreateMessage(MessageDefinitions.GetMessage);
          message.SetProperty(MessageDefinitions.GetMessage_MessageId, 0, i);
          command.Add(message);
       }
@@ -287,7 +287,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
          // Each index records the slot its request takes in the batch; -1 means that request was
          // not added this round.
          s.Device17Index = s.Batch.Count;
-         IMessage message = this.PanelConnection.PanelDefinition(messagesPerDevice[ATSDevices.HW_DS_17_OSB].RequestMessage);
+         IMessage message = this.PanelConnection.CreateMessage(messagesPerDevice[ATSDevices.HW_DS_17_OSB].RequestMessage);
          message.SetProperty(MessageDefinitions.Get_X_DeviceName_DeviceNumber, 0, 1);
          s.Batch.Add(message);
       }
@@ -295,7 +295,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
       if (this.refreshOutputStatus.GetAndSet(false))
       {
          s.Device8Index = s.Batch.Count;
-         IMessage message = this.PanelConnection.PanelDefinition(messagesPerDevice[ATSDevices.HW_DS_08_BA].RequestMessage);
+         IMessage message = this.PanelConnection.CreateMessage(messagesPerDevice[ATSDevices.HW_DS_08_BA].RequestMessage);
          message.SetProperty(MessageDefinitions.Get_X_DeviceName_DeviceNumber, 0, 1);
          s.Batch.Add(message);
       }
@@ -303,7 +303,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
       if (this.refreshDeviceStatus.GetAndSet(false))
       {
          s.Device20Index = s.Batch.Count;
-         IMessage message = this.PanelConnection.PanelDefinition(messagesPerDevice[ATSDevices.HW_DS_20_MR].RequestMessage);
+         IMessage message = this.PanelConnection.CreateMessage(messagesPerDevice[ATSDevices.HW_DS_20_MR].RequestMessage);
          message.SetProperty(MessageDefinitions.Get_X_DeviceName_DeviceNumber, 0, 1);
          s.Batch.Add(message);
       }
@@ -316,7 +316,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
             if (mapping.SubIndexMessage != null)
             {
                nameRefresh = s.Batch.Count;
-               s.Batch.Add(this.PanelConnection.PanelDefinition(mapping.SubIndexMessage));
+               s.Batch.Add(this.PanelConnection.CreateMessage(mapping.SubIndexMessage));
                if (mapping.AltRequest != null)
                {
                   // The alternate status request is added only when no status is cached yet for
@@ -329,7 +329,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
                         IMessage statusMessage;
                         try
                         {
-                           statusMessage = this.PanelConnection.PanelDefinition(mapping.AltRequest);
+                           statusMessage = this.PanelConnection.CreateMessage(mapping.AltRequest);
                         }
                         catch (ArgumentException)
                         {
@@ -461,7 +461,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
                      try
                      {
                         // add the request to the list
-                        command.Add(this.PanelConnection.PanelDefinition(mapping.AltRequest));
+                        command.Add(this.PanelConnection.CreateMessage(mapping.AltRequest));
                         // newDevices[k] must match the k-th request in the batch, since the
                         // results are read back by position; this is why only requests that were
                         // added are recorded.
@@ -545,7 +545,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
       // 10:00:00.000 and received at 10:00:00.400 gives a midpoint of 10:00:00.200, and a panel
       // time of 10:00:05.200 then gives an offset of +5 s.
       DateTime sendTime = DateTime.Now.ToUniversalTime();
-      var message = this.PanelConnection.ExecuteCommand(this.PanelConnection.BeginExecuteCommand(this.PanelConnection.PanelDefinition(MessageDefinitions.GetPanelTime), null));
+      var message = this.PanelConnection.ExecuteCommand(this.PanelConnection.BeginExecuteCommand(this.PanelConnection.CreateMessage(MessageDefinitions.GetPanelTime), null));
       TimeSpan panelTimeNowOffset;
       DateTime receiveTime = DateTime.Now.ToUniversalTime();
       DateTime transactionAverage = sendTime + TimeSpan.FromMilliseconds((receiveTime - sendTime).TotalMilliseconds / 2.0);
@@ -565,7 +565,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
 
    internal DateTime GetPanelTime()
    {
-      var message = this.PanelConnection.ExecuteCommand(this.PanelConnection.BeginExecuteCommand(this.PanelConnection.PanelDefinition(MessageDefinitions.GetPanelTime), null));
+      var message = this.PanelConnection.ExecuteCommand(this.PanelConnection.BeginExecuteCommand(this.PanelConnection.CreateMessage(MessageDefinitions.GetPanelTime), null));
       return (DateTime)message.GetProperty(MessageDefinitions.GetPanelTime_PanelTimeInUTC, 0, typeof(DateTime));
    }
 
@@ -675,7 +675,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
          if (state[idx] == false && kv.Value != null)
              continue;
 
-         var message = this.PanelConnection.PanelDefinition(mapping.RequestMessage);
+         var message = this.PanelConnection.CreateMessage(mapping.RequestMessage);
          message.SetProperty(MessageDefinitions.Get_X_DeviceName_DeviceNumber, 0, kv.Key);
          command.Add(message);
       }
@@ -763,7 +763,7 @@ internal sealed partial class PanelStatusSync : PanelStatusBase
                   continue;
                }
             }
-            var message = this.PanelConnection.PanelDefinition(mapping.RequestMessage);
+            var message = this.PanelConnection.CreateMessage(mapping.RequestMessage);
             if (mapping.SubIndexMessage != null)
                message.SetProperty(MessageDefinitions.Get_X_DeviceName_DeviceNumber, 0, index);
             serial.Add(hash, command.Count);

@@ -14,11 +14,6 @@ namespace BraleNix.Panel.Connection
         private readonly Dictionary<int, AtsDgpDevice> dgpDevices = new Dictionary<int, AtsDgpDevice>();
         private readonly Dictionary<int, AtsRasDevice> rasDevices = new Dictionary<int, AtsRasDevice>();
 
-        /// <summary>
-        /// A message of the link's driver by name.
-        /// </summary>
-        internal IMessage PanelDefinition(string id) => CreateMessage(id);
-
         internal IAsyncResult BeginExecuteCommand(IMessage message, AsyncCallback callback) => BeginSendRequest(message, callback);
 
         internal IMessage ExecuteCommand(IAsyncResult asyncResult) => EndSendRequest(asyncResult);
