@@ -31,7 +31,7 @@ internal sealed class PanelRecordWriter
 	/// </summary>
 	internal static bool TryFindRecord(DbSession session, int nPanelId, int nDeviceNo, out int nID)
 	{
-		using IDbCommand dbCommand = session.bcm();
+		using IDbCommand dbCommand = session.CreateCommand();
 		dbCommand.CommandText = "SELECT [ID] FROM [DEF_CON] WHERE [PANEL_ID]=@PANEL_ID AND [DEVICE_NO]=@DEVICE_NO;";
 		dbCommand.AddParameter("@PANEL_ID", DbType.Int32).Value = nPanelId;
 		dbCommand.AddParameter("@DEVICE_NO", DbType.Int32).Value = nDeviceNo;
@@ -62,11 +62,11 @@ internal sealed class PanelRecordWriter
 		// untouched.
 		using (FieldWriter fieldWriter = new FieldWriter(cipher, session, Enumerable.Range(panelId, 1)))
 		{
-			if (!fieldWriter.to(defName, configReader.GetDuress(), deviceNo))
+			if (!fieldWriter.IsCodeAvailable(defName, configReader.GetDuress(), deviceNo))
 			{
 				throw new Exception("定义名称重复");
 			}
-			if (!fieldWriter.tn(remark, configReader.GetDuress(), deviceNo))
+			if (!fieldWriter.IsSecondCodeAvailable(remark, configReader.GetDuress(), deviceNo))
 			{
 				throw new Exception("定义名称重复");
 			}
@@ -76,12 +76,12 @@ internal sealed class PanelRecordWriter
 		if (!string.IsNullOrEmpty(s))
 		{
 			using SlotChecker slotChecker = new SlotChecker(session, Enumerable.Range(panelId, 1));
-			if (slotChecker.bch(s, deviceNo))
+			if (slotChecker.IsUsedByOtherUser(s, deviceNo))
 			{
 				throw new Exception("经度重复");
 			}
 		}
-		using IDbCommand dbCommand = session.bcm();
+		using IDbCommand dbCommand = session.CreateCommand();
 		// Each null accessor result becomes DBNull so the column stores NULL rather than failing.
 		// The sizes passed to AddParameter bound each string parameter.
 		dbCommand.Parameters.Clear();

@@ -17,7 +17,7 @@ internal sealed class PanelDataSync : DeviceSessionBase
 	{
 	}
 
-	internal override int __ncea24dcd0cbb6741fba52326()
+	internal override int GetDgpType()
 	{
 		return 4;
 	}
@@ -28,14 +28,14 @@ internal sealed class PanelDataSync : DeviceSessionBase
 	/// </summary>
 	private void DeleteExisting()
 	{
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
 			dbCommand.CommandText = StringTable.aeq(-305099626);
 			IDbDataParameter dbDataParameter = dbCommand.CreateParameter();
 			dbDataParameter.ParameterName = StringTable.aeq(-305082461);
 			dbDataParameter.DbType = DbType.Int32;
 			dbCommand.Parameters.Add(dbDataParameter);
-			dbDataParameter.Value = this.aiy();
+			dbDataParameter.Value = this.GetPanelId();
 			dbCommand.ExecuteNonQuery();
 		}
 	}
@@ -54,12 +54,12 @@ internal sealed class PanelDataSync : DeviceSessionBase
 
 	private void SaveSettings()
 	{
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
 			dbCommand.CommandText = StringTable.aeq(-305099928);
-			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305101478));
-			IMessage message = base.aiw(imessage);
-			this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
+			IMessage imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305101478));
+			IMessage message = base.SendToDevice(imessage);
+			this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.GetPanelId());
 			this.AddIntParameter(dbCommand, StringTable.aeq(-305095700), (int)message.GetProperty(StringTable.aeq(-305101441), 0, typeof(int)));
 			// Passes false through an Int32 parameter. Its conversion to a number is left to the
 			// provider.
@@ -125,28 +125,28 @@ internal sealed class PanelDataSync : DeviceSessionBase
 
 	private void SaveGroups()
 	{
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
 			dbCommand.CommandText = StringTable.aeq(-305102461);
-			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305102239));
-			IMessage message = base.aiw(imessage);
+			IMessage imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305102239));
+			IMessage message = base.SendToDevice(imessage);
 			// Parameters are cleared on every pass, whether or not the group was present, so each
 			// insert binds exactly one set of parameters.
-			for (int num = 1; num <= 32; num++)
+			for (int group = 1; group <= 32; group++)
 			{
-				int? num2 = (int?)message.GetProperty(StringTable.aeq(-305071101), num, typeof(int));
+				int? groupValue = (int?)message.GetProperty(StringTable.aeq(-305071101), group, typeof(int));
 				// A group whose value is null is skipped and gets no row. Its range flags are then
 				// rebuilt as absent on load.
-				if (num2 != null)
+				if (groupValue != null)
 				{
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), num);
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), num2.GetValueOrDefault());
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305070874), (int)message.GetProperty(StringTable.aeq(-305084685), num, typeof(int)));
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305098952), (int)message.GetProperty(StringTable.aeq(-305098855), num, typeof(int)));
-					this.AddBoolParameter(dbCommand, StringTable.aeq(-305098937), (bool)message.GetProperty(StringTable.aeq(-305099653), num, typeof(bool)));
-					this.AddBoolParameter(dbCommand, StringTable.aeq(-305098920), (bool)message.GetProperty(StringTable.aeq(-305099639), num, typeof(bool)));
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305098904), (int)message.GetProperty(StringTable.aeq(-305098841), num, typeof(int)));
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.GetPanelId());
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), group);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), groupValue.GetValueOrDefault());
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305070874), (int)message.GetProperty(StringTable.aeq(-305084685), group, typeof(int)));
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098952), (int)message.GetProperty(StringTable.aeq(-305098855), group, typeof(int)));
+					this.AddBoolParameter(dbCommand, StringTable.aeq(-305098937), (bool)message.GetProperty(StringTable.aeq(-305099653), group, typeof(bool)));
+					this.AddBoolParameter(dbCommand, StringTable.aeq(-305098920), (bool)message.GetProperty(StringTable.aeq(-305099639), group, typeof(bool)));
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098904), (int)message.GetProperty(StringTable.aeq(-305098841), group, typeof(int)));
 					dbCommand.ExecuteNonQuery();
 				}
 				dbCommand.Parameters.Clear();
@@ -156,30 +156,30 @@ internal sealed class PanelDataSync : DeviceSessionBase
 
 	private void SaveEntries()
 	{
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
 			dbCommand.CommandText = StringTable.aeq(-305102203);
-			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305101972));
-			IMessage message = base.aiw(imessage);
-			for (int num = 1; num <= 16; num++)
+			IMessage imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305101972));
+			IMessage message = base.SendToDevice(imessage);
+			for (int entry = 1; entry <= 16; entry++)
 			{
-				int? num2 = (int?)message.GetProperty(StringTable.aeq(-305071101), num, typeof(int));
+				int? entryValue = (int?)message.GetProperty(StringTable.aeq(-305071101), entry, typeof(int));
 				// Only entries with a positive value are saved, so a value of zero or less is not
 				// stored and reads back as missing.
-				if (num2.GetValueOrDefault() > 0 & num2 != null)
+				if (entryValue.GetValueOrDefault() > 0 & entryValue != null)
 				{
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.aiy());
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), num);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305082461), this.GetPanelId());
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305070739), entry);
 					// Entry rows reuse the group insert columns. The fields entries do not carry
 					// are filled with the fixed values 1 and 0.
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305070874), 1);
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), num2.Value);
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305098974), entryValue.Value);
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305101965), 0);
 					// Passes the integer 0 through a Boolean parameter.
 					this.AddBoolParameter(dbCommand, StringTable.aeq(-305101948), 0);
 					this.AddBoolParameter(dbCommand, StringTable.aeq(-305101927), 0);
 					this.AddIntParameter(dbCommand, StringTable.aeq(-305101909), 0);
-					this.AddIntParameter(dbCommand, StringTable.aeq(-305101891), (int)message.GetProperty(StringTable.aeq(-305101877), num, typeof(int)));
+					this.AddIntParameter(dbCommand, StringTable.aeq(-305101891), (int)message.GetProperty(StringTable.aeq(-305101877), entry, typeof(int)));
 					dbCommand.ExecuteNonQuery();
 					dbCommand.Parameters.Clear();
 				}
@@ -196,13 +196,13 @@ internal sealed class PanelDataSync : DeviceSessionBase
 
 	private void LoadSettings()
 	{
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
 			// The panel id is formatted into the SQL text rather than bound as a parameter. The
 			// same holds for the other load queries.
-			dbCommand.CommandText = string.Format(StringTable.aeq(-305101888), this.aiy());
+			dbCommand.CommandText = string.Format(StringTable.aeq(-305101888), this.GetPanelId());
 			dbCommand.Prepare();
-			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305087229));
+			IMessage imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305087229));
 			using (IDataReader dataReader = dbCommand.ExecuteReader())
 			{
 				// If the panel has no settings row there is nothing to load.
@@ -244,20 +244,20 @@ internal sealed class PanelDataSync : DeviceSessionBase
 				imessage.SetProperty(StringTable.aeq(-305102576), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086730))));
 				imessage.SetProperty(StringTable.aeq(-305102524), 0, dataReader.GetInt32(dataReader.GetOrdinal(StringTable.aeq(-305086717))));
 			}
-			// The filled message is handed to aiw to be applied. Its return value is ignored here,
+			// The filled message is handed to SendToDevice to be applied. Its return value is ignored here,
 			// unlike in the save methods.
-			base.aiw(imessage);
+			base.SendToDevice(imessage);
 		}
 	}
 
 	private void LoadGroups()
 	{
 		IMessage imessage;
-		int num;
-		using (IDbCommand dbCommand = base.aiz().CreateCommand())
+		int group;
+		using (IDbCommand dbCommand = base.GetConnection().CreateCommand())
 		{
-			dbCommand.CommandText = string.Format(StringTable.aeq(-305086675), this.aiy());
-			imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305086541));
+			dbCommand.CommandText = string.Format(StringTable.aeq(-305086675), this.GetPanelId());
+			imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305086541));
 			// Sized to the 32 groups that SaveGroups and MarkRanges iterate. A row whose group
 			// number falls outside that count depends on how SetProperty treats the index.
 			imessage.Count = 32;
@@ -274,22 +274,22 @@ internal sealed class PanelDataSync : DeviceSessionBase
 				int ordinal5 = dataReader.GetOrdinal(StringTable.aeq(-305100129));
 				while (dataReader.Read())
 				{
-					num = dataReader.GetInt32(ordinal);
-					imessage.SetProperty(StringTable.aeq(-305071101), num, dataReader.GetInt32(ordinal2));
-					imessage.SetProperty(StringTable.aeq(-305084685), num, dataReader.GetInt32(ordinal3));
-					imessage.SetProperty(StringTable.aeq(-305098855), num, dataReader.GetInt32(ordinal4));
+					group = dataReader.GetInt32(ordinal);
+					imessage.SetProperty(StringTable.aeq(-305071101), group, dataReader.GetInt32(ordinal2));
+					imessage.SetProperty(StringTable.aeq(-305084685), group, dataReader.GetInt32(ordinal3));
+					imessage.SetProperty(StringTable.aeq(-305098855), group, dataReader.GetInt32(ordinal4));
 					// Both range flags are cleared here and recomputed by MarkRanges, so whatever
 					// flags were stored in the database are never used on load.
-					imessage.SetProperty(StringTable.aeq(-305099653), num, false);
-					imessage.SetProperty(StringTable.aeq(-305099639), num, false);
-					imessage.SetProperty(StringTable.aeq(-305098841), num, dataReader.GetInt32(ordinal5));
+					imessage.SetProperty(StringTable.aeq(-305099653), group, false);
+					imessage.SetProperty(StringTable.aeq(-305099639), group, false);
+					imessage.SetProperty(StringTable.aeq(-305098841), group, dataReader.GetInt32(ordinal5));
 				}
 			}
 			// Must run after all rows are read, because a run can only be found once every group's
 			// values are present in the message.
 			this.MarkRanges(imessage);
 		}
-		base.aiw(imessage);
+		base.SendToDevice(imessage);
 	}
 
 	/// <summary>
@@ -300,43 +300,43 @@ internal sealed class PanelDataSync : DeviceSessionBase
 	/// </summary>
 	private void MarkRanges(IMessage message)
 	{
-		int num = -1;
-		int num2 = -1;
-		bool flag = false;
-		for (int num3 = 1; num3 <= 32; num3++)
+		int previousSecond = -1;
+		int previousFirst = -1;
+		bool startMarked = false;
+		for (int group = 1; group <= 32; group++)
 		{
-			int? num4 = (int?)message.GetProperty(StringTable.aeq(-305071101), num3, typeof(int));
+			int? firstValue = (int?)message.GetProperty(StringTable.aeq(-305071101), group, typeof(int));
 			// A group with no value breaks any run, so the next present group starts fresh even if
 			// it matches the one before the gap.
-			if (num4 == null)
+			if (firstValue == null)
 			{
-				num = -1;
-				num2 = -1;
-				flag = false;
+				previousSecond = -1;
+				previousFirst = -1;
+				startMarked = false;
 			}
 			else
 			{
-				int num5 = (int)message.GetProperty(StringTable.aeq(-305084685), num3, typeof(int));
-				int? num6 = num4;
+				int secondValue = (int)message.GetProperty(StringTable.aeq(-305084685), group, typeof(int));
+				int? first = firstValue;
 				// Either value differing from the previous present group starts a new candidate
-				// run. The nullable comparison is false when num4 is null, but that case is
+				// run. The nullable comparison is false when firstValue is null, but that case is
 				// already handled above.
-				if (!(num2 == num6.GetValueOrDefault() & num6 != null) || num != num5)
+				if (!(previousFirst == first.GetValueOrDefault() & first != null) || previousSecond != secondValue)
 				{
-					num = num5;
-					num2 = num4.Value;
-					flag = false;
+					previousSecond = secondValue;
+					previousFirst = firstValue.Value;
+					startMarked = false;
 				}
 				else
 				{
 					// The start flag is written only once per run, on the group before the first
-					// match, which is num3 - 1 and so never below 1.
-					if (!flag)
+					// match, which is group - 1 and so never below 1.
+					if (!startMarked)
 					{
-						message.SetProperty(StringTable.aeq(-305099653), num3 - 1, true);
-						flag = true;
+						message.SetProperty(StringTable.aeq(-305099653), group - 1, true);
+						startMarked = true;
 					}
-					message.SetProperty(StringTable.aeq(-305099639), num3, true);
+					message.SetProperty(StringTable.aeq(-305099639), group, true);
 				}
 			}
 		}
@@ -346,11 +346,11 @@ internal sealed class PanelDataSync : DeviceSessionBase
 	{
 		// The command is disposed in the finally block rather than a using block, and it is
 		// released the same way on an error.
-		IDbCommand dbCommand = base.aiz().CreateCommand();
+		IDbCommand dbCommand = base.GetConnection().CreateCommand();
 		try
 		{
-			dbCommand.CommandText = string.Format(StringTable.aeq(-305086506), this.aiy());
-			IMessage imessage = DeviceSessionBase.aix().CreateMessage(StringTable.aeq(-305088443));
+			dbCommand.CommandText = string.Format(StringTable.aeq(-305086506), this.GetPanelId());
+			IMessage imessage = DeviceSessionBase.CreateMessageFactory().CreateMessage(StringTable.aeq(-305088443));
 			// Sized to the 16 entries that SaveEntries iterates.
 			imessage.Count = 16;
 			using (IDataReader dataReader = dbCommand.ExecuteReader())
@@ -360,14 +360,14 @@ internal sealed class PanelDataSync : DeviceSessionBase
 				int ordinal3 = dataReader.GetOrdinal(StringTable.aeq(-305097923));
 				while (dataReader.Read())
 				{
-					int num = dataReader.GetInt32(ordinal);
-					imessage.SetProperty(StringTable.aeq(-305071101), num, dataReader.GetInt32(ordinal2));
+					int entry = dataReader.GetInt32(ordinal);
+					imessage.SetProperty(StringTable.aeq(-305071101), entry, dataReader.GetInt32(ordinal2));
 					// Read as a 64-bit value, while SaveEntries writes the matching property
 					// through an Int32 parameter.
-					imessage.SetProperty(StringTable.aeq(-305101877), num, dataReader.GetInt64(ordinal3));
+					imessage.SetProperty(StringTable.aeq(-305101877), entry, dataReader.GetInt64(ordinal3));
 				}
 			}
-			base.aiw(imessage);
+			base.SendToDevice(imessage);
 		}
 		finally
 		{

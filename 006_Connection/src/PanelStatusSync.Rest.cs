@@ -14,8 +14,6 @@ internal sealed partial class PanelStatusSync
     /// <summary>
     /// The connection the session runs on (the names its controls and reports call it by).
     /// </summary>
-    internal PanelConnection adz() => this.PanelConnection;
-
     internal PanelConnection GetEnvironment() => this.PanelConnection;
 
     /// <summary>
@@ -154,7 +152,7 @@ internal sealed class PanelConfig
 
     internal object GetProperty(string name, Type type)
     {
-        return connection.PanelDefinition(MessageDefinitions.GetMessageDefinitions).Factory.GetProperty(name, 0, type);
+        return connection.CreateMessage(MessageDefinitions.GetMessageDefinitions).Factory.GetProperty(name, 0, type);
     }
 
     internal AtsTimeZoneInfo GetServerTimeZoneInfo() => connection.ObtainTimeZoneInfo();

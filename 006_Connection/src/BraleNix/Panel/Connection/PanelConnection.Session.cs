@@ -14,20 +14,9 @@ namespace BraleNix.Panel.Connection
         private readonly Dictionary<int, AtsDgpDevice> dgpDevices = new Dictionary<int, AtsDgpDevice>();
         private readonly Dictionary<int, AtsRasDevice> rasDevices = new Dictionary<int, AtsRasDevice>();
 
-        /// <summary>
-        /// A message of the link's driver by name.
-        /// </summary>
-        internal IMessage PanelDefinition(string id) => CreateMessage(id);
-
-        internal IMessage bwp(string id) => CreateMessage(id);
-
         internal IAsyncResult BeginExecuteCommand(IMessage message, AsyncCallback callback) => BeginSendRequest(message, callback);
 
         internal IMessage ExecuteCommand(IAsyncResult asyncResult) => EndSendRequest(asyncResult);
-
-        internal IAsyncResult bwj(IMessage message, AsyncCallback callback) => BeginSendRequest(message, callback);
-
-        internal IMessage bwj(IAsyncResult asyncResult) => EndSendRequest(asyncResult);
 
         internal IAsyncResult BeginSend(IMessage message, AsyncCallback callback) => BeginSendRequest(message, callback);
 
@@ -84,8 +73,6 @@ namespace BraleNix.Panel.Connection
                 return device;
             }
         }
-
-        internal AtsDgpDevice bwk(int address) => AcquireDgpDevice(address);
 
         internal AtsRasDevice AcquireRasDevice(int address)
         {
