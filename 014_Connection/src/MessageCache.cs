@@ -145,7 +145,7 @@ internal sealed class MessageCache
         for (c = q; c >= 0; c--)
         {
             IMessage m;
-            if (messages.TryGetValue(MessageKeyCache.FormatFunctionKey(c), out m))
+            if (messages.TryGetValue(MessageKeyCache.FunctionKey(c), out m))
             {
                 int i = (int)m.GetProperty("FunctionQ", 0, typeof(int));
                 int n = i + m.Count - 1;

@@ -57,11 +57,11 @@ internal sealed class MessageCache
                     MessageKeyCache keys = panel.GetResponseHandler();
                     var id = m.Info.Id;
 
-                    // After a message that names a follow-up id, later parts that keys.IsReplyTo accepts
+                    // After a message that names a follow-up id, later parts that keys.IsFollowUp accepts
                     // are stored under that id until one does not match.
                     if (lastId != null)
                     {
-                        if (keys.IsReplyTo(lastId, m))
+                        if (keys.IsFollowUp(lastId, m))
                         {
                             id = lastId;
                         }

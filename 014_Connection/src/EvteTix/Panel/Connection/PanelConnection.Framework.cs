@@ -115,14 +115,14 @@ namespace EvteTix.Panel.Connection
         // The keys MessageCache (014) files replies under, written from its calls: a message is kept
         // under its function number ("FunctionQ"), one without it under the empty key; a request with
         // registered replies is followed by them.
-        internal static string FormatFunctionKey(int functionQ)
+        internal static string FunctionKey(int functionQ)
         {
             return functionQ.ToString(CultureInfo.InvariantCulture);
         }
 
         internal string GetFunctionKey(IMessage message)
         {
-            return message.GetPropertyStatus("FunctionQ", 0) == PropertyStatus.Ok ? FormatFunctionKey((int)message.GetProperty("FunctionQ", 0, typeof(int))) : string.Empty;
+            return message.GetPropertyStatus("FunctionQ", 0) == PropertyStatus.Ok ? FunctionKey((int)message.GetProperty("FunctionQ", 0, typeof(int))) : string.Empty;
         }
 
         internal string GetFollowUpId(IMessage message)

@@ -130,7 +130,7 @@ namespace IXRIREL.Panel.Connection
             return replies.ContainsKey(message.Info.Id) ? message.Info.Id : null;
         }
 
-        internal bool IsReplyTo(string requestId, IMessage message)
+        internal bool IsFollowUp(string requestId, IMessage message)
         {
             string[] keys;
 
