@@ -1,4 +1,4 @@
-// Joined from EvteTix 012 (CalendarEventService.cs; SpecialDayCalendarRepository from its ExternalCalendar.cs) into the
+// Joined from EvteTix 012 (CalendarEventService.cs; SpecialDayCalendarRepository from its ValidityPeriod.cs) into the
 // BraleNix family: the calendar editor's events for one panel (ContextMenuActions.ShowExternalCalendarEditor). The
 // schedules are ScheduleStore's over ScheduleInfoBuilder; the special-day calendars are the panel's named special days
 // (SCHE_SPECIALDAYS) with their days in CalendarDataAccess (SCHE_CALENDAR); the changed records are BraleNix's

@@ -1,4 +1,4 @@
-// Joined from EvteTix 012 (AccessState.cs, DisplayDayMonthConverter.cs's ConfigItemBase, RecurrenceSettings.cs,
+// Joined from EvteTix 012 (AccessState.cs, DialogValueEditor.cs's ConfigItemBase, RecurrenceSettings.cs,
 // TextRecordPair.cs) into the BraleNix family: the results of ScheduleSlotUpdater's checks; the owner is BraleNix's
 // period record (AdditionalRecord, 012's ValidityPeriod).
 using System;

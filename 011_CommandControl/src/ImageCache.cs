@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using EvteTix.Utilities.common;
 
-// Joined from IXRIREL 044 (ImageCache.cs, from its Imagify.cs) with PirCamDlg, which keeps its
+// Joined from IXRIREL 044 (ImageCache.cs, from its PictureDownload.cs) with PirCamDlg, which keeps its
 // pictures in it.
 internal sealed class ImageCache
 {

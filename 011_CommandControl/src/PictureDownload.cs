@@ -1,4 +1,4 @@
-// Joined from IXRIREL 044 (Imagify.cs) with PirCamController: a picture taken and downloaded, on 011's
+// Joined from IXRIREL 044 (PictureDownload.cs) with PirCamController: a picture taken and downloaded, on 011's
 // SessionOperationBase (044's CameraOperation), its steps under the names 011's lifecycle gives them.
 using System;
 using System.Collections.Generic;

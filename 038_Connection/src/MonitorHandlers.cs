@@ -1,4 +1,4 @@
-// Joined from EvteTix 014 (PanelConnection.cs, the root copy's MonitorPanelControl, left out there) into
+// Joined from EvteTix 014 (LearnCardControl.cs, the root copy of PanelConnection, whose MonitorPanelControl is left out there) into
 // ZENBEZA under the name ControlResolver gives it: the monitor's commands go through the connection
 // the control cache runs on. EvteTix names the commands by its PropertyIds constants, which no part
 // holds: they are named here in the family's "$." form (a real panel may differ); a reply is

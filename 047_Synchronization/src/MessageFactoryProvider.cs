@@ -1,4 +1,4 @@
-// Joined from EvteTix 014 (PatientIdDownloadRequest.cs: its MessageFactoryProvider, the class the connection calls) into the
+// Joined from EvteTix 014 (ProgressReporter.cs: its MessageFactoryProvider, the class the connection calls) into the
 // IXRIREL family. The family's driver file is named after EvteTix's (EvteTix\EvteTix.Panel.Connection.dll): IXRIREL's code names none.
 using System;
 

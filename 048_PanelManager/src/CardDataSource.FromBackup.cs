@@ -1,4 +1,4 @@
-// Joined from the EvteTix panel manager (015 CardDataSource.2.cs) into the IXRIREL family.
+// Joined from the EvteTix panel manager (015 CardDataSource.FromBackup.cs) into the IXRIREL family.
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.XPath;

@@ -6,7 +6,7 @@ using ZalvaRel.Extensions;
 
 /// <summary>
 /// A stored schedule's period (id, index, name, start and end), joined from EvteTix's ValidityPeriod
-/// (012 ExternalCalendar.cs). ZENBEZA keeps its schedules in {ModelName}_Schedules (ScheduleRepository2),
+/// (012 ValidityPeriod.cs). ZENBEZA keeps its schedules in {ModelName}_Schedules (ScheduleRepository2),
 /// so the loaders read that table: its id is what DoorScheduleMatrix compares with a door-group row's
 /// ScheduleId.
 /// </summary>
@@ -131,7 +131,7 @@ internal sealed class AccessRecord
 
     /// <summary>
     /// Whether the two stored schedules share a day, ends included; an unsaved one (id 0 or below) or none never
-    /// overlaps. Joined from EvteTix's ValidityPeriod.Overlaps (012 ExternalCalendar.cs).
+    /// overlaps. Joined from EvteTix's ValidityPeriod.Overlaps (012 ValidityPeriod.cs).
     /// </summary>
     internal bool Overlaps(AccessRecord dst)
     {

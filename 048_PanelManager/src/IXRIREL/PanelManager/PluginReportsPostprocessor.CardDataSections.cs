@@ -1,4 +1,4 @@
-// Joined from the EvteTix panel manager (015 PluginReportsPostprocessor.2.cs) into the IXRIREL family.
+// Joined from the EvteTix panel manager (015 PluginReportsPostprocessor.CardDataSections.cs) into the IXRIREL family.
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,4 @@
-// Joined from EvteTix 012 (cs.cs, SettingsLayout): a field layout of DGPSensor_PID's device types.
+// Joined from EvteTix 012 (QueryParameters.cs, SettingsLayout): a field layout of DGPSensor_PID's device types.
 using System.Data;
 using System.Windows.Forms;
 using BraleNix.Utilities;

@@ -1,4 +1,4 @@
-// Joined from EvteTix 012_ConfigurationControl/src/ExternalCalendar.cs (ValidityPeriod) under BraleNix's member names: the
+// Joined from EvteTix 012_ConfigurationControl/src/ValidityPeriod.cs (ValidityPeriod) under BraleNix's member names: the
 // records PeriodSelectDialog offers and DevicePairEditor/DeviceDataEditor store (id, ordinal, name, first and last day);
 // Load(log, command, id) after its LoadById, for FunctionDisplayEditor, on the PERIODS table DeviceQueryIterator reads.
 using System;

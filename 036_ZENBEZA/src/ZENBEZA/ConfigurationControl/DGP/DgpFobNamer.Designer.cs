@@ -1,4 +1,4 @@
-// Joined from EvteTix 012 (DeviceKeyDialogLocal.Designer.cs) with DgpFobNamer: its layout.
+// Joined from EvteTix 012 (DeviceKeyDialog.Designer.cs) with DgpFobNamer: its layout.
 using System;
 using System.ComponentModel;
 using System.Drawing;

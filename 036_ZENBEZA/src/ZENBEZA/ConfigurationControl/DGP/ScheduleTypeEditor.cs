@@ -1,4 +1,4 @@
-// Joined from EvteTix 012 (DisplayDayMonthConverter.cs, DialogValueEditor) into ZENBEZA as ScheduleTypeEditor, the lights
+// Joined from EvteTix 012 (DialogValueEditor.cs, DialogValueEditor) into ZENBEZA as ScheduleTypeEditor, the lights
 // page's fob grid editor that DgpPropertyGridController names: it opens DgpFobNamer (012's DeviceKeyDialog).
 using System;
 using System.ComponentModel;

@@ -1,4 +1,4 @@
-// Joined from EvteTix 014 (PatientIdDownloadRequest.cs: its MessageFactoryProvider, as joined into IXRIREL 047)
+// Joined from EvteTix 014 (ProgressReporter.cs: its MessageFactoryProvider, as joined into IXRIREL 047)
 // in the form ZENBEZA's IMessageFactoryProvider asks for (RegisterPanelConnection's first service): the
 // message, notify and status factories of the family's message driver. ZENBEZA's code names no driver
 // file, so its name is patterned on EvteTix's (EvteTix\EvteTix.Panel.Connection.dll); no protocol type is
