@@ -102,7 +102,7 @@ namespace Tests.EvteTix
             Assert.Equal(12, schedule.GetTimeFrameById(2).StartTime);
         }
 
-        // Issue 60: faults of 012's mended files that a run shows.
+        // Faults of 012's files that a run shows.
 
         private sealed class Database : UdPluginApi.Framework.IUdDbConnectionFactory
         {

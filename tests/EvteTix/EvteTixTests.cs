@@ -73,7 +73,7 @@ namespace Tests.EvteTix
 
         /// <summary>
         /// A type 5 card (a fixed 40-bit number) in PS text: its leading "05" group and each byte are separated by
-        /// dots, most significant byte first (issue 60: the first byte was joined to "05").
+        /// dots, most significant byte first (the first byte was once joined to "05").
         /// </summary>
         [Fact]
         public void Type5CardPsTextSeparatesEveryGroup()

@@ -156,8 +156,8 @@ namespace Tests.Sytelor
 
         /// <summary>
         /// The event log view's HTML report (LogHtmlReport, as the view's report button runs it on the grid's rows)
-        /// writes a well-formed page with each row's cells (issue 60: its header cell once opened a stream at an
-        /// empty path).
+        /// writes a well-formed page with each row's cells (its header cell once opened a stream at an empty
+        /// path).
         /// </summary>
         [Fact]
         public void EventLogHtmlReportWritesTheRows()
