@@ -8,8 +8,8 @@ using UdPluginApi.Framework;
 using UdPluginApi.Utilities;
 
 namespace GUIClient {
-    // The timer services of the main window, as PanelExplorer.9.cs (an older variant, left out of
-    // the build) has them.
+    // The timer services of the main window, as PanelExplorer.MagicMessageVariant.cs (an older variant,
+    // left out of the build) has them.
     partial class PanelExplorer {
         #region Timer services
         /// <summary>
