@@ -100,7 +100,7 @@ internal enum FrameCodec
 /// </summary>
 internal static class FrameFactory
 {
-    // The header tags the header-tag builder (TagData.MessageBuilder.cs) packs requests behind. Data the tree
+    // The header tags the header-tag builder (MessageBuilder.cs) packs requests behind. Data the tree
     // lacks, in its plainest form: a tag id and a sub-code (its validators show resource tags as 0xC0 and
     // transaction tags as 0xA0).
     internal static readonly byte[] RESOURCE_AVAILABLE = { 0xC0, 0x00 };

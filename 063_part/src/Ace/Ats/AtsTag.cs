@@ -1,5 +1,5 @@
 // AtsTag, the names of the message-driver attributes the link reads, which no part declares: written from
-// TagData.MessageBuilder.cs, its one caller.
+// MessageBuilder.cs, its one caller.
 namespace Ace.Ats
 {
     /// <summary>

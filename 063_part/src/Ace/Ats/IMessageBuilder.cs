@@ -1,5 +1,5 @@
 // IMessageBuilder, which no part declares: written from its callers (the families' log uploads pack copies of
-// a request into one message) and its implementation, the header-tag builder of TagData.MessageBuilder.cs,
+// a request into one message) and its implementation, the header-tag builder of MessageBuilder.cs,
 // which AdvancedControlPanel.CreateMessageBuilder creates.
 namespace Ace.Ats
 {

@@ -71,7 +71,7 @@ namespace Ace.Ats
 
         /// <summary>
         /// A builder packing messages of the factory into one message behind a header tag
-        /// (TagData.MessageBuilder.cs): id names the message whose tag data is the header.
+        /// (MessageBuilder.cs): id names the message whose tag data is the header.
         /// </summary>
         public static IMessageBuilder CreateMessageBuilder(IMessageFactory factory, string id)
         {
