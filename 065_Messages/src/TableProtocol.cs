@@ -6,7 +6,7 @@ using System.IO;
 
 using Ace;
 
-// The message side of the table-protocol driver (TableProtocolDriver, metadata.ace.gpg.cs), which no part
+// The message side of the table-protocol driver (TableProtocolDriver, TableProtocolDriver.cs), which no part
 // holds: written from its callers (MessageObject, ArrayPropertyAccessor, KeyedNode, IndexTable, ItemTable,
 // FieldDescriptor2, ChainWalker, FieldDecoder, MessageDriverLoader), after the primary driver's MessageFactory,
 // MessageAdapter and MessageInfoCollection. No driver file of this format is in the tree (tests write one).
