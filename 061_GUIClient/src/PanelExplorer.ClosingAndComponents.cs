@@ -203,7 +203,6 @@ namespace GUIClient
 
                 // NOTE: Stop Winch and NetMaster only if UDE - GUI is started as standAlone exe
                 //       If it is MOS, only commServiceFactory needs to be stopped
-                //       Sef For incedents: #4494 #4287 and #4265             
                 if (environmentInfo.IsStandalone)
                 {
                     Task<bool> noClientsTask = PanelExplorer_NoClientsConnectedToService();

@@ -336,14 +336,14 @@ namespace GUIClient
                 try
                 {
                     PluginData plugin = plugins.GetPlugin( deviceInfo.PluginType );
-                    IUdConfigurationParameters configurationParameters = authorizationHelper.Read( deviceIdentifier );               //ISSUE123 - device specific properties could be altered by the import
+                    IUdConfigurationParameters configurationParameters = authorizationHelper.Read( deviceIdentifier );               // device specific properties could be altered by the import
 
                     // Ask user what to do, when there is an ID conflict of assigning device
                     if ( deviceInfo.PanelCodeStatus == UdAccVerificationStatus.ResolveConflicts )
                     {
                         // A null account code becomes an empty string before it is handed to the
                         // conflict dialog.
-                        string singleAccCode = string.IsNullOrEmpty( configurationParameters.AccountCode ) ? "" : configurationParameters.AccountCode;     //ISSUE151
+                        string singleAccCode = string.IsNullOrEmpty( configurationParameters.AccountCode ) ? "" : configurationParameters.AccountCode;
 
                         using ( ConflictedDevices conflictedDevicesDlg = new ConflictedDevices( plugins, deviceInfo, singleAccCode ) )
                         {
@@ -352,7 +352,7 @@ namespace GUIClient
                                 case DialogResult.OK:
                                     // Trim removes leading and trailing whitespace from the code
                                     // the dialog builds. For example, " 1234 " is sent as "1234".
-                                    configurationParameters.AccountCode = conflictedDevicesDlg.BuildAccCode().Trim();               //ISSUE54, 56
+                                    configurationParameters.AccountCode = conflictedDevicesDlg.BuildAccCode().Trim();
 
                                     IUdActivator activator = plugin.Resolve<IUdActivator>();
                                     // Configure is run again so the parameters are rebuilt around
@@ -373,9 +373,9 @@ namespace GUIClient
                     {
                         // When there is no conflict, the account code from the device info
                         // replaces the stored one.
-                        configurationParameters.AccountCode = deviceInfo.CustomIdentifier;                                          //ISSUE211 - it somehow got overwritten by an empty structure                            
+                        configurationParameters.AccountCode = deviceInfo.CustomIdentifier;                                          // it somehow got overwritten by an empty structure                            
 
-                        configurationParameters = plugin.Resolve<IUdActivator>().Configure( configurationParameters );              //ISSUE123 same as above
+                        configurationParameters = plugin.Resolve<IUdActivator>().Configure( configurationParameters );              // same as above
                     }
 
                     ContractCM.ICommunicationService communicationService = serviceManager.GetCommunicationServiceById( deviceInfo.ServiceIdentifier );
@@ -413,7 +413,7 @@ namespace GUIClient
                         // For both an id mismatch and an interfered conflict, the connected entry
                         // is removed by system identifier.
                         case ContractCM.ImportDeviceStatus.EncKeyMayBeWrong:
-                            RemoveConnectedDevice( deviceInfo.DeviceSystemIdentifier );      //ISSUE165
+                            RemoveConnectedDevice( deviceInfo.DeviceSystemIdentifier );
                             break;
 
                         // All remaining cases uses selected code structure, no need to change               
@@ -529,15 +529,15 @@ namespace GUIClient
                     {
                         // Marks the old connected entry for removal, but only if the import later
                         // returns Assigned.
-                        removeOnSuccess = true;               //ISSUE162  
+                        removeOnSuccess = true;
                         // An empty string is passed as the single account code for a new import,
                         // not a prefilled one.
-                        using ( ConflictedDevices conflictedDevicesDlg = new ConflictedDevices( plugins, deviceInfo, "" ) )   //ISSUE151 not preffilling singleAccCode - is empty for DB 
+                        using ( ConflictedDevices conflictedDevicesDlg = new ConflictedDevices( plugins, deviceInfo, "" ) )   // not preffilling singleAccCode - is empty for DB 
                         {
                             switch ( conflictedDevicesDlg.ShowDialog() )
                             {
                                 case DialogResult.OK:
-                                    authorizationParameters.AccountCode = conflictedDevicesDlg.BuildAccCode().Trim();              //ISSUE56
+                                    authorizationParameters.AccountCode = conflictedDevicesDlg.BuildAccCode().Trim();
 
                                     authorizationParameters = plugin.Resolve<IUdActivator>().Configure( authorizationParameters );
                                     break;
@@ -590,7 +590,7 @@ namespace GUIClient
                             break;
 
                         case ContractCM.ImportDeviceStatus.Error:
-                            RemoveConnectedDevice( deviceInfo.DeviceSystemIdentifier );           //ISSUE165
+                            RemoveConnectedDevice( deviceInfo.DeviceSystemIdentifier );
                             break;
                     }
                 }
@@ -745,7 +745,7 @@ namespace GUIClient
                                                UdLogSeverity.Error,
                                                Properties.Resources.NoCommSevice ) );
 
-                        commServiceInFault = true;      //ISSUE39
+                        commServiceInFault = true;
 
                         if ( displayChannelFault )
                         {
@@ -788,7 +788,7 @@ namespace GUIClient
                 {
                     // Only a change of state is acted on. A repeated event with the same state is
                     // handled only in the Idle branch below.
-                    if ( panelData.DeviceState != args.DeviceState )     //ISSUE137
+                    if ( panelData.DeviceState != args.DeviceState )
                     {
                         if ( args.DeviceState == UdDeviceState.Busy )
                         {

@@ -23,7 +23,7 @@ using ZalvaRel.IoC;
 
 namespace GUIClient {
     partial class PanelExplorer : Form, Api.IPanelExplorer, Api.ICommunicationServiceCallback, Api.ISmartMessageReader {
-        //135001 Commissioning Tool does not use info messages
+        // Commissioning Tool does not use info messages
         private UdLogSeverity tempSeverity = UdLogSeverity.Information;
 
         #region WindowRect
@@ -368,7 +368,7 @@ namespace GUIClient {
             this.panelView.Update(this.panelList);
 
             // Fetch newly selected device data first (before older devices are closed)
-            // For better GUI responsiveness (fix bug 117176)
+            // For better GUI responsiveness
             foreach (int id in newSelectedDevices) {
                 SysPanelData newData = this.panelList[id];
                 if (newData != null) {
@@ -380,7 +380,7 @@ namespace GUIClient {
                     else {
                         this.deviceView.Setup(id, newData);
                     }
-                    this.labelPanelName.Text = newData.Name + " : " + newData.Description; // fix for bug 85528
+                    this.labelPanelName.Text = newData.Name + " : " + newData.Description;
                     this.labelPanelName.BackColor = Color.White;
                     this.UpdateTitleBar();
                 }
@@ -408,7 +408,7 @@ namespace GUIClient {
         private bool WaitFirstPanelToSelect(int[] newSelectedPanels, DateTime failIfEarlierThan) {
             int[] panelIndex = newSelectedPanels;
             if (panelIndex.Length == 0) {
-                // 162026: When no panels are selected, load event list asynchronously
+                // When no panels are selected, load event list asynchronously
                 Task.Run(() => this.ListenerForEventData(0));
             }
             while (panelIndex.Length != 0) {
