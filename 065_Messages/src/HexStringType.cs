@@ -10,7 +10,7 @@ internal sealed class HexStringType : CodecBase {
     private readonly HexDigits digits;
     private readonly byte lengthMode;
     internal HexStringType(MetadataReader reader, EncodedPacket packet, BufferReader record) : base(reader, packet) {
-        digits = HexDigits.oo(record.abt());
+        digits = HexDigits.FromKind(record.abt());
         switch (record.abt()) {
         case 0:
             lengthMode = 0;
@@ -54,8 +54,8 @@ internal sealed class HexStringType : CodecBase {
         charIndex = 0;
         while (position < bytes.Length) {
             int value = bytes[position++];
-            chars[charIndex++] = digits.__nebbd85d0dab5e2a744a254c1(value & 15);
-            chars[charIndex++] = digits.__nebbd85d0dab5e2a744a254c1((value >> 4) & 15);
+            chars[charIndex++] = digits.GetDigit(value & 15);
+            chars[charIndex++] = digits.GetDigit((value >> 4) & 15);
         }
         // A zero char marks a nibble with no mapped digit; only the first digitCount digits are
         // checked, so padding nibbles are ignored.
@@ -64,7 +64,7 @@ internal sealed class HexStringType : CodecBase {
     }
     internal override void Describe(AttributeMap attributes, BufferReader reader) {
         attributes.WithLabel(StringTable.we(126760980));
-        attributes.WithTitle(digits.oo());
+        attributes.WithTitle(digits.GetAlphabet());
         attributes.WithFlag(StringTable.we(126761023));
         int size = pn(reader);
         if (IsLengthPrefixed()) {
@@ -89,8 +89,8 @@ internal sealed class HexStringType : CodecBase {
         int charIndex = 0;
         while (position < bytes.Length) {
             int value = bytes[position++];
-            chars[charIndex++] = digits.__nebbd85d0dab5e2a744a254c1(value & 15);
-            chars[charIndex++] = digits.__nebbd85d0dab5e2a744a254c1((value >> 4) & 15);
+            chars[charIndex++] = digits.GetDigit(value & 15);
+            chars[charIndex++] = digits.GetDigit((value >> 4) & 15);
         }
         // char[] and string (or no type) are the only supported result types; both are cut to
         // digitCount.
@@ -141,7 +141,7 @@ internal sealed class HexStringType : CodecBase {
             start = 0;
         }
         for (charIndex = 0; charIndex < digitCount; ++charIndex) {
-            digit = digits.__ndca511069825ae15868734d1(chars[charIndex]);
+            digit = digits.IndexOfDigit(chars[charIndex]);
             if (digit == -1) throw new System.ArgumentException(string.Format(CultureInfo.CurrentCulture, ErrorMessages2.xh(), chars[charIndex]));
             if (digit < 0 || digit > 15) throw new Ace.InternalErrorException(9570826);
             int byteIndex = start + charIndex / 2;

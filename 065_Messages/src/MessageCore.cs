@@ -375,7 +375,7 @@ internal sealed class HexDigits
         this.alphabet = alphabet;
     }
 
-    internal static HexDigits oo(int kind)
+    internal static HexDigits FromKind(int kind)
     {
         switch (kind) {
         case 0:
@@ -391,26 +391,26 @@ internal sealed class HexDigits
     {
         if (bits != 4)
             throw new InternalErrorException(9570828);
-        return oo(0);
+        return FromKind(0);
     }
 
-    internal string oo()
+    internal string GetAlphabet()
     {
         return alphabet;
     }
 
-    internal char __nebbd85d0dab5e2a744a254c1(int digit)
+    internal char GetDigit(int digit)
     {
         return digit >= 0 && digit < alphabet.Length ? alphabet[digit] : '\0';
     }
 
-    internal int __ndca511069825ae15868734d1(char c)
+    internal int IndexOfDigit(char c)
     {
         return alphabet.IndexOf(char.ToUpperInvariant(c));
     }
 
-    internal char FromHexTable(int digit) { return __nebbd85d0dab5e2a744a254c1(digit); }
-    internal int ToHexTable(char c) { return __ndca511069825ae15868734d1(c); }
+    internal char FromHexTable(int digit) { return GetDigit(digit); }
+    internal int ToHexTable(char c) { return IndexOfDigit(c); }
 }
 
 /// <summary>

@@ -8,13 +8,13 @@ using Ace;
 /// </summary>
 internal abstract class MessageDriverBase: IMessageDriver {
 	#region Drivers
-	protected abstract int __n10eec21f9cfe4f876ab9deaf();
+	protected abstract int GetProtocolType();
 
 	protected abstract IAttributeCollection CreateAttributes();
 
 	protected abstract IMessageInfoCollection CreateMessageInfos();
 
-	protected abstract IPropertyInfoCollection __n46d6ad4df9978bceda41e3f9();
+	protected abstract IPropertyInfoCollection CreatePropertyInfos();
 
 	protected abstract IMessageFactory CreateMessageFactory();
 	#endregion
@@ -28,7 +28,7 @@ internal abstract class MessageDriverBase: IMessageDriver {
 
 	#region Public interfaces
 	public int ProtocolType {
-		get { return __n10eec21f9cfe4f876ab9deaf(); }
+		get { return GetProtocolType(); }
 	}
 
 	public IAttributeCollection Attributes {
@@ -69,7 +69,7 @@ internal abstract class MessageDriverBase: IMessageDriver {
 				IPropertyInfoCollection properties = propertiesCache.Target as IPropertyInfoCollection;
 
 				if (properties == null) {
-					properties = __n46d6ad4df9978bceda41e3f9();
+					properties = CreatePropertyInfos();
 					propertiesCache.Target = properties;
 				}
 

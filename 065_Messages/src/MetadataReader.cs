@@ -265,7 +265,7 @@ internal sealed partial class MetadataReader : MessageDriverBase {
             throw new Ace.InternalErrorException(9569795);
         }
     }
-    protected override int __n10eec21f9cfe4f876ab9deaf() {
+    protected override int GetProtocolType() {
         // A negative format flag moves this 4-byte big-endian field from offset 4 to offset 12.
         int offset = formatFlag < 0 ? 12 : 4;
         return (data[offset] << 24) + (data[offset + 1] << 16) + (data[offset + 2] << 8) + data[offset + 3];
@@ -278,7 +278,7 @@ internal sealed partial class MetadataReader : MessageDriverBase {
     protected override Ace.IMessageInfoCollection CreateMessageInfos() {
         return new MessageInfoCollection(this);
     }
-    protected override Ace.IPropertyInfoCollection __n46d6ad4df9978bceda41e3f9() {
+    protected override Ace.IPropertyInfoCollection CreatePropertyInfos() {
         int index = FindKeyIndex(0);
         // Key zero selects the root section; when it is missing the collection is built with zero.
         return new PropertyInfoCollection(this, index > 0 ? GetTypeInfo(index).Maximum : 0);

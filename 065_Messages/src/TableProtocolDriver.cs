@@ -174,7 +174,7 @@ internal sealed partial class TableProtocolDriver: MessageDriverBase {
 		return GetSection(SectionKind.Factory).GetPosition();
 	}
 
-	protected override int __n10eec21f9cfe4f876ab9deaf() {
+	protected override int GetProtocolType() {
 		// Reads the big-endian 32-bit value at bytes 4 to 7.
 		return (data[4] << 24) + (data[5] << 16) + (data[6] << 8) + data[7];
 	}
@@ -191,7 +191,7 @@ internal sealed partial class TableProtocolDriver: MessageDriverBase {
 		return new MessageInfoCollection2(this);
 	}
 
-	protected override IPropertyInfoCollection __n46d6ad4df9978bceda41e3f9() {
+	protected override IPropertyInfoCollection CreatePropertyInfos() {
 		return new LookupPropertyCollection(this);
 	}
 
