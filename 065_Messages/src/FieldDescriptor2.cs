@@ -48,7 +48,7 @@ internal struct FieldDescriptor2 {
         // Reads the last entry of the key table; entries are 3 bytes apart, so entry count - 1
         // sits at offset 3 * (count - 1).
         ValueReader reader = new ValueReader(keys.Offset(3, count - 1).ReadSlice());
-        return reader.td();
+        return reader.GetKey();
     }
     internal int FindValueIndex(TableProtocolDriver driver, int value) {
         // SearchSection depends on the value table being sorted by CompareValue's ordering.
@@ -67,11 +67,11 @@ internal struct FieldDescriptor2 {
     }
     private static int CompareValue(ByteCursor cursor, int value) {
         ValueReader reader = new ValueReader(cursor.ReadSlice());
-        return reader.te().CompareTo(value);
+        return reader.GetLabel().CompareTo(value);
     }
     private static int CompareKey(ByteCursor cursor, ulong key) {
         ValueReader reader = new ValueReader(cursor.ReadSlice());
-        return reader.td().CompareTo(key);
+        return reader.GetKey().CompareTo(key);
     }
     /// <summary>
     /// Builds one label/key pair per entry, with a separator before every entry except the first.
@@ -87,9 +87,9 @@ internal struct FieldDescriptor2 {
             string label;
             ByteCursor entry = keys.Offset(3, index).ReadSlice();
             ValueReader reader = new ValueReader(entry);
-            key = reader.td();
+            key = reader.GetKey();
             label = 
-            driver.GetTableView(reader.te()).ReadString();
+            driver.GetTableView(reader.GetLabel()).ReadString();
             builder.AppendFormat(StringTable.we(126759337), label, key);
         }
         return builder.ToString();

@@ -18,8 +18,8 @@ internal sealed class FramedMessageCodec : CodecBase {
 		bool isCrcDataValid
 	) : base(protocol, property) {
 		// The prefix is read before the suffix, so the two must sit in that order in the buffer.
-		prefix = buffer.abx().abw();
-		suffix = buffer.abx().abw();
+		prefix = buffer.ReadReference().ReadLengthPrefixedBytes();
+		suffix = buffer.ReadReference().ReadLengthPrefixedBytes();
 		crcDataValid = isCrcDataValid;
 	}
 
@@ -45,7 +45,7 @@ internal sealed class FramedMessageCodec : CodecBase {
 		Buffer.BlockCopy(content, 0, buffer, prefix.Length, content.Length);
 		Buffer.BlockCopy(suffix, 0, buffer, prefix.Length + content.Length, suffix.Length);
 		var instance = pm();
-		return new EncodedPacket(instance, dp.un(instance.GetDriver(), buffer), buffer);
+		return new EncodedPacket(instance, PacketTypeLookup.GetTypeId(instance.GetDriver(), buffer), buffer);
 	}
 
 	internal override void SetPropertyValue(BufferReader item, int property, Object value) {

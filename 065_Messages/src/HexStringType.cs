@@ -10,8 +10,8 @@ internal sealed class HexStringType : CodecBase {
     private readonly HexDigits digits;
     private readonly byte lengthMode;
     internal HexStringType(MetadataReader reader, EncodedPacket packet, BufferReader record) : base(reader, packet) {
-        digits = HexDigits.FromKind(record.abt());
-        switch (record.abt()) {
+        digits = HexDigits.FromKind(record.ReadUInt24());
+        switch (record.ReadUInt24()) {
         case 0:
             lengthMode = 0;
             return;
@@ -37,7 +37,7 @@ internal sealed class HexStringType : CodecBase {
         return ((buffer[offset] & 255) + 1) / 2 + 1;
     }
     internal override Ace.PropertyStatus GetStatus(BufferReader reader, int index) {
-        if (pn(reader.abs()) == -1) return PropertyStatus.Undefined;
+        if (pn(reader.Copy()) == -1) return PropertyStatus.Undefined;
         byte[] bytes = po(reader, index);
         int position, charIndex, digitIndex;
         int digitCount = bytes.Length * 2;
@@ -119,7 +119,7 @@ internal sealed class HexStringType : CodecBase {
         int charIndex;
         byte[] bytes;
         int digit;
-        int size = pn(reader.abs());
+        int size = pn(reader.Copy());
         // Size -1 means the field size is undefined, so nothing can be written.
         if (size == -1) throw new InternalErrorException(13042177);
         bytes = new byte[size];

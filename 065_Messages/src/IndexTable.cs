@@ -81,6 +81,6 @@ internal struct IndexTable {
 	private static int CompareEntry(ByteCursor item, int value) {
 		MessageHeader record = new MessageHeader(item.ReadSlice());
 
-		return record.ng().CompareTo(value);
+		return record.GetName().CompareTo(value);
 	}
 }

@@ -76,7 +76,7 @@ internal sealed class BufferReader
         return new BufferReader(data, position);
     }
 
-    internal BufferReader abs() { return Clone(); }
+    internal BufferReader Copy() { return Clone(); }
     internal BufferReader GetContext() { return Clone(); }
     internal BufferReader GetBlock() { return Clone(); }
     internal BufferReader GetValueBits() { return Clone(); }
@@ -84,7 +84,7 @@ internal sealed class BufferReader
     /// <summary>
     /// Reads a 3-byte number.
     /// </summary>
-    internal int abt()
+    internal int ReadUInt24()
     {
         if (position + 3 > data.Length)
             throw new InternalErrorException(9569797);
@@ -97,15 +97,15 @@ internal sealed class BufferReader
     /// The current offset: a table's entries follow its count here, and a name record's label is
     /// where its text starts.
     /// </summary>
-    internal int abr() { return position; }
-    internal int ReadInt32() { return abt(); }
+    internal int GetCurrentOffset() { return position; }
+    internal int ReadInt32() { return ReadUInt24(); }
 
     /// <summary>
     /// Reads a 3-byte record offset; FF FF FF is -1 (none).
     /// </summary>
     internal int ReadIndex()
     {
-        int value = abt();
+        int value = ReadUInt24();
         return value == 0xFFFFFF ? -1 : value;
     }
 
@@ -113,7 +113,7 @@ internal sealed class BufferReader
     /// Compares the zero-terminated string here with <paramref name="name"/> byte by byte:
     /// negative when the stored one sorts first.
     /// </summary>
-    internal int abr(string name)
+    internal int CompareString(string name)
     {
         byte[] other = Encoding.UTF8.GetBytes(name);
         int index = 0;
@@ -131,12 +131,12 @@ internal sealed class BufferReader
     /// <summary>
     /// Reads an offset and returns a view at it.
     /// </summary>
-    internal BufferReader abx()
+    internal BufferReader ReadReference()
     {
-        return new BufferReader(data, abt());
+        return new BufferReader(data, ReadUInt24());
     }
 
-    internal long abu()
+    internal long ReadBigEndianInt64()
     {
         if (position + 8 > data.Length)
             throw new InternalErrorException(9569798);
@@ -146,10 +146,10 @@ internal sealed class BufferReader
         return value;
     }
 
-    internal long ReadInt64() { return abu(); }
-    internal long ToInt64() { return Clone().abu(); }
+    internal long ReadInt64() { return ReadBigEndianInt64(); }
+    internal long ToInt64() { return Clone().ReadBigEndianInt64(); }
 
-    internal string abv()
+    internal string ReadZeroTerminatedString()
     {
         int start = position;
         while (position < data.Length && data[position] != 0)
@@ -161,9 +161,9 @@ internal sealed class BufferReader
         return text;
     }
 
-    internal byte[] abw()
+    internal byte[] ReadLengthPrefixedBytes()
     {
-        int length = abt();
+        int length = ReadUInt24();
         if (position + length > data.Length)
             throw new InternalErrorException(9569800);
         byte[] block = new byte[length];
@@ -174,7 +174,7 @@ internal sealed class BufferReader
 
     internal ByteBlock ReadBlock()
     {
-        return new ByteBlock(abw());
+        return new ByteBlock(ReadLengthPrefixedBytes());
     }
 }
 
@@ -235,9 +235,9 @@ internal struct FileVersionRecord
 
     internal FileVersionRecord(BufferReader reader)
     {
-        minVersion = reader.abt();
-        maxVersion = reader.abt();
-        identifier = reader.abt();
+        minVersion = reader.ReadUInt24();
+        maxVersion = reader.ReadUInt24();
+        identifier = reader.ReadUInt24();
     }
 }
 
@@ -253,7 +253,7 @@ internal struct FieldDescriptor
         this.value = value;
     }
 
-    internal static FieldDescriptor uw(int value)
+    internal static FieldDescriptor FromValue(int value)
     {
         return new FieldDescriptor(value);
     }
@@ -273,12 +273,12 @@ internal sealed class FixupReference
 
     internal FixupReference(BufferReader reader)
     {
-        TypeIndex = aci = reader.abt();
-        RecordIndex = acj = reader.abt();
-        flags = reader.abt();
+        TypeIndex = aci = reader.ReadUInt24();
+        RecordIndex = acj = reader.ReadUInt24();
+        flags = reader.ReadUInt24();
     }
 
-    internal bool acp()
+    internal bool IsLogical()
     {
         return (flags & 1) != 0;
     }
@@ -679,7 +679,7 @@ internal class DecimalType : ValueCodec
     protected DecimalType(MetadataReader metadata, EncodedPacket packet, BufferReader record, int fixedScale)
         : base(metadata, packet, record)
     {
-        scale = fixedScale >= 0 ? fixedScale : record.abt();
+        scale = fixedScale >= 0 ? fixedScale : record.ReadUInt24();
     }
 
     internal override void Describe(AttributeMap attributes, BufferReader layout)
@@ -876,15 +876,15 @@ internal sealed class EncodedPacket
         if (list == 0)
             return true;
         BufferReader reader = metadata.GetRecordView(list);
-        int count = reader.abt();
+        int count = reader.ReadUInt24();
         while (count-- > 0) {
-            reader.abt();
-            FixupReference entry = metadata.GetMethodInfo(reader.abt());
-            if (entry.acp())
+            reader.ReadUInt24();
+            FixupReference entry = metadata.GetMethodInfo(reader.ReadUInt24());
+            if (entry.IsLogical())
                 continue;
             BufferReader layout = metadata.GetRecordView(entry.acj);
             int value;
-            while ((value = layout.abt()) != 0) {
+            while ((value = layout.ReadUInt24()) != 0) {
                 FixupRecord record = new FixupRecord(value);
                 if (record.GetOffset() + record.GetLength() > data.Length)
                     return false;
@@ -905,7 +905,7 @@ internal sealed class EncodedPacket
         byte[] bytes = new byte[size];
         int at = 0;
         int value;
-        while ((value = layout.abt()) != 0) {
+        while ((value = layout.ReadUInt24()) != 0) {
             FixupRecord record = new FixupRecord(value);
             int offset = record.GetOffset() + index * size;
             for (int i = 0; i < record.GetLength(); i++)
@@ -925,7 +925,7 @@ internal sealed class EncodedPacket
             throw new ArgumentException(ErrorMessages2.RangeErrorMessage(), "value");
         int at = 0;
         int value;
-        while ((value = layout.abt()) != 0) {
+        while ((value = layout.ReadUInt24()) != 0) {
             FixupRecord record = new FixupRecord(value);
             int offset = record.GetOffset() + index * size;
             if (offset + record.GetLength() > data.Length)
@@ -942,7 +942,7 @@ internal sealed class EncodedPacket
     {
         int size = 0;
         int value;
-        while ((value = layout.abt()) != 0)
+        while ((value = layout.ReadUInt24()) != 0)
             size += new FixupRecord(value).GetLength();
         return size;
     }
@@ -953,8 +953,8 @@ internal sealed class EncodedPacket
     /// </summary>
     internal static long EvaluateCondition(EncodedPacket packet, EncodedPacket body, BufferReader record, int index)
     {
-        int entryId = record.abt();
-        long expected = record.abt();
+        int entryId = record.ReadUInt24();
+        long expected = record.ReadUInt24();
         if (entryId == 0)
             return expected;
         EncodedPacket source = packet ?? body;
@@ -1062,7 +1062,7 @@ internal sealed class MessageInfo : IMessageInfo
     }
 
     public string Id {
-        get { return label == 0 ? null : metadata.GetRecordView(label).abv(); }
+        get { return label == 0 ? null : metadata.GetRecordView(label).ReadZeroTerminatedString(); }
     }
 
     public IAttributeCollection Attributes {
@@ -1076,12 +1076,12 @@ internal sealed class MessageInfo : IMessageInfo
     private static int FindLabel(MetadataReader metadata, int typeIndex)
     {
         BufferReader table = metadata.GetKeyTable();
-        int count = table.abt();
-        int start = table.abr();
+        int count = table.ReadUInt24();
+        int start = table.GetCurrentOffset();
         for (int i = 0; i < count; i++) {
-            BufferReader entry = metadata.GetRecordView(start + i * 3).abx();
-            int result = entry.abr();
-            int key = entry.abt();
+            BufferReader entry = metadata.GetRecordView(start + i * 3).ReadReference();
+            int result = entry.GetCurrentOffset();
+            int key = entry.ReadUInt24();
             if (result == typeIndex)
                 return key;
         }
@@ -1116,12 +1116,12 @@ internal sealed class MessageInfoCollection : IMessageInfoCollection
     public IEnumerator<IMessageInfo> GetEnumerator()
     {
         BufferReader table = metadata.GetKeyTable();
-        int count = table.abt();
-        int start = table.abr();
+        int count = table.ReadUInt24();
+        int start = table.GetCurrentOffset();
         for (int i = 0; i < count; i++) {
-            BufferReader entry = metadata.GetRecordView(start + i * 3).abx();
-            int result = entry.abr();
-            int key = entry.abt();
+            BufferReader entry = metadata.GetRecordView(start + i * 3).ReadReference();
+            int result = entry.GetCurrentOffset();
+            int key = entry.ReadUInt24();
             if (key != 0)
                 yield return new MessageInfo(metadata, key, result);
         }
@@ -1141,8 +1141,8 @@ internal partial struct MessageHeader
     internal static int GetTypeId(MetadataReader metadata, byte[] bytes)
     {
         BufferReader table = metadata.GetHeaderTable();
-        int count = table.abt();
-        int start = table.abr();
+        int count = table.ReadUInt24();
+        int start = table.GetCurrentOffset();
         int typeIndex = bytes.Length == 0 ? 0 : metadata.FindIntKey(count, start, bytes[0]);
         if (typeIndex == 0)
             throw new InternalErrorException(9704450);
@@ -1153,9 +1153,9 @@ internal partial struct MessageHeader
 /// <summary>
 /// Type lookup of a packet built from bytes.
 /// </summary>
-internal static class dp
+internal static class PacketTypeLookup
 {
-    internal static int un(MetadataReader metadata, byte[] bytes)
+    internal static int GetTypeId(MetadataReader metadata, byte[] bytes)
     {
         return MessageHeader.GetTypeId(metadata, bytes);
     }

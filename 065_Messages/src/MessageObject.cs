@@ -13,10 +13,10 @@ internal sealed class MessageObject : IMessage {
         dataSource = source;
         headerIndex = index;
         MessageHeader header = new MessageHeader(source.GetDriver().GetTableView(index));
-        int elementIndex = header.nf();
+        int elementIndex = header.GetElement();
         
         // Zero means the header has no element layout, so no accessor is built.
-        accessor = elementIndex == 0 ? null : ElementAccessor.Create(source, header.nf());
+        accessor = elementIndex == 0 ? null : ElementAccessor.Create(source, header.GetElement());
     }
     /// <summary>
     /// Decodes a message from bytes: a leading key selects the header, then the element layout
@@ -31,7 +31,7 @@ internal sealed class MessageObject : IMessage {
             // A negative result means no header carries the key read from the stream.
             if (headerIndex < 0) throw new System.ArgumentException(ErrorMessages2.xu());
             MessageHeader header = new MessageHeader(source.GetDriver().GetTableView(headerIndex));
-            if (header.nf() != 0) accessor = ElementAccessor.Create(source, header.nf(), stream);
+            if (header.GetElement() != 0) accessor = ElementAccessor.Create(source, header.GetElement(), stream);
             // Every input byte must be consumed; trailing bytes after the last element are
             // rejected rather than ignored.
             if (stream.Position < stream.Length) throw new InternalErrorException(12723981);
@@ -62,7 +62,7 @@ internal sealed class MessageObject : IMessage {
             MessageHeader header = new MessageHeader(dataSource.GetDriver().GetTableView(headerIndex));
             // Valid needs both the header-level check and, when an accessor exists, the
             // element-level check; a message without an accessor passes on the header check alone.
-            return dataSource.Matches(header.nh()) && (accessor == null || accessor.IsElementValid(0, 0));
+            return dataSource.Matches(header.GetCondition()) && (accessor == null || accessor.IsElementValid(0, 0));
         }
     }
     internal DataSource GetFactory() {
@@ -70,7 +70,7 @@ internal sealed class MessageObject : IMessage {
     }
     internal bool IsEmpty() {
         MessageHeader header = new MessageHeader(dataSource.GetDriver().GetTableView(headerIndex));
-        return header.ne().uw();
+        return header.GetFlags().IsEmpty();
     }
     object IMessage.GetProperty(string name, int index, object type) {
         int nameIndex = dataSource.GetDriver().FindStringIndex(name);
@@ -147,10 +147,10 @@ internal sealed class MessageObject : IMessage {
     /// </summary>
     internal byte[] ToBytes() {
         MessageHeader header = new MessageHeader(dataSource.GetDriver().GetTableView(headerIndex));
-        if (header.ni() == 0) return null;
+        if (header.GetKey() == 0) return null;
         if (accessor != null && !accessor.ValidateAll()) return null;
         using (System.IO.MemoryStream stream = new System.IO.MemoryStream()) {
-            ElementAccessor.WriteKey(stream, header.ni());
+            ElementAccessor.WriteKey(stream, header.GetKey());
             if (accessor != null) accessor.Save(stream);
             return stream.ToArray();
         }

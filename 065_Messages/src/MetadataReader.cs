@@ -88,16 +88,16 @@ internal sealed partial class MetadataReader : MessageDriverBase {
     internal int FindNameIndex(string name) {
         BufferReader table = GetRecordView((int) ReadNumber(data, 19, 3));
         int low, high, middle, comparison;
-        int entryCount = table.abt();
-        int start = table.abr();
+        int entryCount = table.ReadUInt24();
+        int start = table.GetCurrentOffset();
         low = 0;
         high = entryCount - 1;
         while (low <= high) {
             // Shift binds looser than addition, so this is (low + high) / 2.
             middle = low + high >> 1;
-            BufferReader entry = GetRecordView(start + middle * 3).abx();
-            int result = entry.abr();
-            comparison = entry.abr(name);
+            BufferReader entry = GetRecordView(start + middle * 3).ReadReference();
+            int result = entry.GetCurrentOffset();
+            comparison = entry.CompareString(name);
             if (comparison < 0) {
                 low = middle + 1;
             } else if (comparison > 0) {
@@ -111,17 +111,17 @@ internal sealed partial class MetadataReader : MessageDriverBase {
     internal int FindKeyIndex(int key) {
         BufferReader table = GetKeyTable();
         int low, high, middle, comparison;
-        int entryCount = table.abt();
-        int start = table.abr();
+        int entryCount = table.ReadUInt24();
+        int start = table.GetCurrentOffset();
         low = 0;
         high = entryCount - 1;
         while (low <= high) {
             middle = low + high >> 1;
-            BufferReader entry = GetRecordView(start + middle * 3).abx();
-            int result = entry.abr();
+            BufferReader entry = GetRecordView(start + middle * 3).ReadReference();
+            int result = entry.GetCurrentOffset();
             // Plain subtraction is used as the comparison, which assumes the difference fits in an
             // int.
-            comparison = entry.abt() - key;
+            comparison = entry.ReadUInt24() - key;
             if (comparison < 0) {
                 low = middle + 1;
             } else if (comparison > 0) {
@@ -145,22 +145,22 @@ internal sealed partial class MetadataReader : MessageDriverBase {
     internal int FindIndexInTable(int offset, int key) {
         BufferReader reader = GetRecordView(offset);
         int low, high, middle;
-        int entryCount = reader.abt();
+        int entryCount = reader.ReadUInt24();
         if (entryCount > 0) {
             int comparison;
-            int start = reader.abr();
+            int start = reader.GetCurrentOffset();
             low = 0;
             high = entryCount - 1;
             while (low <= high) {
                 middle = low + high >> 1;
                 reader = GetRecordView(middle * 6 + start);
-                comparison = key - reader.abt();
+                comparison = key - reader.ReadUInt24();
                 if (comparison < 0) {
                     high = middle - 1;
                 } else if (comparison > 0) {
                     low = middle + 1;
                 } else {
-                    return reader.abt();
+                    return reader.ReadUInt24();
                 }
             }
         }
@@ -176,8 +176,8 @@ internal sealed partial class MetadataReader : MessageDriverBase {
         while (low <= high) {
             int middle = low + high >> 1;
             BufferReader entry = GetRecordView(middle * 6 + start);
-            int result = entry.abt();
-            long comparison = key - entry.abx().abu();
+            int result = entry.ReadUInt24();
+            long comparison = key - entry.ReadReference().ReadBigEndianInt64();
             if (comparison < 0) {
                 high = middle - 1;
             } else if (comparison > 0) {
@@ -194,13 +194,13 @@ internal sealed partial class MetadataReader : MessageDriverBase {
         while (low <= high) {
             int middle = low + high >> 1;
             BufferReader entry = GetRecordView(middle * 6 + start);
-            int comparison = key - entry.abt();
+            int comparison = key - entry.ReadUInt24();
             if (comparison < 0) {
                 high = middle - 1;
             } else if (comparison > 0) {
                 low = middle + 1;
             } else {
-                return entry.abt();
+                return entry.ReadUInt24();
             }
         }
         return 0;
@@ -210,7 +210,7 @@ internal sealed partial class MetadataReader : MessageDriverBase {
     /// nullable.
     /// </summary>
     internal bool IsNullableType(int offset) {
-        TypeTag tag = (TypeTag) GetRecordView(offset).abt();
+        TypeTag tag = (TypeTag) GetRecordView(offset).ReadUInt24();
         if (tag == TypeTag.NullableByteArray || tag == TypeTag.NullableHexString) return true;
         return false;
     }
@@ -220,7 +220,7 @@ internal sealed partial class MetadataReader : MessageDriverBase {
     /// </summary>
     internal CodecBase CreateValueType(int offset, EncodedPacket packet) {
         BufferReader record = GetRecordView(offset);
-        switch ((TypeTag) record.abt()) {
+        switch ((TypeTag) record.ReadUInt24()) {
         case TypeTag.Interval:
             return new IntervalAccessorBase(this, packet, record);
         case TypeTag.Modular:
@@ -301,7 +301,7 @@ internal sealed partial class MetadataReader : MessageDriverBase {
         try {
             // Offset 1 picks a built-in pattern instead of one read from the schema; any
             // construction failure is reported as an internal error.
-            return new Regex(offset == 1 ? StringTable.we(126761538) : GetRecordView(offset).abv(),  RegexOptions.Singleline | RegexOptions.CultureInvariant);
+            return new Regex(offset == 1 ? StringTable.we(126761538) : GetRecordView(offset).ReadZeroTerminatedString(),  RegexOptions.Singleline | RegexOptions.CultureInvariant);
         } catch (Exception) {
             throw new Ace.InternalErrorException(10749952);
         }

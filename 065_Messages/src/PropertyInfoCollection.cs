@@ -38,15 +38,15 @@ internal sealed class PropertyInfoCollection: IPropertyInfoCollection, IEnumerab
 			BufferReader buffer = protocol.GetRecordView(code);
 			// The record holds a count followed by that many (label, entry) pairs, which must be
 			// read in pairs.
-			int count = buffer.abt();
+			int count = buffer.ReadUInt24();
 
 			while (count-- > 0) {
-				int label = buffer.abt();
-				int entryId = buffer.abt();
+				int label = buffer.ReadUInt24();
+				int entryId = buffer.ReadUInt24();
 				FixupReference entry = protocol.GetMethodInfo(entryId);
 
 				// Skip logical property
-				if (entry.acp()) continue;
+				if (entry.IsLogical()) continue;
 
 				yield return CreatePropertyInfo(label, entryId);
 			}
@@ -58,10 +58,10 @@ internal sealed class PropertyInfoCollection: IPropertyInfoCollection, IEnumerab
 	}
 
 	private IPropertyInfo CreatePropertyInfo(int label, int entryId) {
-		String id = protocol.GetRecordView(label).abv();
+		String id = protocol.GetRecordView(label).ReadZeroTerminatedString();
 		FixupReference entry = protocol.GetMethodInfo(entryId);
 		AttributeMap attributes = new AttributeMap();
-		FixupRecord type = new FixupRecord(protocol.GetRecordView(entry.acj).abt());
+		FixupRecord type = new FixupRecord(protocol.GetRecordView(entry.acj).ReadUInt24());
 
 		AttributeMap result = attributes.WithCount(type.oz() ? StringTable.we(126761461) : StringTable.we(126761440));
 		protocol.CreateValueType(entry.aci, null).Describe(result, protocol.GetRecordView(entry.acj));

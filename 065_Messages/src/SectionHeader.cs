@@ -16,14 +16,14 @@ internal sealed class SectionHeader {
 	/// The fields are read in a fixed order that must match the stored layout.
 	/// </summary>
 	internal SectionHeader(BufferReader library) {
-		Format = library.abt();
+		Format = library.ReadUInt24();
 
-		flags = library.abt();
-		Range = FieldDescriptor.uw(library.abt());
-		Minimum = library.abt();
-		Maximum = library.abt();
-		Stride = library.abt();
-		Padding = library.abt();
+		flags = library.ReadUInt24();
+		Range = FieldDescriptor.FromValue(library.ReadUInt24());
+		Minimum = library.ReadUInt24();
+		Maximum = library.ReadUInt24();
+		Stride = library.ReadUInt24();
+		Padding = library.ReadUInt24();
 	}
 
 	/// <summary>

@@ -7,9 +7,9 @@ internal struct TableHeader {
     internal readonly int ThirdValue;
     internal readonly int FourthValue;
     internal TableHeader(BufferReader reader) {
-        FirstValue = reader.abt();
-        SecondValue = reader.abt();
-        ThirdValue = reader.abt();
-        FourthValue = reader.abt();
+        FirstValue = reader.ReadUInt24();
+        SecondValue = reader.ReadUInt24();
+        ThirdValue = reader.ReadUInt24();
+        FourthValue = reader.ReadUInt24();
     }
 }

@@ -120,18 +120,18 @@ internal partial struct MessageHeader
     }
 
     /// <summary>The message's name (label).</summary>
-    internal int ng() { return name; }
+    internal int GetName() { return name; }
 
     /// <summary>The element of the message's layout; 0 for none.</summary>
-    internal int nf() { return element; }
+    internal int GetElement() { return element; }
 
     /// <summary>The key a stored message starts with; 0 for none.</summary>
-    internal ulong ni() { return key; }
+    internal ulong GetKey() { return key; }
 
     /// <summary>The condition under which the message is valid.</summary>
-    internal int nh() { return condition; }
+    internal int GetCondition() { return condition; }
 
-    internal MessageFlags ne() { return new MessageFlags(flags); }
+    internal MessageFlags GetFlags() { return new MessageFlags(flags); }
 
     /// <summary>The item table of the message's properties; 0 for none.</summary>
     internal int GetProperties() { return properties; }
@@ -150,7 +150,7 @@ internal struct MessageFlags
     }
 
     /// <summary>Bit 0: the message is empty (may not be stored inside another).</summary>
-    internal bool uw() { return (flags & 1) != 0; }
+    internal bool IsEmpty() { return (flags & 1) != 0; }
 }
 
 /// <summary>
@@ -320,10 +320,10 @@ internal struct ValueReader
     }
 
     /// <summary>The key.</summary>
-    internal ulong td() { return key; }
+    internal ulong GetKey() { return key; }
 
     /// <summary>The label's position.</summary>
-    internal int te() { return label; }
+    internal int GetLabel() { return label; }
 }
 
 /// <summary>
@@ -401,11 +401,11 @@ internal sealed class MessageInfoView : IMessageInfo
     }
 
     public string Id {
-        get { return driver.GetTableView(header.ng()).ReadString(); }
+        get { return driver.GetTableView(header.GetName()).ReadString(); }
     }
 
     public IAttributeCollection Attributes {
-        get { return new AttributeMap().WithCode(header.ni().ToString(CultureInfo.InvariantCulture)); }
+        get { return new AttributeMap().WithCode(header.GetKey().ToString(CultureInfo.InvariantCulture)); }
     }
 
     public IPropertyInfoCollection Properties {
