@@ -83,7 +83,7 @@ internal sealed partial class ReceiveSink
 
         public void Dispose()
         {
-            lm(true);
+            Dispose(true);
             GC.SuppressFinalize(this);
         }
 
@@ -91,14 +91,14 @@ internal sealed partial class ReceiveSink
         /// Sends the request and waits timeout milliseconds for the answer, resending it up to
         /// retries times; the answer or the error goes to the callback.
         /// </summary>
-        internal void lm(int timeout, int retries)
+        internal void Start(int timeout, int retries)
         {
             m_retryTimer = new RetryTimer(timeout, retries, Send, Completed, null);
             m_connection.SetPendingTimer(m_retryTimer);
             m_retryTimer.Start();
         }
 
-        private void lm(bool disposing)
+        private void Dispose(bool disposing)
         {
             if (disposing && !m_disposed)
             {

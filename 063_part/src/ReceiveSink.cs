@@ -46,7 +46,7 @@ internal sealed partial class ReceiveSink
             }
 
             m_operation = new ReceiveOperation(this.m_connection, m_codec, m_count, request, output);
-            m_operation.lm(offset, count);
+            m_operation.Start(offset, count);
         }
         catch (System.Exception error)
         {
@@ -112,7 +112,7 @@ internal sealed partial class ReceiveSink
             this.m_connection = connection;
             // The request frame is built once, at construction, from the connection, codec, count
             // and payload.
-            m_request = FrameFactory.un(connection.Address, codec, count, payload);
+            m_request = FrameFactory.EncodeRequest(connection.Address, codec, count, payload);
             this.m_callback = callback;
 
             this.m_count = count;
@@ -123,7 +123,7 @@ internal sealed partial class ReceiveSink
         /// </summary>
         ~ReceiveOperation()
         {
-            lm(false);
+            Dispose(false);
         }
     }
 }

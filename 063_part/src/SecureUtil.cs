@@ -112,7 +112,7 @@ internal static class FrameFactory
         return tagId != 0;
     }
 
-    internal static byte[] un(int address, FrameCodec codec, int count, byte[] payload)
+    internal static byte[] EncodeRequest(int address, FrameCodec codec, int count, byte[] payload)
     {
         return SecureUtil.Encode(codec, address, false, payload);
     }
