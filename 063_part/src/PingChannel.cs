@@ -59,7 +59,7 @@ internal sealed class PingChannel
                 case Ace.Ats.ClassicPollingMode.Ping: break;
                 default:
                     {
-                        throw new ArgumentOutOfRangeException(Resources.gz(-2025383079), value, ExceptionMessages.oc());
+                        throw new ArgumentOutOfRangeException(Resources.gz(-2025383079), value, ExceptionMessages.ValueNotSupported());
                     }
             }
         }
@@ -109,7 +109,7 @@ internal sealed class PingChannel
                             break;
                         default:
                             {
-                                throw new System.ArgumentException(ExceptionMessages.oc());
+                                throw new System.ArgumentException(ExceptionMessages.ValueNotSupported());
                             }
                     }
                     m_cipher.Set(new AesCipher(key));

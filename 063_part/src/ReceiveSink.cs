@@ -154,7 +154,7 @@ internal struct Crc32
     {
         if (polynomial == 0)
         {
-            throw new ArgumentException(ArgumentMessages.vd(), Resources.gz(-2025382005));
+            throw new ArgumentException(ArgumentMessages.PolynomialIsZero(), Resources.gz(-2025382005));
         }
         this.m_table = GetTable((uint)polynomial);
     }
@@ -190,7 +190,7 @@ internal struct Crc32
     {
         if (polynomial == 0)
         {
-            throw new ArgumentException(ArgumentMessages.vd(), Resources.gz(-2025381986));
+            throw new ArgumentException(ArgumentMessages.PolynomialIsZero(), Resources.gz(-2025381986));
         }
 
         uint[] lookup = GetTable((uint)polynomial);

@@ -39,7 +39,7 @@ internal static class ExceptionMessages
         return "The channel is closed.";
     }
 
-    internal static string oc()
+    internal static string ValueNotSupported()
     {
         return "The value is not supported.";
     }
@@ -57,7 +57,7 @@ internal static class ExceptionMessages
 
 internal static class ArgumentMessages
 {
-    internal static string vd()
+    internal static string PolynomialIsZero()
     {
         return "The polynomial must not be zero.";
     }
