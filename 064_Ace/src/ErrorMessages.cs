@@ -28,7 +28,7 @@ internal static class ErrorMessages
         return "Invalid argument.";
     }
 
-    internal static string co()
+    internal static string NotConnected()
     {
         return "The channel is not connected.";
     }

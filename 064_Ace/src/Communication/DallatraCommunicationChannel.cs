@@ -307,7 +307,7 @@ namespace Ace.Communication
 		{
 			var stream = this.relayStream;
 			if (stream == null)
-				throw new IOException(ErrorMessages.co());
+				throw new IOException(ErrorMessages.NotConnected());
 			// Writes are serialized so that concurrent callers cannot interleave bytes on the
 			// shared relay stream.
 			lock (writeLock)
