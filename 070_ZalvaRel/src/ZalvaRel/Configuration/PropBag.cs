@@ -178,7 +178,7 @@ namespace ZalvaRel.Configuration
 			PropertyDescriptorCollection value = new PropertyDescriptorCollection(null);
 			foreach (PropertySpec current in PropertySpecList) {
 			    List<Attribute> item = new List<Attribute>();
-				item.Add(new ColumnIndexAttribute(current.aht()));
+				item.Add(new ColumnIndexAttribute(current.GetOrder()));
 				if (current.Protected != PropertySpec.PropProtectedClass.none)
 				{
 					item.Add(new PasswordPropertyTextAttribute(true));
@@ -280,9 +280,9 @@ namespace ZalvaRel.Configuration
 		        }
 		        var reportItem = new ReportItem
 				{
-					description = spec.ahr(),
+					description = spec.GetReportCaption(),
 					hide = (spec.Protected != PropertySpec.PropProtectedClass.none),
-					sortOrder = spec.aht()
+					sortOrder = spec.GetOrder()
 				};
 		        if (spec.DevTypeConverter != null)
 		        {
@@ -433,22 +433,22 @@ namespace ZalvaRel.Configuration
 			        {
 			            if (rows == null)
 			            {
-			                spec.ahm((List<object>)null);
+			                spec.SetDistinctValues((List<object>)null);
 			            }
 			            else
 			            {
 			                // Builds the distinct set of values found in this entry's column
 			                // across all rows. For example, column values 1, 2, 1 give the list
 			                // [1, 2].
-			                spec.ahm(new List<object>());
+			                spec.SetDistinctValues(new List<object>());
 			                for (int i = 0;
 			                    i < rows.Count;
 			                    i++)
 			                {
-			                    if (!spec.ahm()
+			                    if (!spec.GetDistinctValues()
 			                        .Contains(rows[i][index]))
 			                    {
-			                        spec.ahm()
+			                        spec.GetDistinctValues()
 			                            .Add(rows[i][index]);
 			                    }
 			                }
@@ -515,10 +515,10 @@ namespace ZalvaRel.Configuration
 		            switch (type)
 		            {
 		                case PropertyType.propType:
-		                    spec.ahm(value);
+		                    spec.SetTypeName(value);
 		                    return true;
 		                case PropertyType.propMin:
-		                    spec.ahn(value);
+		                    spec.SetMinValue(value);
 		                    return true;
 		            }
 		        }

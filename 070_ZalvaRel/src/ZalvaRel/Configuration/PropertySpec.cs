@@ -174,22 +174,22 @@ namespace ZalvaRel.Configuration
 		/// <summary>
 		/// The distinct values this entry has in all selected rows, kept as the additional object.
 		/// </summary>
-		internal List<object> ahm()
+		internal List<object> GetDistinctValues()
 		{
 			return additionalObject as List<object>;
 		}
 
-		internal void ahm(List<object> values)
+		internal void SetDistinctValues(List<object> values)
 		{
 			additionalObject = values;
 		}
 
-		internal void ahm(string value)
+		internal void SetTypeName(string value)
 		{
 			typeName = value;
 		}
 
-		internal void ahn(string value)
+		internal void SetMinValue(string value)
 		{
 			minValue = value;
 		}
@@ -197,7 +197,7 @@ namespace ZalvaRel.Configuration
 		/// <summary>
 		/// The caption, as report text.
 		/// </summary>
-		internal string ahr()
+		internal string GetReportCaption()
 		{
 			return GetValue();
 		}
@@ -205,7 +205,7 @@ namespace ZalvaRel.Configuration
 		/// <summary>
 		/// The position of the entry in the definition.
 		/// </summary>
-		internal int aht()
+		internal int GetOrder()
 		{
 			return data.Ord;
 		}
