@@ -147,7 +147,7 @@ sealed partial class PluginLoader : IPluginLoader, IAvailablePlugins, IEnumerabl
         if (emptyFiles.Count > 0)
             foreach (var file in emptyFiles)
                 if (serviceProvider.TryResolve<ILog>(out var log))
-                    log.Add(new LogEvent(2508544, log.DefaultComponent, UdLogSeverity.Warning, string.Format(Messages.zw(), file.Key)));
+                    log.Add(new LogEvent(2508544, log.DefaultComponent, UdLogSeverity.Warning, string.Format(Messages.PluginFileHasNoName(), file.Key)));
         var filesWithPlugins = files.Where(entry => entry.Key.Length > 0).ToArray();
         var pluginCount = filesWithPlugins.Sum(entry => entry.Value.Count());
         // Loading stops unless the plugins found on disk match the registered count exactly; extra

@@ -201,7 +201,7 @@ internal sealed class Messages
         return "None";
     }
 
-    internal static string zw()
+    internal static string PluginFileHasNoName()
     {
         return "The plugin file {0} has no usable name.";
     }
