@@ -254,31 +254,31 @@ namespace GUIClient
           if ((IUdCommandInfo) (toolStripItem.Tag as IUdCommandInfo) is IUdCommandInfo tag)
           {
             // Invalid as the permission means the command needs no permission of its own.
-            bool flag1 = tag.Permission == UdPermissionType.Invalid || contextAuthorization.IsAuthorized(tag.Permission);
-            bool flag2;
+            bool hasPermission = tag.Permission == UdPermissionType.Invalid || contextAuthorization.IsAuthorized(tag.Permission);
+            bool visible;
             switch (tag.ComplexPermissions)
             {
               case UdComplexPermission.BrowseAccess:
-                flag2 = flag1 & browseAccess;
+                visible = hasPermission & browseAccess;
                 break;
               case UdComplexPermission.EditUsersAccess:
-                flag2 = flag1 & editUsersAccess;
+                visible = hasPermission & editUsersAccess;
                 break;
               case UdComplexPermission.BrowseOrEditUsersAccess:
                 // This case needs both browse access and edit-users access.
-                flag2 = flag1 & browseAccess & editUsersAccess;
+                visible = hasPermission & browseAccess & editUsersAccess;
                 break;
               case UdComplexPermission.ViewCCAccess:
-                flag2 = flag1 & viewCCAccess;
+                visible = hasPermission & viewCCAccess;
                 break;
               default:
                 // Commands without a complex permission need browse access or edit-users access.
-                flag2 = flag1 & (browseAccess | editUsersAccess);
+                visible = hasPermission & (browseAccess | editUsersAccess);
                 break;
             }
-            bool flag3 = flag2 && activator.IsCommandEnabled(tag.Identifier, deviceState);
-            toolStripItem.Enabled = flag3;
-            toolStripItem.Visible = flag2;
+            bool enabled = visible && activator.IsCommandEnabled(tag.Identifier, deviceState);
+            toolStripItem.Enabled = enabled;
+            toolStripItem.Visible = visible;
           }
         }
         // The per-panel toolbar state is refreshed only when the panel is still in the list.
