@@ -243,8 +243,7 @@ namespace GUIClient
           string strB9 = navigator11 != null ? navigator11.Value.Trim() : (string) null;
           // Size 1 is used for NULL notes; otherwise the size matches the trimmed length.
           IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, strB9 != null ? strB9.Length : 1);
-          object obj1 = strB9 == null ? (object) DBNull.Value : (object) strB9;
-          dataParameter.Value = obj1;
+          dataParameter.Value = strB9 == null ? (object) DBNull.Value : (object) strB9;
           command.ExecuteNonQuery();
           command.Parameters.Clear();
           // @@IDENTITY is read on the same command and connection right after the insert, so it
@@ -413,8 +412,7 @@ namespace GUIClient
       XPathNavigator navigator7 = navigator1.SelectSingleNode("notes");
       string strB5 = navigator7 != null ? navigator7.Value.Trim() : (string) null;
       IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, strB5 != null ? strB5.Length : 1);
-      object obj1 = strB5 == null ? (object) DBNull.Value : (object) strB5;
-      dataParameter.Value = obj1;
+      dataParameter.Value = strB5 == null ? (object) DBNull.Value : (object) strB5;
       // The calling priority of an imported person is always NULL.
       command.AddParameter("@CALLING_PRIORITY", DbType.Int32).Value = (object) DBNull.Value;
       command.ExecuteNonQuery();
