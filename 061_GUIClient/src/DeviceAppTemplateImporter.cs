@@ -92,49 +92,49 @@ namespace GUIClient
     /// </summary>
     private void ImportPanelDetails()
     {
-      XPathNavigator navigator1 = this.document.CreateNavigator().SelectSingleNode("/device/name");
-      XPathNavigator navigator2 = this.document.CreateNavigator().SelectSingleNode("/device/notes");
-      XPathNavigator navigator3 = this.document.CreateNavigator().SelectSingleNode("/device/location");
-      XPathNavigator navigator4 = this.document.CreateNavigator().SelectSingleNode("/device/connection-string");
-      if (navigator1 == null && navigator2 == null && navigator3 == null && navigator4 == null)
+      XPathNavigator nameNode = this.document.CreateNavigator().SelectSingleNode("/device/name");
+      XPathNavigator notesNode = this.document.CreateNavigator().SelectSingleNode("/device/notes");
+      XPathNavigator locationNode = this.document.CreateNavigator().SelectSingleNode("/device/location");
+      XPathNavigator connectionStringNode = this.document.CreateNavigator().SelectSingleNode("/device/connection-string");
+      if (nameNode == null && notesNode == null && locationNode == null && connectionStringNode == null)
         return;
       using (IDbConnection connection = this.appDbFactory.CreateConnection())
       {
         using (IDbCommand command = connection.CreateCommand())
         {
-          if (navigator1 != null)
+          if (nameNode != null)
           {
             // One command is reused for all four updates, so the parameters from the previous
             // update are cleared first.
             command.Parameters.Clear();
             command.CommandText = "UPDATE $DEVICES$ SET [DISPLAYED_NAME] = @VALUE WHERE ID=@ID";
             command.AddParameter("@ID", DbType.Int32).Value = (object) this.deviceIdentifier;
-            command.AddParameter("@VALUE", DbType.String, 50).Value = (object) navigator1.Value;
+            command.AddParameter("@VALUE", DbType.String, 50).Value = (object) nameNode.Value;
             command.ExecuteNonQuery();
           }
-          if (navigator2 != null)
+          if (notesNode != null)
           {
             command.Parameters.Clear();
             command.CommandText = "UPDATE $DEVICES$ SET [NOTES] = @VALUE WHERE ID=@ID";
             command.AddParameter("@ID", DbType.Int32).Value = (object) this.deviceIdentifier;
             // The notes size follows the text length, so notes are not cut to a fixed width; an
             // empty notes element gives size 0.
-            command.AddParameter("@VALUE", DbType.String, navigator2.Value.Length).Value = (object) navigator2.Value;
+            command.AddParameter("@VALUE", DbType.String, notesNode.Value.Length).Value = (object) notesNode.Value;
             command.ExecuteNonQuery();
           }
-          if (navigator3 != null)
+          if (locationNode != null)
           {
             command.Parameters.Clear();
             command.CommandText = "UPDATE $DEVICES$ SET [LOCATION] = @VALUE WHERE ID=@ID";
             command.AddParameter("@ID", DbType.Int32).Value = (object) this.deviceIdentifier;
-            command.AddParameter("@VALUE", DbType.String, 50).Value = (object) navigator3.Value;
+            command.AddParameter("@VALUE", DbType.String, 50).Value = (object) locationNode.Value;
             command.ExecuteNonQuery();
           }
           // The connection string is Base64 of UTF-8 text; invalid Base64 throws FormatException
           // after the earlier updates have run.
-          if (navigator4 != null)
+          if (connectionStringNode != null)
           {
-            byte[] bytes = Convert.FromBase64String(navigator4.Value);
+            byte[] bytes = Convert.FromBase64String(connectionStringNode.Value);
             byte[] parameters = Utilities.EncodeStringParameters(Encoding.UTF8.GetString(bytes));
             command.Parameters.Clear();
             command.CommandText = "UPDATE $DEVICES$ SET [CONNECT_PARAMETERS] = @VALUE WHERE ID=@ID";
@@ -189,61 +189,61 @@ namespace GUIClient
     /// </summary>
     private int? ImportCustomer()
     {
-      XPathNavigator navigator1 = this.document.CreateNavigator().SelectSingleNode("/device/customer");
-      if (navigator1 == null)
+      XPathNavigator customerNode = this.document.CreateNavigator().SelectSingleNode("/device/customer");
+      if (customerNode == null)
         return new int?();
-      XPathNavigator navigator2 = navigator1.SelectSingleNode("name");
-      string strB = navigator2 != null ? navigator2.Value.Trim() : (string) null;
-      if (string.IsNullOrEmpty(strB))
+      XPathNavigator nameNode = customerNode.SelectSingleNode("name");
+      string name = nameNode != null ? nameNode.Value.Trim() : (string) null;
+      if (string.IsNullOrEmpty(name))
         return new int?();
       using (IDbConnection connection = this.appDbFactory.CreateConnection())
       {
         using (IDbCommand command = connection.CreateCommand())
         {
           command.CommandText = "SELECT TOP (1) ID FROM [SYS_CUSTOMER] WHERE FULL_NAME=@NAME";
-          command.AddParameter("@NAME", DbType.String, 50).Value = (object) strB;
+          command.AddParameter("@NAME", DbType.String, 50).Value = (object) name;
           object obj = command.ExecuteScalar();
           if (obj != null && obj != DBNull.Value)
           {
             // An existing customer is reused as is: its other fields and contact persons from the
             // template are not applied.
-            this.log.Add(new LogEvent(15271056, this.log.DefaultComponent, UdLogSeverity.Information, string.Format("Customer '{0}' exists as #{1}", (object) strB, obj)));
+            this.log.Add(new LogEvent(15271056, this.log.DefaultComponent, UdLogSeverity.Information, string.Format("Customer '{0}' exists as #{1}", (object) name, obj)));
             return new int?((int) obj);
           }
           command.Parameters.Clear();
           command.CommandText = "INSERT INTO [SYS_CUSTOMER] (NUMBER, FULL_NAME, ADDRESS, ZIP_CODE, CITY, COUNTRY, PHONE, FAX, EMAIL, NOTES) VALUES (@NUMBER, @FULL_NAME, @ADDRESS, @ZIP_CODE, @CITY, @COUNTRY, @PHONE, @FAX, @EMAIL, @NOTES)";
-          command.AddParameter("@FULL_NAME", DbType.String, 50).Value = (object) strB;
-          XPathNavigator navigator3 = navigator1.SelectSingleNode("number");
+          command.AddParameter("@FULL_NAME", DbType.String, 50).Value = (object) name;
+          XPathNavigator numberNode = customerNode.SelectSingleNode("number");
           // Optional fields keep an empty element as an empty string; only a missing element
           // becomes NULL.
-          string strB1 = navigator3 != null ? navigator3.Value.Trim() : (string) null;
-          command.AddParameter("@NUMBER", DbType.String, 50).Value = strB1 == null ? (object) DBNull.Value : (object) strB1;
-          XPathNavigator navigator4 = navigator1.SelectSingleNode("address");
-          string strB2 = navigator4 != null ? navigator4.Value.Trim() : (string) null;
-          command.AddParameter("@ADDRESS", DbType.String, 50).Value = strB2 == null ? (object) DBNull.Value : (object) strB2;
-          XPathNavigator navigator5 = navigator1.SelectSingleNode("city");
-          string strB3 = navigator5 != null ? navigator5.Value.Trim() : (string) null;
-          command.AddParameter("@CITY", DbType.String, 50).Value = strB3 == null ? (object) DBNull.Value : (object) strB3;
-          XPathNavigator navigator6 = navigator1.SelectSingleNode("zipcode");
-          string strB4 = navigator6 != null ? navigator6.Value.Trim() : (string) null;
-          command.AddParameter("@ZIP_CODE", DbType.String, 10).Value = strB4 == null ? (object) DBNull.Value : (object) strB4;
-          XPathNavigator navigator7 = navigator1.SelectSingleNode("country");
-          string strB5 = navigator7 != null ? navigator7.Value.Trim() : (string) null;
-          command.AddParameter("@COUNTRY", DbType.String, 50).Value = strB5 == null ? (object) DBNull.Value : (object) strB5;
-          XPathNavigator navigator8 = navigator1.SelectSingleNode("phone");
-          string strB6 = navigator8 != null ? navigator8.Value.Trim() : (string) null;
-          command.AddParameter("@PHONE", DbType.String, 20).Value = strB6 == null ? (object) DBNull.Value : (object) strB6;
-          XPathNavigator navigator9 = navigator1.SelectSingleNode("fax");
-          string strB7 = navigator9 != null ? navigator9.Value.Trim() : (string) null;
-          command.AddParameter("@FAX", DbType.String, 20).Value = strB7 == null ? (object) DBNull.Value : (object) strB7;
-          XPathNavigator navigator10 = navigator1.SelectSingleNode("e-mail");
-          string strB8 = navigator10 != null ? navigator10.Value.Trim() : (string) null;
-          command.AddParameter("@EMAIL", DbType.String, 50).Value = strB8 == null ? (object) DBNull.Value : (object) strB8;
-          XPathNavigator navigator11 = navigator1.SelectSingleNode("notes");
-          string strB9 = navigator11 != null ? navigator11.Value.Trim() : (string) null;
+          string number = numberNode != null ? numberNode.Value.Trim() : (string) null;
+          command.AddParameter("@NUMBER", DbType.String, 50).Value = number == null ? (object) DBNull.Value : (object) number;
+          XPathNavigator addressNode = customerNode.SelectSingleNode("address");
+          string address = addressNode != null ? addressNode.Value.Trim() : (string) null;
+          command.AddParameter("@ADDRESS", DbType.String, 50).Value = address == null ? (object) DBNull.Value : (object) address;
+          XPathNavigator cityNode = customerNode.SelectSingleNode("city");
+          string city = cityNode != null ? cityNode.Value.Trim() : (string) null;
+          command.AddParameter("@CITY", DbType.String, 50).Value = city == null ? (object) DBNull.Value : (object) city;
+          XPathNavigator zipCodeNode = customerNode.SelectSingleNode("zipcode");
+          string zipCode = zipCodeNode != null ? zipCodeNode.Value.Trim() : (string) null;
+          command.AddParameter("@ZIP_CODE", DbType.String, 10).Value = zipCode == null ? (object) DBNull.Value : (object) zipCode;
+          XPathNavigator countryNode = customerNode.SelectSingleNode("country");
+          string country = countryNode != null ? countryNode.Value.Trim() : (string) null;
+          command.AddParameter("@COUNTRY", DbType.String, 50).Value = country == null ? (object) DBNull.Value : (object) country;
+          XPathNavigator phoneNode = customerNode.SelectSingleNode("phone");
+          string phone = phoneNode != null ? phoneNode.Value.Trim() : (string) null;
+          command.AddParameter("@PHONE", DbType.String, 20).Value = phone == null ? (object) DBNull.Value : (object) phone;
+          XPathNavigator faxNode = customerNode.SelectSingleNode("fax");
+          string fax = faxNode != null ? faxNode.Value.Trim() : (string) null;
+          command.AddParameter("@FAX", DbType.String, 20).Value = fax == null ? (object) DBNull.Value : (object) fax;
+          XPathNavigator emailNode = customerNode.SelectSingleNode("e-mail");
+          string email = emailNode != null ? emailNode.Value.Trim() : (string) null;
+          command.AddParameter("@EMAIL", DbType.String, 50).Value = email == null ? (object) DBNull.Value : (object) email;
+          XPathNavigator notesNode = customerNode.SelectSingleNode("notes");
+          string notes = notesNode != null ? notesNode.Value.Trim() : (string) null;
           // Size 1 is used for NULL notes; otherwise the size matches the trimmed length.
-          IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, strB9 != null ? strB9.Length : 1);
-          dataParameter.Value = strB9 == null ? (object) DBNull.Value : (object) strB9;
+          IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, notes != null ? notes.Length : 1);
+          dataParameter.Value = notes == null ? (object) DBNull.Value : (object) notes;
           command.ExecuteNonQuery();
           command.Parameters.Clear();
           // @@IDENTITY is read on the same command and connection right after the insert, so it
@@ -253,7 +253,7 @@ namespace GUIClient
           int int32 = Convert.ToInt32(obj);
           // Each person element holds the id of a person element under the device; person ids that
           // don't resolve or have no name are skipped.
-          foreach (XPathNavigator node in navigator1.Select("person"))
+          foreach (XPathNavigator node in customerNode.Select("person"))
           {
             obj = this.ImportPerson(command, node.Value);
             if (obj != null)
@@ -276,12 +276,12 @@ namespace GUIClient
     /// </summary>
     private void ImportSite(int customerId)
     {
-      XPathNavigator navigator1 = this.document.CreateNavigator().SelectSingleNode("/device/site");
-      if (navigator1 == null)
+      XPathNavigator siteNode = this.document.CreateNavigator().SelectSingleNode("/device/site");
+      if (siteNode == null)
         return;
-      XPathNavigator navigator2 = navigator1.SelectSingleNode("name");
-      string strB = navigator2 != null ? navigator2.Value.Trim() : (string) null;
-      if (string.IsNullOrEmpty(strB))
+      XPathNavigator nameNode = siteNode.SelectSingleNode("name");
+      string name = nameNode != null ? nameNode.Value.Trim() : (string) null;
+      if (string.IsNullOrEmpty(name))
         return;
       using (IDbConnection connection = this.appDbFactory.CreateConnection())
       {
@@ -292,42 +292,42 @@ namespace GUIClient
           // new site.
           command.CommandText = "SELECT TOP (1) S.ID FROM [SYS_SITE] S LEFT JOIN [SYS_CUSTOMER_SITE] CS ON S.ID=CS.SITE_ID WHERE CS.CUSTOMER_ID=@CUSTOMER AND S.NAME=@NAME";
           command.AddParameter("@CUSTOMER", DbType.Int32).Value = (object) customerId;
-          command.AddParameter("@NAME", DbType.String, 50).Value = (object) strB;
+          command.AddParameter("@NAME", DbType.String, 50).Value = (object) name;
           object anObject = command.ExecuteScalar();
           // Only a new site gets the customer link and the contact persons; a reused site keeps
           // its existing ones.
           bool isNew = anObject == null || anObject == DBNull.Value;
           if (isNew)
           {
-            this.log.Add(new LogEvent(15270912, this.log.DefaultComponent, UdLogSeverity.Information, "Site '" + strB + "' does not exists - importing"));
+            this.log.Add(new LogEvent(15270912, this.log.DefaultComponent, UdLogSeverity.Information, "Site '" + name + "' does not exists - importing"));
             command.Parameters.Clear();
             command.CommandText = "INSERT INTO [SYS_SITE] (NAME, ADDRESS, ZIP_CODE, CITY, COUNTRY, PHONE, FAX, EMAIL, NOTES) VALUES (@NAME, @ADDRESS, @ZIP_CODE, @CITY, @COUNTRY, @PHONE, @FAX, @EMAIL, @NOTES)";
-            command.AddParameter("@NAME", DbType.String, 50).Value = (object) strB;
-            XPathNavigator navigator3 = navigator1.SelectSingleNode("address");
-            string strB1 = navigator3 != null ? navigator3.Value.Trim() : (string) null;
-            command.AddParameter("@ADDRESS", DbType.String, 50).Value = strB1 == null ? (object) DBNull.Value : (object) strB1;
-            XPathNavigator navigator4 = navigator1.SelectSingleNode("zipcode");
-            string strB2 = navigator4 != null ? navigator4.Value.Trim() : (string) null;
-            command.AddParameter("@ZIP_CODE", DbType.String, 10).Value = strB2 == null ? (object) DBNull.Value : (object) strB2;
-            XPathNavigator navigator5 = navigator1.SelectSingleNode("city");
-            string strB3 = navigator5 != null ? navigator5.Value.Trim() : (string) null;
-            command.AddParameter("@CITY", DbType.String, 50).Value = strB3 == null ? (object) DBNull.Value : (object) strB3;
-            XPathNavigator navigator6 = navigator1.SelectSingleNode("country");
-            string strB4 = navigator6 != null ? navigator6.Value.Trim() : (string) null;
-            command.AddParameter("@COUNTRY", DbType.String, 50).Value = strB4 == null ? (object) DBNull.Value : (object) strB4;
-            XPathNavigator navigator7 = navigator1.SelectSingleNode("phone");
-            string strB5 = navigator7 != null ? navigator7.Value.Trim() : (string) null;
-            command.AddParameter("@PHONE", DbType.String, 20).Value = strB5 == null ? (object) DBNull.Value : (object) strB5;
-            XPathNavigator navigator8 = navigator1.SelectSingleNode("fax");
-            string strB6 = navigator8 != null ? navigator8.Value.Trim() : (string) null;
-            command.AddParameter("@FAX", DbType.String, 20).Value = strB6 == null ? (object) DBNull.Value : (object) strB6;
-            XPathNavigator navigator9 = navigator1.SelectSingleNode("e-mail");
-            string strB7 = navigator9 != null ? navigator9.Value.Trim() : (string) null;
-            command.AddParameter("@EMAIL", DbType.String, 50).Value = strB7 == null ? (object) DBNull.Value : (object) strB7;
-            XPathNavigator navigator10 = navigator1.SelectSingleNode("notes");
-            string strB8 = navigator10 != null ? navigator10.Value.Trim() : (string) null;
-            IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, strB8 != null ? strB8.Length : 1);
-            object obj = strB8 == null ? (object) DBNull.Value : (object) strB8;
+            command.AddParameter("@NAME", DbType.String, 50).Value = (object) name;
+            XPathNavigator addressNode = siteNode.SelectSingleNode("address");
+            string address = addressNode != null ? addressNode.Value.Trim() : (string) null;
+            command.AddParameter("@ADDRESS", DbType.String, 50).Value = address == null ? (object) DBNull.Value : (object) address;
+            XPathNavigator zipCodeNode = siteNode.SelectSingleNode("zipcode");
+            string zipCode = zipCodeNode != null ? zipCodeNode.Value.Trim() : (string) null;
+            command.AddParameter("@ZIP_CODE", DbType.String, 10).Value = zipCode == null ? (object) DBNull.Value : (object) zipCode;
+            XPathNavigator cityNode = siteNode.SelectSingleNode("city");
+            string city = cityNode != null ? cityNode.Value.Trim() : (string) null;
+            command.AddParameter("@CITY", DbType.String, 50).Value = city == null ? (object) DBNull.Value : (object) city;
+            XPathNavigator countryNode = siteNode.SelectSingleNode("country");
+            string country = countryNode != null ? countryNode.Value.Trim() : (string) null;
+            command.AddParameter("@COUNTRY", DbType.String, 50).Value = country == null ? (object) DBNull.Value : (object) country;
+            XPathNavigator phoneNode = siteNode.SelectSingleNode("phone");
+            string phone = phoneNode != null ? phoneNode.Value.Trim() : (string) null;
+            command.AddParameter("@PHONE", DbType.String, 20).Value = phone == null ? (object) DBNull.Value : (object) phone;
+            XPathNavigator faxNode = siteNode.SelectSingleNode("fax");
+            string fax = faxNode != null ? faxNode.Value.Trim() : (string) null;
+            command.AddParameter("@FAX", DbType.String, 20).Value = fax == null ? (object) DBNull.Value : (object) fax;
+            XPathNavigator emailNode = siteNode.SelectSingleNode("e-mail");
+            string email = emailNode != null ? emailNode.Value.Trim() : (string) null;
+            command.AddParameter("@EMAIL", DbType.String, 50).Value = email == null ? (object) DBNull.Value : (object) email;
+            XPathNavigator notesNode = siteNode.SelectSingleNode("notes");
+            string notes = notesNode != null ? notesNode.Value.Trim() : (string) null;
+            IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, notes != null ? notes.Length : 1);
+            object obj = notes == null ? (object) DBNull.Value : (object) notes;
             dataParameter.Value = obj;
             command.ExecuteNonQuery();
             command.Parameters.Clear();
@@ -343,7 +343,7 @@ namespace GUIClient
             command.AddParameter("@CUSTOMER", DbType.Int32).Value = (object) customerId;
             command.AddParameter("@SITE", DbType.Int32).Value = (object) int32;
             command.ExecuteNonQuery();
-            XPathNodeIterator xpathNodeIterator = navigator1.Select("person");
+            XPathNodeIterator xpathNodeIterator = siteNode.Select("person");
             while (xpathNodeIterator.MoveNext())
             {
               anObject = this.ImportPerson(command, xpathNodeIterator.Current.Value);
@@ -377,42 +377,42 @@ namespace GUIClient
     {
       // The id is placed inside the XPath between single quotes, so an id that contains a quote
       // makes an invalid expression and throws.
-      XPathNavigator navigator1 = this.document.CreateNavigator().SelectSingleNode(string.Format("/device/person[@id='{0}']", (object) personId));
-      if (navigator1 == null)
+      XPathNavigator personNode = this.document.CreateNavigator().SelectSingleNode(string.Format("/device/person[@id='{0}']", (object) personId));
+      if (personNode == null)
         return new int?();
-      XPathNavigator navigator2 = navigator1.SelectSingleNode("name");
-      string strB = navigator2 != null ? navigator2.Value.Trim() : (string) null;
-      if (string.IsNullOrEmpty(strB))
+      XPathNavigator nameNode = personNode.SelectSingleNode("name");
+      string name = nameNode != null ? nameNode.Value.Trim() : (string) null;
+      if (string.IsNullOrEmpty(name))
         return new int?();
       command.Parameters.Clear();
       command.CommandText = "SELECT TOP (1) ID FROM [SYS_CONTACT_PERSON] WHERE NAME=@NAME";
-      command.AddParameter("@NAME", DbType.String, 50).Value = (object) strB;
+      command.AddParameter("@NAME", DbType.String, 50).Value = (object) name;
       object obj = command.ExecuteScalar();
       if (obj != null && obj != DBNull.Value)
       {
-        this.log.Add(new LogEvent(15270912, this.log.DefaultComponent, UdLogSeverity.Information, string.Format("Person '{0}' exists as #{1}", (object) strB, obj)));
+        this.log.Add(new LogEvent(15270912, this.log.DefaultComponent, UdLogSeverity.Information, string.Format("Person '{0}' exists as #{1}", (object) name, obj)));
         return new int?((int) obj);
       }
       command.Parameters.Clear();
       command.CommandText = "INSERT INTO [SYS_CONTACT_PERSON] (NAME, PHONE, MOBILE, FAX, EMAIL, NOTES, CALLING_PRIORITY) VALUES (@NAME, @PHONE, @MOBILE, @FAX, @EMAIL, @NOTES, @CALLING_PRIORITY)";
-      command.AddParameter("@NAME", DbType.String, 50).Value = (object) strB;
-      XPathNavigator navigator3 = navigator1.SelectSingleNode("phone");
-      string strB1 = navigator3 != null ? navigator3.Value.Trim() : (string) null;
-      command.AddParameter("@PHONE", DbType.String, 50).Value = strB1 == null ? (object) DBNull.Value : (object) strB1;
-      XPathNavigator navigator4 = navigator1.SelectSingleNode("mobile");
-      string strB2 = navigator4 != null ? navigator4.Value.Trim() : (string) null;
-      command.AddParameter("@MOBILE", DbType.String, 50).Value = strB2 == null ? (object) DBNull.Value : (object) strB2;
-      XPathNavigator navigator5 = navigator1.SelectSingleNode("fax");
-      string strB3 = navigator5 != null ? navigator5.Value.Trim() : (string) null;
-      command.AddParameter("@FAX", DbType.String, 50).Value = strB3 == null ? (object) DBNull.Value : (object) strB3;
+      command.AddParameter("@NAME", DbType.String, 50).Value = (object) name;
+      XPathNavigator phoneNode = personNode.SelectSingleNode("phone");
+      string phone = phoneNode != null ? phoneNode.Value.Trim() : (string) null;
+      command.AddParameter("@PHONE", DbType.String, 50).Value = phone == null ? (object) DBNull.Value : (object) phone;
+      XPathNavigator mobileNode = personNode.SelectSingleNode("mobile");
+      string mobile = mobileNode != null ? mobileNode.Value.Trim() : (string) null;
+      command.AddParameter("@MOBILE", DbType.String, 50).Value = mobile == null ? (object) DBNull.Value : (object) mobile;
+      XPathNavigator faxNode = personNode.SelectSingleNode("fax");
+      string fax = faxNode != null ? faxNode.Value.Trim() : (string) null;
+      command.AddParameter("@FAX", DbType.String, 50).Value = fax == null ? (object) DBNull.Value : (object) fax;
       // Persons use an "email" element, while customers and sites use "e-mail".
-      XPathNavigator navigator6 = navigator1.SelectSingleNode("email");
-      string strB4 = navigator6 != null ? navigator6.Value.Trim() : (string) null;
-      command.AddParameter("@EMAIL", DbType.String, 50).Value = strB4 == null ? (object) DBNull.Value : (object) strB4;
-      XPathNavigator navigator7 = navigator1.SelectSingleNode("notes");
-      string strB5 = navigator7 != null ? navigator7.Value.Trim() : (string) null;
-      IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, strB5 != null ? strB5.Length : 1);
-      dataParameter.Value = strB5 == null ? (object) DBNull.Value : (object) strB5;
+      XPathNavigator emailNode = personNode.SelectSingleNode("email");
+      string email = emailNode != null ? emailNode.Value.Trim() : (string) null;
+      command.AddParameter("@EMAIL", DbType.String, 50).Value = email == null ? (object) DBNull.Value : (object) email;
+      XPathNavigator notesNode = personNode.SelectSingleNode("notes");
+      string notes = notesNode != null ? notesNode.Value.Trim() : (string) null;
+      IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, notes != null ? notes.Length : 1);
+      dataParameter.Value = notes == null ? (object) DBNull.Value : (object) notes;
       // The calling priority of an imported person is always NULL.
       command.AddParameter("@CALLING_PRIORITY", DbType.Int32).Value = (object) DBNull.Value;
       command.ExecuteNonQuery();
