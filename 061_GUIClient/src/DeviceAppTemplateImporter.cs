@@ -327,8 +327,7 @@ namespace GUIClient
             XPathNavigator notesNode = siteNode.SelectSingleNode("notes");
             string notes = notesNode != null ? notesNode.Value.Trim() : (string) null;
             IDbDataParameter dataParameter = command.AddParameter("@NOTES", DbType.String, notes != null ? notes.Length : 1);
-            object obj = notes == null ? (object) DBNull.Value : (object) notes;
-            dataParameter.Value = obj;
+            dataParameter.Value = notes == null ? (object) DBNull.Value : (object) notes;
             command.ExecuteNonQuery();
             command.Parameters.Clear();
             command.CommandText = "SELECT @@IDENTITY";
