@@ -458,83 +458,83 @@ namespace Scheduler.Config
 					PluginType = new Guid(childNode.InnerText);
 				}
 			}
-			foreach (XmlNode childNode2 in node.ChildNodes)
+			foreach (XmlNode child in node.ChildNodes)
 			{
-				if (childNode2.Name.Equals("Author", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("Author", StringComparison.InvariantCultureIgnoreCase))
 				{
-					Author = childNode2.InnerText;
+					Author = child.InnerText;
 					continue;
 				}
-				if (childNode2.Name.Equals("Date", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("Date", StringComparison.InvariantCultureIgnoreCase))
 				{
 					// The text is parsed in the current culture and treated as local time before
 					// conversion to UTC.
-					Date = Convert.ToDateTime(childNode2.InnerText).ToUniversalTime();
+					Date = Convert.ToDateTime(child.InnerText).ToUniversalTime();
 					continue;
 				}
-				if (childNode2.Name.Equals("Description", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("Description", StringComparison.InvariantCultureIgnoreCase))
 				{
-					Description = childNode2.InnerText;
+					Description = child.InnerText;
 					continue;
 				}
-				if (childNode2.Name.Equals("Documentation", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("Documentation", StringComparison.InvariantCultureIgnoreCase))
 				{
-					Documentation = childNode2.InnerText;
+					Documentation = child.InnerText;
 					continue;
 				}
-				if (childNode2.Name.Equals("Enabled", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("Enabled", StringComparison.InvariantCultureIgnoreCase))
 				{
-					Enabled = Convert.ToBoolean(childNode2.InnerText);
+					Enabled = Convert.ToBoolean(child.InnerText);
 					continue;
 				}
-				if (childNode2.Name.Equals("Name", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("Name", StringComparison.InvariantCultureIgnoreCase))
 				{
-					Name = childNode2.InnerText;
+					Name = child.InnerText;
 					continue;
 				}
-				if (childNode2.Name.Equals("Source", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("Source", StringComparison.InvariantCultureIgnoreCase))
 				{
-					Source = childNode2.InnerText;
+					Source = child.InnerText;
 					continue;
 				}
-				if (childNode2.Name.Equals("TaskType", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("TaskType", StringComparison.InvariantCultureIgnoreCase))
 				{
 					// TaskType is stored as its integer value, so renumbering the enum changes the
 					// meaning of saved files.
-					TaskType = (TaskType)Convert.ToInt32(childNode2.InnerText);
+					TaskType = (TaskType)Convert.ToInt32(child.InnerText);
 					continue;
 				}
-				if (childNode2.Name.Equals("Version", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("Version", StringComparison.InvariantCultureIgnoreCase))
 				{
-					Version = childNode2.InnerText;
+					Version = child.InnerText;
 					continue;
 				}
 				// Child elements are appended to the lists created by the base constructor, so a
 				// repeated section adds items rather than replacing them.
-				if (childNode2.Name.Equals("TaskActions", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("TaskActions", StringComparison.InvariantCultureIgnoreCase))
 				{
-					foreach (XmlNode childNode3 in childNode2.ChildNodes)
+					foreach (XmlNode actionNode in child.ChildNodes)
 					{
-						TaskAction item = new TaskAction(childNode3, plugins.GetPlugin(PluginType));
-						ActionList.Add(item);
+						TaskAction action = new TaskAction(actionNode, plugins.GetPlugin(PluginType));
+						ActionList.Add(action);
 					}
 					continue;
 				}
-				if (childNode2.Name.Equals("TaskDevices", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("TaskDevices", StringComparison.InvariantCultureIgnoreCase))
 				{
-					foreach (XmlNode childNode4 in childNode2.ChildNodes)
+					foreach (XmlNode deviceNode in child.ChildNodes)
 					{
-						Device item2 = new Device(plugins.GetPlugin(PluginType), childNode4);
-						DeviceList.Add(item2);
+						Device device = new Device(plugins.GetPlugin(PluginType), deviceNode);
+						DeviceList.Add(device);
 					}
 					continue;
 				}
-				if (childNode2.Name.Equals("TaskTriggers", StringComparison.InvariantCultureIgnoreCase))
+				if (child.Name.Equals("TaskTriggers", StringComparison.InvariantCultureIgnoreCase))
 				{
-					foreach (XmlNode childNode5 in childNode2.ChildNodes)
+					foreach (XmlNode triggerNode in child.ChildNodes)
 					{
-						Trigger item3 = new Trigger(childNode5, plugins.GetPlugin(PluginType));
-						TriggerList.Add(item3);
+						Trigger trigger = new Trigger(triggerNode, plugins.GetPlugin(PluginType));
+						TriggerList.Add(trigger);
 					}
 				}
 			}
