@@ -6,16 +6,16 @@ internal static partial class DatedFileLocator
 {
 	internal static string CreateTempFilePath(string file)
 	{
-		string text = GetAppDataFolder();
+		string folder = GetAppDataFolder();
 		// Returns null when no user folder can be found, so callers must handle a null path.
-		if (string.IsNullOrWhiteSpace(text))
+		if (string.IsNullOrWhiteSpace(folder))
 		{
 			return null;
 		}
 		// The timestamp uses UTC, so file names do not shift with the local time zone.
-		string text2 = DateTime.UtcNow.ToString(StringLookup.yq(-1350915296));
-		string path = file + StringLookup.yq(-1350920025) + text2 + StringLookup.yq(-1350915262);
-		return Path.Combine(text, path);
+		string timestamp = DateTime.UtcNow.ToString(StringLookup.yq(-1350915296));
+		string path = file + StringLookup.yq(-1350920025) + timestamp + StringLookup.yq(-1350915262);
+		return Path.Combine(folder, path);
 	}
 
 	private static string GetAppDataFolder()
