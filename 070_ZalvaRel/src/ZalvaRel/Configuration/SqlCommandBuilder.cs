@@ -198,13 +198,13 @@ namespace ZalvaRel.Configuration {
 	    internal static IList<string> GetParamNames(string sqlStr) {
 	        int i;
 	        string[] strings = sqlStr.Split(Separator1, 20);
-	        int num = strings.Length / 2;
-	        var strsParms = new List<string>(num);
+	        int parameterCount = strings.Length / 2;
+	        var strsParms = new List<string>(parameterCount);
 
-	        for (i = 0; i < num; i++) {
+	        for (i = 0; i < parameterCount; i++) {
 	            // Parameter names sit at the odd indexes between each "{" and "}".
-	            int num2 = (i * 2) + 1;
-	            strsParms.Add(strings[num2]);
+	            int placeholderIndex = (i * 2) + 1;
+	            strsParms.Add(strings[placeholderIndex]);
 	        }
 
 	        return strsParms;
@@ -219,13 +219,13 @@ namespace ZalvaRel.Configuration {
 	        int upperBound = array.Length;
 
 	        for (int i = 0; i < param.Length; i++) {
-	            int num2 = (i * 2) + 1;
+	            int placeholderIndex = (i * 2) + 1;
 
 	            // Extra values beyond the placeholders are ignored.
-	            if (upperBound <= num2) {
+	            if (upperBound <= placeholderIndex) {
 	                break;
 	            }
-	            array[num2] = param[i].ToString();
+	            array[placeholderIndex] = param[i].ToString();
 	        }
 	        // The braces are dropped by Split, so "id={p}" with value 5 becomes "id=5".
 	        sqlStr = string.Join(string.Empty, array);

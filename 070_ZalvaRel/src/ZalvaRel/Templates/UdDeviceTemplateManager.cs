@@ -410,9 +410,9 @@ namespace ZalvaRel.Templates
             {
                 if (array.Length > 1)
                 {
-                    var array2 = new object[array.Length - 1];
-                    Array.Copy(array, 1, array2, 0, array2.Length);
-                    return string.Format(CultureInfo.CurrentCulture, array[0], array2);
+                    var formatArgs = new object[array.Length - 1];
+                    Array.Copy(array, 1, formatArgs, 0, formatArgs.Length);
+                    return string.Format(CultureInfo.CurrentCulture, array[0], formatArgs);
                 }
             }
             catch (FormatException ex)
