@@ -31,20 +31,20 @@ internal sealed class FramedMessageCodec : CodecBase {
 	internal override Ace.PropertyStatus GetStatus(BufferReader item, int property) {
 		// A result of -1 from the lookup means the property is unavailable; any other value means
 		// it is available.
-		return (crcDataValid ? po(item) : pn(item)) != -1 ? Ace.PropertyStatus.Available : Ace.PropertyStatus.Unavailable;
+		return (crcDataValid ? GetLayoutSize(item) : GetByteSize(item)) != -1 ? Ace.PropertyStatus.Available : Ace.PropertyStatus.Unavailable;
 	}
 
 	internal override Object GetValue(BufferReader item, int property, Object params_) {
 		// Only a null type or typeof(IMessage) is accepted as the requested type.
 		if (params_ != null && params_ != (object)typeof(IMessage)) throw new ArgumentException(ErrorMessages2.xr(), StringTable.we(126762700));
-		var content = crcDataValid ? pp(item) : po(item, property);
+		var content = crcDataValid ? ReadFirstBytes(item) : ReadBytes(item, property);
 		// Example: a 2-byte prefix, 5-byte content and 1-byte suffix give an 8-byte frame, with
 		// the content at offset 2 and the suffix at offset 7.
 		var buffer = new byte[prefix.Length + content.Length + suffix.Length];
 		Buffer.BlockCopy(prefix, 0, buffer, 0, prefix.Length);
 		Buffer.BlockCopy(content, 0, buffer, prefix.Length, content.Length);
 		Buffer.BlockCopy(suffix, 0, buffer, prefix.Length + content.Length, suffix.Length);
-		var instance = pm();
+		var instance = GetFactory();
 		return new EncodedPacket(instance, PacketTypeLookup.GetTypeId(instance.GetDriver(), buffer), buffer);
 	}
 

@@ -37,8 +37,8 @@ internal sealed class HexStringType : CodecBase {
         return ((buffer[offset] & 255) + 1) / 2 + 1;
     }
     internal override Ace.PropertyStatus GetStatus(BufferReader reader, int index) {
-        if (pn(reader.Copy()) == -1) return PropertyStatus.Undefined;
-        byte[] bytes = po(reader, index);
+        if (GetByteSize(reader.Copy()) == -1) return PropertyStatus.Undefined;
+        byte[] bytes = ReadBytes(reader, index);
         int position, charIndex, digitIndex;
         int digitCount = bytes.Length * 2;
         position = 0;
@@ -66,7 +66,7 @@ internal sealed class HexStringType : CodecBase {
         attributes.WithLabel(StringTable.we(126760980));
         attributes.WithTitle(digits.GetAlphabet());
         attributes.WithFlag(StringTable.we(126761023));
-        int size = pn(reader);
+        int size = GetByteSize(reader);
         if (IsLengthPrefixed()) {
             // The count byte takes one byte of the field, and it holds at most 255: a 5-byte field
             // allows (5 - 1) * 2 = 8 digits.
@@ -76,7 +76,7 @@ internal sealed class HexStringType : CodecBase {
         } else attributes.WithNote(System.Convert.ToString(size * 2, System.Globalization.CultureInfo.InvariantCulture));
     }
     internal override object GetValue(BufferReader reader, int index, object type) {
-        byte[] bytes = po(reader, index);
+        byte[] bytes = ReadBytes(reader, index);
         int digitCount = bytes.Length * 2;
         int position = 0;
         if (IsLengthPrefixed()) {
@@ -119,7 +119,7 @@ internal sealed class HexStringType : CodecBase {
         int charIndex;
         byte[] bytes;
         int digit;
-        int size = pn(reader.Copy());
+        int size = GetByteSize(reader.Copy());
         // Size -1 means the field size is undefined, so nothing can be written.
         if (size == -1) throw new InternalErrorException(13042177);
         bytes = new byte[size];
@@ -149,6 +149,6 @@ internal sealed class HexStringType : CodecBase {
             // nibble, so "12" is stored as 0x21.
             if ((charIndex & 1) == 0) bytes[byteIndex] = (byte) digit; else bytes[byteIndex] |= (byte) (digit << 4);
         }
-        pm(reader, index, bytes);
+        WriteBytes(reader, index, bytes);
     }
 }

@@ -447,42 +447,42 @@ internal abstract class CodecBase
     /// <summary>
     /// Size of the layout in bytes, -1 when it has no run.
     /// </summary>
-    protected int pn(BufferReader layout)
+    protected int GetByteSize(BufferReader layout)
     {
         int size = EncodedPacket.MeasureSize(layout, null);
         return size == 0 ? -1 : size;
     }
 
-    protected int po(BufferReader layout) { return pn(layout); }
-    protected int GetBlockSize(BufferReader layout) { return pn(layout); }
+    protected int GetLayoutSize(BufferReader layout) { return GetByteSize(layout); }
+    protected int GetBlockSize(BufferReader layout) { return GetByteSize(layout); }
 
     /// <summary>
     /// Size of the layout in bits, -1 when it has no run.
     /// </summary>
     protected int GetBitCount(BufferReader layout)
     {
-        int size = pn(layout);
+        int size = GetByteSize(layout);
         return size == -1 ? -1 : size * 8;
     }
 
     protected int GetBitLength(BufferReader layout) { return GetBitCount(layout); }
 
-    protected byte[] po(BufferReader layout, int index)
+    protected byte[] ReadBytes(BufferReader layout, int index)
     {
         return Packet.ReadBytes(layout, index);
     }
 
-    protected byte[] pp(BufferReader layout) { return po(layout, 0); }
-    protected byte[] ReadBlock(BufferReader layout, int index) { return po(layout, index); }
+    protected byte[] ReadFirstBytes(BufferReader layout) { return ReadBytes(layout, 0); }
+    protected byte[] ReadBlock(BufferReader layout, int index) { return ReadBytes(layout, index); }
 
-    protected void pm(BufferReader layout, int index, byte[] bytes)
+    protected void WriteBytes(BufferReader layout, int index, byte[] bytes)
     {
         Packet.WriteBytes(layout, index, bytes);
     }
 
-    protected void WriteBlock(BufferReader layout, int index, byte[] bytes) { pm(layout, index, bytes); }
+    protected void WriteBlock(BufferReader layout, int index, byte[] bytes) { WriteBytes(layout, index, bytes); }
 
-    protected MessageFactory pm()
+    protected MessageFactory GetFactory()
     {
         return Packet.GetFactory();
     }
@@ -492,7 +492,7 @@ internal abstract class CodecBase
     /// </summary>
     protected long ReadRaw(BufferReader layout, int index)
     {
-        byte[] bytes = po(layout, index);
+        byte[] bytes = ReadBytes(layout, index);
         long value = 0;
         for (int i = 0; i < bytes.Length; i++)
             value = (value << 8) | bytes[i];
@@ -505,7 +505,7 @@ internal abstract class CodecBase
 
     protected void WriteRaw(BufferReader layout, int index, long value)
     {
-        int size = pn(layout.Clone());
+        int size = GetByteSize(layout.Clone());
         if (size == -1)
             throw new InternalErrorException(13042240);
         byte[] bytes = new byte[size];
@@ -513,7 +513,7 @@ internal abstract class CodecBase
             bytes[i] = (byte)value;
             value >>= 8;
         }
-        pm(layout, index, bytes);
+        WriteBytes(layout, index, bytes);
     }
 
     protected void WriteValue(BufferReader layout, int index, long value) { WriteRaw(layout, index, value); }
@@ -545,7 +545,7 @@ internal abstract class BlockRecordBase : CodecBase
             value = new byte[0];
         string text = value as string;
         if (text != null)
-            value = pm().Encoding.GetBytes(text);
+            value = GetFactory().Encoding.GetBytes(text);
         byte[] bytes = value as byte[];
         if (bytes == null)
             throw new ArgumentException(ErrorMessages2.UnsupportedTypeMessage(), "value");
@@ -562,7 +562,7 @@ internal abstract class BlockRecordBase : CodecBase
         if (type == null || type == typeof(byte[]))
             return payload;
         if (type == typeof(string))
-            return pm().Encoding.GetString(payload);
+            return GetFactory().Encoding.GetString(payload);
         throw new ArgumentException(ErrorMessages2.UnsupportedTypeMessage(), "type");
     }
 }
