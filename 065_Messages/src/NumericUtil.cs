@@ -11,31 +11,31 @@ internal static class NumericUtil
     /// </summary>
     internal static int LeadingZeroCount(int val)
     {
-        int num1 = val;
-        if (num1 == 0)
+        int rest = val;
+        if (rest == 0)
             return 32;
-        int num2 = 31;
-        int num3 = (int)((uint)num1 >> 16);
-        if (num3 != 0) {
-            num2 -= 16;
-            num1 = num3;
+        int zeros = 31;
+        int upper16 = (int)((uint)rest >> 16);
+        if (upper16 != 0) {
+            zeros -= 16;
+            rest = upper16;
         }
-        int num4 = (int)((uint)num1 >> 8);
-        if (num4 != 0) {
-            num2 -= 8;
-            num1 = num4;
+        int upper8 = (int)((uint)rest >> 8);
+        if (upper8 != 0) {
+            zeros -= 8;
+            rest = upper8;
         }
-        int num5 = (int)((uint)num1 >> 4);
-        if (num5 != 0) {
-            num2 -= 4;
-            num1 = num5;
+        int upper4 = (int)((uint)rest >> 4);
+        if (upper4 != 0) {
+            zeros -= 4;
+            rest = upper4;
         }
-        int num6 = (int)((uint)num1 >> 2);
-        if (num6 != 0) {
-            num2 -= 2;
-            num1 = num6;
+        int upper2 = (int)((uint)rest >> 2);
+        if (upper2 != 0) {
+            zeros -= 2;
+            rest = upper2;
         }
-        return num2 - (int)((uint)num1 >> 1);
+        return zeros - (int)((uint)rest >> 1);
     }
 
     /// <summary>
