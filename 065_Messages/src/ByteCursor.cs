@@ -117,12 +117,12 @@ internal sealed partial class ByteCursor
         for (int index = 0; index < length; ++index) {
             if (position + index >= buffer.Length)
                 throw new global::Ace.InternalErrorException(12722944);
-            int num1 = buffer[position + index];
-            if (num1 == 0)
+            int stored = buffer[position + index];
+            if (stored == 0)
                 return -1;
-            int num2 = num1 - seq[index];
-            if (num2 != 0)
-                return num2;
+            int difference = stored - seq[index];
+            if (difference != 0)
+                return difference;
         }
         if (position + length >= buffer.Length)
             throw new global::Ace.InternalErrorException(12722945);

@@ -119,15 +119,15 @@ internal sealed class DateType : ValueCodec
   protected override long ConvertToRangedValue(int dlen,
     object value)
   {
-    long num1 = ParseValue(value);
+    long parsed = ParseValue(value);
     // A missing bound falls back to the encoding limit for dlen. The check runs before encoding.
-    long num2 = minimum ?? encoding.GetMinimum(dlen);
-    long num3 = maximum ?? encoding.GetMask(dlen);
-    if (num1 < num2 || num1 > num3)
+    long lowest = minimum ?? encoding.GetMinimum(dlen);
+    long highest = maximum ?? encoding.GetMask(dlen);
+    if (parsed < lowest || parsed > highest)
     {
       throw new ArgumentOutOfRangeException(StringTable.GetString(126762711), value, ErrorMessages2.RangeErrorMessage());
     }
-    return encoding.Encode(dlen, num1);
+    return encoding.Encode(dlen, parsed);
   }
 
   private static long ParseValue(object value)

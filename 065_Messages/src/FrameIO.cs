@@ -18,9 +18,9 @@ internal static class FrameIO
             ((((((int)buf[2] << 24) | ((int)buf[3] << 16)) |
             ((int)buf[4] << 8)) | (int)buf[5]) != proto))
             throw new global::Ace.InternalErrorException(12986625);
-        int num1 = ((int)buf[6] << 8) | (int)buf[7];
-        byte[] buffer = new byte[num1];
-        if (num1 > 0 && !ReadExactly(strm, buffer, 0, num1))
+        int length = ((int)buf[6] << 8) | (int)buf[7];
+        byte[] buffer = new byte[length];
+        if (length > 0 && !ReadExactly(strm, buffer, 0, length))
             throw new global::Ace.InternalErrorException(12986626);
         return buffer;
     }
