@@ -177,30 +177,30 @@ internal sealed class ArrayPropertyAccessor : ElementAccessor
                     return global::System.Decimal.One;
             return global::System.Decimal.Zero;
         case AggregateKind.Count:
-            int num1 = 0;
+            int matches = 0;
             for (int index = 0; index < count; ++index)
                 if ((global::System.Decimal)elements[index].GetValue(min) !=
                     global::System.Decimal.Zero)
-                    ++num1;
-            return (global::System.Decimal)num1;
+                    ++matches;
+            return (global::System.Decimal)matches;
         case AggregateKind.Min:
-            long num2 = elements[0].GetValue(min);
+            long lowest = elements[0].GetValue(min);
             for (int index = 1; index < count; ++index)
             {
-                long num3 = elements[index].GetValue(min);
-                if (num3 < num2)
-                    num2 = num3;
+                long element = elements[index].GetValue(min);
+                if (element < lowest)
+                    lowest = element;
             }
-            return (global::System.Decimal)num2;
+            return (global::System.Decimal)lowest;
         case AggregateKind.Max:
-            long num4 = elements[0].GetValue(min);
+            long highest = elements[0].GetValue(min);
             for (int index = 1; index < count; ++index)
             {
-                long num3 = elements[index].GetValue(min);
-                if (num3 > num4)
-                    num4 = num3;
+                long element = elements[index].GetValue(min);
+                if (element > highest)
+                    highest = element;
             }
-            return (global::System.Decimal)num4;
+            return (global::System.Decimal)highest;
         default:
             throw new global::Ace.InternalErrorException(12784643);
         }

@@ -22,11 +22,11 @@ internal sealed class ModularPropertyAccessor : IntervalAccessorBase
 
     protected override void SetModularValue(BufferReader strm, int ct, long val)
     {
-        long num1 = ReadRaw(strm.Clone(), ct);
-        long num2 = num1 % divisor;
-        long num3 = num1 / divisor;
+        long raw = ReadRaw(strm.Clone(), ct);
+        long low = raw % divisor;
+        long high = raw / divisor;
         // Replaces only that field and keeps the low and high parts: raw 12345, divisor 10,
         // modulus 100 and val 7 give 12075. val is not range-checked against modulus.
-        WriteRaw(strm, ct, (num3 - num3 % modulus + val) * divisor + num2);
+        WriteRaw(strm, ct, (high - high % modulus + val) * divisor + low);
     }
 }
