@@ -236,7 +236,7 @@ namespace ZalvaRel.Configuration {
 		/// <returns>None</returns>
 		private void FindSettingsForShowInSubproperty(PropBag bag, string text, string caption, List<ListViewItem> found) {
 			//Основные настройки
-			foreach (PropertySpec iter in bag.PropertySpecList.Cast<object>().Select(obj1 => (PropertySpec)obj1).ToList()) {
+			foreach (PropertySpec iter in bag.PropertySpecList.Cast<object>().Select(item => (PropertySpec)item).ToList()) {
 				if (iter.SubProperty == null) {
 					if (_checkCase.Checked) {
 						if (FindSettingsName(iter.GetValue(), text)) {
@@ -381,7 +381,7 @@ namespace ZalvaRel.Configuration {
 		void Find(string propName, string value, string caption, List<TTreeDeviceData> devices) {
 			foreach (var iter in _curPropBags) {
 				foreach (PropertySpec iter1 in iter.Value.PropertySpecList.Cast<object>()
-					.Select(obj1 => (PropertySpec)obj1).ToList()) {
+					.Select(item => (PropertySpec)item).ToList()) {
 					if (iter1.SubProperty == null) {
 						if (iter1.Id.Equals(propName, StringComparison.InvariantCultureIgnoreCase) &&
 						    iter1.GetValue().Equals(value, StringComparison.InvariantCultureIgnoreCase) &&
@@ -415,7 +415,7 @@ namespace ZalvaRel.Configuration {
 		/// <param name="dev">Устройство, к которому относится bag</param>
 		/// <returns>None</returns>
 		void Find(string propName, string value, string keyCaption, string caption, PropBag bag, List<TTreeDeviceData> devices, TTreeDeviceData dev) {
-			foreach (PropertySpec propPecSub in bag.PropertySpecList.Cast<object>().Select(obj1 => (PropertySpec)obj1).ToList()) {
+			foreach (PropertySpec propPecSub in bag.PropertySpecList.Cast<object>().Select(item => (PropertySpec)item).ToList()) {
 				if (propPecSub.SubProperty == null) {
 					if (propPecSub.Id.Equals(propName, StringComparison.InvariantCultureIgnoreCase) &&
 					    propPecSub.GetValue().Equals(value, StringComparison.InvariantCultureIgnoreCase) &&
@@ -447,7 +447,7 @@ namespace ZalvaRel.Configuration {
 		void Find(string propName, string value, string caption, List<PropertySpec> settings) {
 			foreach (var iter in _curPropBags) {
 				foreach (PropertySpec iter1 in iter.Value.PropertySpecList.Cast<object>()
-					.Select(obj1 => (PropertySpec)obj1).ToList()) {
+					.Select(item => (PropertySpec)item).ToList()) {
 					if (iter1.SubProperty == null) {
 						if (iter1.Id.Equals(propName, StringComparison.InvariantCultureIgnoreCase) &&
 						    iter1.GetValue().Equals(value, StringComparison.InvariantCultureIgnoreCase) &&
@@ -478,7 +478,7 @@ namespace ZalvaRel.Configuration {
 		/// <param name="settings">Лист PropertySpec для перехода в настройки</param>
 		/// <returns>None</returns>
 		void Find(string propName, string value, string keyCaption, string caption, PropBag bag, List<PropertySpec> settings) {
-			foreach (PropertySpec iter in bag.PropertySpecList.Cast<object>().Select(obj1 => (PropertySpec)obj1).ToList()) {
+			foreach (PropertySpec iter in bag.PropertySpecList.Cast<object>().Select(item => (PropertySpec)item).ToList()) {
 				if (iter.SubProperty == null) {
 					if (iter.Id.Equals(propName, StringComparison.InvariantCultureIgnoreCase) &&
 					    iter.GetValue().Equals(value, StringComparison.InvariantCultureIgnoreCase) &&
