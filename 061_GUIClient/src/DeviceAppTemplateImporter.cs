@@ -250,7 +250,7 @@ namespace GUIClient
           // returns the id just created.
           command.CommandText = "SELECT @@IDENTITY";
           obj = command.ExecuteScalar();
-          int int32 = Convert.ToInt32(obj);
+          int customerId = Convert.ToInt32(obj);
           // Each person element holds the id of a person element under the device; person ids that
           // don't resolve or have no name are skipped.
           foreach (XPathNavigator node in customerNode.Select("person"))
@@ -260,12 +260,12 @@ namespace GUIClient
             {
               command.Parameters.Clear();
               command.CommandText = "INSERT INTO [SYS_CUSTOMER_CONTACT_PERSON] (CUSTOMER_ID, CONTACT_PERSON_ID) VALUES (@CUSTOMER, @PERSON)";
-              command.AddParameter("@CUSTOMER", DbType.Int32).Value = (object) int32;
+              command.AddParameter("@CUSTOMER", DbType.Int32).Value = (object) customerId;
               command.AddParameter("@PERSON", DbType.Int32).Value = obj;
               command.ExecuteNonQuery();
             }
           }
-          return new int?(int32);
+          return new int?(customerId);
         }
       }
     }
@@ -334,13 +334,13 @@ namespace GUIClient
             anObject = command.ExecuteScalar();
           }
           // Holds either the found site id or the new identity.
-          int int32 = Convert.ToInt32(anObject);
+          int siteId = Convert.ToInt32(anObject);
           if (isNew)
           {
             command.Parameters.Clear();
             command.CommandText = "INSERT INTO [SYS_CUSTOMER_SITE] (CUSTOMER_ID, SITE_ID) VALUES (@CUSTOMER, @SITE)";
             command.AddParameter("@CUSTOMER", DbType.Int32).Value = (object) customerId;
-            command.AddParameter("@SITE", DbType.Int32).Value = (object) int32;
+            command.AddParameter("@SITE", DbType.Int32).Value = (object) siteId;
             command.ExecuteNonQuery();
             XPathNodeIterator xpathNodeIterator = siteNode.Select("person");
             while (xpathNodeIterator.MoveNext())
@@ -350,7 +350,7 @@ namespace GUIClient
               {
                 command.Parameters.Clear();
                 command.CommandText = "INSERT INTO [SYS_SITE_CONTACT_PERSON] (SITE_ID, CONTACT_PERSON_ID) VALUES (@SITE, @PERSON)";
-                command.AddParameter("@SITE", DbType.Int32).Value = (object) int32;
+                command.AddParameter("@SITE", DbType.Int32).Value = (object) siteId;
                 command.AddParameter("@PERSON", DbType.Int32).Value = anObject;
                 command.ExecuteNonQuery();
               }
@@ -360,7 +360,7 @@ namespace GUIClient
           // table's own constraints.
           command.Parameters.Clear();
           command.CommandText = "INSERT INTO [SYS_SITE_PANEL] (SITE_ID, PANEL_ID) VALUES (@SITE, @DEVICE)";
-          command.AddParameter("@SITE", DbType.Int32).Value = (object) int32;
+          command.AddParameter("@SITE", DbType.Int32).Value = (object) siteId;
           command.AddParameter("@DEVICE", DbType.Int32).Value = (object) this.deviceIdentifier;
           command.ExecuteNonQuery();
         }

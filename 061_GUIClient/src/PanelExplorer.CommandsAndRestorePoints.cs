@@ -363,12 +363,12 @@ namespace GUIClient
       // The file name is the first format's description, or the plugin display name when the
       // description is null, then the restore point word, then the local creation time formatted
       // as yyyy-MM-dd_HH_mm.
-      string str1 = string.Format((IFormatProvider) CultureInfo.InvariantCulture, "{0} {1} {2:yyyy'-'MM'-'dd'_'HH'_'mm}", (object) filterManager[0].Description ?? (object) filterManager[0].Plugin.Resolve<IUdPluginInfo>().GetDisplayName(), (object) Properties.Resources.RestorePoint, (object) creationDate.ToLocalTime());
+      string fileName = string.Format((IFormatProvider) CultureInfo.InvariantCulture, "{0} {1} {2:yyyy'-'MM'-'dd'_'HH'_'mm}", (object) filterManager[0].Description ?? (object) filterManager[0].Plugin.Resolve<IUdPluginInfo>().GetDisplayName(), (object) Properties.Resources.RestorePoint, (object) creationDate.ToLocalTime());
       using (SaveFileDialog saveFileDialog = new SaveFileDialog())
       {
         saveFileDialog.Filter = filterManager.Filter;
         saveFileDialog.FilterIndex = 1;
-        saveFileDialog.FileName = str1;
+        saveFileDialog.FileName = fileName;
         saveFileDialog.AddExtension = true;
         saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         saveFileDialog.RestoreDirectory = true;
