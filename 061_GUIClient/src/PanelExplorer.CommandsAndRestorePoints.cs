@@ -167,7 +167,7 @@ namespace GUIClient
             {
               // No service call is made while the service is marked as faulted. The user only gets
               // the service-not-found message.
-              int num = (int) Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+              Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
           }
           else
@@ -206,26 +206,26 @@ namespace GUIClient
           {
             if (this.failureLog.LogOn)
               this.failureLog.Write(string.Format("GUIClient.PanelExplorer.CreateDeviceMenuClickHandler( {0} ) FAILED. CommunicationException: {1}", (object) deviceBin, (object) (innerException as CommunicationException)));
-            int num = (int) Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
           }
           else
           {
             if (this.failureLog.LogOn)
               this.failureLog.Write(string.Format("GUIClient.PanelExplorer.CreateDeviceMenuClickHandler( {0} ) FAILED. Exception: {1}", (object) deviceBin, (object) innerException));
-            int num = (int) Win.MessageBox.Show(innerException.Message);
+            Win.MessageBox.Show(innerException.Message);
           }
         }
         catch (CommunicationException ex)
         {
           if (this.failureLog.LogOn)
             this.failureLog.Write(string.Format("GUIClient.PanelExplorer.CreateDeviceMenuClickHandler( {0} ) FAILED. CommunicationException: {1}", (object) deviceBin, (object) ex));
-          int num = (int) Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+          Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
         catch (Exception ex)
         {
           if (this.failureLog.LogOn)
             this.failureLog.Write(string.Format("GUIClient.PanelExplorer.CreateDeviceMenuClickHandler( {0} ) FAILED. Exception: {1}", (object) deviceBin, (object) ex));
-          int num = (int) Win.MessageBox.Show(ex.Message);
+          Win.MessageBox.Show(ex.Message);
         }
       }
     });
