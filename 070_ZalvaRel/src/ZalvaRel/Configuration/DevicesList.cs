@@ -154,7 +154,7 @@ namespace ZalvaRel.Configuration
 				m_panelId = panelId;
 				m_propBuilder = propBuilder;
 
-				int num = Fill(sortByName);
+				int itemCount = Fill(sortByName);
 				ContextMenuStrip contextMenuStrip = new ContextMenuStrip();
 				List<ToolStripItem> list = new List<ToolStripItem>();
 				if (deviceData.ContextMenuList != null)
@@ -190,7 +190,7 @@ namespace ZalvaRel.Configuration
 				m_listControl.ContextMenuStrip = ((contextMenuStrip.Items.Count > 0) ? contextMenuStrip : null);
 				// Null when there are no toolbar items, but an empty array on failure.
 				toolStripItems = ((list.Count > 0) ? list.ToArray() : null);
-				return num;
+				return itemCount;
 			}
 			catch (Exception ex)
 			{
@@ -260,7 +260,7 @@ namespace ZalvaRel.Configuration
 		public void SelectItems(IEnumerable<int> indexes)
 		{
 			HashSet<int> entriesIndexes = new HashSet<int>(indexes);
-			int num = 0;
+			int selectedCount = 0;
 			m_listControl.BeginUpdate();
 			m_listControl.ClearSelected();
 			for (int i = 0; i < m_listControl.Items.Count; i++)
@@ -269,11 +269,11 @@ namespace ZalvaRel.Configuration
 				if (entriesIndexes.Contains(deviceItemData.Index))
 				{
 					m_listControl.SelectedItems.Add(m_listControl.Items[i]);
-					num++;
+					selectedCount++;
 				}
 			}
 			// If nothing matched, the first item is selected so the selection is never empty.
-			if (num == 0 && m_listControl.Items.Count > 0)
+			if (selectedCount == 0 && m_listControl.Items.Count > 0)
 			{
 				m_listControl.SelectedIndex = 0;
 			}
@@ -373,7 +373,7 @@ namespace ZalvaRel.Configuration
 		{
 			StringBuilder stringBuilder = new StringBuilder("SELECT ").AppendLine().Append(selectedDevType.KeyField).Append(',')
 				.Append(selectedDevType.IndexField);
-			string text = selectedDevType.IndexField;
+			string orderField = selectedDevType.IndexField;
 			if (selectedDevType.DescrField == null)
 			{
 				stringBuilder.Append(" FROM ").Append(selectedDevType.TableName);
@@ -387,7 +387,7 @@ namespace ZalvaRel.Configuration
 				string arg = (match.Success ? match.Groups["tableName"].Value : string.Empty);
 				if (sortByName)
 				{
-					text = selectedDevType.DescrField;
+					orderField = selectedDevType.DescrField;
 				}
 				stringBuilder.Append(',').Append(selectedDevType.DescrField).Append(" FROM ")
 					.Append(selectedDevType.TableName)
@@ -398,15 +398,15 @@ namespace ZalvaRel.Configuration
 				.Append(m_panelId);
 			// Handlers may cap the index range. With a limit of 16, only rows whose index is below
 			// 16 are loaded.
-			int? num = OnUpperIndexLimit?.Invoke(selectedDevType);
-			if (num.HasValue)
+			int? upperIndexLimit = OnUpperIndexLimit?.Invoke(selectedDevType);
+			if (upperIndexLimit.HasValue)
 			{
 				stringBuilder.Append(" AND ").Append(selectedDevType.IndexField).Append('<')
-					.Append(num.Value);
+					.Append(upperIndexLimit.Value);
 			}
 			// Rows are ordered by the index column unless sorting by name was asked for and a
 			// description column exists.
-			stringBuilder.Append(" ORDER BY ").Append(text);
+			stringBuilder.Append(" ORDER BY ").Append(orderField);
 			return stringBuilder.ToString();
 		}
 
@@ -459,9 +459,9 @@ namespace ZalvaRel.Configuration
 						StringBuilder stringBuilder = new StringBuilder("AdaptiveName").Append('\n').Append(selectedDevType.TableName)
 							.Append('\n')
 							.Append(m_panelId);
-						for (int num = 0; num < item.Length; num++)
+						for (int partIndex = 0; partIndex < item.Length; partIndex++)
 						{
-							object obj = item[num];
+							object obj = item[partIndex];
 							stringBuilder.Append('\n').Append((obj == null || obj == DBNull.Value) ? string.Empty : obj.ToString().Replace('\n', ' '));
 						}
 						value = new DeviceItemData(m_getTextFun(stringBuilder.ToString()), (int)item[1], (int)item[0]);
