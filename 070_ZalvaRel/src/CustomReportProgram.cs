@@ -103,8 +103,7 @@ sealed class CustomReportProgram : IUdCustomReportProgram {
 					var leafData = dialog.DeviceNames;
 					// Values are joined with '|', so a value that holds '|' splits into extra
 					// sections on reading.
-					var text = string.Join("|", leafData);
-					var bytes = System.Text.Encoding.UTF8.GetBytes(text);
+					var bytes = System.Text.Encoding.UTF8.GetBytes(string.Join("|", leafData));
 					using (var configuration = provider.GetConfiguration()) {
 						// A first write that does not overwrite returns false when the name
 						// exists; the user is then asked whether to overwrite it.
@@ -175,8 +174,7 @@ sealed class CustomReportProgram : IUdCustomReportProgram {
 				// Overwrite stored query.
 				var newLeafName = dialog.DeviceTemplateName;
 				var newLeafData = dialog.DeviceNames;
-				var text = string.Join("|", newLeafData);
-				var bytes = System.Text.Encoding.UTF8.GetBytes(text);
+				var bytes = System.Text.Encoding.UTF8.GetBytes(string.Join("|", newLeafData));
 				using (var configuration = provider.GetConfiguration())
 					configuration.Write(root, newLeafName, bytes, true); }
 		}
