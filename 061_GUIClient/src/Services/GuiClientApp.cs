@@ -344,15 +344,13 @@ namespace GUIClient.Services
 
         void AppDomain_UnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs args)
         {
-            var text = string.Format("AppDomain {0} exception: {1}", (args.IsTerminating) ? "terminating" : "unhandled", args.ExceptionObject);
-            Log.Crit(Log.Pluginless, Log.NoTask, text);
+            Log.Crit(Log.Pluginless, Log.NoTask, string.Format("AppDomain {0} exception: {1}", (args.IsTerminating) ? "terminating" : "unhandled", args.ExceptionObject));
             this.ShowUnhandledException(args.ExceptionObject as Exception, args.IsTerminating);
         }
 
         void Application_UnhandledExceptionHandler(object sender, ThreadExceptionEventArgs args)
         {
-            var text = string.Format("Application thread exception: {0}", args.Exception);
-            Log.Crit(Log.Pluginless, Log.NoTask, text);
+            Log.Crit(Log.Pluginless, Log.NoTask, string.Format("Application thread exception: {0}", args.Exception));
             this.ShowUnhandledException(args.Exception, false);
         }
 
