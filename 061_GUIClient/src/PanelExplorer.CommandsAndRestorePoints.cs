@@ -251,7 +251,7 @@ namespace GUIClient
       {
         foreach (ToolStripItem toolStripItem in deviceBin.ContextMenu.Concat<ToolStripItem>((IEnumerable<ToolStripItem>) deviceBin.ToolBarMenu))
         {
-          if ((IUdCommandInfo) (toolStripItem.Tag as IUdCommandInfo) is IUdCommandInfo tag)
+          if ((toolStripItem.Tag as IUdCommandInfo) is IUdCommandInfo tag)
           {
             // Invalid as the permission means the command needs no permission of its own.
             bool hasPermission = tag.Permission == UdPermissionType.Invalid || contextAuthorization.IsAuthorized(tag.Permission);
@@ -475,17 +475,17 @@ namespace GUIClient
     private ToolStripItem[] CreateContextMenu(IUdResourceDataProvider resourceDataProvider, int deviceIdentifier, IUdCommandInfo[] commands, EventHandler onClick)
     {
       List<ToolStripItem> toolStripItemList = new List<ToolStripItem>();
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.ConnectionsImage, (Action) (() => this.DeviceConnectAsyncEvent(deviceIdentifier, false, false, null)), GUIClient.Properties.Resources.Connection, (string) null, DeviceCommandType.PanelConnectCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.DisconnectImage, (Action) (() => this.DisconnectDeviceAsyncEvent(deviceIdentifier, true)), GUIClient.Properties.Resources.Disconnect, (string) null, DeviceCommandType.PanelDisconnectCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.CredentialsImage, (Action) (() => this.EditDeviceCredentialsAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.PanelCredentialsMenuText, GUIClient.Properties.Resources.PanelCredentialsMenuHint, DeviceCommandType.PanelCredentialsCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.EditTagsImage, (Action) (() => this.EditDeviceAssigments(deviceIdentifier)), GUIClient.Properties.Resources.PanelAssignments, (string) null, DeviceCommandType.PanelAssignmentsCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.RemoveImage, (Action) (() => this.ConfirmAndDeleteDevice(deviceIdentifier)), GUIClient.Properties.Resources.Delete, (string) null, DeviceCommandType.PanelDeleteCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.ExportImage, (Action) (() => this.ExportDevice(deviceIdentifier)), GUIClient.Properties.Resources.Export, (string) null, DeviceCommandType.PanelExportCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.RestorePontsImage, (Action) (() => DeviceRestorePoints.Manage(this.helpFile, this.appDbFactory, this.plugins, this.failureLog, this.authorizationManager, this.log, deviceIdentifier, new Action<int, string, UdRestoreType>(this.BackupDevice), new Action<int, int>(this.RestoreDevice), new Action<int, int>(this.CompareRestorePoint), new Action<int, int>(this.ExportBackup))), GUIClient.Properties.Resources.RestorePoints, (string) null, DeviceCommandType.PanelRestorePointCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.CompareImage, (Action) (() => this.CompareDevice(deviceIdentifier)), GUIClient.Properties.Resources.Compare, (string) null, DeviceCommandType.BrowsePanelDataAccess);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.ConnectionsImage, (Action) (() => this.DeviceConnectAsyncEvent(deviceIdentifier, false, false, null)), GUIClient.Properties.Resources.Connection, (string) null, DeviceCommandType.PanelConnectCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.DisconnectImage, (Action) (() => this.DisconnectDeviceAsyncEvent(deviceIdentifier, true)), GUIClient.Properties.Resources.Disconnect, (string) null, DeviceCommandType.PanelDisconnectCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.CredentialsImage, (Action) (() => this.EditDeviceCredentialsAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.PanelCredentialsMenuText, GUIClient.Properties.Resources.PanelCredentialsMenuHint, DeviceCommandType.PanelCredentialsCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.EditTagsImage, (Action) (() => this.EditDeviceAssigments(deviceIdentifier)), GUIClient.Properties.Resources.PanelAssignments, (string) null, DeviceCommandType.PanelAssignmentsCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.RemoveImage, (Action) (() => this.ConfirmAndDeleteDevice(deviceIdentifier)), GUIClient.Properties.Resources.Delete, (string) null, DeviceCommandType.PanelDeleteCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.ExportImage, (Action) (() => this.ExportDevice(deviceIdentifier)), GUIClient.Properties.Resources.Export, (string) null, DeviceCommandType.PanelExportCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.RestorePontsImage, (Action) (() => DeviceRestorePoints.Manage(this.helpFile, this.appDbFactory, this.plugins, this.failureLog, this.authorizationManager, this.log, deviceIdentifier, new Action<int, string, UdRestoreType>(this.BackupDevice), new Action<int, int>(this.RestoreDevice), new Action<int, int>(this.CompareRestorePoint), new Action<int, int>(this.ExportBackup))), GUIClient.Properties.Resources.RestorePoints, (string) null, DeviceCommandType.PanelRestorePointCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.CompareImage, (Action) (() => this.CompareDevice(deviceIdentifier)), GUIClient.Properties.Resources.Compare, (string) null, DeviceCommandType.BrowsePanelDataAccess);
       // The connection test uses the connect command type, so it follows the same permission as
       // Connect.
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.connectionsTestImage, (Action) (() => this.DeviceConnectionsReportAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.ConnectionTest, (string) null, DeviceCommandType.PanelConnectCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.connectionsTestImage, (Action) (() => this.DeviceConnectionsReportAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.ConnectionTest, (string) null, DeviceCommandType.PanelConnectCommand);
       toolStripItemList.Add((ToolStripItem) new ToolStripSeparator());
       for (int index = 0; index < commands.Length; ++index)
       {
