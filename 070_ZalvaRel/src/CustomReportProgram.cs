@@ -214,7 +214,7 @@ sealed class CustomReportProgram : IUdCustomReportProgram {
 					command.CommandText = statement;
 					provider.PrepareReportQuery(command, root);
 					using (var reader = command.ExecuteReader())
-					using (IBulkWriter writer = new XmlReportWriter2(provider, device, file, questions)) {
+					using (IBulkWriter writer = new CustomReportXmlWriter(provider, device, file, questions)) {
 						writer.Write(leafName, reportTime);
 						// Column headers are written only when at least one row exists.
 						if (reader.Read()) {

@@ -10,7 +10,7 @@ using ZalvaRel.Extensions;
 /// <summary>
 /// カスタムレポートの出力を行うレポート出力クラスです。
 /// </summary>
-internal sealed class XmlReportWriter2 : IBulkWriter, IDisposable
+internal sealed class CustomReportXmlWriter : IBulkWriter, IDisposable
 {
 	private readonly ZalvaRel.CustomReports.IUdCustomReportsProvider provider;
 	private readonly DeviceInfo deviceInfo;
@@ -26,7 +26,7 @@ internal sealed class XmlReportWriter2 : IBulkWriter, IDisposable
 	/// <param name="deviceInfo">デバイス情報。</param>
 	/// <param name="path">出力先ファイルのパスです。</param>
 	/// <param name="fields">フィールド（名称と書式のペア）。</param>
-	internal XmlReportWriter2(IUdCustomReportsProvider provider, DeviceInfo deviceInfo, string path, IList<KeyValuePair<string, string>> fields)
+	internal CustomReportXmlWriter(IUdCustomReportsProvider provider, DeviceInfo deviceInfo, string path, IList<KeyValuePair<string, string>> fields)
 	{
 		this.provider = provider;
 		this.deviceInfo = deviceInfo;
