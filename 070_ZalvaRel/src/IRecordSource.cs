@@ -9,7 +9,7 @@ internal interface IRecordSource
 /// <summary>
 /// Typed form of the record source; the typed cursor it returns must also be closed.
 /// </summary>
-internal interface IRecordSource2<T> : IRecordSource
+internal interface IRecordSource<T> : IRecordSource
 {
   ITypedRecordCursor<T> GetEnumerator();
 }
