@@ -21,11 +21,11 @@ internal sealed class LookupPropertyCollection: IPropertyInfoCollection, IEnumer
 
 			// A code of -1 for an unknown label reaches this lookup unchanged; a negative position
 			// then raises the "unknown name" error.
-			int position = FieldDescriptor2.FindIndexByName(partition, code);
+			int position = TableFieldDescriptor.FindIndexByName(partition, code);
 
 			if (position < 0) throw new ArgumentException(String.Format(CultureInfo.CurrentCulture, ErrorMessages2.xp(), name), StringTable.we(126758956));
 
-			FieldDescriptor2 entry = new FieldDescriptor2(partition.GetTableView(position));
+			TableFieldDescriptor entry = new TableFieldDescriptor(partition.GetTableView(position));
 
 			return entry.BuildPropertyInfo(partition);
 		}
@@ -40,7 +40,7 @@ internal sealed class LookupPropertyCollection: IPropertyInfoCollection, IEnumer
 	}
 
 	private IEnumerator<IPropertyInfo> EnumerateProperties() {
-		IEnumerator<FieldDescriptor2> entries = FieldDescriptor2.Enumerate(partition);
+		IEnumerator<TableFieldDescriptor> entries = TableFieldDescriptor.Enumerate(partition);
 
 		while (entries.MoveNext()) {
 			yield return entries.Current.BuildPropertyInfo(partition);

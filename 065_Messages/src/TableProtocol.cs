@@ -8,7 +8,7 @@ using Ace;
 
 // The message side of the table-protocol driver (TableProtocolDriver, TableProtocolDriver.cs), which no part
 // holds: written from its callers (MessageObject, ArrayPropertyAccessor, KeyedNode, IndexTable, ItemTable,
-// FieldDescriptor2, ChainWalker, FieldDecoder, MessageDriverLoader), after the primary driver's MessageFactory,
+// TableFieldDescriptor, ChainWalker, FieldDecoder, MessageDriverLoader), after the primary driver's MessageFactory,
 // MessageAdapter and MessageInfoCollection. No driver file of this format is in the tree (tests write one).
 //
 // Driver file layout (numbers are the variable-length numbers ByteCursor reads; a position is a number of at
@@ -18,7 +18,7 @@ using Ace;
 //   1 header   [identifier][version, zero-terminated][factory record: 0 or an element position]
 //   2 labels   [count] then slots of the names' positions, sorted by their UTF-8 bytes; a name's position is
 //              its label (the name index the other records use)
-//   3 index    positions of the driver's property descriptors (FieldDescriptor2), ended by 0
+//   3 index    positions of the driver's property descriptors (TableFieldDescriptor), ended by 0
 //   4 messages [count][slots of message headers, sorted by name][0 or key ranges][slots of headers, in key order]
 // Message header: [name][key: 0 = none][0 or element][0 or condition][0 or item table (ItemTable)][flags: bit 0 =
 //   empty]. Element: [kind (ValueKind)][0 or its kind's record][0 or the name of the message it is].
@@ -26,7 +26,7 @@ using Ace;
 // Alias [element][0 or the position of a count chain (ChainWalker entries, ended by 0)]; Keyed [count] then slots
 // of choices [key][name][element][0 or condition]. A condition is 0 (always) or the name of a property of the
 // factory's record that must be non-zero. A count is a number. Property entry (ItemTable): [name][handle].
-// Value (FieldDescriptor2's tables): [key][label]. On the wire a message is its key then its elements in order,
+// Value (TableFieldDescriptor's tables): [key][label]. On the wire a message is its key then its elements in order,
 // numbers in the same variable-length form (an array's count first, a choice's key first).
 
 internal sealed partial class TableProtocolDriver
@@ -306,7 +306,7 @@ internal struct FieldIndex
 }
 
 /// <summary>
-/// A key and its label, an entry of FieldDescriptor2's tables.
+/// A key and its label, an entry of TableFieldDescriptor's tables.
 /// </summary>
 internal struct ValueReader
 {
@@ -353,11 +353,11 @@ internal struct PropertyEntry
 /// <summary>
 /// The driver's messages by name, in name order.
 /// </summary>
-internal sealed class MessageInfoCollection2 : IMessageInfoCollection
+internal sealed class TableMessageInfoCollection : IMessageInfoCollection
 {
     private readonly TableProtocolDriver driver;
 
-    internal MessageInfoCollection2(TableProtocolDriver driver)
+    internal TableMessageInfoCollection(TableProtocolDriver driver)
     {
         this.driver = driver;
     }
@@ -409,7 +409,7 @@ internal sealed class MessageInfoView : IMessageInfo
     }
 
     public IPropertyInfoCollection Properties {
-        get { return header.GetProperties() == 0 ? (IPropertyInfoCollection)new EmptyPropertyCollection() : new PropertyInfoCollection2(driver, header.GetProperties()); }
+        get { return header.GetProperties() == 0 ? (IPropertyInfoCollection)new EmptyPropertyCollection() : new TablePropertyInfoCollection(driver, header.GetProperties()); }
     }
 }
 

@@ -188,7 +188,7 @@ internal sealed partial class TableProtocolDriver: MessageDriverBase {
 	}
 
 	protected override IMessageInfoCollection CreateMessageInfos() {
-		return new MessageInfoCollection2(this);
+		return new TableMessageInfoCollection(this);
 	}
 
 	protected override IPropertyInfoCollection CreatePropertyInfos() {

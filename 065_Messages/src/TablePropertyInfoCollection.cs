@@ -6,10 +6,10 @@ using  System.Collections.Generic;
 /// <summary>
 /// Property lookup by name over one item table; entries are turned into info objects on demand.
 /// </summary>
-internal sealed class PropertyInfoCollection2 : IPropertyInfoCollection, IEnumerable<IPropertyInfo>, System.Collections.IEnumerable {
+internal sealed class TablePropertyInfoCollection : IPropertyInfoCollection, IEnumerable<IPropertyInfo>, System.Collections.IEnumerable {
     private readonly TableProtocolDriver driver;
     private readonly ItemTable items;
-    internal PropertyInfoCollection2(TableProtocolDriver source, int offset) {
+    internal TablePropertyInfoCollection(TableProtocolDriver source, int offset) {
         driver = source;
         items = new ItemTable(driver.GetTableView(offset));
     }

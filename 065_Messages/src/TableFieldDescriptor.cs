@@ -4,12 +4,12 @@ using  System;
 /// One schema field descriptor: a name, a positive entry count, and two sorted tables, one ordered
 /// by key and one by value.
 /// </summary>
-internal struct FieldDescriptor2 {
+internal struct TableFieldDescriptor {
     private readonly int nameIndex;
     private readonly int count;
     private readonly int keyTableIndex;
     private readonly int valueTableIndex;
-    internal FieldDescriptor2(ByteCursor cursor) {
+    internal TableFieldDescriptor(ByteCursor cursor) {
         nameIndex = cursor.ReadCheckedInt(false);
         // The count is bounded to between 1 and int.MaxValue, so the tables are never empty.
         count = decimal.ToInt32(cursor.ReadBoundedNumber(decimal.One, new decimal(int.MaxValue)));
@@ -28,19 +28,19 @@ internal struct FieldDescriptor2 {
         while (!cursor.IsNull()) {
             ByteCursor entry = cursor.ReadSlice();
             int position = entry.GetPosition();
-            FieldDescriptor2 descriptor = new FieldDescriptor2(entry);
+            TableFieldDescriptor descriptor = new TableFieldDescriptor(entry);
             if (descriptor.NameIndex() == targetName) {
                 return position;
             }
         }
         return -1;
     }
-    internal static System.Collections.Generic.IEnumerator<FieldDescriptor2> Enumerate(TableProtocolDriver driver) {
+    internal static System.Collections.Generic.IEnumerator<TableFieldDescriptor> Enumerate(TableProtocolDriver driver) {
         ByteCursor cursor = driver.GetTableView(driver.GetEntryCount());
         while (!cursor.IsNull()) {
             ByteCursor entry = cursor.ReadSlice();
             yield return
-            new FieldDescriptor2(entry);
+            new TableFieldDescriptor(entry);
         }
     }
     internal ulong ReadKey(TableProtocolDriver driver) {
