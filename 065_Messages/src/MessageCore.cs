@@ -260,21 +260,21 @@ internal struct FieldDescriptor
 }
 
 /// <summary>
-/// One property entry: its codec record (aci), its layout record (acj) and its flags; bit 0 marks
+/// One property entry: its codec record, its layout record and its flags; bit 0 marks
 /// a logical property that has no bytes of its own.
 /// </summary>
 internal sealed class FixupReference
 {
-    internal readonly int aci;
-    internal readonly int acj;
+    internal readonly int CodecRecord;
+    internal readonly int LayoutRecord;
     internal readonly int TypeIndex;
     internal readonly int RecordIndex;
     private readonly int flags;
 
     internal FixupReference(BufferReader reader)
     {
-        TypeIndex = aci = reader.ReadUInt24();
-        RecordIndex = acj = reader.ReadUInt24();
+        TypeIndex = CodecRecord = reader.ReadUInt24();
+        RecordIndex = LayoutRecord = reader.ReadUInt24();
         flags = reader.ReadUInt24();
     }
 
@@ -849,21 +849,21 @@ internal sealed class EncodedPacket
     {
         FixupReference entry = FindEntry(name);
         MetadataReader metadata = factory.GetDriver();
-        return metadata.CreateValueType(entry.aci, this).GetValue(metadata.GetRecordView(entry.acj), index, type);
+        return metadata.CreateValueType(entry.CodecRecord, this).GetValue(metadata.GetRecordView(entry.LayoutRecord), index, type);
     }
 
     internal void SetProperty(string name, int index, object value)
     {
         FixupReference entry = FindEntry(name);
         MetadataReader metadata = factory.GetDriver();
-        metadata.CreateValueType(entry.aci, this).SetPropertyValue(metadata.GetRecordView(entry.acj), index, value);
+        metadata.CreateValueType(entry.CodecRecord, this).SetPropertyValue(metadata.GetRecordView(entry.LayoutRecord), index, value);
     }
 
     internal PropertyStatus GetPropertyStatus(string name, int index)
     {
         FixupReference entry = FindEntry(name);
         MetadataReader metadata = factory.GetDriver();
-        return metadata.CreateValueType(entry.aci, this).GetStatus(metadata.GetRecordView(entry.acj), index);
+        return metadata.CreateValueType(entry.CodecRecord, this).GetStatus(metadata.GetRecordView(entry.LayoutRecord), index);
     }
 
     /// <summary>
@@ -882,7 +882,7 @@ internal sealed class EncodedPacket
             FixupReference entry = metadata.GetMethodInfo(reader.ReadUInt24());
             if (entry.IsLogical())
                 continue;
-            BufferReader layout = metadata.GetRecordView(entry.acj);
+            BufferReader layout = metadata.GetRecordView(entry.LayoutRecord);
             int value;
             while ((value = layout.ReadUInt24()) != 0) {
                 FixupRecord record = new FixupRecord(value);
@@ -962,7 +962,7 @@ internal sealed class EncodedPacket
             return 0L;
         MetadataReader metadata = source.factory.GetDriver();
         FixupReference entry = metadata.GetMethodInfo(entryId);
-        byte[] bytes = source.ReadBytes(metadata.GetRecordView(entry.acj), index);
+        byte[] bytes = source.ReadBytes(metadata.GetRecordView(entry.LayoutRecord), index);
         long actual = 0;
         for (int i = 0; i < bytes.Length; i++)
             actual = (actual << 8) | bytes[i];

@@ -61,10 +61,10 @@ internal sealed class PropertyInfoCollection: IPropertyInfoCollection, IEnumerab
 		String id = protocol.GetRecordView(label).ReadZeroTerminatedString();
 		FixupReference entry = protocol.GetMethodInfo(entryId);
 		AttributeMap attributes = new AttributeMap();
-		FixupRecord type = new FixupRecord(protocol.GetRecordView(entry.acj).ReadUInt24());
+		FixupRecord type = new FixupRecord(protocol.GetRecordView(entry.LayoutRecord).ReadUInt24());
 
 		AttributeMap result = attributes.WithCount(type.oz() ? StringTable.we(126761461) : StringTable.we(126761440));
-		protocol.CreateValueType(entry.aci, null).Describe(result, protocol.GetRecordView(entry.acj));
+		protocol.CreateValueType(entry.CodecRecord, null).Describe(result, protocol.GetRecordView(entry.LayoutRecord));
 
 		return new NamedPropertyInfo(id, result);
 	}
