@@ -178,8 +178,7 @@ namespace GUIClient
         {
             if (selector.SelectedItems.Count <= 0)
                 return null;
-            var result = selector.SelectedItems[0].Tag as IUdTemplateInfo;
-            return result;
+            return selector.SelectedItems[0].Tag as IUdTemplateInfo;
         }
 
         /// <summary>
