@@ -48,8 +48,7 @@ internal sealed class DoubleType : ValueCodec {
 
     protected override long ConvertToRangedValue( int index, object value ) {
         if( value is int ) {
-            int intValue = (int) value;
-            return intValue;
+            return (int) value;
         }
         if( value is long ) {
             long longValue = (long) value;
