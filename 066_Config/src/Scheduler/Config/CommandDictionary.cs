@@ -57,8 +57,7 @@ namespace Scheduler.Config
         public TaskCommand GetCommandById(Guid pluginType, int commandIdentifier)
         {
             // Returns null when no command matches; with duplicates the first added wins.
-            TaskCommand targetCommand = this.Where(command => command.PluginType == pluginType && command.Identifier == commandIdentifier).FirstOrDefault();
-            return targetCommand;
+            return this.Where(command => command.PluginType == pluginType && command.Identifier == commandIdentifier).FirstOrDefault();
         }
 
 

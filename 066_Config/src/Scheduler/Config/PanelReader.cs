@@ -106,8 +106,7 @@ namespace Scheduler.Config
                     cmd.CommandText = "SELECT PanelName from AlarmPanel where id=@ID";
                     cmd.AddParameter("@ID", DbType.Int32).Value = deviceIdentifier;
                     // A missing panel returns an empty string, as does a null name.
-                    string value = Convert.ToString(cmd.ExecuteScalar());
-                    return value;
+                    return Convert.ToString(cmd.ExecuteScalar());
                 }
             }
         }
