@@ -162,8 +162,7 @@ namespace ZalvaRel.Configuration
             TreeNode root = mPropParser.GetDeviceData(deviceName, out string description, out int id);
             if (root == null)
                 return null;
-            PropBag result = CreateAllProps(root.Nodes, null);
-            return result;
+            return CreateAllProps(root.Nodes, null);
         }
 
         public string GerPropertyMainTable()
