@@ -10,8 +10,8 @@ internal sealed class HexStringType : CodecBase {
     private readonly HexDigits digits;
     private readonly byte lengthMode;
     internal HexStringType(MetadataReader reader, EncodedPacket packet, BufferReader record) : base(reader, packet) {
-        digits = HexDigits.oo(record.abt());
-        switch (record.abt()) {
+        digits = HexDigits.FromKind(record.ReadUInt24());
+        switch (record.ReadUInt24()) {
         case 0:
             lengthMode = 0;
             return;
@@ -37,8 +37,8 @@ internal sealed class HexStringType : CodecBase {
         return ((buffer[offset] & 255) + 1) / 2 + 1;
     }
     internal override Ace.PropertyStatus GetStatus(BufferReader reader, int index) {
-        if (pn(reader.abs()) == -1) return PropertyStatus.Undefined;
-        byte[] bytes = po(reader, index);
+        if (GetByteSize(reader.Copy()) == -1) return PropertyStatus.Undefined;
+        byte[] bytes = ReadBytes(reader, index);
         int position, charIndex, digitIndex;
         int digitCount = bytes.Length * 2;
         position = 0;
@@ -54,8 +54,8 @@ internal sealed class HexStringType : CodecBase {
         charIndex = 0;
         while (position < bytes.Length) {
             int value = bytes[position++];
-            chars[charIndex++] = digits.__nebbd85d0dab5e2a744a254c1(value & 15);
-            chars[charIndex++] = digits.__nebbd85d0dab5e2a744a254c1((value >> 4) & 15);
+            chars[charIndex++] = digits.GetDigit(value & 15);
+            chars[charIndex++] = digits.GetDigit((value >> 4) & 15);
         }
         // A zero char marks a nibble with no mapped digit; only the first digitCount digits are
         // checked, so padding nibbles are ignored.
@@ -64,9 +64,9 @@ internal sealed class HexStringType : CodecBase {
     }
     internal override void Describe(AttributeMap attributes, BufferReader reader) {
         attributes.WithLabel(StringTable.we(126760980));
-        attributes.WithTitle(digits.oo());
+        attributes.WithTitle(digits.GetAlphabet());
         attributes.WithFlag(StringTable.we(126761023));
-        int size = pn(reader);
+        int size = GetByteSize(reader);
         if (IsLengthPrefixed()) {
             // The count byte takes one byte of the field, and it holds at most 255: a 5-byte field
             // allows (5 - 1) * 2 = 8 digits.
@@ -76,7 +76,7 @@ internal sealed class HexStringType : CodecBase {
         } else attributes.WithNote(System.Convert.ToString(size * 2, System.Globalization.CultureInfo.InvariantCulture));
     }
     internal override object GetValue(BufferReader reader, int index, object type) {
-        byte[] bytes = po(reader, index);
+        byte[] bytes = ReadBytes(reader, index);
         int digitCount = bytes.Length * 2;
         int position = 0;
         if (IsLengthPrefixed()) {
@@ -89,8 +89,8 @@ internal sealed class HexStringType : CodecBase {
         int charIndex = 0;
         while (position < bytes.Length) {
             int value = bytes[position++];
-            chars[charIndex++] = digits.__nebbd85d0dab5e2a744a254c1(value & 15);
-            chars[charIndex++] = digits.__nebbd85d0dab5e2a744a254c1((value >> 4) & 15);
+            chars[charIndex++] = digits.GetDigit(value & 15);
+            chars[charIndex++] = digits.GetDigit((value >> 4) & 15);
         }
         // char[] and string (or no type) are the only supported result types; both are cut to
         // digitCount.
@@ -119,7 +119,7 @@ internal sealed class HexStringType : CodecBase {
         int charIndex;
         byte[] bytes;
         int digit;
-        int size = pn(reader.abs());
+        int size = GetByteSize(reader.Copy());
         // Size -1 means the field size is undefined, so nothing can be written.
         if (size == -1) throw new InternalErrorException(13042177);
         bytes = new byte[size];
@@ -141,7 +141,7 @@ internal sealed class HexStringType : CodecBase {
             start = 0;
         }
         for (charIndex = 0; charIndex < digitCount; ++charIndex) {
-            digit = digits.__ndca511069825ae15868734d1(chars[charIndex]);
+            digit = digits.IndexOfDigit(chars[charIndex]);
             if (digit == -1) throw new System.ArgumentException(string.Format(CultureInfo.CurrentCulture, ErrorMessages2.xh(), chars[charIndex]));
             if (digit < 0 || digit > 15) throw new Ace.InternalErrorException(9570826);
             int byteIndex = start + charIndex / 2;
@@ -149,6 +149,6 @@ internal sealed class HexStringType : CodecBase {
             // nibble, so "12" is stored as 0x21.
             if ((charIndex & 1) == 0) bytes[byteIndex] = (byte) digit; else bytes[byteIndex] |= (byte) (digit << 4);
         }
-        pm(reader, index, bytes);
+        WriteBytes(reader, index, bytes);
     }
 }

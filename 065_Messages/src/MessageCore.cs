@@ -76,7 +76,7 @@ internal sealed class BufferReader
         return new BufferReader(data, position);
     }
 
-    internal BufferReader abs() { return Clone(); }
+    internal BufferReader Copy() { return Clone(); }
     internal BufferReader GetContext() { return Clone(); }
     internal BufferReader GetBlock() { return Clone(); }
     internal BufferReader GetValueBits() { return Clone(); }
@@ -84,7 +84,7 @@ internal sealed class BufferReader
     /// <summary>
     /// Reads a 3-byte number.
     /// </summary>
-    internal int abt()
+    internal int ReadUInt24()
     {
         if (position + 3 > data.Length)
             throw new InternalErrorException(9569797);
@@ -97,15 +97,15 @@ internal sealed class BufferReader
     /// The current offset: a table's entries follow its count here, and a name record's label is
     /// where its text starts.
     /// </summary>
-    internal int abr() { return position; }
-    internal int ReadInt32() { return abt(); }
+    internal int GetCurrentOffset() { return position; }
+    internal int ReadInt32() { return ReadUInt24(); }
 
     /// <summary>
     /// Reads a 3-byte record offset; FF FF FF is -1 (none).
     /// </summary>
     internal int ReadIndex()
     {
-        int value = abt();
+        int value = ReadUInt24();
         return value == 0xFFFFFF ? -1 : value;
     }
 
@@ -113,7 +113,7 @@ internal sealed class BufferReader
     /// Compares the zero-terminated string here with <paramref name="name"/> byte by byte:
     /// negative when the stored one sorts first.
     /// </summary>
-    internal int abr(string name)
+    internal int CompareString(string name)
     {
         byte[] other = Encoding.UTF8.GetBytes(name);
         int index = 0;
@@ -131,12 +131,12 @@ internal sealed class BufferReader
     /// <summary>
     /// Reads an offset and returns a view at it.
     /// </summary>
-    internal BufferReader abx()
+    internal BufferReader ReadReference()
     {
-        return new BufferReader(data, abt());
+        return new BufferReader(data, ReadUInt24());
     }
 
-    internal long abu()
+    internal long ReadBigEndianInt64()
     {
         if (position + 8 > data.Length)
             throw new InternalErrorException(9569798);
@@ -146,10 +146,10 @@ internal sealed class BufferReader
         return value;
     }
 
-    internal long ReadInt64() { return abu(); }
-    internal long ToInt64() { return Clone().abu(); }
+    internal long ReadInt64() { return ReadBigEndianInt64(); }
+    internal long ToInt64() { return Clone().ReadBigEndianInt64(); }
 
-    internal string abv()
+    internal string ReadZeroTerminatedString()
     {
         int start = position;
         while (position < data.Length && data[position] != 0)
@@ -161,9 +161,9 @@ internal sealed class BufferReader
         return text;
     }
 
-    internal byte[] abw()
+    internal byte[] ReadLengthPrefixedBytes()
     {
-        int length = abt();
+        int length = ReadUInt24();
         if (position + length > data.Length)
             throw new InternalErrorException(9569800);
         byte[] block = new byte[length];
@@ -174,7 +174,7 @@ internal sealed class BufferReader
 
     internal ByteBlock ReadBlock()
     {
-        return new ByteBlock(abw());
+        return new ByteBlock(ReadLengthPrefixedBytes());
     }
 }
 
@@ -235,9 +235,9 @@ internal struct FileVersionRecord
 
     internal FileVersionRecord(BufferReader reader)
     {
-        minVersion = reader.abt();
-        maxVersion = reader.abt();
-        identifier = reader.abt();
+        minVersion = reader.ReadUInt24();
+        maxVersion = reader.ReadUInt24();
+        identifier = reader.ReadUInt24();
     }
 }
 
@@ -253,32 +253,32 @@ internal struct FieldDescriptor
         this.value = value;
     }
 
-    internal static FieldDescriptor uw(int value)
+    internal static FieldDescriptor FromValue(int value)
     {
         return new FieldDescriptor(value);
     }
 }
 
 /// <summary>
-/// One property entry: its codec record (aci), its layout record (acj) and its flags; bit 0 marks
+/// One property entry: its codec record, its layout record and its flags; bit 0 marks
 /// a logical property that has no bytes of its own.
 /// </summary>
 internal sealed class FixupReference
 {
-    internal readonly int aci;
-    internal readonly int acj;
+    internal readonly int CodecRecord;
+    internal readonly int LayoutRecord;
     internal readonly int TypeIndex;
     internal readonly int RecordIndex;
     private readonly int flags;
 
     internal FixupReference(BufferReader reader)
     {
-        TypeIndex = aci = reader.abt();
-        RecordIndex = acj = reader.abt();
-        flags = reader.abt();
+        TypeIndex = CodecRecord = reader.ReadUInt24();
+        RecordIndex = LayoutRecord = reader.ReadUInt24();
+        flags = reader.ReadUInt24();
     }
 
-    internal bool acp()
+    internal bool IsLogical()
     {
         return (flags & 1) != 0;
     }
@@ -375,7 +375,7 @@ internal sealed class HexDigits
         this.alphabet = alphabet;
     }
 
-    internal static HexDigits oo(int kind)
+    internal static HexDigits FromKind(int kind)
     {
         switch (kind) {
         case 0:
@@ -391,26 +391,26 @@ internal sealed class HexDigits
     {
         if (bits != 4)
             throw new InternalErrorException(9570828);
-        return oo(0);
+        return FromKind(0);
     }
 
-    internal string oo()
+    internal string GetAlphabet()
     {
         return alphabet;
     }
 
-    internal char __nebbd85d0dab5e2a744a254c1(int digit)
+    internal char GetDigit(int digit)
     {
         return digit >= 0 && digit < alphabet.Length ? alphabet[digit] : '\0';
     }
 
-    internal int __ndca511069825ae15868734d1(char c)
+    internal int IndexOfDigit(char c)
     {
         return alphabet.IndexOf(char.ToUpperInvariant(c));
     }
 
-    internal char FromHexTable(int digit) { return __nebbd85d0dab5e2a744a254c1(digit); }
-    internal int ToHexTable(char c) { return __ndca511069825ae15868734d1(c); }
+    internal char FromHexTable(int digit) { return GetDigit(digit); }
+    internal int ToHexTable(char c) { return IndexOfDigit(c); }
 }
 
 /// <summary>
@@ -447,42 +447,42 @@ internal abstract class CodecBase
     /// <summary>
     /// Size of the layout in bytes, -1 when it has no run.
     /// </summary>
-    protected int pn(BufferReader layout)
+    protected int GetByteSize(BufferReader layout)
     {
         int size = EncodedPacket.MeasureSize(layout, null);
         return size == 0 ? -1 : size;
     }
 
-    protected int po(BufferReader layout) { return pn(layout); }
-    protected int GetBlockSize(BufferReader layout) { return pn(layout); }
+    protected int GetLayoutSize(BufferReader layout) { return GetByteSize(layout); }
+    protected int GetBlockSize(BufferReader layout) { return GetByteSize(layout); }
 
     /// <summary>
     /// Size of the layout in bits, -1 when it has no run.
     /// </summary>
     protected int GetBitCount(BufferReader layout)
     {
-        int size = pn(layout);
+        int size = GetByteSize(layout);
         return size == -1 ? -1 : size * 8;
     }
 
     protected int GetBitLength(BufferReader layout) { return GetBitCount(layout); }
 
-    protected byte[] po(BufferReader layout, int index)
+    protected byte[] ReadBytes(BufferReader layout, int index)
     {
         return Packet.ReadBytes(layout, index);
     }
 
-    protected byte[] pp(BufferReader layout) { return po(layout, 0); }
-    protected byte[] ReadBlock(BufferReader layout, int index) { return po(layout, index); }
+    protected byte[] ReadFirstBytes(BufferReader layout) { return ReadBytes(layout, 0); }
+    protected byte[] ReadBlock(BufferReader layout, int index) { return ReadBytes(layout, index); }
 
-    protected void pm(BufferReader layout, int index, byte[] bytes)
+    protected void WriteBytes(BufferReader layout, int index, byte[] bytes)
     {
         Packet.WriteBytes(layout, index, bytes);
     }
 
-    protected void WriteBlock(BufferReader layout, int index, byte[] bytes) { pm(layout, index, bytes); }
+    protected void WriteBlock(BufferReader layout, int index, byte[] bytes) { WriteBytes(layout, index, bytes); }
 
-    protected MessageFactory pm()
+    protected MessageFactory GetFactory()
     {
         return Packet.GetFactory();
     }
@@ -492,7 +492,7 @@ internal abstract class CodecBase
     /// </summary>
     protected long ReadRaw(BufferReader layout, int index)
     {
-        byte[] bytes = po(layout, index);
+        byte[] bytes = ReadBytes(layout, index);
         long value = 0;
         for (int i = 0; i < bytes.Length; i++)
             value = (value << 8) | bytes[i];
@@ -505,7 +505,7 @@ internal abstract class CodecBase
 
     protected void WriteRaw(BufferReader layout, int index, long value)
     {
-        int size = pn(layout.Clone());
+        int size = GetByteSize(layout.Clone());
         if (size == -1)
             throw new InternalErrorException(13042240);
         byte[] bytes = new byte[size];
@@ -513,7 +513,7 @@ internal abstract class CodecBase
             bytes[i] = (byte)value;
             value >>= 8;
         }
-        pm(layout, index, bytes);
+        WriteBytes(layout, index, bytes);
     }
 
     protected void WriteValue(BufferReader layout, int index, long value) { WriteRaw(layout, index, value); }
@@ -545,7 +545,7 @@ internal abstract class BlockRecordBase : CodecBase
             value = new byte[0];
         string text = value as string;
         if (text != null)
-            value = pm().Encoding.GetBytes(text);
+            value = GetFactory().Encoding.GetBytes(text);
         byte[] bytes = value as byte[];
         if (bytes == null)
             throw new ArgumentException(ErrorMessages2.UnsupportedTypeMessage(), "value");
@@ -562,7 +562,7 @@ internal abstract class BlockRecordBase : CodecBase
         if (type == null || type == typeof(byte[]))
             return payload;
         if (type == typeof(string))
-            return pm().Encoding.GetString(payload);
+            return GetFactory().Encoding.GetString(payload);
         throw new ArgumentException(ErrorMessages2.UnsupportedTypeMessage(), "type");
     }
 }
@@ -679,7 +679,7 @@ internal class DecimalType : ValueCodec
     protected DecimalType(MetadataReader metadata, EncodedPacket packet, BufferReader record, int fixedScale)
         : base(metadata, packet, record)
     {
-        scale = fixedScale >= 0 ? fixedScale : record.abt();
+        scale = fixedScale >= 0 ? fixedScale : record.ReadUInt24();
     }
 
     internal override void Describe(AttributeMap attributes, BufferReader layout)
@@ -849,21 +849,21 @@ internal sealed class EncodedPacket
     {
         FixupReference entry = FindEntry(name);
         MetadataReader metadata = factory.GetDriver();
-        return metadata.CreateValueType(entry.aci, this).GetValue(metadata.GetRecordView(entry.acj), index, type);
+        return metadata.CreateValueType(entry.CodecRecord, this).GetValue(metadata.GetRecordView(entry.LayoutRecord), index, type);
     }
 
     internal void SetProperty(string name, int index, object value)
     {
         FixupReference entry = FindEntry(name);
         MetadataReader metadata = factory.GetDriver();
-        metadata.CreateValueType(entry.aci, this).SetPropertyValue(metadata.GetRecordView(entry.acj), index, value);
+        metadata.CreateValueType(entry.CodecRecord, this).SetPropertyValue(metadata.GetRecordView(entry.LayoutRecord), index, value);
     }
 
     internal PropertyStatus GetPropertyStatus(string name, int index)
     {
         FixupReference entry = FindEntry(name);
         MetadataReader metadata = factory.GetDriver();
-        return metadata.CreateValueType(entry.aci, this).GetStatus(metadata.GetRecordView(entry.acj), index);
+        return metadata.CreateValueType(entry.CodecRecord, this).GetStatus(metadata.GetRecordView(entry.LayoutRecord), index);
     }
 
     /// <summary>
@@ -876,15 +876,15 @@ internal sealed class EncodedPacket
         if (list == 0)
             return true;
         BufferReader reader = metadata.GetRecordView(list);
-        int count = reader.abt();
+        int count = reader.ReadUInt24();
         while (count-- > 0) {
-            reader.abt();
-            FixupReference entry = metadata.GetMethodInfo(reader.abt());
-            if (entry.acp())
+            reader.ReadUInt24();
+            FixupReference entry = metadata.GetMethodInfo(reader.ReadUInt24());
+            if (entry.IsLogical())
                 continue;
-            BufferReader layout = metadata.GetRecordView(entry.acj);
+            BufferReader layout = metadata.GetRecordView(entry.LayoutRecord);
             int value;
-            while ((value = layout.abt()) != 0) {
+            while ((value = layout.ReadUInt24()) != 0) {
                 FixupRecord record = new FixupRecord(value);
                 if (record.GetOffset() + record.GetLength() > data.Length)
                     return false;
@@ -905,7 +905,7 @@ internal sealed class EncodedPacket
         byte[] bytes = new byte[size];
         int at = 0;
         int value;
-        while ((value = layout.abt()) != 0) {
+        while ((value = layout.ReadUInt24()) != 0) {
             FixupRecord record = new FixupRecord(value);
             int offset = record.GetOffset() + index * size;
             for (int i = 0; i < record.GetLength(); i++)
@@ -925,7 +925,7 @@ internal sealed class EncodedPacket
             throw new ArgumentException(ErrorMessages2.RangeErrorMessage(), "value");
         int at = 0;
         int value;
-        while ((value = layout.abt()) != 0) {
+        while ((value = layout.ReadUInt24()) != 0) {
             FixupRecord record = new FixupRecord(value);
             int offset = record.GetOffset() + index * size;
             if (offset + record.GetLength() > data.Length)
@@ -942,7 +942,7 @@ internal sealed class EncodedPacket
     {
         int size = 0;
         int value;
-        while ((value = layout.abt()) != 0)
+        while ((value = layout.ReadUInt24()) != 0)
             size += new FixupRecord(value).GetLength();
         return size;
     }
@@ -953,8 +953,8 @@ internal sealed class EncodedPacket
     /// </summary>
     internal static long EvaluateCondition(EncodedPacket packet, EncodedPacket body, BufferReader record, int index)
     {
-        int entryId = record.abt();
-        long expected = record.abt();
+        int entryId = record.ReadUInt24();
+        long expected = record.ReadUInt24();
         if (entryId == 0)
             return expected;
         EncodedPacket source = packet ?? body;
@@ -962,7 +962,7 @@ internal sealed class EncodedPacket
             return 0L;
         MetadataReader metadata = source.factory.GetDriver();
         FixupReference entry = metadata.GetMethodInfo(entryId);
-        byte[] bytes = source.ReadBytes(metadata.GetRecordView(entry.acj), index);
+        byte[] bytes = source.ReadBytes(metadata.GetRecordView(entry.LayoutRecord), index);
         long actual = 0;
         for (int i = 0; i < bytes.Length; i++)
             actual = (actual << 8) | bytes[i];
@@ -1062,7 +1062,7 @@ internal sealed class MessageInfo : IMessageInfo
     }
 
     public string Id {
-        get { return label == 0 ? null : metadata.GetRecordView(label).abv(); }
+        get { return label == 0 ? null : metadata.GetRecordView(label).ReadZeroTerminatedString(); }
     }
 
     public IAttributeCollection Attributes {
@@ -1076,12 +1076,12 @@ internal sealed class MessageInfo : IMessageInfo
     private static int FindLabel(MetadataReader metadata, int typeIndex)
     {
         BufferReader table = metadata.GetKeyTable();
-        int count = table.abt();
-        int start = table.abr();
+        int count = table.ReadUInt24();
+        int start = table.GetCurrentOffset();
         for (int i = 0; i < count; i++) {
-            BufferReader entry = metadata.GetRecordView(start + i * 3).abx();
-            int result = entry.abr();
-            int key = entry.abt();
+            BufferReader entry = metadata.GetRecordView(start + i * 3).ReadReference();
+            int result = entry.GetCurrentOffset();
+            int key = entry.ReadUInt24();
             if (result == typeIndex)
                 return key;
         }
@@ -1116,12 +1116,12 @@ internal sealed class MessageInfoCollection : IMessageInfoCollection
     public IEnumerator<IMessageInfo> GetEnumerator()
     {
         BufferReader table = metadata.GetKeyTable();
-        int count = table.abt();
-        int start = table.abr();
+        int count = table.ReadUInt24();
+        int start = table.GetCurrentOffset();
         for (int i = 0; i < count; i++) {
-            BufferReader entry = metadata.GetRecordView(start + i * 3).abx();
-            int result = entry.abr();
-            int key = entry.abt();
+            BufferReader entry = metadata.GetRecordView(start + i * 3).ReadReference();
+            int result = entry.GetCurrentOffset();
+            int key = entry.ReadUInt24();
             if (key != 0)
                 yield return new MessageInfo(metadata, key, result);
         }
@@ -1141,8 +1141,8 @@ internal partial struct MessageHeader
     internal static int GetTypeId(MetadataReader metadata, byte[] bytes)
     {
         BufferReader table = metadata.GetHeaderTable();
-        int count = table.abt();
-        int start = table.abr();
+        int count = table.ReadUInt24();
+        int start = table.GetCurrentOffset();
         int typeIndex = bytes.Length == 0 ? 0 : metadata.FindIntKey(count, start, bytes[0]);
         if (typeIndex == 0)
             throw new InternalErrorException(9704450);
@@ -1153,9 +1153,9 @@ internal partial struct MessageHeader
 /// <summary>
 /// Type lookup of a packet built from bytes.
 /// </summary>
-internal static class dp
+internal static class PacketTypeLookup
 {
-    internal static int un(MetadataReader metadata, byte[] bytes)
+    internal static int GetTypeId(MetadataReader metadata, byte[] bytes)
     {
         return MessageHeader.GetTypeId(metadata, bytes);
     }

@@ -6,9 +6,9 @@ using System.IO;
 
 using Ace;
 
-// The message side of the table-protocol driver (TableProtocolDriver, metadata.ace.gpg.cs), which no part
+// The message side of the table-protocol driver (TableProtocolDriver, TableProtocolDriver.cs), which no part
 // holds: written from its callers (MessageObject, ArrayPropertyAccessor, KeyedNode, IndexTable, ItemTable,
-// FieldDescriptor2, ChainWalker, FieldDecoder, MessageDriverLoader), after the primary driver's MessageFactory,
+// TableFieldDescriptor, ChainWalker, FieldDecoder, MessageDriverLoader), after the primary driver's MessageFactory,
 // MessageAdapter and MessageInfoCollection. No driver file of this format is in the tree (tests write one).
 //
 // Driver file layout (numbers are the variable-length numbers ByteCursor reads; a position is a number of at
@@ -18,7 +18,7 @@ using Ace;
 //   1 header   [identifier][version, zero-terminated][factory record: 0 or an element position]
 //   2 labels   [count] then slots of the names' positions, sorted by their UTF-8 bytes; a name's position is
 //              its label (the name index the other records use)
-//   3 index    positions of the driver's property descriptors (FieldDescriptor2), ended by 0
+//   3 index    positions of the driver's property descriptors (TableFieldDescriptor), ended by 0
 //   4 messages [count][slots of message headers, sorted by name][0 or key ranges][slots of headers, in key order]
 // Message header: [name][key: 0 = none][0 or element][0 or condition][0 or item table (ItemTable)][flags: bit 0 =
 //   empty]. Element: [kind (ValueKind)][0 or its kind's record][0 or the name of the message it is].
@@ -26,7 +26,7 @@ using Ace;
 // Alias [element][0 or the position of a count chain (ChainWalker entries, ended by 0)]; Keyed [count] then slots
 // of choices [key][name][element][0 or condition]. A condition is 0 (always) or the name of a property of the
 // factory's record that must be non-zero. A count is a number. Property entry (ItemTable): [name][handle].
-// Value (FieldDescriptor2's tables): [key][label]. On the wire a message is its key then its elements in order,
+// Value (TableFieldDescriptor's tables): [key][label]. On the wire a message is its key then its elements in order,
 // numbers in the same variable-length form (an array's count first, a choice's key first).
 
 internal sealed partial class TableProtocolDriver
@@ -120,18 +120,18 @@ internal partial struct MessageHeader
     }
 
     /// <summary>The message's name (label).</summary>
-    internal int ng() { return name; }
+    internal int GetName() { return name; }
 
     /// <summary>The element of the message's layout; 0 for none.</summary>
-    internal int nf() { return element; }
+    internal int GetElement() { return element; }
 
     /// <summary>The key a stored message starts with; 0 for none.</summary>
-    internal ulong ni() { return key; }
+    internal ulong GetKey() { return key; }
 
     /// <summary>The condition under which the message is valid.</summary>
-    internal int nh() { return condition; }
+    internal int GetCondition() { return condition; }
 
-    internal MessageFlags ne() { return new MessageFlags(flags); }
+    internal MessageFlags GetFlags() { return new MessageFlags(flags); }
 
     /// <summary>The item table of the message's properties; 0 for none.</summary>
     internal int GetProperties() { return properties; }
@@ -150,7 +150,7 @@ internal struct MessageFlags
     }
 
     /// <summary>Bit 0: the message is empty (may not be stored inside another).</summary>
-    internal bool uw() { return (flags & 1) != 0; }
+    internal bool IsEmpty() { return (flags & 1) != 0; }
 }
 
 /// <summary>
@@ -306,7 +306,7 @@ internal struct FieldIndex
 }
 
 /// <summary>
-/// A key and its label, an entry of FieldDescriptor2's tables.
+/// A key and its label, an entry of TableFieldDescriptor's tables.
 /// </summary>
 internal struct ValueReader
 {
@@ -320,10 +320,10 @@ internal struct ValueReader
     }
 
     /// <summary>The key.</summary>
-    internal ulong td() { return key; }
+    internal ulong GetKey() { return key; }
 
     /// <summary>The label's position.</summary>
-    internal int te() { return label; }
+    internal int GetLabel() { return label; }
 }
 
 /// <summary>
@@ -353,11 +353,11 @@ internal struct PropertyEntry
 /// <summary>
 /// The driver's messages by name, in name order.
 /// </summary>
-internal sealed class MessageInfoCollection2 : IMessageInfoCollection
+internal sealed class TableMessageInfoCollection : IMessageInfoCollection
 {
     private readonly TableProtocolDriver driver;
 
-    internal MessageInfoCollection2(TableProtocolDriver driver)
+    internal TableMessageInfoCollection(TableProtocolDriver driver)
     {
         this.driver = driver;
     }
@@ -401,15 +401,15 @@ internal sealed class MessageInfoView : IMessageInfo
     }
 
     public string Id {
-        get { return driver.GetTableView(header.ng()).ReadString(); }
+        get { return driver.GetTableView(header.GetName()).ReadString(); }
     }
 
     public IAttributeCollection Attributes {
-        get { return new AttributeMap().WithCode(header.ni().ToString(CultureInfo.InvariantCulture)); }
+        get { return new AttributeMap().WithCode(header.GetKey().ToString(CultureInfo.InvariantCulture)); }
     }
 
     public IPropertyInfoCollection Properties {
-        get { return header.GetProperties() == 0 ? (IPropertyInfoCollection)new EmptyPropertyCollection() : new PropertyInfoCollection2(driver, header.GetProperties()); }
+        get { return header.GetProperties() == 0 ? (IPropertyInfoCollection)new EmptyPropertyCollection() : new TablePropertyInfoCollection(driver, header.GetProperties()); }
     }
 }
 

@@ -167,7 +167,7 @@ namespace GUIClient
             {
               // No service call is made while the service is marked as faulted. The user only gets
               // the service-not-found message.
-              int num = (int) Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+              Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
           }
           else
@@ -206,26 +206,26 @@ namespace GUIClient
           {
             if (this.failureLog.LogOn)
               this.failureLog.Write(string.Format("GUIClient.PanelExplorer.CreateDeviceMenuClickHandler( {0} ) FAILED. CommunicationException: {1}", (object) deviceBin, (object) (innerException as CommunicationException)));
-            int num = (int) Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
           }
           else
           {
             if (this.failureLog.LogOn)
               this.failureLog.Write(string.Format("GUIClient.PanelExplorer.CreateDeviceMenuClickHandler( {0} ) FAILED. Exception: {1}", (object) deviceBin, (object) innerException));
-            int num = (int) Win.MessageBox.Show(innerException.Message);
+            Win.MessageBox.Show(innerException.Message);
           }
         }
         catch (CommunicationException ex)
         {
           if (this.failureLog.LogOn)
             this.failureLog.Write(string.Format("GUIClient.PanelExplorer.CreateDeviceMenuClickHandler( {0} ) FAILED. CommunicationException: {1}", (object) deviceBin, (object) ex));
-          int num = (int) Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+          Win.MessageBox.Show((IWin32Window) this, Properties.Resources.CommServiceNotFound, Properties.Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
         }
         catch (Exception ex)
         {
           if (this.failureLog.LogOn)
             this.failureLog.Write(string.Format("GUIClient.PanelExplorer.CreateDeviceMenuClickHandler( {0} ) FAILED. Exception: {1}", (object) deviceBin, (object) ex));
-          int num = (int) Win.MessageBox.Show(ex.Message);
+          Win.MessageBox.Show(ex.Message);
         }
       }
     });
@@ -251,34 +251,34 @@ namespace GUIClient
       {
         foreach (ToolStripItem toolStripItem in deviceBin.ContextMenu.Concat<ToolStripItem>((IEnumerable<ToolStripItem>) deviceBin.ToolBarMenu))
         {
-          if ((IUdCommandInfo) (toolStripItem.Tag as IUdCommandInfo) is IUdCommandInfo tag)
+          if ((toolStripItem.Tag as IUdCommandInfo) is IUdCommandInfo tag)
           {
             // Invalid as the permission means the command needs no permission of its own.
-            bool flag1 = tag.Permission == UdPermissionType.Invalid || contextAuthorization.IsAuthorized(tag.Permission);
-            bool flag2;
+            bool hasPermission = tag.Permission == UdPermissionType.Invalid || contextAuthorization.IsAuthorized(tag.Permission);
+            bool visible;
             switch (tag.ComplexPermissions)
             {
               case UdComplexPermission.BrowseAccess:
-                flag2 = flag1 & browseAccess;
+                visible = hasPermission & browseAccess;
                 break;
               case UdComplexPermission.EditUsersAccess:
-                flag2 = flag1 & editUsersAccess;
+                visible = hasPermission & editUsersAccess;
                 break;
               case UdComplexPermission.BrowseOrEditUsersAccess:
                 // This case needs both browse access and edit-users access.
-                flag2 = flag1 & browseAccess & editUsersAccess;
+                visible = hasPermission & browseAccess & editUsersAccess;
                 break;
               case UdComplexPermission.ViewCCAccess:
-                flag2 = flag1 & viewCCAccess;
+                visible = hasPermission & viewCCAccess;
                 break;
               default:
                 // Commands without a complex permission need browse access or edit-users access.
-                flag2 = flag1 & (browseAccess | editUsersAccess);
+                visible = hasPermission & (browseAccess | editUsersAccess);
                 break;
             }
-            bool flag3 = flag2 && activator.IsCommandEnabled(tag.Identifier, deviceState);
-            toolStripItem.Enabled = flag3;
-            toolStripItem.Visible = flag2;
+            bool enabled = visible && activator.IsCommandEnabled(tag.Identifier, deviceState);
+            toolStripItem.Enabled = enabled;
+            toolStripItem.Visible = visible;
           }
         }
         // The per-panel toolbar state is refreshed only when the panel is still in the list.
@@ -363,12 +363,12 @@ namespace GUIClient
       // The file name is the first format's description, or the plugin display name when the
       // description is null, then the restore point word, then the local creation time formatted
       // as yyyy-MM-dd_HH_mm.
-      string str1 = string.Format((IFormatProvider) CultureInfo.InvariantCulture, "{0} {1} {2:yyyy'-'MM'-'dd'_'HH'_'mm}", (object) filterManager[0].Description ?? (object) filterManager[0].Plugin.Resolve<IUdPluginInfo>().GetDisplayName(), (object) Properties.Resources.RestorePoint, (object) creationDate.ToLocalTime());
+      string fileName = string.Format((IFormatProvider) CultureInfo.InvariantCulture, "{0} {1} {2:yyyy'-'MM'-'dd'_'HH'_'mm}", (object) filterManager[0].Description ?? (object) filterManager[0].Plugin.Resolve<IUdPluginInfo>().GetDisplayName(), (object) Properties.Resources.RestorePoint, (object) creationDate.ToLocalTime());
       using (SaveFileDialog saveFileDialog = new SaveFileDialog())
       {
         saveFileDialog.Filter = filterManager.Filter;
         saveFileDialog.FilterIndex = 1;
-        saveFileDialog.FileName = str1;
+        saveFileDialog.FileName = fileName;
         saveFileDialog.AddExtension = true;
         saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         saveFileDialog.RestoreDirectory = true;
@@ -475,17 +475,17 @@ namespace GUIClient
     private ToolStripItem[] CreateContextMenu(IUdResourceDataProvider resourceDataProvider, int deviceIdentifier, IUdCommandInfo[] commands, EventHandler onClick)
     {
       List<ToolStripItem> toolStripItemList = new List<ToolStripItem>();
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.ConnectionsImage, (Action) (() => this.DeviceConnectAsyncEvent(deviceIdentifier, false, false, null)), GUIClient.Properties.Resources.Connection, (string) null, DeviceCommandType.PanelConnectCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.DisconnectImage, (Action) (() => this.DisconnectDeviceAsyncEvent(deviceIdentifier, true)), GUIClient.Properties.Resources.Disconnect, (string) null, DeviceCommandType.PanelDisconnectCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.CredentialsImage, (Action) (() => this.EditDeviceCredentialsAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.PanelCredentialsMenuText, GUIClient.Properties.Resources.PanelCredentialsMenuHint, DeviceCommandType.PanelCredentialsCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.EditTagsImage, (Action) (() => this.EditDeviceAssigments(deviceIdentifier)), GUIClient.Properties.Resources.PanelAssignments, (string) null, DeviceCommandType.PanelAssignmentsCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.RemoveImage, (Action) (() => this.ConfirmAndDeleteDevice(deviceIdentifier)), GUIClient.Properties.Resources.Delete, (string) null, DeviceCommandType.PanelDeleteCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.ExportImage, (Action) (() => this.ExportDevice(deviceIdentifier)), GUIClient.Properties.Resources.Export, (string) null, DeviceCommandType.PanelExportCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.RestorePontsImage, (Action) (() => DeviceRestorePoints.Manage(this.helpFile, this.appDbFactory, this.plugins, this.failureLog, this.authorizationManager, this.log, deviceIdentifier, new Action<int, string, UdRestoreType>(this.BackupDevice), new Action<int, int>(this.RestoreDevice), new Action<int, int>(this.CompareRestorePoint), new Action<int, int>(this.ExportBackup))), GUIClient.Properties.Resources.RestorePoints, (string) null, DeviceCommandType.PanelRestorePointCommand);
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.CompareImage, (Action) (() => this.CompareDevice(deviceIdentifier)), GUIClient.Properties.Resources.Compare, (string) null, DeviceCommandType.BrowsePanelDataAccess);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.ConnectionsImage, (Action) (() => this.DeviceConnectAsyncEvent(deviceIdentifier, false, false, null)), GUIClient.Properties.Resources.Connection, (string) null, DeviceCommandType.PanelConnectCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.DisconnectImage, (Action) (() => this.DisconnectDeviceAsyncEvent(deviceIdentifier, true)), GUIClient.Properties.Resources.Disconnect, (string) null, DeviceCommandType.PanelDisconnectCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.CredentialsImage, (Action) (() => this.EditDeviceCredentialsAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.PanelCredentialsMenuText, GUIClient.Properties.Resources.PanelCredentialsMenuHint, DeviceCommandType.PanelCredentialsCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.EditTagsImage, (Action) (() => this.EditDeviceAssigments(deviceIdentifier)), GUIClient.Properties.Resources.PanelAssignments, (string) null, DeviceCommandType.PanelAssignmentsCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.RemoveImage, (Action) (() => this.ConfirmAndDeleteDevice(deviceIdentifier)), GUIClient.Properties.Resources.Delete, (string) null, DeviceCommandType.PanelDeleteCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.ExportImage, (Action) (() => this.ExportDevice(deviceIdentifier)), GUIClient.Properties.Resources.Export, (string) null, DeviceCommandType.PanelExportCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.RestorePontsImage, (Action) (() => DeviceRestorePoints.Manage(this.helpFile, this.appDbFactory, this.plugins, this.failureLog, this.authorizationManager, this.log, deviceIdentifier, new Action<int, string, UdRestoreType>(this.BackupDevice), new Action<int, int>(this.RestoreDevice), new Action<int, int>(this.CompareRestorePoint), new Action<int, int>(this.ExportBackup))), GUIClient.Properties.Resources.RestorePoints, (string) null, DeviceCommandType.PanelRestorePointCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.CompareImage, (Action) (() => this.CompareDevice(deviceIdentifier)), GUIClient.Properties.Resources.Compare, (string) null, DeviceCommandType.BrowsePanelDataAccess);
       // The connection test uses the connect command type, so it follows the same permission as
       // Connect.
-      CreateSimpleContextMenu((List<ToolStripItem>) toolStripItemList, Properties.Resources.connectionsTestImage, (Action) (() => this.DeviceConnectionsReportAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.ConnectionTest, (string) null, DeviceCommandType.PanelConnectCommand);
+      CreateSimpleContextMenu(toolStripItemList, Properties.Resources.connectionsTestImage, (Action) (() => this.DeviceConnectionsReportAsyncEvent(deviceIdentifier)), GUIClient.Properties.Resources.ConnectionTest, (string) null, DeviceCommandType.PanelConnectCommand);
       toolStripItemList.Add((ToolStripItem) new ToolStripSeparator());
       for (int index = 0; index < commands.Length; ++index)
       {

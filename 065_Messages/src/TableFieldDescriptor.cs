@@ -4,12 +4,12 @@ using  System;
 /// One schema field descriptor: a name, a positive entry count, and two sorted tables, one ordered
 /// by key and one by value.
 /// </summary>
-internal struct FieldDescriptor2 {
+internal struct TableFieldDescriptor {
     private readonly int nameIndex;
     private readonly int count;
     private readonly int keyTableIndex;
     private readonly int valueTableIndex;
-    internal FieldDescriptor2(ByteCursor cursor) {
+    internal TableFieldDescriptor(ByteCursor cursor) {
         nameIndex = cursor.ReadCheckedInt(false);
         // The count is bounded to between 1 and int.MaxValue, so the tables are never empty.
         count = decimal.ToInt32(cursor.ReadBoundedNumber(decimal.One, new decimal(int.MaxValue)));
@@ -28,19 +28,19 @@ internal struct FieldDescriptor2 {
         while (!cursor.IsNull()) {
             ByteCursor entry = cursor.ReadSlice();
             int position = entry.GetPosition();
-            FieldDescriptor2 descriptor = new FieldDescriptor2(entry);
+            TableFieldDescriptor descriptor = new TableFieldDescriptor(entry);
             if (descriptor.NameIndex() == targetName) {
                 return position;
             }
         }
         return -1;
     }
-    internal static System.Collections.Generic.IEnumerator<FieldDescriptor2> Enumerate(TableProtocolDriver driver) {
+    internal static System.Collections.Generic.IEnumerator<TableFieldDescriptor> Enumerate(TableProtocolDriver driver) {
         ByteCursor cursor = driver.GetTableView(driver.GetEntryCount());
         while (!cursor.IsNull()) {
             ByteCursor entry = cursor.ReadSlice();
             yield return
-            new FieldDescriptor2(entry);
+            new TableFieldDescriptor(entry);
         }
     }
     internal ulong ReadKey(TableProtocolDriver driver) {
@@ -48,7 +48,7 @@ internal struct FieldDescriptor2 {
         // Reads the last entry of the key table; entries are 3 bytes apart, so entry count - 1
         // sits at offset 3 * (count - 1).
         ValueReader reader = new ValueReader(keys.Offset(3, count - 1).ReadSlice());
-        return reader.td();
+        return reader.GetKey();
     }
     internal int FindValueIndex(TableProtocolDriver driver, int value) {
         // SearchSection depends on the value table being sorted by CompareValue's ordering.
@@ -67,11 +67,11 @@ internal struct FieldDescriptor2 {
     }
     private static int CompareValue(ByteCursor cursor, int value) {
         ValueReader reader = new ValueReader(cursor.ReadSlice());
-        return reader.te().CompareTo(value);
+        return reader.GetLabel().CompareTo(value);
     }
     private static int CompareKey(ByteCursor cursor, ulong key) {
         ValueReader reader = new ValueReader(cursor.ReadSlice());
-        return reader.td().CompareTo(key);
+        return reader.GetKey().CompareTo(key);
     }
     /// <summary>
     /// Builds one label/key pair per entry, with a separator before every entry except the first.
@@ -87,9 +87,9 @@ internal struct FieldDescriptor2 {
             string label;
             ByteCursor entry = keys.Offset(3, index).ReadSlice();
             ValueReader reader = new ValueReader(entry);
-            key = reader.td();
+            key = reader.GetKey();
             label = 
-            driver.GetTableView(reader.te()).ReadString();
+            driver.GetTableView(reader.GetLabel()).ReadString();
             builder.AppendFormat(StringTable.we(126759337), label, key);
         }
         return builder.ToString();
