@@ -65,8 +65,8 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
             return;
         }
 
-        PEBData[] array = null;
-        PictureData p0 = null;
+        PEBData[] pebs = null;
+        PictureData picture = null;
         PirCamCommand command = (PirCamCommand)action;
         switch (command)
         {
@@ -79,33 +79,31 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
                 GetControl().OnLogEvent += OnCameraLog;
             }
 
-            array = null;
-            Dictionary<int, CameraData[]> dictionary = new Dictionary<int, CameraData[]>();
-            array = GetControl()?.GetPebs();
+            pebs = null;
+            Dictionary<int, CameraData[]> camerasByPeb = new Dictionary<int, CameraData[]>();
+            pebs = GetControl()?.GetPebs();
             // If there is no unit list, nothing is sent to the view.
-            if (array == null)
+            if (pebs == null)
             {
                 return;
             }
 
-            PEBData[] array2 = array;
-            foreach (PEBData pEBData in array2)
+            foreach (PEBData peb in pebs)
             {
-                CameraData[] cameras = GetControl().GetCameras(pEBData.Id);
-                dictionary.Add(pEBData.Id, cameras);
+                CameraData[] cameras = GetControl().GetCameras(peb.Id);
+                camerasByPeb.Add(peb.Id, cameras);
             }
 
-            object[] array3 = BuildPebList(array, dictionary);
-            RaiseCommandEvent(3, array3);
+            RaiseCommandEvent(3, BuildPebList(pebs, camerasByPeb));
             break;
         case PirCamCommand.GetPictureList:
         {
             // progressCommand is one shared field. Starting a new operation changes which code
             // later progress reports are sent under.
             progressCommand = PirCamCommand.GetPictureListProgress;
-            PirCamViewSelectionEventArgs p01 = new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], null);
-            ProgressInfo p2 = ReportProgress;
-            StartPictureListOperation(null, p01, p2);
+            PirCamViewSelectionEventArgs selection = new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], null);
+            ProgressInfo progress = ReportProgress;
+            StartPictureListOperation(null, selection, progress);
             break;
         }
         case PirCamCommand.GetPicture:
@@ -114,10 +112,10 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
             pictureData.Id = (int)args[2];
             pictureData.Size = (int)args[3];
             pictureData.Date = (DateTime)args[4];
-            p0 = pictureData;
+            picture = pictureData;
             progressCommand = PirCamCommand.GetPictureProgress;
-            ProgressInfo p3 = ReportProgress;
-            StartPictureOperation(null, new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], p0), p3);
+            ProgressInfo progress = ReportProgress;
+            StartPictureOperation(null, new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], picture), progress);
             break;
         }
         case PirCamCommand.CanacelOperation:
@@ -126,9 +124,9 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
         case PirCamCommand.TakeAndGetPicture:
         {
             progressCommand = PirCamCommand.TakeAndGetPictureProgress;
-            PirCamViewSelectionEventArgs p01 = new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], null);
-            ProgressInfo p4 = ReportProgress;
-            StartTakePictureOperation(null, p01, p4);
+            PirCamViewSelectionEventArgs selection = new PirCamViewSelectionEventArgs((int)args[0], (int)args[1], null);
+            ProgressInfo progress = ReportProgress;
+            StartTakePictureOperation(null, selection, progress);
             break;
         }
         case PirCamCommand.GetPebStatus:
@@ -137,9 +135,9 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
         case PirCamCommand.ClearPebMemory:
         {
             progressCommand = PirCamCommand.ClearPebMemoryProgress;
-            PirCamViewSelectionEventArgs p01 = new PirCamViewSelectionEventArgs((int)args[0], 0, null);
-            ProgressInfo p5 = ReportProgress;
-            StartPebMemoryClear(null, p01, p5);
+            PirCamViewSelectionEventArgs selection = new PirCamViewSelectionEventArgs((int)args[0], 0, null);
+            ProgressInfo progress = ReportProgress;
+            StartPebMemoryClear(null, selection, progress);
             break;
         }
         // Progress and completion codes are outgoing only, so receiving them does nothing.
@@ -163,15 +161,13 @@ internal sealed class PirCamController : ControlCommandBase<IControlCamera, Came
     private object[] BuildPebList(PEBData[] pebs, Dictionary<int, CameraData[]> camerasByPeb)
     {
         List<object> list = new List<object>();
-        PEBData[] array = pebs;
-        foreach (PEBData pEBData in array)
+        foreach (PEBData peb in pebs)
         {
             list.Add(StringResolver.GetString(-1378811322));
-            list.Add(pEBData.Id);
-            list.Add(pEBData.Name);
+            list.Add(peb.Id);
+            list.Add(peb.Name);
             // Every unit must have a dictionary entry, or the indexer throws.
-            CameraData[] array2 = camerasByPeb[pEBData.Id];
-            foreach (CameraData cameraData in array2)
+            foreach (CameraData cameraData in camerasByPeb[peb.Id])
             {
                 list.Add(cameraData.Id);
                 list.Add(cameraData.Name);

@@ -48,11 +48,11 @@ internal sealed partial class CommandBuilder
         dbConnection = database;
         deviceConnection = connection;
         loaderContext = PanelModelData.ValueOf(connection.Info.Model).GetLoaderContext(connection.Info.ToDisplayString());
-        itemSource = new CacheEntryReader(connection.GetHexConverter(), connection.GetAsciiEncoder(), GetLoaderContext2());
+        itemSource = new CacheEntryReader(connection.GetHexConverter(), connection.GetAsciiEncoder(), GetLoaderContext());
         state.steps = new List<IPanelSession>();
         var count = 0;
 
-        Action<RecordSequence> addSessions = state.ack;
+        Action<RecordSequence> addSessions = state.AddSessions;
         foreach (IPanelInfo panel in itemSource.GetEntries())
         {
             var stepName = panel.GetPanelName();
@@ -89,7 +89,7 @@ internal sealed partial class CommandBuilder
         totalWeight = steps.Sum((Func<IPanelSession, long>)((IPanelSession _) => _.GetPort()));
     }
 
-    internal ILoaderContext GetLoaderContext2()
+    internal ILoaderContext GetLoaderContext()
     {
         return loaderContext;
     }
@@ -121,7 +121,7 @@ internal sealed partial class CommandBuilder
 
     internal static IEnumerable<int> ExpandPairs(IEnumerable<KeyValuePair<int, int>> ranges)
     {
-        return new IntRangeEnumerator(-2) { adj = ranges };
+        return new IntRangeEnumerator(-2) { ranges = ranges };
     }
 
     internal async Task LoadAsync()
@@ -210,7 +210,7 @@ internal sealed partial class CommandBuilder
                 handler = new ProfileHandler();
                 break;
             case "Tec22":
-                handler = new ThresholdRule2();
+                handler = new AbortOutputThresholdRule();
                 break;
             case "Eriez VE1":
                 handler = new ThresholdRule();
@@ -225,17 +225,17 @@ internal sealed partial class CommandBuilder
 
     internal IEnumerable<ISessionFactory> BuildCheckSteps(IPanelInfo panel, string key)
     {
-        return new SettingCommandEnumerator(-2) { aej = panel, aeh = key };
+        return new SettingCommandEnumerator(-2) { panel = panel, direction = key };
     }
 
     internal IEnumerable<IPanelOperations> BuildAccessSteps(IPanelInfo panel, int first, int second)
     {
         return new ChannelCommandEnumerator(-2)
         {
-            afn = this,
-            afm = panel,
-            afp = first,
-            afr = second
+            builder = this,
+            panel = panel,
+            startRow = first,
+            slotCount = second
         };
     }
 

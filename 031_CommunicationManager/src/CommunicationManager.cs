@@ -24,7 +24,7 @@ internal sealed class Sha1Hasher
     {
         // The staging buffer holds a single 32-bit word, not a 64-byte block. Bytes are packed
         // four at a time into words[], and ProcessWords compresses once 16 words are gathered.
-        buffer = new byte[(int)0x4];
+        buffer = new byte[0x4];
         Reset();
     }
     
@@ -130,7 +130,7 @@ internal sealed class Sha1Hasher
     public void ProcessBlock(byte[] input, int offset)
     {
         words[wordOffset] = ReadUInt32(input, offset);
-        if (++wordOffset == (int)0x10)
+        if (++wordOffset == 0x10)
             ProcessWords();
 
     }
@@ -512,22 +512,22 @@ internal sealed class NativeKeyedHash : IBlockTransform, System.IDisposable
     }
 }
 #endif
-internal sealed class DeviceInfoResolver : hj
+internal sealed class DeviceInfoResolver : IDeviceInfoResolver
 {
     private readonly ActivityLog activityLog;
     
     private readonly UdPluginApi.Utilities.IUdFailureLog failureLog;
     
-    private readonly ck deviceStore;
+    private readonly IDeviceInfoStore deviceStore;
     
-    internal DeviceInfoResolver(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, ck deviceStore)
+    internal DeviceInfoResolver(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, IDeviceInfoStore deviceStore)
     {
         this.activityLog = activityLog;
         this.failureLog = failureLog;
         this.deviceStore = deviceStore;
     }
 
-    RalroLin.Contract.CommunicationManager.ServiceDeviceInfo hj.FetchServiceDevice(int clientIdentifier, int deviceIdentifier)
+    RalroLin.Contract.CommunicationManager.ServiceDeviceInfo IDeviceInfoResolver.FetchServiceDevice(int clientIdentifier, int deviceIdentifier)
     {
         try
         {
@@ -641,17 +641,17 @@ internal sealed class BooleanVariant : ValueBase
     }
 }
 #endif
-internal sealed class DeviceConnectionHandler : hm
+internal sealed class DeviceConnectionHandler : IDeviceInfoRequestHandler
 {
     private readonly UdPluginApi.Utilities.IUdFailureLog failureLog;
     
     private readonly ClientRegistry clientRegistry;
     
-    private readonly DeviceRegistry2 deviceRegistry;
+    private readonly DeviceHandleRegistry deviceRegistry;
     
-    private readonly ck deviceStore;
+    private readonly IDeviceInfoStore deviceStore;
         
-    internal DeviceConnectionHandler(UdPluginApi.Utilities.IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceRegistry2 deviceRegistry, ck deviceStore)
+    internal DeviceConnectionHandler(UdPluginApi.Utilities.IUdFailureLog failureLog, ClientRegistry clientRegistry, DeviceHandleRegistry deviceRegistry, IDeviceInfoStore deviceStore)
     {
         this.failureLog = failureLog;
         this.clientRegistry = clientRegistry;
@@ -659,11 +659,11 @@ internal sealed class DeviceConnectionHandler : hm
         this.deviceStore = deviceStore;
     }
 
-    void hm.ResetTo(int clientIdentifier)
+    void IDeviceInfoRequestHandler.RequestDeviceInfo(int clientIdentifier)
     {
         try
         {
-            ClientSession2 session;
+            IClientSession session;
             if (!clientRegistry.TryGetClient(clientIdentifier, out session))
             {
                 return;
@@ -818,7 +818,7 @@ internal sealed class Base64LineDecoder
         return -1;
     }
 }
-internal sealed partial class AccountCodeVerifier : fn
+internal sealed partial class AccountCodeVerifier : IAccountCodeVerifier
 {
     private readonly ActivityLog activityLog;
     
@@ -858,7 +858,7 @@ internal sealed partial class AccountCodeVerifier : fn
         this.deviceFactory = deviceFactory;
     }
 
-    RalroLin.Contract.CommunicationManager.ServiceDeviceInfo fn.FindDevice(int requestingClientIdentifier, int deviceIdentifier, System.Uri connectionString)
+    RalroLin.Contract.CommunicationManager.ServiceDeviceInfo IAccountCodeVerifier.VerifyAccountCode(int requestingClientIdentifier, int deviceIdentifier, System.Uri connectionString)
     {
         System.Exception @throw;
         try
@@ -949,7 +949,7 @@ internal sealed partial class AccountCodeVerifier : fn
             UdPluginApi.Plugin.IUdDeviceInfo deviceInfo = await source.DiscoverAsync(false);
             // The device info goes to the connection before the null check below, so a null value
             // is passed to it as well.
-            connection.__ne8da0addf4ea9c6808d89c68(deviceInfo);
+            connection.SetProbeInfo(deviceInfo);
             if (deviceInfo == null)
             {
                 throw new System.ArgumentException(CommunicationManager.Properties.Resources.AccountCodeWrongPanelError);
@@ -1013,7 +1013,7 @@ internal sealed partial class AccountCodeVerifier : fn
                 result.PanelCodeStatus = UdPluginApi.UdAccVerificationStatus.Error;
                 throw ex;
             }
-            connection.__ne8da0addf4ea9c6808d89c68(new System.EventHandler(context.bod));
+            connection.SubscribeStateChanged(new System.EventHandler(context.OnConnectionClosed));
             // A NotAvailable status is raised only after the device has been registered. The catch
             // below disposes the connection, but result keeps its value and is returned.
             if (status == UdPluginApi.UdAccVerificationStatus.DeviceNotFound)

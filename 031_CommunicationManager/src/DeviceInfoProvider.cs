@@ -6,15 +6,15 @@ using UdPluginApi.Framework;
 using UdPluginApi.Plugin;
 using RalroLin.Contract.CommunicationManager;
 
-internal sealed class DeviceInfoProvider : ck {
+internal sealed class DeviceInfoProvider : IDeviceInfoStore {
 
 	private readonly IApplicationSession session;
 	private readonly IRunningPlugins runningPlugins;
 	private readonly Func<IDbConnection> connectionFactory;
 
-	private readonly DeviceRegistry2 devices;
+	private readonly DeviceHandleRegistry devices;
 	internal DeviceInfoProvider( IApplicationSession session , IRunningPlugins runningPlugins ,
-	 IUdDbConnectionFactory factory , DeviceRegistry2 devices ) {
+	 IUdDbConnectionFactory factory , DeviceHandleRegistry devices ) {
 		this.session = session;
 		this.runningPlugins = runningPlugins;
 		this.connectionFactory = new Func<IDbConnection>( factory.CreateConnection );
@@ -24,7 +24,7 @@ internal sealed class DeviceInfoProvider : ck {
 	/// <summary>
 	/// Returns null when the device is not registered or its handle holds no device.
 	/// </summary>
-	ServiceDeviceInfo ck.GetDeviceInfo( int deviceId ) {
+	ServiceDeviceInfo IDeviceInfoStore.GetDeviceInfo( int deviceId ) {
 		ConnectionHandle handle;
 		if( !this.devices.TryGetDevice( deviceId , out handle ) || ( handle !=
 		 null ? handle.Device() : null ) == null )

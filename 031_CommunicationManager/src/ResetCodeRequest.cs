@@ -7,9 +7,9 @@ sealed class ResetCodeRequest : IResetCodeProvider
 	private readonly ActivityLog activityLog;
 	private readonly UdPluginApi.Utilities.IUdFailureLog failureLog;
 	private readonly ILog log;
-	private readonly DeviceRegistry2 deviceRegistry;
+	private readonly DeviceHandleRegistry deviceRegistry;
 
-	internal ResetCodeRequest(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, ILog log, DeviceRegistry2 deviceRegistry)
+	internal ResetCodeRequest(ActivityLog activityLog, UdPluginApi.Utilities.IUdFailureLog failureLog, ILog log, DeviceHandleRegistry deviceRegistry)
 	{
 		this.activityLog = activityLog;
 		this.failureLog = failureLog;
@@ -21,7 +21,7 @@ sealed class ResetCodeRequest : IResetCodeProvider
 	/// Returns 0 when the device is unknown or the request fails, so 0 cannot be told apart from a
 	/// real code.
 	/// </summary>
-	int IResetCodeProvider.ComputePair(int flagsLoUshort, int deviceId)
+	int IResetCodeProvider.RequestEngineerResetCode(int flagsLoUshort, int deviceId)
 	{
 		try
 		{

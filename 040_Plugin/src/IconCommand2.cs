@@ -17,7 +17,7 @@ internal sealed class IconCommand2 : CommandBase, IUdCommandInfo
 
     bool IUdCommandInfo.SchedulerEnabled { get; }
 
-    UdPermissionType IUdCommandInfo.Permission => (UdPermissionType)1005u;
+    UdPermissionType IUdCommandInfo.Permission => UdPermissionType.ReadAndWriteToPanelAccess;
 
     /// <summary>
     /// Needs the tags permission at level 1005 and is shown with an icon.
@@ -30,7 +30,7 @@ internal sealed class IconCommand2 : CommandBase, IUdCommandInfo
 
     internal override void Execute(CommandContext context, params object[] external)
     {
-        context.__n6d4cfab0e0eb17776866eec4();
+        context.ShowCommandAndControl();
     }
 
     protected override CommandCategory GetCategory()

@@ -23,7 +23,7 @@ internal sealed class SyncCommand : CommandBase, IUdCommandInfo
 
     bool IUdCommandInfo.SchedulerEnabled { get; } = true;
 
-    UdPermissionType IUdCommandInfo.Permission => (UdPermissionType)1005u;
+    UdPermissionType IUdCommandInfo.Permission => UdPermissionType.ReadAndWriteToPanelAccess;
 
     /// <summary>
     /// Needs the settings permission with level 1005.
@@ -39,7 +39,7 @@ internal sealed class SyncCommand : CommandBase, IUdCommandInfo
 
     internal override void Execute(CommandContext context, params object[] external)
     {
-        context.__n9dba3171684f5e96d8057773();
+        context.RunDiagnosticReport();
     }
 
     protected override CommandCategory GetCategory()

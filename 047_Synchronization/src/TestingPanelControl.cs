@@ -1,4 +1,4 @@
-// Moved here from Connection.cs (whose CommandBuilder stays out of the build): the panel control of a
+// Moved here from CommandBuilder.cs (which stays out of the build): the panel control of a
 // test call, which ControlRegistry.BeginControl creates.
 internal sealed class TestingPanelControl : ControlBase, IXRIREL.Utilities.IControlTestCall, IXRIREL.Utilities.IControlGeneric, IXRIREL.Utilities.IPanelControl, System.IDisposable
 {
@@ -8,12 +8,12 @@ internal sealed class TestingPanelControl : ControlBase, IXRIREL.Utilities.ICont
 
     bool IXRIREL.Utilities.IControlTestCall.StartTest(int testNumber)
     {
-        return ControlBase.aqo(base.aqn(ResourceLookup.GetString(42298100), testNumber));
+        return ControlBase.IsAnswered(base.SendValue(ResourceLookup.GetString(42298100), testNumber));
     }
 
     short IXRIREL.Utilities.IControlTestCall.GetTestState()
     {
-        return ControlBase.aqp(base.aqo(ResourceLookup.GetString(42298073)));
+        return ControlBase.ToStateNumber(base.ReadValue(ResourceLookup.GetString(42298073)));
     }
 
     /// <summary>

@@ -182,7 +182,7 @@ namespace BraleNix.CommandControl
 
             this.hasActionClass = loaderContext.IsClassDefined("Action");
             this.locationParser = panelModelData.GetLocationDevice(panelData.FwVersion);
-            this.LoadDevicesData(this.controlDefinition.bsv(), this.deviceConfig);
+            this.LoadDevicesData(this.controlDefinition.GetStatusDevices(), this.deviceConfig);
             ZalvaRel.Configuration.TypeMaker typeMaker = panelModelData.GetTypeMaker(this.GetFailureLog(), panelData.FwVersion, extraClass);
             BraleNix.Utilities.Types loadedTypes = new BraleNix.Utilities.Types();
             loadedTypes.AtsTimeZone = new BraleNix.Utilities.AtsTimeZoneInfo(1, 3, 4, 9, 4);
@@ -191,7 +191,7 @@ namespace BraleNix.CommandControl
             loadedTypes.EventCategoryEnum = typeMaker.GetDefType("EventCategoryEnumV2");
             loadedTypes.EventDetailEnum = typeMaker.GetDefType("EventDetailEnumV2");
             loadedTypes.EventDetailTypes = new BraleNix.Utilities.EventDetailsEnumTypes(typeMaker);
-            this.UpdateStatusControl(this.controlDefinition.bsv(), loadedTypes, this.controlDefinition.bsw());
+            this.UpdateStatusControl(this.controlDefinition.GetStatusDevices(), loadedTypes, this.controlDefinition.GetDiagnosticsItems());
             return this;
         }
 
@@ -207,7 +207,7 @@ namespace BraleNix.CommandControl
         private void OnDeviceSelectedIndexChanged(object sender, System.EventArgs e)
         {
             DeviceMenuItem item = (sender as System.Windows.Forms.ToolStripComboBox).SelectedItem as DeviceMenuItem;
-            this.currentDevice = (BraleNix.Utilities.ATSDevices)item.bss();
+            this.currentDevice = (BraleNix.Utilities.ATSDevices)item.GetNumber();
             this.RefreshCurrentDevice();
         }
 
@@ -262,7 +262,7 @@ namespace BraleNix.CommandControl
                 }
                 else
                 {
-                    this.ApplyViewMode(this.statusFilter.ro());
+                    this.ApplyViewMode(this.statusFilter.GetSelectedItem());
                 }
                 this.deviceGrid.SetContextMenu(this.contextMenus[this.currentDevice]);
                 if (this.deviceGrid == null)
@@ -314,31 +314,31 @@ namespace BraleNix.CommandControl
         {
             BraleNix.Utilities.StatusDeviceData filterData = null;
             this.viewMode = mode;
-            this.statusFilter.rm(true);
+            this.statusFilter.SetComboEnabled(true);
             if (this.viewMode == ViewMode2.None)
             {
-                this.statusFilter.rm(false);
+                this.statusFilter.SetComboEnabled(false);
             }
             else if (this.viewMode == ViewMode2.All || this.viewMode == ViewMode2.Enabled)
             {
-                this.statusFilter.rn(false);
+                this.statusFilter.SetInputsEnabled(false);
             }
             else if (this.viewMode == ViewMode2.RangeMask)
             {
-                this.statusFilter.rn(true);
+                this.statusFilter.SetInputsEnabled(true);
                 // Range mask mode starts from the device's full Min to Max range with all
                 // locations checked.
-                this.statusFilter.rm().ChangeSelectedList(CheckState.Checked);
+                this.statusFilter.GetCheckList().ChangeSelectedList(CheckState.Checked);
                 for (int index = 0; index < this.devicesStatusList.Count; index++)
                 {
                     if (this.devicesStatusList[index].Id == (int)this.currentDevice)
                     {
-                        this.statusFilter.rm(this.devicesStatusList[index].Min);
-                        this.statusFilter.rl(this.devicesStatusList[index].Max);
+                        this.statusFilter.SetRangeStart(this.devicesStatusList[index].Min);
+                        this.statusFilter.SetRangeEnd(this.devicesStatusList[index].Max);
                         break;
                     }
                 }
-                filterData = this.CreateStatusDeviceData(this.statusFilter.rq().Value, this.statusFilter.rp().Value, this.statusFilter.rn());
+                filterData = this.CreateStatusDeviceData(this.statusFilter.GetRangeStart().Value, this.statusFilter.GetRangeEnd().Value, this.statusFilter.GetSelectedLocations());
             }
             this.ReloadDevice(this.currentDevice, this.viewMode, filterData);
         }
@@ -393,11 +393,11 @@ namespace BraleNix.CommandControl
                         {
                             if (flag.Value)
                             {
-                                flagItem.adt();
+                                flagItem.ShowSet();
                             }
                             else
                             {
-                                flagItem.adu();
+                                flagItem.ShowClear();
                             }
                             break;
                         }
@@ -439,7 +439,7 @@ namespace BraleNix.CommandControl
         {
             try
             {
-                this.columnFilter = ColumnFilterFactory.akv(timeZoneLines);
+                this.columnFilter = ColumnFilterFactory.Create(timeZoneLines);
                 this.types = typesData;
                 // Orders from a previous load are discarded before the saved file is read.
                 this.columnOrders.Clear();
@@ -454,9 +454,9 @@ namespace BraleNix.CommandControl
                     this.CreateStatusControl(null, ref this.historyGrid, this.historyPanel);
                 }
 
-                Image onlineImage = ImageLoader.bgf(this.GetType(), "OnlineImage.Control16x16");
-                Image historicImage = ImageLoader.bgf(this.GetType(), "HistoricImage.Control16x16");
-                Image offlineImage = ImageLoader.bgf(this.GetType(), "OfflineImage.Control16x16");
+                Image onlineImage = ImageLoader.LoadImage(this.GetType(), "OnlineImage.Control16x16");
+                Image historicImage = ImageLoader.LoadImage(this.GetType(), "HistoricImage.Control16x16");
+                Image offlineImage = ImageLoader.LoadImage(this.GetType(), "OfflineImage.Control16x16");
 
                 this.deviceGrid.SetStatusImages(onlineImage, historicImage, offlineImage);
                 this.historyGrid.SetStatusImages(onlineImage, historicImage, offlineImage);
@@ -467,7 +467,7 @@ namespace BraleNix.CommandControl
                 }
                 List<DeviceMenuItem> deviceItems = new List<DeviceMenuItem>();
                 this.firstDeviceId = -1;
-                DeviceFilterDialog.bkj(statusList);
+                DeviceFilterDialog.ShowAllRecords(statusList);
 
                 string folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 this.flagsFlowPanel.Controls.Clear();
@@ -513,17 +513,17 @@ namespace BraleNix.CommandControl
                         }
                     }
                 }
-                this.statusFilter.rl(deviceItems);
+                this.statusFilter.SetComboListItems(deviceItems);
                 this.modeItems[2] = new ModeMenuItem(ViewMode2.All, CultureResources.GetString("CommandControl_Device_Status_All"));
                 this.modeItems[1] = new ModeMenuItem(ViewMode2.RangeMask, CultureResources.GetString("CommandControl_Device_Status_Enabled"));
                 this.modeItems[0] = new ModeMenuItem(ViewMode2.Enabled, CultureResources.GetString("CommandControl_Device_Status_None"));
-                this.statusFilter.rl(this.modeItems);
+                this.statusFilter.SetComboItems(this.modeItems);
                 this.viewMode = ViewMode2.Enabled;
-                this.statusFilter.rm((int?)null);
-                this.statusFilter.rl((int?)null);
+                this.statusFilter.SetRangeStart((int?)null);
+                this.statusFilter.SetRangeEnd((int?)null);
                 // Locations come from the first status entry, so the list must not be empty.
                 this.UpdateLocationList(statusList[0]);
-                this.statusFilter.rn(false);
+                this.statusFilter.SetInputsEnabled(false);
                 // The first device is loaded before saved column orders are read. The saved layout
                 // is applied afterwards.
                 this.ReloadDevice((BraleNix.Utilities.ATSDevices)this.firstDeviceId, this.viewMode, null);
@@ -575,7 +575,7 @@ namespace BraleNix.CommandControl
                 ((DataGridView)this.historyGrid).Rows.Clear();
                 if (this.deviceGrid.GetSelectedRows() != null && this.deviceGrid.GetSelectedRows().Length > 0)
                 {
-                    this.LoadDevicesData(this.controlDefinition.bsv(), this.deviceConfig);
+                    this.LoadDevicesData(this.controlDefinition.GetStatusDevices(), this.deviceConfig);
                     BraleNix.Utilities.StatusDeviceData historyData = this.GetDeviceData(BraleNix.Utilities.ATSDevices.AcceleratorHistoryList);
                     this.LoadHistoryData(historyData, this.deviceConfig, this.deviceGrid.GetSelectedRows()[0]);
 
@@ -627,7 +627,7 @@ namespace BraleNix.CommandControl
         {
             // The new grid is placed in the given panel, and the reference is returned through
             // ref.
-            statusControl = GridFactory.bfy(this.GetFailureLog(), contextMenu);
+            statusControl = GridFactory.Create(this.GetFailureLog(), contextMenu);
             container.Controls.Add(statusControl as Control);
         }
 
@@ -696,7 +696,7 @@ namespace BraleNix.CommandControl
                 return;
             }
             ModeMenuItem modeItem = (sender as System.Windows.Forms.ToolStripComboBox).SelectedItem as ModeMenuItem;
-            this.ApplyViewMode(modeItem.akq());
+            this.ApplyViewMode(modeItem.GetMode());
         }
 
         /// <summary>
@@ -785,14 +785,14 @@ namespace BraleNix.CommandControl
             dialog.StartPosition = FormStartPosition.CenterParent;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                this.devicesStatusList = dialog.bki();
+                this.devicesStatusList = dialog.GetFilteredDevices();
                 BraleNix.Utilities.StatusDeviceData filterData = this.CreateFilterData();
                 this.ReloadDevice(this.currentDevice, this.viewMode, filterData);
             }
             else
             {
                 // Save the changes in columns order and visibility
-                this.devicesStatusList = dialog.bki();
+                this.devicesStatusList = dialog.GetFilteredDevices();
             }
         }
 
@@ -962,18 +962,18 @@ namespace BraleNix.CommandControl
             // From and To therefore shows index 1 only.
             if (this.viewMode == ViewMode2.RangeMask)
             {
-                BraleNix.Utilities.LocationItemData[] locations = this.statusFilter.rn();
-                if (this.statusFilter.rq().HasValue == false)
+                BraleNix.Utilities.LocationItemData[] locations = this.statusFilter.GetSelectedLocations();
+                if (this.statusFilter.GetRangeStart().HasValue == false)
                 {
-                    this.statusFilter.rm(1);
+                    this.statusFilter.SetRangeStart(1);
                 }
-                if (this.statusFilter.rp().HasValue == false)
+                if (this.statusFilter.GetRangeEnd().HasValue == false)
                 {
-                    this.statusFilter.rl(this.statusFilter.rq());
+                    this.statusFilter.SetRangeEnd(this.statusFilter.GetRangeStart());
                 }
                 // The Min and Max set above are read back here, so the defaults take effect before
                 // the filter is built.
-                return this.CreateStatusDeviceData(this.statusFilter.rq().Value, this.statusFilter.rp().Value, locations);
+                return this.CreateStatusDeviceData(this.statusFilter.GetRangeStart().Value, this.statusFilter.GetRangeEnd().Value, locations);
             }
             else if (this.viewMode == ViewMode2.Enabled)
             {
@@ -1308,15 +1308,15 @@ namespace BraleNix.CommandControl
                 {
                     locationItems.Add(new BraleNix.Utilities.LocationItemData(location.Id, 0, location.Name));
                 }
-                this.statusFilter.rl(true);
+                this.statusFilter.SetLocationVisible(true);
             }
             else
             {
-                this.statusFilter.rl(false);
+                this.statusFilter.SetLocationVisible(false);
             }
             // The location list is always replaced, and becomes empty when the device has no
             // locations.
-            this.statusFilter.rm().UpdateList(locationItems);
+            this.statusFilter.GetCheckList().UpdateList(locationItems);
         }
 
         /// <summary>
@@ -1543,7 +1543,7 @@ namespace BraleNix.CommandControl
                 if (flagItem != null)
                 {
                     // Every flag is reset before a new request, so stale states are not shown.
-                    flagItem.adv();
+                    flagItem.ShowUnknown();
                 }
             }
         }

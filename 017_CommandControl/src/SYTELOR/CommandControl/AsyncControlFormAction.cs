@@ -1,38 +1,25 @@
 using System;
-using System.Windows.Forms;
 
 using UdPluginApi.Events;
 
 namespace SYTELOR.CommandControl
 {
     /// <summary>
-    /// Operator actions the control forms can carry out; None is the default zero value.
-    /// </summary>
-    public enum ServiceActions
-    {
-        None = 0,
-        Close,
-        Inhibit,
-        Confirm,
-        Forced,
-        Skip,
-        Start,
-        Activate,
-        Deactivate,
-        Begin,
-        Abort,
-        Execute,
-        BeginAuto
-    }
-
-    /// <summary>
     /// The command and device a control form acts on, plus the handler that runs the operation.
     /// </summary>
-    public interface IAsyncControlFormAction
+    public class AsyncControlFormAction : IAsyncControlFormAction
     {
-        EventHandler<EventUdDevicePerformOperationParameters> Action { get; set; }
-        Int32 CommandIdentifier { get; set; }
-        Int32 DeviceIdentifier { get; set; }
-        Int32 DeviceType { get; set; }
+        public AsyncControlFormAction(Int32 deviceIdentifier, Int32 deviceType, Int32 commandIdentifier, EventHandler<EventUdDevicePerformOperationParameters> action)
+        {
+            DeviceIdentifier = deviceIdentifier;
+            DeviceType = deviceType;
+            CommandIdentifier = commandIdentifier;
+            Action = action;
+        }
+
+        public EventHandler<EventUdDevicePerformOperationParameters> Action { get; set; }
+        public Int32 CommandIdentifier { get; set; }
+        public Int32 DeviceIdentifier { get; set; }
+        public Int32 DeviceType { get; set; }
     }
 }

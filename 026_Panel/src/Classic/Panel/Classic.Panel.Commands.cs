@@ -156,13 +156,13 @@ namespace Classic.Panel
 						command.CommandText = this.m_sqlStatement[j];
 						for (int k = 0; k < names.Length; k++)
 						{
-							string text = names[k].ToString();
+							string parameterName = names[k].ToString();
 							object value = values[k];
 							// A value is bound only when its name occurs in the statement text,
 							// found by plain substring match.
-							if (command.CommandText.Contains(text))
+							if (command.CommandText.Contains(parameterName))
 							{
-								this.AddParameter(command, text, value);
+								this.AddParameter(command, parameterName, value);
 							}
 						}
 						command.ExecuteNonQuery();
@@ -176,20 +176,20 @@ namespace Classic.Panel
 		/// </summary>
 		protected object FindValue(string name, object[] names, object[] values)
 		{
-			int num = -1;
+			int index = -1;
 			for (int i = 0; i < names.Length; i++)
 			{
 				if (names[i].ToString() == name)
 				{
-					num = i;
+					index = i;
 					break;
 				}
 			}
-			if (num == -1)
+			if (index == -1)
 			{
 				return null;
 			}
-			return values[num];
+			return values[index];
 		}
 
 		private void ExecuteStatements(IDbCommand command, object[] names, object[] values, int connectionId)
@@ -208,19 +208,19 @@ namespace Classic.Panel
 						this.AddParameter(command, this.PanelIdName, connectionId);
 						for (int k = 0; k < names.Length; k++)
 						{
-							string text = names[k].ToString();
-							object obj;
+							string parameterName = names[k].ToString();
+							object parameterValue;
 							if (values[k] is object[])
 							{
-								obj = ((object[])values[k])[i];
+								parameterValue = ((object[])values[k])[i];
 							}
 							else
 							{
-								obj = values[k];
+								parameterValue = values[k];
 							}
-							if (command.CommandText.Contains(text))
+							if (command.CommandText.Contains(parameterName))
 							{
-								this.AddParameter(command, text, obj);
+								this.AddParameter(command, parameterName, parameterValue);
 							}
 						}
 						command.ExecuteNonQuery();
@@ -241,11 +241,11 @@ namespace Classic.Panel
 				this.AddParameter(command, this.PanelIdName, connectionId);
 				for (int m = 0; m < names.Length; m++)
 				{
-					string text2 = names[m].ToString();
-					object obj2 = values[m];
-					if (command.CommandText.Contains(text2))
+					string parameterName = names[m].ToString();
+					object parameterValue = values[m];
+					if (command.CommandText.Contains(parameterName))
 					{
-						this.AddParameter(command, text2, obj2);
+						this.AddParameter(command, parameterName, parameterValue);
 					}
 				}
 				// A non-zero row count ends the loop, so later statements run only when earlier
@@ -263,8 +263,7 @@ namespace Classic.Panel
 		private int GetValueCount(object[] values)
 		{
 			int result = 1;
-			object[] array = values;
-			foreach (object obj in array)
+			foreach (object obj in values)
 			{
 				if (obj is object[])
 				{
@@ -362,21 +361,21 @@ namespace Classic.Panel
 			{
 				return null;
 			}
-			object[] array = new object[dataTable.Columns.Count];
+			object[] columnNames = new object[dataTable.Columns.Count];
 			for (int i = 0; i < dataTable.Columns.Count; i++)
 			{
-				array[i] = dataTable.Columns[i].ColumnName;
+				columnNames[i] = dataTable.Columns[i].ColumnName;
 			}
-			list.Add(array);
+			list.Add(columnNames);
 			DataRowCollection rows = dataTable.Rows;
 			foreach (DataRow dataRow in rows)
 			{
-				object[] array2 = new object[array.Length];
-				for (int k = 0; k < array.Length; k++)
+				object[] rowValues = new object[columnNames.Length];
+				for (int k = 0; k < columnNames.Length; k++)
 				{
-					array2[k] = dataRow[array[k].ToString()];
+					rowValues[k] = dataRow[columnNames[k].ToString()];
 				}
-				list.Add(array2);
+				list.Add(rowValues);
 			}
 			return list;
 		}
@@ -395,21 +394,21 @@ namespace Classic.Panel
 			{
 				return null;
 			}
-			object[] array = new object[dataTable.Columns.Count];
+			object[] columnNames = new object[dataTable.Columns.Count];
 			for (int i = 0; i < dataTable.Columns.Count; i++)
 			{
-				array[i] = dataTable.Columns[i].ColumnName;
+				columnNames[i] = dataTable.Columns[i].ColumnName;
 			}
-			list.Add(array);
+			list.Add(columnNames);
 			DataRowCollection rows = dataTable.Rows;
 			foreach (DataRow dataRow in rows)
 			{
-				object[] array2 = new object[array.Length];
-				for (int k = 0; k < array.Length; k++)
+				object[] rowValues = new object[columnNames.Length];
+				for (int k = 0; k < columnNames.Length; k++)
 				{
-					array2[k] = dataRow[array[k].ToString()];
+					rowValues[k] = dataRow[columnNames[k].ToString()];
 				}
-				list.Add(array2);
+				list.Add(rowValues);
 			}
 			return list;
 		}

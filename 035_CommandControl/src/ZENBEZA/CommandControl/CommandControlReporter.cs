@@ -120,7 +120,7 @@ namespace ZENBEZA.CommandControl
         {
             Dictionary<DiagnosticReportElement, string> rsult = new Dictionary<DiagnosticReportElement, string>();
 
-            foreach (var statusItem in CommandControlView.chm(deviceIdentifier, dbConnectionFactory, failureLog))
+            foreach (var statusItem in CommandControlView.LoadStatusDevices(deviceIdentifier, dbConnectionFactory, failureLog))
             {
                 // Dictionary.Add throws if two entries share a ReportId.
                 rsult.Add((DiagnosticReportElement)statusItem.ReportId, statusItem.Name);
@@ -144,7 +144,7 @@ namespace ZENBEZA.CommandControl
             // at or below 90.
             progress.Progress(90, CultureResources.GetString("Saving_reports_Progress_Message"));
 
-            foreach (var deviceItem in controller.ccg(reportElements))
+            foreach (var deviceItem in controller.GetReportDevices(reportElements))
             {
                 AddDeviceStatus(html, (ZENBEZA.Utilities.ZENBEZADevices)deviceItem.Id);
             }
@@ -223,7 +223,7 @@ namespace ZENBEZA.CommandControl
             // second Panel key.
             if(!deviceStates.ContainsKey(ZENBEZADevices.Panel))
             {
-                var zones = controller.ccg(ZENBEZADevices.Panel);
+                var zones = controller.ReadRecordFlags(ZENBEZADevices.Panel);
                 if (zones != null)
                 {
                     deviceStates.Add(ZENBEZADevices.Panel, zones);
@@ -238,41 +238,41 @@ namespace ZENBEZA.CommandControl
 
         private void ReadDeviceStates()
         {
-            float num2 = 0.9f;
-            ZENBEZA.Utilities.StatusDeviceData[] array = controller.ccg(reportElements);
-            var num3 = 1;
+            float progressScale = 0.9f;
+            ZENBEZA.Utilities.StatusDeviceData[] reportDevices = controller.GetReportDevices(reportElements);
+            var position = 1;
             // The divisor is one more than the device count, so the last device reports less than
             // the full share. With 3 devices the steps are 1/4, 2/4 and 3/4 of 90, giving 22, 45
             // and 67.
-            var num4 = array.Length + 1;
-            foreach (var statusDeviceData in array)
+            var divisor = reportDevices.Length + 1;
+            foreach (var statusDeviceData in reportDevices)
             {
                 if (statusDeviceData != null)
                 {
-                    ZENBEZA.Utilities.ZENBEZADevices cppdevices = (ZENBEZA.Utilities.ZENBEZADevices)statusDeviceData.Id;
-                    progress.Progress((int)((float)num3 / (float)num4 * 100f * num2), string.Format(CultureResources.GetString("Reading_the_status_for_Device_Progress_Message_0"), statusDeviceData.Name));
+                    ZENBEZA.Utilities.ZENBEZADevices device = (ZENBEZA.Utilities.ZENBEZADevices)statusDeviceData.Id;
+                    progress.Progress((int)((float)position / (float)divisor * 100f * progressScale), string.Format(CultureResources.GetString("Reading_the_status_for_Device_Progress_Message_0"), statusDeviceData.Name));
 
-                    FilterByKeysDictionary dictionary = controller.ccg(cppdevices);
+                    FilterByKeysDictionary dictionary = controller.ReadRecordFlags(device);
                     if (dictionary != null)
                     {
-                        // Add throws if ccg returns the same device Id twice.
+                        // Add throws if ReadRecordFlags returns the same device Id twice.
                         deviceStates.Add((ZENBEZA.Utilities.ZENBEZADevices)statusDeviceData.Id, dictionary);
                     }
                 }
                 // The counter advances for null entries too, so progress follows the position in
                 // the array.
-                num3++;
+                position++;
             }
 
             if ((reportElements & DiagnosticReportElement.IsolatedZonesReport) == DiagnosticReportElement.IsolatedZonesReport)
             {
-                var sDeviceData = controller.cci(ZENBEZA.Utilities.ZENBEZADevices.Panel);
+                var sDeviceData = controller.GetStatusDevice(ZENBEZA.Utilities.ZENBEZADevices.Panel);
 
                 // Panel may already be cached from the loop above. Add would throw on a duplicate
                 // key, so it is read only when missing.
                 if(!deviceStates.ContainsKey(ZENBEZADevices.Panel))
                 {
-                    var zones = controller.ccg(ZENBEZADevices.Panel);
+                    var zones = controller.ReadRecordFlags(ZENBEZADevices.Panel);
                     if (zones != null)
                     {
                         deviceStates.Add(ZENBEZADevices.Panel, zones);
@@ -285,38 +285,38 @@ namespace ZENBEZA.CommandControl
             {
                 // Progress restarts for this fixed four-device pass and is scaled by 0.9 again.
                 // Device 4 gives 4/4 * 100 * 0.9 = 90.
-                num3= 1;
+                position= 1;
                 ZENBEZADevices[] arrayDevice = new ZENBEZADevices[]
                 {
                     ZENBEZADevices.Panel, ZENBEZADevices.MKeypad, ZENBEZADevices.KKeypad, ZENBEZADevices.SignalReceiver
                 };
                 foreach (ZENBEZA.Utilities.ZENBEZADevices intDevice in arrayDevice)
                 {
-                    var sDeviceData = controller.cci(intDevice);
+                    var sDeviceData = controller.GetStatusDevice(intDevice);
                     // Devices already read earlier are skipped and report no progress, but the
                     // counter still advances.
                     if(!deviceStates.ContainsKey(intDevice))
                     {
-                        var zones = controller.ccg(intDevice);
+                        var zones = controller.ReadRecordFlags(intDevice);
                         if (zones != null)
                         {
                             deviceStates.Add(intDevice, zones);
                         }
 
-                        progress.Progress((int)((float)num3 / 4f * 100f * num2), string.Format(CultureResources.GetString("Reading_the_status_for_Device_Progress_Message_0"), ((sDeviceData != null) ? sDeviceData.Name : string.Empty)));
+                        progress.Progress((int)((float)position / 4f * 100f * progressScale), string.Format(CultureResources.GetString("Reading_the_status_for_Device_Progress_Message_0"), ((sDeviceData != null) ? sDeviceData.Name : string.Empty)));
                     }
-                    num3++;
+                    position++;
                 }
             }
 
             // The panel date is read after the device states, and it is only shown in the header.
-            panelDate = controller.cch();
+            panelDate = controller.GetPanelDateTime();
 
 
             // Mod 20201030 - RSSI Report
             if ((reportElements & DiagnosticReportElement.RSSIReport) == DiagnosticReportElement.RSSIReport)
             {
-                var sDeviceData = controller.cci(ZENBEZA.Utilities.ZENBEZADevices.SignalReceiver);
+                var sDeviceData = controller.GetStatusDevice(ZENBEZA.Utilities.ZENBEZADevices.SignalReceiver);
 
                 // Mod 20201030 - Create RSSI Answer, Use the SignalReceiver RSSI construction.
                 WirelessSensorMonitor rfctrlMsg = new WirelessSensorMonitor(this.panelConnection, this.deviceIdentifier, new int[0], DeviceTestKind.SensorTest, null, null, sDeviceData);
@@ -337,7 +337,7 @@ namespace ZENBEZA.CommandControl
 
         private void AddDeviceStatesReport(Html e)
         {
-            Dictionary<string, string> dictionary = new Dictionary<string, string>
+            Dictionary<string, string> panelStates = new Dictionary<string, string>
             {
                 {
                     "KPLCDActivatedStates",
@@ -360,7 +360,7 @@ namespace ZENBEZA.CommandControl
                     "ZENBEZA_beep_OFF"
                 }
             };
-            Dictionary<string, string> dictionary2 = new Dictionary<string, string>
+            Dictionary<string, string> mKeypadStates = new Dictionary<string, string>
             {
                 {
                     "BLEDActivatedStates",
@@ -371,7 +371,7 @@ namespace ZENBEZA.CommandControl
                     "Little_Brightness"
                 }
             };
-            Dictionary<string, string> dictionary3 = new Dictionary<string, string>
+            Dictionary<string, string> kKeypadStates = new Dictionary<string, string>
             {
                 {
                     "SLEDActivatedStates",
@@ -382,7 +382,7 @@ namespace ZENBEZA.CommandControl
                     "LEDs_Off"
                 }
             };
-            Dictionary<string, string> dictionary4 = new Dictionary<string, string>
+            Dictionary<string, string> signalReceiverStates = new Dictionary<string, string>
             {
                 {
                     "RLEDActivatedStates",
@@ -399,10 +399,10 @@ namespace ZENBEZA.CommandControl
                 CultureResources.GetString("Reports_Activations_Title"));
             // Each device is paired with its own map from state key to resource name.
             // AddActivatedStates only shows keys present in that map.
-            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.Panel, dictionary);
-            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.MKeypad, dictionary2);
-            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.KKeypad, dictionary3);
-            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.SignalReceiver, dictionary4);
+            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.Panel, panelStates);
+            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.MKeypad, mKeypadStates);
+            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.KKeypad, kKeypadStates);
+            AddActivatedStates(e, ZENBEZA.Utilities.ZENBEZADevices.SignalReceiver, signalReceiverStates);
         }
 
         private void AddDeviceStatus(Html e, ZENBEZA.Utilities.ZENBEZADevices deviceEnum)
@@ -414,7 +414,7 @@ namespace ZENBEZA.CommandControl
             {
                 return;
             }
-            ZENBEZA.Utilities.StatusDeviceData sDeviceData = controller.cci(deviceEnum);
+            ZENBEZA.Utilities.StatusDeviceData sDeviceData = controller.GetStatusDevice(deviceEnum);
             if (sDeviceData == null)
             {
                 return;
@@ -517,7 +517,7 @@ namespace ZENBEZA.CommandControl
                 return;
             }
 
-            ZENBEZA.Utilities.StatusDeviceData sDeviceData = controller.cci(ZENBEZA.Utilities.ZENBEZADevices.Panel);
+            ZENBEZA.Utilities.StatusDeviceData sDeviceData = controller.GetStatusDevice(ZENBEZA.Utilities.ZENBEZADevices.Panel);
             if (sDeviceData == null)
             {
                 return;
@@ -578,7 +578,7 @@ namespace ZENBEZA.CommandControl
             }
             while (!vTestMessage.IsReportReady());
 
-            DeviceTestReporter.bfy(vTestMessage, e);
+            DeviceTestReporter.AddToReport(vTestMessage, e);
         }
 
 
@@ -653,7 +653,7 @@ namespace ZENBEZA.CommandControl
                             {
                                 ' ', ','
                             });
-                        var sDeviceData = controller.cci(anEnum);
+                        var sDeviceData = controller.GetStatusDevice(anEnum);
                         ZalvaRel.Html.Div div = ev.AddTag<ZalvaRel.Html.Div>(
                             string.Empty,
                             "box",

@@ -133,7 +133,7 @@ namespace ZENBEZA.Utilities
         ZENBEZAExactTimeinterval = 72,
         ZENBEZAGroups = 73,
         ZENBEZAGroupsOut = 74,
-        // Named by 036's LookupTables (GK.LookupTables.cs), the kinds with their own config names;
+        // Named by 036's LookupTables, the kinds with their own config names;
         // no tree gives them a number, so they are written after the others.
         Spirix = 123,
         SyncSwitcher = 124,
@@ -861,7 +861,7 @@ namespace ZENBEZA.Utilities
         CDD36 = SpecialDayEventType,
         CDD39 = ReaderEventType,
         CDU_EX_BASE = 49,
-        // The sources 036's EventMappingForm (DevPanelEditorForm.Generated.cs) keys its item queries by; no tree
+        // The sources 036's EventMappingForm keys its item queries by; no tree
         // numbers them (written here, after the others).
         BCS = 50,
         BIS = 51,

@@ -335,12 +335,12 @@ namespace BraleNix.ConfigurationControl.Helpers.CommonUsers
                     var pinValue = UserDataAccessor.chh(user);
                     var secondCode = UserDataAccessor.chj(user);
                     var card = UserDataAccessor.chi(user);
-                    if (!codeChecker.to(pinValue, device.GetDuress(), userWithPin.Value) || !codeChecker.tn(secondCode, device.GetDuress(), userWithPin.Value))
+                    if (!codeChecker.IsCodeAvailable(pinValue, device.GetDuress(), userWithPin.Value) || !codeChecker.IsSecondCodeAvailable(secondCode, device.GetDuress(), userWithPin.Value))
                     {
                         throw new NotSupportedException(string.Format("The PIN of common user {0} can't be used on the panel.", userWithPin.Key));
                     }
 
-                    if (!string.IsNullOrEmpty(card) && cardChecker.bch(card, userWithPin.Value))
+                    if (!string.IsNullOrEmpty(card) && cardChecker.IsUsedByOtherUser(card, userWithPin.Value))
                     {
                         throw new NotSupportedException(string.Format("The card {0} of common user {1} is used on the panel.", card, userWithPin.Key));
                     }
