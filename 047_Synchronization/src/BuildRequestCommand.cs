@@ -45,12 +45,12 @@ internal sealed class BuildRequestCommand : ConnectionOperation
     {
         // Switches the panel into download and diagnostics mode before the requests in Execute are
         // sent.
-        bdj().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.Diagnostics, "SetMode");
+        GetConnection().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.Diagnostics, "SetMode");
     }
 
     protected override void Execute()
     {
-        PanelConnection panel = bdj();
+        PanelConnection panel = GetConnection();
         // The self test is sent and its reply awaited before the auto-configure request.
         panel.EndSendRequest(panel.BeginSendRequest(panel.CreateMessage("RunSelfTest"), null));
         panel.EndSendRequest(panel.BeginSendRequest(auto, null));

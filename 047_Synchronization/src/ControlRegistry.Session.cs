@@ -41,7 +41,7 @@ internal sealed partial class ControlRegistry : ContextBase
             return;
         }
 
-        bdj().AttachOperation(this);
+        GetConnection().AttachOperation(this);
 
         try
         {
@@ -50,7 +50,7 @@ internal sealed partial class ControlRegistry : ContextBase
         }
         catch (Exception exception)
         {
-            bdj().DetachOperation(this);
+            GetConnection().DetachOperation(this);
             observer?.Cancelled(exception);
             throw;
         }
@@ -111,19 +111,19 @@ internal sealed partial class ControlRegistry : ContextBase
 
     internal DateTime QueryPanelTime()
     {
-        IMessage response = bdj().EndSendRequest(bdj().BeginSendRequest(bdj().CreateMessage("Ats:QueryDateTime"), null));
+        IMessage response = GetConnection().EndSendRequest(GetConnection().BeginSendRequest(GetConnection().CreateMessage("Ats:QueryDateTime"), null));
 
         return (DateTime)response.GetProperty("DateTime", 0, typeof(DateTime));
     }
 
     private IDictionary<string, bool> QueryDeviceStatus(int deviceType, int index)
     {
-        IMessage request = bdj().CreateMessage("Ats:QueryDeviceStatus");
+        IMessage request = GetConnection().CreateMessage("Ats:QueryDeviceStatus");
 
         request.SetProperty("DeviceType", 0, deviceType);
         request.SetProperty("Index", 0, index);
 
-        IMessage response = bdj().EndSendRequest(bdj().BeginSendRequest(request, null));
+        IMessage response = GetConnection().EndSendRequest(GetConnection().BeginSendRequest(request, null));
         Dictionary<string, bool> flags = new Dictionary<string, bool>();
 
         foreach (string flag in new[] { "Active", "Alarm", "Tamper", "Fault", "Isolated" })
@@ -148,7 +148,7 @@ internal sealed partial class ControlRegistry : ContextBase
 
     protected override void Prepare()
     {
-        bdj().ConnectWithOptions(ConnectOptions.Control, ConnectOptions.Monitor, "CommandAndControl");
+        GetConnection().ConnectWithOptions(ConnectOptions.Control, ConnectOptions.Monitor, "CommandAndControl");
     }
 
     protected override void Execute()

@@ -202,11 +202,6 @@ internal abstract class BlockSelector : ConnectionOperation
         return mode;
     }
 
-    protected PanelConnection GetConnection()
-    {
-        return bdj();
-    }
-
     protected IDbConnection GetDatabase()
     {
         return database;

@@ -267,7 +267,7 @@ namespace IXRIREL.Panel.Connection
         /// <summary>
         /// The connection the operation runs on.
         /// </summary>
-        protected PanelConnection bdj()
+        protected PanelConnection GetConnection()
         {
             return connection;
         }
@@ -355,7 +355,7 @@ namespace IXRIREL.Panel.Connection
 
         internal virtual void Stop()
         {
-            bdj().DetachOperation(this);
+            GetConnection().DetachOperation(this);
         }
     }
 
@@ -408,13 +408,13 @@ namespace IXRIREL.Panel.Connection
         /// </summary>
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions((options & DownloadOptions.Download) != 0 ? ConnectOptions.Download : ConnectOptions.Download | ConnectOptions.Upload, ConnectOptions.None, "Download");
+            GetConnection().ConnectWithOptions((options & DownloadOptions.Download) != 0 ? ConnectOptions.Download : ConnectOptions.Download | ConnectOptions.Upload, ConnectOptions.None, "Download");
         }
 
         protected override void Execute()
         {
             // The definition names the panel's blocks and the tables they go to.
-            DefinitionLoaded(bdj().GetSynchronizationDefinition2());
+            DefinitionLoaded(GetConnection().GetSynchronizationDefinition2());
         }
 
         /// <summary>
@@ -425,24 +425,24 @@ namespace IXRIREL.Panel.Connection
         /// </summary>
         protected virtual void DefinitionLoaded(string definition)
         {
-            bdj().VerifyConfigurationOptions(false, true);
+            GetConnection().VerifyConfigurationOptions(false, true);
 
             IList<DownloadBlock> blocks = GetBlocks(definition);
             for (int block = 0; block < blocks.Count; block++)
             {
                 for (int index = 1; index <= blocks[block].RecordsLimit; index++)
                 {
-                    IDictionary<string, object> record = blocks[block].ReadPanel(bdj(), index);
+                    IDictionary<string, object> record = blocks[block].ReadPanel(GetConnection(), index);
                     if ((options & DownloadOptions.Download) != 0)
                     {
-                        blocks[block].Write(database, bdj().GetPanelId(), index, record);
+                        blocks[block].Write(database, GetConnection().GetPanelId(), index, record);
                     }
                     else
                     {
-                        IDictionary<string, object> stored = blocks[block].ReadDatabase(database, bdj().GetPanelId(), index);
+                        IDictionary<string, object> stored = blocks[block].ReadDatabase(database, GetConnection().GetPanelId(), index);
                         if (DownloadBlock.Compare(record, stored) != RecordChangedStatus.Normal)
                         {
-                            blocks[block].WritePanel(bdj(), index, stored);
+                            blocks[block].WritePanel(GetConnection(), index, stored);
                         }
                     }
                 }
@@ -478,7 +478,7 @@ namespace IXRIREL.Panel.Connection
         /// </summary>
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
+            GetConnection().ConnectWithOptions(ConnectOptions.Download, ConnectOptions.None, "Download");
         }
 
         /// <summary>
@@ -495,7 +495,7 @@ namespace IXRIREL.Panel.Connection
                 bool differs = false;
                 for (int index = 1; index <= blocks[block].RecordsLimit; index++)
                 {
-                    states[index] = DownloadBlock.Compare(blocks[block].ReadPanel(bdj(), index), blocks[block].ReadDatabase(GetDatabase(), bdj().GetPanelId(), index));
+                    states[index] = DownloadBlock.Compare(blocks[block].ReadPanel(GetConnection(), index), blocks[block].ReadDatabase(GetDatabase(), GetConnection().GetPanelId(), index));
                     differs |= states[index] != RecordChangedStatus.Normal;
                 }
 
@@ -529,7 +529,7 @@ namespace IXRIREL.Panel.Connection
 
         protected override void Prepare()
         {
-            bdj().ConnectWithOptions(ConnectOptions.Upload, ConnectOptions.None, "ChangeAccountCode");
+            GetConnection().ConnectWithOptions(ConnectOptions.Upload, ConnectOptions.None, "ChangeAccountCode");
         }
 
         internal static IMessage BuildRequest(PanelConnection connection, string accountCode)
@@ -543,7 +543,7 @@ namespace IXRIREL.Panel.Connection
 
         protected override void Execute()
         {
-            bdj().EndSendRequest(bdj().BeginSendRequest(BuildRequest(bdj(), accountCode), null));
+            GetConnection().EndSendRequest(GetConnection().BeginSendRequest(BuildRequest(GetConnection(), accountCode), null));
         }
 
         protected override void OnFinished()
