@@ -85,24 +85,22 @@ internal static class SignatureVerifier
     private static bool AreEqual(byte[] left,
             byte[] right)
     {
-        // Arrays of different length are never equal; otherwise the loop returns at the first
-        // differing byte.
+        // Arrays of different length are never equal; otherwise every byte is compared, so the
+        // time taken doesn't tell where the first difference lies.
         if (left.Length != right.Length)
         {
             return false;
         }
 
+        int difference = 0;
         for (int i = 0;
                 i < left.Length;
                 i++)
         {
-            if (left[i] != right[i])
-            {
-                return false;
-            }
+            difference |= left[i] ^ right[i];
         }
 
-        return true;
+        return difference == 0;
     }
 
     // Converts a numeric value to its little-endian byte representation.

@@ -52,8 +52,8 @@ internal static class SignatureVerifier
     }
 
     /// <summary>
-    /// Different lengths never match. Otherwise the arrays are compared byte by byte, returning at
-    /// the first difference.
+    /// Different lengths never match. Otherwise every byte is compared, so the time taken doesn't
+    /// tell where the first difference lies.
     /// </summary>
     private static bool AreEqual(byte[] first, byte[] second)
     {
@@ -62,14 +62,12 @@ internal static class SignatureVerifier
             return false;
         }
 
+        int difference = 0;
         for (int i = 0; i < first.Length; i++)
         {
-            if (first[i] != second[i])
-            {
-                return false;
-            }
+            difference |= first[i] ^ second[i];
         }
 
-        return true;
+        return difference == 0;
     }
 }
