@@ -384,7 +384,7 @@ internal sealed partial class AreaCommandControl : ControlViewBase<IControlUnset
                 broadcastProc, 
                 iter);
             
-            SetRunMode(false);
+            SetRunMode(true);
         }
     }
 

@@ -1,6 +1,9 @@
 extern alias BraleNixParts;
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using BraleNixParts::BraleNix.CommandControl;
 using global::BraleNix.Utilities;
 using UdPluginApi.Data;
@@ -13,6 +16,9 @@ namespace BraleNix.Tests
 {
     // BraleNix's global-namespace types, by the assemblies' alias (other families' of the same names are visible too).
     using ControlViewRouter = BraleNixParts::ControlViewRouter;
+    using AreaCommandControl = BraleNixParts::AreaCommandControl;
+    using IDeviceControl = BraleNixParts::IDeviceControl;
+    using RunMode = BraleNixParts::RunMode;
 
     /// <summary>
     /// BraleNix's command and control (003) as the device class (009) uses it.
@@ -67,6 +73,79 @@ namespace BraleNix.Tests
             router.HandleViewChanged(null, new EventUdDeviceControlViewChangedParameters(7, (int)ATSDevices.CommandList, 99, ControlViewAction.HiddenView));
 
             Assert.Equal(new[] { "MessageViewChangedHiddenView", "ViewFactoryNotFoundFormat" }, log);
+        }
+
+        /// <summary>
+        /// The unset lists the panel's events to confirm (one here); the view's Confirm confirms them on a
+        /// worker, and the view is told the control runs while the worker confirms.
+        /// </summary>
+        [Fact]
+        public void ConfirmingTheUnsetsEventsReportsTheControlRunning()
+        {
+            var panel = new UnsetPanel();
+            var runModes = new List<int>();
+            var control = (IDeviceControl)new AreaCommandControl(this, panel, 7, new[] { 1 }, null, (sender, e) =>
+            {
+                if (e.ViewAction == ControlViewAction.SelectedIndicators)
+                    lock (runModes) runModes.Add((int)e.ObjectValue[0]);
+            }, null);
+            try
+            {
+                control.Start();
+                DateTime end = DateTime.UtcNow.AddSeconds(10);
+                while (!RunModes(runModes).Contains((int)RunMode.Running) && DateTime.UtcNow < end)
+                    Thread.Sleep(20);
+
+                control.ExecuteServiceAction(ServiceActions.Confirm, null);
+
+                Assert.True(panel.Confirming.Wait(10000));
+                Assert.Equal((int)RunMode.Running, RunModes(runModes).Last());
+            }
+            finally
+            {
+                panel.Release.Set();
+                control.Stop();
+            }
+        }
+
+        private static int[] RunModes(List<int> runModes)
+        {
+            lock (runModes)
+                return runModes.ToArray();
+        }
+
+        /// <summary>
+        /// A panel whose unset control lists one event to confirm (3) and holds its confirmation until released.
+        /// </summary>
+        private sealed class UnsetPanel : IActiveSystemControl, IControlUnsetArea
+        {
+            internal readonly ManualResetEventSlim Confirming = new ManualResetEventSlim();
+            internal readonly ManualResetEventSlim Release = new ManualResetEventSlim();
+
+            public event Action ConnectionLost { add { } remove { } }
+            public bool IsActive => true;
+            public T BeginControl<T>(params int[] areas) where T : UdPluginApi.Controls.IPanelControl => (T)(object)this;
+            public T BeginControl<T>(params string[] privileges) where T : UdPluginApi.Controls.IPanelControl => (T)(object)this;
+            public ControlState Status() => ControlState.Deactivated;
+            public bool UnsetAreas() => true;
+            public ControlAreaAlarm GetEvent(bool getFirst) => getFirst ? new ControlAreaAlarm(new ControlAreaAlarm.Kind(default, default, 1), new ControlAreaAlarm.Details(3, new[] { 1 }, default)) : null;
+
+            public bool ConfirmEvent(short eventId)
+            {
+                Confirming.Set();
+                Release.Wait(10000);
+                return true;
+            }
+
+            public BitArray GetValidObjects(ATSDevices deviceType) => new BitArray(0);
+            public string GetObjectName(ATSDevices deviceType, int index) => string.Empty;
+            public void StartCommandAndControl(IPanelStatusObserver observer) { }
+            public void StopCommandAndControl() { }
+            public void RequestStatus(int deviceType, int[] indexes) { }
+            public IDictionary<string, bool> UpdateDeviceStatus(int deviceType, int index) => null;
+            public IList<IDictionary<string, bool>> UpdateDeviceStatuses(KeyValuePair<int, int>[] devices) => null;
+            public DateTime GetPanelDateTime() => DateTime.Now;
+            public void Dispose() { }
         }
     }
 }
