@@ -7,6 +7,7 @@ using System.Xml;
 using System.Xml.Xsl;
 using BraleNix.Config;
 using BraleNix.Utilities;
+using UdPluginApi;
 using UdPluginApi.Events;
 using UdPluginApi.Utilities;
 using ZalvaRel.Extensions;
@@ -55,12 +56,15 @@ internal static class ReportExporter
 					},
 					delegate (int value)
 					{
-						// Only every 30th value is recorded, and a repeated value is skipped.
+						// Only every 30th value is recorded, and a repeated value is skipped. A recorded
+						// value delivers what the pass wrote to the file handler.
 						if (lastLine == value || value % 30 != 0)
 						{
 							return;
 						}
 						lastLine = value;
+						writer.Flush();
+						fileHandler(null, new EventUdFileParameters(0, operationId, memory.ToArray(), ContentType.Xml, reportType == DiagnosticsReportType.Devices ? DocumentType.DeviceReport : DocumentType.DiagnosticsData));
 					});
 
 			// The session and writer are kept reachable until this point, so they are not

@@ -2,8 +2,11 @@ extern alias BraleNixParts;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml;
+using System.Xml.Linq;
 using BraleNixParts::BraleNix.CommandControl;
 using global::BraleNix.Utilities;
 using UdPluginApi.Data;
@@ -18,6 +21,7 @@ namespace BraleNix.Tests
     using ControlViewRouter = BraleNixParts::ControlViewRouter;
     using AreaCommandControl = BraleNixParts::AreaCommandControl;
     using IDeviceControl = BraleNixParts::IDeviceControl;
+    using ReportExporter = BraleNixParts::ReportExporter;
     using RunMode = BraleNixParts::RunMode;
 
     /// <summary>
@@ -108,6 +112,22 @@ namespace BraleNix.Tests
             }
         }
 
+        /// <summary>
+        /// A diagnostics report the panel's diagnostics control writes reaches the file handler when the
+        /// pass completes, as the XML written.
+        /// </summary>
+        [Fact]
+        public void DiagnosticsReportReachesTheFileHandlerWhenThePassCompletes()
+        {
+            var files = new List<EventUdFileParameters>();
+
+            ReportExporter.RunDiagnosticsReport(new DiagnosticsPass(), this, DiagnosticsReportType.Devices, (sender, e) => files.Add(e), 7, "Devices");
+
+            EventUdFileParameters file = Assert.Single(files);
+            Assert.Equal(UdPluginApi.DocumentType.DeviceReport, file.DocumentType);
+            Assert.Equal("device", XDocument.Load(new MemoryStream(file.Content)).Root.Elements().Single().Name.LocalName);
+        }
+
         private static int[] RunModes(List<int> runModes)
         {
             lock (runModes)
@@ -145,6 +165,23 @@ namespace BraleNix.Tests
             public IDictionary<string, bool> UpdateDeviceStatus(int deviceType, int index) => null;
             public IList<IDictionary<string, bool>> UpdateDeviceStatuses(KeyValuePair<int, int>[] devices) => null;
             public DateTime GetPanelDateTime() => DateTime.Now;
+            public void Dispose() { }
+        }
+
+        /// <summary>
+        /// A diagnostics control whose pass writes one device and completes at once.
+        /// </summary>
+        private sealed class DiagnosticsPass : IDiagnostics
+        {
+            public IDisposable StartDiagnostics(DiagnosticsReportType type, XmlWriter report, Action<int> progress, Action<int> completed)
+            {
+                report.WriteStartElement("devices");
+                report.WriteElementString("device", "1");
+                report.WriteEndElement();
+                completed(0);
+                return this;
+            }
+
             public void Dispose() { }
         }
     }
