@@ -337,7 +337,7 @@ internal sealed partial class DefinitionEditorForm : Form
         using (IDbCommand command = connection.CreateCommand()) {
             command.CommandText =
                 "CALL updateatsconfig(@Address, @Location, @Name, @Pdt1, @Pdt2, @Pdt3, @Pdt4, " +
-                    "@Tgt, @Tgt1, @Tgt2, @Tgt3, @Tid, @Tid1, @Tlun, @Tlun1, @Tlun2, @Pti1, " +
+                    "@Tgt, @Tgt1, @Tgt2, @Tgt3, @Tid, @Tid1, @Tlun, @Tlun1, @Tlun2, @trg, @Pti1, " +
                     "@Pti2, @Pti3, @Letter, @Lun, @Pd1, @Pd2, @stid, @iuid, @iuid_lun, " +
                     "@enable_ins);";
             command.AddParameter("Address", DbType.Int32).Value = controller;
