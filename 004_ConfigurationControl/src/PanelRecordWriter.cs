@@ -85,7 +85,7 @@ internal sealed class PanelRecordWriter
 		// Each null accessor result becomes DBNull so the column stores NULL rather than failing.
 		// The sizes passed to AddParameter bound each string parameter.
 		dbCommand.Parameters.Clear();
-		dbCommand.CommandText = "INSERT INTO [DEF_CON] ([PANEL_ID],[DEVICE_NO],[DEF_NAME],[REMARK],[LONGITUDE],[LATITUDE],[ALT],[SOURCE],[SOURCE_NO],[SOURCE1],[SOURCE2],[SOURCE3],[SOURCE4],[ROOM],[AREA],[ADDRESS],[RESIDENT],[AREA_NO],[TEL],[CERT_NO],[PROVIDER],[CERT],[QT],[DT],[JG],[PIC],[TEL_SWITCH],[SVR1],[SVR2],[SVR3],[PORT],[HRTINT])  VALUES (@PANEL_ID,@DEVICE_NO,@DEF_NAME,@REMARK,@LONGITUDE,@LATITUDE,@ALT,@SOURCE,@SOURCE_NO,@SOURCE1,@SOURCE2,@SOURCE3,@SOURCE4,@ROOM,@AREA,@ADDRESS,@RESIDENT,@AREA_NO,@TEL,@CERT_NO,@PROVIDER,@CERT,@QT,@DT,@JG,@PIC,@TEL_SWITCH,@SVR1,@SVR2,@SVR3,@PORT,@HRTINT);";
+		dbCommand.CommandText = "INSERT INTO [DEF_CON] ([PANEL_ID],[DEVICE_NO],[DEF_NAME],[REMARK],[LONGITUDE],[LATITUDE],[ALT],[SOURCE],[SOURCE_NO],[SOURCE1],[SOURCE2],[SOURCE3],[SOURCE4],[ROOM],[AREA],[ADDRESS],[RESIDENT],[AREA_NO],[TEL],[CERT_NO],[PROVIDER],[CERT])  VALUES (@PANEL_ID,@DEVICE_NO,@DEF_NAME,@REMARK,@LONGITUDE,@LATITUDE,@ALT,@SOURCE,@SOURCE_NO,@SOURCE1,@SOURCE2,@SOURCE3,@SOURCE4,@ROOM,@AREA,@ADDRESS,@RESIDENT,@AREA_NO,@TEL,@CERT_NO,@PROVIDER,@CERT);";
 		dbCommand.AddParameter("@PANEL_ID", DbType.Int32).Value = panelId;
 		dbCommand.AddParameter("@DEVICE_NO", DbType.Int32).Value = deviceNo;
 		dbCommand.AddParameter("@DEF_NAME", DbType.String, 32).Value = UserDataAccessor.cgv(user) ?? ((object)DBNull.Value);
