@@ -593,7 +593,7 @@ using ZalvaRel.Extensions;
                 }
 
                 cmd.Parameters.Clear();
-                cmd.CommandText = "SELECT ALARM_ZONE_LABEL, U_NUM FROM UNIVERSAL_INPUT_ZONE INNER JOIN ALARM_ZONE ON INNER JOIN MAX_ALARM_ZONE ON PANEL_ID=@panelId";
+                cmd.CommandText = "SELECT U_NUM, ALARM_ZONE_LABEL FROM UNIVERSAL_INPUT_ZONE INNER JOIN ALARM_ZONE ON ALARM_ZONE.ALARM_ZONE_NUM = UNIVERSAL_INPUT_ZONE.ALARM_ZONE_NUM INNER JOIN MAX_ALARM_ZONE ON MAX_ALARM_ZONE.ALARM_ZONE_NUM = ALARM_ZONE.ALARM_ZONE_NUM AND MAX_ALARM_ZONE.PANEL_ID=@panelId";
                 cmd.AddParameter("@panelId", DbType.Int32).Value = panelId;
 
                 using (var reader = cmd.ExecuteReader())
