@@ -47,6 +47,11 @@ static class CommonUserDataExtensions
 		return data.GetShortString(false, 1010, 32);
 	}
 
+	static internal string GetText1002(this UdPluginApi.Utilities.CommonUsers.IUdCommonUserData data)
+	{
+		return data.GetShortString(false, 1002, 32);
+	}
+
 	/// <summary>
 	/// Index 1003 is read with a 32-character limit in GetText1003 and a 16-character limit in
 	/// GetShortText1003.

@@ -124,6 +124,7 @@ VALUES(
             cmd.AddParameter(@"lcr_group", DbType.String, 32).Value = (object)CommonUserDataExtensions.GetText1007(this.userData) ?? DBNull.Value;
             cmd.AddParameter(@"e911_id", DbType.String, 32).Value = (object)CommonUserDataExtensions.GetText1008(this.userData) ?? DBNull.Value;
             cmd.AddParameter(@"display_name", DbType.String, 32).Value = (object)CommonUserDataExtensions.GetText1009(this.userData) ?? DBNull.Value;
+            cmd.AddParameter(@"first_name", DbType.String, 32).Value = (object)CommonUserDataExtensions.GetText1002(this.userData) ?? DBNull.Value;
             cmd.AddParameter(@"last_name", DbType.String, 32).Value = (object)CommonUserDataExtensions.GetText1010(this.userData) ?? DBNull.Value;
             cmd.AddParameter(@"sa", DbType.String, 16).Value = (object)CommonUserDataExtensions.GetShortText1011(this.userData) ?? DBNull.Value;
             cmd.AddParameter(@"ldap_srv_address", DbType.String, 20).Value = (object)CommonUserDataExtensions.GetShortText2003(this.userData) ?? DBNull.Value;
