@@ -39,9 +39,6 @@ internal sealed class TimelineForm : Form
     /// <param name="viewType">Type of the view.</param>
     public TimelineForm(List<ItemData> schedules, int selectedIndex, DayPlanResolver viewType)
     {
-        // The incoming selectedIndex is overwritten here, so the form always opens on the first
-        // schedule whatever the caller passes.
-        selectedIndex = 0;
         // Stays true until the calendar control exists; setting SelectedIndex below fires the
         // change handlers, which would call ShowPeriod on a null scheduleSummaryControl.
         isStartupPhase = true;
@@ -52,7 +49,8 @@ internal sealed class TimelineForm : Form
         this.viewType = viewType;
 
         this.scheduleComboBoxToolStripComboBox.Items.AddRange(schedules.ToArray());
-        // Throws if schedules is empty, because index 0 is then out of range for the combo box.
+        // Throws if selectedIndex is out of range for the combo box, as any index is when
+        // schedules is empty.
         scheduleComboBoxToolStripComboBox.SelectedIndex = selectedIndex;
         
         ((ToolStripComboBox)scheduleTypeToolStrip.Items["typeComboBoxToolStripComboBox"]).Items.Add(CultureResources.GetString("ScheduleViewType_Weekly"));
