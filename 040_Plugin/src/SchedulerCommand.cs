@@ -101,9 +101,9 @@ sealed class SchedulerCommand : CommandBase, IUdCommandInfo
 	/// <summary>Indica o elemento da permissão associada ao comando.</summary>
 	UdPermissionType IUdCommandInfo.Permission
 	{
-		// No permission is attached, since it runs from the event schedule rather than from an
-		// operator.
-		get { return UdPermissionType.None; }
+		// Like the scheduled write and read-and-verify (16, 18), it needs the right to execute
+		// commands.
+		get { return UdPermissionType.ExecuteCommands; }
 	}
 
 	/// <summary>Indica a permissão associada aos complementos do comando.</summary>

@@ -174,6 +174,22 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
+        /// Every command the activator lists for the host's menus and the scheduler names the right
+        /// it needs: the scheduled evaluation (19) the right to execute commands, as the scheduled
+        /// write (16) does.
+        /// </summary>
+        [Fact]
+        public void EveryListedCommandNamesTheRightItNeeds()
+        {
+            device.Registry = Create<object>("CommandRegistry", device, device);
+            var activator = Create<IUdActivator>("PluginActivator", (IServiceProvider)device);
+
+            IUdCommandInfo[] commands = activator.GetCommandsInfo();
+            Assert.DoesNotContain(commands, command => command.Permission == UdPermissionType.None);
+            Assert.Equal(commands.Single(command => command.Identifier == 16).Permission, commands.Single(command => command.Identifier == 19).Permission);
+        }
+
+        /// <summary>
         /// The probe finds the stored device by the panel's system identifier (model#serial@mac);
         /// a connection without a panel channel detects nothing (the probe against the panel
         /// stand-in: ConnectionTests).
