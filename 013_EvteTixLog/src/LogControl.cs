@@ -697,9 +697,9 @@ namespace EvteTix.Log
                     return;
                 }
 
-                // The answer only decides whether the old events are exported first.
-                // DeleteOldEvents below runs either way, including when the save dialog is
-                // cancelled.
+                // The answer decides whether the old events are exported first. When they are,
+                // DeleteOldEvents below runs only once the file is written: a cancelled save
+                // dialog or a failed export keeps them.
                 if (MessageBox.Show(CultureResources.GetString("DeleteQst"),
                         CultureResources.GetString("DeletingRecords"),
                         MessageBoxButtons.YesNo, MessageBoxIcon.Question,
@@ -708,11 +708,12 @@ namespace EvteTix.Log
                     //All old events upload.
                     var urlString = CreateFile(_result, FileTypes.XML);
 
-                    // CreateFile returns null when the dialog is cancelled.
-                    if (!string.IsNullOrEmpty(urlString))
+                    // CreateFile returns null when the dialog is cancelled or writing the file fails.
+                    if (string.IsNullOrEmpty(urlString))
                     {
-                        Process.Start(urlString);
+                        return;
                     }
+                    Process.Start(urlString);
                 }
                 //Delete old events.
                 DeleteOldEvents(end);
@@ -844,7 +845,7 @@ namespace EvteTix.Log
         /// </summary>
         /// <param name="result">The list of events.</param>
         /// <param name="fileType">File type.</param>
-        /// <returns>File name.</returns>
+        /// <returns>File name, or null when the dialog is cancelled or writing the file fails.</returns>
         private string CreateFile(IList<int> result, FileTypes fileType)
         {
             var dlg = new SaveFileDialog();
@@ -899,7 +900,8 @@ namespace EvteTix.Log
                         CreateTxtFile(_printArguments);
                     }
 
-                    return dlg.FileName;
+                    // CreateTxtFile and CreateXmlFile clear the name when writing fails.
+                    return _printArguments.fileName;
                 }
 
                 return null;
@@ -1011,6 +1013,7 @@ namespace EvteTix.Log
                     _failureLog.Write($@"Failed to create file holding events {args}: {exception}");
                 }
                 MessageBox.Show(exception.Message);
+                args.fileName = null;
             }
         }
 
@@ -1034,6 +1037,7 @@ namespace EvteTix.Log
                     _failureLog.Write($@"Failed to create file holding events {args}: {exception}");
                 }
                 MessageBox.Show(exception.Message);
+                args.fileName = null;
             }
         }
 

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using global::EvteTix.Log;
 using UdPluginApi;
@@ -113,6 +114,52 @@ namespace Tests.EvteTix
                 string stop = Stop(() => log.Show(7, null));
                 Assert.Contains("Versions.xml", stop);
                 Assert.Contains("PanelModelData.ValueOf", stop);
+            }
+        }
+
+        /// <summary>
+        /// Removing old events from the event log view (its Delete key) asks whether to export them
+        /// first: answered yes, a cancelled save dialog keeps them in the database.
+        /// </summary>
+        [Fact]
+        public void EventLogPurgeKeepsTheEventsWhenTheirExportIsCancelled()
+        {
+            AddPanel();
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "INSERT INTO gk_evts (evt_rid, evt_no, evt_ptype, evt_date, evt_code) VALUES (7, 1, 1, '2020-01-01 10:00:00', 5);"
+                    + " INSERT INTO gk_evts (evt_rid, evt_no, evt_ptype, evt_date, evt_code) VALUES (7, 2, 1, '2020-02-01 10:00:00', 5)";
+                command.ExecuteNonQuery();
+            }
+
+            using (var log = new LogControl(this, this))
+            {
+                Stop(() => log.Show(7, null));
+                var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+                ((System.Collections.Generic.IList<int>)typeof(LogControl).GetField("_idList", flags).GetValue(log)).Add(1);
+                using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+                {
+                    // The date dialog takes today, the question is answered yes, the save dialog cancelled.
+                    timer.Tick += (sender, e) =>
+                    {
+                        var dialog = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(form => form.Modal);
+                        if (dialog != null)
+                        {
+                            dialog.DialogResult = dialog.GetType().Name == "DataChoice" ? System.Windows.Forms.DialogResult.OK
+                                : dialog.GetType().Name.Contains("MessageBox") ? System.Windows.Forms.DialogResult.Yes : System.Windows.Forms.DialogResult.Cancel;
+                        }
+                    };
+                    timer.Start();
+                    typeof(LogControl).GetMethod("Filter_Print", flags).Invoke(log, new object[] { null, EventArgs.Empty });
+                }
+            }
+
+            using (IDbConnection connection = CreateConnection())
+            using (IDbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = "SELECT COUNT(*) FROM gk_evts WHERE evt_rid = 7";
+                Assert.Equal(2, Convert.ToInt32(command.ExecuteScalar()));
             }
         }
 
