@@ -671,12 +671,13 @@ namespace ZENBEZA.Log
                     //Export of table
                     string stPath = this.EventExport(this.excludedList, ExportLogType.XmlFile);
 
-                    if (!string.IsNullOrEmpty(stPath))
-                        Process.Start(stPath);
+                    // A cancelled save dialog or a failed export keeps the events.
+                    if (string.IsNullOrEmpty(stPath))
+                        return;
+                    Process.Start(stPath);
                 }
                 // Deletion runs whether the user answers Yes or No. The answer only decides
                 // whether an XML export of the affected events is written and opened first.
-                // Cancelling the save dialog does not stop the delete either.
                 this.DeleteDataFromDB(purgeToTime);
             }
             catch (Exception ex)
@@ -823,7 +824,8 @@ namespace ZENBEZA.Log
                     {
                         this.TxtFileExport(this.argsExport);
                     }
-                    return sfd.FileName;
+                    // TxtFileExport and XmlFileExport clear the name when writing fails.
+                    return this.argsExport.FileName;
 
                 }
                 else
@@ -910,6 +912,7 @@ namespace ZENBEZA.Log
                     this.failureLog.Write(string.Format(Resources.ApplicationText.TxtExportLog, arg, ex));
                 }
                 MessageBox.Show(ex.Message);
+                arg.FileName = null;
             }
         }
 
@@ -930,6 +933,7 @@ namespace ZENBEZA.Log
                     this.failureLog.Write(string.Format(Resources.ApplicationText.TxtExportLog, arg, ex));
                 }
                 MessageBox.Show(ex.Message);
+                arg.FileName = null;
             }
         }
 
