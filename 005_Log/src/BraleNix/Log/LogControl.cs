@@ -592,7 +592,8 @@ namespace BraleNix.Log {
         /// <summary>
         /// Handler of the Delete menu item and the Delete key. The chosen day is taken up to
         /// 23:59:59 and this panel's events up to then are collected. An RTF export is offered, and
-        /// deletion follows whether or not the user exports.
+        /// deletion follows whether or not the user exports, unless the export's save dialog is
+        /// cancelled.
         /// </summary>
         void OnExportMenuItem(object sender, System.EventArgs e) {
             try {
@@ -641,9 +642,11 @@ namespace BraleNix.Log {
 
                 if (MessageBox.Show(CultureResources.GetString("eventsCrossingTimeZoneExportPrompt"), CultureResources.GetString("confirmDeleteTitle"), MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes) {
                     string filePath = OnExportEventLog(idsCrossedTimeZone, ExportFormat.Rtf);
-                    if (!string.IsNullOrEmpty(filePath)) {
-                        System.Diagnostics.Process.Start(filePath);
+                    // A cancelled save dialog keeps the events.
+                    if (string.IsNullOrEmpty(filePath)) {
+                        return;
                     }
+                    System.Diagnostics.Process.Start(filePath);
                 }
 
                 // Delete the events for this panel
