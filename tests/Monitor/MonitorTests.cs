@@ -75,14 +75,20 @@ namespace Tests.Monitor
         internal ServiceSettings Settings { get; } = new ServiceSettings();
 
         /// <summary>
-        /// The lines of the service's activity log.
+        /// The lines of the service's activity log. The file is read sharing its writing: under Mono a
+        /// line the service appends while a reader holds the file shared only for reading is lost
+        /// (the service ignores its log's write failures).
         /// </summary>
         internal string[] ActivityLog
         {
             get
             {
                 string file = Path.Combine(Database.Folder, "CommunicationManager.slog");
-                return File.Exists(file) ? File.ReadAllLines(file) : new string[0];
+                if (!File.Exists(file)) return new string[0];
+                using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    return reader.ReadToEnd().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+                }
             }
         }
 
