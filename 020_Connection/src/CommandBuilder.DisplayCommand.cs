@@ -4,11 +4,13 @@ internal sealed partial class CommandBuilder
     {
         IPanelSession ISessionFactory.CreateSession(RecordSequence request)
         {
-            // Both messages are created but never sent, so this step reports nothing to the panel.
-            return new global::ActionStep(delegate
+            // Both messages are sent to the panel in turn, each counted once its reply is in.
+            return new RetryCounter(request.GetContext(), 2, async onSent =>
             {
-                request.GetContext().CreateMessage("disable acceptSecurityChange:all");
-                request.GetContext().CreateMessage("setdiagnoseallowedforservice");
+                await request.GetContext().SendMessageAsync(request.GetContext().CreateMessage("disable acceptSecurityChange:all"));
+                onSent();
+                await request.GetContext().SendMessageAsync(request.GetContext().CreateMessage("setdiagnoseallowedforservice"));
+                onSent();
             });
         }
     }

@@ -84,6 +84,8 @@ namespace Tests.Sytelor
                 .Add("table_load_success", 0x49, 7).With("CRLSs", DriverValue.Unsigned, 2, 1).With("Commands Loaded", DriverValue.Unsigned, 3, 1)
                     .With("Conditions Loaded", DriverValue.Unsigned, 4, 1).With("Strategies Loaded", DriverValue.Unsigned, 5, 1).With("response_code", DriverValue.Unsigned, 6, 1)
                 .Add("status_response", 0x4A, 3).With("status_code", DriverValue.Unsigned, 2, 1)
+                .Add("disable acceptSecurityChange:all", 0x4B, 2)
+                .Add("setdiagnoseallowedforservice", 0x4C, 2)
                 .ToArray();
             return MessageDriverLoader.LoadDriver(new MemoryStream(driver)).CreateFactory();
         }
@@ -223,6 +225,31 @@ namespace Tests.Sytelor
             flags.ResetErrors(CDC4Devices.SYTELOR_Infrastructure);
             Assert.Empty(flags.GetStatusFlags(CDC4Devices.SYTELOR_Infrastructure, 16, 0, (code, text) => info.Add(text), null));
             Assert.Equal(2, info.Count);
+        }
+
+        /// <summary>
+        /// A table's display step (a loader step, behind the loader's hidden XPath) sends its two panel commands,
+        /// each answered before the next.
+        /// </summary>
+        [Fact]
+        public async Task DisplayStepSendsBothPanelCommands()
+        {
+            const BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+            panel.Answer(0x4B, new byte[] { 0x40, 1, 1 });
+            panel.Answer(0x4C, new byte[] { 0x40, 1, 1 });
+            var builder = (CommandBuilder)FormatterServices.GetUninitializedObject(typeof(CommandBuilder));
+            var sequence = (RecordSequence)FormatterServices.GetUninitializedObject(typeof(RecordSequence));
+            typeof(CommandBuilder).GetField("deviceConnection", field).SetValue(builder, connection);
+            typeof(CommandBuilder).GetField("progressIndicator", field).SetValue(builder, this);
+            typeof(RecordSequence).GetField("connection", field).SetValue(sequence, builder);
+            object step = Activator.CreateInstance(typeof(CommandBuilder).GetNestedType("DisplayCommand", BindingFlags.NonPublic), true);
+            var session = (IPanelSession)typeof(CommandBuilder).Assembly.GetType("ISessionFactory").GetMethod("CreateSession").Invoke(step, new object[] { sequence });
+            typeof(CommandBuilder).GetField("steps", field).SetValue(builder, new[] { session });
+            typeof(CommandBuilder).GetField("totalWeight", field).SetValue(builder, 2L);
+
+            await session.RunAsync();
+
+            Assert.Equal(new byte[] { 0x4B, 0x4C }, panel.Requests.Select(request => request[0]));
         }
 
         /// <summary>
