@@ -160,16 +160,16 @@ internal sealed class ParameterMapper
             switch (attr.Name)
             {
                 case "Error":
-                    this.SetKeyName(attr.Value);
-                    break;
-                case "Message":
-                    this.SetExpectedValue(attr.Value);
-                    break;
-                case "Key":
                     this.SetLabel(attr.Value);
                     break;
-                case "Value":
+                case "Message":
                     this.SetDescription(attr.Value);
+                    break;
+                case "Key":
+                    this.SetKeyName(attr.Value);
+                    break;
+                case "Value":
+                    this.SetExpectedValue(attr.Value);
                     break;
             }
         }

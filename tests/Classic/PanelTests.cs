@@ -61,5 +61,19 @@ namespace Classic.Tests
             Assert.Equal(DateTime.MinValue, time);
             Assert.Single(log.Lines);
         }
+
+        /// <summary>
+        /// A check rule's Key attribute names the message property and its Value attribute the value it must hold.
+        /// </summary>
+        [Fact]
+        public void CheckRuleMatchesItsKeyAgainstItsValue()
+        {
+            var rule = new System.Xml.XmlDocument();
+            rule.LoadXml("<Rule Error=\"Tamper\" Message=\"Zone open\" Key=\"State\" Value=\"1\" />");
+            var mapper = new ParameterMapper(rule.DocumentElement);
+
+            Assert.True(mapper.Matches(new object[] { "Zone", "State" }, new object[] { "5", "1" }));
+            Assert.False(mapper.Matches(new object[] { "Zone", "State" }, new object[] { "5", "0" }));
+        }
     }
 }
