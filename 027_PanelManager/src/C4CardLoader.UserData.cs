@@ -57,9 +57,8 @@ internal sealed partial class C4CardLoader
             }
 
             KeyValuePair<int, string> cardValue = new KeyValuePair<int, string>();
-            // Needs a size from 1 to 64 and every byte below 0xFF; the byte 0xFF itself is
-            // rejected.
-            if (bytes[0] > 0 && bytes[0] <= 64 && Array.TrueForAll(bytes, v => v < 0xFF))
+            // Needs a size from 1 to 64 and every byte at most 0xFF.
+            if (bytes[0] > 0 && bytes[0] <= 64 && Array.TrueForAll(bytes, v => v <= 0xFF))
             {
                 ulong value = 0;
                 for (int index = 1; index <= 6; index++)

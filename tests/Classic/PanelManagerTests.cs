@@ -36,5 +36,26 @@ namespace Classic.Tests
             // The template version is checked for built-in templates only.
             Assert.Equal("ATS4000", Classic.PanelManager.PanelManager.GetPanelModel(new StringReader(NativeFile("1111", "2")), false).Model);
         }
+
+        /// <summary>
+        /// A C4 user's card number is read from its six bytes (a byte of 255 among them) when it fits its size.
+        /// </summary>
+        [Fact]
+        public void C4UserCardNumberTakesEveryByteValue()
+        {
+            string xml = "<Panel><dispositions><dispositionsNetNav><structure><deviceid><model_id>5</model_id></deviceid>" +
+                "<DispName>Door</DispName><DispDesc>Hall</DispDesc><BitnessCardVoltageNumber_9_15>26</BitnessCardVoltageNumber_9_15>" +
+                "<BitnessCard47_40>0</BitnessCard47_40><BitnessCard39_32>0</BitnessCard39_32><BitnessCard31_24>1</BitnessCard31_24>" +
+                "<BitnessCard23_16>0</BitnessCard23_16><BitnessCard15_8>255</BitnessCard15_8><BitnessCard7_0>1</BitnessCard7_0>" +
+                "<discflag>0</discflag></structure></dispositionsNetNav></dispositions></Panel>";
+            Type loader = typeof(Classic.PanelManager.PanelManager).Assembly.GetType("C4CardLoader", true);
+            object instance = Activator.CreateInstance(loader, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null,
+                new object[] { System.Text.Encoding.UTF8.GetBytes(xml) }, null);
+
+            var user = Assert.Single((System.Collections.Generic.IEnumerable<UdPluginApi.Utilities.C4.UdC4UserData>)loader.GetMethod("GetUserData",
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(instance, null));
+            Assert.Equal(26, user.CardSize);
+            Assert.Equal("16842497", user.CardValue);
+        }
     }
 }
