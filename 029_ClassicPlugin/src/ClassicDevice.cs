@@ -436,7 +436,7 @@ internal sealed partial class ClassicDevice : IUdDevice, IDisposable, IUdProcess
             // The state follows the outcome of the open, so a failed open leaves the device
             // Offline.
             this.SetDeviceState((connection.Info != null) ? DeviceStateConnected : DeviceStateOffline);
-            if (string.IsNullOrEmpty(connection.Info))
+            if (connection.Info != null)
             {
                 IDbConnection dbConnection = ServiceProviderExtensions.Resolve<IUdDbConnectionFactory>((IServiceProvider)this.GetContext()).CreateConnection();
                 string customIdentifier;
