@@ -16,7 +16,7 @@ internal static class BatchQueries {
         parameterNames.Add(name);
         command.AddParameter(name, System.Data.DbType.Int32).Value = id;
         if ((command.Parameters.Count >= 1000)) {
-          command.CommandText = string.Format("delete from DeviceFunction where IdDev = @parentDeviceId and IdFec not in ({0})", string.Join(",", parameterNames));
+          command.CommandText = string.Format("delete from DeviceFunction where IdDev = @parentDeviceId and IdFec in ({0})", string.Join(",", parameterNames));
           int affected = command.ExecuteNonQuery();
           command.Parameters.Clear();
           parameterNames.Clear();
@@ -26,7 +26,7 @@ internal static class BatchQueries {
       }
       // Sends the ids left over after the last full chunk.
       if (ArrayHelper.HasItems(parameterNames)) {
-        command.CommandText = string.Format("delete from DeviceFunction where IdDev = @parentDeviceId and IdFec not in ({0})", string.Join(",", parameterNames));
+        command.CommandText = string.Format("delete from DeviceFunction where IdDev = @parentDeviceId and IdFec in ({0})", string.Join(",", parameterNames));
         command.ExecuteNonQuery();
       }
     }
@@ -53,7 +53,7 @@ internal static class BatchQueries {
         parameterNames.Add(name);
         command.AddParameter(name, System.Data.DbType.Int32).Value = fieldId;
         if ((command.Parameters.Count >= 1000)) {
-          command.CommandText = string.Format("delete from DeviceFunction where IdDev = @idDev and IdFefField not in ({0})", string.Join(",", parameterNames));
+          command.CommandText = string.Format("delete from DeviceFunction where IdDev = @idDev and IdFefField in ({0})", string.Join(",", parameterNames));
           int affected = command.ExecuteNonQuery();
           command.Parameters.Clear();
           parameterNames.Clear();
@@ -61,7 +61,7 @@ internal static class BatchQueries {
         }
       }
       if (ArrayHelper.HasItems(parameterNames)) {
-        command.CommandText = string.Format("delete from DeviceFunction where IdDev = @idDev and IdFefField not in ({0})", string.Join(",", parameterNames));
+        command.CommandText = string.Format("delete from DeviceFunction where IdDev = @idDev and IdFefField in ({0})", string.Join(",", parameterNames));
         command.ExecuteNonQuery();
       }
     }

@@ -163,6 +163,21 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
+        /// Deleting shared user 12 from panels 1 to 1200 (sent in batches of 999) takes its device-function rows off
+        /// those panels only: its row on panel 1500 and user 13's stay.
+        /// </summary>
+        [Fact]
+        public void DeleteFromManyPanelsKeepsTheUsersOtherRows()
+        {
+            Execute("INSERT INTO [DeviceFunction] ([IdDev], [IdFec]) VALUES (12, 5), (12, 1100), (12, 1500), (13, 5)");
+
+            using (IUdTransaction transaction = commonUsers.Edit(Enumerable.Range(1, 1200).ToDictionary(id => id, id => (IUdContext)Device(id)), 12, null))
+                transaction.Commit();
+
+            Assert.Equal("12:1500 13:5", Rows("SELECT [IdDev], [IdFec] FROM [DeviceFunction] ORDER BY [IdDev]"));
+        }
+
+        /// <summary>
         /// Taking door group 2 from user 12 of panel 5 removes the membership and, with nothing left, the shared user
         /// record; the group's other member stays.
         /// </summary>
