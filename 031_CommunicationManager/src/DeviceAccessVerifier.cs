@@ -68,8 +68,11 @@ internal sealed partial class DeviceAccessVerifier : IDeviceAccessVerifier {
             TransactionService.CloseTransferDataChannel(connectedDevice);
             connectedDevice.SetName(requestInfo.ChannelType);
         } catch (System.Exception ex) {
+            connectedDevice.SetEnabled(false);
             if (ex is System.TimeoutException) {
                 LogExtensions.LogErrorFormat(ServiceLog, 12125972, CommunicationManager.Properties.Resources.ErrorEncryptionKey, System.Array.Empty<object>());
+            } else {
+                ErrorLog.LogException(ex, CommunicationManager.Properties.Resources.ConnectDeviceFailed + " Message: " + ex.Message);
             }
             return false;
         }

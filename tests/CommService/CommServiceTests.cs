@@ -342,6 +342,27 @@ namespace CommService.Tests
         }
 
         /// <summary>
+        /// Connecting a held panel whose device its plug-in can't make (a plug-in serving no activator)
+        /// fails on the pool thread; the panel's connection is no longer in progress, so the next
+        /// connection is tried again rather than refused.
+        /// </summary>
+        [Fact]
+        public void FailedNewConnectionIsNoLongerInProgress()
+        {
+            client.ClientRegister(11, ClientType.Monitor, null, DatabaseUid);
+            var held = new DeviceHandle(1, new PluginData(new object(), Guid.NewGuid(), UdCommunicationType.Direct, Guid.Empty, 1, "AlarmSuite"), null, "Panel 1");
+            Services().Resolve<DeviceHandleRegistry>().SetDevice(1, held);
+            var info = new ServiceDeviceInfo { DeviceIdentifier = 1, ConnectionString = new Uri("tcp://127.0.0.1:10001") };
+
+            Assert.True(service.ConnectToDevice(11, info, UdAccVerificationAction.None));
+
+            DateTime until = DateTime.UtcNow.AddSeconds(10);
+            while (held.IsEnabled() && DateTime.UtcNow < until) Thread.Sleep(50);
+            Assert.False(held.IsEnabled());
+            Assert.True(service.ConnectToDevice(11, info, UdAccVerificationAction.None));
+        }
+
+        /// <summary>
         /// A modem line that fills the 4096-byte buffer while a run of '+' is under way ends there,
         /// like any other full buffer.
         /// </summary>
