@@ -232,10 +232,10 @@ internal sealed partial class OperationProgressForm : Form, IUserEditView
           // whenever they are read below.
           if (!commandMap.TryGetValue(innerKey, out item))
           {
-            item = new ListViewItem(text);
+            item = new ListViewItem(string.Empty);
+            item.SubItems.Add(string.Empty);
+            item.SubItems.Add(string.Empty);
             item.SubItems.Add(text);
-            item.SubItems.Add(string.Empty);
-            item.SubItems.Add(string.Empty);
             commandListView.Items.Add(item);
             commandMap.Add(innerKey, item);
           }

@@ -203,5 +203,28 @@ namespace Tests.Zenbeza
             lock (joined.Errors)
                 Assert.Contains(joined.Errors, error => (error as FileNotFoundException)?.FileName == "ControlForEUDC.xml");
         }
+
+        /// <summary>
+        /// The firmware window (OperationProgressForm, the router's Firmware 1) shows a camera command's text
+        /// (its params 2: command, camera type, value, text) in its row's last column from the row's first
+        /// message on, as it shows the later ones.
+        /// </summary>
+        [Fact]
+        public void FirmwareWindowShowsARowsFirstTextInItsLastColumn()
+        {
+            var locations = new ZalvaRel.Configuration.XmlLocationParser(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("<Templates/>")), "urn:test", name => 0);
+            var typeMaker = new ZalvaRel.Configuration.TypeMaker(failureLog, locations, new ZalvaRel.Configuration.DefaultLoaderContext(null, int.MaxValue, false, null), name => name, "urn:test");
+            Assembly commandControl = typeof(CommandControlView).Assembly;
+            using (var window = (System.Windows.Forms.Form)Activator.CreateInstance(commandControl.GetType("OperationProgressForm", true), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { failureLog, typeMaker }, null))
+            {
+                MethodInfo receive = commandControl.GetType("IUserEditView", true).GetMethod("ReceiveParams");
+                var items = ((System.Windows.Forms.ListView)JoinedView.Value(window, "commandListView")).Items;
+
+                receive.Invoke(window, new object[] { new object[] { 2, 3, 1, 0, "Moving" } });
+                Assert.Equal("Moving", items[0].SubItems[3].Text);
+                receive.Invoke(window, new object[] { new object[] { 2, 3, 1, 0, "Stopped" } });
+                Assert.Equal(new[] { "Stopped", "3", "Stopped" }, new[] { items[0].SubItems[0].Text, items[0].SubItems[2].Text, items[0].SubItems[3].Text });
+            }
+        }
     }
 }
