@@ -232,7 +232,7 @@ internal sealed partial class OperationProgressForm : Form, IUserEditView
           // whenever they are read below.
           if (!commandMap.TryGetValue(innerKey, out item))
           {
-            item = new ListViewItem(string.Empty);
+            item = new ListViewItem(text);
             item.SubItems.Add(string.Empty);
             item.SubItems.Add(string.Empty);
             item.SubItems.Add(text);
