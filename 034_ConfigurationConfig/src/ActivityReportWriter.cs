@@ -34,7 +34,7 @@ internal sealed class ActivityReportWriter : IActivityLogger, IDisposable
     }
 
     /// <summary>
-    /// The header, body rows and header row are written in one pass; the report stays unfinished
+    /// The header, header row and body rows are written in one pass; the report stays unfinished
     /// until Dispose closes the open elements.
     /// </summary>
     internal void WriteBackupReport(DateTime fromDate, DateTime toDate, int days)
@@ -127,7 +127,7 @@ internal sealed class ActivityReportWriter : IActivityLogger, IDisposable
 
     private void CreateFileHeader(string title, Action bodySource)
     {
-        // The body source runs inside the open body element, before the header block is started.
+        // The body source runs inside the open header element, after the header row.
         writer.WriteDocType(XmlTags.TagReport, null, null, null);
         writer.WriteStartElement(XmlTags.TagReport);
         writer.WriteStartElement(XmlTags.TagDefinitions);
@@ -141,8 +141,6 @@ internal sealed class ActivityReportWriter : IActivityLogger, IDisposable
         writer.WriteEndElement();
 
         writer.WriteStartElement(XmlTags.TagBody);
-
-        bodySource?.Invoke();
 
         // This header element is left open on purpose; Dispose closes it.
         writer.WriteStartElement(XmlTags.TagData);
@@ -164,6 +162,8 @@ internal sealed class ActivityReportWriter : IActivityLogger, IDisposable
             WriteTaggedString(XmlTags.TagCustomerNameText, Resources.selCustomerText);
         }
         writer.WriteEndElement();
+
+        bodySource?.Invoke();
     }
 
     private void WriteTaggedString(string tag, string str)

@@ -470,7 +470,10 @@ namespace Tests.OperatorManager
 
                     tests.Click("toolStripButtonActivityCleanup_Click");
 
-                    Assert.Contains("PC-RECENT", File.ReadAllText(file));
+                    string xml = File.ReadAllText(file);
+                    Assert.Contains("PC-RECENT", xml);
+                    // The period's rows follow the header row.
+                    Assert.InRange(xml.IndexOf("PC-RECENT"), xml.IndexOf("\"HeaderRow\""), int.MaxValue);
                     Assert.Equal(1, tests.Count("SELECT COUNT(*) FROM actlog WHERE SOURCE_NAME = 'PC-RECENT'"));
                 }
             }
