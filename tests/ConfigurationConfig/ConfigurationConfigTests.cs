@@ -305,6 +305,20 @@ namespace Tests.ConfigurationConfig
         }
 
         /// <summary>
+        /// A tag given to a contact person is read back with the contact.
+        /// </summary>
+        [Fact]
+        public void TagsAreReadBack()
+        {
+            var tag = new TagData(TagData.StoreTag(database, new TagData("Gate")), "Gate");
+            var contact = new ContactPersonData { Name = "Ann" };
+            contact.Tags.Add(tag);
+            int contactId = ContactPersonData.StoreContactPerson(database, contact);
+
+            Assert.Equal(new[] { "Gate" }, ContactPersonData.GetContactPerson(database, contactId).Tags.Select(t => t.Tag));
+        }
+
+        /// <summary>
         /// Categories form a nested-set tree: a child lies inside its parent, not the other way
         /// round, and the tree loads back with its names and shape.
         /// </summary>

@@ -210,7 +210,7 @@ namespace ConfigurationConfig.Customers
         using (IDbCommand cmd = dbConnection.CreateCommand())
         {
           cmd.Transaction = dbTransaction;
-          cmd.CommandText = "SELECT RalleniaTagsId FROM RalleniaContactPersonTags WHERE RalleniaKoppContactPersonId = @contactId";
+          cmd.CommandText = "SELECT t.id, t.tag FROM dbo.Tags t INNER JOIN RalleniaContactPersonTags ct ON ct.RalleniaTagsId = t.id WHERE ct.RalleniaKoppContactPersonId = @contactId";
           cmd.AddParameter("@contactId", DbType.Int32).Value = id;
           using (IDataReader reader = cmd.ExecuteReader())
           {
