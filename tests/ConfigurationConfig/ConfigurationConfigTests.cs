@@ -305,7 +305,7 @@ namespace Tests.ConfigurationConfig
         }
 
         /// <summary>
-        /// A tag given to a contact person is read back with the contact.
+        /// A tag given to a contact person or a site is read back with it.
         /// </summary>
         [Fact]
         public void TagsAreReadBack()
@@ -316,6 +316,10 @@ namespace Tests.ConfigurationConfig
             int contactId = ContactPersonData.StoreContactPerson(database, contact);
 
             Assert.Equal(new[] { "Gate" }, ContactPersonData.GetContactPerson(database, contactId).Tags.Select(t => t.Tag));
+            var site = new SiteData { Name = "North gate" };
+            site.Tags.Add(tag);
+            int siteId = site.Store(database, null);
+            Assert.Equal(new[] { "Gate" }, SiteData.GetSite(database, siteId, false).Tags.Select(t => t.Tag));
         }
 
         /// <summary>

@@ -495,7 +495,7 @@ namespace ConfigurationConfig.Customers
             using (var c = trans.Connection.CreateCommand())
             {
                 c.Transaction = trans;
-                c.CommandText = "SELECT tag FROM dbo.CrossTableSitesTags WHERE siteId=@id ORDER BY tag";
+                c.CommandText = "SELECT t.id, t.tag FROM dbo.Tags t INNER JOIN dbo.CrossTableSitesTags st ON st.tag = t.id WHERE st.siteId=@id ORDER BY t.tag";
                 c.AddParameter("@id", DbType.Int32).Value = id;
                 using (var r = c.ExecuteReader())
                 {
