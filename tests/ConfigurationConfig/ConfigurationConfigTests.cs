@@ -305,7 +305,7 @@ namespace Tests.ConfigurationConfig
         }
 
         /// <summary>
-        /// A tag given to a contact person or a site is read back with it.
+        /// A tag given to a contact person, a site or a customer is read back with it.
         /// </summary>
         [Fact]
         public void TagsAreReadBack()
@@ -316,6 +316,10 @@ namespace Tests.ConfigurationConfig
             int contactId = ContactPersonData.StoreContactPerson(database, contact);
 
             Assert.Equal(new[] { "Gate" }, ContactPersonData.GetContactPerson(database, contactId).Tags.Select(t => t.Tag));
+            var customer = new CustomerData { FullName = "ACME" };
+            customer.Tags.Add(tag);
+            int customerId = CustomerData.StoreCustomerData(database, database, customer);
+            Assert.Equal(new[] { "Gate" }, CustomerData.GetCustomerData(database, customerId, false, true).Tags.Select(t => t.Tag));
             var site = new SiteData { Name = "North gate" };
             site.Tags.Add(tag);
             int siteId = site.Store(database, null);

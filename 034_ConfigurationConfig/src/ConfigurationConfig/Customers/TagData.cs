@@ -47,7 +47,7 @@ namespace ConfigurationConfig.Customers
             using (var c = trans.Connection.CreateCommand())
             {
                 c.Transaction = trans;
-                c.CommandText = "SELECT tag FROM dbo.CrossTableSitesTags WHERE id=@id";
+                c.CommandText = "SELECT tag FROM dbo.Tags WHERE id=@id";
                 c.AddParameter("@id", DbType.Int32).Value = id;
                 using (var r = c.ExecuteReader())
                 {
