@@ -233,9 +233,9 @@ internal sealed partial class OperationProgressForm : Form, IUserEditView
           if (!commandMap.TryGetValue(innerKey, out item))
           {
             item = new ListViewItem(text);
+            item.SubItems.Add(string.Empty);
+            item.SubItems.Add(string.Empty);
             item.SubItems.Add(text);
-            item.SubItems.Add(string.Empty);
-            item.SubItems.Add(string.Empty);
             commandListView.Items.Add(item);
             commandMap.Add(innerKey, item);
           }

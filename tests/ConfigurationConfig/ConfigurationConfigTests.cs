@@ -305,6 +305,28 @@ namespace Tests.ConfigurationConfig
         }
 
         /// <summary>
+        /// A tag given to a contact person, a site or a customer is read back with it.
+        /// </summary>
+        [Fact]
+        public void TagsAreReadBack()
+        {
+            var tag = new TagData(TagData.StoreTag(database, new TagData("Gate")), "Gate");
+            var contact = new ContactPersonData { Name = "Ann" };
+            contact.Tags.Add(tag);
+            int contactId = ContactPersonData.StoreContactPerson(database, contact);
+
+            Assert.Equal(new[] { "Gate" }, ContactPersonData.GetContactPerson(database, contactId).Tags.Select(t => t.Tag));
+            var customer = new CustomerData { FullName = "ACME" };
+            customer.Tags.Add(tag);
+            int customerId = CustomerData.StoreCustomerData(database, database, customer);
+            Assert.Equal(new[] { "Gate" }, CustomerData.GetCustomerData(database, customerId, false, true).Tags.Select(t => t.Tag));
+            var site = new SiteData { Name = "North gate" };
+            site.Tags.Add(tag);
+            int siteId = site.Store(database, null);
+            Assert.Equal(new[] { "Gate" }, SiteData.GetSite(database, siteId, false).Tags.Select(t => t.Tag));
+        }
+
+        /// <summary>
         /// Categories form a nested-set tree: a child lies inside its parent, not the other way
         /// round, and the tree loads back with its names and shape.
         /// </summary>
