@@ -18,6 +18,13 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
     public class CommonUserUpdate
     {
         /// <summary>
+        /// The common user's data on the devices' users it is (the columns CommonUserAssign writes it to).
+        /// </summary>
+        private const string UpdateUserSql =
+            "update tZENBEZA_USER set CLogin = @TNAME, CFirstName = @TSURNAME, CLanguage = @TINITIALS, CMidName = @TIDENTIFICATION1, CLastName = @TIDENTIFICATION2, CAddr1 = @TIDENTIFICATION3, CAddr2 = @TTITLE, CTitle = @TADDRESS, CIssueCode = @TCITY, " +
+            "UDField = @TPOSTALCODE, IDName = @TPHONE, CGender = @TFAX, CDuress = @VPOCKET_PIN_ENCRYPTED, CWinAcct = @TEMAIL, CSerialDataOutput = @TCARDCODE, IDSerOutputSettings = @TLANGUAGULARIO where ID_DEVICE in ({0}) and CAppID = @ID_USER_COMMON; ";
+
+        /// <summary>
         /// Collection of devices where to create or update a common user.
         /// </summary>
         private readonly IDictionary<int, IUdContext> commonUserDevices;
@@ -130,10 +137,11 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                     // next chunk starts clean.
                     if (command.Parameters.Count >= 1000)
                     {
-                        // One privilege row is inserted per matched device, taking that device's
+                        // The user's rows on the matched devices take the user data, and one
+                        // privilege row is inserted per matched device, taking that device's
                         // access level.
                         command.CommandText = string.Format(
-                            "insert into CDH_UCOM_PRIVILEGE(ID_USER_COMMON, TACCESSLEVEL)  select @ID_USER_COMMON, du.TACCESSLEVEL from DEVICE du where du.ID_DEVICE in ({0})",
+                            UpdateUserSql + "insert into CDH_UCOM_PRIVILEGE(ID_USER_COMMON, TACCESSLEVEL)  select @ID_USER_COMMON, du.TACCESSLEVEL from DEVICE du where du.ID_DEVICE in ({0})",
                             string.Join(", ", groups));
 
                         command.ExecuteNonQuery();
@@ -148,7 +156,7 @@ namespace ZENBEZA.ConfigurationControl.Helpers.CommonUsers
                 if (groups.Any())
                 {
                     command.CommandText = string.Format(
-                        "insert into CDH_UCOM_PRIVILEGE(ID_USER_COMMON, TACCESSLEVEL)  select @ID_USER_COMMON, du.TACCESSLEVEL from DEVICE du where du.ID_DEVICE in ({0})",
+                        UpdateUserSql + "insert into CDH_UCOM_PRIVILEGE(ID_USER_COMMON, TACCESSLEVEL)  select @ID_USER_COMMON, du.TACCESSLEVEL from DEVICE du where du.ID_DEVICE in ({0})",
                         string.Join(", ", groups));
 
                     command.ExecuteNonQuery();
