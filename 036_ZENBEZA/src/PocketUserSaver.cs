@@ -128,7 +128,8 @@ internal sealed class PocketUserSaver
                     @max_connects,
                     @salted_hash,
                     @cert_category
-                )";
+                );
+                INSERT INTO [t_property] ([c_object_id], [c_property_id]) VALUES (@object_id, @property_id)";
 
             command.AddParameter("@object_id", DbType.Int32).Value = objectId;
             command.AddParameter("@property_id", DbType.Int32).Value = propertyId;
@@ -171,7 +172,7 @@ internal sealed class PocketUserSaver
             // parameters.
             command.Parameters.Clear();
             // Reads back the identity generated on this connection, inside the same transaction,
-            // as the new record id.
+            // by the object and property row, as the new record id.
             command.CommandText = "SELECT @@IDENTITY";
             return Convert.ToInt32(command.ExecuteScalar());
         }
