@@ -204,10 +204,16 @@ internal sealed class ReportTreeController
       return;
     }
 
+    // As in AddDevice, without queued names no location is known and the user is warned instead.
+    if (this.additionialDevices == null)
+    {
+      MessageBox.Show(CultureResources.GetString("PopupForm_Message_No_Location"), CultureResources.GetString("PopupForm_MessageHeader_Warning"), MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK);
+      return;
+    }
+
     ((DeviceEditorViewModel)newDeviceWindow.getPopup().addDeviceView.DataContext).DeviceTypeToAdd = deviceToAdd.DeviceType;
     ((DeviceEditorViewModel)newDeviceWindow.getPopup().addDeviceView.DataContext).DeviceSpecificTypeToAdd = deviceToAdd.DeviceSpecificType;
 
-    // Unlike AddDevice this assumes names were queued: a null queue makes the Count check throw.
     newDeviceWindow.getPopup().SetupView(this.additionialDevices, this.additionialTable, this.additionialKeyList, this.interlocks, deviceToAdd.DeviceType, deviceToAdd.DeviceSpecificType, deviceToAdd.DeviceType == ZENBEZADevices.Panel);
 
     if (this.additionialDevices.Count > 0)
