@@ -390,11 +390,9 @@ internal abstract class DiscoveryTask : IDisposable
 		}
 		catch (TimeoutException)
 		{
-			// On timeout the callback runs here once with nulls, then runs again below with the
-			// same nulls before the pass moves on.
+			// On timeout the callback runs once below with nulls before the pass moves on.
 			fault = null;
 			response = null;
-			request.GetCallback()(request, null, null);
 		}
 		catch (Exception ex)
 		{
