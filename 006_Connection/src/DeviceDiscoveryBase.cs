@@ -379,14 +379,10 @@ internal abstract partial class DeviceDiscoveryBase : IDisposable
 		}
 		catch (TimeoutException)
 		{
-			// A timeout invokes the action with no response here and again after this block with
-			// no response, so each action must tolerate a null response repeatedly.
+			// On timeout, merely pass an empty message and no fault exception to the action after
+			// this block, which should cause the execution to not break entirely
 			faultException = null;
 			message = null;
-
-			// On timeout, merely pass an empty message and no fault exception, which should cause
-			// the execution to not break entirely
-			command.GetAction().Invoke(command, null, null);
 		}
 		catch (Exception ex)
 		{
