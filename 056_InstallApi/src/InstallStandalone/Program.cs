@@ -66,14 +66,13 @@ namespace InstallStandalone
 			{
 				databaseConnection.SwitchDatabase(databaseName);
 			}
-			// A database that already exists is backed up before anything else, and it is dropped
-			// only when "/drop=on".
-			CreateSystemDatabase(databaseConnection, databaseName, dropIfExists);
-
-			// The finally block brings the database back online even when a table install throws,
-			// so a failure never leaves it offline.
+			// The finally block brings the database back online even when the backup, the creation
+			// or a table install throws, so a failure never leaves it offline.
 			try
 			{
+				// A database that already exists is backed up before anything else, and it is
+				// dropped only when "/drop=on".
+				CreateSystemDatabase(databaseConnection, databaseName, dropIfExists);
 				databaseConnection.OfflineDatabase(databaseName);
 				databaseConnection.InstallUdPluginsTable("UD");
 				databaseConnection.InstallUdDevicesTable("UD");
@@ -127,7 +126,7 @@ namespace InstallStandalone
 				databaseConnection.SwitchDatabase(databaseName);
 			}
 
-			// Unlike CreateDatabase, the system database creation sits inside the try, so the
+			// As in CreateDatabase, the system database creation sits inside the try, so the
 			// database is brought online again even if the backup or creation step fails.
 			try
 			{
