@@ -125,6 +125,17 @@ namespace Tests.RalroLin
 
             Assert.Throws<UriFormatException>(() => ClientConnectionData.ValueOf(uri));
         }
+
+        /// <summary>
+        /// A websocket address with a query prints back with its query, not escaped into the path.
+        /// </summary>
+        [Fact]
+        public void WebSocketUriKeepsItsQuery()
+        {
+            var uri = new Uri("ws://127.0.0.1:9004/panel?id=7");
+
+            Assert.Equal(uri, new WebSocketClientConnectionData(uri).Uri);
+        }
     }
 }
 

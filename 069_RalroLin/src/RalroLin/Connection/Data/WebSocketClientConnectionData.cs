@@ -36,7 +36,10 @@ namespace RalroLin.Connection.Data
 		{
 			get
 			{
-				return new UriBuilder(Secure ? WebSocketUriParser.WebSocketWithSecuritySchme : WebSocketUriParser.WebSocketWithoutSecuritySchme, Address, Port, Path).Uri;
+				// Path holds the path and query; the query goes to the builder apart, which would
+				// otherwise escape its question mark into the path.
+				int query = Path?.IndexOf('?') ?? -1;
+				return new UriBuilder(Secure ? WebSocketUriParser.WebSocketWithSecuritySchme : WebSocketUriParser.WebSocketWithoutSecuritySchme, Address, Port, query < 0 ? Path : Path.Substring(0, query), query < 0 ? null : Path.Substring(query)).Uri;
 		    }
 		}
 
