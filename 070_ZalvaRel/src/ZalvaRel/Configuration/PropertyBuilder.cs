@@ -1230,6 +1230,12 @@ namespace ZalvaRel.Configuration
                         {
                             if (!array.Contains(i))
                             {
+                                // A limit of -1 means unlimited. Otherwise adding stops before
+                                // existing plus new rows would pass the limit. With 3 existing rows
+                                // and a limit of 5, at most two are added; with 5, none.
+                                if (maxcount > -1 && array.Count + numOfRowsAdded >= maxcount)
+                                    break;
+
                                 int addedId = CreateNewRec(nodeData, i, addingType.fileName, dataToSet);
                                 itemAddedIds.Add(addedId);
 
@@ -1237,19 +1243,10 @@ namespace ZalvaRel.Configuration
 
                                 // For devices, which may be added only one time 
                                 firstAddedRow = i;
-
-                                // A limit of -1 means unlimited. Otherwise adding stops when
-                                // existing plus new rows reach the limit. With 3 existing rows and
-                                // a limit of 5, at most two are added.
-                                if (maxcount > -1 && array.Count + numOfRowsAdded >= maxcount)
-                                {
-                                    firstNew = firstAddedRow;
-                                    return ERangeChecking.rcOK;
-                                }
                             }
                         }
-                        // If every position in the range is already taken, nothing is added and
-                        // the result is rcNotDef.
+                        // If every position in the range is already taken, or the device already
+                        // holds its limit of rows, nothing is added and the result is rcNotDef.
                         if (firstAddedRow != -1)
                         {
                             firstNew = firstAddedRow;
