@@ -188,14 +188,10 @@ internal abstract partial class EntryListDisplay : ZalvaRel.Configuration.UIType
 
 	private IEnumerable<ValidityPeriod> QueryEntriesExcept(IDbConnection connection, int panelId, int index, IDictionary<int, ValidityPeriod> entries)
 	{
-		using (IDataReader dataReader = connection.Fetch(StringLookup.Lookup(653556330), connection.CreateCommand().AddParameter(StringLookup.Lookup(653557873), DbType.Int32).SafeSetValue(panelId)
-			.AddParameter(StringLookup.Lookup(653556086), DbType.Int32)
-			.SafeSetValue((int)functionType)))
+		// The periods already assigned to this index (its bit in the masks), not all of the panel's.
+		foreach (ValidityPeriod entry in Create(connection, panelId, index, entries))
 		{
-			while (dataReader.Read())
-			{
-				yield return new ValidityPeriod(Convert.ToInt64(dataReader[StringLookup.Lookup(653556216)]), Convert.ToInt32(dataReader[StringLookup.Lookup(653557304)]), (long)dataReader[StringLookup.Lookup(653551052)], Convert.ToInt64(dataReader[StringLookup.Lookup(653550827)]), Convert.ToInt64(dataReader[StringLookup.Lookup(653557768)]), Convert.ToInt64(dataReader[StringLookup.Lookup(653557754)]), Convert.ToDateTime(dataReader[StringLookup.Lookup(653557172)]), Convert.ToDateTime(dataReader[StringLookup.Lookup(653557087)]));
-			}
+			yield return entry;
 		}
 		// After the rows are read, when a period with id 0 exists, a command is run with it and
 		// that period is yielded last. This happens only when the sequence is enumerated to the
