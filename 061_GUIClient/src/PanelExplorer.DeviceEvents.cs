@@ -634,10 +634,17 @@ namespace GUIClient
                         await SelectDeviceOnServiceAsync(deviceIdentifier, DeviceAccessType, service);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     // Any failure while adding or registering abandons the command. The panel
-                    // stays in panelList and the device stays locked.
+                    // leaves panelList and the device is released.
+                    if (failureLog.LogOn)
+                    {
+                        failureLog.Write($"GUIClient.PanelExplorer.CallDeviceCommandAsync( {deviceIdentifier}, {commandIdentifier} ) FAILED. Exception: {ex}");
+                    }
+                    panelList.Remove(deviceIdentifier);
+                    deviceLocker.ReleaseDevice(deviceIdentifier);
+                    MessageBox.Show(this, ex.Message, Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 

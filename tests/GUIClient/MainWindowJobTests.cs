@@ -174,6 +174,26 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
+        /// A device command for a panel that isn't selected: the panel is locked and added to the
+        /// working set; when its registration fails it leaves the set, its lock is released and
+        /// the operator is told.
+        /// </summary>
+        [Fact]
+        public void DeviceCommandOnAnUnselectedPanelUndoesAFailedRegistration()
+        {
+            PanelExplorer explorer = LoadedMainWindow();
+            messageBoxes.Start();
+            plugin.Answer = (method, arguments) => method == nameof(UdPluginApi.Plugin.IUdActivator.GetCommandsInfo) ? throw new InvalidOperationException("no commands") : null;
+
+            ((IPanelExplorer)explorer).CallDeviceCommand(panel, 1);
+            WaitFor(() => told.Count > 0);
+
+            Assert.Equal(new[] { "no commands" }, told);
+            Assert.Null(((global::GUIClient.PanelList)Field(explorer, "panelList"))[panel]);
+            Assert.Equal(0L, Convert.ToInt64(database.Scalar("SELECT COUNT(*) FROM [SYS_DEVICE_WRITER]")));
+        }
+
+        /// <summary>
         /// Common users: a global operator picks among the customers with common users; adding a
         /// user stores it at the customer's lowest user number.
         /// </summary>
