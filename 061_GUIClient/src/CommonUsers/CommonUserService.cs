@@ -251,8 +251,8 @@ namespace GUIClient.CommonUsers
 
                 // Check if any new action is scheduled even before task
                 var error = GetWritingUserStatus(connection, out var startTime);
-                // While a write-users task is unfinished, actions still marked Scheduled are
-                // reported as Pending.
+                // Scheduled is written only together with a new write-users task (WriteUsers).
+                // With no such task open, actions still marked Scheduled are reported as Pending.
                 if (string.IsNullOrEmpty(error))
                 {
                     foreach (var x in (from p in status where p.Value.Key == RequiredActionStatus.Scheduled select new KeyValuePair<int, DateTime>(p.Key, p.Value.Value)).ToList())
