@@ -638,10 +638,6 @@ namespace GUIClient
                 {
                     // Any failure while adding or registering abandons the command. The panel
                     // leaves panelList and the device is released.
-                    if (failureLog.LogOn)
-                    {
-                        failureLog.Write($"GUIClient.PanelExplorer.CallDeviceCommandAsync( {deviceIdentifier}, {commandIdentifier} ) FAILED. Exception: {ex}");
-                    }
                     panelList.Remove(deviceIdentifier);
                     deviceLocker.ReleaseDevice(deviceIdentifier);
                     MessageBox.Show(this, ex.Message, Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
