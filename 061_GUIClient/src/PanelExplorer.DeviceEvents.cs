@@ -634,10 +634,13 @@ namespace GUIClient
                         await SelectDeviceOnServiceAsync(deviceIdentifier, DeviceAccessType, service);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     // Any failure while adding or registering abandons the command. The panel
-                    // stays in panelList and the device stays locked.
+                    // leaves panelList and the device is released.
+                    panelList.Remove(deviceIdentifier);
+                    deviceLocker.ReleaseDevice(deviceIdentifier);
+                    MessageBox.Show(this, ex.Message, Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
