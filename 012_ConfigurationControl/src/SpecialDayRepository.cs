@@ -68,11 +68,10 @@ internal static class SpecialDayRepository
         {
             while (Reader.Read())
             {
-                // Only day and recurrence are checked for null, but DayWeek is read as a string
-                // and throws if it is null.
+                // Only day and recurrence are checked for null; a null DayWeek gives no label.
                 if (!Reader.IsDBNull(2) && !Reader.IsDBNull(3))
                 {
-                    Res.Add(new RecurrenceRule(new int?(Reader.GetInt32(0)), Reader.GetString(1), 
+                    Res.Add(new RecurrenceRule(new int?(Reader.GetInt32(0)), Reader.IsDBNull(1) ? null : Reader.GetString(1), 
                                            new YearDate(Reader.GetInt32(2)), Reader.GetBoolean(3)));
                 }
             }
