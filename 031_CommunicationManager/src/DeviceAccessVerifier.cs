@@ -117,7 +117,7 @@ internal sealed partial class DeviceAccessVerifier : IDeviceAccessVerifier {
         ConnectionHandle connectedDevice2;
         if (Channel.TryGetDevice(requestInfo.DeviceIdentifier, out connectedDevice2)) {
             if (finalAction == UdPluginApi.UdAccVerificationAction.None)
-                connectedDevice2.GetDeviceEvents().AdjustPanelCode();
+                connectedDevice2.GetDeviceEvents()?.AdjustPanelCode();
             if (connectedDevice2.GetDeviceEvents() != null) {
                 connectedDevice.SetEnabled(false);
                 return (connectedDevice2.GetDeviceEvents().DeviceState == UdPluginApi.UdDeviceState.Synchronizing);
