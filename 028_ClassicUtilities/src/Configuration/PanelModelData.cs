@@ -415,11 +415,11 @@ public partial class PanelModelData
         if (curentPanelData == null)
             return (XmlPropertyParser) null;
         PanelModelData panelModelData = PanelModelData.ValueOf((PanelModel) curentPanelData.Model);
-        // Unlike GetTypeMaker, this has no fallback, so the firmware version must match a
-        // definition.
+        // As in GetTypeMaker, a firmware version that matches no definition gives a parser built
+        // with 100000 in place of the definition's version.
         FirmwareDefinition firmwareDefinition = panelModelData.FindFirmwareDefinition(curentPanelData.FwVersion);
         using (LoaderStream loaderStream = new LoaderStream((string) null))
-            return new XmlPropertyParser(failureLog, (Stream) loaderStream, firmwareDefinition.CreateLoaderContext(true), new GetTextDelegate(CultureResources.GetString), PanelModelData.xmlEntityNameSpace);
+            return new XmlPropertyParser(failureLog, (Stream) loaderStream, firmwareDefinition != null ? firmwareDefinition.CreateLoaderContext(true) : new DefaultLoaderContext("", 100000, true, (IDictionary<string, int>) null), new GetTextDelegate(CultureResources.GetString), PanelModelData.xmlEntityNameSpace);
     }
 
     internal static TypeMaker CreateTypeMaker(IUdFailureLog failureLog)
