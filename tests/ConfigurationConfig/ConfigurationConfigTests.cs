@@ -292,6 +292,18 @@ namespace Tests.ConfigurationConfig
         }
 
         /// <summary>
+        /// A site stored for a customer names that customer, as the panel form shows it.
+        /// </summary>
+        [Fact]
+        public void SiteNamesItsCustomer()
+        {
+            int customerId = CustomerData.StoreCustomerData(database, database, new CustomerData { FullName = "ACME" });
+            int siteId = new SiteData { Name = "North gate" }.Store(database, customerId);
+
+            Assert.Equal("ACME", SiteData.GetSiteCustomer(database, siteId));
+        }
+
+        /// <summary>
         /// A tag stored in the tag picker is listed, and can be removed again.
         /// </summary>
         [Fact]

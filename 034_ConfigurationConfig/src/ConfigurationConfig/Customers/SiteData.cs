@@ -551,7 +551,7 @@ namespace ConfigurationConfig.Customers
             using (var c = conn.CreateCommand())
             {
                 c.CommandText =
-                    "SELECT CU.name FROM dbo.CrossTableSitesCustomers CT INNER JOIN dbo.Customers CU ON CT.customerId=CU.id WHERE CT.siteId=@id";
+                    "SELECT CU.name FROM dbo.CrossTableCustomersSites CT INNER JOIN dbo.Customers CU ON CT.customerId=CU.id WHERE CT.siteId=@id";
                 c.AddParameter("@id", DbType.Int32).Value = siteId;
                 using (var r = c.ExecuteReader())
                 {
