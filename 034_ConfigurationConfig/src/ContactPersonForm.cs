@@ -15,6 +15,7 @@ internal sealed class ContactPersonForm : Form {
     private readonly ICustomerSitePresenter presenter;
     private readonly IUdDbConnectionFactory dbCon;
     private readonly ContactPersonData contactPerson;
+    private readonly ContactPersonData callerContactPerson;
 
     private IContainer components;
     private FlowLayoutPanel nameFlowLayoutPanel;
@@ -63,9 +64,11 @@ internal sealed class ContactPersonForm : Form {
     {
         this.presenter = presenter;
         this.dbCon = dbCon;
-        // The passed instance is edited in place through the TextChanged handlers, so a caller
-        // still sees the changes after Cancel.
-        this.contactPerson = contactPerson;
+        // A copy is edited through the TextChanged handlers and written back to the passed
+        // instance on OK only, so a caller sees no changes after Cancel.
+        callerContactPerson = contactPerson;
+        this.contactPerson = new ContactPersonData();
+        CopyContactPerson(contactPerson, this.contactPerson);
         InitializeComponent();
         // Runs after InitializeComponent because it writes to the controls; setting their Text
         // also fires the TextChanged handlers, which write the same values back.
@@ -88,6 +91,22 @@ internal sealed class ContactPersonForm : Form {
         tagListView.Items.Clear();
         foreach (TagData tag in contactPerson.Tags)
             tagListView.Items.Add(new ListViewItem(tag.Tag) { Tag = tag });
+    }
+
+    /// <summary>
+    /// Kopiert Id, Felder und Schlagworte eines Ansprechpartners in einen anderen.
+    /// </summary>
+    private static void CopyContactPerson(ContactPersonData source, ContactPersonData target) {
+        target.Id = source.Id;
+        target.Name = source.Name;
+        target.Phone = source.Phone;
+        target.Mobile = source.Mobile;
+        target.Fax = source.Fax;
+        target.Email = source.Email;
+        target.Notes = source.Notes;
+        target.Tags.Clear();
+        foreach (TagData tag in source.Tags)
+            target.Tags.Add(tag);
     }
 
     #region ### Event Handling Code ###
@@ -181,6 +200,8 @@ internal sealed class ContactPersonForm : Form {
 
         // Any exception from storing leaves the dialog open with DialogResult unset.
         ContactPersonData.StoreContactPerson(dbCon, contactPerson);
+        if (callerContactPerson != null)
+            CopyContactPerson(contactPerson, callerContactPerson);
 
         DialogResult = DialogResult.OK;
         Close();

@@ -339,6 +339,27 @@ namespace Tests.ConfigurationConfig
         }
 
         /// <summary>
+        /// A contact edited in the contact form keeps its fields when the form is cancelled.
+        /// </summary>
+        [Fact]
+        public void CancelledContactEditLeavesTheContact()
+        {
+            var contact = new ContactPersonData { Name = "Ann" };
+            Type formType = typeof(IAuthorizationManager).Assembly.GetType("ContactPersonForm");
+            using (var form = (System.Windows.Forms.Form)Activator.CreateInstance(formType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { null, database, contact }, null))
+            {
+                ApplicationDatabase.OnDialog("ContactPersonForm", shown =>
+                {
+                    ((System.Windows.Forms.TextBox)formType.GetField("nameTextBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shown)).Text = "Bob";
+                    ((System.Windows.Forms.Button)shown.CancelButton).PerformClick();
+                });
+                form.ShowDialog();
+            }
+
+            Assert.Equal("Ann", contact.Name);
+        }
+
+        /// <summary>
         /// Categories form a nested-set tree: a child lies inside its parent, not the other way
         /// round, and the tree loads back with its names and shape.
         /// </summary>
