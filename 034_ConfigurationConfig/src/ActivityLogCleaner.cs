@@ -252,7 +252,8 @@ internal sealed class ActivityLogCleaner : IDisposable
 
 
     /// <summary>
-    /// Each phase checks for cancel before the next one runs, so a cancel never reaches the delete.
+    /// Each phase checks for cancel before the next one runs, so a cancel never reaches the delete;
+    /// a cancel found there is reported as an OperationCanceledException.
     /// Progress runs 0, 20, then 20 to 80 while exporting, then 80, then 100.
     /// </summary>
     private void workerMethod()
@@ -261,7 +262,7 @@ internal sealed class ActivityLogCleaner : IDisposable
         {
             if (isCanceled())
             {
-                return;
+                throw new OperationCanceledException();
             }
 
             reportProgreass(0);
@@ -270,7 +271,7 @@ internal sealed class ActivityLogCleaner : IDisposable
 
             if (isCanceled())
             {
-                return;
+                throw new OperationCanceledException();
             }
 
             reportProgreass(20);
@@ -279,7 +280,7 @@ internal sealed class ActivityLogCleaner : IDisposable
 
             if (isCanceled())
             {
-                return;
+                throw new OperationCanceledException();
             }
 
             reportProgreass(80);
@@ -288,7 +289,7 @@ internal sealed class ActivityLogCleaner : IDisposable
 
             if (isCanceled())
             {
-                return;
+                throw new OperationCanceledException();
             }
 
             // A null exception signals success to listeners. The status is cleared before that.

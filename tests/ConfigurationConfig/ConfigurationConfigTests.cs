@@ -439,5 +439,32 @@ namespace Tests.ConfigurationConfig
             Assert.Contains("PC-OLD", xml);
             Assert.DoesNotContain("PC-NEW", xml);
         }
+
+        /// <summary>
+        /// A cleanup cancelled while it runs (the export form's close) reports its end, and deletes
+        /// nothing.
+        /// </summary>
+        [Fact]
+        public void CancelledCleanupReportsItsEnd()
+        {
+            database.Execute("INSERT INTO actlog (EVENT_DATE, SOURCE_NAME, ORIGINATOR_USER_NAME, DATA_1, CUSTOMER_ID) VALUES ('2001-02-03 04:05:06', N'PC-OLD', N'op', N'old', 0)");
+            Type cleanerType = typeof(IAuthorizationManager).Assembly.GetType("ActivityLogCleaner");
+            object cleaner = Activator.CreateInstance(cleanerType, BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { database.CreateConnection(), database, 30, null }, null);
+            MethodInfo AddListener(Type type) => cleanerType.GetMethod("AddErrorListener", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { type }, null);
+            var errors = new List<Exception>();
+            AddListener(typeof(Action<Exception>)).Invoke(cleaner, new object[] { new Action<Exception>(errors.Add) });
+            // The close comes once the old events are read.
+            AddListener(typeof(Action<int>)).Invoke(cleaner, new object[] { new Action<int>(progress =>
+            {
+                if (progress == 20) cleanerType.GetMethod("Cancel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cleaner, null);
+            }) });
+
+            cleanerType.GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cleaner, null);
+            ((System.Threading.Thread)cleanerType.GetField("workerThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cleaner)).Join(30000);
+
+            Assert.IsType<OperationCanceledException>(Assert.Single(errors));
+            Assert.Equal(1L, Convert.ToInt64(database.Scalar("SELECT COUNT(*) FROM actlog")));
+        }
     }
 }
