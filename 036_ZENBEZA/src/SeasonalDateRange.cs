@@ -59,12 +59,14 @@ internal struct SeasonalDateRange
     }
 
     /// <summary>
-    /// Start and end are built in the year of iDate, so a range with start after end matches no
-    /// date. An invalid day, such as 29 February in a non-leap year or a zero month, throws
-    /// ArgumentOutOfRangeException.
+    /// A disabled range matches no date. Start and end are built in the year of iDate, so a range
+    /// with start after end matches no date. On an enabled range an invalid day, such as 29
+    /// February in a non-leap year or a zero month, throws ArgumentOutOfRangeException.
     /// </summary>
     public bool Contains(DateTime iDate)
     {
+        if (!IsEnabled())
+            return false;
         DateTime start = new DateTime(iDate.Year, StartMonth(), StartDay());
         DateTime end = new DateTime(iDate.Year, EndMonth(), EndDay());
         // iDate keeps its time of day, so on the end day only midnight compares less than or equal

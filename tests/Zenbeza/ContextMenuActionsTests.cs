@@ -113,6 +113,17 @@ namespace Tests.Zenbeza
         }
 
         /// <summary>
+        /// The schedule form's date range (SeasonalDateRange) of a period that is not running, its months
+        /// still zero, holds no day.
+        /// </summary>
+        [Fact]
+        public void DisabledScheduleDateRangeHoldsNoDay()
+        {
+            object range = Activator.CreateInstance(typeof(ContextMenuActions).Assembly.GetType("SeasonalDateRange", true));
+            Assert.Equal(false, range.GetType().GetMethod("Contains").Invoke(range, new object[] { new DateTime(2024, 5, 6) }));
+        }
+
+        /// <summary>
         /// Removing the zones' filters asks first: Cancel changes nothing and raises no event; OK stops at
         /// the zone table, named by a culture resource (SQL_FireTable) that is in no part.
         /// </summary>
