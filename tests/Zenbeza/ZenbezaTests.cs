@@ -31,6 +31,14 @@ namespace Tests.Zenbeza
         }
 
         [Fact]
+        public void BasicCardTextIsParsedBackToItsBytes()
+        {
+            byte[] data = CardDataConverter.Parse("26.0.0.3.200.100.50");
+
+            Assert.Equal(data, CardDataConverter.Parse("0.26.50.100.200.3.0.0.0.0.0.0.0.0.0"));
+        }
+
+        [Fact]
         public void ExtendedCardTextWithBitsAboveTheCountIsRefused()
         {
             Assert.Throws<ArgumentException>(() => CardDataConverter.Parse("26.0.0.4.0.0.0"));

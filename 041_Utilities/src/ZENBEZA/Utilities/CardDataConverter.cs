@@ -18,10 +18,10 @@ namespace ZENBEZA.Utilities
         private const int DataLength = 15;
 
         /// <summary>
-        /// Basic text has an optional leading 0, then a dot, up to three digits, a dot and up to
-        /// five digits, for example ".12.345".
+        /// Basic text is the 15 bytes as dotted groups of up to three digits, as ToBasicString
+        /// prints them; a group above 255 passes the pattern and fails when parsed.
         /// </summary>
-        private static readonly Regex BasicRe = new Regex(@"^0?\.\d{1,3}\.\d{1,5}$");
+        private static readonly Regex BasicRe = new Regex(@"^\d{1,3}(\.\d{1,3}){14}$");
         /// <summary>
         /// Extended text is one or more groups of up to three digits separated by dots; anything
         /// the basic pattern accepts is tried as basic first.
