@@ -26,8 +26,7 @@ internal sealed class PropertyDialogBase : DevicePropertyDialog
         : base(log, panelID, nodeNum, dlgTypeEdit, dbCmd, CDC4Devices.AssignedRAS, typeEditor)
     {
         Text = CultureResources.GetString(StringTable.GetString2(908897661));
-        // -1 marks "not read yet"; it matches no switch case below, so a failed query leaves the
-        // written value at 0.
+        // -1 marks "not read yet"; a failed query leaves the stored value as it is.
         selectedRate = -1;
         selectedMode = -1;
     }
@@ -61,12 +60,15 @@ internal sealed class PropertyDialogBase : DevicePropertyDialog
         {
             list = Command.GetArray(sqlCmd);
             // Only the first row is used: column 0 feeds the rate and column 1 the mode. An empty
-            // result throws here and is swallowed, leaving both at -1.
+            // result throws here; the failure is logged and nothing is written.
             selectedRate = Convert.ToInt32(list[0][0]);
             selectedMode = Convert.ToInt32(list[0][1]);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            if (GetFailureLog().LogOn)
+                GetFailureLog().Write(ex.ToString());
+            return;
         }
 
         int initVal = 0;
@@ -122,8 +124,8 @@ internal sealed class PropertyDialogBase : DevicePropertyDialog
 
         var rowIdList = new List<long>();
         rowIdList.Add(nId);
-        // Always writes initVal back to row nId, even when neither block ran, so opening the
-        // dialog can overwrite a stored value with 0.
+        // Writes initVal back to row nId, even when neither block ran, so opening the dialog with a
+        // ConfigId of 0 or less overwrites a stored value with 0.
         Command.UpdateField(props.GerPropertyMainTable(), tableName, rowIdList, StringTable.GetString2(908898030), initVal);
 
     }//InitializePropertyBuilder
