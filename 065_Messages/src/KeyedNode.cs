@@ -99,6 +99,7 @@ internal sealed class KeyedNode : ElementAccessor {
         if( value == null ) {
             currentKey = 0UL;
             currentElement = null;
+            return;
         }
         ElementAccessor element;
         bool isCurrent = GetElement( position, out element );
