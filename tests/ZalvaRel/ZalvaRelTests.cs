@@ -204,6 +204,16 @@ namespace ZalvaRelTests
         }
 
         /// <summary>
+        /// One switch on the command line enables it: the program path is no switch and is not counted.
+        /// </summary>
+        [Fact]
+        public void Command_line_with_one_switch_is_enabled()
+        {
+            var commandLine = new CommonCommandLineArgs { Args = new Dictionary<string, string> { { "user", "admin" } } };
+            Assert.True(commandLine.Enabled);
+        }
+
+        /// <summary>
         /// Class names that mix upper and lower case are all found in the class list.
         /// </summary>
         [Fact]

@@ -15,8 +15,8 @@ namespace ZalvaRel
 
         public CommandLineArgs()
         {   
-            // The first element is the program path, which is why Enabled needs more than one
-            // entry.
+            // The first element is the program path, which is not a switch and so never enters
+            // Args.
             this.cmdArgs = Environment.GetCommandLineArgs();
             this.ParseArgs();
         }
@@ -26,7 +26,7 @@ namespace ZalvaRel
         public Dictionary<string, string> Args { get => args; set => args = value; }
         public bool Enabled
         {
-            get { return Args.Count > 1; }
+            get { return Args.Count > 0; }
         }
 
         /// <summary>
