@@ -304,11 +304,13 @@ namespace ZalvaRel.Configuration
                 string.Format(CultureInfo.InvariantCulture, SQLConsts.WherePanelIDAndIndex, nodeData.PanelField, panelId, nodeData.IndexField, firstIndex),
                 nodeData.IndexField);
             List<object[]> busylocs = DBMgr.GetArray(GetDbCommand(), unformattedSQLCommand);
-            // With nothing above firstIndex, the next index is taken directly, as long as it stays
-            // within range.
-            if (busylocs.Count == 0 && firstIndex + 1 <= range.second)
+            // The first candidate is the next index, but never below the range's first position.
+            int firstCandidate = Math.Max(firstIndex + 1, range.first);
+            // With nothing above firstIndex, the first candidate is taken directly, as long as it
+            // stays within range.
+            if (busylocs.Count == 0 && firstCandidate <= range.second)
             {
-                freePos = firstIndex + 1;
+                freePos = firstCandidate;
                 return ERangeChecking.rcOK;
             }
 
@@ -321,8 +323,8 @@ namespace ZalvaRel.Configuration
                 }
             }
 
-            // The scan starts just above firstIndex, so lower gaps are never returned.
-            for (int i = firstIndex + 1; i <= range.second; i++)
+            // The scan starts at the first candidate, so lower gaps are never returned.
+            for (int i = firstCandidate; i <= range.second; i++)
             {
                 if (!busylocSet.Contains(i))
                 {
