@@ -63,6 +63,54 @@ namespace BraleNix.Tests
             Assert.Equal("<Filter_User_Device>:255", Show(lists[3][255]));
         }
 
+        /// <summary>
+        /// The log view's card list (BraleNix.Log.LogControl), filled from the type maker's card enum: its
+        /// "all" entry is the first, the default and no filter; picking a card filters on its name. The
+        /// event type list's "all" entry is no filter too.
+        /// </summary>
+        [Fact]
+        public void LogCardListKeepsAllFirstAndFiltersOnThePickedCard()
+        {
+            ModuleBuilder module = AppDomain.CurrentDomain
+                .DefineDynamicAssembly(new AssemblyName("BraleNixLogTypes" + Guid.NewGuid().ToString("N")), AssemblyBuilderAccess.Run)
+                .DefineDynamicModule("Types");
+            foreach (string name in new[] { "ATTRIB_EVENT_TYPE", "ATTRIB_EVENT_DETAILS_3" })
+            {
+                EnumBuilder type = module.DefineEnum(name, TypeAttributes.Public, typeof(int));
+                type.DefineLiteral("Access", 1);
+                type.DefineLiteral("Card", 2);
+                type.CreateType();
+            }
+            var typeMaker = (TypeMaker)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(TypeMaker));
+            typeof(TypeMaker).GetField("assembly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(typeMaker, module.Assembly);
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+
+            using (var log = new BraleNix.Log.LogControl(null, null))
+            {
+                FieldInfo report = typeof(BraleNix.Log.LogControl).GetField("reportParameters", flags);
+                report.SetValue(log, Activator.CreateInstance(report.FieldType, true));
+                typeof(BraleNix.Log.LogControl).GetField("typeMaker", flags).SetValue(log, typeMaker);
+                typeof(BraleNix.Log.LogControl).GetMethod("BuildFilterToolStrip", flags).Invoke(log, new object[] { new System.Windows.Forms.ToolStrip() });
+                var cards = (System.Windows.Forms.ToolStripComboBox)typeof(BraleNix.Log.LogControl).GetField("filterCardComboBox", flags).GetValue(log);
+                MethodInfo build = typeof(BraleNix.Log.LogControl).GetMethod("BuildEventFilter", flags);
+                Func<string, object> filter = name =>
+                {
+                    object built = build.Invoke(log, null);
+                    return built.GetType().GetProperty(name, flags).GetValue(built);
+                };
+
+                Assert.Null(filter("ScopeFilter"));
+                cards.SelectedItem = "Access";
+                Assert.Equal("Access", filter("ScopeFilter"));
+                cards.SelectedIndex = 0;
+                Assert.Null(filter("ScopeFilter"));
+                // The event type list's all entry sets no type filter either.
+                var types = (System.Windows.Forms.ToolStripComboBox)typeof(BraleNix.Log.LogControl).GetField("filterEvtTypeComboBox", flags).GetValue(log);
+                types.SelectedItem = types.Items.OfType<string>().Single();
+                Assert.Null(filter("IdFilter"));
+            }
+        }
+
         private static string Show(ItemData item)
         {
             return item.caption + ":" + item.index;

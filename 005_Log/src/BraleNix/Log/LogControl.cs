@@ -547,7 +547,9 @@ namespace BraleNix.Log {
                 filterCardComboBox.Tag = enumType;
                 filterCardComboBox.Items.Clear();
                 filterCardComboBox.Items.AddRange(Enum.GetNames(enumType).Distinct().ToArray());
-                filterCardComboBox.Items.Add("-" + CultureResources.GetString("all"));
+                // A leading space sorts the all entry first (a hyphen is ignored in sorting), and
+                // index 0 is taken as no card filter.
+                filterCardComboBox.Items.Add(" " + CultureResources.GetString("all"));
                 filterCardComboBox.ToolTipText = CultureResources.GetString("filterUniversal");
                 filterCardComboBox.SelectedIndex = 0;
 
@@ -1079,7 +1081,8 @@ namespace BraleNix.Log {
 
             if (filterEvtTypeComboBox.SelectedIndex > 0) {
                 reportParameters.EventDetails = filterEvtTypeComboBox.Text;
-                filter.IdFilter = (filterEvtTypeComboBox.SelectedItem as EventTypeItem).GetKey();
+                // The all entry, a plain string, sorts after the blank item and sets no type filter.
+                filter.IdFilter = (filterEvtTypeComboBox.SelectedItem as EventTypeItem)?.GetKey();
             } else {
                 reportParameters.EventDetails = CultureResources.GetString("all");
             }
