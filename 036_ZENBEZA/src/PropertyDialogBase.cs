@@ -60,14 +60,12 @@ internal sealed class PropertyDialogBase : DevicePropertyDialog
         {
             list = Command.GetArray(sqlCmd);
             // Only the first row is used: column 0 feeds the rate and column 1 the mode. An empty
-            // result throws here; the failure is logged and nothing is written.
+            // result throws here, and then nothing is written.
             selectedRate = Convert.ToInt32(list[0][0]);
             selectedMode = Convert.ToInt32(list[0][1]);
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            if (GetFailureLog().LogOn)
-                GetFailureLog().Write(ex.ToString());
             return;
         }
 
