@@ -113,10 +113,9 @@ internal class DeviceListEditor : UITypeEditorDisplay
                 {
                     for (int j = 0; j < selectedIds.Count; j++)
                     {
-                        // Every pass compares selectedIds[0], so only the first selected id is
-                        // ever checked.
-                        if (selectedIds[0] != DBNull.Value
-                            && (int)selectedIds[0] == (int)dataSet[i][1])
+                        // Each pass compares one saved id, so every saved device is checked.
+                        if (selectedIds[j] != DBNull.Value
+                            && (int)selectedIds[j] == (int)dataSet[i][1])
                         {
                             multiSelectEle.SetItemCheckState(index, CheckState.Checked);
                         }
