@@ -85,7 +85,10 @@ namespace IXRIREL.ConfigurationControl
 		public bool IsInWindow(DateTime processTime)
 		{
 			// Both dates use the year of processTime; an end before the start means the window
-			// crosses the new year, such as December to February. An invalid day such as 30 February throws.
+			// crosses the new year, such as December to February. A disabled window is never in range;
+			// in an enabled one an invalid day such as 30 February throws.
+			if (!IsEnabled())
+				return false;
 			var start = new DateTime(processTime.Year, StartMonth(), StartDay());
 			var end = new DateTime(processTime.Year, EndMonth(), EndDay());
 			var day = processTime.Date;
