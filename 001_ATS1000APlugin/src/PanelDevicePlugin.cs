@@ -915,7 +915,11 @@ internal sealed partial class PanelDevicePlugin : IUdCommandAndControl, ILogSink
 		{
 			Log.Log(UdLogSeverity.Info, 0x00b40501, ResourceStrings.GetResourceText109());
 			((IActiveSystemControl)panelConnection).StopCommandAndControl();
-			((ICommandController)commandController).Stop();
+			// A start that failed building the controller stops here with none.
+			if (commandController != null)
+			{
+				((ICommandController)commandController).Stop();
+			}
 			UpdateDeviceStateLocal(UdDeviceState.Connected);
 			commandController = null;
 		}

@@ -809,7 +809,9 @@ internal sealed partial class DevicePlugin : IUdCommandAndControl, ICommandSink,
       return;
     this.GetContextLog().Log(UdLogSeverity.Information, 11797761, ResourceStrings.LocalizedText165());
     ((IActiveSystemControl) this.panelConnection).StopCommandAndControl();
-    ((BraleNix.CommandControl.IX500CommandController) this.commandController).Stop();
+    // A start that failed building the controller stops here with none.
+    if (this.commandController != null)
+      ((BraleNix.CommandControl.IX500CommandController) this.commandController).Stop();
     // The controller is discarded after each stop, so the next start builds a new one and rebinds
     // the current handlers.
     this.ChangeDeviceState(UdDeviceState.Connected);

@@ -1264,7 +1264,9 @@ sealed partial class PanelPlugin : IUdCommandAndControl, IStatusSink, IUdDeviceE
         {
             UdLog.Log(UdLogSeverity.Info, 11797761, MessageTexts.CommandAndControlStopping());
             ((IActiveSystemControl)panel).StopCommandAndControl();
-            ((ICommandController)commandController).Stop();
+            // A start that failed building the controller stops here with none.
+            if (commandController != null)
+                ((ICommandController)commandController).Stop();
             SetDeviceState(UdDeviceState.Idle);
             commandController = null;
         }
