@@ -1314,7 +1314,8 @@ namespace IXRIREL.Log
             }
 
 
-            if (filterUserCombo.SelectedIndex > 0) {
+            // The all entry, a plain string, sorts after the blank item and sets no user filter.
+            if (filterUserCombo.SelectedIndex > 0 && filterUserCombo.SelectedItem is LabelResource) {
                 exportThread.UserFilter = filterUserCombo.Text;
                 filterQuery.SetUserInterface((filterUserCombo.SelectedItem as LabelResource).GetResourceName());
             }
