@@ -95,7 +95,7 @@ namespace ZalvaRel.Configuration
     rcIsFull,
     rcOK,
     // The names the families' editors use for the same results.
-    EndOfItems = rcIsFull,
+    EndOfItems = rcOK,
     Ok = rcOK,
     NoError = rcOK,
     Accepted = rcOK,
