@@ -198,5 +198,15 @@ namespace IXRIREL.Tests
 
             Assert.True((bool)windowType.GetMethod("IsInWindow").Invoke(window, new object[] { new DateTime(2024, 1, 10) }));
         }
+
+        /// <summary>
+        /// A holiday set's seasonal window that is switched off, its months still zero, holds no day.
+        /// </summary>
+        [Fact]
+        public void ADisabledSeasonalWindowHoldsNoDay()
+        {
+            object window = Activator.CreateInstance(typeof(ConfigService).Assembly.GetType("IXRIREL.ConfigurationControl.SeasonalWindow", true));
+            Assert.Equal(false, window.GetType().GetMethod("IsInWindow").Invoke(window, new object[] { new DateTime(2024, 5, 6) }));
+        }
     }
 }
