@@ -4,12 +4,15 @@ using System.Data;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Security.Cryptography;
 using System.Text;
 using IXRIREL.Log;
 using IXRIREL.Utilities;
 using IXRIREL.PanelManager;
 using UdPluginApi.Utilities;
+using ZalvaRel.Configuration;
 using ZalvaRel.Templates;
 using ZalvaRel.IoC;
 using Xunit;
@@ -65,6 +68,51 @@ namespace IXRIREL.Tests
             filter.SetCardNumber(1234);
 
             Assert.Equal(new[] { 13, 12, 10 }, filter.Build(connection, 1).ToArray());
+        }
+
+        /// <summary>
+        /// The log view's user list (IXRIREL.Log.LogControl), filled from the type maker's enums and the event
+        /// labels (here none: their classification file is in no part): picking its "all" entry, which sorts
+        /// after the blank label, sets no user filter.
+        /// </summary>
+        [Fact]
+        public void LogUserListsAllEntrySetsNoUserFilter()
+        {
+            ModuleBuilder module = AppDomain.CurrentDomain
+                .DefineDynamicAssembly(new AssemblyName("IxrirelLogTypes" + Guid.NewGuid().ToString("N")), AssemblyBuilderAccess.Run)
+                .DefineDynamicModule("Types");
+            foreach (string name in new[] { "EventId_Tp", "CardType_tp" })
+            {
+                EnumBuilder type = module.DefineEnum(name, TypeAttributes.Public, typeof(int));
+                type.DefineLiteral("Access", 1);
+                type.CreateType();
+            }
+            var typeMaker = (TypeMaker)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(TypeMaker));
+            typeof(TypeMaker).GetField("assembly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(typeMaker, module.Assembly);
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            FieldInfo labels = typeof(LabelHelper).GetField("classification", BindingFlags.Static | BindingFlags.NonPublic);
+            object fileLabels = labels.GetValue(null);
+            labels.SetValue(null, new Lazy<IDictionary<int, string>>(() => new Dictionary<int, string>()));
+            try
+            {
+                using (var log = new LogControl(null, null))
+                {
+                    FieldInfo export = typeof(LogControl).GetField("exportThread", flags);
+                    export.SetValue(log, Activator.CreateInstance(export.FieldType, true));
+                    typeof(LogControl).GetField("typeMaker", flags).SetValue(log, typeMaker);
+                    typeof(LogControl).GetMethod("CreateToolStrip", flags).Invoke(log, new object[] { new System.Windows.Forms.ToolStrip() });
+                    var users = (System.Windows.Forms.ToolStripComboBox)typeof(LogControl).GetField("filterUserCombo", flags).GetValue(log);
+
+                    users.SelectedItem = users.Items.OfType<string>().Single();
+                    var filter = (FilterEventParams)typeof(LogControl).GetMethod("GetFilterQuery", flags).Invoke(log, null);
+
+                    Assert.Null(typeof(FilterEventParams).GetField("excludedEventIds", flags).GetValue(filter));
+                }
+            }
+            finally
+            {
+                labels.SetValue(null, fileLabels);
+            }
         }
 
         private void AddEvent(int hourCounter, int panel, DateTime time, int card)
