@@ -38,6 +38,7 @@ namespace IXRIREL.Tests
         private readonly global::ATS1000APlugin.ATS1000APanelPlugin plugin;
         private readonly IUdDevice device;
         private readonly List<string> stored = new List<string>();
+        private readonly List<KeyValuePair<UdLogSeverity, string>> logged = new List<KeyValuePair<UdLogSeverity, string>>();
         private int connections;
 
         public DeviceTests()
@@ -70,7 +71,7 @@ namespace IXRIREL.Tests
 
         public string GetDeviceDescription(bool full) => "device";
 
-        public void Log(UdLogSeverity severity, int code, string message) { }
+        public void Log(UdLogSeverity severity, int code, string message) => logged.Add(new KeyValuePair<UdLogSeverity, string>(severity, message));
 
         // The operator lacks ServiceLevelB1 only.
         public bool IsAuthorized(UdPermissionType permissionType) => permissionType != UdPermissionType.ServiceLevelB1;
@@ -185,6 +186,35 @@ namespace IXRIREL.Tests
 
             Assert.Equal(2, progress.Count);
             Assert.All(progress, e => Assert.Equal((100, UdLogSeverity.Error), (e.Progress, e.Severity)));
+        }
+
+        /// <summary>
+        /// Command and control started on a connected device (its link given probe data, which its open reads at
+        /// hidden names) whose controller can't be built (it reads the panel's row from ud_panel, which this
+        /// device's database lacks): the device logs the failure and stays connected. Its log texts are read
+        /// past their hidden resource file name (each text answers its name).
+        /// </summary>
+        [Fact]
+        public void CommandAndControlWhoseControllerFailsLeavesTheDeviceConnected()
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            object link = device.GetType().GetField("panelConnection", flags).GetValue(device);
+            FieldInfo probe = link.GetType().GetField("deviceDiscoveryData", flags);
+            probe.SetValue(link, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(probe.FieldType));
+            device.GetType().GetField("deviceState", flags).SetValue(device, UdDeviceState.Connected);
+            FieldInfo texts = typeof(global::ATS1000APlugin.ATS1000APanelPlugin).Assembly.GetType("ResourceStrings", true).GetField("resourceManager", BindingFlags.Static | BindingFlags.NonPublic);
+            texts.SetValue(null, new Classic.Tests.WalkTestTests.NamedTexts());
+            try
+            {
+                ((IUdCommandAndControl)device).StartCommandAndControl();
+            }
+            finally
+            {
+                texts.SetValue(null, null);
+            }
+
+            Assert.Equal(UdDeviceState.Connected, device.DeviceState);
+            Assert.Contains(logged, line => line.Key == UdLogSeverity.Error && line.Value.Contains("ud_panel"));
         }
 
         /// <summary>
