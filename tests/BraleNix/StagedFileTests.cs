@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Ace;
@@ -95,6 +96,36 @@ namespace BraleNix.Tests
                 object stored = storage.GetMethod("InsertBlob", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { connection, "CDC cdc.rfu", data });
                 Assert.Equal(data, (byte[])storage.GetMethod("ReadBlobBytes", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { connection, stored }));
             }
+        }
+
+        /// <summary>
+        /// Command and control started on a connected device (its link given probe data, which its open reads at
+        /// hidden names) whose controller can't be built (it stops at its view's hidden resource keys,
+        /// CommandControlTests): the device logs the controller's failure and stays connected. Its log texts are
+        /// read past their hidden resource file name (#-721622105; each text answers its name).
+        /// </summary>
+        [Fact]
+        public void CommandAndControlWhoseControllerFailsLeavesTheDeviceConnected()
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var device = (IUdDevice)((IUdActivator)plugin.GetService(typeof(IUdActivator))).CreateInstance(this);
+            object link = device.GetType().GetField("panelConnection", flags).GetValue(device);
+            FieldInfo probe = link.GetType().GetField("deviceDiscoveryData", flags);
+            probe.SetValue(link, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(probe.FieldType));
+            device.GetType().GetField("deviceState", flags).SetValue(device, UdDeviceState.Connected);
+            FieldInfo texts = typeof(BraleNixAPlugin.BraleNixAPanelPlugin).Assembly.GetType("ResourceStrings", true).GetField("resourceMan", BindingFlags.Static | BindingFlags.NonPublic);
+            texts.SetValue(null, new Classic.Tests.WalkTestTests.NamedTexts());
+            try
+            {
+                ((IUdCommandAndControl)device).StartCommandAndControl();
+            }
+            finally
+            {
+                texts.SetValue(null, null);
+            }
+
+            Assert.Equal(UdDeviceState.Connected, device.DeviceState);
+            Assert.StartsWith("Object reference not set", log.Last());
         }
 
         public IDbConnection CreateConnection()
