@@ -30,6 +30,7 @@ namespace Tests.EvteTix
         private readonly string database;
         private readonly global::BraleNixAVDSPlugin.BraleNixAVDSPanelPlugin plugin;
         private readonly EvteTixTests.AesScrambler scrambler = new EvteTixTests.AesScrambler();
+        private readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<UdLogSeverity, string>> logged = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<UdLogSeverity, string>>();
 
         public JobTests()
         {
@@ -190,6 +191,70 @@ namespace Tests.EvteTix
                 Assert.Contains("Versions.xml", Stop(() => export.Export(this, new MemoryStream(), new MemoryStream(), format.FormatIdentifier)));
         }
 
+        /// <summary>
+        /// Command and control started on a connected (idle) device whose controller can't be built (it stops at
+        /// the family's definition file, Versions.xml): the device logs the failure and stays idle. The device is
+        /// made in a context that gives its link the family's value translator without the type maker (past
+        /// Versions.xml) and on the family's driver file (written as ConnectionTests writes it), its link is
+        /// given probe data (which its open reads at hidden names), and its log texts are read past their hidden
+        /// resource file name (each text answers its name).
+        /// </summary>
+        [Fact]
+        public void CommandAndControlWhoseControllerFailsLeavesTheDeviceIdle()
+        {
+            AddPanel();
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            string driver = Path.Combine(Path.GetDirectoryName(new Uri(typeof(global::EvteTix.Panel.Connection.PanelConnection).Assembly.EscapedCodeBase).LocalPath), "EvteTix", "EvteTix.Panel.Connection.dll");
+            Directory.CreateDirectory(Path.GetDirectoryName(driver));
+            ConnectionTests.WriteFamilyDriver(driver);
+            IUdDevice device;
+            try
+            {
+                device = (IUdDevice)Service<IUdActivator>().CreateInstance(new LinkContext(this));
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(driver), true);
+            }
+            object link = device.GetType().GetField("panel", flags).GetValue(device);
+            System.Reflection.FieldInfo probe = link.GetType().GetField("deviceDiscoveryData", flags);
+            probe.SetValue(link, System.Runtime.Serialization.FormatterServices.GetUninitializedObject(probe.FieldType));
+            device.GetType().GetField("deviceState", flags).SetValue(device, UdDeviceState.Idle);
+            System.Reflection.FieldInfo texts = typeof(global::BraleNixAVDSPlugin.BraleNixAVDSPanelPlugin).Assembly.GetType("MessageTexts", true)
+                .GetField("resourceManager", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            texts.SetValue(null, new Classic.Tests.WalkTestTests.NamedTexts());
+            try
+            {
+                ((IUdCommandAndControl)device).StartCommandAndControl();
+            }
+            finally
+            {
+                texts.SetValue(null, null);
+            }
+
+            Assert.Equal(UdDeviceState.Idle, device.DeviceState);
+            Assert.Contains(logged, line => line.Key == UdLogSeverity.Error && line.Value.Contains("Versions.xml"));
+        }
+
+        /// <summary>
+        /// A device context that gives the device's panel link the family's value translator without the type
+        /// maker and a pocket cipher (plain bytes), and the rest as the given context does.
+        /// </summary>
+        private sealed class LinkContext : IUdContext, IUdPocketCipher
+        {
+            private readonly IServiceProvider context;
+
+            internal LinkContext(IServiceProvider context) => this.context = context;
+
+            public object GetService(Type serviceType) =>
+                serviceType == typeof(global::EvteTix.Utilities.IValueTranslator) ? new global::EvteTix.Utilities.ValueTranslator(null)
+                : serviceType == typeof(IUdPocketCipher) ? this : context.GetService(serviceType);
+
+            public byte[] EncryptData(string plaintext) => Encoding.UTF8.GetBytes(plaintext);
+
+            public string DecryptData(byte[] encryptedData) => Encoding.UTF8.GetString(encryptedData);
+        }
+
         int IUdContextInfo.DeviceIdentifier => 7;
         string IUdContextInfo.GetDeviceDescription(bool full) => "panel 7";
 
@@ -213,6 +278,6 @@ namespace Tests.EvteTix
         bool IUdEnvironmentInfo.IsService => false;
         bool IUdFailureLog.LogOn => false;
         void IUdFailureLog.Write(string message) { }
-        void IUdContextLog.Log(UdLogSeverity severity, int code, string message) { }
+        void IUdContextLog.Log(UdLogSeverity severity, int code, string message) => logged.Add(new System.Collections.Generic.KeyValuePair<UdLogSeverity, string>(severity, message));
     }
 }
