@@ -292,6 +292,18 @@ namespace Tests.ConfigurationConfig
         }
 
         /// <summary>
+        /// A site stored for a customer names that customer, as the panel form shows it.
+        /// </summary>
+        [Fact]
+        public void SiteNamesItsCustomer()
+        {
+            int customerId = CustomerData.StoreCustomerData(database, database, new CustomerData { FullName = "ACME" });
+            int siteId = new SiteData { Name = "North gate" }.Store(database, customerId);
+
+            Assert.Equal("ACME", SiteData.GetSiteCustomer(database, siteId));
+        }
+
+        /// <summary>
         /// A tag stored in the tag picker is listed, and can be removed again.
         /// </summary>
         [Fact]
@@ -324,6 +336,27 @@ namespace Tests.ConfigurationConfig
             site.Tags.Add(tag);
             int siteId = site.Store(database, null);
             Assert.Equal(new[] { "Gate" }, SiteData.GetSite(database, siteId, false).Tags.Select(t => t.Tag));
+        }
+
+        /// <summary>
+        /// A contact edited in the contact form keeps its fields when the form is cancelled.
+        /// </summary>
+        [Fact]
+        public void CancelledContactEditLeavesTheContact()
+        {
+            var contact = new ContactPersonData { Name = "Ann" };
+            Type formType = typeof(IAuthorizationManager).Assembly.GetType("ContactPersonForm");
+            using (var form = (System.Windows.Forms.Form)Activator.CreateInstance(formType, BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { null, database, contact }, null))
+            {
+                ApplicationDatabase.OnDialog("ContactPersonForm", shown =>
+                {
+                    ((System.Windows.Forms.TextBox)formType.GetField("nameTextBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shown)).Text = "Bob";
+                    ((System.Windows.Forms.Button)shown.CancelButton).PerformClick();
+                });
+                form.ShowDialog();
+            }
+
+            Assert.Equal("Ann", contact.Name);
         }
 
         /// <summary>
@@ -405,6 +438,33 @@ namespace Tests.ConfigurationConfig
             string xml = File.ReadAllText(file);
             Assert.Contains("PC-OLD", xml);
             Assert.DoesNotContain("PC-NEW", xml);
+        }
+
+        /// <summary>
+        /// A cleanup cancelled while it runs (the export form's close) reports its end, and deletes
+        /// nothing.
+        /// </summary>
+        [Fact]
+        public void CancelledCleanupReportsItsEnd()
+        {
+            database.Execute("INSERT INTO actlog (EVENT_DATE, SOURCE_NAME, ORIGINATOR_USER_NAME, DATA_1, CUSTOMER_ID) VALUES ('2001-02-03 04:05:06', N'PC-OLD', N'op', N'old', 0)");
+            Type cleanerType = typeof(IAuthorizationManager).Assembly.GetType("ActivityLogCleaner");
+            object cleaner = Activator.CreateInstance(cleanerType, BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { database.CreateConnection(), database, 30, null }, null);
+            MethodInfo AddListener(Type type) => cleanerType.GetMethod("AddErrorListener", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { type }, null);
+            var errors = new List<Exception>();
+            AddListener(typeof(Action<Exception>)).Invoke(cleaner, new object[] { new Action<Exception>(errors.Add) });
+            // The close comes once the old events are read.
+            AddListener(typeof(Action<int>)).Invoke(cleaner, new object[] { new Action<int>(progress =>
+            {
+                if (progress == 20) cleanerType.GetMethod("Cancel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cleaner, null);
+            }) });
+
+            cleanerType.GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cleaner, null);
+            ((System.Threading.Thread)cleanerType.GetField("workerThread", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cleaner)).Join(30000);
+
+            Assert.IsType<OperationCanceledException>(Assert.Single(errors));
+            Assert.Equal(1L, Convert.ToInt64(database.Scalar("SELECT COUNT(*) FROM actlog")));
         }
     }
 }
