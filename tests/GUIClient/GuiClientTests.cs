@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using ConfigurationConfig.Api;
 using ConfigurationConfig.Models;
@@ -34,6 +35,7 @@ namespace Tests.GUIClient
         protected readonly MemoryLogStorage logStorage = new MemoryLogStorage();
         protected readonly FailureLines failures = new FailureLines();
         private protected PanelExplorer loaded;
+        private readonly List<PanelExplorer> windows = new List<PanelExplorer>();
 
         protected GuiClientTestBase() : this(null)
         {
@@ -67,7 +69,9 @@ namespace Tests.GUIClient
         }
 
         /// <summary>
-        /// A loaded main window's keep-alive and authorization timers stop before the database goes.
+        /// A loaded main window's keep-alive and authorization timers stop before the database goes, and
+        /// every main window made goes with its log timer, whose ticks would otherwise keep pool threads
+        /// retrying the gone database through later tests.
         /// </summary>
         public virtual void Dispose()
         {
@@ -76,7 +80,11 @@ namespace Tests.GUIClient
                 ((IDisposable)Field(loaded, "keepAliveTimer"))?.Dispose();
                 ((IDisposable)Field(loaded, "authorizationTimer"))?.Dispose();
             }
+            windows.ForEach(window => window.Dispose());
             database.Dispose();
+            // The test ran on a pool thread, which keeps the context its controls set: a later pool task
+            // there would post its awaits to a thread whose messages no one runs.
+            SynchronizationContext.SetSynchronizationContext(null);
         }
 
         /// <summary>
@@ -85,7 +93,9 @@ namespace Tests.GUIClient
         private protected PanelExplorer MainWindow()
         {
             services.Resolve<IUserSettingsManager>().Load();
-            return services.Resolve<PanelExplorer>();
+            PanelExplorer window = services.Resolve<PanelExplorer>();
+            windows.Add(window);
+            return window;
         }
 
         /// <summary>
